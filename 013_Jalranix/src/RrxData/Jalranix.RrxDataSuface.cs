@@ -7,6 +7,7 @@ using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxData;
 using Autodesk.Revit.DB;
+using Units = Jalranix.RrxEnums.Units;
 
 namespace Jalranix.RrxData
 {
@@ -66,22 +67,22 @@ namespace Jalranix.RrxData
 
             // kCopyAll is left entirely to the base class, and the floor slab fields are not
             // copied here; the type cast only matters for the other contexts.
-            if (context == (int)Jalranix.RrxEnums.StandardData.Copy.kCopyAll)
+            if (context == -1)
             {
-                base.copyFrom(obj, (int)Jalranix.RrxEnums.StandardData.Copy.kCopyAll);
+                base.copyFrom(obj, -1);
             }
             else if (origObj != null)
             {
                 // On backup only the dimensions are copied, not the range, and the base runs with
                 // kNoObjectUpdate.
-                if (context == (int)StandardData.Copy.kBackUp)
+                if (context == -2)
                 {
                     // copy data for reusing of subarea group
                     mdDepth = origObj.mdDepth;
                     mdDiameter = origObj.mdDiameter;
                     mdWidth = origObj.mdWidth;
 
-                    base.copyFrom(obj, (int)StandardData.Copy.kNoObjectUpdate);
+                    base.copyFrom(obj, 4);
                 }
                 else
                 {
@@ -89,7 +90,7 @@ namespace Jalranix.RrxData
 
                     // Only a display update also takes over the range and dimensions; other
                     // contexts leave them untouched.
-                    if ((StandardData.Copy)context == StandardData.Copy.kDisplayUpdate)
+                    if (context == -4)
                     {
                         mRange = origObj.mRange;
                         mdWidth = origObj.mdWidth;
@@ -142,7 +143,7 @@ namespace Jalranix.RrxData
             }
 
             // The whole property set is marked read-only before the base adds its own properties.
-            properties.Info = (int)RrxPropertyBase.EInfo.kReadOnly;
+            properties.Info = (int)PropertyStatus.kUiReadOnly;
 
             base.createProperties(properties);
 

@@ -1279,7 +1279,7 @@ namespace Jalranix.RrxData
 
             // Write information about Room this tag was put on
             string roomName = null;
-            RrxParametersManager.instance().getParameterRoomName(mRoom, ref roomName);
+            RrxParametersManager.instance().getParameter(mRoom, "Name", ref roomName);
             scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomName, roomName);
 
             // Write data level name
@@ -1369,7 +1369,7 @@ namespace Jalranix.RrxData
             string value = null;
             Level level = null;
 
-            RrxParametersManager.instance().getParameterRoomName(mRoom, ref roomName);
+            RrxParametersManager.instance().getParameter(mRoom, "Name", ref roomName);
             // Name and number are joined by a space; an unread name gives a leading space before
             // the number.
             value = String.Format("{0} {1}", roomName, mRoom.Number);

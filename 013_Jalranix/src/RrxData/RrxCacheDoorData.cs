@@ -1,6 +1,7 @@
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
 
 namespace Jalranix.RrxData
 {
@@ -147,6 +148,61 @@ namespace Jalranix.RrxData
                 }
                 return resultStatus;
             }
+        }
+
+        /// <summary>
+        /// Takes from the host wall's opening bodies the one this door or window cuts (written from
+        /// its callers: the decompiled class came without it). The wall's openings are derived on
+        /// first use.
+        /// </summary>
+        public ResultStatus computeOpeningBody(RrxCacheWallData wallCacheData)
+        {
+            if (wallCacheData == null || wallCacheData.Element == null)
+                return ResultStatus.kInvalidInput;
+            mbOpeningBodyComputed = true;
+            if (wallCacheData.OpeningBodies.size() == 0)
+                wallCacheData.getOpeningBodies();
+            RrxBody body = Body;
+            if (body == null)
+                return ResultStatus.kNullReference;
+            for (int index = 0; index < wallCacheData.OpeningBodies.size(); index++)
+            {
+                RrxBody opening = wallCacheData.OpeningBodies.getAt(index) as RrxBody;
+                if (opening != null && opening.bodyInterfere(body, 0.001, 0.0, false, false) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
+                    return setOpeningBody(opening, wallCacheData.Element.Id);
+            }
+            return ResultStatus.kNotFound;
+        }
+
+        /// <summary>
+        /// The reveal of the opening on the room's side: a copy of the opening body, with its
+        /// touching profiles on the wall in bodyTouchDataArray (bAllFaces false leaves out the
+        /// horizontal ones). The first room asking gets the first reveal, another room the second.
+        /// </summary>
+        public RrxBody getInnerRevealBody(Room room, ref RrxArray bodyTouchDataArray, RrxCacheWallData wallCacheData, bool bAllFaces)
+        {
+            if (!mbOpeningBodyComputed)
+                computeOpeningBody(wallCacheData);
+            if (!RrxGeometryUtils.isValidSolid(mOpeningBody) || wallCacheData == null)
+                return null;
+            if (bodyTouchDataArray == null)
+                bodyTouchDataArray = new RrxArray(false, false, -1);
+            mOpeningBody.getTouchingProfiles(wallCacheData.BodyWithoutSubtractions, bodyTouchDataArray,
+                bAllFaces ? BodyTouchComputeMode.kDefault : BodyTouchComputeMode.kIgnoreHorizontal, false);
+            RrxBody reveal = new RrxBody(mOpeningBody);
+            if (mRoomInnerReveal1.ElementId == null || mRoomInnerReveal1.ElementId == ElementId.InvalidElementId
+                || (room != null && mRoomInnerReveal1.ElementId == room.Id))
+            {
+                mRoomInnerReveal1.setElement(room);
+                mBodyInnerReveal1 = reveal;
+            }
+            else
+            {
+                mRoomInnerReveal2.setElement(room);
+                mBodyInnerReveal2 = reveal;
+            }
+            mbInnerRevealComputed = true;
+            return new RrxBody(reveal);
         }
 
         /// <summary>

@@ -57,14 +57,14 @@ namespace Jalranix.RrxData
         {
           // A body without a usable solid cannot be tested for faces, so its slab stops counting
           // as a ceiling.
-          mSlabElements.remove(body.ElementId.ElementId);
+          mSlabElements.remove(body.ElementId.ElementId.IntegerValue);
           continue;
         }
 
         // Remove ceilings that have downward faces.
         if (body.hasDownwardNonPlanarFaces())
         {
-          mSlabElements.remove(body.ElementId.ElementId);
+          mSlabElements.remove(body.ElementId.ElementId.IntegerValue);
           continue;
         }
       }

@@ -117,7 +117,7 @@ namespace Jalranix.RrxData
         // More than one subarea shows the edit button as a duplicated, multi-value entry.
         if (mSubareas.size() > 1)
         {
-          propParams.set_Status(PropertyParametersStatus.kAdd, true);
+          propParams[PropertyParametersStatus.kAdd] = true;
         }
         RrxProperties.RrxPropertyButton.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit), properties, propParams);
       }
@@ -147,7 +147,7 @@ namespace Jalranix.RrxData
         {
           if (sMaterials != null)
           {
-            RrxMaterialsManager.instance().convertMaterialElementArrayToNames(mMaterialIds, ref sTmpString);
+            RrxMaterialsManager.instance().convertMaterialElementArrayToNames(mMaterialsData.Materials, ref sTmpString);
             if (String.Compare(sMaterials, sTmpString) == 0)
             {
               mbHasMaterialsDataOverride = false;
@@ -263,8 +263,8 @@ namespace Jalranix.RrxData
         mnBodyIndex = data.mnBodyIndex;
 
         // Material IDs are replaced, not merged.
-        mMaterialIds.Clear();
-        mMaterialIds.add(data.mMaterialIds);
+        mMaterialsData.Materials.Clear();
+        mMaterialsData.Materials.add(data.mMaterialsData.Materials);
       }
     }
     public virtual Jalranix.RrxEnums.MaterialType getMaterialType()
@@ -367,6 +367,18 @@ namespace Jalranix.RrxData
     public override ResultStatus setQuantityId()
     {
       return setQuantityId(true);
+    }
+    /// <summary>
+    /// Sets the face's quantity ids from its element in the owning room (written from its
+    /// callers: the decompiled class came without it). The host's quantity-id settings are not
+    /// kept apart here, so bApplySettings changes nothing.
+    /// </summary>
+    public ResultStatus setQuantityId(bool bApplySettings)
+    {
+      RrxRoomQuantityData owner = getOwnerRoomQuantityData();
+      if (Element == null || owner == null)
+        return ResultStatus.kFail;
+      return setQuantityId(Element, owner.Room, getRoomSurfaceType(), mType, false, mQuantityIds);
     }
     /// <summary>
     /// Faces of exterior embedded curtain walls get quantity IDs without the BIM 360 and

@@ -139,7 +139,7 @@ namespace Jalranix.RrxData
 				if (Array != null)
 				{
 					// Create Read Only properties
-					Parameters.setFloatValue(ThresholdArea, bAdd, true);
+					Parameters.setFloatValue(ThresholdArea, bAdd, true, false, null);
 					RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFloorSurface_PropThresholdArea), Array, Parameters);
 				}
 				// The base call runs inside the using block, so Parameters is still alive while

@@ -95,7 +95,7 @@ namespace Jalranix.RrxData
                         propArray, bAdd, getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, false, false), false);
 
                 // Length
-                properyParameter.setFloatValue(mdLength, bAdd);
+                properyParameter.setFloatValue(mdLength, bAdd, false, false, null);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kCircumferenceSurface_PropLength), propArray, properyParameter);
              
             }
@@ -147,7 +147,7 @@ namespace Jalranix.RrxData
                         {
                             // The first element id is taken as the room; if it does not resolve to
                             // a Room, nothing is drawn and the method still succeeds.
-                            using (RrxElementId elemId = new RrxElementId(new ElementId(Elements[0])))
+                            using (RrxElementId elemId = new RrxElementId(Elements[0].Id))
                             {
                                 Room pRoom = elemId.getElement() as Room;
                                 if (pRoom != null)
@@ -561,7 +561,7 @@ namespace Jalranix.RrxData
                 property = RrxPropertyInteger.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber),
                             propArray, (int)EProperty.kNumber, false);
                 // The number is accepted only in the range 0 to 1000000.
-                property.ValidationArray.add(new RrxDataValidationIntRange(0, 1000000), property);
+                property.ValidationArray.add(new RrxDataValidationIntRange(0, 1000000, ValidationRangeType.kLeftClosedRightClosed, true, RrxEnums.Units.kInteger), property);
 
                 // Comments
                 RrxPropertyString.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Comments),
@@ -589,7 +589,7 @@ namespace Jalranix.RrxData
                     return ResultStatus.kInvalidInput;
 
                 base.setDataToDialog(propArray, bAdd);
-                propertyParameters.setIntValue(mnNumber, bAdd);
+                propertyParameters.setIntValue(mnNumber, bAdd, false, false, null);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber), propArray, propertyParameters);
                 // Comments
                 string tmp = msComments;
@@ -597,14 +597,14 @@ namespace Jalranix.RrxData
                 // value set.
                 if (string.IsNullOrEmpty(tmp))
                     tmp = " ";
-                propertyParameters.setStringValue(tmp, bAdd, true);
+                propertyParameters.setStringValue(tmp, bAdd, true, false);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Comments), propArray, propertyParameters);
 
                 // Notes
                 tmp = msTypeDescription;
                 if (string.IsNullOrEmpty(tmp))
                     tmp = " ";
-                propertyParameters.setStringValue(tmp, bAdd, true);
+                propertyParameters.setStringValue(tmp, bAdd, true, false);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Notes), propArray, propertyParameters);
                 
             }

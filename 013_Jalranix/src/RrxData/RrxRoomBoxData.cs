@@ -62,15 +62,10 @@ namespace Jalranix.RrxData
                                 }
                             }
                         }
-                        RrxGeRoomProfile bottomFace = new RrxGeRoomProfile();
                         // The room outline is extruded 1000 units upward along Z, so the solid is
                         // meant to reach well above any storey height.
                         XYZ extrusionDirection = XYZ.BasisZ * 1000.0;
-                        if (bottomFace != null)
-                        {
-                            bottomFace.createFromRoom(room);
-                            mRoomSolid.extrude(bottomFace, extrusionDirection, 0.0);
-                        }
+                        mRoomSolid.extrude(room.GetBoundarySegments(new SpatialElementBoundaryOptions()), extrusionDirection, 0.0);
                     }
                 }
             }

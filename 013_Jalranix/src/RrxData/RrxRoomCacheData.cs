@@ -10,6 +10,7 @@ using Jalranix.RrxUtils;
 using Jalranix.RrxEnums;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxGeometry;
+using Jalranix.RrxParameters;
 
 namespace Jalranix.RrxData
 {
@@ -565,6 +566,30 @@ namespace Jalranix.RrxData
     {
       get { return mdRoomHeight; }
       set { mdRoomHeight = value; }
+    }
+
+    /// <summary>
+    /// Reads what the area calculation stored on the room: its category and its quantity id
+    /// (written from the callers: the decompiled class came without it). The room's group is not
+    /// stored on the room, so the group name stays as set.
+    /// </summary>
+    private void initRoomParametersFromAreaCalculation()
+    {
+      Room room = Room;
+      if (room == null)
+        return;
+      string category = null;
+      if (RrxParametersManager.instance().getParameter(room, Parameters.kParRoomCategory, ref category) == ResultStatus.kOk)
+        msRoomCategory = category;
+      if (msRoomGroupName == null)
+        msRoomGroupName = string.Empty;
+      RrxArray ids = new RrxArray(false, false, -1);
+      if (RrxQuantityIdManager.instance().getQuantityId(room, room, ref ids) == ResultStatus.kAlreadyInList)
+      {
+        RrxQuantityIdData data = ids.getAt(0) as RrxQuantityIdData;
+        if (data != null)
+          mnRoomQuantityId = data.Id;
+      }
     }
 
     public string RoomGroupName

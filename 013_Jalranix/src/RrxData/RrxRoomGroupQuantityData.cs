@@ -51,7 +51,7 @@ namespace Jalranix.RrxData
         {
             // Only the all-data context is compared; every other context gets -10, the same value
             // used for "cannot compare".
-            if (context == (int)ECompareTo.kContextAllData)
+            if (context == -1)
             {
                 return this.CompareTo(obj);
             }

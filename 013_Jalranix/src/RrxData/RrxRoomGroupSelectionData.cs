@@ -104,10 +104,10 @@ namespace Jalranix.RrxData
             ResultStatus propertyArray = properties.createPropertyArray(ref rrxPropertyArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropGroup), 0);
             if (rrxPropertyArray != null)
             {
-                RrxPropertyCheckBox.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropSelected), rrxPropertyArray, (int)RrxPropertyBase.EIndex.eRoomSelection_Selected, true);
-                RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropNumber), rrxPropertyArray, (int)RrxPropertyBase.EIndex.eRoomSelection_Number, false);
-                RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropDescription), rrxPropertyArray, (int)RrxPropertyBase.EIndex.eRoomSelection_RoomName, false);
-                RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropLevel), rrxPropertyArray, (int)RrxPropertyBase.EIndex.eRoomSelection_LevelName, false);
+                RrxPropertyCheckBox.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropSelected), rrxPropertyArray, 0, true);
+                RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropNumber), rrxPropertyArray, 1, false);
+                RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropDescription), rrxPropertyArray, 2, false);
+                RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropLevel), rrxPropertyArray, 3, false);
             }
             return propertyArray;
         }
@@ -273,7 +273,7 @@ namespace Jalranix.RrxData
                 return ResultStatus.kInvalidInput;
             }
             // The menu item reuses the image registered for the selection checkbox index.
-            RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIUiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, propertyArrayArray.getImageForIndex((int)RrxPropertyBase.EIndex.eRoomSelection_Selected));
+            RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIUiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, propertyArrayArray.getImageForIndex(0));
             propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;
             return ResultStatus.kOk;
         }

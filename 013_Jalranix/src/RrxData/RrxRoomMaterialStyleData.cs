@@ -313,7 +313,7 @@ namespace Jalranix.RrxData
                 RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropRoomNumber), pPropArray, prParams);
                 
                 string zName = string.Empty;                
-                RrxParametersManager.instance().getParameterRoomName(room, ref zName);
+                RrxParametersManager.instance().getParameter(room, "Name", ref zName);
 
                 RoomState roomState = RrxRoomManagerBase.instanceBase().getRoomState(room);
                 // Complex and conflicting rooms get their state name appended to the displayed

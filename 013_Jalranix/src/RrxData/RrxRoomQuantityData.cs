@@ -1310,7 +1310,7 @@ namespace Jalranix.RrxData
             wallSurfaceData.Ignore = false;
             // The surface takes the transform of the element last added, replacing the earlier
             // one.
-            wallSurfaceData.EcsTransform = RrxBody.getTransform(pElem);
+            wallSurfaceData.EcsTransform = RrxBody.getTransform(pElem, null);
             //
             // ensure that we manage the set of subareas belonging to a face here
             //
@@ -1541,7 +1541,7 @@ namespace Jalranix.RrxData
                     status = floorFace.setQuantityIdOnFaceAndMainSubarea();
                 }
                 // The transform comes from the surface's element, not from the face.
-                surfaceData.EcsTransform = RrxBody.getTransform(surfaceData.Element);
+                surfaceData.EcsTransform = RrxBody.getTransform(surfaceData.Element, null);
                 //
                 // also set the touching profile on the automatic main subarea
 
@@ -1823,7 +1823,7 @@ namespace Jalranix.RrxData
                 {
                     status = slabFaceData.setQuantityIdOnFaceAndMainSubarea();
                 }
-                surfaceData.EcsTransform = RrxBody.getTransform(surfaceData.Element);
+                surfaceData.EcsTransform = RrxBody.getTransform(surfaceData.Element, null);
                 return status;
             }
         }
@@ -1987,7 +1987,7 @@ namespace Jalranix.RrxData
                 // When the flag is set, the surface is added on every call.
                 mSlabSurfaces.add(surfaceData);
             }
-            surfaceData.EcsTransform = RrxBody.getTransform(pElem);
+            surfaceData.EcsTransform = RrxBody.getTransform(pElem, null);
             return status;
         }
         /// <summary>

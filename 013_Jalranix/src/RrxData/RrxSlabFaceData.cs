@@ -274,7 +274,7 @@ namespace Jalranix.RrxData
 
                             // Stores the element's own transform on the sub-area, so its geometry
                             // can later be related to the element.
-                            floorSlabSubareaData.EcsTransform = RxCmnUtils.RrxBody.getTransform(elem);
+                            floorSlabSubareaData.EcsTransform = RxCmnUtils.RrxBody.getTransform(elem, null);
                         }
                     }
 

@@ -48,6 +48,11 @@ namespace Jalranix.RrxData
       kSign,
       kCalculationVOB,
       kAttached,
+      // Written from the callers (the furnishing objects' dialog rows): the first commit lacks them.
+      kShortDescription,
+      kNumber,
+      kComments,
+      kNotes,
       kSize
     }
 
@@ -319,6 +324,62 @@ namespace Jalranix.RrxData
       return ResultStatus.kOk;
     }
 
+    /// <summary>
+    /// Fills the rows createProperties made (written from the derived surfaces' callers: the
+    /// decompiled class came without it): description, area, quantity ids, ignore and type.
+    /// </summary>
+    public ResultStatus setDataToDialog(RrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] bool bAdd)
+    {
+      if (properties == null)
+        return ResultStatus.kNullReference;
+      using (RrxPropertyParameters parameters = new RrxPropertyParameters())
+      {
+        parameters.setStringValue(msDescription, bAdd, getPropertyReadOnly(EProperty.kDescription, false, false), false);
+        RrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kDescription), properties, parameters);
+        if (getPropertyEnabled(EProperty.kArea))
+        {
+          parameters.setFloatValue(mdArea, bAdd, getPropertyReadOnly(EProperty.kArea, false, false), false, null);
+          RrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kArea), properties, parameters);
+        }
+        parameters.setStringValue(quantityIdsToString(mQuantityIds), bAdd, true, false);
+        RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropId), properties, parameters);
+        parameters.setValue(mbIgnore, bAdd, getPropertyReadOnly(EProperty.kIgnore, false, false), false, null);
+        RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropIgnore), properties, parameters);
+        parameters.setStringValue(RrxUiConvertRmq.surfaceTypeToString(mType), bAdd, true, false);
+        RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropType), properties, parameters);
+      }
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// Reads back the editable rows: description, area and ignore; a changed value marks the data
+    /// as modified in the dialog.
+    /// </summary>
+    public ResultStatus getDataFromDialog(RrxPropertyArray properties)
+    {
+      if (properties == null)
+        return ResultStatus.kNullReference;
+      string description = null;
+      if (RrxPropertyString.getPropertyValue(ref description, getPropertyName(EProperty.kDescription), properties) == ResultStatus.kOk)
+      {
+        msDescription = description;
+        mbDataModifiedInDialog = true;
+      }
+      if (getPropertyEnabled(EProperty.kArea))
+      {
+        double area = mdArea;
+        if (RrxPropertyFloat.getPropertyValue(ref area, getPropertyName(EProperty.kArea), properties) == ResultStatus.kOk)
+        {
+          mdArea = area;
+          mbDataModifiedInDialog = true;
+        }
+      }
+      bool bIgnore = mbIgnore;
+      if (RrxPropertyCheckBox.getPropertyValue(ref bIgnore, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropIgnore), properties) == ResultStatus.kOk)
+        mbIgnore = bIgnore;
+      return ResultStatus.kOk;
+    }
+
     public override ResultStatus process(ProcessType processType, object data)
     {
       ResultStatus resultStatus = ResultStatus.kNotImplementedYet;
@@ -431,6 +492,77 @@ namespace Jalranix.RrxData
       return formatName(parentSurfaceArray, maxIndexCount, (RrxPropertyString) null, (RrxArray) null);
     }
 
+    /// <summary>
+    /// Names the surface after its category and its number among the entries of the same category
+    /// in parentSurfaceArray and newDataArray ("Wall 3"); maxIndexCount of 0 or more gives the
+    /// number itself (written from the callers: the decompiled class came without it). The name
+    /// also goes into the dialog row propertyName when one is given.
+    /// </summary>
+    public ResultStatus formatName(
+      RrxArray parentSurfaceArray,
+      int maxIndexCount,
+      RrxPropertyString propertyName,
+      RrxArray newDataArray)
+    {
+      string category = getCategoryName();
+      if (category == null)
+        return ResultStatus.kFail;
+      int number = maxIndexCount + 1;
+      if (maxIndexCount < 0)
+      {
+        number = 1;
+        foreach (RrxArray array in new RrxArray[] { parentSurfaceArray, newDataArray })
+        {
+          if (array == null)
+            continue;
+          for (int index = 0; index < array.size(); index++)
+          {
+            RrxSurfaceBaseData other = array.getAt(index) as RrxSurfaceBaseData;
+            if (other != null && other != this && other.getCategoryName() == category)
+              number++;
+          }
+        }
+      }
+      msDescription = IsMainSubarea ? category : string.Format("{0} {1}", category, number);
+      if (propertyName != null)
+        propertyName.setValueToControl(msDescription);
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>The main subarea of a face (its full profile).</summary>
+    public bool IsMainSubarea
+    {
+      get
+      {
+        return mType == SurfaceType.kSubAreaAutomaticMain || mType == SurfaceType.kSubAreaByObjectMain
+          || mType == SurfaceType.kDoNotUse_ComponentAreaAutomaticHiddenMain || mType == SurfaceType.kDoNotUse_ComponentAreaByObjectHiddenMain;
+      }
+    }
+
+    /// <summary>Computed by the calculation (rebuilt on recalculation), not entered by the user.</summary>
+    public bool IsAutomatic
+    {
+      get
+      {
+        switch (mType)
+        {
+          case SurfaceType.kSubAreaAutomaticMain:
+          case SurfaceType.kSubAreaAutomatic:
+          case SurfaceType.kSubAreaAutomaticAreaCalculation:
+          case SurfaceType.kDoNotUse_ComponentAreaAutomaticShared:
+          case SurfaceType.kDoNotUse_ComponentAreaAutomaticHidden:
+          case SurfaceType.kSurfaceAreaAutomatic:
+          case SurfaceType.kDoNotUse_SubAreaAutomaticShared:
+          case SurfaceType.kDoNotUse_ComponentAreaAutomaticHiddenMain:
+          case SurfaceType.kComponentAreaAutomatic:
+          case SurfaceType.kSurfaceAreaAutomaticRoomSeparation:
+            return true;
+          default:
+            return false;
+        }
+      }
+    }
+
     public string getCategoryName()
     {
       RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
@@ -441,7 +573,7 @@ namespace Jalranix.RrxData
       // The main subarea takes precedence over the surface type, so it is named as the main
       // profile even when it is a user area.
       if (IsMainSubarea)
-        return RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.Surface_MainProfile);
+        return RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.kStrMain);
       if (mType == SurfaceType.kSubAreaNumerical)
         return resourceManager.getString("Calculation_Results_UserArea");
       Element element = Element;
@@ -749,6 +881,25 @@ namespace Jalranix.RrxData
     public ResultStatus setMaterials(Face face)
     {
       return setMaterials(face, (ElementId) null);
+    }
+
+    /// <summary>
+    /// The surface's material: materialId when given, else the face's own material; kept as the
+    /// original materials too unless the user overrode them (written from the callers).
+    /// </summary>
+    public ResultStatus setMaterials(Face face, ElementId materialId)
+    {
+      ElementId id = materialId;
+      if ((id == null || id == ElementId.InvalidElementId) && face != null)
+        id = face.MaterialElementId;
+      mOriginalMaterials.Clear();
+      if (id != null && id != ElementId.InvalidElementId)
+        mOriginalMaterials.add(id.IntegerValue);
+      if (mbHasMaterialsDataOverride)
+        return ResultStatus.kOk;
+      mMaterialsData.Materials.Clear();
+      mMaterialsData.Materials.add(mOriginalMaterials);
+      return ResultStatus.kOk;
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]

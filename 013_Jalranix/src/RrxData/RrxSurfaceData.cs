@@ -762,8 +762,7 @@ namespace Jalranix.RrxData
                 Parameters.kRbiScheduleRoomNumber,
                room.Number);
 
-            RrxParametersManager.instance().getParameterRoomName(
-                room, ref roomName);
+            RrxParametersManager.instance().getParameter(room, "Name", ref roomName);
             scheduleParameterManager.setParameter(exportToScheduleElement,
                 Parameters.kRbiScheduleRoomName,
                 roomName);

@@ -3,6 +3,7 @@ namespace Jalranix.RrxData
     using Jalranix.RrxDataManagers;
     using Jalranix.RrxUtils;
     using Autodesk.Revit.DB;
+    using Jalranix.RrxEnums;
     using System;
     using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;
@@ -47,6 +48,15 @@ namespace Jalranix.RrxData
         private bool mbExportToScheduleIsFaceSubarea = false;
         private bool mbUpdateExportDataAllRoomQuantities = false;
         private int mnExportToScheduleFaceIndex = -1;
+
+        /// <summary>
+        /// A surface context of the same kind as context (written from its caller: the decompiled
+        /// class came without a constructor).
+        /// </summary>
+        public RrxSurfacePersistencyContext(RrxPersistencyContext context)
+            : base(context == null ? PersistencyType.kInvalid : context.Type)
+        {
+        }
 
         private void cleanUp()
         {

@@ -139,7 +139,7 @@ namespace Jalranix.RrxData
                 this.mComponentData = (RrxFaceData)null;
                 this.mMakesHoleInHost = YesNo.kNone;
                 // The touching profile may hold the same body touch entry more than once.
-                this.mTouchingProfile.AllowDuplicates = true;
+                this.mTouchingProfile.UniqueItems = false;
                 this.mEcsTransform = (Transform)null;
                 flag = true;
             }

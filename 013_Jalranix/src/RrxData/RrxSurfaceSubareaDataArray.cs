@@ -129,7 +129,7 @@ namespace Jalranix.RrxData
                                             at2.ParentData = this.mParentData;
                                     }
                                 }
-                                this.add((object)rrxSurfaceSubareaData2);
+                                this.add(rrxSurfaceSubareaData2);
                             }
                         }
                     }
@@ -159,7 +159,7 @@ namespace Jalranix.RrxData
                 if (at != null)
                 {
                     if (processType == ProcessType.kComputeSurfaceMap)
-                        rrxMap.add((object)at, (object)this);
+                        rrxMap.add(at, (object)this);
                     resultStatus = at.process(processType, data);
                 }
             }

@@ -8,6 +8,7 @@ using Jalranix.RrxGeometry;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Jalranix.RrxData.RrxProperties;
+using Units = Jalranix.RrxEnums.Units;
 
 namespace Jalranix.RrxData
 {
@@ -57,19 +58,12 @@ namespace Jalranix.RrxData
 			
 			if (propertyArray != null)
 			{
-				retStatus = createProperties(propertyArray, 
-					(int)RrxProperties.RrxPropertyParameters.EPropTypes.kNameProp,
-					(int)RrxProperties.RrxPropertyParameters.EPropTypes.kMaterialProp,
-                    (int)RrxProperties.RrxPropertyParameters.EPropTypes.kAreaProp,
-					(int)RrxProperties.RrxPropertyParameters.EPropTypes.kDuctLengthProp,
-                    (int)RrxProperties.RrxPropertyParameters.EPropTypes.kAreaWoReductionProp,
-					(int)RrxProperties.RrxPropertyParameters.EPropTypes.kIdProp,
-					(int)RrxProperties.RrxPropertyParameters.EPropTypes.kCommentsProp,true);
+				retStatus = createProperties(propertyArray, 3, 12, 0, 1, 10, 11, 2, true);
 
 				RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropHeight),
 					propertyArray, 
-                    (int)RrxData.RrxProperties.RrxPropertyParameters.EPropTypes.kHeightProp,
-                    Units.kFeet_Inches,false);
+                    4,
+                    Units.kLength,false);
 			}
 
 			return retStatus;
@@ -89,7 +83,7 @@ namespace Jalranix.RrxData
 				if (properties == null)
 					return ResultStatus.kInvalidInput;
 
-				properties.beginSetingData(this, bAdd, (int)RrxPropertyParameters.EOperations.kWrite); // init
+				properties.beginSetingData(this, bAdd, 1); // init
 				properties.getPropertyArray(ref propertyArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropGroup)); // Get the group
 				// A missing wall-surface group is not an error; the dialog simply shows no height.
 				if (propertyArray == null)
@@ -232,8 +226,8 @@ namespace Jalranix.RrxData
 
 			// Both height fields are converted as feet/inches quantities, matching the unit used
 			// when the height property is created.
-			RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeight, Units.kFeet_Inches);
-			RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeightWoReduction, Units.kFeet_Inches); 
+			RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeight, Units.kLength);
+			RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeightWoReduction, Units.kLength); 
 
             return ResultStatus.kOk;
 		}
@@ -342,7 +336,7 @@ namespace Jalranix.RrxData
 
 									lQuantityIds.AddRange(pSubData.QuantityIds);
 
-									pSubData.EcsTransform = RrxBody.getTransform(pElem);
+									pSubData.EcsTransform = RrxBody.getTransform(pElem, null);
 								}
 							}
 						}

@@ -131,7 +131,7 @@ namespace Jalranix.RrxData
 				if (Array != null)
 				{
 					// Create Read Only properties
-					Parameters.setFloatValue(0, bAdd, true, true);
+					Parameters.setFloatValue(0, bAdd, true, true, null);
 					// The height row is always written as a read-only 0, whatever the faces
 					// contain.
 					RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropHeight), Array, Parameters);

@@ -12,6 +12,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using System.Runtime.ExceptionServices;
+using Units = Jalranix.RrxEnums.Units;
 
 namespace Jalranix.RrxData
 {
@@ -95,7 +96,7 @@ namespace Jalranix.RrxData
             RrxStandardData standardData = null;
             // New instances come from the calculation manager by classification, not from a
             // constructor, so the returned object may be null if the manager creates nothing.
-            RrxRoomQuantityCalculationManager.instance().createData(ref standardData, (int)EStandardDataClassification.kStandardDataClassificationWallSubarea);
+            RrxRoomQuantityCalculationManager.instance().createData(ref standardData, 2);
             return standardData;
         }
 
@@ -105,7 +106,7 @@ namespace Jalranix.RrxData
 
             // A plain copy is left entirely to the base class, even when the source is not a wall
             // subarea.
-            if (context == (int)ECopyFrom.kContextCopy)
+            if (context == -3)
             {
                 base.copyFrom(obj, context);
                 return;
@@ -118,13 +119,13 @@ namespace Jalranix.RrxData
 
             // Synchronizing takes only height and length; HeightWoReduction is set equal to the
             // new height, so any earlier rise or reveal reduction is lost.
-            if (context == (int) ECopyFrom.kContextSynchronizeProperties)
+            if (context == -4)
             {
                 this.mdHeight = pSource.mdHeight;
                 this.mdHeightWoReduction = this.mdHeight;
                 this.mdLengthWidth = pSource.mdLengthWidth;
                 // The base class is told to copy only its height and length or width part here.
-                base.copyFrom(obj, (int)ECopyFrom.kContextCopyHeightLengthWidth);
+                base.copyFrom(obj, 4);
                 return;
             }
 
@@ -132,7 +133,7 @@ namespace Jalranix.RrxData
 
             // Only the all-data context copies the wall fields; Diameter is not copied in any
             // context.
-            if (context == (int)ECopyFrom.kContextAllData)
+            if (context == -1)
             {
                 msRoomID = pSource.msRoomID;
                 mdLengthWidth = pSource.mdLengthWidth;

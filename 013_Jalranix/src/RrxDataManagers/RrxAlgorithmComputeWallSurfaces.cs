@@ -2446,7 +2446,7 @@ namespace Jalranix.RrxDataManagers
                     wallSurfaceData.Area = wallFaceData.Area + wallSurfaceData.Area;
                     wallSurfaceData.FaceArray.add(wallFaceData);
                     resultStatus = wallFaceData.setQuantityIdOnFaceAndMainSubarea();
-                    wallSurfaceData.EcsTransform = RrxBody.getTransform(elem);
+                    wallSurfaceData.EcsTransform = RrxBody.getTransform(elem, null);
                 }
                 // A surface is added to the room only if at least one face survived.
                 if (wallSurfaceData.FaceArray.size() > 0)

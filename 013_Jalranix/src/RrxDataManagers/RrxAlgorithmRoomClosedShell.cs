@@ -182,7 +182,7 @@ namespace Jalranix.RrxDataManagers
                     }
 
                     // get the geometry of element
-                    RrxSolidConst pSolidConst = RrxSolidManager.instance().getSolidConst(pCurrentElement, 1);
+                    RrxSolidConst pSolidConst = getSolidConst(pCurrentElement);
 
                     if (null == pSolidConst)
                     {
@@ -774,5 +774,19 @@ namespace Jalranix.RrxDataManagers
         protected readonly RrxElementIdArray mElementIds = new RrxElementIdArray();
 
         #endregion
+
+        /// <summary>
+        /// The element's geometry as a constant solid (written from its caller: the solid manager
+        /// holds no such lookup).
+        /// </summary>
+        private static RrxSolidConst getSolidConst(Element element)
+        {
+            RrxBody body = new RrxBody();
+            if (body.setGeometry(element) != ResultStatus.kOk || body.getSolid() == null)
+                return null;
+            RrxSolid solid = new RrxSolid();
+            solid.setSolid(body.getSolid());
+            return new RrxSolidConst(solid);
+        }
     }
 }

@@ -99,10 +99,10 @@ namespace Jalranix.RrxDataManagers
             if (!mbKeepSurfaceMaterials)
                 RrxMaterialsManager.instance().RoomMaterialStyleFamilyGroupDefaultFamily.resetProjectResource();
             RrxQuantityIdManager.instance().resetProjectResource();
-            RrxParameterDefinitionShared parameterDefinition = null;
-            RrxParametersManager.instance().getDefinitionParameter(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition);
-            if (RrxParametersManager.instance().getDefinitionParameter(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition != null)
-                parameterDefinition.resetProjectResource();
+            RrxParameterDefinition parameterDefinition = null;
+            RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition);
+            if (RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition is RrxParameterDefinitionShared)
+                ((RrxParameterDefinitionShared)parameterDefinition).resetProjectResource();
             RrxScheduleParametersManager.instance().resetProjectResource();
 
             return ResultStatus.kOk;
@@ -861,13 +861,14 @@ namespace Jalranix.RrxDataManagers
                 RrxResourceManagerProvider.setProjectCulture(calculationOptions1.FirstCalculationCulture);
                 updateCultureToProjectResource(calculationOptions1.FirstCalculationCulture);
             }
-            RrxParametersManager.instance().initParameterGuids(RrxResourceManagerProvider.getProjectCulture());
+            // The parameter definitions follow the project culture: the resolved ones are forgotten.
+            RrxParametersManager.instance().reset(true);
             return ResultStatus.kOk;
         }
 
         public ResultStatus updateCultureToProjectResource(Culture culture)
         {
-            RrxParameterDefinitionShared parameterDefinition = null;
+            RrxParameterDefinition parameterDefinition = null;
             RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             RrxDictionaryFamilyGroupData dictionary = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RBI_MATERIAL_STYLE", -1, false) as RrxDictionaryFamilyGroupData;
             if (dictionary != null)
@@ -878,8 +879,8 @@ namespace Jalranix.RrxDataManagers
             }
             RrxQuantityIdManager.instance().setCultureToProjectResource(culture);
             parameterDefinition = null;
-            if (RrxParametersManager.instance().getDefinitionParameter(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition != null && projectResourceManager != null)
-                parameterDefinition.setCultureToProjectResource(culture);
+            if (RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition is RrxParameterDefinitionShared && projectResourceManager != null)
+                ((RrxParameterDefinitionShared)parameterDefinition).setCultureToProjectResource(culture);
             RrxScheduleParametersManager.instance().setCultureToProjectResource(culture);
             return ResultStatus.kOk;
         }

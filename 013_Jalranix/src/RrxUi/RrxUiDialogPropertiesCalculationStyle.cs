@@ -223,7 +223,7 @@ namespace Jalranix.RrxUi
                             {
                                 // The selection button is put back to editable after the subdialog
                                 // closes.
-                                propertyButton.Value.set_Status(RrxEnums.PropertyStatus.kUiTextBoxBtnEnableButton, true);
+                                propertyButton.Value[RrxEnums.PropertyStatus.kUiTextBoxBtnEnableButton] = true;
 
                                 RrxRoomQuantitySelectionData roomQuantitySelectionData = mDialogRoomSelection.Data as RrxRoomQuantitySelectionData;
 

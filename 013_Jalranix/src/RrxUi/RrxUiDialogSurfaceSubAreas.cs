@@ -304,9 +304,7 @@ namespace Jalranix.RrxUi
                             string valueInitialOldStr = valueInitialOld as string;
                             // The initial value is replaced as well, so the new materials count as
                             // the baseline and not as an edit.
-                            mPropertyStringButton.Value.set_Status(
-                                PropertyStatus.kModified,
-                                false );
+                            mPropertyStringButton.Value[PropertyStatus.kModified] = false;
                             mPropertyStringButton.Value.ValueInitial = newData;
                             mPropertyStringButton.setValueCurrent( newData );
 
@@ -356,8 +354,7 @@ namespace Jalranix.RrxUi
                                         // overrides stay as they are.
                                         if (((string)valueCurrent).CompareTo( valueInitialOldStr ) == 0)
                                         {
-                                            propertyLocal.Value.set_Status(
-                                                PropertyStatus.kModified, false );
+                                            propertyLocal.Value[PropertyStatus.kModified] = false;
                                             propertyLocal.Value.ValueInitial = newData;
                                             propertyLocal.setValueCurrent( newData );
                                         }
@@ -380,9 +377,7 @@ namespace Jalranix.RrxUi
                                     object valueCurrent = property.Value.ValueCurrent;
                                     if (((string)valueCurrent).CompareTo( valueInitialOldStr ) == 0)
                                     {
-                                        property.Value.set_Status(
-                                            PropertyStatus.kModified,
-                                            false );
+                                        property.Value[PropertyStatus.kModified] = false;
                                         property.Value.ValueInitial = newData;
                                         property.setValueCurrent( newData );
                                     }
@@ -1101,7 +1096,7 @@ namespace Jalranix.RrxUi
                             faceArray.add( parentWallSubArea );
 
                             parentWallSubArea.EcsTransform =
-                                Jalranix.RrxUtils.RrxBody.getTransform(elem);
+                                Jalranix.RrxUtils.RrxBody.getTransform(elem, null);
                         }
                         else
                         {
@@ -1194,7 +1189,7 @@ namespace Jalranix.RrxUi
                         faceArray.add( parentSlabSubArea );
 
                         parentSlabSubArea.EcsTransform =
-                            Jalranix.RrxUtils.RrxBody.getTransform( elem );
+                            Jalranix.RrxUtils.RrxBody.getTransform( elem, null );
                     }
                     else
                     {
@@ -1972,7 +1967,7 @@ namespace Jalranix.RrxUi
                         mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex(foundIndex);
                         // Clearing the changed flag before setValue makes the reset look like the
                         // row's original value instead of a user edit.
-                        property.Value.set_Status(PropertyStatus.kModified, false);
+                        property.Value[PropertyStatus.kModified] = false;
                         property.setValue(args);
 
                         // test starts at 0 and only becomes -1 for a subarea that is not
@@ -1982,8 +1977,7 @@ namespace Jalranix.RrxUi
                         if (test >= 0)
                         {
                             mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex(test);
-                            property.Value.set_Status(PropertyStatus.kModified,
-                                                      false);
+                            property.Value[PropertyStatus.kModified] = false;
                             property.setValue(args);
                         }
                     }

@@ -1655,7 +1655,7 @@ namespace Jalranix.RrxUi
                         {
                             continue;
                         }
-                        RrxParametersManager.instance().getParameterRoomName(room, ref szText );                           
+                        RrxParametersManager.instance().getParameter(room, "Name", ref szText);                           
                         string configuration = room.Number; 
                         szRoomNameNumber = string.Format("{0} : {1}", szText, configuration);
                         RoomState eRoomState = RrxRoomManagerBase.instanceBase().getRoomState(room);
@@ -3315,7 +3315,7 @@ namespace Jalranix.RrxUi
                     this.mGrdQuatities.PropertyArrayArray.setCurrentRowByIndex(index);
                     // The reset value becomes both the initial and the current value with default
                     // status, so the cell no longer shows as changed.
-                    property.Value.set_Status(Jalranix.RrxEnums.PropertyStatus.kNone, false);
+                    property.Value[Jalranix.RrxEnums.PropertyStatus.kNone] = false;
                     property.Value.ValueInitial = szMaterialName;
                     property.setValueCurrent(szMaterialName);
                 }

@@ -31,7 +31,7 @@ namespace Jalranix.RrxData.RrxDeu
                 mCalculationVOB = YesNo.kNo;
                 mbIsOverride = false;
                 /*custom data type*/
-                mnType = (int)EDataType.kVOB;
+                mnType = 0;  // the wall record; createData sets the type it is made for
             }
             catch
             {
@@ -143,7 +143,7 @@ namespace Jalranix.RrxData.RrxDeu
                 if (mCalculationVOB != YesNo.kYes)
                 {
                     if (myStrings != null)
-                        myStrings.Id1 = (int)EDataType.kDEUDefault;
+                        myStrings.Id1 = -1;  // no German data type: the default display
 
                 }
             }

@@ -192,11 +192,11 @@ namespace Jalranix.RrxData.RrxDeu
           // Each case first sets its copy flag to true, on the assumption that the previous VOB
           // result can be reused. The flag is cleared further down if the settings differ from the
           // last computation.
-          case (int)EType.EWall:
+          case (int)Jalranix.RrxDataManagers.RrxDeu.DeuComponents.kWallOpenings:
             RrxManagerDeu.instance().CopyVobForWallArea = true;
             break;
 
-          case (int)EType.EFloor:
+          case (int)Jalranix.RrxDataManagers.RrxDeu.DeuComponents.kFloorOpenings:
             RrxManagerDeu.instance().CopyVobForFloorSlabArea = true;
             break;
         }
@@ -221,11 +221,11 @@ namespace Jalranix.RrxData.RrxDeu
         {
           // The settings differ, so clearing the flag makes the manager compute the area again
           // instead of copying it. Types other than wall and floor never touch any flag.
-          case (int)EType.EWall:
+          case (int)Jalranix.RrxDataManagers.RrxDeu.DeuComponents.kWallOpenings:
             RrxManagerDeu.instance().CopyVobForWallArea = false;
             break;
 
-          case (int)EType.EFloor:
+          case (int)Jalranix.RrxDataManagers.RrxDeu.DeuComponents.kFloorOpenings:
             RrxManagerDeu.instance().CopyVobForFloorSlabArea = false;
             break;
         }
@@ -516,11 +516,11 @@ namespace Jalranix.RrxData.RrxDeu
       // callers treat null as kError.
       switch (mnType)
       {
-        case (int)EType.EWall:
+        case (int)Jalranix.RrxDataManagers.RrxDeu.DeuComponents.kWallOpenings:
           sGroupName = resourceManager.getString("CalculationOptionsDeuVOB_PropGroupWall");
           break;
 
-        case (int)EType.EFloor:
+        case (int)Jalranix.RrxDataManagers.RrxDeu.DeuComponents.kFloorOpenings:
           sGroupName = resourceManager.getString("CalculationOptionsDeuVOB_PropGroupFloor");
           break;
       }
