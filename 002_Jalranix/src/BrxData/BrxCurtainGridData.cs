@@ -10,12 +10,12 @@ namespace Jalranix.BrxData
 {
 	public class BrxCurtainGridData : IDisposable
 	{
-		protected readonly BrxElementId mOwnerId;
+		protected readonly BrxElementId mOwnerId = new BrxElementId();
 		protected int mnULineCount;
 		protected int mnVLineCount;
-		protected readonly List<BrxCurtainGridPanelData> mPanelDataArray;
-		protected readonly BrxElementIdArray mInsertIds;
-		protected readonly BrxElementIdArray mSubCurtainGridIds;
+		protected readonly List<BrxCurtainGridPanelData> mPanelDataArray = new List<BrxCurtainGridPanelData>();
+		protected readonly BrxElementIdArray mInsertIds = new BrxElementIdArray();
+		protected readonly BrxElementIdArray mSubCurtainGridIds = new BrxElementIdArray();
 
         /// <summary>
         /// Adds one entry per non-null panel, keyed by the panel's element id and mapping to its

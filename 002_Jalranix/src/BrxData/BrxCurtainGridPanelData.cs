@@ -6,13 +6,13 @@ namespace Jalranix.BrxData
 {
     public class BrxCurtainGridPanelData : IDisposable
     {
-        protected readonly BrxElementId mCurtainWallId;
-        protected readonly BrxElementId mPanelId;
-        protected readonly BrxElementIdArray mInsertIds;
-        protected readonly BrxElementIdArray mInsertWallIds;
+        protected readonly BrxElementId mCurtainWallId = new BrxElementId();
+        protected readonly BrxElementId mPanelId = new BrxElementId();
+        protected readonly BrxElementIdArray mInsertIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mInsertWallIds = new BrxElementIdArray();
         protected CurveArrArray mCurves;
         protected XYZ mPoint;
-        protected readonly BrxBoundingBoxXYZ mBox;
+        protected readonly BrxBoundingBoxXYZ mBox = new BrxBoundingBoxXYZ();
         public void setCurves(CurveArrArray curves)
         {
             // A null or empty set leaves the curves, the box and the point unchanged from before.

@@ -16,6 +16,7 @@ namespace Jalranix.BrxData
 		{
 			msDictionaryName = dictionaryName;
 			mWorkWithData = workWithData;
+			mParameterDefinitionGroupArray = BrxParametersManager.instance().ParameterDefinitionGroupArray;
 		}
 
 		#region Methods

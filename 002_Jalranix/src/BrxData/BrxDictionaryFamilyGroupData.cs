@@ -14,7 +14,7 @@ namespace Jalranix.BrxData
         /// One family-type dictionary per group member that opened with RsSuccess, rebuilt by
         /// refreshFamilyTypeDictionaries.
         /// </summary>
-        protected readonly BrxArray mFamilyDictionaries;
+        protected readonly BrxArray mFamilyDictionaries = new BrxArray();
         protected BrxFamilyGroup mFamilyGroup;
 
         /// <summary>

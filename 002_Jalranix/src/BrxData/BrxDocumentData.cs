@@ -628,8 +628,8 @@ namespace Jalranix.BrxData
 		protected System.Guid mId;
 		protected UpdateStatus mUpdateStatus;
 		protected BrxIUpdater mUpdateParent;
-		protected readonly BrxDocumentId mActiveDocumentId;
-		protected readonly BrxDocumentId mLastDocumentId;
+		protected readonly BrxDocumentId mActiveDocumentId = new BrxDocumentId();
+		protected readonly BrxDocumentId mLastDocumentId = new BrxDocumentId();
 		protected object mActiveData;
 		protected int mnUpdaterIndex;
 		protected bool mbIsLastOperationUndo;

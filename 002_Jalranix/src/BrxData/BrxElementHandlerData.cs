@@ -11,8 +11,8 @@ namespace Jalranix.BrxData
   {
     BrxIElementHandler mElementHandler = null;
     BrxIElementHandler mElementTypeSetDataHandler = null;
-    readonly BrxArray mElementDataArray;
-    readonly BrxArray mElementTypeDataArray;
+    readonly BrxArray mElementDataArray = new BrxArray(false, false, -1);
+    readonly BrxArray mElementTypeDataArray = new BrxArray(false, false, -1);
 
     // Disposable class implementation - Start
     #region IDisposable Members

@@ -11,9 +11,9 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxElementIdCloned : IComparable, IDisposable
     {
-        private readonly BrxElementId mInitialId;
-        private readonly BrxElementId mNewId;
-        private readonly BrxElementIdArray mInitialIdReferences;
+        private readonly BrxElementId mInitialId = new BrxElementId();
+        private readonly BrxElementId mNewId = new BrxElementId();
+        private readonly BrxElementIdArray mInitialIdReferences = new BrxElementIdArray();
 
         public virtual int CompareTo(object obj)
         {

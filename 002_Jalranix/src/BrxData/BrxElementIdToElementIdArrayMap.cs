@@ -679,9 +679,9 @@ namespace Jalranix.BrxData
         }
 
         // Element id array to store the element id keys. Every element id key corresponds to the array of value element ids at the same index in mElementIdArrayArray
-	readonly BrxElementIdArray mElementIdArray;
+	readonly BrxElementIdArray mElementIdArray = new BrxElementIdArray();
 
 	// Array of the element id arrays. Every element id array corresponds to the element id key from the mElementIdArray
-	readonly List<BrxElementIdArray> mElementIdArrayArray;
+	readonly List<BrxElementIdArray> mElementIdArrayArray = new List<BrxElementIdArray>();
     }
 }

@@ -215,9 +215,9 @@ namespace Jalranix.BrxData
         }
 
         // Element id array to store the element id keys. Every element id key corresponds to the object at the same index in mObjectArray
-	readonly BrxElementIdArray mElementIdArray;
+	readonly BrxElementIdArray mElementIdArray = new BrxElementIdArray();
 
 	// Array of the objects. Every object corresponds to the element id key from the mElementIdArray
-	readonly List<object> mObjectArray;
+	readonly List<object> mObjectArray = new List<object>();
     }
 }

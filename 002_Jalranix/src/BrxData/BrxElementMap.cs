@@ -133,7 +133,7 @@ namespace Jalranix.BrxData
         {
         }
 
-        readonly BrxSortedArray mMap;
+        readonly BrxSortedArray mMap = new BrxSortedArray();
 
         #region IDisposable Support
 

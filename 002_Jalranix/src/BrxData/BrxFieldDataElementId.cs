@@ -10,7 +10,7 @@ namespace Jalranix.BrxData
 	/// </summary>
 	internal class BrxFieldDataElementId : BrxFieldData
 	{
-		protected readonly BrxElementId mValue;
+		protected readonly BrxElementId mValue = new BrxElementId();
 
 		public BrxElementId Value
 		{

@@ -10,7 +10,7 @@ namespace Jalranix.BrxData
 	/// </summary>
 	internal class BrxFieldDataElementIdArray : BrxFieldData
 	{
-		protected readonly BrxElementIdArray mValue;
+		protected readonly BrxElementIdArray mValue = new BrxElementIdArray();
 
 		public BrxElementIdArray Value
 		{

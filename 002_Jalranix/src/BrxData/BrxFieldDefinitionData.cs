@@ -18,7 +18,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static BrxFieldDefinitionData mDefaultData = new BrxFieldDefinitionData();
 
-		protected readonly BrxStringResource mName;
+		protected readonly BrxStringResource mName = new BrxStringResource();
 		protected Fields mDataField;
 		protected FieldTypes mFieldType;
 		protected int mnDataIndex;
@@ -35,7 +35,7 @@ namespace Jalranix.BrxData
 		protected bool mbUiCanBeOverriden;
 		protected bool mbUiProcessCanBeOverriden;
 		protected bool mbUiProcessModified;
-		protected readonly BrxDataValidationArray mUiValidationArray;
+		protected readonly BrxDataValidationArray mUiValidationArray = new BrxDataValidationArray();
 		protected object mUiShowWhenValueNotSet;
 		protected object mMainDataIdValue;
 		protected bool mbUIVisibleByDefault;

@@ -20,7 +20,7 @@ namespace Jalranix.BrxData
     public class BrxFieldDefinitionDataElementId : BrxFieldDefinitionData {
 
         private BrxFieldDefinitionDataElementId.EFormatType mUiFormatType;
-        private readonly BrxElementId mDefaultValue;
+        private readonly BrxElementId mDefaultValue = new BrxElementId();
 
         /// <summary>
         /// Adds a read-only-style string property for this field to its UI group, creating the

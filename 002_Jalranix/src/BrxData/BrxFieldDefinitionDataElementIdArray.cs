@@ -13,7 +13,7 @@ namespace Jalranix.BrxData
 	/////////////////////////////////////////////////////////////////////
 	public class BrxFieldDefinitionDataElementIdArray : BrxFieldDefinitionData
 	{
-		readonly BrxElementIdArray mDefaultValue; // Default value of the field
+		readonly BrxElementIdArray mDefaultValue = new BrxElementIdArray(); // Default value of the field
 		
 		public BrxElementIdArray DefaultValue
 		{

@@ -12,7 +12,7 @@ namespace Jalranix.BrxData
 	/// </summary>
 	public class BrxFieldDefinitionGroupData : IDisposable
 	{
-		private readonly BrxStringResource mName;
+		private readonly BrxStringResource mName = new BrxStringResource();
 		private FieldGroups mFieldGroup;
 		private int mnIndex;
 		private int mnTreeLevels;

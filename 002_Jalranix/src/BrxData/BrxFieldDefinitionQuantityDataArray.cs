@@ -14,7 +14,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxFieldDefinitionQuantityDataArray : BrxFieldDefinitionData
     {
-        private readonly BrxStringResource mUiText;
+        private readonly BrxStringResource mUiText = new BrxStringResource();
 
         /// <summary>
         /// Selects how the array shows in the dialog. kAddDataToDialog lets each element write its
@@ -368,6 +368,6 @@ namespace Jalranix.BrxData
             }
         }
 
-        protected readonly BrxQuantityDataArray mValue;
+        protected readonly BrxQuantityDataArray mValue = new BrxQuantityDataArray();
     }
 }

@@ -20,13 +20,13 @@ namespace Jalranix.BrxData
     {
         private BrxParametersData	mParametersData;
         private XYZ					mLocation;
-        private BrxElementId		mOwnerViewId;
+        private BrxElementId		mOwnerViewId = new BrxElementId();
         private bool				mbHasFamilyInstance;
         private object				mAdditionalData;
         private String				mTypeName;
         private Color				mProjColor;
         private bool				mbIsHidden;
-        private BrxElementId		mProjLinePatternId;
+        private BrxElementId		mProjLinePatternId = new BrxElementId();
         private int					mnProjLineWeight;
 
         public virtual int CompareTo(object obj)

@@ -15,7 +15,7 @@ namespace Jalranix.BrxData
 		private bool mbValidGuidENU = true;
 		private bool mbValidGuidDEU = true;
 
-		private readonly BrxUtils.BrxStringArray mErrorReport; // destroyed in the destructor
+		private readonly BrxUtils.BrxStringArray mErrorReport = new BrxUtils.BrxStringArray(); // destroyed in the destructor
 
 		public void setValidName([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bIsValid, BrxEnums.Culture culture)
 		{

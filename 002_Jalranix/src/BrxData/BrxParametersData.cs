@@ -11,7 +11,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public abstract class BrxParametersData : BrxIData, BrxIPersistency, IDisposable
     {
-        protected readonly BrxElementId mElement;
+        protected readonly BrxElementId mElement = new BrxElementId();
 
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

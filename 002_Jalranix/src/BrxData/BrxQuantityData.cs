@@ -34,12 +34,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <summary>
     /// Field array
     /// </summary>
-    protected readonly BrxFieldDataArray mFieldArray;
+    protected readonly BrxFieldDataArray mFieldArray = new BrxFieldDataArray();
 
     /// <summary>
     /// Modified fields
     /// </summary>
-    protected readonly BrxIntSortedArray mModifiedFields;
+    protected readonly BrxIntSortedArray mModifiedFields = new BrxIntSortedArray();
 
     /// <summary>
     /// Parent data

@@ -9,7 +9,7 @@ namespace Jalranix.BrxData
     [System.Runtime.InteropServices.Guid("2803A1F7-35F4-43E1-85BA-3C14EE21B053")]
     public class BrxQuantityElementData : BrxQuantityData
     {
-        protected readonly BrxElementId mElementId;
+        protected readonly BrxElementId mElementId = new BrxElementId();
 
         #region Methods
 

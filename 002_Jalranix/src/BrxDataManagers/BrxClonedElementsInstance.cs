@@ -13,7 +13,7 @@ namespace Jalranix.BrxDataManagers
   /// </summary>
   public class BrxClonedElementsInstance : IDisposable
   {
-    readonly BrxArray mElementHandlerManagerDataArray;
+    readonly BrxArray mElementHandlerManagerDataArray = new BrxArray();
     static BrxClonedElementsInstance mCurrentInstance = null;
 
     // Disposable class implementation - Start

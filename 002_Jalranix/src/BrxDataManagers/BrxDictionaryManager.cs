@@ -145,7 +145,7 @@ namespace Jalranix.BrxDataManagers
 		#endregion
 
 		#region Class Member
-		private readonly BrxArray mDictionaries;
+		private readonly BrxArray mDictionaries = new BrxArray();
 		static BrxDictionaryManager mInstance = null;
 		#endregion
 	}

@@ -16,14 +16,14 @@ namespace Jalranix.BrxDataManagers
   /// </summary>
   public class BrxImportDataInstance : IDisposable
   {
-    readonly BrxArray mElementHandlerManagerDataArray;
+    readonly BrxArray mElementHandlerManagerDataArray = new BrxArray();
     static BrxImportDataInstance mInstance = null;
     /// <summary>
     /// This is the last context passed to getElementData, and setElementData reuses it for its
     /// second pass.
     /// </summary>
     WorkingElementDataContext mContext = WorkingElementDataContext.kClonedElements;
-    readonly BrxElementIdClonedArray mElementIdClonedArray;
+    readonly BrxElementIdClonedArray mElementIdClonedArray = new BrxElementIdClonedArray();
 
     // Disposable class implementation - Start
     #region IDisposable Members

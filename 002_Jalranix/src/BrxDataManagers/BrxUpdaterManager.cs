@@ -476,7 +476,7 @@ namespace Jalranix.BrxDataManagers
     protected Guid mId;
     protected UpdateStatus mUpdateStatus;
     protected BrxIUpdater mUpdateParent;
-    protected readonly BrxArray mUpdaterElementDataArray;
+    protected readonly BrxArray mUpdaterElementDataArray = new BrxArray();
     protected int mnIndexMap;
     protected int mnUpdateMaxTime;
     protected bool mbOn;

@@ -23,13 +23,13 @@ namespace Jalranix.BrxDataManagers
         protected XmlTextReader mXMLReader; 
 
         // Stack containing left and right nodes.
-        protected readonly Stack mStatus;
+        protected readonly Stack mStatus = new Stack();
 
         // Class object to write/read Brx data.
         protected BrxIPersistency mDataReader;
 
         // Context for data reader.
-        protected readonly BrxPersistencyContext mContext;
+        protected readonly BrxPersistencyContext mContext = new BrxPersistencyContext(PersistencyType.kXML);
 
         // Name of the last record read from Brx data.
         protected string msCurrentRecordName; 
@@ -38,7 +38,7 @@ namespace Jalranix.BrxDataManagers
         protected string msCurrentRecordValue;
 
         // map of current record's attributes
-        protected readonly BrxMap mAttributes;
+        protected readonly BrxMap mAttributes = new BrxMap();
 
         /// <summary>Reads XML data.</summary>
         /// <returns>

@@ -20,15 +20,15 @@ namespace Jalranix.BrxGeometry
         private XYZ mVector;
 
         private bool mbCollectGeometry;
-        private readonly CurveArrArray mCurveArrArray;
+        private readonly CurveArrArray mCurveArrArray = new CurveArrArray();
 
-        private readonly BrxArray mFaceGeometry;
+        private readonly BrxArray mFaceGeometry = new BrxArray();
 
         private CurveArray mCurveArray;
 
-        private readonly List<XYZ> mPoints;
+        private readonly List<XYZ> mPoints = new List<XYZ>();
 
-        private readonly List<XYZ> mAxes;
+        private readonly List<XYZ> mAxes = new List<XYZ>();
 
         private bool mbAxesInited;
 

@@ -1051,15 +1051,15 @@ namespace Jalranix.BrxGeometry
         #endregion Private_auxiliary
 
         #region Private_fields
-        private readonly Dictionary<object, object> mGeometryCache;
-        private readonly Dictionary<object, object> mStairCache;
-        private readonly List<string> mUpdatedLevels;
+        private readonly Dictionary<object, object> mGeometryCache = new Dictionary<object, object>();
+        private readonly Dictionary<object, object> mStairCache = new Dictionary<object, object>();
+        private readonly List<string> mUpdatedLevels = new List<string>();
         private bool mbInitialized;
         private bool mbCacheIs3D;
         private bool mJoinWalls;
         private ResultStatus mLastOperationResultStatus;
         private BrxIDataValidation mElementGeometryExtraOperation;
-        private readonly BrxMap mRoomElementsProfilesMap;
+        private readonly BrxMap mRoomElementsProfilesMap = new BrxMap();
 
         // BrxFullGeometryManager Instance Only Member
         private static BrxFullGeometryManager mpInstance = null;

@@ -40,7 +40,7 @@ namespace Jalranix.BrxParameters
         }
 
         /// <summary/>
-        readonly BrxElementId mStorageElemId;
+        readonly BrxElementId mStorageElemId = new BrxElementId();
         /// <summary/>
         BrxIPersistency mData;
         /// <summary/>

@@ -15,7 +15,7 @@ namespace Jalranix.BrxParameters
     public class BrxParameterDefinition : BrxIData, IDisposable
     {
         public static BrxParameterDefinition mDefaultData = new BrxParameterDefinition();
-        protected readonly BrxStringResource mName;
+        protected readonly BrxStringResource mName = new BrxStringResource();
         protected readonly BrxIntIntId mId;
         protected BrxParameterDefinitionGroup mParameterGroup;
         protected Definition mDefinition;

@@ -14,7 +14,7 @@ namespace Jalranix.BrxParameters
     /// </summary>
     public class BrxParameterDefinitionArray : IDisposable
     {
-        private readonly BrxArray mParameterDefinitionArray;
+        private readonly BrxArray mParameterDefinitionArray = new BrxArray(false, false, -1);
         private bool mbUseParametersEnum;
 
         /// <summary>

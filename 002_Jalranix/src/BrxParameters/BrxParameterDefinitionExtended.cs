@@ -13,7 +13,7 @@ namespace Jalranix.BrxParameters
 	/// </summary>
 	public class BrxParameterDefinitionExtended : BrxParameterDefinitionShared
 	{
-		private readonly BrxParameterDefinitionArray mParameterDefinitionArray; // created in the constructor; destroyed in the destructor; the BrxParameterDefinition objects in the array are owned by this object
+		private readonly BrxParameterDefinitionArray mParameterDefinitionArray = new BrxParameterDefinitionArray(); // created in the constructor; destroyed in the destructor; the BrxParameterDefinition objects in the array are owned by this object
 
 		private Element mElement; // set in getParameter
 		private int mnParameterDefinitionIndex; // set in getParameter

@@ -11,7 +11,7 @@ namespace Jalranix.BrxParameters
 	[System.Reflection.DefaultMemberAttribute("Item")]
 	public class BrxParameterDefinitionGroupArray : List<BrxParameterDefinitionGroup>, IDisposable
 	{
-		private readonly BrxParameterDefinitionArray mParameterDefinitionArray;
+		private readonly BrxParameterDefinitionArray mParameterDefinitionArray = new BrxParameterDefinitionArray();
 
 		public BrxEnums.ResultStatus getDefinition(BrxEnums.Parameters paramId, ref BrxParameterDefinition definition)
 		{

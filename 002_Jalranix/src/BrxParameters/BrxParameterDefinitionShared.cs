@@ -18,7 +18,7 @@ namespace Jalranix.BrxParameters
     {
         protected bool mbIsReadOnly;
 
-        protected readonly System.Collections.Generic.List<System.Guid> mGuids;
+        protected readonly System.Collections.Generic.List<System.Guid> mGuids = new System.Collections.Generic.List<System.Guid>(new System.Guid[6]);
         protected bool mbVisible;
         protected bool mbUserModifiable;
         protected bool mbSetAsProjectParameter;
@@ -31,7 +31,7 @@ namespace Jalranix.BrxParameters
         /// One bit per culture, tested with the culture's numeric value, marking that the
         /// definition was altered for that culture.
         /// </summary>
-        protected readonly BrxBitFlag mAlteredDefinition;
+        protected readonly BrxBitFlag mAlteredDefinition = new BrxBitFlag((uint)Culture.kLast);
 
         /// <summary>
         /// Orders definitions according to the given compare context. A null object sorts this

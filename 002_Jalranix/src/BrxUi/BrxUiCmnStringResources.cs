@@ -204,7 +204,7 @@ namespace Jalranix.BrxUi {
 		/// <summary>
 		/// Maps a category element id to string with a localized name of element for UI
 		/// </summary>
-		readonly BrxMap mCategoryToElementNameMap;
+		readonly BrxMap mCategoryToElementNameMap = new BrxMap();
 
 		/// <summary>
 		/// The finally ensures the category map is disposed even if cleanup throws.

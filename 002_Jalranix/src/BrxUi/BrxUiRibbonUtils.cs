@@ -18,7 +18,7 @@ namespace Jalranix.BrxUi
     class BrxUiRibbonUtils : IDisposable
     {
 
-    	readonly BrxMap mMap;
+    	readonly BrxMap mMap = new BrxMap();
         
         /// <summary>
         /// Rebuilds the index from the quantification tab, scanning only the panel whose name

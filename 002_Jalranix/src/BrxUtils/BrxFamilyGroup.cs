@@ -23,7 +23,7 @@ namespace Jalranix.BrxUtils
         /// <summary>
         /// CustomData on Family to distinguish its Type from other Revit Families
         /// </summary>
-        protected readonly BrxStringResource wellaRiaSignature;
+        protected readonly BrxStringResource wellaRiaSignature = new BrxStringResource();
         /// <summary>
         /// Whether or not this is initialized
         /// </summary>

@@ -17,7 +17,7 @@ namespace Jalranix.BrxUtils
         protected Modules mModule;
         protected BrxEnums.Culture mCulture;
         protected EType mType;
-        protected readonly BrxArray mStringValueByCultureArray;
+        protected readonly BrxArray mStringValueByCultureArray = new BrxArray(false, false, -1);
 
         /// <summary>
         /// A resource string stores its name and leaves the value empty until reset resolves it; a

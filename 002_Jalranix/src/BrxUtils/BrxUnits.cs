@@ -43,7 +43,7 @@ namespace Jalranix.BrxUtils
 
         private double mScaleVolume;
 
-        private readonly BrxBitFlag mScaleInit;
+        private readonly BrxBitFlag mScaleInit = new BrxBitFlag(4);
 
         /// <summary>
         /// Reset clears the cache so the next get rereads the document's units. The scales start at

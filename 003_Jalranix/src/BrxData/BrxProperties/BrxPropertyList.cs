@@ -15,7 +15,7 @@ namespace Jalranix.BrxData.BrxProperties
   public class BrxPropertyList : BrxPropertyBase
   {
     #region Member Variables
-    public readonly BrxArray DataSource;                  // List of entry data.
+    public readonly BrxArray DataSource = new BrxArray(false, true, -1);                  // List of entry data.
     protected bool mbAddNewEntry = false;				  // If true, we are to add new entries.
     #endregion
 
