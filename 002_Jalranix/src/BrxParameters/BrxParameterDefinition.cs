@@ -16,7 +16,7 @@ namespace Jalranix.BrxParameters
     {
         public static BrxParameterDefinition mDefaultData = new BrxParameterDefinition();
         protected readonly BrxStringResource mName = new BrxStringResource();
-        protected readonly BrxIntIntId mId;
+        protected readonly BrxIntIntId mId = new BrxIntIntId();
         protected BrxParameterDefinitionGroup mParameterGroup;
         protected Definition mDefinition;
 
