@@ -1,0 +1,141 @@
+using System.IO;
+using Autodesk.Revit.DB;
+using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxGeometry;
+using Jalranix.BrxParameters;
+using Jalranix.BrxUtils;
+using Xunit;
+
+namespace Jalranix.Tests.p002
+{
+    // The managers and data that hold what a job builds up: dictionaries, field values, cached
+    // profiles, element-id maps.
+    public class BrxDataHoldersTests
+    {
+        // A dictionary registered with the manager is found again under its name; an unknown
+        // name finds none.
+        [Fact]
+        public void DictionaryManagerFindsARegisteredDictionaryByName()
+        {
+            var dictionary = new BrxDictionaryFamilyTypeData("p002 finishes", null, null);
+            BrxDictionaryManager manager = BrxDictionaryManager.instance();
+            Assert.Equal(ResultStatus.kOk, manager.registerDictionary(dictionary));
+            Assert.Same(dictionary, manager.getDictionary("p002 finishes", false));
+            Assert.Null(manager.getDictionary("p002 unknown", false));
+        }
+
+        // Quantity data holds the values set into its fields, and a copy takes them over field by
+        // field.
+        [Fact]
+        public void QuantityDataHoldsItsFieldValuesAndCopiesThem()
+        {
+            BrxQuantityData withFields()
+            {
+                var data = new BrxQuantityData();
+                var name = new BrxFieldDefinitionDataString { DataField = (Fields)1 };
+                var host = new BrxFieldDefinitionDataElementId { DataField = (Fields)2 };
+                foreach (BrxFieldDefinitionData definition in new BrxFieldDefinitionData[] { name, host })
+                {
+                    BrxFieldData field = definition.createFieldData();
+                    field.FieldDefinitionData = definition;
+                    data.FieldArray.Add(field);
+                }
+                return data;
+            }
+
+            BrxQuantityData source = withFields(), copy = withFields();
+            Assert.Equal(ResultStatus.kOk, source.setFieldValue(0, "Wall 1"));
+            Assert.Equal(ResultStatus.kOk, source.setFieldValue(1, new ElementId(30)));
+            copy.copyFrom(source, 0);
+
+            string text = null;
+            ElementId id = null;
+            Assert.Equal(ResultStatus.kOk, copy.getFieldValue(0, ref text));
+            Assert.Equal(ResultStatus.kOk, copy.getFieldValue(1, ref id));
+            Assert.Equal("Wall 1", text);
+            Assert.Equal(30, id.IntegerValue);
+            Assert.Equal(ResultStatus.kInvalidData, copy.setFieldValue(2, "x"));
+        }
+
+        // The geometry manager caches an element's profile per level until it is initialised
+        // again for the next calculation.
+        [Fact]
+        public void GeometryManagerCachesElementProfilesUntilInit()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p002_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p002\"><level id=\"1\" name=\"L1\"/><level id=\"2\" name=\"L2\"/>"
+                + "<material id=\"30\" name=\"Brick\"/></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                var level1 = (Level)document.GetElement(new ElementId(1));
+                var level2 = (Level)document.GetElement(new ElementId(2));
+                Element element = document.GetElement(new ElementId(30));
+                BrxFullGeometryManager manager = BrxFullGeometryManager.instance();
+                manager.init();
+
+                var profile = new BrxGeProfile();
+                BrxGeProfile found = null;
+                Assert.Equal(ResultStatus.kOk, manager.addElementProfile(element, level1, profile));
+                Assert.Equal(ResultStatus.kOk, manager.getElementProfile(element, level1, ref found));
+                Assert.Same(profile, found);
+                Assert.Equal(ResultStatus.kFail, manager.getElementProfile(element, level2, ref found));
+
+                manager.done();
+                manager.init();
+                Assert.Equal(ResultStatus.kFail, manager.getElementProfile(element, level1, ref found));
+                Assert.Null(found);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        // The element-id maps keep what is added under its key, in key order.
+        [Fact]
+        public void ElementIdMapsKeepValuesUnderTheirKeys()
+        {
+            using (var map = new BrxElementIdToElementIdArrayMap())
+            using (var ids = new BrxElementIdArray())
+            {
+                map.add(new ElementId(20), new ElementId(5));
+                map.add(new ElementId(10), new ElementId(7));
+                map.add(new ElementId(20), new ElementId(6));
+                Assert.Equal(2, map.Count);
+                Assert.Equal(10, map.getElementIdAt(0).IntegerValue);
+                Assert.Equal(ResultStatus.kOk, map.getAt(new ElementId(20), ids));
+                Assert.Equal(2, ids.Count);
+            }
+
+            using (var map = new BrxElementIdToObjectMap())
+            {
+                map.add(new ElementId(20), "b");
+                map.add(new ElementId(10), "a");
+                Assert.Equal("b", map.getAt(new ElementId(20)));
+                Assert.Equal(ResultStatus.kOk, map.remove(new ElementId(10)));
+                Assert.Equal(1, map.Count);
+            }
+        }
+
+        // A parameter group made on demand is found again by its name, and a family parameter
+        // added for it is found by its name with its id and group.
+        [Fact]
+        public void ParameterDefinitionsAreFoundByNameWithTheirIdAndGroup()
+        {
+            using (var groups = new BrxParameterDefinitionGroupArray())
+            {
+                BrxParameterDefinitionGroup group = groups.getGroupByName("p002 group", true);
+                Assert.Same(group, groups.getGroupByName("p002 group", false));
+                groups.ParameterDefinitionArray.addParameterDefinitionFamily("Finish", (Parameters)3, group);
+
+                BrxParameterDefinition definition = groups.ParameterDefinitionArray.getParameterDefinitionByName("Finish");
+                Assert.Equal("Finish", definition.Name);
+                Assert.Equal(3, definition.Id.Id1);
+                Assert.Same(group, definition.ParameterGroup);
+            }
+        }
+    }
+}
