@@ -71,7 +71,7 @@ namespace Jalranix.BrxData
                 if (trussData == null)
                     continue;
 
-                trussData.getFieldValue(BrxTrussData.EDataIds.kHidden, out bIsHidden);
+                trussData.getFieldValue(BrxTrussData.EDataIds.kHidden, ref bIsHidden);
                 // Hidden trusses, and those whose Id is at or above
                 // ReservedId.kFirstViewportFormsId, are left out of both the level and project
                 // totals.
@@ -96,7 +96,8 @@ namespace Jalranix.BrxData
                         continue;
 
                     // Get or built node for this level
-                    if (levelNode.Components.find(sCategoryName, out int iFoundIndex))
+                    int iFoundIndex = 0;
+                    if (levelNode.Components.find(sCategoryName, ref iFoundIndex))
                     {
                         allTypesNode = levelNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                     }
@@ -171,7 +172,8 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData familyNode;
             // Family nodes sit at depth 2 and are keyed by family name, so columns of the same
             // family share one node within this category.
-            if (!columnsNode.Components.find(sFamily, out int iFoundIndex))
+            int iFoundIndex = 0;
+            if (!columnsNode.Components.find(sFamily, ref iFoundIndex))
             {
                 familyNode = new BrxCalculationSummarySubData(sFamily, 2);
                 columnsNode.Components.add(familyNode);
@@ -191,7 +193,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kFail;
 
             BrxCalculationSummarySubData typeNode;
-            if (!familyNode.Components.find(sType, out iFoundIndex))
+            if (!familyNode.Components.find(sType, ref iFoundIndex))
             {
                 typeNode = new BrxCalculationSummarySubData(sType, 3);
                 familyNode.Components.add(typeNode);
@@ -214,7 +216,7 @@ namespace Jalranix.BrxData
 
             // Add layers
             BrxQuantityDataArray layers = null;
-            columnData.getFieldValue(BrxColumnData.EDataIds.kLayers, out layers);
+            columnData.getFieldValue(BrxColumnData.EDataIds.kLayers, ref layers);
             // A column without a layer array fails before any count is taken. Family and type
             // nodes created above may remain, with zero count.
             if (layers == null)
@@ -239,13 +241,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kHidden, out bLayerIsHidden);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kHidden, ref bLayerIsHidden);
                 // Hidden layers add neither to the material node nor to the family and type area
                 // and volume.
                 if (bLayerIsHidden)
                     continue;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kRefMatId, out layerRefMatId);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kRefMatId, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 // Layers whose material element cannot be resolved are pooled under a shared
@@ -260,7 +262,7 @@ namespace Jalranix.BrxData
                 }
                     
                 BrxCalculationSummarySubData layerNode;
-                if (!typeNode.Components.find(sRefMatName, out iFoundIndex))
+                if (!typeNode.Components.find(sRefMatName, ref iFoundIndex))
                 {
                     layerNode = new BrxCalculationSummarySubData(sRefMatName, 4);
                     typeNode.Components.add(layerNode);
@@ -276,8 +278,8 @@ namespace Jalranix.BrxData
                 if (layerNode == null)
                     return ResultStatus.kFail;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kArea, out dLayerArea);
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kVolume, out dLayerVolume);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kArea, ref dLayerArea);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kVolume, ref dLayerVolume);
 
                 // Add type area
                 familyNode.Area = familyNode.Area + dLayerArea;
@@ -297,9 +299,9 @@ namespace Jalranix.BrxData
 
             // Girthed area, footing area and circumference are read once per column, not per
             // layer, and are added whether or not the column has layers.
-            columnData.getFieldValue(BrxColumnData.EDataIds.kGirthedArea, out dLayerGirthedArea);
-            columnData.getFieldValue(BrxColumnData.EDataIds.kFootingArea, out dLayerFootingArea);
-            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EDataIds.kCircumference, out dLayerCircumference);
+            columnData.getFieldValue(BrxColumnData.EDataIds.kGirthedArea, ref dLayerGirthedArea);
+            columnData.getFieldValue(BrxColumnData.EDataIds.kFootingArea, ref dLayerFootingArea);
+            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EDataIds.kCircumference, ref dLayerCircumference);
 
             typeNode.GirthedArea    += dLayerGirthedArea;
             typeNode.FootingArea    += dLayerFootingArea;
@@ -383,7 +385,7 @@ namespace Jalranix.BrxData
                 if (columnData == null)
                     continue;
 
-                columnData.getFieldValue(BrxColumnData.EDataIds.kHidden, out bIsHidden);
+                columnData.getFieldValue(BrxColumnData.EDataIds.kHidden, ref bIsHidden);
                 // Hidden columns and those with Id at or above ReservedId.kFirstViewportFormsId
                 // are skipped.
                 if (!bIsHidden && columnData.Id < ReservedId.kFirstViewportFormsId)
@@ -403,7 +405,8 @@ namespace Jalranix.BrxData
                         continue;
 
                     // Get or built node for this level
-                    if (levelNode.Components.find(sCategoryName, out int iFoundIndex))
+                    int iFoundIndex = 0;
+                    if (levelNode.Components.find(sCategoryName, ref iFoundIndex))
                     {
                         allTypesNode = levelNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                     }
@@ -521,7 +524,8 @@ namespace Jalranix.BrxData
             // Get type and create or retreive node
             string sType = ceilingBasicData.getType();
             // Type nodes here are not null-checked after lookup, unlike the material nodes below.
-            if (!ceilingBasicsNode.Components.find(sType, out int iFoundIndex))
+            int iFoundIndex = 0;
+            if (!ceilingBasicsNode.Components.find(sType, ref iFoundIndex))
             {
                 typeNode = new BrxCalculationSummarySubData(sType, 3);
                 ceilingBasicsNode.Components.add(typeNode);
@@ -565,7 +569,7 @@ namespace Jalranix.BrxData
 
             //////////////////////////////////////////////////////////////////////////
             // Compute allTypes
-            if (!allTypesNode.Components.find(sLayerRefMatName, out iFoundIndex))
+            if (!allTypesNode.Components.find(sLayerRefMatName, ref iFoundIndex))
             {
                 layerNode = new BrxCalculationSummarySubData(sLayerRefMatName, 4);
                 allTypesNode.Components.add(layerNode);
@@ -590,7 +594,7 @@ namespace Jalranix.BrxData
 
             //////////////////////////////////////////////////////////////////////////
             // Compute type
-            if (!typeNode.Components.find(sLayerRefMatName, out iFoundIndex))
+            if (!typeNode.Components.find(sLayerRefMatName, ref iFoundIndex))
             {
                 layerNode = new BrxCalculationSummarySubData(sLayerRefMatName, 4);
                 typeNode.Components.add(layerNode);
@@ -684,7 +688,7 @@ namespace Jalranix.BrxData
                 if (ceilingData == null)
                     continue;
 
-                ceilingData.getFieldValue(BrxBasicCeilingData.EDataIds.kHidden, out bIsHidden);
+                ceilingData.getFieldValue(BrxBasicCeilingData.EDataIds.kHidden, ref bIsHidden);
                 if (!bIsHidden && ceilingData.Id < ReservedId.kFirstViewportFormsId)
                 {
                     // Get general node from level
@@ -706,7 +710,8 @@ namespace Jalranix.BrxData
                         if (NodesByPt == null)
                             continue;
 
-                        if (levelNode.Components.find(sCategoryName, out int iFoundIndex))
+                        int iFoundIndex = 0;
+                        if (levelNode.Components.find(sCategoryName, ref iFoundIndex))
                         {
                             categoryNode = levelNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                         }
@@ -724,7 +729,7 @@ namespace Jalranix.BrxData
 
                         if (categoryNode != null)
                         {
-                            if (categoryNode.Components.find(sSummaryBasicCeilings, out iFoundIndex))
+                            if (categoryNode.Components.find(sSummaryBasicCeilings, ref iFoundIndex))
                             {
                                 levelTypeNode = categoryNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                             }
@@ -742,7 +747,7 @@ namespace Jalranix.BrxData
                                 // The level's All Types name is the same resource string as
                                 // sSummaryAllTypes, read again per ceiling.
                                 sTypeName = resourceManagerUi.getString("Summary_CeilingBasic_AllTypes");
-                                if (levelTypeNode.Components.find(sTypeName, out iFoundIndex))
+                                if (levelTypeNode.Components.find(sTypeName, ref iFoundIndex))
                                 {
                                     sTypeNode = levelTypeNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                                 }
@@ -813,7 +818,8 @@ namespace Jalranix.BrxData
 
             // Get type and create or retreive node
             string sType = ceilingData.getType();
-            if (!ceilingsNode.Components.find(sType, out int iFoundIndex))
+            int iFoundIndex = 0;
+            if (!ceilingsNode.Components.find(sType, ref iFoundIndex))
             {
                 typeNode = new BrxCalculationSummarySubData(sType, 3);
                 ceilingsNode.Components.add(typeNode);
@@ -838,7 +844,7 @@ namespace Jalranix.BrxData
             // rStatus is overwritten by each later read. The returned status is the one from the
             // last hidden-flag or circumference read, or from the layer-array read when no layer
             // is non-null.
-            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EDataIds.kLayers, out layers);
+            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EDataIds.kLayers, ref layers);
             if (layers == null)
                 return ResultStatus.kFail;
 
@@ -849,13 +855,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kHidden, out bLayerIsHidden);
+                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kHidden, ref bLayerIsHidden);
                 if (bLayerIsHidden)
                     continue;
 
                 // Get Material name
                 ElementId layerRefMatId = null;
-                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kRefMatId, out layerRefMatId);
+                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kRefMatId, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 if (eRefMatEle != null)
@@ -874,7 +880,7 @@ namespace Jalranix.BrxData
 
                 // Compound material nodes do not enable the count column and their count is never
                 // raised. Only area, side area, volume and circumference are summed per material.
-                if (!allTypesNode.Components.find(sRefMatName, out iFoundIndex))
+                if (!allTypesNode.Components.find(sRefMatName, ref iFoundIndex))
                 {
                     layerNode = new BrxCalculationSummarySubData(sRefMatName, 4);
                     allTypesNode.Components.add(layerNode);
@@ -898,7 +904,7 @@ namespace Jalranix.BrxData
 
                     // The type's material node is looked up only when the all-types node was
                     // found. A null all-types node skips the per-type sums for this layer.
-                    if (!typeNode.Components.find(sRefMatName, out iFoundIndex))
+                    if (!typeNode.Components.find(sRefMatName, ref iFoundIndex))
                     {
                         layerNode = new BrxCalculationSummarySubData(sRefMatName, 4);
                         typeNode.Components.add(layerNode);

@@ -79,7 +79,7 @@ namespace Jalranix.BrxDataManagers
 
                 // Slabs that lie partly outside their level are skipped entirely and appear in no
                 // group.
-                retStatus = foundationSlab.getFieldValue((int)BrxBuildingBookCalculationTypeData.FieldValue.ePartialyOutsideLevel, out boolValue);
+                retStatus = foundationSlab.getFieldValue((int)BrxBuildingBookCalculationTypeData.FieldValue.ePartialyOutsideLevel, ref boolValue);
                 if (boolValue == true)
                     continue;
 
@@ -106,7 +106,7 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 // Find the element level
-                if (elemDataArr.find(levelString, out tempInt))
+                if (elemDataArr.find(levelString, ref tempInt))
                     levelData = elemDataArr.getAt(tempInt) as BrxOutputLevelData;
                 else
                 {
@@ -119,7 +119,7 @@ namespace Jalranix.BrxDataManagers
                 if (levelData != null && levelData.Items != null)
                 {
                     // Add the item to list
-                    if (levelData.Items.find(sValue, out tempInt))
+                    if (levelData.Items.find(sValue, ref tempInt))
                         outputItemData_l = levelData.Items.getAt(tempInt) as BrxOutputItemData;
                     else
                     {
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers
                             if (funcParamter != null)
                             {
                                 if (funcParamter.HasValue)
-                                    BrxUtil.convertWallFunctionToString((WallFunction)funcParamter.AsInteger(), out structureUsage);
+                                    BrxUtil.convertWallFunctionToString((WallFunction)funcParamter.AsInteger(), ref structureUsage);
                                 else
                                     structureUsage = string.Empty;
                             }
@@ -166,14 +166,14 @@ namespace Jalranix.BrxDataManagers
                         var slabStructuralUsageParameter = floor.get_Parameter(BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL);
                         if (slabStructuralUsageParameter != null)
                         {
-                            BrxUtil.convertSlabStructuralToString(slabStructuralUsageParameter.AsInteger(), out layerFunction);
+                            BrxUtil.convertSlabStructuralToString(slabStructuralUsageParameter.AsInteger(), ref layerFunction);
                         }
                     }
                     else
                         layerFunction = "---";
 
                     // Add the element to item
-                    if (outputItemData_l.QuantityDataArray.find(layerFunction, out tempInt))
+                    if (outputItemData_l.QuantityDataArray.find(layerFunction, ref tempInt))
                         outputItemData_t = outputItemData_l.QuantityDataArray.getAt(tempInt) as BrxOutputItemData;
                     else
                     {
@@ -183,7 +183,7 @@ namespace Jalranix.BrxDataManagers
                     // add reports a non-success status when an equal slab already exists, and
                     // tempInt then points at that existing entry. The new slab is merged into it
                     // instead of being listed on its own.
-                    retStatus = outputItemData_t.QuantityDataArray.add(foundationSlab, out tempInt);
+                    retStatus = outputItemData_t.QuantityDataArray.add(foundationSlab, ref tempInt);
 
                     // Update the extra item data
                     if (retStatus != ResultStatus.kOk)
@@ -219,8 +219,8 @@ namespace Jalranix.BrxDataManagers
                     if (boolValue)
                         extraData.reset();
                     extraData.Count++;
-                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, out pHostIDsArray);
-                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eElementIDs, out pIDsArray);
+                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, ref pHostIDsArray);
+                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eElementIDs, ref pIDsArray);
                     // A new entry replaces the id lists, while a merge appends to them. The add
                     // call's second argument is passed as true in both paths.
                     if (boolValue)
@@ -261,11 +261,11 @@ namespace Jalranix.BrxDataManagers
                     // The element name is listed together with its quantity id when one is found.
                     // Otherwise it is listed with a null id, so unnumbered slabs still show their
                     // name.
-                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eName, out sValue);
+                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eName, ref sValue);
 
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
-                    retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationSlab.ElementId.ElementId, out pQuantityIdData);
+                    retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationSlab.ElementId.ElementId, ref pQuantityIdData);
                     if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     else
@@ -290,7 +290,7 @@ namespace Jalranix.BrxDataManagers
                     // A slab without layer data ends its iteration here, and its counts and names
                     // have already been recorded. On a merge, the existing entry must also have
                     // layer data.
-                    retStatus = foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, out pFoundationSlabSubAreaArr);
+                    retStatus = foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabSubAreaArr);
                     if (pFoundationSlabSubAreaArr == null)
                         continue;
 
@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
                     // order.
                     if (foundationSlab_r != null)
                     {
-                        retStatus = foundationSlab_r.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, out pFoundationSlabSubArea_rArr);
+                        retStatus = foundationSlab_r.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabSubArea_rArr);
                         if (pFoundationSlabSubArea_rArr == null)
                             continue;
                     }
@@ -330,13 +330,13 @@ namespace Jalranix.BrxDataManagers
                             layerData_r = null;
                         }
 
-                        retStatus = layerData.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, out pFoundationSlabLayerSubareaArray);
+                        retStatus = layerData.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabLayerSubareaArray);
                         if (pFoundationSlabLayerSubareaArray == null)
                             continue;
 
                         if (layerData_r != null)
                         {
-                            retStatus = layerData_r.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, out pFoundationSlabLayerSubarea_rArray);
+                            retStatus = layerData_r.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabLayerSubarea_rArray);
                             if (pFoundationSlabLayerSubarea_rArray == null)
                                 continue;
                         }
@@ -370,7 +370,7 @@ namespace Jalranix.BrxDataManagers
                             if (boolValue)
                             {
                                 pExtraData = new BrxOutputExtraData();
-                                layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, out pIDsArray_r);
+                                layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, ref pIDsArray_r);
                                 if (pIDsArray_r != null)
                                 {
                                     pExtraData.Count = pIDsArray_r.Count;
@@ -401,7 +401,7 @@ namespace Jalranix.BrxDataManagers
                                 if (pExtraData == null)
                                     continue;
 
-                                layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, out pIDsArray_r);
+                                layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, ref pIDsArray_r);
                                 if (pIDsArray_r != null)
                                 {
                                     pExtraData.Count = pIDsArray_r.Count + pExtraData.Count;
@@ -440,7 +440,7 @@ namespace Jalranix.BrxDataManagers
                                         else
                                             sValue = " ";
 
-                                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, out pQuantityIdData);
+                                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref pQuantityIdData);
                                         if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                                             pExtraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                                     }
@@ -508,7 +508,7 @@ namespace Jalranix.BrxDataManagers
                     continue;
 
                 // Footings that lie partly outside their level are skipped, the same as slabs.
-                retStatus = isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.ePartialyOutsideLevel, out boolValue);
+                retStatus = isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.ePartialyOutsideLevel, ref boolValue);
                 if (boolValue == true)
                     continue;
 
@@ -523,7 +523,7 @@ namespace Jalranix.BrxDataManagers
                     levelString = resourceManager.getString("FieldValue_DeletedElement");
                 }
                 // Find the element level
-                if (elemDataArr.find(levelString, out tValue))
+                if (elemDataArr.find(levelString, ref tValue))
                     levelData = elemDataArr.getAt(tValue) as BrxOutputLevelData;
                 else
                 {
@@ -539,7 +539,7 @@ namespace Jalranix.BrxDataManagers
                     sValue = isolatedFoundation.getFamily();
 
                     // Add the item to list
-                    if (levelData.Items.find(sValue, out tValue))
+                    if (levelData.Items.find(sValue, ref tValue))
                         outputItemData_l = levelData.Items.getAt(tValue) as BrxOutputItemData;
                     else
                     {
@@ -561,7 +561,7 @@ namespace Jalranix.BrxDataManagers
                         sValue = resourceManager.getString("FieldValue_DeletedElement");
                     }
                     // Add the element to item
-                    if (outputItemData_l.QuantityDataArray.find(sValue, out tValue))
+                    if (outputItemData_l.QuantityDataArray.find(sValue, ref tValue))
                         outputItemData_t = outputItemData_l.QuantityDataArray.getAt(tValue) as BrxOutputItemData;
                     else
                     {
@@ -583,7 +583,7 @@ namespace Jalranix.BrxDataManagers
 
                     // As with slabs, a non-success add means an equal footing already exists at
                     // tValue, and the footing is merged into it.
-                    retStatus = outputItemData_t.QuantityDataArray.add(isolatedFoundation, out tValue);
+                    retStatus = outputItemData_t.QuantityDataArray.add(isolatedFoundation, ref tValue);
 
                     // Update the extra item data
                     if (retStatus != ResultStatus.kOk)
@@ -615,8 +615,8 @@ namespace Jalranix.BrxDataManagers
                     extraData.Count++;
                     // The host-id list is read from the subcomponent field, not from a
                     // layer-subarea id field.
-                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponents, out pHostIDsArray);
-                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eElementIDs, out pIDsArray);
+                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponents, ref pHostIDsArray);
+                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eElementIDs, ref pIDsArray);
                     if (boolValue)
                     {
                         if (pHostIDsArray != null)
@@ -649,10 +649,10 @@ namespace Jalranix.BrxDataManagers
                     }
 
                     // Get name
-                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eName, out sValue);
+                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eName, ref sValue);
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
-                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, out pQuantityIdData) == ResultStatus.kOk && pQuantityIdData != null)
+                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, ref pQuantityIdData) == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     else
                         extraData.Strings.insertSorted(sValue, null, BrxStringArray.getStringComparer());
@@ -663,7 +663,7 @@ namespace Jalranix.BrxDataManagers
 
                     if (foundationStructuralElement != null)
                     {
-                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationStructuralElement.Id, out pQuantityIdData);
+                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationStructuralElement.Id, ref pQuantityIdData);
 
                         if (pQuantityIdData == null)
                             continue;
@@ -681,12 +681,12 @@ namespace Jalranix.BrxDataManagers
 
                     // Subcomponents are paired by index with the existing entry's subcomponents,
                     // on the assumption that equal footings list them in the same order.
-                    retStatus = isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentsBase, out pFoundationBaseArray);
+                    retStatus = isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentsBase, ref pFoundationBaseArray);
                     if (pFoundationBaseArray != null)
                     {
                         if (isolatedFoundation_r != null)
                         {
-                            retStatus = isolatedFoundation_r.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentsBase, out pFoundationBase_rArray);
+                            retStatus = isolatedFoundation_r.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentsBase, ref pFoundationBase_rArray);
                             if (pFoundationBase_rArray == null)
                                 continue;
                         }
@@ -761,7 +761,7 @@ namespace Jalranix.BrxDataManagers
                                 if (elem == null)
                                     continue;
 
-                                retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, out pQuantityIdData);
+                                retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref pQuantityIdData);
                                 if (pQuantityIdData != null)
                                 {
                                     var paramerter = elem.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
