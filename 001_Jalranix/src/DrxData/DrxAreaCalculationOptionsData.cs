@@ -321,7 +321,7 @@ namespace Jalranix.DrxData
                 {
                     parameter1.setFloatValue(this.mdHeightLine1, add, false, false, null);
                     DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), array2, parameter1);
-                    DrxProperties.DrxPropertyUtil.setPropertyValueStringListYesNo(this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), array2, add, false, false);
+                    DrxProperties.DrxPropertyUtil.setPropertyValueStringListYesNo(this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), array2, add);
                     // The extra flag is the inverse of "use height line 2", so height line 2 is
                     // set differently when it is switched off.
                     parameter1.setFloatValue(this.mdHeightLine2, add, !this.mbUseHeightLine2, false, null);

@@ -19,6 +19,18 @@ namespace Jalranix.DrxData
         public readonly List<DrxCacheRoomData> mSubRooms;
 
         /// <summary>
+        /// An empty entry; the manager sets its group and data. (Written from the callers: the
+        /// decompiled class came without its constructor.)
+        /// </summary>
+        public DrxCacheTreeRoomGroupData()
+        {
+            mRoomGroup = new DrxElementId();
+            mTopGroups = new List<DrxCacheTreeRoomGroupData>();
+            mSubGroups = new List<DrxCacheTreeRoomGroupData>();
+            mSubRooms = new List<DrxCacheRoomData>();
+        }
+
+        /// <summary>
         /// Matches only this group itself or one of its direct parents. Groups higher up the tree
         /// are not searched.
         /// </summary>

@@ -126,8 +126,8 @@ namespace Jalranix.DrxData
                 Element tag = mScheduleElementId.getElement();
 
                 // Export to Schedule only if the room was exported.
-                if ((pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)DrxSurfaceData.EExportToScheduleFlags.kExportToScheduleExportFloorArea)) &&
-                    (pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)DrxSurfaceData.EExportToScheduleFlags.kExportToScheduleExportFloorCFA)))
+                if ((pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kGenerateProjectData)) &&
+                    (pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kFloorData)))
                 {
                     // The first export creates the tag. Later exports move the existing tag and
                     // mark it as exported.
@@ -207,7 +207,7 @@ namespace Jalranix.DrxData
                     // reset, so a later export creates a fresh tag.
                     if (tag != null)
                     {
-                        resultStatus = DrxUtil.deleteElement(tag, foreground: false);
+                        resultStatus = DrxUtil.deleteElement(tag, false);
                         mScheduleElementId.reset();
                     }
                 }
@@ -254,7 +254,7 @@ namespace Jalranix.DrxData
                 // The type is set before the properties are built, so custom data below sees the
                 // schedule type.
                 context.Type = (int)PersistencyType.kSchedule;
-                pdata.createPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup), ItemId: 0);
+                pdata.createPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup), 0);
                 if (parray != null)
                 {
                     // Level and name use the fixed ItemIds 1 and 2, which equal kLevel and kName.

@@ -107,7 +107,7 @@ namespace Jalranix.DrxData
             string formulaCfaString;
             DrxAreaCalculationOptionsData DrxAreaCalcData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             // The current standard chooses which resource key names the formula record.
-            if ((DrxAreaCalcData != null) && ((int)Configs.kCalculationsAreaCalculation == DrxAreaCalcData.CurrentStandard))
+            if ((DrxAreaCalcData != null) && ((int)AreaCalculationStandard.kDeuDIN277_2016 == DrxAreaCalcData.CurrentStandard))
             {
                 formulaCfaString = "StrCFAFormulaDIN277-2016";
             }

@@ -129,8 +129,8 @@ namespace Jalranix.DrxData
                                 // Both the YES flag and the FLOOR_AREA flag must be set for a tag
                                 // to be written. If either is missing, an existing tag is deleted
                                 // in the final else-if branch below.
-                                if (sc.AreaCalculationType.ExportToSchedule.isSetFlag(YesNoFlags.YES)
-                                    && sc.AreaCalculationType.ExportToSchedule.isSetFlag(YesNoFlags.FLOOR_AREA))
+                                if (sc.AreaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kGenerateProjectData)
+                                    && sc.AreaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kFloorData))
                                 {
                                     // flag is 1 only when Elements exists and is empty, which is
                                     // the formula-style entry with no selected walls or lines.
@@ -440,7 +440,7 @@ namespace Jalranix.DrxData
                         Area,
                         add,
                         getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kGFA),
-                        modifiedFlag);
+                        modifiedFlag, null);
                     DrxPropertyBase.setPropertyValue(getPropertyName(DrxFloorAreaCFAData.EProperty.kGFA), pal, propertyParameters);
                     
                     // Set comment parameter
@@ -505,7 +505,7 @@ namespace Jalranix.DrxData
             DrxStandardData data = null;
             // createData may return data of another type; the as-cast below turns that case into a
             // null result.
-            dataManager.createData(ref data, (int)ModuleDataType.FLOOR_AREA_GFA);
+            dataManager.createData(ref data, (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaGFAData);
 
             DrxFloorAreaGFAData data2 = data as DrxFloorAreaGFAData;
             if (data2 == null)

@@ -45,7 +45,7 @@ namespace Jalranix.DrxDataManagers
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
-                (uint)DrxEnums.DrxExportToScheduleFlag.eEnable))
+                (uint)DrxEnums.AreaBookExportToSchedule.kGenerateProjectData))
             {
                 // the calculation
                 mStepNumber = areaCalculationType.Selection.Rooms.Size
@@ -89,7 +89,7 @@ namespace Jalranix.DrxDataManagers
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
-                (uint)DrxEnums.DrxExportToScheduleFlag.eEnable))
+                (uint)DrxEnums.AreaBookExportToSchedule.kGenerateProjectData))
             {
                 bProgress = true;
             }

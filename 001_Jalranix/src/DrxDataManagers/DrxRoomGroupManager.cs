@@ -1288,6 +1288,95 @@ namespace Jalranix.DrxDataManagers
 
 
       /// <summary>
+      /// An annotation symbol of the room group tag family is a room group.
+      /// (This and the helpers below are written from their callers: the decompiled class came
+      /// without them.)
+      /// </summary>
+      public YesNo isRoomGroup(Element elem)
+      {
+         return (elem is AnnotationSymbol && mRoomGroupFamily.isFamilyInstances(elem)) ? YesNo.kYes : YesNo.kNo;
+      }
+
+      /// <summary>
+      /// The cache entry of a room group: kFound when it was read in this command, kAdded when it
+      /// is read (with the group tag's data) now, kNotFound when the element is no room group.
+      /// </summary>
+      public ResultStatus getRoomGroupFromCache(Element roomGroup, ref DrxCacheTreeRoomGroupData cachedData)
+      {
+         cachedData = getCachedRoomGroupData(roomGroup);
+         if (cachedData != null)
+            return ResultStatus.kFound;
+         if (isRoomGroup(roomGroup) != YesNo.kYes)
+            return ResultStatus.kNotFound;
+
+         DrxRoomGroupData roomGroupData = new DrxRoomGroupData();
+         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         {
+            context.Element = roomGroup;
+            roomGroupData.getParameters(context);
+         }
+         cachedData = new DrxCacheTreeRoomGroupData();
+         cachedData.mProcessed = false;
+         cachedData.mRoomGroup.setElement(roomGroup);
+         cachedData.mRoomGroupData = roomGroupData;
+         mCacheRoomGroups.insertSorted(roomGroup, cachedData);
+         return ResultStatus.kAdded;
+      }
+
+      /// <summary>
+      /// Lists the rooms of a cached group in its data, one entry a room with the room's name,
+      /// number and areas.
+      /// </summary>
+      private ResultStatus getRoomGroupSubRoomDataArray(DrxCacheTreeRoomGroupData cachedData)
+      {
+         DrxRoomGroupSubRoomDataArray subRoomDatas = cachedData.mRoomGroupData.SubRoomDatas;
+         subRoomDatas.removeAll();
+         foreach (DrxCacheRoomData cachedRoom in cachedData.mSubRooms)
+         {
+            if (cachedRoom?.mRoomData == null)
+               continue;
+            DrxRoomGroupSubRoomData subRoomData = new DrxRoomGroupSubRoomData();
+            subRoomData.copyFrom(cachedRoom.mRoomData);
+            subRoomDatas.add(subRoomData);
+         }
+         return ResultStatus.kOk;
+      }
+
+      /// <summary>
+      /// The next group number: one above the last one used in the project (kept in the area
+      /// calculation options), "1" when none was used yet.
+      /// </summary>
+      public void getNextAvailableRoomGroupNameAndNumber(DrxRoomGroupData roomGroupData)
+      {
+         if (roomGroupData == null)
+            return;
+         DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+         int lastNumber;
+         if (options != null && int.TryParse(options.RoomGroupLastUsedNumber, out lastNumber))
+            roomGroupData.Number = (lastNumber + 1).ToString();
+         else
+            roomGroupData.Number = "1";
+      }
+
+      /// <summary>
+      /// Reads the group tag's name and number and lists the group's cached rooms; the other
+      /// outputs stay as passed in.
+      /// </summary>
+      public ResultStatus getRoomGroupDataParameters(DrxPersistencyContext context, ref string name, ref string number,
+         ref double livingArea, ref double realArea, ref double unfinishedArea, ref double circumference,
+         ElementArray elements, DrxElementId lastSavedElement, DrxRoomGroupSubRoomDataArray subRoomDatas, DrxElementId scheduleElementId)
+      {
+         Element roomGroup = context?.Element;
+         if (roomGroup == null)
+            return ResultStatus.kInvalidInput;
+         ResultStatus status = getRoomGroupDataParameters(roomGroup, ref name, ref number);
+         DrxCacheTreeRoomGroupData cachedData = getCachedRoomGroupData(roomGroup);
+         if (cachedData != null && elements != null)
+            cachedData.getElements(elements);
+         return status;
+      }
+
+      /// <summary>
       /// Returns null instead of throwing for stale or already-disposed elements, so callers treat
       /// such groups as not cached.
       /// </summary>

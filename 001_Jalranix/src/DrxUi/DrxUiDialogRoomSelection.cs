@@ -788,7 +788,7 @@ namespace Jalranix.DrxUi
                                 // Only groupRooms is used afterwards. The string and number
                                 // outputs all write into the same scratch locals, str and value,
                                 // and are never read.
-                                DrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(task, ref str, ref str, ref value, ref value, ref value, ref value,
+                                DrxRoomGroupManager.instance().getRoomGroupDataParameters(task, ref str, ref str, ref value, ref value, ref value, ref value,
                                     groupRooms, null, propertyArray, hostComponent);
 
                                 // save the selected room grid row

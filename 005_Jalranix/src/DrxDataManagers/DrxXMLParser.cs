@@ -73,6 +73,23 @@ namespace Jalranix.DrxDataManagers
 		/// value is left unchanged when the attribute is missing or not an integer (after the Rrx
 		/// family's RrxXMLParser).
 		/// </summary>
+		/// <summary>
+		/// value is left unchanged when the attribute is missing or not a number (as the integer
+		/// overload; the area calculation options read their heights so).
+		/// </summary>
+		public ResultStatus getAttributeValue(string attributeName, ref double value) {
+			string stringValue = null;
+			ResultStatus status = getAttributeValue(attributeName, ref stringValue);
+			if (status != ResultStatus.kOk) {
+				return status;
+			}
+			double doubleValue;
+			if (!double.TryParse(stringValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out doubleValue)) {
+				return ResultStatus.kNotNumeric;
+			}
+			value = doubleValue;
+			return ResultStatus.kOk;
+		}
 		public ResultStatus getAttributeValue(string attributeName, ref int value) {
 			string stringValue = null;
 			ResultStatus status = getAttributeValue(attributeName, ref stringValue);

@@ -76,7 +76,12 @@ namespace Jalranix.DrxEnums
       kAreabook_RoomEdit = 5,
       kAreabook_RoomGroupAdd = 6,
       kAreabook_RoomGroupEdit = 7,
-      kSize = 8 // Must stand always at end! Represents length of enumeration
+      kSize = 8, // Must stand always at end! Represents length of enumeration
+      // Commands of the framework the area calculation's options name (after kSize: no
+      // area book command of their own).
+      kCommandFormulaEvaluate = 9,
+      kCommandSelectRooms = 10,
+      kCommandCreateRooms = 11
    };
 
    public enum Parameters

@@ -317,7 +317,7 @@ namespace Jalranix.DrxData.DrxDeu
                     return ResultStatus.kInvalidInput;
                 }
 
-                ParametersType paramType = context.Type;
+                ParametersType paramType = (ParametersType)context.Type;
 
                 // room assignments
                 if (paramType == ParametersType.kDlgRoomEdit)
@@ -437,7 +437,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyArray propertyParameters = null;
             string str = string.Empty;
 
-            ParametersType paramType = context.Type;
+            ParametersType paramType = (ParametersType)context.Type;
             // The enum default is the fallback when the dialog string is unrecognised, matching
             // what convertStringToRoomEnclosure assigns before searching.
             RoomEnclosure enc = default(RoomEnclosure);
