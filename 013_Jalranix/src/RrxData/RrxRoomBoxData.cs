@@ -74,6 +74,34 @@ namespace Jalranix.RrxData
 
 
         #region Properties
+        /// <summary>
+        /// Splits the box's distinct solid at index by the first room separation line of this
+        /// room that cuts it (a vertical plane through the line); the two pieces go to
+        /// subdividedBoxes (written from its caller: the decompiled class came without it).
+        /// </summary>
+        public void checkIntersectionWithRoomSeparationLines(RrxBoxData boxData, int index, List<RrxSolid> subdividedBoxes)
+        {
+            if (boxData == null || subdividedBoxes == null || index < 0 || index >= boxData.DistinctSolidArray.Count)
+                return;
+            RrxSolid solid = boxData.DistinctSolidArray[index];
+            if (solid == null)
+                return;
+            foreach (Curve line in mRoomSeparationLines)
+            {
+                XYZ direction = line.GetEndPoint(1) - line.GetEndPoint(0);
+                if (direction.IsZeroLength())
+                    continue;
+                RrxSolid other = null;
+                if (solid.slice(line, direction.CrossProduct(XYZ.BasisZ).Normalize(), ref other) == ResultStatus.kOk
+                    && other != null && RrxSolid.isValid(other))
+                {
+                    subdividedBoxes.Add(solid);
+                    subdividedBoxes.Add(other);
+                    return;
+                }
+            }
+        }
+
         public RrxElementId ElementId
         {
             get

@@ -3,6 +3,7 @@ using System.Runtime.ExceptionServices;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.RrxEnums;
+using Jalranix.RrxParameters;
 using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxData {

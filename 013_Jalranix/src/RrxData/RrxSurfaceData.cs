@@ -427,6 +427,56 @@ namespace Jalranix.RrxData
             return resultStatus;
         }
 
+        /// <summary>
+        /// Finds in faceArray the face that faceData stands for (written from its callers: the
+        /// decompiled class came without it): a face of the same element, the one with the
+        /// nearest area when there are several. The transforms are those of the two surfaces; faces
+        /// are matched in their own coordinates, so they are not needed here.
+        /// </summary>
+        public ResultStatus findSurfaceDataToUpdate(RrxFaceData faceData, RrxArray faceArray, Transform ecs, Transform ecsInverse, ref RrxSurfaceBaseData found)
+        {
+            found = null;
+            if (faceData == null || faceArray == null)
+                return ResultStatus.kFail;
+            double best = double.MaxValue;
+            for (int index = 0; index < faceArray.size(); index++)
+            {
+                RrxFaceData candidate = faceArray.getAt(index) as RrxFaceData;
+                if (candidate == null || candidate.Element == null || faceData.Element == null
+                    || candidate.Element.Id != faceData.Element.Id)
+                    continue;
+                double difference = Math.Abs(candidate.Area - faceData.Area);
+                if (difference < best)
+                {
+                    best = difference;
+                    found = candidate;
+                }
+            }
+            return found == null ? ResultStatus.kNotFound : ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Merges the stored faces (arrayFrom) into the recalculated ones (arrayTo): each stored
+        /// face updates the face it stands for (written from its caller: the decompiled class
+        /// came without it). Only the status of the last face is returned.
+        /// </summary>
+        public ResultStatus update(RrxArray arrayTo, RrxArray arrayFrom, Transform ecsInverse, Transform ecsInverseTo, bool bUpdateArea, RrxMap surfaceMap)
+        {
+            if (arrayTo == null || arrayFrom == null)
+                return ResultStatus.kFail;
+            ResultStatus status = ResultStatus.kOk;
+            for (int index = 0; index < arrayFrom.size(); index++)
+            {
+                RrxFaceData faceFrom = arrayFrom.getAt(index) as RrxFaceData;
+                if (faceFrom == null)
+                    continue;
+                RrxSurfaceBaseData found = null;
+                if (findSurfaceDataToUpdate(faceFrom, arrayTo, ecsInverseTo, ecsInverse, ref found) == ResultStatus.kOk)
+                    status = ((RrxFaceData)found).update(faceFrom, bUpdateArea, true, surfaceMap);
+            }
+            return status;
+        }
+
         public ResultStatus validateFaceData(
             RrxFaceData faceDataFrom,
             RrxSurfaceData surfaceDataTo,
@@ -821,7 +871,7 @@ namespace Jalranix.RrxData
             else
             {
                 value = RrxUiCmnStringResources.instance().getString(
-                       RrxUiCmnStringResources.EStrings.kStrNone);
+                       RrxUiCmnStringResources.EStrings.kStrNotAvailable);
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
                 Parameters.kRbiScheduleRoomGroup,
@@ -832,7 +882,7 @@ namespace Jalranix.RrxData
             if (string.IsNullOrEmpty(value))
             {
                 value = RrxUiCmnStringResources.instance().getString(
-                    RrxUiCmnStringResources.EStrings.kStrNone);
+                    RrxUiCmnStringResources.EStrings.kStrNotAvailable);
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
                 Parameters.kRbiScheduleRoomCategory,

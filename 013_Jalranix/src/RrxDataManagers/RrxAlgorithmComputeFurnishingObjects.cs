@@ -220,6 +220,57 @@ namespace Jalranix.RrxDataManagers
         }
         #endregion
 
+        // The categories of the furniture types, in FurnitureType order (kFirst is kCasework).
+        private static readonly BuiltInCategory[] mFurnitureCategories = {
+            BuiltInCategory.OST_Casework, BuiltInCategory.OST_ElectricalEquipment, BuiltInCategory.OST_ElectricalFixtures,
+            BuiltInCategory.OST_Entourage, BuiltInCategory.OST_Furniture, BuiltInCategory.OST_FurnitureSystems,
+            BuiltInCategory.OST_LightingFixtures, BuiltInCategory.OST_MechanicalEquipment, BuiltInCategory.OST_Parking,
+            BuiltInCategory.OST_Planting, BuiltInCategory.OST_PlumbingFixtures, BuiltInCategory.OST_Site,
+            BuiltInCategory.OST_SpecialityEquipment };
+
+        /// <summary>
+        /// Adds to each room's quantity data the furnishing objects placed inside the room's box,
+        /// of the furniture types the calculation range selects (written from run: the decompiled
+        /// class came without it).
+        /// </summary>
+        private ResultStatus runAlgorithm()
+        {
+            RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+            if (style == null)
+                return ResultStatus.kFail;
+            if (!style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFurnitureObjects))
+                return ResultStatus.kOk;
+            Document doc = RrxContext.currentContext().document();
+            for (int index = 0; index < style.RoomQuantityDataArray.size(); index++)
+            {
+                RrxRoomQuantityData data = style.RoomQuantityDataArray.getAt(index) as RrxRoomQuantityData;
+                BoundingBoxXYZ roomBox = data == null || data.Room == null ? null : data.Room.get_BoundingBox(null);
+                if (roomBox == null)
+                    continue;
+                using (RrxBoundingBoxXYZ box = new RrxBoundingBoxXYZ())
+                {
+                    box.add(roomBox.Min);
+                    box.add(roomBox.Max);
+                    for (int type = 0; type < mFurnitureCategories.Length; type++)
+                    {
+                        if (!style.CalculationRangeStyle[(FurnitureType)(type + (int)FurnitureType.kFirst)])
+                            continue;
+                        List<Element> elements = new List<Element>();
+                        getCategoryFromDocument(mFurnitureCategories[type], doc, elements);
+                        foreach (Element elem in elements)
+                        {
+                            LocationPoint location = elem.Location as LocationPoint;
+                            if (location == null || !PointInside(box, location.Point))
+                                continue;
+                            RrxFurnishingObjectData furnishingData = null;
+                            data.addFurnishingObjects(elem, SurfaceType.kSurfaceAreaAutomatic, ref furnishingData);
+                        }
+                    }
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
         #region Override Functions
         /// <summary>
         /// The algorithm runs first and the calculation style is updated afterwards; only the

@@ -17,6 +17,9 @@ namespace Jalranix.RrxDataManagers
 			kCreateRoomQuantityIds
 		}
 
+		// The phase field (its declaration was lost with the decompiled class).
+		private EContext mContext;
+
 		public RrxAlgorithmComputeRoomCircumference()
 		{
 			mContext = RrxAlgorithmComputeRoomCircumference.EContext.kNoComputation;

@@ -14,7 +14,7 @@ namespace Jalranix.RrxDataManagers
         {
             // The id is the enum value cast to int, so it lines up with AlgorithmType; changing
             // the enum order changes this id.
-            mnId = (int)Jalranix.RrxEnums.AlgorithmType.kAlgorithmComputeSlabSurfaces;
+            mnId = (int)Jalranix.RrxEnums.RoomBookAlgorithm.kAlgorithmComputeSlabSurfaces;
         }
         #region Methods
 

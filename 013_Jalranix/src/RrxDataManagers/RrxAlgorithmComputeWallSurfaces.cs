@@ -743,7 +743,7 @@ namespace Jalranix.RrxDataManagers
                                             // outer ring that contains it.
                                             for (int num2 = rrxGeProfile.ringCount() - 1; num2 >= 0; num2--)
                                             {
-                                                RrxGeRing rrxGeRing2 = rrxGeProfile.get_Ring(num2);
+                                                RrxGeRing rrxGeRing2 = rrxGeProfile[num2];
                                                 if (rrxGeRing2 != null && rrxGeRing2.IsVoid)
                                                 {
                                                     rrxGeProfile.removeRingAt(num2);
@@ -767,7 +767,7 @@ namespace Jalranix.RrxDataManagers
                                                 // source touch data.
                                                 for (int num4 = 0; num4 < num3; num4++)
                                                 {
-                                                    RrxGeRing rrxGeRing = rrxGeProfile.get_Ring(num4);
+                                                    RrxGeRing rrxGeRing = rrxGeProfile[num4];
                                                     if (rrxGeRing == null)
                                                     {
                                                         continue;
@@ -776,7 +776,7 @@ namespace Jalranix.RrxDataManagers
                                                     rrxGeProfile3.addRing(rrxGeRing);
                                                     for (int num5 = rrxGeProfile2.ringCount() - 1; num5 >= 0; num5--)
                                                     {
-                                                        RrxGeRing rrxGeRing3 = rrxGeProfile2.get_Ring(num5);
+                                                        RrxGeRing rrxGeRing3 = rrxGeProfile2[num5];
                                                         // Only voids lying inside this ring are moved to
                                                         // this face. Each void is used once.
                                                         if (rrxGeRing3 != null && rrxGeRing3.isInsideOf(rrxGeRing))
@@ -981,7 +981,8 @@ namespace Jalranix.RrxDataManagers
                             using (rrxCurveVectorBox = new RrxCurveVectorBox())
                             {
                                 resultStatus = rrxCurveVectorBox.init(element2);
-                                resultStatus = RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody2, true, ref num, rrxCurveVectorBox, ref rrxArray);
+                                bool bIntersectCurve = false;
+                                resultStatus = RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody2, BodyTouchComputeMode.kDefault, ref num, rrxCurveVectorBox, ref rrxArray, element2, ref bIntersectCurve);
                                 if (rrxArray == null)
                                 {
                                     continue;
@@ -1522,7 +1523,10 @@ namespace Jalranix.RrxDataManagers
             RrxCacheDoorData rrxCacheDoorData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(elem);
             if (familyInstance != null)
             {
-                Boolean_ = RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, ref room, ref room2);
+                room = familyInstance.FromRoom;
+                room2 = familyInstance.ToRoom;
+                Boolean_ = RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, true)
+                    || RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, false);
             }
             RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(wallSurfaceData.Element);
             // The opening body is recomputed when it is invalid or was computed for a different
@@ -1690,7 +1694,8 @@ namespace Jalranix.RrxDataManagers
                         if (wallCacheData != null)
                         {
                             RrxArray rrxArray3 = null;
-                            RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody, false, ref num3, null, ref rrxArray3);
+                            bool bIntersectCurve = false;
+                            RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody, BodyTouchComputeMode.kIgnoreHorizontal, ref num3, null, ref rrxArray3, null, ref bIntersectCurve);
                             wallSurfaceSubareaData.InnerReveals = num3;
                         }
                     }
@@ -2051,7 +2056,7 @@ namespace Jalranix.RrxDataManagers
                     UV centroid = UV.Zero;
                     for (int k = 0; k < ringCount; k++)
                     {
-                        centroid = centroid + touchData.Profile.get_Ring(k).Centroid;
+                        centroid = centroid + touchData.Profile[k].Centroid;
                     }
                     centroid = centroid / (double)ringCount;
                     XYZ point = RrxUtil.UVtoXYZ(centroid);
@@ -2212,6 +2217,159 @@ namespace Jalranix.RrxDataManagers
                 }
             }
             return resultStatus;
+        }
+
+        /// <summary>
+        /// Adds the faces by which the wall touches the room to the room's wall surfaces (written
+        /// from its callers: the decompiled class came without it). The room body comes from
+        /// getRoomBody, the touching profiles are split at the T-walls and added as faces. A wall
+        /// that does not touch the room gives kIgnoreElement.
+        /// </summary>
+        protected ResultStatus addWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxWallSurfaceData useThisWallSurfaceData, ref RrxWallFaceData wallFaceData)
+        {
+            if (elem == null || roomQuantityData == null || roomCacheData == null)
+                return ResultStatus.kNullReference;
+            RrxWallSurfaceData wallSurfaceData = useThisWallSurfaceData;
+            if (wallSurfaceData == null)
+            {
+                wallSurfaceData = new RrxWallSurfaceData();
+                wallSurfaceData.Type = SurfaceType.kSurfaceAreaAutomatic;
+                wallSurfaceData.ParentData = roomQuantityData;
+                wallSurfaceData.ID = roomQuantityData.NextSurfaceID;
+                wallSurfaceData.Elements.add(elem);
+            }
+            if (RrxUtil.isRoomBoundary(elem))
+                return addFacesToWallSurface(elem, roomQuantityData, roomCacheData, bHasSubAreas, new RrxArray(false, false, -1), wallSurfaceData, ref wallFaceData);
+            RrxCacheWallData cacheWallData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(elem);
+            if (cacheWallData == null || cacheWallData.Body == null)
+                return ResultStatus.kIgnoreElement;
+            Wall wall = elem as Wall;
+            WallKind wallKind = wall != null && wall.WallType != null ? wall.WallType.Kind : WallKind.Basic;
+            bool bIsWallOnOuterContour = false;
+            BodyTouchComputeMode computeMode = BodyTouchComputeMode.kIgnoreHorizontal;
+            RrxBody roomBody = null;
+            using (RrxObjectInstance objectInstance = new RrxObjectInstance())
+            {
+                ResultStatus status = getRoomBody(elem, cacheWallData, roomCacheData.RoomProfile, roomCacheData, objectInstance, wallKind, ref bIsWallOnOuterContour, ref computeMode, ref roomBody);
+                if (status != ResultStatus.kOk || roomBody == null)
+                    return ResultStatus.kIgnoreElement;
+                RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
+                roomBody.getTouchingProfiles(cacheWallData.Body, bodyTouchDataArray, computeMode, false);
+                if (bodyTouchDataArray.size() == 0)
+                    return ResultStatus.kIgnoreElement;
+                RrxArray touchingProfileList = new RrxArray(false, false, -1);
+                RrxFaceBodyTouchData.createFaceBodyTouchDataArray(bodyTouchDataArray, touchingProfileList);
+                splitFaceWithTWalls(elem, roomQuantityData, roomCacheData, bHasSubAreas, ref touchingProfileList, wallSurfaceData);
+                return addFacesToWallSurface(elem, roomQuantityData, roomCacheData, bHasSubAreas, touchingProfileList, wallSurfaceData, ref wallFaceData);
+            }
+        }
+
+        /// <summary>
+        /// Subareas where columns (or beams and braces) of the room touch its wall faces (written
+        /// from runAlgorithmStandard: the decompiled class came without it).
+        /// </summary>
+        protected ResultStatus computeStructuralSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData, RrxElementIdArray elementIds)
+        {
+            if (roomCacheData == null || roomQuantityData == null || elementIds == null)
+                return ResultStatus.kNullReference;
+            bool bWorkingWithBeamBraces = elementIds == roomCacheData.BeamBraceElements;
+            ResultStatus resultStatus = ResultStatus.kOk;
+            using (RrxArray bodiesToDelete = new RrxArray())
+            {
+                for (int i = 0; i < elementIds.Size; i++)
+                {
+                    Element elem = elementIds.getElementAt(i);
+                    if (elem == null)
+                        continue;
+                    RrxBody bodyElemInRoom = null;
+                    RrxBody bodyRoom = null;
+                    RrxCacheWallBaseData cacheColumnData = null;
+                    if (getStructuralElementAndRoomBodies(elem, roomCacheData, bodiesToDelete, bWorkingWithBeamBraces, ref bodyElemInRoom, ref bodyRoom, ref cacheColumnData) != ResultStatus.kOk
+                        || bodyElemInRoom == null)
+                        continue;
+                    using (RrxArray touchedFaces = new RrxArray(false, false, -1))
+                    using (RrxArray controlArray = new RrxArray(false, false, -1))
+                    {
+                        int nCount = 0;
+                        bool bFound = false;
+                        resultStatus = detectStructuralElementTouchingWallElements(elem, bodyElemInRoom, roomQuantityData, touchedFaces, ref nCount, ref bFound,
+                            bWorkingWithBeamBraces, false, roomCacheData.WallElements, null, controlArray, 0);
+                    }
+                    bodiesToDelete.deleteAll();
+                }
+            }
+            return resultStatus;
+        }
+
+        /// <summary>
+        /// Adds to each wall face of the room that belongs to one of wallIds (and is not yet in
+        /// controlArray) a negative subarea where the element's body touches the wall's body on
+        /// that face (written from its callers: the decompiled class came without it). The faces
+        /// touched go to touchedFaces; nCount counts them and bFound tells whether there was one.
+        /// </summary>
+        protected ResultStatus detectStructuralElementTouchingWallElements(Element elem, RrxBody body, RrxRoomQuantityData roomQuantityData, RrxArray touchedFaces,
+            ref int nCount, ref bool bFound, bool bWorkingWithBeamBraces, bool bTWall, RrxElementIdArray wallIds, RrxCacheWallData wallCacheData,
+            RrxArray controlArray, int nLevel)
+        {
+            if (elem == null || body == null || roomQuantityData == null || wallIds == null)
+                return ResultStatus.kNullReference;
+            int index = 0;
+            for (int s = 0; s < roomQuantityData.WallSurfaces.size(); s++)
+            {
+                RrxWallSurfaceData surface = roomQuantityData.WallSurfaces.getAt(s) as RrxWallSurfaceData;
+                if (surface == null || surface.Element == null || !wallIds.find(surface.Element, ref index))
+                    continue;
+                RrxCacheWallData cacheWallData = wallCacheData ?? RrxRoomQuantityCalculationManager.instance().getWallCacheData(surface.Element);
+                if (cacheWallData == null || cacheWallData.Body == null)
+                    continue;
+                RrxArray wallTouch = new RrxArray(false, false, -1);
+                body.getTouchingProfiles(cacheWallData.Body, wallTouch, BodyTouchComputeMode.kDefault, false);
+                for (int f = 0; f < surface.FaceArray.size(); f++)
+                {
+                    RrxWallFaceData face = surface.FaceArray.getAt(f) as RrxWallFaceData;
+                    if (face == null || face.TouchingProfile == null || (controlArray != null && controlArray.find(face)))
+                        continue;
+                    RrxArray onFace = new RrxArray(false, false, -1);
+                    RrxBodyTouchData.getTouchingProfiles(face.TouchingProfile, wallTouch, onFace);
+                    if (onFace.size() == 0)
+                        continue;
+                    double area = 0.0;
+                    bool bIntersect = false;
+                    RrxArray faceTouch = new RrxArray(false, false, -1);
+                    RrxFaceBodyTouchData.createFaceBodyTouchDataArray(onFace, faceTouch);
+                    getElementSurfaceArea(ref area, null, ref faceTouch, elem, ref bIntersect);
+                    RrxWallSurfaceSubareaData subarea = null;
+                    face.addSubarea(elem, null, SurfaceType.kComponentAreaByObject, area, 0.0, 0.0, YesNo.kNo, onFace, ref subarea);
+                    touchedFaces.add(face);
+                    if (controlArray != null)
+                        controlArray.add(face);
+                    nCount++;
+                    bFound = true;
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Shows each niche of the room's walls as a subarea of the face where it is largest, the
+        /// faces having hidden it meanwhile (written from runAlgorithmStandard).
+        /// </summary>
+        protected ResultStatus computeNicheSubareas(RrxRoomCacheData roomCacheData)
+        {
+            if (roomCacheData == null)
+                return ResultStatus.kNullReference;
+            RrxArray cache = RrxRoomQuantityCalculationManager.instance().CacheElementData;
+            for (int i = 0; cache != null && i < cache.size(); i++)
+            {
+                RrxCacheDoorData door = cache.getAt(i) as RrxCacheDoorData;
+                if (door == null || !door.IsNiche || door.NicheData == null)
+                    continue;
+                RrxFaceData face = door.NicheData.FaceData;
+                RrxSurfaceSubareaData niche = door.NicheData.SubareaMaxData;
+                if (face != null && niche != null && !face.Subareas.find(niche))
+                    face.Subareas.add(niche);
+            }
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus addFacesToWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData, ref RrxWallFaceData wallFaceData)
@@ -2593,7 +2751,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     using (RrxBody rrxBody = new RrxBody())
                     {
-                        RrxGeRing ringAt = interiorProfile.get_Ring(num);
+                        RrxGeRing ringAt = interiorProfile[num];
                         if (ringAt == null)
                         {
                             continue;

@@ -94,7 +94,7 @@ public class RrxAlgorithmDetectRoomElements :
         continue;
 
       List<ElementId> a_Hosts = null;
-      RrxCacheManager.instance ().getElementReferences (a_Elem, ref a_Hosts);
+      RrxCacheManager.instance ().getReferences (a_Elem, ref a_Hosts);
       if (a_Hosts == null)
         continue;
 

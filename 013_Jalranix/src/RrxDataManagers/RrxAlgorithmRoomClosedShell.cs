@@ -100,6 +100,67 @@ namespace Jalranix.RrxDataManagers
         /// <summary>
         /// Subtract the solids of the collected elements from the boxes they intersect
         /// </summary>
+        /// <summary>
+        /// Fetches the geometry of the collected elements and spans the grid's range over it
+        /// (written from runAlgorithmStandard: the decompiled class came without it). Elements
+        /// without a solid leave the list.
+        /// </summary>
+        protected void operationGetElementGeometryWithoutSubstractions(RrxElementIdArray elementIds)
+        {
+            mBoxMax.reset();
+            for (int i = elementIds.Size - 1; i >= 0; --i)
+            {
+                makeStep2();
+                RrxSolidConst solidConst = getSolidConst(elementIds.getElementAt(i));
+                if (solidConst == null)
+                {
+                    elementIds.removeAt(i);
+                    continue;
+                }
+                solidConst.addToBoundingBoxXYZ(mBoxMax);
+            }
+        }
+
+        /// <summary>
+        /// Gives each room of the project its closed shell: the grid boxes reached from the box
+        /// holding the room's point, united (written from runAlgorithmStandard: the decompiled
+        /// class came without it). The room boxes are kept for drawing.
+        /// </summary>
+        protected void operationUnionBoxesToRoomClosedShells()
+        {
+            if (mLength == null || mBoxMax.Min == null)
+                return;
+            using (ElementArray rooms = new ElementArray())
+            {
+                RrxRoomManagerBase.instanceBase().getAllRoomsInProject(rooms);
+                foreach (Element element in rooms)
+                {
+                    Autodesk.Revit.DB.Architecture.Room room = element as Autodesk.Revit.DB.Architecture.Room;
+                    LocationPoint location = room == null ? null : room.Location as LocationPoint;
+                    if (location == null)
+                        continue;
+                    XYZ offset = location.Point - mBoxMax.Min;
+                    RrxBoxData start = getBoxData(
+                        mLength.X > 0 ? (int)(offset.X / mLength.X) : 0,
+                        mLength.Y > 0 ? (int)(offset.Y / mLength.Y) : 0,
+                        mLength.Z > 0 ? (int)(offset.Z / mLength.Z) : 0, true, true);
+                    if (start == null)
+                        continue;
+                    RrxRoomBoxData roomBox = new RrxRoomBoxData();
+                    roomBox.initFromRoom(room);
+                    RrxRoomSpaceContextData context = new RrxRoomSpaceContextData();
+                    context.RoomBoxData = roomBox;
+                    start.Processed = true;
+                    context.BoxesToProcess.Add(start);
+                    computeRoomSpace(context);
+                    foreach (RrxBoxData box in context.BoxesProcessed)
+                        if (box != null && RrxSolid.isValid(box.Solid))
+                            roomBox.Solid.boolOper2(box.Solid, RrxBoolOperType.kBoolOperUnite);
+                    mRoomBoxArray.Add(roomBox);
+                }
+            }
+        }
+
         protected void operationSubtractSolidGeometryFromBoxes()
         {
             RrxBoundingBoxXYZ pBoundingBoxXYZ = new RrxBoundingBoxXYZ();

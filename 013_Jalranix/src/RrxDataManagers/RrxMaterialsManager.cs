@@ -271,6 +271,105 @@ namespace Jalranix.RrxDataManagers
 		/// Empty input yields a single localized "not available" entry rather than an empty list;
 		/// the output list is cleared first either way.
 		/// </summary>
+		/// <summary>
+		/// One row per room of the project with its material style, for the given dialog (written
+		/// from its callers: the decompiled class came without it). The rooms in selectedRooms start
+		/// selected; without a list no room does.
+		/// </summary>
+		public ResultStatus getAllRoomMaterialStyleData(RrxRoomMaterialStyleDataArray arr, RrxRoomMaterialStyleData.EStatus status, ElementArray selectedRooms)
+		{
+			if (arr == null)
+				return ResultStatus.kInvalidInput;
+			RrxRoomMaterialStyleData.mStatus = status;
+			using (ElementArray rooms = new ElementArray())
+			{
+				ResultStatus result = RrxRoomManagerBase.instanceBase().getAllRoomsInProject(rooms);
+				if (result != ResultStatus.kOk)
+					return result;
+				foreach (Element element in rooms)
+				{
+					Autodesk.Revit.DB.Architecture.Room room = element as Autodesk.Revit.DB.Architecture.Room;
+					if (room == null || !RrxRoomManagerBase.instanceBase().isRoomNotDeleted(room))
+						continue;
+					RrxRoomMaterialStyleData data = new RrxRoomMaterialStyleData();
+					data.Room = room;
+					data.MaterialStyleName = getMaterialStyleNameFromRoom(room);
+					data.Selected = selectedRooms != null && containsElement(selectedRooms, room);
+					arr.add(data);
+				}
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// One row per room group of the project; the groups in selectedGroups start selected.
+		/// </summary>
+		public ResultStatus getAllRoomGroupSelectionData(RrxArray arr, ElementArray selectedGroups)
+		{
+			if (arr == null)
+				return ResultStatus.kInvalidInput;
+			using (ElementArray groups = new ElementArray())
+			{
+				RrxRoomGroupManagerBase.instanceBase().RoomGroupFamily.getAllElementsInProject(groups);
+				foreach (Element group in groups)
+				{
+					RrxRoomGroupSelectionData data = new RrxRoomGroupSelectionData();
+					data.RoomGroup = group;
+					data.Selected = selectedGroups != null && containsElement(selectedGroups, group);
+					arr.add(data);
+				}
+			}
+			return ResultStatus.kOk;
+		}
+
+		private static bool containsElement(ElementArray elements, Element element)
+		{
+			foreach (Element item in elements)
+				if (item != null && item.Id == element.Id)
+					return true;
+			return false;
+		}
+
+		/// <summary>The rooms of the project whose material style is materialStyle, added to rooms.</summary>
+		public ResultStatus getAllRoomsWithMaterialStyle(ElementArray rooms, string materialStyle)
+		{
+			if (rooms == null || materialStyle == null)
+				return ResultStatus.kInvalidInput;
+			using (ElementArray all = new ElementArray())
+			{
+				RrxRoomManagerBase.instanceBase().getAllRoomsInProject(all);
+				foreach (Element room in all)
+					if (getMaterialStyleNameFromRoom(room) == materialStyle)
+						rooms.Append(room);
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>True when a room of the project uses the material style.</summary>
+		public bool isMaterialStyleApplied(string materialStyle)
+		{
+			using (ElementArray rooms = new ElementArray())
+			{
+				getAllRoomsWithMaterialStyle(rooms, materialStyle);
+				return rooms.Size > 0;
+			}
+		}
+
+		/// <summary>
+		/// Brings the material style families that still carry the standard dependent signature
+		/// into the standard independent family group: the group is read again, which takes the
+		/// compatible families in (written from its callers: the decompiled class came without it).
+		/// </summary>
+		public ResultStatus convertStandardDependentFamilies()
+		{
+			RrxFamilyGroup group = RoomMaterialStyleFamilyGroup;
+			if (group == null)
+				return ResultStatus.kNullReference;
+			group.reset();
+			group.init();
+			return group.getFamilies();
+		}
+
 		public ResultStatus convertMaterialElementArrayToNames(RrxElementIdArray materials, RrxArray arr)
 		{
 			RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);

@@ -345,18 +345,24 @@ namespace Jalranix.RrxDataManagers
             return ResultStatus.kOk;
         }
 
-        public ResultStatus updateQidsForManualAreas(List<int> quantityIds, ElementArray elements, Element room)
+        public ResultStatus updateQidsForManualAreas(List<int> quantityIds, RrxArray elements, Element room)
         {
             if (quantityIds == null || elements == null)
                 return ResultStatus.kInvalidInput;
-            int index = 0;
-            foreach (Element elem in elements)
+            int count = 0;
+            for (int index = 0; index < elements.size(); index++)
             {
-                if (index >= quantityIds.Count)
+                object item = elements.getAt(index);
+                Element elem = item as Element;
+                if (elem == null && item is RrxElementId)
+                    elem = ((RrxElementId)item).getElement();
+                if (elem == null)
+                    continue;
+                if (count >= quantityIds.Count)
                     quantityIds.Add(addQuantityId(elem, room, -1, null, null).Id);
-                index++;
+                count++;
             }
-            while (quantityIds.Count > index)
+            while (quantityIds.Count > count)
                 quantityIds.RemoveAt(quantityIds.Count - 1);
             return ResultStatus.kOk;
         }

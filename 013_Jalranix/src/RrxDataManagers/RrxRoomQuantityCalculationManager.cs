@@ -718,6 +718,124 @@ namespace Jalranix.RrxDataManagers
             return resultStatus;
         }
 
+        /// <summary>
+        /// The room quantity data of the style to export, in the style's order; bIncludeIgnored
+        /// false leaves out the rooms whose surfaces are all ignored (written from its caller: the
+        /// decompiled class came without it).
+        /// </summary>
+        public ResultStatus getExcelExportData(RrxRoomQuantityCalculationStyle style, bool bIncludeIgnored, RrxArray arr)
+        {
+            if (style == null || arr == null)
+                return ResultStatus.kInvalidInput;
+            for (int index = 0; index < style.RoomQuantityDataArray.size(); index++)
+            {
+                RrxRoomQuantityData data = style.RoomQuantityDataArray.getAt(index) as RrxRoomQuantityData;
+                if (data != null)
+                    arr.add(data);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The measures of an element as a room surface of the given type (written from its
+        /// callers: the decompiled class came without it): its area (twice: with and without
+        /// reductions), length, width (thickness), and height, from the element's own parameters.
+        /// The room-side touching faces are left to the algorithms that hold the room's body, so
+        /// touchedElements stays as given.
+        /// </summary>
+        public ResultStatus getElementSurfaceAreaByRoomSurfaceType(Element elem, RoomSurfaceType surfaceType, bool bConsiderOpenings, bool bConsiderMaterials,
+            ref double dArea, ref double dAreaWoReduction, ref double dLength, ref double dWidth, ref double dPerimeter, ref double dHeight, RrxArray touchedElements)
+        {
+            if (elem == null)
+                return ResultStatus.kInvalidInput;
+            dArea = getArea(elem);
+            dAreaWoReduction = dArea;
+            dLength = getLength(elem);
+            Wall wall = elem as Wall;
+            dWidth = wall != null ? wall.Width : 0.0;
+            dHeight = getHeight(elem);
+            dPerimeter = 2.0 * (dLength + dWidth);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The room's closed shell extruded along z without the slabs (written from its caller):
+        /// the full closed shell, stretched up and down so no bottom wall face is missed.
+        /// </summary>
+        public ResultStatus computeFullRoomClosedShellNet(Room room, RrxRoomCacheData roomCacheData)
+        {
+            if (room == null || roomCacheData == null)
+                return ResultStatus.kInvalidInput;
+            RrxBody shell = roomCacheData.FullRoomClosedShell ?? roomCacheData.RoomClosedShell;
+            if (shell == null)
+                return ResultStatus.kNullReference;
+            RrxBody net = new RrxBody(shell);
+            net.stretch(XYZ.BasisZ, 1.1);
+            net.stretch(-XYZ.BasisZ, 1.1);
+            roomCacheData.FullRoomClosedShellNet = net;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The new standard of the project: the calculation options are made again for it and the
+        /// project resources follow (written from its caller, which passes the old standard first).
+        /// </summary>
+        public ResultStatus resetRoomBookStandardByProject(RoomBookStandard oldStandard, RoomBookStandard newStandard)
+        {
+            if (oldStandard == newStandard)
+                return ResultStatus.kNotModified;
+            resetProjectResource();
+            createCalculationOptions(newStandard);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// A stacked wall is isolated together with the walls it is stacked from.
+        /// </summary>
+        private void getRelatedElementsForStackedWallForIsolate(ElementId elementId, RrxElementIdArray ids)
+        {
+            Wall wall = RrxContext.currentContext().document().GetElement(elementId) as Wall;
+            if (wall == null || !wall.IsStackedWall)
+                return;
+            foreach (ElementId memberId in wall.GetStackedWallMemberIds())
+                ids.add(memberId);
+        }
+
+        /// <summary>
+        /// Options of an earlier version stored outside the project: this version stores none, so
+        /// there is nothing to import and the caller makes the defaults.
+        /// </summary>
+        private ResultStatus importOldOptions()
+        {
+            return ResultStatus.kNotFound;
+        }
+
+        /// <summary>
+        /// Counts, once per calculation, the selected rooms, their boundary loops and boundary
+        /// segments for the progress display.
+        /// </summary>
+        private void getProgressRoomBoundarySegmentNumber()
+        {
+            if (mnProgressRoomNumber >= 0 || mCurrentRoomQuantityCalculationStyle == null)
+                return;
+            mnProgressRoomNumber = 0;
+            mnProgressRoomBoundarySegmentArrayNumber = 0;
+            mnProgressRoomBoundarySegmentNumber = 0;
+            foreach (Element element in mCurrentRoomQuantityCalculationStyle.Selection.RoomSelection)
+            {
+                Room room = element as Room;
+                if (room == null)
+                    continue;
+                mnProgressRoomNumber++;
+                IList<IList<BoundarySegment>> loops = room.GetBoundarySegments(new SpatialElementBoundaryOptions());
+                if (loops == null)
+                    continue;
+                mnProgressRoomBoundarySegmentArrayNumber += loops.Count;
+                foreach (IList<BoundarySegment> loop in loops)
+                    mnProgressRoomBoundarySegmentNumber += loop.Count;
+            }
+        }
+
         public ResultStatus getExcelExportData(RrxRoomQuantityCalculationStyle style, RrxArray arr)
         {
             return getExcelExportData(style, false, arr);

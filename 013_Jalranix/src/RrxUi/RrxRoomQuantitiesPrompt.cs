@@ -52,7 +52,7 @@ namespace Jalranix.RrxUi
         rfc.Add(RrxQuantityIdManager.instance().FinishSymbolFamily);
 
         // adding the highlight elements family.
-        RrxFamily rrxFamilyFillHighlight = new RrxFamily("RbiFileFamily_FillHighlight", string.Empty, RrxFamily.Type.GenericModel);
+        RrxFamily rrxFamilyFillHighlight = new RrxFamily("RbiFileFamily_FillHighlight", string.Empty, RrxFamily.Type.kSpecialtyEquipmentType);
         rfc.Add(rrxFamilyFillHighlight);
       }
 

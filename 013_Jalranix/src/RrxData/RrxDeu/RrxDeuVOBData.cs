@@ -201,6 +201,20 @@ namespace Jalranix.RrxData.RrxDeu
         
         #region Properties
 
+        /// <summary>
+        /// The subarea's VOB calculation (written from its caller: the decompiled class came
+        /// without it): unless the user overrode it, VOB applies to the subarea, as the records
+        /// the German manager creates start.
+        /// </summary>
+        public ResultStatus setCalculationVOB(RrxSurfaceSubareaData surfaceSubareaData)
+        {
+            if (surfaceSubareaData == null)
+                return ResultStatus.kInvalidInput;
+            if (!mbIsOverride)
+                mCalculationVOB = YesNo.kYes;
+            return ResultStatus.kOk;
+        }
+
         public YesNo CalculationVOB
         {
             get { return mCalculationVOB; }

@@ -19,7 +19,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
                 mAlgorithmStandard = algorithmStandard;
                 // Registered as a custom algorithm even though it is the main DACH one; its
                 // children attach to the standard algorithm's sub algorithms.
-                mnType = (int)RrxAlgorithm.Type.CUSTOM;
+                mnType = -1;  // the custom algorithms' default type: the DACH one answers for no option record
                 bSuccess = true;
             }
             finally
