@@ -39,10 +39,15 @@ namespace Jalranix.RrxApplication
                 mApplication = this;
                 RrxApplicationManager.instance().registerApplication( this );
                 RrxApplicationEvents.instance().initApplicationEvents( application );
+                // The module's resources, the base dialog strings and the project strings it reads
+                // come from this assembly; registered before the objects, whose constructors read
+                // their strings.
+                RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
+                RrxResourceManagerProvider.getResourceManager( Modules.kBaseUi, Assembly.GetExecutingAssembly() );
+                RrxResourceManagerProvider.getProjectResourceManager( Modules.kRrxBase_Project, RrxUtil.getCommonAssembly() );
                 registerObjects();
 
                 // The module's panel on the quantification tab, its buttons named by command class.
-                RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
                 RibbonPanel panel = null;
                 if( ibpres == null || RrxUiUtil.getApplicationRibbonPannel( "RIBBON_PANEL_ROOMBOOK", ibpres.getString( "RibbonPannelTitle" ), ref panel ) != ResultStatus.kOk || panel == null )
                     return Result.Failed;

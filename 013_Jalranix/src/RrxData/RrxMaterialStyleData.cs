@@ -364,7 +364,7 @@ namespace Jalranix.RrxData
 						{
 							return mSlabMaterials;
 						}
-					case MaterialType.kSize:
+					case MaterialType.kCircumference:
 						{
 							return mCircumferenceMaterials;
 						}

@@ -33,6 +33,7 @@ namespace Jalranix.RrxData
       mQuantityIds = new List<int>();
       mModifiedMembers = new RrxBitFlag((uint)EProperty.kSize);
       mOriginalMaterials = new RrxElementIdArray();
+      mTouchingProfile = new RrxArray(false, false, -1);
     }
 
     public enum EProperty

@@ -35,6 +35,10 @@ namespace Jalranix.RrxDataManagers
         {
             mRoomCacheData = new RrxArray();
             mCacheElementDataMap = new RrxDocumentMap();
+            mCacheFloorsSortedMap = new RrxMap();
+            mStatus = new RrxBitFlag((uint)EStatus.kSize);
+            mRoomProfiles = new RrxArray();
+            mRoomProfilesAtComputationHeight = new RrxArray();
         }
 
         public enum ECacheDataType

@@ -22,14 +22,8 @@ namespace Jalranix.RrxUtils
         /// English and German spelling, to decide on converting standard dependent families.
         /// </summary>
         public RrxMaterialStyleFamilyGroup()
-        {
-            // The base group holds no constructor taking the family file, type and signatures, so
-            // the ones the group matches families by are set here (its default family stays
-            // unnamed: 014's group offers no way to name it).
-            mType = RrxFamily.Type.kSpecialtyEquipmentType;
-            mGroupSignature = "ParamRoomMaterialTypeDachSignature";
-            mGroupSignatureStandardIndependent = "Room Material Type DACH Signature Standard Independent";
-        }
+            : base("FileFamilyRoomMaterialType", "", RrxFamily.Type.kSpecialtyEquipmentType, "ParamRoomMaterialTypeDachSignature", "Room Material Type DACH Signature Standard Independent")
+        { }
 
         private void releaseResources()
         {

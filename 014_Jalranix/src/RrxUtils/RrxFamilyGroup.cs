@@ -28,6 +28,23 @@ namespace Jalranix.RrxUtils
 
         protected readonly RrxFamily mDefaultFamily = new RrxFamily();   //默认族（loaded）
 
+        public RrxFamilyGroup()
+        {
+        }
+
+        /// <summary>
+        /// A group whose default family is the family file named by familyName (a base-module
+        /// resource, as RrxFamily takes it), matching families by the two signature parameters.
+        /// Written from the Room Book's material style group (013), its caller.
+        /// </summary>
+        public RrxFamilyGroup(string familyName, string path, RrxFamily.Type type, string signature, string signatureStandardIndependent)
+        {
+            mDefaultFamily = new RrxFamily(familyName, path, type);
+            mType = type;
+            mGroupSignature = signature;
+            mGroupSignatureStandardIndependent = signatureStandardIndependent;
+        }
+
         //
         // Summary:
         //     Compares the current instance with another object of the same type and returns
