@@ -15,8 +15,8 @@ namespace Jalranix.BrxParameters
     public class BrxParameterDefinition : BrxIData, IDisposable
     {
         public static BrxParameterDefinition mDefaultData = new BrxParameterDefinition();
-        protected readonly BrxStringResource mName;
-        protected readonly BrxIntIntId mId;
+        protected readonly BrxStringResource mName = new BrxStringResource();
+        protected readonly BrxIntIntId mId = new BrxIntIntId();
         protected BrxParameterDefinitionGroup mParameterGroup;
         protected Definition mDefinition;
 
