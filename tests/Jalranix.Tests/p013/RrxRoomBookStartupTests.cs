@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.RrxApplication;
+using Jalranix.RrxData;
+using Jalranix.RrxDataManagers;
+using Jalranix.RrxEnums;
+using Jalranix.RrxUtils;
+using Xunit;
+
+namespace Jalranix.Tests.p013
+{
+    public class RrxRoomBookStartupTests
+    {
+        const string Model = "<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wall id=\"100\" name=\"Wall\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>";
+
+        // The host starts the framework module first; its resources are the base ones.
+        static RrxRoomBookStartupTests()
+        {
+            new RrxCommonApp().OnStartup(new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application()));
+        }
+
+        static UIApplication openModel(out Document document)
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, Model);
+            UIApplication app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            document = app.OpenAndActivateDocument(path).Document;
+            System.IO.File.Delete(path);
+            return app;
+        }
+
+        // The Room Book module starts in the host and puts its commands on its ribbon panel.
+        [Fact]
+        public void StartupPutsTheRoomBookCommandsOnItsPanel()
+        {
+            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            Assert.Same(app, RrxRoomBookInternationalApp.getApplication());
+            List<string> classes = new List<string>();
+            foreach (RibbonPanel panel in host.Panels)
+                foreach (RibbonItem item in panel.GetItems())
+                {
+                    if (item is PushButton)
+                        classes.Add(((PushButton)item).ClassName);
+                    if (item is PulldownButton)
+                        foreach (PushButton button in ((PulldownButton)item).GetItems())
+                            classes.Add(button.ClassName);
+                }
+            foreach (string cmd in new[] { "RrxCalculationStyleCmd", "RrxCalculationOptionsCmd", "RrxApplyMaterialStyleCmd", "RrxMaterialStyleCmd",
+                "RrxCalculationToggleQIDCmd", "RrxCalculationToggleFinishSymCmd", "RrxChangeUILanguageRBICmd" })
+                Assert.Contains("Jalranix.RrxApplication." + cmd, classes);
+            Assert.Equal(Result.Succeeded, app.OnShutdown(host));
+        }
+
+        // The toggle commands run through the module: started, run in the active document, ended.
+        [Fact]
+        public void ToggleCommandsRunThroughTheModule()
+        {
+            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, module.OnStartup(host));
+            Document document;
+            UIApplication app = openModel(out document);
+            string message = "";
+            Assert.Equal(Result.Succeeded, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+            Assert.Equal(Result.Succeeded, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+            Assert.Null(RrxExternalCommand.getActiveCommand());
+            module.OnShutdown(host);
+        }
+
+        // Quantity ids made while a dialog records are taken back when it is cancelled; a manual
+        // area keeps one id per element it counts.
+        [Fact]
+        public void QuantityIdsFollowRecordingAndTheCountOfAManualArea()
+        {
+            Document document;
+            openModel(out document);
+            using (new RrxContext(document))
+                checkQuantityIds(document);
+        }
+
+        static void checkQuantityIds(Document document)
+        {
+            RrxQuantityIdManager manager = RrxQuantityIdManager.instance();
+            manager.resetIdsCache();
+            Element wall = document.GetElement(new ElementId(100));
+
+            manager.startRecordingNewIds();
+            RrxQuantityIdData data = null;
+            Assert.Equal(ResultStatus.kOk, manager.createQuantityId(7, wall, null, ref data));
+            RrxQuantityIdData found = null;
+            Assert.Equal(ResultStatus.kNotModified, manager.getQuantityId(7, wall, null, ref found));
+            Assert.Same(data, found);
+            manager.endRecordingNewIds(true);
+            Assert.Equal(ResultStatus.kNotFound, manager.getQuantityId(7, wall, null, ref found));
+
+            List<int> ids = new List<int>();
+            manager.updateQidsForManualAreas(ids, wall, 3, null);
+            Assert.Equal(3, new HashSet<int>(ids).Count);
+            manager.updateQidsForManualAreas(ids, wall, 1, null);
+            Assert.Single(ids);
+            manager.resetIdsCache();
+        }
+
+        // Walls are stretched upwards only: the bottom stays, the top rises by the factor.
+        [Fact]
+        public void StretchGrowsTheBodyOnOneSideOnly()
+        {
+            RrxBody body = new RrxBody();
+            body.extrude(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 0, 0), new XYZ(2, 1, 0), new XYZ(0, 1, 0) }, new XYZ(0, 0, 10));
+            Assert.Equal(ResultStatus.kOk, body.stretch(XYZ.BasisZ, 1.1));
+            List<XYZ> points = new List<XYZ>();
+            body.getVertices(points);
+            double min = double.MaxValue, max = double.MinValue;
+            foreach (XYZ p in points) { min = System.Math.Min(min, p.Z); max = System.Math.Max(max, p.Z); }
+            Assert.Equal(0.0, min, 6);
+            Assert.Equal(11.0, max, 6);
+            Assert.Equal(22.0, body.Volume, 6);
+        }
+    }
+}
