@@ -45,7 +45,7 @@ namespace Jalranix.DrxDataManagers
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
-                (uint)DrxEnums.DrxExportToScheduleFlag.eEnable))
+                (uint)DrxEnums.AreaBookExportToSchedule.kGenerateProjectData))
             {
                 // the calculation
                 mStepNumber = areaCalculationType.Selection.Rooms.Size
@@ -89,7 +89,7 @@ namespace Jalranix.DrxDataManagers
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
-                (uint)DrxEnums.DrxExportToScheduleFlag.eEnable))
+                (uint)DrxEnums.AreaBookExportToSchedule.kGenerateProjectData))
             {
                 bProgress = true;
             }
@@ -102,7 +102,7 @@ namespace Jalranix.DrxDataManagers
 
             DrxEnums.ResultStatus resultStatus;
 
-            using (persistencyContext = new DrxPersistencyContext(DrxEnums.PersistencyType.kSet))
+            using (persistencyContext = new DrxPersistencyContext(DrxEnums.PersistencyType.kSchedule))
             {
                 using (exportToSchedulePersistencyContext = new DrxData.DrxSurfacePersistencyContext(persistencyContext))
                 {

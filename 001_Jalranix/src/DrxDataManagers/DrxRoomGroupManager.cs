@@ -43,16 +43,16 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kFail;
          }
 
-         if (context == WorkingElementDataContext.wedcGetElement)
+         if (context == WorkingElementDataContext.kChangeStandard)
          {
             elementHandlerManagerData.add(mRoomGroupFamily, null);
          }
-         else if (context == WorkingElementDataContext.wedcGetVTElement)
+         else if (context == WorkingElementDataContext.kClonedElements)
          {
             DrxFamily family = mRoomGroupFamily;
             elementHandlerManagerData.add(family, family);
          }
-         else if (context == WorkingElementDataContext.kClonedElements)
+         else if (context == WorkingElementDataContext.kImportData)
          {
             elementHandlerManagerData.add(mRoomGroupFamilyACL, mRoomGroupFamily);
          }
@@ -73,8 +73,8 @@ namespace Jalranix.DrxDataManagers
 
         switch (context)
         {
-            case WorkingElementDataContext.wedcGetElement:
-            case WorkingElementDataContext.wedcGetVTElement:
+            case WorkingElementDataContext.kChangeStandard:
+            case WorkingElementDataContext.kClonedElements:
                 {
                     // The exact type is compared, so subclasses of AnnotationSymbol are rejected
                     // and fall through to incompatible_dynamic_cast.
@@ -95,7 +95,7 @@ namespace Jalranix.DrxDataManagers
                         {
                             resultStatus = getRoomGroupData(elem, ref roomGroupData);
 
-                            if (context == WorkingElementDataContext.wedcGetElement)
+                            if (context == WorkingElementDataContext.kChangeStandard)
                             {
                                 data = roomGroupData;
                             }
@@ -150,7 +150,7 @@ namespace Jalranix.DrxDataManagers
 
                                 // This is always true here, because the wedcGetElement case was
                                 // handled above. The block therefore runs for every VT request.
-                                if (context == WorkingElementDataContext.wedcGetVTElement)
+                                if (context == WorkingElementDataContext.kClonedElements)
                                 {
                                     using (DrxPersistencyContext persistencyContext1 = new DrxPersistencyContext(PersistencyType.kElementParameters))
                                     {
@@ -170,7 +170,7 @@ namespace Jalranix.DrxDataManagers
                     }
                 }
                 break;
-            case WorkingElementDataContext.kClonedElements:
+            case WorkingElementDataContext.kImportData:
                 {
                     if (elem.GetType() == typeof(AnnotationSymbol))
                     {
@@ -385,6 +385,33 @@ namespace Jalranix.DrxDataManagers
          }
 
          return status;
+      }
+
+      /// <summary>
+      /// Places a group tag for imported group data at its stored location, in its owner view,
+      /// and writes the group's parameters onto it (as the floor manager does for floor areas).
+      /// </summary>
+      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+      {
+         if (data == null)
+            return ResultStatus.kInvalidData;
+         DrxRoomGroupData roomGroupData = data.ParametersData as DrxRoomGroupData;
+         if (context != WorkingElementDataContext.kImportData || roomGroupData == null)
+            return ResultStatus.kOk;
+
+         AnnotationSymbolType symbolType = mRoomGroupFamily.FirstAnnotationSymbolType;
+         if (symbolType == null)
+            return ResultStatus.kFail;
+         View view = data.OwnerViewId.getElementView();
+         AnnotationSymbol symbol = null;
+         DrxElementFactory.instance().newInstance(data.Location, symbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
+         if (symbol == null)
+            return ResultStatus.kFail;
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         {
+            persistencyContext.Element = symbol;
+            return data.setParameters(persistencyContext);
+         }
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
@@ -1259,6 +1286,95 @@ namespace Jalranix.DrxDataManagers
          get { return mCacheRoomGroups; }
       }
 
+
+      /// <summary>
+      /// An annotation symbol of the room group tag family is a room group.
+      /// (This and the helpers below are written from their callers: the decompiled class came
+      /// without them.)
+      /// </summary>
+      public YesNo isRoomGroup(Element elem)
+      {
+         return (elem is AnnotationSymbol && mRoomGroupFamily.isFamilyInstances(elem)) ? YesNo.kYes : YesNo.kNo;
+      }
+
+      /// <summary>
+      /// The cache entry of a room group: kFound when it was read in this command, kAdded when it
+      /// is read (with the group tag's data) now, kNotFound when the element is no room group.
+      /// </summary>
+      public ResultStatus getRoomGroupFromCache(Element roomGroup, ref DrxCacheTreeRoomGroupData cachedData)
+      {
+         cachedData = getCachedRoomGroupData(roomGroup);
+         if (cachedData != null)
+            return ResultStatus.kFound;
+         if (isRoomGroup(roomGroup) != YesNo.kYes)
+            return ResultStatus.kNotFound;
+
+         DrxRoomGroupData roomGroupData = new DrxRoomGroupData();
+         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         {
+            context.Element = roomGroup;
+            roomGroupData.getParameters(context);
+         }
+         cachedData = new DrxCacheTreeRoomGroupData();
+         cachedData.mProcessed = false;
+         cachedData.mRoomGroup.setElement(roomGroup);
+         cachedData.mRoomGroupData = roomGroupData;
+         mCacheRoomGroups.insertSorted(roomGroup, cachedData);
+         return ResultStatus.kAdded;
+      }
+
+      /// <summary>
+      /// Lists the rooms of a cached group in its data, one entry a room with the room's name,
+      /// number and areas.
+      /// </summary>
+      private ResultStatus getRoomGroupSubRoomDataArray(DrxCacheTreeRoomGroupData cachedData)
+      {
+         DrxRoomGroupSubRoomDataArray subRoomDatas = cachedData.mRoomGroupData.SubRoomDatas;
+         subRoomDatas.removeAll();
+         foreach (DrxCacheRoomData cachedRoom in cachedData.mSubRooms)
+         {
+            if (cachedRoom?.mRoomData == null)
+               continue;
+            DrxRoomGroupSubRoomData subRoomData = new DrxRoomGroupSubRoomData();
+            subRoomData.copyFrom(cachedRoom.mRoomData);
+            subRoomDatas.add(subRoomData);
+         }
+         return ResultStatus.kOk;
+      }
+
+      /// <summary>
+      /// The next group number: one above the last one used in the project (kept in the area
+      /// calculation options), "1" when none was used yet.
+      /// </summary>
+      public void getNextAvailableRoomGroupNameAndNumber(DrxRoomGroupData roomGroupData)
+      {
+         if (roomGroupData == null)
+            return;
+         DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+         int lastNumber;
+         if (options != null && int.TryParse(options.RoomGroupLastUsedNumber, out lastNumber))
+            roomGroupData.Number = (lastNumber + 1).ToString();
+         else
+            roomGroupData.Number = "1";
+      }
+
+      /// <summary>
+      /// Reads the group tag's name and number and lists the group's cached rooms; the other
+      /// outputs stay as passed in.
+      /// </summary>
+      public ResultStatus getRoomGroupDataParameters(DrxPersistencyContext context, ref string name, ref string number,
+         ref double livingArea, ref double realArea, ref double unfinishedArea, ref double circumference,
+         ElementArray elements, DrxElementId lastSavedElement, DrxRoomGroupSubRoomDataArray subRoomDatas, DrxElementId scheduleElementId)
+      {
+         Element roomGroup = context?.Element;
+         if (roomGroup == null)
+            return ResultStatus.kInvalidInput;
+         ResultStatus status = getRoomGroupDataParameters(roomGroup, ref name, ref number);
+         DrxCacheTreeRoomGroupData cachedData = getCachedRoomGroupData(roomGroup);
+         if (cachedData != null && elements != null)
+            cachedData.getElements(elements);
+         return status;
+      }
 
       /// <summary>
       /// Returns null instead of throwing for stale or already-disposed elements, so callers treat

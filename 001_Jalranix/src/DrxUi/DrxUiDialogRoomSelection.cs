@@ -788,7 +788,7 @@ namespace Jalranix.DrxUi
                                 // Only groupRooms is used afterwards. The string and number
                                 // outputs all write into the same scratch locals, str and value,
                                 // and are never read.
-                                DrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(task, ref str, ref str, ref value, ref value, ref value, ref value,
+                                DrxRoomGroupManager.instance().getRoomGroupDataParameters(task, ref str, ref str, ref value, ref value, ref value, ref value,
                                     groupRooms, null, propertyArray, hostComponent);
 
                                 // save the selected room grid row
@@ -876,7 +876,7 @@ namespace Jalranix.DrxUi
                                 DrxUiManager.instance().getCurrentDialog(),
                                 resMan.getString("TaskDialog_Title_NoRowsSelected"),
                                 resMan.getString("ERROR_Highlight_SelectEntireRow"),
-                                TaskDialogButtons.TDIALOG_BUTTON_CLOSE
+                                TaskDialogButtons.kClose
                                                               );
                 }
                 else
@@ -904,7 +904,7 @@ namespace Jalranix.DrxUi
                                 DrxUiManager.instance().getCurrentDialog(),
                                 resMan.getString("TaskDialog_Title_NoRowsSelected"),
                                 resMan.getString("ERROR_Highlight_SelectEntireRow"),
-                                TaskDialogButtons.TDIALOG_BUTTON_CLOSE
+                                TaskDialogButtons.kClose
                                                               );
                 }
                 else

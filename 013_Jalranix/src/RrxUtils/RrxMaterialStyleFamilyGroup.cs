@@ -22,7 +22,7 @@ namespace Jalranix.RrxUtils
         /// English and German spelling, to decide on converting standard dependent families.
         /// </summary>
         public RrxMaterialStyleFamilyGroup()
-            : base("FileFamilyRoomMaterialType", "", RrxFamily.Type.FamilySystem, "ParamRoomMaterialTypeDachSignature", "Room Material Type DACH Signature Standard Independent")
+            : base("FileFamilyRoomMaterialType", "", RrxFamily.Type.kSpecialtyEquipmentType, "ParamRoomMaterialTypeDachSignature", "Room Material Type DACH Signature Standard Independent")
         { }
 
         private void releaseResources()

@@ -31,7 +31,7 @@ namespace Jalranix.RrxData.RrxDeu
                 mCalculationVOB = YesNo.kNo;
                 mbIsOverride = false;
                 /*custom data type*/
-                mnType = (int)EDataType.kVOB;
+                mnType = 0;  // the wall record; createData sets the type it is made for
             }
             catch
             {
@@ -143,7 +143,7 @@ namespace Jalranix.RrxData.RrxDeu
                 if (mCalculationVOB != YesNo.kYes)
                 {
                     if (myStrings != null)
-                        myStrings.Id1 = (int)EDataType.kDEUDefault;
+                        myStrings.Id1 = -1;  // no German data type: the default display
 
                 }
             }
@@ -200,6 +200,20 @@ namespace Jalranix.RrxData.RrxDeu
         #endregion
         
         #region Properties
+
+        /// <summary>
+        /// The subarea's VOB calculation (written from its caller: the decompiled class came
+        /// without it): unless the user overrode it, VOB applies to the subarea, as the records
+        /// the German manager creates start.
+        /// </summary>
+        public ResultStatus setCalculationVOB(RrxSurfaceSubareaData surfaceSubareaData)
+        {
+            if (surfaceSubareaData == null)
+                return ResultStatus.kInvalidInput;
+            if (!mbIsOverride)
+                mCalculationVOB = YesNo.kYes;
+            return ResultStatus.kOk;
+        }
 
         public YesNo CalculationVOB
         {
