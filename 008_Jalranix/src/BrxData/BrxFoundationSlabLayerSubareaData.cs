@@ -731,7 +731,7 @@ namespace Jalranix.BrxData
                 // is included only when the context has found data.
                 BrxIntArray intArray = new BrxIntArray();
                 intArray.Add((int)HighlightMethod.kElement);
-                intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_ELEMENT);
+                intArray.Add((int)HighlightMethod.kElement);
                 if (context.FoundData == true)
                     intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_FOUND_DATA);
                 intArray.Add((int)HighlightMethod.kSideArea);

@@ -780,7 +780,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                     }
                 }
             }
-            else if (brxHighlightContext.HighlightMethod == HighlightMethod.kHighlightVolume)
+            else if (brxHighlightContext.HighlightMethod == HighlightMethod.kVolume)
             {
                 BrxQuantityDataArray value = null;
                 base.getFieldValue(1, ref value);
