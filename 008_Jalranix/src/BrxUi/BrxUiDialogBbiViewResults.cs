@@ -135,6 +135,14 @@ namespace Jalranix.BrxUi
 
 		protected Button btnFilter;
 
+		/// <summary>
+		/// Shows the filter state on the filter button: image 8 (filter off), 9 (partial), 10 (on).
+		/// </summary>
+		protected void updateFilterButtonImage(int imageIndex)
+		{
+			btnFilter.ImageIndex = imageIndex;
+		}
+
 		protected Button btnResetFilter;
 
 		protected ContextMenuStrip mMnuTreeContext;
