@@ -364,7 +364,7 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheLevelData : IDisposable
     {
-        public readonly DrxMap mRoomDataArray;
+        public readonly DrxSortedElementMap mRoomDataArray = new DrxSortedElementMap();
 
         public void reset()
         {

@@ -94,6 +94,29 @@ namespace Jalranix.DrxData
         }
 
         /// <summary>
+        /// Reads the room categories of the previous version: one a type of the legacy room
+        /// assignment family, named as the type, when that family is loaded. (Written from its
+        /// caller, the area calculation's import.)
+        /// </summary>
+        public ResultStatus readDataFromPreviousVersion(DrxArray arr)
+        {
+            if (arr == null)
+                return ResultStatus.kNotSet;
+            if (mRoomAssignmentTypeACL == null || !mRoomAssignmentTypeACL.isFamilyLoaded())
+                return ResultStatus.kOk;
+            mRoomAssignmentTypeACL.getFamilyTypes();
+            foreach (Element type in mRoomAssignmentTypeACL.Types)
+            {
+                DrxRoomCategoryData data = DrxRoomCategoryData.createInstance();
+                if (type == null || data == null)
+                    continue;
+                data.Name = type.Name;
+                arr.add(data);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Imports room categories from an older data array. An empty array succeeds without
         /// opening the dictionary; a null array or a missing family group gives UnInitializedValue.
         /// </summary>

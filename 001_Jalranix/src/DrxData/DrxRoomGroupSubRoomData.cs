@@ -60,7 +60,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		createContextMenu(propertiesArray);
 
 		// Create the room property
-		propertiesArray.createPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
+		propertiesArray.createPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup), 0);
 		if (propertyArray != null)
 		{
 			// Number

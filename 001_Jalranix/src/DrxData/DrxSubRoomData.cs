@@ -97,6 +97,15 @@ namespace Jalranix.DrxData
         /// <returns>
         /// Result status of operation  
         /// </returns>
+        /// <summary>
+        /// Whether the subarea takes its outline from a profile group that is still in the
+        /// document. (Written from its callers: the decompiled class came without it.)
+        /// </summary>
+        private bool isProfileGroupUsed()
+        {
+            return !mProfileGroup.isNull() && mProfileGroup.getElement() != null;
+        }
+
         public override ResultStatus getParameters(DrxPersistencyContext context)
         {
             // Only snoop and identify contexts load anything. Every other type returns kSucceeded

@@ -311,6 +311,37 @@ namespace Jalranix.DrxData
         /// Single-element overload: wraps elem in a temporary id array, or passes null when elem is
         /// null.
         /// </summary>
+        /// <summary>
+        /// Adds one subarea with the profile as its outline, the elements it comes from and the
+        /// given attributes; a height above zero makes it height-computable. (Written from its
+        /// caller: the decompiled class came without it.)
+        /// </summary>
+        public ResultStatus addSubRoomFromProfile(DrxElementIdArray elems,
+            DrxGeProfile profile,
+            int accountability,
+            YesNo signPositive,
+            int otherData,
+            double heightComputable,
+            double profileGroupHeight,
+            SubRoomType type,
+            Element room
+            )
+        {
+            if (profile == null)
+                return ResultStatus.kInvalidInput;
+            DrxSubRoomData subRoomData = new DrxSubRoomData();
+            subRoomData.Profile.copyFrom(profile, -1);
+            if (elems != null)
+                subRoomData.Elements.add(elems);
+            subRoomData.Accountability = accountability;
+            subRoomData.SignPositive = signPositive;
+            subRoomData.OtherData = otherData;
+            subRoomData.HeightComputable = DrxUtilDb.compare(heightComputable, 0.0) == CompareStatus.kBigger ? YesNo.kYes : YesNo.kNo;
+            subRoomData.SubRoomType = type;
+            subRoomData.Room = room;
+            return add(subRoomData);
+        }
+
         public ResultStatus addSubRoomFromProfile(Element elem,
             DrxGeProfile profile,
             int accountability,

@@ -231,8 +231,9 @@ namespace Jalranix.DrxDataManagers
 
 			// Both DIN 277 custom algorithms receive the same context; the validation flag is not
 			// passed on.
-			foreach(DrxAlgorithmBase aBase in AlgorithmCustomArray)
+			for(int i = 0; i < mAlgorithmCustomArray.Size; ++i)
 			{
+				DrxAlgorithm aBase = mAlgorithmCustomArray.op_Subscript(i);
 				DrxAlgorithmDeuFloorAreaCompute deuAlgo =
 								aBase as DrxAlgorithmDeuFloorAreaCompute;
 				if(deuAlgo != null)
@@ -241,8 +242,9 @@ namespace Jalranix.DrxDataManagers
 				}
 			}
 
-			foreach(DrxAlgorithmBase aBase in AlgorithmCustomArray)
+			for(int i = 0; i < mAlgorithmCustomArray.Size; ++i)
 			{
+				DrxAlgorithm aBase = mAlgorithmCustomArray.op_Subscript(i);
 				DrxAlgorithmDeuFloorAreaComputeDIN277_2016 deuAlgo =
 								aBase as DrxAlgorithmDeuFloorAreaComputeDIN277_2016;
 				if(deuAlgo != null)

@@ -406,6 +406,18 @@ namespace Jalranix.DrxDataManagers
             mnProgressRoomBoundarySegmentNumber = -1;
         }
 
+        /// <summary>
+        /// The culture the project's area calculation options parameter was made in; kNotFound
+        /// when the project has none. (Written from its caller, the previous-version detection.)
+        /// </summary>
+        public DrxEnums.ResultStatus getProjectCulture(DrxEnums.Modules module, ref DrxEnums.Culture culture)
+        {
+            DrxParameterDefinitionShared definition = null;
+            if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParACIAreaCalculationOptions, ref definition) != DrxEnums.ResultStatus.kOk || definition == null)
+                return DrxEnums.ResultStatus.kNotFound;
+            return definition.isCreatedInCurrentProject(ref culture) ? DrxEnums.ResultStatus.kOk : DrxEnums.ResultStatus.kNotFound;
+        }
+
         public DrxAreaCalculationType LastEditedAreaCalculationType
         {
             get { return mLastEditedAreaCalculationType; }

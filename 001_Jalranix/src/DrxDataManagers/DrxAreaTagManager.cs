@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using Autodesk.Revit.DB;
 using Jalranix.DrxEnums;
@@ -14,7 +15,9 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public DrxAreaTagManager()
         {
-
+            // The schedule tags (the area book's IDs) are instances of the area schedule tag
+            // family. (The decompiled constructor came empty: its family and caches were lost.)
+            mFinishMaterialFamily.init("FileFamilyAreaScheduleTag", "", DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIAreaTag);
         }
 
         public virtual ResultStatus fixClonedElementData(DrxParametersData data)
@@ -332,6 +335,42 @@ namespace Jalranix.DrxDataManagers
             return setVisible(bVisible);
         } //toggleHide
 
+        /// <summary>
+        /// Shows or hides every schedule tag of the project in the active view and remembers the
+        /// state for the next toggle. (Written from its caller: the decompiled class came without
+        /// it.)
+        /// </summary>
+        public ResultStatus setVisible(bool bVisible)
+        {
+            View view = DrxContext.currentContext().view();
+            if (view == null)
+            {
+                return ResultStatus.kFail;
+            }
+            using (ElementArray tags = new ElementArray())
+            {
+                ResultStatus status = mFinishMaterialFamily.getAllElementsInProject(tags);
+                if (status != ResultStatus.kOk)
+                {
+                    return status;
+                }
+                List<ElementId> ids = new List<ElementId>();
+                foreach (Element tag in tags)
+                {
+                    ids.Add(tag.Id);
+                }
+                if (ids.Count > 0)
+                {
+                    if (bVisible)
+                        view.UnhideElements(ids);
+                    else
+                        view.HideElements(ids);
+                }
+            }
+            mbTagsVisible = bVisible;
+            return ResultStatus.kOk;
+        }
+
         public ResultStatus resetTagsCache()
         {
             mFinishMaterialFamily.reset();
@@ -339,8 +378,8 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kOk;
         }
 
-        private readonly DrxFamily mFinishMaterialFamily = null;
-        private readonly DrxFamily mTemporaryAnnotationTagFamily = null;
+        private readonly DrxFamily mFinishMaterialFamily = new DrxFamily();
+        private readonly DrxFamily mTemporaryAnnotationTagFamily = new DrxFamily();
 
         public DrxAlgorithm Algorithm 
         {
@@ -456,12 +495,12 @@ namespace Jalranix.DrxDataManagers
             return elevation;
         } //getViewElevation
 
-        private readonly DrxArray mExportedRooms = null;
-        private readonly DrxArray mFloorAreaTags = null;
+        private readonly DrxArray mExportedRooms = new DrxArray();
+        private readonly DrxArray mFloorAreaTags = new DrxArray();
         /// <summary>
         /// Maps a view id to the measured elevation as a double.
         /// </summary>
-        private readonly DrxMap mViewPlanElevations = null; //viewPlan (for which tag was wrongly created) / Tag Elevation relation
+        private readonly DrxMap mViewPlanElevations = new DrxMap(); //viewPlan (for which tag was wrongly created) / Tag Elevation relation
         private bool mbTagsVisible = false;
         private DrxAlgorithm mAlgorithm = null;
 

@@ -1364,7 +1364,7 @@ namespace Jalranix.DrxDataManagers
       /// </summary>
       public ResultStatus getRoomGroupDataParameters(DrxPersistencyContext context, ref string name, ref string number,
          ref double livingArea, ref double realArea, ref double unfinishedArea, ref double circumference,
-         ElementArray elements, DrxElementId lastSavedElement, DrxRoomGroupSubRoomDataArray subRoomDatas, DrxElementId scheduleElementId)
+         ElementArray elements, DrxElementId lastSavedElement, DrxArray subRoomDatas, DrxElementId scheduleElementId)
       {
          Element roomGroup = context?.Element;
          if (roomGroup == null)

@@ -286,6 +286,18 @@ namespace Jalranix.DrxDataManagers
 		/// This clears both caches and resets both families. The line handle and the hidden line
 		/// style name are kept.
 		/// </summary>
+		/// <summary>
+		/// The families are found again in the next project (the default heights under roofs come
+		/// with them). Written from its caller, the area calculation's project change.
+		/// </summary>
+		public ResultStatus resetProjectResource()
+		{
+			mHeightUnderRoofFamily.reset();
+			mHeightUnderRoofFamilyACL.reset();
+			init();
+			return ResultStatus.kOk;
+		}
+
 		public void reset()
 		{
 			mCacheHeightUnderRoofRepData.reset();
@@ -336,7 +348,6 @@ namespace Jalranix.DrxDataManagers
 					switch (resultStatus)
 					{
 					case ResultStatus.kOk:
-					case ResultStatus.kNotCompatible:
 					case ResultStatus.kNotCompatible:
 						mCacheHeightUnderRoofRepData.insertSorted(element.Id.IntegerValue, cacheData);
 						break;
@@ -416,7 +427,7 @@ namespace Jalranix.DrxDataManagers
 		private void init()
 		{
 			// If the project resource manager is missing, init leaves hiddenLineStyleName null.
-			DrxResourceManagerProvider projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
+			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
 			if (projectResourceManager == null)
 			{
 				return;

@@ -313,7 +313,7 @@ namespace Jalranix.DrxUi
 
             if (null != lViewPlan)
             {
-              DrxViewsManager.instance().setActiveView(lViewPlan);
+              DrxViewsManager.instance().setActiveView(lViewPlan, true);
             }
             else
             {

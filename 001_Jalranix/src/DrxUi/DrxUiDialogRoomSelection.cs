@@ -310,7 +310,7 @@ namespace Jalranix.DrxUi
         {
             // Only the highlight menu entry is handled. Every event returns OKAY, including those
             // that are ignored.
-            if (propEvent == DrxEnums.PropertyEvent.VALUE_CHANGING &&
+            if (propEvent == DrxEnums.PropertyEvent.kMenuItemStart &&
                 (DrxEnums.MenuItems)obj == DrxEnums.MenuItems.kHighlight)
             {
                 // which grid view is it ?

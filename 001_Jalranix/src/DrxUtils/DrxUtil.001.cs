@@ -85,6 +85,24 @@ namespace Jalranix.DrxUtils
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// The highest level at or below the height; null when every level is above it (as the Rrx
+        /// family's copy).
+        /// </summary>
+        public static Level getLevelAtHeight(double height)
+        {
+            Level found = null;
+            foreach (Element elem in new FilteredElementCollector(DrxContext.currentContext().document()).OfClass(typeof(Level)))
+            {
+                Level level = elem as Level;
+                if (level == null)
+                    continue;
+                if (DrxUtilDb.compare(level.ProjectElevation, height) != CompareStatus.kBigger && (found == null || level.ProjectElevation > found.ProjectElevation))
+                    found = level;
+            }
+            return found;
+        }
+
         public static XYZ midPoint(XYZ point1, XYZ point2)
         {
             if (point1 == null || point2 == null)

@@ -312,6 +312,16 @@ namespace Jalranix.PrilavelData
         /// <summary>
         /// Gets or sets the reduction type.
         /// </summary>
+        /// <summary>
+        /// The factor a subarea's area is multiplied by: less the proportional reduction (a
+        /// percentage) for a proportionally reduced room, 1 otherwise. (Written from its caller,
+        /// the subarea's area computation.)
+        /// </summary>
+        public double getReduction(Jalranix.DrxData.DrxSubRoomData subRoom)
+        {
+            return mReductionType == RoomReductionType.kProportional ? 1.0 - mdProportionalReduction / 100.0 : 1.0;
+        }
+
         public RoomReductionType ReductionType
         {
             get { return mReductionType; }

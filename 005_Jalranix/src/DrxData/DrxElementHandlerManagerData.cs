@@ -10,6 +10,7 @@ namespace Jalranix.DrxData
   public class DrxElementHandlerManagerData : IComparable, IDisposable
   {
     object mImportData = null;
+    object mClonedElements = null;
     readonly DrxArray mElementHandlerArray = new DrxArray(false, false, -1);
 
     /// <summary>
@@ -30,15 +31,31 @@ namespace Jalranix.DrxData
     public virtual int CompareTo(object obj)
     {
       DrxElementHandlerManagerData other = obj as DrxElementHandlerManagerData;
-      object key = (other != null) ? other.mImportData : obj;
+      object key = (other != null) ? other.Manager : obj;
+      object mine = Manager;
       if (key == null)
         return 1;
-      if (mImportData == null)
+      if (mine == null)
         return -1;
-      if (ReferenceEquals(mImportData, key))
+      if (ReferenceEquals(mine, key))
         return 0;
-      int result = string.CompareOrdinal(mImportData.GetType().FullName, key.GetType().FullName);
+      int result = string.CompareOrdinal(mine.GetType().FullName, key.GetType().FullName);
       return (result != 0) ? result : 1;
+    }
+
+    /// <summary>
+    /// The manager of the entry: its cloned-elements handler, else its import manager (after the
+    /// Brx family's copy; the area calculation checks its cloned elements so).
+    /// </summary>
+    object Manager
+    {
+      get { return mClonedElements ?? mImportData; }
+    }
+
+    public object ClonedElements
+    {
+      get { return mClonedElements; }
+      set { mClonedElements = value; }
     }
 
     public object ImportData

@@ -121,6 +121,38 @@ namespace Jalranix.DrxData
 			return resultStatus;
 		}
 
+		/// <summary>
+		/// Brings the level/plan pairs in line with the current document: pairs whose level or
+		/// plan is gone are dropped, and each level without a pair gets its first floor plan
+		/// (the area calculation's options call this).
+		/// </summary>
+		public ResultStatus synchronizeToProject()
+		{
+			Document document = Jalranix.DrxUtils.DrxContext.currentContext().document();
+			if (document == null)
+			{
+				return ResultStatus.kFail;
+			}
+			for (int i = mLevels.size() - 1; i >= 0; i--)
+			{
+				Element level = null;
+				object view = null;
+				mLevels.getAt(i, ref level, ref view);
+				if (level == null || document.GetElement(level.Id) == null || !(view is ViewPlan viewPlan) || document.GetElement(viewPlan.Id) == null)
+				{
+					mLevels.removeAtIndex(i);
+				}
+			}
+			int position = 0;
+			foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(ViewPlan)))
+			{
+				if (element is ViewPlan viewPlan && !viewPlan.IsTemplate && viewPlan.GenLevel != null && !mLevels.find(viewPlan.GenLevel, ref position))
+				{
+					mLevels.insertSorted(viewPlan.GenLevel, viewPlan);
+				}
+			}
+			return ResultStatus.kOk;
+		}
 		public ResultStatus reset()
 		{
 			mLevels.reset();

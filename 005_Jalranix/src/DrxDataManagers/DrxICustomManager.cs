@@ -12,5 +12,11 @@ namespace Jalranix.DrxDataManagers
    {
       ResultStatus createData(DrxStandardData standardData, ref DrxCustomData data, int dataType);
       ResultStatus registerProjectResourceHandler(DrxArray projectResourceHandlerArray);
+
+      /// <summary>
+      /// Attaches the standard's own algorithm to a standard algorithm (after the Brx family's
+      /// copy; the area calculation's managers call it).
+      /// </summary>
+      ResultStatus createAlgorithm(DrxAlgorithmStandard standardAlgorithm, ref DrxAlgorithmCustom algorithm, int algorithmType);
    }
 }

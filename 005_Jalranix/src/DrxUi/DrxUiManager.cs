@@ -127,6 +127,88 @@ namespace Jalranix.DrxUi
             return convertDlgRes2TaskDlgRes(dialog.Show());
         }
 
+        /// <summary>
+        /// A dialog with a collapsible details section (after the Rrx family's copy; the area
+        /// calculation reports cloned elements so).
+        /// </summary>
+        public virtual TaskDialogButtons showTaskDialog_InstructionContentDetails(Form parentWnd, string sTitle,
+            string sMainInstruction, string sContentText, string sDetailsText, TaskDialogButtons dButtons)
+        {
+            Autodesk.Revit.UI.TaskDialog dialog = new Autodesk.Revit.UI.TaskDialog(sTitle);
+            dialog.MainContent = sContentText;
+            dialog.MainInstruction = sMainInstruction;
+            dialog.ExpandedContent = sDetailsText;
+            dialog.CommonButtons = (Autodesk.Revit.UI.TaskDialogCommonButtons)dButtons;
+            dialog.AllowCancellation = true;
+            dialog.TitleAutoPrefix = false;
+            return convertDlgRes2TaskDlgRes(dialog.Show());
+        }
+
+        /// <summary>
+        /// A dialog of up to four command links (a link only where its caption is given; its
+        /// description line is optional), after the Rrx family's copy.
+        /// </summary>
+        public virtual TaskDialogButtons showTaskDialog_OptionsCommandLinks(Form parentWnd, string sTitle,
+            string sMainInstruction, string sContentText, TaskDialogButtons defaultOption,
+            string sOption1Text, string sOption1ContentText, string sOption2Text, string sOption2ContentText,
+            string sOption3Text, string sOption3ContentText, string sOption4Text, string sOption4ContentText,
+            TaskDialogButtons dButtons)
+        {
+            Autodesk.Revit.UI.TaskDialog dialog = new Autodesk.Revit.UI.TaskDialog(sTitle);
+            dialog.MainInstruction = sMainInstruction;
+            dialog.MainContent = sContentText;
+            dialog.CommonButtons = (Autodesk.Revit.UI.TaskDialogCommonButtons)dButtons;
+            dialog.AllowCancellation = true;
+            dialog.TitleAutoPrefix = false;
+            string[] texts = { sOption1Text, sOption2Text, sOption3Text, sOption4Text };
+            string[] contents = { sOption1ContentText, sOption2ContentText, sOption3ContentText, sOption4ContentText };
+            Autodesk.Revit.UI.TaskDialogCommandLinkId[] ids = { Autodesk.Revit.UI.TaskDialogCommandLinkId.CommandLink1,
+                Autodesk.Revit.UI.TaskDialogCommandLinkId.CommandLink2, Autodesk.Revit.UI.TaskDialogCommandLinkId.CommandLink3,
+                Autodesk.Revit.UI.TaskDialogCommandLinkId.CommandLink4 };
+            for (int i = 0; i < 4; i++)
+            {
+                if (string.IsNullOrEmpty(texts[i]))
+                    continue;
+                if (string.IsNullOrEmpty(contents[i]))
+                    dialog.AddCommandLink(ids[i], texts[i]);
+                else
+                    dialog.AddCommandLink(ids[i], texts[i], contents[i]);
+            }
+            dialog.DefaultButton = convertTaskDlgRes2DlgRes(defaultOption);
+            dialog.Id = "DrxTaskDialog";
+            return convertDlgRes2TaskDlgRes(dialog.Show());
+        }
+
+        public virtual TaskDialogButtons showTaskDialog_OptionsCommandLinks(Form parentWnd, string sTitle,
+            string sMainInstruction, string sContentText, TaskDialogButtons defaultOption,
+            string sOption1Text, string sOption2Text, string sOption3Text, string sOption4Text, TaskDialogButtons dButtons)
+        {
+            return showTaskDialog_OptionsCommandLinks(parentWnd, sTitle, sMainInstruction, sContentText, defaultOption,
+                sOption1Text, null, sOption2Text, null, sOption3Text, null, sOption4Text, null, dButtons);
+        }
+
+        /// <summary>
+        /// The host's result for a button (the reverse of convertDlgRes2TaskDlgRes); anything else
+        /// maps to None.
+        /// </summary>
+        public virtual Autodesk.Revit.UI.TaskDialogResult convertTaskDlgRes2DlgRes(TaskDialogButtons taskRes)
+        {
+            switch (taskRes)
+            {
+                case TaskDialogButtons.kOption1: return Autodesk.Revit.UI.TaskDialogResult.CommandLink1;
+                case TaskDialogButtons.kOption2: return Autodesk.Revit.UI.TaskDialogResult.CommandLink2;
+                case TaskDialogButtons.kOption3: return Autodesk.Revit.UI.TaskDialogResult.CommandLink3;
+                case TaskDialogButtons.kOption4: return Autodesk.Revit.UI.TaskDialogResult.CommandLink4;
+                case TaskDialogButtons.kOk: return Autodesk.Revit.UI.TaskDialogResult.Ok;
+                case TaskDialogButtons.kYes: return Autodesk.Revit.UI.TaskDialogResult.Yes;
+                case TaskDialogButtons.kNo: return Autodesk.Revit.UI.TaskDialogResult.No;
+                case TaskDialogButtons.kRetry: return Autodesk.Revit.UI.TaskDialogResult.Retry;
+                case TaskDialogButtons.kClose: return Autodesk.Revit.UI.TaskDialogResult.Close;
+                case TaskDialogButtons.kCancel: return Autodesk.Revit.UI.TaskDialogResult.Cancel;
+            }
+            return Autodesk.Revit.UI.TaskDialogResult.None;
+        }
+
         public virtual TaskDialogButtons showTaskDialog_Instruction(Form parentWnd, string sTitle,
             string sMainInstruction, TaskDialogButtons dButtons)
         {

@@ -24,7 +24,7 @@ namespace Jalranix.DrxData.DrxDeu
             : base()
         {
             // Every new instance starts in the kDeuAreaCFA range.
-            mRange = RoomAreaRange.kDeuAreaCFA;
+            mRange = RoomAreaRange.kRangeA;
         }
         private void Dispose()
         {
@@ -137,7 +137,7 @@ namespace Jalranix.DrxData.DrxDeu
 			            lstrSectors.add("c");
 
                         // The list takes choices and known values from the three sectors.
-                        DrxPropertyStringList.createProperty(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty, (int)DrxPropertyStringList.EInitType.kChoicesAndKnownValues, lstrSectors, true);
+                        DrxPropertyStringList.createProperty(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty, (int)DrxFloorAreaCFAData.EProperty.kSector, lstrSectors, true);
 			            break;
 	            }
             }

@@ -70,7 +70,7 @@ namespace Jalranix.DrxData.DrxDeu
 			int lSize = (lProperties != null) ? lProperties.size() : 0;
 			DrxPropertyArray lDrxPropertyArray = null;
 			ParametersType lParametersType = (ParametersType)context.Type;
-			int lAdd = context.Add;
+			bool lAdd = context.Add;
 			// The choice list is disposed when this block ends, so the property builder must take
 			// what it needs from it during the call.
 			using (DrxArray list = new DrxArray())
@@ -85,7 +85,7 @@ namespace Jalranix.DrxData.DrxDeu
 					case ParametersType.kDlgCFA:
 					case ParametersType.kDlgGFA:
 						{
-							lProperties.createPropertyArray(out lDrxPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), lSize);
+							lProperties.createPropertyArray(ref lDrxPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), lSize);
 							if (lDrxPropertyArray == null)
 							{
 								return ResultStatus.kOk;
@@ -99,7 +99,7 @@ namespace Jalranix.DrxData.DrxDeu
 							// enclosure cases the dialog offers.
 							list.add((IComparable)resourceManager.getString("ParamRoomAssignmentsEnclosureRegularCaseRDIN277-2016"));
 							list.add((IComparable)resourceManager.getString("ParamRoomAssignmentsEnclosureSpecialCaseSDIN277-2016"));
-							DrxPropertyStringList.createProperty(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lDrxPropertyArray, 7, list, changeable: true);
+							DrxPropertyStringList.createProperty(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lDrxPropertyArray, 7, list, true);
 							break;
 						}
 				}
@@ -120,7 +120,7 @@ namespace Jalranix.DrxData.DrxDeu
 			using (DrxPropertyParameters drxPropertyParameters = new DrxPropertyParameters())
 			{
 				DrxPropertyArrayArray properties = context.Properties;
-				int add = context.Add;
+				bool add = context.Add;
 				if (properties == null)
 				{
 					return ResultStatus.kFail;
@@ -136,26 +136,30 @@ namespace Jalranix.DrxData.DrxDeu
 							// reported as success.
 							return ResultStatus.kOk;
 						}
-						properties.getPropertyArray(out DrxPropertyArray lPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						DrxPropertyArray lPropertyArray = null;
+						properties.getPropertyArray(ref lPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 						if (lPropertyArray == null)
 						{
 							return ResultStatus.kOk;
 						}
-						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, out string myStr);
+						string myStr = null;
+						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, ref myStr);
 						// Read-only state comes from a fresh default CFA data object, not from
 						// this instance, and no change notification is raised.
-						drxPropertyParameters.setStringValue(myStr, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), doNotify: false);
+						drxPropertyParameters.setStringValue(myStr, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), false);
 						DrxPropertyBase.setPropertyValue(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lPropertyArray, drxPropertyParameters);
 					}
 					else
 					{
-						properties.getPropertyArray(out DrxPropertyArray lPropertyArray2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						DrxPropertyArray lPropertyArray2 = null;
+						properties.getPropertyArray(ref lPropertyArray2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 						if (lPropertyArray2 == null)
 						{
 							return ResultStatus.kOk;
 						}
-						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, out string myStr2);
-						drxPropertyParameters.setStringValue(myStr2, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), doNotify: false);
+						string myStr2 = null;
+						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, ref myStr2);
+						drxPropertyParameters.setStringValue(myStr2, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), false);
 						DrxPropertyBase.setPropertyValue(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lPropertyArray2, drxPropertyParameters);
 					}
 				}
@@ -176,7 +180,7 @@ namespace Jalranix.DrxData.DrxDeu
 			using (DrxPropertyParameters drxPropertyParameters = new DrxPropertyParameters())
 			{
 				DrxPropertyArrayArray properties = context.Properties;
-				int add = context.Add;
+				bool add = context.Add;
 				if (properties == null)
 				{
 					return ResultStatus.kFail;
@@ -186,11 +190,13 @@ namespace Jalranix.DrxData.DrxDeu
 					ParametersType type = (ParametersType)context.Type;
 					if (type == ParametersType.kDlgCFA)
 					{
-						properties.getPropertyArray(out DrxPropertyArray result, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
-						if (result != null && DrxPropertyStringList.getPropertyValue(out string myStr, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result) == ResultStatus.kOk)
+						DrxPropertyArray result = null;
+						properties.getPropertyArray(ref result, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						string myStr = null;
+						if (result != null && DrxPropertyStringList.getPropertyValue(ref myStr, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result) == ResultStatus.kOk)
 						{
 							// Writes the field directly, bypassing the property setter.
-							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr, out mEnclosure);
+							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr, ref mEnclosure);
 						}
 					}
 					else
@@ -199,10 +205,12 @@ namespace Jalranix.DrxData.DrxDeu
 						{
 							return ResultStatus.kOk;
 						}
-						properties.getPropertyArray(out DrxPropertyArray result2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
-						if (result2 != null && DrxPropertyStringList.getPropertyValue(out string myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result2) == ResultStatus.kOk)
+						DrxPropertyArray result2 = null;
+						properties.getPropertyArray(ref result2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						string myStr2 = null;
+						if (result2 != null && DrxPropertyStringList.getPropertyValue(ref myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result2) == ResultStatus.kOk)
 						{
-							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr2, out mEnclosure);
+							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr2, ref mEnclosure);
 						}
 					}
 				}

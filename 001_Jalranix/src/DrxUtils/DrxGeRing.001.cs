@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxGeometry
+{
+    /// <summary>
+    /// The ring operations the area calculation calls that the family's DrxGeRing lacked
+    /// (offsets of the subareas, a point inside, the contour detection's distance and overlap
+    /// tests), written from their callers after the Rrx family's ring.
+    /// </summary>
+    public unsafe partial class DrxGeRing
+    {
+        /// <summary>
+        /// The ring offset by the same distance on every edge (into the ring for a positive
+        /// distance), as a list of one ring.
+        /// </summary>
+        public ResultStatus offset_Uniform(double dOffset, ref List<DrxGeRing> rings)
+        {
+            DrxGeRing ring = null;
+            ResultStatus status = offset(dOffset, ref ring);
+            rings = new List<DrxGeRing>();
+            if (ring != null)
+                rings.Add(ring);
+            return status;
+        }
+
+        /// <summary>
+        /// The ring with each edge offset by its own distance (edge i by offsets[i], none where the
+        /// list ends), as a list of one ring; corners are where the offset edges meet.
+        /// </summary>
+        public ResultStatus offset_NonUniform(List<double> offsets, ref List<DrxGeRing> rings)
+        {
+            rings = new List<DrxGeRing>();
+            List<UV> p = getPoints();
+            int n = p.Count;
+            if (n < 3 || offsets == null)
+                return ResultStatus.kInvalidData;
+            double sign = signedArea(p) > 0 ? 1.0 : -1.0;
+            List<UV> result = new List<UV>();
+            for (int i = 0; i < n; i++)
+            {
+                int prev = (i + n - 1) % n;
+                double dPrev = prev < offsets.Count ? offsets[prev] : 0.0;
+                double dNext = i < offsets.Count ? offsets[i] : 0.0;
+                UV a0 = p[prev], a1 = p[i], b1 = p[(i + 1) % n];
+                UV da = (a1 - a0).Normalize(), db = (b1 - a1).Normalize();
+                UV pa = a1 + new UV(-da.V, da.U) * (sign * dPrev), pb = a1 + new UV(-db.V, db.U) * (sign * dNext);
+                double cross = da.U * db.V - da.V * db.U;
+                if (Math.Abs(cross) < 1e-9)
+                {
+                    result.Add(pb);
+                    continue;
+                }
+                double t = ((pb.U - pa.U) * db.V - (pb.V - pa.V) * db.U) / cross;
+                result.Add(pa + da * t);
+            }
+            DrxGeRing ring = fromPoints(result, IsVoid);
+            rings.Add(ring);
+            return Math.Abs(ring.Area) < 0.0001 ? ResultStatus.kFail : ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// A point inside the ring: its corners' centre when that lies inside, else the middle of
+        /// the first edge moved a little into the ring.
+        /// </summary>
+        public UV pointInsideRing()
+        {
+            List<UV> p = getPoints();
+            if (p.Count == 0)
+                return null;
+            double u = 0.0, v = 0.0;
+            foreach (UV point in p)
+            {
+                u += point.U;
+                v += point.V;
+            }
+            UV centre = new UV(u / p.Count, v / p.Count);
+            if (isPointInsideRing(centre) && distanceFromPointToRing(centre) > 1e-6)
+                return centre;
+            double sign = signedArea(p) > 0 ? 1.0 : -1.0;
+            for (int i = 0; i < p.Count; i++)
+            {
+                UV a = p[i], b = p[(i + 1) % p.Count];
+                UV d = b - a;
+                if (d.GetLength() <= 1e-9)
+                    continue;
+                UV inside = (a + b) * 0.5 + new UV(-d.V, d.U).Normalize() * (sign * Math.Min(1e-3, d.GetLength() * 0.01));
+                if (isPointInsideRing(inside))
+                    return inside;
+            }
+            return centre;
+        }
+
+        /// <summary>The smallest distance between the two rings' outlines (0 where they cross).</summary>
+        public double distanceTo(DrxGeRing ring)
+        {
+            if (ring == null)
+                return double.MaxValue;
+            double d = double.MaxValue;
+            List<UV> p = getPoints(), q = ring.getPoints();
+            for (int i = 0; i < p.Count; i++)
+            {
+                UV a = p[i], b = p[(i + 1) % p.Count];
+                for (int j = 0; j < q.Count; j++)
+                {
+                    UV c = q[j], e = q[(j + 1) % q.Count];
+                    UV x;
+                    if (segmentsCross(a, b, c, e, out x))
+                        return 0.0;
+                    d = Math.Min(d, Math.Min(
+                        Math.Min(distanceToSegment(a, new double[] { c.U, c.V, e.U, e.V }), distanceToSegment(b, new double[] { c.U, c.V, e.U, e.V })),
+                        Math.Min(distanceToSegment(c, new double[] { a.U, a.V, b.U, b.V }), distanceToSegment(e, new double[] { a.U, a.V, b.U, b.V }))));
+                }
+            }
+            return d;
+        }
+
+        /// <summary>True when the curve (in plan) runs along one of this ring's edges and shares a stretch with it.</summary>
+        public bool isCurveCollinearAndOverlapping(Curve curve)
+        {
+            if (curve == null)
+                return false;
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            using (DrxGeRing ring = fromPoints(new List<UV> { new UV(a.X, a.Y), new UV(b.X, b.Y) }, false))
+            {
+                return isCurveCollinearAndOverlapping(ring, 0);
+            }
+        }
+    }
+}
