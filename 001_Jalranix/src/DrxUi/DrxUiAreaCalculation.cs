@@ -75,7 +75,7 @@ namespace Jalranix.DrxUi
                 btnCancel.Text = resMgr.getString("BUTTON_LABEL_CANCEL");
 
                 btnHelp.Text = resMgr.getString("BUTTON_LABEL_HELP");
-                btnHelp.Image = resMgr.getIcon("help");
+                btnHelp.Image = resMgr.getIcon("help")?.ToBitmap();
 
 				// On the 2017 release the OK and Cancel results are set again after
 				// InitializeComponent, which has already set the same values.
@@ -230,7 +230,7 @@ namespace Jalranix.DrxUi
 
                             // The selection button becomes read-only once the room selection
                             // subdialog returns OK.
-                            propSelection.Value.set_Status(PropertyStatus.kUiReadOnly, true);
+                            propSelection.Value[PropertyStatus.kUiReadOnly] = true;
 
                             DrxAreaCalculationSelectionData selData = mDialogRoomSelection.Data as DrxAreaCalculationSelectionData;
                             if (null == selData)
@@ -458,7 +458,7 @@ namespace Jalranix.DrxUi
 
             bool bUpdateRangeValues = false;
 
-            if (propEvent == PropertyEvent.kPropValueChangedEnd)
+            if (propEvent == PropertyEvent.kPropertyModified)
             {
                 DrxPropertyBase propChanged = obj as DrxPropertyBase;
                 if (null == propChanged)
@@ -539,7 +539,7 @@ namespace Jalranix.DrxUi
                 }
                 
             }
-            else if (propEvent == PropertyEvent.kPropAutoCheckAfterInit)
+            else if (propEvent == PropertyEvent.kPropertyDialogComboBoxTypeChanged)
             {
                 DrxPropertyArray propArr = null;
                 mDataGridView.PropertyArrayArray.getPropertyArray(ref propArr, resMgr.getString("AreaCalculationType_PropGroupGenerateProjectData"));
@@ -555,11 +555,11 @@ namespace Jalranix.DrxUi
                 // range checkboxes.
                 bUpdateRangeValues = true;
             }
-            else if (propEvent == PropertyEvent.kPropLabelEditBegin)
+            else if (propEvent == PropertyEvent.kPropertyDialogButtonClick_BeforeRename)
             {
                 mTypeBeforeRename = result as string;
             }
-            else if (propEvent == PropertyEvent.kPropLabelEditEnd)
+            else if (propEvent == PropertyEvent.kPropertyDialogButtonRenameClick)
             {
                 // A rename keeps results valid. If the type being renamed was the last calculated
                 // one, the marker follows it to the new name.

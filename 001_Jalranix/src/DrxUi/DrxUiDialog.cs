@@ -37,9 +37,39 @@ namespace Jalranix.DrxUi
             mWindowState = (registryName != null) ? new DrxWindowState(this, registryName) : new DrxWindowState();
         }
 
+        /// <summary>As the two-argument dialog, with the help executor of its caller (after the Rrx family's dialog).</summary>
+        public DrxUiDialog(string registryName, DrxIFormatQuantityData prompt, DrxIHelpExecutor helpExecutor)
+            : this(registryName, prompt)
+        {
+            mHelpExecutor = helpExecutor;
+        }
+
         public DrxUiDialog()
             : this(null, null)
         {
+        }
+
+        /// <summary>The data the dialog edits (after the Rrx family's dialog).</summary>
+        public object Data
+        {
+            get { return mData; }
+            set { mData = value; }
+        }
+
+        public DrxIFormatQuantityData Prompt
+        {
+            get { return mPrompt; }
+        }
+
+        public DrxIHelpExecutor getHelpExecutor()
+        {
+            return mHelpExecutor;
+        }
+
+        /// <summary>The help topic of the dialog; none by default.</summary>
+        public virtual string getHelpContextId()
+        {
+            return null;
         }
 
         /// <summary>Transfer data to the dialog. Default is to do nothing.</summary>

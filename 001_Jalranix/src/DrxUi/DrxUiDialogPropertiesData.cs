@@ -259,7 +259,7 @@ namespace Jalranix.DrxUi
                 }
 
                 // Save the dialog's data to the dictionary's items.
-                propArr.getDataFromDialog(mDictionary.DictionaryItems);
+                propArr.getDataFromDialog(mDictionary.getDictionaryItems());
 
 
                 // Each call saves the dictionary at once; getDataFromDialog is also used
@@ -333,7 +333,7 @@ namespace Jalranix.DrxUi
                 if (mDictionary != null)
                 {
                     // The data in the dialog is related to a dictionary.
-                    data = mDictionary.DictionaryItems.get(msCurrentTypeName) as DrxIDataProperties;
+                    data = mDictionary.getDictionaryItems().get(msCurrentTypeName) as DrxIDataProperties;
                     if (data == null)
                         return ResultStatus.kNullReference;
                 }
@@ -452,6 +452,30 @@ namespace Jalranix.DrxUi
             }
         }
 
+        /// <summary>
+        /// After a calculation the dialog's data goes back into the dictionary, the current item
+        /// is remembered as the last one calculated and the dictionary is saved (after the Brx
+        /// family's copy).
+        /// </summary>
+        public virtual void calculationFinished()
+        {
+            DrxDictionaryBaseData dictBaseData = mDictionary;
+            if (dictBaseData == null)
+                return;
+            DrxDictionaryData dictData = dictBaseData as DrxDictionaryData;
+            DrxPropertyArrayArray propArr = mDlgProp_DataGridView.PropertyArrayArray;
+            if (null == propArr)
+                return;
+            propArr.getDataFromDialog(mDictionary.getDictionaryItems());
+            if (dictData != null)
+            {
+                DrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName) as DrxDictionaryItemData;
+                if (item != null)
+                    dictData.LastItemCalculatedHandle.setHandle(item.getHandle());
+            }
+            mDictionary.save();
+        }
+
         // Attributes.
         public string FamilyName
 	    {
@@ -519,7 +543,7 @@ namespace Jalranix.DrxUi
                     // cheap; from then on the list reuses the rows created by that first call.
                     bool bAdd = mbFirstDataSetToDialog;
 
-                    DrxArray arrDictItems = mDictionary.DictionaryItems;
+                    DrxArray arrDictItems = mDictionary.getDictionaryItems();
                     if (arrDictItems == null)
                     {
                         return ResultStatus.kNullReference;
@@ -539,11 +563,14 @@ namespace Jalranix.DrxUi
 
                     // Properties are created before the values are set, so every value has a row
                     // to go into.
-                    data.createProperties(prArr);
-
                     // Uses the data to set the dialog.
                     prArr.WorkWithData = item as DrxIDataProperties;
-                    data.setDataToDialog(prArr, bAdd);
+                    using (DrxPropertiesContext context = new DrxPropertiesContext(prArr))
+                    {
+                        context.Add = bAdd;
+                        data.createProperties(context);
+                        data.setDataToDialog(context);
+                    }
                     // Setting Text here happens while the caller controls event suspension; the
                     // combo box and msCurrentTypeName always end up naming the loaded item.
                     mDlgProp_ComboBoxType.Text = item.Name;
@@ -577,10 +604,13 @@ namespace Jalranix.DrxUi
                         return ResultStatus.kNullReference;
                     }
 
-                    data.createProperties(prArr);
-
                     // Uses the data to set the dialog.
-                    data.setDataToDialog(prArr, true);
+                    using (DrxPropertiesContext context = new DrxPropertiesContext(prArr))
+                    {
+                        context.Add = true;
+                        data.createProperties(context);
+                        data.setDataToDialog(context);
+                    }
                     mDlgProp_DataGridView.init();
                 }
             }
@@ -603,12 +633,12 @@ namespace Jalranix.DrxUi
                 {
                     // The data is related to a dictionary.
 
-                    DrxIDataProperties data = mDictionary.DictionaryItems.get(name) as DrxIDataProperties;
+                    DrxIDataProperties data = mDictionary.getDictionaryItems().get(name) as DrxIDataProperties;
                     dataProperty = data;
                     if (data == null)
                         return ResultStatus.kNullReference;
 
-                    data.getDataFromDialog(prArr);
+                    data.getDataFromDialog(new DrxPropertiesContext(prArr));
                 }
                 else if (mPersistentData != null)
                 {
@@ -618,7 +648,7 @@ namespace Jalranix.DrxUi
                     if (dataProperty == null)
                         return ResultStatus.kNullReference;
 
-                    dataProperty.getDataFromDialog(prArr);
+                    dataProperty.getDataFromDialog(new DrxPropertiesContext(prArr));
                 }
             }
 
@@ -730,7 +760,7 @@ namespace Jalranix.DrxUi
 
                     if (mDictionary.getActiveFamilyDictionary() != null)
                     {
-                        prArr.getDataFromDialog(mDictionary.DictionaryItems);
+                        prArr.getDataFromDialog(mDictionary.getDictionaryItems());
                     }
 
                     string familyName = getFamilyCurrentItem();

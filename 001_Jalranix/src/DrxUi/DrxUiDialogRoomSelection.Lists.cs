@@ -13,6 +13,16 @@ namespace Jalranix.DrxUi
     /// </summary>
     public partial class DrxUiDialogRoomSelection
     {
+        /// <summary>
+        /// The room selection dialog with the prompt of its caller; its window state is kept
+        /// under its own name.
+        /// </summary>
+        public DrxUiDialogRoomSelection(DrxIFormatQuantityData prompt)
+            : base("DrxUiDialogRoomSelection", prompt)
+        {
+            InitializeComponent();
+        }
+
         private void getAllRoomSelectionData(DrxRoomSelectionDataArray roomSelectionData, ElementArray selectedRooms)
         {
             using (ElementArray rooms = new ElementArray())

@@ -11,6 +11,16 @@ namespace Jalranix.DrxUtils
     public partial class DrxUtilDb
     {
         /// <summary>
+        /// Whether the host is the 2017 release. (Written from its caller, the area calculation
+        /// dialog.)
+        /// </summary>
+        public static bool isAR2017()
+        {
+            Autodesk.Revit.ApplicationServices.Application application = DrxContext.currentContext().application();
+            return application != null && application.VersionNumber == "2017";
+        }
+
+        /// <summary>
         /// Where str is matchStr followed by a number ("Wall 3" for "Wall"), maxIndex is raised to
         /// that number; any other str leaves it as it is.
         /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using Jalranix.DrxEnums;
 
@@ -125,6 +126,24 @@ namespace Jalranix.DrxUi
             dialog.AllowCancellation = true;
             dialog.TitleAutoPrefix = false;
             return convertDlgRes2TaskDlgRes(dialog.Show());
+        }
+
+        /// <summary>
+        /// The entries of a combo box list as an array (after the Rrx family's copy; the area
+        /// calculation's type dialogs pass them to the duplicate and rename dialogs).
+        /// </summary>
+        public virtual Jalranix.DrxUtils.DrxArray convertFromComboListToArray(ComboBox.ObjectCollection items)
+        {
+            if (items == null)
+                return null;
+            Jalranix.DrxUtils.DrxArray array = new Jalranix.DrxUtils.DrxArray();
+            for (int i = 0, max = items.Count; i < max; i++)
+            {
+                object o = items[i];
+                if (o != null)
+                    array.add(o as IComparable);
+            }
+            return array;
         }
 
         /// <summary>
