@@ -40,6 +40,10 @@ namespace Jalranix.DrxApplication
 			using (DrxContext context = new DrxContext(Projects.kNone, application, true))
 			{
 				mApplication = this;
+				// The module's resources sit in this assembly; the data registered below already
+				// reads them, so the assembly is made known first (as RrxCommonApp does for its base).
+				foreach (Modules resourceModule in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational })
+					DrxResourceManagerProvider.setResourceAssembly(resourceModule, System.Reflection.Assembly.GetExecutingAssembly());
 				DrxApplicationManager.instance().registerApplication(this);
 				// registerApplication does not run registerObjects, so it is run here.
 				registerObjects();
@@ -218,7 +222,7 @@ namespace Jalranix.DrxApplication
 			paramDefArray = DrxParametersManager.instance().ParameterDefinitionGroupArray.ParameterDefinitionArray;
 			// The room-module project resources supply the localised names used for the redundant
 			// and version parameters further down.
-			pModuleResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculationInternational);
+			pModuleResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
 			DrxLocalisation.getUiCulture();
 
 			// Without resources or a definition array, nothing below can be registered, so the

@@ -17,6 +17,18 @@ namespace Jalranix.DrxData
     {
         private DrxRoomCategoryDictionaryItemData mDefaultAssignmentTypeData = null;
         private readonly DrxFamily mRoomAssignmentTypeACL;
+        /// <summary>
+        /// The room assignment dictionary, under the name its users look it up by, working on
+        /// room categories. (Written from its callers: the decompiled class came without its
+        /// constructor.)
+        /// </summary>
+        public DrxDictionaryRoomAssignmentTypeData()
+        {
+            msDictionaryName = "JALRANIX_DICTIONARY_ROOM_ASSIGNEMENT_STYLE";
+            mWorkWithData = DrxRoomCategoryDictionaryItemData.mDefaultData;
+            mRoomAssignmentTypeACL = new DrxFamily();
+        }
+
         public DrxFamily RoomAssignmentTypeACL
         {
             get

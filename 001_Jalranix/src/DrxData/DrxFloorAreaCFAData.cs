@@ -80,7 +80,7 @@ namespace Jalranix.DrxData
             ResultStatus resultStatus = ResultStatus.kOk;
 
             // Get the Resource Managers.
-            DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase);
+            DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
             DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             // Both managers are required: the project manager gives the floor area type value and
             // the other gives the sub-category value.

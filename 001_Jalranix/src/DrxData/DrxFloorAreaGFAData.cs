@@ -60,7 +60,7 @@ namespace Jalranix.DrxData
         /// <returns>Result status.</returns>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
-            DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kNone);
+            DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
             DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.kNone /* always English */);
 
             if (rm == null)

@@ -168,7 +168,7 @@ namespace Jalranix.DrxData {
         /// <param name="culture">culture, for which to request resource string</param>
         /// <returns>parameter name, or null if not available</returns>
         public static string getRoomAssignmentParameterName(RoomAssignmentType materialType, Culture culture) {
-            DrxResourceManager mResMngrProjectLan = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase, DrxUtil.getCommonAssembly(), culture);
+            DrxResourceManager mResMngrProjectLan = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly(), culture);
             
             if(mResMngrProjectLan == null)
                 return null;

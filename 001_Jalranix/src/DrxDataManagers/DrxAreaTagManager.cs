@@ -74,7 +74,7 @@ namespace Jalranix.DrxDataManagers
                 return ResultStatus.kFail;
             }
 
-            DrxResourceManager resManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
             if (null == resManager)
             {
                 return ResultStatus.kFail;

@@ -90,7 +90,7 @@ namespace Jalranix.DrxDataManagers {
         public virtual DrxEnums.ResultStatus validateData(DrxEnums.WorkingElementDataContext context, object data) {
             if (context == DrxEnums.WorkingElementDataContext.kImportData) {
                 DrxArray loArray = data as DrxArray;
-                DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
+                DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kDrxBase_Project);
 
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 

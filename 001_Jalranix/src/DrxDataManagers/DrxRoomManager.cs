@@ -283,7 +283,7 @@ namespace Jalranix.DrxDataManagers
          Element elem = context?.Element;
          if (elem == null)
             return ResultStatus.kInvalidInput;
-         DrxResourceManager resMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation, DrxUtil.getCommonAssembly());
+         DrxResourceManager resMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
          if (resMgr == null)
             return ResultStatus.kError;
 

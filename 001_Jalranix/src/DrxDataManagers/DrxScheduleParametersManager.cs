@@ -309,7 +309,7 @@ namespace Jalranix.DrxDataManagers
     void initParameterDefinitions()
     {
       // Called for its effect before the group is read; the returned manager is discarded.
-      DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculationInternational);
+      DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
       DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kAreaCalculation);
       if (group != null)
       {

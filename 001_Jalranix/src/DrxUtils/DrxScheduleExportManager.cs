@@ -113,7 +113,7 @@ namespace Jalranix.DrxUtils
 	        Parameter  lParam = null;
 	        // Missing resource manager, type or parameter each count as 3D view off; any non-zero
 	        // integer counts as on.
-	        DrxResourceManager pManager = (DrxResourceManager)DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase, DrxUtil.getCommonAssembly());
+	        DrxResourceManager pManager = (DrxResourceManager)DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
 	        if(pManager == null)
 		        return false;
 	        if(pType == null)

@@ -133,7 +133,7 @@ namespace Jalranix.DrxData.DrxDeu
                 DrxFloorDataBase.EGFAType eGFAType = GFAType;
 
 
-                DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
+                DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
                 if (DrxResMgr == null)
                     return ResultStatus.kInvalidInput;
 
@@ -204,7 +204,7 @@ namespace Jalranix.DrxData.DrxDeu
             // Only kRevitElement is written, whereas reading also accepts kRevitIdElement.
             if (context.Type == PersistencyType.kElementParameters)
             {
-                DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
+                DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
                 if (DrxResMgr == null)
                     return ResultStatus.kInvalidInput;
 

@@ -608,7 +608,7 @@ namespace Jalranix.DrxData.DrxDeu
             Culture cultureLang = Culture.kGerman; 
             do
             {
-                DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculationInternational, DrxUtil.getCommonAssembly(), cultureLang);
+                DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly(), cultureLang);
                 if (resMn == null)
                 {
                     return ResultStatus.kInvalidInput;
