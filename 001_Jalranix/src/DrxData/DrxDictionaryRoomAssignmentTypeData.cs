@@ -17,6 +17,18 @@ namespace Jalranix.DrxData
     {
         private DrxRoomCategoryDictionaryItemData mDefaultAssignmentTypeData = null;
         private readonly DrxFamily mRoomAssignmentTypeACL;
+        /// <summary>
+        /// The room assignment dictionary, under the name its users look it up by, working on
+        /// room categories. (Written from its callers: the decompiled class came without its
+        /// constructor.)
+        /// </summary>
+        public DrxDictionaryRoomAssignmentTypeData()
+        {
+            msDictionaryName = "JALRANIX_DICTIONARY_ROOM_ASSIGNEMENT_STYLE";
+            mWorkWithData = DrxRoomCategoryDictionaryItemData.mDefaultData;
+            mRoomAssignmentTypeACL = new DrxFamily();
+        }
+
         public DrxFamily RoomAssignmentTypeACL
         {
             get
@@ -91,6 +103,29 @@ namespace Jalranix.DrxData
             {
                 pkFamilyGroup.reset();
             }
+        }
+
+        /// <summary>
+        /// Reads the room categories of the previous version: one a type of the legacy room
+        /// assignment family, named as the type, when that family is loaded. (Written from its
+        /// caller, the area calculation's import.)
+        /// </summary>
+        public ResultStatus readDataFromPreviousVersion(DrxArray arr)
+        {
+            if (arr == null)
+                return ResultStatus.kNotSet;
+            if (mRoomAssignmentTypeACL == null || !mRoomAssignmentTypeACL.isFamilyLoaded())
+                return ResultStatus.kOk;
+            mRoomAssignmentTypeACL.getFamilyTypes();
+            foreach (Element type in mRoomAssignmentTypeACL.Types)
+            {
+                DrxRoomCategoryData data = DrxRoomCategoryData.createInstance();
+                if (type == null || data == null)
+                    continue;
+                data.Name = type.Name;
+                arr.add(data);
+            }
+            return ResultStatus.kOk;
         }
 
         /// <summary>
