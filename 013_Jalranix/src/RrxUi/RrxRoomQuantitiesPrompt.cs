@@ -65,7 +65,7 @@ namespace Jalranix.RrxUi
       {
         // A family counts as missing only if it is neither loaded nor present as a file. Null
         // entries are skipped.
-        if (_rfm != null && _rfm.isFamilyLoaded() == false && _rfm.familyFileExist() == false)
+        if (_rfm != null && _rfm.isFamilyLoaded() == false && familyFileExist(_rfm) == false)
         {
           ers = ResultStatus.kFail;
 
@@ -164,6 +164,19 @@ namespace Jalranix.RrxUi
         default:
           return String.Empty;
       }
+    }
+
+    /// <summary>
+    /// True when the family's file lies in the room book library (written from its caller: the
+    /// family holds no such check).
+    /// </summary>
+    static bool familyFileExist(RrxFamily family)
+    {
+      IDictionary<string, string> paths = RrxContext.currentContext().application().GetLibraryPaths();
+      string library = null;
+      if (family == null || family.Name == null || paths == null || !paths.TryGetValue("Roombook Library", out library))
+        return false;
+      return System.IO.File.Exists(System.IO.Path.Combine(library, family.Name));
     }
   }
 }

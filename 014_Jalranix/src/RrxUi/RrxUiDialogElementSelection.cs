@@ -24,6 +24,18 @@ namespace Jalranix.RrxUi
         private String mHelpFileName;
         private String mHelpPage;
 
+        /// <summary>
+        /// A picker titled title, with the help page given (written from the Room Book's material
+        /// pickers (013), its callers). The list captions titleAll and titleSelection have no
+        /// place in the base dialog, whose labels are its own.
+        /// </summary>
+        public RrxUiDialogElementSelection(RrxPrompt prompt, String title, String titleAll, String titleSelection, String helpFileName, String helpPage)
+        {
+            Text = title;
+            mHelpFileName = helpFileName;
+            mHelpPage = helpPage;
+        }
+
         public override void getDataFromDialog()
         {
             // The collected elements replace whatever the array held before.
