@@ -185,6 +185,29 @@ namespace Jalranix.RrxDataManagers
     //------------------------------------------------------------------------------
     /// <summary> Deletes all AllRoomQuantities IDs </summary>
     /// <returns>error code. please always check, never ignore the return value</returns>
+    /// <summary>
+    /// Brings the schedule entries of the style's rooms up to date with the style: when the style
+    /// exports, the export runs again for it, else the old entries are removed (written from its
+    /// caller, the calculation style dialog: the decompiled class came without it).
+    /// </summary>
+    public static ResultStatus updateExportToScheduleData(RrxRoomQuantityCalculationStyle style)
+    {
+      if (style == null)
+        return ResultStatus.kInvalidInput;
+      RrxRoomQuantityCalculationStyle current = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+      if (current != style)
+        return ResultStatus.kNotModified;
+      using (RrxAlgorithmExportToSchedule algorithm = new RrxAlgorithmExportToSchedule())
+      {
+        ResultStatus status = algorithm.init();
+        if (status != ResultStatus.kOk)
+          return status;
+        status = style.ExportToSchedule ? algorithm.run() : algorithm.deleteOldAllRoomQIDs();
+        algorithm.end();
+        return status;
+      }
+    }
+
     protected ResultStatus deleteOldAllRoomQIDs()
     {
       ResultStatus    status;

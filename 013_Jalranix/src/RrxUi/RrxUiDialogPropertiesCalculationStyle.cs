@@ -1172,10 +1172,35 @@ namespace Jalranix.RrxUi
             }
         }
 
+        /// <summary>
+        /// mButtonCompute_Click handler (written from the designer's wiring: the decompiled class
+        /// came without it): computes the quantities of the style shown, from scratch.
+        /// </summary>
+        protected virtual void mButtonCompute_Click(object sender, EventArgs e)
+        {
+            RrxRoomQuantityCalculationStyle style = getCurrentCalculationType();
+            if (style == null)
+                return;
+            resetCaches();
+            if (RrxRoomQuantityCalculationManager.instance().computeRoomQuantityCalculation(style) == RrxEnums.ResultStatus.kOk)
+                RrxRoomQuantityCalculationManager.instance().completeRoomQuantityCalculation();
+        }
+
+        /// <summary>
+        /// mButtonOutput_Click handler (written from the designer's wiring): writes the computed
+        /// quantities of the style shown to its output template.
+        /// </summary>
+        protected virtual void mButtonOutput_Click(object sender, EventArgs e)
+        {
+            RrxRoomQuantityCalculationStyle style = getCurrentCalculationType();
+            if (style != null)
+                RrxRoomOutputManager.instance().doRoomQntOutput(style.OutputTemplate, style);
+        }
+
         protected void resetCaches()
         {
             // Clears room, body and updater caches so the next run calculates from scratch.
-            RrxRoomQuantityCalculationManager.instance().reset(bRecalculate:true);
+            RrxRoomQuantityCalculationManager.instance().reset(resetCalcOptions: true);
             RrxBodyManager.instance().reset();
             RrxUpdaterManager.instance().reset();
         }

@@ -286,7 +286,7 @@ namespace Jalranix.RrxUi
                             newData = resourceManager.getString( "Str_Material_NotAvailable" );
 
                         RrxSurfaceSubareaData subAreaData =
-                            mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                            mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                                 RrxSurfaceSubareaData;
                         if (subAreaData == null)
                             return;
@@ -337,7 +337,7 @@ namespace Jalranix.RrxUi
                                             continue;
 
                                         mPropertyGrid.PropertyArrayArray.setCurrentRowById(
-                                            subAreaLocal.getDataId());
+                                            subAreaLocal.getDataId(-1));
                                         RrxPropertyArray propertyArrayLocal =
                                             mPropertyGrid.
                                             PropertyArrayArray.getAt(0) as
@@ -363,7 +363,7 @@ namespace Jalranix.RrxUi
                                 else
                                 {
                                     mPropertyGrid.PropertyArrayArray.setCurrentRowById(
-                                        subArea.getDataId() );
+                                        subArea.getDataId(-1) );
                                     RrxPropertyBase property =
                                         (mPropertyGrid.
                                         PropertyArrayArray.getAt(0) as RrxPropertyArray).get(
@@ -615,7 +615,7 @@ namespace Jalranix.RrxUi
                     return ResultStatus.kInvalidInput;
 
                 RrxSurfaceSubareaData subarea =
-                    mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                    mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                         RrxSurfaceSubareaData;
                 if (subarea == null)
                     return ResultStatus.kInvalidInput;
@@ -637,7 +637,7 @@ namespace Jalranix.RrxUi
 
                     RrxSurfaceSubareaData subArea = null;
 
-                    subArea = mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                    subArea = mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                         RrxSurfaceSubareaData;
 
                     if ( RrxUiStringResources.getString(
@@ -727,7 +727,7 @@ namespace Jalranix.RrxUi
                     int currentRowIndex = mPropertyGrid.PropertyArrayArray.CurrentRow;
 
                     RrxSurfaceSubareaData subArea =
-                        mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                        mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                             RrxSurfaceSubareaData;
 
                     RrxPropertyBase propertyBase = obj as RrxPropertyBase;
@@ -1360,7 +1360,7 @@ namespace Jalranix.RrxUi
                     if (tmpSubArea == null)
                         continue;
 
-                    mPropertyGrid.PropertyArrayArray.setCurrentRowById( tmpSubArea.getDataId() );
+                    mPropertyGrid.PropertyArrayArray.setCurrentRowById( tmpSubArea.getDataId(-1) );
 
                     // property3 and property2 are read after each setCurrentRowById call, so they
                     // return the values of the child row just selected.
@@ -1392,7 +1392,7 @@ namespace Jalranix.RrxUi
                 }
 
                 if ( mPropertyGrid.PropertyArrayArray.findDataId(
-                     subAreaParent.getDataId(), ref foundIndex ) == true )
+                     subAreaParent.getDataId(-1), ref foundIndex ) == true )
                 {
                     mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex( foundIndex );
 
@@ -1450,7 +1450,7 @@ namespace Jalranix.RrxUi
                  ResultStatus.kNotFound )
             {
                 subAreaData =
-                    mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                    mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                         RrxSurfaceSubareaData;
 
                 RrxPropertyTreeGrid rrxPropertyTreeGrid =
@@ -1833,7 +1833,7 @@ namespace Jalranix.RrxUi
                                     if (property1 != null)
                                     {
                                         // The row is looked up by ID here, while other places look
-                                        // it up by getDataId().
+                                        // it up by getDataId(-1).
                                         mPropertyGrid.PropertyArrayArray.
                                             setCurrentRowById(
                                                 subAreaParent.ID );
@@ -1918,7 +1918,7 @@ namespace Jalranix.RrxUi
 
                             if (!mPropertyGrid.PropertyArrayArray.
                                 findDataId(
-                                    faceData.getDataId(),
+                                    faceData.getDataId(-1),
                                     ref foundIndex))
                                 continue; // not found in grid
 
@@ -1934,7 +1934,7 @@ namespace Jalranix.RrxUi
 
                             if (!mPropertyGrid.PropertyArrayArray.
                                 findDataId(
-                                    subArea.getDataId(),
+                                    subArea.getDataId(-1),
                                     ref foundIndex))
                                 continue; // not found in grid
 

@@ -193,7 +193,7 @@ namespace Jalranix.RrxUi
                 }
                 else
                 {
-                    mTreeRooms.filterReset();
+                    mTreeRooms.filter(-123, null);
                 }
                 mTreeRooms.expandToLevel(1);
                 updateSurfaceData(false);
@@ -495,7 +495,7 @@ namespace Jalranix.RrxUi
                                 {
                                     materialNames = resourceManager.getString("Str_Material_NotAvailable");
                                 }
-                                mGrdQuatities.setMultiEditValue(mPropertyStringButton, materialNames, ControlEvent.kPropertyGridViewCellEndEdit, 1);
+                                mGrdQuatities.setValueCurrent(mPropertyStringButton.Name, materialNames, true);
                                 using (dataArray = new RrxArray())
                                 {
                                     mGrdQuatities.getSelectedData(getCurrentDataForGrid(false), dataArray);
@@ -900,6 +900,143 @@ namespace Jalranix.RrxUi
                     mViewClone = null;
                 }
             }
+        }
+
+        /// <summary>
+        /// Sets the highlight context up from the dialog's preview settings: the view shown, the
+        /// highlight mode, filter and isolate method, and the track bar's hatch density (written
+        /// from its callers: the decompiled class came without it).
+        /// </summary>
+        public void initHighlightContext(RrxHighlightContext context, [MarshalAs(UnmanagedType.U1)] bool bHighlightElements)
+        {
+            if (context == null)
+                return;
+            context.reset();
+            context.ViewId.setElement(getSelectedView());
+            context.HighlightMode = RrxUiConvert.stringToHighlightMode(mCmbHighlightMode.Text);
+            context.HighlightFilter = RrxUiConvert.stringToHighlightFilter(mCmbHighlightFilter.Text);
+            context.IsolateAndSectionBox = RrxUiConvert.stringToIsolateAndSectionBox(mCmbIsolateMethod.Text);
+            context.HatchDetailLevel = (HatchDetailLevel)mTrack.Value;
+            context.HighlightElements = bHighlightElements;
+            context.CheckViewVisibility = true;
+        }
+
+        /// <summary>
+        /// One selection per surface or face selected in the room tree, holding its elements.
+        /// </summary>
+        private void initHighlightSelectionData(RrxHighlightContext context)
+        {
+            if (context == null || mTreeRooms.SelectedNodes == null)
+                return;
+            using (RrxArray dataArray = new RrxArray(false, false, -1))
+            {
+                for (int i = 0; i < mTreeRooms.SelectedNodes.size(); i++)
+                    getSurfaceAndFaceArrayForTreeItem(mTreeRooms.SelectedNodes.getAt(i) as TreeNode, false, dataArray);
+                for (int i = 0; i < dataArray.size(); i++)
+                {
+                    RrxSurfaceBaseData surface = dataArray.getAt(i) as RrxSurfaceBaseData;
+                    if (surface == null)
+                        continue;
+                    RrxSelectionData selectionData = new RrxSelectionData(context);
+                    selectionData.ElementIds.add(surface.Elements);
+                    context.SelectionData.Add(selectionData);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Drops the highlight data of the last preview; bDeleteFillHatch also removes the fill
+        /// hatch instance.
+        /// </summary>
+        public void deleteHighlightData([MarshalAs(UnmanagedType.U1)] bool bDeleteFillHatch)
+        {
+            mHighlightContext.reset();
+            if (bDeleteFillHatch)
+                RrxAlgorithmHighlight.resetFillHighlight();
+            mbPreviewUpdated = false;
+        }
+
+        /// <summary>
+        /// The preview works on a duplicate of the selected view, so the user's view keeps its
+        /// isolation and section box.
+        /// </summary>
+        private void createViewDuplicate()
+        {
+            deleteViewDuplicate();
+            View view = getSelectedRealView();
+            if (view == null || !view.CanViewBeDuplicated(ViewDuplicateOption.Duplicate))
+                return;
+            mViewClone = view.Duplicate(ViewDuplicateOption.Duplicate);
+            RrxUtil.transactionComitAndNew("PreviewControl update");
+        }
+
+        /// <summary>
+        /// Turns off the section box the preview put on the shown 3D view.
+        /// </summary>
+        private void undoSectionBox([MarshalAs(UnmanagedType.U1)] bool bCommit)
+        {
+            View3D view = getSelectedView() as View3D;
+            if (view == null || !view.IsSectionBoxActive)
+                return;
+            view.IsSectionBoxActive = false;
+            if (bCommit)
+                RrxUtil.transactionComitAndNew("PreviewControl update");
+        }
+
+        /// <summary>
+        /// Shows or hides the fill hatch instance in the shown view.
+        /// </summary>
+        private void toggleFillHatch([MarshalAs(UnmanagedType.U1)] bool bShow)
+        {
+            View view = getSelectedView();
+            if (view == null || RrxAlgorithmHighlight.mHatchInstance == null)
+                return;
+            List<ElementId> ids = new List<ElementId> { RrxAlgorithmHighlight.mHatchInstance.Id };
+            if (bShow)
+                view.UnhideElements(ids);
+            else
+                view.HideElements(ids);
+            RrxUtil.transactionComitAndNew("Highlight");
+        }
+
+        /// <summary>
+        /// Redraws the preview: with bRebuild the highlight of the tree selection is made again
+        /// (only with the dynamic preview on, unless bForce), and the preview zooms to it when
+        /// asked to.
+        /// </summary>
+        private void updateHighlightOnPreviewControl([MarshalAs(UnmanagedType.U1)] bool bRebuild, [MarshalAs(UnmanagedType.U1)] bool bForce)
+        {
+            if (!mbShown || (!mbDynamicPreviewActive && !bForce))
+                return;
+            if (bRebuild)
+            {
+                deleteHighlightData(false);
+                if (canHighlight())
+                {
+                    initHighlightContext(mHighlightContext, false);
+                    initHighlightSelectionData(mHighlightContext);
+                    base.doHighlight(mHighlightContext);
+                }
+            }
+            lastPreviewNode = mTreeRooms.SelectedNode;
+            mbPreviewUpdated = true;
+            if (mChkAutoZoomToFit.Checked)
+                zoomToFitInPreviewControl();
+            else
+                RrxUtil.transactionComitAndNew("PreviewControl update");
+        }
+
+        private void mCmbViewDisplayStyle_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // The display style chosen goes to the shown view and to its entry in the view list.
+            View view = getSelectedView();
+            if (view == null || mbUpdatingViewSelection)
+                return;
+            RrxViewData viewData = mViews[mCmbUseView.SelectedIndex];
+            if (viewData != null)
+                viewData.displayStyleForUi = mCmbViewDisplayStyle.Text;
+            view.DisplayStyle = RrxViewsManager.getDisplayStyleFromString(mCmbViewDisplayStyle.Text);
+            RrxUtil.transactionComitAndNew("PreviewControl update");
         }
 
         public void resetViewDisplay()
@@ -1871,7 +2008,7 @@ namespace Jalranix.RrxUi
                 else
                 {
                     node4.NodeType = 0;
-                    node4.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kDefault;
+                    node4.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kNormal;
                 }
                 if (bHasSubs)
                 {
@@ -1909,7 +2046,7 @@ namespace Jalranix.RrxUi
                                     else
                                     {
                                         node3.NodeType = 0;
-                                        node3.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kDefault;
+                                        node3.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kNormal;
                                     }
                                 }
                             }
@@ -3523,7 +3660,7 @@ namespace Jalranix.RrxUi
         
         private void mBtnFilterReset_Click(object sender, EventArgs e)
         {
-            mTreeRooms.filterReset();
+            mTreeRooms.reapplyFilter(true, false);
             updateTreeSelection();
             updateFilterButtonImage(7);
             updateControlStates();
@@ -3673,12 +3810,9 @@ namespace Jalranix.RrxUi
                 this.changeSelectedView(true,mCmbUseView.SelectedIndex);
                 resetPreviewControl(false);
                 mbUpdating = false;
-                using (RrxAlgorithmHighlight highlightAlgorithm = new RrxAlgorithmHighlight())
-                {
-                    highlightAlgorithm.HighlightContext = mHighlightContext;
-                    highlightAlgorithm.applyColorToActiveView(false);
-                    RrxUtil.transactionComitAndNew("Highlight");
-                }
+                // The highlight colours go onto the newly shown view (the highlight algorithm holds
+                // no separate step for that).
+                updateHighlightOnPreviewControl(true, false);
             }
         }
 

@@ -395,11 +395,17 @@ namespace Jalranix.RrxUi
 
                 using (RoomsInGroup = new RrxElementSortedArray())
                 {
-                    RrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(
-                              group,
-                              ref paramName, ref paramFrom, ref paramArea, ref paramVolume,
-                              ref paramBaseOffset, ref paramLimitOffset, ref paramUnboundHeight, ref paramCalcFromBottom,
-                              RoomsInGroup);
+                    // The group's name and number come from the group manager; its rooms are the
+                    // rooms among the group's members (the manager holds no lookup of them).
+                    RrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(group, ref paramName, ref paramFrom);
+                    Autodesk.Revit.DB.Group revitGroup = group as Autodesk.Revit.DB.Group;
+                    if (revitGroup != null)
+                        foreach (Autodesk.Revit.DB.ElementId memberId in revitGroup.GetMemberIds())
+                        {
+                            Autodesk.Revit.DB.Architecture.Room member = revitGroup.Document.GetElement(memberId) as Autodesk.Revit.DB.Architecture.Room;
+                            if (member != null)
+                                RoomsInGroup.addSorted(member);
+                        }
 
                     int originalRow = grdRooms.PropertyArrayArray.CurrentRow;
                     int count = ((RrxArray)mPropertyRoomSelected.Values).size();

@@ -1,0 +1,11 @@
+/// <summary>
+/// Part 013's share of the module-wide statics (the C++/CLI globals the Room Book dialogs read).
+/// </summary>
+internal partial class Module1
+{
+    /// <summary>Set while the quantities dialog writes a grid cell itself, so its own text-change events are skipped.</summary>
+    internal static bool lz = false;
+
+    /// <summary>The subarea dialog handles its grid's events while this is set (nothing turns it off).</summary>
+    internal static bool ly = true;
+}
