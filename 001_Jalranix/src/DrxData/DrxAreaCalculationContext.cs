@@ -13,7 +13,7 @@ namespace Jalranix.DrxData
         protected PrilavelRoomData mRoom;
         protected SubRoomType mSubRoomType;
         protected DrxRoomGroupData mRoomGroupData;
-        protected readonly DrxElementId mRoomGroup;
+        protected readonly DrxElementId mRoomGroup = new DrxElementId();
         protected AreaCalculationType mAreaCalculationType;
         protected CalculationUsage mCalculationUsage;
         protected YesNo mUpdateHeightUnderRoof;

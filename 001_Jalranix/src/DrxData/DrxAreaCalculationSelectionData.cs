@@ -21,7 +21,7 @@ namespace Jalranix.DrxData
 		[MarshalAs(UnmanagedType.U1)]
 		bool mbAddAllNewRoomGroupsToSelection;
 
-		readonly DrxElementIdArray mRoomGroupIds;
+		readonly DrxElementIdArray mRoomGroupIds = new DrxElementIdArray();
 
 		////////////////////////////////////////////////////////////////////////////
 		//

@@ -17,7 +17,7 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheRoomStairData : IDisposable
     {
-        public readonly DrxElementId mStair;
+        public readonly DrxElementId mStair = new DrxElementId();
 
         public DrxGeProfile mStairProjectedProfile;
 
@@ -64,7 +64,7 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheRoomData : IDisposable
     {
-        public readonly DrxElementId mRoom;
+        public readonly DrxElementId mRoom = new DrxElementId();
 
         public PrilavelRoomData mRoomData;
 
@@ -80,7 +80,7 @@ namespace Jalranix.DrxData
 
         public readonly List<DrxCacheTreeRoomGroupData> mTopGroups;
 
-        public readonly DrxElementIdArray mRoofs;
+        public readonly DrxElementIdArray mRoofs = new DrxElementIdArray();
 
         private RoomState mRoomState;
 
@@ -90,11 +90,11 @@ namespace Jalranix.DrxData
 
         private bool mbNotEclosedAtLevelElevation;
 
-        private readonly DrxArray mNicheIdArray;
+        private readonly DrxArray mNicheIdArray = new DrxArray();
 
-        private readonly DrxElementIdArray mBoundaryElementIdArray;
+        private readonly DrxElementIdArray mBoundaryElementIdArray = new DrxElementIdArray();
 
-        private readonly DrxGeProfile mRoomProfile;
+        private readonly DrxGeProfile mRoomProfile = new DrxGeProfile();
 
         /// <summary>
         /// Matches by reference identity, not by value. Null entries are skipped, and a null
@@ -751,7 +751,7 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheElementData : IComparable, IDisposable
     {
-        protected readonly DrxElementId mElementId;
+        protected readonly DrxElementId mElementId = new DrxElementId();
 
         protected readonly PrilavelSolid mSolid;
 

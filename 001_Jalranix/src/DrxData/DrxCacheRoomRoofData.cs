@@ -15,7 +15,7 @@ namespace Jalranix.DrxData
 {
 	public class DrxCacheRoomRoofData : IDisposable
 	{
-		public readonly DrxElementIdArray mFloors;
+		public readonly DrxElementIdArray mFloors = new DrxElementIdArray();
 		public readonly List<DrxCacheRoomRoofDataProfiles> mRooms;
 		public readonly CurveArray mHeightLines;
 

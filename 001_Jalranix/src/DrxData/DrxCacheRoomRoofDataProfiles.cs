@@ -17,7 +17,7 @@ namespace Jalranix.DrxData
 	/// </summary>
 	public class DrxCacheRoomRoofDataProfiles : IDisposable
 	{
-		public readonly DrxElementId mRoom;
+		public readonly DrxElementId mRoom = new DrxElementId();
 		public DrxGeProfile mProfileAtHeightLine0;
 		public DrxGeProfile mProfileAtHeightLine1;
 		public DrxGeProfile mProfileAtHeightLine2;

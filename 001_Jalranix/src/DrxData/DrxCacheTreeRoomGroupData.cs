@@ -10,7 +10,7 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheTreeRoomGroupData : IDisposable
     {
-        public readonly DrxElementId mRoomGroup;
+        public readonly DrxElementId mRoomGroup = new DrxElementId();
         public DrxRoomGroupData mRoomGroupData;
         public bool mProcessed;
 

@@ -16,7 +16,7 @@ namespace Jalranix.DrxData
     public class DrxDictionaryRoomAssignmentTypeData : DrxDictionaryFamilyGroupData
     {
         private DrxRoomCategoryDictionaryItemData mDefaultAssignmentTypeData = null;
-        private readonly DrxFamily mRoomAssignmentTypeACL;
+        private readonly DrxFamily mRoomAssignmentTypeACL = new DrxFamily();
         /// <summary>
         /// The room assignment dictionary, under the name its users look it up by, working on
         /// room categories. (Written from its callers: the decompiled class came without its

@@ -11,7 +11,7 @@ namespace Jalranix.DrxData
     public class DrxDissectionNumberData : DrxParametersData
     {
         private string msNumber;
-        private readonly DrxElementId mRoom;
+        private readonly DrxElementId mRoom = new DrxElementId();
 
         public string Number
         {

@@ -22,7 +22,7 @@ namespace Jalranix.DrxData
       /// <summary>
       /// Owned by the entry and released in Dispose.
       /// </summary>
-      public readonly DrxElementId mRoom;
+      public readonly DrxElementId mRoom = new DrxElementId();
       public DrxFloorDataBase mRangeData;
 
       public void onRelease()

@@ -43,8 +43,8 @@ namespace Jalranix.DrxData
         /// These references are readonly: the Level and Elements setters change their contents
         /// instead of replacing them, and Dispose releases them.
         /// </summary>
-        protected readonly DrxElementId mLevel;
-        protected readonly DrxElementIdArray mElements;
+        protected readonly DrxElementId mLevel = new DrxElementId();
+        protected readonly DrxElementIdArray mElements = new DrxElementIdArray();
 
         /// <summary>
         /// This default is shared by the whole process. getDefaultData creates it lazily and
@@ -66,7 +66,7 @@ namespace Jalranix.DrxData
         /// <summary>
         /// This holds the schedule tag element. A null id means no tag has been created yet.
         /// </summary>
-        protected readonly DrxElementId mScheduleElementId;
+        protected readonly DrxElementId mScheduleElementId = new DrxElementId();
 
 
 

@@ -14,7 +14,7 @@ namespace Jalranix.DrxData
     {
         // Fields:
 
-        private readonly DrxElementId mRoom;
+        private readonly DrxElementId mRoom = new DrxElementId();
 
         // C# properties:
 

@@ -14,7 +14,7 @@ namespace Jalranix.DrxData
     {
         // Fields:
 
-        private readonly DrxElementIdArray mHeightLineIds;
+        private readonly DrxElementIdArray mHeightLineIds = new DrxElementIdArray();
 
         // C# properties:
 

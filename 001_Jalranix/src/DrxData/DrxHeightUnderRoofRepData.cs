@@ -33,7 +33,7 @@ namespace Jalranix.DrxData
         private bool mIsArc;
         private double mMeasuredHeight;
         private DrxGeProfile mContainerProfile;
-        private readonly DrxElementId mRoom;
+        private readonly DrxElementId mRoom = new DrxElementId();
 
         /// <summary>
         /// Returns the reference height for the type, so k1mHeight gives 1.0 and k2mHeight gives

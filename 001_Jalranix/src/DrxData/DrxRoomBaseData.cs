@@ -15,7 +15,7 @@ namespace Jalranix.DrxData
         protected double mUnfinishedFixedReductionArea;
         protected double mRealArea;
         protected double mCircumference;
-        protected readonly DrxElementId mScheduleElementId;
+        protected readonly DrxElementId mScheduleElementId = new DrxElementId();
 
         private void ReleaseResources()
         {

@@ -81,7 +81,7 @@ public class DrxRoomDataForExport : PrilavelRoomData
 {
 	#region Members
 
-	private readonly DrxElementId mGroupId;
+	private readonly DrxElementId mGroupId = new DrxElementId();
 
 	#endregion
 	#region Construction

@@ -25,7 +25,7 @@ namespace Jalranix.DrxData
 		//
 		protected YesNo mLeaders;			
 		protected YesNo mRecreateLeaders;		
-		protected readonly DrxElementId mLastSavedElement;	
+		protected readonly DrxElementId mLastSavedElement = new DrxElementId();	
 		protected readonly DrxRoomGroupSubRoomDataArray mSubRoomDatas;
 		protected readonly DrxParamDataArray mLeaderDataArray;	
 

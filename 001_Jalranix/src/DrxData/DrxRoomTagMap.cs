@@ -22,14 +22,14 @@ namespace Jalranix.DrxData
 	{
 		// protected data
 		//
-		readonly DrxFamily mRoomFamily;
+		readonly DrxFamily mRoomFamily = new DrxFamily();
 		/// <summary>
 		/// The ACL families are only reset and disposed in this class; init leaves them as they
 		/// are.
 		/// </summary>
-		readonly DrxFamily mSubRoomFamily;
-		readonly DrxFamily mRoomFamilyACL;				
-		readonly DrxFamily mSubRoomFamilyACL;	
+		readonly DrxFamily mSubRoomFamily = new DrxFamily();
+		readonly DrxFamily mRoomFamilyACL = new DrxFamily();				
+		readonly DrxFamily mSubRoomFamilyACL = new DrxFamily();	
 
 		///////////////////////////////////////////////////////////////////////
 		//

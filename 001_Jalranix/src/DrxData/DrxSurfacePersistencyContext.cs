@@ -32,7 +32,7 @@ namespace Jalranix.DrxData
 
         private DrxAreaCalculationType mAreaCalculationType;
 
-        private readonly DrxElementIdArray mElementIdArray;
+        private readonly DrxElementIdArray mElementIdArray = new DrxElementIdArray();
 
         private AreaBookScheduleTagType mTagType;
 

@@ -16,7 +16,7 @@ namespace Jalranix.DrxData
 		/// <summary>
 		/// The wall's id
 		/// </summary>
-		protected readonly DrxElementId mWallId;
+		protected readonly DrxElementId mWallId = new DrxElementId();
 
 		/// <summary>
 		/// The current opening's index
@@ -26,7 +26,7 @@ namespace Jalranix.DrxData
 		/// <summary>
 		/// The array of opening ids
 		/// </summary>
-		protected readonly DrxElementIdArray mOpeningIdArray;
+		protected readonly DrxElementIdArray mOpeningIdArray = new DrxElementIdArray();
 
 		/// <summary>
 		/// Internal dispose function

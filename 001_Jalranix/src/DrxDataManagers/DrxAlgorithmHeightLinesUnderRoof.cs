@@ -26,20 +26,20 @@ namespace Jalranix.DrxDataManagers
 		protected DrxRoomManager mRoomManager;
 
 		protected readonly DrxAreaCalculationContext mContext;
-		protected readonly DrxElementIdArray mRooms;
-		protected readonly DrxElementIdArray mRoofs;
-		protected readonly DrxElementIdArray mFloors;
+		protected readonly DrxElementIdArray mRooms = new DrxElementIdArray();
+		protected readonly DrxElementIdArray mRoofs = new DrxElementIdArray();
+		protected readonly DrxElementIdArray mFloors = new DrxElementIdArray();
 
 		unsafe protected double* mdComputationHeight;
 		protected int mHeightNumber;
 		protected readonly DrxDoubleArray mHeigthArray;
 
-		protected readonly DrxMap mRoofsAtHeight;
+		protected readonly DrxMap mRoofsAtHeight = new DrxMap();
 
-		protected readonly DrxMap mOpeningProjectedFaces;
-		protected readonly DrxMap mWallBoundingBox;
+		protected readonly DrxMap mOpeningProjectedFaces = new DrxMap();
+		protected readonly DrxMap mWallBoundingBox = new DrxMap();
 
-		protected readonly DrxElementId mView3D;
+		protected readonly DrxElementId mView3D = new DrxElementId();
 
 		#region Dispose
 		private void releaseResources() {

@@ -16,7 +16,7 @@ namespace Jalranix.DrxDataManagers
 	{
 		protected DrxRoomManager mRoomManager;
 
-		protected readonly DrxElementIdArray mRooms;
+		protected readonly DrxElementIdArray mRooms = new DrxElementIdArray();
 
 		#region Dispose
 		private void releaseResources() {

@@ -13,7 +13,7 @@ namespace Jalranix.DrxDataManagers
   /// </summary>
   public class DrxClonedElementsInstance : IDisposable
   {
-    readonly DrxArray mElementHandlerManagerDataArray;
+    readonly DrxArray mElementHandlerManagerDataArray = new DrxArray();
     static DrxClonedElementsInstance mCurrentInstance = null;
 
     // Disposable class implementation - Start

@@ -15,11 +15,11 @@ namespace Jalranix.DrxDataManagers {
     /// It also feeds tag family pairs to cloning and legacy import.
     /// </summary>
     public class DrxFloorManager : DrxIClonedElements, DrxIImportData, IDisposable {
-        private readonly DrxElementIdArray mRoomTags;
-        private readonly DrxFamily mFloorAreaFamily;
-        private readonly DrxElementId mFloorAreaValid;
+        private readonly DrxElementIdArray mRoomTags = new DrxElementIdArray();
+        private readonly DrxFamily mFloorAreaFamily = new DrxFamily();
+        private readonly DrxElementId mFloorAreaValid = new DrxElementId();
         private DrxFloorData mFloorAreaData;
-        private readonly DrxFamily mFloorAreaFamilyACL;
+        private readonly DrxFamily mFloorAreaFamilyACL = new DrxFamily();
         /// <summary>
         /// Registers which family pairs the element handler maps for each context. Creation maps
         /// the current family to nothing, cloning maps it to itself, and legacy maps the legacy

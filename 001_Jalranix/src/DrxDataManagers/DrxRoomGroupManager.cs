@@ -25,7 +25,7 @@ namespace Jalranix.DrxDataManagers
    /// </summary>
    public class DrxRoomGroupManager : DrxRoomGroupManagerBase, DrxIClonedElements, DrxIImportData
    {
-      private readonly DrxSortedElementMap mCacheRoomGroups;
+      private readonly DrxSortedElementMap mCacheRoomGroups = new DrxSortedElementMap();
       private string mRegPath;
       private bool mbFixClonedElementDataCompleteNew;
 

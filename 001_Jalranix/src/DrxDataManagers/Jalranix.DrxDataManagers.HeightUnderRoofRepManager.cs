@@ -16,17 +16,17 @@ namespace Jalranix.DrxDataManagers
 	/// </summary>
 	internal class DrxHeightUnderRoofRepManager : DrxIClonedElements, DrxIImportData, IDisposable
 	{
-		private readonly DrxFamily mHeightUnderRoofFamily;
+		private readonly DrxFamily mHeightUnderRoofFamily = new DrxFamily();
 
-		private readonly DrxElementHandle mHeightUnderRoofLineHandle;
+		private readonly DrxElementHandle mHeightUnderRoofLineHandle = new DrxElementHandle(typeof(DetailLine), typeof(DetailArc));
 
 		private string hiddenLineStyleName;
 
-		private readonly DrxIntInfoSortedArray mCacheHeightUnderRoofRepData;
+		private readonly DrxIntInfoSortedArray mCacheHeightUnderRoofRepData = new DrxIntInfoSortedArray();
 
-		private readonly DrxArray mCacheHeightUnderRoofLineData;
+		private readonly DrxArray mCacheHeightUnderRoofLineData = new DrxArray();
 
-		private readonly DrxFamily mHeightUnderRoofFamilyACL;
+		private readonly DrxFamily mHeightUnderRoofFamilyACL = new DrxFamily();
 
 		private static DrxHeightUnderRoofRepManager mpManager = null;
 

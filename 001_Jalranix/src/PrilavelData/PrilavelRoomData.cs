@@ -37,19 +37,19 @@ namespace Jalranix.PrilavelData
         /// </summary>
         private DrxRoomCategoryData mCategoryData;
         private string mNumber;
-        private readonly DrxElementIdArray mRoomGroupIds;
+        private readonly DrxElementIdArray mRoomGroupIds = new DrxElementIdArray();
         private readonly PrilavelRoomReductionData mReductionData;
         private readonly DrxSubRoomDataArray mSubRoomDatas;
-        private readonly DrxElementIdArray mSubRoomElements;
+        private readonly DrxElementIdArray mSubRoomElements = new DrxElementIdArray();
         private readonly DrxHeightUnderRoofDataArray mHeightUnderRoofDataArray;
         private System.Drawing.Bitmap mBitmap;
         private System.Drawing.Bitmap mBitmapWithReduction;
-        private readonly DrxElementId mDissectionGroup;
+        private readonly DrxElementId mDissectionGroup = new DrxElementId();
         private readonly DrxElementMap mOldRoomTagTypes;
-        private readonly DrxElementId mRoomTag;
+        private readonly DrxElementId mRoomTag = new DrxElementId();
         private int mnID;
         private YesNo mUseSelection;
-        private readonly DrxElementId mScheduleElementId4FloorArea;
+        private readonly DrxElementId mScheduleElementId4FloorArea = new DrxElementId();
 
         /// <summary>
         /// Mirrored property changed.

@@ -12,8 +12,8 @@ namespace Jalranix.DrxGeometry
 {
     public partial class DrxFullGeometryManager: IDisposable
     {
-        private readonly Dictionary<object, object> mGeometryCache;
-        private readonly Dictionary<object, object> mStairCache;
+        private readonly Dictionary<object, object> mGeometryCache = new Dictionary<object, object>();
+        private readonly Dictionary<object, object> mStairCache = new Dictionary<object, object>();
         private readonly List<String> mUpdatedLevels = new List<String>();
         bool mbInitialized;
         bool mbCacheIs3D;

@@ -23,8 +23,8 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 
         private static DrxManagerDeu mInstance = null;
 
-        protected readonly DrxMap mAlgorithmMap;
-        protected readonly DrxArray mOptionsDataArray;
+        protected readonly DrxMap mAlgorithmMap = new DrxMap();
+        protected readonly DrxArray mOptionsDataArray = new DrxArray();
         #endregion
 
         /// <summary>
