@@ -38,18 +38,27 @@ namespace Jalranix.PrilavelData
         private DrxRoomCategoryData mCategoryData;
         private string mNumber;
         private readonly DrxElementIdArray mRoomGroupIds = new DrxElementIdArray();
-        private readonly PrilavelRoomReductionData mReductionData;
-        private readonly DrxSubRoomDataArray mSubRoomDatas;
+        private readonly PrilavelRoomReductionData mReductionData = new PrilavelRoomReductionData();
+        private readonly DrxSubRoomDataArray mSubRoomDatas = new DrxSubRoomDataArray();
         private readonly DrxElementIdArray mSubRoomElements = new DrxElementIdArray();
-        private readonly DrxHeightUnderRoofDataArray mHeightUnderRoofDataArray;
+        private readonly DrxHeightUnderRoofDataArray mHeightUnderRoofDataArray = new DrxHeightUnderRoofDataArray();
         private System.Drawing.Bitmap mBitmap;
         private System.Drawing.Bitmap mBitmapWithReduction;
         private readonly DrxElementId mDissectionGroup = new DrxElementId();
-        private readonly DrxElementMap mOldRoomTagTypes;
+        private readonly DrxElementMap mOldRoomTagTypes = new DrxElementMap();
         private readonly DrxElementId mRoomTag = new DrxElementId();
         private int mnID;
         private YesNo mUseSelection;
         private readonly DrxElementId mScheduleElementId4FloorArea = new DrxElementId();
+
+        /// <summary>
+        /// A room's data with the room category of the current standard. (Written from its
+        /// callers: the decompiled class came without its constructor and field initialisers.)
+        /// </summary>
+        public PrilavelRoomData()
+        {
+            mCategoryData = DrxRoomCategoryData.createInstance() ?? new DrxRoomCategoryData();
+        }
 
         /// <summary>
         /// Mirrored property changed.
