@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCount);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaName);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaQuantityId);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaArea);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSurface);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCircumference);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaIgnore);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSign);
@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
                   // the answer to 1 for that field.
                   double dValue = -1.0;
                   getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kSurface, ref dValue);
-                  if (((int)context.FieldDefinitionData.DataField == (int)Fields.kBbiBasicCeilingSubareaArea) && dValue < 0.0)
+                  if (((int)context.FieldDefinitionData.DataField == (int)Fields.kBbiBasicCeilingSubareaSurface) && dValue < 0.0)
                   {
                      context.IntValue = 1;
                   }
@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
 
                      switch (fieldDefinitionData.DataField)
                      {
-                        case Fields.kBbiBasicCeilingSubareaArea:
+                        case Fields.kBbiBasicCeilingSubareaSurface:
                         case Fields.kBbiBasicCeilingSubareaCircumference:
                            {
                               context.IntValue = 1;
@@ -849,7 +849,7 @@ namespace Jalranix.BrxData
             // The sign, count and VOB fields must already exist, since the surface result is
             // linked to them: the value is multiplied by count and sign and filtered by the VOB
             // flag, so 12.5 m² with count 2 and minus sign gives -25 m².
-            BrxFieldCalculationData fieldCalculationDataForSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.kTimesSignMultiplier);
+            BrxFieldCalculationData fieldCalculationDataForSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
             if (fieldCalculationDataForSurface != null)
             {
                fieldCalculationDataForSurface.ChildFieldDefinitionData = surfaceField;
@@ -874,13 +874,13 @@ namespace Jalranix.BrxData
                surfaceField.UiProcessNotAvailable = true;
                surfaceField.UiValidationArray.add(memberFieldsManager.ValidatorArea);
                surfaceField.FieldCalculationData = fieldCalculationDataForSurface;
-               eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaArea, surfaceField);
+               eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaSurface, surfaceField);
             }
 
             BrxFieldDefinitionDataDouble circumferenceField = new BrxFieldDefinitionDataDouble();
             // The circumference takes its calculation from the ceiling circumference field, in the
             // additional kind, with the same sign, count and VOB links as the surface.
-            BrxFieldCalculationData fieldCalculationDataForCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingCircumference, BrxFieldCalculationData.EType.kAdditionalTimesSignMultiplier);
+            BrxFieldCalculationData fieldCalculationDataForCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingCircumference, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
             if (fieldCalculationDataForCircumference != null)
             {
                fieldCalculationDataForCircumference.ChildFieldDefinitionData = circumferenceField;

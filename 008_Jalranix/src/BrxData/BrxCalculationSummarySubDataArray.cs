@@ -54,9 +54,9 @@ namespace Jalranix.BrxData
                // the merge.
                continue;
             }
-            int tmpCurRecordIndex;
+            int tmpCurRecordIndex = 0;
             BrxCalculationSummarySubData tmpCurRecord;
-            if (!find(tmpSrcRecordC, out tmpCurRecordIndex))
+            if (!find(tmpSrcRecordC, ref tmpCurRecordIndex))
             {
                // A new row starts from the source name with zero totals; the sums below then copy
                // the source's area and volume into it.

@@ -283,7 +283,7 @@ namespace Jalranix.BrxData
                 if (context.Type == PropertiesContextType.kCommon ||
                     context.Type == PropertiesContextType.kEditHost)
                 {
-                    if ((Fields)propertyModified.DataField == Fields.kDataVolume)
+                    if ((Fields)propertyModified.DataField == Fields.kBbiIsolatedFoundationSubcomponent_Volume)
                     {
                         BrxIsolatedFoundationData pParentData = ParentData as BrxIsolatedFoundationData;
                         if (pParentData != null)
@@ -530,32 +530,32 @@ namespace Jalranix.BrxData
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataThickness
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Thickness
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataLength
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Length
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataWidth
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Width
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataVolume
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Volume
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataArea
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Area
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kIgnore
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationIgnore
                 );
 
             }
@@ -649,7 +649,7 @@ namespace Jalranix.BrxData
             if (context == null) return ResultStatus.kInvalidData;
             int nCountElement = mElementIds.Size;
             ResultStatus nResult =
-                BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, nCountElement);
+                BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, nCountElement, false, false);
             // pEId is filled from the first id only when one exists, and it is disposed when the
             // method ends.
             if (nCountElement > 0)
@@ -698,7 +698,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kInvalidData;
             }
             // Shared by every field here as the text shown when a value is not set.
-            pStrValueNotAvailable.set("StrValueNotAvailable", true);
+            pStrValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             if (pFieldsManager == null)
             {
@@ -706,7 +706,7 @@ namespace Jalranix.BrxData
             }
 
             BrxFieldDefinitionGroupData pGroupSession = new BrxFieldDefinitionGroupData();
-            pGroupSession.Name.set("FieldGroupBbiSubcomponent", false);
+            pGroupSession.Name.set("FieldGroupBbiSubcomponent", false, Modules.kNone, Culture.kInvalid);
             // The group sits at index 1 with a single tree level.
             pGroupSession.Index = 1;
             pGroupSession.TreeLevels = 1;
@@ -715,7 +715,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataInteger pField;		
 
             pField = new BrxFieldDefinitionDataInteger();
-            pField.Name.set("FieldComponentCount", true);
+            pField.Name.set("FieldComponentCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField.UiGroupData = pGroupSession;
             pField.UiIndex = 1;
             // The count field is kept editable and can never be hidden from the grid.
@@ -734,14 +734,14 @@ namespace Jalranix.BrxData
             // Volume is computed by a multiply calculation. Its parent definition is linked back
             // to this field before the field is registered.
             BrxFieldCalculationData pCalcDataNew =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kDataVolume, BrxFieldCalculationData.EType.kMultiply);
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiIsolatedFoundationSubcomponent_Volume, BrxFieldCalculationData.EType.kMultiply);
             
             if (pCalcDataNew != null)
             {
                 pCalcDataNew.ParentFieldDefinitionData = pField1;
             }
 
-            pField1.Name.set("FieldVolume", true);
+            pField1.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField1.UiGroupData = pGroupSession;
             pField1.UiIndex = 4;
             pField1.DataIndex = (int)EFields.kVolume;
@@ -760,10 +760,10 @@ namespace Jalranix.BrxData
             pField1.UiShowWhenValueNotSet = pStrValueNotAvailable;
             pField1.UiValidationArray.add(pFieldsManager.ValidatorVolume);
 
-            pFieldsManager.addFieldDefinition(Fields.kDataVolume, pField1);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Volume, pField1);
 
             BrxFieldDefinitionDataElementId pFieldType = new BrxFieldDefinitionDataElementId();
-            pFieldType.Name.set("FieldMaterial", true);
+            pFieldType.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pFieldType.UiGroupData = pGroupSession;
             pFieldType.UiIndex = 2;
             pFieldType.DataIndex = (int)EFields.kMaterial;
@@ -776,7 +776,7 @@ namespace Jalranix.BrxData
             pFieldsManager.addFieldDefinition(Fields.kElementTypeMaterial, pFieldType);
 
             BrxFieldDefinitionDataDouble pFieldArea = new BrxFieldDefinitionDataDouble();
-            pFieldArea.Name.set("FieldArea", true);
+            pFieldArea.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pFieldArea.UiGroupData = pGroupSession;
             pFieldArea.UiIndex = 3;
             pFieldArea.DataIndex = (int)EFields.kArea;
@@ -790,10 +790,10 @@ namespace Jalranix.BrxData
             pFieldArea.UiValidationArray.add(pFieldsManager.ValidatorArea);
             pFieldArea.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kDataArea, pFieldArea);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Area, pFieldArea);
 
             BrxFieldDefinitionDataDouble pField5 = new BrxFieldDefinitionDataDouble();
-            pField5.Name.set("FieldThickness", true);
+            pField5.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField5.UiGroupData = pGroupSession;
             pField5.UiIndex = 5;
             pField5.DataIndex = (int)EFields.kThickness;
@@ -810,11 +810,11 @@ namespace Jalranix.BrxData
             pField5.UiShowWhenValueNotSet = pStrValueNotAvailable;
             pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
 
-            pFieldsManager.addFieldDefinition(Fields.kDataThickness, pField5);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Thickness, pField5);
 
             BrxFieldDefinitionDataDouble pField2 = new BrxFieldDefinitionDataDouble();
 
-            pField2.Name.set("FieldWidth", true);
+            pField2.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField2.UiGroupData = pGroupSession;
             pField2.UiIndex = 6;
             pField2.DataIndex = (int)EFields.kWidth;
@@ -828,11 +828,11 @@ namespace Jalranix.BrxData
             pField2.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField2.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kDataWidth, pField2);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Width, pField2);
 
             BrxFieldDefinitionDataDouble pField3 = new BrxFieldDefinitionDataDouble();
 
-            pField3.Name.set("FieldLength", true);
+            pField3.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField3.UiGroupData = pGroupSession;
             pField3.UiIndex = 7;
             pField3.DataIndex = (int)EFields.kLength;
@@ -846,11 +846,11 @@ namespace Jalranix.BrxData
             pField3.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField3.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kDataLength, pField3);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Length, pField3);
 
             BrxFieldDefinitionDataBoolean pField4 = new BrxFieldDefinitionDataBoolean();
 
-            pField4.Name.set("FieldIgnore", true);
+            pField4.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField4.UiGroupData = pGroupSession;
             pField4.UiIndex = 10;
             pField4.DataIndex = (int)EFields.kIgnore;

@@ -535,15 +535,15 @@ namespace Jalranix.BrxData
 
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kNAME);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitName);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCONSIST_OF_LAYERS);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSURFACE);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVOLUME);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA_FRAMING);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCIRCUMFERENCE);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQUANTITY_ID);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHOST_QUANTITY_ID);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitQuantityId);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitHostQuantityId);
             }
 
 			// The configuration is registered before the field definitions are added.
@@ -968,7 +968,7 @@ namespace Jalranix.BrxData
 
 				if (brxFieldDefinitionDataString != null)
 				{
-					brxFieldDefinitionDataString.Name.set("FieldElement");
+					brxFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataString.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataString.UiIndex = 0;
 					// DataIndex 0 is EFields.kName.
@@ -981,14 +981,14 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataString.UIColumnCanBeHidden = false;
 					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kTRIM_SERIAL;
 					
-                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kNAME, brxFieldDefinitionDataString);
+                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitName, brxFieldDefinitionDataString);
 				}
 
 				BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 
 				if (brxFieldDefinitionQuantityDataArray != null)
 				{
-					brxFieldDefinitionQuantityDataArray.Name.set("FieldLayers");
+					brxFieldDefinitionQuantityDataArray.Name.set("FieldLayers", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionQuantityDataArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionQuantityDataArray.UiIndex = 1;
 					// DataIndex 1 is EFields.kLayers, whose entries are created as roof soffit
@@ -1006,7 +1006,7 @@ namespace Jalranix.BrxData
 
 				if (brxFieldDefinitionDataIntegerArray != null)
 				{
-					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId");
+					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataIntegerArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray.UiIndex = 11;
 					// DataIndex 7 is EFields.kQuantityId.
@@ -1015,14 +1015,14 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray.Sorted = true;
 					brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kQUANTITY_ID, brxFieldDefinitionDataIntegerArray);
+                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitQuantityId, brxFieldDefinitionDataIntegerArray);
                 }
 
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
 
 				if (brxFieldDefinitionDataIntegerArray2 != null)
 				{
-					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId");
+					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataIntegerArray2.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray2.UiIndex = 14;
 					// DataIndex 8 is EFields.kHostQuantityId.
@@ -1030,7 +1030,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray2.UiEditable = true;
 					brxFieldDefinitionDataIntegerArray2.UiShowWhenValueNotSet = brxStringResource;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(Fields.kHOST_QUANTITY_ID, brxFieldDefinitionDataIntegerArray2);
+                    resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitHostQuantityId, brxFieldDefinitionDataIntegerArray2);
 				}
 			}
 

@@ -14,6 +14,82 @@ namespace Jalranix.BrxData
 {
     public partial class BrxSelectionFilterData : BrxIPersistency, IDisposable
     {
+        /// <summary>
+        /// Every element category starts checked.
+        /// </summary>
+        public BrxSelectionFilterData()
+        {
+            mElementCategoryChecked.setAllModified(true);
+        }
+
+        /// <summary>
+        /// Clears the arrays and fills each with the types the model's elements of that category
+        /// use (written from its callers); the argument order is the callers' order.
+        /// </summary>
+        public static void readAvailableElementFamilyAndTypes(BrxElementIdArray walls, BrxElementIdArray curtainWalls, BrxElementIdArray stackedWalls, BrxElementIdArray curtainSystems, BrxElementIdArray curtainPanels, BrxElementIdArray curtainMullions, BrxElementIdArray windows, BrxElementIdArray doors, BrxElementIdArray openingGenericModels, BrxElementIdArray floors, BrxElementIdArray columns, BrxElementIdArray structuralColumns, BrxElementIdArray structuralFramings, BrxElementIdArray trusses, BrxElementIdArray beamSystems, BrxElementIdArray ceilingsBasic, BrxElementIdArray ceilingsCompound, BrxElementIdArray roofsBasic, BrxElementIdArray roofsGlazing, BrxElementIdArray roofsSoffit, BrxElementIdArray foundationSlabs, BrxElementIdArray isolatedFoundations, BrxElementIdArray stairs, BrxElementIdArray ramps, BrxElementIdArray railings)
+        {
+            BrxElementIdArray[] all = { walls, curtainWalls, stackedWalls, curtainSystems, curtainPanels, curtainMullions, windows, doors, openingGenericModels, floors, columns, structuralColumns, structuralFramings, trusses, beamSystems, ceilingsBasic, ceilingsCompound, roofsBasic, roofsGlazing, roofsSoffit, foundationSlabs, isolatedFoundations, stairs, ramps, railings };
+            foreach (BrxElementIdArray arr in all)
+                arr?.clear();
+
+            foreach (Element element in elementsOf(BuiltInCategory.OST_Walls))
+            {
+                if (BrxUtil.isElementStackedWall(element)) addType(stackedWalls, element);
+                else if (BrxUtil.isElementCurtainWall(element)) addType(curtainWalls, element);
+                else if (!BrxUtil.isWallInsideStackedWall(element)) addType(walls, element);
+            }
+            addTypes(curtainSystems, BuiltInCategory.OST_CurtaSystem);
+            addTypes(curtainPanels, BuiltInCategory.OST_CurtainWallPanels);
+            addTypes(curtainMullions, BuiltInCategory.OST_CurtainWallMullions);
+            addTypes(windows, BuiltInCategory.OST_Windows);
+            addTypes(doors, BuiltInCategory.OST_Doors);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_GenericModel))
+                if (BrxUtil.isGenericModelOpening(element)) addType(openingGenericModels, element);
+            addTypes(floors, BuiltInCategory.OST_Floors);
+            addTypes(columns, BuiltInCategory.OST_Columns);
+            addTypes(structuralColumns, BuiltInCategory.OST_StructuralColumns);
+            addTypes(structuralFramings, BuiltInCategory.OST_StructuralFraming);
+            addTypes(trusses, BuiltInCategory.OST_StructuralTruss);
+            addTypes(beamSystems, BuiltInCategory.OST_StructuralFramingSystem);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_Ceilings))
+                addType(BrxUtil.isBasicCeiling(element) ? ceilingsBasic : ceilingsCompound, element);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_Roofs))
+                addType(BrxUtil.isElementGlazingRoof(element) ? roofsGlazing : roofsBasic, element);
+            addTypes(roofsSoffit, BuiltInCategory.OST_RoofSoffit);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_StructuralFoundation))
+                addType(element is Floor ? foundationSlabs : isolatedFoundations, element);
+            addTypes(stairs, BuiltInCategory.OST_Stairs);
+            addTypes(ramps, BuiltInCategory.OST_Ramps);
+            addTypes(railings, BuiltInCategory.OST_StairsRailing);
+        }
+
+        private static IEnumerable<Element> elementsOf(BuiltInCategory category)
+        {
+            using (BrxElementIdArray ids = new BrxElementIdArray())
+            {
+                BrxCacheManager.getElementsByCategory(category, true, false, ids);
+                for (int i = 0; i < ids.Count; i++)
+                {
+                    Element element = ids.getElementAt(i);
+                    if (element != null)
+                        yield return element;
+                }
+            }
+        }
+
+        private static void addTypes(BrxElementIdArray arr, BuiltInCategory category)
+        {
+            foreach (Element element in elementsOf(category))
+                addType(arr, element);
+        }
+
+        private static void addType(BrxElementIdArray arr, Element element)
+        {
+            ElementId typeId = element.GetTypeId();
+            if (arr != null && typeId != null && typeId != ElementId.InvalidElementId)
+                arr.add(typeId);
+        }
+
         public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
         {
             return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
@@ -272,9 +348,9 @@ namespace Jalranix.BrxData
                     // A filter that never had a method gets the bounding-box method here. The
                     // dialog therefore never shows eNone, and the stored value is changed as a
                     // side effect of showing the dialog.
-                    if (mSelectionMethod == BuildingBookSelectionMethod.eNone)
+                    if (mSelectionMethod == BuildingBookSelectionMethod.kUndefined)
                     {
-                        mSelectionMethod = BuildingBookSelectionMethod.eBounadryBox;
+                        mSelectionMethod = BuildingBookSelectionMethod.kFilterElementsOnDialog;
                     }
 
                     // The same parameter object is reused for every row. Each set call overwrites
@@ -926,48 +1002,48 @@ namespace Jalranix.BrxData
         /// A new filter starts with eNone. setDataToDialog replaces it with the bounding-box method
         /// the first time the dialog is filled.
         /// </summary>
-        protected BuildingBookSelectionMethod mSelectionMethod = BuildingBookSelectionMethod.eNone;
-        protected readonly BrxElementIdArray mSelectedWallFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainWallFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStackedWallFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainSystemFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainPanelFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainMullionFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedWindowFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedDoorFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedOpeningGenericModelFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedFloorFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedColumnFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStructuralColumnFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStructuralFramingFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedTrussesFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedBeamSystemFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCeilingBasicFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCeilingCompoundFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRoofBasicFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRoofGlazingFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRoofSoffitFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedFoundationSlabFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedIsolatedFoundationFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStairFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRampFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRailingFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedLevels = new BrxElementIdArray(false);
+        protected BuildingBookSelectionMethod mSelectionMethod = BuildingBookSelectionMethod.kUndefined;
+        protected readonly BrxElementIdArray mSelectedWallFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainWallFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStackedWallFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainSystemFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainPanelFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainMullionFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedWindowFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedDoorFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedOpeningGenericModelFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedFloorFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedColumnFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStructuralColumnFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStructuralFramingFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedTrussesFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedBeamSystemFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCeilingBasicFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCeilingCompoundFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRoofBasicFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRoofGlazingFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRoofSoffitFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedFoundationSlabFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedIsolatedFoundationFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStairFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRampFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRailingFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedLevels = new BrxElementIdArray();
         protected bool mbAutocheckNewUsedElementFamiliesAndTypes = true;
         protected bool mbAutocheckNewLevels = true;
         /// <summary>
         /// Union of the used types of all categories, rebuilt by setDataToDialog. It is the
         /// reference set for checkSelectedElementFamilyAndTypes.
         /// </summary>
-        protected readonly BrxElementIdArray mAllUsedElementFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mAllLevels = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedElements = new BrxElementIdArray(false);
+        protected readonly BrxElementIdArray mAllUsedElementFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mAllLevels = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedElements = new BrxElementIdArray();
         protected bool mbHideUncheckedTypes = true;
         /// <summary>
         /// 37 bits, matching the index limit of 36 in the indexer. Changing one requires changing
         /// the other.
         /// </summary>
-        protected readonly BrxBitFlag mElementCategoryChecked = new BrxBitFlag(37, true);
+        protected readonly BrxBitFlag mElementCategoryChecked = new BrxBitFlag(37);
         protected bool mbNonAssociatedLevelChecked = true;
         /// <summary>
         /// Stays true until initData finds isolated foundation types. copyFrom carries it over.

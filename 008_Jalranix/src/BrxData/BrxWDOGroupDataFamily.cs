@@ -8,6 +8,14 @@ namespace Jalranix.BrxData
 {
     public class BrxWDOGroupDataFamily : IDisposable
     {
+        public BrxWDOGroupDataFamily()
+        {
+            mFamilyTypes = new List<BrxWDOGroupDataFamilyType>();
+            mAllElements = new BrxElementIdArray();
+            mParameterDefinitionIdArray = new Jalranix.BrxUtils.BrxArray();
+            mFamilyManagerParameterNames = new Jalranix.BrxUtils.BrxStringSortedArray();
+        }
+
         void denit()
         {
         }
@@ -26,7 +34,7 @@ namespace Jalranix.BrxData
             FamilyInstance famInst = elem as FamilyInstance;
             if (null == famInst)
             {
-                return Jalranix.BrxEnums.ResultStatus.GcBaseFilter;
+                return Jalranix.BrxEnums.ResultStatus.kNotThatKindOfElement;
             }
 
             if (null == famManager)

@@ -392,12 +392,12 @@ namespace Jalranix.BrxData
 				}
 				// The component count shown is the number of element ids; zero is shown as is.
 				int size = mElementIds.Size;
-				BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, size);
+				BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, size, false, false);
 				if (size > 0)
 				{
 					brxElementId.setElement(mElementIds.getElementIdAt(0));
 				}
-				ResultStatus resultStatus = BrxBuildingbookUtil.notAvailableSetDataToDialog(context, "FieldLevel", null);
+				ResultStatus resultStatus = BrxBuildingbookUtil.notAvailableSetDataToDialog(context, "FieldLevel", null, false);
 				if (!(mParentData is BrxQuantityElementBaseData brxQuantityElementBaseData))
 				{
 					return resultStatus;
@@ -476,7 +476,7 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			brxStringResource.set("StrValueNotAvailable");
+			brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
 			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds, brxFieldDefinitionDataIntegerArray);
 			BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId
@@ -493,7 +493,7 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			brxStringResource2.set("StrValueNotAvailable");
+			brxStringResource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			brxFieldDefinitionDataElementId.UiShowWhenValueNotSet = brxStringResource2;
 			return brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialType, brxFieldDefinitionDataElementId);
 		}

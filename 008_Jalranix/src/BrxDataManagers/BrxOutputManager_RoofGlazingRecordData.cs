@@ -84,12 +84,12 @@ namespace Jalranix.BrxDataManagers
 
 				if (lGlazingRoofData != null)
 				{
-					bool lIsOpening;
-					lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofIsOpening, out lIsOpening);
+					bool lIsOpening = false;
+					lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kIgnore, ref lIsOpening);
 
 					if (!lIsOpening) // no opening inside this glazing roof
 					{
-						int lDeleteMe;
+						int lDeleteMe = 0;
 						lCategoryElement = lGlazingRoofData.ElementId.getElement();
 						if (lCategoryElement != null)
 						{
@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
 						}
 
 						// find level node
-						if (elemDataArr.find(lLevelName, out lDeleteMe))
+						if (elemDataArr.find(lLevelName, ref lDeleteMe))
 						{
 							lLevelElement = elemDataArr.getAt(lDeleteMe) as BrxData.BrxOutputLevelData;
 						}
@@ -127,7 +127,7 @@ namespace Jalranix.BrxDataManagers
 							}
 
 							// find the level category for this level
-							if (lLevelElement.Items.find(lCategoryName, out lDeleteMe))
+							if (lLevelElement.Items.find(lCategoryName, ref lDeleteMe))
 							{
 								lRoofTypeItem = lLevelElement.Items.getAt(lDeleteMe) as BrxData.BrxOutputItemData;
 							}
@@ -146,7 +146,7 @@ namespace Jalranix.BrxDataManagers
 										// The function parameter of a roof type is read through
 										// the wall function enumeration, so the text depends on
 										// the two sharing integer values.
-										BrxUtil.convertWallFunctionToString((WallFunction)lFunctionParameter.AsInteger(), out lHostCategoryName);
+										BrxUtil.convertWallFunctionToString((WallFunction)lFunctionParameter.AsInteger(), ref lHostCategoryName);
 									}
 
 									lMaterialParameter = lTypeElement.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION);
@@ -171,7 +171,7 @@ namespace Jalranix.BrxDataManagers
 							// A status other than Succeeded means an equal entry is already stored
 							// at lDeleteMe; this roof is then merged into that entry instead of
 							// being added.
-							lRes = lRoofTypeItem.QuantityDataArray.add(lGlazingRoofData, out lDeleteMe);
+							lRes = lRoofTypeItem.QuantityDataArray.add(lGlazingRoofData, ref lDeleteMe);
 
 							BrxData.BrxGlazingRoofData lStoredGlazingRoofData = null;
 							BrxOutputExtraData lGlazingRoofData2 = null;
@@ -215,8 +215,8 @@ namespace Jalranix.BrxDataManagers
 							// the first roof makes it one.
 							++lStoredExtraData.Count;
 
-							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofAllHostElementIDs, out lHostIDs);
-							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofAllElementIDs, out lIDs);
+							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kHostQuantityId, ref lHostIDs);
+							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kQuantityId, ref lIDs);
 
 							if (lMod)
 							{
@@ -254,9 +254,9 @@ namespace Jalranix.BrxDataManagers
 									lStoredExtraData.IDs.addRange(lIDs, true);
 							}
 
-							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofModelMark, out lString);
+							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kName, ref lString);
 
-							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, out lQuantityIdData) == BrxEnums.ResultStatus.kOk &&
+							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, ref lQuantityIdData) == BrxEnums.ResultStatus.kOk &&
 								lQuantityIdData != null)
 							{
 								// The model mark is kept sorted together with its quantity id, or
@@ -273,7 +273,7 @@ namespace Jalranix.BrxDataManagers
 
 							if (lCategoryElement != null)
 							{
-								lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, out lQuantityIdData);
+								lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, ref lQuantityIdData);
 
 								// An element without quantity id data ends this roof here, so its
 								// subcomponent values are never added.
@@ -294,13 +294,13 @@ namespace Jalranix.BrxDataManagers
 									lStoredExtraData.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 							}
 
-							lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofSubValues, out lValues);
+							lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kComponents, ref lValues);
 
 							if (lValues != null)
 							{
 								if (lStoredGlazingRoofData != null)
 								{
-									lRes = lStoredGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofSubValues, out lStoredValues);
+									lRes = lStoredGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kComponents, ref lStoredValues);
 									// A stored entry without sub values stops this roof before its
 									// subcomponents are merged.
 									if (lStoredValues == null)
@@ -356,7 +356,7 @@ namespace Jalranix.BrxDataManagers
 										if (lMod)
 											lGlazingRoofData2.reset();
 
-										lGlazingRoofSubData.getFieldValue((int)BrxData.BrxSubcomponentData.Fields.SubcomponentAllElementIDs, out lIDs);
+										lGlazingRoofSubData.getFieldValue((int)BrxData.BrxSubcomponentData.EFields.kQuantityId, ref lIDs);
 										if (lIDs != null)
 										{
 											// Count adds the number of element ids, so two merged
@@ -373,7 +373,7 @@ namespace Jalranix.BrxDataManagers
 											lGlazingRoofData2.IDs.Clear();
 										}
 
-										lRes = lGlazingRoofSubData.getFieldValue((int)BrxData.BrxQuantityData.Fields.ModelMark, out lString);
+										lRes = lGlazingRoofSubData.getFieldValue((int)BrxData.BrxSubcomponentData.EFields.kName, ref lString);
 										// A null mark becomes an empty string so the sorted insert
 										// always receives a string.
 										if (lString == null)
@@ -387,7 +387,7 @@ namespace Jalranix.BrxDataManagers
 
 											if (lCategoryElement != null)
 											{
-												lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, out lQuantityIdData);
+												lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, ref lQuantityIdData);
 
 												if (lQuantityIdData == null)
 													continue;

@@ -79,7 +79,7 @@ namespace Jalranix.RrxData
 				Elements.add(RoomData.Elements);
 
 				// Add the roomdata to the surface array.
-				if (mType != SurfaceType.kStraightLine)
+				if (mType != SurfaceType.kNone)
 					Result = mFaceArray.add(RoomData);
 				// For a straight line this is the status from reading the face. Otherwise it is
 				// the status from adding the face to the array.
@@ -139,7 +139,7 @@ namespace Jalranix.RrxData
 				if (Array != null)
 				{
 					// Create Read Only properties
-					Parameters.setFloatValue(ThresholdArea, bAdd, true);
+					Parameters.setFloatValue(ThresholdArea, bAdd, true, false, null);
 					RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFloorSurface_PropThresholdArea), Array, Parameters);
 				}
 				// The base call runs inside the using block, so Parameters is still alive while

@@ -68,7 +68,7 @@ namespace Jalranix.RrxData
 
                 // Length
                 RrxPropertyFloat.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kCircumferenceSurface_PropLength),
-                        propArray, (int)RrxSurfaceBaseData.EProperty.kArea, Jalranix.RrxEnums.Units.ROOM_CIRCUMFERENCE_UNITS, true);
+                        propArray, (int)RrxSurfaceBaseData.EProperty.kArea, Jalranix.RrxEnums.Units.kLength, true);
             }
             return ret;
         }
@@ -95,7 +95,7 @@ namespace Jalranix.RrxData
                         propArray, bAdd, getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, false, false), false);
 
                 // Length
-                properyParameter.setFloatValue(mdLength, bAdd);
+                properyParameter.setFloatValue(mdLength, bAdd, false, false, null);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kCircumferenceSurface_PropLength), propArray, properyParameter);
              
             }
@@ -132,7 +132,7 @@ namespace Jalranix.RrxData
 
             if (hgltContext.HighlightElements == true)
             {
-                if (hgltContext.HighlightMethod == HighlightMethod.ACTUAL)
+                if (hgltContext.HighlightMethod == HighlightMethod.kArea)
                 {
                     CurveElement curveElement;
                     if (Profile != null)
@@ -147,7 +147,7 @@ namespace Jalranix.RrxData
                         {
                             // The first element id is taken as the room; if it does not resolve to
                             // a Room, nothing is drawn and the method still succeeds.
-                            using (RrxElementId elemId = new RrxElementId(new ElementId(Elements[0])))
+                            using (RrxElementId elemId = new RrxElementId(Elements[0].Id))
                             {
                                 Room pRoom = elemId.getElement() as Room;
                                 if (pRoom != null)
@@ -212,7 +212,7 @@ namespace Jalranix.RrxData
                     }
                     
                 }
-                else if (hgltContext.HighlightMethod == HighlightMethod.IDS)
+                else if (hgltContext.HighlightMethod == HighlightMethod.kElement)
                 {
                     // The ids method highlights only the first element, while isolation below adds
                     // every element.
@@ -290,7 +290,7 @@ namespace Jalranix.RrxData
 
             // Only general surfaces are checked; any other type returns Succeeded without touching
             // length or quantity ids.
-            if (mType == SurfaceType.GENERAL)
+            if (mType == SurfaceType.kNone)
             {
                 if (pElem == null)
                     return ResultStatus.kInvalidData;
@@ -340,7 +340,7 @@ namespace Jalranix.RrxData
             base.adjustQuantityParameters();
             // Length is rounded or converted in circumference units after the base parameters are
             // adjusted.
-            adjustQuantityParameters(ref mdLength, Jalranix.RrxEnums.Units.ROOM_CIRCUMFERENCE_UNITS);
+            adjustQuantityParameters(ref mdLength, Jalranix.RrxEnums.Units.kLength);
             return ResultStatus.kOk;
         }
 
@@ -561,7 +561,7 @@ namespace Jalranix.RrxData
                 property = RrxPropertyInteger.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber),
                             propArray, (int)EProperty.kNumber, false);
                 // The number is accepted only in the range 0 to 1000000.
-                property.ValidationArray.add(new RrxDataValidationIntRange(0, 1000000), property);
+                property.ValidationArray.add(new RrxDataValidationIntRange(0, 1000000, ValidationRangeType.kLeftClosedRightClosed, true, RrxEnums.Units.kInteger), property);
 
                 // Comments
                 RrxPropertyString.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Comments),
@@ -589,7 +589,7 @@ namespace Jalranix.RrxData
                     return ResultStatus.kInvalidInput;
 
                 base.setDataToDialog(propArray, bAdd);
-                propertyParameters.setIntValue(mnNumber, bAdd);
+                propertyParameters.setIntValue(mnNumber, bAdd, false, false, null);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber), propArray, propertyParameters);
                 // Comments
                 string tmp = msComments;
@@ -597,14 +597,14 @@ namespace Jalranix.RrxData
                 // value set.
                 if (string.IsNullOrEmpty(tmp))
                     tmp = " ";
-                propertyParameters.setStringValue(tmp, bAdd, true);
+                propertyParameters.setStringValue(tmp, bAdd, true, false);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Comments), propArray, propertyParameters);
 
                 // Notes
                 tmp = msTypeDescription;
                 if (string.IsNullOrEmpty(tmp))
                     tmp = " ";
-                propertyParameters.setStringValue(tmp, bAdd, true);
+                propertyParameters.setStringValue(tmp, bAdd, true, false);
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Notes), propArray, propertyParameters);
                 
             }
@@ -640,14 +640,14 @@ namespace Jalranix.RrxData
 
         public override RoomSurfaceType getRoomSurfaceType()
         {
-            return RoomSurfaceType.LEVEL_OBJECT;
+            return RoomSurfaceType.kInvalid;
         }
 
           public override ResultStatus validateData()
         {
             // A general furnishing object is valid as soon as its first element resolves; other
             // types always pass.
-            if (mType == SurfaceType.GENERAL)
+            if (mType == SurfaceType.kNone)
             {
                 if (Element == null)
                     return ResultStatus.kInvalidData;

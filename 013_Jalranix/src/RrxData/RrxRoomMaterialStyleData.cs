@@ -313,13 +313,13 @@ namespace Jalranix.RrxData
                 RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropRoomNumber), pPropArray, prParams);
                 
                 string zName = string.Empty;                
-                RrxParametersManager.instance().getParameterRoomName(room, ref zName);
+                RrxParametersManager.instance().getParameter(room, "Name", ref zName);
 
                 RoomState roomState = RrxRoomManagerBase.instanceBase().getRoomState(room);
                 // Complex and conflicting rooms get their state name appended to the displayed
                 // name, for example "Office (…)", so the user can tell them apart in the grid.
-                if ((roomState == RoomState.E_ROOM_STATE_COMPLEX) ||
-                    (roomState == RoomState.E_ROOM_STATE_CONFLICT))
+                if ((roomState == RoomState.kRedundant) ||
+                    (roomState == RoomState.kNotEnclosed))
                 {
                     zName += ("" + " (" + RrxRoomManagerBase.getRoomStateName(roomState) + ")" + "");
                 }

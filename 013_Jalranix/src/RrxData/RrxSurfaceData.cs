@@ -218,14 +218,14 @@ namespace Jalranix.RrxData
 
             switch (processType)
             {
-                case ProcessType.kResizeSubarea:
-                case ProcessType.kGenerateMaterialData:
-                case ProcessType.kUpdateSubareas:
+                case ProcessType.kUpdateHeightReduction:
+                case ProcessType.kAdjustQuantityParameters:
+                case ProcessType.kUpdate:
                     {
                         // Material data generation does not go through the base class; the other
                         // two process types let the base class handle the surface itself before
                         // its faces.
-                        if (processType != ProcessType.kGenerateMaterialData)
+                        if (processType != ProcessType.kAdjustQuantityParameters)
                         {
                             resultStatus = base.process(processType, data);
                         }
@@ -234,7 +234,7 @@ namespace Jalranix.RrxData
 
                         // For material data generation the caller must pass a map; each face is
                         // recorded in it together with the array that holds it.
-                        if (processType == ProcessType.kGenerateMaterialData)
+                        if (processType == ProcessType.kAdjustQuantityParameters)
                         {
                             resultStatus = ResultStatus.kOk;
                             map = data as RrxMap;
@@ -254,7 +254,7 @@ namespace Jalranix.RrxData
                             if (faceData != null)
                             {
                                 if (processType ==
-                                    ProcessType.kGenerateMaterialData)
+                                    ProcessType.kAdjustQuantityParameters)
                                 {
                                     map.add(faceData, mFaceArray);
                                 }
@@ -269,7 +269,7 @@ namespace Jalranix.RrxData
                     }
                 // Evaluating modified parameters is always left to the fallback handling, so faces
                 // are not visited for it.
-                case ProcessType.kEvaluateModifiedParameters:
+                case ProcessType.kIsValid:
                     {
                         return ResultStatus.kNotImplementable;
                     }
@@ -427,6 +427,56 @@ namespace Jalranix.RrxData
             return resultStatus;
         }
 
+        /// <summary>
+        /// Finds in faceArray the face that faceData stands for (written from its callers: the
+        /// decompiled class came without it): a face of the same element, the one with the
+        /// nearest area when there are several. The transforms are those of the two surfaces; faces
+        /// are matched in their own coordinates, so they are not needed here.
+        /// </summary>
+        public ResultStatus findSurfaceDataToUpdate(RrxFaceData faceData, RrxArray faceArray, Transform ecs, Transform ecsInverse, ref RrxSurfaceBaseData found)
+        {
+            found = null;
+            if (faceData == null || faceArray == null)
+                return ResultStatus.kFail;
+            double best = double.MaxValue;
+            for (int index = 0; index < faceArray.size(); index++)
+            {
+                RrxFaceData candidate = faceArray.getAt(index) as RrxFaceData;
+                if (candidate == null || candidate.Element == null || faceData.Element == null
+                    || candidate.Element.Id != faceData.Element.Id)
+                    continue;
+                double difference = Math.Abs(candidate.Area - faceData.Area);
+                if (difference < best)
+                {
+                    best = difference;
+                    found = candidate;
+                }
+            }
+            return found == null ? ResultStatus.kNotFound : ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Merges the stored faces (arrayFrom) into the recalculated ones (arrayTo): each stored
+        /// face updates the face it stands for (written from its caller: the decompiled class
+        /// came without it). Only the status of the last face is returned.
+        /// </summary>
+        public ResultStatus update(RrxArray arrayTo, RrxArray arrayFrom, Transform ecsInverse, Transform ecsInverseTo, bool bUpdateArea, RrxMap surfaceMap)
+        {
+            if (arrayTo == null || arrayFrom == null)
+                return ResultStatus.kFail;
+            ResultStatus status = ResultStatus.kOk;
+            for (int index = 0; index < arrayFrom.size(); index++)
+            {
+                RrxFaceData faceFrom = arrayFrom.getAt(index) as RrxFaceData;
+                if (faceFrom == null)
+                    continue;
+                RrxSurfaceBaseData found = null;
+                if (findSurfaceDataToUpdate(faceFrom, arrayTo, ecsInverseTo, ecsInverse, ref found) == ResultStatus.kOk)
+                    status = ((RrxFaceData)found).update(faceFrom, bUpdateArea, true, surfaceMap);
+            }
+            return status;
+        }
+
         public ResultStatus validateFaceData(
             RrxFaceData faceDataFrom,
             RrxSurfaceData surfaceDataTo,
@@ -506,7 +556,7 @@ namespace Jalranix.RrxData
                     if (subareaFrom != null
                         &&
                         subareaFrom.Type ==
-                        SurfaceType.kSurfaceSubareaTypeAdditional)
+                        SurfaceType.kSubAreaNumerical)
                     {
                         RrxQuantityIdData quantityId = null;
                         RrxQuantityIdManager.instance().getQuantityId(
@@ -710,39 +760,39 @@ namespace Jalranix.RrxData
             // The element's own id is written first, before any check on the owning room, so it is
             // always set once the managers are available.
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportReferenceId,
+                Parameters.kRbiScheduleQuantityElementId,
                 exportToScheduleElement.Id.IntegerValue);
 
             if (surfaceData != null)
             {
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                    Parameters.kExportSurfaceDescription,
+                    Parameters.kRbiScheduleHostElementSurfaceName,
                     surfaceData.Description);
             }
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportObjectType,
+                Parameters.kRbiScheduleMainCategory,
                 roomBookStringResources.getString("Str_Rooms"));
 
             if (surfaceData != null)
             {
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                    Parameters.kExportRoomSurfaceType,
+                    Parameters.kRbiScheduleSubcategory,
                     RrxUiConvertRmq.roomSurfaceTypeToString(
                         surfaceData.getRoomSurfaceType()));
             }
 
             // Only the first quantity id is exported; a surface without ids writes zero.
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportQuantityId,
+                Parameters.kRbiScheduleQuantityId,
                 mQuantityIds.Count > 0 ? mQuantityIds[0] : 0);
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportSurfaceRoomSurfaceType,
+                Parameters.kRbiScheduleQuantityType,
                 RrxUiConvertRmq.roomSurfaceTypeToString(
                     surfaceData.getRoomSurfaceType()));
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportSurfaceType,
+                Parameters.kRbiScheduleQuantityDetectionType,
                 RrxUiConvertRmq.surfaceTypeToString(Type));
 
             // Room-related values below need an owning room; without one the surface values above
@@ -759,13 +809,12 @@ namespace Jalranix.RrxData
             }
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportRoomNumber,
+                Parameters.kRbiScheduleRoomNumber,
                room.Number);
 
-            RrxParametersManager.instance().getParameterRoomName(
-                room, ref roomName);
+            RrxParametersManager.instance().getParameter(room, "Name", ref roomName);
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportRoomName,
+                Parameters.kRbiScheduleRoomName,
                 roomName);
 
             level = null;
@@ -782,7 +831,7 @@ namespace Jalranix.RrxData
             }
             scheduleParameterManager.setParameter(
                 exportToScheduleElement,
-                Parameters.kExportLevel,
+                Parameters.kRbiScheduleRoomLevel,
                 levelName);
 
             // The document title defaults to an empty string when the element or its document is
@@ -795,7 +844,7 @@ namespace Jalranix.RrxData
                 value = Element.Document.Title;
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportDocumentTitle, value);
+                Parameters.kRbiScheduleProject, value);
 
             linkFileName = null;
             htmlString = null;
@@ -808,9 +857,9 @@ namespace Jalranix.RrxData
                     ref htmlString,
                     ref linkFileName);
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                   Parameters.kExportLinkTitle, linkFileName);
+                   Parameters.kRbiScheduleLink, linkFileName);
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                   Parameters.kExportDocumentTitle, htmlString);
+                   Parameters.kRbiScheduleProject, htmlString);
             }
 
             // An empty group description is exported as the localized "none" string, and the same
@@ -822,21 +871,21 @@ namespace Jalranix.RrxData
             else
             {
                 value = RrxUiCmnStringResources.instance().getString(
-                       RrxUiCmnStringResources.EStrings.kStrNone);
+                       RrxUiCmnStringResources.EStrings.kStrNotAvailable);
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportRoomGroup,
+                Parameters.kRbiScheduleRoomGroup,
                 value);
 
             RrxParametersManager.instance().getParameter(room,
-                Parameters.kGroup, ref value);
+                Parameters.kParRoomCategory, ref value);
             if (string.IsNullOrEmpty(value))
             {
                 value = RrxUiCmnStringResources.instance().getString(
-                    RrxUiCmnStringResources.EStrings.kStrNone);
+                    RrxUiCmnStringResources.EStrings.kStrNotAvailable);
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportProjectRoomGroup,
+                Parameters.kRbiScheduleRoomCategory,
                 value);
 
             using (
@@ -872,7 +921,7 @@ namespace Jalranix.RrxData
                 }
 
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                    Parameters.kExportProjectRoomQuantityId,
+                    Parameters.kRbiScheduleRoomId,
                     quantityId);
             }
             return ResultStatus.kOk;

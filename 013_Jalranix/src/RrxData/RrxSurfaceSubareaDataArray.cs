@@ -129,7 +129,7 @@ namespace Jalranix.RrxData
                                             at2.ParentData = this.mParentData;
                                     }
                                 }
-                                this.add((object)rrxSurfaceSubareaData2);
+                                this.add(rrxSurfaceSubareaData2);
                             }
                         }
                     }
@@ -145,21 +145,21 @@ namespace Jalranix.RrxData
             RrxMap rrxMap = (RrxMap)null;
             // Area collection requires the data argument to be an RrxMap; anything else fails
             // before any subarea is visited.
-            if (processType == ProcessType.kCollectArea)
+            if (processType == ProcessType.kComputeSurfaceMap)
             {
                 rrxMap = data as RrxMap;
                 if (rrxMap == null)
                     return ResultStatus.kInvalidInput;
             }
-            else if (processType == ProcessType.kReportArea)
+            else if (processType == ProcessType.kSumSubarea)
                 return ResultStatus.kFail;
             for (int index = 0; index <= this.size() - 1; ++index)
             {
                 RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;
                 if (at != null)
                 {
-                    if (processType == ProcessType.kCollectArea)
-                        rrxMap.add((object)at, (object)this);
+                    if (processType == ProcessType.kComputeSurfaceMap)
+                        rrxMap.add(at, (object)this);
                     resultStatus = at.process(processType, data);
                 }
             }

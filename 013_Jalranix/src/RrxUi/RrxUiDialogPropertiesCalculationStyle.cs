@@ -223,7 +223,7 @@ namespace Jalranix.RrxUi
                             {
                                 // The selection button is put back to editable after the subdialog
                                 // closes.
-                                propertyButton.Value.set_Status(RrxEnums.PropertyStatus.kEditable, true);
+                                propertyButton.Value[RrxEnums.PropertyStatus.kUiTextBoxBtnEnableButton] = true;
 
                                 RrxRoomQuantitySelectionData roomQuantitySelectionData = mDialogRoomSelection.Data as RrxRoomQuantitySelectionData;
 
@@ -246,13 +246,13 @@ namespace Jalranix.RrxUi
                                     {
                                         RrxUtil.copy(selectedRooms, roomQuantitySelectionData.Rooms);
 
-                                        bool bSelectionChanged = mSelectedRooms.compare(selectedRooms) != RrxEnums.CompareStatus.kSame;
+                                        bool bSelectionChanged = mSelectedRooms.compare(selectedRooms) != RrxEnums.CompareStatus.kEquals;
 
                                         if (!bSelectionChanged)
                                         {
                                             RrxUtil.copy(selectedRoomGroups, roomQuantitySelectionData.RoomGroups);
 
-                                            bSelectionChanged = mSelectedRoomGroups.compare(selectedRoomGroups) != RrxEnums.CompareStatus.kSame;
+                                            bSelectionChanged = mSelectedRoomGroups.compare(selectedRoomGroups) != RrxEnums.CompareStatus.kEquals;
                                         }
 
                                         // A different room or room group selection makes earlier
@@ -379,7 +379,7 @@ namespace Jalranix.RrxUi
                     // results are marked as calculated and the project uses the new version;
                     // results and output start disabled on both paths until the skip box is
                     // checked or a value is set.
-                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.New)
+                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.kRBI2012)
                     {
                         mCmbSkipCalculation.Enabled = true;
 
@@ -668,7 +668,7 @@ namespace Jalranix.RrxUi
 
                     mButtonCompute.Enabled = true;
 
-                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.New)
+                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.kRBI2012)
                     {
                         if (calcStyle.Updated)
                         {
@@ -877,7 +877,7 @@ namespace Jalranix.RrxUi
             parameter = null;
 
             //Warning from RrxBC v. 19.0.302: Old dictionary will be deleted
-            if (RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject == RrxEnums.RoomBookStandard.NewRoomBook)
+            if (RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject == RrxEnums.RoomBookStandard.kInternational)
             {
                 // Merging happens only for the new room book standard and only when the project
                 // information still holds the old dictionary parameter.
@@ -886,7 +886,7 @@ namespace Jalranix.RrxUi
                 if (parameter != null)
                 {
                     //******convert the parameter value to RrxDictionaryBaseData, then copy to the calculation style*******
-                    RrxDictionaryBaseData fromData = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RMQ_CALCULATION_STYLE", (int)RrxEnums.RoomBookStandard.NewRoomBook);
+                    RrxDictionaryBaseData fromData = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RMQ_CALCULATION_STYLE", (int)RrxEnums.RoomBookStandard.kInternational);
 
                     if (fromData != null)
                     {
@@ -1172,10 +1172,35 @@ namespace Jalranix.RrxUi
             }
         }
 
+        /// <summary>
+        /// mButtonCompute_Click handler (written from the designer's wiring: the decompiled class
+        /// came without it): computes the quantities of the style shown, from scratch.
+        /// </summary>
+        protected virtual void mButtonCompute_Click(object sender, EventArgs e)
+        {
+            RrxRoomQuantityCalculationStyle style = getCurrentCalculationType();
+            if (style == null)
+                return;
+            resetCaches();
+            if (RrxRoomQuantityCalculationManager.instance().computeRoomQuantityCalculation(style) == RrxEnums.ResultStatus.kOk)
+                RrxRoomQuantityCalculationManager.instance().completeRoomQuantityCalculation();
+        }
+
+        /// <summary>
+        /// mButtonOutput_Click handler (written from the designer's wiring): writes the computed
+        /// quantities of the style shown to its output template.
+        /// </summary>
+        protected virtual void mButtonOutput_Click(object sender, EventArgs e)
+        {
+            RrxRoomQuantityCalculationStyle style = getCurrentCalculationType();
+            if (style != null)
+                RrxRoomOutputManager.instance().doRoomQntOutput(style.OutputTemplate, style);
+        }
+
         protected void resetCaches()
         {
             // Clears room, body and updater caches so the next run calculates from scratch.
-            RrxRoomQuantityCalculationManager.instance().reset(bRecalculate:true);
+            RrxRoomQuantityCalculationManager.instance().reset(resetCalcOptions: true);
             RrxBodyManager.instance().reset();
             RrxUpdaterManager.instance().reset();
         }

@@ -238,9 +238,9 @@ namespace Jalranix.RrxUi
                         // A room selection is added only for the two room-based section box modes
                         // and only if at least one subarea was selected.
                         if (context.IsolateAndSectionBox ==
-                            IsolateAndSectionBox.kSectionBoxLowRoom ||
+                            IsolateAndSectionBox.kRoomIsolateAndSectionBox ||
                             context.IsolateAndSectionBox ==
-                            IsolateAndSectionBox.kSectionBoxOneRoom)
+                            IsolateAndSectionBox.kRoomSectionBoxOnly)
                         {
                             if (rrxRoomQuantityData != null)
                             {
@@ -286,7 +286,7 @@ namespace Jalranix.RrxUi
                             newData = resourceManager.getString( "Str_Material_NotAvailable" );
 
                         RrxSurfaceSubareaData subAreaData =
-                            mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                            mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                                 RrxSurfaceSubareaData;
                         if (subAreaData == null)
                             return;
@@ -304,9 +304,7 @@ namespace Jalranix.RrxUi
                             string valueInitialOldStr = valueInitialOld as string;
                             // The initial value is replaced as well, so the new materials count as
                             // the baseline and not as an edit.
-                            mPropertyStringButton.Value.set_Status(
-                                PropertyStatus.kModified,
-                                false );
+                            mPropertyStringButton.Value[PropertyStatus.kModified] = false;
                             mPropertyStringButton.Value.ValueInitial = newData;
                             mPropertyStringButton.setValueCurrent( newData );
 
@@ -339,7 +337,7 @@ namespace Jalranix.RrxUi
                                             continue;
 
                                         mPropertyGrid.PropertyArrayArray.setCurrentRowById(
-                                            subAreaLocal.getDataId());
+                                            subAreaLocal.getDataId(-1));
                                         RrxPropertyArray propertyArrayLocal =
                                             mPropertyGrid.
                                             PropertyArrayArray.getAt(0) as
@@ -356,8 +354,7 @@ namespace Jalranix.RrxUi
                                         // overrides stay as they are.
                                         if (((string)valueCurrent).CompareTo( valueInitialOldStr ) == 0)
                                         {
-                                            propertyLocal.Value.set_Status(
-                                                PropertyStatus.kModified, false );
+                                            propertyLocal.Value[PropertyStatus.kModified] = false;
                                             propertyLocal.Value.ValueInitial = newData;
                                             propertyLocal.setValueCurrent( newData );
                                         }
@@ -366,7 +363,7 @@ namespace Jalranix.RrxUi
                                 else
                                 {
                                     mPropertyGrid.PropertyArrayArray.setCurrentRowById(
-                                        subArea.getDataId() );
+                                        subArea.getDataId(-1) );
                                     RrxPropertyBase property =
                                         (mPropertyGrid.
                                         PropertyArrayArray.getAt(0) as RrxPropertyArray).get(
@@ -380,9 +377,7 @@ namespace Jalranix.RrxUi
                                     object valueCurrent = property.Value.ValueCurrent;
                                     if (((string)valueCurrent).CompareTo( valueInitialOldStr ) == 0)
                                     {
-                                        property.Value.set_Status(
-                                            PropertyStatus.kModified,
-                                            false );
+                                        property.Value[PropertyStatus.kModified] = false;
                                         property.Value.ValueInitial = newData;
                                         property.setValueCurrent( newData );
                                     }
@@ -564,7 +559,7 @@ namespace Jalranix.RrxUi
             if (Module1.ly == false)
                 return ResultStatus.kOk;
 
-            if ( propEvent == PropertyEvent.kPropertyItemMenuClick )
+            if ( propEvent == PropertyEvent.kMenuItemStart )
             {
                 MenuItems index = (MenuItems)obj;
                 if (index == MenuItems.kAdd)
@@ -604,7 +599,7 @@ namespace Jalranix.RrxUi
 
             }
             else
-            if ( propEvent == PropertyEvent.kPropertyItemRefresh )
+            if ( propEvent == PropertyEvent.kMenuItemFinish )
             {
                 MenuItems index = (MenuItems)obj;
                 if (index == MenuItems.kDelete)
@@ -613,14 +608,14 @@ namespace Jalranix.RrxUi
                 }
             }
             else
-            if ( propEvent == PropertyEvent.kPropertyItemValueChanged )
+            if ( propEvent == PropertyEvent.kPropertyModified )
             {
                 RrxPropertyBase property = obj as RrxPropertyBase;
                 if (property == null)
                     return ResultStatus.kInvalidInput;
 
                 RrxSurfaceSubareaData subarea =
-                    mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                    mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                         RrxSurfaceSubareaData;
                 if (subarea == null)
                     return ResultStatus.kInvalidInput;
@@ -642,7 +637,7 @@ namespace Jalranix.RrxUi
 
                     RrxSurfaceSubareaData subArea = null;
 
-                    subArea = mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                    subArea = mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                         RrxSurfaceSubareaData;
 
                     if ( RrxUiStringResources.getString(
@@ -732,7 +727,7 @@ namespace Jalranix.RrxUi
                     int currentRowIndex = mPropertyGrid.PropertyArrayArray.CurrentRow;
 
                     RrxSurfaceSubareaData subArea =
-                        mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                        mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                             RrxSurfaceSubareaData;
 
                     RrxPropertyBase propertyBase = obj as RrxPropertyBase;
@@ -1072,7 +1067,7 @@ namespace Jalranix.RrxUi
                         RrxFaceData componentData = null;
 
                         parentWallSubArea = RrxFaceData.getSubAreaByElementAndType(
-                            faceArray, elem, SurfaceType.kByElement ) as
+                            faceArray, elem, SurfaceType.kSubAreaByObject ) as
                             RrxWallSurfaceSubareaData;
                         // Picked faces of the same element are grouped under one kByElement parent
                         // row. That parent is created only for the first face picked on the
@@ -1084,7 +1079,7 @@ namespace Jalranix.RrxUi
                                 null,
                                 elem,
                                 null,
-                                SurfaceType.kByElement,
+                                SurfaceType.kSubAreaByObject,
                                 faceArea,
                                 height,
                                 depth,
@@ -1101,7 +1096,7 @@ namespace Jalranix.RrxUi
                             faceArray.add( parentWallSubArea );
 
                             parentWallSubArea.EcsTransform =
-                                Jalranix.RrxUtils.RrxBody.getTransform(elem);
+                                Jalranix.RrxUtils.RrxBody.getTransform(elem, null);
                         }
                         else
                         {
@@ -1122,7 +1117,7 @@ namespace Jalranix.RrxUi
                                 wallFace,
                                 elem,
                                 null,
-                                SurfaceType.kSubAreaNonBasic,
+                                SurfaceType.kSubAreaAutomatic,
                                 faceArea,
                                 height,
                                 depth,
@@ -1158,7 +1153,7 @@ namespace Jalranix.RrxUi
                     RrxSurfaceSubareaData subArea = null;
                     subArea = faceArray.getAt( 0 ) as RrxSurfaceSubareaData;
                     parentSlabSubArea = RrxFaceData.getSubAreaByElementAndType(
-                        faceArray, elem, SurfaceType.kByElement ) as
+                        faceArray, elem, SurfaceType.kSubAreaByObject ) as
                         RrxFloorSlabSurfaceSubareaData;
                     if ( parentSlabSubArea == null )
                     {
@@ -1167,7 +1162,7 @@ namespace Jalranix.RrxUi
                             null,
                             elem,
                             null,
-                            SurfaceType.kByElement,
+                            SurfaceType.kSubAreaByObject,
                             faceArea,
                             profileWidth,
                             profileDepth,
@@ -1194,7 +1189,7 @@ namespace Jalranix.RrxUi
                         faceArray.add( parentSlabSubArea );
 
                         parentSlabSubArea.EcsTransform =
-                            Jalranix.RrxUtils.RrxBody.getTransform( elem );
+                            Jalranix.RrxUtils.RrxBody.getTransform( elem, null );
                     }
                     else
                     {
@@ -1209,7 +1204,7 @@ namespace Jalranix.RrxUi
                             subArea.ParentData,
                             elem,
                             null,
-                            SurfaceType.kSubAreaNonBasic,
+                            SurfaceType.kSubAreaAutomatic,
                             faceArea,
                             profileWidth,
                             profileDepth,
@@ -1272,7 +1267,7 @@ namespace Jalranix.RrxUi
                 // isManual ends up true as soon as any selected row is of a type other than kUser,
                 // so rows added by hand alone are never highlighted.
                 if (sub != null)
-                    isManual = (sub.Type == SurfaceType.kUser)
+                    isManual = (sub.Type == SurfaceType.kSubAreaNumerical)
                                ? isManual
                                : true;
             }
@@ -1365,7 +1360,7 @@ namespace Jalranix.RrxUi
                     if (tmpSubArea == null)
                         continue;
 
-                    mPropertyGrid.PropertyArrayArray.setCurrentRowById( tmpSubArea.getDataId() );
+                    mPropertyGrid.PropertyArrayArray.setCurrentRowById( tmpSubArea.getDataId(-1) );
 
                     // property3 and property2 are read after each setCurrentRowById call, so they
                     // return the values of the child row just selected.
@@ -1397,7 +1392,7 @@ namespace Jalranix.RrxUi
                 }
 
                 if ( mPropertyGrid.PropertyArrayArray.findDataId(
-                     subAreaParent.getDataId(), ref foundIndex ) == true )
+                     subAreaParent.getDataId(-1), ref foundIndex ) == true )
                 {
                     mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex( foundIndex );
 
@@ -1417,7 +1412,7 @@ namespace Jalranix.RrxUi
                             // The area is converted as a value in feet, so sumOfAreas is taken to
                             // be in internal feet-based units.
                             RrxUtilDb.unitConverter.toString(
-                                Jalranix.RrxEnums.Units.kFeet, sumOfAreas, ref strNew );
+                                Jalranix.RrxEnums.Units.kLength, sumOfAreas, ref strNew );
 
                             property.setValueCurrent(strNew);
                         }
@@ -1455,7 +1450,7 @@ namespace Jalranix.RrxUi
                  ResultStatus.kNotFound )
             {
                 subAreaData =
-                    mPropertyGrid.PropertyArrayArray.getCurrentData() as
+                    mPropertyGrid.PropertyArrayArray.getCurrentData(null) as
                         RrxSurfaceSubareaData;
 
                 RrxPropertyTreeGrid rrxPropertyTreeGrid =
@@ -1699,7 +1694,7 @@ namespace Jalranix.RrxUi
                         if (subArea2 != null)
                         {
                             if (subArea2.IsAutomatic == false &&
-                                subArea2.Type != SurfaceType.kByElementMain)
+                                subArea2.Type != SurfaceType.kSubAreaByObjectMain)
                             {
                                 hasManual = true;
                             }
@@ -1708,7 +1703,7 @@ namespace Jalranix.RrxUi
                                 // Only a kByElementMain row sets this flag; once true it stays
                                 // true for the rest of the loop.
                                 isNotTootheSelectionCeiling =
-                                    subArea2.Type != SurfaceType.kByElementMain
+                                    subArea2.Type != SurfaceType.kSubAreaByObjectMain
                                     ? isNotTootheSelectionCeiling : true;
 
                                 // Automatic and kByElementMain rows are taken out of the deletion
@@ -1724,7 +1719,7 @@ namespace Jalranix.RrxUi
                             // A kSubAreaNonBasic row is a child of a kByElement parent, so its
                             // parent's quantity ids and the grid have to be refreshed after the
                             // loop.
-                            if (subArea2.Type == SurfaceType.kSubAreaNonBasic)
+                            if (subArea2.Type == SurfaceType.kSubAreaAutomatic)
                             {
                                 needToRefreshPropertyGrid = true;
                                 continue;
@@ -1782,7 +1777,7 @@ namespace Jalranix.RrxUi
                                     as RrxSurfaceSubareaData;
 
                             if ( subAreaParent == null ||
-                                 subAreaParent.Type != SurfaceType.kByElement)
+                                 subAreaParent.Type != SurfaceType.kSubAreaByObject)
                                 continue;
 
                             bool deleted = true;
@@ -1838,7 +1833,7 @@ namespace Jalranix.RrxUi
                                     if (property1 != null)
                                     {
                                         // The row is looked up by ID here, while other places look
-                                        // it up by getDataId().
+                                        // it up by getDataId(-1).
                                         mPropertyGrid.PropertyArrayArray.
                                             setCurrentRowById(
                                                 subAreaParent.ID );
@@ -1923,7 +1918,7 @@ namespace Jalranix.RrxUi
 
                             if (!mPropertyGrid.PropertyArrayArray.
                                 findDataId(
-                                    faceData.getDataId(),
+                                    faceData.getDataId(-1),
                                     ref foundIndex))
                                 continue; // not found in grid
 
@@ -1939,7 +1934,7 @@ namespace Jalranix.RrxUi
 
                             if (!mPropertyGrid.PropertyArrayArray.
                                 findDataId(
-                                    subArea.getDataId(),
+                                    subArea.getDataId(-1),
                                     ref foundIndex))
                                 continue; // not found in grid
 
@@ -1949,10 +1944,10 @@ namespace Jalranix.RrxUi
                             subArea.getMaterialNames(ref materialResetString);
 
                             bool needParentResetMaterials = false;
-                            if (subArea.Type == SurfaceType.kMain ||
-                                subArea.Type == SurfaceType.kByElementMain)
+                            if (subArea.Type == SurfaceType.kSubAreaAutomaticMain ||
+                                subArea.Type == SurfaceType.kSubAreaByObjectMain)
                                 needParentResetMaterials = true;
-                            if (subArea.Type != SurfaceType.kByElementMain)
+                            if (subArea.Type != SurfaceType.kSubAreaByObjectMain)
                                 test = -1;
 
                             if (needParentResetMaterials == true)
@@ -1972,7 +1967,7 @@ namespace Jalranix.RrxUi
                         mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex(foundIndex);
                         // Clearing the changed flag before setValue makes the reset look like the
                         // row's original value instead of a user edit.
-                        property.Value.set_Status(PropertyStatus.kModified, false);
+                        property.Value[PropertyStatus.kModified] = false;
                         property.setValue(args);
 
                         // test starts at 0 and only becomes -1 for a subarea that is not
@@ -1982,8 +1977,7 @@ namespace Jalranix.RrxUi
                         if (test >= 0)
                         {
                             mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex(test);
-                            property.Value.set_Status(PropertyStatus.kModified,
-                                                      false);
+                            property.Value[PropertyStatus.kModified] = false;
                             property.setValue(args);
                         }
                     }
@@ -2016,7 +2010,7 @@ namespace Jalranix.RrxUi
                     // a quantity id are attached to them below.
                     RrxWallFaceData.createSubarea(
                         columnD, null, null, null,
-                        SurfaceType.kUser, 0, 0, 0,
+                        SurfaceType.kSubAreaNumerical, 0, 0, 0,
                         YesNo.kNo, descrSubArea, null, ref wallSubArea);
                     result = wallSubArea;
                     break;
@@ -2025,7 +2019,7 @@ namespace Jalranix.RrxUi
                     RrxFloorSlabSurfaceSubareaData floorSubArea = null;
                     RrxSlabFaceData.addSubarea(
                         columnD, null, null, null,
-                        SurfaceType.kUser, 0, 0, 0, 0,
+                        SurfaceType.kSubAreaNumerical, 0, 0, 0, 0,
                         YesNo.kNo, descrSubArea, null, ref floorSubArea);
 
                     result = floorSubArea;
@@ -2035,7 +2029,7 @@ namespace Jalranix.RrxUi
                     RrxFloorSlabSurfaceSubareaData ceilingSubArea = null;
                     RrxSlabFaceData.addSubarea(
                         columnD, null, null, null,
-                        SurfaceType.kUser, 0, 0, 0, 0,
+                        SurfaceType.kSubAreaNumerical, 0, 0, 0, 0,
                         YesNo.kNo, descrSubArea, null, ref ceilingSubArea);
 
                     result = ceilingSubArea;

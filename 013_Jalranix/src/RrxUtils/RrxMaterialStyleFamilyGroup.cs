@@ -22,7 +22,7 @@ namespace Jalranix.RrxUtils
         /// English and German spelling, to decide on converting standard dependent families.
         /// </summary>
         public RrxMaterialStyleFamilyGroup()
-            : base("FileFamilyRoomMaterialType", "", RrxFamily.Type.FamilySystem, "ParamRoomMaterialTypeDachSignature", "Room Material Type DACH Signature Standard Independent")
+            : base("FileFamilyRoomMaterialType", "", RrxFamily.Type.kSpecialtyEquipmentType, "ParamRoomMaterialTypeDachSignature", "Room Material Type DACH Signature Standard Independent")
         { }
 
         private void releaseResources()
@@ -79,7 +79,7 @@ namespace Jalranix.RrxUtils
             /*
              * Need full compatibility in one of the cultures to accept the family.
              */
-            for (Culture c = Culture.DACH_ENGLISH; c <= Culture.INTERNATIONAL_CHINESE; ++c)
+            for (Culture c = Culture.kFirst; c <= Culture.kLast; ++c)
             {
                 if (isFamilyParamsCompatibleWithTheGroupInCulture(familySymbol, c))
                 {
