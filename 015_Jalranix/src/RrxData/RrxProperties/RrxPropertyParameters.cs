@@ -39,6 +39,15 @@ namespace Jalranix.RrxData.RrxProperties
         /// read-only state.
         /// </summary>
         protected readonly Jalranix.RrxUtils.RrxBitFlag mStatus;
+
+        /// <summary>
+        /// Creates the state flags (written from the Room Book's (013) callers, which create it
+        /// with no arguments: the decompiled class came without a constructor).
+        /// </summary>
+        public RrxPropertyParameters()
+        {
+            mStatus = new Jalranix.RrxUtils.RrxBitFlag((uint)Jalranix.RrxEnums.PropertyParametersStatus.kSize);
+        }
         protected System.Windows.Forms.DataGridViewContentAlignment mGridCellAlignment;
 
         private void disposeManaged()
