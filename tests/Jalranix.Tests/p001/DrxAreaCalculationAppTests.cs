@@ -64,6 +64,8 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void RoomAreasAreComputedFromTheHostRoom()
         {
+            // The module's start registers where the base resources are; here no module started.
+            DrxResourceManagerProvider.setResourceAssembly(Modules.kDrxBase, typeof(DrxRoomManager).Assembly);
             string path = model(Office);
             try
             {

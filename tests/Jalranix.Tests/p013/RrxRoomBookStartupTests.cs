@@ -10,15 +10,24 @@ using Xunit;
 
 namespace Jalranix.Tests.p013
 {
-    public class RrxRoomBookStartupTests
+    public class RrxRoomBookStartupTests : System.IDisposable
     {
         const string Model = "<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
             + "<wall id=\"100\" name=\"Wall\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>";
 
-        // The host starts the framework module first; its resources are the base ones.
-        static RrxRoomBookStartupTests()
+        // The host starts the framework module first; its resources are the base ones. It shuts
+        // down after each test, so its updater is registered once at a time.
+        readonly RrxCommonApp mFramework = new RrxCommonApp();
+        readonly UIControlledApplication mHost = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+
+        public RrxRoomBookStartupTests()
         {
-            new RrxCommonApp().OnStartup(new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application()));
+            mFramework.OnStartup(mHost);
+        }
+
+        public void Dispose()
+        {
+            mFramework.OnShutdown(mHost);
         }
 
         static UIApplication openModel(out Document document)
