@@ -882,7 +882,7 @@ namespace Jalranix.BrxData
         field_kSubareas.DataIndex = (int)EFields.kSubareas;
         field_kSubareas.UiEditable = true;
         field_kSubareas.DefaultDataType = Enums.DataType.ECeilingBasicSubarea;
-        field_kSubareas.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.ESubareas;
+        field_kSubareas.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
         field_kSubareas.UiReadOnly = false;
         field_kSubareas.UiProcessReadOnly = true;
         field_kSubareas.UIColumnCanBeHidden = false;

@@ -791,7 +791,7 @@ namespace Jalranix.BrxData
                ignoreField.UiProcessNotAvailable = true;
                ignoreField.UiMultiEdit = true;
                ignoreField.UiValidationArray.add(memberFieldsManager.ValidatorBool);
-               ignoreField.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kTrueFalse;
+               ignoreField.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
                ignoreField.UIColumnCanBeHidden = false;
                eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaIgnore, ignoreField);
                // The group uses this field as its ignore flag.
@@ -806,7 +806,7 @@ namespace Jalranix.BrxData
                signField.UiIndex = 2;
                signField.DataIndex = (int)EFields.kSign;
                signField.UiEditable = true;
-               signField.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kPlusMinus;
+               signField.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
                signField.UiReadOnly = false;
                signField.UiProcessReadOnly = true;
                signField.UiMultiEdit = true;

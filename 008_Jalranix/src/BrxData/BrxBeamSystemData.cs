@@ -437,7 +437,7 @@ namespace Jalranix.BrxData
       compArr.UiEditable = true;
       compArr.DefaultDataType = DataType.kInvalid;
       compArr.UIColumnCanBeHidden = false;
-      compArr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kEllipsis;
+      compArr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kButton;
       fm.addFieldDefinition(Fields.kBbiBeamSystem_Components, compArr);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();

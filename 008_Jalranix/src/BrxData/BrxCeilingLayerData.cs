@@ -1171,7 +1171,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
 					fieldDefinitionDataElementId.UiEditable = true;
 					fieldDefinitionDataElementId.UiReadOnly = true;
-					fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eCategoryName;
+					fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
 					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerMaterial, fieldDefinitionDataElementId);
 				}
@@ -1337,7 +1337,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataBoolean.UiProcessModified = true;
 					fieldDefinitionDataBoolean.UiMultiEdit = true;
 					fieldDefinitionDataBoolean.UiValidationArray.add(fm.ValidatorBool);
-					fieldDefinitionDataBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.eFivePointYesNo;
+					fieldDefinitionDataBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
 					fieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionDataBoolean.UIColumnCanBeHidden = false;
 
@@ -1358,7 +1358,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataInteger.UiIndex = 13;
 					fieldDefinitionDataInteger.DataIndex = (int)EFields.kQuantityType;
 					fieldDefinitionDataInteger.UiEditable = false;
-					fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.eEnumHandle;
+					fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
 					fieldDefinitionDataInteger.EnumHandleData = quantityTypeEnumHandleData;
 
 					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerQuantityType, fieldDefinitionDataInteger);

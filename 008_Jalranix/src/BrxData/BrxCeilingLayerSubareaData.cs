@@ -870,7 +870,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionDataBool.UiIndex = 3;
                     pFieldDefinitionDataBool.DataIndex = 2;
                     pFieldDefinitionDataBool.UiEditable = true;
-                    pFieldDefinitionDataBool.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kPlusMinus1;
+                    pFieldDefinitionDataBool.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
                     pFieldDefinitionDataBool.UiReadOnly = false;
                     pFieldDefinitionDataBool.UiProcessReadOnly = true;
                     pFieldDefinitionDataBool.UiMultiEdit = true;
@@ -935,7 +935,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionDataBool2.UiProcessNotAvailable = true;
                     pFieldDefinitionDataBool2.UiMultiEdit = true;
                     pFieldDefinitionDataBool2.UiValidationArray.add(pFieldsManager.ValidatorBool);
-                    pFieldDefinitionDataBool2.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo10;
+                    pFieldDefinitionDataBool2.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
                     pFieldDefinitionDataBool2.UIColumnCanBeHidden = false;
                     status = pFieldsManager.addFieldDefinition((Fields)(kFieldOffset + (int)EFields.kIgnore), pFieldDefinitionDataBool2);
 
@@ -950,7 +950,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionDataInt.UiIndex = 16;
                     pFieldDefinitionDataInt.DataIndex = 10;
                     pFieldDefinitionDataInt.UiEditable = true;
-                    pFieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kHandleEnums;
+                    pFieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                     pFieldDefinitionDataInt.EnumHandleData = pEnumHandleData;
 
                     // Type 3 marks the subarea entry that is the main one for this group.

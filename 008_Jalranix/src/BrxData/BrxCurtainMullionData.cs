@@ -621,7 +621,7 @@ namespace Jalranix.BrxData
                     data3.DataIndex = 2;
                     data3.UiEditable = true;
                     ((BrxFieldDefinitionQuantityDataArray) data3).DefaultDataType = DataType.kBbiCurtainMullionSubareaData;
-                    ((BrxFieldDefinitionQuantityDataArray) data3).FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.EditForm;
+                    ((BrxFieldDefinitionQuantityDataArray) data3).FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kButton;
                     data3.UiReadOnly = false;
                     data3.UiProcessReadOnly = true;
                     data3.UIColumnCanBeHidden = false;

@@ -1061,7 +1061,7 @@ namespace Jalranix.BrxData
                     fieldSubareas.DataIndex = (int)BrxCurtainPanelData.EFields.kSubareas;
                     fieldSubareas.UiEditable = true;
                     fieldSubareas.DefaultDataType = Jalranix.BrxEnums.DataType.kBbiCurtainPanelSubareaData;
-                    fieldSubareas.FormatType = Jalranix.BrxData.BrxFieldDefinitionQuantityDataArray.EFormatType.eArrayOfItems;
+                    fieldSubareas.FormatType = Jalranix.BrxData.BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
                     fieldSubareas.UiReadOnly = false;
                     fieldSubareas.UiProcessReadOnly = true;
                     fieldSubareas.UIColumnCanBeHidden = false;
@@ -1354,7 +1354,7 @@ namespace Jalranix.BrxData
                     fieldIgnore.UiProcessModified = true;
                     fieldIgnore.UiMultiEdit = true;
                     fieldIgnore.UiValidationArray.add(fieldsManager.ValidatorBool);
-                    fieldIgnore.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataBoolean.EFormatType.eOn;
+                    fieldIgnore.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
                     fieldIgnore.UIColumnCanBeHidden = false;
                     resultStatus = fieldsManager.addFieldDefinition(
                         Jalranix.BrxEnums.Fields.kBbiCurtainPanelIgnore,

@@ -960,7 +960,7 @@ namespace Jalranix.BrxData
 					dataIgnore.UiProcessNotAvailable = true;
 					dataIgnore.UiMultiEdit = true;
 					dataIgnore.UiValidationArray.add(fieldsManager.ValidatorBool);
-					dataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kEnabledDisabled;
+					dataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
 					dataIgnore.UIColumnCanBeHidden = false;
 
 					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaIgnore, dataIgnore);

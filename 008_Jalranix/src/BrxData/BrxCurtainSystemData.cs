@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
                     // to stay in step with these assignments.
                     fieldDataElement.DataIndex = (int)EFields.kName;
 
-                    fieldDataElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatReadOnlyTextBox;
+                    fieldDataElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemName, fieldDataElement);
                 }

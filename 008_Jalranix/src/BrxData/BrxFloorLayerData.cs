@@ -1231,7 +1231,7 @@ namespace Jalranix.BrxData
                     brxFieldDefinitionDataElementId.DataIndex = 0;
                     brxFieldDefinitionDataElementId.UiEditable = true;
                     brxFieldDefinitionDataElementId.UiReadOnly = true;
-                    brxFieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kElementWithTypeAndLevel;
+                    brxFieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerElement,
                         brxFieldDefinitionDataElementId);
                 }
@@ -1245,7 +1245,7 @@ namespace Jalranix.BrxData
                     definitionQuantityDataArray.DataIndex = 1;
                     definitionQuantityDataArray.UiEditable = true;
                     definitionQuantityDataArray.DefaultDataType = DataType.kBbiFloorLayerSubareaData;
-                    definitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kQuantityDataList;
+                    definitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
                     definitionQuantityDataArray.UiReadOnly = false;
                     definitionQuantityDataArray.UiProcessReadOnly = true;
                     definitionQuantityDataArray.UIColumnCanBeHidden = false;
@@ -1377,7 +1377,7 @@ namespace Jalranix.BrxData
                     boolean1.UiProcessModified = true;
                     boolean1.UiMultiEdit = true;
                     boolean1.UiValidationArray.add(rxFieldsManager.ValidatorBool);
-                    boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kBoolean;
+                    boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     boolean1.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
                     boolean1.UIColumnCanBeHidden = false;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerStructIgnore, boolean1);

@@ -1054,7 +1054,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataIgnore.UiProcessNotAvailable = true;
 					pDefinitionDataIgnore.UiMultiEdit = true;
 					pDefinitionDataIgnore.UiValidationArray.add(pFieldsManager.ValidatorBool);
-					pDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kOnOff;
+					pDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
 					pDefinitionDataIgnore.UIColumnCanBeHidden = false;
 					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaIgnore, pDefinitionDataIgnore);
 					// Marks this boolean as the group's ignore field, the one handleIgnore writes

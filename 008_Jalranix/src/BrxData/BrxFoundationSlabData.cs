@@ -794,7 +794,7 @@ namespace Jalranix.BrxData
                     nameField.UiProcessReadOnly = true;
                     nameField.UiMultiEdit = true;
                     nameField.UIColumnCanBeHidden = false;
-                    nameField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kLabel;
+                    nameField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     result = fieldManager.addFieldDefinition(Fields.kFoundationSlabName, nameField);
                 }
 
@@ -808,7 +808,7 @@ namespace Jalranix.BrxData
                     layerFieldContainer.UiEditable = true;
                     layerFieldContainer.DefaultDataType = DataType.kBbiFoundationSlabLayerData;
                     layerFieldContainer.UIColumnCanBeHidden = false;
-                    layerFieldContainer.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMultiValues;
+                    layerFieldContainer.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
 
                     result = fieldManager.addFieldDefinition(Fields.kFoundationSlabLayers, layerFieldContainer);
                 }

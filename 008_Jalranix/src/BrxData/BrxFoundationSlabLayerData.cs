@@ -1368,7 +1368,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.DataIndex = (int)EFields.kSubareas;
           fieldDefinitionQuantityDataArray.UiEditable = true;
           fieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiFoundationSlabLayerSubareaData;
-          fieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.eQuantityArray;
+          fieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
           fieldDefinitionQuantityDataArray.UiReadOnly = false;
           fieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
           fieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
@@ -1501,7 +1501,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataIgnore.UiProcessModified = true;
           fieldDefinitionDataIgnore.UiMultiEdit = true;
           fieldDefinitionDataIgnore.UiValidationArray.add(fm.ValidatorBool);
-          fieldDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.eBool;
+          fieldDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
           fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
           fieldDefinitionDataIgnore.UIColumnCanBeHidden = false;
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerIgnore, fieldDefinitionDataIgnore);
@@ -1519,7 +1519,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataInt.UiIndex = 13;
           fieldDefinitionDataInt.DataIndex = (int)EFields.kQuantityType;
           fieldDefinitionDataInt.UiEditable = false;
-          fieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.eBrxEnumHandle;
+          fieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
           fieldDefinitionDataInt.EnumHandleData = new BrxBuildingPartTypeEnumHandleData();
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerQuantityType, fieldDefinitionDataInt);
         }

@@ -1185,7 +1185,7 @@ namespace Jalranix.BrxData
                         fieldQuantityType.UiIndex = (int)16;
                         fieldQuantityType.DataIndex = (int)EFields.kQuantityType;
                         fieldQuantityType.UiEditable = true;
-                        fieldQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.FORMAT_TYPE_COMBO;
+                        fieldQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                         fieldQuantityType.EnumHandleData = enumHandle;
                         // The quantity type is the field that selects child data types. The
                         // volume-filter value marks the main data id.

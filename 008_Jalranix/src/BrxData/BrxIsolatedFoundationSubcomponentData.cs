@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
             pField.DataIndex = (int)EFields.kElementCount;
             pField.UiEditable = true;
             pField.UiProcessNotAvailable = true;
-            pField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kDecimal;
+            pField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kNumber;
             pField.UiShowWhenValueNotSet = pStrValueNotAvailable;
             pField.UIColumnCanBeHidden = false;
 
@@ -771,7 +771,7 @@ namespace Jalranix.BrxData
             // The material is read-only and shown by name, or by id when the name cannot be
             // resolved.
             pFieldType.UiReadOnly = true;
-            pFieldType.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kNameOrId;
+            pFieldType.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
             pFieldsManager.addFieldDefinition(Fields.kElementTypeMaterial, pFieldType);
 

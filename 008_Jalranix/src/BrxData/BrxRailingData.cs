@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
 			fieldElementCount.UiIndex = 3;
 			fieldElementCount.DataIndex = (int) EFields.kElementCount;
 			fieldElementCount.UiEditable = true;
-			fieldElementCount.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kFormatDefault;
+			fieldElementCount.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kNumber;
 			ResultStatus result = fieldsManager.addFieldDefinition(Fields.kRailingsNumberOfInstances, fieldElementCount);
 			// Only the element count registration status is returned; earlier addFieldDefinition
 			// results are not checked.

@@ -605,7 +605,7 @@ namespace Jalranix.BrxData
       fieldDefMultistoryTopLevel.UiIndex = 14;
       fieldDefMultistoryTopLevel.DataIndex = (int)EFields.kMultistoryTopLevel;
       fieldDefMultistoryTopLevel.UiEditable = true;
-      fieldDefMultistoryTopLevel.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kName;
+      fieldDefMultistoryTopLevel.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
       fieldDefMultistoryTopLevel.UiShowWhenValueNotSet = strValueNone;
       // The result of the last definition is returned, so failures in the earlier
       // addFieldDefinition calls are not reported.

@@ -1259,7 +1259,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataElementId.UiEditable = true;
                 brxFieldDefinitionDataElementId.UiReadOnly = true;
                 brxFieldDefinitionDataElementId.UiFormatType =
-                    BrxFieldDefinitionDataElementId.EFormatType.kFormatTypeName;
+                    BrxFieldDefinitionDataElementId.EFormatType.kString;
                 resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerMaterial,
                     brxFieldDefinitionDataElementId);
             }
@@ -1403,7 +1403,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataBoolean.UiMultiEdit = true;
                 brxFieldDefinitionDataBoolean.UiValidationArray.add(brxFieldsManager.ValidatorBool);
                 brxFieldDefinitionDataBoolean.UiFormatType =
-                    BrxFieldDefinitionDataBoolean.EFormatType.kFormatTypeFalseTrue;
+                    BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
                 brxFieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.kBbiRoofLayerSubareas;
                 brxFieldDefinitionDataBoolean.UIColumnCanBeHidden = false;
                 resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerIgnore,

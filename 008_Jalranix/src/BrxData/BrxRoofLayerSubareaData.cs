@@ -944,7 +944,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pSign.UiIndex = 3;
         pSign.DataIndex = (int)EFields.kSign;
         pSign.UiEditable = true;
-        pSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kShowPlusMinus;
+        pSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
         pSign.UiReadOnly = false;
         pSign.UiProcessReadOnly = true;
         pSign.UiMultiEdit = true;

@@ -968,7 +968,7 @@ namespace Jalranix.BrxData
           fieldElementName.UiProcessReadOnly = true;
           fieldElementName.UiMultiEdit = true;
           fieldElementName.UIColumnCanBeHidden = false;
-          fieldElementName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kAlfanumeric;
+          fieldElementName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
           resultStatus = fieldsManager.addFieldDefinition(Fields.kFieldName, fieldElementName);
         }
@@ -982,7 +982,7 @@ namespace Jalranix.BrxData
           fieldLayers.UiEditable = true;
           fieldLayers.DefaultDataType = DataType.kBbiStructuralFramingLayerData;
           fieldLayers.UIColumnCanBeHidden = false;
-          fieldLayers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kTable;
+          fieldLayers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
 
           resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingLayers, fieldLayers);
 

@@ -691,7 +691,7 @@ namespace Jalranix.BrxData
                     lpNewElementIdField.DataIndex = (int)EFields.kMaterial;
                     lpNewElementIdField.UiEditable = true;
                     lpNewElementIdField.UiReadOnly = true;
-                    lpNewElementIdField.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eElement;
+                    lpNewElementIdField.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
                     lStatus = lpDefaultFields.addFieldDefinition(Fields.eElementId, lpNewElementIdField);
 

@@ -536,7 +536,7 @@ namespace Jalranix.BrxData
 					pFieldDefinitionDataString.UiProcessModified = false;
 					pFieldDefinitionDataString.UiMultiEdit = true;
 					pFieldDefinitionDataString.UIColumnCanBeHidden = false;
-					 pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kNameAndIdFormat;
+					 pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 					
 					res = pFieldsManager.addFieldDefinition(Fields.kContextSubcomponent, pFieldDefinitionDataString);
 				}

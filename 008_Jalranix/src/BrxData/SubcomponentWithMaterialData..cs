@@ -481,7 +481,7 @@ namespace Jalranix.BrxData
 			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds, brxFieldDefinitionDataIntegerArray);
 			BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId
 			{
-				UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kNameAndId,
+				UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString,
 				UiGroupData = obj,
 				UiIndex = 22,
 				DataIndex = 2,
