@@ -595,7 +595,7 @@ namespace Jalranix.BrxData
                 // Volume entries report that they cannot be highlighted, whatever method is
                 // requested.
                 if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
-                    return ResultStatus.RESULT_STATUS_HILIGHT_NO;
+                    return ResultStatus.kNoHighlightVolumeNA;
 
                 if (highlightMethod == HighlightMethod.kElement)
                 {
@@ -630,7 +630,7 @@ namespace Jalranix.BrxData
                     }
 
                     if (element == null)
-                        return ResultStatus.RESULT_STATUS_INVALID_ELEMENTHLIGHT;
+                        return ResultStatus.kNoHighlightInvalidElement;
                 }
                 else
                 {

@@ -441,19 +441,19 @@ namespace Jalranix.BrxUi
                             errMsg = strMsg.Replace("{VALUE}", resManager.getString("ERROR_Value_NA"));
                             break;
                         }
-                    case BrxEnums.ResultStatus.BBI_HIGHLIGHT_INVALID:
+                    case BrxEnums.ResultStatus.kNoHighlightInvalidElement:
                         {
                             errTitle = resManager.getString("TaskDialog_Title_CannotHighlight_InvalidElement");
                             errMsg = resManager.getString("ERROR_Highlight_InvalidElement");
                             break;
                         }
-                    case BrxEnums.ResultStatus.BBI_HIGHLIGHT_VALUE_OVERRIDDEN:
+                    case BrxEnums.ResultStatus.kNoHighlightValueOverriden:
                         {
                             errTitle = resManager.getString("TaskDialog_Title_CannotHighlight_ValueOverridden");
                             errMsg = resManager.getString("ERROR_Highlight_ValueOverridden");
                             break;
                         }
-                    case BrxEnums.ResultStatus.BBI_HIGHLIGHT_NOT_CALCULATED:
+                    case BrxEnums.ResultStatus.kNoHighlightNotCalculated:
                         {
                             errTitle = resManager.getString("TaskDialog_Title_CannotHighlight_NotCalculated");
                             errMsg = resManager.getString("ERROR_Highlight_NotCalculated");
@@ -462,7 +462,7 @@ namespace Jalranix.BrxUi
                             errMsg = String.Format( errMsg, BrxUiConvertBuildingBook.highlightMethodToString(highlightMethod) );
                             break;
                         }
-                    case BrxEnums.ResultStatus.BBI_HIGHLIGHT_VALUE_NOT_NUMERIC:
+                    case BrxEnums.ResultStatus.kNoHighlightNumericValue:
                         {
                             errTitle = resManager.getString("TaskDialog_Title_CannotHighlight_ValueNumeric");
                             errMsg = resManager.getString("ERROR_Highlight_ValueNumeric");
