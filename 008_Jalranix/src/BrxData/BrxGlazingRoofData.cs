@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
             // Isolation by relation runs after either branch and highlights the components with
             // relations ignored. The related elements are gathered into ElementToIsolateIds here
             // instead of the transparency list.
-            if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kByRelation)
+            if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kRelatedElements)
             {
                 using (BrxElementIdArray relatedElements = new BrxElementIdArray())
                 {

@@ -266,7 +266,7 @@ namespace Jalranix.BrxData
 					}
 				}
 			}
-			if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kIncludeRelated)
+			if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kRelatedElements)
 			{
 				// Uses the same seed-then-remove pattern as the transparency branch, so only newly
 				// found related elements are added to the isolate list.

@@ -226,7 +226,7 @@ namespace Jalranix.BrxUi
 					parentByClass.ImageList = bitBtnImgList;
 					BrxBuildingBookCalculationTypeData currentEditedCalculationType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
 					cmbHighlightIsolateType.clear();
-					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kOff));
+					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kNone));
 					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kTemporary));
 					// Defaults to the first entry (kOff) unless a saved setting overrides it
 					// below.
@@ -258,7 +258,7 @@ namespace Jalranix.BrxUi
 						HighlightIsolateMethod highlightIsolateType = (HighlightIsolateMethod)value;
 						// A negative saved value falls back to kOff; other values are cast
 						// unchecked.
-						highlightIsolateType = ((value < 0) ? HighlightIsolateMethod.kOff : highlightIsolateType);
+						highlightIsolateType = ((value < 0) ? HighlightIsolateMethod.kNone : highlightIsolateType);
 						cmbHighlightIsolateType.Text = BrxUiConvertBuildingBook.highlightIsolateMethodToString(highlightIsolateType);
 					}
 					// If the active view is not among the supported views, the first supported
