@@ -603,12 +603,12 @@ namespace Jalranix.BrxData
 
             if (bAdd == true)
             {
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_AddRow"), MenuItems.eMenuItem_AddRow, bEditable, context.Properties.getImageForIndex(0));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_AddRow"), MenuItems.kAdd, bEditable, context.Properties.getImageForIndex(0));
                 bMenuItemPresented = true;
             }
             if (bRemove == true)
             {
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_DeleteRow"), MenuItems.eMenuItem_DeleteRow, bEditable, context.Properties.getImageForIndex(1));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDelete, bEditable, context.Properties.getImageForIndex(1));
             }
             // The separator after the row group appears when either row item was added. The
             // presence flag is then reset so the go-to group starts fresh.
@@ -620,14 +620,14 @@ namespace Jalranix.BrxData
 
             if (bHighlight == true)
             {
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_Highlight"), MenuItems.eMenuItem_Highlight, context.Properties.getImageForIndex(2));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, context.Properties.getImageForIndex(2));
                 BrxUiMenuItem.addMenuItemSeparator(menu);
             }
 
             if (bExpandCollapse == true)
             {
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_ExpandAll"), MenuItems.eMenuItem_ExpandAll, context.Properties.getImageForIndex(0));
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_CollapseAll"), MenuItems.eMenuItem_CollaspAll, context.Properties.getImageForIndex(1));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_ExpandAll"), MenuItems.kExpandAll, context.Properties.getImageForIndex(0));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_CollapseAll"), MenuItems.kCollapseAll, context.Properties.getImageForIndex(1));
 
                 if (bGotoElement == true || bGotoHostElement == true)
                     BrxUiMenuItem.addMenuItemSeparator(menu);
@@ -635,13 +635,13 @@ namespace Jalranix.BrxData
 
             if (bGotoElement == true)
             {
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_GoToElement"), MenuItems.eMenuItem_GotoElement, context.Properties.getImageForIndex(6));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_GoToElement"), MenuItems.kGoToElement, context.Properties.getImageForIndex(6));
                 bMenuItemPresented = true;
             }
 
             if (bGotoHostElement == true)
             {
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_GoToHostElement"), MenuItems.eMenuItem_GotoHostElement, context.Properties.getImageForIndex(7));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_GoToHostElement"), MenuItems.kGoToHostElement, context.Properties.getImageForIndex(7));
                 bMenuItemPresented = true;
             }
 
@@ -651,8 +651,8 @@ namespace Jalranix.BrxData
                 // which avoids a double separator after expand and collapse.
                 if (bMenuItemPresented == true)
                     BrxUiMenuItem.addMenuItemSeparator(menu);
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_SetOverride"), MenuItems.eMenuItem_SetOverride, context.Properties.getImageForIndex(3));
-                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_RemoveOverride"), MenuItems.eMenuItem_RemoveOverride, context.Properties.getImageForIndex(4));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_SetOverride"), MenuItems.kSetOverride, context.Properties.getImageForIndex(3));
+                BrxUiMenuItem.addMenuItem(menu, uiContextMenu, pResourceManager.getString("MenuItem_RemoveOverride"), MenuItems.kRemoveOverride, context.Properties.getImageForIndex(4));
             }
 
             context.Properties.DataGridView.ContextMenuStrip = menu;

@@ -45,15 +45,15 @@ namespace Jalranix.BrxUi
             if ( propEvent == PropertyEvent.MENU_ITEM_CLICKED )
             {
                 MenuItems menuItem = (MenuItems)obj;
-                if( menuItem == MenuItems.HIGHLIGHT_ELEMENT_CLICK )
+                if( menuItem == MenuItems.kHighlight )
                 {
                     this.btnQuantitiesHighlight_Click(null,null);
                 }
-                else if( menuItem == MenuItems.GO_TO_ELEMENT_CLICK )
+                else if( menuItem == MenuItems.kGoToElement )
                 {
                     this.goToElement();
                 }
-                else if ( menuItem == MenuItems.GO_TO_HOST_ELEMENT_CLICK )
+                else if ( menuItem == MenuItems.kGoToHostElement )
                 {
                     this.goToHostElement();
                 }
@@ -61,7 +61,7 @@ namespace Jalranix.BrxUi
             else if ( propEvent == PropertyEvent.CONTEXT_MENU_ITEM_CLICKED )
             {
                 MenuItems contextMenuItem = (MenuItems)obj;
-                if(contextMenuItem == MenuItems.SET_OVERRIDE_CLICK || contextMenuItem == MenuItems.REMOVE_OVERRIDE_CLICK)
+                if(contextMenuItem == MenuItems.kSetOverride || contextMenuItem == MenuItems.kRemoveOverride)
                 {
                     // The grid's property rows are the only source for the override fields.
                     // Without them nothing can be read or written, so the whole event reports
@@ -120,7 +120,7 @@ namespace Jalranix.BrxUi
                                         // ExtraDataArray is left as it is. Its parent is also not
                                         // added to dataArr. If no context or list was passed,
                                         // every layer is skipped.
-                                        if ( contextMenuItem == MenuItems.REMOVE_OVERRIDE_CLICK &&
+                                        if ( contextMenuItem == MenuItems.kRemoveOverride &&
                                              ( context == null || context.ExtraDataArray == null || !context.ExtraDataArray.Contains( quantityData ) ) )
                                         {
                                             continue;
@@ -136,7 +136,7 @@ namespace Jalranix.BrxUi
                                         // refreshed values and the overridden marker below land on
                                         // the element row, not on the layer row.
                                         propertyArrayArray.setCurrentRowById( parentData.getDataId( -1 ) );
-                                        if ( contextMenuItem == MenuItems.REMOVE_OVERRIDE_CLICK )
+                                        if ( contextMenuItem == MenuItems.kRemoveOverride )
                                         {
                                             // After a layer's override is removed, the parent's
                                             // values are recomputed and written back to its row.

@@ -30,25 +30,25 @@ namespace Jalranix.BrxUi
         private void mBtnExpandAll_Click(object sender,EventArgs e)
         {
             if(mGridBbi != null)
-                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.MenuItemExpandAll);
+                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.kExpandAll);
         }
 
         private void mBtnCollapseAll_Click(object sender,EventArgs e)
         {
             if(mGridBbi != null)
-                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.MenuItemCollapseAll);
+                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.kCollapseAll);
         }
 
         private void mBtnGoToElement_Click(object sender,EventArgs e)
         {
             if(mGridBbi != null)
-                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.MenuItemGoToDbObject);
+                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.kGoToElement);
         }
 
         private void mBtnGoToHost_Click(object sender,EventArgs e)
         {
             if(mGridBbi != null)
-                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.MenuItemGoToHost);
+                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.kGoToHostElement);
         }
 
         private void tabCtrl_Selected(object sender, TabControlEventArgs e)
@@ -676,13 +676,13 @@ namespace Jalranix.BrxUi
         private void mBtnSetOverride_Click(object sender, EventArgs e)
         {
             if (mGridBbi != null)
-                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.MenuItemSetOverride);
+                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.kSetOverride);
         }
 
         private void mBtnRemoveOveride_Click(object sender, EventArgs e)
         {
             if (mGridBbi != null)
-                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.MenuItemRemoveOverride);
+                mGridBbi.OnMenuItemClick(Jalranix.BrxEnums.MenuItems.kRemoveOverride);
         }
 
         private void mBtnRemoveAllOverrides_Click(object sender, EventArgs e)
