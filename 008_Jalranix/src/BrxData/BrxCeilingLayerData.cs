@@ -811,7 +811,7 @@ namespace Jalranix.BrxData
 
 			if (context != null && propertyModified != null)
 			{
-				if (context.Type == PropertiesContextType.eProperties || context.Type == PropertiesContextType.eMultiEditProperties)
+				if (context.Type == PropertiesContextType.eProperties || context.Type == PropertiesContextType.kEventHandleMultiEdit)
 				{
 					// Volume or side area was edited. The parent ceiling recalculates its fields
 					// and the grid is refreshed from the ceiling's row. The caller's current row
@@ -820,7 +820,7 @@ namespace Jalranix.BrxData
 						(int)propertyModified.DataField == (int)Fields.kBbiCeilingLayerSideArea)
 					{
 						// if the dialog is multi-edit, get the data from dialog
-						if (context.Type == PropertiesContextType.eMultiEditProperties)
+						if (context.Type == PropertiesContextType.kEventHandleMultiEdit)
 							getDataFromDialog(context);
 
 						BrxCeilingData ceilingData = ParentData as BrxCeilingData;

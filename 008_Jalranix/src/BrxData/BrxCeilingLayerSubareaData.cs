@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
 
                 // In the validate pass the dialog answer is kept in the grid's Tag, so later rows
                 // of the same edit reuse it instead of asking again.
-                if (context!.Type == PropertiesContextType.kValidate) // validate
+                if (context!.Type == PropertiesContextType.kPropertyModifiedValidate) // validate
                 {
                     TaskDialogButtons dlgRes = TaskDialogButtons.kNone;
 

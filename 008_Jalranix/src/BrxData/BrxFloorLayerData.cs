@@ -845,7 +845,7 @@ namespace Jalranix.BrxData
 
             if (context != null && propertyModified != null)
             {
-                if (context.Type == PropertiesContextType.kMultiEdit
+                if (context.Type == PropertiesContextType.kEventHandleMultiEdit
                     || context.Type == PropertiesContextType.kModify)
                 {
                     if (propertyModified.DataField == Fields.kBbiFloorLayerVolume
@@ -855,7 +855,7 @@ namespace Jalranix.BrxData
 
                         if (floorData != null)
                         {
-                            if (context.Type == PropertiesContextType.kMultiEdit)
+                            if (context.Type == PropertiesContextType.kEventHandleMultiEdit)
                             {
                                 // Under multi-edit the new value is still only in the dialog, so
                                 // it must be read into this layer before the floor adds up its

@@ -937,14 +937,14 @@ namespace Jalranix.BrxData
       {
         // Changing Ignore or Include changes the parent slab's totals. The parent is therefore
         // recalculated and its grid row redrawn, and then the current row is put back.
-        if (context.Type == PropertiesContextType.ePropertiesModified || context.Type == PropertiesContextType.ePropertiesModifiedMultiEdit)
+        if (context.Type == PropertiesContextType.ePropertiesModified || context.Type == PropertiesContextType.kEventHandleMultiEdit)
         {
           if ((int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kIgnore ||
               (int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kInclude)
           {
             // In multi-edit the dialog values are not yet in this object, so they are read in
             // before the recalculation.
-            if (context.Type == PropertiesContextType.ePropertiesModifiedMultiEdit)
+            if (context.Type == PropertiesContextType.kEventHandleMultiEdit)
               getDataFromDialog(context);
 
             // recalculate parent

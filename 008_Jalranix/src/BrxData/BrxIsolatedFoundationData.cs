@@ -281,7 +281,7 @@ namespace Jalranix.BrxData
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
 			// Multi-edit contexts skip the invisible columns and the per-component level values.
-			if (context != null && context.Type != PropertiesContextType.kMultiEditProperties)
+			if (context != null && context.Type != PropertiesContextType.kEventHandleMultiEdit)
 			{
 				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
 				addInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
@@ -291,7 +291,7 @@ namespace Jalranix.BrxData
 			{
 				return resultStatus;
 			}
-			if (context != null && context.Type != PropertiesContextType.kMultiEditProperties)
+			if (context != null && context.Type != PropertiesContextType.kEventHandleMultiEdit)
 			{
 				if (context.Properties == null)
 				{
