@@ -845,7 +845,7 @@ namespace Jalranix.BrxData
 
             if (context != null && propertyModified != null)
             {
-                if (context.Type == PropertiesContextType.kMultiEdit
+                if (context.Type == PropertiesContextType.kEventHandleMultiEdit
                     || context.Type == PropertiesContextType.kModify)
                 {
                     if (propertyModified.DataField == Fields.kBbiFloorLayerVolume
@@ -855,7 +855,7 @@ namespace Jalranix.BrxData
 
                         if (floorData != null)
                         {
-                            if (context.Type == PropertiesContextType.kMultiEdit)
+                            if (context.Type == PropertiesContextType.kEventHandleMultiEdit)
                             {
                                 // Under multi-edit the new value is still only in the dialog, so
                                 // it must be read into this layer before the floor adds up its
@@ -1231,7 +1231,7 @@ namespace Jalranix.BrxData
                     brxFieldDefinitionDataElementId.DataIndex = 0;
                     brxFieldDefinitionDataElementId.UiEditable = true;
                     brxFieldDefinitionDataElementId.UiReadOnly = true;
-                    brxFieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kElementWithTypeAndLevel;
+                    brxFieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerElement,
                         brxFieldDefinitionDataElementId);
                 }
@@ -1245,7 +1245,7 @@ namespace Jalranix.BrxData
                     definitionQuantityDataArray.DataIndex = 1;
                     definitionQuantityDataArray.UiEditable = true;
                     definitionQuantityDataArray.DefaultDataType = DataType.kBbiFloorLayerSubareaData;
-                    definitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kQuantityDataList;
+                    definitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
                     definitionQuantityDataArray.UiReadOnly = false;
                     definitionQuantityDataArray.UiProcessReadOnly = true;
                     definitionQuantityDataArray.UIColumnCanBeHidden = false;
@@ -1377,7 +1377,7 @@ namespace Jalranix.BrxData
                     boolean1.UiProcessModified = true;
                     boolean1.UiMultiEdit = true;
                     boolean1.UiValidationArray.add(rxFieldsManager.ValidatorBool);
-                    boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kBoolean;
+                    boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     boolean1.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
                     boolean1.UIColumnCanBeHidden = false;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerStructIgnore, boolean1);

@@ -266,7 +266,7 @@ namespace Jalranix.BrxData
 					}
 				}
 			}
-			if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kIncludeRelated)
+			if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kRelatedElements)
 			{
 				// Uses the same seed-then-remove pattern as the transparency branch, so only newly
 				// found related elements are added to the isolate list.
@@ -481,7 +481,7 @@ namespace Jalranix.BrxData
 			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds, brxFieldDefinitionDataIntegerArray);
 			BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId
 			{
-				UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kNameAndId,
+				UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString,
 				UiGroupData = obj,
 				UiIndex = 22,
 				DataIndex = 2,
