@@ -15,10 +15,14 @@ namespace Jalranix.Tests.p013
         const string Model = "<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
             + "<wall id=\"100\" name=\"Wall\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>";
 
-        // The host starts the framework module first; its resources are the base ones.
+        // The host starts the framework module first; its resources (the base ones) stay
+        // registered after it shuts down again.
         static RrxRoomBookStartupTests()
         {
-            new RrxCommonApp().OnStartup(new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application()));
+            RrxCommonApp common = new RrxCommonApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            common.OnStartup(host);
+            common.OnShutdown(host);
         }
 
         static UIApplication openModel(out Document document)
