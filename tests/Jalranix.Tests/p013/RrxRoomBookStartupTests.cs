@@ -109,6 +109,55 @@ namespace Jalranix.Tests.p013
             manager.resetIdsCache();
         }
 
+        // Applying a material style lists each room of the project once; the rooms handed in
+        // start selected.
+        [Fact]
+        public void MaterialStyleRowsListEachRoomWithItsSelection()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+                + room(200, 0) + room(201, 15) + "</model>");
+            UIApplication app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Document document = app.OpenAndActivateDocument(path).Document;
+            System.IO.File.Delete(path);
+            using (new RrxContext(document))
+            using (RrxRoomMaterialStyleDataArray rows = new RrxRoomMaterialStyleDataArray())
+            {
+                ElementArray selected = new ElementArray();
+                selected.Append(document.GetElement(new ElementId(200)));
+                RrxRoomManagerBase.instanceBase().reset();
+                Assert.Equal(ResultStatus.kOk, RrxMaterialsManager.instance().getAllRoomMaterialStyleData(rows, RrxRoomMaterialStyleData.EStatus.kRoomSelection, selected));
+                Assert.Equal(2, rows.size());
+                for (int i = 0; i < rows.size(); i++)
+                {
+                    RrxRoomMaterialStyleData data = (RrxRoomMaterialStyleData)rows.getAt(i);
+                    Assert.Equal(data.Room.Id.IntegerValue == 200, data.Selected);
+                }
+            }
+        }
+
+        static string room(int id, int x)
+        {
+            string[] p = { x + ",0,0", (x + 15) + ",0,0", (x + 15) + ",15,0", x + ",15,0" };
+            string loop = "";
+            for (int i = 0; i < 4; i++)
+                loop += "<segment><line from=\"" + p[i] + "\" to=\"" + p[(i + 1) % 4] + "\"/></segment>";
+            return "<room id=\"" + id + "\" name=\"R" + id + "\" number=\"" + id + "\" level=\"20\" height=\"10\"><loop>" + loop + "</loop></room>";
+        }
+
+        // Schedule values go only to the schedule parameters of their kind.
+        [Fact]
+        public void ScheduleParametersTakeOnlyValuesOfTheirKind()
+        {
+            Document document;
+            openModel(out document);
+            Element wall = document.GetElement(new ElementId(100));
+            RrxScheduleParametersManager schedule = RrxScheduleParametersManager.instance();
+            Assert.Equal(ResultStatus.kNotFound, schedule.setParameter(wall, Parameters.kRbiScheduleRoomName, 1.0));
+            Assert.Equal(ResultStatus.kNotFound, schedule.setParameter(wall, Parameters.kRbiScheduleSurfaceNet, "text"));
+            Assert.Equal(ResultStatus.kNullReference, schedule.setParameter(null, Parameters.kRbiScheduleSurfaceNet, 1.0));
+        }
+
         // Walls are stretched upwards only: the bottom stays, the top rises by the factor.
         [Fact]
         public void StretchGrowsTheBodyOnOneSideOnly()
