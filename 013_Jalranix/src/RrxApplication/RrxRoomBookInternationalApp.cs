@@ -39,12 +39,13 @@ namespace Jalranix.RrxApplication
                 mApplication = this;
                 RrxApplicationManager.instance().registerApplication( this );
                 RrxApplicationEvents.instance().initApplicationEvents( application );
-                // The module's resources (and their Excel output strings), the base dialog strings
+                // The module's resources (with its Excel output and quantities strings), the base dialog strings
                 // and the project strings it reads come from this assembly; registered before the objects, whose constructors read
                 // their strings.
                 RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
                 RrxResourceManagerProvider.getResourceManager( Modules.kBaseUi, Assembly.GetExecutingAssembly() );
                 RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational_Excel, Assembly.GetExecutingAssembly() );
+                RrxResourceManagerProvider.getResourceManager( Modules.kRoomQuantities, Assembly.GetExecutingAssembly() );
                 RrxResourceManagerProvider.getProjectResourceManager( Modules.kRrxBase_Project, RrxUtil.getCommonAssembly() );
                 registerObjects();
 
