@@ -32,7 +32,22 @@ namespace Jalranix
                 kIgnoreSignCount = 2,
                 kIgnoreSignValueExt = 3,
                 kIgnoreCount = 4,
-                kIgnore = 5
+                kIgnore = 5,
+                kArea,
+                kBbiCurtainPanelArea,
+                kCalcFields,
+                kCircumference,
+                kMultiply,
+                kNoForce,
+                kNumericalQuantity,
+                kNumericalQuantityExt,
+                kRelatedMinMax,
+                kSideArea,
+                kSimpleMinMax,
+                kSum,
+                kSumOfSide,
+                kSurface,
+                kVolume
             }
 
             protected bool mbValueNotSet;

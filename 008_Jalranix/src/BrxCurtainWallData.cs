@@ -258,7 +258,7 @@ namespace Jalranix
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
           }
-          else if (highlightContext.HighlightMethod == HighlightMethod.kElementId)
+          else if (highlightContext.HighlightMethod == HighlightMethod.kElement)
           {
             // The wall's own id is added only for the element-id method; the curve and none
             // methods reach the wall through its components.
@@ -266,7 +266,7 @@ namespace Jalranix
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
           }
-          if (highlightContext.HighlightMethod != HighlightMethod.kElementId)
+          if (highlightContext.HighlightMethod != HighlightMethod.kElement)
           {
             using (BrxElementIdArray relatedElements = new BrxElementIdArray ())
             {
@@ -281,7 +281,7 @@ namespace Jalranix
               HighlightMethod savedHightlightMethod = highlightContext.HighlightMethod;
               // HighlightIsolateMethod.PreSelection is cast into a HighlightMethod, so the two
               // enums must keep matching values.
-              highlightContext.HighlightMethod = (HighlightMethod)HighlightIsolateMethod.PreSelection;
+              highlightContext.HighlightMethod = (HighlightMethod)HighlightIsolateMethod.kPreSelection;
               bool savedIsolateDisplayMode = highlightContext.IsolateElements;
               highlightContext.IsolateElements = false;
               base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
@@ -295,7 +295,7 @@ namespace Jalranix
         }
         // Isolation runs independently of the HighlightElements branch above, so both can apply in
         // one call.
-        if (highlightContext.IsolateElements && (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.Default))
+        if (highlightContext.IsolateElements && (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kNone))
         {
           using (BrxElementIdArray relatedElements = new BrxElementIdArray ())
           {

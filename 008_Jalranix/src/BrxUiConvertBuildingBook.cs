@@ -323,12 +323,12 @@ namespace Jalranix
 
         // Automatic and manual are checked before completeSet, so these two texts are the same in
         // both modes.
-        if ( value == BrxEnums.SubRoomType.kAutomaticSubRoom )
+        if ( value == BrxEnums.SubRoomType.kSubArea )
         {
           return ( resman.getString ( "DLG_SubRoom_Automatic" ) );
         }
 
-        else if ( value == BrxEnums.SubRoomType.kManualSubArea )
+        else if ( value == BrxEnums.SubRoomType.kManualArea )
         {
           return ( resman1.getString ( "StrManual" ) );
         }
@@ -377,12 +377,12 @@ namespace Jalranix
       /// </summary>
       static public string               selectionMethodToString ( BrxEnums.BuildingBookSelectionMethod value )
       {
-        if ( BrxEnums.BuildingBookSelectionMethod.kSelectionMethodFilterElementsOnDialog == value )
+        if ( BrxEnums.BuildingBookSelectionMethod.kFilterElementsOnDialog == value )
         {
           return ( BrxUiStringResources.getString ( BrxUiStringResources.EStrings.kBuildingBookSelection_PropSelectionMethodFilterElementsOnDialog ) );
         }
 
-        else if ( BrxEnums.BuildingBookSelectionMethod.kSelectionMethodSelectGraphicallyInProject == value )
+        else if ( BrxEnums.BuildingBookSelectionMethod.kSelectGraphicallyInProject == value )
         {
           return ( BrxUiStringResources.getString ( BrxUiStringResources.EStrings.kBuildingBookSelection_PropSelectionMethodSelectGraphicallyInProject ) );
         }
@@ -398,20 +398,20 @@ namespace Jalranix
       {
         if ( value == null )
         {
-          return ( BrxEnums.BuildingBookSelectionMethod.kInvalid );
+          return ( BrxEnums.BuildingBookSelectionMethod.kUndefined );
         }
 
         if ( value == BrxUiStringResources.getString ( BrxUiStringResources.EStrings.kBuildingBookSelection_PropSelectionMethodFilterElementsOnDialog ) )
         {
-          return ( BrxEnums.BuildingBookSelectionMethod.kSelectionMethodFilterElementsOnDialog );
+          return ( BrxEnums.BuildingBookSelectionMethod.kFilterElementsOnDialog );
         }
 
         if ( value == BrxUiStringResources.getString ( BrxUiStringResources.EStrings.kBuildingBookSelection_PropSelectionMethodSelectGraphicallyInProject ) )
         {
-          return ( BrxEnums.BuildingBookSelectionMethod.kSelectionMethodSelectGraphicallyInProject );
+          return ( BrxEnums.BuildingBookSelectionMethod.kSelectGraphicallyInProject );
         }
 
-        return ( BrxEnums.BuildingBookSelectionMethod.kInvalid );
+        return ( BrxEnums.BuildingBookSelectionMethod.kUndefined );
       }
 
       /// <summary>
@@ -578,7 +578,7 @@ namespace Jalranix
       {
         if ( value == null )
         {
-          return ( BrxEnums.BuildingBookConsideredHeightWidth.kInvalid );
+          return ( BrxEnums.BuildingBookConsideredHeightWidth.kUndefined );
         }
 
         if ( value == BrxUiStringResources.getString ( BrxUiStringResources.EStrings.kBuildingBookType_PropConsideredHeightWidthHeightWidth ) )
@@ -596,7 +596,7 @@ namespace Jalranix
           return ( BrxEnums.BuildingBookConsideredHeightWidth.kGeometryBased );
         }
 
-        return ( BrxEnums.BuildingBookConsideredHeightWidth.kInvalid );
+        return ( BrxEnums.BuildingBookConsideredHeightWidth.kUndefined );
       }
 
       /// <summary>

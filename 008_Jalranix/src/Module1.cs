@@ -300,11 +300,11 @@ internal partial class Module1
 				// A host body fully inside the cut is taken whole. An overlapping body contributes
 				// only its intersection with the cut, and the cut is then subtracted from it in
 				// place, so later cut bodies see the reduced host.
-				if (interference == BrxBodyInterferenceType.Contained)
+				if (interference == BrxBodyInterferenceType.kContained)
 				{
 					openingBodies.Add(hostBody);
 				}
-				else if (interference == BrxBodyInterferenceType.Overlapping)
+				else if (interference == BrxBodyInterferenceType.kBodiesInterfere)
 				{
 					BrxSolid common = hostBody.boolOper(cutBody, BrxBoolOperType.kBoolOperIntersect);
 					// When the direct intersection fails, it is retried against the element's
@@ -577,7 +577,7 @@ internal partial class Module1
 		Dictionary<ElementId, ICollection<ElementId>> deletedElements = new Dictionary<ElementId, ICollection<ElementId>>();
 		// The subtransaction rolls back on dispose, so the ramps are never really deleted. Only
 		// the ids each delete would remove are recorded.
-		using (BrxScopedSubtransaction subtransaction = new BrxScopedSubtransaction(TransactionDisposition.RollBack))
+		using (BrxScopedSubtransaction subtransaction = new BrxScopedSubtransaction(TransactionDisposition.Rollback))
 		{
 			if (subtransaction.op_Implicit() == null)
 				return deletedElements;
@@ -1587,7 +1587,7 @@ internal partial class Module1
 					shaftBody.reset();
 					for (int index = 0; index < pieces.size(); index++)
 					{
-						if (openingBody.bodyInterfere2((BrxSolid)pieces.getAt(index)) == BrxBodyInterferenceType.Overlapping)
+						if (openingBody.bodyInterfere2((BrxSolid)pieces.getAt(index)) == BrxBodyInterferenceType.kBodiesInterfere)
 							shaftBody.boolOper2((BrxSolid)pieces.getAt(index), BrxBoolOperType.kBoolOperUnite);
 					}
 				}

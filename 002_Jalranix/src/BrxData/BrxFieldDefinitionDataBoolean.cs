@@ -18,7 +18,28 @@ namespace Jalranix.BrxData
         {
             kYesNo,
             kCheckBox,
-            kSign
+            kSign,
+            kBool,
+            kBoolean,
+            kDirect,
+            kEllipsis,
+            kEnabledDisabled,
+            kFivePointYesNo,
+            kFormatTypeFalseTrue,
+            kIgnoreFormat,
+            kLocal,
+            kNumieric,
+            kOk,
+            kOn,
+            kOnOff,
+            kPlusMinus,
+            kPlusMinus1,
+            kResource,
+            kShowPlusMinus,
+            kString,
+            kTrueFalse,
+            kUp,
+            kYesNo10
         }
 
         /// <summary>

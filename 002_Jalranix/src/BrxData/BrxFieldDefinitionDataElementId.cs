@@ -642,7 +642,19 @@ namespace Jalranix.BrxData
         public enum EFormatType
             {
                 kString,
-                kStringLayerMaterial
+                kStringLayerMaterial,
+                kCategory,
+                kCategoryName,
+                kElement,
+                kElementWithTypeAndLevel,
+                kFormatTypeName,
+                kIntegerString,
+                kName,
+                kNameAndId,
+                kNameOrId,
+                kNone,
+                kPickList,
+                kTreated
             }
     }
 

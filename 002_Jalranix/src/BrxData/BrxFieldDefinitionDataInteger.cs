@@ -24,7 +24,18 @@ namespace Jalranix.BrxData
         {
             kNumber,
             kEnumItem,
-            kListEnumItem
+            kListEnumItem,
+            kBrxEnumHandle,
+            kCustomFormat,
+            kDecimal,
+            kEnumHandle,
+            kFormatDefault,
+            kFormatTypeCombo,
+            kHandleEnums,
+            kHex,
+            kNone,
+            kText,
+            kUiNoExpansion
         }
 
         private int mnDefaultValue;

@@ -22,7 +22,24 @@ namespace Jalranix.BrxData
         public enum EFormatType
         {
             kString = 0,	// Regular BrxPropertyString
-            kTree = 1		// BrxPropertyTreeGrid
+            kTree = 1,
+            kAlfanumeric,
+            kElement,
+            kEllipsis,
+            kExternalLink,
+            kFormatOutdated,
+            kFormatReadOnlyTextBox,
+            kFormatTypeIcon,
+            kHyperlink,
+            kInternal,
+            kLabel,
+            kLocal,
+            kNameAndIdFormat,
+            kNone,
+            kNumber,
+            kResource,
+            kTrimSerial,
+            kUrl		// BrxPropertyTreeGrid
         }
 
         private EFormatType mUiFormatType;        // Format of the properties to be created

@@ -24,6 +24,27 @@ namespace Jalranix.BrxData
         {
             kAddDataToDialog, // by default
             kButton,
+            kAnyData,
+            kArrayOfItems,
+            kDataString,
+            kEditForm,
+            kEllipsis,
+            kExternalLink,
+            kFormatHeaderNone,
+            kFormatReadOnlyTextBox,
+            kFormatTypeCollapsed,
+            kFormatTypeName,
+            kMultiValues,
+            kMultilineNoSerial,
+            kNone,
+            kNormal,
+            kQuantityArray,
+            kQuantityDataList,
+            kSize,
+            kString,
+            kSubareas,
+            kTable,
+            kTypeAndProperName
         }
 
         public DataType DefaultDataType

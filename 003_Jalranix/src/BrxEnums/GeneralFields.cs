@@ -47,5 +47,15 @@ namespace Jalranix.BrxEnums
     kHipRafterLength,
     kValleyLength,
     kCircumference,
+    kCount,
+    kDim1,
+    kLayer,
+    kMassType,
+    kQtyIdWhereRelated,
+    kSumFreeSurfaceArea,
+    kSumFrondFacesArea,
+    kSumTopArea,
+    kSumTouchingFaceArea,
+    kWrapAxis
   }
 }

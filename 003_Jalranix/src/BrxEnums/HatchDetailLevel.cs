@@ -16,6 +16,8 @@ namespace Jalranix.BrxEnums
     kHatchDensity6,
     kHatchDensity7,
     kHatchDensity8,
-    kHatchDensity9
+    kHatchDensity9,
+    kVeryFine,
+    kWithAccumulatedPoints
   }
 }

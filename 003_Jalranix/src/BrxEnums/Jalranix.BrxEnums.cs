@@ -79,7 +79,9 @@ namespace Jalranix.BrxEnums
     {
         kBodiesDoNotInterfere,
         kBodiesTouch,
-        kBodiesInterfere
+        kBodiesInterfere,
+        kContained,
+        kInlaying
     }
 
     public enum BrxBoolOperType
@@ -128,6 +130,8 @@ namespace Jalranix.BrxEnums
         kRampData,
         kRailingData,
         kMultiElementPartData,
+        kBbiSchedule,
+        kExportToAll,
         kSize,
     }
 
@@ -135,14 +139,18 @@ namespace Jalranix.BrxEnums
     {
         kUndefined = -1,
         kFilterElementsOnDialog,
-        kSelectGraphicallyInProject
+        kSelectGraphicallyInProject,
+        kLevel,
+        kWhole
     }
     public enum BuildingBookStandard
     {
         kInvalid = -1,
         kInternational = 0xc9,
         kDeu,
-        kSize = 0xca
+        kSize = 0xca,
+        kBrxTimberStandard,
+        kTypeDimensioning
     }
 
     public enum BuildingPartType
@@ -153,7 +161,8 @@ namespace Jalranix.BrxEnums
         kLayerAutomatic,
         kMainSubAreaAutomatic,
         kSubAreaAutomatic,
-        kSubAreaNumerical
+        kSubAreaNumerical,
+        kVoid
     }
 
     public enum CellEvent
@@ -215,7 +224,8 @@ namespace Jalranix.BrxEnums
         kPropertyGridViewCellValidating,
         kPropertyGridViewCellEndEdit,
         kPropertyGridViewCellMultiEditFinished,
-        kPropertyGridViewCellSelected
+        kPropertyGridViewCellSelected,
+        kStatusChanged
     }
 
     /// <summary>
@@ -296,6 +306,47 @@ namespace Jalranix.BrxEnums
         kBbiStairSubcomponentData,
         kBbiOptionsQuantityData,
         kBbiIsolatedFoundationSubcomponentData,
+        kBasic,
+        kBbeGroupsData,
+        kBbiGlazingRoofComponent,
+        kBdDimensionsSummarize,
+        kBdFloatSummarized,
+        kBdLengthSummarized,
+        kBdNrComputedSummarized,
+        kBdNrElemsSummarize,
+        kBdNrHaveOverridesSummarized,
+        kBdNrInvalidPartsSummary,
+        kBdNrLayersSummarized,
+        kBdVolumeSummarized,
+        kBldgedit,
+        kBldgpart,
+        kBldgsizehier,
+        kBrxQuantityData,
+        kCheck,
+        kConfigupdt,
+        kConfiguration,
+        kDataBibSubPartition,
+        kDataBibWallArea,
+        kImport,
+        kLevel,
+        kLmttype,
+        kMaterial,
+        kModel3dview,
+        kModelview,
+        kNmbring,
+        kNmbringopts,
+        kObjstrtab,
+        kOpening,
+        kQuantities,
+        kRampEdgeSub,
+        kSchedule,
+        kScopeview,
+        kScriptdir,
+        kScriptlib,
+        kSpace,
+        kSurface,
+        kXport,
+        kZone,
         kSize
     }
 
@@ -321,7 +372,8 @@ namespace Jalranix.BrxEnums
         kInvalid = -1,
         kListSingleEdit,
         kListMultiEdit,
-        kGridMultiEdit
+        kGridMultiEdit,
+        kConstrained
     }
 
     /// <summary>
@@ -441,8 +493,17 @@ namespace Jalranix.BrxEnums
         kBbiRamp,
         kBbiRail,
         kBbiIsolatedFoundation,
-        kBbiLast = 50,
-        kLast = 50,
+        kBbiGroup,
+        kBbiSourceData,
+        kBrxMultiElementPart,
+        kCeilingData,
+        kChangeable,
+        kContextCategorySubcomponentData,
+        kFieldGroupBbiSubareaAreaEngineering,
+        kGroup0,
+        kUiGroup,
+        kBbiLast = 59,
+        kLast = 59,
         kSize
     }
 

@@ -9,6 +9,8 @@ namespace Jalranix.BrxEnums
     kLeft = 0,
     kOnAxis,
     kRight,
-    kMiddle
+    kMiddle,
+    kFull,
+    kInside
   }
 }

@@ -20,6 +20,11 @@ namespace Jalranix.BrxEnums
     kGoToElement,
     kGoToHostElement,
     kSetOverride,
-    kRemoveOverride
+    kRemoveOverride,
+    kCalculateQuantity,
+    kCreateVariable,
+    kRecalculateQuantity,
+    kResetAllOverrides,
+    kSetConstantValue
   }
 }

@@ -6,6 +6,7 @@ namespace Jalranix.BrxEnums
   public enum NewDataType
   {
     kNewInstance,
-    kNewCompleteData
+    kNewCompleteData,
+    kNewCached
   }
 }

@@ -27,6 +27,11 @@ namespace Jalranix.BrxEnums
         /// before the action.
         /// </summary>
         kPropertyDialogButtonClick_BeforeDelete,
-        kPropertyDialogButtonClick_BeforeRename
+        kPropertyDialogButtonClick_BeforeRename,
+        kContextMenuItemClicked,
+        kMenuItemClicked,
+        kPropertyClicked,
+        kPropertyCommand,
+        kRibbonChange
     }
 }

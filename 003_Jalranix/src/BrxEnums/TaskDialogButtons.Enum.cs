@@ -28,6 +28,8 @@ namespace Jalranix.BrxEnums
         kYesNo = kYes | kNo,
         kYesNoCancel = kYes | kNo | kCancel,
         kRetryCancel = kRetry | kCancel,
-        kOkCancel = kOk | kCancel
+        kOkCancel = kOk | kCancel,
+        kButtonAll = 1024,
+        kYesAll = 2048
     }
 }

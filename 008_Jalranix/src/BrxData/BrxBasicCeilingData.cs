@@ -91,7 +91,7 @@ namespace Jalranix.BrxData
       // Ceilings with different subarea counts are ordered by count alone, before any subarea is
       // compared.
       Enums.CompareStatus result = BrxUtilDb.compare(subareas.size(), otherSubareas.size());
-      if (result != Enums.CompareStatus.EEq)
+      if (result != Enums.CompareStatus.kEquals)
       {
         return (int)result;
       }
@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override object createNew(Enums.NewDataType newDataType)
     {
-      if (newDataType == Enums.NewDataType.ENewBlank)
+      if (newDataType == Enums.NewDataType.kNewInstance)
       {
         return new BrxBasicCeilingData();
       }
@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
         {
           // Only grid-line highlighting is counted. Each subarea that has at least one grid line
           // adds one, whether or not it is ignored.
-          if (context.HighlightMethod == Enums.HighlightMethod.EGridLines)
+          if (context.HighlightMethod == Enums.HighlightMethod.kGridLines)
           {
             subareaArray = null;
             getFieldValue((int)EFields.kSubareas, ref subareaArray);
@@ -321,16 +321,16 @@ namespace Jalranix.BrxData
           {
             // Under type dimensioning, a subarea's field 8 also decides whether it joins the
             // boundary faces.
-            isTypeDimensioning = buildingbookOptions.CurrentStandard == (int)Enums.BuildingBookStandard.ETypeDimensioning;
+            isTypeDimensioning = buildingbookOptions.CurrentStandard == (int)Enums.BuildingBookStandard.kTypeDimensioning;
           }
 
-          if ((context).HighlightMethod == Enums.HighlightMethod.EOutline)
+          if ((context).HighlightMethod == Enums.HighlightMethod.kOutline)
           {
             // Outline mode highlights the element id alone, so the base highlight is skipped.
             highlightBase = false;
             context.ElementIds.add(ElementId.ElementId);
           }
-          else if ((context).HighlightMethod == Enums.HighlightMethod.EBoundaryOpeningChange)
+          else if ((context).HighlightMethod == Enums.HighlightMethod.kBoundaryOpeningChange)
           {
             subareaArray = null;
             getFieldValue((int)EFields.kSubareas, ref subareaArray);
@@ -415,7 +415,7 @@ namespace Jalranix.BrxData
               }
             }
           }
-          else if ((context).HighlightMethod == Enums.HighlightMethod.EGridLines)
+          else if ((context).HighlightMethod == Enums.HighlightMethod.kGridLines)
           {
             subareaArray = null;
             getFieldValue((int)EFields.kSubareas, ref subareaArray);
@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
 
           // Every mode except outline also makes related elements transparent and highlights the
           // subareas.
-          if ((context).HighlightMethod != Enums.HighlightMethod.EOutline)
+          if ((context).HighlightMethod != Enums.HighlightMethod.kOutline)
           {
             using (BrxElementIdArray relatedElementIds = new BrxElementIdArray())
             {
@@ -454,7 +454,7 @@ namespace Jalranix.BrxData
               // Both values are then restored. An exception in between would leave them switched
               // off.
               Enums.HighlightMethod bkpHighlightMethod = context.HighlightMethod;
-              context.HighlightMethod = Enums.HighlightMethod.ENone; // DESHABILITA
+              context.HighlightMethod = Enums.HighlightMethod.kUndefined; // DESHABILITA
               bool bkpIsolateElements = context.IsolateElements;
               context.IsolateElements = false;
               subareaArray = null;
@@ -468,7 +468,7 @@ namespace Jalranix.BrxData
 
         // When isolating the owner element, related elements and the subareas are added to the
         // isolate set. This applies in both phases.
-        if ((context).IsolateElements && (context).HighlightIsolateMethod == Enums.HighlightIsolateMethod.EIsolateOwnerElement)
+        if ((context).IsolateElements && (context).HighlightIsolateMethod == Enums.HighlightIsolateMethod.kIsolateOwnerElement)
         {
           using (BrxElementIdArray relatedElementIds = new BrxElementIdArray())
           {
@@ -508,14 +508,14 @@ namespace Jalranix.BrxData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicElement);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSubareas);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingMaterial);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingQuantityId);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSurface);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingCircumference);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingIgnore);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingHostQuantityId);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.ECeilingBasicElement);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSubareas);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingMaterial);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingQuantityId);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSurface);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingCircumference);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingIgnore);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingHostQuantityId);
         }
         registerData(registerContextData, configurationData);
         registerFields();
@@ -529,26 +529,26 @@ namespace Jalranix.BrxData
     /// </summary>
     public override Enums.ResultStatus process(Enums.ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == Enums.ProcessType.ECalculate)
+      if (processType == Enums.ProcessType.kCalculate)
       {
         calculateAllFieldValues(null, null);
 
         return Enums.ResultStatus.kOk;
       }
 
-      if (processType == Enums.ProcessType.EGetHighlightBits)
+      if (processType == Enums.ProcessType.kGetHighlightBits)
       {
-        base.process(Enums.ProcessType.EGetHighlightBits, context);
+        base.process(Enums.ProcessType.kGetHighlightBits, context);
         return Enums.ResultStatus.kOk;
       }
 
-      if (processType == Enums.ProcessType.EIsEditable)
+      if (processType == Enums.ProcessType.kIsEditable)
       {
         context.IntValue = 1;
         return Enums.ResultStatus.kOk;
       }
 
-      if (processType == Enums.ProcessType.EGetFieldsForRule)
+      if (processType == Enums.ProcessType.kGetFieldsForRule)
       {
         BrxIntArray fields = new BrxIntArray();
         fields.Add(5);
@@ -560,7 +560,7 @@ namespace Jalranix.BrxData
         return Enums.ResultStatus.kOk;
       }
 
-      if (processType == Enums.ProcessType.EGetCeilingSubareaIds)
+      if (processType == Enums.ProcessType.kGetCeilingSubareaIds)
       {
         // The caller must pass a BrxElementIdArray in ExtraData. The subareas' element ids are
         // appended to it.
@@ -760,7 +760,7 @@ namespace Jalranix.BrxData
         }
       }
       // All field values are recalculated once the subareas are merged.
-      process(Enums.ProcessType.ECalculate, null);
+      process(Enums.ProcessType.kCalculate, null);
 
       return Enums.ResultStatus.kOk;
     }
@@ -807,7 +807,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      return data.createNew(Enums.NewDataType.ENewCached) as BrxBasicCeilingData;
+      return data.createNew(Enums.NewDataType.kNewCached) as BrxBasicCeilingData;
     }
 
     /// <summary>
@@ -881,7 +881,7 @@ namespace Jalranix.BrxData
         field_kSubareas.UiIndex = 2;
         field_kSubareas.DataIndex = (int)EFields.kSubareas;
         field_kSubareas.UiEditable = true;
-        field_kSubareas.DefaultDataType = Enums.DataType.ECeilingBasicSubarea;
+        field_kSubareas.DefaultDataType = Enums.DataType.kBbiBasicCeilingSubareaData;
         field_kSubareas.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
         field_kSubareas.UiReadOnly = false;
         field_kSubareas.UiProcessReadOnly = true;
@@ -934,7 +934,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionDataDouble field_kSurface = new BrxFieldDefinitionDataDouble();
       // Surface and circumference are calculated from the subarea fields. Each calculation gets
       // its parent definition before being attached.
-      BrxFieldCalculationData calcSurface = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.ESurface);
+      BrxFieldCalculationData calcSurface = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.kSurface);
 
       if (calcSurface != null)
       {
@@ -953,7 +953,7 @@ namespace Jalranix.BrxData
         field_kSurface.UiCanBeOverriden = true;
         field_kSurface.UiProcessCanBeOverriden = true;
         field_kSurface.UiReadOnly = true;
-        field_kSurface.UiUnits = Enums.Units.EUnitArea;
+        field_kSurface.UiUnits = Enums.Units.kArea;
         field_kSurface.UiNotAvailable = false;
         field_kSurface.UiValidationArray.add(fieldsManager.ValidatorArea);
         field_kSurface.FieldCalculationData = calcSurface;
@@ -966,7 +966,7 @@ namespace Jalranix.BrxData
        */
 
       BrxFieldDefinitionDataDouble field_kCircumference = new BrxFieldDefinitionDataDouble();
-      BrxFieldCalculationData calcCircumferenceData = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.kBbiBasicCeilingSubareaCircumference, BrxFieldCalculationData.EType.ECircumference);
+      BrxFieldCalculationData calcCircumferenceData = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.kBbiBasicCeilingSubareaCircumference, BrxFieldCalculationData.EType.kCircumference);
       if (calcCircumferenceData != null)
       {
         calcCircumferenceData.ParentFieldDefinitionData = field_kCircumference;
@@ -983,7 +983,7 @@ namespace Jalranix.BrxData
         field_kCircumference.UiCanBeOverriden = true;
         field_kCircumference.UiReadOnly = true;
         field_kCircumference.UiProcessReadOnly = true;
-        field_kCircumference.UiUnits = Enums.Units.EUnitLength;
+        field_kCircumference.UiUnits = Enums.Units.kLength;
         field_kCircumference.UiNotAvailable = false;
         field_kCircumference.UiShowWhenValueNotSet = strValueNotAvailable;
         field_kCircumference.UiValidationArray.add(fieldsManager.ValidatorLength);
@@ -1110,7 +1110,7 @@ namespace Jalranix.BrxData
       newBasicCeilingSubareaData.setFieldValue(7, 5);
 
       // Under type dimensioning the new subarea starts included (field 8).
-      if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)Enums.BuildingBookStandard.ETypeDimensioning)
+      if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)Enums.BuildingBookStandard.kTypeDimensioning)
       {
         newBasicCeilingSubareaData.setFieldValue(8, true);
       }
@@ -1139,7 +1139,7 @@ namespace Jalranix.BrxData
           {
             string subName = null;
             subData.getFieldValue(1, ref subName);
-            if ((String.Compare(userAreaName, subName) == (int)Enums.CompareStatus.EEq))
+            if ((String.Compare(userAreaName, subName) == (int)Enums.CompareStatus.kEquals))
             {
               break;
 

@@ -554,7 +554,7 @@ namespace Jalranix.BrxData
                   }
                   break;
                }
-            case ProcessType.kAvailableHighlightMethods:
+            case ProcessType.kUiGetSupportedHighlightMethods:
                {
                   // The offered methods in this order: elements, bounding box, faces.
                   BrxIntArray highlightMethods = new BrxIntArray();

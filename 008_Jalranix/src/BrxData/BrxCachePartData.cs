@@ -76,7 +76,7 @@ namespace Jalranix.BrxData
       mbIsMembraneLayer = true;
 
       solidWrapLayerToKeep = (BrxSolid) null;
-      locationToKeep = Location.Full;
+      locationToKeep = Location.kFull;
 
       BrxCacheLayerData upperLayerData = null;
       // Searches outward first for the nearest layer thicker than the tolerance; the membrane then
@@ -103,7 +103,7 @@ namespace Jalranix.BrxData
       // kept.
       if (!BrxSolid.isValid(solidLayer0))
       {
-        locationToKeep = Location.Inside;
+        locationToKeep = Location.kInside;
 
         BrxCacheLayerData lowerLayerData = null;
         i = nLayerIndex - 1;
@@ -154,7 +154,7 @@ namespace Jalranix.BrxData
         // If that sum passes the middle of the wall, the membrane lies past the centre line, so
         // the kept side is flipped between Full and Inside.
         if (dWidthSum > (double) (structure.GetWidth() * 0.5) + 1E-06)
-          locationToKeep = locationToKeep != Location.Full ? Location.Full : Location.Inside;
+          locationToKeep = locationToKeep != Location.kFull ? Location.kFull : Location.kInside;
       }
 
       if (wallLocationCurve != null)

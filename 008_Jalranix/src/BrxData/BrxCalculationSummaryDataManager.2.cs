@@ -32,7 +32,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string curtainWalls = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Reboot_CurtainWalls);
+            string curtainWalls = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrRebootCurtainWalls);
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
@@ -212,7 +212,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string windows = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Windows);
+            string windows = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleWindows);
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
@@ -266,7 +266,7 @@ namespace Jalranix.BrxData
                 BrxCalculationSummarySubData levelWindowsNode;
                 // This looks up the same localized string held in windows, so it finds the node
                 // created under that name.
-                if (levelNode.Components.find(Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Windows), ref index))
+                if (levelNode.Components.find(Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleWindows), ref index))
                 {
                     levelWindowsNode = levelNode.Components.getAt(index) as BrxCalculationSummarySubData;
                 }
@@ -374,7 +374,7 @@ namespace Jalranix.BrxData
             if (string.IsNullOrEmpty(type))
             {
                 Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-                type = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Molding_Other);
+                type = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrMoldingOther);
             }
             if (!molding.Components.find(type, ref index))
             {
@@ -437,7 +437,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string doors = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Doors);
+            string doors = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleDoors);
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
@@ -589,7 +589,7 @@ namespace Jalranix.BrxData
             if (string.IsNullOrEmpty(type))
             {
                 Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-                type = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Molding_Other);
+                type = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrMoldingOther);
             }
             if (!child.Components.find(type, ref index))
             {
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string openings = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Openings);
+            string openings = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleOpenings);
             Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData LocalizeBuildingbookFilterCategoryEnumHandleData = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData();
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)

@@ -359,10 +359,10 @@ namespace Jalranix.BrxData
             // material node.
             ResultStatus eResultStatus = ((BrxQuantityData)curtainPanelData).getFieldValueExt(2, ref objId);
             string value;
-            if (eResultStatus == ResultStatus.knoMaterial)
+            if (eResultStatus == ResultStatus.kNotFound)
             {
                 BrxUiCmnStringResources.instance();
-                string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Units_mm);
+                string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrUnitsMm);
                 value = text;
             }
             else if (objId != null)

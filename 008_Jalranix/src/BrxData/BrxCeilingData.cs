@@ -85,6 +85,7 @@ namespace Jalranix.BrxData
       /// Size
       /// </summary>
       kSize = 9,
+      kElementIds
     }
 
     /// <summary>

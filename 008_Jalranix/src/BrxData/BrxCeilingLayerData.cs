@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
 								highlightContext.ElementIds.add(ceilingElementData.ElementId.ElementId);
 						}
 					}
-					else if (highlightContext.HighlightMethod == HighlightMethod.eFaces)
+					else if (highlightContext.HighlightMethod == HighlightMethod.kFaces)
 					{
 						BrxQuantityDataArray totalQuantityDataArray = null;
 						getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -629,7 +629,7 @@ namespace Jalranix.BrxData
 						}
 					}
 
-					else if(highlightContext.HighlightMethod == HighlightMethod.eSolids)
+					else if(highlightContext.HighlightMethod == HighlightMethod.kSolids)
 					{
 						BrxQuantityDataArray totalQuantityDataArray = null;
 						getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -771,7 +771,7 @@ namespace Jalranix.BrxData
 
 				// In isolated-areas mode, the subareas are isolated and the parent ceiling is
 				// highlighted with element drawing turned off for that call.
-				if (highlightContext.IsolateElements && highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.eIsolatedAreas)
+				if (highlightContext.IsolateElements && highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kIsolatedAreas)
 				{
 					BrxQuantityDataArray totalQuantityDataArray = null;
 					getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -811,7 +811,7 @@ namespace Jalranix.BrxData
 
 			if (context != null && propertyModified != null)
 			{
-				if (context.Type == PropertiesContextType.eProperties || context.Type == PropertiesContextType.kEventHandleMultiEdit)
+				if (context.Type == PropertiesContextType.kProperties || context.Type == PropertiesContextType.kEventHandleMultiEdit)
 				{
 					// Volume or side area was edited. The parent ceiling recalculates its fields
 					// and the grid is refreshed from the ceiling's row. The caller's current row
@@ -826,7 +826,7 @@ namespace Jalranix.BrxData
 						BrxCeilingData ceilingData = ParentData as BrxCeilingData;
 						if (ceilingData != null)
 						{
-							ceilingData.process(ProcessType.eCalculateFields, null);
+							ceilingData.process(ProcessType.kCalculateFields, null);
 
 							BrxPropertyArrayArray properties = context.Properties;
 							if (properties == null)
@@ -838,7 +838,7 @@ namespace Jalranix.BrxData
 							properties.setCurrentRowById(ceilingData.getDataId((int)BrxGetDataIdContext.eDefault));
 							
 							// update the dialog
-							context.Type = PropertiesContextType.eUpdateProperties;
+							context.Type = PropertiesContextType.kUpdateProperties;
 							ceilingData.setDataToDialog(context);
 							
 							// re-set the current row
@@ -877,26 +877,26 @@ namespace Jalranix.BrxData
 
 		override public ResultStatus process(ProcessType processType, BrxProcessContextData context)
 		{
-			if (processType == ProcessType.eCalculateFields)
+			if (processType == ProcessType.kCalculateFields)
 			{
 				base.calculateAllFieldValues(null, null);
 			}
 
-			else if (processType == ProcessType.eGetDataById)
+			else if (processType == ProcessType.kGetDataByElementId)
 			{
 				// context must not be null for eGetDataById, eIsPositionedElement or
 				// ePerformOperationOnGivenElementId; only eCalculateFields accepts null.
 				context.FoundData = true;
 
-				base.process(ProcessType.eGetDataById, context);
+				base.process(ProcessType.kGetDataByElementId, context);
 			}
 
-			else if (processType == ProcessType.eIsPositionedElement)
+			else if (processType == ProcessType.kIsPositionedElement)
 			{
 				context.IntValue = 1;
 				return ResultStatus.kOk;
 			}
-			else if (processType == ProcessType.ePerformOperationOnGivenElementId)
+			else if (processType == ProcessType.kPerformOperationOnGivenElementId)
 			{
 				// A delete request reports eRevitElementDeleted only while the parent ceiling is
 				// gone or invalid. Otherwise delete is answered with eOk, and other operations go
@@ -916,7 +916,7 @@ namespace Jalranix.BrxData
 				}
 				else
 				{
-					return base.process(ProcessType.ePerformOperationOnGivenElementId, context);
+					return base.process(ProcessType.kPerformOperationOnGivenElementId, context);
 				}
 			}
 
@@ -1156,7 +1156,7 @@ namespace Jalranix.BrxData
 				groupFieldDefinitionData.Index = 1;
 				groupFieldDefinitionData.TreeLevels = 1;
 
-				eStatus = fm.addFieldDefinitionGroup(FieldGroups.eCeilingLayer, DataType.kBbiCompoundCeilingLayerData, groupFieldDefinitionData);
+				eStatus = fm.addFieldDefinitionGroup(FieldGroups.kBbiCompoundCeilingLayer, DataType.kBbiCompoundCeilingLayerData, groupFieldDefinitionData);
 
 				// add the field definitions to the group
 
@@ -1187,7 +1187,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataQuantityArray.DataIndex = (int)EFields.kSubareas;
 					fieldDefinitionDataQuantityArray.UiEditable = true;
 					fieldDefinitionDataQuantityArray.DefaultDataType = DataType.kBbiCompoundCeilingLayerSubareaData;
-					fieldDefinitionDataQuantityArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.eDataString;
+					fieldDefinitionDataQuantityArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kDataString;
 					fieldDefinitionDataQuantityArray.UiReadOnly = false;
 					fieldDefinitionDataQuantityArray.UiProcessReadOnly = true;
 					fieldDefinitionDataQuantityArray.UIColumnCanBeHidden = false;
@@ -1206,7 +1206,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
 				// Surface and volume are built from the subarea values with simple min/max
 				// calculations; side area and circumference use related min/max.
-				cdArea = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationSurface, BrxFieldCalculationData.EType.eSimpleMinMax);
+				cdArea = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationSurface, BrxFieldCalculationData.EType.kSimpleMinMax);
 				if (cdArea != null)
 				{
 					cdArea.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1227,7 +1227,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessNotAvailable = true;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
-					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
+					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdArea;
 
 					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerSurface, fieldDefinitionData);
@@ -1236,7 +1236,7 @@ namespace Jalranix.BrxData
 				// volume
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationVolume, BrxFieldCalculationData.EType.eSimpleMinMax);
+				cdVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationVolume, BrxFieldCalculationData.EType.kSimpleMinMax);
 				if (cdVolume != null)
 				{
 					cdVolume.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1256,7 +1256,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorVolume);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
-					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
+					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdVolume;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
 					
@@ -1266,7 +1266,7 @@ namespace Jalranix.BrxData
 				// side area
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdSideArea = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationSideArea, BrxFieldCalculationData.EType.eRelatedMinMax);
+				cdSideArea = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationSideArea, BrxFieldCalculationData.EType.kRelatedMinMax);
 				if (cdSideArea != null)
 				{
 					cdSideArea.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1286,7 +1286,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kArea;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
-					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
+					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdSideArea;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
 						
@@ -1296,7 +1296,7 @@ namespace Jalranix.BrxData
 				// circumference
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationCircumference, BrxFieldCalculationData.EType.eRelatedMinMax);
+				cdCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationCircumference, BrxFieldCalculationData.EType.kRelatedMinMax);
 				if (cdCircumference != null)
 				{
 					cdCircumference.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1461,7 +1461,7 @@ namespace Jalranix.BrxData
 			}
 
 			// process
-			process(ProcessType.eCalculateFields, null);
+			process(ProcessType.kCalculateFields, null);
 
 
 			// This returns the status of the last field read, not the recalculation result. If the

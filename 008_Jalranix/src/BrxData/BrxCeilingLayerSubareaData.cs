@@ -832,7 +832,7 @@ namespace Jalranix.BrxData
             {
                 pGroupDefinitionData.Name.set("FieldGroupBbiCeilingLayerSubarea", false, Modules.kNone, Culture.kLast);
                 pGroupDefinitionData.Index = 0;
-                status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiCeilingLayerSubarea, DataType.kBbiCompoundCeilingLayerSubareaData, pGroupDefinitionData);
+                status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiCompoundCeilingLayerSubarea, DataType.kBbiCompoundCeilingLayerSubareaData, pGroupDefinitionData);
 
                 var pFieldDefinitionData = new BrxFieldDefinitionDataInteger();
                 if (pFieldDefinitionData != null)

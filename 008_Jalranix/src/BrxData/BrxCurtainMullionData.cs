@@ -239,7 +239,7 @@ namespace Jalranix.BrxData
                 }
                 // This path is skipped when face counting is on or the method is Count. In those
                 // cases only the base highlight runs for this block.
-                if (!context.CountFacesForHighlightEnabled && context.HighlightElements && (context.HighlightMethod != HighlightMethod.Count))
+                if (!context.CountFacesForHighlightEnabled && context.HighlightElements && (context.HighlightMethod != HighlightMethod.kSize))
                 {
                     using (BrxElementIdArray array = new BrxElementIdArray())
                     {
@@ -265,7 +265,7 @@ namespace Jalranix.BrxData
                 }
                 // Room-based isolation adds the related elements to the isolate list and
                 // highlights the subareas with the isolate flag set.
-                if (context.IsolateElements && (context.HighlightIsolateMethod == HighlightIsolateMethod.RoomBasedElements))
+                if (context.IsolateElements && (context.HighlightIsolateMethod == HighlightIsolateMethod.kRoomBasedElements))
                 {
                     using (BrxElementIdArray array2 = new BrxElementIdArray())
                     {
@@ -607,7 +607,7 @@ namespace Jalranix.BrxData
                     data2.UiIndex = 1;
                     data2.DataIndex = 1;
                     data2.UiEditable = true;
-                    ((BrxFieldDefinitionDataElementId) data2).UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.CATEGORY;
+                    ((BrxFieldDefinitionDataElementId) data2).UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kCategory;
                     data2.UiShowWhenValueNotSet = resource;
                     kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionMaterial, data2);
                 }

@@ -284,7 +284,7 @@ namespace Jalranix.BrxData
 
           if (highlightContext.IsolateElements)
           {
-            if (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kDefault)
+            if (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kNone)
             {
               if (highlightContext.HighlightElements)
               {
@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
     {
       // These map the general field slots onto this record: type to quantity type, kDim1 to
       // volume, and kWrapAxis to the ignore flag. Any other index reports NotImplemented.
-      if (nIndex == (int)GeneralFields.kType)
+      if (nIndex == (int)GeneralFields.kQuantityType)
         return getFieldValueExt(EFields.kQuantityType.ToInt(), ref dValue);
       
       return ResultStatus.kNotImplementedYet;
@@ -524,7 +524,7 @@ namespace Jalranix.BrxData
 
         // The result is overwritten by each later addFieldDefinition, so only the last call's
         // status is returned.
-        result = manager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiSubareaAreaEngineering, DataType.kBbiCurtainMullionSubareaData, fieldsGroup);
+        result = manager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiSubareaAreaEngineering, DataType.kBbiCurtainMullionSubareaData, fieldsGroup);
 
         // count
         BrxFieldDefinitionDataInteger fieldCount1 = new BrxFieldDefinitionDataInteger();

@@ -514,7 +514,7 @@ namespace Jalranix.BrxData
 
                 if (!highlightContext.CountFacesForHighlightEnabled &&
                     highlightContext.HighlightElements &&
-                    highlightContext.HighlightMethod != Jalranix.BrxEnums.HighlightMethod.eNoTransparency)
+                    highlightContext.HighlightMethod != Jalranix.BrxEnums.HighlightMethod.kNoTransparency)
                 {
                     using (BrxElementIdArray relatedElementIds = new BrxElementIdArray())
                     {
@@ -548,7 +548,7 @@ namespace Jalranix.BrxData
                 // list gets the related elements, and the subareas are highlighted with isolation
                 // enabled through the second argument.
                 if (highlightContext.IsolateElements &&
-                    highlightContext.HighlightIsolateMethod == Jalranix.BrxEnums.HighlightIsolateMethod.eTransparent)
+                    highlightContext.HighlightIsolateMethod == Jalranix.BrxEnums.HighlightIsolateMethod.kTransparent)
                 {
                     using (BrxElementIdArray isolateElementIds = new BrxElementIdArray())
                     {
@@ -614,15 +614,15 @@ namespace Jalranix.BrxData
         /// <returns>eOk or error status.</returns>
         public override Jalranix.BrxEnums.ResultStatus process(Jalranix.BrxEnums.ProcessType processType, BrxProcessContextData context)
         {
-            if (processType == Jalranix.BrxEnums.ProcessType.eCalculateFieldValues)
+            if (processType == Jalranix.BrxEnums.ProcessType.kCalculateFieldValues)
             {
                 // eUpdateElement falls through to eOk without doing anything. Only the types not
                 // handled here are passed on to base.process.
                 base.calculateAllFieldValues((BrxQuantityDataArray)null, (BrxPropertiesContext)null);
             }
-            else if (processType != Jalranix.BrxEnums.ProcessType.eUpdateElement)
+            else if (processType != Jalranix.BrxEnums.ProcessType.kUpdateElement)
             {
-                if (processType == Jalranix.BrxEnums.ProcessType.eGetSortFields)
+                if (processType == Jalranix.BrxEnums.ProcessType.kGetSortFields)
                 {
                     BrxIntArray sortFields = new BrxIntArray();
                     sortFields.Add(5);
@@ -636,7 +636,7 @@ namespace Jalranix.BrxData
                     }
                     context.ExtraData = sortFields;
                 }
-                else if (processType == Jalranix.BrxEnums.ProcessType.eCollectElementIds)
+                else if (processType == Jalranix.BrxEnums.ProcessType.kCollectElementIds)
                 {
                     if (context == (BrxProcessContextData)null)
                     {
@@ -921,7 +921,7 @@ namespace Jalranix.BrxData
             //
             // now recalculate all field values
             //
-            process(Jalranix.BrxEnums.ProcessType.eCalculateFieldValues, null);
+            process(Jalranix.BrxEnums.ProcessType.kCalculateFieldValues, null);
 
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }
@@ -994,7 +994,7 @@ namespace Jalranix.BrxData
                 // The group has to be registered before the fields, because every field below
                 // points to it through UiGroupData.
                 resultStatus = fieldsManager.addFieldDefinitionGroup(
-                    Jalranix.BrxEnums.FieldGroups.eBrxCurtainPanel,
+                    Jalranix.BrxEnums.FieldGroups.kBbiCurtainPanel,
                     Jalranix.BrxEnums.DataType.kBbiCurtainPanelData,
                     groupFieldDefinition);
 
@@ -1094,7 +1094,7 @@ namespace Jalranix.BrxData
                     fieldMaterial.UiIndex = 3;
                     fieldMaterial.DataIndex = (int)BrxCurtainPanelData.EFields.kMaterial;
                     fieldMaterial.UiEditable = true;
-                    fieldMaterial.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataElementId.EFormatType.ePickList;
+                    fieldMaterial.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataElementId.EFormatType.kPickList;
                     fieldMaterial.UiShowWhenValueNotSet = invalidValueResourceString;
                     resultStatus = fieldsManager.addFieldDefinition(
                         Jalranix.BrxEnums.Fields.kBbiCurtainPanelMaterial,
@@ -1217,7 +1217,7 @@ namespace Jalranix.BrxData
                 BrxFieldCalculationData fieldAreaCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorArea,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.eArea);
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
                 if (fieldAreaCalculationData != (BrxFieldCalculationData)null)
                 {
                     fieldAreaCalculationData.ParentFieldDefinitionData = fieldArea;
@@ -1257,7 +1257,7 @@ namespace Jalranix.BrxData
                 BrxFieldCalculationData fieldVolumeCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorVolume,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.eArea);
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
                 if (fieldVolumeCalculationData != (BrxFieldCalculationData)null)
                 {
                     fieldVolumeCalculationData.ParentFieldDefinitionData = fieldVolume;
@@ -1297,7 +1297,7 @@ namespace Jalranix.BrxData
                 BrxFieldCalculationData fieldCircumferenceCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorCircumference,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.eCircumference);
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kCircumference);
                 if (fieldCircumferenceCalculationData != (BrxFieldCalculationData)null)
                 {
                     fieldCircumferenceCalculationData.ParentFieldDefinitionData = fieldCircumference;
@@ -1484,12 +1484,12 @@ namespace Jalranix.BrxData
             //
             quantityIdArray.Add(quantityId);
 
-            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kIndex, 1);
+            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kCount, 1);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kName, name);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kIgnore, false);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kWidth, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kHeight, 0.0);
-            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kPerimiter, 0.0);
+            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kCircumference, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kThickness, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kArea, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kVolume, 0.0);

@@ -41,7 +41,8 @@ namespace Jalranix.BrxData
 			kIgnore = 9,
 			kSign = 10,
 			kQuantityType = 11,
-			kSize = 12
+			kSize = 12,
+			kNotHostBbi
 		}
 		#endregion
 

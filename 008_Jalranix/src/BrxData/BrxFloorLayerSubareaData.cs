@@ -1310,7 +1310,7 @@ namespace Jalranix.BrxData
 			}
 
 			// get sign of slabs for specific floor
-			eStatus = pFloorData.getFieldValue((int)BrxFloorData.EFields.kFloorLayers, ref pFloorLayersForFloor);
+			eStatus = pFloorData.getFieldValue((int)BrxFloorData.EFields.kLayers, ref pFloorLayersForFloor);
 			// A floor with only one floor layer cannot share subareas between layers, so the
 			// method returns before asking anything.
 			if (null != pFloorLayersForFloor && pFloorLayersForFloor.size() <= 1)

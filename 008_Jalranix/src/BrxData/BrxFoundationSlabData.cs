@@ -22,6 +22,7 @@ namespace Jalranix.BrxData
             kIgnore, // bool
             kQuantityId, // int
             kHostQuantityId, // int
+            kCategory,
             kSize
         }
         #endregion

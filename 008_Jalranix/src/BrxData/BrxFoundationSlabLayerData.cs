@@ -446,7 +446,7 @@ namespace Jalranix.BrxData
       if (context.CountFacesForHighlightEnabled)
       {
         // count faces of hatched subareas
-        if (context.HighlightMethod == HighlightMethod.eHatching)
+        if (context.HighlightMethod == HighlightMethod.kHatching)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight grid lines
-        else if (context.HighlightMethod == HighlightMethod.eFoundationSlabLayerGridLinesSubareas)
+        else if (context.HighlightMethod == HighlightMethod.kFoundationSlabLayerGridLinesSubareas)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -509,7 +509,7 @@ namespace Jalranix.BrxData
           islambda = (buildOptData.CurrentStandard == (byte)BuildingBookStandard.kInternational) ? true : false;
         }
         // highlight elements
-        if (context.HighlightMethod == HighlightMethod.eObjectTolerance)
+        if (context.HighlightMethod == HighlightMethod.kObjectTolerance)
         {
           // Object-tolerance highlighting selects the whole Revit element (the original part, or
           // else the parent slab), and the layer header is skipped.
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight faces
-        else if (context.HighlightMethod == HighlightMethod.eFaces)
+        else if (context.HighlightMethod == HighlightMethod.kFaces)
         {
           BrxQuantityDataArray subareaData = null;
           getFieldValue((int)EFields.kSubareas, ref subareaData);
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
           } // if
         }
         // highlight solid
-        else if (context.HighlightMethod == HighlightMethod.eSolidV6)
+        else if (context.HighlightMethod == HighlightMethod.kSolidV6)
         {
           BrxQuantityDataArray subareaData = null;
           getFieldValue((int)EFields.kSubareas, ref subareaData);
@@ -767,7 +767,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight hatching
-        else if (context.HighlightMethod == HighlightMethod.eHatching)
+        else if (context.HighlightMethod == HighlightMethod.kHatching)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -805,7 +805,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight grid lines
-        else if (context.HighlightMethod == HighlightMethod.eFoundationSlabLayerGridLinesSubareas)
+        else if (context.HighlightMethod == HighlightMethod.kFoundationSlabLayerGridLinesSubareas)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -841,7 +841,7 @@ namespace Jalranix.BrxData
         }
 
         // highlight surface grid lines and solids
-        if (context.HighlightMethod != HighlightMethod.eObjectTolerance)
+        if (context.HighlightMethod != HighlightMethod.kObjectTolerance)
         {
           // save method
           HighlightMethod savedMethod = context.HighlightMethod;
@@ -886,7 +886,7 @@ namespace Jalranix.BrxData
       } // if - highlight elements
 
       // isolation
-      if (context.IsolateElements == true && context.HighlightIsolateMethod == HighlightIsolateMethod.eQuantityData)
+      if (context.IsolateElements == true && context.HighlightIsolateMethod == HighlightIsolateMethod.kQuantityData)
       {
         BrxQuantityDataArray subareadata = null;
         getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -937,7 +937,7 @@ namespace Jalranix.BrxData
       {
         // Changing Ignore or Include changes the parent slab's totals. The parent is therefore
         // recalculated and its grid row redrawn, and then the current row is put back.
-        if (context.Type == PropertiesContextType.ePropertiesModified || context.Type == PropertiesContextType.kEventHandleMultiEdit)
+        if (context.Type == PropertiesContextType.kPropertiesModified || context.Type == PropertiesContextType.kEventHandleMultiEdit)
         {
           if ((int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kIgnore ||
               (int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kInclude)
@@ -951,7 +951,7 @@ namespace Jalranix.BrxData
             var fsd = ParentData as BrxFoundationSlabData;
             if (fsd != null)
             {
-              fsd.process(ProcessType.eCalculate, null);
+              fsd.process(ProcessType.kCalculate, null);
 
               BrxPropertyArrayArray pap = context.Properties;
               if (pap == null)
@@ -966,7 +966,7 @@ namespace Jalranix.BrxData
               pap.setCurrentRowById(fsd.getDataId(-1));
               // The context type is switched to ePropertiesSet for the parent refresh and is not
               // restored afterwards.
-              context.Type = PropertiesContextType.ePropertiesSet;
+              context.Type = PropertiesContextType.kPropertiesSet;
               fsd.setDataToDialog(context);
               pap.setCurrentRowByIndex(row);
             }
@@ -1011,19 +1011,19 @@ namespace Jalranix.BrxData
     /// </summary>
     public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == ProcessType.eCalculate)
+      if (processType == ProcessType.kCalculate)
       {
         calculateAllFieldValues(null, null);
       }
-      else if (processType == ProcessType.eGetFoundData)
+      else if (processType == ProcessType.kGetFoundData)
       {
         if (context != null)
         {
           context.FoundData = true;
-          base.process(ProcessType.eGetFoundData, context);
+          base.process(ProcessType.kGetFoundData, context);
         }
       }
-      else if (processType == ProcessType.eGetFieldSpecificHandling)
+      else if (processType == ProcessType.kGetFieldSpecificHandling)
       {
         if (context != null)
         {
@@ -1042,18 +1042,18 @@ namespace Jalranix.BrxData
           }
         }
       }
-      else if (processType == ProcessType.ePropertiesGetHighlightMethodSupported)
+      else if (processType == ProcessType.kUiGetSupportedHighlightMethods)
       {
         if (context != null)
         {
-          if (context.IntValue == (int)HighlightMethod.eObjectTolerance)
+          if (context.IntValue == (int)HighlightMethod.kObjectTolerance)
           {
             var fsd = ParentData as BrxFoundationSlabData;
             // Tolerance highlighting is refused when the parent slab's element is gone or the
             // parent is invalid. Without a parent slab it is allowed.
             if (fsd != null && (fsd.ElementId.getElement() == null || fsd.IsValid == false))
             {
-              return ResultStatus.eNotEditableByTolerance;
+              return ResultStatus.kNotEditableByTolerance;
             }
 
             return ResultStatus.kOk;
@@ -1282,17 +1282,17 @@ namespace Jalranix.BrxData
       ar1.Add(quantityId);
 
       // modify data
-      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kType, 1); // type
+      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityType, 1); // type
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kName, name);  // name
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, false);   // ignore
-      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSurface, 0.0);    // surface
+      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, 0.0);    // surface
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, 0.0);    // volume
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSideArea, 0.0);    // side area
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kCircumference, 0.0);    // circumference
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, 0.0);    // length
-      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kElementId, ar1);  // element id specifies number of child elements of children data
+      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
-      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
       wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kWallCategory, ar0);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
@@ -1342,7 +1342,7 @@ namespace Jalranix.BrxData
         groupData.Index = 1;
         groupData.TreeLevels = 1;
 
-        er = fm.addFieldDefinitionGroup(FieldGroups.eBuildingSlabLayer, DataType.kBbiFoundationSlabLayerData, groupData);
+        er = fm.addFieldDefinitionGroup(FieldGroups.kBbiSlabLayer, DataType.kBbiFoundationSlabLayerData, groupData);
 
         // element id
         BrxFieldDefinitionDataElementId fieldDefinitionDataElementId = new();
@@ -1354,7 +1354,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
           fieldDefinitionDataElementId.UiEditable = true;
           fieldDefinitionDataElementId.UiReadOnly = true;
-          fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eIntegerString;
+          fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kIntegerString;
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMaterial, fieldDefinitionDataElementId);
         }
 
@@ -1384,7 +1384,7 @@ namespace Jalranix.BrxData
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
         // Surface and volume are plain sums over the subareas. Side area and circumference use
         // eSumOfSide. Each field is registered only when its calculation data exists.
-        var fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSurface, BrxFieldCalculationData.EType.eSum);
+        var fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSurface, BrxFieldCalculationData.EType.kSum);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1403,7 +1403,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessNotAvailable = true; // depends on 'Ignore' state
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
           fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
-          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculate;
+          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           // The surface is registered under kBuildingSlabLayerMass, which is the field id the
           // LAMBDA config in registerData refers to.
@@ -1412,7 +1412,7 @@ namespace Jalranix.BrxData
 
         // volume
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerVolumeVolume, BrxFieldCalculationData.EType.eSum);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerVolumeVolume, BrxFieldCalculationData.EType.kSum);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1430,7 +1430,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiUnits = Units.kVolume;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorVolume);
           fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
-          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculate;
+          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMaterialVolume, fieldDefinitionDataDouble);
@@ -1438,7 +1438,7 @@ namespace Jalranix.BrxData
 
         // area of bottom side
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSideSurfaceSurface, BrxFieldCalculationData.EType.eSumOfSide);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSideSurfaceSurface, BrxFieldCalculationData.EType.kSumOfSide);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1456,7 +1456,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
           fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
-          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculate;
+          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerLateralSurface, fieldDefinitionDataDouble);
@@ -1464,7 +1464,7 @@ namespace Jalranix.BrxData
 
         // circumference
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerCircumferenceCircumference, BrxFieldCalculationData.EType.eSumOfSide);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerCircumferenceCircumference, BrxFieldCalculationData.EType.kSumOfSide);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1593,7 +1593,7 @@ namespace Jalranix.BrxData
         updSub = arOld.getAt(i) as BrxFoundationSlabLayerSubareaData;
         if (updSub != null)
         {
-          er = updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kType, ref st);
+          er = updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref st);
           // st starts at -1 and is not reset between iterations. If a read fails, the previous
           // subarea's type is reused.
           if (st == (byte)BrxWallLayerSubareaData.ETypes.kManuallyAdded)
@@ -1642,7 +1642,7 @@ namespace Jalranix.BrxData
 
       // Recalculates this layer's sums after the user areas have been appended, so surface, volume
       // and the other totals include them.
-      process(ProcessType.eCalculate, null);
+      process(ProcessType.kCalculate, null);
 
       // Returns the status of the last field read. An empty old array leaves the status from
       // reading kSubareas.
@@ -1656,9 +1656,9 @@ namespace Jalranix.BrxData
     {
       // Called for its side effect only, so that the string resources are loaded before getString.
       BrxUiCmnStringResources.instance();
-      var prefix = mbIsFromOriginalPart ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayer_Original) :
-        mbIsInPlace ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayer_InPlace) :
-        BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayer_Compound);
+      var prefix = mbIsFromOriginalPart ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerOriginal) :
+        mbIsInPlace ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerInPlace) :
+        BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerCompound);
 
       // In-place layers never show a function. Original-part layers show the construction name, or
       // an empty string when it is null. Compound layers show the material function text for elem.

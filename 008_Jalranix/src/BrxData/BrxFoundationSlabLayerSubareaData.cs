@@ -44,6 +44,8 @@ namespace Jalranix.BrxData
             kQuantityType = 10,
             kHostQuantityId = 11,
             kSize = 12,
+            kInclude,
+            kIncludeBase
         };
 
         /// <summary>

@@ -501,10 +501,10 @@ namespace Jalranix.BrxData
             ResultStatus result = ResultStatus.kOk;
             switch (processType)
             {
-                case ProcessType.ptRegenerate:
-                case ProcessType.ptUpdateParameter:
+                case ProcessType.kRegenerate:
+                case ProcessType.kUpdateParameter:
                     return ResultStatus.kOk;
-                case ProcessType.ptHighlightOptions:
+                case ProcessType.kHighlightOptions:
                     {
                         // These are the highlight methods offered for a glazing roof, handed back
                         // through ExtraData as integer codes.
@@ -521,11 +521,11 @@ namespace Jalranix.BrxData
                     }
             }
 
-            if (processType == ProcessType.ptNewCommit)
+            if (processType == ProcessType.kNewCommit)
             {
                 if (context.IntValue != 1)
                 {
-                    result = base.process(ProcessType.ptNewCommit, context);
+                    result = base.process(ProcessType.kNewCommit, context);
                 }
 
                 return result;
@@ -642,7 +642,7 @@ namespace Jalranix.BrxData
             // Regeneration comes after the base update, so it works on the merged values.
             // ptRegenerate is a no-op in this class's process, so only overrides add work here.
             base.update(oldData, context);
-            process(ProcessType.ptRegenerate, null);
+            process(ProcessType.kRegenerate, null);
             return ResultStatus.kOk;
         }
 
@@ -747,7 +747,7 @@ namespace Jalranix.BrxData
                     componentsField.UiGroupData = groupData;
                     componentsField.DataIndex = 1;
                     componentsField.UiEditable = true;
-                    componentsField.DefaultDataType = DataType.dtBbiGlazingRoofComponent;
+                    componentsField.DefaultDataType = DataType.kBbiGlazingRoofComponent;
                     componentsField.UIColumnCanBeHidden = false;
                     componentsField.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kString;
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofComponents, componentsField);

@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
 		{
-			if (processType == ProcessType.PT_SYNC_QUANTITY_DATA_WITH_COMPONENT_DATA)
+			if (processType == ProcessType.kSyncQuantityDataWithComponentData)
 			{
 				// Area and volume are summed over the components. Thickness, length and width keep
 				// the largest component value. Example: parts with lengths 2.0 and 3.5 and volumes
@@ -545,11 +545,11 @@ namespace Jalranix.BrxData
 					base.setFieldValue(4, num4);
 				}
 			}
-			else if (processType == ProcessType.PT_COPY_PROPERTY)
+			else if (processType == ProcessType.kCopyProperty)
 			{
-				base.process(ProcessType.PT_COPY_PROPERTY, context);
+				base.process(ProcessType.kCopyProperty, context);
 			}
-			else if (processType == ProcessType.PT_IS_COLUMN_VISIBLE)
+			else if (processType == ProcessType.kIsColumnVisible)
 			{
 				// Only area, thickness, width, length and component count are reported as visible
 				// columns.
@@ -562,13 +562,13 @@ namespace Jalranix.BrxData
 					context.IntValue = 1;
 				}
 			}
-			else if (processType == ProcessType.PT_IS_PROPERTY_ROW_VISIBLE)
+			else if (processType == ProcessType.kIsPropertyRowVisible)
 			{
 				// Returns at once, so no property row of this record is visible.
 				context.IntValue = 0;
 				return ResultStatus.kOk;
 			}
-			else if (processType == ProcessType.PT_GET_MODIFIED_FIELDS)
+			else if (processType == ProcessType.kGetModifiedFields)
 			{
 				BrxIntArray brxIntArray = new BrxIntArray();
 				// Field 5 (volume) and field 0 (name) are always reported as modified. Field 4
@@ -581,7 +581,7 @@ namespace Jalranix.BrxData
 				}
 				context.ExtraData = brxIntArray;
 			}
-			else if (processType == ProcessType.PT_GET_CHILD_DATA_ELEMENTS)
+			else if (processType == ProcessType.kGetChildDataElements)
 			{
 				if (context == null)
 				{
@@ -724,7 +724,7 @@ namespace Jalranix.BrxData
 			base.update(oldData, context);
 			// Totals are rebuilt from the components after the base update, so component changes
 			// it brings in reach the summed fields.
-			process(ProcessType.PT_SYNC_QUANTITY_DATA_WITH_COMPONENT_DATA, null);
+			process(ProcessType.kSyncQuantityDataWithComponentData, null);
 			return ResultStatus.kOk;
 		}
 
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 				// Each addition overwrites the result, so only the status of the last registration
 				// is returned.
-				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.bbiGroup, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
+				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGroup, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (brxFieldDefinitionDataString != null)
 				{

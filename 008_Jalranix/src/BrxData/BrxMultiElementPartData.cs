@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
                 group.Index = 0;
                 group.TreeLevels = 0;
                 // This result is overwritten by each field below.
-                eResult = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxMultiElementPart, DataType.kBbe_GroupsData, group);
+                eResult = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxMultiElementPart, DataType.kBbeGroupsData, group);
 
                 BrxFieldDefinitionDataString beFieldElementData = new BrxFieldDefinitionDataString();
                 if (beFieldElementData != null) {

@@ -117,8 +117,8 @@ namespace Jalranix.BrxData
                 // before the real highlight pass.
                 if (pContext.CountFacesForHighlightEnabled == true)
                 {
-                    if (pContext.HighlightMethod == HighlightMethod.eHighlightByPlanSectionFace ||
-                        pContext.HighlightMethod == HighlightMethod.eHighlightByElevationSectionFace)
+                    if (pContext.HighlightMethod == HighlightMethod.kHighlightByPlanSectionFace ||
+                        pContext.HighlightMethod == HighlightMethod.kHighlightByElevationSectionFace)
                     {
                         faceDataArr = mFaces;
                         if (faceDataArr == null) return ResultStatus.kOk;
@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
                         pContext.TotalCountOfFacesForHighlight = faceDataArr.Count + pContext.TotalCountOfFacesForHighlight;
                         return ResultStatus.kOk;
                     }
-                    else if (pContext.HighlightMethod == HighlightMethod.eHighlightBySection)
+                    else if (pContext.HighlightMethod == HighlightMethod.kHighlightBySection)
                     {
                         solidsArr = mSolids;
                         if (solidsArr == null) return ResultStatus.kOk;
@@ -155,8 +155,8 @@ namespace Jalranix.BrxData
 
                 // Plan and elevation section faces both draw from mFaces. The section method draws
                 // from mSolids, which setGeometry fills when bSetFaceGeometry is false.
-                if (pContext.HighlightMethod == HighlightMethod.eHighlightByPlanSectionFace || 
-                    pContext.HighlightMethod == HighlightMethod.eHighlightByElevationSectionFace)
+                if (pContext.HighlightMethod == HighlightMethod.kHighlightByPlanSectionFace || 
+                    pContext.HighlightMethod == HighlightMethod.kHighlightByElevationSectionFace)
                 {
                     faceDataArr = mFaces;
                     if (faceDataArr == null) return ResultStatus.kOk;
@@ -169,7 +169,7 @@ namespace Jalranix.BrxData
                     return ResultStatus.kOk;
                 }
 
-                if (pContext.HighlightMethod == HighlightMethod.eHighlightBySection)
+                if (pContext.HighlightMethod == HighlightMethod.kHighlightBySection)
                 {
                     solidsArr = mSolids;
                     if (solidsArr == null) return ResultStatus.kOk;
@@ -193,7 +193,7 @@ namespace Jalranix.BrxData
             context.SkipCalculation = editedCalculationType != null && !editedCalculationType.UiUpdated;
 
             // Hidden contexts still get the SkipCalculation flag but create no properties.
-            if (context.Type == PropertiesContextType.eHidden)
+            if (context.Type == PropertiesContextType.kHidden)
                 return ResultStatus.kOk;
 
             return base.createProperties(context);
@@ -270,7 +270,7 @@ namespace Jalranix.BrxData
             // Search callback. When the element id matches the integer carried in the context, the
             // context records this object and sets FoundData. A non-match leaves the context
             // untouched, so a previous match from another object is kept.
-            if (processType == ProcessType.eProcessTypeIdApplicationCallback_9)
+            if (processType == ProcessType.kProcessTypeIdApplicationCallback9)
             {
                 if (context == null) return ResultStatus.kInvalidInput;
 
@@ -285,7 +285,7 @@ namespace Jalranix.BrxData
 
             // context is used here without a null check. Callers of the configuration load must
             // always pass a context.
-            if (processType == ProcessType.eConfigurationLoad_15)
+            if (processType == ProcessType.kConfigurationLoad15)
             {
                 // The integer in the context carries the highlight method for the configuration
                 // load.
@@ -317,7 +317,7 @@ namespace Jalranix.BrxData
                                     // Hosted objects are processed with the same context, so their
                                     // own parameter checks and cache exclusion rules apply
                                     // recursively.
-                                    ResultStatus nFind = pHostedQuantityData.process(ProcessType.eConfigurationLoad_15, context);
+                                    ResultStatus nFind = pHostedQuantityData.process(ProcessType.kConfigurationLoad15, context);
                                     // An abort from any hosted object stops the whole load at
                                     // once. Parts parameter results are ignored here. Any other
                                     // non-OK result is kept as the overall result unless at least
@@ -354,64 +354,64 @@ namespace Jalranix.BrxData
                 ResultStatus rsCheck = ResultStatus.kOk;
                 switch (eHiglightMethod)
                 {
-                    case HighlightMethod.eHighlightBySection:
+                    case HighlightMethod.kHighlightBySection:
                         rsCheck = checkHighlightParam(kFieldHighlightSectionParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByElevationSectionFace:
+                    case HighlightMethod.kHighlightByElevationSectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightElevationSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByMiddleSectionFace:
+                    case HighlightMethod.kHighlightByMiddleSectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightMiddleSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightBySectionFace:
+                    case HighlightMethod.kHighlightBySectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByPlanSectionFace:
+                    case HighlightMethod.kHighlightByPlanSectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightPlanSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByLevel:
+                    case HighlightMethod.kHighlightByLevel:
                         rsCheck = checkHighlightParam(kFieldHighlightLevelParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByRoom:
+                    case HighlightMethod.kHighlightByRoom:
                         rsCheck = checkHighlightParam(kFieldHighlightRoomParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightBySpace:
+                    case HighlightMethod.kHighlightBySpace:
                         rsCheck = checkHighlightParam(kFieldHighlightSpaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByMaterial:
+                    case HighlightMethod.kHighlightByMaterial:
                         rsCheck = checkHighlightParam(kFieldHighlightMaterialParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByCategory:
+                    case HighlightMethod.kHighlightByCategory:
                         rsCheck = checkHighlightParam(kFieldHighlightCategoryParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByLayers:
+                    case HighlightMethod.kHighlightByLayers:
                         rsCheck = checkHighlightParam(kFieldHighlightLayersParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByCuts:
+                    case HighlightMethod.kHighlightByCuts:
                         rsCheck = checkHighlightParam(kFieldHighlightCutsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByFinishes:
+                    case HighlightMethod.kHighlightByFinishes:
                         rsCheck = checkHighlightParam(kFieldHighlightFinishesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByZones:
+                    case HighlightMethod.kHighlightByZones:
                         rsCheck = checkHighlightParam(kFieldHighlightZonesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByPhases:
+                    case HighlightMethod.kHighlightByPhases:
                         rsCheck = checkHighlightParam(kFieldHighlightPhasesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByWorksets:
+                    case HighlightMethod.kHighlightByWorksets:
                         rsCheck = checkHighlightParam(kFieldHighlightWorksetsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByGroups:
+                    case HighlightMethod.kHighlightByGroups:
                         rsCheck = checkHighlightParam(kFieldHighlightGroupsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByAssemblies:
+                    case HighlightMethod.kHighlightByAssemblies:
                         rsCheck = checkHighlightParam(kFieldHighlightAssembliesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByOpenings:
+                    case HighlightMethod.kHighlightByOpenings:
                         rsCheck = checkHighlightParam(kFieldHighlightOpeningsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByParts:
+                    case HighlightMethod.kHighlightByParts:
                         rsCheck = checkHighlightParam(kFieldHighlightPartsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     // Element highlighting needs no parameter check. It only needs the model
@@ -947,7 +947,7 @@ namespace Jalranix.BrxData
                     // type.
                     if (faceData.Loops.Count > 0 && faceData.Curve == null && faceData.Normal == null)
                     {
-                        faceData.Info = (byte)EFaceType.eFaceTypeUnknown;
+                        faceData.Info = (byte)EFaceType.kNone;
                     }
                 }
             }

@@ -312,7 +312,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context) 
 		{
-			if (processType == ProcessType.kPT_GetHighlightMethods)
+			if (processType == ProcessType.kUiGetSupportedHighlightMethods)
 			{
 				// Only these two highlight methods are offered for railings.
 				BrxIntArray highlightMethods = new BrxIntArray();
@@ -323,7 +323,7 @@ namespace Jalranix.BrxData
 
 				return ResultStatus.kOk;
 			}
-			else if (processType == ProcessType.kPT_GetQuantityType)
+			else if (processType == ProcessType.kGetQuantityType)
 			{
 				// In-place voids are reported as kInPlaceVoids, all other railings as
 				// kInPlaceWalls.

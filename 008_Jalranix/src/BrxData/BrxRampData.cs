@@ -299,7 +299,7 @@ namespace Jalranix.BrxData
 
       if (brxHighlightContext.HighlightElements)
       {
-        if (brxHighlightContext.HighlightMethod == HighlightMethod.kFacesFootprintArea)
+        if (brxHighlightContext.HighlightMethod == HighlightMethod.kFootprintArea)
         {
           foreach (BrxFaceData face in mFacesFootprintArea)
           {

@@ -318,7 +318,7 @@ namespace Jalranix.BrxData
             BrxPropertyArray group;
             BrxResourceManager resourceManager;
             // Export contexts skip all grid-only work, both before and after the base call.
-            if ((context != null) && (context.Type != PropertiesContextType.Export))
+            if ((context != null) && (context.Type != PropertiesContextType.kExport))
             {
                 BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, true, true);
                 this.addInvisiblePropertiesToDialog("FieldGroupBbiRoof", context, data);
@@ -328,7 +328,7 @@ namespace Jalranix.BrxData
             {
                 return status;
             }
-            if ((context != null) && (context.Type != PropertiesContextType.Export))
+            if ((context != null) && (context.Type != PropertiesContextType.kExport))
             {
                 if (context.Properties == null)
                 {
@@ -391,35 +391,35 @@ namespace Jalranix.BrxData
             // has grid lines. Layer-based methods delegate to the layers instead.
             if (context.CountFacesForHighlightEnabled)
             {
-                if (context.HighlightMethod == HighlightMethod.ComponentGableLength)
+                if (context.HighlightMethod == HighlightMethod.kGableLength)
                 {
                     if ((this.mFaceGableLength.GridLines != null) && (this.mFaceGableLength.GridLines.Size > 0))
                     {
                         context.TotalCountOfFacesForHighlight++;
                     }
                 }
-                else if (context.HighlightMethod == HighlightMethod.ComponentEaveLength)
+                else if (context.HighlightMethod == HighlightMethod.kEaveLength)
                 {
                     if ((this.mFaceEaveLength.GridLines != null) && (this.mFaceEaveLength.GridLines.Size > 0))
                     {
                         context.TotalCountOfFacesForHighlight++;
                     }
                 }
-                else if (context.HighlightMethod == HighlightMethod.ComponentRidgeLength)
+                else if (context.HighlightMethod == HighlightMethod.kRidgeLength)
                 {
                     if ((this.mFaceRidgeLength.GridLines != null) && (this.mFaceRidgeLength.GridLines.Size > 0))
                     {
                         context.TotalCountOfFacesForHighlight++;
                     }
                 }
-                else if (context.HighlightMethod == HighlightMethod.ComponentHipRafterLength)
+                else if (context.HighlightMethod == HighlightMethod.kHipRafterLength)
                 {
                     if ((this.mFaceHipRafterLength.GridLines != null) && (this.mFaceHipRafterLength.GridLines.Size > 0))
                     {
                         context.TotalCountOfFacesForHighlight++;
                     }
                 }
-                else if (context.HighlightMethod == HighlightMethod.ComponentValleyLength)
+                else if (context.HighlightMethod == HighlightMethod.kValleyLength)
                 {
                     if ((this.mFaceValleyLength.GridLines != null) && (this.mFaceValleyLength.GridLines.Size > 0))
                     {
@@ -437,9 +437,9 @@ namespace Jalranix.BrxData
             {
                 // The three layer surface/volume methods highlight through the layers. The others
                 // highlight the roof itself or its edge curves.
-                if ((context.HighlightMethod != HighlightMethod.LayersExteriorSurface) && ((context.HighlightMethod != HighlightMethod.LayersInteriorSurface) && (context.HighlightMethod != HighlightMethod.LayersVolume)))
+                if ((context.HighlightMethod != HighlightMethod.kExteriorSurface) && ((context.HighlightMethod != HighlightMethod.kInteriorSurface) && (context.HighlightMethod != HighlightMethod.kVolume)))
                 {
-                    if (context.HighlightMethod == HighlightMethod.Name)
+                    if (context.HighlightMethod == HighlightMethod.kName)
                     {
                         base.getFieldValue(1, ref array);
                         context.highlightQuantityDataArray(array, false, false);
@@ -450,35 +450,35 @@ namespace Jalranix.BrxData
                             context.ElementIds.add(ElementId.ElementId);
                         }
                     }
-                    else if (context.HighlightMethod == HighlightMethod.ComponentGableLength)
+                    else if (context.HighlightMethod == HighlightMethod.kGableLength)
                     {
                         if (this.mFaceGableLength.GridLines != null)
                         {
                             context.addCurves(this.mFaceGableLength.GridLines, true, 1);
                         }
                     }
-                    else if (context.HighlightMethod == HighlightMethod.ComponentEaveLength)
+                    else if (context.HighlightMethod == HighlightMethod.kEaveLength)
                     {
                         if (this.mFaceEaveLength.GridLines != null)
                         {
                             context.addCurves(this.mFaceEaveLength.GridLines, true, 1);
                         }
                     }
-                    else if (context.HighlightMethod == HighlightMethod.ComponentRidgeLength)
+                    else if (context.HighlightMethod == HighlightMethod.kRidgeLength)
                     {
                         if (this.mFaceRidgeLength.GridLines != null)
                         {
                             context.addCurves(this.mFaceRidgeLength.GridLines, true, 1);
                         }
                     }
-                    else if (context.HighlightMethod == HighlightMethod.ComponentHipRafterLength)
+                    else if (context.HighlightMethod == HighlightMethod.kHipRafterLength)
                     {
                         if (this.mFaceHipRafterLength.GridLines != null)
                         {
                             context.addCurves(this.mFaceHipRafterLength.GridLines, true, 1);
                         }
                     }
-                    else if ((context.HighlightMethod == HighlightMethod.ComponentValleyLength) && (this.mFaceValleyLength.GridLines != null))
+                    else if ((context.HighlightMethod == HighlightMethod.kValleyLength) && (this.mFaceValleyLength.GridLines != null))
                     {
                         context.addCurves(this.mFaceValleyLength.GridLines, true, 1);
                     }
@@ -490,7 +490,7 @@ namespace Jalranix.BrxData
                 }
                 // Except for Name, the roof element and its associated parts are made transparent
                 // so that the highlighted curves or layers stand out.
-                if (context.HighlightMethod != HighlightMethod.Name)
+                if (context.HighlightMethod != HighlightMethod.kName)
                 {
                     ElementId id = this.mElementId.ElementId;
                     if (id != null)
@@ -508,7 +508,7 @@ namespace Jalranix.BrxData
             {
                 // Only the MainElement method isolates. It adds the roof, the element and tag of
                 // its quantity id when one is found, and its associated parts.
-                if (context.HighlightIsolateMethod == HighlightIsolateMethod.MainElement)
+                if (context.HighlightIsolateMethod == HighlightIsolateMethod.kMainElement)
                 {
                     ElementId mainId = this.mElementId.ElementId;
                     if (mainId != null)
@@ -648,7 +648,7 @@ namespace Jalranix.BrxData
         public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
         {
             BrxQuantityDataArray array = null;
-            if (processType == ProcessType.CheckForChanges)
+            if (processType == ProcessType.kCheckForChanges)
             {
                 // Surfaces take the largest value over the counted layers, while volume is their
                 // sum. For example, two layers with exterior surfaces 40 and 42 and volumes 2 and
@@ -710,11 +710,11 @@ namespace Jalranix.BrxData
                     base.setFieldValue(4, volume);
                 }
             }
-            else if (processType == ProcessType.IsValid)
+            else if (processType == ProcessType.kIsValid)
             {
-                base.process(ProcessType.IsValid, context);
+                base.process(ProcessType.kIsValid, context);
             }
-            else if (processType == ProcessType.Option)
+            else if (processType == ProcessType.kOption)
             {
                 // Only filter values 1 and 2 get the option flag set.
                 if ((context.FieldDefinitionData.DataField == Fields.ROOF_FILTER_VALUE_1) || (context.FieldDefinitionData.DataField == Fields.ROOF_FILTER_VALUE_2))
@@ -724,7 +724,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                if (processType == ProcessType.Hidden)
+                if (processType == ProcessType.kHidden)
                 {
                     // An in-place void element reports 0 and every other element reports 1.
                     if (BrxUtil.isElementInPlaceVoid(ElementId.getElement()))
@@ -735,7 +735,7 @@ namespace Jalranix.BrxData
                     context.IntValue = 1;
                     return ResultStatus.kOk;
                 }
-                if (processType == ProcessType.GetFormatExData)
+                if (processType == ProcessType.kGetFormatExData)
                 {
                     // The fields are name-independent data indices: ignore, exterior and interior
                     // surface, volume only when data was found, then 16 to 20.
@@ -755,7 +755,7 @@ namespace Jalranix.BrxData
                     formatFields.Add(20);
                     context.ExtraData = formatFields;
                 }
-                else if (processType == ProcessType.GetAssociatedElement)
+                else if (processType == ProcessType.kGetAssociatedElement)
                 {
                     if (context == null)
                     {
@@ -793,9 +793,9 @@ namespace Jalranix.BrxData
                         }
                     }
                 }
-                else if (processType == ProcessType.ExtendedExport)
+                else if (processType == ProcessType.kExtendedExport)
                 {
-                    return base.process(ProcessType.ExtendedExport, context);
+                    return base.process(ProcessType.kExtendedExport, context);
                 }
                 else
                 {
@@ -830,7 +830,7 @@ namespace Jalranix.BrxData
                 definition.Name.set("FieldGroupBbiRoof", false, Modules.kNone, Culture.kNeutral);
                 definition.Index = 0;
                 definition.TreeLevels = 0;
-                status = manager.addFieldDefinitionGroup(FieldGroups.GROUP_ROOF, DataType.kBbiBasicRoofData, definition);
+                status = manager.addFieldDefinitionGroup(FieldGroups.kBbiBasicRoof, DataType.kBbiBasicRoofData, definition);
                 BrxFieldDefinitionDataString dataDef = new BrxFieldDefinitionDataString();
                 if (dataDef != null)
                 {
@@ -844,7 +844,7 @@ namespace Jalranix.BrxData
                     dataDef.UiProcessReadOnly = true;
                     dataDef.UiMultiEdit = true;
                     dataDef.UIColumnCanBeHidden = false;
-                    dataDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.Internal;
+                    dataDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kInternal;
                     status = manager.addFieldDefinition(Fields.kBbiRoofName, dataDef);
                 }
                 BrxFieldDefinitionQuantityDataArray layersDefinition = new BrxFieldDefinitionQuantityDataArray();
@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
                     layersDefinition.UiEditable = true;
                     layersDefinition.DefaultDataType = DataType.kBbiBasicRoofLayerData;
                     layersDefinition.UIColumnCanBeHidden = false;
-                    layersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.AnyData;
+                    layersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAnyData;
                     status = manager.addFieldDefinition(Fields.kBbiRoofLayers, layersDefinition);
                 }
                 BrxFieldDefinitionDataDouble ridgeHeightDefinition = new BrxFieldDefinitionDataDouble();
@@ -1229,7 +1229,7 @@ namespace Jalranix.BrxData
             }
             base.update(oldData, context);
             // After merging, the surfaces and volume are recomputed from the layers.
-            this.process(ProcessType.CheckForChanges, null);
+            this.process(ProcessType.kCheckForChanges, null);
             return ResultStatus.kOk;
         }
 

@@ -1553,20 +1553,20 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxUiCmnStringResources.instance();
             text =
                 BrxUiCmnStringResources
-                    .getString(BrxUiCmnStringResources.EStrings.sLabel_LayerGroupOriginal);
+                    .getString(BrxUiCmnStringResources.EStrings.kSLabelLayerGroupOriginal);
         }
         else if (mbIsInPlace)
         {
             BrxUiCmnStringResources.instance();
             text =
                 BrxUiCmnStringResources
-                    .getString(BrxUiCmnStringResources.EStrings.sLabel_LayerGroupInPlace);
+                    .getString(BrxUiCmnStringResources.EStrings.kSLabelLayerGroupInPlace);
         }
         else
         {
             BrxUiCmnStringResources.instance();
             text = BrxUiCmnStringResources
-                .getString(BrxUiCmnStringResources.EStrings.sLabel_LayerGroupNew);
+                .getString(BrxUiCmnStringResources.EStrings.kSLabelLayerGroupNew);
         }
 
         string text2 = null;

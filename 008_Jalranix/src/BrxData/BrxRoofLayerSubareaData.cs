@@ -514,7 +514,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
           BrxRoofLayerData pLayerData = null;
           // A subarea of type kElement whose layer comes from an original part highlights that
           // part's element instead of its own linked elements.
-          if ((int)BrxEnums.BuildingPartType.kElement == iQuantityType)
+          if ((int)BrxEnums.BuildingPartType.kElementAutomatic == iQuantityType)
             pLayerData = ParentData as BrxRoofLayerData;
 
           if ((pLayerData != null) && pLayerData.IsFromOriginalPart)
@@ -637,7 +637,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       return BrxEnums.ResultStatus.kOk;
     }
 
-    if (processType == BrxEnums.ProcessType.kCheckHighlight)
+    if (processType == BrxEnums.ProcessType.kUiCanBeHighlighted)
     {
       // The highlight method to check comes in through IntValue. A void subarea supports no
       // highlight at all.
@@ -648,12 +648,12 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         return BrxEnums.ResultStatus.kNotExecutable;
 
       if (eMethod != BrxEnums.HighlightMethod.kElement)
-        return base.process(BrxEnums.ProcessType.kCheckHighlight, context);
+        return base.process(BrxEnums.ProcessType.kUiCanBeHighlighted, context);
 
       Autodesk.Revit.DB.Element pElement = null;
       // An element-type subarea checks the element of its grandparent, the quantity above its
       // layer. Every other type checks its own linked ids.
-      if ((int)BrxEnums.BuildingPartType.kElement == iQuantityType)
+      if ((int)BrxEnums.BuildingPartType.kElementAutomatic == iQuantityType)
       {
         BrxQuantityElementBaseData pData = mParentData as BrxQuantityElementBaseData;
         if (pData == null)
@@ -678,7 +678,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       return BrxEnums.ResultStatus.kOk;
     }
 
-    if (processType == BrxEnums.ProcessType.kCheckReadOnly)
+    if (processType == BrxEnums.ProcessType.kUiReadOnly)
     {
       int iQuantityType = -1;
       BrxEnums.ResultStatus eRes = getFieldValue((int)EFields.kQuantityType, ref iQuantityType);
@@ -714,7 +714,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         }
       }
     }
-    else if (processType == BrxEnums.ProcessType.kCheckNotAvailable)
+    else if (processType == BrxEnums.ProcessType.kUiNotAvailable)
     {
       int iQuantityType = -1;
       if (context == null)
@@ -732,7 +732,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // only thickness and element marks only ignore. Other types leave IntValue unchanged.
       if ((int)BrxEnums.BuildingPartType.kVoid == iQuantityType)
         context.IntValue = (eField == BrxEnums.Fields.kBbiRoofLayerSubareaThickness) ? 1 : 0;
-      else if ((int)BrxEnums.BuildingPartType.kElement == iQuantityType)
+      else if ((int)BrxEnums.BuildingPartType.kElementAutomatic == iQuantityType)
         context.IntValue = (eField == BrxEnums.Fields.kBbiRoofLayerSubareaIgnore) ? 1 : 0;
 
       double dValue = -1.0;
@@ -753,7 +753,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
           (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals))
         context.IntValue = 1;
     }
-    else if (processType == BrxEnums.ProcessType.kGetHighlightMethods)
+    else if (processType == BrxEnums.ProcessType.kUiGetSupportedHighlightMethods)
     {
       BrxIntArray pMethods = new BrxIntArray();
       pMethods.Add((int)BrxEnums.HighlightMethod.kElement);
@@ -1039,7 +1039,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         BrxUi.BrxBuildingPartTypeEnumHandleData pEnumHandleData = new BrxUi.BrxBuildingPartTypeEnumHandleData();
         pUiPropertyQuantityType.EnumHandleData = pEnumHandleData;
         // kElement is the type that counts as the main data id value for this field.
-        pUiPropertyQuantityType.MainDataIdValue = (int)BrxEnums.BuildingPartType.kElement;
+        pUiPropertyQuantityType.MainDataIdValue = (int)BrxEnums.BuildingPartType.kElementAutomatic;
         eRetVal = pFieldManager.addFieldDefinition(
           BrxEnums.Fields.kBbiRoofLayerSubareaQuantityType,
           pUiPropertyQuantityType);

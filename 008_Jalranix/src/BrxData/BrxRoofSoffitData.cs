@@ -962,7 +962,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.Index = 0;
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 
-                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.FIELD_GROUP_CHANGEABLE, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
+                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kChangeable, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
 
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 
@@ -979,7 +979,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataString.UiProcessReadOnly = true;
 					brxFieldDefinitionDataString.UiMultiEdit = true;
 					brxFieldDefinitionDataString.UIColumnCanBeHidden = false;
-					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kTRIM_SERIAL;
+					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kTrimSerial;
 					
                     resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitName, brxFieldDefinitionDataString);
 				}
@@ -996,7 +996,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionQuantityDataArray.DataIndex = 1;
 					brxFieldDefinitionQuantityDataArray.UiEditable = true;
 					brxFieldDefinitionQuantityDataArray.DefaultDataType = BrxEnums.DataType.kBbiRoofSoffitLayerData;
-					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMULTILINE_NO_SERIAL;
+					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMultilineNoSerial;
 					brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
 
                     resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kCONSIST_OF_LAYERS, brxFieldDefinitionQuantityDataArray);

@@ -453,7 +453,7 @@ namespace Jalranix.BrxData
 					// the ignore flag; the drawing pass further down does.
 					if (brxHighlightContext.CountFacesForHighlightEnabled)
 					{
-						if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatSideArea)
+						if (brxHighlightContext.HighlightMethod == HighlightMethod.kSideArea)
 						{
 							BrxQuantityDataArray brxQuantityDataArray = null;
 							base.getFieldValue(1, ref brxQuantityDataArray);
@@ -471,7 +471,7 @@ namespace Jalranix.BrxData
 								}
 							}
 						}
-						else if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatCircuh)
+						else if (brxHighlightContext.HighlightMethod == HighlightMethod.kCircumference)
 						{
 							BrxQuantityDataArray brxQuantityDataArray1 = null;
 							base.getFieldValue(1, ref brxQuantityDataArray1);
@@ -503,7 +503,7 @@ namespace Jalranix.BrxData
 								// standards both default to true.
 								flag1 = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kInternational;
 							}
-							if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatPerElement)
+							if (brxHighlightContext.HighlightMethod == HighlightMethod.kMatPerElement)
 							{
 								// Per-element highlighting adds a whole element, so the base
 								// highlight at the end is skipped.
@@ -523,7 +523,7 @@ namespace Jalranix.BrxData
 									}
 								}
 							}
-							else if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatCurveLoops)
+							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kMatCurveLoops)
 							{
 								BrxQuantityDataArray brxQuantityDataArray2 = null;
 								base.getFieldValue(1, ref brxQuantityDataArray2);
@@ -685,7 +685,7 @@ namespace Jalranix.BrxData
 									}
 								}
 							}
-							else if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatSolidSolids)
+							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kMatSolidSolids)
 							{
 								BrxQuantityDataArray brxQuantityDataArray3 = null;
 								base.getFieldValue(1, ref brxQuantityDataArray3);
@@ -728,7 +728,7 @@ namespace Jalranix.BrxData
 									}
 								}
 							}
-							else if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatSideArea)
+							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kSideArea)
 							{
 								BrxQuantityDataArray brxQuantityDataArray4 = null;
 								base.getFieldValue(1, ref brxQuantityDataArray4);
@@ -757,7 +757,7 @@ namespace Jalranix.BrxData
 									}
 								}
 							}
-							else if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatCircuh)
+							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kCircumference)
 							{
 								BrxQuantityDataArray brxQuantityDataArray5 = null;
 								base.getFieldValue(1, ref brxQuantityDataArray5);
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
 							// Highlights the subareas and then the parent roof soffit with the
 							// method set to eNone and isolation off. This keeps those calls from
 							// adding geometry again. Both settings are restored after each call.
-							if (brxHighlightContext.HighlightMethod != HighlightMethod.eMatPerElement)
+							if (brxHighlightContext.HighlightMethod != HighlightMethod.kMatPerElement)
 							{
 								HighlightMethod highlightMethod = brxHighlightContext.HighlightMethod;
 								brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
@@ -817,7 +817,7 @@ namespace Jalranix.BrxData
 						// In isolate mode the subareas are isolated, and then the parent is
 						// isolated with HighlightElements turned off, so the parent adds no
 						// element highlight of its own.
-						if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.eIsolateQuantityIdData)
+						if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kIsolateQuantityIdData)
 						{
 							BrxQuantityDataArray brxQuantityDataArray7 = null;
 							base.getFieldValue(1, ref brxQuantityDataArray7);
@@ -858,18 +858,18 @@ namespace Jalranix.BrxData
 			{
 				return resultStatu;
 			}
-			if (context != null && propertyModified != null && (context.Type == PropertiesContextType.eProperties || context.Type == PropertiesContextType.eQuickEditProperties) && (propertyModified.DataField == Fields.kMat_Volume || propertyModified.DataField == Fields.kMat_SideArea))
+			if (context != null && propertyModified != null && (context.Type == PropertiesContextType.kProperties || context.Type == PropertiesContextType.kQuickEditProperties) && (propertyModified.DataField == Fields.kMat_Volume || propertyModified.DataField == Fields.kMat_SideArea))
 			{
 				BrxRoofSoffitData brxRoofSoffitDatum = base.ParentData as BrxRoofSoffitData;
 				if (brxRoofSoffitDatum != null)
 				{
-					if (context.Type == PropertiesContextType.eQuickEditProperties)
+					if (context.Type == PropertiesContextType.kQuickEditProperties)
 					{
 						// In quick edit the grid value is read into this layer first, so the
 						// recalculation sees the edit.
 						this.getDataFromDialog(context);
 					}
-					brxRoofSoffitDatum.process(ProcessType.eCalculateFields, null);
+					brxRoofSoffitDatum.process(ProcessType.kCalculateFields, null);
 					BrxPropertyArrayArray properties = context.Properties;
 					if (properties == null)
 					{
@@ -879,7 +879,7 @@ namespace Jalranix.BrxData
 					{
 						int currentRow = properties.CurrentRow;
 						properties.setCurrentRowById(brxRoofSoffitDatum.getDataId(-1));
-						context.Type = PropertiesContextType.eQuickEditPropertiesUpdate;
+						context.Type = PropertiesContextType.kQuickEditPropertiesUpdate;
 						brxRoofSoffitDatum.setDataToDialog(context);
 						properties.setCurrentRowByIndex(currentRow);
 					}
@@ -917,19 +917,19 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
 		{
-			if (processType == ProcessType.eCalculateFields)
+			if (processType == ProcessType.kCalculateFields)
 			{
 				base.calculateAllFieldValues(null, null);
 			}
-			else if (processType == ProcessType.eGetSubProcessedData)
+			else if (processType == ProcessType.kGetSubProcessedData)
 			{
 				context.FoundData = true;
-				base.process(ProcessType.eGetSubProcessedData, context);
+				base.process(ProcessType.kGetSubProcessedData, context);
 				return ResultStatus.kOk;
 			}
 			else
 			{
-				if (processType == ProcessType.eGetDataLocation)
+				if (processType == ProcessType.kGetDataLocation)
 				{
 					// Location 1 is returned for this data type.
 					context.IntValue = 1;
@@ -937,14 +937,14 @@ namespace Jalranix.BrxData
 				}
 				else
 				{
-					if (processType == ProcessType.eGetDataForDataWithLocation)
+					if (processType == ProcessType.kGetDataForDataWithLocation)
 					{
 						// For location 5, a layer counts as found only when its parent soffit is
 						// still valid and its element still exists in the model. A layer with no
 						// parent also returns eOk.
 						if (context.IntValue != 5)
 						{
-							return base.process(ProcessType.eGetDataForDataWithLocation, context);
+							return base.process(ProcessType.kGetDataForDataWithLocation, context);
 						}
 						else
 						{
@@ -1189,7 +1189,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionGroupDatum.Name.set("FieldGroupBbiRoofSoffitLayer", false, Modules.kNone, Culture.kInvalid);
 					brxFieldDefinitionGroupDatum.Index = 1;
 					brxFieldDefinitionGroupDatum.TreeLevels = 1;
-					resultStatu = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.eRoofSoffitLayer, DataType.kBbiRoofSoffitLayerData, brxFieldDefinitionGroupDatum);
+					resultStatu = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiRoofSoffitLayer, DataType.kBbiRoofSoffitLayerData, brxFieldDefinitionGroupDatum);
 					BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId1 = new BrxFieldDefinitionDataElementId();
 					if (brxFieldDefinitionDataElementId1 != null)
 					{
@@ -1222,7 +1222,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionGroupDatum.ChildDataArrayFieldDefinitionData = brxFieldDefinitionQuantityDataArray;
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Surface, BrxFieldCalculationData.EType.eArea);
+					BrxFieldCalculationData brxFieldCalculationDatum = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Surface, BrxFieldCalculationData.EType.kArea);
 					if (brxFieldCalculationDatum != null)
 					{
 						brxFieldCalculationDatum.ParentFieldDefinitionData = brxFieldDefinitionDataDouble;
@@ -1243,12 +1243,12 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble.UiProcessNotAvailable = true;
 						brxFieldDefinitionDataDouble.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						brxFieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
-						brxFieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
+						brxFieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble.FieldCalculationData = brxFieldCalculationDatum;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_Surface, brxFieldDefinitionDataDouble);
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble1 = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum1 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Volume, BrxFieldCalculationData.EType.eArea);
+					BrxFieldCalculationData brxFieldCalculationDatum1 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Volume, BrxFieldCalculationData.EType.kArea);
 					if (brxFieldCalculationDatum1 != null)
 					{
 						brxFieldCalculationDatum1.ParentFieldDefinitionData = brxFieldDefinitionDataDouble1;
@@ -1268,13 +1268,13 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble1.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 						brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
-						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
+						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble1.FieldCalculationData = brxFieldCalculationDatum1;
 						brxFieldDefinitionDataDouble1.UiShowWhenValueNotSet = brxStringResource;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_Volume, brxFieldDefinitionDataDouble1);
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_SideArea, BrxFieldCalculationData.EType.eSideArea);
+					BrxFieldCalculationData brxFieldCalculationDatum2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_SideArea, BrxFieldCalculationData.EType.kSideArea);
 					if (brxFieldCalculationDatum2 != null)
 					{
 						brxFieldCalculationDatum2.ParentFieldDefinitionData = brxFieldDefinitionDataDouble2;
@@ -1294,13 +1294,13 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble2.UiUnits = Jalranix.BrxEnums.Units.kArea;
 						brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
-						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
+						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble2.FieldCalculationData = brxFieldCalculationDatum2;
 						brxFieldDefinitionDataDouble2.UiShowWhenValueNotSet = brxStringResource;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_SideArea, brxFieldDefinitionDataDouble2);
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Circumference, BrxFieldCalculationData.EType.eSideArea);
+					BrxFieldCalculationData brxFieldCalculationDatum3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Circumference, BrxFieldCalculationData.EType.kSideArea);
 					if (brxFieldCalculationDatum3 != null)
 					{
 						brxFieldCalculationDatum3.ParentFieldDefinitionData = brxFieldDefinitionDataDouble3;
@@ -1455,7 +1455,7 @@ namespace Jalranix.BrxData
 			}
 			// Recalculates after merging so the layer totals include the carried-over user
 			// subareas.
-			this.process(ProcessType.eCalculateFields, null);
+			this.process(ProcessType.kCalculateFields, null);
 			return fieldValue;
 		}
 
@@ -1471,17 +1471,17 @@ namespace Jalranix.BrxData
 			if (this.mbIsFromOriginalPart)
 			{
 				BrxUiCmnStringResources.instance();
-				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerName_Original);
+				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerNameOriginal);
 			}
 			else if (this.mbIsInPlace)
 			{
 				BrxUiCmnStringResources.instance();
-				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerName_InPlace);
+				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerNameInPlace);
 			}
 			else
 			{
 				BrxUiCmnStringResources.instance();
-				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerName_General);
+				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerNameGeneral);
 			}
 			string str1 = null;
 			if (bIncludeFunction && !this.mbIsInPlace)

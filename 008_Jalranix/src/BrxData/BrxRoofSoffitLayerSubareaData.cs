@@ -808,7 +808,7 @@ namespace Jalranix.BrxData
 					context.IntValue = 1;
 				}
 			}
-			else if (processType == ProcessType.kGetOverridable)
+			else if (processType == ProcessType.kUiCanBeOverriden)
 			{
 				BrxIntArray brxIntArray = new BrxIntArray();
 				brxIntArray.Add(5);

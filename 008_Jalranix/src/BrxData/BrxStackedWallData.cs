@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
         {
             // For part creation, the context receives the list of subelement data types to create.
             // The partition type is added only when the context reports found data.
-            if (processType == ProcessType.KCreateParts)
+            if (processType == ProcessType.kKCreateParts)
             {
                 BrxIntArray subelementTypes = new BrxIntArray();
                 
@@ -726,7 +726,7 @@ namespace Jalranix.BrxData
                 fieldDefString.UiProcessReadOnly = true;
                 fieldDefString.UiMultiEdit = true;
                 fieldDefString.UIColumnCanBeHidden = false;
-                fieldDefString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.EExternalLink;
+                fieldDefString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kExternalLink;
                 result = fieldManager.addFieldDefinition(Fields.kStackedWallElement, fieldDefString);
             }
 
@@ -875,7 +875,7 @@ namespace Jalranix.BrxData
                 arr.DataIndex = (int)EFields.kSubElements;
                 arr.UiEditable = true;
                 arr.DefaultDataType = Jalranix.BrxEnums.DataType.kBbiSubcomponentData;
-                arr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.EExternalLink;
+                arr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kExternalLink;
                 arr.UIColumnCanBeHidden = false;
                 result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallSubElements, arr);
             }

@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
 			// transparency and the isolate sets.
 			if (pContext.IsolateElements)
 			{
-				if (pContext.HighlightIsolateMethod == HighlightIsolateMethod.eIsolateElement)
+				if (pContext.HighlightIsolateMethod == HighlightIsolateMethod.kIsolateElement)
 				{
 					using (BrxElementIdArray pElementChildrenIds = new BrxElementIdArray())
 					{
@@ -288,7 +288,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
 		{
-			if (processType == ProcessType.eFilterTest)
+			if (processType == ProcessType.kFilterTest)
 			{
 				if (context.IntValue == 5)
 				{
@@ -303,14 +303,14 @@ namespace Jalranix.BrxData
 					return ResultStatus.kFilterOut;
 				}
 
-				return base.process(ProcessType.eFilterTest, context);
+				return base.process(ProcessType.kFilterTest, context);
 			}
-			else if (processType == ProcessType.eQuantitiesDataId)
+			else if (processType == ProcessType.kQuantitiesDataId)
 			{
 				context.FoundData = true;
-				base.process(ProcessType.eQuantitiesDataId, context);
+				base.process(ProcessType.kQuantitiesDataId, context);
 			}
-			else if (processType == ProcessType.eContextIsRail)
+			else if (processType == ProcessType.kContextIsRail)
 			{
 				// The rail check falls back to the first sub-element when the entry's own element
 				// cannot be resolved; with neither it reports 0.
@@ -389,7 +389,7 @@ namespace Jalranix.BrxData
 			pFieldGroup.Name.set("FieldGroupBbiSubcomponent", false, Modules.kNone, Culture.kInvalid);
 			pFieldGroup.Index = 1;
 			pFieldGroup.TreeLevels = 1;
-			pManager.addFieldDefinitionGroup(FieldGroups.eFieldGroupBbiSubcomponent, DataType.kBbiStairData, pFieldGroup);
+			pManager.addFieldDefinitionGroup(FieldGroups.kBbiSubcomponent, DataType.kBbiStairData, pFieldGroup);
 
 			BrxStringResource pStrValueNotAvailable = new BrxStringResource();
 			if (pStrValueNotAvailable == null)
@@ -408,7 +408,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiProcessModified = false;
 				pFieldDefinitionData.UiMultiEdit = true;
 				pFieldDefinitionData.UIColumnCanBeHidden = false;
-				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.eNone;
+				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kNone;
 				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Name, pFieldDefinitionData);
 			}
 

@@ -465,7 +465,7 @@ namespace Jalranix.BrxData
           // draws its own face list.
           if (hlContext.HighlightMethod != HighlightMethod.kUndefined && hlContext.HighlightMethod != HighlightMethod.kFace)
           {
-            if (hlContext.HighlightMethod == HighlightMethod.kAreaFrontFaces)
+            if (hlContext.HighlightMethod == HighlightMethod.kFrontFacesArea)
             {
               // The same curve array is refilled for every face, and its curves are handed on
               // right after each face.
@@ -475,7 +475,7 @@ namespace Jalranix.BrxData
                 hlContext.addCurves(cvArr);
               }
             }
-            else if (hlContext.HighlightMethod == HighlightMethod.kAreaGirthedFaces)
+            else if (hlContext.HighlightMethod == HighlightMethod.kGirthedArea)
             {
               foreach (BrxFaceData iFaceData in this.FacesGirthedArea)
               {
@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
                 hlContext.addCurves(cvArr);
               }
             }
-            else if (hlContext.HighlightMethod == HighlightMethod.kAreaFreeFaces)
+            else if (hlContext.HighlightMethod == HighlightMethod.kFreeFacesArea)
             {
               foreach (BrxFaceData iFaceData in this.FreeFacesArea)
               {
@@ -491,7 +491,7 @@ namespace Jalranix.BrxData
                 hlContext.addCurves(cvArr);
               }
             }
-            else if (hlContext.HighlightMethod == HighlightMethod.kAreaUpperFaces)
+            else if (hlContext.HighlightMethod == HighlightMethod.kUpperFacesArea)
             {
               foreach (BrxFaceData iFaceData in this.UpperFacesArea)
               {
@@ -676,7 +676,7 @@ namespace Jalranix.BrxData
       {
         base.process(processType, context);
       }
-      else if (processType == ProcessType.kGetPropertyReadOnly)
+      else if (processType == ProcessType.kUiReadOnly)
       {
         // An in-place void reports all fields as editable; otherwise the measured sizes and areas
         // are read-only and everything else editable.
@@ -741,14 +741,14 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
     {
       // The type shown for the member is its name field.
-      if (nIndex == (int)GeneralFields.kType)
+      if (nIndex == (int)GeneralFields.kQuantityType)
       {
         return getFieldValueExt((int)EFields.kName, ref sValue);
       }
 
       // Usage is the structural usage parameter as text, and empty when the element or the
       // parameter is missing.
-      if (nIndex == (int)GeneralFields.kUsage)
+      if (nIndex == (int)GeneralFields.kStructuralUsage)
       {
         sValue = "";
 

@@ -369,7 +369,7 @@ namespace Jalranix.BrxData
             // never outlives this call.
             if (lpContextData.CountFacesForHighlightEnabled)
             {
-                if (lpContextData.HighlightMethod == HighlightMethod.eSolid && Faces == null)
+                if (lpContextData.HighlightMethod == HighlightMethod.kSolid && Faces == null)
                 {
                     Faces = Solids;
                 }
@@ -383,7 +383,7 @@ namespace Jalranix.BrxData
                 // Select mode collects element ids instead of drawing, so the base highlight is
                 // skipped. Original-part layers add their own part elements; other layers add the
                 // parent element.
-                if (lpContextData.HighlightMethod == HighlightMethod.eSelect)
+                if (lpContextData.HighlightMethod == HighlightMethod.kSelect)
                 {
                     lbCallBase = false;
                     if (mbIsFromOriginalPart)
@@ -399,14 +399,14 @@ namespace Jalranix.BrxData
                         }
                     }
                 }
-                else if (lpContextData.HighlightMethod == HighlightMethod.eSolid && Faces == null)
+                else if (lpContextData.HighlightMethod == HighlightMethod.kSolid && Faces == null)
                 {
                     Faces = Solids;
                 }
 
                 // This save-and-restore of the method and isolate flag has no net effect on the
                 // context. Only the parent branch below actually changes state around a call.
-                if (lpContextData.HighlightMethod != HighlightMethod.eSelect)
+                if (lpContextData.HighlightMethod != HighlightMethod.kSelect)
                 {
                     HighlightMethod leMethod = lpContextData.HighlightMethod;
                     lpContextData.HighlightMethod = HighlightMethod.kUndefined;
@@ -436,7 +436,7 @@ namespace Jalranix.BrxData
 
             // Isolating at parent level passes the call on with element highlighting off, so the
             // parent isolates without highlighting its own elements as well.
-            if (lpContextData.IsolateElements && lpContextData.HighlightIsolateMethod == HighlightIsolateMethod.eParentElement)
+            if (lpContextData.IsolateElements && lpContextData.HighlightIsolateMethod == HighlightIsolateMethod.kParentElement)
             {
                 BrxQuantityElementBaseData lpParentData = mParentData as BrxQuantityElementBaseData;
                 if (lpParentData != null)
@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
             {
                 if (propertyModified != null)
                 {
-                    if (context.Type == PropertiesContextType.eMultiEditOverride)
+                    if (context.Type == PropertiesContextType.kMultiEditOverride)
                     {
                         // Editing a layer volume in multi-edit override mode recalculates the
                         // parent and refreshes its row. The context type is left at ePostProcess
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
                             BrxQuantityElementBaseData lpData = ParentData as BrxQuantityElementBaseData;
                             if (lpData != null)
                             {
-                                lpData.process(ProcessType.eSetupDialog, null);
+                                lpData.process(ProcessType.kSetupDialog, null);
                                 BrxPropertyArrayArray lGridViewData = context.Properties;
                                 if (lGridViewData == null)
                                 {
@@ -492,7 +492,7 @@ namespace Jalranix.BrxData
                                 int lnCurrentRow = lGridViewData.CurrentRow;
 
                                 lGridViewData.setCurrentRowById(lpData.getDataId(-1));
-                                context.Type = PropertiesContextType.ePostProcess;
+                                context.Type = PropertiesContextType.kPostProcess;
                                 lpData.setDataToDialog(context);
                                 lGridViewData.setCurrentRowByIndex(lnCurrentRow);
                             }
@@ -534,24 +534,24 @@ namespace Jalranix.BrxData
 
         public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
         {
-            if (processType == ProcessType.eSetupDialog)
+            if (processType == ProcessType.kSetupDialog)
             {
                 calculateAllFieldValues(null, null);
             }
-            else if (processType == ProcessType.eUpdateChildPosition)
+            else if (processType == ProcessType.kUpdateChildPosition)
             {
                 // Reports that the child was found before delegating, so the position update stops
                 // at this layer.
                 context.FoundData = true;
                 base.process(processType, context);
             }
-            else if (processType == ProcessType.eGetPropertiesDialogNeeded)
+            else if (processType == ProcessType.kGetPropertiesDialogNeeded)
             {
                 // A value of 1 tells the caller a properties dialog is needed.
                 context.IntValue = 1;
                 return ResultStatus.kOk;
             }
-            else if (processType == ProcessType.eGetPropertyVisibilityMask)
+            else if (processType == ProcessType.kGetPropertyVisibilityMask)
             {
                 // For mask 5 the properties are hidden (eFalse) when the parent's element no
                 // longer resolves in the model. A layer without a parent still shows them.
@@ -579,7 +579,7 @@ namespace Jalranix.BrxData
         {
             // Material and mass type are taken from a structural framing parent. Under any other
             // parent, or for other indices, eInvalidInput is returned.
-            if (nIndex == (int)GeneralFields.eMaterial || nIndex == (int)GeneralFields.eMassType)
+            if (nIndex == (int)GeneralFields.kMaterial || nIndex == (int)GeneralFields.kMassType)
             {
                 BrxStructuralFramingData lpData = mParentData as BrxStructuralFramingData;
                 if (lpData != null)
@@ -592,11 +592,11 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
         {
-            if (nIndex == (int)GeneralFields.eArea)
+            if (nIndex == (int)GeneralFields.kArea)
             {
                 return getFieldValueExt((int)EFields.kArea, ref dValue);
             }
-            else if (nIndex == (int)GeneralFields.eVolume)
+            else if (nIndex == (int)GeneralFields.kVolume)
             {
                 return getFieldValueExt((int)EFields.kVolume, ref dValue);
             }
@@ -610,16 +610,16 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
         {
-            if (nIndex == (int)GeneralFields.eIgnore)
+            if (nIndex == (int)GeneralFields.kIgnore)
             {
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
             }
-            else if (nIndex == (int)GeneralFields.eMassType)
+            else if (nIndex == (int)GeneralFields.kMassType)
             {
                 BrxStructuralFramingData lpData = mParentData as BrxStructuralFramingData;
                 if (lpData != null)
                 {
-                    return lpData.getGeneralFieldValueExt((int)GeneralFields.eMassType, ref bValue);
+                    return lpData.getGeneralFieldValueExt((int)GeneralFields.kMassType, ref bValue);
                 }
             }
             return ResultStatus.kInvalidInput;
@@ -677,7 +677,7 @@ namespace Jalranix.BrxData
                 lpGroup.TreeLevels = 1;
 
                 // The group is registered before the fields that reference it through UiGroupData.
-                lStatus = lpDefaultFields.addFieldDefinitionGroup(FieldGroups.eBbiStructuralFrameLayers, DataType.kBbiStructuralFramingLayerData, lpGroup);
+                lStatus = lpDefaultFields.addFieldDefinitionGroup(FieldGroups.kBbiStructuralFramingLayer, DataType.kBbiStructuralFramingLayerData, lpGroup);
 
                 BrxFieldDefinitionDataElementId lpNewElementIdField = new BrxFieldDefinitionDataElementId();
                 if (lpNewElementIdField != null)
@@ -723,7 +723,7 @@ namespace Jalranix.BrxData
                 // The volume calculation data is linked back to its field definition, so the
                 // calculator can reach the definition it fills.
                 lpFieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiStructuralFramingLayerVolume,
-                                                                                BrxFieldCalculationData.EType.eVolume);
+                                                                                BrxFieldCalculationData.EType.kVolume);
                 if (lpFieldCalculationData != null)
                 {
                     lpFieldCalculationData.ParentFieldDefinitionData = lpNewFieldVolume;
@@ -762,7 +762,7 @@ namespace Jalranix.BrxData
                     lpNewFieldBoolean.UiProcessModified = true;
                     lpNewFieldBoolean.UiMultiEdit = true;
                     lpNewFieldBoolean.UiValidationArray.add(lpDefaultFields.ValidatorBool);
-                    lpNewFieldBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.eNumieric;
+                    lpNewFieldBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kNumieric;
                     // The ignore flag is applied to the structural framing layers sub-field, and
                     // its column cannot be hidden. The group also stores it as its ignore
                     // definition.
@@ -853,17 +853,17 @@ namespace Jalranix.BrxData
                 // Each branch calls instance() before the static getString, presumably so the
                 // resources exist before the lookup.
                 BrxUiCmnStringResources.instance();
-                lsComponentName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.eLayerParameterSetName);
+                lsComponentName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerParameterSetName);
             }
             else if (mbIsInPlace)
             {
                 BrxUiCmnStringResources.instance();
-                lsComponentName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.eLayerInPlaceParameterSetName);
+                lsComponentName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerInPlaceParameterSetName);
             }
             else
             {
                 BrxUiCmnStringResources.instance();
-                lsComponentName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.eLayerAdditionalParameterSetName);
+                lsComponentName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerAdditionalParameterSetName);
             }
 
             // Example: layer index 3 gives the part kind name followed by a space and 3.

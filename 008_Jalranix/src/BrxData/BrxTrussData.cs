@@ -534,7 +534,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kNotImplementedYet;
             }
 
-            BrxFieldDefinitionGroupData fieldDefinitionGroupFootprintRoof = fieldsManager.getFieldDefinitionGroup(FieldGroups.kFieldGroupFootprintRoof);
+            BrxFieldDefinitionGroupData fieldDefinitionGroupFootprintRoof = fieldsManager.getFieldDefinitionGroup(FieldGroups.kBbiBasicRoof);
             if (fieldDefinitionGroupFootprintRoof == null)
             {
                 return ResultStatus.kNotImplementedYet;

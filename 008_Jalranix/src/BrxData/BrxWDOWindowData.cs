@@ -94,7 +94,7 @@ namespace Jalranix.BrxData
                     BrxBbiFinishMaterialData material = null;
                     // The tag is created before the oriented check, so the oriented branch must
                     // delete it to leave no orphan tag behind.
-                    Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag(this, bbQId, Jalranix.BrxEnums.BuildingBookExportToSchedule.kBbiSchedule, BrxBbiFinishMaterialData.EOwnerType.OWNER_REGULAR_MATERIAL, ref material, false);
+                    Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag(this, bbQId, Jalranix.BrxEnums.BuildingBookExportToSchedule.kBbiSchedule, BrxBbiFinishMaterialData.EOwnerType.kOwnerRegularMaterial, ref material, false);
                     if (material == null)
                         return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 

@@ -556,18 +556,18 @@ namespace Jalranix.BrxData {
         /// </summary>
         public override Jalranix.BrxEnums.ResultStatus process(Jalranix.BrxEnums.ProcessType processType, BrxProcessContextData context) {
             Jalranix.BrxEnums.ResultStatus c = (Jalranix.BrxEnums.ResultStatus)0;
-            if (processType == Jalranix.BrxEnums.ProcessType.ProcessType_CalculateFieldValues) {
+            if (processType == Jalranix.BrxEnums.ProcessType.kCalculateFieldValues) {
                 c = base.calculateAllFieldValues(null, null);
-            } else if (processType == Jalranix.BrxEnums.ProcessType.ProcessType_RebuildElement) {
+            } else if (processType == Jalranix.BrxEnums.ProcessType.kRebuildElement) {
                 // context must not be null for rebuild, query 14 or move-out, because it is
                 // written without a check.
                 context.FoundData = true;
-                c = base.process(Jalranix.BrxEnums.ProcessType.ProcessType_RebuildElement, context);
+                c = base.process(Jalranix.BrxEnums.ProcessType.kRebuildElement, context);
             } else if (processType == (Jalranix.BrxEnums.ProcessType)14) {
                 // Query 14 answers 1 through the context.
                 context.IntValue = 1;
                 return (Jalranix.BrxEnums.ResultStatus)0;
-            } else if (processType == Jalranix.BrxEnums.ProcessType.ProcessType_MoveOut) {
+            } else if (processType == Jalranix.BrxEnums.ProcessType.kMoveOut) {
                 // With IntValue 5, move-out only checks that the parent wall's element still
                 // exists and returns 79 when it does not. Otherwise move-out needs a valid parent
                 // wall (80 if not) before the base handles it.
@@ -578,7 +578,7 @@ namespace Jalranix.BrxData {
                 }
                 BrxWallData wd2 = ParentData as BrxWallData;
                 if (wd2 != null && !wd2.IsValid) return (Jalranix.BrxEnums.ResultStatus)80;
-                return base.process(Jalranix.BrxEnums.ProcessType.ProcessType_MoveOut, context);
+                return base.process(Jalranix.BrxEnums.ProcessType.kMoveOut, context);
             }
             return c;
         }

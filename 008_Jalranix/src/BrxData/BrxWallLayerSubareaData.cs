@@ -44,6 +44,8 @@ namespace Jalranix.BrxData
       kIgnore,
       kQuantityType,
       kHostQuantityId,
+      kCircumference,
+      kSideArea,
       kSize
     }
 

@@ -16,6 +16,21 @@ namespace Jalranix.BrxData
         kAsFloor,
         kAsCurtainPanel,
         kAsCurtainMullion,
-        kIdNoSubarea
+        kIdNoSubarea,
+        kArchicad,
+        kBuilding,
+        kComplex,
+        kDocument,
+        kFacility,
+        kFamilyelem,
+        kHeaddata,
+        kLocation,
+        kProjectparameterrules,
+        kQuantityModel,
+        kRoom,
+        kSite,
+        kStorey,
+        kText,
+        kTickbox
     }
 }

@@ -865,7 +865,7 @@ namespace Jalranix.BrxDataManagers
 				// groupSubarea compares.
 				brxRoofSoffitLayerSubareaData.setFieldValue(0, 1);
 				BrxUiCmnStringResources.instance();
-				brxRoofSoffitLayerSubareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBB_DefaultSubareaLabel));
+				brxRoofSoffitLayerSubareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBbDefaultSubareaLabel));
 				brxRoofSoffitLayerSubareaData.setFieldValue(2, value: true);
 				brxRoofSoffitLayerSubareaData.setFieldValue(3, dThickness);
 				brxRoofSoffitLayerSubareaData.setFieldValue(4, dArea);

@@ -133,7 +133,7 @@ namespace Jalranix.BrxDataManagers
 				Autodesk.Revit.DB.Curve curve1 = location.Curve;
 				if (curve1 == (Autodesk.Revit.DB.GeometryObject)null)
 					return ResultStatus.kInvalidInput;
-				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.eLocationLine, 0.0, false, ref curve);
+				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
 				if (curve == (Autodesk.Revit.DB.GeometryObject)null)
 					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
@@ -232,7 +232,7 @@ namespace Jalranix.BrxDataManagers
 			// If the floor-type box cannot be built, this returns eIncomplete even though earlier
 			// branches may already have written sizes.
 			if (curveVectorBox2 == null)
-				return ResultStatus.eIncomplete;
+				return ResultStatus.kIncomplete;
 			dWidth = curveVectorBox2.Width;
 			dHeight = curveVectorBox2.Height;
 			dDepth = curveVectorBox2.Depth;

@@ -1178,7 +1178,7 @@ namespace Jalranix.BrxDataManagers
 										brxSolid5 = cachePartData.SolidWithoutSubstraction;
 									}
 								}
-								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kCenterline, 0.0, false, ref curve);
+								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
 								bool flag9 = curve == null;
 								if (flag9)
 								{

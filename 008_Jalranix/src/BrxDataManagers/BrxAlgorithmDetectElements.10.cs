@@ -452,11 +452,11 @@ namespace Jalranix.BrxDataManagers
           if (!BrxSolid.isValid(currOpeningBody)) { continue; }
 
           BrxBodyInterferenceType result = elemBody.bodyInterfere3(currOpeningBody);
-          if (result == BrxBodyInterferenceType.Inlaying || result == BrxBodyInterferenceType.Overlapping)
+          if (result == BrxBodyInterferenceType.kInlaying || result == BrxBodyInterferenceType.kBodiesInterfere)
           {
             if (solidBodies != null)
             {
-              if (result == BrxBodyInterferenceType.Overlapping)
+              if (result == BrxBodyInterferenceType.kBodiesInterfere)
               {
                 // For an overlap only the shared part is kept. With substractFromHostBody set, the
                 // element body is also cut out of the opening body in place, which changes

@@ -124,8 +124,8 @@ namespace Jalranix.BrxDataManagers
 
             // Interference is tested in both directions, and the pair is skipped only when neither
             // solid reports any interference with the other.
-            if (securedStructuralConnectionDataSolid.bodyInterfere(structuralFramingData.Solid) == BrxBodyInterferenceType.kNoneType &&
-                structuralFramingData.Solid.bodyInterfere(securedStructuralConnectionDataSolid) == BrxBodyInterferenceType.kNoneType)
+            if (securedStructuralConnectionDataSolid.bodyInterfere(structuralFramingData.Solid) == BrxBodyInterferenceType.kBodiesDoNotInterfere &&
+                structuralFramingData.Solid.bodyInterfere(securedStructuralConnectionDataSolid) == BrxBodyInterferenceType.kBodiesDoNotInterfere)
               continue;
 
             BrxSolid securedStructuralConnectionDataIntersectingSolid = securedStructuralConnectionDataSolid.boolOper(structuralFramingData.Solid, BrxBoolOperType.kBoolOperIntersect);

@@ -383,14 +383,14 @@ namespace Jalranix.BrxDataManagers
 
             // With graphical selection, range and selection are treated as satisfied, and only the
             // graphical-selection flag is left for the detector to set.
-            if (selectionFilter.SelectionMethod == BuildingBookSelectionMethod.kGraphically)
+            if (selectionFilter.SelectionMethod == BuildingBookSelectionMethod.kSelectGraphicallyInProject)
             {
                 bGoodGraphSel = false;
                 bGoodRange = true;
                 bGoodSelection = true;
                 detectGraphicallySelection(contextData, ref bGoodGraphSel);
             }
-            else if (selectionFilter.SelectionMethod == BuildingBookSelectionMethod.kByCategory)
+            else if (selectionFilter.SelectionMethod == BuildingBookSelectionMethod.kFilterElementsOnDialog)
             {
                 bGoodRange = false;
                 bGoodSelection = false;

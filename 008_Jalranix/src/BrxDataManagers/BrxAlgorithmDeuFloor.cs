@@ -73,7 +73,7 @@ namespace Jalranix.BrxDataManagers
 
       // Rental branch returns right after writing the flag for the first matching data type, so
       // only one type is ever handled per call.
-      if (processType == ProcessType.eGetRentalOat)
+      if (processType == ProcessType.kGetRentalOat)
       {
         returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled, ref bIncAll);
         if (returnResult != ResultStatus.kOk)
@@ -247,7 +247,7 @@ namespace Jalranix.BrxDataManagers
 
       // Usable branch has no basic ceiling case, and unlike the rental branch it does not return
       // after each type; the status from the last write or read is returned.
-      if (processType == ProcessType.eGetUsableOat)
+      if (processType == ProcessType.kGetUsableOat)
       {
         returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled, ref bIncAll);
         if (returnResult != ResultStatus.kOk)

@@ -52,7 +52,7 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.kInvalidInput;
             }
 
-            ResultStatus resultStatus = ResultStatus.Default;
+            ResultStatus resultStatus = ResultStatus.kDefault;
             BrxWallLayerSubareaData wallLayerData;
             BrxBuildingBookOptionsData buildingBookOptionsData = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
             // isActive starts true, so a layer is written as active unless the threshold
@@ -68,7 +68,7 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.kInvalidInput;
             }
 
-            if ((processType) == ProcessType.fillBuildingBookWallLayerSubareaData)
+            if ((processType) == ProcessType.kFillBuildingBookWallLayerSubareaData)
             {
                 // Options field 0 switches the threshold rule on for the building book. Field 1
                 // holds its threshold.
@@ -114,7 +114,7 @@ namespace Jalranix.BrxDataManagers
                 // The result of this write is the method's return value.
                 resultStatus = ((BrxQuantityData)wallLayerData).setFieldValue(14, isActive);
             }
-            else if ((processType) == ProcessType.fillGDBookWallLayerSubareaData)
+            else if ((processType) == ProcessType.kFillGDBookWallLayerSubareaData)
             {
                 // This branch mirrors the building book branch with the guidebook fields: option
                 // 2, threshold 3, layer value 7, result 15.

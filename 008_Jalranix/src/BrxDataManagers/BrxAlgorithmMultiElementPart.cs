@@ -221,7 +221,7 @@ namespace Jalranix.BrxDataManagers
 						if (commentText == null || commentText == "")
 						{
 							BrxUiCmnStringResources.instance();
-							commentText = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.ESTRING_NO_COMMENT);
+							commentText = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kNoComment);
 						}
 						((BrxQuantityData)multiElementPartData).setFieldValue(13, commentText);
 						Level level = null;

@@ -314,7 +314,7 @@ namespace Jalranix.BrxDataManagers
             Autodesk.Revit.DB.Curve projectedCurve = null;
             // The wall's location curve is moved to the centre of the insert solid, so the box
             // below measures depth across the wall at the niche itself.
-            Jalranix.BrxUtils.BrxGeometryUtils.getLocationCurveOffset(curve, cacheInsertData.Solid, Jalranix.BrxEnums.Location.kCenter, 0, false, ref projectedCurve);
+            Jalranix.BrxUtils.BrxGeometryUtils.getLocationCurveOffset(curve, cacheInsertData.Solid, Jalranix.BrxEnums.Location.kMiddle, 0, false, ref projectedCurve);
             if (projectedCurve == null)
             {
                 return false;

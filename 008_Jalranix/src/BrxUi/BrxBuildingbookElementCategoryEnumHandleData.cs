@@ -116,51 +116,51 @@ namespace Jalranix.BrxUi
                     mDataTypeList.Add(Jalranix.BrxEnums.DataType.kInvalid);
 
                 // general
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = Jalranix.BrxEnums.DataType.CONFIGURATION;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = Jalranix.BrxEnums.DataType.BASIC;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = Jalranix.BrxEnums.DataType.ELMTTYPE;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = Jalranix.BrxEnums.DataType.kConfiguration;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = Jalranix.BrxEnums.DataType.kBasic;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = Jalranix.BrxEnums.DataType.kLmttype;
 
                 // main data
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = Jalranix.BrxEnums.DataType.BLDGPART;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SURFACE] = Jalranix.BrxEnums.DataType.SURFACE;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_OPENING] = Jalranix.BrxEnums.DataType.OPENING;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SPACE] = Jalranix.BrxEnums.DataType.SPACE;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = Jalranix.BrxEnums.DataType.kBldgpart;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SURFACE] = Jalranix.BrxEnums.DataType.kSurface;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_OPENING] = Jalranix.BrxEnums.DataType.kOpening;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SPACE] = Jalranix.BrxEnums.DataType.kSpace;
 
                 // tools
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = Jalranix.BrxEnums.DataType.SCHEDULE;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = Jalranix.BrxEnums.DataType.EXPORT;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = Jalranix.BrxEnums.DataType.BLDGSIZEHIER;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = Jalranix.BrxEnums.DataType.NMBRINGOPTS;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = Jalranix.BrxEnums.DataType.NMBRING;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EDIT] = Jalranix.BrxEnums.DataType.BLDGEDIT;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CONFIG_UPDATE] = Jalranix.BrxEnums.DataType.CONFIGUPDT;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CHECK] = Jalranix.BrxEnums.DataType.CHECK;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_QUANTITIES] = Jalranix.BrxEnums.DataType.QUANTITIES;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_MATERIALS] = Jalranix.BrxEnums.DataType.MATERIAL;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_LEVELS] = Jalranix.BrxEnums.DataType.LEVEL;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_ZONES] = Jalranix.BrxEnums.DataType.ZONE;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_IMPORT] = Jalranix.BrxEnums.DataType.IMPORT;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = Jalranix.BrxEnums.DataType.kSchedule;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = Jalranix.BrxEnums.DataType.kXport;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = Jalranix.BrxEnums.DataType.kBldgsizehier;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = Jalranix.BrxEnums.DataType.kNmbringopts;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = Jalranix.BrxEnums.DataType.kNmbring;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EDIT] = Jalranix.BrxEnums.DataType.kBldgedit;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CONFIG_UPDATE] = Jalranix.BrxEnums.DataType.kConfigupdt;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CHECK] = Jalranix.BrxEnums.DataType.kCheck;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_QUANTITIES] = Jalranix.BrxEnums.DataType.kQuantities;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_MATERIALS] = Jalranix.BrxEnums.DataType.kMaterial;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_LEVELS] = Jalranix.BrxEnums.DataType.kLevel;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_ZONES] = Jalranix.BrxEnums.DataType.kZone;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_IMPORT] = Jalranix.BrxEnums.DataType.kImport;
 
                 // views
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL_3D] = Jalranix.BrxEnums.DataType.MODEL3DVIEW;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL] = Jalranix.BrxEnums.DataType.MODELVIEW;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL_3D] = Jalranix.BrxEnums.DataType.kModel3dview;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL] = Jalranix.BrxEnums.DataType.kModelview;
 
                 // All five script view categories share SCOPEVIEW, so the data type alone cannot
                 // tell them apart.
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_WALL] = Jalranix.BrxEnums.DataType.SCOPEVIEW;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_FLOOR] = Jalranix.BrxEnums.DataType.SCOPEVIEW;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_OPENING] = Jalranix.BrxEnums.DataType.SCOPEVIEW;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_SPACE] = Jalranix.BrxEnums.DataType.SCOPEVIEW;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_PART] = Jalranix.BrxEnums.DataType.SCOPEVIEW;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_WALL] = Jalranix.BrxEnums.DataType.kScopeview;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_FLOOR] = Jalranix.BrxEnums.DataType.kScopeview;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_OPENING] = Jalranix.BrxEnums.DataType.kScopeview;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_SPACE] = Jalranix.BrxEnums.DataType.kScopeview;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_PART] = Jalranix.BrxEnums.DataType.kScopeview;
 
                 // The string table category is a general data entry, but it is assigned here with
                 // the view entries. Order has no effect because each assignment targets its own
                 // index.
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_STRINGTABLES] = Jalranix.BrxEnums.DataType.OBJSTRTAB;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_DIR] = Jalranix.BrxEnums.DataType.SCRIPTDIR;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_LIBRARY] = Jalranix.BrxEnums.DataType.SCRIPTLIB;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_STRINGTABLES] = Jalranix.BrxEnums.DataType.kObjstrtab;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_DIR] = Jalranix.BrxEnums.DataType.kScriptdir;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_LIBRARY] = Jalranix.BrxEnums.DataType.kScriptlib;
                 // The template and library categories both map to SCRIPTLIB.
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_TEMPLATE] = Jalranix.BrxEnums.DataType.SCRIPTLIB;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_TEMPLATE] = Jalranix.BrxEnums.DataType.kScriptlib;
             }
 
             // Slots not assigned below fall back to the ID_MODELBUILDER text.
@@ -169,45 +169,45 @@ namespace Jalranix.BrxUi
                 // Each default must be added first so the table has CategoryCount slots before it
                 // is indexed.
                 for (int i = 0; i < CategoryCount; i++)
-                    mCategoryNameSingularList.Add(BrxUiCmnStringResources.EStrings.ID_MODELBUILDER);
+                    mCategoryNameSingularList.Add(BrxUiCmnStringResources.EStrings.kIdModelbuilder);
 
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MODULE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_PROPERTY_LIST;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_ELEMENT_TYPE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_STRINGTABLES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_OBJECT_STRING_TABLE;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = BrxUiCmnStringResources.EStrings.kIdCmnUiModule;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = BrxUiCmnStringResources.EStrings.kIdCmnUiPropertyList;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = BrxUiCmnStringResources.EStrings.kIdCmnUiElementType;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_STRINGTABLES] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptObjectStringTable;
 
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = BrxUiCmnStringResources.EStrings.ID_PART;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SURFACE] = BrxUiCmnStringResources.EStrings.ID_SURFACE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_OPENING] = BrxUiCmnStringResources.EStrings.ID_OPENING;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SPACE] = BrxUiCmnStringResources.EStrings.ID_BUILDSPACE;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = BrxUiCmnStringResources.EStrings.kIdPart;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SURFACE] = BrxUiCmnStringResources.EStrings.kIdSurface;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_OPENING] = BrxUiCmnStringResources.EStrings.kIdOpening;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SPACE] = BrxUiCmnStringResources.EStrings.kIdBuildspace;
 
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCHEDULE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = BrxUiCmnStringResources.EStrings.ID_EXPORT;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = BrxUiCmnStringResources.EStrings.ID_BUILDING_SIZE_HIERARCHY;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = BrxUiCmnStringResources.EStrings.ID_BUILDING_NUMBERING_OPTIONS;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = BrxUiCmnStringResources.EStrings.ID_NUMBERING;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EDIT] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_UPDATE_DATA;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CONFIG_UPDATE] = BrxUiCmnStringResources.EStrings.ID_BUILDING_CONFIGURATION_UPDATE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CHECK] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_CHECK;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_QUANTITIES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_QUANTITY;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_MATERIALS] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MATERIAL;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_LEVELS] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_LEVEL;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_ZONES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_ZONE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_IMPORT] = BrxUiCmnStringResources.EStrings.ID_IMPORT;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = BrxUiCmnStringResources.EStrings.kIdCmnUiSchedule;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = BrxUiCmnStringResources.EStrings.kIdExport;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = BrxUiCmnStringResources.EStrings.kIdBuildingSizeHierarchy;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = BrxUiCmnStringResources.EStrings.kIdBuildingNumberingOptions;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = BrxUiCmnStringResources.EStrings.kIdNumbering;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EDIT] = BrxUiCmnStringResources.EStrings.kIdCmnUiUpdateData;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CONFIG_UPDATE] = BrxUiCmnStringResources.EStrings.kIdBuildingConfigurationUpdate;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CHECK] = BrxUiCmnStringResources.EStrings.kIdCmnUiCheck;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_QUANTITIES] = BrxUiCmnStringResources.EStrings.kIdCmnUiQuantity;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_MATERIALS] = BrxUiCmnStringResources.EStrings.kIdCmnUiMaterial;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_LEVELS] = BrxUiCmnStringResources.EStrings.kIdCmnUiLevel;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_ZONES] = BrxUiCmnStringResources.EStrings.kIdCmnUiZone;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_IMPORT] = BrxUiCmnStringResources.EStrings.kIdImport;
 
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL_3D] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MODEL;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL_3D] = BrxUiCmnStringResources.EStrings.kIdCmnUiModel;
                 // Both model view categories use the same singular text. In singular mode, looking
                 // up that text returns only the lower of the two numbers.
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MODEL;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL] = BrxUiCmnStringResources.EStrings.kIdCmnUiModel;
 
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_WALL] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_WALL;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_FLOOR] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_FLOOR;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_OPENING] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_OPENING;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_SPACE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_SPACE;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_PART] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_PART;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_DIR] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_USER_DIRECTORY;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_LIBRARY] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_LIBRARY;
-                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_TEMPLATE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_TEMPLATE;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_WALL] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptWall;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_FLOOR] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptFloor;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_OPENING] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptOpening;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_SPACE] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptSpace;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_PART] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptPart;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_DIR] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptUserDirectory;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_LIBRARY] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptLibrary;
+                mCategoryNameSingularList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_TEMPLATE] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptTemplate;
             }
 
             // The plural table uses the same ID_MODELBUILDER default and must cover the same
@@ -215,45 +215,45 @@ namespace Jalranix.BrxUi
             if (mCategoryNamePluralList.Count == 0)
             {
                 for (int i = 0; i < CategoryCount; i++)
-                    mCategoryNamePluralList.Add(BrxUiCmnStringResources.EStrings.ID_MODELBUILDER);
+                    mCategoryNamePluralList.Add(BrxUiCmnStringResources.EStrings.kIdModelbuilder);
 
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MODULES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_PROPERTY_LISTS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_ELEMENT_TYPES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_STRINGTABLES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_OBJECT_STRING_TABLES;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = BrxUiCmnStringResources.EStrings.kIdCmnUiModules;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = BrxUiCmnStringResources.EStrings.kIdCmnUiPropertyLists;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = BrxUiCmnStringResources.EStrings.kIdCmnUiElementTypes;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_STRINGTABLES] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptObjectStringTables;
 
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_PARTS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SURFACE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SURFACES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_OPENING] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_OPENINGS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SPACE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_BUILDING_SPACES;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = BrxUiCmnStringResources.EStrings.kIdCmnUiParts;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SURFACE] = BrxUiCmnStringResources.EStrings.kIdCmnUiSurfaces;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_OPENING] = BrxUiCmnStringResources.EStrings.kIdCmnUiOpenings;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_SPACE] = BrxUiCmnStringResources.EStrings.kIdCmnUiBuildingSpaces;
 
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCHEDULES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_EXPORTS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_BUILDING_SIZE_HIERARCHY;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_BUILDING_NUMBERING_OPTIONS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_NUMBERINGS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EDIT] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_UPDATES_DATA;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CONFIG_UPDATE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_BUILDING_CONFIGURATIONS_UPDATES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CHECK] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_CHECKS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_QUANTITIES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_QUANTITIES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_MATERIALS] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MATERIALS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_LEVELS] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_LEVELS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_ZONES] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_ZONES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_IMPORT] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_IMPORTS;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = BrxUiCmnStringResources.EStrings.kIdCmnUiSchedules;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = BrxUiCmnStringResources.EStrings.kIdCmnUiExports;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = BrxUiCmnStringResources.EStrings.kIdCmnUiBuildingSizeHierarchy;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = BrxUiCmnStringResources.EStrings.kIdCmnUiBuildingNumberingOptions;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = BrxUiCmnStringResources.EStrings.kIdCmnUiNumberings;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EDIT] = BrxUiCmnStringResources.EStrings.kIdCmnUiUpdatesData;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CONFIG_UPDATE] = BrxUiCmnStringResources.EStrings.kIdCmnUiBuildingConfigurationsUpdates;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_CHECK] = BrxUiCmnStringResources.EStrings.kIdCmnUiChecks;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_QUANTITIES] = BrxUiCmnStringResources.EStrings.kIdCmnUiQuantities;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_MATERIALS] = BrxUiCmnStringResources.EStrings.kIdCmnUiMaterials;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_LEVELS] = BrxUiCmnStringResources.EStrings.kIdCmnUiLevels;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_ZONES] = BrxUiCmnStringResources.EStrings.kIdCmnUiZones;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_IMPORT] = BrxUiCmnStringResources.EStrings.kIdCmnUiImports;
 
                 // Unlike the singular table, the two model view categories get different plural
                 // ids, so the reverse lookup can tell them apart in plural mode.
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL_3D] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MODELS_3D;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_MODELS;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL_3D] = BrxUiCmnStringResources.EStrings.kIdCmnUiModels3d;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_MODEL] = BrxUiCmnStringResources.EStrings.kIdCmnUiModels;
 
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_WALL] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_WALLS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_FLOOR] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_FLOORS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_OPENING] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_OPENINGS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_SPACE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_SPACES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_PART] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_PARTS;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_DIR] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_USER_DIRECTORIES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_LIBRARY] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_LIBRARIES;
-                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_TEMPLATE] = BrxUiCmnStringResources.EStrings.ID_CMN_UI_SCRIPT_TEMPLATES;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_WALL] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptWalls;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_FLOOR] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptFloors;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_OPENING] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptOpenings;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_SPACE] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptSpaces;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPTS_PART] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptParts;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_DIR] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptUserDirectories;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_LIBRARY] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptLibraries;
+                mCategoryNamePluralList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_VIEWS_SCRIPT_TEMPLATE] = BrxUiCmnStringResources.EStrings.kIdCmnUiScriptTemplates;
             }
         }
 

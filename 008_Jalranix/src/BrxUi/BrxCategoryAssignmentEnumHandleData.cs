@@ -30,7 +30,7 @@ namespace Jalranix.BrxUi
             EFilterCategory efilterCategoryInItem = convertToEFilterCategory((ECategoryAssignment)item);
             // ALL_ELEMENTS marks an item with no filter counterpart, so it falls through to the
             // special cases.
-            if (efilterCategoryInItem != EFilterCategory.ALL_ELEMENTS)
+            if (efilterCategoryInItem != EFilterCategory.kAllElements)
             {
                 BrxBuildingbookFilterCategoryEnumHandleData enumBuildingbookOption = new BrxBuildingbookFilterCategoryEnumHandleData();
                 return enumBuildingbookOption.convertEnumItemToString((int)efilterCategoryInItem);
@@ -40,12 +40,12 @@ namespace Jalranix.BrxUi
             switch ((ECategoryAssignment)item)
             {
                 // Project Parameter
-                case ECategoryAssignment.PROJECTPARAMETERRULES:
-                    return BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.IDS_FQ_PROJECT_PARAMETERS));
+                case ECategoryAssignment.kProjectparameterrules:
+                    return BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsFqProjectParameters));
 
                 // TRIVIAL/TICKBOX
-                case ECategoryAssignment.TICKBOX:
-                    return BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.IDS_WY_SET));    // label: "Ja/wahr"
+                case ECategoryAssignment.kTickbox:
+                    return BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsWySet));    // label: "Ja/wahr"
 
                 // Items that are neither filter categories nor special entries have no name.
                 default:
@@ -67,61 +67,61 @@ namespace Jalranix.BrxUi
             // category added there also needs a case here, or its name would fall through to TEXT.
             switch ((EFilterCategory)item)
             {
-                case EFilterCategory.TEXT_PARAMETERS:
-                    return (int)ECategoryAssignment.TEXT;
+                case EFilterCategory.kTextParameters:
+                    return (int)ECategoryAssignment.kText;
 
-                case EFilterCategory.ADMIN:
-                    return (int)ECategoryAssignment.HEADDATA;
+                case EFilterCategory.kAdmin:
+                    return (int)ECategoryAssignment.kHeaddata;
 
-                case EFilterCategory.DOCUMENT_PROPERTIES:
-                    return (int)ECategoryAssignment.DOCUMENT;
+                case EFilterCategory.kDocumentProperties:
+                    return (int)ECategoryAssignment.kDocument;
 
-                case EFilterCategory.EXTENDED_ARCHICAD_PARAMETERS:
-                    return (int)ECategoryAssignment.ARCHICAD;
+                case EFilterCategory.kXtendedArchicadParameters:
+                    return (int)ECategoryAssignment.kArchicad;
 
-                case EFilterCategory.BUILDING:
-                    return (int)ECategoryAssignment.BUILDING;
+                case EFilterCategory.kBuilding:
+                    return (int)ECategoryAssignment.kBuilding;
 
-                case EFilterCategory.BUILDING_COMPLEX_NEW:
-                    return (int)ECategoryAssignment.COMPLEX;
+                case EFilterCategory.kBuildingComplexNew:
+                    return (int)ECategoryAssignment.kComplex;
 
-                case EFilterCategory.BUILDING_LOCATION_NEW:
-                    return (int)ECategoryAssignment.LOCATION;
+                case EFilterCategory.kBuildingLocationNew:
+                    return (int)ECategoryAssignment.kLocation;
 
-                case EFilterCategory.BUILDING_SITE_NEW:
-                    return (int)ECategoryAssignment.SITE;
+                case EFilterCategory.kBuildingSiteNew:
+                    return (int)ECategoryAssignment.kSite;
 
-                case EFilterCategory.BUILDING_STOREY_NEW:
-                    return (int)ECategoryAssignment.STOREY;
+                case EFilterCategory.kBuildingStoreyNew:
+                    return (int)ECategoryAssignment.kStorey;
 
-                case EFilterCategory.BUILDING_FACILITY_NEW:
-                    return (int)ECategoryAssignment.FACILITY;
+                case EFilterCategory.kBuildingFacilityNew:
+                    return (int)ECategoryAssignment.kFacility;
 
-                case EFilterCategory.ROOM:
-                    return (int)ECategoryAssignment.ROOM;
+                case EFilterCategory.kRoom:
+                    return (int)ECategoryAssignment.kRoom;
 
-                case EFilterCategory.QUANTITY_MODEL:
-                    return (int)ECategoryAssignment.QUANTITY_MODEL;
+                case EFilterCategory.kQuantityModel:
+                    return (int)ECategoryAssignment.kQuantityModel;
 
-                case EFilterCategory.FAMILY_ELEMENT:
-                    return (int)ECategoryAssignment.FAMILYELEM;
+                case EFilterCategory.kFamilyElement:
+                    return (int)ECategoryAssignment.kFamilyelem;
             }
 
             // TRIVIAL/TICKBOX
-            if (string.Compare(str, BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.IDS_WY_SET))) == 0)
+            if (string.Compare(str, BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsWySet))) == 0)
             {
-                return (int)ECategoryAssignment.TICKBOX;
+                return (int)ECategoryAssignment.kTickbox;
             }
 
             // Project Parameter
-            if (string.Compare(str, BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.IDS_FQ_PROJECT_PARAMETERS))) == 0)
+            if (string.Compare(str, BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsFqProjectParameters))) == 0)
             {
-                return (int)ECategoryAssignment.PROJECTPARAMETERRULES;
+                return (int)ECategoryAssignment.kProjectparameterrules;
             }
 
             // Unknown or null strings map to TEXT, so a name that is not recognized never produces
             // an error.
-            return (int)ECategoryAssignment.TEXT;
+            return (int)ECategoryAssignment.kText;
         }
 
         /// <summary>
@@ -135,20 +135,20 @@ namespace Jalranix.BrxUi
             // With a null array nothing is added.
             if (arr != null)
             {
-                arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.IDS_WY_SET)));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.ADMIN));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.DOCUMENT_PROPERTIES));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.EXTENDED_ARCHICAD_PARAMETERS));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.BUILDING));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.BUILDING_COMPLEX_NEW));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.BUILDING_LOCATION_NEW));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.BUILDING_SITE_NEW));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.BUILDING_STOREY_NEW));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.BUILDING_FACILITY_NEW));
+                arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsWySet)));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kAdmin));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kDocumentProperties));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kXtendedArchicadParameters));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuilding));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingComplexNew));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingLocationNew));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingSiteNew));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingStoreyNew));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingFacilityNew));
                 //Projekt Parameter
-                arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.IDS_FQ_PROJECT_PARAMETERS)));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.ROOM));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.QUANTITY_MODEL));
+                arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsFqProjectParameters)));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kRoom));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kQuantityModel));
             }
         }
 
@@ -160,47 +160,47 @@ namespace Jalranix.BrxUi
         {
             switch (type)
             {
-                case ECategoryAssignment.TEXT:
-                    return EFilterCategory.TEXT_PARAMETERS;
+                case ECategoryAssignment.kText:
+                    return EFilterCategory.kTextParameters;
 
-                case ECategoryAssignment.HEADDATA:
-                    return EFilterCategory.ADMIN;
+                case ECategoryAssignment.kHeaddata:
+                    return EFilterCategory.kAdmin;
 
-                case ECategoryAssignment.DOCUMENT:
-                    return EFilterCategory.DOCUMENT_PROPERTIES;
+                case ECategoryAssignment.kDocument:
+                    return EFilterCategory.kDocumentProperties;
 
-                case ECategoryAssignment.ARCHICAD:
-                    return EFilterCategory.EXTENDED_ARCHICAD_PARAMETERS;
+                case ECategoryAssignment.kArchicad:
+                    return EFilterCategory.kXtendedArchicadParameters;
 
-                case ECategoryAssignment.BUILDING:
-                    return EFilterCategory.BUILDING;
+                case ECategoryAssignment.kBuilding:
+                    return EFilterCategory.kBuilding;
 
-                case ECategoryAssignment.COMPLEX:
-                    return EFilterCategory.BUILDING_COMPLEX_NEW;
+                case ECategoryAssignment.kComplex:
+                    return EFilterCategory.kBuildingComplexNew;
 
-                case ECategoryAssignment.LOCATION:
-                    return EFilterCategory.BUILDING_LOCATION_NEW;
+                case ECategoryAssignment.kLocation:
+                    return EFilterCategory.kBuildingLocationNew;
 
-                case ECategoryAssignment.SITE:
-                    return EFilterCategory.BUILDING_SITE_NEW;
+                case ECategoryAssignment.kSite:
+                    return EFilterCategory.kBuildingSiteNew;
 
-                case ECategoryAssignment.STOREY:
-                    return EFilterCategory.BUILDING_STOREY_NEW;
+                case ECategoryAssignment.kStorey:
+                    return EFilterCategory.kBuildingStoreyNew;
 
-                case ECategoryAssignment.FACILITY:
-                    return EFilterCategory.BUILDING_FACILITY_NEW;
+                case ECategoryAssignment.kFacility:
+                    return EFilterCategory.kBuildingFacilityNew;
 
-                case ECategoryAssignment.ROOM:
-                    return EFilterCategory.ROOM;
+                case ECategoryAssignment.kRoom:
+                    return EFilterCategory.kRoom;
 
-                case ECategoryAssignment.QUANTITY_MODEL:
-                    return EFilterCategory.QUANTITY_MODEL;
+                case ECategoryAssignment.kQuantityModel:
+                    return EFilterCategory.kQuantityModel;
 
-                case ECategoryAssignment.FAMILYELEM:
-                    return EFilterCategory.FAMILY_ELEMENT;
+                case ECategoryAssignment.kFamilyelem:
+                    return EFilterCategory.kFamilyElement;
             }
 
-            return EFilterCategory.ALL_ELEMENTS;
+            return EFilterCategory.kAllElements;
         }
     }
 }

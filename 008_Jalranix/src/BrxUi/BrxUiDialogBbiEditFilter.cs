@@ -237,8 +237,8 @@ namespace Jalranix.BrxUi
                             BrxElementIdArray arrIsolatedFoundationTypes = getArrayForElementType(EFilterCategory.kIsolated_Foundations);
                             getDataFromNode(EFilterCategory.kIsolated_Foundations, arrIsolatedFoundationTypes);
 
-                            BrxElementIdArray arrOpeningGenericModelTypes = getArrayForElementType(EFilterCategory.kScheduled_OpeningGenericModel);
-                            getDataFromNode(EFilterCategory.kScheduled_OpeningGenericModel, arrOpeningGenericModelTypes);
+                            BrxElementIdArray arrOpeningGenericModelTypes = getArrayForElementType(EFilterCategory.kScheduledOpeningGenericModel);
+                            getDataFromNode(EFilterCategory.kScheduledOpeningGenericModel, arrOpeningGenericModelTypes);
 
                             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kToggledCategories, ref checkedCatIndices);
                             if (checkedCatIndices != null)
@@ -484,8 +484,8 @@ namespace Jalranix.BrxUi
                 case EFilterCategory.kOpenings:
                     addNodesForSubitems(EFilterCategory.kOpenings, node, checkType);
                     break;
-                case EFilterCategory.kScheduled_OpeningGenericModel:
-                    addNodesFromFamilySymbolList(EFilterCategory.kScheduled_OpeningGenericModel, openingGenericModelTypes, node, mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes, checkType);
+                case EFilterCategory.kScheduledOpeningGenericModel:
+                    addNodesFromFamilySymbolList(EFilterCategory.kScheduledOpeningGenericModel, openingGenericModelTypes, node, mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes, checkType);
                     break;
                 case EFilterCategory.kFloors:
                     addNodesForSystemFamilyItems(EFilterCategory.kFloors, floorTypes, node, mSelectionFilter.SelectedFloorFamiliesAndTypes, checkType);
@@ -1293,7 +1293,7 @@ namespace Jalranix.BrxUi
                     return mSelectionFilter.SelectedCurtainPanelFamiliesAndTypes;
                 case EFilterCategory.kMullions:
                     return mSelectionFilter.SelectedCurtainMullionFamiliesAndTypes;
-                case EFilterCategory.kScheduled_OpeningGenericModel:
+                case EFilterCategory.kScheduledOpeningGenericModel:
                     return mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes;
                 case EFilterCategory.kFloors:
                     return mSelectionFilter.SelectedFloorFamiliesAndTypes;

@@ -107,27 +107,27 @@ namespace Jalranix.BrxUi
                 int firstChildId;
                 if (id < FirstFamiliesChildId)
                 {
-                    parentId = Jalranix.BrxData.EFilterCategory.Elements;
+                    parentId = Jalranix.BrxData.EFilterCategory.kElements;
                     firstChildId = FirstElementsChildId;
                 }
                 else if (id < FirstModelChildId)
                 {
-                    parentId = Jalranix.BrxData.EFilterCategory.Families;
+                    parentId = Jalranix.BrxData.EFilterCategory.kFamilies;
                     firstChildId = FirstFamiliesChildId;
                 }
                 else if (id < FirstReservedChildId)
                 {
-                    parentId = Jalranix.BrxData.EFilterCategory.Model;
+                    parentId = Jalranix.BrxData.EFilterCategory.kModel;
                     firstChildId = FirstModelChildId;
                 }
                 else if (id < FirstScan3DChildId)
                 {
-                    parentId = Jalranix.BrxData.EFilterCategory.Reserved;
+                    parentId = Jalranix.BrxData.EFilterCategory.kReserved;
                     firstChildId = FirstReservedChildId;
                 }
                 else
                 {
-                    parentId = Jalranix.BrxData.EFilterCategory.Scan3D;
+                    parentId = Jalranix.BrxData.EFilterCategory.kScan3D;
                     firstChildId = FirstScan3DChildId;
                 }
 
@@ -163,7 +163,7 @@ namespace Jalranix.BrxUi
         {
             Jalranix.BrxUtils.BrxIntArray indexArr = null;
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                Jalranix.BrxData.EFilterCategory.First,
+                Jalranix.BrxData.EFilterCategory.kFirst,
                 ref indexArr);
 
             if (indexArr != null)
@@ -181,11 +181,11 @@ namespace Jalranix.BrxUi
 
                 updateGridData();
                 setButtonsEnableFlag();
-                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.Elements);
-                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.Families);
-                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.Model);
-                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.Reserved);
-                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.Scan3D);
+                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.kElements);
+                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.kFamilies);
+                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.kModel);
+                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.kReserved);
+                updateCategoryTotal(Jalranix.BrxData.EFilterCategory.kScan3D);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Jalranix.BrxUi
 
             Jalranix.BrxUtils.BrxIntArray indexArr = null;
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                Jalranix.BrxData.EFilterCategory.TopLevel,
+                Jalranix.BrxData.EFilterCategory.kTopLevel,
                 ref indexArr);
 
             if (indexArr != null)
@@ -229,7 +229,7 @@ namespace Jalranix.BrxUi
             cntChecked = 0;
             Jalranix.BrxUtils.BrxIntArray indexArr = null;
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                Jalranix.BrxData.EFilterCategory.First,
+                Jalranix.BrxData.EFilterCategory.kFirst,
                 ref indexArr);
 
             if (indexArr != null)

@@ -137,7 +137,7 @@ namespace Jalranix.BrxUi
             BrxBuildingbookFilterCategoryEnumHandleData handleData = new BrxBuildingbookFilterCategoryEnumHandleData();
             Jalranix.BrxUtils.BrxIntArray indexArr = null;
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                Jalranix.BrxData.EFilterCategory.TopLevel,
+                Jalranix.BrxData.EFilterCategory.kTopLevel,
                 ref indexArr);
 
             if (indexArr != null)
@@ -162,23 +162,23 @@ namespace Jalranix.BrxUi
                         mSelectionData.add(categoryObj);
                         
                         // Get the last parent item so that children hierarchy can be built
-                        if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.Elements)
+                        if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.kElements)
                         {
                             parentElements = categoryObj;
                         }
-                        else if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.Families)
+                        else if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.kFamilies)
                         {
                             parentFamilies = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Model)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kModel)
                         {
                             parentModels = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Reserved)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kReserved)
                         {
                             parentReserved = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Scan3D)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kScan3D)
                         {
                             parentScan3D = categoryObj;
                         }
@@ -187,7 +187,7 @@ namespace Jalranix.BrxUi
 
                 Jalranix.BrxUtils.BrxIntArray elementArray = null;
                 BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                    Jalranix.BrxData.EFilterCategory.Elements,
+                    Jalranix.BrxData.EFilterCategory.kElements,
                     ref elementArray);
                 // Handle the Elements sub-tree
                 if (elementArray != null)
@@ -217,7 +217,7 @@ namespace Jalranix.BrxUi
                     // Handle the Families sub-tree
                     Jalranix.BrxUtils.BrxIntArray familiesArray = null;
                     BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                        Jalranix.BrxData.EFilterCategory.Families,
+                        Jalranix.BrxData.EFilterCategory.kFamilies,
                         ref familiesArray);
                     if (familiesArray != null)
                     {
@@ -242,7 +242,7 @@ namespace Jalranix.BrxUi
                         // Handle the Model sub-tree
                         Jalranix.BrxUtils.BrxIntArray modelArray = null;
                         BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                            Jalranix.BrxData.EFilterCategory.Model,
+                            Jalranix.BrxData.EFilterCategory.kModel,
                             ref modelArray);
                         if (modelArray != null)
                         {
@@ -267,7 +267,7 @@ namespace Jalranix.BrxUi
                             // Handle the Reserved sub-tree
                             Jalranix.BrxUtils.BrxIntArray reservedArray = null;
                             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                                Jalranix.BrxData.EFilterCategory.Reserved,
+                                Jalranix.BrxData.EFilterCategory.kReserved,
                                 ref reservedArray);
                             if (reservedArray != null)
                             {
@@ -292,7 +292,7 @@ namespace Jalranix.BrxUi
                                 // Handle the Scan3D sub-tree
                                 Jalranix.BrxUtils.BrxIntArray scan3DArray = null;
                                 BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                                    Jalranix.BrxData.EFilterCategory.Scan3D,
+                                    Jalranix.BrxData.EFilterCategory.kScan3D,
                                     ref scan3DArray);
                                 if (scan3DArray != null)
                                 {

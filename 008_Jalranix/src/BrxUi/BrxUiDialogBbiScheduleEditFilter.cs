@@ -705,7 +705,7 @@ namespace Jalranix.BrxUi
                         while (count > 0);
                     }
 
-                    if (mCalculationTypeData.SelectionFilter.SelectionMethod == BuildingBookSelectionMethod.kSelectModelCategories)
+                    if (mCalculationTypeData.SelectionFilter.SelectionMethod == BuildingBookSelectionMethod.kFilterElementsOnDialog)
                     {
                         BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref parentNodes);
                         if (parentNodes == null)
@@ -726,7 +726,7 @@ namespace Jalranix.BrxUi
                             while (index2 < count2);
                         }
                     }
-                    else if (mCalculationTypeData.SelectionFilter.SelectionMethod == BuildingBookSelectionMethod.kSelectElements)
+                    else if (mCalculationTypeData.SelectionFilter.SelectionMethod == BuildingBookSelectionMethod.kSelectGraphicallyInProject)
                     {
                         foreach (Autodesk.Revit.DB.Element element in mCalculationTypeData.SelectionFilter.SelectedElements)
                         {

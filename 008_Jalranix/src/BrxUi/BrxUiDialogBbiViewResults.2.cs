@@ -42,7 +42,7 @@ namespace Jalranix.BrxUi
             if (ctrl == mGridBbi)
                 mCalculationSummary.Calculated = false;
             
-            if ( propEvent == PropertyEvent.MENU_ITEM_CLICKED )
+            if ( propEvent == PropertyEvent.kMenuItemClicked )
             {
                 MenuItems menuItem = (MenuItems)obj;
                 if( menuItem == MenuItems.kHighlight )
@@ -58,7 +58,7 @@ namespace Jalranix.BrxUi
                     this.goToHostElement();
                 }
             }
-            else if ( propEvent == PropertyEvent.CONTEXT_MENU_ITEM_CLICKED )
+            else if ( propEvent == PropertyEvent.kContextMenuItemClicked )
             {
                 MenuItems contextMenuItem = (MenuItems)obj;
                 if(contextMenuItem == MenuItems.kSetOverride || contextMenuItem == MenuItems.kRemoveOverride)
@@ -142,8 +142,8 @@ namespace Jalranix.BrxUi
                                             // values are recomputed and written back to its row.
                                             // The context type is switched to QUANTITY_VALUES so
                                             // that only the value fields are refreshed.
-                                            parentData.process( BrxEnums.ProcessType.VALUE_REMOVE_OVERRIDE );
-                                            propertiesContext.Type = BrxEnums.PropertiesContextType.QUANTITY_VALUES;
+                                            parentData.process( BrxEnums.ProcessType.kValueRemoveOverride );
+                                            propertiesContext.Type = BrxEnums.PropertiesContextType.kQuantityValues;
                                             parentData.setDataToDialog( propertiesContext );
                                         }
 
@@ -174,7 +174,7 @@ namespace Jalranix.BrxUi
                     }
                 }
             }
-            else if ( propEvent == PropertyEvent.RIBBON_CHANGE )
+            else if ( propEvent == PropertyEvent.kRibbonChange )
             {
                 // updateElementCount raises more ribbon changes. This guard stops those nested
                 // events from re-entering the handler.
@@ -253,7 +253,7 @@ namespace Jalranix.BrxUi
 
         public override void onPropertyGridViewEvent( BrxUiPropertyGridView propertyGridView, object data, BrxEnums.ControlEvent @event )
         {
-            if ( @event == BrxEnums.ControlEvent.STATUS_CHANGED )
+            if ( @event == BrxEnums.ControlEvent.kStatusChanged )
             {
                 bool overrideEnabled = false;
                 bool removeOverrideEnabled = false;
@@ -375,7 +375,7 @@ namespace Jalranix.BrxUi
             // The highlight method travels as an int in the process context, so the check verifies
             // the value that this method actually shows.
             processCtxData.IntValue = (int)highlightMethod;
-            BrxEnums.ResultStatus status = itemData.process( BrxEnums.ProcessType.VALUE_PRECALC_EXISTANCE_VERIFY, processCtxData );
+            BrxEnums.ResultStatus status = itemData.process( BrxEnums.ProcessType.kValuePrecalcExistanceVerify, processCtxData );
 
             // When the check fails, both errTitle and errMsg are always assigned before the method
             // returns false. When it succeeds, both are left as they were passed in.
@@ -393,30 +393,30 @@ namespace Jalranix.BrxUi
                 {
                     // A value that is zero or not available, whether it is a total or a density,
                     // gives the same "value zero" wording.
-                    case BrxEnums.ResultStatus.BBI_COST_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_CARBON_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_LEED_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_MASS_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_ISVT_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_GHG_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_COST_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_CARBON_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_LEED_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_MASS_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_ISVT_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_GHG_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_COST_DENSITY_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_CARBON_DENSITY_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_LEED_DENSITY_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_MASS_DENSITY_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_ISVT_DENSITY_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_GHG_DENSITY_EXISTANCE_IS_ZERO:
-                    case BrxEnums.ResultStatus.BBI_COST_DENSITY_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_CARBON_DENSITY_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_LEED_DENSITY_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_MASS_DENSITY_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_ISVT_DENSITY_NOT_AVAIL:
-                    case BrxEnums.ResultStatus.BBI_GHG_DENSITY_NOT_AVAIL:
+                    case BrxEnums.ResultStatus.kBbiCostExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiCarbonExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiLeedExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiMassExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiIsvtExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiGhgExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiCostNotAvail:
+                    case BrxEnums.ResultStatus.kBbiCarbonNotAvail:
+                    case BrxEnums.ResultStatus.kBbiLeedNotAvail:
+                    case BrxEnums.ResultStatus.kBbiMassNotAvail:
+                    case BrxEnums.ResultStatus.kBbiIsvtNotAvail:
+                    case BrxEnums.ResultStatus.kBbiGhgNotAvail:
+                    case BrxEnums.ResultStatus.kBbiCostDensityExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiCarbonDensityExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiLeedDensityExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiMassDensityExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiIsvtDensityExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiGhgDensityExistanceIsZero:
+                    case BrxEnums.ResultStatus.kBbiCostDensityNotAvail:
+                    case BrxEnums.ResultStatus.kBbiCarbonDensityNotAvail:
+                    case BrxEnums.ResultStatus.kBbiLeedDensityNotAvail:
+                    case BrxEnums.ResultStatus.kBbiMassDensityNotAvail:
+                    case BrxEnums.ResultStatus.kBbiIsvtDensityNotAvail:
+                    case BrxEnums.ResultStatus.kBbiGhgDensityNotAvail:
                         {
                             errTitle = strTitle.Replace("{VALUE}", resManager.getString("TaskDialog_Title_ValueZero"));
                             errMsg = strMsg.Replace("{VALUE}", resManager.getString("ERROR_Value_ZERO"));
@@ -424,18 +424,18 @@ namespace Jalranix.BrxUi
                         }
                     // A value that was computed but is not valid gives the "not available" wording
                     // instead.
-                    case BrxEnums.ResultStatus.BBI_COST_DENSITY_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_CARBON_DENSITY_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_LEED_DENSITY_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_MASS_DENSITY_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_ISVT_DENSITY_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_GHG_DENSITY_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_COST_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_CARBON_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_LEED_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_MASS_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_ISVT_NOT_VALID:
-                    case BrxEnums.ResultStatus.BBI_GHG_NOT_VALID:
+                    case BrxEnums.ResultStatus.kBbiCostDensityNotValid:
+                    case BrxEnums.ResultStatus.kBbiCarbonDensityNotValid:
+                    case BrxEnums.ResultStatus.kBbiLeedDensityNotValid:
+                    case BrxEnums.ResultStatus.kBbiMassDensityNotValid:
+                    case BrxEnums.ResultStatus.kBbiIsvtDensityNotValid:
+                    case BrxEnums.ResultStatus.kBbiGhgDensityNotValid:
+                    case BrxEnums.ResultStatus.kBbiCostNotValid:
+                    case BrxEnums.ResultStatus.kBbiCarbonNotValid:
+                    case BrxEnums.ResultStatus.kBbiLeedNotValid:
+                    case BrxEnums.ResultStatus.kBbiMassNotValid:
+                    case BrxEnums.ResultStatus.kBbiIsvtNotValid:
+                    case BrxEnums.ResultStatus.kBbiGhgNotValid:
                         {
                             errTitle = strTitle.Replace("{VALUE}", resManager.getString("TaskDialog_Title_ValueNA"));
                             errMsg = strMsg.Replace("{VALUE}", resManager.getString("ERROR_Value_NA"));
@@ -503,7 +503,7 @@ namespace Jalranix.BrxUi
             //This dialog is not allowed to modifie data when the calculation type did not run and was updated
             if ( calcType != null && !calcType.UiUpdated )
             {
-                return BrxEnums.ResultStatus.BBI_ATTEMPTING_TO_MODIFY_OBSOLETE_CALCULATION_TYPE;
+                return BrxEnums.ResultStatus.kBbiAttemptingToModifyObsoleteCalculationType;
             }
 
             // Each element is added before its layers or subcomponents. All of them are then

@@ -270,7 +270,7 @@ namespace Jalranix.BrxUi
 			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kResetAllOverrides, hasData);
 			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kSetConstantValue, isSubLevel);
 			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kCreateVariable, canCreateVariable);
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kInvalidMenu, hasData);
+			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kInvalid, hasData);
 		}
 
 		protected ResultStatus saveBackupQntData()
@@ -553,7 +553,7 @@ namespace Jalranix.BrxUi
 			{
 				return;
 			}
-			dataStructure.process(ProcessType.kGetHighlightMethods, context);
+			dataStructure.process(ProcessType.kUiGetSupportedHighlightMethods, context);
 			BrxIntArray nodeHighlightTypes = context.ExtraData as BrxIntArray;
 			// A selected node replaces the highlight list with its own methods. Deeper nodes keep
 			// only the methods they share with the list so far, so a group node ends up offering

@@ -19,7 +19,7 @@ namespace Jalranix.BrxUi
                 selectedCategoryData = (this.mTreeCategory.SelectedNode.Tag as BrxUiBuildingBookCategoryTreeData);
                 // A single summary-only category without its own data array counts as multiple for
                 // display, but not when a summary is being built.
-                if (selectedCategoryData != null && selectedCategoryData.DataArray == null && (selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryRoot || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryBuild || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryHardscapeAndParking || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryOpenSpace || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryPreferences))
+                if (selectedCategoryData != null && selectedCategoryData.DataArray == null && (selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryRoot || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryBuild || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryHardscapeAndParking || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryOpenSpace || selectedCategoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryPreferences))
                 {
                     return !forSummary;
                 }
@@ -42,14 +42,14 @@ namespace Jalranix.BrxUi
                     if (categoryData != null)
                     {
                         // A summary-only category in a multiple selection always makes it mixed.
-                        if (categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryRoot || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryBuild || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryHardscapeAndParking || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryOpenSpace || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.eCategoryPreferences)
+                        if (categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryRoot || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryBuild || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryHardscapeAndParking || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryOpenSpace || categoryData.FilterCategory == Jalranix.BrxData.EFilterCategory.kCategoryPreferences)
                         {
                             return true;
                         }
                         // Xref through the categories below custom count as one selection only
                         // when every node has default data of the same runtime type. Missing data
                         // counts as mixed.
-                        if (categoryData.FilterCategory >= Jalranix.BrxData.EFilterCategory.eCategoryXref && categoryData.FilterCategory < Jalranix.BrxData.EFilterCategory.eCategoryCustom)
+                        if (categoryData.FilterCategory >= Jalranix.BrxData.EFilterCategory.kCategoryXref && categoryData.FilterCategory < Jalranix.BrxData.EFilterCategory.kCategoryCustom)
                         {
                             if (categoryData.DataArray != null && categoryData.DataArray.DefaultData != null)
                             {

@@ -118,7 +118,7 @@ namespace Jalranix.BrxUi
                             // The grid state is captured under the old category before it changes,
                             // so getGrdState receives the key of the grid contents still on
                             // screen.
-                            if (pFilter != EFilterCategory.BrxEnumNotDefined)
+                            if (pFilter != EFilterCategory.kBrxEnumNotDefined)
                             {
                                 state = getGrdState(pFilter);
                                 if (state != null)
@@ -140,7 +140,7 @@ namespace Jalranix.BrxUi
                                 // A multi-selection has no single category, so the special
                                 // multi-selection value is used; it fails the ">= 0" check below
                                 // and no per-category filter set is restored.
-                                mCurrentFilterCategory = EFilterCategory.BrxFilterCategoryMultiSelection;
+                                mCurrentFilterCategory = EFilterCategory.kBrxFilterCategoryMultiSelection;
 
                                 updateDialogAfterTreeSelection();
                             }
@@ -448,7 +448,7 @@ namespace Jalranix.BrxUi
                 // Only categories up to BrxDocumentName own a slot in mFilters, so the applied
                 // flag is written just for those; the multi-selection category and undefined
                 // values fall outside and are skipped.
-                if (pCat >= 0 && pCat <= EFilterCategory.BrxDocumentName)
+                if (pCat >= 0 && pCat <= EFilterCategory.kBrxDocumentName)
                     mFilters[(int)pCat].Applied = false; // control button state.
             }
             else
@@ -466,11 +466,11 @@ namespace Jalranix.BrxUi
                     // statuses move focus to the failing condition.
                     if (res == ResultStatus.kOk
                         || res == ResultStatus.kInvalidInput
-                        || res == ResultStatus.BrxStatusTooFewSegments)
+                        || res == ResultStatus.kBrxStatusTooFewSegments)
                     {
                         var pCat = mCurrentFilterCategory;
 
-                        if (pCat >= 0 && pCat <= EFilterCategory.BrxDocumentName)
+                        if (pCat >= 0 && pCat <= EFilterCategory.kBrxDocumentName)
                             mFilters[(int)pCat].Applied = true;
                         updateFilterButtonImage(10);
                     }

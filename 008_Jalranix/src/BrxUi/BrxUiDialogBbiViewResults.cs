@@ -526,40 +526,40 @@ namespace Jalranix.BrxUi
 				// with; an unmatched field leaves kNONE, which skips recalculation below.
 				if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.AreaQTO)
 				{
-					dataType = DataType.BdFloatSummarized;
+					dataType = DataType.kBdFloatSummarized;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.SlopedLengthQTO)
 				{
-					dataType = DataType.BdLengthSummarized;
+					dataType = DataType.kBdLengthSummarized;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.VolumeQTO)
 				{
-					dataType = DataType.BdVolumeSummarized;
+					dataType = DataType.kBdVolumeSummarized;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrElemsQTO)
 				{
-					dataType = DataType.BdNrElemsSummarize;
+					dataType = DataType.kBdNrElemsSummarize;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrInvalidPartsQTO)
 				{
-					dataType = DataType.BdNrInvalidPartsSummary;
+					dataType = DataType.kBdNrInvalidPartsSummary;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.DimensionsQTO)
 				{
-					dataType = DataType.BdDimensionsSummarize;
+					dataType = DataType.kBdDimensionsSummarize;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrHaveOverridesQTO)
 				{
-					dataType = DataType.BdNrHaveOverridesSummarized;
+					dataType = DataType.kBdNrHaveOverridesSummarized;
 				}
 				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrLayersQTO)
 				{
-					dataType = DataType.BdNrLayersSummarized;
+					dataType = DataType.kBdNrLayersSummarized;
 				}
 				else
 				{
 					DataType dataType2 = dataType;
-					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrComputedQTO ? DataType.BdNrComputedSummarized : dataType2;
+					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
 					dataType = dataType3;
 				}
 				BrxCacheManager.instance();

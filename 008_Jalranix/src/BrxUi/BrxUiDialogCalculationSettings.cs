@@ -75,7 +75,7 @@ namespace Jalranix.BrxUi
                     optionsContext.Add = true;
                     data.createProperties(optionsContext);
 
-                    mGrdOptions.getPropertyArrayArray().EditMode = EditMode.CONSTRAINED;
+                    mGrdOptions.getPropertyArrayArray().EditMode = EditMode.kConstrained;
                     mGrdOptions.getPropertyArrayArray().WorkWithData = data;
                     mGrdOptions.getPropertyArrayArray().DataPropertyEditor = this;
 

@@ -486,7 +486,7 @@ namespace Jalranix.BrxUi
 					brxPropertyFilterSet.Filter1.PropertyIndex = 0;
 					brxPropertyFilterSet.Filter1.PropertyName = resourceManager.getString("FieldFamily");
 					brxPropertyFilterSet.Filter1.Value = this.txtFilter.Text;
-					brxPropertyFilterSet.Filter1.Operator = FilterOperator.Contain;
+					brxPropertyFilterSet.Filter1.Operator = FilterOperator.kContains;
 					int num = 0;
 					this.mGridBbi.applyFilter(brxPropertyFilterSet, ref num);
 					this.updateFilterButtonImage(2);

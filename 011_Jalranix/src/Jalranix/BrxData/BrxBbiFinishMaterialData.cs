@@ -183,7 +183,9 @@ namespace Jalranix.BrxData
       kElement = 0,
       kARQData = 1,
       kSubareaNumerical = 2,
-      kFilling = 3
+      kFilling = 3,
+      kOwnerRegularMaterial,
+      kQuantityLine
     }
 
     private EOwnerType mOwnerType;
