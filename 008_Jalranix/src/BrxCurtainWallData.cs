@@ -36,7 +36,9 @@ namespace Jalranix
         kIgnore,
         kQuantityId,
         kHostQuantityId,
-        kSize
+        kSize,
+        kWidth,
+        kIsUnique
       }
       #endregion
       #region

@@ -56,6 +56,13 @@ namespace Jalranix.BrxEnums
     kSumFrondFacesArea,
     kSumTopArea,
     kSumTouchingFaceArea,
-    kWrapAxis
+    kWrapAxis,
+    kLayerIsStructural,
+    kFormula,
+    kConditionalFormula,
+    kUnitySpecificationCode,
+    kHeight,
+    kLength,
+    kThickness
   }
 }

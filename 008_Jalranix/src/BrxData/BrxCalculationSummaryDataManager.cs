@@ -342,7 +342,7 @@ namespace Jalranix.BrxData
 
                 // Walls flagged as outside the building model are skipped and never counted in
                 // either tree.
-                wallElement.getFieldValue((int)EWallDataFields.kWall_NotInBuildingModelField, ref notInBuildingModel);
+                wallElement.getFieldValue((int)BrxWallData.EFields.kIgnore, ref notInBuildingModel);
                 if (notInBuildingModel)
                 {
                     continue;
@@ -508,7 +508,7 @@ namespace Jalranix.BrxData
             // get layers' data of wall
             ResultStatus resTmp = ResultStatus.kFail;
             BrxQuantityDataArray? wallLayerArr = null;
-            resTmp = wallData.getFieldValue((int)EWallDataFields.kWall_LayerArrayField, ref wallLayerArr);
+            resTmp = wallData.getFieldValue((int)BrxWallData.EFields.kLayers, ref wallLayerArr);
             if (wallLayerArr == null)
                 return ResultStatus.kFail;
 
@@ -524,13 +524,13 @@ namespace Jalranix.BrxData
                 if (wallLayerData == null)
                     continue;
 
-                resTmp = wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_IsCoreBoundaryField, ref isCoreBoundary);
+                resTmp = wallLayerData.getFieldValue((int)BrxWallLayerData.EFields.kIsCoreBoundary, ref isCoreBoundary);
                 // Core-boundary entries are markers rather than material layers and add no
                 // quantities.
                 if (isCoreBoundary)
                     continue;
 
-                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_ElementIdField, ref layerMatId);
+                wallLayerData.getFieldValue((int)BrxWallLayerData.EFields.kMaterial, ref layerMatId);
                 Autodesk.Revit.DB.Element? matElem = new BrxElementId(layerMatId).getElement();
                 string matName;
                 // Layers whose material element cannot be resolved are pooled under the "none"
@@ -546,10 +546,10 @@ namespace Jalranix.BrxData
                 }
 
                 // update the calculation summary data
-                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_AreaField, ref area);
-                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_VolumeField, ref volume);
-                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_InnerRevealsField, ref innerReveals);
-                resTmp = wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_OuterRevealsField, ref outerReveals);
+                wallLayerData.getFieldValue((int)BrxWallLayerData.EFields.kArea, ref area);
+                wallLayerData.getFieldValue((int)BrxWallLayerData.EFields.kVolume, ref volume);
+                wallLayerData.getFieldValue((int)BrxWallLayerData.EFields.kInnerReveals, ref innerReveals);
+                resTmp = wallLayerData.getFieldValue((int)BrxWallLayerData.EFields.kOuterReveals, ref outerReveals);
 
                 int foundNodeIndex = 0;
                 if (!allTypesNode.Components.find(matName, ref foundNodeIndex))
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
                 if (wallElement == null)
                     continue;
 
-                wallElement.getFieldValue((int)EStackedWallDataFields.kStackedWallDataFields_NotInBuildingModelField, ref notInBuildingModel);
+                wallElement.getFieldValue((int)BrxStackedWallData.EFields.kIgnore, ref notInBuildingModel);
                 if (notInBuildingModel)
                 {
                     continue;
@@ -755,8 +755,8 @@ namespace Jalranix.BrxData
 
                 // Area and volume keep their previous values if a read fails, since they are
                 // declared outside the loop.
-                wallElement.getFieldValue((int)EStackedWallDataFields.kStackedWallDataFields_AreaField, ref area);
-                wallElement.getFieldValue((int)EStackedWallDataFields.kStackedWallDataFields_VolumeField, ref volume);
+                wallElement.getFieldValue((int)BrxStackedWallData.EFields.kArea, ref area);
+                wallElement.getFieldValue((int)BrxStackedWallData.EFields.kVolume, ref volume);
 
                 branchType1.Area += area;
                 branchType.Area += area;

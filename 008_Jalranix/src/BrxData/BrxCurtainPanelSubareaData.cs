@@ -655,9 +655,9 @@ namespace Jalranix.BrxData
 		{
 			// Maps the general field ids onto this data's slots. Ids this data does not hold
 			// return kNotImplemented, so callers can tell them apart from a failed read.
-			if (nIndex == (int)EBrxFields.kFieldArea)
+			if (nIndex == (int)EFields.kArea)
 				return base.getFieldValueExt((int)EFields.kArea, ref dValue);
-			else if (nIndex == (int)EBrxFields.kFieldVolume)
+			else if (nIndex == (int)EFields.kVolume)
 				return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
 			return ResultStatus.kNotImplementedYet;
 		}
@@ -667,7 +667,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
 		{
-			if (nIndex == (int)EBrxFields.kFieldQuantityType)
+			if (nIndex == (int)EFields.kQuantityType)
 				return base.getFieldValueExt((int)EFields.kQuantityType, ref dValue);
 			return ResultStatus.kNotImplementedYet;
 		}
@@ -681,7 +681,7 @@ namespace Jalranix.BrxData
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
 		{
 			// The ignore flag is the only boolean exposed through the general ids.
-			if (nIndex == (int)EBrxFields.kFieldIgnore)
+			if (nIndex == (int)EFields.kIgnore)
 				return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
 			return ResultStatus.kNotImplementedYet;
 		}

@@ -587,7 +587,7 @@ namespace Jalranix.BrxData
     {
       // Structural text returns directly. The function text is filled in and then the call still
       // goes on to the base.
-      if ((int)EFormat.kStructural_string == nIndex)
+      if ((int)GeneralFields.kStructural == nIndex)
       {
         sValue = "";
         Floor floor = (mElementId.getElement()) as Floor;
@@ -600,7 +600,7 @@ namespace Jalranix.BrxData
 
         return ResultStatus.kOk;
       }
-      else if ((int)EFormat.kFunction_string == nIndex)
+      else if ((int)GeneralFields.kFunction == nIndex)
       {
         sValue = "";
         Element element = mElementId.getElement();
@@ -628,7 +628,7 @@ namespace Jalranix.BrxData
     {
       // The layer array is the only array field exposed. Every other index reports a field type
       // error.
-      if ((int)EFormat.kLayer_quantityarray == nIndex)
+      if ((int)GeneralFields.kSubDataArray == nIndex)
         return getFieldValueExt((int)EFields.kLayers, ref arr);
 
       return ResultStatus.kInvalidData;
@@ -641,9 +641,9 @@ namespace Jalranix.BrxData
     /// <returns>value</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
-      if ((int)EFormat.kQuantityId_intarray == nIndex)
+      if ((int)GeneralFields.kQuantityId == nIndex)
         return getFieldValueExt((int)EFields.kQuantityId, ref intArray);
-      else if ((int)EFormat.kHostQuantityId_intarray == nIndex)
+      else if ((int)GeneralFields.kHostQuantityId == nIndex)
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 
       return ResultStatus.kInvalidData;
@@ -656,13 +656,13 @@ namespace Jalranix.BrxData
     /// <returns>value</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
-      if ((int)EFormat.kSurface_double == nIndex)
+      if ((int)GeneralFields.kSurface == nIndex)
         return getFieldValueExt((int)EFields.kSurface, ref dValue);
-      else if ((int)EFormat.kVolume_double == nIndex)
+      else if ((int)GeneralFields.kVolume == nIndex)
         return getFieldValueExt((int)EFields.kVolume, ref dValue);
-      else if ((int)EFormat.kSideArea_double == nIndex)
+      else if ((int)GeneralFields.kSideArea == nIndex)
         return getFieldValueExt((int)EFields.kSideArea, ref dValue);
-      else if ((int)EFormat.kCircumference_double == nIndex)
+      else if ((int)GeneralFields.kCircumference == nIndex)
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
 
       return ResultStatus.kInvalidData;
@@ -675,12 +675,12 @@ namespace Jalranix.BrxData
     /// <returns>value</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
-      if ((int)EFormat.kIgnore_bool == nIndex)
+      if ((int)GeneralFields.kIgnore == nIndex)
         return getFieldValueExt((int)EFields.kIgnore, ref bValue);
 
       // When the floor or its parameter cannot be found, bValue keeps the value the caller passed
       // in and success is still returned.
-      if ((int)EFormat.kStructural_bool == nIndex)
+      if ((int)GeneralFields.kStructural == nIndex)
       {
         Floor floor = (mElementId.getElement()) as Floor;
         if (null != floor)
@@ -692,7 +692,7 @@ namespace Jalranix.BrxData
 
         return ResultStatus.kOk;
       }
-      else if ((int)EFormat.kLayer_isstructural == nIndex)
+      else if ((int)GeneralFields.kLayerIsStructural == nIndex)
       {
         bValue = false;
         BrxQuantityDataArray brxDataArrayLayer = null;
@@ -705,7 +705,7 @@ namespace Jalranix.BrxData
           BrxFloorLayerData brxDataLayer = brxDataArrayLayer.getAt(ii) as BrxFloorLayerData;
           if (null != brxDataLayer)
           {
-            brxDataLayer.getGeneralFieldValueExt((int)BrxFloorLayerData.EFormat.kIsStructural_bool, ref bValue);
+            brxDataLayer.getGeneralFieldValueExt((int)GeneralFields.kStructural, ref bValue);
             if (bValue)
               break;
           }

@@ -807,19 +807,19 @@ namespace Jalranix.BrxData
 		{
 			switch (nIndex)
 			{
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesSurface:
+				case (int)EFields.kSurface:
 					{
 						return base.getFieldValueExt((int)EFields.kSurface, ref dValue);
 					}
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesVolume:
+				case (int)EFields.kVolume:
 					{
 						return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
 					}
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesSideArea:
+				case (int)EFields.kSideArea:
 					{
 						return base.getFieldValueExt((int)EFields.kSideArea, ref dValue);
 					}
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesCircumference:
+				case (int)EFields.kCircumference:
 					{
 						return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 					}
@@ -829,7 +829,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
 		{
-			if (nIndex == (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesQuantityType)
+			if (nIndex == (int)EFields.kQuantityType)
 			{
 				return base.getFieldValueExt((int)EFields.kQuantityType, ref dValue);
 			}
@@ -838,7 +838,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
 		{
-			if (nIndex == (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesIgnoreSubarea)
+			if (nIndex == (int)EFields.kIgnore)
 			{
 				return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
 			}

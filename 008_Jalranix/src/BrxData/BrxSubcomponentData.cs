@@ -384,7 +384,7 @@ namespace Jalranix.BrxData
 		{
 			// Formula and unity specification code come from the parent quantity element. Without
 			// such a parent they, like every other string field, report kIsNull.
-			if (nIndex == (int)EGenericFields.kFormula || nIndex == (int)EGenericFields.kUnitySpecificationCode)
+			if (nIndex == (int)GeneralFields.kFormula || nIndex == (int)GeneralFields.kUnitySpecificationCode)
 			{
 				var parentQuantityElement = mParentData as BrxQuantityElementBaseData;
 				if (parentQuantityElement != null)
@@ -393,12 +393,12 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			if (nIndex == (int)EGenericFields.kConditionalFormula)
+			if (nIndex == (int)GeneralFields.kConditionalFormula)
 			{
 				var parentQuantityElement = mParentData as BrxQuantityElementBaseData;
 				if (parentQuantityElement != null)
 				{
-					return parentQuantityElement.getGeneralFieldValueExt((int)EGenericFields.kConditionalFormula, ref sValue);
+					return parentQuantityElement.getGeneralFieldValueExt((int)GeneralFields.kConditionalFormula, ref sValue);
 				}
 			}
 			return ResultStatus.kNullReference;
@@ -443,11 +443,11 @@ namespace Jalranix.BrxData
 			// never reports its parent's area, height, length, thickness or volume as its own.
 			switch (nIndex)
 			{
-				case (int)EGenericFields.kArea:
-				case (int)EGenericFields.kHeight:
-				case (int)EGenericFields.kLength:
-				case (int)EGenericFields.kThickness:
-				case (int)EGenericFields.kVolume:
+				case (int)GeneralFields.kArea:
+				case (int)GeneralFields.kHeight:
+				case (int)GeneralFields.kLength:
+				case (int)GeneralFields.kThickness:
+				case (int)GeneralFields.kVolume:
 					return ResultStatus.kSucceededButCannotApply;
 			}
 

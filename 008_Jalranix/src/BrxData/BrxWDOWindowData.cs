@@ -242,7 +242,7 @@ namespace Jalranix.BrxData
                     var strRes = Jalranix.BrxUi.BrxUiCmnStringResources.instance();
                     string strFamilySymbol = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kFamilySymbol);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleFamily, strFamilySymbol);
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kFilterCategory, (int)Jalranix.BrxEnums.FilterCategories.kWindow);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kFilterCategory, (int)Jalranix.BrxData.EFilterCategory.kWindows);
 
                     string typeId = string.Empty;
                     string typeValue = string.Empty;
@@ -267,7 +267,7 @@ namespace Jalranix.BrxData
                     str = Jalranix.BrxUi.BrxUiCmnStringResources.instance().getElementNameByCategory(host);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kCategoryPartType, str);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kPartType, 1);
-                    str = new Jalranix.BrxUi.BrxBuildingPartTypeEnumHandleData().convertEnumItemToString((int)Jalranix.BrxEnums.EBuildingParType.kWhole);
+                    str = new Jalranix.BrxUi.BrxBuildingPartTypeEnumHandleData().convertEnumItemToString((int)Jalranix.BrxEnums.BuildingPartType.kElementAutomatic);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kNamePartType, str);
 
                     str = "";

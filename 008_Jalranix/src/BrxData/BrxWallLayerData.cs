@@ -1138,6 +1138,7 @@ namespace Jalranix.BrxData {
             kIgnore = 6,
             kQuantityType = 7,
             kSize = 8,
+            kIsCoreBoundary
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace Jalranix.BrxDataManagers {
 								curtainWallData.ElementId.setElement(curtainWall);
 								curtainWallData.ElementTypeId.setElement(curtainWall.GetTypeId());
 								curtainWallData.Id = calcPageType.BuildingData.NextDataID;
-								curtainWallData.setFieldValue((int)EWall.kIsUnique, false);
+								curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kIsUnique, false);
 								BrxCacheWallData elementCacheData = calcContext.getElementCacheData(curtainWall.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
 								if (elementCacheData != null) {
 									BrxSolid solid = elementCacheData.Solid;
@@ -157,19 +157,19 @@ namespace Jalranix.BrxDataManagers {
 										area = profile.Area;
 										perimeter = profile.Perimeter;
 									}
-									curtainWallData.setFieldValue((int)EWall.kArea, area);
+									curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kArea, area);
 									// The profile perimeter is stored as the length. The field
 									// names used here do not match the parameters behind them:
 									// CURVE_ELEM_LENGTH goes to kHeight and WALL_BASE_OFFSET goes
 									// to kWidth.
-									curtainWallData.setFieldValue((int)EWall.kLength, perimeter);
+									curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kLength, perimeter);
 									Parameter lengthParameter = curtainWall.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH);
 									if (lengthParameter != null) {
-										curtainWallData.setFieldValue((int)EWall.kHeight, lengthParameter.AsDouble());
+										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kHeight, lengthParameter.AsDouble());
 									}
 									Parameter baseOffsetParameter = curtainWall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET);
 									if (baseOffsetParameter != null) {
-										curtainWallData.setFieldValue((int)EWall.kWidth, baseOffsetParameter.AsDouble());
+										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kWidth, baseOffsetParameter.AsDouble());
 									}
 									skip = false;
 									curtainWallData.getFieldValue((int)ECurtainWall.kSubcomponents, ref quantityDataArray);
@@ -221,10 +221,10 @@ namespace Jalranix.BrxDataManagers {
 										// zeroed, and it is counted in InvalidElements[1]. It is
 										// still added to the building data.
 										curtainWallData.Id = curtainWallData.Id + 3000000;
-										curtainWallData.setFieldValue((int)EWall.kLength, 0.0);
-										curtainWallData.setFieldValue((int)EWall.kArea, 0.0);
-										curtainWallData.setFieldValue((int)EWall.kWidth, 0.0);
-										curtainWallData.setFieldValue((int)EWall.kHeight, 0.0);
+										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kLength, 0.0);
+										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 0.0);
+										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kWidth, 0.0);
+										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kHeight, 0.0);
 									}
 									else {
 										// Only walls that are not skipped receive a quantity id.
@@ -234,7 +234,7 @@ namespace Jalranix.BrxDataManagers {
 									// j + 1 gives the 1-based position among all curtain wall ids,
 									// not just the ones that were processed.
 									formatNameParameterCategoryIndexFamilyType = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(curtainWall, EElementCategory.kCurtainWalls, skip, j + 1);
-									curtainWallData.setFieldValue((int)EWall.kName, formatNameParameterCategoryIndexFamilyType);
+									curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kName, formatNameParameterCategoryIndexFamilyType);
 									if (skip) {
 										calcContext.InvalidElements[1] = calcContext.InvalidElements[1] + 1;
 									}
@@ -296,7 +296,7 @@ namespace Jalranix.BrxDataManagers {
 			if (name == null) {
 				name = BrxBuildingbookUtil.formatNameParameterCategoryType(element, EElementCategory.kNone);
 			}
-			subcomponentData.setFieldValue((int)ESubcomponent.kName, name);
+			subcomponentData.setFieldValue((int)BrxSubcomponentData.EFields.kName, name);
 			BrxIntSortedArray quantityIds;
 			quantityIds = new BrxIntSortedArray();
 			if (quantityIds != null) {
@@ -325,7 +325,7 @@ namespace Jalranix.BrxDataManagers {
 					// otherwise carry the previous element's data forward.
 					quantityIdData = null;
 				}
-				subcomponentData.setFieldValue((int)ESubcomponent.kQuantityIds, quantityIds);
+				subcomponentData.setFieldValue((int)BrxSubcomponentData.EFields.kQuantityId, quantityIds);
 			}
 			return quantityDataArray.add(subcomponentData);
 		}
@@ -357,7 +357,7 @@ namespace Jalranix.BrxDataManagers {
 										if (overrideComponentName && quantityDataArray.size() >= 1) {
 											BrxSubcomponentData subcomponentData = quantityDataArray.getAt(quantityDataArray.size() - 1) as BrxSubcomponentData;
 											if (subcomponentData != null) {
-												subcomponentData.setFieldValue((int)ESubcomponent.kName, keyValuePair.Key);
+												subcomponentData.setFieldValue((int)BrxSubcomponentData.EFields.kName, keyValuePair.Key);
 											}
 										}
 									}

@@ -1,0 +1,8 @@
+namespace Jalranix.BrxEnums
+{
+  public enum BbiParameters
+  {
+    BbiQuantityStructuredIdMaterialsAndFinishes,
+    BbiQuantityStructuredIdSubInstances
+  }
+}

@@ -1,0 +1,12 @@
+namespace Jalranix.BrxEnums
+{
+  public enum CeilingDataFieldType
+  {
+    Skip,
+    ElemIdLink,
+    ElemIds,
+    Level,
+    LayerList,
+    LayerType
+  }
+}

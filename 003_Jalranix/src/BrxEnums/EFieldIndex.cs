@@ -1,0 +1,13 @@
+namespace Jalranix.BrxEnums
+{
+  public enum EFieldIndex
+  {
+    kCurtainMullionSimpleFaceIds,
+    kCurtainMullionSubareaFaceWidth,
+    kCurtainMullionSubareaSimpleFaceIds,
+    kCurtainPanelSubareaFaceDWidthLength,
+    kCurtainPanelSubareaFaceDHeightLength,
+    kCurtainPanelSubareaFaceLength,
+    kCurtainPanelSubareaSimpleFaceIds
+  }
+}

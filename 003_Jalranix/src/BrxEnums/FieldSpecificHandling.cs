@@ -1,0 +1,8 @@
+namespace Jalranix.BrxEnums
+{
+  public enum FieldSpecificHandling
+  {
+    eNone,
+    eQuantityManger
+  }
+}

@@ -1,0 +1,9 @@
+namespace Jalranix.BrxEnums
+{
+  public enum QuantityType
+  {
+    kComponent,
+    kAdditionalQuantity,
+    eUserDefined
+  }
+}

@@ -1,0 +1,12 @@
+namespace Jalranix.BrxEnums
+{
+  public enum RoofDataFieldType
+  {
+    Skip,
+    ElemIds,
+    ElemIdLink,
+    Level,
+    LayerList,
+    LayerType
+  }
+}

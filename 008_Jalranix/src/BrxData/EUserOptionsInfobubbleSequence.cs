@@ -1,0 +1,8 @@
+namespace Jalranix.BrxData
+{
+  public enum EUserOptionsInfobubbleSequence
+  {
+    kHost,
+    kMaterials
+  }
+}
