@@ -38,10 +38,6 @@ namespace RevitHost
             }
             string manifest = Path.GetFullPath(args[0]);
             List<AddIn> addIns = ReadManifest(manifest);
-            // An add-in's own dependencies (e.g. the reader of its resources) are found beside it.
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => addIns
-                .Select(a => Path.Combine(Path.GetDirectoryName(a.Assembly), new System.Reflection.AssemblyName(e.Name).Name + ".dll"))
-                .Where(File.Exists).Select(System.Reflection.Assembly.LoadFrom).FirstOrDefault();
 
             var app = new Application();
             var uicapp = new UIControlledApplication(app);
