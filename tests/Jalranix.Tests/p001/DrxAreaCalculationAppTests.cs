@@ -64,8 +64,9 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void RoomAreasAreComputedFromTheHostRoom()
         {
-            // The module's start registers where the base resources are; here no module started.
-            DrxResourceManagerProvider.setResourceAssembly(Modules.kDrxBase, typeof(DrxRoomManager).Assembly);
+            // The module's start registers where its resources are; here no module started.
+            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational })
+                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
             string path = model(Office);
             try
             {
