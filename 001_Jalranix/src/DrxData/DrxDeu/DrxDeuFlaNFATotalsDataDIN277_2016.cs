@@ -62,7 +62,7 @@ namespace Jalranix.DrxData.DrxDeu
       for (int i = 0; i < arr.Count; i++)
       {
         string myString = null;
-        arr.getAt(i, out myString, out lObj);
+        arr.getAt(i, ref myString, ref lObj);
         if (myString != null)
         {
           DrxDeuFlaNFATotalsDataDIN277_2016 lInfo = lObj as DrxDeuFlaNFATotalsDataDIN277_2016;
