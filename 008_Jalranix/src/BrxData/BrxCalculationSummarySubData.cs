@@ -477,33 +477,33 @@ namespace Jalranix.BrxData
                 // The property ids are the EColumns values, so the grid columns and the
                 // FilledColumns flags share one index space. Changing the enum order moves both
                 // together.
-                BrxPropertyBase p = BrxPropertyTreeGrid.createProperty(iResourceManager.getString("FieldName"), lipa, (uint)EColumns.kName, false);
+                BrxPropertyBase p = BrxPropertyTreeGrid.createProperty(iResourceManager.getString("FieldName"), lipa, (int)EColumns.kName, false);
                 // Name and count are the only columns that cannot be hidden; every measured column
                 // can be hidden.
                 p.CanBeHidden = false;
-                p = BrxPropertyInteger.createProperty(iResourceManager.getString("FieldCount"), lipa, (uint)EColumns.kCount, false);
+                p = BrxPropertyInteger.createProperty(iResourceManager.getString("FieldCount"), lipa, (int)EColumns.kCount, false);
                 p.CanBeHidden = false;
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldAreaSurface"), lipa, (uint)EColumns.kArea, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldVolume"), lipa, (uint)EColumns.kVolume, Units.kVolume, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldLength"), lipa, (uint)EColumns.kLength, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldCircumference"), lipa, (uint)EColumns.kCircumference, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldInnerReveals"), lipa, (uint)EColumns.kInnerReveals, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldOuterReveals"), lipa, (uint)EColumns.kOuterReveals, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldSideArea"), lipa, (uint)EColumns.kSideArea, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldGirthedArea"), lipa, (uint)EColumns.kGirthedArea, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFootingArea"), lipa, (uint)EColumns.kFootingArea, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFreeSurface"), lipa, (uint)EColumns.kFreeSurface, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldTouchingFace"), lipa, (uint)EColumns.kTouchingFace, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFrontFaces"), lipa, (uint)EColumns.kFrontFaces, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldExteriorSurface"), lipa, (uint)EColumns.kExteriorSurface, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldInteriorSurface"), lipa, (uint)EColumns.kInteriorSurface, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldGableLength"), lipa, (uint)EColumns.kGableLength, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldEaveLength"), lipa, (uint)EColumns.kEaveLength, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldRidgeLength"), lipa, (uint)EColumns.kRidgeLength, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldHipRafterLength"), lipa, (uint)EColumns.kHipRafterLength, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldValleyLength"), lipa, (uint)EColumns.kValleyLength, Units.kLength, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFootprintArea"), lipa, (uint)EColumns.kFootprintArea, Units.kArea, false);
-                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldVerticalArea"), lipa, (uint)EColumns.kVerticalArea, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldAreaSurface"), lipa, (int)EColumns.kArea, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldVolume"), lipa, (int)EColumns.kVolume, Units.kVolume, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldLength"), lipa, (int)EColumns.kLength, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldCircumference"), lipa, (int)EColumns.kCircumference, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldInnerReveals"), lipa, (int)EColumns.kInnerReveals, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldOuterReveals"), lipa, (int)EColumns.kOuterReveals, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldSideArea"), lipa, (int)EColumns.kSideArea, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldGirthedArea"), lipa, (int)EColumns.kGirthedArea, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFootingArea"), lipa, (int)EColumns.kFootingArea, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFreeSurface"), lipa, (int)EColumns.kFreeSurface, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldTouchingFace"), lipa, (int)EColumns.kTouchingFace, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFrontFaces"), lipa, (int)EColumns.kFrontFaces, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldExteriorSurface"), lipa, (int)EColumns.kExteriorSurface, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldInteriorSurface"), lipa, (int)EColumns.kInteriorSurface, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldGableLength"), lipa, (int)EColumns.kGableLength, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldEaveLength"), lipa, (int)EColumns.kEaveLength, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldRidgeLength"), lipa, (int)EColumns.kRidgeLength, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldHipRafterLength"), lipa, (int)EColumns.kHipRafterLength, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldValleyLength"), lipa, (int)EColumns.kValleyLength, Units.kLength, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldFootprintArea"), lipa, (int)EColumns.kFootprintArea, Units.kArea, false);
+                BrxPropertyFloat.createProperty(iResourceManager.getString("FieldVerticalArea"), lipa, (int)EColumns.kVerticalArea, Units.kArea, false);
 
             }
             return ResultStatus.kOk;

@@ -3,6 +3,7 @@ using System;
 
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
+using Jalranix.BrxDataManagers;
 
 namespace Jalranix.BrxData
 {
@@ -479,7 +480,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
-            if (propertyModified.Value == (Jalranix.BrxData.BrxProperties.BrxPropertyValue)null)
+            if (propertyModified.Value == (Jalranix.BrxData.BrxPropertyValue)null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -490,7 +491,7 @@ namespace Jalranix.BrxData
             }
             // propertyData is read but never used. After the checks above, every modification that
             // the base class does not reject returns eOk.
-            BrxPropertiesContextData propertyData = parent.CurrentData;
+            Jalranix.BrxData.BrxProperties.BrxIDataProperties propertyData = parent.CurrentData;
 
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }

@@ -262,7 +262,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kNotExecutable;
             }
 
-            ResultStatus resultStatus = createContextMenu(context, includeGenerate: false, includeDelete: false, includeOpen: true, includeDuplicate: true, includeFindInRootView: true, includeHighlight: true, includeHighlightOptions: true);
+            ResultStatus resultStatus = createContextMenu(context, false, false, true, true, true, true, true);
             if (resultStatus != 0)
             {
                 return resultStatus;
@@ -356,7 +356,7 @@ namespace Jalranix.BrxData
                     highlightBase = false;
                     getFieldValue(1, ref components);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
-                    brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
+                    brxHighlightContext.highlightQuantityDataArray(components, false, false);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kByAll;
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByFace20)
@@ -399,7 +399,7 @@ namespace Jalranix.BrxData
                     highlightBase = false;
                     getFieldValue(1, ref components);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
-                    brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
+                    brxHighlightContext.highlightQuantityDataArray(components, false, false);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kByAll;
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kElement)
@@ -409,39 +409,39 @@ namespace Jalranix.BrxData
                     highlightBase = false;
                     brxHighlightContext.ElementIds.add(mElementId.ElementId);
                     getFieldValue(1, ref components);
-                    brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
+                    brxHighlightContext.highlightQuantityDataArray(components, false, false);
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByFace20)
                 {
                     if (mFaceGableLength.GridLines != null)
                     {
-                        brxHighlightContext.addCurves(mFaceGableLength.GridLines, valueAndNot: true, 1);
+                        brxHighlightContext.addCurves(mFaceGableLength.GridLines, true, 1);
                     }
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByFace21)
                 {
                     if (mFaceEaveLength.GridLines != null)
                     {
-                        brxHighlightContext.addCurves(mFaceEaveLength.GridLines, valueAndNot: true, 1);
+                        brxHighlightContext.addCurves(mFaceEaveLength.GridLines, true, 1);
                     }
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByFace22)
                 {
                     if (mFaceRidgeLength.GridLines != null)
                     {
-                        brxHighlightContext.addCurves(mFaceRidgeLength.GridLines, valueAndNot: true, 1);
+                        brxHighlightContext.addCurves(mFaceRidgeLength.GridLines, true, 1);
                     }
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByFace23)
                 {
                     if (mFaceHipRafterLength.GridLines != null)
                     {
-                        brxHighlightContext.addCurves(mFaceHipRafterLength.GridLines, valueAndNot: true, 1);
+                        brxHighlightContext.addCurves(mFaceHipRafterLength.GridLines, true, 1);
                     }
                 }
                 else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByFace24 && mFaceValleyLength.GridLines != null)
                 {
-                    brxHighlightContext.addCurves(mFaceValleyLength.GridLines, valueAndNot: true, 1);
+                    brxHighlightContext.addCurves(mFaceValleyLength.GridLines, true, 1);
                 }
 
                 // For every method except kByElement, the related elements up and down the
@@ -452,14 +452,14 @@ namespace Jalranix.BrxData
                 {
                     using (BrxElementIdArray relatedElements = new BrxElementIdArray())
                     {
-                        BrxUtil.getRelatedElements(mElementId.getElement(), searchUp: true, searchDown: true, relatedElements);
+                        BrxUtil.getRelatedElements(mElementId.getElement(), true, true, relatedElements);
                         BrxBuildingBookManager.instance().getElementsForIsolate(relatedElements, brxHighlightContext.ElementToSetTransparencyIds);
                         HighlightMethod highlightMethod = brxHighlightContext.HighlightMethod;
                         brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                         bool isolateElements = brxHighlightContext.IsolateElements;
                         brxHighlightContext.IsolateElements = false;
                         getFieldValue(1, ref components);
-                        brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
+                        brxHighlightContext.highlightQuantityDataArray(components, false, false);
                         brxHighlightContext.HighlightMethod = highlightMethod;
                         brxHighlightContext.IsolateElements = isolateElements;
                     }
@@ -473,10 +473,10 @@ namespace Jalranix.BrxData
             {
                 using (BrxElementIdArray relatedElements = new BrxElementIdArray())
                 {
-                    BrxUtil.getRelatedElements(mElementId.getElement(), searchUp: true, searchDown: true, relatedElements);
+                    BrxUtil.getRelatedElements(mElementId.getElement(), true, true, relatedElements);
                     BrxBuildingBookManager.instance().getElementsForIsolate(relatedElements, brxHighlightContext.ElementToIsolateIds);
                     getFieldValue(1, ref components);
-                    brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: true, overriding: false);
+                    brxHighlightContext.highlightQuantityDataArray(components, true, false);
                 }
             }
 
@@ -658,7 +658,7 @@ namespace Jalranix.BrxData
             }
 
             BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", 1, true, true);
-            BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", mElementId.getElement(), visible: true);
+            BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", mElementId.getElement(), true);
             return addInvisiblePropertiesToDialog("FieldGroupBbiGlazingRoof", context);
         }
 

@@ -229,7 +229,7 @@ namespace Jalranix.BrxData
 			// The result of the level parameter setup is returned even after the invisible
 			// properties are added.
 			resultStatus = BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiIsolatedFoundation", 9);
-			BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
+			BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, false, false);
 			createInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
 			return resultStatus;
 		}
@@ -283,7 +283,7 @@ namespace Jalranix.BrxData
 			// Multi-edit contexts skip the invisible columns and the per-component level values.
 			if (context != null && context.Type != PropertiesContextType.kEventHandleMultiEdit)
 			{
-				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
+				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, false, false);
 				addInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
 			}
 			ResultStatus resultStatus = base.setDataToDialog(context);
@@ -311,7 +311,7 @@ namespace Jalranix.BrxData
 				BrxPropertyArray brxPropertyArray = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiIsolatedFoundation");
 				if (brxPropertyArray != null)
 				{
-					BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiIsolatedFoundation", mElementId.getElement(), bSetDefaultValue: true);
+					BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiIsolatedFoundation", mElementId.getElement(), true);
 					using (BrxPropertyParameters brxPropertyParameters = new BrxPropertyParameters())
 					{
 						BrxQuantityDataArray p = null;
@@ -358,7 +358,7 @@ namespace Jalranix.BrxData
 				{
 					return resultStatus;
 				}
-				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
+				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, false, false);
 				return addInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
 			}
 		}

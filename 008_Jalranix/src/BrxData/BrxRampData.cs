@@ -308,7 +308,7 @@ namespace Jalranix.BrxData
             using (CurveArray curveArray = new CurveArray())
             {
               face.generateHashLines(brxHighlightContext, curveArray);
-              brxHighlightContext.addCurves(curveArray);
+              brxHighlightContext.addCurves(curveArray, 1);
             }
           }
         }
@@ -317,7 +317,7 @@ namespace Jalranix.BrxData
         {
           BrxQuantityDataArray mEdgesSketch = null;
           getFieldValueExt((int)EFields.kComponents, ref mEdgesSketch);
-          brxHighlightContext.highlightQuantityDataArray(mEdgesSketch);
+          brxHighlightContext.highlightQuantityDataArray(mEdgesSketch, false, false);
         }
 
 

@@ -473,7 +473,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                         foreach (BrxFaceData brxFaceData in FacesExteriorSurface)
                         {
                             brxFaceData.generateHashLines(brxHighlightContext, curveArray);
-                            brxHighlightContext.addCurves(curveArray, 1u);
+                            brxHighlightContext.addCurves(curveArray, 1);
                         }
                     }
                     else
@@ -624,7 +624,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                         foreach (BrxFaceData face in Faces)
                         {
                             face.generateHashLines(brxHighlightContext, curveArray);
-                            brxHighlightContext.addCurves(curveArray, 1u);
+                            brxHighlightContext.addCurves(curveArray, 1);
                         }
 
                         // Faces serves only as scratch space and is emptied after drawing.
@@ -643,7 +643,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                         foreach (BrxFaceData brxFaceData in FacesInteriorSurface)
                         {
                             brxFaceData.generateHashLines(brxHighlightContext, curveArray);
-                            brxHighlightContext.addCurves(curveArray, 1u);
+                            brxHighlightContext.addCurves(curveArray, 1);
                         }
                     }
                     else
@@ -773,7 +773,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                         foreach (BrxFaceData face in Faces)
                         {
                             face.generateHashLines(brxHighlightContext, curveArray);
-                            brxHighlightContext.addCurves(curveArray, 1u);
+                            brxHighlightContext.addCurves(curveArray, 1);
                         }
 
                         Faces.Clear();

@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
 
 			// Element types are compared only after all four quantities match, so a type
 			// difference does not override a quantity difference.
-			int num2 = compareElementType(BrxRoofSoffitData, compareTypeIfTypeIdIsNullOrSameGetElementTypeAndCompareData: true);
+			int num2 = compareElementType(BrxRoofSoffitData, true);
 
 			if (num2 != 0)
 			{
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
 
                     if (properties != null)
                     {
-                        BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiRoofSoffit", mElementId.getElement(), forceInit: true);
+                        BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiRoofSoffit", mElementId.getElement(), true);
 
                         using (brxPropertyParameters = new BrxPropertyParameters())
                         {
@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
             }
 
             // The marker string is shown in place of quantity id values that are not set.
-            brxStringResource.set("StrValueNotAvailable", overwrite: true);
+            brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             if (brxFieldsManager == null)
             {

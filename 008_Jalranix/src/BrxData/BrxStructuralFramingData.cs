@@ -455,7 +455,7 @@ namespace Jalranix.BrxData
 
           BrxQuantityDataArray arr = null;
           getFieldValue((int)EFields.kLayers, ref arr);
-          hlContext.highlightQuantityDataArray(arr);
+          hlContext.highlightQuantityDataArray(arr, false, false);
           return ResultStatus.kOk;
         }
 
@@ -472,7 +472,7 @@ namespace Jalranix.BrxData
               foreach (BrxFaceData iFaceData in this.FrontFacesArea)
               {
                 iFaceData.generateHashLines(hlContext, cvArr);
-                hlContext.addCurves(cvArr);
+                hlContext.addCurves(cvArr, 1);
               }
             }
             else if (hlContext.HighlightMethod == HighlightMethod.kAreaGirthedFaces)
@@ -480,7 +480,7 @@ namespace Jalranix.BrxData
               foreach (BrxFaceData iFaceData in this.FacesGirthedArea)
               {
                 iFaceData.generateHashLines(hlContext, cvArr);
-                hlContext.addCurves(cvArr);
+                hlContext.addCurves(cvArr, 1);
               }
             }
             else if (hlContext.HighlightMethod == HighlightMethod.kAreaFreeFaces)
@@ -488,7 +488,7 @@ namespace Jalranix.BrxData
               foreach (BrxFaceData iFaceData in this.FreeFacesArea)
               {
                 iFaceData.generateHashLines(hlContext, cvArr);
-                hlContext.addCurves(cvArr);
+                hlContext.addCurves(cvArr, 1);
               }
             }
             else if (hlContext.HighlightMethod == HighlightMethod.kAreaUpperFaces)
@@ -496,14 +496,14 @@ namespace Jalranix.BrxData
               foreach (BrxFaceData iFaceData in this.UpperFacesArea)
               {
                 iFaceData.generateHashLines(hlContext, cvArr);
-                hlContext.addCurves(cvArr);
+                hlContext.addCurves(cvArr, 1);
               }
             }
             else if (hlContext.HighlightMethod == HighlightMethod.kCircumference)
             {
               if (mFaceCircumference.GridLines != null)
               {
-                hlContext.addCurves(mFaceCircumference.GridLines, true);
+                hlContext.addCurves(mFaceCircumference.GridLines, true, 1);
               }
             }
             else if (hlContext.HighlightMethod == HighlightMethod.kLayer)
@@ -511,7 +511,7 @@ namespace Jalranix.BrxData
               // Gets the layers and highlights the layer under the cursor
               BrxQuantityDataArray arr = null;
               getFieldValue((int)EFields.kLayers, ref arr);
-              hlContext.highlightQuantityDataArray(arr);
+              hlContext.highlightQuantityDataArray(arr, false, false);
 
               // A member with no layers highlights the whole element, so the layer method still
               // shows something.
@@ -525,7 +525,7 @@ namespace Jalranix.BrxData
           {
             BrxQuantityDataArray arr = null;
             getFieldValue((int)EFields.kLayers, ref arr);
-            hlContext.highlightQuantityDataArray(arr);
+            hlContext.highlightQuantityDataArray(arr, false, false);
           }
 
           // Filter flag to set Column transparent

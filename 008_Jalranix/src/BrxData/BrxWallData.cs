@@ -278,8 +278,8 @@ namespace Jalranix.BrxData
 			// The context menu is made before the base properties. Any failure stops the build
 			// early and returns its status.
 			ResultStatus result = createContextMenu(context, false, false,
-				showExcludeFromListMenu: true, showEditingEnabledInPropertiesMenu: true,
-				showMultiEdit: true, showCopyListValues: true, showSelectInModel: true);
+				true, true,
+				true, true, true);
 			if (result != ResultStatus.kOk) { return result; }
 
 			result = base.createProperties(context);
@@ -292,8 +292,8 @@ namespace Jalranix.BrxData
 			// cannot change it.
 			result = BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiWall", 12);
 
-			var invisibleColumns = new BrxInvisibleColumnsData(quantityId: true, hostQuantityId: true, 
-				ignore: true, volume: true, innerReveals: true);
+			var invisibleColumns = new BrxInvisibleColumnsData(true, true, 
+				true, true, true);
 			createInvisiblePropertiesToDialog("FieldGroupBbiWall", context, invisibleColumns);
 
 			return result;
@@ -816,8 +816,8 @@ namespace Jalranix.BrxData
 		{
 			ResultStatus result = BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiWall", mElementId.getElement(), true);
 
-			var invisibleColumns = new BrxInvisibleColumnsData(quantityId: true, hostQuantityId: true, 
-				ignore: true, volume: true, innerReveals: true);
+			var invisibleColumns = new BrxInvisibleColumnsData(true, true, 
+				true, true, true);
 			addInvisiblePropertiesToDialog("FieldGroupBbiWall", context, invisibleColumns);
 
 			return result;

@@ -259,7 +259,7 @@ namespace Jalranix.BrxData
 						brxElementIdArray2.copyFrom(brxHighlightContext.ElementToSetTransparencyIds);
 						for (int j = 0; j < mElementIds.Count; j = checked(j + 1))
 						{
-							BrxUtil.getRelatedElements(mElementIds.getElementAt(j), bottomLeftRibState: true, topRightState: true, brxElementIdArray2);
+							BrxUtil.getRelatedElements(mElementIds.getElementAt(j), true, true, brxElementIdArray2);
 						}
 						brxElementIdArray2.remove(brxHighlightContext.ElementToSetTransparencyIds);
 						BrxBuildingBookManager.instance().getElementsForIsolate(brxElementIdArray2, brxHighlightContext.ElementToSetTransparencyIds);
@@ -275,7 +275,7 @@ namespace Jalranix.BrxData
 					brxElementIdArray.copyFrom(brxHighlightContext.ElementToIsolateIds);
 					for (int j = 0; j < mElementIds.Count; j = checked(j + 1))
 					{
-						BrxUtil.getRelatedElements(mElementIds.getElementAt(j), bottomLeftRibState: true, topRightState: true, brxElementIdArray);
+						BrxUtil.getRelatedElements(mElementIds.getElementAt(j), true, true, brxElementIdArray);
 					}
 					brxElementIdArray.remove(brxHighlightContext.ElementToIsolateIds);
 					BrxBuildingBookManager.instance().getElementsForIsolate(brxElementIdArray, brxHighlightContext.ElementToIsolateIds);
@@ -408,7 +408,7 @@ namespace Jalranix.BrxData
 					return resultStatus;
 				}
 				// Only the sheet and phase columns are shown for the parent's field group.
-				BrxInvisibleColumnsData visibleColumnsContext = new BrxInvisibleColumnsData(showSheet: true, showView: false, showWorkset: false, showPhase: true, showDivision: false);
+				BrxInvisibleColumnsData visibleColumnsContext = new BrxInvisibleColumnsData(true, false, false, true, false);
 				resultStatus = addInvisiblePropertiesToDialog(fieldDefinitionGroupData.Name.StringValue, context, visibleColumnsContext);
 				return resultStatus;
 			}
@@ -445,7 +445,7 @@ namespace Jalranix.BrxData
 				Index = 0,
 				TreeLevels = 1
 			};
-			obj.Name.set("FieldGroupBbiSubcomponentWithMaterial", sensitive: false);
+			obj.Name.set("FieldGroupBbiSubcomponentWithMaterial", false, Modules.kNone, Culture.kInvalid);
 			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiSubcomponentWithMaterial, DataType.kBbiSubcomponentWithMaterialData, obj);
 			BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString
 			{
@@ -460,7 +460,7 @@ namespace Jalranix.BrxData
 				UiMultiEdit = true,
 				UIColumnCanBeHidden = false
 			};
-			brxFieldDefinitionDataString.Name.set("FieldElement", sensitive: true);
+			brxFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialElement, brxFieldDefinitionDataString);
 			BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray
 			{
@@ -470,7 +470,7 @@ namespace Jalranix.BrxData
 				UiEditable = true,
 				Sorted = true
 			};
-			brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", sensitive: true);
+			brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			BrxStringResource brxStringResource = new BrxStringResource();
 			if (brxStringResource == null)
 			{
@@ -487,7 +487,7 @@ namespace Jalranix.BrxData
 				DataIndex = 2,
 				UiEditable = true
 			};
-			brxFieldDefinitionDataElementId.Name.set("FieldMaterial", sensitive: true);
+			brxFieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			BrxStringResource brxStringResource2 = new BrxStringResource();
 			if (brxStringResource2 == null)
 			{
