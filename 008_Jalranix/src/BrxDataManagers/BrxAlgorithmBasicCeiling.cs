@@ -290,7 +290,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				do
 				{
-					if (mAlgorithmCustomArray.op_Subscript(i) is BrxAlgorithmCustom brxAlgorithmCustom)
+					if (mAlgorithmCustomArray[i] is BrxAlgorithmCustom brxAlgorithmCustom)
 					{
 						status = brxAlgorithmCustom.process(ProcessType.kSubtype, subareaData);
 					}

@@ -338,7 +338,7 @@ namespace Jalranix.BrxDataManagers
             ResultStatus status = quantityDataArray.add(subareaData);
             for (int i = this.mAlgorithmCustomArray.Size - 1; i >= 0; i--)
             {
-                if (this.mAlgorithmCustomArray.op_Subscript(i) is BrxAlgorithmCustom custom)
+                if (this.mAlgorithmCustomArray[i] is BrxAlgorithmCustom custom)
                 {
                     custom.process(ProcessType.kPreProcessSubarea, subareaData);
                     status = custom.process(ProcessType.kProcessSubarea, subareaData);

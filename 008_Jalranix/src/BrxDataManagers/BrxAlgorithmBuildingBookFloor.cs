@@ -286,7 +286,7 @@ namespace Jalranix.BrxDataManagers
 		// the status from the adjust call of the last one run (index 0) is returned.
 		for ( int i = mAlgorithmCustomArray.Size - 1 ; i >= 0 ; i-- )
 		{
-			BrxAlgorithmCustom algorithmCustom = mAlgorithmCustomArray.op_Subscript( i ) as BrxAlgorithmCustom;
+			BrxAlgorithmCustom algorithmCustom = mAlgorithmCustomArray[i] as BrxAlgorithmCustom;
 			if ( algorithmCustom == null )
 				continue;
 

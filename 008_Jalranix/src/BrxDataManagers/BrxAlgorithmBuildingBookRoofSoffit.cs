@@ -286,7 +286,7 @@ namespace Jalranix.BrxDataManagers
 			// algorithms it is the add result.
 			for (int num = mAlgorithmCustomArray.Size - 1; num >= 0; num--)
 			{
-				if (mAlgorithmCustomArray.op_Subscript(num) is BrxAlgorithmCustom brxAlgorithmCustom)
+				if (mAlgorithmCustomArray[num] is BrxAlgorithmCustom brxAlgorithmCustom)
 				{
 					brxAlgorithmCustom.process(ProcessType.kProcessPostAdd, subareaData);
 					result = brxAlgorithmCustom.process(ProcessType.kProcessSubareaCreate, subareaData);

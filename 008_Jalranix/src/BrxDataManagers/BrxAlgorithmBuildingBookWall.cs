@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
 					int num = this.mAlgorithmCustomArray.Size - 1;
 					while (num >= 0)
 					{
-						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray.op_Subscript(num) as BrxAlgorithmCustom;
+						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[num] as BrxAlgorithmCustom;
 						bool flag3 = brxAlgorithmCustom != null;
 						if (flag3)
 						{

@@ -184,7 +184,7 @@ namespace Jalranix.BrxDataManagers
 
                             edgeStruct1 = new CurveArrArray();
                             BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face1.EdgeLoops, face1, false, ref edgeStruct1);
-                            BrxAlgoColumnExt.projectOnPlane(edgeStruct1, to2d, profile1);
+                            Module1.projectOnPlane(edgeStruct1, to2d, profile1);
 
                             if (edgeStruct1.Size > 0 && edgeStruct1[0].Size > 0)
                             {
@@ -197,7 +197,7 @@ namespace Jalranix.BrxDataManagers
                         edgeStruct2 = new CurveArrArray();
                         BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face2.EdgeLoops, face2, false, ref edgeStruct2);
 
-                        BrxAlgoColumnExt.projectOnPlane(edgeStruct2, to2d, profile2);
+                        Module1.projectOnPlane(edgeStruct2, to2d, profile2);
 
                         profile2?.joinCollinearSegments(false);
 

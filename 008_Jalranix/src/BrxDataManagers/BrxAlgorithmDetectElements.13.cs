@@ -81,7 +81,7 @@ namespace Jalranix.BrxDataManagers
 					// get hosted openings
 					List<ElementId> affectingOpeningIds = null;
 					if (hostedHost != null)
-						BrxCacheManager.instance().getReferences(hostedHost, ref affectingOpeningIds);
+						BrxCacheManager.instance().getElementReferences(hostedHost, ref affectingOpeningIds);
 
 					if (affectingOpeningIds != null && affectingOpeningIds.Count > 0)
 					{
@@ -196,7 +196,7 @@ namespace Jalranix.BrxDataManagers
 					// The host is registered before the cache lookup, so it stays in WDOHosts even
 					// when no cache data comes back.
 					data.WDOHosts.add(host);
-					BrxBaseCacheData cacheData = data.getWDOWindowDoorOpeningCacheData (element, host);
+					BrxCacheWDOWindowDoorOpeningData cacheData = data.getWDOWindowDoorOpeningCacheData (element, host);
 					if (cacheData != null)
 					{
 						BrxCacheWDOHostData wdoHostCacheData = data.getWDOHostCacheData (host);
@@ -259,7 +259,7 @@ namespace Jalranix.BrxDataManagers
 					}
 
 					data.WDOHosts.add(host2);
-					BrxBaseCacheData cacheData = data.getWDOWindowDoorOpeningCacheData (element, host2);
+					BrxCacheWDOWindowDoorOpeningData cacheData = data.getWDOWindowDoorOpeningCacheData (element, host2);
 					if (cacheData != null)
 					{
 						BrxCacheWDOHostData wdoHostCacheData = data.getWDOHostCacheData (host2);
@@ -346,7 +346,7 @@ namespace Jalranix.BrxDataManagers
 									Element hostedElementByHost = hostedElementsByHost.getElementAt(currentHostedElementsByHost);
 									if (hostedElementByHost != null) {
 										data.WDOHosts.add(hostedElementByHost);
-										BrxBaseCacheData cacheData = data.getWDOWindowDoorOpeningCacheData(opening, hostedElementByHost);
+										BrxCacheWDOWindowDoorOpeningData cacheData = data.getWDOWindowDoorOpeningCacheData(opening, hostedElementByHost);
 										if (cacheData != null)
 										{
 											BrxCacheWDOHostData wdoHostCacheData = data.getWDOHostCacheData(hostedElementByHost);
@@ -396,7 +396,7 @@ namespace Jalranix.BrxDataManagers
 									}
 
 									data.WDOHosts.add(host);
-									BrxBaseCacheData cacheData = data.getWDOWindowDoorOpeningCacheData(opening, host);
+									BrxCacheWDOWindowDoorOpeningData cacheData = data.getWDOWindowDoorOpeningCacheData(opening, host);
 									if (cacheData != null)
 									{
 										BrxCacheWDOHostData wdoHostCacheData = data.getWDOHostCacheData(host);
@@ -425,7 +425,7 @@ namespace Jalranix.BrxDataManagers
 												if (hostElement != null) {
 													data.WDOHosts.add(hostElement);
 
-													BrxBaseCacheData cacheData = data.getWDOWindowDoorOpeningCacheData(opening, hostElement);
+													BrxCacheWDOWindowDoorOpeningData cacheData = data.getWDOWindowDoorOpeningCacheData(opening, hostElement);
 													if (cacheData != null)
 													{
 														BrxCacheWDOHostData wdoHostCacheData = data.getWDOHostCacheData(hostElement);

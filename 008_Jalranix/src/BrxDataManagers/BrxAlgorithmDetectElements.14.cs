@@ -187,7 +187,7 @@ namespace Jalranix.BrxDataManagers
 
                         // getReferences fills reference by ref. It is set back to null after use
                         // so a floor with no references cannot reuse the previous floor's list.
-                        BrxCacheManager.instance().getReferences(floor, ref reference);
+                        BrxCacheManager.instance().getElementReferences(floor, ref reference);
                         if (reference != null && reference.Count > 0)
                         {
                             foreach (ElementId referenceId in reference)

@@ -119,7 +119,7 @@ namespace Jalranix.BrxDataManagers
                             continue;
                     // tmpList is reset to null after use, so each floor's references start from an
                     // empty list.
-                    BrxCacheManager.instance().getReferences(pFloor, ref tmpList);
+                    BrxCacheManager.instance().getElementReferences(pFloor, ref tmpList);
                     if (tmpList != null && tmpList.Count > 0)
                     {
                         foreach (ElementId curId in tmpList)

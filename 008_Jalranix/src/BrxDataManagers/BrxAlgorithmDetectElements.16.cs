@@ -96,7 +96,7 @@ namespace Jalranix.BrxDataManagers
                         continue;
 
                     // Get SubAreas and put them in pSubAreaIDs ids list
-                    BrxCacheManager.instance().getReferences(floorElement, ref subAreaIds);
+                    BrxCacheManager.instance().getElementReferences(floorElement, ref subAreaIds);
                     // Only sub-area ids that still resolve to an element in the document are added
                     // to the caller's list. Duplicates across floors are not filtered.
                     if (subAreaIds != null && subAreaIds.Count > 0)

@@ -98,7 +98,7 @@ namespace Jalranix.BrxDataManagers
                         continue;
 
                     // collect the sub areas referenced by the floor
-                    BrxCacheManager.instance().getReferences(element, ref referencesSource);
+                    BrxCacheManager.instance().getElementReferences(element, ref referencesSource);
                     if (referencesSource != null && referencesSource.Count > 0)
                     {
                         foreach (var referenceId in referencesSource)

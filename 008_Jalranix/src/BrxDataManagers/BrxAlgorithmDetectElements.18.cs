@@ -243,10 +243,10 @@ namespace Jalranix.BrxDataManagers
                     {
                         // When a slab was nudged, the document is regenerated twice in a row: here
                         // and again just below.
-                        BrxUtil.documentRegenerate();
+                        BrxUtil.documentRegenerate(null);
                     }
 
-                    BrxUtil.documentRegenerate();
+                    BrxUtil.documentRegenerate(null);
                     foreach (ElementId floorId in floorList)
                     {
                         if (BrxElementId.getElement(floorId, document) != null && calculationContextData.getElementCacheData(floorId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheFloorData floorData)

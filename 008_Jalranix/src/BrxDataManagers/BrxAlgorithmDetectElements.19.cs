@@ -86,7 +86,7 @@ namespace Jalranix.BrxDataManagers
                     {
                         elementSolid = cachedFloorData.Solid;
                     }
-                    BrxArray distinctBodyBetweenSubareas = new BrxArray(false, false);
+                    BrxArray distinctBodyBetweenSubareas = new BrxArray(false, false, 0);
 
                     // The uncut floor solid minus the actual floor solid leaves every volume
                     // removed by openings. Each distinct body of that difference is treated as one

@@ -104,7 +104,7 @@ namespace Jalranix.BrxDataManagers
 
                                             // Regenerate so that the geometry read below reflects
                                             // the deleted parts.
-                                            BrxUtils.BrxUtil.documentRegenerate();
+                                            BrxUtils.BrxUtil.documentRegenerate(null);
                                         }
                                     }
                                 }
@@ -130,7 +130,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 // the model must regenerate for us to access the elements information correctly
 
-                                BrxUtils.BrxUtil.documentRegenerate();
+                                BrxUtils.BrxUtil.documentRegenerate(null);
 
                                 //add information for walls with existing parts and remove them from the cache elements
                                 resultStatus = collectWallTypeLayerData();
@@ -172,7 +172,7 @@ namespace Jalranix.BrxDataManagers
                                     {
                                         //	delete the unwanted elements
                                         BrxUtils.BrxUtil.deleteElements( unwantedArray );
-                                        BrxUtils.BrxUtil.documentRegenerate();
+                                        BrxUtils.BrxUtil.documentRegenerate(null);
                                     }
                                 }
 
@@ -273,7 +273,7 @@ namespace Jalranix.BrxDataManagers
 
                                     // Regenerate once after all deletions of the round, before the
                                     // deferred hosts are processed.
-                                    BrxUtils.BrxUtil.documentRegenerate();
+                                    BrxUtils.BrxUtil.documentRegenerate(null);
 
                                     wallsListWithoutSew.Clear();
                                     wallsListWithoutSew.AddRange( wallsListReprocess );
@@ -407,7 +407,7 @@ namespace Jalranix.BrxDataManagers
                         // These deletions are also undone by the rollback below. They only matter
                         // for the geometry measured afterwards inside this transaction.
                         BrxUtils.BrxUtil.deleteElements( deletedItems );
-                        BrxUtils.BrxUtil.documentRegenerate();
+                        BrxUtils.BrxUtil.documentRegenerate(null);
                     }
 
                     makeStep();

@@ -708,7 +708,7 @@ namespace Jalranix.BrxDataManagers
                             // parts is passed by ref, and it is cleared after use so that each
                             // ceiling's references are gathered fresh rather than mixed with the
                             // previous ceiling's.
-                            BrxCacheManager.instance().getReferences(bc, ref parts);
+                            BrxCacheManager.instance().getElementReferences(bc, ref parts);
 
                             if (parts != null)
                             {

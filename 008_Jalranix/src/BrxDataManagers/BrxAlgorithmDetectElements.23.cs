@@ -316,7 +316,7 @@ namespace Jalranix.BrxDataManagers
                             if (BrxSolid.isValid(diff))
                             {
                                 BrxArray subAreaBody;
-                                subAreaBody = new BrxArray(false, false);
+                                subAreaBody = new BrxArray(false, false, 0);
                                 diff.splitInDistinctBodyArray(subAreaBody);
 
                                 // Computed is set only when the difference splits into at least

@@ -149,7 +149,7 @@ namespace Jalranix.BrxDataManagers
               continue;
 
             //get subareas associated with this ceiling
-            BrxCacheManager.instance().getReferences(ele, ref cachedRefData);
+            BrxCacheManager.instance().getElementReferences(ele, ref cachedRefData);
 
             if (cachedRefData != null && cachedRefData.Count > 0)
             {

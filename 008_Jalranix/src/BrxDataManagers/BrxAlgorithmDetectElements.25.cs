@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
 
                     // references is passed by ref and reset to null after each use, so ids from
                     // one ceiling are not carried over to the next.
-                    BrxCacheManager.instance().getReferences(pPartContainerElement, ref references);
+                    BrxCacheManager.instance().getElementReferences(pPartContainerElement, ref references);
                     if (references != null && references.Count > 0)
                     {
                         foreach (ElementId id in references)

@@ -486,7 +486,7 @@ namespace Jalranix.BrxDataManagers
 
                                     // The document is regenerated so the host geometry read below
                                     // already reflects the deletions.
-                                    BrxUtil.documentRegenerate();
+                                    BrxUtil.documentRegenerate(null);
 
                                     for (int j = 0; j < bodies.size(); j++)
                                     {

@@ -126,7 +126,7 @@ namespace Jalranix.BrxDataManagers
                             PartUtils.CreateParts(pDoc, okArray);
                             // Regeneration must come before the collection loop below, otherwise
                             // the new parts would not yet be visible to GetAssociatedParts.
-                            BrxUtil.documentRegenerate();
+                            BrxUtil.documentRegenerate(null);
                         }
                     }
                 }
@@ -162,7 +162,7 @@ namespace Jalranix.BrxDataManagers
                         // are not mixed with this one's. Only sub-areas that still exist and have
                         // a category are recorded. The same id can be added more than once if
                         // several elements reference it.
-                        BrxCacheManager.instance().getReferences(element, ref pArr);
+                        BrxCacheManager.instance().getElementReferences(element, ref pArr);
                         if (pArr != null && pArr.Count > 0)
                         {
                             foreach (ElementId aId in pArr)
@@ -291,7 +291,7 @@ namespace Jalranix.BrxDataManagers
                         }
                     }
 
-                    BrxUtil.documentRegenerate();
+                    BrxUtil.documentRegenerate(null);
 
                     BrxLogManager.instance().WriteLine
                     ("get geometry and materials from parts for "

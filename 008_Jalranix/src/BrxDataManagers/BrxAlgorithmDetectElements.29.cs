@@ -80,7 +80,7 @@ namespace Jalranix.BrxDataManagers
 					// subAreaIDs is null before each call and reset afterwards, so every soffit's
 					// references are fetched fresh. They are never appended to an earlier soffit's
 					// list.
-					BrxCacheManager.instance().getReferences(roofSoffitElement, ref subAreaIDs);
+					BrxCacheManager.instance().getElementReferences(roofSoffitElement, ref subAreaIDs);
 					if (subAreaIDs?.Count > 0)
 					{
 						foreach (var subAreaId in subAreaIDs)

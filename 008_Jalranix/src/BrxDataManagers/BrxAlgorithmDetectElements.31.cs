@@ -92,7 +92,7 @@ namespace Jalranix.BrxDataManagers
                         brxSolidFloor = brxCacheFloorData.Solid;
 
                     // we use array to retrieve single geometry for sub areas
-                    brxArrayBodies = new BrxArray(false, false); // I don't want to delete items!!!
+                    brxArrayBodies = new BrxArray(false, false, 0); // I don't want to delete items!!!
 
                     // Cutting the actual body from the body without subtractions leaves only the
                     // removed volume, i.e. the sub-area bodies. Work happens on a copy so the
@@ -326,7 +326,7 @@ namespace Jalranix.BrxDataManagers
                                     // Host geometry read below must reflect the deletions, so the
                                     // regenerate has to sit between the delete loop and the solid
                                     // queries.
-                                    BrxUtil.documentRegenerate();
+                                    BrxUtil.documentRegenerate(null);
 
                                     for (int i = 0; i < brxDeleteSubareasArray.size(); i++)
                                     {

@@ -279,7 +279,7 @@ namespace Jalranix.BrxDataManagers
                     // touched, and only if at least one wall was flipped.
                     if (bTouchWalls == true)
                     {
-                        BrxUtil.documentRegenerate();
+                        BrxUtil.documentRegenerate(null);
                     }
 
                     result = detectWindowsDoorsOpenings(contextData);

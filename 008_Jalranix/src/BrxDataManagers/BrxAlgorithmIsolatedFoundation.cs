@@ -64,7 +64,7 @@ namespace Jalranix.BrxDataManagers
             BrxBuildingBookCalculationContextData calculationContext = BrxBuildingBookManager.instance().CalculationContextData;
 
             BrxBuildingData pOldBuildingData = null;
-            BrxBuildingBookCalculationType calculationType2 = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
+            BrxBuildingBookCalculationTypeData calculationType2 = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
             if (calculationType2 != null)
             {
                 pOldBuildingData = calculationType2.BuildingData;

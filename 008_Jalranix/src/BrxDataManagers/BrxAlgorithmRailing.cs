@@ -88,13 +88,13 @@ namespace Jalranix.BrxDataManagers
 				// computeRailingProperties gets null for elements that are not Railing.
 				if (element is FamilyInstance familyInstance)
 				{
-					BrxAlgorithmUtils.setFamilyInstanceRailingData(familyInstance, brxRailingData);
+					Module1.computeRailingQuantitiesFromGeometry(familyInstance, brxRailingData);
 				}
 				else
 				{
-					BrxAlgorithmUtils.setElementRailingData(element, brxRailingData);
+					Module1.computeRailingQuantities(element, brxRailingData);
 				}
-				BrxAlgorithmUtils.computeRailingProperties(railingIds, calculationContextData, currentCalculationType, element as Autodesk.Revit.DB.Architecture.Railing, brxRailingData);
+				Module1.registerFloorHostedRailing(railingIds, calculationContextData, currentCalculationType, element as Autodesk.Revit.DB.Architecture.Railing, brxRailingData);
 				currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRailings, (BrxQuantityElementBaseData)brxRailingData);
 			}
 			using BrxPropertiesContext brxPropertiesContext = new BrxPropertiesContext();

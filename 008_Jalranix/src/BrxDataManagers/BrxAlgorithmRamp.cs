@@ -59,9 +59,9 @@ namespace Jalranix.BrxDataManagers
 			}
 			base.resetProgressBar2(rampIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRamps));
 			BrxQuantityDataArray ramps = calculationContextData.OldCalculationType.BuildingData.Ramps;
-			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary = BrxAlgorithmUtils.collectRampComponents(rampIds);
+			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary = Module1.deleteRampsTemporarily(rampIds);
 			Dictionary<ElementId, CurveArray> dictionary2 = BrxAlgorithmUtils.computeRampBoundaries(dictionary);
-			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary3 = BrxAlgorithmUtils.collectRampRelatedIds(dictionary);
+			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary3 = Module1.getAssociatedRailings(dictionary);
 			Options geometryOptions = BrxBodyManager.instance().getGeometryOptions();
 			for (int i = 0; i < rampIds.Size; i++)
 			{
@@ -72,9 +72,9 @@ namespace Jalranix.BrxDataManagers
 				BrxRampData brxRampData = BrxAlgorithmUtils.createRampData(i, elementAt, currentCalculationType);
 				// A ramp is added only when its data exists and its geometry computed; properties
 				// are not computed for failed ramps.
-				if (brxRampData != null && BrxAlgorithmUtils.computeRampGeometry(elementAt, dictionary2, geometryOptions, brxRampData))
+				if (brxRampData != null && Module1.computeRampQuantities(elementAt, dictionary2, geometryOptions, brxRampData))
 				{
-					BrxAlgorithmUtils.computeRampProperties(elementAt, dictionary3, calculationContextData, rampIds, brxRampData);
+					Module1.computeRampSubcomponents(elementAt, dictionary3, calculationContextData, rampIds, brxRampData);
 					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRamps, (BrxQuantityElementBaseData)brxRampData);
 				}
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using BrxProcessUtils;
 
 namespace Jalranix.BrxDataManagers
 {
@@ -88,7 +89,7 @@ namespace Jalranix.BrxDataManagers
             // These sorts reorder only the group lists. The loop below still walks the stairs in
             // id order.
             Module1.SortProcessMultistairs(multilevelStairsProcessList);
-            Module1.SortProcessLinearStairs(linearStairsProcessList);
+            Module1.prepareRegularStairs(linearStairsProcessList);
 
             for (int index = 0; index < stairsElementProcessList.Count; ++index)
             {
@@ -99,11 +100,11 @@ namespace Jalranix.BrxDataManagers
                 // joined.
                 if (stairProcessData.Stair != null)
                 {
-                    stairData = Module1.ProcessMultilevelStairElement(index, stairProcessData, calculationContextData, mStairRunsToPostProcess);
+                    stairData = Module1.createComponentStairData(index, stairProcessData, calculationContextData, mStairRunsToPostProcess);
                 }
                 else
                 {
-                    stairData = Module1.ProcessLinearStairElement(index, stairProcessData, calculationContextData, mStairRunsToPostProcess);
+                    stairData = Module1.createSketchedStairData(index, stairProcessData, calculationContextData, mStairRunsToPostProcess);
                 }
 
                 // A null result adds no quantity data for that stair.

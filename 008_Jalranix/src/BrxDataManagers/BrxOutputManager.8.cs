@@ -88,7 +88,7 @@ namespace Jalranix.BrxDataManagers
             if (uiManager  == null)        { return ResultStatus.kInvalidInput; }
 
             int idx = 0;
-            BrxCeilingArray brxCeilingArrayTemp = typeData.BuildingData.CeilingsCompound;
+            BrxQuantityDataArray brxCeilingArrayTemp = typeData.BuildingData.CeilingsCompound;
             uint ceilingsCount = (uint)brxCeilingArrayTemp.size();
             // The count is taken once before the loop, so the array must not grow or shrink while
             // it runs.
@@ -476,7 +476,7 @@ namespace Jalranix.BrxDataManagers
             if (uiManager  == null)        { return ResultStatus.kInvalidInput; }
 
             int idx = 0;
-            BrxRoofArray brxRoofArrayTemp = typeData.BuildingData.RoofsBasic;
+            BrxQuantityDataArray brxRoofArrayTemp = typeData.BuildingData.RoofsBasic;
             uint roofsBasicCount = (uint)brxRoofArrayTemp.size();
             for (; idx < roofsBasicCount; idx++)
             {
