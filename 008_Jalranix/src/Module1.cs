@@ -769,7 +769,7 @@ internal partial class Module1
 		if (subcomponents != null)
 		{
 			BrxRampMaterialsRetriever materialsRetriever = default(BrxRampMaterialsRetriever);
-			BrxStairSubcomponentData.brv(componentIds, rampOutputData, calcContext, subcomponents, materialsRetriever, rampOutputData.RampFlightCount);
+			BrxStairSubcomponentData.createQuantitiesForSlabComponentData(componentIds, rampOutputData, calcContext, subcomponents, materialsRetriever, rampOutputData.RampFlightCount);
 		}
 	}
 
@@ -1160,7 +1160,7 @@ internal partial class Module1
 		if (references == null)
 			return null;
 
-		BrxStairData stairData = bef(index, spd.StairElement, calcContext.CurrentCalculationType);
+		BrxStairData stairData = BrxAlgorithmUtils.createStairData(index, spd.StairElement, calcContext.CurrentCalculationType);
 		if (stairData == null)
 			return null;
 
@@ -1188,7 +1188,7 @@ internal partial class Module1
 
 	internal static BrxStairData createComponentStairData(int index, BrxProcessUtils.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
 	{
-		BrxStairData stairData = bef(index, spd.Stair, calcContext.CurrentCalculationType);
+		BrxStairData stairData = BrxAlgorithmUtils.createStairData(index, spd.Stair, calcContext.CurrentCalculationType);
 		if (stairData == null)
 			return null;
 

@@ -70,7 +70,7 @@ namespace Jalranix.BrxDataManagers {
 			int i;
 			for (i = 0; i < beamSystemIds.Size; i += 1) {
 				makeStep2();
-				BeamSystemCreation.beamSystemCreationData_t beamSystemData = new BeamSystemCreation.beamSystemCreationData_t();
+				d.beamSystemCreationData_t beamSystemData = new d.beamSystemCreationData_t();
 				Autodesk.Revit.DB.BeamSystem beamSystem = beamSystemIds.getElementAt(i) as Autodesk.Revit.DB.BeamSystem;
 				beamSystemData.BeamSys = beamSystem;
 				// Ids that do not resolve to a BeamSystem are skipped, but they still advance the
@@ -81,9 +81,9 @@ namespace Jalranix.BrxDataManagers {
 					beamSystemData.BeamSysId = beamSystemIds.getElementIdAt(i);
 					beamSystemData.BeamSysElementType = BrxElementId.getElement(beamSystemData.BeamSys.GetTypeId());
 					beamSystemData.ComponentBeams = beamSystemData.BeamSys.GetBeamIds();
-					BeamSystemCreation.collectBeamSystemData(calcContext, ref beamSystemData);
+					Module1.computeBeamSystemDimensions(calcContext, ref beamSystemData);
 					BrxQuantityElementBaseData beamSystemQuantityData;
-					beamSystemQuantityData = BeamSystemCreation.createBeamSystemData(calcContext, ref beamSystemData, beamSystemIds);
+					beamSystemQuantityData = BrxAlgorithmUtils.createBeamSystemData(calcContext, ref beamSystemData, beamSystemIds);
 					if (beamSystemQuantityData != null) {
 						calcContext.CurrentCalculationType.BuildingData.addQuantityData(EElementCategory.kBeamSystems, beamSystemQuantityData);
 					}

@@ -228,7 +228,7 @@ namespace Jalranix.BrxDataManagers
 			// Hosts that are not floor, foundation, ceiling or roof keep the sizes computed above.
 			if (!BrxUtil.isFloorOpening(element1) && !BrxUtil.isFloor(element2) && (!BrxUtil.isStructuralFoundation(element2) && !BrxUtil.isCeilingOpening(element1)) && (!BrxUtil.isCeiling(element2) && !BrxUtil.isRoofOpening(element1) && !BrxUtil.isRoof(element2)))
 				return ResultStatus.kOk;
-			BrxCurveVectorBox curveVectorBox2 = Module1.ModuleFunc(element1 as Autodesk.Revit.DB.Opening, pBody);
+			BrxCurveVectorBox curveVectorBox2 = Module1.getFloorOpeningBox(element1 as Autodesk.Revit.DB.Opening, pBody);
 			// If the floor-type box cannot be built, this returns eIncomplete even though earlier
 			// branches may already have written sizes.
 			if (curveVectorBox2 == null)

@@ -114,7 +114,7 @@ namespace Jalranix.BrxDataManagers
 			Truss truss;
 			Element element;
 			BrxBuildingBookCalculationTypeData brxBuildingBookCalculationTypeData;
-			BrxTrussUtils.trussGeometryData_t trussGeometryData;
+			k.trussGeometryData_t trussGeometryData;
 			Curve curve;
 			int size;
 			BrxQuantityDataArray brxOldTrussDataArray = null;
@@ -235,8 +235,8 @@ namespace Jalranix.BrxDataManagers
 													// InvalidCastException.
 													curve = ((LocationCurve)truss.Location).Curve;
 												}
-												trussGeometryData = new BrxTrussUtils.trussGeometryData_t();
-												Module1.getTrussGeometryData(truss, curve, trussGeometryData);
+												trussGeometryData = new k.trussGeometryData_t();
+												Module1.computeTrussGeometry(truss, curve, trussGeometryData);
 												brxNewTrussData.setFieldValue(3, trussGeometryData.Perimeter);
 												brxNewTrussData.setFieldValue(2, trussGeometryData.Area);
 												brxNewTrussData.setFieldValue(4, trussGeometryData.Length);
@@ -246,7 +246,7 @@ namespace Jalranix.BrxDataManagers
 													using (curveArrArray = new CurveArrArray())
 													{
 														CurveArrArray trussCurves = curveArrArray;
-														Module1.getTrussCurves(truss.Curves, ref trussCurves);
+														Module1.getTrussOutsideContour(truss.Curves, ref trussCurves);
 														XYZ basisZ = XYZ.BasisZ;
 														// With a location curve, faces are built as element
 														// slices along that curve using world Z as up;
