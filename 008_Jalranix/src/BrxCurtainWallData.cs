@@ -386,7 +386,7 @@ namespace Jalranix
           return ResultStatus.kOk;
         }
 
-        if (nIndex == (int)Fields.kElementStructuralUsage)
+        if (nIndex == (int)GeneralFields.kStructuralUsage)
         {
           sValue = "";
           Wall revitWall = mElementId.getElement () as Wall;
@@ -398,7 +398,7 @@ namespace Jalranix
         }
         // This branch only prefills sValue and then still falls through to the base call, which
         // may overwrite it.
-        if (nIndex == (int)Fields.kElementFunction)
+        if (nIndex == (int)GeneralFields.kFunction)
         {
           sValue = "";
           Element    element       = mElementId.getElement ();
@@ -454,11 +454,11 @@ namespace Jalranix
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxIntArray intArray )
       {
-        if (nIndex == (int)Fields.kQuantityComponentId)
+        if (nIndex == (int)GeneralFields.kQuantityId)
         {
           return getFieldValueExt ( (int)EFields.kQuantityId, ref intArray );
         }
-        if (nIndex == (int)Fields.kQuantityHostComponentId)
+        if (nIndex == (int)GeneralFields.kHostQuantityId)
         {
           return getFieldValueExt ( (int)EFields.kHostQuantityId, ref intArray );
         }

@@ -508,7 +508,7 @@ namespace Jalranix.BrxData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.ECeilingBasicElement);
+          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingName);
           configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSubareas);
           configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingMaterial);
           configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingQuantityId);
@@ -867,7 +867,7 @@ namespace Jalranix.BrxData
         field_kName.UIColumnCanBeHidden = false;
         field_kName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicElement, field_kName);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingName, field_kName);
       }
 
       /*

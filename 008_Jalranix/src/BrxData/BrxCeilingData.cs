@@ -350,7 +350,7 @@ namespace Jalranix.BrxData
         if (configurationData != null)
         {
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingName);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_ArrayLayers);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayers);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Surface);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Volume);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_SideArea);
@@ -604,7 +604,7 @@ namespace Jalranix.BrxData
     {
       // The host family name is built from the FUNCTION_PARAM of the element's type. sValue is
       // first set to empty and then passed on to the base, which may override it.
-      if (nIndex == (int)Fields.GENERAL_HOST_FAMILY_NAME)
+      if (nIndex == (int)GeneralFields.kFamilyName)
       {
         sValue = "";
         Element hostWallElement = mElementId.getElement();
@@ -637,7 +637,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
       // Only the layer array is served here. Any other index returns NotImplemented.
-      if (nIndex == (int)Fields.GENERAL_LAYER_ARRAY)
+      if (nIndex == (int)GeneralFields.kSubDataArray)
       {
         return getFieldValueExt((int)EFields.kLayers, ref arr);
       }
@@ -673,19 +673,19 @@ namespace Jalranix.BrxData
     /// <returns>the result of the operation</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
-      if (nIndex == (int)Fields.GENERAL_SURFACE)
+      if (nIndex == (int)GeneralFields.kSurface)
       {
         return getFieldValueExt((int)EFields.kSurface, ref dValue);
       }
-      if (nIndex == (int)Fields.GENERAL_VOLUME)
+      if (nIndex == (int)GeneralFields.kVolume)
       {
         return getFieldValueExt((int)EFields.kVolume, ref dValue);
       }
-      if (nIndex == (int)Fields.GENERAL_SIDEAREA)
+      if (nIndex == (int)GeneralFields.kSideArea)
       {
         return getFieldValueExt((int)EFields.kSideArea, ref dValue);
       }
-      if (nIndex == (int)Fields.GENERAL_CIRCUMFERENCE)
+      if (nIndex == (int)GeneralFields.kCircumference)
       {
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
       }
@@ -701,11 +701,11 @@ namespace Jalranix.BrxData
     /// <returns>the result of the operation</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
-      if (nIndex == (int)Fields.GENERAL_IGNORE)
+      if (nIndex == (int)GeneralFields.kIgnore)
       {
         return getFieldValueExt((int)EFields.kIgnore, ref bValue);
       }
-      if (nIndex == (int)Fields.GENERAL_HOST_INSERT)
+      if (nIndex == (int)GeneralFields.kHost)
       {
         // Host insert is true if any layer reports it. The search stops at the first layer that
         // does, and with no layers it stays false.
@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
           BrxCeilingLayerData pLayer = pLayerArr.getAt(i) as BrxCeilingLayerData;
           if (pLayer != null)
           {
-            pLayer.getGeneralFieldValueExt((int)Fields.GENERAL_HOST_INSERT, ref bValue);
+            pLayer.getGeneralFieldValueExt((int)GeneralFields.kHost, ref bValue);
             if (bValue)
               break;
           }
@@ -994,7 +994,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataArrayQuantityItem.UIColumnCanBeHidden = false;
           pFieldDefinitionDataArrayQuantityItem.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.Normal;
 
-          resultStatus = pFieldManager.addFieldDefinition(Fields.CeilingData_ArrayLayers, pFieldDefinitionDataArrayQuantityItem);
+          resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingLayers, pFieldDefinitionDataArrayQuantityItem);
         }
       }
       {

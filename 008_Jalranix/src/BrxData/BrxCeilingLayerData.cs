@@ -1206,7 +1206,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
 				// Surface and volume are built from the subarea values with simple min/max
 				// calculations; side area and circumference use related min/max.
-				cdArea = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationSurface, BrxFieldCalculationData.EType.kSimpleMinMax);
+				cdArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSurface, BrxFieldCalculationData.EType.kSimpleMinMax);
 				if (cdArea != null)
 				{
 					cdArea.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1236,7 +1236,7 @@ namespace Jalranix.BrxData
 				// volume
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationVolume, BrxFieldCalculationData.EType.kSimpleMinMax);
+				cdVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerVolume, BrxFieldCalculationData.EType.kSimpleMinMax);
 				if (cdVolume != null)
 				{
 					cdVolume.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1266,7 +1266,7 @@ namespace Jalranix.BrxData
 				// side area
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdSideArea = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationSideArea, BrxFieldCalculationData.EType.kRelatedMinMax);
+				cdSideArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSideArea, BrxFieldCalculationData.EType.kRelatedMinMax);
 				if (cdSideArea != null)
 				{
 					cdSideArea.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1296,7 +1296,7 @@ namespace Jalranix.BrxData
 				// circumference
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.eCeilingLayerSubareaCalculationCircumference, BrxFieldCalculationData.EType.kRelatedMinMax);
+				cdCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerCircumference, BrxFieldCalculationData.EType.kRelatedMinMax);
 				if (cdCircumference != null)
 				{
 					cdCircumference.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1436,7 +1436,7 @@ namespace Jalranix.BrxData
 							if (quantityIdData != null)
 								quantityIdData.markAsExisting();
 						}
-						if(!subareaData.ModifiedFields.find((int)Fields.eQuantityName, 0, ref nFoundIndex))
+						if(!subareaData.ModifiedFields.find((int)Fields.kBbiCeilingLayerSubareaName, 0, ref nFoundIndex))
 						{
 							subareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kName, ref currentSubareaName);
 							// Only subareas whose name the user never edited are renamed here: the

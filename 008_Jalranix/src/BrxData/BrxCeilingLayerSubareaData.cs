@@ -1005,7 +1005,7 @@ namespace Jalranix.BrxData
                 // multiplier and the sign field for plus or minus, and their VOB flag decides
                 // whether a row is included.
                 var pFieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
+                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSurface, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation != null)
                 {
                     pFieldCalculation.ChildFieldDefinitionData = pFieldDefinitionDouble;

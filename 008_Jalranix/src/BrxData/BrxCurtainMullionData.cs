@@ -345,7 +345,7 @@ namespace Jalranix.BrxData
                 {
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionName);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionMaterial);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionSubareaNumerical);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareas);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionLength);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionVolume);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionQuantityId);
@@ -626,14 +626,14 @@ namespace Jalranix.BrxData
                     data3.UiProcessReadOnly = true;
                     data3.UIColumnCanBeHidden = false;
                     ((BrxFieldDefinitionQuantityDataArray) data3).UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionSubareaNumerical, data3);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareas, data3);
                     // The subarea array is the child data array of the group, so subarea records
                     // are edited through this field.
                     definition.ChildDataArrayFieldDefinitionData = data3;
                 }
                 
                 BrxFieldDefinitionData data4 = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldCurtainMullionLengthCalculated, BrxFieldCalculationData.EType.kCalcFields);
+                BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionLength, BrxFieldCalculationData.EType.kCalcFields);
                 if (fieldCalculationData != null)
                 {
                     // The calculation is linked back to its definition before the definition is
@@ -662,7 +662,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData pFieldDefinitionData = new BrxFieldDefinitionDataDouble();
                 // Volume follows the same pattern as length, with its own calculation and the
                 // volume validator.
-                BrxFieldCalculationData data8 = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldCurtainMullionVolumeCalculated, BrxFieldCalculationData.EType.kCalcFields);
+                BrxFieldCalculationData data8 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionVolume, BrxFieldCalculationData.EType.kCalcFields);
                 if (data8 != null)
                 {
                     data8.ParentFieldDefinitionData = pFieldDefinitionData;

@@ -587,7 +587,7 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != (Jalranix.CyvivikData.CyvivikQuantityConfigurationData)null)
                 {
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelName);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelSubareas);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelMaterial);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelQuantityId);
@@ -1039,7 +1039,7 @@ namespace Jalranix.BrxData
                     // last registration, the host quantity ID, is returned, and earlier failures
                     // are not reported.
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelName,
                         fieldDefinitionName);
                 }
 
@@ -1217,7 +1217,7 @@ namespace Jalranix.BrxData
                 // before the definition is filled in, so the two objects reference each other.
                 BrxFieldCalculationData fieldAreaCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
-                    Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorArea,
+                    Jalranix.BrxEnums.Fields.kBbiCurtainPanelArea,
                     Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
                 if (fieldAreaCalculationData != (BrxFieldCalculationData)null)
                 {
@@ -1257,7 +1257,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldCalculationData fieldVolumeCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
-                    Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorVolume,
+                    Jalranix.BrxEnums.Fields.kBbiCurtainPanelVolume,
                     Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
                 if (fieldVolumeCalculationData != (BrxFieldCalculationData)null)
                 {
@@ -1297,7 +1297,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldCalculationData fieldCircumferenceCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
-                    Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorCircumference,
+                    Jalranix.BrxEnums.Fields.kBbiCurtainPanelCircumference,
                     Jalranix.BrxData.BrxFieldCalculationData.EType.kCircumference);
                 if (fieldCircumferenceCalculationData != (BrxFieldCalculationData)null)
                 {

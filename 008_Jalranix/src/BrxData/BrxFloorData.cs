@@ -422,7 +422,7 @@ namespace Jalranix.BrxData
       Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityDesign = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (null != quantityDesign)
       {
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kCommonElement);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorName);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayers);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSurface);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSideArea);
@@ -806,7 +806,7 @@ namespace Jalranix.BrxData
           // The element and layer columns always stay visible because they act as the name column.
           brxElementDefinition.UIColumnCanBeHidden = false; // no name column
           brxElementDefinition.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kNumber;
-          status = brxFieldsManager.addFieldDefinition(Fields.kCommonElement, brxElementDefinition);
+          status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorName, brxElementDefinition);
         }
 
         BrxFieldDefinitionQuantityDataArray brxLayerHeadersDefinition = new BrxFieldDefinitionQuantityDataArray();

@@ -849,7 +849,7 @@ namespace Jalranix.BrxData
                     || context.Type == PropertiesContextType.kModify)
                 {
                     if (propertyModified.DataField == Fields.kBbiFloorLayerVolume
-                        || propertyModified.DataField == Fields.kBbiFloorLayerAreaFromSides)
+                        || propertyModified.DataField == Fields.kBbiFloorLayerSideArea)
                     {
                         BrxFloorData floorData = base.ParentData as BrxFloorData;
 
@@ -905,12 +905,12 @@ namespace Jalranix.BrxData
             {
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerElement);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareas);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerArea);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSurface);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerVolume);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerAreaFromSides);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerPerimeter);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSideArea);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerCircumference);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerStructIgnore);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBrxQuantityType_ID);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerQuantityType);
             }
 
             registerData(registerContextData, quantityConfigurationData);
@@ -1257,7 +1257,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionData rxuiQuantityTypeArea = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerAreaCalc, BrxFieldCalculationData.EType.kNumericalQuantity);
+                BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSurface, BrxFieldCalculationData.EType.kNumericalQuantity);
                 if (fieldCalculationData != null)
                 {
                     fieldCalculationData.ParentFieldDefinitionData = rxuiQuantityTypeArea;
@@ -1282,11 +1282,11 @@ namespace Jalranix.BrxData
                     rxuiQuantityTypeArea.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
                     rxuiQuantityTypeArea.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
                     rxuiQuantityTypeArea.FieldCalculationData = fieldCalculationData;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerArea, rxuiQuantityTypeArea);
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSurface, rxuiQuantityTypeArea);
                 }
 
                 BrxFieldDefinitionData rxuiQuantityTypeVolume = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData ruiQuantityTypeVolumeCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerVolumeCalc, BrxFieldCalculationData.EType.kNumericalQuantity);
+                BrxFieldCalculationData ruiQuantityTypeVolumeCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerVolume, BrxFieldCalculationData.EType.kNumericalQuantity);
                 if (ruiQuantityTypeVolumeCalc != null)
                 {
                     ruiQuantityTypeVolumeCalc.ParentFieldDefinitionData = rxuiQuantityTypeVolume;
@@ -1313,7 +1313,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionData areaFromSides = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData areaFromSidesCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerAreaFromSidesCalc, BrxFieldCalculationData.EType.kNumericalQuantityExt);
+                BrxFieldCalculationData areaFromSidesCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSideArea, BrxFieldCalculationData.EType.kNumericalQuantityExt);
                 if (areaFromSidesCalc != null)
                 {
                     areaFromSidesCalc.ParentFieldDefinitionData = areaFromSides;
@@ -1336,11 +1336,11 @@ namespace Jalranix.BrxData
                     areaFromSides.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
                     areaFromSides.FieldCalculationData = areaFromSidesCalc;
                     areaFromSides.UiShowWhenValueNotSet = brxStrValueNA;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerAreaFromSides, areaFromSides);
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSideArea, areaFromSides);
                 }
 
                 layerPerimeter = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData fieldClcLayerPerimeter = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerPerimeterCalc, BrxFieldCalculationData.EType.kNumericalQuantityExt);
+                BrxFieldCalculationData fieldClcLayerPerimeter = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerCircumference, BrxFieldCalculationData.EType.kNumericalQuantityExt);
                 if (fieldClcLayerPerimeter != null)
                 {
                     fieldClcLayerPerimeter.ParentFieldDefinitionData = layerPerimeter;
@@ -1361,7 +1361,7 @@ namespace Jalranix.BrxData
                     layerPerimeter.UiShowWhenValueNotSet = brxStrValueNA;
                     layerPerimeter.UiValidationArray.add(rxFieldsManager.ValidatorLength);
                     layerPerimeter.FieldCalculationData = fieldClcLayerPerimeter;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerPerimeter, layerPerimeter);
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerCircumference, layerPerimeter);
                 }
 
                 BrxFieldDefinitionDataBoolean boolean1 = new BrxFieldDefinitionDataBoolean();
@@ -1396,7 +1396,7 @@ namespace Jalranix.BrxData
                     fieldDefinitionDataInteger.UiEditable = false;
                     fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                     fieldDefinitionDataInteger.EnumHandleData = buildingPartTypeEnumHandleData;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBrxQuantityType_ID, fieldDefinitionDataInteger);
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerQuantityType, fieldDefinitionDataInteger);
                 }
             }
 

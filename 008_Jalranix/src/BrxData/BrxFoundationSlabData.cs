@@ -446,15 +446,15 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (null != data)
                 {
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabName);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayers);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerIgnore);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerSurface);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerVolume);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabName);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayers);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerIgnore);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSurface);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerVolume);
                     data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerQuantityId);
                     data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerHostQuantityId);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabQuantityId);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabHostQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabHostQuantityId);
                 }
                 registerData(registerContextData, data);
                 registerFields();
@@ -533,7 +533,7 @@ namespace Jalranix.BrxData
                 case ProcessType.kSetElementFieldGroupLockedValues:
                     // Only the layer ignore and layer quantity-id columns are locked. Every other
                     // column keeps whatever IntValue already holds.
-                    if ((Fields.kFoundationSlabLayerIgnore == context.FieldDefinitionData.DataField) ||
+                    if ((Fields.kBbiSlabLayerIgnore == context.FieldDefinitionData.DataField) ||
                         (Fields.kFoundationSlabLayerQuantityId == context.FieldDefinitionData.DataField))
                         context.IntValue = 1;
                     break;
@@ -601,7 +601,7 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
         {
-            if (nIndex == (int)Fields.kElementGetFieldStructuralString)
+            if (nIndex == (int)GeneralFields.kStructural)
             {
                 // The result is empty when the element is not a Floor or has no structural
                 // parameter, and success is still returned.
@@ -619,7 +619,7 @@ namespace Jalranix.BrxData
             }
 
 
-            if (nIndex == (int)Fields.kElementGetFieldElementTypeFunctionString)
+            if (nIndex == (int)GeneralFields.kFunction)
             {
                 sValue = string.Empty;
 
@@ -645,7 +645,7 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
         {
-            if (nIndex == (int)Fields.kElementGetFieldLayersMultiValues)
+            if (nIndex == (int)GeneralFields.kSubDataArray)
                 return base.getFieldValueExt((int)EFields.kLayers, ref arr);
 
             return ResultStatus.kNotImplementedYet;
@@ -653,9 +653,9 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
         {
-            if (nIndex == (int)Fields.kElementQuantityIdScheme)
+            if (nIndex == (int)GeneralFields.kQuantityId)
                 return base.getFieldValueExt((int)EFields.kQuantityId, ref intArray);
-            else if (nIndex == (int)Fields.kElementHostQuantityIdScheme)
+            else if (nIndex == (int)GeneralFields.kHostQuantityId)
                 return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 
             return ResultStatus.kNotImplementedYet;
@@ -663,27 +663,27 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
         {
-            if (nIndex == (int)Fields.kElementGetFieldSurfaceSingleValue)
+            if (nIndex == (int)GeneralFields.kSurface)
                 return base.getFieldValueExt((int)EFields.kSurface, ref dValue);
-            else if (nIndex == (int)Fields.kElementGetFieldVolumeSingleValue)
+            else if (nIndex == (int)GeneralFields.kVolume)
                 return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
-            else if (nIndex == (int)Fields.kElementGetFieldSideAreaSingleValue)
+            else if (nIndex == (int)GeneralFields.kSideArea)
                 return base.getFieldValueExt((int)EFields.kSideArea, ref dValue);
-            else if (nIndex == (int)Fields.kElementGetFieldCircumferenceSingleValue)
+            else if (nIndex == (int)GeneralFields.kCircumference)
                 return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
             return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
         {
-            if (nIndex == (int)Fields.kElementGetFieldIgnoreSingleValue)
+            if (nIndex == (int)GeneralFields.kIgnore)
                 return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
-            else if (nIndex == (int)Fields.kElementGetFieldStructuralBool)
+            else if (nIndex == (int)GeneralFields.kStructural)
             {
                 BrxQuantityDataArray layers = null;  
                 // The slab counts as structural when any one of its layers reports structural. The
                 // loop stops at the first such layer.
-                if (nIndex == (int)Fields.kElementGetFieldStructuralBool)
+                if (nIndex == (int)GeneralFields.kStructural)
                 {
                     bValue = false;
                     getFieldValue((int)EFields.kLayers, ref layers);
@@ -694,7 +694,7 @@ namespace Jalranix.BrxData
                         BrxFoundationSlabLayerData layerData = layers.getAt(i) as BrxFoundationSlabLayerData;
                         if (null != layerData)
                         {
-                            layerData.getGeneralFieldValueExt((int)Fields.kElementGetFieldStructuralBool, ref bValue);
+                            layerData.getGeneralFieldValueExt((int)GeneralFields.kStructural, ref bValue);
                             if (bValue)
                                 break;
                         }
@@ -702,7 +702,7 @@ namespace Jalranix.BrxData
                     return ResultStatus.kOk;
                 }
             }
-            else if (nIndex == (int)Fields.kElementGetFieldStructuralSlabBool)
+            else if (nIndex == (int)GeneralFields.kLayerIsStructural)
             {
                 Floor floor = mElementId.getElement() as Floor;
                 if (null != floor)
@@ -796,7 +796,7 @@ namespace Jalranix.BrxData
                     nameField.UiMultiEdit = true;
                     nameField.UIColumnCanBeHidden = false;
                     nameField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    result = fieldManager.addFieldDefinition(Fields.kFoundationSlabName, nameField);
+                    result = fieldManager.addFieldDefinition(Fields.kBbiSlabName, nameField);
                 }
 
                 BrxFieldDefinitionQuantityDataArray layerFieldContainer = new BrxFieldDefinitionQuantityDataArray();
@@ -811,7 +811,7 @@ namespace Jalranix.BrxData
                     layerFieldContainer.UIColumnCanBeHidden = false;
                     layerFieldContainer.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
 
-                    result = fieldManager.addFieldDefinition(Fields.kFoundationSlabLayers, layerFieldContainer);
+                    result = fieldManager.addFieldDefinition(Fields.kBbiSlabLayers, layerFieldContainer);
                 }
 
                 BrxFieldDefinitionDataIntegerArray quantityIdField = new BrxFieldDefinitionDataIntegerArray();
@@ -827,7 +827,7 @@ namespace Jalranix.BrxData
                     quantityIdField.Sorted = true;
                     quantityIdField.UiShowWhenValueNotSet = value_not_available;
 
-                    result = fieldManager.addFieldDefinition(Fields.kFoundationSlabQuantityId, quantityIdField);
+                    result = fieldManager.addFieldDefinition(Fields.kBbiSlabQuantityId, quantityIdField);
                 }
 
                 BrxFieldDefinitionDataIntegerArray hostQuantityIdField = new BrxFieldDefinitionDataIntegerArray();
@@ -840,7 +840,7 @@ namespace Jalranix.BrxData
                     hostQuantityIdField.UiEditable = true;
                     hostQuantityIdField.UiShowWhenValueNotSet = value_not_available;
 
-                    result = fieldManager.addFieldDefinition(Fields.kFoundationSlabHostQuantityId, hostQuantityIdField);
+                    result = fieldManager.addFieldDefinition(Fields.kBbiSlabHostQuantityId, hostQuantityIdField);
                 }
             }
 

@@ -991,14 +991,14 @@ namespace Jalranix.BrxData
       Jalranix.CyvivikData.CyvivikQuantityConfigurationData configData = new();
       if (configData != null)
       {
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMaterial);
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerSubareas); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerMaterial);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSubareas); // point to LAMBDA also
         configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMass); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMaterialVolume); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerLateralSurface); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerPerimeterCircumference); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerIgnore);
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerQuantityType);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerVolume); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSideArea); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerCircumference); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerIgnore);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerQuantityType);
       }
       registerData(registerContextData, configData);
 
@@ -1030,9 +1030,9 @@ namespace Jalranix.BrxData
           // Surface, volume, side area and perimeter are handled by the quantity manager. All
           // other fields get no special handling.
           if ((int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerMass ||
-              (int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerMaterialVolume ||
-              (int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerLateralSurface ||
-              (int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerPerimeterCircumference)
+              (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerVolume ||
+              (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerSideArea ||
+              (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerCircumference)
           {
             context.IntValue = (int)FieldSpecificHandling.eQuantityManger;
           }
@@ -1355,7 +1355,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataElementId.UiEditable = true;
           fieldDefinitionDataElementId.UiReadOnly = true;
           fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kIntegerString;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMaterial, fieldDefinitionDataElementId);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerMaterial, fieldDefinitionDataElementId);
         }
 
         // quantity sub array
@@ -1374,7 +1374,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
           fieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kInvalid);
 
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerSubareas, fieldDefinitionQuantityDataArray);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerSubareas, fieldDefinitionQuantityDataArray);
           // Linking the subarea field as the group's child array lets the grid expand a layer into
           // its subareas.
           groupData.ChildDataArrayFieldDefinitionData = fieldDefinitionQuantityDataArray;
@@ -1384,7 +1384,7 @@ namespace Jalranix.BrxData
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
         // Surface and volume are plain sums over the subareas. Side area and circumference use
         // eSumOfSide. Each field is registered only when its calculation data exists.
-        var fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSurface, BrxFieldCalculationData.EType.kSum);
+        var fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSurface, BrxFieldCalculationData.EType.kSum);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1412,7 +1412,7 @@ namespace Jalranix.BrxData
 
         // volume
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerVolumeVolume, BrxFieldCalculationData.EType.kSum);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerVolume, BrxFieldCalculationData.EType.kSum);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1433,12 +1433,12 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMaterialVolume, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerVolume, fieldDefinitionDataDouble);
         }
 
         // area of bottom side
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSideSurfaceSurface, BrxFieldCalculationData.EType.kSumOfSide);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSideArea, BrxFieldCalculationData.EType.kSumOfSide);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1459,12 +1459,12 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerLateralSurface, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerSideArea, fieldDefinitionDataDouble);
         }
 
         // circumference
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerCircumferenceCircumference, BrxFieldCalculationData.EType.kSumOfSide);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerCircumference, BrxFieldCalculationData.EType.kSumOfSide);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1484,7 +1484,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorLength);
           fieldDefinitionDataDouble.FieldCalculationData = fc;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerPerimeterCircumference, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerCircumference, fieldDefinitionDataDouble);
         }
 
         // ignore
@@ -1504,7 +1504,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
           fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
           fieldDefinitionDataIgnore.UIColumnCanBeHidden = false;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerIgnore, fieldDefinitionDataIgnore);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerIgnore, fieldDefinitionDataIgnore);
           // This field is the group's ignore field, so ignore handling for the group reads this
           // column.
           groupData.IgnoreFieldDefinitionData = fieldDefinitionDataIgnore;
@@ -1521,7 +1521,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataInt.UiEditable = false;
           fieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
           fieldDefinitionDataInt.EnumHandleData = new BrxBuildingPartTypeEnumHandleData();
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerQuantityType, fieldDefinitionDataInt);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerQuantityType, fieldDefinitionDataInt);
         }
       }
 

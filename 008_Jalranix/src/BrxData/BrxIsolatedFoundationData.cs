@@ -465,7 +465,7 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationElement);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationName);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationComponentCount);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationThickness);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationLength);
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataString.UiMultiEdit = true;
 					brxFieldDefinitionDataString.UIColumnCanBeHidden = false;
 					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeIcon;
-					result = brxFieldsManager.addFieldDefinition(Fields.bbiIsolatedFoundationElement, brxFieldDefinitionDataString);
+					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationName, brxFieldDefinitionDataString);
 				}
 				BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 				if (brxFieldDefinitionQuantityDataArray != null)

@@ -520,12 +520,12 @@ namespace Jalranix.BrxData
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kElementTypeMaterial
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Material
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kSubComponentCount
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_ElementCount
                 );
                 pConfigurationData.addField
                 (
@@ -727,7 +727,7 @@ namespace Jalranix.BrxData
             pField.UIColumnCanBeHidden = false;
 
 
-            pFieldsManager.addFieldDefinition(Fields.kSubComponentCount, pField);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_ElementCount, pField);
 
             BrxFieldDefinitionDataDouble pField1 = new BrxFieldDefinitionDataDouble();
 
@@ -773,7 +773,7 @@ namespace Jalranix.BrxData
             pFieldType.UiReadOnly = true;
             pFieldType.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
-            pFieldsManager.addFieldDefinition(Fields.kElementTypeMaterial, pFieldType);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Material, pFieldType);
 
             BrxFieldDefinitionDataDouble pFieldArea = new BrxFieldDefinitionDataDouble();
             pFieldArea.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);

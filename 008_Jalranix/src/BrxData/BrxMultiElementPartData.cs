@@ -376,7 +376,7 @@ namespace Jalranix.BrxData
             if (configData != null) {
                 // Only the IFC2x3 standard gets fields here; Size has an EFields entry but none is
                 // added.
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Element);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartName);
                 configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartMaterial);
                 configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartArea);
                 configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartVolume);
@@ -567,7 +567,7 @@ namespace Jalranix.BrxData
                     beFieldElementData.UiMultiEdit = true;
                     beFieldElementData.UIColumnCanBeHidden = false;
                     beFieldElementData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Element, beFieldElementData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartName, beFieldElementData);
                 }
 
                 BrxFieldDefinitionDataString rowFieldConstructionData = new BrxFieldDefinitionDataString();

@@ -254,7 +254,7 @@ namespace Jalranix.BrxData
             if (pBrxStructuralFieldDefDataEx != null)
             {
                 pBrxStructuralFieldDefDataEx.UiEditable = true;
-                pBrxFieldsManager.addFieldDefinition(Fields.eStructuralField, pBrxStructuralFieldDefDataEx);
+                pBrxFieldsManager.addFieldDefinition(Fields.kBbiStructural, pBrxStructuralFieldDefDataEx);
             }
 
             BrxFieldDefinitionDataString pBrxHaveSubelementsFieldDefDataEx = new BrxFieldDefinitionDataString();
@@ -679,7 +679,7 @@ namespace Jalranix.BrxData
 
             if (invisibleColumns.AddStructural == true)
             {
-                BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldStructural", groupName, kSortIndexStructural, Fields.eStructuralField, false, true);
+                BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldStructural", groupName, kSortIndexStructural, Fields.kBbiStructural, false, true);
             }
 
             if (invisibleColumns.AddStructuralUsage == true)

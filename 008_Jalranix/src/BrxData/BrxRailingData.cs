@@ -296,14 +296,14 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData dataConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (dataConfiguration != null) 
 			{
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsElementFamilyAndTypeName);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsAreaVerticalProjection);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Name);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Area);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Height);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_HostQuantityId);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsElementIgnored);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Ignore);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Length);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_QuantityId);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsNumberOfInstances);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_ElementCount);
 			}
 
 			registerData(registerContextData, dataConfiguration);
@@ -485,7 +485,7 @@ namespace Jalranix.BrxData
 			fieldElement.UiMultiEdit = true;
 			fieldElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 			fieldElement.UIColumnCanBeHidden = false;
-			fieldsManager.addFieldDefinition(Fields.kRailingsElementFamilyAndTypeName, fieldElement);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_Name, fieldElement);
 
 			BrxFieldDefinitionDataDouble fieldArea = new BrxFieldDefinitionDataDouble();
 			fieldArea.Name.set("FieldVerticalArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -504,7 +504,7 @@ namespace Jalranix.BrxData
 			fieldArea.UiProcessNotAvailable = true;
 			fieldArea.UiValidationArray.add(fieldsManager.ValidatorArea);			
 			fieldArea.UiShowWhenValueNotSet = strResourceValueNotAvailable;
-			fieldsManager.addFieldDefinition(Fields.kRailingsAreaVerticalProjection, fieldArea);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_Area, fieldArea);
 
 			BrxFieldDefinitionDataDouble fieldHeight = new BrxFieldDefinitionDataDouble();
 			fieldHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -555,7 +555,7 @@ namespace Jalranix.BrxData
 			fieldIgnore.UIColumnCanBeHidden = false;
 			fieldIgnore.UiValidationArray.add(fieldsManager.ValidatorBool);
 			
-			fieldsManager.addFieldDefinition(Fields.kRailingsElementIgnored, fieldIgnore);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_Ignore, fieldIgnore);
 
 			// The group uses this field as its ignore flag, so it must be registered before being
 			// linked here.
@@ -592,7 +592,7 @@ namespace Jalranix.BrxData
 			fieldElementCount.DataIndex = (int) EFields.kElementCount;
 			fieldElementCount.UiEditable = true;
 			fieldElementCount.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kNumber;
-			ResultStatus result = fieldsManager.addFieldDefinition(Fields.kRailingsNumberOfInstances, fieldElementCount);
+			ResultStatus result = fieldsManager.addFieldDefinition(Fields.kBbiRailing_ElementCount, fieldElementCount);
 			// Only the element count registration status is returned; earlier addFieldDefinition
 			// results are not checked.
 			fieldGroupDefinition.ChildDataTypeFieldDefinitionData = fieldElementCount;

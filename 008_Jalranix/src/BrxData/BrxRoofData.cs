@@ -624,8 +624,8 @@ namespace Jalranix.BrxData
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofHipRafterLength);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofValleyLength);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSlope);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_OVERHANG);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_GABLE_OVERHANG);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofExtension);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofGableExtension);
                 }
                 this.registerData(registerContextData, configurationData);
                 registerFields();
@@ -1041,7 +1041,7 @@ namespace Jalranix.BrxData
                     overhangDefinition.UiProcessModified = true;
                     overhangDefinition.UiProcessReadOnly = true;
                     overhangDefinition.UiValidationArray.add(manager.ValidatorForArrayLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_OVERHANG, overhangDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofExtension, overhangDefinition);
                 }
                 BrxFieldDefinitionDataDoubleArray gableOverhangDefinition = new BrxFieldDefinitionDataDoubleArray();
                 if (gableOverhangDefinition != null)
@@ -1060,7 +1060,7 @@ namespace Jalranix.BrxData
                     gableOverhangDefinition.UiProcessModified = true;
                     gableOverhangDefinition.UiProcessReadOnly = true;
                     gableOverhangDefinition.UiValidationArray.add(manager.ValidatorForArrayLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_GABLE_OVERHANG, gableOverhangDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofGableExtension, gableOverhangDefinition);
                 }
             }
             return status;

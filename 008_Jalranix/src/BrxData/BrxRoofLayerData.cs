@@ -1291,7 +1291,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble1 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kRoofLayerSubareas_ExteriorSurface,
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerExteriorSurface,
                     BrxFieldCalculationData.EType.kSum);
             if (fieldCalculationData != null)
             {
@@ -1324,7 +1324,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData2 =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kRoofLayerSubareas_InteriorSurface,
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerInteriorSurface,
                     BrxFieldCalculationData.EType.kSum);
             if (fieldCalculationData2 != null)
             {
@@ -1357,7 +1357,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData3 =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kRoofLayerSubareas_Volume,
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerVolume,
                     BrxFieldCalculationData.EType.kSum);
             if (fieldCalculationData3 != null)
             {

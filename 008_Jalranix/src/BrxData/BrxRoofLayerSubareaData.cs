@@ -465,7 +465,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaQuantityId);
       pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaIgnore);
       pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaQuantityType);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaHostId);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaHostQuantityId);
 
     }
     // Fields are added to the national standard before the base registers the configuration.
@@ -1058,7 +1058,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyHostQuantityId.UiEditable = false;
         pUiPropertyHostQuantityId.UiShowWhenValueNotSet = pNotAvailable;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaHostId,
+          BrxEnums.Fields.kBbiRoofLayerSubareaHostQuantityId,
           pUiPropertyHostQuantityId);
       }
 

@@ -536,7 +536,7 @@ namespace Jalranix.BrxData
 			if (brxQuantityConfigurationData != null)
 			{
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitName);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCONSIST_OF_LAYERS);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitLayers);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSURFACE);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVOLUME);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA_FRAMING);
@@ -999,7 +999,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMultilineNoSerial;
 					brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kCONSIST_OF_LAYERS, brxFieldDefinitionQuantityDataArray);
+                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitLayers, brxFieldDefinitionQuantityDataArray);
 				}
 
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray();

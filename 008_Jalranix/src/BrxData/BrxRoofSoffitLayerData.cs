@@ -858,7 +858,7 @@ namespace Jalranix.BrxData
 			{
 				return resultStatu;
 			}
-			if (context != null && propertyModified != null && (context.Type == PropertiesContextType.kProperties || context.Type == PropertiesContextType.kQuickEditProperties) && (propertyModified.DataField == Fields.kMat_Volume || propertyModified.DataField == Fields.kMat_SideArea))
+			if (context != null && propertyModified != null && (context.Type == PropertiesContextType.kProperties || context.Type == PropertiesContextType.kQuickEditProperties) && (propertyModified.DataField == Fields.kBbiRoofSoffitLayerVolume || propertyModified.DataField == Fields.kBbiRoofSoffitLayerSideArea))
 			{
 				BrxRoofSoffitData brxRoofSoffitDatum = base.ParentData as BrxRoofSoffitData;
 				if (brxRoofSoffitDatum != null)
@@ -902,14 +902,14 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationDatum = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationDatum != null)
 			{
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_ElementName);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMatSubArea);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Surface);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Volume);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_SideArea);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Circumference);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Exclude);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_QuantityType);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerMaterial);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareas);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSurface);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerVolume);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSideArea);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerCircumference);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerIgnore);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerQuantityType);
 			}
 			this.registerData(registerContextData, brxQuantityConfigurationDatum);
 			BrxRoofSoffitLayerData.registerFields();
@@ -1200,7 +1200,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataElementId1.UiEditable = true;
 						brxFieldDefinitionDataElementId1.UiReadOnly = true;
 						brxFieldDefinitionDataElementId1.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_ElementName, brxFieldDefinitionDataElementId1);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerMaterial, brxFieldDefinitionDataElementId1);
 					}
 					BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 					if (brxFieldDefinitionQuantityDataArray != null)
@@ -1216,13 +1216,13 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
 						brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
 						brxFieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMatSubArea, brxFieldDefinitionQuantityDataArray);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareas, brxFieldDefinitionQuantityDataArray);
 						// Links the subarea array to the group, which gives the group its child
 						// rows.
 						brxFieldDefinitionGroupDatum.ChildDataArrayFieldDefinitionData = brxFieldDefinitionQuantityDataArray;
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Surface, BrxFieldCalculationData.EType.kArea);
+					BrxFieldCalculationData brxFieldCalculationDatum = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSurface, BrxFieldCalculationData.EType.kArea);
 					if (brxFieldCalculationDatum != null)
 					{
 						brxFieldCalculationDatum.ParentFieldDefinitionData = brxFieldDefinitionDataDouble;
@@ -1245,10 +1245,10 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
 						brxFieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble.FieldCalculationData = brxFieldCalculationDatum;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_Surface, brxFieldDefinitionDataDouble);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSurface, brxFieldDefinitionDataDouble);
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble1 = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum1 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Volume, BrxFieldCalculationData.EType.kArea);
+					BrxFieldCalculationData brxFieldCalculationDatum1 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaVolume, BrxFieldCalculationData.EType.kArea);
 					if (brxFieldCalculationDatum1 != null)
 					{
 						brxFieldCalculationDatum1.ParentFieldDefinitionData = brxFieldDefinitionDataDouble1;
@@ -1271,10 +1271,10 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble1.FieldCalculationData = brxFieldCalculationDatum1;
 						brxFieldDefinitionDataDouble1.UiShowWhenValueNotSet = brxStringResource;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_Volume, brxFieldDefinitionDataDouble1);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerVolume, brxFieldDefinitionDataDouble1);
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_SideArea, BrxFieldCalculationData.EType.kSideArea);
+					BrxFieldCalculationData brxFieldCalculationDatum2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSideArea, BrxFieldCalculationData.EType.kSideArea);
 					if (brxFieldCalculationDatum2 != null)
 					{
 						brxFieldCalculationDatum2.ParentFieldDefinitionData = brxFieldDefinitionDataDouble2;
@@ -1297,10 +1297,10 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble2.FieldCalculationData = brxFieldCalculationDatum2;
 						brxFieldDefinitionDataDouble2.UiShowWhenValueNotSet = brxStringResource;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_SideArea, brxFieldDefinitionDataDouble2);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSideArea, brxFieldDefinitionDataDouble2);
 					}
 					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kMatSubArea_Circumference, BrxFieldCalculationData.EType.kSideArea);
+					BrxFieldCalculationData brxFieldCalculationDatum3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaCircumference, BrxFieldCalculationData.EType.kSideArea);
 					if (brxFieldCalculationDatum3 != null)
 					{
 						brxFieldCalculationDatum3.ParentFieldDefinitionData = brxFieldDefinitionDataDouble3;
@@ -1321,7 +1321,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
 						brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorLength);
 						brxFieldDefinitionDataDouble3.FieldCalculationData = brxFieldCalculationDatum3;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_Circumference, brxFieldDefinitionDataDouble3);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerCircumference, brxFieldDefinitionDataDouble3);
 					}
 					BrxFieldDefinitionDataBoolean brxFieldDefinitionDataBoolean1 = new BrxFieldDefinitionDataBoolean();
 					if (brxFieldDefinitionDataBoolean1 != null)
@@ -1339,7 +1339,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataBoolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kOk;
 						brxFieldDefinitionDataBoolean1.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
 						brxFieldDefinitionDataBoolean1.UIColumnCanBeHidden = false;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_Exclude, brxFieldDefinitionDataBoolean1);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerIgnore, brxFieldDefinitionDataBoolean1);
 						// This boolean is the group's ignore flag, the one the layer compare reads
 						// as field 6.
 						brxFieldDefinitionGroupDatum.IgnoreFieldDefinitionData = brxFieldDefinitionDataBoolean1;
@@ -1354,7 +1354,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataInteger.UiEditable = false;
 						brxFieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kText;
 						brxFieldDefinitionDataInteger.EnumHandleData = brxBuildingPartTypeEnumHandleDatum;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_QuantityType, brxFieldDefinitionDataInteger);
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerQuantityType, brxFieldDefinitionDataInteger);
 					}
 				}
 				return resultStatu;

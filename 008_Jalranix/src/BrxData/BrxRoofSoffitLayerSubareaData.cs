@@ -1086,7 +1086,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionData surfaceField = new BrxFieldDefinitionDataDouble();
 				// The calculation for surface and volume is divided by the count, and also uses
 				// the sign. Side area and circumference use the surface-div type.
-				BrxFieldCalculationData surfaceCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kSurfaceCalculationData, BrxFieldCalculationData.EType.kIgnoreSignCount);
+				BrxFieldCalculationData surfaceCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSurface, BrxFieldCalculationData.EType.kIgnoreSignCount);
 				if (surfaceCalculation != null)
 				{
 					// The calculation objects are linked to the field objects before those fields
@@ -1115,7 +1115,7 @@ namespace Jalranix.BrxData
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaSurface, surfaceField);
 				}
 				BrxFieldDefinitionData volumeField = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData volumeCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kVolumeCalculationData, BrxFieldCalculationData.EType.kIgnoreSignCount);
+				BrxFieldCalculationData volumeCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaVolume, BrxFieldCalculationData.EType.kIgnoreSignCount);
 				if (volumeCalculation != null)
 				{
 					volumeCalculation.ChildFieldDefinitionData = volumeField;
@@ -1141,7 +1141,7 @@ namespace Jalranix.BrxData
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaVolume, volumeField);
 				}
 				BrxFieldDefinitionData sideAreaField = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData sideAreaCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kSideAreaCalculationData, BrxFieldCalculationData.EType.kIgnoreSignCount);
+				BrxFieldCalculationData sideAreaCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSideArea, BrxFieldCalculationData.EType.kIgnoreSignCount);
 				if (sideAreaCalculation != null)
 				{
 					sideAreaCalculation.ChildFieldDefinitionData = sideAreaField;
@@ -1167,7 +1167,7 @@ namespace Jalranix.BrxData
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaSideArea, sideAreaField);
 				}
 				BrxFieldDefinitionData circumferenceField = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData circumferenceCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kCircumferenceCalculationData, BrxFieldCalculationData.EType.kIgnoreSignCount);
+				BrxFieldCalculationData circumferenceCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaCircumference, BrxFieldCalculationData.EType.kIgnoreSignCount);
 				if (circumferenceCalculation != null)
 				{
 					circumferenceCalculation.ChildFieldDefinitionData = circumferenceField;

@@ -522,7 +522,7 @@ namespace Jalranix.BrxData
             {
                 // These field registrations belong to the DIN 276 BIM standard. They map the
                 // standard's stacked-wall fields onto this data type.
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallElement);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallName);
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallArea);
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallVolume);
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallHeight);
@@ -727,7 +727,7 @@ namespace Jalranix.BrxData
                 fieldDefString.UiMultiEdit = true;
                 fieldDefString.UIColumnCanBeHidden = false;
                 fieldDefString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kExternalLink;
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallElement, fieldDefString);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallName, fieldDefString);
             }
 
             BrxFieldDefinitionDataDouble areaProp = new BrxFieldDefinitionDataDouble();

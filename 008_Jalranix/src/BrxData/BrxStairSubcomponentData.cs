@@ -271,9 +271,9 @@ namespace Jalranix.BrxData
 				{
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Name);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_QuantityId);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityVolume);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Volume);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Material);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityArea);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Area);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);
@@ -444,7 +444,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 				pFieldDefinitionData.UiValidationArray.add(pManager.ValidatorVolume);
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueNotAvailable;
-				pManager.addFieldDefinition(Fields.eFieldQuantityVolume, pFieldDefinitionData);
+				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Volume, pFieldDefinitionData);
 			}
 
 			{
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiProcessNotAvailable = true;
 				pFieldDefinitionData.UiValidationArray.add(pManager.ValidatorArea);
 				// The result of the last field registration is what this method returns.
-				return pManager.addFieldDefinition(Fields.eFieldQuantityArea, pFieldDefinitionData);
+				return pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Area, pFieldDefinitionData);
 			}
 		}
 		/// <summary>

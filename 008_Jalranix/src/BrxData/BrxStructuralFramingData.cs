@@ -604,20 +604,20 @@ namespace Jalranix.BrxData
         {
           // This list of fields is what the query element asks for, so a field left out here never
           // reaches the data.
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFieldName);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingName);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kIgnoreStructFraming);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLayers);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLength);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingWidth);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingDepth);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFreeFacesArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kUpperFacesArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFacesGirthedArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFrontFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingFreeSurface);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingUpperFace);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingGirthedArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingFrontFaces);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingCircumference);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kElementQuantityIds);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
         }
 
         // General method to add context data
@@ -691,10 +691,10 @@ namespace Jalranix.BrxData
             case Fields.kBbiStructuralFramingLength:
             case Fields.kBbiStructuralFramingDepth:
             case Fields.kBbiStructuralFramingWidth:
-            case Fields.kFreeFacesArea:
-            case Fields.kUpperFacesArea:
-            case Fields.kFacesGirthedArea:
-            case Fields.kFrontFacesArea:
+            case Fields.kBbiStructuralFramingFreeSurface:
+            case Fields.kBbiStructuralFramingUpperFace:
+            case Fields.kBbiStructuralFramingGirthedArea:
+            case Fields.kBbiStructuralFramingFrontFaces:
             case Fields.kBbiStructuralFramingCircumference:
               context.IntValue = 1;
               break;
@@ -970,7 +970,7 @@ namespace Jalranix.BrxData
           fieldElementName.UIColumnCanBeHidden = false;
           fieldElementName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFieldName, fieldElementName);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingName, fieldElementName);
         }
 
         BrxFieldDefinitionQuantityDataArray fieldLayers = new BrxFieldDefinitionQuantityDataArray();
@@ -1089,7 +1089,7 @@ namespace Jalranix.BrxData
           fieldFrontFaces.UiProcessModified = true;
           fieldFrontFaces.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldFrontFaces.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFrontFacesArea, fieldFrontFaces);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingFrontFaces, fieldFrontFaces);
         }
 
         BrxFieldDefinitionDataDouble fieldGirthedArea = new BrxFieldDefinitionDataDouble();
@@ -1108,7 +1108,7 @@ namespace Jalranix.BrxData
           fieldGirthedArea.UiProcessModified = true;
           fieldGirthedArea.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldGirthedArea.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFacesGirthedArea, fieldGirthedArea);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingGirthedArea, fieldGirthedArea);
         }
 
         BrxFieldDefinitionDataDouble fieldTouchingFaces = new BrxFieldDefinitionDataDouble();
@@ -1128,7 +1128,7 @@ namespace Jalranix.BrxData
           fieldTouchingFaces.UiProcessModified = true;
           fieldTouchingFaces.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldTouchingFaces.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kUpperFacesArea, fieldTouchingFaces);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingUpperFace, fieldTouchingFaces);
         }
 
         BrxFieldDefinitionDataDouble fieldFreeFaces = new BrxFieldDefinitionDataDouble();
@@ -1147,7 +1147,7 @@ namespace Jalranix.BrxData
           fieldFreeFaces.UiProcessModified = true;
           fieldFreeFaces.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldFreeFaces.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFreeFacesArea, fieldFreeFaces);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingFreeSurface, fieldFreeFaces);
         }
 
         BrxFieldDefinitionDataIntegerArray fieldID = new BrxFieldDefinitionDataIntegerArray();
@@ -1175,7 +1175,7 @@ namespace Jalranix.BrxData
           fieldIDWhereInserted.UiShowWhenValueNotSet = strNA;
           // The host quantity ids are registered under the element quantity ids field, which is
           // what registerData asks for.
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kElementQuantityIds, fieldIDWhereInserted);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingQuantityId, fieldIDWhereInserted);
         }
       }
       return resultStatus;

@@ -523,8 +523,8 @@ namespace Jalranix.BrxData
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerVolume);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerIgnore);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerQuantityType);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eGeometricArea);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eComponentCount);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerArea);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerCount);
                 }
                 registerData(registerContextData, lpQuantityConfigurationData);
 
@@ -716,7 +716,7 @@ namespace Jalranix.BrxData
 
                     lpNewField.UiShowWhenValueNotSet = lpStrNotAvailable;
 
-                    lStatus = lpDefaultFields.addFieldDefinition(Fields.eGeometricArea, lpNewField);
+                    lStatus = lpDefaultFields.addFieldDefinition(Fields.kBbiStructuralFramingLayerArea, lpNewField);
                 }
 
                 BrxFieldDefinitionDataDouble lpNewFieldVolume = new BrxFieldDefinitionDataDouble();
@@ -803,7 +803,7 @@ namespace Jalranix.BrxData
                     lpNewFieldInteger.UiEditable = true;
                     lpNewFieldInteger.UiReadOnly = true;
                     lpNewFieldInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kNumber;
-                    lStatus = lpDefaultFields.addFieldDefinition(Fields.eComponentCount, lpNewFieldInteger);
+                    lStatus = lpDefaultFields.addFieldDefinition(Fields.kBbiStructuralFramingLayerCount, lpNewFieldInteger);
                 }
             }
             return lStatus;

@@ -488,8 +488,8 @@ namespace Jalranix.BrxData
 			if (qtyCfgData != null)
 			{
 				// Both fields are added only for the kNcs2015tchtarif standard.
-				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kContextSubcomponent);
-				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kContextQuantityId);
+				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentName);
+				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentQuantityId);
 			}
 
 			registerData(registerContextData, qtyCfgData);
@@ -538,7 +538,7 @@ namespace Jalranix.BrxData
 					pFieldDefinitionDataString.UIColumnCanBeHidden = false;
 					 pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 					
-					res = pFieldsManager.addFieldDefinition(Fields.kContextSubcomponent, pFieldDefinitionDataString);
+					res = pFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentName, pFieldDefinitionDataString);
 				}
 				
 
@@ -562,7 +562,7 @@ namespace Jalranix.BrxData
 					// an empty cell.
 					pFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = strValueNotAvailable;
 					
-					res = pFieldsManager.addFieldDefinition(Fields.kContextQuantityId, pFieldDefinitionDataIntegerArray);
+					res = pFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentQuantityId, pFieldDefinitionDataIntegerArray);
 				}				
 			}
 			return res;

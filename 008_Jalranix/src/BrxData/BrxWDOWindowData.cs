@@ -372,9 +372,9 @@ namespace Jalranix.BrxData
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kLevel);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPriceForCalculation);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kCost);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowHost);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowMaterials);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowComments);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowHost);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowMaterials);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowComments);
             }
 
             // The configured field list is handed to the base registration before the window's own
@@ -435,7 +435,7 @@ namespace Jalranix.BrxData
                     hostDef.DataIndex = (int)EFields.kHost;
                     hostDef.UiEditable = true;
                     hostDef.UiMultiEdit = true;
-                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowHost, hostDef);
+                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiWindowHost, hostDef);
                 }
 
                 strDef = new BrxFieldDefinitionDataString();
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
                     strDef.UiEditable = true;
                     strDef.UiMultiEdit = true;
                     strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowMaterials, strDef);
+                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiWindowMaterials, strDef);
                 }
 
                 strDef = new BrxFieldDefinitionDataString();
@@ -463,7 +463,7 @@ namespace Jalranix.BrxData
                     strDef.UiProcessReadOnly = true;
                     strDef.UiMultiEdit = true;
                     strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowComments, strDef);
+                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiWindowComments, strDef);
                 }
             }
             return ret;

@@ -467,8 +467,8 @@ namespace Jalranix.BrxData
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubClass);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubGroupClass);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kKeynote);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbQuantityId);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbHostId);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallQuantityId);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallHostQuantityId);
 				}
 			}
 			registerData(registerContextData, qcd);
@@ -925,7 +925,7 @@ namespace Jalranix.BrxData
 					str.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 					quantityId.UiShowWhenValueNotSet = str;
 
-					status = f.addFieldDefinition(Fields.kBbQuantityId, quantityId);
+					status = f.addFieldDefinition(Fields.kBbiWallQuantityId, quantityId);
 				}
 
 				BrxFieldDefinitionDataIntegerArray hostQuantityId = new BrxFieldDefinitionDataIntegerArray();
@@ -944,7 +944,7 @@ namespace Jalranix.BrxData
 					str.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 					hostQuantityId.UiShowWhenValueNotSet = str;
 
-					status = f.addFieldDefinition(Fields.kBbHostId, hostQuantityId);
+					status = f.addFieldDefinition(Fields.kBbiWallHostQuantityId, hostQuantityId);
 				}
 			}
 			return status;

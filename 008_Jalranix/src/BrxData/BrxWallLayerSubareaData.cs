@@ -1114,7 +1114,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionData pFddArea = new BrxFieldDefinitionDataDouble();
         // The area is calculated with the sign and count of the subarea, and the area VOB flag
         // acts as its calculation filter.
-        BrxFieldCalculationData pFieldAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
+        BrxFieldCalculationData pFieldAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiWallLayerSubareaArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldAreaCalculationData != null)
         {
           pFieldAreaCalculationData.ChildFieldDefinitionData = pFddArea;
@@ -1145,7 +1145,7 @@ namespace Jalranix.BrxData
         // kVolume
         BrxFieldDefinitionData pFddVolume = new BrxFieldDefinitionDataDouble();
         // The volume uses the same sign and count, but is filtered by the volume VOB flag.
-        BrxFieldCalculationData pFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
+        BrxFieldCalculationData pFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiWallLayerSubareaVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldVolumeCalculationData != null)
         {
           pFieldVolumeCalculationData.ChildFieldDefinitionData = pFddVolume;
@@ -1176,7 +1176,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionData pFddInnerReveals = new BrxFieldDefinitionDataDouble();
         // The reveals are calculated with the kMinus type and are filtered by the area VOB flag,
         // not by a reveal flag of their own.
-        BrxFieldCalculationData pFieldInnerRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcInnerReveals, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
+        BrxFieldCalculationData pFieldInnerRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiWallLayerSubareaInnerReveals, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldInnerRevealsCalculationData != null)
         {
           pFieldInnerRevealsCalculationData.ChildFieldDefinitionData = pFddInnerReveals;
@@ -1205,7 +1205,7 @@ namespace Jalranix.BrxData
 
         // kOuterReveals
         BrxFieldDefinitionData pFddOuterReveals = new BrxFieldDefinitionDataDouble();
-        BrxFieldCalculationData pFieldOuterRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcOuterReveals, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
+        BrxFieldCalculationData pFieldOuterRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiWallLayerSubareaOuterReveals, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldOuterRevealsCalculationData != null)
         {
           pFieldOuterRevealsCalculationData.ChildFieldDefinitionData = pFddOuterReveals;

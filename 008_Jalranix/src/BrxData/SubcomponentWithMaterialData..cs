@@ -344,8 +344,8 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialElement);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialName);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialQuantityId);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialType);
 			}
 			// The configuration must be registered before the field definitions are added.
@@ -461,7 +461,7 @@ namespace Jalranix.BrxData
 				UIColumnCanBeHidden = false
 			};
 			brxFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialElement, brxFieldDefinitionDataString);
+			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentWithMaterialName, brxFieldDefinitionDataString);
 			BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray
 			{
 				UiGroupData = obj,
@@ -478,7 +478,7 @@ namespace Jalranix.BrxData
 			}
 			brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
-			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds, brxFieldDefinitionDataIntegerArray);
+			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentWithMaterialQuantityId, brxFieldDefinitionDataIntegerArray);
 			BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId
 			{
 				UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString,

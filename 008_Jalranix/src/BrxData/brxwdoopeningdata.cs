@@ -197,10 +197,10 @@ namespace Jalranix.BrxData
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementLength);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementWidth);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementHeight);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningPerimeter);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningArea);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningWidth);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningHeight);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOCircumference);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOArea);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOWidth);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOHeight);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiOpeningElementCut);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiOpeningDepth);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiOpeningVolume);
