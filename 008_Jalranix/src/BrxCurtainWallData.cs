@@ -325,7 +325,7 @@ namespace Jalranix
         {
           // The order of these fields follows the EFields slots: name/count first, then
           // components, area, circumference, length, height, ignore and the two id arrays.
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallComponentCount );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallArea );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallCircumference );
@@ -573,7 +573,7 @@ namespace Jalranix
             data1.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kElement; 
             // The name field, at DataIndex 0, is registered under the component-count field id,
             // matching the first addField call in registerData.
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallComponentCount, data1 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data1 );
           }
           BrxFieldDefinitionQuantityDataArray data2 = new BrxFieldDefinitionQuantityDataArray ();
           if (data2 != null)

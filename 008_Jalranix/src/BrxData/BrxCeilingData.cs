@@ -351,11 +351,11 @@ namespace Jalranix.BrxData
         {
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingName);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayers);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Surface);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Volume);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_SideArea);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Circumference);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Ignore);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingSurface);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingVolume);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingSideArea);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingCircumference);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingIgnore);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingQuantityId);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingHostQuantityId);
         }
@@ -852,8 +852,8 @@ namespace Jalranix.BrxData
       {
         // context is dereferenced without a null check in the sort and data-field branches, so
         // callers must pass a context for these process types.
-        if (context.FieldDefinitionData.DataField == Fields.CeilingData_Surface ||
-            context.FieldDefinitionData.DataField == Fields.CeilingData_Circumference)
+        if (context.FieldDefinitionData.DataField == Fields.kBbiCeilingSurface ||
+            context.FieldDefinitionData.DataField == Fields.kBbiCeilingCircumference)
         {
           // Marks surface and circumference as sort fields. Any other field leaves
           // context.IntValue unchanged.

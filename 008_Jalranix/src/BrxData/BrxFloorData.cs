@@ -424,11 +424,11 @@ namespace Jalranix.BrxData
       {
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorName);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayers);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSurface);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSideArea);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorCircumference);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorVolume);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorIgnore);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorSurface);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorSideArea);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorCircumference);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorVolume);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorIgnore);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorQuantityId);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorHostQuantityId);
       }
@@ -508,7 +508,7 @@ namespace Jalranix.BrxData
       else if (ProcessType.kGetReportTemplateDefaultAlignment == processType)
       {
         // Surface and volume columns default to right alignment, where 1 stands for right.
-        if ((int)Fields.kFloorSurface == (int)context.FieldDefinitionData.DataField || (int)Fields.kFloorVolume == (int)context.FieldDefinitionData.DataField)
+        if ((int)Fields.kBbiFloorSurface == (int)context.FieldDefinitionData.DataField || (int)Fields.kBbiFloorVolume == (int)context.FieldDefinitionData.DataField)
           context.IntValue = 1; // kRight;
       }
       else if (ProcessType.kGetReportTemplateDefaultProportionalColumn == processType)

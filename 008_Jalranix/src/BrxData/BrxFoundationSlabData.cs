@@ -451,8 +451,8 @@ namespace Jalranix.BrxData
                     data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerIgnore);
                     data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSurface);
                     data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerVolume);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerQuantityId);
-                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerHostQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerHostQuantityId);
                     data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabQuantityId);
                     data.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabHostQuantityId);
                 }
@@ -534,7 +534,7 @@ namespace Jalranix.BrxData
                     // Only the layer ignore and layer quantity-id columns are locked. Every other
                     // column keeps whatever IntValue already holds.
                     if ((Fields.kBbiSlabLayerIgnore == context.FieldDefinitionData.DataField) ||
-                        (Fields.kFoundationSlabLayerQuantityId == context.FieldDefinitionData.DataField))
+                        (Fields.kBbiSlabLayerQuantityId == context.FieldDefinitionData.DataField))
                         context.IntValue = 1;
                     break;
                 case ProcessType.kSetElementFieldGroupLocked:

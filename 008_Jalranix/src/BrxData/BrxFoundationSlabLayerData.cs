@@ -993,7 +993,7 @@ namespace Jalranix.BrxData
       {
         configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerMaterial);
         configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSubareas); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMass); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerMass); // point to LAMBDA also
         configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerVolume); // point to LAMBDA also
         configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSideArea); // point to LAMBDA also
         configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerCircumference); // point to LAMBDA also
@@ -1029,7 +1029,7 @@ namespace Jalranix.BrxData
         {
           // Surface, volume, side area and perimeter are handled by the quantity manager. All
           // other fields get no special handling.
-          if ((int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerMass ||
+          if ((int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerMass ||
               (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerVolume ||
               (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerSideArea ||
               (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerCircumference)
@@ -1402,12 +1402,12 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiProcessNotAvailable = true; // depends on 'Ignore' state
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           // The surface is registered under kBuildingSlabLayerMass, which is the field id the
           // LAMBDA config in registerData refers to.
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMass, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerMass, fieldDefinitionDataDouble);
         }
 
         // volume
@@ -1429,7 +1429,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessReadOnly = true;
           fieldDefinitionDataDouble.UiUnits = Units.kVolume;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorVolume);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
@@ -1455,7 +1455,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessReadOnly = true;
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
@@ -1502,7 +1502,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataIgnore.UiMultiEdit = true;
           fieldDefinitionDataIgnore.UiValidationArray.add(fm.ValidatorBool);
           fieldDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
-          fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
+          fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
           fieldDefinitionDataIgnore.UIColumnCanBeHidden = false;
           er = fm.addFieldDefinition(Fields.kBbiSlabLayerIgnore, fieldDefinitionDataIgnore);
           // This field is the group's ignore field, so ignore handling for the group reads this

@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
       // All fields are added under the imperial standard. registerFields is called after
       // registerData so that the field definitions exist when this ramp is registered.
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampSlope);
+                      Fields.kBbiRamp_Slope);
       config.addField(BuildingBookStandard.kInternational,
                       Fields.kBbiRamp_Components);
       config.addField(BuildingBookStandard.kInternational,
@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
       config.addField(BuildingBookStandard.kInternational,
                       Fields.kBbiRamp_Ignore);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampMark);
+                      Fields.kBbiRamp_Mark);
       config.addField(BuildingBookStandard.kInternational,
                       Fields.kBbiRamp_HostQuantityId);
       config.addField(BuildingBookStandard.kInternational,

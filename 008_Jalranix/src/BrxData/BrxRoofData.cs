@@ -611,10 +611,10 @@ namespace Jalranix.BrxData
                 {
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofName);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofLayers);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_1);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_2);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_3);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_4);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofFilterValue1);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofFilterValue2);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofFilterValue3);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofFilterValue4);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofQuantityId);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofHostQuantityId);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofRidgeHeight);
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
             else if (processType == ProcessType.kOption)
             {
                 // Only filter values 1 and 2 get the option flag set.
-                if ((context.FieldDefinitionData.DataField == Fields.ROOF_FILTER_VALUE_1) || (context.FieldDefinitionData.DataField == Fields.ROOF_FILTER_VALUE_2))
+                if ((context.FieldDefinitionData.DataField == Fields.kBbiRoofFilterValue1) || (context.FieldDefinitionData.DataField == Fields.kBbiRoofFilterValue2))
                 {
                     context.IntValue = 1;
                 }

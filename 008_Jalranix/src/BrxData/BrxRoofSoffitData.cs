@@ -537,11 +537,11 @@ namespace Jalranix.BrxData
 			{
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitName);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitLayers);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSURFACE);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVOLUME);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA_FRAMING);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCIRCUMFERENCE);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitSurface);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitVolume);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitSideAreaFraming);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitSideArea);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitCircumference);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitQuantityId);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitHostQuantityId);
             }
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
 			{
                 // Only surface and side area are marked for processing; for other fields IntValue
                 // is left as the caller set it.
-                if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kSURFACE || context.FieldDefinitionData.DataField == BrxEnums.Fields.kSIDE_AREA)
+                if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiRoofSoffitSurface || context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiRoofSoffitSideArea)
                 {
 					context.IntValue = 1;
 				}

@@ -411,7 +411,7 @@ namespace Jalranix.BrxData
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_RiserHeight);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_TreadDepth);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_StepsCount);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.QuantityMultiStageTopFloor);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_MultistoryTopLevel);
                 }
 
                 registerData(registerContextData, pQuantityConfiguration);
@@ -834,7 +834,7 @@ namespace Jalranix.BrxData
             pField13.UiShowWhenValueNotSet = sNoTopLevel;
             // The result of the last definition is returned as the result of the whole
             // registration; earlier failures are not reported.
-            return pFieldsManager.addFieldDefinition(Fields.QuantityMultiStageTopFloor, pField13);
+            return pFieldsManager.addFieldDefinition(Fields.kBbiStair_MultistoryTopLevel, pField13);
         }
 
         #endregion

@@ -605,7 +605,7 @@ namespace Jalranix.BrxData
           // This list of fields is what the query element asks for, so a field left out here never
           // reaches the data.
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingName);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kIgnoreStructFraming);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingIgnore);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLayers);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLength);

@@ -462,11 +462,11 @@ namespace Jalranix.BrxData
 				{
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallName);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallLayers);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kCode);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kClass);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubClass);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubGroupClass);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kKeynote);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallCode);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallSubClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallSubGroupClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallKeynote);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallQuantityId);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallHostQuantityId);
 				}
@@ -551,7 +551,7 @@ namespace Jalranix.BrxData
 				case ProcessType.kDefaultValueForTotalsUi:
 					// In the totals UI, the code field defaults to 1 for walls. All other fields
 					// keep what the context already holds.
-					if (context.FieldDefinitionData.DataField == Fields.kCode)
+					if (context.FieldDefinitionData.DataField == Fields.kBbiWallCode)
 					{
 						context.IntValue = 1;
 					}
