@@ -1,7 +1,7 @@
 namespace Jalranix.BrxEnums
 {
   /// <summary>
-  /// kSize counts the real methods, 0 to 22, and excludes kUndefined.
+  /// kSize counts the real methods, from 0 to the last member before it, and excludes kUndefined.
   /// </summary>
   public enum HighlightMethod
   {
@@ -94,7 +94,6 @@ namespace Jalranix.BrxEnums
     kHighlightParentVolume,
     kHighlightParentWhole,
     kHighlightWhole,
-    kHightlightFaces,
     kIsolate,
     kIsolateElement,
     kIsolateQuantityElement,
@@ -124,7 +123,6 @@ namespace Jalranix.BrxEnums
     kQuantitySelection,
     kSelect,
     kSelectRecursive,
-    kSelectRecursively,
     kSelectedColor,
     kSelectedTransparency,
     kSolid,
@@ -133,7 +131,6 @@ namespace Jalranix.BrxEnums
     kStructure,
     kTentative,
     kToggleOnOff,
-    kTransparence,
     kTransparency,
     kTransparentOthers,
     kWhiteOutTransparency,

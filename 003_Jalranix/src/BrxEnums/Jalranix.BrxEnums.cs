@@ -250,8 +250,7 @@ namespace Jalranix.BrxEnums
     }
 
     /// <summary>
-    /// kSize is 50, the count of data types from kBbiOptionsData (0) to
-    /// kBbiIsolatedFoundationSubcomponentData (49).
+    /// kSize is the count of data types from kBbiOptionsData (0) to the last member before it.
     /// </summary>
     public enum DataType
     {
@@ -434,8 +433,8 @@ namespace Jalranix.BrxEnums
 
     /// <summary>
     /// kFirst, kBbiFirst and kBbiDeuOptionsWallIgnoreByArea are all 0. Counting on from there,
-    /// kBbiIsolatedFoundation is 50, the same value as kBbiLast and kLast, and kSize is 51. Any
-    /// member added after kBbiIsolatedFoundation would need kBbiLast and kLast moved as well.
+    /// kBbiLast and kLast are the last group, 58, and kSize is 59. Any member added after
+    /// kBbiIsolatedFoundation would need kBbiLast and kLast moved as well.
     /// </summary>
     public enum FieldGroups
     {
@@ -496,14 +495,13 @@ namespace Jalranix.BrxEnums
         kBbiGroup,
         kBbiSourceData,
         kBrxMultiElementPart,
-        kCeilingData,
         kChangeable,
         kContextCategorySubcomponentData,
         kFieldGroupBbiSubareaAreaEngineering,
         kGroup0,
         kUiGroup,
-        kBbiLast = 59,
-        kLast = 59,
+        kBbiLast = 58,
+        kLast = 58,
         kSize
     }
 

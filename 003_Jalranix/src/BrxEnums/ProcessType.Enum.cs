@@ -182,7 +182,6 @@ namespace Jalranix.BrxEnums
         kQuantitiesDataId,
         kReadOnly,
         kRebuildElement,
-        kRecalculateFieldValue,
         kRecalculateFieldValues,
         kRegenerate,
         kRelaxFields,

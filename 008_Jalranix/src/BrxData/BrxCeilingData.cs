@@ -174,7 +174,7 @@ namespace Jalranix.BrxData
       {
         // The invisible columns are added before the base fills the dialog. Contexts that connect
         // a parameter to a component are skipped.
-        if (context.Type != PropertiesContextType.ElementParameterConnectToComponent)
+        if (context.Type != PropertiesContextType.kElementParameterConnectToComponent)
         {
           BrxInvisibleColumnsData invData = new BrxInvisibleColumnsData(true, false, false, true, true);
           addInvisiblePropertiesToDialog("FieldGroupBbiCeiling", context, invData);
@@ -187,7 +187,7 @@ namespace Jalranix.BrxData
 
       if (context != null)
       {
-        if (context.Type != PropertiesContextType.ElementParameterConnectToComponent)
+        if (context.Type != PropertiesContextType.kElementParameterConnectToComponent)
         {
           if (context.Properties == null)
             return ResultStatus.kFail; // problem with data callback
@@ -254,15 +254,15 @@ namespace Jalranix.BrxData
       {
         if (context.HighlightElements)
         {
-          if (context.HighlightMethod == HighlightMethod.DeleteBeforeHighlightingAgain ||
-                context.HighlightMethod == HighlightMethod.ForceToHighlightInNextHighlightCall ||
-                context.HighlightMethod == HighlightMethod.HighlightOnlyIfBoQEntitySelected ||
-                context.HighlightMethod == HighlightMethod.HighlightOnlyIfBoQEntitySelectedIfMultipleElements)
+          if (context.HighlightMethod == HighlightMethod.kDeleteBeforeHighlightingAgain ||
+                context.HighlightMethod == HighlightMethod.kForceToHighlightInNextHighlightCall ||
+                context.HighlightMethod == HighlightMethod.kHighlightOnlyIfBoQEntitySelected ||
+                context.HighlightMethod == HighlightMethod.kHighlightOnlyIfBoQEntitySelectedIfMultipleElements)
           {
             getFieldValue((int)EFields.kLayers, ref layersArray);
             context.highlightQuantityDataArray(layersArray, false, false);
           }
-          else if (context.HighlightMethod == HighlightMethod.HighlightOnlyIfBIMAndBoQEntitySelected)
+          else if (context.HighlightMethod == HighlightMethod.kHighlightOnlyIfBIMAndBoQEntitySelected)
           {
             getFieldValue((int)EFields.kLayers, ref layersArray);
             context.highlightQuantityDataArray(layersArray, false, false);
@@ -279,7 +279,7 @@ namespace Jalranix.BrxData
           }
 
           // In the BIM-and-BoQ mode, the ceiling and its parts are not made transparent.
-          if (context.HighlightMethod != HighlightMethod.HighlightOnlyIfBIMAndBoQEntitySelected)
+          if (context.HighlightMethod != HighlightMethod.kHighlightOnlyIfBIMAndBoQEntitySelected)
           {
             // Make the element and its associated parts transparent
             ElementId ceilingId = mElementId.ElementId;
@@ -300,7 +300,7 @@ namespace Jalranix.BrxData
 
         if (context.IsolateElements)
         {
-          if (context.HighlightIsolateMethod == HighlightIsolateMethod.IsolateQuantityEntityAndBIMElement)
+          if (context.HighlightIsolateMethod == HighlightIsolateMethod.kIsolateQuantityEntityAndBIMElement)
           {
             ElementId wallId = mElementId.ElementId;
             if (wallId != null)
@@ -755,7 +755,7 @@ namespace Jalranix.BrxData
       base.update(oldData, context);
 
       // redo the quantity summation
-      process(ProcessType.UpdateQuantitySummation, null);
+      process(ProcessType.kUpdateQuantitySummation, null);
 
       return ResultStatus.kOk;
     }
@@ -780,7 +780,7 @@ namespace Jalranix.BrxData
     /// <returns>ok or failed</returns>
     public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == ProcessType.UpdateQuantitySummation)
+      if (processType == ProcessType.kUpdateQuantitySummation)
       {
         BrxQuantityDataArray pLayerArray = null;
         getFieldValue((int)EFields.kLayers, ref pLayerArray);
@@ -844,11 +844,11 @@ namespace Jalranix.BrxData
           setFieldValue((int)EFields.kCircumference, dCircumference);
         }
       }
-      else if (processType == ProcessType.GetCategories)
+      else if (processType == ProcessType.kGetCategories)
       {
         base.process(processType, context);
       }
-      else if (processType == ProcessType.GetSortFields)
+      else if (processType == ProcessType.kGetSortFields)
       {
         // context is dereferenced without a null check in the sort and data-field branches, so
         // callers must pass a context for these process types.
@@ -860,12 +860,12 @@ namespace Jalranix.BrxData
           context.IntValue = 1;
         }
       }
-      else if (processType == ProcessType.GetDefaultSortFieldValue)
+      else if (processType == ProcessType.kGetDefaultSortFieldValue)
       {
         context.IntValue = 0;
         return ResultStatus.kOk;
       }
-      else if (processType == ProcessType.GetAllDataFields)
+      else if (processType == ProcessType.kGetAllDataFields)
       {
         // The numbers added here are passed on unchanged in ExtraData. Entry 4 is included only
         // when context.FoundData is set.
@@ -878,7 +878,7 @@ namespace Jalranix.BrxData
         pResult.Add(15);
         context.ExtraData = pResult;
       }
-      else if (processType == ProcessType.GetAssociatedBimElement) /************ GetAssociatedBimElement **************/
+      else if (processType == ProcessType.kGetAssociatedBimElement) /************ GetAssociatedBimElement **************/
       {
         // Build the list of ElementIds that can be highlighted or isolated 
         // This list includes all Revit elements being created by Quantities
@@ -952,7 +952,7 @@ namespace Jalranix.BrxData
         // pFieldDefinitionGroupData as their UI group.
         pFieldDefinitionGroupData.Index = 0;
         pFieldDefinitionGroupData.TreeLevels = 0;
-        resultStatus = pFieldManager.addFieldDefinitionGroup(FieldGroups.CeilingData, DataType.kBbiCompoundCeilingData, pFieldDefinitionGroupData);
+        resultStatus = pFieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCompoundCeiling, DataType.kBbiCompoundCeilingData, pFieldDefinitionGroupData);
       }
 
       {
@@ -973,7 +973,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataString.UiMultiEdit = true;
           pFieldDefinitionDataString.UIColumnCanBeHidden = false;
           // The name is formatted as a URL in the dialog.
-          pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.Url;
+          pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kUrl;
 
           resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingName, pFieldDefinitionDataString);
         }
@@ -992,7 +992,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataArrayQuantityItem.UiEditable = true;
           pFieldDefinitionDataArrayQuantityItem.DefaultDataType = DataType.kBbiCompoundCeilingLayerData;
           pFieldDefinitionDataArrayQuantityItem.UIColumnCanBeHidden = false;
-          pFieldDefinitionDataArrayQuantityItem.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.Normal;
+          pFieldDefinitionDataArrayQuantityItem.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kNormal;
 
           resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingLayers, pFieldDefinitionDataArrayQuantityItem);
         }

@@ -863,7 +863,7 @@ namespace Jalranix.BrxData
                                 getDataFromDialog(context);
                             }
 
-                            floorData.process(ProcessType.kRecalculateFieldValue, null);
+                            floorData.process(ProcessType.kRecalculateFieldValues, null);
 
                             BrxPropertyArrayArray arr = context.Properties;
 
@@ -926,7 +926,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
         {
-            if (processType == ProcessType.kRecalculateFieldValue)
+            if (processType == ProcessType.kRecalculateFieldValues)
             {
                 this.calculateAllFieldValues((BrxQuantityDataArray)null, (BrxPropertiesContext)null);
                 return ResultStatus.kOk;
@@ -1280,7 +1280,7 @@ namespace Jalranix.BrxData
                     // Overriding the area, volume, side area or ignore value is applied to each
                     // user subarea and triggers recalculation there.
                     rxuiQuantityTypeArea.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
-                    rxuiQuantityTypeArea.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
+                    rxuiQuantityTypeArea.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValues;
                     rxuiQuantityTypeArea.FieldCalculationData = fieldCalculationData;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSurface, rxuiQuantityTypeArea);
                 }
@@ -1306,7 +1306,7 @@ namespace Jalranix.BrxData
                     rxuiQuantityTypeVolume.UiUnits = Units.kVolume;
                     rxuiQuantityTypeVolume.UiValidationArray.add(rxFieldsManager.ValidatorVolume);
                     rxuiQuantityTypeVolume.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
-                    rxuiQuantityTypeVolume.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
+                    rxuiQuantityTypeVolume.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValues;
                     rxuiQuantityTypeVolume.FieldCalculationData = ruiQuantityTypeVolumeCalc;
                     rxuiQuantityTypeVolume.UiShowWhenValueNotSet = brxStrValueNA;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerVolume, rxuiQuantityTypeVolume);
@@ -1333,7 +1333,7 @@ namespace Jalranix.BrxData
                     areaFromSides.UiUnits = Units.kArea;
                     areaFromSides.UiValidationArray.add(rxFieldsManager.ValidatorArea);
                     areaFromSides.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
-                    areaFromSides.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
+                    areaFromSides.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValues;
                     areaFromSides.FieldCalculationData = areaFromSidesCalc;
                     areaFromSides.UiShowWhenValueNotSet = brxStrValueNA;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSideArea, areaFromSides);
@@ -1517,7 +1517,7 @@ namespace Jalranix.BrxData
 
             // Totals are recalculated after the user subareas have been merged in, so they include
             // them.
-            process(ProcessType.kRecalculateFieldValue, null);
+            process(ProcessType.kRecalculateFieldValues, null);
             return result;
         }
 

@@ -376,7 +376,7 @@ namespace Jalranix.BrxData
                     if ((context.HighlightMethod == HighlightMethod.kSelect) ||
                         (context.HighlightMethod == HighlightMethod.kHighlight) ||
                         (context.HighlightMethod == HighlightMethod.kWhiteOutTransparency) ||
-                        (context.HighlightMethod == HighlightMethod.kSelect_Recursive))
+                        (context.HighlightMethod == HighlightMethod.kSelectRecursive))
                     {
                         getFieldValue((int)EFields.kLayers, ref quantitiesArray);
                         context.highlightQuantityDataArray(quantitiesArray, false, false);

@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
                 if (currentPropertyData == null)
                     return ResultStatus.kInvalidInput;
 
-                if (context.Type == PropertiesContextType.PROPERTIES_CONTEXT_TYPE_DIALOG)
+                if (context.Type == PropertiesContextType.kDialog)
                 {
                     // The grid view's Tag keeps the last task dialog answer. During one multi-row
                     // edit the user is asked once and the stored answer is reused for the
@@ -521,7 +521,7 @@ namespace Jalranix.BrxData
                     }
                 }
 
-                if ((context.IsolateElements == true) && (context.HighlightIsolateMethod == HighlightIsolateMethod.HIGHLIGHT_ISOLATE_METHOD_MODEL_ELEMENT))
+                if ((context.IsolateElements == true) && (context.HighlightIsolateMethod == HighlightIsolateMethod.kModelElement))
                 {
                     // When highlighting is also on, isolation is delegated to the parent layer
                     // with HighlightElements switched off for that call, then switched back on. In
@@ -583,11 +583,11 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
         {
-            if (processType == ProcessType.PROCESS_TYPE_SELECT)
+            if (processType == ProcessType.kSelect)
             {
-                base.process(ProcessType.PROCESS_TYPE_SELECT, context);
+                base.process(ProcessType.kSelect, context);
             }
-            else if (processType == ProcessType.PROCESS_TYPE_VFD)
+            else if (processType == ProcessType.kVfd)
             {
                 // For VFD, context.IntValue carries a HighlightMethod value.
                 HighlightMethod highlightMethod = (HighlightMethod)context.IntValue;
@@ -636,10 +636,10 @@ namespace Jalranix.BrxData
                 }
                 else
                 {
-                    return base.process(ProcessType.PROCESS_TYPE_VFD, context);
+                    return base.process(ProcessType.kVfd, context);
                 }
             }
-            else if (processType == ProcessType.PROCESS_TYPE_ISOLATE)
+            else if (processType == ProcessType.kIsolate)
             {
                 // Volume entries report 0 for every field. Other entries report 1 only for
                 // thickness, surface, volume, side area and circumference (FIELD_353 to
@@ -678,7 +678,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            else if (processType == ProcessType.PROCESS_TYPE_SIZING)
+            else if (processType == ProcessType.kSizing)
             {
                 int nFieldIgnore = -1;
                 if (context == null)
@@ -727,7 +727,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            else if (processType == ProcessType.PROCESS_TYPE_REPORT)
+            else if (processType == ProcessType.kReport)
             {
                 // Lists the highlight methods this entry offers in reports. The found-data method
                 // is included only when the context has found data.
@@ -735,7 +735,7 @@ namespace Jalranix.BrxData
                 intArray.Add((int)HighlightMethod.kElement);
                 intArray.Add((int)HighlightMethod.kElement);
                 if (context.FoundData == true)
-                    intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_FOUND_DATA);
+                    intArray.Add((int)HighlightMethod.kFoundData);
                 intArray.Add((int)HighlightMethod.kSideArea);
                 intArray.Add((int)HighlightMethod.kArea);
                 context.ExtraData = intArray;
@@ -813,7 +813,7 @@ namespace Jalranix.BrxData
             ResultStatus ret;
 
             BrxQuantityDataArray arrSubarea = null;
-            ret = foundationData.getFieldValue((int)BrxFoundationSlabData.EFields.kArea, ref arrSubarea);
+            ret = foundationData.getFieldValue((int)BrxFoundationSlabData.EFields.kSurface, ref arrSubarea);
             BrxQuantityDataArray arrComponent = null;
             if (arrSubarea != null)
             {
@@ -842,7 +842,7 @@ namespace Jalranix.BrxData
                 BrxFoundationSlabLayerData grd = arrSubarea.getAt(nLoopArray) as BrxFoundationSlabLayerData;
                 if (grd != null)
                 {
-                    ret = grd.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareaData, ref arrComponent);
+                    ret = grd.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref arrComponent);
                     if (arrComponent != null)
                     {
                         nLoopComp = 0;
@@ -879,7 +879,7 @@ namespace Jalranix.BrxData
             switch (dlgRes)
             {
                 case TaskDialogButtons.kYes: //TDCBF_YES_BUTTON
-                case TaskDialogButtons.BUTTON_ALL:
+                case TaskDialogButtons.kButtonAll:
                 case TaskDialogButtons.kCancel:
                     break;
                 default:
@@ -891,7 +891,7 @@ namespace Jalranix.BrxData
                             resMgr.getString("TaskDialog_Title_IgnoreSubarea"),
                             resMgr.getString("TaskDialog_IgnoreSubarea_MainInstructions"),
                             null,
-                            TaskDialogButtons.BUTTON_ALL,
+                            TaskDialogButtons.kButtonAll,
                             resMgr.getString("TaskDialog_IgnoreSubareaAllComponents"),
                             resMgr.getString("TaskDialog_IgnoreSubareaAllComponentsDetailed"),
                             resMgr.getString("TaskDialog_IgnoreSubareaThisComponent"),
@@ -905,7 +905,7 @@ namespace Jalranix.BrxData
                             resMgr.getString("TaskDialog_Title_ConsiderSubarea"),
                             resMgr.getString("TaskDialog_ConsiderSubarea_MainInstructions"),
                             null,
-                            TaskDialogButtons.BUTTON_ALL,
+                            TaskDialogButtons.kButtonAll,
                             resMgr.getString("TaskDialog_ConsiderSubareaAllComponents"),
                             resMgr.getString("TaskDialog_ConsiderSubareaAllComponentsDetailed"),
                             resMgr.getString("TaskDialog_ConsiderSubareaThisComponent"),
@@ -932,7 +932,7 @@ namespace Jalranix.BrxData
                     BrxFoundationSlabLayerData grd = arrSubarea.getAt(nLoopArray) as BrxFoundationSlabLayerData;
                     if (grd != null)
                     {
-                        ret = grd.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareaData, ref arrComponent);
+                        ret = grd.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref arrComponent);
                         if (arrComponent != null)
                         {
                             nLoopComp = 0;
@@ -1070,7 +1070,7 @@ namespace Jalranix.BrxData
                 {
                     groupData.Name.set("FieldGroupBbiSlabLayerSubarea", false, Modules.kNone, Culture.kInvalid);
                     groupData.Index = 0;
-                    retStat = fieldManager.addFieldDefinitionGroup(FieldGroups.FIELD_GROUP_SLAB_LAYER_SUBAREA, DataType.kBbiFoundationSlabLayerSubareaData, groupData);
+                    retStat = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiSlabLayerSubarea, DataType.kBbiFoundationSlabLayerSubareaData, groupData);
 
                     BrxFieldDefinitionDataInteger fieldCount = new BrxFieldDefinitionDataInteger();
                     if (fieldCount != null)

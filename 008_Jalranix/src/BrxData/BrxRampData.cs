@@ -322,7 +322,7 @@ namespace Jalranix.BrxData
 
 
         // Highlight the related elements.
-        if (brxHighlightContext.HighlightMethod != HighlightMethod.kSelectRecursively)
+        if (brxHighlightContext.HighlightMethod != HighlightMethod.kSelectRecursive)
         {
           using (BrxElementIdArray relatedElementIds = new BrxElementIdArray())
           {

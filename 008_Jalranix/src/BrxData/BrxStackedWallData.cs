@@ -312,7 +312,7 @@ namespace Jalranix.BrxData
             {
                 switch (context.HighlightMethod)
                 {
-                    case HighlightMethod.kHightlightFaces:
+                    case HighlightMethod.kHighlightFaces:
                         // The building parent resolves quantity ids to member wall data. The code
                         // assumes the parent is a BrxBuildingData whenever subelements are
                         // present.

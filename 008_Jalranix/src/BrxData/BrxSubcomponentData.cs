@@ -316,7 +316,7 @@ namespace Jalranix.BrxData
 			//set the transparence for elements under highlight when in mode transparent
 			if (highlightParameters.HighlightElements)
 			{
-				if(highlightParameters.HighlightMethod == HighlightMethod.kTransparence)
+				if(highlightParameters.HighlightMethod == HighlightMethod.kTransparency)
 				{
 					// In transparence mode the own ids are only appended to the shared list, and
 					// related elements are not collected.
@@ -324,7 +324,7 @@ namespace Jalranix.BrxData
 				}
 
 				//in Strong mode, sublevels are also colored
-				if (highlightParameters.HighlightMethod != HighlightMethod.kTransparence)
+				if (highlightParameters.HighlightMethod != HighlightMethod.kTransparency)
 				{
 					var elementIds = new BrxElementIdArray();
 					// The temporary array is disposed when the using block ends.
