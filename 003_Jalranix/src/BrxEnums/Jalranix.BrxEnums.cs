@@ -328,7 +328,7 @@ namespace Jalranix.BrxEnums
         kDataBibWallArea,
         kImport,
         kLevel,
-        kLmttype,
+        kElmttype,
         kMaterial,
         kModel3dview,
         kModelview,
@@ -344,7 +344,7 @@ namespace Jalranix.BrxEnums
         kScriptlib,
         kSpace,
         kSurface,
-        kXport,
+        kExport,
         kZone,
         kSize
     }

@@ -149,7 +149,7 @@ namespace Jalranix.BrxEnums
         kIsPropertyRowVisible,
         kIsValid,
         kIsolate,
-        kKCreateParts,
+        kCreateParts,
         kLookupValues,
         kManufacturing,
         kMoveOut,

@@ -71,7 +71,7 @@ namespace Jalranix.BrxData
                 if (trussData == null)
                     continue;
 
-                trussData.getFieldValue(BrxTrussData.EDataIds.kHidden, ref bIsHidden);
+                trussData.getFieldValue(BrxTrussData.EFields.kIgnore, ref bIsHidden);
                 // Hidden trusses, and those whose Id is at or above
                 // ReservedId.kFirstViewportFormsId, are left out of both the level and project
                 // totals.
@@ -216,7 +216,7 @@ namespace Jalranix.BrxData
 
             // Add layers
             BrxQuantityDataArray layers = null;
-            columnData.getFieldValue(BrxColumnData.EDataIds.kLayers, ref layers);
+            columnData.getFieldValue(BrxColumnData.EFields.kLayers, ref layers);
             // A column without a layer array fails before any count is taken. Family and type
             // nodes created above may remain, with zero count.
             if (layers == null)
@@ -241,13 +241,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kHidden, ref bLayerIsHidden);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kIgnore, ref bLayerIsHidden);
                 // Hidden layers add neither to the material node nor to the family and type area
                 // and volume.
                 if (bLayerIsHidden)
                     continue;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kRefMatId, ref layerRefMatId);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kMaterial, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 // Layers whose material element cannot be resolved are pooled under a shared
@@ -278,8 +278,8 @@ namespace Jalranix.BrxData
                 if (layerNode == null)
                     return ResultStatus.kFail;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kArea, ref dLayerArea);
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kVolume, ref dLayerVolume);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kArea, ref dLayerArea);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kVolume, ref dLayerVolume);
 
                 // Add type area
                 familyNode.Area = familyNode.Area + dLayerArea;
@@ -299,9 +299,9 @@ namespace Jalranix.BrxData
 
             // Girthed area, footing area and circumference are read once per column, not per
             // layer, and are added whether or not the column has layers.
-            columnData.getFieldValue(BrxColumnData.EDataIds.kGirthedArea, ref dLayerGirthedArea);
-            columnData.getFieldValue(BrxColumnData.EDataIds.kFootingArea, ref dLayerFootingArea);
-            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EDataIds.kCircumference, ref dLayerCircumference);
+            columnData.getFieldValue(BrxColumnData.EFields.kGirthedArea, ref dLayerGirthedArea);
+            columnData.getFieldValue(BrxColumnData.EFields.kFootingArea, ref dLayerFootingArea);
+            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EFields.kCircumference, ref dLayerCircumference);
 
             typeNode.GirthedArea    += dLayerGirthedArea;
             typeNode.FootingArea    += dLayerFootingArea;
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
                 if (columnData == null)
                     continue;
 
-                columnData.getFieldValue(BrxColumnData.EDataIds.kHidden, ref bIsHidden);
+                columnData.getFieldValue(BrxColumnData.EFields.kIgnore, ref bIsHidden);
                 // Hidden columns and those with Id at or above ReservedId.kFirstViewportFormsId
                 // are skipped.
                 if (!bIsHidden && columnData.Id < ReservedId.kFirstViewportFormsId)
@@ -542,7 +542,7 @@ namespace Jalranix.BrxData
             // kNotFound from the extended read means the ceiling has no material field, and it
             // uses the unknown-material name. An id that exists but does not resolve uses the
             // separate not-available name, so these two cases appear as different material rows.
-            if (ceilingBasicData.getFieldValueExt(BrxBasicCeilingData.EDataIds.kRefMatId, out layerRefMatId) == ResultStatus.kNotFound)
+            if (ceilingBasicData.getFieldValueExt(BrxBasicCeilingData.EFields.kMaterial, out layerRefMatId) == ResultStatus.kNotFound)
             {
                 BrxUiCmnStringResources.instance();
                 sLayerRefMatName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrUnknownMaterial);
@@ -564,8 +564,8 @@ namespace Jalranix.BrxData
             }
 
             // Add data
-            ceilingBasicData.getFieldValue(BrxBasicCeilingData.EDataIds.kArea, out double dLayerArea);
-            ResultStatus rStatus = ceilingBasicData.getFieldValue(BrxBasicCeilingData.EDataIds.kCircumference, out double dLayerCircumference);
+            ceilingBasicData.getFieldValue(BrxBasicCeilingData.EFields.kSurface, out double dLayerArea);
+            ResultStatus rStatus = ceilingBasicData.getFieldValue(BrxBasicCeilingData.EFields.kCircumference, out double dLayerCircumference);
 
             //////////////////////////////////////////////////////////////////////////
             // Compute allTypes
@@ -688,7 +688,7 @@ namespace Jalranix.BrxData
                 if (ceilingData == null)
                     continue;
 
-                ceilingData.getFieldValue(BrxBasicCeilingData.EDataIds.kHidden, ref bIsHidden);
+                ceilingData.getFieldValue(BrxBasicCeilingData.EFields.kIgnore, ref bIsHidden);
                 if (!bIsHidden && ceilingData.Id < ReservedId.kFirstViewportFormsId)
                 {
                     // Get general node from level
@@ -844,7 +844,7 @@ namespace Jalranix.BrxData
             // rStatus is overwritten by each later read. The returned status is the one from the
             // last hidden-flag or circumference read, or from the layer-array read when no layer
             // is non-null.
-            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EDataIds.kLayers, ref layers);
+            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EFields.kLayers, ref layers);
             if (layers == null)
                 return ResultStatus.kFail;
 
@@ -855,13 +855,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kHidden, ref bLayerIsHidden);
+                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EFields.kIgnore, ref bLayerIsHidden);
                 if (bLayerIsHidden)
                     continue;
 
                 // Get Material name
                 ElementId layerRefMatId = null;
-                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kRefMatId, ref layerRefMatId);
+                layerData.getFieldValue(BrxCeilingLayerData.EFields.kMaterial, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 if (eRefMatEle != null)
@@ -873,10 +873,10 @@ namespace Jalranix.BrxData
                 }
 
                 // Retreive or add all material list
-                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kArea, out double dLayerArea);
-                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kVolume, out double dLayerVolume);
-                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kSideArea, out double dLayerSideArea);
-                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kCircumference, out double dLayerCircumference);
+                layerData.getFieldValue(BrxCeilingLayerData.EFields.kSurface, out double dLayerArea);
+                layerData.getFieldValue(BrxCeilingLayerData.EFields.kVolume, out double dLayerVolume);
+                layerData.getFieldValue(BrxCeilingLayerData.EFields.kSideArea, out double dLayerSideArea);
+                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EFields.kCircumference, out double dLayerCircumference);
 
                 // Compound material nodes do not enable the count column and their count is never
                 // raised. Only area, side area, volume and circumference are summed per material.

@@ -65,7 +65,7 @@ namespace Jalranix.BrxData
                 if (data != null)
                 {
                     bool isComponent = false;
-                    data.getFieldValue((int)BrxCeilingData.EDataMembers.kIsAComponent, ref isComponent);
+                    data.getFieldValue((int)BrxCeilingData.EFields.kIsAComponent, ref isComponent);
 
                     //fields tagged as "isAComponent" should be ignored (walls and floors created automatically through Interior Fields)
                     if (!isComponent && data.Id < 3000000)
@@ -269,19 +269,19 @@ namespace Jalranix.BrxData
             // One variable receives each field in turn. Each length is added to both nodes right
             // after it is read, before the next read replaces it.
             double area = 0;
-            roofData.getFieldValue((int)BrxRoofData.EDataMembers.kGableLength, ref area);
+            roofData.getFieldValue((int)BrxRoofData.EFields.kGableLength, ref area);
             roofsFamilyNode.GableLength += area;
             allTypesNode.GableLength += area;
-            roofData.getFieldValue((int)BrxRoofData.EDataMembers.kEaveLength, ref area);
+            roofData.getFieldValue((int)BrxRoofData.EFields.kEaveLength, ref area);
             roofsFamilyNode.EaveLength += area;
             allTypesNode.EaveLength += area;
-            roofData.getFieldValue((int)BrxRoofData.EDataMembers.kRidgeLength, ref area);
+            roofData.getFieldValue((int)BrxRoofData.EFields.kRidgeLength, ref area);
             roofsFamilyNode.RidgeLength += area;
             allTypesNode.RidgeLength += area;
-            roofData.getFieldValue((int)BrxRoofData.EDataMembers.kHipRafterLength, ref area);
+            roofData.getFieldValue((int)BrxRoofData.EFields.kHipRafterLength, ref area);
             roofsFamilyNode.HipRafterLength += area;
             allTypesNode.HipRafterLength += area;
-            roofData.getFieldValue((int)BrxRoofData.EDataMembers.kValleyLength, ref area);
+            roofData.getFieldValue((int)BrxRoofData.EFields.kValleyLength, ref area);
             roofsFamilyNode.ValleyLength += area;
             allTypesNode.ValleyLength += area;
             roofsNode.Count++;
@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
             roofsFamilyNode.Count++;
 
             BrxQuantityDataArray entryListArray = null;
-            ResultStatus res = roofData.getFieldValue((int)BrxRoofData.EDataMembers.kLayersList, ref entryListArray);
+            ResultStatus res = roofData.getFieldValue((int)BrxRoofData.EFields.kLayers, ref entryListArray);
             // By this point the lengths and all four counts have already been added for this roof.
             // A missing layer list returns kInputError, but that work is not undone.
             if (entryListArray == null) return ResultStatus.kInvalidInput;
@@ -308,13 +308,13 @@ namespace Jalranix.BrxData
                 if (roofLayerData != null)
                 {
                     bool hasError = false;
-                    res = roofLayerData.getFieldValue((int)BrxRoofLayerData.EDataMembers.kVoidValue, ref hasError);
+                    res = roofLayerData.getFieldValue((int)BrxRoofLayerData.EFields.kVoidValue, ref hasError);
 
                     // Layers flagged with a void value are skipped entirely. They add no volume or
                     // surface, and no layer node is created for them.
                     if (hasError == false)
                     {
-                        roofLayerData.getFieldValue((int)BrxRoofLayerData.EDataMembers.kElementId, ref layerTypeId);
+                        roofLayerData.getFieldValue((int)BrxRoofLayerData.EFields.kMaterial, ref layerTypeId);
                         Autodesk.Revit.DB.Element layerType = new BrxElementId(layerTypeId).getElement();
                         string layerTypeName;
                         // If the layer's type element cannot be resolved, the layer is grouped
@@ -328,9 +328,9 @@ namespace Jalranix.BrxData
                             layerTypeName = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kNotAvailable3D);
                         }
 
-                        roofLayerData.getFieldValue((int)BrxRoofLayerData.EDataMembers.kVolume, ref volume);
-                        roofLayerData.getFieldValue((int)BrxRoofLayerData.EDataMembers.kInteriorSurface, ref interiorSurface);
-                        res = roofLayerData.getFieldValue((int)BrxRoofLayerData.EDataMembers.kExteriorSurface, ref exteriorSurface);
+                        roofLayerData.getFieldValue((int)BrxRoofLayerData.EFields.kVolume, ref volume);
+                        roofLayerData.getFieldValue((int)BrxRoofLayerData.EFields.kInteriorSurface, ref interiorSurface);
+                        res = roofLayerData.getFieldValue((int)BrxRoofLayerData.EFields.kExteriorSurface, ref exteriorSurface);
 
 
                         BrxCalculationSummarySubData layerTypeNode;
@@ -438,7 +438,7 @@ namespace Jalranix.BrxData
                 if (data != null)
                 {
                     bool isComponent = false;
-                    data.getFieldValue((int)BrxRoofData.EDataMembers.kIsAComponent, ref isComponent);
+                    data.getFieldValue((int)BrxRoofData.EFields.kIsAComponent, ref isComponent);
 
                     //fields tagged as "isAComponent" should be ignored (walls and floors created automatically through Interior Fields)
                     if (!isComponent && data.Id < 3000000)
@@ -580,7 +580,7 @@ namespace Jalranix.BrxData
                 {
                     // isComponent is declared outside the loop, and each entry's read writes its
                     // value into it.
-                    data.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kIsAComponent, ref isComponent);
+                    data.getFieldValue((int)BrxGlazingRoofData.EFields.kIsAComponent, ref isComponent);
                     //fields tagged as "isAComponent" should be ignored (walls and floors created automatically through Interior Fields)
                     if (!isComponent && data.Id < 3000000)
                     {
@@ -685,18 +685,18 @@ namespace Jalranix.BrxData
                 roofGlazingsFamilyNode = roofGlazingsNode.Components.getAt(index) as BrxCalculationSummarySubData;
 
             double area = 0;
-            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kArea, ref area);
+            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EFields.kSurface, ref area);
             roofGlazingsFamilyNode.Area += area;
-            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kGableLength, ref area);
+            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EFields.kGableLength, ref area);
             roofGlazingsFamilyNode.GableLength += area;
-            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kEaveLength, ref area);
+            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EFields.kEaveLength, ref area);
             roofGlazingsFamilyNode.EaveLength += area;
-            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kRidgeLength, ref area);
+            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EFields.kRidgeLength, ref area);
             roofGlazingsFamilyNode.RidgeLength += area;
-            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kHipRafterLength, ref area);
+            roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EFields.kHipRafterLength, ref area);
             roofGlazingsFamilyNode.HipRafterLength += area;
             // The status returned is only that of the valley length read.
-            ResultStatus res = roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EDataMembers.kValleyLength, ref area);
+            ResultStatus res = roofGlazingData.getFieldValue((int)BrxGlazingRoofData.EFields.kValleyLength, ref area);
             roofGlazingsFamilyNode.ValleyLength += area;
             roofGlazingsNode.Count++;
             roofGlazingsFamilyNode.Count++;

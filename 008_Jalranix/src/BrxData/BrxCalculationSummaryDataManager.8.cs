@@ -64,11 +64,11 @@ namespace Jalranix.BrxData
             int nRailingCount = 0;
             double dLength = 0.0, dVerticalArea = 0.0;
 
-            railingData.getFieldValue((int)BrxRailingData.EFieldName.kVerticalArea, ref dVerticalArea);
-            railingData.getFieldValue((int)BrxRailingData.EFieldName.kLength, ref dLength);
+            railingData.getFieldValue((int)BrxRailingData.EFields.kArea, ref dVerticalArea);
+            railingData.getFieldValue((int)BrxRailingData.EFields.kLength, ref dLength);
             // Only the count read decides the result. Failed length or area reads leave those
             // values at 0.0, so they add nothing.
-            BrxEnums.ResultStatus stat = railingData.getFieldValue((int)BrxRailingData.EFieldName.kCount, ref nRailingCount);
+            BrxEnums.ResultStatus stat = railingData.getFieldValue((int)BrxRailingData.EFields.kElementCount, ref nRailingCount);
             if (stat == BrxEnums.ResultStatus.kOk)
             {
                 railingsNode.Count += nRailingCount;
@@ -212,7 +212,7 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool isFiltered = false;
-                slabData.getFieldValue((int)BrxFoundationSlabData.EFieldName.kIsFiltered, ref isFiltered);
+                slabData.getFieldValue((int)BrxFoundationSlabData.EFields.kIsFiltered, ref isFiltered);
 
                 //Don't summary filtered slabs
                 if (isFiltered == true)
@@ -365,7 +365,7 @@ namespace Jalranix.BrxData
             structuralFoundationSlabsTypeNode.Count++;
 
             BrxQuantityDataArray structuralFoundationData = null;
-            BrxEnums.ResultStatus stat = structuralFoundationSlabData.getFieldValue((int)BrxFoundationSlabData.EFieldName.kSubcomponents, ref structuralFoundationData);
+            BrxEnums.ResultStatus stat = structuralFoundationSlabData.getFieldValue((int)BrxFoundationSlabData.EFields.kLayers, ref structuralFoundationData);
             if (structuralFoundationData == null)
                 return BrxEnums.ResultStatus.kInvalidInput;
 
@@ -377,12 +377,12 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool isFiltered = false;
-                stat = structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFieldName.kIsFiltered, ref isFiltered);
+                stat = structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kIsFiltered, ref isFiltered);
                 if (isFiltered)
                     continue;
 
                 Autodesk.Revit.DB.ElementId mtlElementId = null;
-                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFieldName.kType, ref mtlElementId);
+                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kQuantityType, ref mtlElementId);
                 var mtlElement = new BrxElementId(mtlElementId).getElement();
 
                 string mtlElementName;
@@ -401,12 +401,12 @@ namespace Jalranix.BrxData
                 double dSideArea = 0.0;
                 double circumference = 0.0;
 
-                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFieldName.kArea, ref area);
-                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFieldName.kSideArea, ref dSideArea);
-                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFieldName.kVolume, ref volume);
+                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSurface, ref area);
+                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSideArea, ref dSideArea);
+                structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kVolume, ref volume);
                 // Only the circumference read sets the status, so failed area, side area or volume
                 // reads are not reported. Those values stay 0.0 and add nothing.
-                stat = structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFieldName.kCircumference, ref circumference);
+                stat = structuralFoundationLayerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kCircumference, ref circumference);
 
                 BrxCalculationSummarySubData structuralFoundationSlabsTypeMtlNode;
                 // The all-types node groups by material across all slab types. Example: type A
@@ -501,7 +501,7 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool isFiltered = false;
-                isolatedFoundationData.getFieldValue((int)BrxIsolatedFoundationData.EFieldName.kIsFiltered, ref isFiltered);
+                isolatedFoundationData.getFieldValue((int)BrxIsolatedFoundationData.EFields.kIsFiltered, ref isFiltered);
 
                 //Don't summary filtered IsolatedFoundation
                 if (isFiltered == true)
@@ -633,7 +633,7 @@ namespace Jalranix.BrxData
             isolatedFoundationTypeNode.Count++;
 
             BrxQuantityDataArray structuralFoundationData = null;
-            BrxEnums.ResultStatus stat = structuralFoundationIsolatedData.getFieldValue((int)BrxIsolatedFoundationData.EFieldName.kSubcomponents, ref structuralFoundationData);
+            BrxEnums.ResultStatus stat = structuralFoundationIsolatedData.getFieldValue((int)BrxIsolatedFoundationData.EFields.kComponents, ref structuralFoundationData);
             if (structuralFoundationData == null)
                 return BrxEnums.ResultStatus.kInvalidInput;
 
@@ -644,13 +644,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool isFiltered = false;
-                stat = structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFieldName.kIsFiltered, ref isFiltered);
+                stat = structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kIsFiltered, ref isFiltered);
                 if (isFiltered)
                     continue;
 
 
                 Autodesk.Revit.DB.ElementId mtlElementId = null;
-                structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFieldName.kType, ref mtlElementId);
+                structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kType, ref mtlElementId);
                 var mtlElement = new BrxElementId(mtlElementId).getElement();
 
                 string mtlElementName;
@@ -667,10 +667,10 @@ namespace Jalranix.BrxData
                 double volume = 0.0;
                 double area = 0.0;
 
-                structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFieldName.kVolume, ref volume);
+                structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kVolume, ref volume);
                 // Only the area read sets the status. A failed volume read leaves the volume at
                 // 0.0 and is not reported.
-                stat = structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFieldName.kArea, ref area);
+                stat = structuralFoundationFamilyData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kArea, ref area);
 
                 BrxCalculationSummarySubData mtlNode;
                 if (!isolatedFoundationTypeNode.Components.find(mtlElementName, ref nIndex))

@@ -85,7 +85,8 @@ namespace Jalranix.BrxData
       /// Size
       /// </summary>
       kSize = 9,
-      kElementIds
+      kElementIds,
+      kIsAComponent
     }
 
     /// <summary>

@@ -469,17 +469,17 @@ namespace Jalranix.BrxData
           if (null != brxFloorLayerData)
           {
             // bIgnore is re-read for every layer, so an ignored layer adds nothing to any total.
-            brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFieldsLayer.kIgnore, ref bIgnore);
+            brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFields.kIgnore, ref bIgnore);
             if (!bIgnore)
             {
-              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFieldsLayer.kSurface, ref dFieldValue);
+              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFields.kSurface, ref dFieldValue);
               if (BrxUtilDb.isBigger(dFieldValue, dAreaGross))
                 dAreaGross = dFieldValue;
-              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFieldsLayer.kVolume, ref dFieldValue);
+              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFields.kVolume, ref dFieldValue);
               dVolume += dFieldValue;
-              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFieldsLayer.kSideArea, ref dFieldValue);
+              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFields.kSideArea, ref dFieldValue);
               dSideArea += dFieldValue;
-              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFieldsLayer.kCircumference, ref dFieldValue);
+              brxFloorLayerData.getFieldValue((int)BrxFloorLayerData.EFields.kCircumference, ref dFieldValue);
               dPerimeter += dFieldValue;
             }
           }
@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
             BrxFloorLayerData brxDataLayer = brxDataArrayLayers.getAt(ii) as BrxFloorLayerData;
 
             BrxQuantityDataArray brxDataArraySubareas = null;
-            brxDataLayer.getFieldValue((int)BrxFloorLayerData.EFieldsLayer.kSubareas, ref brxDataArraySubareas);
+            brxDataLayer.getFieldValue((int)BrxFloorLayerData.EFields.kSubareas, ref brxDataArraySubareas);
             if (null != brxDataArraySubareas)
             {
               int nSizeSubareas = brxDataArraySubareas.size();

@@ -23,7 +23,8 @@ namespace Jalranix.BrxData
             kQuantityId, // int
             kHostQuantityId, // int
             kCategory,
-            kSize
+            kSize,
+            kIsFiltered
         }
         #endregion
 

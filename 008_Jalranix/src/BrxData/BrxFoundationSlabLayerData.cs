@@ -75,7 +75,8 @@ namespace Jalranix.BrxData
       /// <summary>
       /// @brief size of fields
       /// </summary>
-      kSize
+      kSize,
+      kIsFiltered
     };
 
     /// <summary>

@@ -1148,6 +1148,7 @@ namespace Jalranix.BrxData
             /// kSize is the number of fields (15), not a field itself.
             /// </summary>
             kSize = 15,
+            kIsAComponent
         }
     }
 }

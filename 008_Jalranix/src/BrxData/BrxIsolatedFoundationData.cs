@@ -30,7 +30,8 @@ namespace Jalranix.BrxData
 			kComponents = 8,
 			kQuantityId = 9,
 			kHostQuantityId = 0xA,
-			kSize = 0xB
+			kSize = 0xB,
+			kIsFiltered
 		}
 
 		public BrxIsolatedFoundationData()

@@ -41,7 +41,9 @@ namespace Jalranix.BrxData
 	        kVolume,
 	        kArea,
 	        kIgnore,
-	        kSize
+	        kSize,
+	        kIsFiltered,
+	        kType
         }
 
 

@@ -1268,7 +1268,8 @@ namespace Jalranix.BrxData
             kSlope = 14,
             kExtension = 15,
             kGableExtension = 0x10,
-            kSize = 0x11
+            kSize = 0x11,
+            kIsAComponent
         }
     }
 }

@@ -31,7 +31,8 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
         kVolume = 4,
         kIgnore = 5,
         kQuantityType = 6,
-        kSize = 7
+        kSize = 7,
+        kVoidValue
     }
 
     public enum EFieldsDEU

@@ -32,7 +32,10 @@ namespace Jalranix.BrxData
 			kIgnore = 6,
 			kQuantityId = 7,
 			kHostQuantityId = 8,
-			kSize = 9
+			kSize = 9,
+			kAllElementIds,
+			kAllHostElementIds,
+			kModelMark
 		}
 
 		[HandleProcessCorruptedStateExceptions]

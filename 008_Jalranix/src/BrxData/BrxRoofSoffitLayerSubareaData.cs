@@ -44,7 +44,9 @@ namespace Jalranix.BrxData
 			kIgnore = 9,
 			kQuantityType = 10,
 			kHostQuantityId = 11,
-			kSize = 12
+			kSize = 12,
+			kAllElementIds,
+			kBottomFaceFinish
 		}
 
 		public enum EFieldsDEU

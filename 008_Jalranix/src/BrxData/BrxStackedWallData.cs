@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
         {
             // For part creation, the context receives the list of subelement data types to create.
             // The partition type is added only when the context reports found data.
-            if (processType == ProcessType.kKCreateParts)
+            if (processType == ProcessType.kCreateParts)
             {
                 BrxIntArray subelementTypes = new BrxIntArray();
                 

@@ -116,6 +116,6 @@ namespace Jalranix.BrxData
         kTopLevel,
         kUserDefinedTags,
         kWayfinding,
-        kXtendedArchicadParameters
+        kExtendedArchicadParameters
     }
 }

@@ -925,7 +925,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (BrxUtil.isRoof(elem))
       {
-        return (BrxUtil.isElementGlazingRoof(elem) ? EElementCategory.kDaylightingSystems : EElementCategory.kRoofsBasic);
+        return (BrxUtil.isElementGlazingRoof(elem) ? EElementCategory.kRoofsGlazing : EElementCategory.kRoofsBasic);
       }
       if (BrxUtil.isIsolatedFoundation(elem))
       {

@@ -98,7 +98,7 @@ namespace Jalranix.BrxDataManagers
 				if (lRoofSoffitData != null)
 				{
 					bool lShouldBeIgnored = false;
-					lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitShouldBeIgnored, ref lShouldBeIgnored);
+					lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.EFields.kIgnore, ref lShouldBeIgnored);
 
 					if (!lShouldBeIgnored) // don't ignore soffit
 					{
@@ -226,8 +226,8 @@ namespace Jalranix.BrxDataManagers
 							// Count is the number of soffits merged into this row.
 							++lStoredExtraData.Count;
 
-							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitAllHostElementIDs, ref lHostIDs);
-							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitAllElementIDs, ref lIDs);
+							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.EFields.kAllHostElementIds, ref lHostIDs);
+							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.EFields.kAllElementIds, ref lIDs);
 
 							if (lMod)
 							{
@@ -275,7 +275,7 @@ namespace Jalranix.BrxDataManagers
 								}
 							}
 
-							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitModelMark, ref lString);
+							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.EFields.kModelMark, ref lString);
 
 							// lRes and lQuantityIdData from this lookup are reused below for the
 							// comment string, so nothing may run between them that changes either.
@@ -303,13 +303,13 @@ namespace Jalranix.BrxDataManagers
 							if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 								lStoredExtraData.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 
-							lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, ref lValues4);
+							lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.EFields.kLayers, ref lValues4);
 
 							if (lValues4 != null)
 							{
 								if (lStoredRoofSoffitData != null)
 								{
-									lRes = lStoredRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, ref lStoredValues);
+									lRes = lStoredRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.EFields.kLayers, ref lStoredValues);
 									// A stored soffit without layer values stops this soffit
 									// before any layers are merged.
 									if (lStoredValues == null)
@@ -384,7 +384,7 @@ namespace Jalranix.BrxDataManagers
 													{
 														lStoredExtraData = new BrxData.BrxOutputExtraData();
 
-														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitAllElementIDs, ref lIDs);
+														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.EFields.kAllElementIds, ref lIDs);
 														if (lIDs != null)
 														{
 															// For a new entry Count is the number of element ids
@@ -411,7 +411,7 @@ namespace Jalranix.BrxDataManagers
 														if (lStoredExtraData == null)
 															continue;
 
-														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitAllElementIDs, ref lIDs);
+														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.EFields.kAllElementIds, ref lIDs);
 														if (lIDs != null)
 														{
 															lStoredExtraData.Count += lIDs.Count;
@@ -427,7 +427,7 @@ namespace Jalranix.BrxDataManagers
 													}
 
 													// the bottom face finish is a temporary enum, and one of its values is 3 when all the elements are omitted.
-													lRes = lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitLayerSubareaBottomFaceFinish, ref lBottomFaceFinish);
+													lRes = lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.EFields.kBottomFaceFinish, ref lBottomFaceFinish);
 													// When every element is omitted, a dash with the
 													// quantity id -1 is stored in place of the element
 													// comments.

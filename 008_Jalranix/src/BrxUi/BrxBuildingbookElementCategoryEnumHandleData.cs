@@ -118,7 +118,7 @@ namespace Jalranix.BrxUi
                 // general
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = Jalranix.BrxEnums.DataType.kConfiguration;
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_PROPERTIES] = Jalranix.BrxEnums.DataType.kBasic;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = Jalranix.BrxEnums.DataType.kLmttype;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_ELEMENTTYPES] = Jalranix.BrxEnums.DataType.kElmttype;
 
                 // main data
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_MAIN_PART] = Jalranix.BrxEnums.DataType.kBldgpart;
@@ -128,7 +128,7 @@ namespace Jalranix.BrxUi
 
                 // tools
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SCHEDULE] = Jalranix.BrxEnums.DataType.kSchedule;
-                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = Jalranix.BrxEnums.DataType.kXport;
+                mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_EXPORT] = Jalranix.BrxEnums.DataType.kExport;
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_SIZE_HIERARCHY] = Jalranix.BrxEnums.DataType.kBldgsizehier;
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING_OPTIONS] = Jalranix.BrxEnums.DataType.kNmbringopts;
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_TOOLS_NUMBERING] = Jalranix.BrxEnums.DataType.kNmbring;

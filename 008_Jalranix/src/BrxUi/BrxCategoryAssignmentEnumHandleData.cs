@@ -76,7 +76,7 @@ namespace Jalranix.BrxUi
                 case EFilterCategory.kDocumentProperties:
                     return (int)ECategoryAssignment.kDocument;
 
-                case EFilterCategory.kXtendedArchicadParameters:
+                case EFilterCategory.kExtendedArchicadParameters:
                     return (int)ECategoryAssignment.kArchicad;
 
                 case EFilterCategory.kBuilding:
@@ -138,7 +138,7 @@ namespace Jalranix.BrxUi
                 arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsWySet)));
                 arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kAdmin));
                 arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kDocumentProperties));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kXtendedArchicadParameters));
+                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kExtendedArchicadParameters));
                 arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuilding));
                 arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingComplexNew));
                 arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingLocationNew));
@@ -170,7 +170,7 @@ namespace Jalranix.BrxUi
                     return EFilterCategory.kDocumentProperties;
 
                 case ECategoryAssignment.kArchicad:
-                    return EFilterCategory.kXtendedArchicadParameters;
+                    return EFilterCategory.kExtendedArchicadParameters;
 
                 case ECategoryAssignment.kBuilding:
                     return EFilterCategory.kBuilding;
