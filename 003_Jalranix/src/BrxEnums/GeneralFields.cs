@@ -63,6 +63,13 @@ namespace Jalranix.BrxEnums
     kUnitySpecificationCode,
     kHeight,
     kLength,
-    kThickness
+    kThickness,
+    kInfoOpeningTypeId,
+    kInfoOpeningHostTypeId,
+    kLayerTypeId,
+    kContainsQuantityDataArray,
+    kLengthSortValue,
+    kInfoIgnored,
+    kInfoIsMultiLayer
   }
 }

@@ -4,6 +4,8 @@ namespace Jalranix.BrxEnums
   {
     kComponent,
     kAdditionalQuantity,
-    eUserDefined
+    eUserDefined,
+    kVolume,
+    kVolumeFilter
   }
 }

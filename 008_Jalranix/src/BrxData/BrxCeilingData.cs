@@ -416,7 +416,7 @@ namespace Jalranix.BrxData
       // context other than kCompletely, only the base comparison counts.
       int nResult = base.CompareTo(obj, context);
 
-      if (context != (int)BrxQuantityData.EContext.kCompletely)
+      if (context != (int)QuantityDataContextTypes.kFull)
       {
         return nResult;
       }
@@ -492,7 +492,7 @@ namespace Jalranix.BrxData
 
           if (pLayerDataRhs != null)
           {
-            if (pLayerDataLhs.CompareTo(pLayerDataRhs, (int)BrxQuantityData.EContext.kCompletely) != 0)
+            if (pLayerDataLhs.CompareTo(pLayerDataRhs, (int)QuantityDataContextTypes.kFull) != 0)
               break;
           }
         }

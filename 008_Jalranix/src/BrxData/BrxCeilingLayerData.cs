@@ -1091,18 +1091,18 @@ namespace Jalranix.BrxData
 
 			qIds.Add(nQantityId);
 
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kFormat, 1);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kFormat, 1);
 			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kName, sName);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kHide, false);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityArea, (double)0);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kGrossQuantityArea, (double)0);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityVolume, (double)0);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityWeight, (double)0);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityLength, (double)0);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, false);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSurface, (double)0);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kGrossSurface, (double)0);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kVolume, (double)0);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kWeight, (double)0);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kLength, (double)0);
 			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, qIds);
 			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, false);
 			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kElementIds, elementIds);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, elementIds);
 			// For the German standard, new subareas start with hatch line and override on, so they
 			// are drawn right away.
 			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kDeu)

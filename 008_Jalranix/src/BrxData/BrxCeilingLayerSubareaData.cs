@@ -36,7 +36,11 @@ namespace Jalranix.BrxData
             kIgnore = 9, // bool
             kQuantityType = 10, // int
             kHostQuantityId = 11, // int array
-            kSize = 12
+            kSize = 12,
+            kFormat = (int)EFieldsDEU.kSize,
+            kGrossSurface,
+            kWeight,
+            kLength
         }
 
         /// <summary>

@@ -1080,7 +1080,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
     {
       // info from parent slab
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eInfoOpeningTypeId || nIndex == BrxQuantityData.EGeneralFieldValue.eInfoOpeningHostTypeId)
+      if (nIndex == (int)GeneralFields.kInfoOpeningTypeId || nIndex == (int)GeneralFields.kInfoOpeningHostTypeId)
       {
         var parent = mParentData as BrxFoundationSlabData;
         if (parent != null)
@@ -1088,7 +1088,7 @@ namespace Jalranix.BrxData
           return parent.getGeneralFieldValueExt(nIndex, ref sValue);
         }
       }
-      else if (nIndex == BrxQuantityData.EGeneralFieldValue.eLayerTypeId)
+      else if (nIndex == (int)GeneralFields.kLayerTypeId)
       {
         // The layer type text is the part construction name when one is set. Otherwise it is the
         // material function text from the parent slab's element. Either way the method returns
@@ -1125,7 +1125,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
       // layer has subbareas
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eContainsQuantityDataArray)
+      if (nIndex == (int)GeneralFields.kContainsQuantityDataArray)
         return base.getFieldValueExt((int)EFields.kSubareas, ref arr);
 
       return ResultStatus.kNotImplementedYet;
@@ -1138,19 +1138,19 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityLength)
+      if (nIndex == (int)GeneralFields.kLength)
         return base.getFieldValueExt((int)EFields.kSurface, ref dValue);
 
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityArea)
+      if (nIndex == (int)GeneralFields.kArea)
         return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
 
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityVolume)
+      if (nIndex == (int)GeneralFields.kVolume)
         return base.getFieldValueExt((int)EFields.kSideArea, ref dValue);
 
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eLengthSortValue)
+      if (nIndex == (int)GeneralFields.kLengthSortValue)
         return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 
       return ResultStatus.kNotImplementedYet;
@@ -1165,21 +1165,21 @@ namespace Jalranix.BrxData
       BrxQuantityDataArray ar = null;
 
       // call base data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityIgnore)
+      if (nIndex == (int)GeneralFields.kIgnore)
         return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
 
       // sub to parent
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eInfoIgnored)
+      if (nIndex == (int)GeneralFields.kInfoIgnored)
       {
         var parent = mParentData as BrxFoundationSlabData;
         if (parent != null)
         {
-          return parent.getGeneralFieldValueExt(BrxQuantityData.EGeneralFieldValue.eInfoIgnored, ref bValue);
+          return parent.getGeneralFieldValueExt((int)GeneralFields.kInfoIgnored, ref bValue);
         }
       }
 
       // is multi layer - more than one subarea
-      else if (nIndex == BrxQuantityData.EGeneralFieldValue.eInfoIsMultiLayer)
+      else if (nIndex == (int)GeneralFields.kInfoIsMultiLayer)
       {
         bValue = false;
         getFieldValue((int)EFields.kSubareas, ref ar);
@@ -1294,7 +1294,7 @@ namespace Jalranix.BrxData
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
-      wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kWallCategory, ar0);  // category
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, ar0);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
       if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kInternational)
@@ -1605,7 +1605,7 @@ namespace Jalranix.BrxData
 
             // get quantityid assigned to slab id and make sure it is not removed!
             BrxIntArray intArray = null;
-            updSub.getFieldValue((int)BrxQuantityData.EFields.kElementId, ref intArray);
+            updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref intArray);
             if (intArray != null && intArray.Count > 0)
             {
               qidd = null;

@@ -44,8 +44,9 @@ namespace Jalranix.BrxData
             kQuantityType = 10,
             kHostQuantityId = 11,
             kSize = 12,
-            kInclude,
-            kIncludeBase
+            kInclude = (int)EFieldsDEU.kSize,
+            kIncludeBase,
+            kCategory
         };
 
         /// <summary>
@@ -430,7 +431,7 @@ namespace Jalranix.BrxData
                         // For a volume-filter entry whose layer came from an original part, only
                         // that part's element is highlighted and this entry's own element ids are
                         // not added.
-                        if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolumeFilter) //kVolumeFilter
+                        if (nFieldIgnore == (int)QuantityType.kVolumeFilter) //kVolumeFilter
                         {
                             BrxFoundationSlabLayerData parent = ParentData as BrxFoundationSlabLayerData;
                             if (parent != null)
@@ -596,7 +597,7 @@ namespace Jalranix.BrxData
                 getFieldValue((int)EFields.kQuantityType, ref nFieldIgnore);
                 // Volume entries report that they cannot be highlighted, whatever method is
                 // requested.
-                if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
+                if (nFieldIgnore == (int)QuantityType.kVolume) //kVolume
                     return ResultStatus.kNoHighlightVolumeNA;
 
                 if (highlightMethod == HighlightMethod.kElement)
@@ -605,7 +606,7 @@ namespace Jalranix.BrxData
 
                     // A volume-filter entry is checked against the element two parent levels up,
                     // meaning the host of its layer, instead of against its own ids.
-                    if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolumeFilter) //kVolumeFilter
+                    if (nFieldIgnore == (int)QuantityType.kVolumeFilter) //kVolumeFilter
                     {
                         BrxQuantityElementBaseData dat = mParentData as BrxQuantityElementBaseData;
                         if (dat == null)
@@ -649,7 +650,7 @@ namespace Jalranix.BrxData
                 if (ret != ResultStatus.kOk)
                     return ret;
 
-                if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
+                if (nFieldIgnore == (int)QuantityType.kVolume) //kVolume
                     context.IntValue = 0;
                 else
                 {
@@ -697,14 +698,14 @@ namespace Jalranix.BrxData
                 if (ret != ResultStatus.kOk)
                     return ret;
 
-                if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
+                if (nFieldIgnore == (int)QuantityType.kVolume) //kVolume
                 {
                     if (field == Fields.kBbiSlabLayerSubareaThickness) //FIELD_THICKNESS - 353
                         context.IntValue = (int)1;
                     else
                         context.IntValue = (int)0;
                 }
-                else if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolumeFilter) //kVolumeFilter
+                else if (nFieldIgnore == (int)QuantityType.kVolumeFilter) //kVolumeFilter
                 {
                     if (field == Fields.kBbiSlabLayerSubareaIgnore) //FIELD_IGNORE - 359
                         context.IntValue = (int)1;
@@ -807,7 +808,7 @@ namespace Jalranix.BrxData
 
             int nFieldIgnore = -1;
             getFieldValue((int)EFields.kQuantityType, ref nFieldIgnore);
-            if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
+            if (nFieldIgnore == (int)QuantityType.kVolume) //kVolume
                 return ResultStatus.kOk;
 
             ResultStatus ret;
@@ -1191,7 +1192,7 @@ namespace Jalranix.BrxData
                         fieldQuantityType.EnumHandleData = enumHandle;
                         // The quantity type is the field that selects child data types. The
                         // volume-filter value marks the main data id.
-                        fieldQuantityType.MainDataIdValue = (int)BrxQuantityData.EQuantityTypeValues.kVolumeFilter;
+                        fieldQuantityType.MainDataIdValue = (int)QuantityType.kVolumeFilter;
                         retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaQuantityType, fieldQuantityType);
 
                         groupData.ChildDataTypeFieldDefinitionData = fieldQuantityType;

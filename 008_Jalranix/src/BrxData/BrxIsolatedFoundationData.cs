@@ -31,7 +31,8 @@ namespace Jalranix.BrxData
 			kQuantityId = 9,
 			kHostQuantityId = 0xA,
 			kSize = 0xB,
-			kIsFiltered
+			kIsFiltered,
+			kPartialyOutsideLevel
 		}
 
 		public BrxIsolatedFoundationData()

@@ -1216,7 +1216,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     pIdIgnore = null;
     BrxQuantityDataArray pRoofLayers = null;
     BrxQuantityDataArray pSubareas = null;
-    BrxEnums.ResultStatus eRetVal = pRoof.getFieldValue((int)BrxQuantityData.EFields.kQuantityArray, ref pRoofLayers);
+    BrxEnums.ResultStatus eRetVal = pRoof.getFieldValue((int)BrxRoofData.EFields.kLayers, ref pRoofLayers);
     // A roof with zero or one layer returns here before pIdIgnore is read. If pRoofLayers is null,
     // this check does not stop the method, and the loop below calls pRoofLayers.size() on it.
     if ((pRoofLayers != null) && (pRoofLayers.size() <= 1))
@@ -1236,7 +1236,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (null == pParentData)
         continue;
 
-        eRetVal = pParentData.getFieldValue((int)BrxQuantityData.EFields.kQuantityArray, ref pSubareas);
+        eRetVal = pParentData.getFieldValue((int)BrxRoofLayerData.EFields.kSubareas, ref pSubareas);
         if (null == pSubareas)
           continue;
         for (int comp = 0; comp < pSubareas.size(); ++comp)
@@ -1304,7 +1304,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         if (null == pParentData)
           continue;
 
-          eRetVal = pParentData.getFieldValue((int)BrxQuantityData.EFields.kQuantityArray, ref pSubareas);
+          eRetVal = pParentData.getFieldValue((int)BrxRoofLayerData.EFields.kSubareas, ref pSubareas);
           if (null == pSubareas)
             continue;
           for (int comp = 0; comp < pSubareas.size(); ++comp)

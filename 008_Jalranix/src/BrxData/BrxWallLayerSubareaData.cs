@@ -44,9 +44,9 @@ namespace Jalranix.BrxData
       kIgnore,
       kQuantityType,
       kHostQuantityId,
-      kCircumference,
-      kSideArea,
-      kSize
+      kSize,
+      kCircumference = (int)EFieldsDEU.kSize,
+      kSideArea
     }
 
     public enum EFieldsDEU

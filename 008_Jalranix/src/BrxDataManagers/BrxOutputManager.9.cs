@@ -219,8 +219,8 @@ namespace Jalranix.BrxDataManagers
                     if (boolValue)
                         extraData.reset();
                     extraData.Count++;
-                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, ref pHostIDsArray);
-                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eElementIDs, ref pIDsArray);
+                    foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kHostQuantityId, ref pHostIDsArray);
+                    foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kQuantityId, ref pIDsArray);
                     // A new entry replaces the id lists, while a merge appends to them. The add
                     // call's second argument is passed as true in both paths.
                     if (boolValue)
@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
                     // The element name is listed together with its quantity id when one is found.
                     // Otherwise it is listed with a null id, so unnumbered slabs still show their
                     // name.
-                    foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eName, ref sValue);
+                    foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kName, ref sValue);
 
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
@@ -290,7 +290,7 @@ namespace Jalranix.BrxDataManagers
                     // A slab without layer data ends its iteration here, and its counts and names
                     // have already been recorded. On a merge, the existing entry must also have
                     // layer data.
-                    retStatus = foundationSlab.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabSubAreaArr);
+                    retStatus = foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kLayers, ref pFoundationSlabSubAreaArr);
                     if (pFoundationSlabSubAreaArr == null)
                         continue;
 
@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
                     // order.
                     if (foundationSlab_r != null)
                     {
-                        retStatus = foundationSlab_r.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabSubArea_rArr);
+                        retStatus = foundationSlab_r.getFieldValue((int)BrxFoundationSlabData.EFields.kLayers, ref pFoundationSlabSubArea_rArr);
                         if (pFoundationSlabSubArea_rArr == null)
                             continue;
                     }
@@ -330,13 +330,13 @@ namespace Jalranix.BrxDataManagers
                             layerData_r = null;
                         }
 
-                        retStatus = layerData.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabLayerSubareaArray);
+                        retStatus = layerData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref pFoundationSlabLayerSubareaArray);
                         if (pFoundationSlabLayerSubareaArray == null)
                             continue;
 
                         if (layerData_r != null)
                         {
-                            retStatus = layerData_r.getFieldValue((int)BrxQuantityData.FieldValue.eFoundationSlabSubAreaStructure, ref pFoundationSlabLayerSubarea_rArray);
+                            retStatus = layerData_r.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref pFoundationSlabLayerSubarea_rArray);
                             if (pFoundationSlabLayerSubarea_rArray == null)
                                 continue;
                         }
@@ -370,7 +370,7 @@ namespace Jalranix.BrxDataManagers
                             if (boolValue)
                             {
                                 pExtraData = new BrxOutputExtraData();
-                                layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, ref pIDsArray_r);
+                                layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref pIDsArray_r);
                                 if (pIDsArray_r != null)
                                 {
                                     pExtraData.Count = pIDsArray_r.Count;
@@ -401,7 +401,7 @@ namespace Jalranix.BrxDataManagers
                                 if (pExtraData == null)
                                     continue;
 
-                                layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eElementLayerSubareaIDs, ref pIDsArray_r);
+                                layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref pIDsArray_r);
                                 if (pIDsArray_r != null)
                                 {
                                     pExtraData.Count = pIDsArray_r.Count + pExtraData.Count;
@@ -419,7 +419,7 @@ namespace Jalranix.BrxDataManagers
                             // Subareas that come from the database have no model elements and get
                             // a single "---" entry. Other subareas list each element's comment
                             // under its quantity id.
-                            retStatus = layersubareadata.getFieldValue((int)BrxQuantityData.FieldValue.eSourceType, out int typeValue);
+                            retStatus = layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, out int typeValue);
                             if (typeValue == (int)BrxElementData.SourceType.eDatabase)
                             {
                                 pExtraData.Strings.insertSorted("---", -1, BrxStringArray.getStringComparer());
@@ -508,7 +508,7 @@ namespace Jalranix.BrxDataManagers
                     continue;
 
                 // Footings that lie partly outside their level are skipped, the same as slabs.
-                retStatus = isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.ePartialyOutsideLevel, ref boolValue);
+                retStatus = isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kPartialyOutsideLevel, ref boolValue);
                 if (boolValue == true)
                     continue;
 
@@ -615,8 +615,8 @@ namespace Jalranix.BrxDataManagers
                     extraData.Count++;
                     // The host-id list is read from the subcomponent field, not from a
                     // layer-subarea id field.
-                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponents, ref pHostIDsArray);
-                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eElementIDs, ref pIDsArray);
+                    isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kHostQuantityId, ref pHostIDsArray);
+                    isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kQuantityId, ref pIDsArray);
                     if (boolValue)
                     {
                         if (pHostIDsArray != null)
@@ -649,7 +649,7 @@ namespace Jalranix.BrxDataManagers
                     }
 
                     // Get name
-                    isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eName, ref sValue);
+                    isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kName, ref sValue);
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
                     if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, ref pQuantityIdData) == ResultStatus.kOk && pQuantityIdData != null)
@@ -681,12 +681,12 @@ namespace Jalranix.BrxDataManagers
 
                     // Subcomponents are paired by index with the existing entry's subcomponents,
                     // on the assumption that equal footings list them in the same order.
-                    retStatus = isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentsBase, ref pFoundationBaseArray);
+                    retStatus = isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kComponents, ref pFoundationBaseArray);
                     if (pFoundationBaseArray != null)
                     {
                         if (isolatedFoundation_r != null)
                         {
-                            retStatus = isolatedFoundation_r.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentsBase, ref pFoundationBase_rArray);
+                            retStatus = isolatedFoundation_r.getFieldValue((int)BrxIsolatedFoundationData.EFields.kComponents, ref pFoundationBase_rArray);
                             if (pFoundationBase_rArray == null)
                                 continue;
                         }
@@ -745,7 +745,7 @@ namespace Jalranix.BrxDataManagers
 
                             // Count adds the subcomponent's own element count. For example, 4 on
                             // the first footing plus 4 on an equal one gives 8.
-                            retStatus = isolatedFoundationSubcomponent.getFieldValue((int)BrxQuantityData.Field.eIsolatedFoundationSubComponentCount, out int elementCount);
+                            retStatus = isolatedFoundationSubcomponent.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kElementCount, out int elementCount);
                             extraData_t.Count += elementCount;
 
                             // A null subcomponent name is listed as an empty string so that

@@ -343,13 +343,13 @@ namespace Jalranix.BrxDataManagers
 										else
 											lStoredSoffitLayerData = null;
 
-										lRes = lExtraSoffitLayerData.getFieldValue((int)BrxData.BrxQuantityData.Fields.SubValues, ref lValues3);
+										lRes = lExtraSoffitLayerData.getFieldValue((int)BrxData.BrxRoofSoffitLayerData.EFields.kSubareas, ref lValues3);
 
 										if (lValues3 != null)
 										{
 											if (lStoredSoffitLayerData != null)
 											{
-												lRes = lStoredSoffitLayerData.getFieldValue((int)BrxData.BrxQuantityData.Fields.SubValues, ref lStoredValues2);
+												lRes = lStoredSoffitLayerData.getFieldValue((int)BrxData.BrxRoofSoffitLayerData.EFields.kSubareas, ref lStoredValues2);
 												if (lStoredValues2 == null)
 													continue;
 											}
