@@ -25,6 +25,17 @@ namespace Jalranix.DrxApplication
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
+        //!	Opens the options dialog on the options of the current standard (after RrxCalculationOptionsCmd.run);
+        //!	any result other than Cancel counts as success.
+        public override Result run()
+        {
+            using (DrxUiDialogAreaCalculationOptions dlg = new DrxUiDialogAreaCalculationOptions())
+            {
+                dlg.Data = Jalranix.DrxDataManagers.DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+                return (dlg.showDialog() != System.Windows.Forms.DialogResult.Cancel) ? Result.Succeeded : Result.Cancelled;
+            }
+        }
+
         //!	\copydoc DrxExternalCommand::name
         public override string name() 
 	    {

@@ -27,6 +27,18 @@ namespace Jalranix.DrxApplication
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
+        /// <summary>
+        /// Opens the room assignment types dialog (after RrxMaterialStyleCmd.run); any result other
+        /// than Cancel counts as success.
+        /// </summary>
+        public override Result run()
+        {
+            using (DrxUiDialogPropertiesRoomAssignmentType dialog = new DrxUiDialogPropertiesRoomAssignmentType(DrxPrompt.mDefaultData))
+            {
+                return (System.Windows.Forms.DialogResult.Cancel != dialog.showDialog()) ? Result.Succeeded : Result.Cancelled;
+            }
+        }
+
         public override string name()
         {
             return DrxUiCmnStringResources.getTransactionName("TransactionAreaCalculationCommandEditRoomAssignments");

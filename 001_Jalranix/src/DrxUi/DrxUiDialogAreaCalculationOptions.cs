@@ -205,7 +205,7 @@ namespace Jalranix.DrxUi
                                                     PropertyEvent propEvent,
                                                     ref Object result)
         {
-            if (propEvent == PropertyEvent.kParameterDataChanged)
+            if (propEvent == PropertyEvent.kPropertyModified)
             {
                 DrxPropertyBase propB = obj as DrxPropertyBase;
                 if (propB == null)
@@ -248,7 +248,7 @@ namespace Jalranix.DrxUi
                     // The ignore groups are linked to their minimum values only under the DIN 277
                     // 2016 standard. The same "ignore" name is used in each group, so every group
                     // is checked again whenever one of them changes.
-                    if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == Standards.kEn_DIN_277_2016_ANF
+                    if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeuDIN277_2016
                         && DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore) == propB.Name)
                     {
                         DrxPropertyArray arr = null;
@@ -395,6 +395,53 @@ namespace Jalranix.DrxUi
                 }
             }
         }
+        /// <summary>Constructor's rest: the OK / Cancel / Help buttons (after the Rrx/Brx option dialogs).</summary>
+        private void continueConstruction()
+        {
+            initValidation(OK, Cancel, Help);
+        }
+
+        /// <summary>
+        /// Fills the chosen parts of the dialog from mData: the options grid, and the views grid
+        /// with one row per level (its plan views to choose from, the active one set), whose
+        /// starting views are kept in initialLevelViewMap for checkDiscardManualSettings.
+        /// </summary>
+        private void initData(bool bUpdateMaingrid, bool bUpdateViews, bool bSaveOldViews)
+        {
+            DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
+            if (areaCalculationOptions == null)
+                return;
+            if (bUpdateMaingrid)
+            {
+                using (DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray))
+                    areaCalculationOptions.setDataToDialog(propCont);
+                mGrdOptions.init();
+            }
+            chkPreserve.Checked = areaCalculationOptions.CopyDataOnLevelPlanViewChange;
+            if (!bUpdateViews)
+                return;
+            grdViews.Rows.Clear();
+            Document document = DrxContext.currentContext().document();
+            foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(Level)))
+            {
+                Level level = element as Level;
+                DataGridViewRow row = new DataGridViewRow();
+                row.CreateCells(grdViews);
+                row.Tag = level;
+                row.Cells[grdViewsColumnLevel.Index].Value = level.Name;
+                DataGridViewComboBoxCell cell = (DataGridViewComboBoxCell)row.Cells[grdViewsColumnView.Index];
+                foreach (Element v in new FilteredElementCollector(document).OfClass(typeof(ViewPlan)))
+                    if (v is ViewPlan vp && !vp.IsTemplate && vp.GenLevel != null && vp.GenLevel.Id == level.Id)
+                        cell.Items.Add(vp.Name);
+                ViewPlan active = null;
+                areaCalculationOptions.LevelPlanViewData.getActiveViewPlanForLevel(level, ref active);
+                cell.Value = active?.Name;
+                if (bSaveOldViews)
+                    initialLevelViewMap[level.Id.IntegerValue] = active?.Name;
+                grdViews.Rows.Add(row);
+            }
+        }
+
         /// <summary>
         /// Writes the dialog's chosen plan views and the preserve flag into the options data.
         /// bReadViews set to false leaves the levels' views untouched.
@@ -771,6 +818,29 @@ namespace Jalranix.DrxUi
             }
         }
         #endregion
+        /// <summary>
+        /// Switches the area calculation standard (after the Rrx/Brx option dialogs): the grid is
+        /// rebuilt from the options of the new standard; cancel or the same standard change nothing.
+        /// </summary>
+        private void btnChange_Click(object sender, EventArgs e)
+        {
+            using (mDialogChangeStandard = new DrxUiDialogChangeStandard(DrxPrompt.mDefaultData))
+            {
+                if (mDialogChangeStandard.showDialog() != DialogResult.OK)
+                    return;
+                DrxAreaCalculationOptionsData options = mData as DrxAreaCalculationOptionsData;
+                if (options == null)
+                    return;
+                if (options.CurrentStandard == (int)mDialogChangeStandard.AreaCalculationStandard)
+                    return;
+                if (mGrdOptions == null)
+                    return;
+                DrxAreaCalculationInternationalizationManager.instance().resetStandardByProject((int)mDialogChangeStandard.AreaCalculationStandard);
+                mData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+                mGrdOptions.reset();
+                setDataToDialog(true, false, false);
+            }
+        }
         #region private void chkPreserve_CheckedChanged(object sender, System.EventArgs e)
 
         private void chkPreserve_CheckedChanged(object sender, System.EventArgs e)

@@ -10,6 +10,7 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
+using Jalranix.DrxDataManagers.DrxDeu;
 
 namespace Jalranix.DrxUi {
 	public class DrxUiDialogPropertiesRoomAssignmentType : DrxUiDialog, DrxIDataPropertiesEditor {
@@ -167,9 +168,9 @@ namespace Jalranix.DrxUi {
 			// Read before any branch, so the comparison uses the type selected when the event
 			// fired.
 			string				currentType= mComboBoxType.Text;
-			if(propEvent == PropertyEvent.VALIDATE) {
+			if(propEvent == PropertyEvent.kPropertyModified) {
 			}
-			else if(propEvent == PropertyEvent.LOAD_BEGIN) {
+			else if(propEvent == PropertyEvent.kPropertyDialogButtonLoadClick) {
 				bool			isProjectRoomAssignmentTypeCurrentlyActivated= false;
 				String			translatedWorkingFamily;
 				DrxResourceManager	resman;
@@ -223,7 +224,7 @@ namespace Jalranix.DrxUi {
 				// family.
 				return ResultStatus.kTransactionAborted;
 			}
-			else if(propEvent == PropertyEvent.LOAD_END) {
+			else if(propEvent == PropertyEvent.kPropertyDialogButtonLoadClick) {
 			}
 			return ResultStatus.kOk;
 		}
@@ -408,12 +409,12 @@ namespace Jalranix.DrxUi {
 					openFileDialog.CheckPathExists= true;
 					openFileDialog.Multiselect= false;
 					if(openFileDialog.ShowDialog() == DialogResult.OK) {
-						List<DrxRoomCategoryDictionaryItemData> importedRoomCategoryDictionaryItemDatas= new List<DrxRoomCategoryDictionaryItemData>();
-						if(DrxRoomManager.instance().loadRoomCategoriesFromFile(openFileDialog.FileName, importedRoomCategoryDictionaryItemDatas) == ResultStatus.kOk) {
+						List<DrxDictionaryItemData> importedRoomCategoryDictionaryItemDatas= new List<DrxDictionaryItemData>();
+						if(DrxManagerDeu.instance().loadRoomCategoriesFromFile(openFileDialog.FileName, importedRoomCategoryDictionaryItemDatas) == ResultStatus.kOk) {
 							// A file that loads but yields no items gets the same message as a
 							// failed load.
 							if(importedRoomCategoryDictionaryItemDatas.Count > 0) {
-								TaskDialogButtons	dialogResult= TaskDialogButtons.ABORT;
+								TaskDialogButtons	dialogResult= TaskDialogButtons.kOption1;
 								int	nbConflict= 0;
 								
 								// Count the number of conflicts
@@ -439,7 +440,7 @@ namespace Jalranix.DrxUi {
 									dialogResult= DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(),
 										resman.getString("TaskDialog_Title_ImportRoomAssignments_ConflictDetected"),
 										String.Format(resman.getString("WARNING_ImportRoomAssignments_ConflictDetected"), nbConflict), null,
-										TaskDialogButtons.IGNORE, resman.getString("Task_Dialog_OverrideRoomAssignments"),
+										TaskDialogButtons.kOption3, resman.getString("Task_Dialog_OverrideRoomAssignments"),
 										resman.getString("Task_Dialog_RenameToUniqueRoomAssignments"), resman.getString("Task_Dialog_DoNotOverrideRoomAssignments"),
 										null, TaskDialogButtons.kClose);
 									// CLOSE cancels the whole import before anything is added or
@@ -459,15 +460,15 @@ namespace Jalranix.DrxUi {
 											// renames the imported item to a numbered name not in
 											// dictionaryItems, and IGNORE skips it.
 											switch(dialogResult) {
-											case TaskDialogButtons.ABORT:
+											case TaskDialogButtons.kOption1:
 												dictionaryBaseData.deleteItem(drxCurrentRoomCategoryDictionaryItemData.Name);
 												break;
-											case TaskDialogButtons.kRetry:
+											case TaskDialogButtons.kOption2:
 												// The free name is looked up in the combo box
 												// snapshot plus the names added so far.
 												drxCurrentRoomCategoryDictionaryItemData.Name= DrxUtilDb.getNextNumberedText(drxCurrentRoomCategoryDictionaryItemData.Name, dictionaryItems, 2);
 												break;
-											case TaskDialogButtons.IGNORE:
+											case TaskDialogButtons.kOption3:
 												continue;
 											}
 										}

@@ -102,6 +102,23 @@ namespace Jalranix.DrxData
 			return result;
 		}
 
+		/// <summary>
+		/// Sets the plan view the level points to (the area calculation options dialog calls this);
+		/// a level without an entry gets one.
+		/// </summary>
+		public ResultStatus setActiveViewPlanForLevel(Element level, ViewPlan view)
+		{
+			if (level == null)
+			{
+				return ResultStatus.kInvalidInput;
+			}
+			if (mLevels.setAt(level, view) == ResultStatus.kOk)
+			{
+				return ResultStatus.kOk;
+			}
+			return mLevels.insertSorted(level, view);
+		}
+
 		public ResultStatus getLevels(ElementArray levels)
 		{
 			ResultStatus resultStatus = ResultStatus.kOk;

@@ -36,6 +36,29 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
+        /// Finds the non-template view that the dialogs list under viewName (its name) in the
+        /// current document (the area calculation options dialog calls this).
+        /// </summary>
+        public ResultStatus getViewByNameForUi(string viewName, ref View view)
+        {
+            view = null;
+            Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+            if (document == null || viewName == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(View)))
+            {
+                if (element is View v && !v.IsTemplate && v.Name == viewName)
+                {
+                    view = v;
+                    return ResultStatus.kOk;
+                }
+            }
+            return ResultStatus.kNotFound;
+        }
+
+        /// <summary>
         /// Looks for a non-template 3D view of the temporary name in the current document.
         /// </summary>
         public ResultStatus findTemporary3DView(ref View view)
