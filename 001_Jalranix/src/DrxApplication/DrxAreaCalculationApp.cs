@@ -42,7 +42,7 @@ namespace Jalranix.DrxApplication
 				mApplication = this;
 				// The module's resources sit in this assembly; the data registered below already
 				// reads them, so the assembly is made known first (as RrxCommonApp does for its base).
-				foreach (Modules resourceModule in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational })
+				foreach (Modules resourceModule in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
 					DrxResourceManagerProvider.setResourceAssembly(resourceModule, System.Reflection.Assembly.GetExecutingAssembly());
 				DrxApplicationManager.instance().registerApplication(this);
 				// registerApplication does not run registerObjects, so it is run here.

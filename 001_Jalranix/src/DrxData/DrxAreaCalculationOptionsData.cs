@@ -25,7 +25,7 @@ namespace Jalranix.DrxData
         private int mnBetweenH1andH2;
         private int mnAboveH2;
         private bool mbCopyDataOnLevelPlanViewChange;
-        private readonly DrxLevelPlanViewData mLevelPlanViewData;
+        private readonly DrxLevelPlanViewData mLevelPlanViewData = new DrxLevelPlanViewData();
         private EDIN277_2016Status mDIN277_2016Status;
         private string mRoomGroupLastUsedNumber;
         private YesNo mAreaCalculationFirstTimeExecuted;

@@ -19,14 +19,15 @@ namespace Jalranix.DrxData
         private readonly DrxFamily mRoomAssignmentTypeACL = new DrxFamily();
         /// <summary>
         /// The room assignment dictionary, under the name its users look it up by, working on
-        /// room categories. (Written from its callers: the decompiled class came without its
-        /// constructor.)
+        /// room categories, whose families are the room assignment type group. (Written from its
+        /// callers: the decompiled class came without its constructor.)
         /// </summary>
         public DrxDictionaryRoomAssignmentTypeData()
         {
             msDictionaryName = "JALRANIX_DICTIONARY_ROOM_ASSIGNEMENT_STYLE";
             mWorkWithData = DrxRoomCategoryDictionaryItemData.mDefaultData;
             mRoomAssignmentTypeACL = new DrxFamily();
+            mFamilyGroup = new DrxRoomAssignmentTypeFamilyGroup();
         }
 
         public DrxFamily RoomAssignmentTypeACL

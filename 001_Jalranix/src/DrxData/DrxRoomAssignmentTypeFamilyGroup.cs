@@ -124,15 +124,15 @@ namespace Jalranix.DrxData
         /// </summary>
         private bool isFamilyParamsCompatibleWithTheGroupInCulture(FamilySymbol familySymbol, Culture culture)
         {
-            string paramNamePropertyDach = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.RA_TYPE_DACH, culture);
+            string paramNamePropertyDach = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kRoomType, culture);
 
             Parameter param = null;
             if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyDach, ref param) == ResultStatus.kOk && param != null)
             {
-                string paramNamePropertyAussendach = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.RA_TYPE_AUSSENDACH, culture);
+                string paramNamePropertyAussendach = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kCalculationFactor, culture);
                 if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyAussendach, ref param) == ResultStatus.kOk && param != null)
                 {
-                    string paramNamePropertyWand = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.RA_TYPE_WAND, culture);
+                    string paramNamePropertyWand = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kComments, culture);
                     if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyWand, ref param) == ResultStatus.kOk && param != null)
                         return true;
                     else

@@ -28,6 +28,36 @@ namespace Jalranix.DrxUtils
 
         protected readonly DrxFamily mDefaultFamily = new DrxFamily();   //默认族（loaded）
 
+        public DrxFamilyGroup()
+        {
+        }
+
+        /// <summary>
+        /// A group whose default family is the family file named by familyName (a project
+        /// resource, as DrxFamily.init takes it), matching families by the signature parameter.
+        /// Written from its caller, the room assignment type group (001), after RrxFamilyGroup's
+        /// constructor.
+        /// </summary>
+        public DrxFamilyGroup(string familyName, string path, DrxFamily.Type type, string signature, bool bSignatureIsStringResource, FamilyId familyId)
+        {
+            init(familyName, path, type, signature, bSignatureIsStringResource, familyId);
+        }
+
+        /// <summary>
+        /// Points the group at another default family and signature; the group is read again on
+        /// its next init(). A signature that is a string resource is read from the project
+        /// resources, as the family name is.
+        /// </summary>
+        public void init(string familyName, string path, DrxFamily.Type type, string signature, bool bSignatureIsStringResource, FamilyId familyId)
+        {
+            mbInitialized = false;
+            mDefaultFamily.init(familyName, path, type, familyId);
+            mType = type;
+            DrxStringResource signatureText = new DrxStringResource();
+            signatureText.set(signature, bSignatureIsStringResource, Modules.kDrxBase_Project, DrxDataManagers.DrxResourceManagerProvider.getProjectCulture());
+            mGroupSignature = signatureText.StringValue;
+        }
+
         //
         // Summary:
         //     Compares the current instance with another object of the same type and returns
