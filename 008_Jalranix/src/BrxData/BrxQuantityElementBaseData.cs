@@ -961,6 +961,46 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
+        /// Adds the faces where solid touches otherSolid, each as one face of faceType; their area
+        /// is added to dSurface and their loops are appended to curveArrArray.
+        /// </summary>
+        public ResultStatus addTouchingFaces(BrxSolid solid, BrxSolid otherSolid, EFaceType faceType, ref double dSurface, CurveArrArray curveArrArray)
+        {
+            if (!BrxSolid.isValid(solid) || !BrxSolid.isValid(otherSolid) || curveArrArray == null)
+                return ResultStatus.kInvalidInput;
+
+            double dArea = 0.0;
+            List<CurveArrArray> touchingCurves = new List<CurveArrArray>();
+            List<Curve> faceCurves = new List<Curve>();
+            List<XYZ> faceNormals = new List<XYZ>();
+            List<CurveArrArray> extraCurves = new List<CurveArrArray>();
+            using (FaceArray extraFaces = new FaceArray())
+            {
+                ResultStatus status = solid.getTouchingArea(otherSolid, HatchDetailLevel.kUndefined, ref dArea, touchingCurves, faceCurves, faceNormals, extraCurves, extraFaces);
+                if (status != ResultStatus.kOk)
+                    return status;
+
+                for (int i = 0; i < touchingCurves.Count; ++i)
+                {
+                    addFaces(touchingCurves[i], faceCurves[i], faceNormals[i], faceType, false);
+                    foreach (CurveArray loop in touchingCurves[i])
+                        curveArrArray.Append(loop);
+                }
+                foreach (CurveArrArray extra in extraCurves)
+                {
+                    addFaces(extra, faceType);
+                    foreach (CurveArray loop in extra)
+                        curveArrArray.Append(loop);
+                }
+                if (extraFaces.Size > 0)
+                    addFaces(extraFaces, null, null, faceType);
+            }
+
+            dSurface += dArea;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// The face type is applied to every face in mFaces, including faces that existed before
         /// this call. The type is applied even when the geometry call failed.
         /// </summary>

@@ -500,6 +500,9 @@ namespace Jalranix.BrxData
 				mSolids = new BrxFaceDataArray();
 			if (mFaces == null)
 				mFaces = new BrxFaceDataArray();
+			// The first sub-element filled in places the entry for the stair's sort.
+			if (mFlightSubcomponentGeometricData.Position == null)
+				mFlightSubcomponentGeometricData.Position = new BrxSolid(subcomponentSolids[0]).Centroid;
 
 			double mAreaValue = 0;
 			double mVolumeValue = 0;
@@ -583,15 +586,17 @@ namespace Jalranix.BrxData
 
 		public BrxElementIdArray ElementIds { get { return mElementIds; } }
 		public int ComponentIndex { get { return mnComponentIndex; } set { mnComponentIndex = value; } }
+		public BrxStairSubcomponentGeometricData FlightSubcomponentGeometricData { get { return mFlightSubcomponentGeometricData; } }
 
 		protected readonly BrxElementIdArray mElementIds;
 		protected int mnComponentIndex;
+		protected readonly BrxStairSubcomponentGeometricData mFlightSubcomponentGeometricData = new BrxStairSubcomponentGeometricData();
 
 		public static void createQuantitiesForSlabComponentData(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> componentIds, BrxQuantityElementBaseData stairData, BrxBuildingBookCalculationContextData calcContext, BrxQuantityDataArray quantityArr, BrxRampMaterialsRetriever materialRetriever, int componentCountMultiplyFactor)
 		{
 			// Materials are grouped per key, and one quantity entry is made for each material
 			// inside each group, owned by the first element in that material's list.
-			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = staircomponentData.retrieveMaterialsDictionary(componentIds, materialRetriever);
+			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = Module1.groupRampComponentsByTypeAndMaterial(componentIds, materialRetriever);
 
 			// The stair itself is taken out of the component set before the set is recorded as its
 			// sub-components, so the host is never listed as its own child.
@@ -620,7 +625,7 @@ namespace Jalranix.BrxData
 
 					// An invalid material key leaves the material field unset, so the dialog shows
 					// its "none" text.
-					if(innerPair.Key != ElementId.InvalidElementId)
+					if(innerPair.Key != Autodesk.Revit.DB.ElementId.InvalidElementId)
 						newQuantity.setFieldValue(((int)BrxStairSubcomponentData.EFields.kMaterial), innerPair.Key);
 
 					BrxIntArray quantityIdsArr = new BrxIntArray();
@@ -634,7 +639,7 @@ namespace Jalranix.BrxData
 						if (BrxUtil.isElementRail(subElement) == false)
 							newQuantity.fillSubcomponentMaterialAndHighlightData(subElement, innerPair.Key);
 
-						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = staircomponentData.registerOrGetQuantity(hostElement, subElement);
+						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = Module1.getSubcomponentQuantityId(hostElement, subElement);
 						if(quantityId != null)
 							quantityIdsArr.Add(quantityId.Id);
 					}
@@ -645,8 +650,8 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			// Runs after all new entries are appended, so the removal pass sees the full list.
-			staircomponentData.removeExistingAdjustedQuantities(quantityArr);
+			// Runs after all new entries are appended, so the sort sees the full list.
+			Module1.sortStairSubcomponents(quantityArr);
 		}
 
 		/// <summary>
@@ -655,7 +660,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static void createQuantitiesForSlabComponentData(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> componentIds, BrxQuantityElementBaseData stairData, BrxBuildingBookCalculationContextData calcContext, BrxQuantityDataArray quantityArr, BrxSimpleMaterialRetriever materialRetriever, int componentCountMultiplyFactor)
 		{
-			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = staircomponentData.retrieveMaterialsDictionary(componentIds, materialRetriever);
+			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = Module1.groupComponentsByTypeAndMaterial(componentIds, materialRetriever);
 
 			if(componentIds.Contains(stairData.ElementId.ElementId))
 				componentIds.Remove(stairData.ElementId.ElementId);
@@ -680,7 +685,7 @@ namespace Jalranix.BrxData
 					newQuantity.setFieldValue(((int)BrxStairSubcomponentData.EFields.kName), refCategoryName);
 					newQuantity.Id = calcContext.CurrentCalculationType.BuildingData.NextDataID;
 
-					if(innerPair.Key != ElementId.InvalidElementId)
+					if(innerPair.Key != Autodesk.Revit.DB.ElementId.InvalidElementId)
 						newQuantity.setFieldValue(((int)BrxStairSubcomponentData.EFields.kMaterial), innerPair.Key);
 
 					BrxIntArray quantityIdsArr = new BrxIntArray();
@@ -692,7 +697,7 @@ namespace Jalranix.BrxData
 						if (BrxUtil.isElementRail(subElement) == false)
 							newQuantity.fillSubcomponentMaterialAndHighlightData(subElement, innerPair.Key);
 
-						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = staircomponentData.registerOrGetQuantity(hostElement, subElement);
+						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = Module1.getSubcomponentQuantityId(hostElement, subElement);
 						if(quantityId != null)
 							quantityIdsArr.Add(quantityId.Id);
 					}
@@ -703,8 +708,14 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			staircomponentData.removeExistingAdjustedQuantities(quantityArr);
+			Module1.sortStairSubcomponents(quantityArr);
 		}
 
+	}
+
+	/// <summary>The place of a stair subcomponent that BrxStairSubcomponentComparator sorts by.</summary>
+	public class BrxStairSubcomponentGeometricData
+	{
+		public Autodesk.Revit.DB.XYZ Position { get; set; }
 	}
 }
