@@ -273,7 +273,7 @@ namespace Jalranix.BrxData
         return Enums.ResultStatus.kInvalidInput;
       }
 
-      BrxQuantityDataArray quantityDataArray = parent.CurrentData;
+      BrxQuantityDataArray quantityDataArray = parent.CurrentData as BrxQuantityDataArray;
       return Enums.ResultStatus.kOk;
     }
 

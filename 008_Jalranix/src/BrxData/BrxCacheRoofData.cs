@@ -190,7 +190,7 @@ namespace Jalranix.BrxData
             // Returns the first insert whose id matches; null entries are skipped.
             foreach (BrxCacheInsertData insertData in mInserts)
             {
-                if (insertData != null && insertData.mElementId.CompareTo(elemId) == 0)
+                if (insertData != null && insertData.ElementId.CompareTo(elemId) == 0)
                 {
                     return insertData;
                 }
@@ -207,7 +207,7 @@ namespace Jalranix.BrxData
             foreach (BrxCacheInsertData insertData in mInserts)
             {
                 ++n;
-                if (insertData != null && insertData.mElementId.CompareTo(elemId) == 0)
+                if (insertData != null && insertData.ElementId.CompareTo(elemId) == 0)
                 {
                     bFound = true;
                     break;

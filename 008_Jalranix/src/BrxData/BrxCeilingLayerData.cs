@@ -645,7 +645,7 @@ namespace Jalranix.BrxData
 								// Like the face branch, entry 0 is used without a null check.
 								if (wallLayerSubareaData.SolidSolids.Count > 0)
 								{
-									BrxSolid summarySolid = new BrxSolid(wallLayerSubareaData.SolidSolids[0]);
+									BrxSolid summarySolid = wallLayerSubareaData.SolidSolids[0].clone();
 									for (int nIndex = 1, nCount = totalQuantityDataArray.size(); nIndex < nCount; nIndex++)
 									{
 										wallLayerSubareaData = totalQuantityDataArray.getAt(nIndex) as BrxCeilingLayerSubareaData;

@@ -316,7 +316,7 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kNullReference;
             }
-            BrxPropertyArray currentData = parent.CurrentData;
+            BrxPropertyArray currentData = parent.CurrentData as BrxPropertyArray;
             if (propertyModified.Value == null)
             {
                 return ResultStatus.kNullReference;

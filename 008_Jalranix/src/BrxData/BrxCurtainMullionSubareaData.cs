@@ -356,7 +356,7 @@ namespace Jalranix.BrxData
         // For kSetReadOnly the context's IntValue carries the highlight method.
         HighlightMethod highlightMethod = (HighlightMethod)context.IntValue;
         int curtainSubareaType = -1;
-        getFieldValue(EFields.kQuantityType.ToInt(), ref curtainSubareaType);
+        getFieldValue((int)EFields.kQuantityType, ref curtainSubareaType);
         // Quantity type 5 refuses this step whatever the highlight method is.
         if (curtainSubareaType == 5)
           return ResultStatus.kNotExecutable;
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
         if (context.FieldDefinitionData == null)
           return ResultStatus.kError;
 
-        ResultStatus rs = getFieldValue(EFields.kQuantityType.ToInt(), ref curtainSubareaType);
+        ResultStatus rs = getFieldValue((int)EFields.kQuantityType, ref curtainSubareaType);
         if (rs != ResultStatus.kOk)
           return rs;
 
@@ -419,7 +419,7 @@ namespace Jalranix.BrxData
       else if (processType == ProcessType.kCheckOverrideState)
       {
         int sTipo = -1;
-        ResultStatus rs = getFieldValue(EFields.kQuantityType.ToInt(), ref sTipo);
+        ResultStatus rs = getFieldValue((int)EFields.kQuantityType, ref sTipo);
         if (rs != ResultStatus.kOk)
           return rs;
 
@@ -458,7 +458,7 @@ namespace Jalranix.BrxData
       // These map the general field slots onto this record: type to quantity type, kDim1 to
       // volume, and kWrapAxis to the ignore flag. Any other index reports NotImplemented.
       if (nIndex == (int)GeneralFields.kType)
-        return getFieldValueExt(EFields.kQuantityType.ToInt(), ref dValue);
+        return getFieldValueExt((int)EFields.kQuantityType, ref dValue);
       
       return ResultStatus.kNotImplementedYet;
     }
@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
       if (nIndex == (int)GeneralFields.kDim1)
-        return getFieldValueExt(EFields.kVolume.ToInt(), ref dValue);
+        return getFieldValueExt((int)EFields.kVolume, ref dValue);
       
       return ResultStatus.kNotImplementedYet;
     }
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
       if (nIndex == (int)GeneralFields.kWrapAxis)
-        return getFieldValueExt(EFields.kIgnore.ToInt(), ref bValue);
+        return getFieldValueExt((int)EFields.kIgnore, ref bValue);
       
       return ResultStatus.kNotImplementedYet;
     }

@@ -372,8 +372,8 @@ namespace Jalranix.BrxData
             if (pParts == null) 
                 return nResult;
             string strType = getSubcomponentName();
-            pGroupParameters.setStringValue(strType, false);
-            BrxProperties.BrxPropertyBase pProperty = pParts[pResourceManager.getString("FieldElement")] as BrxProperties.BrxPropertyBase;
+            pGroupParameters.setStringValue(strType, false, true, false);
+            BrxProperties.BrxPropertyBase pProperty = pParts.get(pResourceManager.getString("FieldElement")) as BrxProperties.BrxPropertyBase;
             // Points the current row at the last value of the Element property, so the label is
             // written into the newest row.
             if (pProperty != null)

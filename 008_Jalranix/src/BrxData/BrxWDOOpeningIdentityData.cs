@@ -180,7 +180,7 @@ namespace Jalranix.BrxData
           if (!pCalculationType[EFilterCategory.kDoors])
             return ResultStatus.kOk;
 
-          BrxRuleSetData pRuleSets = BrxBuildingBookManager.instance().CurrentEditedCalculationType.BuildingData;
+          BrxBuildingData pRuleSets = BrxBuildingBookManager.instance().CurrentEditedCalculationType.BuildingData;
         }
 
         Autodesk.Revit.DB.Element pElt = mElementId.getElement();
@@ -650,6 +650,16 @@ namespace Jalranix.BrxData
     readonly protected BrxElementId mElementId = null;
 
     protected Autodesk.Revit.DB.XYZ mBodyCentroid = null;
+
+    /// <summary>
+    /// The identity of an opening: its body centroid and a copy of its element id.
+    /// </summary>
+    public BrxWDOOpeningIdentityData(Autodesk.Revit.DB.XYZ bodyCentroid, BrxElementId elementId)
+    {
+      mElementId = new BrxElementId();
+      mElementId.setElement(elementId);
+      mBodyCentroid = bodyCentroid;
+    }
 
     #region IData
     /// <summary>
