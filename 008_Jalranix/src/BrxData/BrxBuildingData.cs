@@ -26,12 +26,12 @@ namespace Jalranix.BrxData
             return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
-      protected readonly List<BrxQuantityDataArray> mQuantityDataArrayArray;
-		protected readonly BrxIntInfoSortedArray mQuantityDataArraySortByQuantityId;
-		protected readonly BrxArray mQuantityDataArraySortById;
-		protected readonly BrxIntInfoSortedArray mQuantityDataArraySortByElementId;
+      protected readonly List<BrxQuantityDataArray> mQuantityDataArrayArray = new List<BrxQuantityDataArray>();
+		protected readonly BrxIntInfoSortedArray mQuantityDataArraySortByQuantityId = new BrxIntInfoSortedArray();
+		protected readonly BrxArray mQuantityDataArraySortById = new BrxArray();
+		protected readonly BrxIntInfoSortedArray mQuantityDataArraySortByElementId = new BrxIntInfoSortedArray();
 		protected int mnNextDataID;
-		protected readonly BrxSharedStringsData mSharedStringsData;
+		protected readonly BrxSharedStringsData mSharedStringsData = new BrxSharedStringsData();
 
 		private void bob()
 		{

@@ -403,11 +403,26 @@ namespace Jalranix.BrxData
 				return ResultStatus.kNotFound;
 			}
 		}
+
+		/// <summary>
+		/// The index of the string of the element elemId (its name), added once per element; an
+		/// element already cached keeps the index it got first.
+		/// </summary>
+		public Int16 addString(Autodesk.Revit.DB.ElementId elemId, string strVal)
+		{
+			object cached = mCacheElementIdIndex.getAt(elemId);
+			if (cached is Int16)
+				return (Int16)cached;
+			mStringsList.Add(strVal);
+			Int16 index = (Int16)(mStringsList.Count - 1);
+			mCacheElementIdIndex.add(elemId, index);
+			return index;
+		}
 		#endregion
 
 		#region Member Data
-		protected readonly BrxElementIdToObjectMap mCacheElementIdIndex;
-		protected readonly List<string> mStringsList;
+		protected readonly BrxElementIdToObjectMap mCacheElementIdIndex = new BrxElementIdToObjectMap();
+		protected readonly List<string> mStringsList = new List<string>();
 		#endregion
 
 		#region BrxIPersistency Implementation

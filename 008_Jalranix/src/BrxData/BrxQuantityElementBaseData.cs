@@ -1053,6 +1053,44 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
+        /// Stores the names of the element's level, type and family (those asked for) in the
+        /// building's shared strings and keeps their indexes. With no level the level index is -1.
+        /// The type is elemType or else the element's own type; a host type hands back its
+        /// compound structure.
+        /// </summary>
+        protected ResultStatus setSharedStrings(Element elem, bool bLevel, Level level, bool bType, ElementType elemType, bool bFamily, BrxBuildingData buildingData, ref CompoundStructure structure)
+        {
+            if (elem == null || buildingData == null)
+                return ResultStatus.kInvalidInput;
+            BrxSharedStringsData sharedStrings = buildingData.SharedStringsData;
+            if (sharedStrings == null)
+                return ResultStatus.kInvalidInput;
+
+            if (bLevel)
+                mSharedStringsLevel = level != null ? sharedStrings.addString(level.Id, level.Name) : (short)-1;
+
+            if (elemType == null && elem.Document != null)
+                elemType = elem.Document.GetElement(elem.GetTypeId()) as ElementType;
+
+            if (bType && elemType != null)
+            {
+                mSharedStringsType = sharedStrings.addString(elemType.Id, elemType.Name);
+                HostObjAttributes hostType = elemType as HostObjAttributes;
+                if (hostType != null)
+                    structure = hostType.GetCompoundStructure();
+            }
+
+            if (bFamily && elemType != null)
+            {
+                FamilySymbol symbol = elemType as FamilySymbol;
+                Autodesk.Revit.DB.ElementId familyId = symbol != null && symbol.Family != null ? symbol.Family.Id : elemType.Id;
+                mSharedStringsFamily = sharedStrings.addString(familyId, elemType.FamilyName);
+            }
+
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// The overloads differ only in which of level, type and family are stored. Those without a
         /// structure argument pass a discarded one.
         /// </summary>
