@@ -57,9 +57,9 @@ namespace Jalranix.BrxData
       // Each mismatch below returns the base result rather than a fixed non-zero value, so 0 comes
       // back only when every check passes.
       int retVal = base.CompareTo(obj, context);
-      // The field-by-field equality below applies only to the kSimetrics context; every other
+      // The field-by-field equality below applies only to context 5 (the field compare); every other
       // context keeps the base ordering unchanged.
-      if (context != BrxQuantityData.kSimetrics)
+      if (context != 5)
         return retVal;
       BrxBeamSystemData data = obj as BrxBeamSystemData;
       if (data == null)
@@ -113,7 +113,7 @@ namespace Jalranix.BrxData
         if (c1 != null)
         {
           c2 = l2.getAt(i) as BrxQuantityData;
-          if (c2 != null && c1.CompareTo(c2, BrxQuantityData.kSimetrics) != 0)
+          if (c2 != null && c1.CompareTo(c2, 5) != 0)
             return retVal;
         }
       }

@@ -497,7 +497,7 @@ namespace Jalranix.BrxData
 									bool highlight = true;
 									wallLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 									if (shouldPutSolidsAsFaces)
-										wallLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kHatchLine, ref highlight);
+										wallLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kHatchLine, ref highlight);
 									if (!bIgnoreSubarea && highlight && wallLayerSubareaData.Faces != null)
 									{
 										bShouldUseContextOpenings = true;
@@ -656,7 +656,7 @@ namespace Jalranix.BrxData
 										bool highlight = true;
 										wallLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 										if (shouldPutSolidsAsFaces)
-											wallLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kOverride, ref highlight);
+											wallLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kOverride, ref highlight);
 										if (!bIgnoreSubarea && highlight)
 										{
 											foreach (BrxSolid brxOpeningSolid in wallLayerSubareaData.SolidSolids)
@@ -689,7 +689,7 @@ namespace Jalranix.BrxData
 								bool highlight = true;
 								ceilingLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 								if (shouldPutSolidsAsFaces)
-									ceilingLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kOverride, ref highlight);
+									ceilingLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kOverride, ref highlight);
 								if (!bIgnoreSubarea && highlight)
 								{
 									foreach (BrxFaceData brxSurfaceData in ceilingLayerSubareaData.FacesSideArea)
@@ -718,7 +718,7 @@ namespace Jalranix.BrxData
 								bool highlight = true;
 								ceilingLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 								if (shouldPutSolidsAsFaces)
-									ceilingLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kHatchLine, ref highlight);
+									ceilingLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kHatchLine, ref highlight);
 								if (!bIgnoreSubarea && highlight)
 								{
 									// get the translated curve
@@ -1107,8 +1107,8 @@ namespace Jalranix.BrxData
 			// are drawn right away.
 			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kDeu)
 			{
-				wallLayerSubareaData.setFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kHatchLine, true);
-				wallLayerSubareaData.setFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kOverride, true);
+				wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kHatchLine, true);
+				wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kOverride, true);
 			}
 			//add the value
 			fieldValues.add(wallLayerSubareaData);

@@ -236,7 +236,7 @@ namespace Jalranix.BrxData
     public override int CompareTo(Object obj, int context)
     {
       int ret = base.CompareTo(obj, context);
-      if (context != BrxBuildingBookConstants.COMPARE_TO_CONTEXT_DB_PART_COMPARE)
+      if (context != 5)
         return ret;
 
       // db comp
@@ -317,7 +317,7 @@ namespace Jalranix.BrxData
           // count as different. Entries that are not slab layer subareas on either side are
           // skipped.
           var subareaData1 = ar1.getAt(i) as BrxFoundationSlabLayerSubareaData;
-          if (subareaData1 != null && subareaData0.CompareTo(subareaData1, BrxBuildingBookConstants.COMPARE_TO_CONTEXT_DB_PART_COMPARE) != 0) return ret;
+          if (subareaData1 != null && subareaData0.CompareTo(subareaData1, 5) != 0) return ret;
         }
 
         i++;
@@ -415,7 +415,7 @@ namespace Jalranix.BrxData
       {
         // With the layer-index context the id is the layer index, so layers can be matched by
         // position in the compound instead of by data id.
-        case BrxBuildingBookConstants.COMPARE_TO_CONTEXT_GETID_USING_LAYER_INDEX:
+        case 2:
           return mnLayerIndex;
 
         default:
@@ -939,8 +939,8 @@ namespace Jalranix.BrxData
         // recalculated and its grid row redrawn, and then the current row is put back.
         if (context.Type == PropertiesContextType.ePropertiesModified || context.Type == PropertiesContextType.kEventHandleMultiEdit)
         {
-          if ((int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kIgnore ||
-              (int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kInclude)
+          if ((int)propertyModified.DataField == (int)EFields.kIgnore ||
+              (int)propertyModified.DataField == (int)EFields.kInclude)
           {
             // In multi-edit the dialog values are not yet in this object, so they are read in
             // before the recalculation.
@@ -1619,7 +1619,7 @@ namespace Jalranix.BrxData
             // rebuilt from the current resource string and the first digit run of the old name.
             // Example: a name ending in "3" becomes the localized "User area" text plus " 3". A
             // name with no digits is kept as it is.
-            if (!updSub.ModifiedFields.find((int)BrxQuantityDataProperties.EFields.kUsedName, 0, ref foundIndex))
+            if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kUsedName, 0, ref foundIndex))
             {
               updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
               // Regex.Match throws on a null input, so this depends on kName always being set for
