@@ -435,5 +435,18 @@ namespace Jalranix.BrxGeometry
             setSolid(united);
             return ResultStatus.kOk;
         }
+
+        /// <summary>Cuts the solid by the plane in place, keeping the part on the side opposite its normal.</summary>
+        public ResultStatus slice(Plane plane)
+        {
+            if (plane == null || mSolid == null)
+                return ResultStatus.kInvalidInput;
+            BrxSolid kept = null;
+            BrxSolid other = null;
+            ResultStatus status = slice(Line.CreateBound(plane.Origin, plane.Origin + plane.XVec), plane.Normal, false, ref kept, ref other);
+            if (status == ResultStatus.kOk && kept != null)
+                setSolid(kept.getSolid());
+            return status;
+        }
     }
 }

@@ -538,7 +538,7 @@ namespace Jalranix.BrxDataManagers
 					}
 					brxRoofSoffitLayerData.setFieldValue(0, materialId);
 				}
-				brxRoofSoffitLayerData.setFieldValue(6, value: false);
+				brxRoofSoffitLayerData.setFieldValue(6, false);
 				brxRoofSoffitLayerData.setFieldValue(7, 2);
 				if (cacheRoofSoffitData.OriginalWithParts && brxCachePartData2.PartIds != null && brxCachePartData2.PartIds.Size > 0)
 				{
@@ -663,7 +663,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					BrxSolid solidOut = null;
 					BrxSolid solidOut2 = null;
-					cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, bMustBeCompleteSlice: false, ref solidOut, ref solidOut2);
+					cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref solidOut, ref solidOut2);
 					if (solidOut == null)
 					{
 						return ResultStatus.kError;
@@ -677,14 +677,14 @@ namespace Jalranix.BrxDataManagers
 					// A degenerate slice that gives only one piece is retried. The unsubtracted
 					// solid is sliced and both halves are clipped to its intersection with the
 					// actual solid.
-					if (cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, bMustBeCompleteSlice: false, ref solidSliced, ref solidOther) == ResultStatus.kDegenerate && solidSliced != null && solidOther == null)
+					if (cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref solidSliced, ref solidOther) == ResultStatus.kDegenerate && solidSliced != null && solidOther == null)
 					{
 						BrxSolid solidBoolOperation = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
 						if (solidBoolOperation != null)
 						{
 							BrxSolid solidPart1 = null;
 							BrxSolid solidPart2 = null;
-							if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, bMustBeCompleteSlice: false, ref solidPart1, ref solidPart2) == ResultStatus.kOk && solidPart1 != null && solidPart2 != null && solidPart1.boolOper2(solidBoolOperation, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk && solidPart2.boolOper2(solidBoolOperation, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk)
+							if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref solidPart1, ref solidPart2) == ResultStatus.kOk && solidPart1 != null && solidPart2 != null && solidPart1.boolOper2(solidBoolOperation, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk && solidPart2.boolOper2(solidBoolOperation, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk)
 							{
 								solidSliced = solidPart1;
 								solidOther = solidPart2;
@@ -818,7 +818,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					brxRoofSoffitLayerData.setFieldValue(0, brxCacheLayerData.TypeLayerData.MaterialId.ElementId);
 				}
-				brxRoofSoffitLayerData.setFieldValue(6, value: false);
+				brxRoofSoffitLayerData.setFieldValue(6, false);
 				brxRoofSoffitLayerData.setFieldValue(7, 2);
 				brxRoofSoffitLayerData.ParentData = brxRoofSoffitData;
 				quantityDataArray.add(brxRoofSoffitLayerData);
@@ -866,14 +866,14 @@ namespace Jalranix.BrxDataManagers
 				brxRoofSoffitLayerSubareaData.setFieldValue(0, 1);
 				BrxUiCmnStringResources.instance();
 				brxRoofSoffitLayerSubareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBB_DefaultSubareaLabel));
-				brxRoofSoffitLayerSubareaData.setFieldValue(2, value: true);
+				brxRoofSoffitLayerSubareaData.setFieldValue(2, true);
 				brxRoofSoffitLayerSubareaData.setFieldValue(3, dThickness);
 				brxRoofSoffitLayerSubareaData.setFieldValue(4, dArea);
 				brxRoofSoffitLayerSubareaData.setFieldValue(5, dVolume);
 				brxRoofSoffitLayerSubareaData.setFieldValue(6, 0.0);
 				brxRoofSoffitLayerSubareaData.setFieldValue(7, dParameterValue);
 				brxRoofSoffitLayerSubareaData.setFieldValue(8, arrAffectedIndexes);
-				brxRoofSoffitLayerSubareaData.setFieldValue(9, value: false);
+				brxRoofSoffitLayerSubareaData.setFieldValue(9, false);
 				brxRoofSoffitLayerSubareaData.setFieldValue(10, 3);
 				brxRoofSoffitLayerSubareaData.ParentData = brxRoofSoffitLayerData;
 				addSubarea(brxRoofSoffitLayerSubareaData, quantityDataArray);

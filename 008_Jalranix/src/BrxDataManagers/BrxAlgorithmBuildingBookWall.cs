@@ -491,6 +491,27 @@ namespace Jalranix.BrxDataManagers
 		}
 
 		/// <summary>
+		/// The reveal faces where the two solids touch, added to the subarea as outer (bOuter) or
+		/// inner reveals; dArea gets their area.
+		/// </summary>
+		public ResultStatus getTouchingFacesReveals(BrxWallLayerSubareaData subareaData, BrxSolid solid1, BrxSolid solid2, Element elemWall, Element elemInsert, bool bNoHorizontalFaces, bool bOuter, ref double dArea)
+		{
+			List<CurveArrArray> faceCurvesTouching = new List<CurveArrArray>();
+			List<Curve> faceCurves = new List<Curve>();
+			List<XYZ> faceNormals = new List<XYZ>();
+			List<CurveArrArray> extraCurves = new List<CurveArrArray>();
+			FaceArray extraFaces = new FaceArray();
+			ResultStatus result = this.getTouchingFacesReveals(solid1, solid2, elemWall, elemInsert, bNoHorizontalFaces, ref dArea, faceCurvesTouching, faceCurves, faceNormals, extraCurves, extraFaces);
+			if (subareaData == null)
+				return result;
+			for (int i = 0; i < faceCurvesTouching.Count && i < faceCurves.Count && i < faceNormals.Count; i++)
+				subareaData.addFacesReveals(faceCurvesTouching[i], faceCurves[i], faceNormals[i], bOuter);
+			for (int i = 0; i < extraCurves.Count && i < extraFaces.Size; i++)
+				subareaData.addFacesRevealsExtra(extraCurves[i], extraFaces[i], bOuter);
+			return result;
+		}
+
+		/// <summary>
 		/// Sums the touching area between the two solids into dArea and fills the output lists; the
 		/// lists are cleared first, so earlier results are never kept.
 		/// </summary>

@@ -41,7 +41,7 @@ namespace Jalranix.BrxDataManagers
           ied.getPartIds(mInitialPartIdList);
           foreach (ElementId elementId in floorList)
           {
-            Element element = elementId.getElement(doc);
+            Element element = BrxElementId.getElement(elementId, doc);
             if (element != null)
             {
               // Only floor cache entries that are not yet computed are processed. Other elements
@@ -366,7 +366,7 @@ namespace Jalranix.BrxDataManagers
           ied.getPartIds(mInitialPartIdList);
           foreach (ElementId elementId in floorList)
           {
-            Element element = elementId.getElement(doc);
+            Element element = BrxElementId.getElement(elementId, doc);
             if (element != null)
             {
               BrxCacheFloorData cacheData = cd.getElementCacheData(elementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheFloorData;

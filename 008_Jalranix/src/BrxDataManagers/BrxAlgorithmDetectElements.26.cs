@@ -278,14 +278,14 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     if (layer != null)
                                     {
-                                        BrxSolid solid = BrxSolid.copySolid(layer.Solid);
+                                        Autodesk.Revit.DB.Solid solid = BrxSolid.copySolid(layer.Solid);
                                         layer.SolidWithoutSubstraction.setSolid(solid);
 
                                         foreach (BrxCachePartData part in layer.Parts)
                                         {
                                             if (part != null)
                                             {
-                                                BrxSolid solid1 = BrxSolid.copySolid(part.Solid);
+                                                Autodesk.Revit.DB.Solid solid1 = BrxSolid.copySolid(part.Solid);
                                                 part.SolidWithoutSubstraction.setSolid(solid1);
                                             }
                                         }

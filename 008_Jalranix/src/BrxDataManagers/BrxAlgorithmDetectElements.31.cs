@@ -239,7 +239,7 @@ namespace Jalranix.BrxDataManagers
                                         // clip intersecting solids
                                         foreach (Autodesk.Revit.DB.Element element2 in brxCacheFloorData.IntersectingElements)
                                         {
-                                            BrxSolidConst brxSolidConstIntersectElement = BrxBodyManager.instance().getSolidConst(element2);
+                                            BrxSolidConst brxSolidConstIntersectElement = BrxBodyManager.instance().getSolidConst(element2, false);
                                             if (!BrxSolidConst.isValid(brxSolidConstIntersectElement))
                                                 continue;
 
