@@ -2,5 +2,5 @@
 global using BrxBitFlag = Jalranix.RrxUtils.RrxBitFlag;
 global using BrxTolerance = Jalranix.RrxUtils.RrxTolerance;
 global using BrxIHelpExecutor = Jalranix.RrxUtils.RrxIHelpExecutor;
-global using BrxViewData = Jalranix.DrxDataManagers.DrxViewData;
+global using BrxViewData = Jalranix.RrxDataManagers.RrxViewData;
 global using BrxJournal = Jalranix.RrxUtils.RrxJournal;

@@ -12,7 +12,7 @@ namespace Jalranix.BrxDataManagers
     /// and the view that was active before a command switched views. reset forgets both, so the
     /// next request looks them up again in the current document.
     /// </summary>
-    public class BrxViewsManager : IDisposable
+    public partial class BrxViewsManager : IDisposable
     {
         public const string TemporaryViewName = "{3D - Jalranix}";
 
