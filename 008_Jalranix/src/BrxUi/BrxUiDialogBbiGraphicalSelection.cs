@@ -71,6 +71,80 @@ namespace Jalranix.BrxUi
         }
         #endregion
 
+        /// <summary>
+        /// Sets each category's count to the number of picked elements of that category (all
+        /// zero without bCount), then the parents' totals; with bUpdateGrid the grid is reloaded.
+        /// </summary>
+        private void updateElementCounts(bool bCount, bool bUpdateGrid)
+        {
+            Jalranix.BrxUtils.BrxIntArray parentIds = null;
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(Jalranix.BrxData.EFilterCategory.TopLevel, ref parentIds);
+            if (parentIds == null)
+            {
+                return;
+            }
+            for (int i = 0; i < parentIds.Count; i++)
+            {
+                BrxBbiGraphSelCategoryData parent = getDataById((Jalranix.BrxData.EFilterCategory)parentIds[i]);
+                if (parent == null)
+                {
+                    continue;
+                }
+                parent.Count = 0;
+                for (int j = 0; parent.Subelements != null && j < parent.Subelements.size(); j++)
+                {
+                    if (parent.Subelements.getAt(j) is BrxBbiGraphSelCategoryData child)
+                    {
+                        child.Count = 0;
+                    }
+                }
+            }
+            if (bCount)
+            {
+                for (int i = 0; i < mSelectedElements.Size; i++)
+                {
+                    Autodesk.Revit.DB.Element element = mSelectedElements.getElementAt(i);
+                    if (element == null)
+                    {
+                        continue;
+                    }
+                    BrxBbiGraphSelCategoryData item = getDataById(Jalranix.BrxUtils.BrxBuildingbookUtil.getElementFilterCategory(element));
+                    if (item != null)
+                    {
+                        item.Count++;
+                    }
+                }
+            }
+            for (int i = 0; i < parentIds.Count; i++)
+            {
+                updateCategoryTotal((Jalranix.BrxData.EFilterCategory)parentIds[i]);
+            }
+            updateTotals();
+            if (bUpdateGrid)
+            {
+                updateGridData();
+            }
+        }
+
+        /// <summary>A parent category's count: the total of its checked sub-categories.</summary>
+        private void updateCategoryTotal(Jalranix.BrxData.EFilterCategory parentId)
+        {
+            BrxBbiGraphSelCategoryData parent = getDataById(parentId);
+            if (parent == null || parent.Subelements == null)
+            {
+                return;
+            }
+            int total = 0;
+            for (int j = 0; j < parent.Subelements.size(); j++)
+            {
+                if (parent.Subelements.getAt(j) is BrxBbiGraphSelCategoryData child && child.Selected)
+                {
+                    total += child.Count;
+                }
+            }
+            parent.Count = total;
+        }
+
         public override void doHighlight(object obj)
         {
             
@@ -86,7 +160,7 @@ namespace Jalranix.BrxUi
                 currentView = mViews[mComboUseView.SelectedIndex];
             }
 
-            BrxViewsManager.instance().setActiveView(currentView);
+            BrxViewsManager.instance().setActiveView(currentView != null ? BrxElementId.getElement(currentView.uniqueId) as Autodesk.Revit.DB.View : null);
 
             IList<Autodesk.Revit.DB.Reference> refs = null;
             var result = BrxBbiPrompt.selectElements(ref refs);
