@@ -115,7 +115,7 @@ namespace Jalranix.BrxUi
                                         // getDataFromDialog, apply to that layer's row.
                                         propertyArrayArray.setCurrentRowById( quantityData.getDataId( -1 ) );
                                         bool quantityDataIsOverriden = quantityData.isOverriden( true );
-                                        BrxBuildingbookUtil.boolParameterSetDataToDialog( propertiesContext, quantityDataIsOverriden, "FieldHaveOverride" );
+                                        BrxBuildingbookUtil.boolParameterSetDataToDialog( propertiesContext, quantityDataIsOverriden, "FieldHaveOverride", null, false, false );
                                         // On remove, any layer that the caller did not list in
                                         // ExtraDataArray is left as it is. Its parent is also not
                                         // added to dataArr. If no context or list was passed,
@@ -160,7 +160,7 @@ namespace Jalranix.BrxUi
                                         if ( !dataArr.find( quantityData, ref index ) )
                                         {
                                             bool dataOverriden = quantityData.isOverriden( true );
-                                            BrxBuildingbookUtil.boolParameterSetDataToDialog( propertiesContext, dataOverriden, "FieldHaveOverride" );
+                                            BrxBuildingbookUtil.boolParameterSetDataToDialog( propertiesContext, dataOverriden, "FieldHaveOverride", null, false, false );
                                         }
                                     }
                                 }

@@ -40,7 +40,7 @@ namespace Jalranix.BrxUi
          cmbFilterOperator = new Jalranix.CyvivikUi.CyvivikUiComboBoxExtended();
          lblFilter = new System.Windows.Forms.Label();
          cmbFilterField = new Jalranix.CyvivikUi.CyvivikUiComboBoxExtended();
-         mGridBbi = new BrxUiPropertyTreeGridView((BrxUiGridViewTopLeftButtonHeader)null);
+         mGridBbi = new BrxUiPropertyTreeGridView();
          tabMatTotals = new System.Windows.Forms.TabPage();
          chkAutoHideSummaryColumns = new System.Windows.Forms.CheckBox();
          grdProjectSummary = new BrxUiPropertyTreeGridView();
