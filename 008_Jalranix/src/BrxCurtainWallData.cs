@@ -152,13 +152,13 @@ namespace Jalranix
         // The context menu is built before the base properties, and any non-OK status stops the
         // rest of the dialog setup.
         ResultStatus status = createContextMenu ( context
-                                                , showContextMenuColumnConfiguration: false
-                                                , showContextMenuDatabase: false
-                                                , showContentMenuElements: true
-                                                , showContextMenuCategories: true
-                                                , showContextMenuDimension: true
-                                                , showContextMenuProcess: true
-                                                , applyToAll: true );
+                                                , false
+                                                , false
+                                                , true
+                                                , true
+                                                , true
+                                                , true
+                                                , true );
         if (status != ResultStatus.kOk)
         {
           return status;

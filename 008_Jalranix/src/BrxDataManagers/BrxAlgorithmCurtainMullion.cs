@@ -222,7 +222,7 @@ namespace Jalranix.BrxDataManagers
                         continue;
                     }
 
-                    resultStatus = curtainMullionData.setQuantityId(pElement);
+                    resultStatus = curtainMullionData.setQuantityId(pElement, true);
 
                     // The backup array read here is passed to computeSubareas for every mullion in
                     // the loop.

@@ -419,6 +419,37 @@ namespace Jalranix.BrxUi
         }
 
         /// <summary>
+        /// Adds one node per sub-category of a group, in enum order (getNode finds them by
+        /// position), each filled by addNodesForType; the group is checked when a child is.
+        /// </summary>
+        private ResultStatus addNodesForSubitems(EFilterCategory parentEnumIndex, BrxUiTreeNodeExtended node, CheckType checkType)
+        {
+            if (node == null)
+                return ResultStatus.kNullReference;
+
+            node.Nodes.Clear();
+            BrxIntArray children = null;
+            BrxBuildingbookFilterCategoryEnumHandleData eHandler = new BrxBuildingbookFilterCategoryEnumHandleData();
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(parentEnumIndex, ref children);
+            if (children == null)
+                return ResultStatus.kNullReference;
+
+            bool bChildChecked = false;
+            for (int index = 0; index < children.Count; index++)
+            {
+                int enumIndex = children[index];
+                BrxUiTreeNodeExtended childNode = new BrxUiTreeNodeExtended(eHandler.convertEnumItemToString(enumIndex));
+                // Tag -1 marks a nested node.
+                childNode.Tag = -1;
+                node.Nodes.Add(childNode);
+                addNodesForType((EFilterCategory)enumIndex, childNode, checkType);
+                bChildChecked |= childNode.Checked;
+            }
+            node.Checked = bChildChecked;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Fills one category node with its children according to the category's kind: nested
         /// sub-categories, family symbols grouped by family, plain type lists, system family
         /// groups, or a single typeless item.
