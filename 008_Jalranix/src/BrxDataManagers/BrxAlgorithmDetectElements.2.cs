@@ -438,6 +438,101 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
+        /// The geometry steps of one kind of layered host, as detectBasicCeilingElements runs them:
+        /// solids cached from the unchanged model, then inside a rolled-back sub transaction the
+        /// gross geometry (with the existing parts when the calculation considers them), the
+        /// intersecting elements, the removal of the extra parts and the geometry without
+        /// subtractions; the subareas come after the rollback.
+        /// </summary>
+        private BrxEnums.ResultStatus detectLayeredHostElements( BrxData.BrxBuildingBookCalculationContextData contextData, BrxData.BrxElementIdArray hostIds,
+            Func<List<ElementId>, List<ElementId>, BrxEnums.ResultStatus> getGeometry,
+            Func<List<ElementId>, List<ElementId>, BrxEnums.ResultStatus> getWithExistingPartsGeometry,
+            Func<List<ElementId>, BrxEnums.ResultStatus> getIntersectingElements,
+            Func<List<ElementId>, BrxEnums.ResultStatus> getGeometryWithoutSubtractions,
+            Func<List<ElementId>, BrxEnums.ResultStatus> getSubareaGeometry )
+        {
+            if( contextData == null || hostIds == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            if( contextData.CurrentCalculationType == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            foreach( Element e in hostIds )
+            {
+                BrxBodyManager.instance().getSolidConst( e, true );
+            }
+
+            List<ElementId> hostList = new List<ElementId>();
+            List<ElementId> deletedItems = new List<ElementId>();
+
+            using( BrxApplication.BrxSubTransaction activeTransaction = new BrxApplication.BrxSubTransaction() )
+            {
+                try
+                {
+                    BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements - Start sub transaction" );
+                    BrxEnums.ResultStatus resultStatus = activeTransaction.start();
+                    makeStep();
+
+                    if( contextData.CurrentCalculationType.ConsiderExistingParts )
+                        resultStatus = getWithExistingPartsGeometry( hostList, deletedItems );
+                    else
+                        resultStatus = getGeometry( hostList, deletedItems );
+                    makeStep();
+
+                    resultStatus = getIntersectingElements( hostList );
+                    makeStep();
+
+                    if( deletedItems.Count > 0 )
+                    {
+                        BrxUtils.BrxUtil.deleteElements( deletedItems );
+                        BrxUtils.BrxUtil.documentRegenerate(null);
+                    }
+                    makeStep();
+
+                    resultStatus = getGeometryWithoutSubtractions( hostList );
+                    makeStep();
+                }
+                catch( Exception ex )
+                {
+                    BrxUtils.BrxUtil.dbgMessage( ex.ToString() );
+                }
+                finally
+                {
+                    BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements - Roll back sub transaction" );
+                    activeTransaction.rollBack();
+                }
+
+                BrxEnums.ResultStatus retValue = getSubareaGeometry( hostList );
+                makeStep();
+                return retValue;
+            }
+        }
+
+        protected BrxEnums.ResultStatus detectFloorElements( BrxData.BrxBuildingBookCalculationContextData contextData )
+        {
+            return detectLayeredHostElements( contextData, contextData?.FloorIds, getFloorsGeometry, getFloorsWithExistingPartsGeometry,
+                getFloorsIntersectingElements, getFloorsGeometryWithoutSubtractions, getFloorsSubareaGeometry );
+        }
+
+        protected BrxEnums.ResultStatus detectFoundationSlabElements( BrxData.BrxBuildingBookCalculationContextData contextData )
+        {
+            return detectLayeredHostElements( contextData, contextData?.FoundationSlabIds, getSlabsGeometry, getSlabsWithExistingPartsGeometry,
+                getSlabsIntersectingElements, getSlabsGeometryWithoutSubtractions, getSlabsSubareaGeometry );
+        }
+
+        protected BrxEnums.ResultStatus detectCeilingElements( BrxData.BrxBuildingBookCalculationContextData contextData )
+        {
+            return detectLayeredHostElements( contextData, contextData?.CompoundCeilingIds, getCeilingsGeometry, getCeilingsWithExistingPartsGeometry,
+                getCeilingsIntersectingElements, getCeilingsGeometryWithoutSubtractions, getCeilingsSubareaGeometry );
+        }
+
+        protected BrxEnums.ResultStatus detectRoofSoffitElements( BrxData.BrxBuildingBookCalculationContextData contextData )
+        {
+            return detectLayeredHostElements( contextData, contextData?.RoofSoffitIds, getRoofSoffitGeometry, getRoofSoffitWithExistingPartsGeometry,
+                getRoofSoffitIntersectingElements, getRoofSoffitGeometryWithoutSubtractions, getRoofSoffitSubareaGeometry );
+        }
+
+        /// <summary>
         /// Caches the solid of every sweep and reveal of every wall in the context. It also
         /// records, for each wall, which sweep ids belong to which sweep info id in
         /// mWallToWallSweepInfoMap.

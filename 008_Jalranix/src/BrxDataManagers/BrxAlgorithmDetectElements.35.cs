@@ -919,5 +919,110 @@ namespace Jalranix.BrxDataManagers
 
             return ResultStatus.kOk;
         }
+
+        /// <summary>
+        /// Fills ids with the elements of the category that pass isKind, as detectFoundationSlabs
+        /// does: only when types of the kind are selected, then kept by level (or the
+        /// non-associated level flag) and by selected type; demolished elements are dropped.
+        /// </summary>
+        private ResultStatus detectElementsOfKind(BuiltInCategory category, System.Func<Element, bool> isKind, BrxElementIdArray ids, BrxElementIdArray selectedTypes, BrxSelectionFilterData selectionFilter, EProgressOperations progressOperation, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
+        {
+            if (ids == null)
+                return ResultStatus.kFail;
+            ids.clear();
+
+            int ixType = -1;
+            ResultStatus rs = ResultStatus.kOk;
+            if (selectedTypes != null && selectedTypes.Size > 0)
+            {
+                bGoodRange = true;
+                rs = BrxCacheManager.getElementsByCategory(category, true, false, ids);
+            }
+
+            if (ids.Size > 0)
+            {
+                resetProgressBar2(ids.Size, BrxUiConvertBuildingBook.progressOperationString(progressOperation));
+                for (int ix = ids.Size - 1; ix >= 0; ix--)
+                {
+                    Element element = ids.getElementAt(ix);
+                    makeStep2();
+                    if (element == null || element.DemolishedPhaseId != ElementId.InvalidElementId || !isKind(element))
+                    {
+                        ids.removeAt(ix);
+                        continue;
+                    }
+                    Level level = null;
+                    rs = BrxUtil.getLevel(element, ref level);
+                    if (level == null)
+                    {
+                        if (!selectionFilter.NonAssociatedLevelChecked)
+                        {
+                            ids.removeAt(ix);
+                            continue;
+                        }
+                    }
+                    else if (!selectionFilter.SelectedLevels.find(element.LevelId, ref ixType))
+                    {
+                        ids.removeAt(ix);
+                        continue;
+                    }
+                    bGoodLevels = true;
+                    if (!selectedTypes.find(element.GetTypeId(), ref ixType))
+                        ids.removeAt(ix);
+                }
+                completeProgressBar2();
+                if (ids.Size > 0)
+                    bGoodSelection = true;
+            }
+            return rs;
+        }
+
+        /// <summary>Fills contextData.IsolatedFoundationIds with the isolated structural foundations.</summary>
+        protected ResultStatus detectIsolatedFoundations(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
+        {
+            BrxSelectionFilterData selectionFilter = contextData?.CurrentCalculationType?.SelectionFilter;
+            if (selectionFilter == null)
+                return ResultStatus.kFail;
+            return detectElementsOfKind(BuiltInCategory.OST_StructuralFoundation, BrxUtil.isIsolatedFoundation, contextData.IsolatedFoundationIds,
+                selectionFilter.SelectedIsolatedFoundationFamiliesAndTypes, selectionFilter, EProgressOperations.kDetectFloorElements, ref bGoodRange, ref bGoodSelection, ref bGoodLevels);
+        }
+
+        /// <summary>Fills contextData.BasicCeilingIds and CompoundCeilingIds: ceilings that are not basic are compound.</summary>
+        protected ResultStatus detectCeilings(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
+        {
+            BrxSelectionFilterData selectionFilter = contextData?.CurrentCalculationType?.SelectionFilter;
+            if (selectionFilter == null)
+                return ResultStatus.kFail;
+            ResultStatus rs = detectElementsOfKind(BuiltInCategory.OST_Ceilings, BrxUtil.isBasicCeiling, contextData.BasicCeilingIds,
+                selectionFilter.SelectedCeilingBasicFamiliesAndTypes, selectionFilter, EProgressOperations.kDetectCeilingElements, ref bGoodRange, ref bGoodSelection, ref bGoodLevels);
+            if (rs != ResultStatus.kOk)
+                return rs;
+            return detectElementsOfKind(BuiltInCategory.OST_Ceilings, e => !BrxUtil.isBasicCeiling(e), contextData.CompoundCeilingIds,
+                selectionFilter.SelectedCeilingCompoundFamiliesAndTypes, selectionFilter, EProgressOperations.kDetectCeilingElements, ref bGoodRange, ref bGoodSelection, ref bGoodLevels);
+        }
+
+        /// <summary>Fills contextData.RoofSoffitIds.</summary>
+        protected ResultStatus detectRoofSoffits(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
+        {
+            BrxSelectionFilterData selectionFilter = contextData?.CurrentCalculationType?.SelectionFilter;
+            if (selectionFilter == null)
+                return ResultStatus.kFail;
+            return detectElementsOfKind(BuiltInCategory.OST_RoofSoffit, BrxUtil.isRoofSoffit, contextData.RoofSoffitIds,
+                selectionFilter.SelectedRoofSoffitFamiliesAndTypes, selectionFilter, EProgressOperations.kDetectRoofSoffitElements, ref bGoodRange, ref bGoodSelection, ref bGoodLevels);
+        }
+
+        /// <summary>Fills contextData.BasicRoofIds and GlazingRoofIds: roofs that are not basic are glazing roofs.</summary>
+        protected ResultStatus detectRoofs(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
+        {
+            BrxSelectionFilterData selectionFilter = contextData?.CurrentCalculationType?.SelectionFilter;
+            if (selectionFilter == null)
+                return ResultStatus.kFail;
+            ResultStatus rs = detectElementsOfKind(BuiltInCategory.OST_Roofs, BrxUtil.isBasicRoof, contextData.BasicRoofIds,
+                selectionFilter.SelectedRoofBasicFamiliesAndTypes, selectionFilter, EProgressOperations.kDetectRoofElements, ref bGoodRange, ref bGoodSelection, ref bGoodLevels);
+            if (rs != ResultStatus.kOk)
+                return rs;
+            return detectElementsOfKind(BuiltInCategory.OST_Roofs, e => BrxUtil.isRoof(e) && !BrxUtil.isBasicRoof(e), contextData.GlazingRoofIds,
+                selectionFilter.SelectedRoofGlazingFamiliesAndTypes, selectionFilter, EProgressOperations.kDetectRoofElements, ref bGoodRange, ref bGoodSelection, ref bGoodLevels);
+        }
     }
 }
