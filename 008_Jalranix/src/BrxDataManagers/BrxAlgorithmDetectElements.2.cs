@@ -533,6 +533,50 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
+        /// Roofs: the solids of basic and glazing roofs are cached, the basic roofs' parts are
+        /// read when the calculation considers existing parts, then the intersecting elements.
+        /// </summary>
+        protected BrxEnums.ResultStatus detectRoofElements( BrxData.BrxBuildingBookCalculationContextData contextData )
+        {
+            if( contextData == null || contextData.CurrentCalculationType == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            foreach( Element e in contextData.BasicRoofIds )
+            {
+                BrxBodyManager.instance().getSolidConst( e, true );
+            }
+            foreach( Element e in contextData.GlazingRoofIds )
+            {
+                BrxBodyManager.instance().getSolidConst( e, true );
+            }
+            makeStep();
+
+            if( contextData.CurrentCalculationType.ConsiderExistingParts )
+                getRoofsWithExistingPartsGeometry( contextData.BasicRoofIds );
+
+            BrxEnums.ResultStatus retValue = getRoofsIntersectingElements( contextData.BasicRoofIds );
+            makeStep();
+            return retValue;
+        }
+
+        /// <summary>Structural framings: their solids are cached, then the elements intersecting them.</summary>
+        protected BrxEnums.ResultStatus detectStructuralFrameElements( BrxData.BrxBuildingBookCalculationContextData contextData )
+        {
+            if( contextData == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            List<ElementId> frameList = new List<ElementId>();
+            foreach( Element e in contextData.StructuralFramingIds )
+            {
+                BrxBodyManager.instance().getSolidConst( e, true );
+                frameList.Add( e.Id );
+            }
+            BrxEnums.ResultStatus retValue = getStructuralFramingIntersectingElements( frameList );
+            makeStep();
+            return retValue;
+        }
+
+        /// <summary>
         /// Caches the solid of every sweep and reveal of every wall in the context. It also
         /// records, for each wall, which sweep ids belong to which sweep info id in
         /// mWallToWallSweepInfoMap.
