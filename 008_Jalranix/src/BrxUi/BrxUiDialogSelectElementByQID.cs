@@ -184,6 +184,45 @@ namespace Jalranix.BrxUi
 			this.buttonsAlignment();
 		}
 
+		/// <summary>
+		/// Selects the element that owns the quantity id typed in the box, and shows it when
+		/// zooming is allowed; false when the text is no id or no element owns it.
+		/// </summary>
+		private bool selectElementByQid()
+		{
+			int qid;
+			if (!int.TryParse(this.textBoxQID.Text.Trim(), out qid))
+			{
+				return false;
+			}
+			Element element = null;
+			if (BrxBbiQuantityIdManager.instance().getOwningElementFromId(qid, ref element) != ResultStatus.kOk || element == null)
+			{
+				return false;
+			}
+			Autodesk.Revit.UI.UIDocument uiDocument = BrxContext.currentContext().uiDocument();
+			if (uiDocument == null)
+			{
+				return false;
+			}
+			uiDocument.Selection.SetElementIds(new ElementId[] { element.Id });
+			if (this.chkAllowZoom.Checked)
+			{
+				uiDocument.ShowElements(element.Id);
+			}
+			return true;
+		}
+
+		private void btnShow_Click(object sender, EventArgs e)
+		{
+			this.selectElementByQid();
+		}
+
+		private void OK_Click(object sender, EventArgs e)
+		{
+			this.selectElementByQid();
+		}
+
 		private void buttonsAlignment()
 		{
 			Rectangle clientRectangle = base.ClientRectangle;
