@@ -799,6 +799,39 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
+        /// The faces of a roof layer solid on its exterior (upward) or interior (downward) side.
+        /// Faces narrower than the layer thickness (the edge faces across the layer) are left out.
+        /// </summary>
+        protected ResultStatus getSolidFaces(Element elemRoof, BrxSolid solid, double dThickness, bool bExterior, FaceArray faces)
+        {
+            if (elemRoof == null || solid == null || faces == null)
+                return ResultStatus.kInvalidInput;
+            FaceArray solidFaces = solid.getFaceArray();
+            if (solidFaces == null)
+                return ResultStatus.kInvalidInput;
+            foreach (Face face in solidFaces)
+            {
+                if (face == null)
+                    continue;
+                BoundingBoxUV box = face.GetBoundingBox();
+                XYZ normal = face.ComputeNormal(0.5 * (box.Min + box.Max));
+                if (bExterior ? !BrxUtilDb.isBigger(normal.Z, 0.0) : !BrxUtilDb.isBigger(0.0, normal.Z))
+                    continue;
+                if (dThickness > 0.0)
+                {
+                    double dLongestEdge = 0.0;
+                    foreach (EdgeArray loop in face.EdgeLoops)
+                        foreach (Edge edge in loop)
+                            dLongestEdge = Math.Max(dLongestEdge, edge.ApproximateLength);
+                    if (dLongestEdge > 0.0 && !BrxUtilDb.isBigger(face.Area / dLongestEdge, dThickness))
+                        continue;
+                }
+                faces.Append(face);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Adds the touching area between solid1 and faces2 to dArea, without resetting it first,
         /// along with the area of every extra face. For each touching face it records a reference
         /// curve and an in-plane normal at right angles to that curve.

@@ -652,6 +652,42 @@ namespace Jalranix.BrxDataManagers
     /// are skipped. Results of the helper calls are ignored, so this always returns kOk once the
     /// inputs are non-null.
     /// </summary>
+    /// <summary>
+    /// For a stacked wall, adds the walls it is made of and their parts; for a wall of a stacked
+    /// wall, the stacked wall itself. Other elements add nothing.
+    /// </summary>
+    public ResultStatus getRelatedElementsForStackedWallForIsolate(ElementId elemId, BrxElementIdArray ids)
+    {
+      if (elemId == null)
+        return ResultStatus.kInvalidInput;
+      if (ids == null)
+        return ResultStatus.kInvalidInput;
+
+      Element element = BrxElementId.getElement(elemId);
+      if (element == null)
+        return ResultStatus.kNotFound;
+
+      if (BrxUtil.isElementStackedWall(element))
+      {
+        ElementArray walls = new ElementArray();
+        BrxCacheManager.instance().getStackedWallWalls(element, walls);
+        foreach (Element wall in walls)
+        {
+          if (wall == null)
+            continue;
+          ids.add(wall.Id);
+          getAssociatedPartsForIsolate(wall.Id, ids);
+        }
+      }
+      else if (BrxUtil.isWall(element))
+      {
+        Element stackedWall = null;
+        if (BrxCacheManager.instance().getWallStackedWall(element, ref stackedWall) == ResultStatus.kOk && stackedWall != null)
+          ids.add(stackedWall.Id);
+      }
+      return ResultStatus.kOk;
+    }
+
     public ResultStatus getElementsForIsolate(BrxElementIdArray elements, BrxElementIdArray ids)
     {
       if (elements == null)

@@ -37,6 +37,57 @@ namespace Jalranix.BrxDataManagers
 
         // methods to calculate openings
 
+        /// <summary>
+        /// Fills each instance group's ComputedOpeningBodies with copies of the opening bodies
+        /// the detection cached for the group's first element (the caller disposes them).
+        /// </summary>
+        public Jalranix.BrxEnums.ResultStatus computeOpeningBodiesMadeByWindowAndDoorFamilies(Jalranix.BrxData.BrxWDOGroupDataFamily elementsGrouped)
+        {
+            if (null == elementsGrouped)
+            {
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            }
+
+            Jalranix.BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (null == contextData)
+            {
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            }
+
+            foreach (Jalranix.BrxData.BrxWDOGroupDataFamilyType familyTypeIt in elementsGrouped.FamilyTypes)
+            {
+                if (null == familyTypeIt)
+                {
+                    continue;
+                }
+
+                foreach (Jalranix.BrxData.BrxWDOGroupDataFamilyInstances familyInstanceIt in familyTypeIt.FamilyInstances)
+                {
+                    if (null == familyInstanceIt || familyInstanceIt.Elements.Size == 0)
+                    {
+                        continue;
+                    }
+
+                    familyInstanceIt.ComputedOpeningBodies.Clear();
+                    Jalranix.BrxData.BrxCacheWDOWindowDoorOpeningData cacheData = contextData.getWDOWindowDoorOpeningCacheData(familyInstanceIt.Elements.getElementAt(0));
+                    if (null == cacheData)
+                    {
+                        continue;
+                    }
+
+                    foreach (Jalranix.BrxGeometry.BrxSolid body in cacheData.OpeningBodies)
+                    {
+                        if (Jalranix.BrxGeometry.BrxSolid.isValid(body))
+                        {
+                            familyInstanceIt.ComputedOpeningBodies.Add(new Jalranix.BrxGeometry.BrxSolid(Jalranix.BrxGeometry.BrxSolid.copySolid(body)));
+                        }
+                    }
+                }
+            }
+
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+
         public Jalranix.BrxEnums.ResultStatus computeOpeningAreaAndCircumferenceForWindowAndDoor_ApproximateByWidthHeight(Jalranix.BrxData.BrxWDOGroupDataFamily elementsGrouped)
         {
             if (null == elementsGrouped)
