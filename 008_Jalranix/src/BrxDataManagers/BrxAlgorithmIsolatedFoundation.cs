@@ -336,6 +336,51 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
+        /// The foundation's subcomponents, size, area and volume from its parts: its existing parts
+        /// when the calculation considers them, otherwise parts made for the measurement inside a
+        /// sub transaction that is rolled back. kTransactionAborted when that transaction cannot
+        /// start.
+        /// </summary>
+        protected ResultStatus computeIsolatedFoundationFields(Element element, ref int componentCount, BrxIsolatedFoundationData isolatedFoundationData,
+            ref ElementId materialId, ref double dArea, ref double dVolume, ref double dThickness, ref double dWidth, ref double dLength)
+        {
+            if (element == null)
+            {
+                return ResultStatus.kFail;
+            }
+            Document document = BrxContext.currentContext().document();
+            BrxBuildingBookCalculationTypeData calcType = BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType;
+            if (calcType != null && calcType.ConsiderExistingParts && PartUtils.HasAssociatedParts(document, element.Id))
+            {
+                return computeIsolatedFoundationParts(element, true, ref componentCount, isolatedFoundationData, ref materialId, ref dArea, ref dVolume, ref dThickness, ref dLength, ref dWidth);
+            }
+
+            ResultStatus resultStatus;
+            using (Jalranix.BrxApplication.BrxSubTransaction transaction = new Jalranix.BrxApplication.BrxSubTransaction())
+            {
+                if (transaction.start() != ResultStatus.kOk)
+                {
+                    return ResultStatus.kTransactionAborted;
+                }
+                try
+                {
+                    List<ElementId> ids = new List<ElementId> { element.Id };
+                    if (!PartUtils.HasAssociatedParts(document, element.Id) && PartUtils.AreElementsValidForCreateParts(document, ids))
+                    {
+                        PartUtils.CreateParts(document, ids);
+                        BrxUtil.documentRegenerate(document);
+                    }
+                    resultStatus = computeIsolatedFoundationParts(element, false, ref componentCount, isolatedFoundationData, ref materialId, ref dArea, ref dVolume, ref dThickness, ref dLength, ref dWidth);
+                }
+                finally
+                {
+                    transaction.rollBack();
+                }
+            }
+            return resultStatus;
+        }
+
+        /// <summary>
         /// Builds one subcomponent per usable part of the element, merging equal ones through
         /// addSubcomponent. It accumulates total area and volume across all parts, including merged
         /// duplicates. The overall size is taken from one box over every part's edges.
