@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the add-ins in the stand-in host: builds Jalranix.dll and the host, then runs
 #   Revit.exe bin/Debug/net48/Jalranix.addin <model> [command]
-# under Mono (xvfb gives the dialogs a display). Installs mono-complete and xvfb where missing.
+# under Mono (xvfb gives the dialogs a display when there is none). Installs mono-complete and xvfb where missing.
 #   ./start.sh [model.xml] [command class]     (model defaults to the sample model)
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -15,4 +15,6 @@ dotnet build Jalranix.csproj -nologo -v q -clp:NoSummary >/dev/null
 dotnet build stubs/Revit/Revit.csproj -nologo -v q -clp:NoSummary >/dev/null
 model="${1:-stubs/Revit/models/sample.xml}"
 shift || true
-MONO_IOMAP=all exec xvfb-run -a mono stubs/Revit/bin/Debug/net48/Revit.exe bin/Debug/net48/Jalranix.addin "$model" "$@"
+# With a display the dialogs a command opens can be answered; without one xvfb gives them one.
+if [ -n "${DISPLAY:-}" ]; then run=(); else run=(xvfb-run -a); fi
+MONO_IOMAP=all exec "${run[@]}" mono stubs/Revit/bin/Debug/net48/Revit.exe bin/Debug/net48/Jalranix.addin "$model" "$@"
