@@ -2,6 +2,15 @@ namespace Jalranix.BrxEnums
 {
   public enum QuantityDataContextTypes
   {
-    kFull
+    kFull,
+    kForElementIds,
+    kForAreaConsumption,
+    kById,
+    kModifiedFieldNotMultipleEdit,
+    kSorting,
+    kChecking,
+    kIdentity,
+    kElementAutoSorting,
+    kSimetrics
   }
 }

@@ -86,7 +86,7 @@ namespace Jalranix.BrxData
          // returns the base result unchanged.
          int bResult = base.CompareTo(obj, context);
 
-         if (context != (int)CompareContext.kForAreaConsumption)
+         if (context != (int)QuantityDataContextTypes.kForAreaConsumption)
          {
             return bResult;
          }
@@ -187,7 +187,7 @@ namespace Jalranix.BrxData
       {
          // Element-id comparison uses the element id array as identity; every other context uses
          // the numeric id.
-         if (context == (int)CompareContext.kForElementIds)
+         if (context == (int)QuantityDataContextTypes.kForElementIds)
          {
             return mElementIds;
          }

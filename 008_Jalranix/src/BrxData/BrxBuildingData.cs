@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
 			quantityDataArray.add(quantityData);
 
 			// Loop over all quantity ids, adding sorted strings for each:
-			quantityData.getGeneralFieldValue((int)EBbiFieldName.LIST_QUANTITY_IDS, ref intArray);
+			quantityData.getGeneralFieldValue((int)GeneralFields.kQuantityId, ref intArray);
 			if (intArray != null)
 			{
 				for (int iId = 0; iId < intArray.Count; iId++)
@@ -286,7 +286,7 @@ namespace Jalranix.BrxData
             BrxWallData data = mQuantityDataArrayArray[(int)EElementCategory.kFirst].getAt(i) as BrxWallData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiWallFieldName.LAYERS, ref quantityDataArray);
+               data.getFieldValue((int)BrxWallData.EFields.kLayers, ref quantityDataArray);
                if (quantityDataArray != null)
                {
                   int iCount = quantityDataArray.size();
@@ -295,7 +295,7 @@ namespace Jalranix.BrxData
                      BrxWallLayerData subData = quantityDataArray.getAt(iCat) as BrxWallLayerData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiLayerFieldName.SUBAREAS, ref quantityDataArray2);
+                        subData.getFieldValue((int)BrxWallLayerData.EFields.kSubareas, ref quantityDataArray2);
 
                         if (quantityDataArray2 != null)
                         {
@@ -306,7 +306,7 @@ namespace Jalranix.BrxData
 
                               if (subSubData != null)
                               {
-                                 subSubData.getFieldValue((int)EBbiWallLayerSubareaFieldName.QUANTITY_IDS, ref intArray);
+                                 subSubData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ref intArray);
 
                                  if (intArray != null && intArray.Contains(qID))
                                  {
@@ -333,7 +333,7 @@ namespace Jalranix.BrxData
             BrxCurtainMullionData data = mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions].getAt(i) as BrxCurtainMullionData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiCurtainMullionFieldName.SUBAREAS, ref quantityDataArray2);
+               data.getFieldValue((int)BrxCurtainMullionData.EFields.kSubareas, ref quantityDataArray2);
                if (quantityDataArray2 != null)
                {
                   int jCount = quantityDataArray2.size();
@@ -342,7 +342,7 @@ namespace Jalranix.BrxData
                      BrxCurtainMullionSubareaData subData = quantityDataArray2.getAt(jCat) as BrxCurtainMullionSubareaData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiCurtainMullionSubareaFieldName.QUANTITY_IDS, ref intArray);
+                        subData.getFieldValue((int)BrxCurtainMullionSubareaData.EFields.kQuantityId, ref intArray);
 
                         if (intArray != null && intArray.Contains(qID))
                         {
@@ -365,7 +365,7 @@ namespace Jalranix.BrxData
             BrxCurtainPanelData data = mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels].getAt(i) as BrxCurtainPanelData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiCurtainPanelFieldName.SUBAREAS, ref quantityDataArray2);
+               data.getFieldValue((int)BrxCurtainPanelData.EFields.kSubareas, ref quantityDataArray2);
                if (quantityDataArray2 != null)
                {
                   int jCount = quantityDataArray2.size();
@@ -374,7 +374,7 @@ namespace Jalranix.BrxData
                      BrxCurtainPanelSubareaData subData = quantityDataArray2.getAt(jCat) as BrxCurtainPanelSubareaData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiCurtainPanelSubareaFieldName.QUANTITY_IDS, ref intArray);
+                        subData.getFieldValue((int)BrxCurtainPanelSubareaData.EFields.kQuantityId, ref intArray);
 
                         if (intArray != null && intArray.Contains(qID))
                         {
@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
             BrxBasicCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic].getAt(i) as BrxBasicCeilingData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiBasicCeilingFieldName.SUBAREAS, ref quantityDataArray2);
+               data.getFieldValue((int)BrxBasicCeilingData.EFields.kSubareas, ref quantityDataArray2);
                if (quantityDataArray2 != null)
                {
                   int jCount = quantityDataArray2.size();
@@ -406,7 +406,7 @@ namespace Jalranix.BrxData
                      BrxBasicCeilingSubareaData subData = quantityDataArray2.getAt(jCat) as BrxBasicCeilingSubareaData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiBasicCeilingSubareaFieldName.QUANTITY_IDS, ref intArray);
+                        subData.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kQuantityId, ref intArray);
 
                         if (intArray != null && intArray.Contains(qID))
                         {
@@ -429,7 +429,7 @@ namespace Jalranix.BrxData
             BrxFloorData data = mQuantityDataArrayArray[(int)EElementCategory.kFloors].getAt(i) as BrxFloorData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiFloorFieldName.LAYERS, ref quantityDataArray);
+               data.getFieldValue((int)BrxFloorData.EFields.kLayers, ref quantityDataArray);
                if (quantityDataArray != null)
                {
                   int iCount = quantityDataArray.size();
@@ -438,7 +438,7 @@ namespace Jalranix.BrxData
                      BrxFloorLayerData subData = quantityDataArray.getAt(iCat) as BrxFloorLayerData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiLayerFieldName.SUBAREAS, ref quantityDataArray2);
+                        subData.getFieldValue((int)BrxFloorLayerData.EFields.kSubareas, ref quantityDataArray2);
 
                         if (quantityDataArray2 != null)
                         {
@@ -449,7 +449,7 @@ namespace Jalranix.BrxData
 
                               if (subSubData != null)
                               {
-                                 subSubData.getFieldValue((int)EBbiFloorLayerSubareaFieldName.QUANTITY_IDS, ref intArray);
+                                 subSubData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kQuantityId, ref intArray);
                                  if (intArray != null && intArray.Contains(qID))
                                  {
                                     BrxBbiQuantityIdManager.instance().getOwningElementFromId(qID, ref foundElem);
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
             BrxCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound].getAt(i) as BrxCeilingData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiCeilingFieldName.LAYERS, ref quantityDataArray);
+               data.getFieldValue((int)BrxCeilingData.EFields.kLayers, ref quantityDataArray);
                if (quantityDataArray != null)
                {
                   int iCount = quantityDataArray.size();
@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
                      BrxCeilingLayerData subData = quantityDataArray.getAt(iCat) as BrxCeilingLayerData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiLayerFieldName.SUBAREAS, ref quantityDataArray2);
+                        subData.getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref quantityDataArray2);
 
                         if (quantityDataArray2 != null)
                         {
@@ -494,7 +494,7 @@ namespace Jalranix.BrxData
 
                               if (subSubData != null)
                               {
-                                 subSubData.getFieldValue((int)EBbiCeilingLayerSubareaFieldName.QUANTITY_IDS, ref intArray);
+                                 subSubData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, ref intArray);
                                  if (intArray != null && intArray.Contains(qID))
                                  {
                                     BrxBbiQuantityIdManager.instance().getOwningElementFromId(qID, ref foundElem);
@@ -519,7 +519,7 @@ namespace Jalranix.BrxData
             BrxFoundationSlabData data = mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs].getAt(i) as BrxFoundationSlabData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiFoundationSlabFieldName.LAYERS, ref quantityDataArray);
+               data.getFieldValue((int)BrxFoundationSlabData.EFields.kLayers, ref quantityDataArray);
                if (quantityDataArray != null)
                {
                   int iCount = quantityDataArray.size();
@@ -528,7 +528,7 @@ namespace Jalranix.BrxData
                      BrxFoundationSlabLayerData subData = quantityDataArray.getAt(iCat) as BrxFoundationSlabLayerData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiLayerFieldName.SUBAREAS, ref quantityDataArray2);
+                        subData.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref quantityDataArray2);
 
                         if (quantityDataArray2 != null)
                         {
@@ -539,7 +539,7 @@ namespace Jalranix.BrxData
 
                               if (subSubData != null)
                               {
-                                 subSubData.getFieldValue((int)EBbiFoundationSlabLayerSubareaFieldName.QUANTITY_IDS, ref intArray);
+                                 subSubData.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref intArray);
                                  if (intArray != null && intArray.Contains(qID))
                                  {
                                     BrxBbiQuantityIdManager.instance().getOwningElementFromId(qID, ref foundElem);
@@ -564,7 +564,7 @@ namespace Jalranix.BrxData
             BrxRoofData data = mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic].getAt(i) as BrxRoofData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiRoofFieldName.LAYERS, ref quantityDataArray);
+               data.getFieldValue((int)BrxRoofData.EFields.kLayers, ref quantityDataArray);
                if (quantityDataArray != null)
                {
                   int iCount = quantityDataArray.size();
@@ -573,7 +573,7 @@ namespace Jalranix.BrxData
                      BrxRoofLayerData subData = quantityDataArray.getAt(iCat) as BrxRoofLayerData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiLayerFieldName.SUBAREAS, ref quantityDataArray2);
+                        subData.getFieldValue((int)BrxRoofLayerData.EFields.kSubareas, ref quantityDataArray2);
 
                         if (quantityDataArray2 != null)
                         {
@@ -584,7 +584,7 @@ namespace Jalranix.BrxData
 
                               if (subSubData != null)
                               {
-                                 subSubData.getFieldValue((int)EBbiRoofLayerSubareaFieldName.QUANTITY_IDS, ref intArray);
+                                 subSubData.getFieldValue((int)BrxRoofLayerSubareaData.EFields.kQuantityId, ref intArray);
                                  if (intArray != null && intArray.Contains(qID))
                                  {
                                     BrxBbiQuantityIdManager.instance().getOwningElementFromId(qID, ref foundElem);
@@ -609,7 +609,7 @@ namespace Jalranix.BrxData
             BrxRoofSoffitData data = mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit].getAt(i) as BrxRoofSoffitData;
             if (data != null)
             {
-               data.getFieldValue((int)EBbiRoofSoffitFieldName.LAYERS, ref quantityDataArray);
+               data.getFieldValue((int)BrxRoofSoffitData.EFields.kLayers, ref quantityDataArray);
                if (quantityDataArray != null)
                {
                   int iCount = quantityDataArray.size();
@@ -618,7 +618,7 @@ namespace Jalranix.BrxData
                      BrxRoofSoffitLayerData subData = quantityDataArray.getAt(iCat) as BrxRoofSoffitLayerData;
                      if (subData != null)
                      {
-                        subData.getFieldValue((int)EBbiLayerFieldName.SUBAREAS, ref quantityDataArray2);
+                        subData.getFieldValue((int)BrxRoofSoffitLayerData.EFields.kSubareas, ref quantityDataArray2);
 
                         if (quantityDataArray2 != null)
                         {
@@ -629,7 +629,7 @@ namespace Jalranix.BrxData
 
                               if (subSubData != null)
                               {
-                                 subSubData.getFieldValue((int)EBbiRoofSoffitLayerSubareaFieldName.QUANTITY_IDS, ref intArray);
+                                 subSubData.getFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kQuantityId, ref intArray);
                                  if (intArray != null && intArray.Contains(qID))
                                  {
                                     BrxBbiQuantityIdManager.instance().getOwningElementFromId(qID, ref foundElem);

@@ -181,7 +181,7 @@ namespace Jalranix.BrxData
 
 			// Outside the sorting context, and for objects that are not ceiling layers, the base
 			// result is used as it is.
-			if (context != (int)BrxCompareContext.eSorting)
+			if (context != (int)QuantityDataContextTypes.kSorting)
 				return nCompareResult;
 
 			BrxCeilingLayerData otherCeilingLayerData = obj as BrxCeilingLayerData;
@@ -280,7 +280,7 @@ namespace Jalranix.BrxData
 				if (otherSubareaData == null)
 					continue;
 
-				if (currentSubareaData.CompareTo(otherSubareaData, (int)BrxCompareContext.eSorting) != 0)
+				if (currentSubareaData.CompareTo(otherSubareaData, (int)QuantityDataContextTypes.kSorting) != 0)
 					return nCompareResult;
 			}
 

@@ -50,7 +50,7 @@ namespace Jalranix.BrxData
 
             // Any context other than kById returns the base result unchanged; only the by-id
             // compare looks at the curtain system's own measures, element type and components.
-            if (context != (int)CompareContext.kById) //full compare
+            if (context != (int)QuantityDataContextTypes.kById) //full compare
                 return baseReturn;
 
             BrxCurtainSystemData passedCurtainPanelData = obj as BrxCurtainSystemData;
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
                     BrxQuantityData he = passedArray.getAt(index) as BrxQuantityData;
                     if (he != null)
                     {
-                        if (me.CompareTo(he, (int)CompareContext.kById) != 0)
+                        if (me.CompareTo(he, (int)QuantityDataContextTypes.kById) != 0)
                             return baseReturn;
                     }
                 }

@@ -148,7 +148,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
 
     // The field-by-field equality check applies only in the kModifiedFieldNotMultipleEdit context.
     // In every other context the base result is returned unchanged.
-    if (context != (int)BrxEnums.CompareContext.kModifiedFieldNotMultipleEdit)
+    if (context != (int)BrxEnums.QuantityDataContextTypes.kModifiedFieldNotMultipleEdit)
       return returnValue;
 
     BrxRoofLayerSubareaData pContextData = obj as BrxRoofLayerSubareaData;

@@ -59,7 +59,7 @@ namespace Jalranix.BrxData
 
             switch (context)
             {
-                case (int)BrxCompareType.kCompareElementAutoSorting:
+                case (int)QuantityDataContextTypes.kElementAutoSorting:
                 {
                     BrxTrussData other = obj as BrxTrussData;
                     if (other == null)
@@ -141,7 +141,7 @@ namespace Jalranix.BrxData
                             BrxQuantityData quantityData2 = arrQuantityData2.getAt(i) as BrxQuantityData;
                             if (quantityData2 != null)
                             {
-                                if (quantityData1.CompareTo(quantityData2, (int)BrxCompareType.kCompareElementAutoSorting) != 0)
+                                if (quantityData1.CompareTo(quantityData2, (int)QuantityDataContextTypes.kElementAutoSorting) != 0)
                                 {
                                     bEquals = false;
                                     break;

@@ -63,7 +63,7 @@ namespace Jalranix.BrxData
 
       // Outside the checking context the order is final here, so base data and geometry play no
       // part in sorting.
-      if(context != (int)EContext.kCompareContextChecking)
+      if(context != (int)QuantityDataContextTypes.kChecking)
           return status;
 
       // In the checking context the base comparison is applied next, and any difference it finds
@@ -171,7 +171,7 @@ namespace Jalranix.BrxData
     {
       // In the identity context an opening is identified by its body centroid together with its
       // element id. In any other context it is identified by its plain id.
-      if (context == (int)EContext.kCompareContextIdentity)
+      if (context == (int)QuantityDataContextTypes.kIdentity)
         return new BrxWDOOpeningIdentityData(mBodyCentroid, this.mElementId);
 
       return this.mnId;

@@ -1,7 +1,0 @@
-namespace Jalranix.BrxEnums
-{
-  public enum BrxCompareType
-  {
-    kCompareElementAutoSorting
-  }
-}
