@@ -40,7 +40,9 @@ namespace Jalranix.BrxData
             kFormat = (int)EFieldsDEU.kSize,
             kGrossSurface,
             kWeight,
-            kLength
+            kLength,
+            kHatchLine,
+            kOverride
         }
 
         /// <summary>

@@ -76,7 +76,8 @@ namespace Jalranix.BrxData
       /// @brief size of fields
       /// </summary>
       kSize,
-      kIsFiltered
+      kIsFiltered,
+      kInclude
     };
 
     /// <summary>
@@ -1620,7 +1621,7 @@ namespace Jalranix.BrxData
             // rebuilt from the current resource string and the first digit run of the old name.
             // Example: a name ending in "3" becomes the localized "User area" text plus " 3". A
             // name with no digits is kept as it is.
-            if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kUsedName, 0, ref foundIndex))
+            if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kName, 0, ref foundIndex))
             {
               updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
               // Regex.Match throws on a null input, so this depends on kName always being set for
