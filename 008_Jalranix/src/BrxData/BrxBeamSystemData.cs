@@ -323,28 +323,28 @@ namespace Jalranix.BrxData
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
-      if (nIndex == (int)BrxBuildingBookManager.EQueryId.kIgnoreField)
+      if (nIndex == (int)GeneralFields.kIgnore)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kIgnore, ref bValue);
       return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
-      if (nIndex == (int)BrxBuildingBookManager.EQueryId.kElementComponents)
+      if (nIndex == (int)GeneralFields.kSubDataArray)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kComponents, ref arr);
       return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
-      if (nIndex == (int)BrxBuildingBookManager.EQueryId.kQuantityIdField)
+      if (nIndex == (int)GeneralFields.kQuantityId)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kQuantityId, ref intArray);
-      if (nIndex == (int)BrxBuildingBookManager.EQueryId.kHostQuantityIdField)
+      if (nIndex == (int)GeneralFields.kHostQuantityId)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kHostQuantityId, ref intArray);
       return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
       // The element quantity for a beam system is its area.
-      if (nIndex == (int)BrxBuildingBookManager.EQueryId.kElementQuantityField)
+      if (nIndex == (int)GeneralFields.kArea)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kArea, ref dValue);
       return ResultStatus.kNotImplementedYet;
     }

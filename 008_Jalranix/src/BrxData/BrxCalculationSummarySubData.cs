@@ -48,6 +48,16 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
+        /// Grid depth of a summary row: a category, then its families, types and materials.
+        /// </summary>
+        public enum ECategoryLevels {
+            kCategory,
+            kFamily,
+            kType,
+            kMaterial
+        }
+
+        /// <summary>
         /// Disposal with false releases nothing. With true, the flag set is disposed in a finally
         /// block, so it is released even if the step before it throws.
         /// </summary>

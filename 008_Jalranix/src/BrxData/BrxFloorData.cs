@@ -18,7 +18,7 @@ namespace Jalranix.BrxData
     /// These values are the data indices of the fields. kSize must stay last because it gives the
     /// field count.
     /// </summary>
-    public enum EFields { kNone = -1, kName = 0, kLayers, kSurface, kVolume, kSideArea, kCircumference, kIgnore, kQuantityId, kHostQuantityId, kSize}
+    public enum EFields { kNone = -1, kName = 0, kLayers, kSurface, kVolume, kSideArea, kCircumference, kIgnore, kQuantityId, kHostQuantityId, kSize, kAdjustArea}
 
     public BrxFloorData() : base()
     {

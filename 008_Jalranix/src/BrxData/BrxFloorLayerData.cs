@@ -1676,6 +1676,8 @@ namespace Jalranix.BrxData
             kIgnore = 6,
             kQuantityType = 7,
             kSize = 8,
+            kStructure = (int)EFieldsDEU.kSize,
+            kAreaPercentage
         }
 
         public enum EFieldsDEU

@@ -24,7 +24,8 @@ namespace Jalranix.BrxData
             kHostQuantityId, // int
             kCategory,
             kSize,
-            kIsFiltered
+            kIsFiltered,
+            kPartialyOutsideLevel
         }
         #endregion
 

@@ -1294,7 +1294,7 @@ namespace Jalranix.BrxData
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, 0.0);    // length
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
-      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);  // type - manually added
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, ar0);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
@@ -1598,7 +1598,7 @@ namespace Jalranix.BrxData
           er = updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref st);
           // st starts at -1 and is not reset between iterations. If a read fails, the previous
           // subarea's type is reused.
-          if (st == (byte)BrxWallLayerSubareaData.ETypes.kManuallyAdded)
+          if (st == (byte)QuantityType.eUserDefined)
           {
             // increase id to handle the clean up correctly for manually added data
             updSub.Id += 100000;

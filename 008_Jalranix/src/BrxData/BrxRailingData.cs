@@ -349,7 +349,7 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue) 
 		{
-			if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kElementFamilyAndTypeName) 
+			if (nIndex == (int) GeneralFields.kIgnore) 
 			{
 				return getFieldValueExt((int) EFields.kIgnore, ref bValue);
 			}
@@ -364,11 +364,11 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray) 
 		{
-			if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kQuantityId) 
+			if (nIndex == (int) GeneralFields.kQuantityId) 
 			{
 				return getFieldValueExt((int) EFields.kQuantityId, ref intArray);
 			} 
-			else if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kHostQuantityId) 
+			else if (nIndex == (int) GeneralFields.kHostQuantityId) 
 			{
 				return getFieldValueExt((int) EFields.kHostQuantityId, ref intArray);
 			}
@@ -378,7 +378,7 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue) 
 		{
-			if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kAreaVerticalProjection) 
+			if (nIndex == (int) GeneralFields.kArea) 
 			{
 				return getFieldValueExt((int) EFields.kArea, ref dValue);
 			}

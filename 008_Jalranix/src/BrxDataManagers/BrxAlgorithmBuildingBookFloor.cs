@@ -196,7 +196,7 @@ namespace Jalranix.BrxDataManagers
 						floorFaceData = BrxUtils.BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType( fd, EElementCategory.kFloors, true, count );
 					}
 					floorData.setFieldValue( (int)BrxFloorData.EFields.kName, floorFaceData );
-					floorData.setFieldValue((int)EFloorElements.kFieldAdjustArea,(double)EFloorAreaAdjust.kDefaultAdjust);
+					floorData.setFieldValue((int)BrxFloorData.EFields.kAdjustArea,(double)EFloorAreaAdjust.kDefaultAdjust);
 					floorData.setSharedStringLevelType( fd, lvl, null, calcTypeData.BuildingData );
 					floorData.ParentData = calcTypeData.BuildingData;
 
@@ -529,7 +529,7 @@ namespace Jalranix.BrxDataManagers
 			}
 			floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kIgnore, false );
 
-			floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldStructure, (int)FloorStructure.kDefaultStructure);
+			floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kStructure, (int)FloorStructure.kDefaultStructure);
 
 			if ( cacheFloorData.OriginalWithParts == true && cachePartData.PartIds != null && cachePartData.PartIds.Size > 0)
 				floorLayerData.OriginalPartElement.setElement(cachePartData.PartIds.getElementIdAt(0));
@@ -548,7 +548,7 @@ namespace Jalranix.BrxDataManagers
 				floorLayerData.calculateAllFieldValues( null, null );
 
 				if ( floorLayerData.IsInPlace == true )
-					floorLayerData.reset_ValueNotSet_FieldFlag( (int)EFloorLayerElements.kFieldAreaPercentage );
+					floorLayerData.reset_ValueNotSet_FieldFlag( (int)BrxFloorLayerData.EFields.kAreaPercentage );
 			}
 		}
 		return ( Jalranix.BrxEnums.ResultStatus.kOk );
@@ -867,7 +867,7 @@ namespace Jalranix.BrxDataManagers
 
             floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kIgnore, false );
             
-            floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldStructure, (int)FloorStructure.kDefaultStructure);
+            floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kStructure, (int)FloorStructure.kDefaultStructure);
 			floorLayerData.ParentData = floorData;
 
 				floorQuantityDataArray.add( floorLayerData );

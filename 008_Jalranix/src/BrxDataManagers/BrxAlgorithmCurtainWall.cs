@@ -172,7 +172,7 @@ namespace Jalranix.BrxDataManagers {
 										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kWidth, baseOffsetParameter.AsDouble());
 									}
 									skip = false;
-									curtainWallData.getFieldValue((int)ECurtainWall.kSubcomponents, ref quantityDataArray);
+									curtainWallData.getFieldValue((int)BrxCurtainWallData.EFields.kComponents, ref quantityDataArray);
 									CurtainGrid curtainGrid = BrxUtil.getWallCurtainGrid(curtainWall);
 
 									if (quantityDataArray != null && curtainGrid != null) {

@@ -79,7 +79,7 @@ namespace Jalranix.BrxDataManagers
 
                 // Slabs that lie partly outside their level are skipped entirely and appear in no
                 // group.
-                retStatus = foundationSlab.getFieldValue((int)BrxBuildingBookCalculationTypeData.FieldValue.ePartialyOutsideLevel, ref boolValue);
+                retStatus = foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kPartialyOutsideLevel, ref boolValue);
                 if (boolValue == true)
                     continue;
 

@@ -1,0 +1,7 @@
+namespace Jalranix.BrxEnums
+{
+  public enum EFloorFaceClass
+  {
+    kInvalid
+  }
+}

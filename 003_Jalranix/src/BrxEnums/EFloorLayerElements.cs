@@ -1,8 +1,0 @@
-namespace Jalranix.BrxEnums
-{
-  public enum EFloorLayerElements
-  {
-    kFieldStructure,
-    kFieldAreaPercentage
-  }
-}
