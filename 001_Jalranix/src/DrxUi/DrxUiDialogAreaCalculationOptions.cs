@@ -413,7 +413,7 @@ namespace Jalranix.DrxUi
                 return;
             if (bUpdateMaingrid)
             {
-                using (DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray))
+                using (DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray) { Add = true })
                     areaCalculationOptions.setDataToDialog(propCont);
                 mGrdOptions.init();
             }

@@ -1,0 +1,79 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.DrxApplication;
+using Jalranix.DrxData;
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUi;
+using Jalranix.DrxUtils;
+using Xunit;
+
+namespace Jalranix.Tests.p001
+{
+    // The dialogs make forms: they run in the WinForms collection, one at a time.
+    [Collection("p004 WinForms")]
+    public class DrxAreaCalculationDialogsTests
+    {
+        static string model(string body)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p001_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p001\">" + body + "</model>");
+            return path;
+        }
+
+        // The module's buttons take their texts from the module's resources.
+        [Fact]
+        public void RibbonButtonsTakeTheirTextsFromTheResources()
+        {
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            var buttons = host.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>().ToDictionary(b => b.ClassName.Split('.').Last(), b => b.ItemText);
+            Assert.Equal("Options", buttons["DrxAreaCalculationOptionsCmd"]);
+            Assert.Equal("Room Assignments", buttons["DrxRoomAssignmentsEditCmd"]);
+            // The language button reads the kAreaCalculation resources, which have no base name.
+            Assert.All(buttons.Where(b => b.Key != "DrxChangeUILanguageCmd"), b => Assert.DoesNotContain("Missing String", b.Value));
+            app.OnShutdown(host);
+        }
+
+        // The options dialog shows the options and lists each level with its floor plans, the
+        // level's plan chosen.
+        [Fact]
+        public void OptionsDialogShowsTheOptionsAndEachLevelsPlans()
+        {
+            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
+                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
+            string path = model("<level id=\"10\" name=\"Level 1\" elevation=\"0\"/><level id=\"11\" name=\"Level 2\" elevation=\"10\"/>"
+                + "<view id=\"30\" name=\"Plan A\" viewType=\"FloorPlan\" level=\"10\"/><view id=\"31\" name=\"Plan B\" viewType=\"FloorPlan\" level=\"10\"/>"
+                + "<view id=\"32\" name=\"Plan C\" viewType=\"FloorPlan\" level=\"11\"/>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new DrxContext(document))
+                {
+                    // The standard a configuration file would name: the international one.
+                    DrxAreaCalculationInternationalizationManager.instance().setStandardAndCustomManager((int)AreaCalculationStandard.kInternational);
+                    DrxAreaCalculationInternationalizationManager.instance().createOptionsData((int)AreaCalculationStandard.kInternational);
+                    DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+                    using (var dialog = new DrxUiDialogAreaCalculationOptions { Data = options })
+                    {
+                        dialog.setDataToDialog();
+                        Assert.True(((DataGridView)dialog.Controls.Find("mGrdOptions", true).Single()).Rows.Count > 0);
+                        var grid = (DataGridView)dialog.Controls.Find("grdViews", true).Single();
+                        Assert.Equal(2, grid.Rows.Count);
+                        var cell = (DataGridViewComboBoxCell)grid.Rows[0].Cells[1];
+                        Assert.Equal(new[] { "Plan A", "Plan B" }, cell.Items.Cast<string>());
+                        Assert.Equal("Plan A", cell.Value);
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
