@@ -14,6 +14,7 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxUtils;
 using Jalranix.PrilavelData;
+using Units = Jalranix.DrxEnums.Units;
 
 namespace Jalranix.DrxUi
 {

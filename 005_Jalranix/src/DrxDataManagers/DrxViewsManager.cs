@@ -36,6 +36,51 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
+        /// The non-template views of the current document, as the dialogs list them (written from
+        /// its caller, the floor area dialog): the name shown is the view's name.
+        /// </summary>
+        public System.Collections.Generic.List<DrxViewData> Views
+        {
+            get
+            {
+                var views = new System.Collections.Generic.List<DrxViewData>();
+                Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+                if (document == null)
+                    return views;
+                foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(View)))
+                {
+                    if (element is View v && !v.IsTemplate)
+                    {
+                        views.Add(new DrxViewData { viewName = v.Name, nameForUi = v.Name, uniqueId = v.UniqueId, viewType = v.ViewType,
+                            elevation = (v is ViewPlan plan && plan.GenLevel != null) ? plan.GenLevel.Elevation : 0.0 });
+                    }
+                }
+                return views;
+            }
+        }
+
+        /// <summary>
+        /// The area calculation modules work in plan views (floor, ceiling and area plans); other
+        /// modules and view types are not supported (written from its caller, the floor area
+        /// dialog).
+        /// </summary>
+        public ResultStatus checkViewSupportByModule(ViewType viewType, Modules module)
+        {
+            if (module != Modules.kAreaCalculation && module != Modules.kAreaCalculationInternational)
+                return ResultStatus.kNotImplementedYet;
+            if (viewType == ViewType.FloorPlan || viewType == ViewType.CeilingPlan || viewType == ViewType.AreaPlan)
+                return ResultStatus.kOk;
+            return ResultStatus.kInvalidInput;
+        }
+
+        /// <summary>The name the dialogs list the active view under; empty without an active view.</summary>
+        public string getActiveViewNameForUi()
+        {
+            Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+            return (document != null && document.ActiveView != null) ? document.ActiveView.Name : string.Empty;
+        }
+
+        /// <summary>
         /// Finds the non-template view that the dialogs list under viewName (its name) in the
         /// current document (the area calculation options dialog calls this).
         /// </summary>

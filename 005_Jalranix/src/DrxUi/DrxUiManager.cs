@@ -167,6 +167,13 @@ namespace Jalranix.DrxUi
         /// A dialog of up to four command links (a link only where its caption is given; its
         /// description line is optional), after the Rrx family's copy.
         /// </summary>
+        /// <summary>A button with an image is drawn in the standard style (after the Rrx family's RrxUiManagerBase).</summary>
+        public void fixButtonImage(Button btn)
+        {
+            if (btn != null && btn.Image != null)
+                btn.FlatStyle = FlatStyle.Standard;
+        }
+
         public virtual TaskDialogButtons showTaskDialog_OptionsCommandLinks(Form parentWnd, string sTitle,
             string sMainInstruction, string sContentText, TaskDialogButtons defaultOption,
             string sOption1Text, string sOption1ContentText, string sOption2Text, string sOption2ContentText,

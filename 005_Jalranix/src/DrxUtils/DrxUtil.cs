@@ -444,6 +444,22 @@ namespace Jalranix.DrxUtils
                 return getLevel(elem, false, ref level);
             }
     
+    		/// <summary>
+    		/// Makes the button's image transparent in the colour of the given pixel (after the Brx
+    		/// family's BrxUtil.makeTransparentBitmapButton; the floor area dialog calls it).
+    		/// </summary>
+    		public static ResultStatus makeTransparentBitmapButton(System.Windows.Forms.Button button, int usePixelColorFromX, int usePixelColorFromY)
+    		{
+    			if (button == null)
+    				return ResultStatus.kInvalidInput;
+    			System.Drawing.Bitmap bitmap = button.Image as System.Drawing.Bitmap;
+    			if (bitmap == null)
+    				return ResultStatus.kInvalidInput;
+    			bitmap.MakeTransparent(bitmap.GetPixel(usePixelColorFromX, usePixelColorFromY));
+    			button.Image = bitmap;
+    			return ResultStatus.kOk;
+    		}
+
     		public static Assembly getCommonAssembly()
     		{
     			return Assembly.GetExecutingAssembly();
