@@ -26,6 +26,33 @@ namespace Jalranix.DrxApplication
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
+        /// <summary>
+        /// The floor area tag's location is picked first and shown in the floor area dialog; on OK
+        /// the floor area is made there from the dialog's floor data. A cancelled pick or dialog
+        /// cancels the command.
+        /// </summary>
+        public override Result run()
+        {
+            XYZ location = null;
+            try
+            {
+                location = Jalranix.DrxUtils.DrxContext.currentContext().uiDocument().Selection.PickPoint();
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
+            Jalranix.DrxData.DrxFloorData floorData = new Jalranix.DrxData.DrxFloorData();
+            using (DrxUiFloorArea dialog = new DrxUiFloorArea(location.ToString(), DrxPrompt.mDefaultData))
+            {
+                dialog.FloorData = floorData;
+                if (dialog.showDialog() != System.Windows.Forms.DialogResult.OK)
+                    return Result.Cancelled;
+            }
+            Element floorArea = null;
+            return (Jalranix.DrxDataManagers.DrxFloorManager.instance().createFloorArea(location, floorData, ref floorArea, null) == ResultStatus.kOk) ? Result.Succeeded : Result.Failed;
+        }
+
         public override string name()
         {
             return DrxUiCmnStringResources.getTransactionName("TransactionAreaCalculationCommandFloorArea");

@@ -24,6 +24,16 @@ namespace Jalranix.Tests.p001
             return path;
         }
 
+        // The module's resources made known and the standard a configuration file would name
+        // (the international one) set up, as the module's start and first command do.
+        static void startStandard()
+        {
+            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
+                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
+            DrxAreaCalculationInternationalizationManager.instance().setStandardAndCustomManager((int)AreaCalculationStandard.kInternational);
+            DrxAreaCalculationInternationalizationManager.instance().createOptionsData((int)AreaCalculationStandard.kInternational);
+        }
+
         // The module's buttons take their texts from the module's resources.
         [Fact]
         public void RibbonButtonsTakeTheirTextsFromTheResources()
@@ -44,8 +54,6 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void OptionsDialogShowsTheOptionsAndEachLevelsPlans()
         {
-            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
-                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
             string path = model("<level id=\"10\" name=\"Level 1\" elevation=\"0\"/><level id=\"11\" name=\"Level 2\" elevation=\"10\"/>"
                 + "<view id=\"30\" name=\"Plan A\" viewType=\"FloorPlan\" level=\"10\"/><view id=\"31\" name=\"Plan B\" viewType=\"FloorPlan\" level=\"10\"/>"
                 + "<view id=\"32\" name=\"Plan C\" viewType=\"FloorPlan\" level=\"11\"/>");
@@ -54,9 +62,7 @@ namespace Jalranix.Tests.p001
                 Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
                 using (new DrxContext(document))
                 {
-                    // The standard a configuration file would name: the international one.
-                    DrxAreaCalculationInternationalizationManager.instance().setStandardAndCustomManager((int)AreaCalculationStandard.kInternational);
-                    DrxAreaCalculationInternationalizationManager.instance().createOptionsData((int)AreaCalculationStandard.kInternational);
+                    startStandard();
                     DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
                     using (var dialog = new DrxUiDialogAreaCalculationOptions { Data = options })
                     {
@@ -67,6 +73,33 @@ namespace Jalranix.Tests.p001
                         var cell = (DataGridViewComboBoxCell)grid.Rows[0].Cells[1];
                         Assert.Equal(new[] { "Plan A", "Plan B" }, cell.Items.Cast<string>());
                         Assert.Equal("Plan A", cell.Value);
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    
+        // The floor area dialog offers the plan views to select in (no 3D view), the active one
+        // chosen.
+        [Fact]
+        public void FloorAreaDialogOffersThePlanViews()
+        {
+            string path = model("<level id=\"10\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<view id=\"30\" name=\"Plan A\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/><view id=\"31\" name=\"{3D}\" viewType=\"ThreeD\"/>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new DrxContext(document))
+                {
+                    startStandard();
+                    using (var dialog = new DrxUiFloorArea("(0, 0, 0)", DrxPrompt.mDefaultData))
+                    {
+                        var views = (ComboBox)dialog.Controls.Find("cbGFAUseView", true).Single();
+                        Assert.Equal(new[] { "Plan A" }, views.Items.Cast<string>());
+                        Assert.Equal("Plan A", views.Text);
                     }
                 }
             }
