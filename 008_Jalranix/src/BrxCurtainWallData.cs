@@ -36,7 +36,9 @@ namespace Jalranix
         kIgnore,
         kQuantityId,
         kHostQuantityId,
-        kSize
+        kSize,
+        kWidth,
+        kIsUnique
       }
       #endregion
       #region
@@ -152,13 +154,13 @@ namespace Jalranix
         // The context menu is built before the base properties, and any non-OK status stops the
         // rest of the dialog setup.
         ResultStatus status = createContextMenu ( context
-                                                , showContextMenuColumnConfiguration: false
-                                                , showContextMenuDatabase: false
-                                                , showContentMenuElements: true
-                                                , showContextMenuCategories: true
-                                                , showContextMenuDimension: true
-                                                , showContextMenuProcess: true
-                                                , applyToAll: true );
+                                                , false
+                                                , false
+                                                , true
+                                                , true
+                                                , true
+                                                , true
+                                                , true );
         if (status != ResultStatus.kOk)
         {
           return status;
@@ -258,7 +260,7 @@ namespace Jalranix
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
           }
-          else if (highlightContext.HighlightMethod == HighlightMethod.kElementId)
+          else if (highlightContext.HighlightMethod == HighlightMethod.kElement)
           {
             // The wall's own id is added only for the element-id method; the curve and none
             // methods reach the wall through its components.
@@ -266,7 +268,7 @@ namespace Jalranix
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
           }
-          if (highlightContext.HighlightMethod != HighlightMethod.kElementId)
+          if (highlightContext.HighlightMethod != HighlightMethod.kElement)
           {
             using (BrxElementIdArray relatedElements = new BrxElementIdArray ())
             {
@@ -281,7 +283,7 @@ namespace Jalranix
               HighlightMethod savedHightlightMethod = highlightContext.HighlightMethod;
               // HighlightIsolateMethod.PreSelection is cast into a HighlightMethod, so the two
               // enums must keep matching values.
-              highlightContext.HighlightMethod = (HighlightMethod)HighlightIsolateMethod.PreSelection;
+              highlightContext.HighlightMethod = (HighlightMethod)HighlightIsolateMethod.kPreSelection;
               bool savedIsolateDisplayMode = highlightContext.IsolateElements;
               highlightContext.IsolateElements = false;
               base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
@@ -295,7 +297,7 @@ namespace Jalranix
         }
         // Isolation runs independently of the HighlightElements branch above, so both can apply in
         // one call.
-        if (highlightContext.IsolateElements && (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.Default))
+        if (highlightContext.IsolateElements && (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kNone))
         {
           using (BrxElementIdArray relatedElements = new BrxElementIdArray ())
           {
@@ -323,7 +325,7 @@ namespace Jalranix
         {
           // The order of these fields follows the EFields slots: name/count first, then
           // components, area, circumference, length, height, ignore and the two id arrays.
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallComponentCount );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallArea );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallCircumference );
@@ -384,7 +386,7 @@ namespace Jalranix
           return ResultStatus.kOk;
         }
 
-        if (nIndex == (int)Fields.kElementStructuralUsage)
+        if (nIndex == (int)GeneralFields.kStructuralUsage)
         {
           sValue = "";
           Wall revitWall = mElementId.getElement () as Wall;
@@ -396,7 +398,7 @@ namespace Jalranix
         }
         // This branch only prefills sValue and then still falls through to the base call, which
         // may overwrite it.
-        if (nIndex == (int)Fields.kElementFunction)
+        if (nIndex == (int)GeneralFields.kFunction)
         {
           sValue = "";
           Element    element       = mElementId.getElement ();
@@ -452,11 +454,11 @@ namespace Jalranix
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxIntArray intArray )
       {
-        if (nIndex == (int)Fields.kQuantityComponentId)
+        if (nIndex == (int)GeneralFields.kQuantityId)
         {
           return getFieldValueExt ( (int)EFields.kQuantityId, ref intArray );
         }
-        if (nIndex == (int)Fields.kQuantityHostComponentId)
+        if (nIndex == (int)GeneralFields.kHostQuantityId)
         {
           return getFieldValueExt ( (int)EFields.kHostQuantityId, ref intArray );
         }
@@ -571,7 +573,7 @@ namespace Jalranix
             data1.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kElement; 
             // The name field, at DataIndex 0, is registered under the component-count field id,
             // matching the first addField call in registerData.
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallComponentCount, data1 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data1 );
           }
           BrxFieldDefinitionQuantityDataArray data2 = new BrxFieldDefinitionQuantityDataArray ();
           if (data2 != null)

@@ -79,7 +79,9 @@ namespace Jalranix.BrxEnums
     {
         kBodiesDoNotInterfere,
         kBodiesTouch,
-        kBodiesInterfere
+        kBodiesInterfere,
+        kContained,
+        kInlaying
     }
 
     public enum BrxBoolOperType
@@ -128,6 +130,8 @@ namespace Jalranix.BrxEnums
         kRampData,
         kRailingData,
         kMultiElementPartData,
+        kBbiSchedule,
+        kExportToAll,
         kSize,
     }
 
@@ -135,14 +139,18 @@ namespace Jalranix.BrxEnums
     {
         kUndefined = -1,
         kFilterElementsOnDialog,
-        kSelectGraphicallyInProject
+        kSelectGraphicallyInProject,
+        kLevel,
+        kWhole
     }
     public enum BuildingBookStandard
     {
         kInvalid = -1,
         kInternational = 0xc9,
         kDeu,
-        kSize = 0xca
+        kSize = 0xca,
+        kBrxTimberStandard,
+        kTypeDimensioning
     }
 
     public enum BuildingPartType
@@ -153,7 +161,8 @@ namespace Jalranix.BrxEnums
         kLayerAutomatic,
         kMainSubAreaAutomatic,
         kSubAreaAutomatic,
-        kSubAreaNumerical
+        kSubAreaNumerical,
+        kVoid
     }
 
     public enum CellEvent
@@ -215,7 +224,8 @@ namespace Jalranix.BrxEnums
         kPropertyGridViewCellValidating,
         kPropertyGridViewCellEndEdit,
         kPropertyGridViewCellMultiEditFinished,
-        kPropertyGridViewCellSelected
+        kPropertyGridViewCellSelected,
+        kStatusChanged
     }
 
     /// <summary>
@@ -240,8 +250,7 @@ namespace Jalranix.BrxEnums
     }
 
     /// <summary>
-    /// kSize is 50, the count of data types from kBbiOptionsData (0) to
-    /// kBbiIsolatedFoundationSubcomponentData (49).
+    /// kSize is the count of data types from kBbiOptionsData (0) to the last member before it.
     /// </summary>
     public enum DataType
     {
@@ -296,6 +305,47 @@ namespace Jalranix.BrxEnums
         kBbiStairSubcomponentData,
         kBbiOptionsQuantityData,
         kBbiIsolatedFoundationSubcomponentData,
+        kBasic,
+        kBbeGroupsData,
+        kBbiGlazingRoofComponent,
+        kBdDimensionsSummarize,
+        kBdFloatSummarized,
+        kBdLengthSummarized,
+        kBdNrComputedSummarized,
+        kBdNrElemsSummarize,
+        kBdNrHaveOverridesSummarized,
+        kBdNrInvalidPartsSummary,
+        kBdNrLayersSummarized,
+        kBdVolumeSummarized,
+        kBldgedit,
+        kBldgpart,
+        kBldgsizehier,
+        kBrxQuantityData,
+        kCheck,
+        kConfigupdt,
+        kConfiguration,
+        kDataBibSubPartition,
+        kDataBibWallArea,
+        kImport,
+        kLevel,
+        kLmttype,
+        kMaterial,
+        kModel3dview,
+        kModelview,
+        kNmbring,
+        kNmbringopts,
+        kObjstrtab,
+        kOpening,
+        kQuantities,
+        kRampEdgeSub,
+        kSchedule,
+        kScopeview,
+        kScriptdir,
+        kScriptlib,
+        kSpace,
+        kSurface,
+        kXport,
+        kZone,
         kSize
     }
 
@@ -321,7 +371,8 @@ namespace Jalranix.BrxEnums
         kInvalid = -1,
         kListSingleEdit,
         kListMultiEdit,
-        kGridMultiEdit
+        kGridMultiEdit,
+        kConstrained
     }
 
     /// <summary>
@@ -382,8 +433,8 @@ namespace Jalranix.BrxEnums
 
     /// <summary>
     /// kFirst, kBbiFirst and kBbiDeuOptionsWallIgnoreByArea are all 0. Counting on from there,
-    /// kBbiIsolatedFoundation is 50, the same value as kBbiLast and kLast, and kSize is 51. Any
-    /// member added after kBbiIsolatedFoundation would need kBbiLast and kLast moved as well.
+    /// kBbiLast and kLast are the last group, 58, and kSize is 59. Any member added after
+    /// kBbiIsolatedFoundation would need kBbiLast and kLast moved as well.
     /// </summary>
     public enum FieldGroups
     {
@@ -441,8 +492,16 @@ namespace Jalranix.BrxEnums
         kBbiRamp,
         kBbiRail,
         kBbiIsolatedFoundation,
-        kBbiLast = 50,
-        kLast = 50,
+        kBbiGroup,
+        kBbiSourceData,
+        kBrxMultiElementPart,
+        kChangeable,
+        kContextCategorySubcomponentData,
+        kFieldGroupBbiSubareaAreaEngineering,
+        kGroup0,
+        kUiGroup,
+        kBbiLast = 58,
+        kLast = 58,
         kSize
     }
 

@@ -3,6 +3,7 @@ using System;
 
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
+using Jalranix.BrxDataManagers;
 
 namespace Jalranix.BrxData
 {
@@ -479,7 +480,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
-            if (propertyModified.Value == (Jalranix.BrxData.BrxProperties.BrxPropertyValue)null)
+            if (propertyModified.Value == (Jalranix.BrxData.BrxPropertyValue)null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -490,7 +491,7 @@ namespace Jalranix.BrxData
             }
             // propertyData is read but never used. After the checks above, every modification that
             // the base class does not reject returns eOk.
-            BrxPropertiesContextData propertyData = parent.CurrentData;
+            Jalranix.BrxData.BrxProperties.BrxIDataProperties propertyData = parent.CurrentData;
 
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }
@@ -514,7 +515,7 @@ namespace Jalranix.BrxData
 
                 if (!highlightContext.CountFacesForHighlightEnabled &&
                     highlightContext.HighlightElements &&
-                    highlightContext.HighlightMethod != Jalranix.BrxEnums.HighlightMethod.eNoTransparency)
+                    highlightContext.HighlightMethod != Jalranix.BrxEnums.HighlightMethod.kNoTransparency)
                 {
                     using (BrxElementIdArray relatedElementIds = new BrxElementIdArray())
                     {
@@ -548,7 +549,7 @@ namespace Jalranix.BrxData
                 // list gets the related elements, and the subareas are highlighted with isolation
                 // enabled through the second argument.
                 if (highlightContext.IsolateElements &&
-                    highlightContext.HighlightIsolateMethod == Jalranix.BrxEnums.HighlightIsolateMethod.eTransparent)
+                    highlightContext.HighlightIsolateMethod == Jalranix.BrxEnums.HighlightIsolateMethod.kTransparent)
                 {
                     using (BrxElementIdArray isolateElementIds = new BrxElementIdArray())
                     {
@@ -586,7 +587,7 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != (Jalranix.CyvivikData.CyvivikQuantityConfigurationData)null)
                 {
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelName);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelSubareas);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelMaterial);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelQuantityId);
@@ -614,15 +615,15 @@ namespace Jalranix.BrxData
         /// <returns>eOk or error status.</returns>
         public override Jalranix.BrxEnums.ResultStatus process(Jalranix.BrxEnums.ProcessType processType, BrxProcessContextData context)
         {
-            if (processType == Jalranix.BrxEnums.ProcessType.eCalculateFieldValues)
+            if (processType == Jalranix.BrxEnums.ProcessType.kCalculateFieldValues)
             {
                 // eUpdateElement falls through to eOk without doing anything. Only the types not
                 // handled here are passed on to base.process.
                 base.calculateAllFieldValues((BrxQuantityDataArray)null, (BrxPropertiesContext)null);
             }
-            else if (processType != Jalranix.BrxEnums.ProcessType.eUpdateElement)
+            else if (processType != Jalranix.BrxEnums.ProcessType.kUpdateElement)
             {
-                if (processType == Jalranix.BrxEnums.ProcessType.eGetSortFields)
+                if (processType == Jalranix.BrxEnums.ProcessType.kGetSortFields)
                 {
                     BrxIntArray sortFields = new BrxIntArray();
                     sortFields.Add(5);
@@ -636,7 +637,7 @@ namespace Jalranix.BrxData
                     }
                     context.ExtraData = sortFields;
                 }
-                else if (processType == Jalranix.BrxEnums.ProcessType.eCollectElementIds)
+                else if (processType == Jalranix.BrxEnums.ProcessType.kCollectElementIds)
                 {
                     if (context == (BrxProcessContextData)null)
                     {
@@ -921,7 +922,7 @@ namespace Jalranix.BrxData
             //
             // now recalculate all field values
             //
-            process(Jalranix.BrxEnums.ProcessType.eCalculateFieldValues, null);
+            process(Jalranix.BrxEnums.ProcessType.kCalculateFieldValues, null);
 
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }
@@ -994,7 +995,7 @@ namespace Jalranix.BrxData
                 // The group has to be registered before the fields, because every field below
                 // points to it through UiGroupData.
                 resultStatus = fieldsManager.addFieldDefinitionGroup(
-                    Jalranix.BrxEnums.FieldGroups.eBrxCurtainPanel,
+                    Jalranix.BrxEnums.FieldGroups.kBbiCurtainPanel,
                     Jalranix.BrxEnums.DataType.kBbiCurtainPanelData,
                     groupFieldDefinition);
 
@@ -1038,7 +1039,7 @@ namespace Jalranix.BrxData
                     // last registration, the host quantity ID, is returned, and earlier failures
                     // are not reported.
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelName,
                         fieldDefinitionName);
                 }
 
@@ -1094,7 +1095,7 @@ namespace Jalranix.BrxData
                     fieldMaterial.UiIndex = 3;
                     fieldMaterial.DataIndex = (int)BrxCurtainPanelData.EFields.kMaterial;
                     fieldMaterial.UiEditable = true;
-                    fieldMaterial.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataElementId.EFormatType.ePickList;
+                    fieldMaterial.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataElementId.EFormatType.kPickList;
                     fieldMaterial.UiShowWhenValueNotSet = invalidValueResourceString;
                     resultStatus = fieldsManager.addFieldDefinition(
                         Jalranix.BrxEnums.Fields.kBbiCurtainPanelMaterial,
@@ -1216,8 +1217,8 @@ namespace Jalranix.BrxData
                 // before the definition is filled in, so the two objects reference each other.
                 BrxFieldCalculationData fieldAreaCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
-                    Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorArea,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.eArea);
+                    Jalranix.BrxEnums.Fields.kBbiCurtainPanelArea,
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
                 if (fieldAreaCalculationData != (BrxFieldCalculationData)null)
                 {
                     fieldAreaCalculationData.ParentFieldDefinitionData = fieldArea;
@@ -1256,8 +1257,8 @@ namespace Jalranix.BrxData
 
                 BrxFieldCalculationData fieldVolumeCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
-                    Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorVolume,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.eArea);
+                    Jalranix.BrxEnums.Fields.kBbiCurtainPanelVolume,
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
                 if (fieldVolumeCalculationData != (BrxFieldCalculationData)null)
                 {
                     fieldVolumeCalculationData.ParentFieldDefinitionData = fieldVolume;
@@ -1296,8 +1297,8 @@ namespace Jalranix.BrxData
 
                 BrxFieldCalculationData fieldCircumferenceCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
-                    Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostFloorCircumference,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.eCircumference);
+                    Jalranix.BrxEnums.Fields.kBbiCurtainPanelCircumference,
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kCircumference);
                 if (fieldCircumferenceCalculationData != (BrxFieldCalculationData)null)
                 {
                     fieldCircumferenceCalculationData.ParentFieldDefinitionData = fieldCircumference;
@@ -1484,12 +1485,12 @@ namespace Jalranix.BrxData
             //
             quantityIdArray.Add(quantityId);
 
-            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kIndex, 1);
+            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kCount, 1);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kName, name);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kIgnore, false);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kWidth, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kHeight, 0.0);
-            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kPerimiter, 0.0);
+            result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kCircumference, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kThickness, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kArea, 0.0);
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kVolume, 0.0);

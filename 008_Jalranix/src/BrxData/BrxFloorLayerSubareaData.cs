@@ -807,19 +807,19 @@ namespace Jalranix.BrxData
 		{
 			switch (nIndex)
 			{
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesSurface:
+				case (int)EFields.kSurface:
 					{
 						return base.getFieldValueExt((int)EFields.kSurface, ref dValue);
 					}
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesVolume:
+				case (int)EFields.kVolume:
 					{
 						return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
 					}
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesSideArea:
+				case (int)EFields.kSideArea:
 					{
 						return base.getFieldValueExt((int)EFields.kSideArea, ref dValue);
 					}
-				case (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesCircumference:
+				case (int)EFields.kCircumference:
 					{
 						return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 					}
@@ -829,7 +829,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
 		{
-			if (nIndex == (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesQuantityType)
+			if (nIndex == (int)EFields.kQuantityType)
 			{
 				return base.getFieldValueExt((int)EFields.kQuantityType, ref dValue);
 			}
@@ -838,7 +838,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
 		{
-			if (nIndex == (int)EBrxPluginFields.ePluginFieldFloorLayerPropertiesIgnoreSubarea)
+			if (nIndex == (int)EFields.kIgnore)
 			{
 				return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
 			}
@@ -1310,7 +1310,7 @@ namespace Jalranix.BrxData
 			}
 
 			// get sign of slabs for specific floor
-			eStatus = pFloorData.getFieldValue((int)BrxFloorData.EFields.kFloorLayers, ref pFloorLayersForFloor);
+			eStatus = pFloorData.getFieldValue((int)BrxFloorData.EFields.kLayers, ref pFloorLayersForFloor);
 			// A floor with only one floor layer cannot share subareas between layers, so the
 			// method returns before asking anything.
 			if (null != pFloorLayersForFloor && pFloorLayersForFloor.size() <= 1)

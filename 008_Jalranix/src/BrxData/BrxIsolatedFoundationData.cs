@@ -229,7 +229,7 @@ namespace Jalranix.BrxData
 			// The result of the level parameter setup is returned even after the invisible
 			// properties are added.
 			resultStatus = BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiIsolatedFoundation", 9);
-			BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
+			BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, false, false);
 			createInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
 			return resultStatus;
 		}
@@ -283,7 +283,7 @@ namespace Jalranix.BrxData
 			// Multi-edit contexts skip the invisible columns and the per-component level values.
 			if (context != null && context.Type != PropertiesContextType.kEventHandleMultiEdit)
 			{
-				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
+				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, false, false);
 				addInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
 			}
 			ResultStatus resultStatus = base.setDataToDialog(context);
@@ -311,7 +311,7 @@ namespace Jalranix.BrxData
 				BrxPropertyArray brxPropertyArray = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiIsolatedFoundation");
 				if (brxPropertyArray != null)
 				{
-					BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiIsolatedFoundation", mElementId.getElement(), bSetDefaultValue: true);
+					BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiIsolatedFoundation", mElementId.getElement(), true);
 					using (BrxPropertyParameters brxPropertyParameters = new BrxPropertyParameters())
 					{
 						BrxQuantityDataArray p = null;
@@ -358,7 +358,7 @@ namespace Jalranix.BrxData
 				{
 					return resultStatus;
 				}
-				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(ignoreVisibleColumn: true, bLocationColumn: false, UNITColumn: false, isLevelParameterVisibleColumn: false, unitVisibleColumn: false);
+				BrxInvisibleColumnsData data = new BrxInvisibleColumnsData(true, false, false, false, false);
 				return addInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, data);
 			}
 		}
@@ -465,7 +465,7 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationElement);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationName);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationComponentCount);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationThickness);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationLength);
@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
 		{
-			if (processType == ProcessType.PT_SYNC_QUANTITY_DATA_WITH_COMPONENT_DATA)
+			if (processType == ProcessType.kSyncQuantityDataWithComponentData)
 			{
 				// Area and volume are summed over the components. Thickness, length and width keep
 				// the largest component value. Example: parts with lengths 2.0 and 3.5 and volumes
@@ -545,11 +545,11 @@ namespace Jalranix.BrxData
 					base.setFieldValue(4, num4);
 				}
 			}
-			else if (processType == ProcessType.PT_COPY_PROPERTY)
+			else if (processType == ProcessType.kCopyProperty)
 			{
-				base.process(ProcessType.PT_COPY_PROPERTY, context);
+				base.process(ProcessType.kCopyProperty, context);
 			}
-			else if (processType == ProcessType.PT_IS_COLUMN_VISIBLE)
+			else if (processType == ProcessType.kIsColumnVisible)
 			{
 				// Only area, thickness, width, length and component count are reported as visible
 				// columns.
@@ -562,13 +562,13 @@ namespace Jalranix.BrxData
 					context.IntValue = 1;
 				}
 			}
-			else if (processType == ProcessType.PT_IS_PROPERTY_ROW_VISIBLE)
+			else if (processType == ProcessType.kIsPropertyRowVisible)
 			{
 				// Returns at once, so no property row of this record is visible.
 				context.IntValue = 0;
 				return ResultStatus.kOk;
 			}
-			else if (processType == ProcessType.PT_GET_MODIFIED_FIELDS)
+			else if (processType == ProcessType.kGetModifiedFields)
 			{
 				BrxIntArray brxIntArray = new BrxIntArray();
 				// Field 5 (volume) and field 0 (name) are always reported as modified. Field 4
@@ -581,7 +581,7 @@ namespace Jalranix.BrxData
 				}
 				context.ExtraData = brxIntArray;
 			}
-			else if (processType == ProcessType.PT_GET_CHILD_DATA_ELEMENTS)
+			else if (processType == ProcessType.kGetChildDataElements)
 			{
 				if (context == null)
 				{
@@ -724,7 +724,7 @@ namespace Jalranix.BrxData
 			base.update(oldData, context);
 			// Totals are rebuilt from the components after the base update, so component changes
 			// it brings in reach the summed fields.
-			process(ProcessType.PT_SYNC_QUANTITY_DATA_WITH_COMPONENT_DATA, null);
+			process(ProcessType.kSyncQuantityDataWithComponentData, null);
 			return ResultStatus.kOk;
 		}
 
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 				// Each addition overwrites the result, so only the status of the last registration
 				// is returned.
-				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.bbiGroup, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
+				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGroup, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (brxFieldDefinitionDataString != null)
 				{
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataString.UiMultiEdit = true;
 					brxFieldDefinitionDataString.UIColumnCanBeHidden = false;
 					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeIcon;
-					result = brxFieldsManager.addFieldDefinition(Fields.bbiIsolatedFoundationElement, brxFieldDefinitionDataString);
+					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationName, brxFieldDefinitionDataString);
 				}
 				BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 				if (brxFieldDefinitionQuantityDataArray != null)

@@ -117,8 +117,8 @@ namespace Jalranix.BrxData
                 // before the real highlight pass.
                 if (pContext.CountFacesForHighlightEnabled == true)
                 {
-                    if (pContext.HighlightMethod == HighlightMethod.eHighlightByPlanSectionFace ||
-                        pContext.HighlightMethod == HighlightMethod.eHighlightByElevationSectionFace)
+                    if (pContext.HighlightMethod == HighlightMethod.kHighlightByPlanSectionFace ||
+                        pContext.HighlightMethod == HighlightMethod.kHighlightByElevationSectionFace)
                     {
                         faceDataArr = mFaces;
                         if (faceDataArr == null) return ResultStatus.kOk;
@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
                         pContext.TotalCountOfFacesForHighlight = faceDataArr.Count + pContext.TotalCountOfFacesForHighlight;
                         return ResultStatus.kOk;
                     }
-                    else if (pContext.HighlightMethod == HighlightMethod.eHighlightBySection)
+                    else if (pContext.HighlightMethod == HighlightMethod.kHighlightBySection)
                     {
                         solidsArr = mSolids;
                         if (solidsArr == null) return ResultStatus.kOk;
@@ -155,8 +155,8 @@ namespace Jalranix.BrxData
 
                 // Plan and elevation section faces both draw from mFaces. The section method draws
                 // from mSolids, which setGeometry fills when bSetFaceGeometry is false.
-                if (pContext.HighlightMethod == HighlightMethod.eHighlightByPlanSectionFace || 
-                    pContext.HighlightMethod == HighlightMethod.eHighlightByElevationSectionFace)
+                if (pContext.HighlightMethod == HighlightMethod.kHighlightByPlanSectionFace || 
+                    pContext.HighlightMethod == HighlightMethod.kHighlightByElevationSectionFace)
                 {
                     faceDataArr = mFaces;
                     if (faceDataArr == null) return ResultStatus.kOk;
@@ -169,7 +169,7 @@ namespace Jalranix.BrxData
                     return ResultStatus.kOk;
                 }
 
-                if (pContext.HighlightMethod == HighlightMethod.eHighlightBySection)
+                if (pContext.HighlightMethod == HighlightMethod.kHighlightBySection)
                 {
                     solidsArr = mSolids;
                     if (solidsArr == null) return ResultStatus.kOk;
@@ -193,7 +193,7 @@ namespace Jalranix.BrxData
             context.SkipCalculation = editedCalculationType != null && !editedCalculationType.UiUpdated;
 
             // Hidden contexts still get the SkipCalculation flag but create no properties.
-            if (context.Type == PropertiesContextType.eHidden)
+            if (context.Type == PropertiesContextType.kHidden)
                 return ResultStatus.kOk;
 
             return base.createProperties(context);
@@ -254,7 +254,7 @@ namespace Jalranix.BrxData
             if (pBrxStructuralFieldDefDataEx != null)
             {
                 pBrxStructuralFieldDefDataEx.UiEditable = true;
-                pBrxFieldsManager.addFieldDefinition(Fields.eStructuralField, pBrxStructuralFieldDefDataEx);
+                pBrxFieldsManager.addFieldDefinition(Fields.kBbiStructural, pBrxStructuralFieldDefDataEx);
             }
 
             BrxFieldDefinitionDataString pBrxHaveSubelementsFieldDefDataEx = new BrxFieldDefinitionDataString();
@@ -270,7 +270,7 @@ namespace Jalranix.BrxData
             // Search callback. When the element id matches the integer carried in the context, the
             // context records this object and sets FoundData. A non-match leaves the context
             // untouched, so a previous match from another object is kept.
-            if (processType == ProcessType.eProcessTypeIdApplicationCallback_9)
+            if (processType == ProcessType.kProcessTypeIdApplicationCallback9)
             {
                 if (context == null) return ResultStatus.kInvalidInput;
 
@@ -285,7 +285,7 @@ namespace Jalranix.BrxData
 
             // context is used here without a null check. Callers of the configuration load must
             // always pass a context.
-            if (processType == ProcessType.eConfigurationLoad_15)
+            if (processType == ProcessType.kConfigurationLoad15)
             {
                 // The integer in the context carries the highlight method for the configuration
                 // load.
@@ -317,7 +317,7 @@ namespace Jalranix.BrxData
                                     // Hosted objects are processed with the same context, so their
                                     // own parameter checks and cache exclusion rules apply
                                     // recursively.
-                                    ResultStatus nFind = pHostedQuantityData.process(ProcessType.eConfigurationLoad_15, context);
+                                    ResultStatus nFind = pHostedQuantityData.process(ProcessType.kConfigurationLoad15, context);
                                     // An abort from any hosted object stops the whole load at
                                     // once. Parts parameter results are ignored here. Any other
                                     // non-OK result is kept as the overall result unless at least
@@ -354,64 +354,64 @@ namespace Jalranix.BrxData
                 ResultStatus rsCheck = ResultStatus.kOk;
                 switch (eHiglightMethod)
                 {
-                    case HighlightMethod.eHighlightBySection:
+                    case HighlightMethod.kHighlightBySection:
                         rsCheck = checkHighlightParam(kFieldHighlightSectionParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByElevationSectionFace:
+                    case HighlightMethod.kHighlightByElevationSectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightElevationSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByMiddleSectionFace:
+                    case HighlightMethod.kHighlightByMiddleSectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightMiddleSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightBySectionFace:
+                    case HighlightMethod.kHighlightBySectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByPlanSectionFace:
+                    case HighlightMethod.kHighlightByPlanSectionFace:
                         rsCheck = checkHighlightParam(kFieldHighlightPlanSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByLevel:
+                    case HighlightMethod.kHighlightByLevel:
                         rsCheck = checkHighlightParam(kFieldHighlightLevelParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByRoom:
+                    case HighlightMethod.kHighlightByRoom:
                         rsCheck = checkHighlightParam(kFieldHighlightRoomParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightBySpace:
+                    case HighlightMethod.kHighlightBySpace:
                         rsCheck = checkHighlightParam(kFieldHighlightSpaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByMaterial:
+                    case HighlightMethod.kHighlightByMaterial:
                         rsCheck = checkHighlightParam(kFieldHighlightMaterialParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByCategory:
+                    case HighlightMethod.kHighlightByCategory:
                         rsCheck = checkHighlightParam(kFieldHighlightCategoryParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByLayers:
+                    case HighlightMethod.kHighlightByLayers:
                         rsCheck = checkHighlightParam(kFieldHighlightLayersParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByCuts:
+                    case HighlightMethod.kHighlightByCuts:
                         rsCheck = checkHighlightParam(kFieldHighlightCutsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByFinishes:
+                    case HighlightMethod.kHighlightByFinishes:
                         rsCheck = checkHighlightParam(kFieldHighlightFinishesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByZones:
+                    case HighlightMethod.kHighlightByZones:
                         rsCheck = checkHighlightParam(kFieldHighlightZonesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByPhases:
+                    case HighlightMethod.kHighlightByPhases:
                         rsCheck = checkHighlightParam(kFieldHighlightPhasesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByWorksets:
+                    case HighlightMethod.kHighlightByWorksets:
                         rsCheck = checkHighlightParam(kFieldHighlightWorksetsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByGroups:
+                    case HighlightMethod.kHighlightByGroups:
                         rsCheck = checkHighlightParam(kFieldHighlightGroupsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByAssemblies:
+                    case HighlightMethod.kHighlightByAssemblies:
                         rsCheck = checkHighlightParam(kFieldHighlightAssembliesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByOpenings:
+                    case HighlightMethod.kHighlightByOpenings:
                         rsCheck = checkHighlightParam(kFieldHighlightOpeningsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
-                    case HighlightMethod.eHighlightByParts:
+                    case HighlightMethod.kHighlightByParts:
                         rsCheck = checkHighlightParam(kFieldHighlightPartsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     // Element highlighting needs no parameter check. It only needs the model
@@ -679,7 +679,7 @@ namespace Jalranix.BrxData
 
             if (invisibleColumns.AddStructural == true)
             {
-                BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldStructural", groupName, kSortIndexStructural, Fields.eStructuralField, false, true);
+                BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldStructural", groupName, kSortIndexStructural, Fields.kBbiStructural, false, true);
             }
 
             if (invisibleColumns.AddStructuralUsage == true)
@@ -947,7 +947,7 @@ namespace Jalranix.BrxData
                     // type.
                     if (faceData.Loops.Count > 0 && faceData.Curve == null && faceData.Normal == null)
                     {
-                        faceData.Info = (byte)EFaceType.eFaceTypeUnknown;
+                        faceData.Info = (byte)EFaceType.kNone;
                     }
                 }
             }
@@ -958,6 +958,46 @@ namespace Jalranix.BrxData
         public ResultStatus addMiddleSectionFace(BrxSolid solid)
         {
             return addMiddleSectionFace(solid, null, null);
+        }
+
+        /// <summary>
+        /// Adds the faces where solid touches otherSolid, each as one face of faceType; their area
+        /// is added to dSurface and their loops are appended to curveArrArray.
+        /// </summary>
+        public ResultStatus addTouchingFaces(BrxSolid solid, BrxSolid otherSolid, EFaceType faceType, ref double dSurface, CurveArrArray curveArrArray)
+        {
+            if (!BrxSolid.isValid(solid) || !BrxSolid.isValid(otherSolid) || curveArrArray == null)
+                return ResultStatus.kInvalidInput;
+
+            double dArea = 0.0;
+            List<CurveArrArray> touchingCurves = new List<CurveArrArray>();
+            List<Curve> faceCurves = new List<Curve>();
+            List<XYZ> faceNormals = new List<XYZ>();
+            List<CurveArrArray> extraCurves = new List<CurveArrArray>();
+            using (FaceArray extraFaces = new FaceArray())
+            {
+                ResultStatus status = solid.getTouchingArea(otherSolid, HatchDetailLevel.kUndefined, ref dArea, touchingCurves, faceCurves, faceNormals, extraCurves, extraFaces);
+                if (status != ResultStatus.kOk)
+                    return status;
+
+                for (int i = 0; i < touchingCurves.Count; ++i)
+                {
+                    addFaces(touchingCurves[i], faceCurves[i], faceNormals[i], faceType, false);
+                    foreach (CurveArray loop in touchingCurves[i])
+                        curveArrArray.Append(loop);
+                }
+                foreach (CurveArrArray extra in extraCurves)
+                {
+                    addFaces(extra, faceType);
+                    foreach (CurveArray loop in extra)
+                        curveArrArray.Append(loop);
+                }
+                if (extraFaces.Size > 0)
+                    addFaces(extraFaces, null, null, faceType);
+            }
+
+            dSurface += dArea;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1010,6 +1050,44 @@ namespace Jalranix.BrxData
 
                 return solids.setGeometry(solid);
             }
+        }
+
+        /// <summary>
+        /// Stores the names of the element's level, type and family (those asked for) in the
+        /// building's shared strings and keeps their indexes. With no level the level index is -1.
+        /// The type is elemType or else the element's own type; a host type hands back its
+        /// compound structure.
+        /// </summary>
+        protected ResultStatus setSharedStrings(Element elem, bool bLevel, Level level, bool bType, ElementType elemType, bool bFamily, BrxBuildingData buildingData, ref CompoundStructure structure)
+        {
+            if (elem == null || buildingData == null)
+                return ResultStatus.kInvalidInput;
+            BrxSharedStringsData sharedStrings = buildingData.SharedStringsData;
+            if (sharedStrings == null)
+                return ResultStatus.kInvalidInput;
+
+            if (bLevel)
+                mSharedStringsLevel = level != null ? sharedStrings.addString(level.Id, level.Name) : (short)-1;
+
+            if (elemType == null && elem.Document != null)
+                elemType = elem.Document.GetElement(elem.GetTypeId()) as ElementType;
+
+            if (bType && elemType != null)
+            {
+                mSharedStringsType = sharedStrings.addString(elemType.Id, elemType.Name);
+                HostObjAttributes hostType = elemType as HostObjAttributes;
+                if (hostType != null)
+                    structure = hostType.GetCompoundStructure();
+            }
+
+            if (bFamily && elemType != null)
+            {
+                FamilySymbol symbol = elemType as FamilySymbol;
+                Autodesk.Revit.DB.ElementId familyId = symbol != null && symbol.Family != null ? symbol.Family.Id : elemType.Id;
+                mSharedStringsFamily = sharedStrings.addString(familyId, elemType.FamilyName);
+            }
+
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
 
 			// Element types are compared only after all four quantities match, so a type
 			// difference does not override a quantity difference.
-			int num2 = compareElementType(BrxRoofSoffitData, compareTypeIfTypeIdIsNullOrSameGetElementTypeAndCompareData: true);
+			int num2 = compareElementType(BrxRoofSoffitData, true);
 
 			if (num2 != 0)
 			{
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
 
                     if (properties != null)
                     {
-                        BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiRoofSoffit", mElementId.getElement(), forceInit: true);
+                        BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiRoofSoffit", mElementId.getElement(), true);
 
                         using (brxPropertyParameters = new BrxPropertyParameters())
                         {
@@ -536,12 +536,12 @@ namespace Jalranix.BrxData
 			if (brxQuantityConfigurationData != null)
 			{
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitName);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCONSIST_OF_LAYERS);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSURFACE);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVOLUME);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA_FRAMING);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCIRCUMFERENCE);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitLayers);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitSurface);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitVolume);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitSideAreaFraming);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitSideArea);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitCircumference);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitQuantityId);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitHostQuantityId);
             }
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
 			{
                 // Only surface and side area are marked for processing; for other fields IntValue
                 // is left as the caller set it.
-                if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kSURFACE || context.FieldDefinitionData.DataField == BrxEnums.Fields.kSIDE_AREA)
+                if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiRoofSoffitSurface || context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiRoofSoffitSideArea)
                 {
 					context.IntValue = 1;
 				}
@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
             }
 
             // The marker string is shown in place of quantity id values that are not set.
-            brxStringResource.set("StrValueNotAvailable", overwrite: true);
+            brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             if (brxFieldsManager == null)
             {
@@ -962,7 +962,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.Index = 0;
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 
-                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.FIELD_GROUP_CHANGEABLE, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
+                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kChangeable, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
 
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 
@@ -979,7 +979,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataString.UiProcessReadOnly = true;
 					brxFieldDefinitionDataString.UiMultiEdit = true;
 					brxFieldDefinitionDataString.UIColumnCanBeHidden = false;
-					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kTRIM_SERIAL;
+					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kTrimSerial;
 					
                     resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitName, brxFieldDefinitionDataString);
 				}
@@ -996,10 +996,10 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionQuantityDataArray.DataIndex = 1;
 					brxFieldDefinitionQuantityDataArray.UiEditable = true;
 					brxFieldDefinitionQuantityDataArray.DefaultDataType = BrxEnums.DataType.kBbiRoofSoffitLayerData;
-					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMULTILINE_NO_SERIAL;
+					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMultilineNoSerial;
 					brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kCONSIST_OF_LAYERS, brxFieldDefinitionQuantityDataArray);
+                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitLayers, brxFieldDefinitionQuantityDataArray);
 				}
 
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray();

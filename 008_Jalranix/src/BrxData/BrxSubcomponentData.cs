@@ -316,7 +316,7 @@ namespace Jalranix.BrxData
 			//set the transparence for elements under highlight when in mode transparent
 			if (highlightParameters.HighlightElements)
 			{
-				if(highlightParameters.HighlightMethod == HighlightMethod.kTransparence)
+				if(highlightParameters.HighlightMethod == HighlightMethod.kTransparency)
 				{
 					// In transparence mode the own ids are only appended to the shared list, and
 					// related elements are not collected.
@@ -324,7 +324,7 @@ namespace Jalranix.BrxData
 				}
 
 				//in Strong mode, sublevels are also colored
-				if (highlightParameters.HighlightMethod != HighlightMethod.kTransparence)
+				if (highlightParameters.HighlightMethod != HighlightMethod.kTransparency)
 				{
 					var elementIds = new BrxElementIdArray();
 					// The temporary array is disposed when the using block ends.
@@ -384,7 +384,7 @@ namespace Jalranix.BrxData
 		{
 			// Formula and unity specification code come from the parent quantity element. Without
 			// such a parent they, like every other string field, report kIsNull.
-			if (nIndex == (int)EGenericFields.kFormula || nIndex == (int)EGenericFields.kUnitySpecificationCode)
+			if (nIndex == (int)GeneralFields.kFormula || nIndex == (int)GeneralFields.kUnitySpecificationCode)
 			{
 				var parentQuantityElement = mParentData as BrxQuantityElementBaseData;
 				if (parentQuantityElement != null)
@@ -393,12 +393,12 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			if (nIndex == (int)EGenericFields.kConditionalFormula)
+			if (nIndex == (int)GeneralFields.kConditionalFormula)
 			{
 				var parentQuantityElement = mParentData as BrxQuantityElementBaseData;
 				if (parentQuantityElement != null)
 				{
-					return parentQuantityElement.getGeneralFieldValueExt((int)EGenericFields.kConditionalFormula, ref sValue);
+					return parentQuantityElement.getGeneralFieldValueExt((int)GeneralFields.kConditionalFormula, ref sValue);
 				}
 			}
 			return ResultStatus.kNullReference;
@@ -443,11 +443,11 @@ namespace Jalranix.BrxData
 			// never reports its parent's area, height, length, thickness or volume as its own.
 			switch (nIndex)
 			{
-				case (int)EGenericFields.kArea:
-				case (int)EGenericFields.kHeight:
-				case (int)EGenericFields.kLength:
-				case (int)EGenericFields.kThickness:
-				case (int)EGenericFields.kVolume:
+				case (int)GeneralFields.kArea:
+				case (int)GeneralFields.kHeight:
+				case (int)GeneralFields.kLength:
+				case (int)GeneralFields.kThickness:
+				case (int)GeneralFields.kVolume:
 					return ResultStatus.kSucceededButCannotApply;
 			}
 
@@ -488,8 +488,8 @@ namespace Jalranix.BrxData
 			if (qtyCfgData != null)
 			{
 				// Both fields are added only for the kNcs2015tchtarif standard.
-				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kContextSubcomponent);
-				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kContextQuantityId);
+				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentName);
+				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentQuantityId);
 			}
 
 			registerData(registerContextData, qtyCfgData);
@@ -538,7 +538,7 @@ namespace Jalranix.BrxData
 					pFieldDefinitionDataString.UIColumnCanBeHidden = false;
 					 pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 					
-					res = pFieldsManager.addFieldDefinition(Fields.kContextSubcomponent, pFieldDefinitionDataString);
+					res = pFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentName, pFieldDefinitionDataString);
 				}
 				
 
@@ -562,7 +562,7 @@ namespace Jalranix.BrxData
 					// an empty cell.
 					pFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = strValueNotAvailable;
 					
-					res = pFieldsManager.addFieldDefinition(Fields.kContextQuantityId, pFieldDefinitionDataIntegerArray);
+					res = pFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentQuantityId, pFieldDefinitionDataIntegerArray);
 				}				
 			}
 			return res;

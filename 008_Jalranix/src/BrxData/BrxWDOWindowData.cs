@@ -94,7 +94,7 @@ namespace Jalranix.BrxData
                     BrxBbiFinishMaterialData material = null;
                     // The tag is created before the oriented check, so the oriented branch must
                     // delete it to leave no orphan tag behind.
-                    Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag(this, bbQId, Jalranix.BrxEnums.BuildingBookExportToSchedule.kBbiSchedule, BrxBbiFinishMaterialData.EOwnerType.OWNER_REGULAR_MATERIAL, ref material, false);
+                    Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag(this, bbQId, Jalranix.BrxEnums.BuildingBookExportToSchedule.kBbiSchedule, BrxBbiFinishMaterialData.EOwnerType.kOwnerRegularMaterial, ref material, false);
                     if (material == null)
                         return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
@@ -242,7 +242,7 @@ namespace Jalranix.BrxData
                     var strRes = Jalranix.BrxUi.BrxUiCmnStringResources.instance();
                     string strFamilySymbol = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kFamilySymbol);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleFamily, strFamilySymbol);
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kFilterCategory, (int)Jalranix.BrxEnums.FilterCategories.kWindow);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kFilterCategory, (int)Jalranix.BrxData.EFilterCategory.kWindows);
 
                     string typeId = string.Empty;
                     string typeValue = string.Empty;
@@ -267,7 +267,7 @@ namespace Jalranix.BrxData
                     str = Jalranix.BrxUi.BrxUiCmnStringResources.instance().getElementNameByCategory(host);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kCategoryPartType, str);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kPartType, 1);
-                    str = new Jalranix.BrxUi.BrxBuildingPartTypeEnumHandleData().convertEnumItemToString((int)Jalranix.BrxEnums.EBuildingParType.kWhole);
+                    str = new Jalranix.BrxUi.BrxBuildingPartTypeEnumHandleData().convertEnumItemToString((int)Jalranix.BrxEnums.BuildingPartType.kElementAutomatic);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kNamePartType, str);
 
                     str = "";
@@ -372,9 +372,9 @@ namespace Jalranix.BrxData
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kLevel);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPriceForCalculation);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kCost);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowHost);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowMaterials);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowComments);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowHost);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowMaterials);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowComments);
             }
 
             // The configured field list is handed to the base registration before the window's own
@@ -435,7 +435,7 @@ namespace Jalranix.BrxData
                     hostDef.DataIndex = (int)EFields.kHost;
                     hostDef.UiEditable = true;
                     hostDef.UiMultiEdit = true;
-                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowHost, hostDef);
+                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiWindowHost, hostDef);
                 }
 
                 strDef = new BrxFieldDefinitionDataString();
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
                     strDef.UiEditable = true;
                     strDef.UiMultiEdit = true;
                     strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowMaterials, strDef);
+                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiWindowMaterials, strDef);
                 }
 
                 strDef = new BrxFieldDefinitionDataString();
@@ -463,7 +463,7 @@ namespace Jalranix.BrxData
                     strDef.UiProcessReadOnly = true;
                     strDef.UiMultiEdit = true;
                     strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowComments, strDef);
+                    ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiWindowComments, strDef);
                 }
             }
             return ret;

@@ -278,8 +278,8 @@ namespace Jalranix.BrxData
 			// The context menu is made before the base properties. Any failure stops the build
 			// early and returns its status.
 			ResultStatus result = createContextMenu(context, false, false,
-				showExcludeFromListMenu: true, showEditingEnabledInPropertiesMenu: true,
-				showMultiEdit: true, showCopyListValues: true, showSelectInModel: true);
+				true, true,
+				true, true, true);
 			if (result != ResultStatus.kOk) { return result; }
 
 			result = base.createProperties(context);
@@ -292,8 +292,8 @@ namespace Jalranix.BrxData
 			// cannot change it.
 			result = BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiWall", 12);
 
-			var invisibleColumns = new BrxInvisibleColumnsData(quantityId: true, hostQuantityId: true, 
-				ignore: true, volume: true, innerReveals: true);
+			var invisibleColumns = new BrxInvisibleColumnsData(true, true, 
+				true, true, true);
 			createInvisiblePropertiesToDialog("FieldGroupBbiWall", context, invisibleColumns);
 
 			return result;
@@ -462,13 +462,13 @@ namespace Jalranix.BrxData
 				{
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallName);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallLayers);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kCode);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kClass);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubClass);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubGroupClass);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kKeynote);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbQuantityId);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbHostId);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallCode);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallSubClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallSubGroupClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallKeynote);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallQuantityId);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallHostQuantityId);
 				}
 			}
 			registerData(registerContextData, qcd);
@@ -551,7 +551,7 @@ namespace Jalranix.BrxData
 				case ProcessType.kDefaultValueForTotalsUi:
 					// In the totals UI, the code field defaults to 1 for walls. All other fields
 					// keep what the context already holds.
-					if (context.FieldDefinitionData.DataField == Fields.kCode)
+					if (context.FieldDefinitionData.DataField == Fields.kBbiWallCode)
 					{
 						context.IntValue = 1;
 					}
@@ -816,8 +816,8 @@ namespace Jalranix.BrxData
 		{
 			ResultStatus result = BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiWall", mElementId.getElement(), true);
 
-			var invisibleColumns = new BrxInvisibleColumnsData(quantityId: true, hostQuantityId: true, 
-				ignore: true, volume: true, innerReveals: true);
+			var invisibleColumns = new BrxInvisibleColumnsData(true, true, 
+				true, true, true);
 			addInvisiblePropertiesToDialog("FieldGroupBbiWall", context, invisibleColumns);
 
 			return result;
@@ -925,7 +925,7 @@ namespace Jalranix.BrxData
 					str.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 					quantityId.UiShowWhenValueNotSet = str;
 
-					status = f.addFieldDefinition(Fields.kBbQuantityId, quantityId);
+					status = f.addFieldDefinition(Fields.kBbiWallQuantityId, quantityId);
 				}
 
 				BrxFieldDefinitionDataIntegerArray hostQuantityId = new BrxFieldDefinitionDataIntegerArray();
@@ -944,7 +944,7 @@ namespace Jalranix.BrxData
 					str.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 					hostQuantityId.UiShowWhenValueNotSet = str;
 
-					status = f.addFieldDefinition(Fields.kBbHostId, hostQuantityId);
+					status = f.addFieldDefinition(Fields.kBbiWallHostQuantityId, hostQuantityId);
 				}
 			}
 			return status;

@@ -133,7 +133,7 @@ namespace Jalranix.BrxDataManagers
 				Autodesk.Revit.DB.Curve curve1 = location.Curve;
 				if (curve1 == (Autodesk.Revit.DB.GeometryObject)null)
 					return ResultStatus.kInvalidInput;
-				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.eLocationLine, 0.0, false, ref curve);
+				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
 				if (curve == (Autodesk.Revit.DB.GeometryObject)null)
 					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
@@ -228,11 +228,11 @@ namespace Jalranix.BrxDataManagers
 			// Hosts that are not floor, foundation, ceiling or roof keep the sizes computed above.
 			if (!BrxUtil.isFloorOpening(element1) && !BrxUtil.isFloor(element2) && (!BrxUtil.isStructuralFoundation(element2) && !BrxUtil.isCeilingOpening(element1)) && (!BrxUtil.isCeiling(element2) && !BrxUtil.isRoofOpening(element1) && !BrxUtil.isRoof(element2)))
 				return ResultStatus.kOk;
-			BrxCurveVectorBox curveVectorBox2 = Module1.ModuleFunc(element1 as Autodesk.Revit.DB.Opening, pBody);
+			BrxCurveVectorBox curveVectorBox2 = Module1.getFloorOpeningBox(element1 as Autodesk.Revit.DB.Opening, pBody);
 			// If the floor-type box cannot be built, this returns eIncomplete even though earlier
 			// branches may already have written sizes.
 			if (curveVectorBox2 == null)
-				return ResultStatus.eIncomplete;
+				return ResultStatus.kIncomplete;
 			dWidth = curveVectorBox2.Width;
 			dHeight = curveVectorBox2.Height;
 			dDepth = curveVectorBox2.Depth;

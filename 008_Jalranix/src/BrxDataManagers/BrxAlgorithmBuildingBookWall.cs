@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
 					int num = this.mAlgorithmCustomArray.Size - 1;
 					while (num >= 0)
 					{
-						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray.op_Subscript(num) as BrxAlgorithmCustom;
+						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[num] as BrxAlgorithmCustom;
 						bool flag3 = brxAlgorithmCustom != null;
 						if (flag3)
 						{
@@ -487,6 +487,27 @@ namespace Jalranix.BrxDataManagers
 				this.addSubarea(wallLayerSubareaData, quantityDataArray);
 				result = ResultStatus.kFound;
 			}
+			return result;
+		}
+
+		/// <summary>
+		/// The reveal faces where the two solids touch, added to the subarea as outer (bOuter) or
+		/// inner reveals; dArea gets their area.
+		/// </summary>
+		public ResultStatus getTouchingFacesReveals(BrxWallLayerSubareaData subareaData, BrxSolid solid1, BrxSolid solid2, Element elemWall, Element elemInsert, bool bNoHorizontalFaces, bool bOuter, ref double dArea)
+		{
+			List<CurveArrArray> faceCurvesTouching = new List<CurveArrArray>();
+			List<Curve> faceCurves = new List<Curve>();
+			List<XYZ> faceNormals = new List<XYZ>();
+			List<CurveArrArray> extraCurves = new List<CurveArrArray>();
+			FaceArray extraFaces = new FaceArray();
+			ResultStatus result = this.getTouchingFacesReveals(solid1, solid2, elemWall, elemInsert, bNoHorizontalFaces, ref dArea, faceCurvesTouching, faceCurves, faceNormals, extraCurves, extraFaces);
+			if (subareaData == null)
+				return result;
+			for (int i = 0; i < faceCurvesTouching.Count && i < faceCurves.Count && i < faceNormals.Count; i++)
+				subareaData.addFacesReveals(faceCurvesTouching[i], faceCurves[i], faceNormals[i], bOuter);
+			for (int i = 0; i < extraCurves.Count && i < extraFaces.Size; i++)
+				subareaData.addFacesRevealsExtra(extraCurves[i], extraFaces[i], bOuter);
 			return result;
 		}
 
@@ -1178,7 +1199,7 @@ namespace Jalranix.BrxDataManagers
 										brxSolid5 = cachePartData.SolidWithoutSubstraction;
 									}
 								}
-								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kCenterline, 0.0, false, ref curve);
+								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
 								bool flag9 = curve == null;
 								if (flag9)
 								{

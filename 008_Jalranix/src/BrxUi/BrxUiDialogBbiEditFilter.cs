@@ -237,8 +237,8 @@ namespace Jalranix.BrxUi
                             BrxElementIdArray arrIsolatedFoundationTypes = getArrayForElementType(EFilterCategory.kIsolated_Foundations);
                             getDataFromNode(EFilterCategory.kIsolated_Foundations, arrIsolatedFoundationTypes);
 
-                            BrxElementIdArray arrOpeningGenericModelTypes = getArrayForElementType(EFilterCategory.kScheduled_OpeningGenericModel);
-                            getDataFromNode(EFilterCategory.kScheduled_OpeningGenericModel, arrOpeningGenericModelTypes);
+                            BrxElementIdArray arrOpeningGenericModelTypes = getArrayForElementType(EFilterCategory.kScheduledOpeningGenericModel);
+                            getDataFromNode(EFilterCategory.kScheduledOpeningGenericModel, arrOpeningGenericModelTypes);
 
                             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kToggledCategories, ref checkedCatIndices);
                             if (checkedCatIndices != null)
@@ -419,6 +419,37 @@ namespace Jalranix.BrxUi
         }
 
         /// <summary>
+        /// Adds one node per sub-category of a group, in enum order (getNode finds them by
+        /// position), each filled by addNodesForType; the group is checked when a child is.
+        /// </summary>
+        private ResultStatus addNodesForSubitems(EFilterCategory parentEnumIndex, BrxUiTreeNodeExtended node, CheckType checkType)
+        {
+            if (node == null)
+                return ResultStatus.kNullReference;
+
+            node.Nodes.Clear();
+            BrxIntArray children = null;
+            BrxBuildingbookFilterCategoryEnumHandleData eHandler = new BrxBuildingbookFilterCategoryEnumHandleData();
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(parentEnumIndex, ref children);
+            if (children == null)
+                return ResultStatus.kNullReference;
+
+            bool bChildChecked = false;
+            for (int index = 0; index < children.Count; index++)
+            {
+                int enumIndex = children[index];
+                BrxUiTreeNodeExtended childNode = new BrxUiTreeNodeExtended(eHandler.convertEnumItemToString(enumIndex));
+                // Tag -1 marks a nested node.
+                childNode.Tag = -1;
+                node.Nodes.Add(childNode);
+                addNodesForType((EFilterCategory)enumIndex, childNode, checkType);
+                bChildChecked |= childNode.Checked;
+            }
+            node.Checked = bChildChecked;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Fills one category node with its children according to the category's kind: nested
         /// sub-categories, family symbols grouped by family, plain type lists, system family
         /// groups, or a single typeless item.
@@ -484,8 +515,8 @@ namespace Jalranix.BrxUi
                 case EFilterCategory.kOpenings:
                     addNodesForSubitems(EFilterCategory.kOpenings, node, checkType);
                     break;
-                case EFilterCategory.kScheduled_OpeningGenericModel:
-                    addNodesFromFamilySymbolList(EFilterCategory.kScheduled_OpeningGenericModel, openingGenericModelTypes, node, mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes, checkType);
+                case EFilterCategory.kScheduledOpeningGenericModel:
+                    addNodesFromFamilySymbolList(EFilterCategory.kScheduledOpeningGenericModel, openingGenericModelTypes, node, mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes, checkType);
                     break;
                 case EFilterCategory.kFloors:
                     addNodesForSystemFamilyItems(EFilterCategory.kFloors, floorTypes, node, mSelectionFilter.SelectedFloorFamiliesAndTypes, checkType);
@@ -1293,7 +1324,7 @@ namespace Jalranix.BrxUi
                     return mSelectionFilter.SelectedCurtainPanelFamiliesAndTypes;
                 case EFilterCategory.kMullions:
                     return mSelectionFilter.SelectedCurtainMullionFamiliesAndTypes;
-                case EFilterCategory.kScheduled_OpeningGenericModel:
+                case EFilterCategory.kScheduledOpeningGenericModel:
                     return mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes;
                 case EFilterCategory.kFloors:
                     return mSelectionFilter.SelectedFloorFamiliesAndTypes;

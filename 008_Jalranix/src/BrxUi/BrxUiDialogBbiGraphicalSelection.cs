@@ -71,6 +71,80 @@ namespace Jalranix.BrxUi
         }
         #endregion
 
+        /// <summary>
+        /// Sets each category's count to the number of picked elements of that category (all
+        /// zero without bCount), then the parents' totals; with bUpdateGrid the grid is reloaded.
+        /// </summary>
+        private void updateElementCounts(bool bCount, bool bUpdateGrid)
+        {
+            Jalranix.BrxUtils.BrxIntArray parentIds = null;
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(Jalranix.BrxData.EFilterCategory.TopLevel, ref parentIds);
+            if (parentIds == null)
+            {
+                return;
+            }
+            for (int i = 0; i < parentIds.Count; i++)
+            {
+                BrxBbiGraphSelCategoryData parent = getDataById((Jalranix.BrxData.EFilterCategory)parentIds[i]);
+                if (parent == null)
+                {
+                    continue;
+                }
+                parent.Count = 0;
+                for (int j = 0; parent.Subelements != null && j < parent.Subelements.size(); j++)
+                {
+                    if (parent.Subelements.getAt(j) is BrxBbiGraphSelCategoryData child)
+                    {
+                        child.Count = 0;
+                    }
+                }
+            }
+            if (bCount)
+            {
+                for (int i = 0; i < mSelectedElements.Size; i++)
+                {
+                    Autodesk.Revit.DB.Element element = mSelectedElements.getElementAt(i);
+                    if (element == null)
+                    {
+                        continue;
+                    }
+                    BrxBbiGraphSelCategoryData item = getDataById(Jalranix.BrxUtils.BrxBuildingbookUtil.getElementFilterCategory(element));
+                    if (item != null)
+                    {
+                        item.Count++;
+                    }
+                }
+            }
+            for (int i = 0; i < parentIds.Count; i++)
+            {
+                updateCategoryTotal((Jalranix.BrxData.EFilterCategory)parentIds[i]);
+            }
+            updateTotals();
+            if (bUpdateGrid)
+            {
+                updateGridData();
+            }
+        }
+
+        /// <summary>A parent category's count: the total of its checked sub-categories.</summary>
+        private void updateCategoryTotal(Jalranix.BrxData.EFilterCategory parentId)
+        {
+            BrxBbiGraphSelCategoryData parent = getDataById(parentId);
+            if (parent == null || parent.Subelements == null)
+            {
+                return;
+            }
+            int total = 0;
+            for (int j = 0; j < parent.Subelements.size(); j++)
+            {
+                if (parent.Subelements.getAt(j) is BrxBbiGraphSelCategoryData child && child.Selected)
+                {
+                    total += child.Count;
+                }
+            }
+            parent.Count = total;
+        }
+
         public override void doHighlight(object obj)
         {
             
@@ -86,7 +160,7 @@ namespace Jalranix.BrxUi
                 currentView = mViews[mComboUseView.SelectedIndex];
             }
 
-            BrxViewsManager.instance().setActiveView(currentView);
+            BrxViewsManager.instance().setActiveView(currentView != null ? BrxElementId.getElement(currentView.uniqueId) as Autodesk.Revit.DB.View : null);
 
             IList<Autodesk.Revit.DB.Reference> refs = null;
             var result = BrxBbiPrompt.selectElements(ref refs);
@@ -137,7 +211,7 @@ namespace Jalranix.BrxUi
             BrxBuildingbookFilterCategoryEnumHandleData handleData = new BrxBuildingbookFilterCategoryEnumHandleData();
             Jalranix.BrxUtils.BrxIntArray indexArr = null;
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                Jalranix.BrxData.EFilterCategory.TopLevel,
+                Jalranix.BrxData.EFilterCategory.kTopLevel,
                 ref indexArr);
 
             if (indexArr != null)
@@ -162,23 +236,23 @@ namespace Jalranix.BrxUi
                         mSelectionData.add(categoryObj);
                         
                         // Get the last parent item so that children hierarchy can be built
-                        if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.Elements)
+                        if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.kElements)
                         {
                             parentElements = categoryObj;
                         }
-                        else if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.Families)
+                        else if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.kFamilies)
                         {
                             parentFamilies = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Model)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kModel)
                         {
                             parentModels = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Reserved)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kReserved)
                         {
                             parentReserved = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Scan3D)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kScan3D)
                         {
                             parentScan3D = categoryObj;
                         }
@@ -187,7 +261,7 @@ namespace Jalranix.BrxUi
 
                 Jalranix.BrxUtils.BrxIntArray elementArray = null;
                 BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                    Jalranix.BrxData.EFilterCategory.Elements,
+                    Jalranix.BrxData.EFilterCategory.kElements,
                     ref elementArray);
                 // Handle the Elements sub-tree
                 if (elementArray != null)
@@ -217,7 +291,7 @@ namespace Jalranix.BrxUi
                     // Handle the Families sub-tree
                     Jalranix.BrxUtils.BrxIntArray familiesArray = null;
                     BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                        Jalranix.BrxData.EFilterCategory.Families,
+                        Jalranix.BrxData.EFilterCategory.kFamilies,
                         ref familiesArray);
                     if (familiesArray != null)
                     {
@@ -242,7 +316,7 @@ namespace Jalranix.BrxUi
                         // Handle the Model sub-tree
                         Jalranix.BrxUtils.BrxIntArray modelArray = null;
                         BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                            Jalranix.BrxData.EFilterCategory.Model,
+                            Jalranix.BrxData.EFilterCategory.kModel,
                             ref modelArray);
                         if (modelArray != null)
                         {
@@ -267,7 +341,7 @@ namespace Jalranix.BrxUi
                             // Handle the Reserved sub-tree
                             Jalranix.BrxUtils.BrxIntArray reservedArray = null;
                             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                                Jalranix.BrxData.EFilterCategory.Reserved,
+                                Jalranix.BrxData.EFilterCategory.kReserved,
                                 ref reservedArray);
                             if (reservedArray != null)
                             {
@@ -292,7 +366,7 @@ namespace Jalranix.BrxUi
                                 // Handle the Scan3D sub-tree
                                 Jalranix.BrxUtils.BrxIntArray scan3DArray = null;
                                 BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                                    Jalranix.BrxData.EFilterCategory.Scan3D,
+                                    Jalranix.BrxData.EFilterCategory.kScan3D,
                                     ref scan3DArray);
                                 if (scan3DArray != null)
                                 {
