@@ -108,5 +108,34 @@ namespace Jalranix.Tests.p001
                 File.Delete(path);
             }
         }
+    
+        // The room assignment types dialog edits the room assignment dictionary, whose default
+        // family is the one the project resources name.
+        [Fact]
+        public void RoomAssignmentTypesDialogEditsTheRoomAssignmentDictionary()
+        {
+            // The module's start registers the dictionary.
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            new DrxAreaCalculationApp().OnStartup(host);
+            string path = model("<level id=\"10\" name=\"Level 1\" elevation=\"0\"/>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new DrxContext(document))
+                {
+                    startStandard();
+                    using (var dialog = new DrxUiDialogPropertiesRoomAssignmentType(DrxPrompt.mDefaultData))
+                    {
+                        dialog.setDataToDialog();
+                        var dictionary = Assert.IsType<DrxDictionaryRoomAssignmentTypeData>(dialog.Data);
+                        Assert.Equal("Room Assignment Type.rfa", dictionary.FamilyGroup.DefaultFamily.Name);
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
