@@ -78,6 +78,8 @@ namespace Jalranix.Tests.p001
             }
             finally
             {
+                // The standard's options stay with the manager otherwise.
+                DrxAreaCalculationInternationalizationManager.instance().reset();
                 File.Delete(path);
             }
         }
@@ -105,6 +107,8 @@ namespace Jalranix.Tests.p001
             }
             finally
             {
+                // The standard's options stay with the manager otherwise.
+                DrxAreaCalculationInternationalizationManager.instance().reset();
                 File.Delete(path);
             }
         }
@@ -116,7 +120,8 @@ namespace Jalranix.Tests.p001
         {
             // The module's start registers the dictionary.
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            new DrxAreaCalculationApp().OnStartup(host);
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            app.OnStartup(host);
             string path = model("<level id=\"10\" name=\"Level 1\" elevation=\"0\"/>");
             try
             {
@@ -134,6 +139,9 @@ namespace Jalranix.Tests.p001
             }
             finally
             {
+                app.OnShutdown(host);
+                // The standard's options stay with the manager otherwise.
+                DrxAreaCalculationInternationalizationManager.instance().reset();
                 File.Delete(path);
             }
         }
