@@ -70,6 +70,7 @@ namespace Jalranix.BrxEnums
     kContainsQuantityDataArray,
     kLengthSortValue,
     kInfoIgnored,
-    kInfoIsMultiLayer
+    kInfoIsMultiLayer,
+    kOpeningWidth
   }
 }

@@ -18,6 +18,10 @@ namespace Jalranix.BrxData
       kDepth = 12,
       kVolume = 13,
       kSize = 14,
+      kOfsX,
+      kOfsZ,
+      kPerimeter,
+      kArea
     }
 
     private BrxElementId  mElementCut;
@@ -80,13 +84,13 @@ namespace Jalranix.BrxData
       if(BrxUtilDb.compare((int)this.mOpeningCategory,(int)other.mOpeningCategory)!=CompareStatus.kEquals)
           return 0;
 
-      getFieldValue((int)BrxDataFields.kFieldOfsX, ref doublevalue);
-      other.getFieldValue((int)BrxDataFields.kFieldOfsX, ref doublevalOther);
+      getFieldValue((int)EFields.kOfsX, ref doublevalue);
+      other.getFieldValue((int)EFields.kOfsX, ref doublevalOther);
       if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kEquals)
           return 0;
 
-      getFieldValue((int)BrxDataFields.kFieldOfsZ, ref doublevalue);
-      other.getFieldValue((int)BrxDataFields.kFieldOfsZ, ref doublevalOther);
+      getFieldValue((int)EFields.kOfsZ, ref doublevalue);
+      other.getFieldValue((int)EFields.kOfsZ, ref doublevalOther);
       if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kEquals)
           return 0;
 
@@ -222,11 +226,11 @@ namespace Jalranix.BrxData
       if(processType == ProcessType.kCompound)
       {
           BrxIntArray arrayinfo = new BrxIntArray();
-          arrayinfo.Add((int)BrxDataFields.kFieldOfsX);
-          arrayinfo.Add((int)BrxDataFields.kFieldPerimeter);
+          arrayinfo.Add((int)EFields.kOfsX);
+          arrayinfo.Add((int)EFields.kPerimeter);
 
           if(context.FoundData)
-              arrayinfo.Add((int)BrxDataFields.kFieldArea);
+              arrayinfo.Add((int)EFields.kArea);
 
           context.ExtraData = arrayinfo;
           return status;
@@ -247,7 +251,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
-        if (nIndex == (int)BrxDataFields.kGeneralListOpeningWidth)
+        if (nIndex == (int)GeneralFields.kOpeningWidth)
             return getFieldValueExt((int)EFields.kVolume, ref dValue);
 
         return base.getGeneralFieldValueExt(nIndex, ref dValue);
