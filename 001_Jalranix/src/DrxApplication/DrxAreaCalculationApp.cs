@@ -159,7 +159,7 @@ namespace Jalranix.DrxApplication
 		{
 			// The display name comes from the kAreaCalculation resources, although module()
 			// reports kAreaCalculationInternational.
-			DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+			DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (pModuleResourceManager == null)
 				return null;
 			return pModuleResourceManager.getString("ModuleNameAreaCalculation");
@@ -1154,10 +1154,10 @@ namespace Jalranix.DrxApplication
 				AreaCalculationType.DefaultItemName = DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationType_DefaultDictionaryItemName);
 
 
-			DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+			DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (pModuleResourceManager == null)
 				return ResultStatus.kInvalidData;
-			DrxResourceManager pStartupResourceManager = DrxResourceManagerProvider.getStartupResourceManager(Modules.kAreaCalculation);
+			DrxResourceManager pStartupResourceManager = DrxResourceManagerProvider.getStartupResourceManager(Modules.kAreaCalculationInternational);
 			if (pStartupResourceManager == null)
 				return ResultStatus.kInvalidData;
 			// The tab name comes from the startup resources, so it must match the name the tab was
@@ -1231,7 +1231,7 @@ namespace Jalranix.DrxApplication
 			// Most labels come from the kAreaCalculationInternational resources of this assembly.
 			// The change-language button uses the shared kAreaCalculation resources instead.
 			DrxResourceManager moduleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational, System.Reflection.Assembly.GetExecutingAssembly());
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
 			// Both managers are checked before any branch runs, even though only the
 			// change-language button needs resourceManager.

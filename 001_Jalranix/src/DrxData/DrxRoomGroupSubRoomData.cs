@@ -229,7 +229,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 	public Jalranix.DrxEnums.ResultStatus createContextMenu(DrxPropertyArrayArray propertyArrayArray)
 	{
 		SysWin.Forms.ContextMenuStrip menu;
-		Jalranix.DrxDataManagers.DrxResourceManager resources = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kAreaCalculation);
+		Jalranix.DrxDataManagers.DrxResourceManager resources = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 
 		if (propertyArrayArray == null)
 			return DrxEnums.ResultStatus.kInvalidInput;

@@ -58,7 +58,7 @@ namespace Jalranix.DrxUi
         {
             // Every control is set up only when the module's resource manager is available;
             // otherwise the form stays uninitialised and the sorted arrays stay null.
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null != resMgr)
             {
                 InitializeComponent();
@@ -208,7 +208,7 @@ namespace Jalranix.DrxUi
             //*****************************
             using (DrxPropertyParameters roomsParams = new DrxPropertyParameters())
             {
-                DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+                DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
                 if ((null == resMgr))
                 {
                     return;
@@ -292,7 +292,7 @@ namespace Jalranix.DrxUi
 
         public override void setDataToDialog()
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null != resMgr)
             {
                 //*** Init Data
@@ -355,7 +355,7 @@ namespace Jalranix.DrxUi
 
         public override void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null != resMgr)
             {
                 helpFileName = resMgr.getString("HELP_FILENAME");
@@ -391,7 +391,7 @@ namespace Jalranix.DrxUi
         {
             DrxPropertyBase prop = value as DrxPropertyBase;
 
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resMgr)
             {
                 return ResultStatus.kFail;
@@ -450,7 +450,7 @@ namespace Jalranix.DrxUi
         {
             ResultStatus res = ResultStatus.kOk;
 
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resMgr)
             {
                 return ResultStatus.kFail;
@@ -661,7 +661,7 @@ namespace Jalranix.DrxUi
         #region Private Methods
         private ResultStatus checkRoomNumber()
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if ((null == resMgr))
             {
                 return ResultStatus.kFail;
@@ -691,7 +691,7 @@ namespace Jalranix.DrxUi
 
         private ResultStatus updateExportToScheduleFlagsState(bool bReadOnly)
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if ((null == resMgr))
             {
                 return ResultStatus.kFail;
@@ -762,7 +762,7 @@ namespace Jalranix.DrxUi
 
         private ResultStatus doDWFOutput()
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resMgr)
             {
                 return ResultStatus.kFail;
@@ -779,7 +779,7 @@ namespace Jalranix.DrxUi
 
         private ResultStatus doCSVOutput()
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resMgr)
             {
                 return ResultStatus.kFail;
@@ -851,7 +851,7 @@ namespace Jalranix.DrxUi
 
         private ResultStatus checkExport()
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resMgr)
             {
                 return ResultStatus.kFail;
@@ -1175,7 +1175,7 @@ namespace Jalranix.DrxUi
                 }
                 else
                 {
-                    DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+                    DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
                     if (null == resMgr)
                         return;
 

@@ -111,7 +111,7 @@ namespace Jalranix.DrxUi
         /// <summary>Called to give the dialog the opportunity to fill the helpFileName and the helpPage.
         public override void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             if (rm != null)
             {
@@ -368,7 +368,7 @@ namespace Jalranix.DrxUi
         /// </summary>
         private void setDataToDialog(bool bUpdateMaingrid, bool bUpdateViews, bool bSaveOldViews)
         {
-            if (DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation) != null)
+            if (DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational) != null)
             {
                 DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
                 if (areaCalculationOptions != null)
@@ -559,7 +559,7 @@ namespace Jalranix.DrxUi
                     }
                     if (isModified == true)
                     {
-                        DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+                        DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
                         if (rm == null)
                             return ResultStatus.kInvalidInput;
 

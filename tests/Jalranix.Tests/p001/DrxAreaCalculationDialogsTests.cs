@@ -44,8 +44,7 @@ namespace Jalranix.Tests.p001
             var buttons = host.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>().ToDictionary(b => b.ClassName.Split('.').Last(), b => b.ItemText);
             Assert.Equal("Options", buttons["DrxAreaCalculationOptionsCmd"]);
             Assert.Equal("Room Assignments", buttons["DrxRoomAssignmentsEditCmd"]);
-            // The language button reads the kAreaCalculation resources, which have no base name.
-            Assert.All(buttons.Where(b => b.Key != "DrxChangeUILanguageCmd"), b => Assert.DoesNotContain("Missing String", b.Value));
+            Assert.All(buttons, b => Assert.DoesNotContain("Missing String", b.Value));
             app.OnShutdown(host);
         }
 
