@@ -12,7 +12,7 @@ namespace Jalranix.BrxUtils
     {
         // db database scope
 
-        public static BrxUnitBase unitConverter = null;
+        public static BrxUnitBase unitConverter = new BrxUnit();
 
 
         // compare functions for basic types

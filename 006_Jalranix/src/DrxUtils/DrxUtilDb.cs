@@ -12,7 +12,7 @@ namespace Jalranix.DrxUtils
         /// <summary>
         /// The converter between internal values and the texts shown; a module sets its own.
         /// </summary>
-        public static DrxUnitBase unitConverter = null;
+        public static DrxUnitBase unitConverter = new DrxUnit();
 
         public static CompareStatus compare(long x, long y)
         {

@@ -170,7 +170,7 @@ namespace Jalranix.RrxUtils
         #endregion
 
         // --------------------------------------------------------------------
-        public static RrxUnitBase unitConverter = null;
+        public static RrxUnitBase unitConverter = new RrxUnit();
 
         // --------------------------------------------------------------------
         /// <summary>

@@ -173,6 +173,28 @@ namespace Jalranix.Tests.p005
             }
         }
 
+        // Numbers are shown in the open document's units through the family's unit converter
+        // (12.5 square feet, the internal unit, are 1.16 square metres).
+        [Fact]
+        public void AreasAreShownInTheDocumentUnits()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p005_" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p005\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/></model>");
+            try
+            {
+                using (new DrxContext(new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path)))
+                {
+                    string text = null;
+                    Assert.Equal(ResultStatus.kOk, DrxUtilDb.unitConverter.toString(Jalranix.DrxEnums.Units.kArea, 12.5, ref text));
+                    Assert.Equal("1.16", text);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         // A wall that carries its constraints is a wall of its own, no infill of a demolished door.
         [Fact]
         public void ConstrainedWallIsNoInfill()
