@@ -23,7 +23,9 @@ namespace Jalranix.BrxData
             kQuantityId, // int
             kHostQuantityId, // int
             kCategory,
-            kSize
+            kSize,
+            kIsFiltered,
+            kPartialyOutsideLevel
         }
         #endregion
 

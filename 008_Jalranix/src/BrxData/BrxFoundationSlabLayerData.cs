@@ -75,7 +75,9 @@ namespace Jalranix.BrxData
       /// <summary>
       /// @brief size of fields
       /// </summary>
-      kSize
+      kSize,
+      kIsFiltered,
+      kInclude
     };
 
     /// <summary>
@@ -1079,7 +1081,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
     {
       // info from parent slab
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eInfoOpeningTypeId || nIndex == BrxQuantityData.EGeneralFieldValue.eInfoOpeningHostTypeId)
+      if (nIndex == (int)GeneralFields.kInfoOpeningTypeId || nIndex == (int)GeneralFields.kInfoOpeningHostTypeId)
       {
         var parent = mParentData as BrxFoundationSlabData;
         if (parent != null)
@@ -1087,7 +1089,7 @@ namespace Jalranix.BrxData
           return parent.getGeneralFieldValueExt(nIndex, ref sValue);
         }
       }
-      else if (nIndex == BrxQuantityData.EGeneralFieldValue.eLayerTypeId)
+      else if (nIndex == (int)GeneralFields.kLayerTypeId)
       {
         // The layer type text is the part construction name when one is set. Otherwise it is the
         // material function text from the parent slab's element. Either way the method returns
@@ -1124,7 +1126,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
       // layer has subbareas
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eContainsQuantityDataArray)
+      if (nIndex == (int)GeneralFields.kContainsQuantityDataArray)
         return base.getFieldValueExt((int)EFields.kSubareas, ref arr);
 
       return ResultStatus.kNotImplementedYet;
@@ -1137,19 +1139,19 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityLength)
+      if (nIndex == (int)GeneralFields.kLength)
         return base.getFieldValueExt((int)EFields.kSurface, ref dValue);
 
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityArea)
+      if (nIndex == (int)GeneralFields.kArea)
         return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
 
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityVolume)
+      if (nIndex == (int)GeneralFields.kVolume)
         return base.getFieldValueExt((int)EFields.kSideArea, ref dValue);
 
       // call base quantity data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eLengthSortValue)
+      if (nIndex == (int)GeneralFields.kLengthSortValue)
         return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 
       return ResultStatus.kNotImplementedYet;
@@ -1164,21 +1166,21 @@ namespace Jalranix.BrxData
       BrxQuantityDataArray ar = null;
 
       // call base data
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eQuantityIgnore)
+      if (nIndex == (int)GeneralFields.kIgnore)
         return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
 
       // sub to parent
-      if (nIndex == BrxQuantityData.EGeneralFieldValue.eInfoIgnored)
+      if (nIndex == (int)GeneralFields.kInfoIgnored)
       {
         var parent = mParentData as BrxFoundationSlabData;
         if (parent != null)
         {
-          return parent.getGeneralFieldValueExt(BrxQuantityData.EGeneralFieldValue.eInfoIgnored, ref bValue);
+          return parent.getGeneralFieldValueExt((int)GeneralFields.kInfoIgnored, ref bValue);
         }
       }
 
       // is multi layer - more than one subarea
-      else if (nIndex == BrxQuantityData.EGeneralFieldValue.eInfoIsMultiLayer)
+      else if (nIndex == (int)GeneralFields.kInfoIsMultiLayer)
       {
         bValue = false;
         getFieldValue((int)EFields.kSubareas, ref ar);
@@ -1292,8 +1294,8 @@ namespace Jalranix.BrxData
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, 0.0);    // length
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
-      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
-      wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kWallCategory, ar0);  // category
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);  // type - manually added
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, ar0);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
       if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kInternational)
@@ -1596,7 +1598,7 @@ namespace Jalranix.BrxData
           er = updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref st);
           // st starts at -1 and is not reset between iterations. If a read fails, the previous
           // subarea's type is reused.
-          if (st == (byte)BrxWallLayerSubareaData.ETypes.kManuallyAdded)
+          if (st == (byte)QuantityType.eUserDefined)
           {
             // increase id to handle the clean up correctly for manually added data
             updSub.Id += 100000;
@@ -1604,7 +1606,7 @@ namespace Jalranix.BrxData
 
             // get quantityid assigned to slab id and make sure it is not removed!
             BrxIntArray intArray = null;
-            updSub.getFieldValue((int)BrxQuantityData.EFields.kElementId, ref intArray);
+            updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref intArray);
             if (intArray != null && intArray.Count > 0)
             {
               qidd = null;
@@ -1619,7 +1621,7 @@ namespace Jalranix.BrxData
             // rebuilt from the current resource string and the first digit run of the old name.
             // Example: a name ending in "3" becomes the localized "User area" text plus " 3". A
             // name with no digits is kept as it is.
-            if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kUsedName, 0, ref foundIndex))
+            if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kName, 0, ref foundIndex))
             {
               updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
               // Regex.Match throws on a null input, so this depends on kName always being set for
