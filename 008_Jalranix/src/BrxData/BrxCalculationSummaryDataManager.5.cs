@@ -71,7 +71,7 @@ namespace Jalranix.BrxData
                 if (trussData == null)
                     continue;
 
-                trussData.getFieldValue(BrxTrussData.EFields.kIgnore, ref bIsHidden);
+                trussData.getFieldValue((int)BrxTrussData.EFields.kIgnore, ref bIsHidden);
                 // Hidden trusses, and those whose Id is at or above
                 // ReservedId.kFirstViewportFormsId, are left out of both the level and project
                 // totals.
@@ -216,7 +216,7 @@ namespace Jalranix.BrxData
 
             // Add layers
             BrxQuantityDataArray layers = null;
-            columnData.getFieldValue(BrxColumnData.EFields.kLayers, ref layers);
+            columnData.getFieldValue((int)BrxColumnData.EFields.kLayers, ref layers);
             // A column without a layer array fails before any count is taken. Family and type
             // nodes created above may remain, with zero count.
             if (layers == null)
@@ -241,13 +241,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kIgnore, ref bLayerIsHidden);
+                layerData.getFieldValue((int)BrxStructuralFramingLayerData.EFields.kIgnore, ref bLayerIsHidden);
                 // Hidden layers add neither to the material node nor to the family and type area
                 // and volume.
                 if (bLayerIsHidden)
                     continue;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kMaterial, ref layerRefMatId);
+                layerData.getFieldValue((int)BrxStructuralFramingLayerData.EFields.kMaterial, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 // Layers whose material element cannot be resolved are pooled under a shared
@@ -278,8 +278,8 @@ namespace Jalranix.BrxData
                 if (layerNode == null)
                     return ResultStatus.kFail;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kArea, ref dLayerArea);
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EFields.kVolume, ref dLayerVolume);
+                layerData.getFieldValue((int)BrxStructuralFramingLayerData.EFields.kArea, ref dLayerArea);
+                layerData.getFieldValue((int)BrxStructuralFramingLayerData.EFields.kVolume, ref dLayerVolume);
 
                 // Add type area
                 familyNode.Area = familyNode.Area + dLayerArea;
@@ -299,9 +299,9 @@ namespace Jalranix.BrxData
 
             // Girthed area, footing area and circumference are read once per column, not per
             // layer, and are added whether or not the column has layers.
-            columnData.getFieldValue(BrxColumnData.EFields.kGirthedArea, ref dLayerGirthedArea);
-            columnData.getFieldValue(BrxColumnData.EFields.kFootingArea, ref dLayerFootingArea);
-            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EFields.kCircumference, ref dLayerCircumference);
+            columnData.getFieldValue((int)BrxColumnData.EFields.kGirthedArea, ref dLayerGirthedArea);
+            columnData.getFieldValue((int)BrxColumnData.EFields.kFootingArea, ref dLayerFootingArea);
+            ResultStatus rStatus = columnData.getFieldValue((int)BrxColumnData.EFields.kCircumference, ref dLayerCircumference);
 
             typeNode.GirthedArea    += dLayerGirthedArea;
             typeNode.FootingArea    += dLayerFootingArea;
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
                 if (columnData == null)
                     continue;
 
-                columnData.getFieldValue(BrxColumnData.EFields.kIgnore, ref bIsHidden);
+                columnData.getFieldValue((int)BrxColumnData.EFields.kIgnore, ref bIsHidden);
                 // Hidden columns and those with Id at or above ReservedId.kFirstViewportFormsId
                 // are skipped.
                 if (!bIsHidden && columnData.Id < ReservedId.kFirstViewportFormsId)
@@ -542,7 +542,7 @@ namespace Jalranix.BrxData
             // kNotFound from the extended read means the ceiling has no material field, and it
             // uses the unknown-material name. An id that exists but does not resolve uses the
             // separate not-available name, so these two cases appear as different material rows.
-            if (ceilingBasicData.getFieldValueExt(BrxBasicCeilingData.EFields.kMaterial, out layerRefMatId) == ResultStatus.kNotFound)
+            if (ceilingBasicData.getFieldValueExt((int)BrxBasicCeilingData.EFields.kMaterial, ref layerRefMatId) == ResultStatus.kNotFound)
             {
                 BrxUiCmnStringResources.instance();
                 sLayerRefMatName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrUnknownMaterial);
@@ -564,8 +564,10 @@ namespace Jalranix.BrxData
             }
 
             // Add data
-            ceilingBasicData.getFieldValue(BrxBasicCeilingData.EFields.kSurface, out double dLayerArea);
-            ResultStatus rStatus = ceilingBasicData.getFieldValue(BrxBasicCeilingData.EFields.kCircumference, out double dLayerCircumference);
+            double dLayerArea = 0.0;
+            ceilingBasicData.getFieldValue((int)BrxBasicCeilingData.EFields.kSurface, ref dLayerArea);
+            double dLayerCircumference = 0.0;
+            ResultStatus rStatus = ceilingBasicData.getFieldValue((int)BrxBasicCeilingData.EFields.kCircumference, ref dLayerCircumference);
 
             //////////////////////////////////////////////////////////////////////////
             // Compute allTypes
@@ -688,7 +690,7 @@ namespace Jalranix.BrxData
                 if (ceilingData == null)
                     continue;
 
-                ceilingData.getFieldValue(BrxBasicCeilingData.EFields.kIgnore, ref bIsHidden);
+                ceilingData.getFieldValue((int)BrxBasicCeilingData.EFields.kIgnore, ref bIsHidden);
                 if (!bIsHidden && ceilingData.Id < ReservedId.kFirstViewportFormsId)
                 {
                     // Get general node from level
@@ -844,7 +846,7 @@ namespace Jalranix.BrxData
             // rStatus is overwritten by each later read. The returned status is the one from the
             // last hidden-flag or circumference read, or from the layer-array read when no layer
             // is non-null.
-            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EFields.kLayers, ref layers);
+            ResultStatus rStatus = ceilingData.getFieldValue((int)BrxCeilingData.EFields.kLayers, ref layers);
             if (layers == null)
                 return ResultStatus.kFail;
 
@@ -855,13 +857,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EFields.kIgnore, ref bLayerIsHidden);
+                rStatus = layerData.getFieldValue((int)BrxCeilingLayerData.EFields.kIgnore, ref bLayerIsHidden);
                 if (bLayerIsHidden)
                     continue;
 
                 // Get Material name
                 ElementId layerRefMatId = null;
-                layerData.getFieldValue(BrxCeilingLayerData.EFields.kMaterial, ref layerRefMatId);
+                layerData.getFieldValue((int)BrxCeilingLayerData.EFields.kMaterial, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 if (eRefMatEle != null)
@@ -873,10 +875,14 @@ namespace Jalranix.BrxData
                 }
 
                 // Retreive or add all material list
-                layerData.getFieldValue(BrxCeilingLayerData.EFields.kSurface, out double dLayerArea);
-                layerData.getFieldValue(BrxCeilingLayerData.EFields.kVolume, out double dLayerVolume);
-                layerData.getFieldValue(BrxCeilingLayerData.EFields.kSideArea, out double dLayerSideArea);
-                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EFields.kCircumference, out double dLayerCircumference);
+                double dLayerArea = 0.0;
+                layerData.getFieldValue((int)BrxCeilingLayerData.EFields.kSurface, ref dLayerArea);
+                double dLayerVolume = 0.0;
+                layerData.getFieldValue((int)BrxCeilingLayerData.EFields.kVolume, ref dLayerVolume);
+                double dLayerSideArea = 0.0;
+                layerData.getFieldValue((int)BrxCeilingLayerData.EFields.kSideArea, ref dLayerSideArea);
+                double dLayerCircumference = 0.0;
+                rStatus = layerData.getFieldValue((int)BrxCeilingLayerData.EFields.kCircumference, ref dLayerCircumference);
 
                 // Compound material nodes do not enable the count column and their count is never
                 // raised. Only area, side area, volume and circumference are summed per material.

@@ -458,7 +458,7 @@ namespace Jalranix.BrxData
       // These map the general field slots onto this record: type to quantity type, kDim1 to
       // volume, and kWrapAxis to the ignore flag. Any other index reports NotImplemented.
       if (nIndex == (int)GeneralFields.kQuantityType)
-        return getFieldValueExt(EFields.kQuantityType.ToInt(), ref dValue);
+        return getFieldValueExt((int)EFields.kQuantityType, ref dValue);
       
       return ResultStatus.kNotImplementedYet;
     }
