@@ -703,6 +703,81 @@ namespace Jalranix.BrxUi
 
         #endregion UI Events
 
+        #region Dialog state helpers
+
+        /// <summary>
+        /// A highlight can run when a highlight method is chosen and something is selected: tree
+        /// nodes (bFromTree) or rows of the results grid.
+        /// </summary>
+        private bool canRunHighlight(bool bFromTree)
+        {
+            if (cmbHighlightType.SelectedIndex < 0)
+                return false;
+            if (bFromTree)
+                return mTreeCategory.SelectedNode != null;
+            if (mGridBbi == null)
+                return false;
+            BrxIntSortedArray selRows = null;
+            mGridBbi.getSelectedRows(ref selRows);
+            return selRows != null && selRows.Count > 0;
+        }
+
+        /// <summary>
+        /// The hatch density track bar applies only to methods that hatch faces, so it is
+        /// disabled for volume and element highlights.
+        /// </summary>
+        private void updateTrackBarState()
+        {
+            HighlightMethod method = BrxUiConvertBuildingBook.stringToHighlightMethod(cmbHighlightType.Text);
+            mTrack.Enabled = method != HighlightMethod.kUndefined && method != HighlightMethod.kVolume && method != HighlightMethod.kElement;
+        }
+
+        /// <summary>
+        /// With the auto-hide box checked, the project summary columns whose cells are all empty
+        /// or zero are hidden; otherwise every column is shown.
+        /// </summary>
+        private void autoHideEmptyProjectSummaryColumns(bool bRefresh)
+        {
+            if (grdProjectSummary == null)
+                return;
+            bool bHide = chkAutoHideSummaryColumns.Checked;
+            foreach (DataGridViewColumn column in grdProjectSummary.Columns)
+            {
+                bool bEmpty = true;
+                if (bHide)
+                {
+                    foreach (DataGridViewRow row in grdProjectSummary.Rows)
+                    {
+                        object value = row.Cells[column.Index].Value;
+                        string text = value == null ? string.Empty : value.ToString().Trim();
+                        double number;
+                        if (text.Length > 0 && !(double.TryParse(text, out number) && number == 0.0))
+                        {
+                            bEmpty = false;
+                            break;
+                        }
+                    }
+                }
+                // The first column names the rows and always stays.
+                column.Visible = !bHide || !bEmpty || column.Index == 0;
+            }
+            if (bRefresh)
+                grdProjectSummary.Invalidate();
+        }
+
+        /// <summary>Empties the grids and the lists the dialog filled, before the form is disposed.</summary>
+        private void cleanUp()
+        {
+            if (mGridBbi != null)
+                mGridBbi.clear(false);
+            if (grdProjectSummary != null)
+                grdProjectSummary.clear(false);
+            mViews.Clear();
+            mSelectedTreeData.removeAll();
+        }
+
+        #endregion Dialog state helpers
+
         #region Standard interface functions
         /// Clean up any resources being used.
         [HandleProcessCorruptedStateExceptions]
