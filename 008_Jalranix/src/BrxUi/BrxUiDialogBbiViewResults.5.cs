@@ -776,6 +776,27 @@ namespace Jalranix.BrxUi
             mSelectedTreeData.removeAll();
         }
 
+        /// <summary>
+        /// The openings of the building data: all of them for kOpenings, otherwise those of the
+        /// given opening category.
+        /// </summary>
+        private BrxArray getOpeningsByCategory(EFilterCategory category)
+        {
+            BrxBuildingData buildingData = mData as BrxBuildingData;
+            if (buildingData == null)
+                return null;
+            BrxQuantityDataArray openings = buildingData.Openings;
+            if (openings == null || category == EFilterCategory.kOpenings)
+                return openings;
+            BrxArray result = new BrxArray(false, false, 0);
+            for (int i = 0; i < openings.size(); i++)
+            {
+                if (openings.getAt(i) is BrxWDOOpeningData opening && opening.OpeningCategory == category)
+                    result.add(opening);
+            }
+            return result;
+        }
+
         #endregion Dialog state helpers
 
         #region Standard interface functions
