@@ -797,6 +797,55 @@ namespace Jalranix.BrxUi
             return result;
         }
 
+        /// <summary>The element of the results grid's current row (or of its nearest parent that has one).</summary>
+        private Autodesk.Revit.DB.Element getCurrentGridElement(bool bTopmost)
+        {
+            if (mGridBbi == null)
+                return null;
+            object data = mGridBbi.getPropertyArrayArray().getCurrentData(null);
+            Autodesk.Revit.DB.Element found = null;
+            while (data is BrxQuantityData quantityData)
+            {
+                BrxQuantityElementBaseData elementData = quantityData as BrxQuantityElementBaseData;
+                Autodesk.Revit.DB.Element element = elementData != null ? elementData.ElementId.getElement() : null;
+                if (element != null)
+                {
+                    found = element;
+                    if (!bTopmost)
+                        break;
+                }
+                data = quantityData.ParentData;
+            }
+            return found;
+        }
+
+        /// <summary>Selects the element in the model and shows it.</summary>
+        private void selectAndShowElement(Autodesk.Revit.DB.Element element)
+        {
+            Autodesk.Revit.UI.UIDocument uiDocument = BrxContext.currentContext().uiDocument();
+            if (element == null || uiDocument == null)
+                return;
+            uiDocument.Selection.SetElementIds(new Autodesk.Revit.DB.ElementId[] { element.Id });
+            uiDocument.ShowElements(element.Id);
+        }
+
+        /// <summary>Goes to the element of the current grid row.</summary>
+        private void goToElement()
+        {
+            selectAndShowElement(getCurrentGridElement(false));
+        }
+
+        /// <summary>
+        /// Goes to the host of the current grid row: the host of a hosted family instance, or
+        /// the element of the outermost data the row belongs to.
+        /// </summary>
+        private void goToHostElement()
+        {
+            Autodesk.Revit.DB.Element element = getCurrentGridElement(false);
+            Autodesk.Revit.DB.FamilyInstance familyInstance = element as Autodesk.Revit.DB.FamilyInstance;
+            selectAndShowElement(familyInstance != null && familyInstance.Host != null ? familyInstance.Host : getCurrentGridElement(true));
+        }
+
         #endregion Dialog state helpers
 
         #region Standard interface functions
