@@ -47,5 +47,22 @@ namespace Jalranix.BrxEnums
     kHipRafterLength,
     kValleyLength,
     kCircumference,
+    kCount,
+    kDim1,
+    kLayer,
+    kMassType,
+    kQtyIdWhereRelated,
+    kSumFreeSurfaceArea,
+    kSumFrondFacesArea,
+    kSumTopArea,
+    kSumTouchingFaceArea,
+    kWrapAxis,
+    kLayerIsStructural,
+    kFormula,
+    kConditionalFormula,
+    kUnitySpecificationCode,
+    kHeight,
+    kLength,
+    kThickness
   }
 }

@@ -85,6 +85,7 @@ namespace Jalranix.BrxData
       /// Size
       /// </summary>
       kSize = 9,
+      kElementIds
     }
 
     /// <summary>
@@ -173,7 +174,7 @@ namespace Jalranix.BrxData
       {
         // The invisible columns are added before the base fills the dialog. Contexts that connect
         // a parameter to a component are skipped.
-        if (context.Type != PropertiesContextType.ElementParameterConnectToComponent)
+        if (context.Type != PropertiesContextType.kElementParameterConnectToComponent)
         {
           BrxInvisibleColumnsData invData = new BrxInvisibleColumnsData(true, false, false, true, true);
           addInvisiblePropertiesToDialog("FieldGroupBbiCeiling", context, invData);
@@ -186,7 +187,7 @@ namespace Jalranix.BrxData
 
       if (context != null)
       {
-        if (context.Type != PropertiesContextType.ElementParameterConnectToComponent)
+        if (context.Type != PropertiesContextType.kElementParameterConnectToComponent)
         {
           if (context.Properties == null)
             return ResultStatus.kFail; // problem with data callback
@@ -253,15 +254,15 @@ namespace Jalranix.BrxData
       {
         if (context.HighlightElements)
         {
-          if (context.HighlightMethod == HighlightMethod.DeleteBeforeHighlightingAgain ||
-                context.HighlightMethod == HighlightMethod.ForceToHighlightInNextHighlightCall ||
-                context.HighlightMethod == HighlightMethod.HighlightOnlyIfBoQEntitySelected ||
-                context.HighlightMethod == HighlightMethod.HighlightOnlyIfBoQEntitySelectedIfMultipleElements)
+          if (context.HighlightMethod == HighlightMethod.kDeleteBeforeHighlightingAgain ||
+                context.HighlightMethod == HighlightMethod.kForceToHighlightInNextHighlightCall ||
+                context.HighlightMethod == HighlightMethod.kHighlightOnlyIfBoQEntitySelected ||
+                context.HighlightMethod == HighlightMethod.kHighlightOnlyIfBoQEntitySelectedIfMultipleElements)
           {
             getFieldValue((int)EFields.kLayers, ref layersArray);
             context.highlightQuantityDataArray(layersArray, false, false);
           }
-          else if (context.HighlightMethod == HighlightMethod.HighlightOnlyIfBIMAndBoQEntitySelected)
+          else if (context.HighlightMethod == HighlightMethod.kHighlightOnlyIfBIMAndBoQEntitySelected)
           {
             getFieldValue((int)EFields.kLayers, ref layersArray);
             context.highlightQuantityDataArray(layersArray, false, false);
@@ -278,7 +279,7 @@ namespace Jalranix.BrxData
           }
 
           // In the BIM-and-BoQ mode, the ceiling and its parts are not made transparent.
-          if (context.HighlightMethod != HighlightMethod.HighlightOnlyIfBIMAndBoQEntitySelected)
+          if (context.HighlightMethod != HighlightMethod.kHighlightOnlyIfBIMAndBoQEntitySelected)
           {
             // Make the element and its associated parts transparent
             ElementId ceilingId = mElementId.ElementId;
@@ -299,7 +300,7 @@ namespace Jalranix.BrxData
 
         if (context.IsolateElements)
         {
-          if (context.HighlightIsolateMethod == HighlightIsolateMethod.IsolateQuantityEntityAndBIMElement)
+          if (context.HighlightIsolateMethod == HighlightIsolateMethod.kIsolateQuantityEntityAndBIMElement)
           {
             ElementId wallId = mElementId.ElementId;
             if (wallId != null)
@@ -349,12 +350,12 @@ namespace Jalranix.BrxData
         if (configurationData != null)
         {
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingName);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_ArrayLayers);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Surface);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Volume);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_SideArea);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Circumference);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Ignore);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayers);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingSurface);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingVolume);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingSideArea);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingCircumference);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingIgnore);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingQuantityId);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingHostQuantityId);
         }
@@ -603,7 +604,7 @@ namespace Jalranix.BrxData
     {
       // The host family name is built from the FUNCTION_PARAM of the element's type. sValue is
       // first set to empty and then passed on to the base, which may override it.
-      if (nIndex == (int)Fields.GENERAL_HOST_FAMILY_NAME)
+      if (nIndex == (int)GeneralFields.kFamilyName)
       {
         sValue = "";
         Element hostWallElement = mElementId.getElement();
@@ -636,7 +637,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
       // Only the layer array is served here. Any other index returns NotImplemented.
-      if (nIndex == (int)Fields.GENERAL_LAYER_ARRAY)
+      if (nIndex == (int)GeneralFields.kSubDataArray)
       {
         return getFieldValueExt((int)EFields.kLayers, ref arr);
       }
@@ -672,19 +673,19 @@ namespace Jalranix.BrxData
     /// <returns>the result of the operation</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
-      if (nIndex == (int)Fields.GENERAL_SURFACE)
+      if (nIndex == (int)GeneralFields.kSurface)
       {
         return getFieldValueExt((int)EFields.kSurface, ref dValue);
       }
-      if (nIndex == (int)Fields.GENERAL_VOLUME)
+      if (nIndex == (int)GeneralFields.kVolume)
       {
         return getFieldValueExt((int)EFields.kVolume, ref dValue);
       }
-      if (nIndex == (int)Fields.GENERAL_SIDEAREA)
+      if (nIndex == (int)GeneralFields.kSideArea)
       {
         return getFieldValueExt((int)EFields.kSideArea, ref dValue);
       }
-      if (nIndex == (int)Fields.GENERAL_CIRCUMFERENCE)
+      if (nIndex == (int)GeneralFields.kCircumference)
       {
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
       }
@@ -700,11 +701,11 @@ namespace Jalranix.BrxData
     /// <returns>the result of the operation</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
-      if (nIndex == (int)Fields.GENERAL_IGNORE)
+      if (nIndex == (int)GeneralFields.kIgnore)
       {
         return getFieldValueExt((int)EFields.kIgnore, ref bValue);
       }
-      if (nIndex == (int)Fields.GENERAL_HOST_INSERT)
+      if (nIndex == (int)GeneralFields.kHost)
       {
         // Host insert is true if any layer reports it. The search stops at the first layer that
         // does, and with no layers it stays false.
@@ -721,7 +722,7 @@ namespace Jalranix.BrxData
           BrxCeilingLayerData pLayer = pLayerArr.getAt(i) as BrxCeilingLayerData;
           if (pLayer != null)
           {
-            pLayer.getGeneralFieldValueExt((int)Fields.GENERAL_HOST_INSERT, ref bValue);
+            pLayer.getGeneralFieldValueExt((int)GeneralFields.kHost, ref bValue);
             if (bValue)
               break;
           }
@@ -754,7 +755,7 @@ namespace Jalranix.BrxData
       base.update(oldData, context);
 
       // redo the quantity summation
-      process(ProcessType.UpdateQuantitySummation, null);
+      process(ProcessType.kUpdateQuantitySummation, null);
 
       return ResultStatus.kOk;
     }
@@ -779,7 +780,7 @@ namespace Jalranix.BrxData
     /// <returns>ok or failed</returns>
     public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == ProcessType.UpdateQuantitySummation)
+      if (processType == ProcessType.kUpdateQuantitySummation)
       {
         BrxQuantityDataArray pLayerArray = null;
         getFieldValue((int)EFields.kLayers, ref pLayerArray);
@@ -843,28 +844,28 @@ namespace Jalranix.BrxData
           setFieldValue((int)EFields.kCircumference, dCircumference);
         }
       }
-      else if (processType == ProcessType.GetCategories)
+      else if (processType == ProcessType.kGetCategories)
       {
         base.process(processType, context);
       }
-      else if (processType == ProcessType.GetSortFields)
+      else if (processType == ProcessType.kGetSortFields)
       {
         // context is dereferenced without a null check in the sort and data-field branches, so
         // callers must pass a context for these process types.
-        if (context.FieldDefinitionData.DataField == Fields.CeilingData_Surface ||
-            context.FieldDefinitionData.DataField == Fields.CeilingData_Circumference)
+        if (context.FieldDefinitionData.DataField == Fields.kBbiCeilingSurface ||
+            context.FieldDefinitionData.DataField == Fields.kBbiCeilingCircumference)
         {
           // Marks surface and circumference as sort fields. Any other field leaves
           // context.IntValue unchanged.
           context.IntValue = 1;
         }
       }
-      else if (processType == ProcessType.GetDefaultSortFieldValue)
+      else if (processType == ProcessType.kGetDefaultSortFieldValue)
       {
         context.IntValue = 0;
         return ResultStatus.kOk;
       }
-      else if (processType == ProcessType.GetAllDataFields)
+      else if (processType == ProcessType.kGetAllDataFields)
       {
         // The numbers added here are passed on unchanged in ExtraData. Entry 4 is included only
         // when context.FoundData is set.
@@ -877,7 +878,7 @@ namespace Jalranix.BrxData
         pResult.Add(15);
         context.ExtraData = pResult;
       }
-      else if (processType == ProcessType.GetAssociatedBimElement) /************ GetAssociatedBimElement **************/
+      else if (processType == ProcessType.kGetAssociatedBimElement) /************ GetAssociatedBimElement **************/
       {
         // Build the list of ElementIds that can be highlighted or isolated 
         // This list includes all Revit elements being created by Quantities
@@ -951,7 +952,7 @@ namespace Jalranix.BrxData
         // pFieldDefinitionGroupData as their UI group.
         pFieldDefinitionGroupData.Index = 0;
         pFieldDefinitionGroupData.TreeLevels = 0;
-        resultStatus = pFieldManager.addFieldDefinitionGroup(FieldGroups.CeilingData, DataType.kBbiCompoundCeilingData, pFieldDefinitionGroupData);
+        resultStatus = pFieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCompoundCeiling, DataType.kBbiCompoundCeilingData, pFieldDefinitionGroupData);
       }
 
       {
@@ -972,7 +973,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataString.UiMultiEdit = true;
           pFieldDefinitionDataString.UIColumnCanBeHidden = false;
           // The name is formatted as a URL in the dialog.
-          pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.Url;
+          pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kUrl;
 
           resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingName, pFieldDefinitionDataString);
         }
@@ -991,9 +992,9 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataArrayQuantityItem.UiEditable = true;
           pFieldDefinitionDataArrayQuantityItem.DefaultDataType = DataType.kBbiCompoundCeilingLayerData;
           pFieldDefinitionDataArrayQuantityItem.UIColumnCanBeHidden = false;
-          pFieldDefinitionDataArrayQuantityItem.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.Normal;
+          pFieldDefinitionDataArrayQuantityItem.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kNormal;
 
-          resultStatus = pFieldManager.addFieldDefinition(Fields.CeilingData_ArrayLayers, pFieldDefinitionDataArrayQuantityItem);
+          resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingLayers, pFieldDefinitionDataArrayQuantityItem);
         }
       }
       {

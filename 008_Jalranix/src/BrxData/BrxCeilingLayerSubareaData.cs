@@ -832,7 +832,7 @@ namespace Jalranix.BrxData
             {
                 pGroupDefinitionData.Name.set("FieldGroupBbiCeilingLayerSubarea", false, Modules.kNone, Culture.kLast);
                 pGroupDefinitionData.Index = 0;
-                status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiCeilingLayerSubarea, DataType.kBbiCompoundCeilingLayerSubareaData, pGroupDefinitionData);
+                status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiCompoundCeilingLayerSubarea, DataType.kBbiCompoundCeilingLayerSubareaData, pGroupDefinitionData);
 
                 var pFieldDefinitionData = new BrxFieldDefinitionDataInteger();
                 if (pFieldDefinitionData != null)
@@ -1005,7 +1005,7 @@ namespace Jalranix.BrxData
                 // multiplier and the sign field for plus or minus, and their VOB flag decides
                 // whether a row is included.
                 var pFieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
+                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSurface, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation != null)
                 {
                     pFieldCalculation.ChildFieldDefinitionData = pFieldDefinitionDouble;

@@ -236,7 +236,7 @@ namespace Jalranix.BrxData
     public override int CompareTo(Object obj, int context)
     {
       int ret = base.CompareTo(obj, context);
-      if (context != BrxBuildingBookConstants.COMPARE_TO_CONTEXT_DB_PART_COMPARE)
+      if (context != 5)
         return ret;
 
       // db comp
@@ -317,7 +317,7 @@ namespace Jalranix.BrxData
           // count as different. Entries that are not slab layer subareas on either side are
           // skipped.
           var subareaData1 = ar1.getAt(i) as BrxFoundationSlabLayerSubareaData;
-          if (subareaData1 != null && subareaData0.CompareTo(subareaData1, BrxBuildingBookConstants.COMPARE_TO_CONTEXT_DB_PART_COMPARE) != 0) return ret;
+          if (subareaData1 != null && subareaData0.CompareTo(subareaData1, 5) != 0) return ret;
         }
 
         i++;
@@ -415,7 +415,7 @@ namespace Jalranix.BrxData
       {
         // With the layer-index context the id is the layer index, so layers can be matched by
         // position in the compound instead of by data id.
-        case BrxBuildingBookConstants.COMPARE_TO_CONTEXT_GETID_USING_LAYER_INDEX:
+        case 2:
           return mnLayerIndex;
 
         default:
@@ -446,7 +446,7 @@ namespace Jalranix.BrxData
       if (context.CountFacesForHighlightEnabled)
       {
         // count faces of hatched subareas
-        if (context.HighlightMethod == HighlightMethod.eHatching)
+        if (context.HighlightMethod == HighlightMethod.kHatching)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight grid lines
-        else if (context.HighlightMethod == HighlightMethod.eFoundationSlabLayerGridLinesSubareas)
+        else if (context.HighlightMethod == HighlightMethod.kFoundationSlabLayerGridLinesSubareas)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -509,7 +509,7 @@ namespace Jalranix.BrxData
           islambda = (buildOptData.CurrentStandard == (byte)BuildingBookStandard.kInternational) ? true : false;
         }
         // highlight elements
-        if (context.HighlightMethod == HighlightMethod.eObjectTolerance)
+        if (context.HighlightMethod == HighlightMethod.kObjectTolerance)
         {
           // Object-tolerance highlighting selects the whole Revit element (the original part, or
           // else the parent slab), and the layer header is skipped.
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight faces
-        else if (context.HighlightMethod == HighlightMethod.eFaces)
+        else if (context.HighlightMethod == HighlightMethod.kFaces)
         {
           BrxQuantityDataArray subareaData = null;
           getFieldValue((int)EFields.kSubareas, ref subareaData);
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
           } // if
         }
         // highlight solid
-        else if (context.HighlightMethod == HighlightMethod.eSolidV6)
+        else if (context.HighlightMethod == HighlightMethod.kSolidV6)
         {
           BrxQuantityDataArray subareaData = null;
           getFieldValue((int)EFields.kSubareas, ref subareaData);
@@ -767,7 +767,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight hatching
-        else if (context.HighlightMethod == HighlightMethod.eHatching)
+        else if (context.HighlightMethod == HighlightMethod.kHatching)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -805,7 +805,7 @@ namespace Jalranix.BrxData
           }
         }
         // highlight grid lines
-        else if (context.HighlightMethod == HighlightMethod.eFoundationSlabLayerGridLinesSubareas)
+        else if (context.HighlightMethod == HighlightMethod.kFoundationSlabLayerGridLinesSubareas)
         {
           BrxQuantityDataArray subareadata = null;
           getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -841,7 +841,7 @@ namespace Jalranix.BrxData
         }
 
         // highlight surface grid lines and solids
-        if (context.HighlightMethod != HighlightMethod.eObjectTolerance)
+        if (context.HighlightMethod != HighlightMethod.kObjectTolerance)
         {
           // save method
           HighlightMethod savedMethod = context.HighlightMethod;
@@ -886,7 +886,7 @@ namespace Jalranix.BrxData
       } // if - highlight elements
 
       // isolation
-      if (context.IsolateElements == true && context.HighlightIsolateMethod == HighlightIsolateMethod.eQuantityData)
+      if (context.IsolateElements == true && context.HighlightIsolateMethod == HighlightIsolateMethod.kQuantityData)
       {
         BrxQuantityDataArray subareadata = null;
         getFieldValue((int)EFields.kSubareas, ref subareadata);
@@ -937,10 +937,10 @@ namespace Jalranix.BrxData
       {
         // Changing Ignore or Include changes the parent slab's totals. The parent is therefore
         // recalculated and its grid row redrawn, and then the current row is put back.
-        if (context.Type == PropertiesContextType.ePropertiesModified || context.Type == PropertiesContextType.kEventHandleMultiEdit)
+        if (context.Type == PropertiesContextType.kPropertiesModified || context.Type == PropertiesContextType.kEventHandleMultiEdit)
         {
-          if ((int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kIgnore ||
-              (int)propertyModified.DataField == (int)BrxBuildingBookPropertiesGroups.EntityFieldsSlabLayer.EField.kInclude)
+          if ((int)propertyModified.DataField == (int)EFields.kIgnore ||
+              (int)propertyModified.DataField == (int)EFields.kInclude)
           {
             // In multi-edit the dialog values are not yet in this object, so they are read in
             // before the recalculation.
@@ -951,7 +951,7 @@ namespace Jalranix.BrxData
             var fsd = ParentData as BrxFoundationSlabData;
             if (fsd != null)
             {
-              fsd.process(ProcessType.eCalculate, null);
+              fsd.process(ProcessType.kCalculate, null);
 
               BrxPropertyArrayArray pap = context.Properties;
               if (pap == null)
@@ -966,7 +966,7 @@ namespace Jalranix.BrxData
               pap.setCurrentRowById(fsd.getDataId(-1));
               // The context type is switched to ePropertiesSet for the parent refresh and is not
               // restored afterwards.
-              context.Type = PropertiesContextType.ePropertiesSet;
+              context.Type = PropertiesContextType.kPropertiesSet;
               fsd.setDataToDialog(context);
               pap.setCurrentRowByIndex(row);
             }
@@ -991,14 +991,14 @@ namespace Jalranix.BrxData
       Jalranix.CyvivikData.CyvivikQuantityConfigurationData configData = new();
       if (configData != null)
       {
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMaterial);
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerSubareas); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMass); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMaterialVolume); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerLateralSurface); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerPerimeterCircumference); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerIgnore);
-        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerQuantityType);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerMaterial);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSubareas); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerMass); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerVolume); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSideArea); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerCircumference); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerIgnore);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerQuantityType);
       }
       registerData(registerContextData, configData);
 
@@ -1011,28 +1011,28 @@ namespace Jalranix.BrxData
     /// </summary>
     public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == ProcessType.eCalculate)
+      if (processType == ProcessType.kCalculate)
       {
         calculateAllFieldValues(null, null);
       }
-      else if (processType == ProcessType.eGetFoundData)
+      else if (processType == ProcessType.kGetFoundData)
       {
         if (context != null)
         {
           context.FoundData = true;
-          base.process(ProcessType.eGetFoundData, context);
+          base.process(ProcessType.kGetFoundData, context);
         }
       }
-      else if (processType == ProcessType.eGetFieldSpecificHandling)
+      else if (processType == ProcessType.kGetFieldSpecificHandling)
       {
         if (context != null)
         {
           // Surface, volume, side area and perimeter are handled by the quantity manager. All
           // other fields get no special handling.
-          if ((int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerMass ||
-              (int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerMaterialVolume ||
-              (int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerLateralSurface ||
-              (int)context.FieldDefinitionData.DataField == (int)Fields.kBuildingSlabLayerPerimeterCircumference)
+          if ((int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerMass ||
+              (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerVolume ||
+              (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerSideArea ||
+              (int)context.FieldDefinitionData.DataField == (int)Fields.kBbiSlabLayerCircumference)
           {
             context.IntValue = (int)FieldSpecificHandling.eQuantityManger;
           }
@@ -1042,18 +1042,18 @@ namespace Jalranix.BrxData
           }
         }
       }
-      else if (processType == ProcessType.ePropertiesGetHighlightMethodSupported)
+      else if (processType == ProcessType.kUiGetSupportedHighlightMethods)
       {
         if (context != null)
         {
-          if (context.IntValue == (int)HighlightMethod.eObjectTolerance)
+          if (context.IntValue == (int)HighlightMethod.kObjectTolerance)
           {
             var fsd = ParentData as BrxFoundationSlabData;
             // Tolerance highlighting is refused when the parent slab's element is gone or the
             // parent is invalid. Without a parent slab it is allowed.
             if (fsd != null && (fsd.ElementId.getElement() == null || fsd.IsValid == false))
             {
-              return ResultStatus.eNotEditableByTolerance;
+              return ResultStatus.kNotEditableByTolerance;
             }
 
             return ResultStatus.kOk;
@@ -1282,17 +1282,17 @@ namespace Jalranix.BrxData
       ar1.Add(quantityId);
 
       // modify data
-      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kType, 1); // type
+      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityType, 1); // type
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kName, name);  // name
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, false);   // ignore
-      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSurface, 0.0);    // surface
+      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, 0.0);    // surface
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, 0.0);    // volume
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSideArea, 0.0);    // side area
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kCircumference, 0.0);    // circumference
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, 0.0);    // length
-      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kElementId, ar1);  // element id specifies number of child elements of children data
+      wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
-      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)BrxWallLayerSubareaData.ETypes.kManuallyAdded);  // type - manually added
       wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kWallCategory, ar0);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
@@ -1342,7 +1342,7 @@ namespace Jalranix.BrxData
         groupData.Index = 1;
         groupData.TreeLevels = 1;
 
-        er = fm.addFieldDefinitionGroup(FieldGroups.eBuildingSlabLayer, DataType.kBbiFoundationSlabLayerData, groupData);
+        er = fm.addFieldDefinitionGroup(FieldGroups.kBbiSlabLayer, DataType.kBbiFoundationSlabLayerData, groupData);
 
         // element id
         BrxFieldDefinitionDataElementId fieldDefinitionDataElementId = new();
@@ -1354,8 +1354,8 @@ namespace Jalranix.BrxData
           fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
           fieldDefinitionDataElementId.UiEditable = true;
           fieldDefinitionDataElementId.UiReadOnly = true;
-          fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eIntegerString;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMaterial, fieldDefinitionDataElementId);
+          fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kIntegerString;
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerMaterial, fieldDefinitionDataElementId);
         }
 
         // quantity sub array
@@ -1374,7 +1374,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
           fieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kInvalid);
 
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerSubareas, fieldDefinitionQuantityDataArray);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerSubareas, fieldDefinitionQuantityDataArray);
           // Linking the subarea field as the group's child array lets the grid expand a layer into
           // its subareas.
           groupData.ChildDataArrayFieldDefinitionData = fieldDefinitionQuantityDataArray;
@@ -1384,7 +1384,7 @@ namespace Jalranix.BrxData
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
         // Surface and volume are plain sums over the subareas. Side area and circumference use
         // eSumOfSide. Each field is registered only when its calculation data exists.
-        var fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSurface, BrxFieldCalculationData.EType.eSum);
+        var fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSurface, BrxFieldCalculationData.EType.kSum);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1402,17 +1402,17 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiProcessNotAvailable = true; // depends on 'Ignore' state
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
-          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculate;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           // The surface is registered under kBuildingSlabLayerMass, which is the field id the
           // LAMBDA config in registerData refers to.
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMass, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerMass, fieldDefinitionDataDouble);
         }
 
         // volume
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerVolumeVolume, BrxFieldCalculationData.EType.eSum);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerVolume, BrxFieldCalculationData.EType.kSum);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1429,16 +1429,16 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessReadOnly = true;
           fieldDefinitionDataDouble.UiUnits = Units.kVolume;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorVolume);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
-          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculate;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerMaterialVolume, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerVolume, fieldDefinitionDataDouble);
         }
 
         // area of bottom side
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerSideSurfaceSurface, BrxFieldCalculationData.EType.eSumOfSide);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSideArea, BrxFieldCalculationData.EType.kSumOfSide);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1455,16 +1455,16 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessReadOnly = true;
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
-          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.eCalculate;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerLateralSurface, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerSideArea, fieldDefinitionDataDouble);
         }
 
         // circumference
         fieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
-        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBuildingSlabLayerCircumferenceCircumference, BrxFieldCalculationData.EType.eSumOfSide);
+        fc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerCircumference, BrxFieldCalculationData.EType.kSumOfSide);
         if (fc != null)
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
@@ -1484,7 +1484,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorLength);
           fieldDefinitionDataDouble.FieldCalculationData = fc;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerPerimeterCircumference, fieldDefinitionDataDouble);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerCircumference, fieldDefinitionDataDouble);
         }
 
         // ignore
@@ -1502,9 +1502,9 @@ namespace Jalranix.BrxData
           fieldDefinitionDataIgnore.UiMultiEdit = true;
           fieldDefinitionDataIgnore.UiValidationArray.add(fm.ValidatorBool);
           fieldDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
-          fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBuildingSlabLayerSubareaMass;
+          fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
           fieldDefinitionDataIgnore.UIColumnCanBeHidden = false;
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerIgnore, fieldDefinitionDataIgnore);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerIgnore, fieldDefinitionDataIgnore);
           // This field is the group's ignore field, so ignore handling for the group reads this
           // column.
           groupData.IgnoreFieldDefinitionData = fieldDefinitionDataIgnore;
@@ -1521,7 +1521,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataInt.UiEditable = false;
           fieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
           fieldDefinitionDataInt.EnumHandleData = new BrxBuildingPartTypeEnumHandleData();
-          er = fm.addFieldDefinition(Fields.kBuildingSlabLayerQuantityType, fieldDefinitionDataInt);
+          er = fm.addFieldDefinition(Fields.kBbiSlabLayerQuantityType, fieldDefinitionDataInt);
         }
       }
 
@@ -1593,7 +1593,7 @@ namespace Jalranix.BrxData
         updSub = arOld.getAt(i) as BrxFoundationSlabLayerSubareaData;
         if (updSub != null)
         {
-          er = updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kType, ref st);
+          er = updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref st);
           // st starts at -1 and is not reset between iterations. If a read fails, the previous
           // subarea's type is reused.
           if (st == (byte)BrxWallLayerSubareaData.ETypes.kManuallyAdded)
@@ -1619,7 +1619,7 @@ namespace Jalranix.BrxData
             // rebuilt from the current resource string and the first digit run of the old name.
             // Example: a name ending in "3" becomes the localized "User area" text plus " 3". A
             // name with no digits is kept as it is.
-            if (!updSub.ModifiedFields.find((int)BrxQuantityDataProperties.EFields.kUsedName, 0, ref foundIndex))
+            if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kUsedName, 0, ref foundIndex))
             {
               updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
               // Regex.Match throws on a null input, so this depends on kName always being set for
@@ -1642,7 +1642,7 @@ namespace Jalranix.BrxData
 
       // Recalculates this layer's sums after the user areas have been appended, so surface, volume
       // and the other totals include them.
-      process(ProcessType.eCalculate, null);
+      process(ProcessType.kCalculate, null);
 
       // Returns the status of the last field read. An empty old array leaves the status from
       // reading kSubareas.
@@ -1656,9 +1656,9 @@ namespace Jalranix.BrxData
     {
       // Called for its side effect only, so that the string resources are loaded before getString.
       BrxUiCmnStringResources.instance();
-      var prefix = mbIsFromOriginalPart ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayer_Original) :
-        mbIsInPlace ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayer_InPlace) :
-        BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayer_Compound);
+      var prefix = mbIsFromOriginalPart ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerOriginal) :
+        mbIsInPlace ? BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerInPlace) :
+        BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerCompound);
 
       // In-place layers never show a function. Original-part layers show the construction name, or
       // an empty string when it is null. Compound layers show the material function text for elem.

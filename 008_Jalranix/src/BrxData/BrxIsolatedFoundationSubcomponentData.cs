@@ -372,8 +372,8 @@ namespace Jalranix.BrxData
             if (pParts == null) 
                 return nResult;
             string strType = getSubcomponentName();
-            pGroupParameters.setStringValue(strType, false);
-            BrxProperties.BrxPropertyBase pProperty = pParts[pResourceManager.getString("FieldElement")] as BrxProperties.BrxPropertyBase;
+            pGroupParameters.setStringValue(strType, false, true, false);
+            BrxProperties.BrxPropertyBase pProperty = pParts.get(pResourceManager.getString("FieldElement")) as BrxProperties.BrxPropertyBase;
             // Points the current row at the last value of the Element property, so the label is
             // written into the newest row.
             if (pProperty != null)
@@ -520,12 +520,12 @@ namespace Jalranix.BrxData
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kElementTypeMaterial
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Material
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kSubComponentCount
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_ElementCount
                 );
                 pConfigurationData.addField
                 (
@@ -727,7 +727,7 @@ namespace Jalranix.BrxData
             pField.UIColumnCanBeHidden = false;
 
 
-            pFieldsManager.addFieldDefinition(Fields.kSubComponentCount, pField);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_ElementCount, pField);
 
             BrxFieldDefinitionDataDouble pField1 = new BrxFieldDefinitionDataDouble();
 
@@ -773,7 +773,7 @@ namespace Jalranix.BrxData
             pFieldType.UiReadOnly = true;
             pFieldType.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
-            pFieldsManager.addFieldDefinition(Fields.kElementTypeMaterial, pFieldType);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Material, pFieldType);
 
             BrxFieldDefinitionDataDouble pFieldArea = new BrxFieldDefinitionDataDouble();
             pFieldArea.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);

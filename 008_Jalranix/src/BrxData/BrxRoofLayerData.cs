@@ -1291,7 +1291,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble1 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kRoofLayerSubareas_ExteriorSurface,
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerExteriorSurface,
                     BrxFieldCalculationData.EType.kSum);
             if (fieldCalculationData != null)
             {
@@ -1324,7 +1324,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData2 =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kRoofLayerSubareas_InteriorSurface,
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerInteriorSurface,
                     BrxFieldCalculationData.EType.kSum);
             if (fieldCalculationData2 != null)
             {
@@ -1357,7 +1357,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData3 =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kRoofLayerSubareas_Volume,
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerVolume,
                     BrxFieldCalculationData.EType.kSum);
             if (fieldCalculationData3 != null)
             {
@@ -1553,20 +1553,20 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxUiCmnStringResources.instance();
             text =
                 BrxUiCmnStringResources
-                    .getString(BrxUiCmnStringResources.EStrings.sLabel_LayerGroupOriginal);
+                    .getString(BrxUiCmnStringResources.EStrings.kSLabelLayerGroupOriginal);
         }
         else if (mbIsInPlace)
         {
             BrxUiCmnStringResources.instance();
             text =
                 BrxUiCmnStringResources
-                    .getString(BrxUiCmnStringResources.EStrings.sLabel_LayerGroupInPlace);
+                    .getString(BrxUiCmnStringResources.EStrings.kSLabelLayerGroupInPlace);
         }
         else
         {
             BrxUiCmnStringResources.instance();
             text = BrxUiCmnStringResources
-                .getString(BrxUiCmnStringResources.EStrings.sLabel_LayerGroupNew);
+                .getString(BrxUiCmnStringResources.EStrings.kSLabelLayerGroupNew);
         }
 
         string text2 = null;

@@ -312,7 +312,7 @@ namespace Jalranix.BrxData
             {
                 switch (context.HighlightMethod)
                 {
-                    case HighlightMethod.kHightlightFaces:
+                    case HighlightMethod.kHighlightFaces:
                         // The building parent resolves quantity ids to member wall data. The code
                         // assumes the parent is a BrxBuildingData whenever subelements are
                         // present.
@@ -522,7 +522,7 @@ namespace Jalranix.BrxData
             {
                 // These field registrations belong to the DIN 276 BIM standard. They map the
                 // standard's stacked-wall fields onto this data type.
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallElement);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallName);
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallArea);
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallVolume);
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallHeight);
@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
         {
             // For part creation, the context receives the list of subelement data types to create.
             // The partition type is added only when the context reports found data.
-            if (processType == ProcessType.KCreateParts)
+            if (processType == ProcessType.kKCreateParts)
             {
                 BrxIntArray subelementTypes = new BrxIntArray();
                 
@@ -726,8 +726,8 @@ namespace Jalranix.BrxData
                 fieldDefString.UiProcessReadOnly = true;
                 fieldDefString.UiMultiEdit = true;
                 fieldDefString.UIColumnCanBeHidden = false;
-                fieldDefString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.EExternalLink;
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallElement, fieldDefString);
+                fieldDefString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kExternalLink;
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallName, fieldDefString);
             }
 
             BrxFieldDefinitionDataDouble areaProp = new BrxFieldDefinitionDataDouble();
@@ -875,7 +875,7 @@ namespace Jalranix.BrxData
                 arr.DataIndex = (int)EFields.kSubElements;
                 arr.UiEditable = true;
                 arr.DefaultDataType = Jalranix.BrxEnums.DataType.kBbiSubcomponentData;
-                arr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.EExternalLink;
+                arr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kExternalLink;
                 arr.UIColumnCanBeHidden = false;
                 result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallSubElements, arr);
             }

@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
 			// transparency and the isolate sets.
 			if (pContext.IsolateElements)
 			{
-				if (pContext.HighlightIsolateMethod == HighlightIsolateMethod.eIsolateElement)
+				if (pContext.HighlightIsolateMethod == HighlightIsolateMethod.kIsolateElement)
 				{
 					using (BrxElementIdArray pElementChildrenIds = new BrxElementIdArray())
 					{
@@ -271,9 +271,9 @@ namespace Jalranix.BrxData
 				{
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Name);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_QuantityId);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityVolume);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Volume);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Material);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityArea);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Area);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);
@@ -288,7 +288,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
 		{
-			if (processType == ProcessType.eFilterTest)
+			if (processType == ProcessType.kFilterTest)
 			{
 				if (context.IntValue == 5)
 				{
@@ -303,14 +303,14 @@ namespace Jalranix.BrxData
 					return ResultStatus.kFilterOut;
 				}
 
-				return base.process(ProcessType.eFilterTest, context);
+				return base.process(ProcessType.kFilterTest, context);
 			}
-			else if (processType == ProcessType.eQuantitiesDataId)
+			else if (processType == ProcessType.kQuantitiesDataId)
 			{
 				context.FoundData = true;
-				base.process(ProcessType.eQuantitiesDataId, context);
+				base.process(ProcessType.kQuantitiesDataId, context);
 			}
-			else if (processType == ProcessType.eContextIsRail)
+			else if (processType == ProcessType.kContextIsRail)
 			{
 				// The rail check falls back to the first sub-element when the entry's own element
 				// cannot be resolved; with neither it reports 0.
@@ -389,7 +389,7 @@ namespace Jalranix.BrxData
 			pFieldGroup.Name.set("FieldGroupBbiSubcomponent", false, Modules.kNone, Culture.kInvalid);
 			pFieldGroup.Index = 1;
 			pFieldGroup.TreeLevels = 1;
-			pManager.addFieldDefinitionGroup(FieldGroups.eFieldGroupBbiSubcomponent, DataType.kBbiStairData, pFieldGroup);
+			pManager.addFieldDefinitionGroup(FieldGroups.kBbiSubcomponent, DataType.kBbiStairData, pFieldGroup);
 
 			BrxStringResource pStrValueNotAvailable = new BrxStringResource();
 			if (pStrValueNotAvailable == null)
@@ -408,7 +408,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiProcessModified = false;
 				pFieldDefinitionData.UiMultiEdit = true;
 				pFieldDefinitionData.UIColumnCanBeHidden = false;
-				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.eNone;
+				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kNone;
 				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Name, pFieldDefinitionData);
 			}
 
@@ -444,7 +444,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 				pFieldDefinitionData.UiValidationArray.add(pManager.ValidatorVolume);
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueNotAvailable;
-				pManager.addFieldDefinition(Fields.eFieldQuantityVolume, pFieldDefinitionData);
+				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Volume, pFieldDefinitionData);
 			}
 
 			{
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiProcessNotAvailable = true;
 				pFieldDefinitionData.UiValidationArray.add(pManager.ValidatorArea);
 				// The result of the last field registration is what this method returns.
-				return pManager.addFieldDefinition(Fields.eFieldQuantityArea, pFieldDefinitionData);
+				return pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Area, pFieldDefinitionData);
 			}
 		}
 		/// <summary>
@@ -500,6 +500,9 @@ namespace Jalranix.BrxData
 				mSolids = new BrxFaceDataArray();
 			if (mFaces == null)
 				mFaces = new BrxFaceDataArray();
+			// The first sub-element filled in places the entry for the stair's sort.
+			if (mFlightSubcomponentGeometricData.Position == null)
+				mFlightSubcomponentGeometricData.Position = new BrxSolid(subcomponentSolids[0]).Centroid;
 
 			double mAreaValue = 0;
 			double mVolumeValue = 0;
@@ -583,15 +586,17 @@ namespace Jalranix.BrxData
 
 		public BrxElementIdArray ElementIds { get { return mElementIds; } }
 		public int ComponentIndex { get { return mnComponentIndex; } set { mnComponentIndex = value; } }
+		public BrxStairSubcomponentGeometricData FlightSubcomponentGeometricData { get { return mFlightSubcomponentGeometricData; } }
 
 		protected readonly BrxElementIdArray mElementIds;
 		protected int mnComponentIndex;
+		protected readonly BrxStairSubcomponentGeometricData mFlightSubcomponentGeometricData = new BrxStairSubcomponentGeometricData();
 
 		public static void createQuantitiesForSlabComponentData(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> componentIds, BrxQuantityElementBaseData stairData, BrxBuildingBookCalculationContextData calcContext, BrxQuantityDataArray quantityArr, BrxRampMaterialsRetriever materialRetriever, int componentCountMultiplyFactor)
 		{
 			// Materials are grouped per key, and one quantity entry is made for each material
 			// inside each group, owned by the first element in that material's list.
-			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = staircomponentData.retrieveMaterialsDictionary(componentIds, materialRetriever);
+			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = Module1.groupRampComponentsByTypeAndMaterial(componentIds, materialRetriever);
 
 			// The stair itself is taken out of the component set before the set is recorded as its
 			// sub-components, so the host is never listed as its own child.
@@ -620,7 +625,7 @@ namespace Jalranix.BrxData
 
 					// An invalid material key leaves the material field unset, so the dialog shows
 					// its "none" text.
-					if(innerPair.Key != ElementId.InvalidElementId)
+					if(innerPair.Key != Autodesk.Revit.DB.ElementId.InvalidElementId)
 						newQuantity.setFieldValue(((int)BrxStairSubcomponentData.EFields.kMaterial), innerPair.Key);
 
 					BrxIntArray quantityIdsArr = new BrxIntArray();
@@ -634,7 +639,7 @@ namespace Jalranix.BrxData
 						if (BrxUtil.isElementRail(subElement) == false)
 							newQuantity.fillSubcomponentMaterialAndHighlightData(subElement, innerPair.Key);
 
-						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = staircomponentData.registerOrGetQuantity(hostElement, subElement);
+						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = Module1.getSubcomponentQuantityId(hostElement, subElement);
 						if(quantityId != null)
 							quantityIdsArr.Add(quantityId.Id);
 					}
@@ -645,8 +650,8 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			// Runs after all new entries are appended, so the removal pass sees the full list.
-			staircomponentData.removeExistingAdjustedQuantities(quantityArr);
+			// Runs after all new entries are appended, so the sort sees the full list.
+			Module1.sortStairSubcomponents(quantityArr);
 		}
 
 		/// <summary>
@@ -655,7 +660,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static void createQuantitiesForSlabComponentData(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> componentIds, BrxQuantityElementBaseData stairData, BrxBuildingBookCalculationContextData calcContext, BrxQuantityDataArray quantityArr, BrxSimpleMaterialRetriever materialRetriever, int componentCountMultiplyFactor)
 		{
-			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = staircomponentData.retrieveMaterialsDictionary(componentIds, materialRetriever);
+			System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<ElementId>>> result = Module1.groupComponentsByTypeAndMaterial(componentIds, materialRetriever);
 
 			if(componentIds.Contains(stairData.ElementId.ElementId))
 				componentIds.Remove(stairData.ElementId.ElementId);
@@ -680,7 +685,7 @@ namespace Jalranix.BrxData
 					newQuantity.setFieldValue(((int)BrxStairSubcomponentData.EFields.kName), refCategoryName);
 					newQuantity.Id = calcContext.CurrentCalculationType.BuildingData.NextDataID;
 
-					if(innerPair.Key != ElementId.InvalidElementId)
+					if(innerPair.Key != Autodesk.Revit.DB.ElementId.InvalidElementId)
 						newQuantity.setFieldValue(((int)BrxStairSubcomponentData.EFields.kMaterial), innerPair.Key);
 
 					BrxIntArray quantityIdsArr = new BrxIntArray();
@@ -692,7 +697,7 @@ namespace Jalranix.BrxData
 						if (BrxUtil.isElementRail(subElement) == false)
 							newQuantity.fillSubcomponentMaterialAndHighlightData(subElement, innerPair.Key);
 
-						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = staircomponentData.registerOrGetQuantity(hostElement, subElement);
+						Jalranix.BrxData.BrxBbiQuantityIdData quantityId = Module1.getSubcomponentQuantityId(hostElement, subElement);
 						if(quantityId != null)
 							quantityIdsArr.Add(quantityId.Id);
 					}
@@ -703,8 +708,14 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			staircomponentData.removeExistingAdjustedQuantities(quantityArr);
+			Module1.sortStairSubcomponents(quantityArr);
 		}
 
+	}
+
+	/// <summary>The place of a stair subcomponent that BrxStairSubcomponentComparator sorts by.</summary>
+	public class BrxStairSubcomponentGeometricData
+	{
+		public Autodesk.Revit.DB.XYZ Position { get; set; }
 	}
 }

@@ -465,7 +465,7 @@ namespace Jalranix.BrxData
           // draws its own face list.
           if (hlContext.HighlightMethod != HighlightMethod.kUndefined && hlContext.HighlightMethod != HighlightMethod.kFace)
           {
-            if (hlContext.HighlightMethod == HighlightMethod.kAreaFrontFaces)
+            if (hlContext.HighlightMethod == HighlightMethod.kFrontFacesArea)
             {
               // The same curve array is refilled for every face, and its curves are handed on
               // right after each face.
@@ -475,7 +475,7 @@ namespace Jalranix.BrxData
                 hlContext.addCurves(cvArr, 1);
               }
             }
-            else if (hlContext.HighlightMethod == HighlightMethod.kAreaGirthedFaces)
+            else if (hlContext.HighlightMethod == HighlightMethod.kGirthedArea)
             {
               foreach (BrxFaceData iFaceData in this.FacesGirthedArea)
               {
@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
                 hlContext.addCurves(cvArr, 1);
               }
             }
-            else if (hlContext.HighlightMethod == HighlightMethod.kAreaFreeFaces)
+            else if (hlContext.HighlightMethod == HighlightMethod.kFreeFacesArea)
             {
               foreach (BrxFaceData iFaceData in this.FreeFacesArea)
               {
@@ -491,7 +491,7 @@ namespace Jalranix.BrxData
                 hlContext.addCurves(cvArr, 1);
               }
             }
-            else if (hlContext.HighlightMethod == HighlightMethod.kAreaUpperFaces)
+            else if (hlContext.HighlightMethod == HighlightMethod.kUpperFacesArea)
             {
               foreach (BrxFaceData iFaceData in this.UpperFacesArea)
               {
@@ -604,20 +604,20 @@ namespace Jalranix.BrxData
         {
           // This list of fields is what the query element asks for, so a field left out here never
           // reaches the data.
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFieldName);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kIgnoreStructFraming);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingName);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingIgnore);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLayers);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLength);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingWidth);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingDepth);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFreeFacesArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kUpperFacesArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFacesGirthedArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFrontFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingFreeSurface);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingUpperFace);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingGirthedArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingFrontFaces);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingCircumference);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kElementQuantityIds);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
         }
 
         // General method to add context data
@@ -676,7 +676,7 @@ namespace Jalranix.BrxData
       {
         base.process(processType, context);
       }
-      else if (processType == ProcessType.kGetPropertyReadOnly)
+      else if (processType == ProcessType.kUiReadOnly)
       {
         // An in-place void reports all fields as editable; otherwise the measured sizes and areas
         // are read-only and everything else editable.
@@ -691,10 +691,10 @@ namespace Jalranix.BrxData
             case Fields.kBbiStructuralFramingLength:
             case Fields.kBbiStructuralFramingDepth:
             case Fields.kBbiStructuralFramingWidth:
-            case Fields.kFreeFacesArea:
-            case Fields.kUpperFacesArea:
-            case Fields.kFacesGirthedArea:
-            case Fields.kFrontFacesArea:
+            case Fields.kBbiStructuralFramingFreeSurface:
+            case Fields.kBbiStructuralFramingUpperFace:
+            case Fields.kBbiStructuralFramingGirthedArea:
+            case Fields.kBbiStructuralFramingFrontFaces:
             case Fields.kBbiStructuralFramingCircumference:
               context.IntValue = 1;
               break;
@@ -741,14 +741,14 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
     {
       // The type shown for the member is its name field.
-      if (nIndex == (int)GeneralFields.kType)
+      if (nIndex == (int)GeneralFields.kQuantityType)
       {
         return getFieldValueExt((int)EFields.kName, ref sValue);
       }
 
       // Usage is the structural usage parameter as text, and empty when the element or the
       // parameter is missing.
-      if (nIndex == (int)GeneralFields.kUsage)
+      if (nIndex == (int)GeneralFields.kStructuralUsage)
       {
         sValue = "";
 
@@ -970,7 +970,7 @@ namespace Jalranix.BrxData
           fieldElementName.UIColumnCanBeHidden = false;
           fieldElementName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFieldName, fieldElementName);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingName, fieldElementName);
         }
 
         BrxFieldDefinitionQuantityDataArray fieldLayers = new BrxFieldDefinitionQuantityDataArray();
@@ -1089,7 +1089,7 @@ namespace Jalranix.BrxData
           fieldFrontFaces.UiProcessModified = true;
           fieldFrontFaces.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldFrontFaces.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFrontFacesArea, fieldFrontFaces);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingFrontFaces, fieldFrontFaces);
         }
 
         BrxFieldDefinitionDataDouble fieldGirthedArea = new BrxFieldDefinitionDataDouble();
@@ -1108,7 +1108,7 @@ namespace Jalranix.BrxData
           fieldGirthedArea.UiProcessModified = true;
           fieldGirthedArea.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldGirthedArea.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFacesGirthedArea, fieldGirthedArea);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingGirthedArea, fieldGirthedArea);
         }
 
         BrxFieldDefinitionDataDouble fieldTouchingFaces = new BrxFieldDefinitionDataDouble();
@@ -1128,7 +1128,7 @@ namespace Jalranix.BrxData
           fieldTouchingFaces.UiProcessModified = true;
           fieldTouchingFaces.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldTouchingFaces.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kUpperFacesArea, fieldTouchingFaces);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingUpperFace, fieldTouchingFaces);
         }
 
         BrxFieldDefinitionDataDouble fieldFreeFaces = new BrxFieldDefinitionDataDouble();
@@ -1147,7 +1147,7 @@ namespace Jalranix.BrxData
           fieldFreeFaces.UiProcessModified = true;
           fieldFreeFaces.UiValidationArray.add(fieldsManager.ValidatorArea);
           fieldFreeFaces.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kFreeFacesArea, fieldFreeFaces);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingFreeSurface, fieldFreeFaces);
         }
 
         BrxFieldDefinitionDataIntegerArray fieldID = new BrxFieldDefinitionDataIntegerArray();
@@ -1175,7 +1175,7 @@ namespace Jalranix.BrxData
           fieldIDWhereInserted.UiShowWhenValueNotSet = strNA;
           // The host quantity ids are registered under the element quantity ids field, which is
           // what registerData asks for.
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kElementQuantityIds, fieldIDWhereInserted);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingQuantityId, fieldIDWhereInserted);
         }
       }
       return resultStatus;

@@ -211,7 +211,7 @@ namespace Jalranix.BrxUi
             BrxBuildingbookFilterCategoryEnumHandleData handleData = new BrxBuildingbookFilterCategoryEnumHandleData();
             Jalranix.BrxUtils.BrxIntArray indexArr = null;
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                Jalranix.BrxData.EFilterCategory.TopLevel,
+                Jalranix.BrxData.EFilterCategory.kTopLevel,
                 ref indexArr);
 
             if (indexArr != null)
@@ -236,23 +236,23 @@ namespace Jalranix.BrxUi
                         mSelectionData.add(categoryObj);
                         
                         // Get the last parent item so that children hierarchy can be built
-                        if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.Elements)
+                        if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.kElements)
                         {
                             parentElements = categoryObj;
                         }
-                        else if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.Families)
+                        else if(enumKeyConverted == Jalranix.BrxData.EFilterCategory.kFamilies)
                         {
                             parentFamilies = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Model)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kModel)
                         {
                             parentModels = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Reserved)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kReserved)
                         {
                             parentReserved = categoryObj;
                         }
-                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.Scan3D)
+                        else if (enumKeyConverted == Jalranix.BrxData.EFilterCategory.kScan3D)
                         {
                             parentScan3D = categoryObj;
                         }
@@ -261,7 +261,7 @@ namespace Jalranix.BrxUi
 
                 Jalranix.BrxUtils.BrxIntArray elementArray = null;
                 BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                    Jalranix.BrxData.EFilterCategory.Elements,
+                    Jalranix.BrxData.EFilterCategory.kElements,
                     ref elementArray);
                 // Handle the Elements sub-tree
                 if (elementArray != null)
@@ -291,7 +291,7 @@ namespace Jalranix.BrxUi
                     // Handle the Families sub-tree
                     Jalranix.BrxUtils.BrxIntArray familiesArray = null;
                     BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                        Jalranix.BrxData.EFilterCategory.Families,
+                        Jalranix.BrxData.EFilterCategory.kFamilies,
                         ref familiesArray);
                     if (familiesArray != null)
                     {
@@ -316,7 +316,7 @@ namespace Jalranix.BrxUi
                         // Handle the Model sub-tree
                         Jalranix.BrxUtils.BrxIntArray modelArray = null;
                         BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                            Jalranix.BrxData.EFilterCategory.Model,
+                            Jalranix.BrxData.EFilterCategory.kModel,
                             ref modelArray);
                         if (modelArray != null)
                         {
@@ -341,7 +341,7 @@ namespace Jalranix.BrxUi
                             // Handle the Reserved sub-tree
                             Jalranix.BrxUtils.BrxIntArray reservedArray = null;
                             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                                Jalranix.BrxData.EFilterCategory.Reserved,
+                                Jalranix.BrxData.EFilterCategory.kReserved,
                                 ref reservedArray);
                             if (reservedArray != null)
                             {
@@ -366,7 +366,7 @@ namespace Jalranix.BrxUi
                                 // Handle the Scan3D sub-tree
                                 Jalranix.BrxUtils.BrxIntArray scan3DArray = null;
                                 BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(
-                                    Jalranix.BrxData.EFilterCategory.Scan3D,
+                                    Jalranix.BrxData.EFilterCategory.kScan3D,
                                     ref scan3DArray);
                                 if (scan3DArray != null)
                                 {
