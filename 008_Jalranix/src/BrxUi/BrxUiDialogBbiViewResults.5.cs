@@ -846,6 +846,82 @@ namespace Jalranix.BrxUi
             selectAndShowElement(familyInstance != null && familyInstance.Host != null ? familyInstance.Host : getCurrentGridElement(true));
         }
 
+        /// <summary>Reads both filter conditions from the filter controls into filterSet.</summary>
+        private void getFilterSetFromDlg(ref BrxPropertyFilterSet filterSet)
+        {
+            if (filterSet == null)
+                return;
+            readFilterFromDlg(filterSet.Filter1, cmbFilterField, cmbFilterOperator, cmbFilterValue, cmbFilterLevel);
+            readFilterFromDlg(filterSet.Filter2, cmbFilterField2, cmbFilterOperator2, cmbFilterValue2, cmbFilterLevel2);
+        }
+
+        private static void readFilterFromDlg(BrxPropertyFilter filter, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbField, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbOperator,
+            Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbValue, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbLevel)
+        {
+            if (filter == null)
+                return;
+            filter.PropertyIndex = cmbField.SelectedIndex;
+            filter.PropertyName = cmbField.Text;
+            filter.Operator = (FilterOperator)new BrxFilterOperatorEnumHandleData().convertStringToEnumItem(cmbOperator.Text);
+            filter.Value = cmbValue.Text;
+            filter.Level = cmbLevel.SelectedIndex;
+        }
+
+        /// <summary>
+        /// Shows a category's stored filter conditions in the filter controls. With modeGrids the
+        /// fields are chosen by their stored index, otherwise by their name among the fields the
+        /// combo now lists.
+        /// </summary>
+        private void setFilterSetToDlg(BrxPropertyFilterSet filterSet, bool modeGrids)
+        {
+            if (filterSet == null)
+                return;
+            writeFilterToDlg(filterSet.Filter1, modeGrids, cmbFilterField, cmbFilterOperator, cmbFilterValue, cmbFilterLevel);
+            writeFilterToDlg(filterSet.Filter2, modeGrids, cmbFilterField2, cmbFilterOperator2, cmbFilterValue2, cmbFilterLevel2);
+            updateFilterButtonImage(filterSet.Applied ? 10 : 9);
+        }
+
+        private static void writeFilterToDlg(BrxPropertyFilter filter, bool modeGrids, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbField, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbOperator,
+            Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbValue, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbLevel)
+        {
+            if (filter == null)
+                return;
+            int fieldIndex = modeGrids ? filter.PropertyIndex : cmbField.Items.IndexOf(filter.PropertyName ?? string.Empty);
+            if (fieldIndex < 0 || fieldIndex >= cmbField.Items.Count)
+                return;
+            // Selecting the field refills the operator and value lists for it.
+            cmbField.SelectedIndex = fieldIndex;
+            string op = new BrxFilterOperatorEnumHandleData().convertEnumItemToString((int)filter.Operator);
+            if (op != null && cmbOperator.Items.Contains(op))
+                cmbOperator.SelectedItem = op;
+            cmbValue.Text = filter.Value ?? string.Empty;
+            if (filter.Level >= 0 && filter.Level < cmbLevel.Items.Count)
+                cmbLevel.SelectedIndex = filter.Level;
+        }
+
+        /// <summary>
+        /// After a property changed in the grid, the value list of a filter condition on that
+        /// property is filled again from the property's current values; the typed value stays.
+        /// </summary>
+        private void updateFilterCombobox(BrxPropertyBase property, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbField, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbValue)
+        {
+            if (property == null || cmbField.Text != property.Name)
+                return;
+            string text = cmbValue.Text;
+            cmbValue.clear();
+            using (BrxArray values = new BrxArray())
+            {
+                BrxArray allValues = values;
+                property.getAllValues(ref allValues);
+                for (int i = 0; i < values.size(); i++)
+                {
+                    if (values.getAt(i) is string value)
+                        cmbValue.Items.Add(value);
+                }
+            }
+            cmbValue.Text = text;
+        }
+
         #endregion Dialog state helpers
 
         #region Standard interface functions
