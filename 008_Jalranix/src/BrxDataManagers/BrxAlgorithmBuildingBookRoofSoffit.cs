@@ -866,7 +866,7 @@ namespace Jalranix.BrxDataManagers
 				brxRoofSoffitLayerSubareaData.setFieldValue(0, 1);
 				BrxUiCmnStringResources.instance();
 				brxRoofSoffitLayerSubareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBbDefaultSubareaLabel));
-				brxRoofSoffitLayerSubareaData.setFieldValue(2, value: true);
+				brxRoofSoffitLayerSubareaData.setFieldValue(2, true);
 				brxRoofSoffitLayerSubareaData.setFieldValue(3, dThickness);
 				brxRoofSoffitLayerSubareaData.setFieldValue(4, dArea);
 				brxRoofSoffitLayerSubareaData.setFieldValue(5, dVolume);

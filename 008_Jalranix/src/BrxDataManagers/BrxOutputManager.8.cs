@@ -99,7 +99,7 @@ namespace Jalranix.BrxDataManagers
                 if (ceilingData == null) { continue; }
                 // Entries flagged with the Skip field are left out entirely and create no level or
                 // item record.
-                result = ceilingData.getFieldValue((uint)CeilingDataFieldType.Skip, ref noRoofDataFound);
+                result = ceilingData.getFieldValue((int)CeilingDataFieldType.Skip, ref noRoofDataFound);
                 if (noRoofDataFound)    { continue; }
 
                 element = ceilingData.ElementId.getElement();
@@ -205,8 +205,8 @@ namespace Jalranix.BrxDataManagers
                     butsizeformer = extraData.Count + 1;
                     extraData.Count = butsizeformer;
 
-                    ceilingData.getFieldValue((uint)CeilingDataFieldType.ElemIdLink, ref elemIdsPtr);
-                    ceilingData.getFieldValue((uint)CeilingDataFieldType.ElemIds, ref hostElemIdsPtr);
+                    ceilingData.getFieldValue((int)CeilingDataFieldType.ElemIdLink, ref elemIdsPtr);
+                    ceilingData.getFieldValue((int)CeilingDataFieldType.ElemIds, ref hostElemIdsPtr);
 
                     // For a new record the id lists are replaced; for a merged record the ids are
                     // appended, so the shared record collects the ids of every ceiling of that
@@ -245,7 +245,7 @@ namespace Jalranix.BrxDataManagers
                         else { extraData.IDs.Clear(); }
                     }
 
-                    ceilingData.getFieldValue((uint)CeilingDataFieldType.Level, ref levelStr);
+                    ceilingData.getFieldValue((int)CeilingDataFieldType.Level, ref levelStr);
                     result = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(ceilingData.ElementId.ElementId, ref quantityIdData);
 
                     // The level is inserted even without a quantity id, in which case the entry is
@@ -267,11 +267,11 @@ namespace Jalranix.BrxDataManagers
                     // Layers are walked in parallel with the cap's layers by position. If the cap
                     // has no layer list, the rest of this ceiling is skipped so that unaligned
                     // data is never merged.
-                    result = ceilingData.getFieldValue((uint)CeilingDataFieldType.LayerList, ref roofMainlayerSubareasList);
+                    result = ceilingData.getFieldValue((int)CeilingDataFieldType.LayerList, ref roofMainlayerSubareasList);
                     if (roofMainlayerSubareasList != null)
                     {
                         if (capCeilingData != null) { 
-                            result = capCeilingData.getFieldValue((uint)CeilingDataFieldType.LayerList, ref roofMainCapLayerSubareasList);
+                            result = capCeilingData.getFieldValue((int)CeilingDataFieldType.LayerList, ref roofMainCapLayerSubareasList);
                             if (roofMainCapLayerSubareasList == null) { continue; }
                         }
                         else {
@@ -294,12 +294,12 @@ namespace Jalranix.BrxDataManagers
                                 }
                                 else { capLayerData1 = null; }
 
-                                result = layerData1.getFieldValue((uint)CeilingDataFieldType.LayerList, ref qArr);
+                                result = layerData1.getFieldValue((int)CeilingDataFieldType.LayerList, ref qArr);
                                 if (qArr != null)
                                 {
                                     if (capLayerData1 != null)
                                     {
-                                        result = capLayerData1.getFieldValue((uint)CeilingDataFieldType.LayerList, ref capQArr);
+                                        result = capLayerData1.getFieldValue((int)CeilingDataFieldType.LayerList, ref capQArr);
                                         if (capQArr == null) { continue; }
                                     }
                                     else { roofMainCapLayerSubareasList = null; }
@@ -327,7 +327,7 @@ namespace Jalranix.BrxDataManagers
                                             if (additive != 0)
                                             {
                                                 extraData = new BrxOutputExtraData();
-                                                avg.getFieldValue((uint)CeilingDataFieldType.ElemIdLink, ref hostElemIdsPtr);
+                                                avg.getFieldValue((int)CeilingDataFieldType.ElemIdLink, ref hostElemIdsPtr);
                                                 if (hostElemIdsPtr != null)
                                                 {
                                                     extraData.Count = hostElemIdsPtr.Count;
@@ -353,7 +353,7 @@ namespace Jalranix.BrxDataManagers
                                                 // skipped.
                                                 if (extraData == null) { continue; }
 
-                                                avg.getFieldValue((uint)CeilingDataFieldType.ElemIdLink, ref hostElemIdsPtr);
+                                                avg.getFieldValue((int)CeilingDataFieldType.ElemIdLink, ref hostElemIdsPtr);
                                                 if (hostElemIdsPtr != null)
                                                 {
                                                     extraData.Count = hostElemIdsPtr.Count + extraData.Count;
@@ -368,7 +368,7 @@ namespace Jalranix.BrxDataManagers
                                                 }
                                             }
 
-                                            result = avg.getFieldValue((uint)CeilingDataFieldType.LayerType, ref nodata);
+                                            result = avg.getFieldValue((int)CeilingDataFieldType.LayerType, ref nodata);
                                             // Layer type 3 records a single "---" placeholder
                                             // keyed by -1 instead of per-element comments.
                                             if (nodata == 3) { extraData.Strings.insertSorted("---", -1, BrxStringArray.getStringComparer()); }
@@ -483,7 +483,7 @@ namespace Jalranix.BrxDataManagers
                 roofData = brxRoofArrayTemp.getAt(idx) as BrxRoofData;
 
                 if (roofData == null) { continue; }
-                result = roofData.getFieldValue((uint)RoofDataFieldType.Skip, ref noRoofDataFound);
+                result = roofData.getFieldValue((int)RoofDataFieldType.Skip, ref noRoofDataFound);
                 if (noRoofDataFound)    { continue; }
 
                 element = roofData.ElementId.getElement();
@@ -568,8 +568,8 @@ namespace Jalranix.BrxDataManagers
                     butsizeformer = extraData.Count + 1;
                     extraData.Count = butsizeformer;
 
-                    roofData.getFieldValue((uint)RoofDataFieldType.ElemIds, ref hostElemIdsPtr);
-                    roofData.getFieldValue((uint)RoofDataFieldType.ElemIdLink, ref elemIdsPtr);
+                    roofData.getFieldValue((int)RoofDataFieldType.ElemIds, ref hostElemIdsPtr);
+                    roofData.getFieldValue((int)RoofDataFieldType.ElemIdLink, ref elemIdsPtr);
 
                     if (additive != 0)
                     {
@@ -603,7 +603,7 @@ namespace Jalranix.BrxDataManagers
 
                     // The level string is inserted keyed by the quantity id, or by null when no id
                     // is found; the instance comment below is recorded only with an id.
-                    roofData.getFieldValue((uint)RoofDataFieldType.Level, ref levelStr);
+                    roofData.getFieldValue((int)RoofDataFieldType.Level, ref levelStr);
                     result = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(roofData.ElementId.ElementId, ref quantityIdData);
 
                     if (result == ResultStatus.kOk && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
@@ -619,11 +619,11 @@ namespace Jalranix.BrxDataManagers
 
                     // Roof layers and subareas are paired with the cap roof's by index. A missing
                     // cap list skips the rest of this roof.
-                    result = roofData.getFieldValue((uint)RoofDataFieldType.LayerList, ref mainLayerSubareasList);
+                    result = roofData.getFieldValue((int)RoofDataFieldType.LayerList, ref mainLayerSubareasList);
                     if (mainLayerSubareasList != null)
                     {
                         if (capRoofData != null) { 
-                            result = capRoofData.getFieldValue((uint)RoofDataFieldType.LayerList, ref mainCapLayerSubareasList);
+                            result = capRoofData.getFieldValue((int)RoofDataFieldType.LayerList, ref mainCapLayerSubareasList);
                             if (mainCapLayerSubareasList == null) { continue; }
                         }
                         else {
@@ -642,12 +642,12 @@ namespace Jalranix.BrxDataManagers
                                 }
                                 else { capLayerData1 = null; }
 
-                                result = layerData1.getFieldValue((uint)RoofDataFieldType.LayerList, ref qArr);
+                                result = layerData1.getFieldValue((int)RoofDataFieldType.LayerList, ref qArr);
                                 if (qArr != null)
                                 {
                                     if (capLayerData1 != null)
                                     {
-                                        result = capLayerData1.getFieldValue((uint)RoofDataFieldType.LayerList, ref capQArr);
+                                        result = capLayerData1.getFieldValue((int)RoofDataFieldType.LayerList, ref capQArr);
                                         if (capQArr == null) { continue; }
                                     }
                                     else { mainCapLayerSubareasList = null; }
@@ -672,7 +672,7 @@ namespace Jalranix.BrxDataManagers
                                             if (additive != 0)
                                             {
                                                 extraData = new BrxOutputExtraData();
-                                                avg.getFieldValue((uint)RoofDataFieldType.ElemIdLink, ref hostElemIdsPtr);
+                                                avg.getFieldValue((int)RoofDataFieldType.ElemIdLink, ref hostElemIdsPtr);
                                                 if (hostElemIdsPtr != null)
                                                 {
                                                     extraData.Count = hostElemIdsPtr.Count;
@@ -692,7 +692,7 @@ namespace Jalranix.BrxDataManagers
                                                 else  { extraData = avg.ExtraData as BrxOutputExtraData; }
                                                 if (extraData == null) { continue; }
 
-                                                avg.getFieldValue((uint)RoofDataFieldType.ElemIdLink, ref hostElemIdsPtr);
+                                                avg.getFieldValue((int)RoofDataFieldType.ElemIdLink, ref hostElemIdsPtr);
                                                 if (hostElemIdsPtr != null)
                                                 {
                                                     extraData.Count = hostElemIdsPtr.Count + extraData.Count;
@@ -707,7 +707,7 @@ namespace Jalranix.BrxDataManagers
                                                 }
                                             }
 
-                                            result = avg.getFieldValue((uint)RoofDataFieldType.LayerType, ref nodata);
+                                            result = avg.getFieldValue((int)RoofDataFieldType.LayerType, ref nodata);
                                             // Layer type 3 stores only the "---" placeholder keyed
                                             // by -1; other types list each element's comment by
                                             // quantity id.
