@@ -577,6 +577,35 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
+        /// Gives every curtain mullion its cache data (created with its body when missing) and the
+        /// mullion's solid without subtractions.
+        /// </summary>
+        protected BrxEnums.ResultStatus getCurtainMullionGeometryWithoutSubstactions( BrxData.BrxElementIdArray mullionIds )
+        {
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( contextData == null || mullionIds == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            for( int i = 0; i < mullionIds.Size; i++ )
+            {
+                Element mullion = mullionIds.getElementAt( i );
+                if( mullion == null )
+                    continue;
+
+                BrxData.BrxCacheHostElementData cacheData = contextData.getElementCacheData( mullion.Id, BrxData.BrxBuildingBookCalculationContextData.ECacheDataType.kElement ) as BrxData.BrxCacheHostElementData;
+                if( cacheData == null )
+                {
+                    cacheData = new BrxData.BrxCacheHostElementData();
+                    cacheData.ElementId.setElement( mullion.Id );
+                    cacheData.getBody();
+                    contextData.addElementCacheData( cacheData, BrxData.BrxBuildingBookCalculationContextData.ECacheDataType.kElement );
+                }
+                cacheData.setSolidWithoutSubstractions( BrxBodyManager.instance().getSolid( mullion, 1 ) );
+            }
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Caches the solid of every sweep and reveal of every wall in the context. It also
         /// records, for each wall, which sweep ids belong to which sweep info id in
         /// mWallToWallSweepInfoMap.
