@@ -1228,6 +1228,64 @@ internal partial class Module1
 		}
 	}
 
+	/// <summary>
+	/// Prepares multistory stairs: each run instance of the stair geometry counts as one flight,
+	/// its lowest box gives the height, every box bottom an elevation for the footprint; the
+	/// list is then ordered by the lowest elevation.
+	/// </summary>
+	internal static void SortProcessMultistairs(List<BrxProcessUtils.BrxStairProcessData> multistairs)
+	{
+		foreach (BrxProcessUtils.BrxStairProcessData stair in multistairs)
+		{
+			List<BoundingBoxXYZ> runBoxes = new List<BoundingBoxXYZ>();
+			int instanceCount = forEachGeometryInstance(stair.StairElement, new BrxComputeAABBGeometryInstance(runBoxes, true));
+			if (instanceCount > 0)
+				stair.GeometryInstancesMultistoryStair = instanceCount;
+			if (runBoxes.Count > 0)
+			{
+				BoundingBoxXYZ lowest = accumulateBoundingBoxes(runBoxes, new BrxGetBoundingBoxWithZAxisMin(), runBoxes[0]);
+				stair.Height = Math.Abs(lowest.Max.Z - lowest.Min.Z);
+				foreach (BoundingBoxXYZ box in runBoxes)
+					stair.ProfileElevations.Add(box.Min.Z);
+				stair.ProfileElevations.Sort();
+			}
+			stair.FootprintProfile = getUpwardFacesProfile(stair.StairElement);
+			Parameter baseLevel = stair.StairElement.get_Parameter(StairsBaseLevelParameter);
+			if (baseLevel != null)
+				stair.BaseLevel = BrxElementId.getElement(baseLevel.AsElementId()) as Level;
+		}
+		multistairs.Sort((a, b) => (a.ProfileElevations.Count > 0 ? a.ProfileElevations[0] : 0d).CompareTo(b.ProfileElevations.Count > 0 ? b.ProfileElevations[0] : 0d));
+	}
+
+	/// <summary>
+	/// The stair's subcomponents, as computeRampSubcomponents makes a ramp's: the elements it
+	/// references and the stair itself become slab-like component quantities (counted once per
+	/// flight); runs whose type leaves some materials unset are queued for post-processing.
+	/// </summary>
+	internal static void bes(BrxProcessUtils.BrxStairProcessData spd, BrxStairData stairData, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
+	{
+		ICollection<ElementId> references = BrxUtil.getAllElementReferences(spd.StairElement);
+		List<ElementId> componentIds = references != null ? new List<ElementId>(references) : new List<ElementId>();
+		componentIds.Add(spd.StairElement.Id);
+
+		BrxQuantityDataArray subcomponents = null;
+		stairData.getFieldValue(3, ref subcomponents);
+		if (subcomponents != null)
+		{
+			BrxSimpleMaterialRetriever materialsRetriever = default(BrxSimpleMaterialRetriever);
+			BrxStairSubcomponentData.createQuantitiesForSlabComponentData(componentIds, stairData, calcContext, subcomponents, materialsRetriever, stairData.MultistoryStairFlightCount);
+		}
+
+		foreach (ElementId componentId in componentIds)
+		{
+			if (!isStairsRun(componentId))
+				continue;
+			Element run = BrxElementId.getElement(componentId);
+			if (run != null)
+				addRunMaterialPostProcessData(stairData, run, runsPostProcessData, null);
+		}
+	}
+
 	internal static Tuple<List<CurveLoop>, BrxGeProfile> getStairRunsPathAndProfile(ICollection<ElementId> stairComponents)
 	{
 		List<CurveLoop> paths = null;
