@@ -767,6 +767,106 @@ namespace Jalranix.BrxDataManagers
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// Writes a record for a roof that cannot be measured geometrically, as the roof soffit
+        /// step does: each layer gets one default subarea filled from the cached part values or
+        /// from the roof's material area and volume (the area stands for both layer faces). The
+        /// shared index is pre-incremented to number the name.
+        /// </summary>
+        protected ResultStatus computeInvalidRoof(BrxCacheRoofData cacheRoofData, BrxBuildingData buildingData, ref int roofIndex)
+        {
+            if (cacheRoofData == null || buildingData == null)
+                return ResultStatus.kError;
+
+            BrxQuantityDataArray quantityDataArray = null;
+            BrxIntArray arrAffectedIndexes = null;
+            CompoundStructure structure = null;
+            Level level = null;
+            Element element = cacheRoofData.Element;
+            BrxRoofData roofData = BrxRoofData.createInstance();
+            if (roofData == null || element == null)
+                return ResultStatus.kError;
+
+            roofData.ElementId.setElement(element.Id);
+            roofData.ElementTypeId.setElement(element.GetTypeId());
+            roofData.Id = buildingData.NextDataID;
+            string name = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element, EElementCategory.kRoofsBasic, false, ++roofIndex);
+            roofData.setFieldValue((int)BrxRoofData.EFields.kName, name);
+            BrxUtil.getLevel(element, ref level);
+            roofData.setSharedStringLevelType(element, level, null, buildingData, ref structure);
+            roofData.setQuantityId(element, true);
+            roofData.getFieldValue((int)BrxRoofData.EFields.kQuantityId, ref arrAffectedIndexes);
+
+            foreach (BrxCacheRoofLayerData cacheLayerData in cacheRoofData.Layers)
+            {
+                if (cacheLayerData == null)
+                    continue;
+                BrxRoofLayerData layerData = BrxRoofLayerData.createInstance();
+                if (layerData == null)
+                    continue;
+                roofData.getFieldValue((int)BrxRoofData.EFields.kLayers, ref quantityDataArray);
+                if (quantityDataArray == null)
+                    continue;
+                layerData.Id = buildingData.NextDataID;
+                layerData.IsFromOriginalPart = cacheRoofData.OriginalWithParts;
+                layerData.IsInPlace = cacheRoofData.IsInPlace;
+                layerData.LayerIndex = getRoofLayerPartIndex(element.Id);
+                layerData.PartConstruction = "";
+                if (cacheLayerData.TypeLayerData != null)
+                {
+                    layerData.LayerFunction = (byte)cacheLayerData.TypeLayerData.Function;
+                    layerData.setFieldValue((int)BrxRoofLayerData.EFields.kMaterial, cacheLayerData.TypeLayerData.MaterialId.ElementId);
+                }
+                layerData.setFieldValue((int)BrxRoofLayerData.EFields.kIgnore, false);
+                layerData.setFieldValue((int)BrxRoofLayerData.EFields.kQuantityType, 2);
+                layerData.ParentData = roofData;
+                quantityDataArray.add(layerData);
+                layerData.getFieldValue((int)BrxRoofLayerData.EFields.kSubareas, ref quantityDataArray);
+                if (quantityDataArray == null)
+                    continue;
+
+                BrxRoofLayerSubareaData subareaData = BrxRoofLayerSubareaData.createInstance();
+                if (subareaData == null)
+                    continue;
+                subareaData.Id = buildingData.NextDataID;
+                subareaData.ElementIds.add(element.Id);
+                double dArea = 0.0;
+                double dVolume = 0.0;
+                double dThickness = 0.0;
+                if (cacheLayerData.Parts.Count > 0)
+                {
+                    dArea = cacheLayerData.Parts[0].Area;
+                    dVolume = cacheLayerData.Parts[0].Volume;
+                }
+                else if (cacheLayerData.TypeLayerData != null && cacheLayerData.TypeLayerData.MaterialId != null)
+                {
+                    dArea = element.GetMaterialArea(cacheLayerData.TypeLayerData.MaterialId.ElementId, false);
+                    dVolume = element.GetMaterialVolume(cacheLayerData.TypeLayerData.MaterialId.ElementId);
+                }
+                if (cacheLayerData.TypeLayerData != null)
+                    dThickness = cacheLayerData.TypeLayerData.Thickness;
+
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kCount, 1);
+                BrxUiCmnStringResources.instance();
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kName, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBbDefaultSubareaLabel));
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kSign, true);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kThickness, dThickness);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kExteriorSurface, dArea);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kInteriorSurface, dArea);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kVolume, dVolume);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kQuantityId, arrAffectedIndexes);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kIgnore, false);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kQuantityType, 3);
+                subareaData.ParentData = layerData;
+                addSubarea(subareaData, quantityDataArray);
+                layerData.calculateAllFieldValues(null, null);
+            }
+            roofData.ParentData = buildingData;
+            roofData.process(ProcessType.kCreate, null);
+            cacheRoofData.Computed = true;
+            return buildingData.addQuantityData(EElementCategory.kRoofsBasic, roofData);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool hasMaterialData(BrxCacheRoofData cacheRoofData)
         {
