@@ -47,7 +47,7 @@ namespace Jalranix.BrxUi
 				int category = -1;
 				// Refreshes the data from the project before any field is read, so the combo box
 				// and the grid reflect the current model.
-				brxBuildingbookCategoryAssignmentData.getDataFromProject();
+				brxBuildingbookCategoryAssignmentData.getParameters(null);
 				brxBuildingbookCategoryAssignmentData.getFieldValue(0, ref brxQuantityDataArray);
 				if (brxQuantityDataArray != null)
 				{
