@@ -142,7 +142,7 @@ namespace Jalranix.BrxUi
                                             // values are recomputed and written back to its row.
                                             // The context type is switched to QUANTITY_VALUES so
                                             // that only the value fields are refreshed.
-                                            parentData.process( BrxEnums.ProcessType.kValueRemoveOverride );
+                                            parentData.process( BrxEnums.ProcessType.kValueRemoveOverride, null );
                                             propertiesContext.Type = BrxEnums.PropertiesContextType.kQuantityValues;
                                             parentData.setDataToDialog( propertiesContext );
                                         }
