@@ -107,6 +107,7 @@ namespace Autodesk.Revit.DB.Architecture
     public partial class Railing : Element
     {
         public ElementId HostId { get; internal set; } = ElementId.InvalidElementId;
-        public CurveLoop GetPath() => new CurveLoop();
+        public IList<Curve> GetPath() => mPath;
+        internal List<Curve> mPath = new List<Curve>();
     }
 }
