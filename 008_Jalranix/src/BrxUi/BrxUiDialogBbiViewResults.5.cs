@@ -703,6 +703,227 @@ namespace Jalranix.BrxUi
 
         #endregion UI Events
 
+        #region Dialog state helpers
+
+        /// <summary>
+        /// A highlight can run when a highlight method is chosen and something is selected: tree
+        /// nodes (bFromTree) or rows of the results grid.
+        /// </summary>
+        private bool canRunHighlight(bool bFromTree)
+        {
+            if (cmbHighlightType.SelectedIndex < 0)
+                return false;
+            if (bFromTree)
+                return mTreeCategory.SelectedNode != null;
+            if (mGridBbi == null)
+                return false;
+            BrxIntSortedArray selRows = null;
+            mGridBbi.getSelectedRows(ref selRows);
+            return selRows != null && selRows.Count > 0;
+        }
+
+        /// <summary>
+        /// The hatch density track bar applies only to methods that hatch faces, so it is
+        /// disabled for volume and element highlights.
+        /// </summary>
+        private void updateTrackBarState()
+        {
+            HighlightMethod method = BrxUiConvertBuildingBook.stringToHighlightMethod(cmbHighlightType.Text);
+            mTrack.Enabled = method != HighlightMethod.kUndefined && method != HighlightMethod.kVolume && method != HighlightMethod.kElement;
+        }
+
+        /// <summary>
+        /// With the auto-hide box checked, the project summary columns whose cells are all empty
+        /// or zero are hidden; otherwise every column is shown.
+        /// </summary>
+        private void autoHideEmptyProjectSummaryColumns(bool bRefresh)
+        {
+            if (grdProjectSummary == null)
+                return;
+            bool bHide = chkAutoHideSummaryColumns.Checked;
+            foreach (DataGridViewColumn column in grdProjectSummary.Columns)
+            {
+                bool bEmpty = true;
+                if (bHide)
+                {
+                    foreach (DataGridViewRow row in grdProjectSummary.Rows)
+                    {
+                        object value = row.Cells[column.Index].Value;
+                        string text = value == null ? string.Empty : value.ToString().Trim();
+                        double number;
+                        if (text.Length > 0 && !(double.TryParse(text, out number) && number == 0.0))
+                        {
+                            bEmpty = false;
+                            break;
+                        }
+                    }
+                }
+                // The first column names the rows and always stays.
+                column.Visible = !bHide || !bEmpty || column.Index == 0;
+            }
+            if (bRefresh)
+                grdProjectSummary.Invalidate();
+        }
+
+        /// <summary>Empties the grids and the lists the dialog filled, before the form is disposed.</summary>
+        private void cleanUp()
+        {
+            if (mGridBbi != null)
+                mGridBbi.clear(false);
+            if (grdProjectSummary != null)
+                grdProjectSummary.clear(false);
+            mViews.Clear();
+            mSelectedTreeData.removeAll();
+        }
+
+        /// <summary>
+        /// The openings of the building data: all of them for kOpenings, otherwise those of the
+        /// given opening category.
+        /// </summary>
+        private BrxArray getOpeningsByCategory(EFilterCategory category)
+        {
+            BrxBuildingData buildingData = mData as BrxBuildingData;
+            if (buildingData == null)
+                return null;
+            BrxQuantityDataArray openings = buildingData.Openings;
+            if (openings == null || category == EFilterCategory.kOpenings)
+                return openings;
+            BrxArray result = new BrxArray(false, false, 0);
+            for (int i = 0; i < openings.size(); i++)
+            {
+                if (openings.getAt(i) is BrxWDOOpeningData opening && opening.OpeningCategory == category)
+                    result.add(opening);
+            }
+            return result;
+        }
+
+        /// <summary>The element of the results grid's current row (or of its nearest parent that has one).</summary>
+        private Autodesk.Revit.DB.Element getCurrentGridElement(bool bTopmost)
+        {
+            if (mGridBbi == null)
+                return null;
+            object data = mGridBbi.getPropertyArrayArray().getCurrentData(null);
+            Autodesk.Revit.DB.Element found = null;
+            while (data is BrxQuantityData quantityData)
+            {
+                BrxQuantityElementBaseData elementData = quantityData as BrxQuantityElementBaseData;
+                Autodesk.Revit.DB.Element element = elementData != null ? elementData.ElementId.getElement() : null;
+                if (element != null)
+                {
+                    found = element;
+                    if (!bTopmost)
+                        break;
+                }
+                data = quantityData.ParentData;
+            }
+            return found;
+        }
+
+        /// <summary>Selects the element in the model and shows it.</summary>
+        private void selectAndShowElement(Autodesk.Revit.DB.Element element)
+        {
+            Autodesk.Revit.UI.UIDocument uiDocument = BrxContext.currentContext().uiDocument();
+            if (element == null || uiDocument == null)
+                return;
+            uiDocument.Selection.SetElementIds(new Autodesk.Revit.DB.ElementId[] { element.Id });
+            uiDocument.ShowElements(element.Id);
+        }
+
+        /// <summary>Goes to the element of the current grid row.</summary>
+        private void goToElement()
+        {
+            selectAndShowElement(getCurrentGridElement(false));
+        }
+
+        /// <summary>
+        /// Goes to the host of the current grid row: the host of a hosted family instance, or
+        /// the element of the outermost data the row belongs to.
+        /// </summary>
+        private void goToHostElement()
+        {
+            Autodesk.Revit.DB.Element element = getCurrentGridElement(false);
+            Autodesk.Revit.DB.FamilyInstance familyInstance = element as Autodesk.Revit.DB.FamilyInstance;
+            selectAndShowElement(familyInstance != null && familyInstance.Host != null ? familyInstance.Host : getCurrentGridElement(true));
+        }
+
+        /// <summary>Reads both filter conditions from the filter controls into filterSet.</summary>
+        private void getFilterSetFromDlg(ref BrxPropertyFilterSet filterSet)
+        {
+            if (filterSet == null)
+                return;
+            readFilterFromDlg(filterSet.Filter1, cmbFilterField, cmbFilterOperator, cmbFilterValue, cmbFilterLevel);
+            readFilterFromDlg(filterSet.Filter2, cmbFilterField2, cmbFilterOperator2, cmbFilterValue2, cmbFilterLevel2);
+        }
+
+        private static void readFilterFromDlg(BrxPropertyFilter filter, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbField, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbOperator,
+            Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbValue, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbLevel)
+        {
+            if (filter == null)
+                return;
+            filter.PropertyIndex = cmbField.SelectedIndex;
+            filter.PropertyName = cmbField.Text;
+            filter.Operator = (FilterOperator)new BrxFilterOperatorEnumHandleData().convertStringToEnumItem(cmbOperator.Text);
+            filter.Value = cmbValue.Text;
+            filter.Level = cmbLevel.SelectedIndex;
+        }
+
+        /// <summary>
+        /// Shows a category's stored filter conditions in the filter controls. With modeGrids the
+        /// fields are chosen by their stored index, otherwise by their name among the fields the
+        /// combo now lists.
+        /// </summary>
+        private void setFilterSetToDlg(BrxPropertyFilterSet filterSet, bool modeGrids)
+        {
+            if (filterSet == null)
+                return;
+            writeFilterToDlg(filterSet.Filter1, modeGrids, cmbFilterField, cmbFilterOperator, cmbFilterValue, cmbFilterLevel);
+            writeFilterToDlg(filterSet.Filter2, modeGrids, cmbFilterField2, cmbFilterOperator2, cmbFilterValue2, cmbFilterLevel2);
+            updateFilterButtonImage(filterSet.Applied ? 10 : 9);
+        }
+
+        private static void writeFilterToDlg(BrxPropertyFilter filter, bool modeGrids, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbField, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbOperator,
+            Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbValue, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbLevel)
+        {
+            if (filter == null)
+                return;
+            int fieldIndex = modeGrids ? filter.PropertyIndex : cmbField.Items.IndexOf(filter.PropertyName ?? string.Empty);
+            if (fieldIndex < 0 || fieldIndex >= cmbField.Items.Count)
+                return;
+            // Selecting the field refills the operator and value lists for it.
+            cmbField.SelectedIndex = fieldIndex;
+            string op = new BrxFilterOperatorEnumHandleData().convertEnumItemToString((int)filter.Operator);
+            if (op != null && cmbOperator.Items.Contains(op))
+                cmbOperator.SelectedItem = op;
+            cmbValue.Text = filter.Value ?? string.Empty;
+            if (filter.Level >= 0 && filter.Level < cmbLevel.Items.Count)
+                cmbLevel.SelectedIndex = filter.Level;
+        }
+
+        /// <summary>
+        /// After a property changed in the grid, the value list of a filter condition on that
+        /// property is filled again from the property's current values; the typed value stays.
+        /// </summary>
+        private void updateFilterCombobox(BrxPropertyBase property, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbField, Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbValue)
+        {
+            if (property == null || cmbField.Text != property.Name)
+                return;
+            string text = cmbValue.Text;
+            cmbValue.clear();
+            using (BrxArray values = new BrxArray())
+            {
+                BrxArray allValues = values;
+                property.getAllValues(ref allValues);
+                for (int i = 0; i < values.size(); i++)
+                {
+                    if (values.getAt(i) is string value)
+                        cmbValue.Items.Add(value);
+                }
+            }
+            cmbValue.Text = text;
+        }
+
+        #endregion Dialog state helpers
+
         #region Standard interface functions
         /// Clean up any resources being used.
         [HandleProcessCorruptedStateExceptions]
