@@ -71,6 +71,8 @@ namespace Jalranix.BrxEnums
     kLengthSortValue,
     kInfoIgnored,
     kInfoIsMultiLayer,
-    kOpeningWidth
+    kOpeningWidth,
+    kPartConstruction,
+    kEnableHallucalc
   }
 }

@@ -930,7 +930,7 @@ namespace Jalranix.BrxData
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
 		{
-			if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerPartConstruction)
+			if (nIndex == (int)GeneralFields.kPartConstruction)
 			{
 				// The part construction is returned when set. Otherwise the material function of
 				// the parent ceiling is used. The result is still eNotSet in both cases, so sValue
@@ -959,7 +959,7 @@ namespace Jalranix.BrxData
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
 		{
-			if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerSubareas)
+			if (nIndex == (int)GeneralFields.kSubDataArray)
 			{
 				return getFieldValueExt((int)BrxCeilingLayerData.EFields.kSubareas, ref arr);
 			}
@@ -969,19 +969,19 @@ namespace Jalranix.BrxData
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
 		{
-			if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerSurface)
+			if (nIndex == (int)GeneralFields.kSurface)
 			{
 				return getFieldValueExt((int)EFields.kSurface, ref dValue);
 			}
-			else if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerVolume)
+			else if (nIndex == (int)GeneralFields.kVolume)
 			{
 				return getFieldValueExt((int)EFields.kVolume, ref dValue);
 			}
-			else if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerSideArea)
+			else if (nIndex == (int)GeneralFields.kSideArea)
 			{
 				return getFieldValueExt((int)EFields.kSideArea, ref dValue);
 			}
-			else if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerCircumference)
+			else if (nIndex == (int)GeneralFields.kCircumference)
 			{
 				return getFieldValueExt((int)EFields.kCircumference, ref dValue);
 			}
@@ -991,11 +991,11 @@ namespace Jalranix.BrxData
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
 		{
-			if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eStartFieldCeilingLayerIgnore)
+			if (nIndex == (int)GeneralFields.kIgnore)
 			{
 				return getFieldValueExt((int)EFields.kIgnore, ref bValue);
 			}
-			else if (nIndex == (int)Processes.GetDataFromDialogData.EStartFields.eEnableHallucalc)
+			else if (nIndex == (int)GeneralFields.kEnableHallucalc)
 			{
 				bValue = false;
 				BrxQuantityDataArray fieldValues = null;
