@@ -973,8 +973,8 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
         {
-            if (nIndex == (int)Fields.kBbiFloorLayerStructDirection
-                || nIndex == (int)Fields.kBbiFloorLayerStructAreaCalc)
+            if (nIndex == (int)GeneralFields.kStructural
+                || nIndex == (int)GeneralFields.kFunction)
             {
                 BrxFloorData floorData = this.mParentData as BrxFloorData;
                 if (floorData != null)
@@ -983,7 +983,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            if (nIndex == (int)Fields.kBbiFloorLayerPartConstruction)
+            if (nIndex == (int)GeneralFields.kPartConstruction)
             {
                 sValue = "";
 
@@ -1010,7 +1010,7 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
         {
-            if (nIndex == (int)Fields.kBrxQuantityDataArray)
+            if (nIndex == (int)GeneralFields.kSubDataArray)
             {
                 return getFieldValueExt((int)EFields.kSubareas, ref arr);
             }
@@ -1019,22 +1019,22 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref Double dValue)
         {
-            if (nIndex == (int)Fields.kBbiFloorLayerStructArea)
+            if (nIndex == (int)GeneralFields.kSurface)
             {
                 return getFieldValueExt((int)EFields.kSurface, ref dValue);
             }
 
-            if (nIndex == (int)Fields.kBbiFloorLayerStructVolume)
+            if (nIndex == (int)GeneralFields.kVolume)
             {
                 return getFieldValueExt((int)EFields.kVolume, ref dValue);
             }
 
-            if (nIndex == (int)Fields.kBbiFloorLayerStructAreaFromSides)
+            if (nIndex == (int)GeneralFields.kSideArea)
             {
                 return getFieldValueExt((int)EFields.kSideArea, ref dValue);
             }
 
-            if (nIndex == (int)Fields.kBbiFloorLayerStructPerimeter)
+            if (nIndex == (int)GeneralFields.kCircumference)
             {
                 return getFieldValueExt((int)EFields.kCircumference, ref dValue);
             }
@@ -1046,12 +1046,12 @@ namespace Jalranix.BrxData
         {
             BrxQuantityDataArray quantityDataArray = null;
 
-            if (nIndex == (int)Fields.kBbiFloorLayerUserAreaName)
+            if (nIndex == (int)GeneralFields.kIgnore)
             {
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
             }
 
-            if (nIndex == (int)Fields.kBbiFloorLayerStructDirection)
+            if (nIndex == (int)GeneralFields.kStructural)
             {
                 BrxFloorData floorData = this.mParentData as BrxFloorData;
                 if (floorData != null)
@@ -1063,7 +1063,7 @@ namespace Jalranix.BrxData
 
             // True when the layer has more than one subarea. A missing array is reported as a
             // fatal error.
-            if (nIndex == (int)Fields.kBrxQuantityHouseStdHas2LayersOrMore)
+            if (nIndex == (int)GeneralFields.kHaveSubelements)
             {
                 bValue = false;
 

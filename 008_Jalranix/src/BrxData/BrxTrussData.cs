@@ -416,7 +416,7 @@ namespace Jalranix.BrxData
         {
             // The kFuture* indices map the general field ids onto this type's own fields. Any
             // index not listed returns kNotApplicable so the caller can try elsewhere.
-            if (nIndex == (int)Fields.kFutureIgnore)
+            if (nIndex == (int)GeneralFields.kIgnore)
             {
                 return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
             }
@@ -426,7 +426,7 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
         {
-            if (nIndex == (int)Fields.kFutureFields)
+            if (nIndex == (int)GeneralFields.kSubDataArray)
             {
                 return base.getFieldValueExt((int)EFields.kComponents, ref arr);
             }
@@ -436,11 +436,11 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
         {
-            if (nIndex == (int)Fields.kFutureFlags)
+            if (nIndex == (int)GeneralFields.kQuantityId)
             {
                 return base.getFieldValueExt((int)EFields.kQuantityId, ref intArray);
             }
-            if (nIndex == (int)Fields.kFutureFlags2)
+            if (nIndex == (int)GeneralFields.kHostQuantityId)
             {
                 return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
             }
@@ -450,7 +450,7 @@ namespace Jalranix.BrxData
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
         {
-            if (nIndex == (int)Fields.kFutureReferenceIds)
+            if (nIndex == (int)GeneralFields.kArea)
             {
                 return base.getFieldValueExt((int)EFields.kArea, ref dValue);
             }
