@@ -670,7 +670,6 @@ namespace Jalranix.BrxEnums
     kBbiSlabLayerQuantityId = 92,
     kBbiSlabLayerHostQuantityId = 93,
     kBbiSlabLayerMass = 105,
-    kBbiSlabLayerSubareaMass = 129,
     kBbiStructuralFramingIgnore = 130,
     kBbiWallCode = 163,
     kBbiWallClass = 164,

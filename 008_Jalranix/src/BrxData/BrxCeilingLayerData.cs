@@ -1226,7 +1226,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kArea;
 					fieldDefinitionData.UiProcessNotAvailable = true;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
-					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
+					fieldDefinitionData.UiApplyToSubDataField = Fields.kBbiCeilingLayerSubareas;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdArea;
 
@@ -1255,7 +1255,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessReadOnly = true;
 					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorVolume);
-					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
+					fieldDefinitionData.UiApplyToSubDataField = Fields.kBbiCeilingLayerSubareas;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdVolume;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
@@ -1285,7 +1285,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessReadOnly = true;
 					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kArea;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
-					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
+					fieldDefinitionData.UiApplyToSubDataField = Fields.kBbiCeilingLayerSubareas;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdSideArea;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
@@ -1338,7 +1338,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataBoolean.UiMultiEdit = true;
 					fieldDefinitionDataBoolean.UiValidationArray.add(fm.ValidatorBool);
 					fieldDefinitionDataBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
-					fieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
+					fieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.kBbiCeilingLayerSubareas;
 					fieldDefinitionDataBoolean.UIColumnCanBeHidden = false;
 
 					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerIgnore, fieldDefinitionDataBoolean);

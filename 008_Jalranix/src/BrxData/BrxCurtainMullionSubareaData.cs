@@ -184,7 +184,7 @@ namespace Jalranix.BrxData
       {
         // The fields are added to the configuration in this order.
         nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaCount);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldElement);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaName);
         nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaSign);
         nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaLength);
         nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaVolume);
@@ -558,7 +558,7 @@ namespace Jalranix.BrxData
           fieldElement.UiMultiEdit = true;
           fieldElement.UIColumnCanBeHidden = false;
 
-          result = manager.addFieldDefinition(Fields.FieldElement, fieldElement);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaName, fieldElement);
         }
 
         // multiplicador
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldlength = new BrxFieldDefinitionDataDouble();
         // Length is totalled as a sum over children, using each child's length together with its
         // sign and count fields.
-        BrxFieldCalculationData fieldLengthCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.FieldSize, BrxFieldCalculationData.EType.kIgnoreSignCount);
+        BrxFieldCalculationData fieldLengthCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionSubareaLength, BrxFieldCalculationData.EType.kIgnoreSignCount);
         if (fieldLengthCalculationData != null)
         {
           fieldLengthCalculationData.ChildFieldDefinitionData = fieldlength;
@@ -678,7 +678,7 @@ namespace Jalranix.BrxData
 
         // volume
         BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
-        BrxFieldCalculationData fieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.FieldWidth, BrxFieldCalculationData.EType.kIgnoreSignCount);
+        BrxFieldCalculationData fieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionSubareaVolume, BrxFieldCalculationData.EType.kIgnoreSignCount);
         if (fieldVolumeCalculationData != null)
         {
           fieldVolumeCalculationData.ChildFieldDefinitionData = fieldVolume;

@@ -1279,7 +1279,7 @@ namespace Jalranix.BrxData
                     rxuiQuantityTypeArea.UiValidationArray.add(rxFieldsManager.ValidatorArea);
                     // Overriding the area, volume, side area or ignore value is applied to each
                     // user subarea and triggers recalculation there.
-                    rxuiQuantityTypeArea.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
+                    rxuiQuantityTypeArea.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
                     rxuiQuantityTypeArea.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValues;
                     rxuiQuantityTypeArea.FieldCalculationData = fieldCalculationData;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSurface, rxuiQuantityTypeArea);
@@ -1305,7 +1305,7 @@ namespace Jalranix.BrxData
                     rxuiQuantityTypeVolume.UiProcessReadOnly = true;
                     rxuiQuantityTypeVolume.UiUnits = Units.kVolume;
                     rxuiQuantityTypeVolume.UiValidationArray.add(rxFieldsManager.ValidatorVolume);
-                    rxuiQuantityTypeVolume.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
+                    rxuiQuantityTypeVolume.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
                     rxuiQuantityTypeVolume.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValues;
                     rxuiQuantityTypeVolume.FieldCalculationData = ruiQuantityTypeVolumeCalc;
                     rxuiQuantityTypeVolume.UiShowWhenValueNotSet = brxStrValueNA;
@@ -1332,7 +1332,7 @@ namespace Jalranix.BrxData
                     areaFromSides.UiProcessReadOnly = true;
                     areaFromSides.UiUnits = Units.kArea;
                     areaFromSides.UiValidationArray.add(rxFieldsManager.ValidatorArea);
-                    areaFromSides.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
+                    areaFromSides.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
                     areaFromSides.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValues;
                     areaFromSides.FieldCalculationData = areaFromSidesCalc;
                     areaFromSides.UiShowWhenValueNotSet = brxStrValueNA;
@@ -1378,7 +1378,7 @@ namespace Jalranix.BrxData
                     boolean1.UiMultiEdit = true;
                     boolean1.UiValidationArray.add(rxFieldsManager.ValidatorBool);
                     boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
-                    boolean1.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
+                    boolean1.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
                     boolean1.UIColumnCanBeHidden = false;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerStructIgnore, boolean1);
                     // This field serves as the group's ignore flag, and the grid uses it to

@@ -1404,7 +1404,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiProcessNotAvailable = true; // depends on 'Ignore' state
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareas;
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           // The surface is registered under kBuildingSlabLayerMass, which is the field id the
@@ -1431,7 +1431,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessReadOnly = true;
           fieldDefinitionDataDouble.UiUnits = Units.kVolume;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorVolume);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareas;
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
@@ -1457,7 +1457,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataDouble.UiProcessReadOnly = true;
           fieldDefinitionDataDouble.UiUnits = Units.kArea;
           fieldDefinitionDataDouble.UiValidationArray.add(fm.ValidatorArea);
-          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareas;
           fieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculate;
           fieldDefinitionDataDouble.FieldCalculationData = fc;
           fieldDefinitionDataDouble.UiShowWhenValueNotSet = valueNotAvailable;
@@ -1504,7 +1504,7 @@ namespace Jalranix.BrxData
           fieldDefinitionDataIgnore.UiMultiEdit = true;
           fieldDefinitionDataIgnore.UiValidationArray.add(fm.ValidatorBool);
           fieldDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
-          fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareaMass;
+          fieldDefinitionDataIgnore.UiApplyToSubDataField = Fields.kBbiSlabLayerSubareas;
           fieldDefinitionDataIgnore.UIColumnCanBeHidden = false;
           er = fm.addFieldDefinition(Fields.kBbiSlabLayerIgnore, fieldDefinitionDataIgnore);
           // This field is the group's ignore field, so ignore handling for the group reads this

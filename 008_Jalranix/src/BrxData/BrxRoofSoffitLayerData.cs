@@ -1242,7 +1242,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble.UiUnits = Jalranix.BrxEnums.Units.kArea;
 						brxFieldDefinitionDataDouble.UiProcessNotAvailable = true;
 						brxFieldDefinitionDataDouble.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-						brxFieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
+						brxFieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
 						brxFieldDefinitionDataDouble.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble.FieldCalculationData = brxFieldCalculationDatum;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSurface, brxFieldDefinitionDataDouble);
@@ -1267,7 +1267,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble1.UiProcessReadOnly = true;
 						brxFieldDefinitionDataDouble1.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 						brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
-						brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
+						brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble1.FieldCalculationData = brxFieldCalculationDatum1;
 						brxFieldDefinitionDataDouble1.UiShowWhenValueNotSet = brxStringResource;
@@ -1293,7 +1293,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble2.UiProcessReadOnly = true;
 						brxFieldDefinitionDataDouble2.UiUnits = Jalranix.BrxEnums.Units.kArea;
 						brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-						brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
+						brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
 						brxFieldDefinitionDataDouble2.FieldCalculationData = brxFieldCalculationDatum2;
 						brxFieldDefinitionDataDouble2.UiShowWhenValueNotSet = brxStringResource;
@@ -1337,7 +1337,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataBoolean1.UiMultiEdit = true;
 						brxFieldDefinitionDataBoolean1.UiValidationArray.add(brxFieldsManager.ValidatorBool);
 						brxFieldDefinitionDataBoolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kOk;
-						brxFieldDefinitionDataBoolean1.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
+						brxFieldDefinitionDataBoolean1.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
 						brxFieldDefinitionDataBoolean1.UIColumnCanBeHidden = false;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerIgnore, brxFieldDefinitionDataBoolean1);
 						// This boolean is the group's ignore flag, the one the layer compare reads
