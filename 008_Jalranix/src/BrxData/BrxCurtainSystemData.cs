@@ -369,7 +369,7 @@ namespace Jalranix.BrxData
                 data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemCircumference);
                 data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemLength);
                 data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemHeight);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiIgnoreTotalling);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemIgnore);
                 data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemQuantityId);
                 data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemHostQuantityId);
             }
@@ -622,7 +622,7 @@ namespace Jalranix.BrxData
                     // uses this field as its ignore definition.
                     fieldIgnore.UIColumnCanBeHidden = false; //force the user NOT to be able to remove the column with the ignore check box
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiIgnoreTotalling, fieldIgnore);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemIgnore, fieldIgnore);
                     // Registering fieldIgnore as the group's IgnoreFieldDefinitionData is what
                     // marks this flag as the one the totalling process reads.
                     groupData.IgnoreFieldDefinitionData = fieldIgnore;

@@ -903,13 +903,13 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (quantityConfigurationData != null)
             {
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerElement);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerMaterial);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareas);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSurface);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerVolume);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSideArea);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerCircumference);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerStructIgnore);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerIgnore);
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerQuantityType);
             }
 
@@ -1232,7 +1232,7 @@ namespace Jalranix.BrxData
                     brxFieldDefinitionDataElementId.UiEditable = true;
                     brxFieldDefinitionDataElementId.UiReadOnly = true;
                     brxFieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerElement,
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerMaterial,
                         brxFieldDefinitionDataElementId);
                 }
 
@@ -1380,7 +1380,7 @@ namespace Jalranix.BrxData
                     boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     boolean1.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
                     boolean1.UIColumnCanBeHidden = false;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerStructIgnore, boolean1);
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerIgnore, boolean1);
                     // This field serves as the group's ignore flag, and the grid uses it to
                     // exclude a layer.
                     groupData.IgnoreFieldDefinitionData = boolean1;

@@ -519,7 +519,7 @@ namespace Jalranix.BrxData
                     // These Fields values make up the Dormebex quantity configuration. The order
                     // matches EFields, with the material stored as an element id and the area as a
                     // geometric area.
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eElementId);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerMaterial);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerVolume);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerIgnore);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerQuantityType);
@@ -693,7 +693,7 @@ namespace Jalranix.BrxData
                     lpNewElementIdField.UiReadOnly = true;
                     lpNewElementIdField.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
-                    lStatus = lpDefaultFields.addFieldDefinition(Fields.eElementId, lpNewElementIdField);
+                    lStatus = lpDefaultFields.addFieldDefinition(Fields.kBbiStructuralFramingLayerMaterial, lpNewElementIdField);
 
                 }
 
