@@ -205,7 +205,7 @@ namespace Jalranix.BrxDataManagers
                         
 					// Each placeholder floor increments the dummy-floor counter, so this count
 					// matches the number of placeholder entries added here.
-					bcalcContextData.InvalidElements[(int)BrxBuildingBookCalculationContextData.EValidElementIndeces.kDummyFloors]++;
+					bcalcContextData.InvalidElements[(int)Jalranix.BrxData.EElementCategory.kFloors]++;
 					continue;
 				}
 
