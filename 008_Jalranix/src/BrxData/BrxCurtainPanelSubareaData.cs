@@ -437,7 +437,7 @@ namespace Jalranix.BrxData
 				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaVolume);
 				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaCircumference);
 				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaIgnore);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIsTypeSet);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaSign);
 				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaQuantityType);
 			}
 
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
 					dataSign.UiProcessReadOnly = true;
 					dataSign.UiMultiEdit = true;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIsTypeSet, dataSign);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaSign, dataSign);
 				}
 				BrxFieldDefinitionDataDouble dataWidth = new BrxFieldDefinitionDataDouble();
 				if (dataWidth != null)

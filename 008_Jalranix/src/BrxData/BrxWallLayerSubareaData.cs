@@ -581,7 +581,7 @@ namespace Jalranix.BrxData
           switch (eField)
           {
             case BrxEnums.Fields.kBbiWallLayerSubareaThickness:
-            case BrxEnums.Fields.kLengthWidth:
+            case BrxEnums.Fields.kBbiWallLayerSubareaLength:
             case BrxEnums.Fields.kBbiWallLayerSubareaHeight:
             case BrxEnums.Fields.kBbiWallLayerSubareaVolume:
             case BrxEnums.Fields.kBbiWallLayerSubareaArea:

@@ -346,7 +346,7 @@ namespace Jalranix.BrxData
 			{
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialName);
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialType);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialMaterialId);
 			}
 			// The configuration must be registered before the field definitions are added.
 			registerData(registerContextData, brxQuantityConfigurationData);
@@ -495,7 +495,7 @@ namespace Jalranix.BrxData
 			}
 			brxStringResource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			brxFieldDefinitionDataElementId.UiShowWhenValueNotSet = brxStringResource2;
-			return brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialType, brxFieldDefinitionDataElementId);
+			return brxFieldsManager.addFieldDefinition(Fields.kBbiSubcomponentWithMaterialMaterialId, brxFieldDefinitionDataElementId);
 		}
 	}
 }
