@@ -30,6 +30,7 @@ namespace Jalranix.BrxData
          kSign,
          kQuantityType,
          kSize,
+         kRentalOat
       }
       /// <summary>
       /// Represents the additional fields only used in german by BrxBasicCeilingSubarea data.

@@ -42,7 +42,9 @@ namespace Jalranix.BrxData
             kWeight,
             kLength,
             kHatchLine,
-            kOverride
+            kOverride,
+            kRentalOat,
+            kUsableOat
         }
 
         /// <summary>

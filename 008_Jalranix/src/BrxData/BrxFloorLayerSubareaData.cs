@@ -35,7 +35,9 @@ namespace Jalranix.BrxData
 			kIgnore,
 			kQuantityType,
 			kHostQuantityId,
-			kSize
+			kSize,
+			kRentalOat = (int)EFieldsDEU.kSize,
+			kUsableOat
 		}
 
 		public enum EFieldsDEU

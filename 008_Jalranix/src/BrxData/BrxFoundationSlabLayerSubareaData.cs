@@ -46,7 +46,9 @@ namespace Jalranix.BrxData
             kSize = 12,
             kInclude = (int)EFieldsDEU.kSize,
             kIncludeBase,
-            kCategory
+            kCategory,
+            kRentalOat,
+            kUsableOat
         };
 
         /// <summary>

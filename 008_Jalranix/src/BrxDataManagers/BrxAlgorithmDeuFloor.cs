@@ -82,7 +82,7 @@ namespace Jalranix.BrxDataManagers
         BrxFloorLayerSubareaData pQData = data as BrxFloorLayerSubareaData;
         if (pQData != null)
         {
-          returnResult = pQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
+          returnResult = pQData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -105,7 +105,7 @@ namespace Jalranix.BrxDataManagers
               {
                 // Rental floors compare gross area, while the usable branch below uses net area
                 // for the same type.
-                returnResult = pQData.getFieldValue((int)Fields.eQuantity_Area, ref dArea);
+                returnResult = pQData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   // Strictly greater counts: with a threshold of 1.0, an area of 1.0 is excluded
@@ -121,14 +121,14 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pQData.setFieldValue((int)Fields.eBuildingBook_FieldRentalOat, isVOB);
+          returnResult = pQData.setFieldValue((int)BrxFloorLayerSubareaData.EFields.kRentalOat, isVOB);
           return returnResult;
         }
 
         BrxCeilingLayerSubareaData pCQData = data as BrxCeilingLayerSubareaData;
         if (pCQData != null)
         {
-          returnResult = pCQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
+          returnResult = pCQData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -145,7 +145,7 @@ namespace Jalranix.BrxDataManagers
 
               if (bCalcualteVOB == true)
               {
-                returnResult = pCQData.getFieldValue((int)Fields.eQuantity_Area, ref dArea);
+                returnResult = pCQData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
@@ -159,7 +159,7 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pCQData.setFieldValue((int)Fields.eBuildingBook_FieldRentalOat, isVOB);
+          returnResult = pCQData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kRentalOat, isVOB);
           return returnResult;
         }
 
@@ -168,7 +168,7 @@ namespace Jalranix.BrxDataManagers
         {
           // Basic ceilings carry their kind in the principal finish type field, which is then
           // compared against the shaft kind like the others.
-          returnResult = pBCQData.getFieldValue((int)Fields.eQuantity_PrincipalFinishType, ref nKind);
+          returnResult = pBCQData.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -186,7 +186,7 @@ namespace Jalranix.BrxDataManagers
               if (bCalcualteVOB == true)
               {
                 // Basic ceilings use net area even for rental.
-                returnResult = pBCQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
+                returnResult = pBCQData.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
@@ -200,14 +200,14 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pBCQData.setFieldValue((int)Fields.eBuildingBook_FieldRentalOat, isVOB);
+          returnResult = pBCQData.setFieldValue((int)BrxBasicCeilingSubareaData.EFields.kRentalOat, isVOB);
           return returnResult;
         }
 
         BrxFoundationSlabLayerSubareaData pFQData = data as BrxFoundationSlabLayerSubareaData;
         if (pFQData != null)
         {
-          returnResult = pFQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
+          returnResult = pFQData.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -224,7 +224,7 @@ namespace Jalranix.BrxDataManagers
 
               if (bCalcualteVOB == true)
               {
-                returnResult = pFQData.getFieldValue((int)Fields.eQuantity_Area, ref dArea);
+                returnResult = pFQData.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
@@ -238,7 +238,7 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pFQData.setFieldValue((int)Fields.eBuildingBook_FieldRentalOat, isVOB);
+          returnResult = pFQData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kRentalOat, isVOB);
 
           return returnResult;
         }
@@ -256,7 +256,7 @@ namespace Jalranix.BrxDataManagers
         BrxFloorLayerSubareaData pQData = data as BrxFloorLayerSubareaData;
         if (pQData != null)
         {
-          returnResult = pQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
+          returnResult = pQData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -274,7 +274,7 @@ namespace Jalranix.BrxDataManagers
 
               if (bCalcualteVOB == true)
               {
-                returnResult = pQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
+                returnResult = pQData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
@@ -288,13 +288,13 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pQData.setFieldValue((int)Fields.eBuildingBook_FieldUsableOat, isVOB);
+          returnResult = pQData.setFieldValue((int)BrxFloorLayerSubareaData.EFields.kUsableOat, isVOB);
         }
 
         BrxCeilingLayerSubareaData pCQData = data as BrxCeilingLayerSubareaData;
         if (pCQData != null)
         {
-          returnResult = pCQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
+          returnResult = pCQData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -311,7 +311,7 @@ namespace Jalranix.BrxDataManagers
 
               if (bCalcualteVOB == true)
               {
-                returnResult = pCQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
+                returnResult = pCQData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
@@ -325,13 +325,13 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pCQData.setFieldValue((int)Fields.eBuildingBook_FieldUsableOat, isVOB);
+          returnResult = pCQData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kUsableOat, isVOB);
         }
 
         BrxFoundationSlabLayerSubareaData pFSQData = data as BrxFoundationSlabLayerSubareaData;
         if (pFSQData != null)
         {
-          returnResult = pFSQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
+          returnResult = pFSQData.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref nKind);
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
@@ -348,7 +348,7 @@ namespace Jalranix.BrxDataManagers
 
               if (bCalcualteVOB == true)
               {
-                returnResult = pFSQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
+                returnResult = pFSQData.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSurface, ref dArea);
                 if (returnResult == ResultStatus.kOk)
                 {
                   if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
@@ -362,7 +362,7 @@ namespace Jalranix.BrxDataManagers
               isVOB = true;
           }
 
-          returnResult = pFSQData.setFieldValue((int)Fields.eBuildingBook_FieldUsableOat, isVOB);
+          returnResult = pFSQData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kUsableOat, isVOB);
         }
       }
 
