@@ -6,6 +6,8 @@ namespace Jalranix.BrxEnums
     kAdditionalQuantity,
     eUserDefined,
     kVolume,
-    kVolumeFilter
+    kVolumeFilter,
+    kShaft,
+    kUnknown
   }
 }

@@ -65,7 +65,7 @@ namespace Jalranix.BrxDataManagers
       // small.
       Boolean bIncAll = true, isVOB = true;
       double dProportion = 0.0, dArea = 0.0;
-      int nKind = (int)BrxBuildingBookElementByKind.eUnknown;
+      int nKind = (int)QuantityType.kUnknown;
 
       BrxBuildingBookOptionsData options = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
       if (options == null)
@@ -88,7 +88,7 @@ namespace Jalranix.BrxDataManagers
 
           // Shafts and options with inclusion switched off keep isVOB true and skip the threshold
           // test entirely.
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
@@ -132,7 +132,7 @@ namespace Jalranix.BrxDataManagers
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
@@ -172,7 +172,7 @@ namespace Jalranix.BrxDataManagers
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
@@ -211,7 +211,7 @@ namespace Jalranix.BrxDataManagers
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
@@ -260,7 +260,7 @@ namespace Jalranix.BrxDataManagers
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             // Usable area uses its own threshold and compares net area for every handled type.
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, ref dProportion);
@@ -298,7 +298,7 @@ namespace Jalranix.BrxDataManagers
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
@@ -335,7 +335,7 @@ namespace Jalranix.BrxDataManagers
           if (returnResult != ResultStatus.kOk)
             return returnResult;
 
-          if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
+          if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
