@@ -78,7 +78,7 @@ namespace Jalranix.BrxUi
         private void updateElementCounts(bool bCount, bool bUpdateGrid)
         {
             Jalranix.BrxUtils.BrxIntArray parentIds = null;
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(Jalranix.BrxData.EFilterCategory.TopLevel, ref parentIds);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(Jalranix.BrxData.EFilterCategory.kTopLevel, ref parentIds);
             if (parentIds == null)
             {
                 return;
