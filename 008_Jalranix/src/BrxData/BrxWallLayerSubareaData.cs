@@ -305,7 +305,7 @@ namespace Jalranix.BrxData
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaName);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaSign);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaThickness);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kLengthWidth);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaLength);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaHeight);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaArea);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaVolume);
@@ -619,7 +619,7 @@ namespace Jalranix.BrxData
         // the value already in the context.
         if (ePropertyLevel == ET_DatWallLayerSubarea)
         {
-          if (eField == BrxEnums.Fields.kBbiWallLayerSubareaThickness || eField == BrxEnums.Fields.kLengthWidth || eField == BrxEnums.Fields.kBbiWallLayerSubareaHeight)
+          if (eField == BrxEnums.Fields.kBbiWallLayerSubareaThickness || eField == BrxEnums.Fields.kBbiWallLayerSubareaLength || eField == BrxEnums.Fields.kBbiWallLayerSubareaHeight)
             context.IntValue = 1;
           else
             context.IntValue = 0;
@@ -639,7 +639,7 @@ namespace Jalranix.BrxData
         BrxEnums.ResultStatus retVal3 = getFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, ref dValue);
         if (retVal3 != BrxEnums.ResultStatus.kOk)
           return retVal3;
-        if (eField == BrxEnums.Fields.kLengthWidth && dValue < 0.0)
+        if (eField == BrxEnums.Fields.kBbiWallLayerSubareaLength && dValue < 0.0)
           context.IntValue = 1;
 
         BrxEnums.ResultStatus retVal4 = getFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, ref dValue);
@@ -981,7 +981,7 @@ namespace Jalranix.BrxData
           pFddLength.UiProcessReadOnly = true;
           pFddLength.UiUnits = BrxEnums.Units.kLength;
           pFddLength.UiValidationArray.add(pFieldsManager.ValidatorLength);
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kLengthWidth, pFddLength);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaLength, pFddLength);
         }
 
         // kHeight
