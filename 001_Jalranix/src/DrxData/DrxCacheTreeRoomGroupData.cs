@@ -10,13 +10,25 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheTreeRoomGroupData : IDisposable
     {
-        public readonly DrxElementId mRoomGroup;
+        public readonly DrxElementId mRoomGroup = new DrxElementId();
         public DrxRoomGroupData mRoomGroupData;
         public bool mProcessed;
 
         public readonly List<DrxCacheTreeRoomGroupData> mTopGroups;
         public readonly List<DrxCacheTreeRoomGroupData> mSubGroups;
         public readonly List<DrxCacheRoomData> mSubRooms;
+
+        /// <summary>
+        /// An empty entry; the manager sets its group and data. (Written from the callers: the
+        /// decompiled class came without its constructor.)
+        /// </summary>
+        public DrxCacheTreeRoomGroupData()
+        {
+            mRoomGroup = new DrxElementId();
+            mTopGroups = new List<DrxCacheTreeRoomGroupData>();
+            mSubGroups = new List<DrxCacheTreeRoomGroupData>();
+            mSubRooms = new List<DrxCacheRoomData>();
+        }
 
         /// <summary>
         /// Matches only this group itself or one of its direct parents. Groups higher up the tree

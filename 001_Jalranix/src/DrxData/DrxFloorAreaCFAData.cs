@@ -43,8 +43,8 @@ namespace Jalranix.DrxData
         /// These references are readonly: the Level and Elements setters change their contents
         /// instead of replacing them, and Dispose releases them.
         /// </summary>
-        protected readonly DrxElementId mLevel;
-        protected readonly DrxElementIdArray mElements;
+        protected readonly DrxElementId mLevel = new DrxElementId();
+        protected readonly DrxElementIdArray mElements = new DrxElementIdArray();
 
         /// <summary>
         /// This default is shared by the whole process. getDefaultData creates it lazily and
@@ -66,7 +66,7 @@ namespace Jalranix.DrxData
         /// <summary>
         /// This holds the schedule tag element. A null id means no tag has been created yet.
         /// </summary>
-        protected readonly DrxElementId mScheduleElementId;
+        protected readonly DrxElementId mScheduleElementId = new DrxElementId();
 
 
 
@@ -80,7 +80,7 @@ namespace Jalranix.DrxData
             ResultStatus resultStatus = ResultStatus.kOk;
 
             // Get the Resource Managers.
-            DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase);
+            DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
             DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             // Both managers are required: the project manager gives the floor area type value and
             // the other gives the sub-category value.
@@ -126,8 +126,8 @@ namespace Jalranix.DrxData
                 Element tag = mScheduleElementId.getElement();
 
                 // Export to Schedule only if the room was exported.
-                if ((pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)DrxSurfaceData.EExportToScheduleFlags.kExportToScheduleExportFloorArea)) &&
-                    (pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)DrxSurfaceData.EExportToScheduleFlags.kExportToScheduleExportFloorCFA)))
+                if ((pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kGenerateProjectData)) &&
+                    (pDrxSurfaceContext.AreaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kFloorData)))
                 {
                     // The first export creates the tag. Later exports move the existing tag and
                     // mark it as exported.
@@ -207,7 +207,7 @@ namespace Jalranix.DrxData
                     // reset, so a later export creates a fresh tag.
                     if (tag != null)
                     {
-                        resultStatus = DrxUtil.deleteElement(tag, foreground: false);
+                        resultStatus = DrxUtil.deleteElement(tag, false);
                         mScheduleElementId.reset();
                     }
                 }
@@ -254,7 +254,7 @@ namespace Jalranix.DrxData
                 // The type is set before the properties are built, so custom data below sees the
                 // schedule type.
                 context.Type = (int)PersistencyType.kSchedule;
-                pdata.createPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup), ItemId: 0);
+                pdata.createPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup), 0);
                 if (parray != null)
                 {
                     // Level and name use the fixed ItemIds 1 and 2, which equal kLevel and kName.

@@ -310,7 +310,7 @@ namespace Jalranix.DrxUi
         {
             // Only the highlight menu entry is handled. Every event returns OKAY, including those
             // that are ignored.
-            if (propEvent == DrxEnums.PropertyEvent.VALUE_CHANGING &&
+            if (propEvent == DrxEnums.PropertyEvent.kMenuItemStart &&
                 (DrxEnums.MenuItems)obj == DrxEnums.MenuItems.kHighlight)
             {
                 // which grid view is it ?
@@ -788,7 +788,7 @@ namespace Jalranix.DrxUi
                                 // Only groupRooms is used afterwards. The string and number
                                 // outputs all write into the same scratch locals, str and value,
                                 // and are never read.
-                                DrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(task, ref str, ref str, ref value, ref value, ref value, ref value,
+                                DrxRoomGroupManager.instance().getRoomGroupDataParameters(task, ref str, ref str, ref value, ref value, ref value, ref value,
                                     groupRooms, null, propertyArray, hostComponent);
 
                                 // save the selected room grid row

@@ -811,7 +811,7 @@ namespace Jalranix.BrxData
 
 			if (context != null && propertyModified != null)
 			{
-				if (context.Type == PropertiesContextType.eProperties || context.Type == PropertiesContextType.eMultiEditProperties)
+				if (context.Type == PropertiesContextType.eProperties || context.Type == PropertiesContextType.kEventHandleMultiEdit)
 				{
 					// Volume or side area was edited. The parent ceiling recalculates its fields
 					// and the grid is refreshed from the ceiling's row. The caller's current row
@@ -820,7 +820,7 @@ namespace Jalranix.BrxData
 						(int)propertyModified.DataField == (int)Fields.kBbiCeilingLayerSideArea)
 					{
 						// if the dialog is multi-edit, get the data from dialog
-						if (context.Type == PropertiesContextType.eMultiEditProperties)
+						if (context.Type == PropertiesContextType.kEventHandleMultiEdit)
 							getDataFromDialog(context);
 
 						BrxCeilingData ceilingData = ParentData as BrxCeilingData;
@@ -1171,7 +1171,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
 					fieldDefinitionDataElementId.UiEditable = true;
 					fieldDefinitionDataElementId.UiReadOnly = true;
-					fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eCategoryName;
+					fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 
 					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerMaterial, fieldDefinitionDataElementId);
 				}
@@ -1337,7 +1337,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataBoolean.UiProcessModified = true;
 					fieldDefinitionDataBoolean.UiMultiEdit = true;
 					fieldDefinitionDataBoolean.UiValidationArray.add(fm.ValidatorBool);
-					fieldDefinitionDataBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.eFivePointYesNo;
+					fieldDefinitionDataBoolean.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
 					fieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionDataBoolean.UIColumnCanBeHidden = false;
 
@@ -1358,7 +1358,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataInteger.UiIndex = 13;
 					fieldDefinitionDataInteger.DataIndex = (int)EFields.kQuantityType;
 					fieldDefinitionDataInteger.UiEditable = false;
-					fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.eEnumHandle;
+					fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
 					fieldDefinitionDataInteger.EnumHandleData = quantityTypeEnumHandleData;
 
 					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerQuantityType, fieldDefinitionDataInteger);

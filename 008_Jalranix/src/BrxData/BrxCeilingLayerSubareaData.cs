@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
 
                 // In the validate pass the dialog answer is kept in the grid's Tag, so later rows
                 // of the same edit reuse it instead of asking again.
-                if (context!.Type == PropertiesContextType.kValidate) // validate
+                if (context!.Type == PropertiesContextType.kPropertyModifiedValidate) // validate
                 {
                     TaskDialogButtons dlgRes = TaskDialogButtons.kNone;
 
@@ -870,7 +870,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionDataBool.UiIndex = 3;
                     pFieldDefinitionDataBool.DataIndex = 2;
                     pFieldDefinitionDataBool.UiEditable = true;
-                    pFieldDefinitionDataBool.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kPlusMinus1;
+                    pFieldDefinitionDataBool.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
                     pFieldDefinitionDataBool.UiReadOnly = false;
                     pFieldDefinitionDataBool.UiProcessReadOnly = true;
                     pFieldDefinitionDataBool.UiMultiEdit = true;
@@ -935,7 +935,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionDataBool2.UiProcessNotAvailable = true;
                     pFieldDefinitionDataBool2.UiMultiEdit = true;
                     pFieldDefinitionDataBool2.UiValidationArray.add(pFieldsManager.ValidatorBool);
-                    pFieldDefinitionDataBool2.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo10;
+                    pFieldDefinitionDataBool2.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
                     pFieldDefinitionDataBool2.UIColumnCanBeHidden = false;
                     status = pFieldsManager.addFieldDefinition((Fields)(kFieldOffset + (int)EFields.kIgnore), pFieldDefinitionDataBool2);
 
@@ -950,7 +950,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionDataInt.UiIndex = 16;
                     pFieldDefinitionDataInt.DataIndex = 10;
                     pFieldDefinitionDataInt.UiEditable = true;
-                    pFieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kHandleEnums;
+                    pFieldDefinitionDataInt.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                     pFieldDefinitionDataInt.EnumHandleData = pEnumHandleData;
 
                     // Type 3 marks the subarea entry that is the main one for this group.
@@ -1005,7 +1005,7 @@ namespace Jalranix.BrxData
                 // multiplier and the sign field for plus or minus, and their VOB flag decides
                 // whether a row is included.
                 var pFieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldArea, BrxFieldCalculationData.EType.kQuantityArea);
+                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation != null)
                 {
                     pFieldCalculation.ChildFieldDefinitionData = pFieldDefinitionDouble;
@@ -1035,7 +1035,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaVolume, BrxFieldCalculationData.EType.kQuantityArea);
+                var pFieldCalculation2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation2 != null)
                 {
                     pFieldCalculation2.ChildFieldDefinitionData = pFieldDefinitionDataDouble2;
@@ -1064,7 +1064,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSideArea, BrxFieldCalculationData.EType.kQuantityLength);
+                var pFieldCalculation3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSideArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation3 != null)
                 {
                     pFieldCalculation3.ChildFieldDefinitionData = pFieldDefinitionDataDouble3;
@@ -1095,7 +1095,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble4 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation4 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaCircumference, BrxFieldCalculationData.EType.kQuantityLength);
+                var pFieldCalculation4 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaCircumference, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation4 != null)
                 {
                     pFieldCalculation4.ChildFieldDefinitionData = pFieldDefinitionDataDouble4;

@@ -13,6 +13,22 @@ namespace Jalranix.BrxUi
 {
 	public partial class BrxUiDialogBbiViewResults : BrxUiDialog, BrxIDataPropertiesEditor
 	{
+		public BrxUiDialogBbiViewResults(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+			: base("DialogViewResults", prompt, helpExecutor)
+		{
+			try
+			{
+				InitializeComponent();
+
+				initValidation(btnOK, btnCancel, btnHelp);
+			}
+			catch
+			{
+				Dispose(true);
+				throw;
+			}
+		}
+
 		public readonly List<BrxPropertyFilterSet> mFilters;
 
 		public BrxCalculationSummaryData mCalculationSummary;
@@ -119,6 +135,14 @@ namespace Jalranix.BrxUi
 
 		protected Button btnFilter;
 
+		/// <summary>
+		/// Shows the filter state on the filter button: image 8 (filter off), 9 (partial), 10 (on).
+		/// </summary>
+		protected void updateFilterButtonImage(int imageIndex)
+		{
+			btnFilter.ImageIndex = imageIndex;
+		}
+
 		protected Button btnResetFilter;
 
 		protected ContextMenuStrip mMnuTreeContext;
@@ -202,7 +226,7 @@ namespace Jalranix.BrxUi
 					parentByClass.ImageList = bitBtnImgList;
 					BrxBuildingBookCalculationTypeData currentEditedCalculationType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
 					cmbHighlightIsolateType.clear();
-					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kOff));
+					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kNone));
 					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kTemporary));
 					// Defaults to the first entry (kOff) unless a saved setting overrides it
 					// below.
@@ -234,7 +258,7 @@ namespace Jalranix.BrxUi
 						HighlightIsolateMethod highlightIsolateType = (HighlightIsolateMethod)value;
 						// A negative saved value falls back to kOff; other values are cast
 						// unchecked.
-						highlightIsolateType = ((value < 0) ? HighlightIsolateMethod.kOff : highlightIsolateType);
+						highlightIsolateType = ((value < 0) ? HighlightIsolateMethod.kNone : highlightIsolateType);
 						cmbHighlightIsolateType.Text = BrxUiConvertBuildingBook.highlightIsolateMethodToString(highlightIsolateType);
 					}
 					// If the active view is not among the supported views, the first supported
