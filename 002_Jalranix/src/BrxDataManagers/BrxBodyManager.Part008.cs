@@ -5,8 +5,22 @@ using Jalranix.BrxGeometry;
 
 namespace Jalranix.BrxDataManagers
 {
+  /// <summary>Body types (keys of the body cache) the floor steps ask for, as the sibling steps' numbers.</summary>
+  public enum EBrxSolidType
+  {
+    kFloor = 1,
+    kElementCenterlineCurveMethod = 11
+  }
+
   public partial class BrxBodyManager
   {
+    /// <summary>Body types (keys of the body cache) the ceiling steps ask for, as the sibling steps' numbers.</summary>
+    public enum ECommonBodyType
+    {
+      kBody_WithSubtractions = 1,
+      kBody_BaseConfiguration = 11
+    }
+
     /// <summary>
     /// Stores a copy of solid as the element's body of the given type: later lookups of that type return
     /// (a copy of) it instead of building one. A null solid drops the stored body.

@@ -111,5 +111,25 @@ namespace Jalranix.BrxGeometry
                 setSolid(kept.getSolid());
             return status;
         }
+
+        /// <summary>
+        /// Makes the solid the sweep of the profile loops along the path; the profile stands at
+        /// parameter pathParam of the path's curve pathCurveIndex.
+        /// </summary>
+        public ResultStatus sweep(CurveLoop path, int pathCurveIndex, double pathParam, IList<CurveLoop> profile)
+        {
+            if (path == null || profile == null || profile.Count == 0)
+                return ResultStatus.kInvalidInput;
+            try
+            {
+                setSolid(GeometryCreationUtilities.CreateSweptGeometry(path, pathCurveIndex, pathParam, profile));
+            }
+            catch (Exception ex)
+            {
+                BrxUtil.dbgMessage(ex.ToString());
+                return ResultStatus.kNotExecutable;
+            }
+            return ResultStatus.kOk;
+        }
     }
 }

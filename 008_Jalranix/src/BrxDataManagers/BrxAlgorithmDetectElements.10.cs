@@ -520,5 +520,73 @@ namespace Jalranix.BrxDataManagers
       return ResultStatus.kError;
     }
 
+    /// <summary>
+    /// Finds the bodies of the array that the element (an insert of host) takes: those its solid
+    /// overlaps or holds, else those its location line (or the diagonal of its bounding box, for
+    /// an element without a line) runs through. bodyIndexes gets their indices and solidBodies, when
+    /// given, the shares. Returns kOk when one or more bodies are found, kNotFound otherwise.
+    /// </summary>
+    protected ResultStatus findBodyForElement(ref BrxArray bodies, Element element, Element host,
+                                              BrxCacheHostElementData hostCacheData, ref List<int> bodyIndexes,
+                                              List<BrxSolid> solidBodies = null)
+    {
+      if (bodies == null || element == null)
+        return ResultStatus.kInvalidInput;
+
+      BrxSolid elemBody = BrxBodyManager.instance().getSolid(element);
+      Line elemLine = null;
+      LocationCurve location = element.Location as LocationCurve;
+      if (location != null)
+        elemLine = location.Curve as Line;
+      if (elemLine == null)
+      {
+        BoundingBoxXYZ box = element.get_BoundingBox(null);
+        if (box != null && box.Min.DistanceTo(box.Max) > 1e-9)
+          elemLine = Line.CreateBound(box.Min, box.Max);
+      }
+
+      ResultStatus status = findIntersectingBodies(ref bodies, BrxSolid.isValid(elemBody) ? elemBody : null, elemLine,
+                                                   hostCacheData, ref bodyIndexes, solidBodies, false);
+      return status == ResultStatus.kOk ? ResultStatus.kOk : ResultStatus.kNotFound;
+    }
+
+    /// <summary>
+    /// Gives the window, door or opening element its opening bodies in host: the host's opening
+    /// bodies the element takes (findBodyForElement) go, as copies, into the element's opening
+    /// cache data. openingElementIds holds, per host opening body, the first element that took
+    /// it; a body already taken by another element is shared, and both keep it.
+    /// </summary>
+    protected ResultStatus getSolidForElement(Element element, Element host, BrxCacheWDOHostData hostData,
+                                              ref ElementId[] openingElementIds, BrxBuildingBookCalculationContextData calculationContextData)
+    {
+      if (element == null || host == null || hostData == null || calculationContextData == null)
+        return ResultStatus.kInvalidInput;
+
+      BrxArray bodies = hostData.OpeningBodies;
+      if (openingElementIds == null || openingElementIds.Length != bodies.size())
+        openingElementIds = new ElementId[bodies.size()];
+
+      List<int> bodyIndexes = null;
+      ResultStatus status = findBodyForElement(ref bodies, element, host, hostData, ref bodyIndexes);
+      if (status != ResultStatus.kOk)
+        return status;
+
+      BrxCacheWDOWindowDoorOpeningData wdoData = calculationContextData.getWDOWindowDoorOpeningCacheData(element, host);
+      if (wdoData == null)
+        return ResultStatus.kFail;
+
+      foreach (int index in bodyIndexes)
+      {
+        BrxSolid body = bodies.getAt(index) as BrxSolid;
+        if (!BrxSolid.isValid(body))
+          continue;
+        if (openingElementIds[index] == null)
+          openingElementIds[index] = element.Id;
+        wdoData.OpeningBodies.Add(new BrxSolid(body.getSolid()));
+        wdoData.OpeningBodiesWithoutCuts.Add(new BrxSolid(body.getSolid()));
+      }
+      return ResultStatus.kOk;
+    }
+
   } // class BrxAlgorithmDetectElements
 } // namespace Jalranix.BrxDataManagers

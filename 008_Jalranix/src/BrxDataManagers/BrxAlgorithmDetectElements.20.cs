@@ -148,13 +148,11 @@ namespace Jalranix.BrxDataManagers
 
                         List<int> onBodyIndex = null; // body index list on which current insert element intersects
                         rc = findBodyForElement(ref bodies, insertElement, floor, floorData, ref onBodyIndex, null);
-                        if (rc == ResultStatus.kNoIntersection)
+                        if (rc == ResultStatus.kOk)
                         {
                             BrxSolid solid = null;
-                            // onBodyIndex is read only when findBodyForElement returns
-                            // kNoIntersection, which here marks the case where the insert's bodies
-                            // were found. The insert's share is the union of every body it
-                            // touches.
+                            // onBodyIndex is read only when findBodyForElement found the insert's
+                            // bodies. The insert's share is the union of every body it touches.
                             foreach (int onBody in onBodyIndex)
                             {
                                 BrxSolid bodySolid = bodies.getAt(onBody) as BrxSolid;

@@ -50,8 +50,8 @@ namespace Jalranix.BrxDataManagers
               BrxCacheFloorData cacheData = cd.getElementCacheData(elementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheFloorData;
               if (cacheData != null && !cacheData.Computed)
               {
-                cacheData.setSolidWithoutSubstractions(BrxBodyManager.instance().getSolid(element, EBrxSolidType.kFloor));
-                BrxSolid tSolid = BrxBodyManager.instance().getSolid(element, EBrxSolidType.kElementCenterlineCurveMethod);
+                cacheData.setSolidWithoutSubstractions(BrxBodyManager.instance().getSolid(element, (int)EBrxSolidType.kFloor));
+                BrxSolid tSolid = BrxBodyManager.instance().getSolid(element, (int)EBrxSolidType.kElementCenterlineCurveMethod);
                 if (tSolid != null)
                 {
                   // Stores a separate BrxSolid that holds the centerline-method geometry. When
@@ -128,7 +128,7 @@ namespace Jalranix.BrxDataManagers
                           }
                           else
                           {
-                            tsolid = BrxBodyManager.instance().getSolid(part, EBrxSolidType.kFloor);
+                            tsolid = BrxBodyManager.instance().getSolid(part, (int)EBrxSolidType.kFloor);
                           }
 
 
@@ -372,8 +372,8 @@ namespace Jalranix.BrxDataManagers
               BrxCacheFloorData cacheData = cd.getElementCacheData(elementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheFloorData;
               if (cacheData != null && !cacheData.Computed)
               {
-                cacheData.setSolidWithoutSubstractions(BrxBodyManager.instance().getSolid(element, EBrxSolidType.kFloor));
-                BrxSolid tSolid = BrxBodyManager.instance().getSolid(element, EBrxSolidType.kElementCenterlineCurveMethod);
+                cacheData.setSolidWithoutSubstractions(BrxBodyManager.instance().getSolid(element, (int)EBrxSolidType.kFloor));
+                BrxSolid tSolid = BrxBodyManager.instance().getSolid(element, (int)EBrxSolidType.kElementCenterlineCurveMethod);
                 if (tSolid != null)
                 {
                   cacheData.SolidBaseConfiguration = new BrxSolid();
@@ -440,7 +440,7 @@ namespace Jalranix.BrxDataManagers
                           }
                           else
                           {
-                            tsolid = BrxBodyManager.instance().getSolid(part, EBrxSolidType.kFloor);
+                            tsolid = BrxBodyManager.instance().getSolid(part, (int)EBrxSolidType.kFloor);
                           }
 
 

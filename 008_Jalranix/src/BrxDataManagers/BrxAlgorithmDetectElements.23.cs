@@ -239,10 +239,10 @@ namespace Jalranix.BrxDataManagers
                         as BrxCacheBasicCeilingData;
                     if (basicCeilingData != null && basicCeilingData.Computed == false)
                     {
-                        BrxSolid wall = BrxBodyManager.instance().getSolid(ceiling, BrxBodyManager.ECommonBodyType.kBody_WithSubtractions);
+                        BrxSolid wall = BrxBodyManager.instance().getSolid(ceiling, (int)BrxBodyManager.ECommonBodyType.kBody_WithSubtractions);
                         basicCeilingData.setSolidWithoutSubstractions(wall);
 
-                        BrxSolid wallConfig = BrxBodyManager.instance().getSolid(ceiling, BrxBodyManager.ECommonBodyType.kBody_BaseConfiguration);
+                        BrxSolid wallConfig = BrxBodyManager.instance().getSolid(ceiling, (int)BrxBodyManager.ECommonBodyType.kBody_BaseConfiguration);
                         if (wallConfig != null)
                         {
                             // A new BrxSolid is filled through setSolid, so the cache holds its
@@ -336,7 +336,7 @@ namespace Jalranix.BrxDataManagers
                                                 List<int> bodyIndexFound = null;
                                                 result = findBodyForElement(ref subAreaBody, insertElementPtr, basicCeiling, cachedData, ref bodyIndexFound);
                                                 // Bodies are attached only when the lookup returns
-                                                // kOkTwo. result is overwritten for each insert, so
+                                                // kOk. result is overwritten for each insert, so
                                                 // the method returns the status of the last lookup,
                                                 // or kOk when none ran.
                                                 if (result == ResultStatus.kOk && bodyIndexFound != null)

@@ -315,11 +315,11 @@ namespace Jalranix.BrxDataManagers
                                             continue;
 
                                         List<int> bodiesIndexes = null;
-                                        // Only a kFound result is handled below. bodiesIndexes
+                                        // Only a found result (kOk) is handled below. bodiesIndexes
                                         // lists the bodies that belong to this insert.
                                         status = findBodyForElement(ref ceilingBodies, elemInsert, elemCeiling, cacheCeilingData, ref bodiesIndexes);
 
-                                        if (status == ResultStatus.kFound)
+                                        if (status == ResultStatus.kOk)
                                         {
                                               // indicates that insert shares its opening with inserts from another ceilings
 

@@ -158,10 +158,10 @@ namespace Jalranix.BrxDataManagers
                             {
                                 List<int> indexes = null;
                                 result = findBodyForElement(ref brxArrayBodies, InsertElement, element, brxCacheFloorData, ref indexes);
-                                // Only inserts spanning several sub-area bodies are handled; any
+                                // Only inserts whose sub-area bodies were found are handled; any
                                 // other result from findBodyForElement leaves the insert without
                                 // cache data here.
-                                if (ResultStatus.kMultipleBodies == result) // this is core wall common for roof/soffit
+                                if (ResultStatus.kOk == result) // this is core wall common for roof/soffit
                                 {
                                     BrxSolid brxSolidOfAllSubareaParts = null;
 

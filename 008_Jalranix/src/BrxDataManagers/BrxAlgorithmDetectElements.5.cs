@@ -123,10 +123,10 @@ namespace Jalranix.BrxDataManagers
 										if(!BrxUtil.isSweep(element))
 										{
 											resultStatus = this.findBodyForElement(ref brxArray3, element, byId, elementCacheData, ref list2, null);
-											// kNotFound is the status on which list2 is used
+											// kOk is the status on which list2 is used
 											// below; the piece indices it filled are merged into
 											// this insert's body.
-											if(resultStatus == ResultStatus.kNotFound)
+											if(resultStatus == ResultStatus.kOk)
 											{
 												bool isWall = BrxUtil.isWallReplacementOfDemolishedFilling(element);
 												BrxSolid brxSolid6 = null;
