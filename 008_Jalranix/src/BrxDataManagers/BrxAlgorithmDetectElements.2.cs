@@ -783,5 +783,513 @@ namespace Jalranix.BrxDataManagers
             BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::removeWallSweepGeometryFromSolidWithSubtractions done" );
             return BrxEnums.ResultStatus.kOk;
         }
+            /// <summary>
+        /// Gives every wall of the context its type's layer records and, for each of the wall's
+        /// sweeps, a sweep layer (type kSweep, the sweep's material): the parts made from a sweep
+        /// carry that material and so land on it. A type layer's new material is its own, or the
+        /// no-material element where it has none. Walls are read once; a wall that already has
+        /// its sweep layers gets none again.
+        /// </summary>
+        protected BrxEnums.ResultStatus collectWallTypeLayerData()
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::collectWallTypeLayerData" );
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( contextData == null || contextData.WallIds == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            ElementId noMaterialId = BrxBuildingBookManager.instance().NoMaterialElement?.Id;
+
+            foreach( Element wall in contextData.WallIds )
+            {
+                Wall basicWall = wall as Wall;
+                if( basicWall == null || basicWall.WallType == null )
+                    continue;
+
+                BrxData.BrxCacheElementTypeData typeData = null;
+                if( BrxData.BrxCacheElementTypeData.getElementTypeData( basicWall.WallType, null, true, ref typeData ) != BrxEnums.ResultStatus.kOk || typeData == null )
+                    continue;
+
+                if( !typeData.Init )
+                {
+                    foreach( BrxData.BrxCacheTypeLayerData typeLayer in typeData.TypeLayers )
+                    {
+                        if( typeLayer == null )
+                            continue;
+                        ElementId materialId = typeLayer.MaterialId.ElementId;
+                        if( materialId != null && materialId != ElementId.InvalidElementId )
+                            typeLayer.NewMaterialId.setElement( materialId );
+                        else if( noMaterialId != null )
+                            typeLayer.NewMaterialId.setElement( noMaterialId );
+                    }
+                    typeData.LayerCount = typeData.TypeLayers.Count;
+                    typeData.Init = true;
+                }
+
+                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
+                if( wallData == null || wallData.Layers.Any( l => l != null && l.isWallSweep() ) )
+                    continue;
+
+                using( BrxData.BrxElementIdArray sweepIds = new BrxData.BrxElementIdArray() )
+                {
+                    BrxData.BrxWallRevealData.getWallSweepRevealIds( wall, sweepIds, true );
+                    for( int ix = 0; ix < sweepIds.Size; ix++ )
+                    {
+                        Element sweep = sweepIds.getElementAt( ix );
+                        if( sweep == null )
+                            continue;
+
+                        Material material = null;
+                        BrxUtils.BrxUtil.getElementMaterial( sweep, true, true, ref material );
+                        ElementId sweepMaterialId = material != null ? material.Id : noMaterialId;
+
+                        BrxData.BrxCacheTypeLayerData sweepLayer = new BrxData.BrxCacheTypeLayerData();
+                        sweepLayer.Type = BrxData.BrxCacheTypeLayerData.EType.kSweep;
+                        sweepLayer.Name = sweep.Name;
+                        if( sweepMaterialId != null )
+                        {
+                            sweepLayer.MaterialId.setElement( sweepMaterialId );
+                            sweepLayer.NewMaterialId.setElement( sweepMaterialId );
+                        }
+                        typeData.TypeLayers.Add( sweepLayer );
+
+                        BrxData.BrxCacheLayerData layerData = new BrxData.BrxCacheLayerData();
+                        layerData.TypeLayerData = sweepLayer;
+                        wallData.Layers.Add( layerData );
+                    }
+                }
+            }
+
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The gross geometry of the walls without parts: each wall gets its cache record and
+        /// goes to wallList; a wall embedded in another wall (an insert of it) gets that wall as
+        /// its host, and both go to embeddedWallList as well. Parts are made for the walls where
+        /// Revit allows it and read into the wall layers (fillWallLayersFromParts). Walls that
+        /// already have parts are left to getWallsWithExistingPartsGeometry. nonLayeredWallList
+        /// is where helper walls made here would go; none are made.
+        /// </summary>
+        protected BrxEnums.ResultStatus getWallsGeometry( List<ElementId> wallList, List<ElementId> embeddedWallList, List<ElementId> nonLayeredWallList )
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::getWallsGeometry" );
+            if( wallList == null || embeddedWallList == null || nonLayeredWallList == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            Document document = BrxUtils.BrxContext.currentContext().document();
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( contextData == null || contextData.WallIds == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            resetProgressBar2( contextData.WallIds.Size * 2, BrxUi.BrxUiConvertBuildingBook.progressOperationString( BrxData.EProgressOperations.kGetWallGeometry ) );
+
+            List<ElementId> newWalls = new List<ElementId>();
+            foreach( Element wall in contextData.WallIds )
+            {
+                makeStep2();
+                if( PartUtils.HasAssociatedParts( document, wall.Id ) )
+                    continue;
+
+                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
+                if( wallData == null )
+                    continue;
+
+                wallData.OriginalWithParts = false;
+                wallData.WallHasLocationCurve = wall.Location is LocationCurve;
+                wallList.Add( wall.Id );
+                if( !wallData.Computed )
+                    newWalls.Add( wall.Id );
+            }
+
+            collectEmbeddedWalls( wallList, embeddedWallList );
+
+            // Each wall is tested alone, so that one unsuitable wall does not keep the others
+            // from getting parts.
+            List<ElementId> partWalls = newWalls.Where( id => PartUtils.AreElementsValidForCreateParts( document, new List<ElementId> { id } ) ).ToList();
+            if( partWalls.Count > 0 )
+            {
+                PartUtils.CreateParts( document, partWalls );
+                BrxUtils.BrxUtil.documentRegenerate( null );
+            }
+
+            foreach( ElementId wallId in newWalls )
+            {
+                makeStep2();
+                Element wall = BrxData.BrxElementId.getElement( wallId, document );
+                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, false );
+                if( wallData != null )
+                    fillWallLayersFromParts( wall, wallData, document );
+            }
+
+            completeProgressBar2();
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The gross geometry of the walls that had parts in the model: the layers are read from
+        /// those parts (what a first pass put there is dropped first) and the walls go to
+        /// wallList, the embedded ones to embeddedWallList too.
+        /// </summary>
+        protected BrxEnums.ResultStatus getWallsWithExistingPartsGeometry( List<ElementId> wallList, List<ElementId> embeddedWallList, List<ElementId> nonLayeredWallList )
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::getWallsWithExistingPartsGeometry" );
+            if( wallList == null || embeddedWallList == null || nonLayeredWallList == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            Document document = BrxUtils.BrxContext.currentContext().document();
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( contextData == null || contextData.WallIds == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            resetProgressBar2( contextData.WallIds.Size, BrxUi.BrxUiConvertBuildingBook.progressOperationString( BrxData.EProgressOperations.kGetGeometryForExistingParts ) );
+
+            foreach( Element wall in contextData.WallIds )
+            {
+                makeStep2();
+                if( !PartUtils.HasAssociatedParts( document, wall.Id ) )
+                    continue;
+
+                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
+                if( wallData == null )
+                    continue;
+
+                wallData.OriginalWithParts = true;
+                wallData.WallHasLocationCurve = wall.Location is LocationCurve;
+                wallList.Add( wall.Id );
+                if( wallData.Computed )
+                    continue;
+
+                foreach( BrxData.BrxCacheLayerData layer in wallData.Layers )
+                {
+                    if( layer != null )
+                        layer.Parts.Clear();
+                }
+                fillWallLayersFromParts( wall, wallData, document );
+            }
+
+            collectEmbeddedWalls( wallList, embeddedWallList );
+
+            completeProgressBar2();
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// A wall of wallList that is an insert of another wall of the list gets that wall as its
+        /// host; both go to embeddedWallList (once each).
+        /// </summary>
+        private void collectEmbeddedWalls( List<ElementId> wallList, List<ElementId> embeddedWallList )
+        {
+            Document document = BrxUtils.BrxContext.currentContext().document();
+            foreach( ElementId hostId in wallList )
+            {
+                HostObject host = BrxData.BrxElementId.getElement( hostId, document ) as HostObject;
+                if( host == null )
+                    continue;
+
+                foreach( ElementId insertId in host.FindInserts( false, false, true, false ) )
+                {
+                    if( !wallList.Contains( insertId ) || insertId == hostId )
+                        continue;
+
+                    BrxData.BrxCacheWallData insertData = BrxData.BrxCacheWallData.getCacheWallData( BrxData.BrxElementId.getElement( insertId, document ), false );
+                    if( insertData == null )
+                        continue;
+
+                    insertData.Host = new BrxData.BrxElementId( hostId );
+                    if( !embeddedWallList.Contains( insertId ) )
+                        embeddedWallList.Add( insertId );
+                    if( !embeddedWallList.Contains( hostId ) )
+                        embeddedWallList.Add( hostId );
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the wall's parts into its layers, as getFloorsGeometry does for floors: a part
+        /// goes to the layer of its material (a sweep's part to the sweep layer, which takes the
+        /// sweep's solid), parts of one material are grouped, their solids united and the wall's
+        /// material area and volume added. Excluded parts only add to the excluded solid. A wall
+        /// without parts is marked invalid and each layer gets one excluded entry with the wall's
+        /// quantities of its material.
+        /// </summary>
+        private void fillWallLayersFromParts( Element wall, BrxData.BrxCacheWallData wallData, Document document )
+        {
+            ElementId noMaterialId = BrxBuildingBookManager.instance().NoMaterialElement?.Id;
+            ICollection<ElementId> partIds = PartUtils.GetAssociatedParts( document, wall.Id, false, true );
+
+            if( partIds.Count == 0 )
+            {
+                wallData.IsValid = false;
+                foreach( BrxData.BrxCacheLayerData layer in wallData.Layers )
+                {
+                    if( layer == null || layer.TypeLayerData == null )
+                        continue;
+                    BrxData.BrxCachePartData excluded = new BrxData.BrxCachePartData();
+                    excluded.Area = wall.GetMaterialArea( layer.TypeLayerData.NewMaterialId.ElementId, false );
+                    excluded.Volume = wall.GetMaterialVolume( layer.TypeLayerData.NewMaterialId.ElementId );
+                    excluded.IsExcluded = true;
+                    layer.Parts.Add( excluded );
+                }
+                return;
+            }
+
+            wallData.IsValid = true;
+            using( BrxData.BrxElementIdArray sweepIds = new BrxData.BrxElementIdArray(), sweepMaterialIds = new BrxData.BrxElementIdArray() )
+            {
+                BrxData.BrxWallRevealData.getWallSweepRevealIds( wall, sweepIds, true );
+                BrxData.BrxWallRevealData.getElementMaterialIds( sweepIds, sweepMaterialIds );
+
+                foreach( ElementId partId in partIds )
+                {
+                    Part part = BrxData.BrxElementId.getElement( partId, document ) as Part;
+                    if( part == null )
+                        continue;
+
+                    Material material = null;
+                    BrxUtils.BrxUtil.getElementMaterial( part, false, false, ref material );
+                    ElementId materialId = material != null ? material.Id : noMaterialId;
+                    if( materialId == null )
+                        continue;
+
+                    // An in-place wall has one layer, which takes every part.
+                    int layerIndex = -1;
+                    if( wallData.IsInPlace )
+                    {
+                        if( wallData.Layers.Count != 1 )
+                            continue;
+                        layerIndex = 0;
+                    }
+                    else
+                    {
+                        for( int ix = 0; ix < wallData.Layers.Count && layerIndex < 0; ix++ )
+                        {
+                            BrxData.BrxCacheLayerData candidate = wallData.Layers[ix];
+                            if( candidate != null && candidate.TypeLayerData != null && candidate.TypeLayerData.NewMaterialId.CompareTo( materialId ) == 0 )
+                                layerIndex = ix;
+                        }
+                        if( layerIndex < 0 )
+                            continue;
+                    }
+
+                    BrxData.BrxCacheLayerData layer = wallData.Layers[layerIndex];
+                    if( layer == null )
+                        continue;
+
+                    BrxData.BrxCachePartData partData = null;
+                    foreach( BrxData.BrxCachePartData existing in layer.Parts )
+                    {
+                        if( existing != null && existing.Material != null && existing.Material.ElementId != null && existing.Material.ElementId.IntegerValue == materialId.IntegerValue )
+                        {
+                            partData = existing;
+                            break;
+                        }
+                    }
+
+                    bool isNew = partData == null;
+                    if( isNew )
+                    {
+                        partData = new BrxData.BrxCachePartData();
+                        partData.Material = new BrxData.BrxElementId( materialId );
+                        partData.MaterialByLayer = new BrxData.BrxElementId( materialId );
+                        partData.IsExcluded = part.Excluded;
+                        partData.IsPartFromWallSweep = layer.isWallSweep();
+                        if( wallData.OriginalWithParts )
+                            partData.MaterialFromOriginalPart = new BrxData.BrxElementId( materialId );
+                        layer.Parts.Add( partData );
+                    }
+                    else if( partData.IsExcluded && !part.Excluded )
+                    {
+                        partData.IsExcluded = false;
+                    }
+                    partData.PartIds.add( part );
+
+                    BrxGeometry.BrxSolid partSolid = BrxBodyManager.instance().getSolid( part );
+                    if( part.Excluded )
+                    {
+                        partData.SolidOfExcludedPart = unite( partData.SolidOfExcludedPart, partSolid );
+                        continue;
+                    }
+                    partData.Solid = unite( partData.Solid, partSolid );
+
+                    // A sweep layer's part takes the sweep's own solid.
+                    if( layer.isWallSweep() )
+                        BrxData.BrxWallRevealData.getWallSweepSolid( sweepMaterialIds, sweepIds, wallData, materialId, mWallToWallSweepInfoMap, partData );
+
+                    if( !isNew )
+                        continue;
+
+                    if( noMaterialId == null || materialId.IntegerValue != noMaterialId.IntegerValue )
+                    {
+                        partData.Area += wall.GetMaterialArea( materialId, false );
+                        partData.Volume += wall.GetMaterialVolume( materialId );
+                    }
+                    else if( partSolid != null )
+                    {
+                        partData.Area += partSolid.SurfaceArea;
+                        partData.Volume += partSolid.Volume;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The union of the two solids (a copy of the second when the first is none); an invalid union keeps the first.</summary>
+        private static BrxGeometry.BrxSolid unite( BrxGeometry.BrxSolid solid, BrxGeometry.BrxSolid other )
+        {
+            if( other == null )
+                return solid;
+            if( solid == null )
+                return new BrxGeometry.BrxSolid( other.getSolid() );
+            BrxGeometry.BrxSolid united = solid.boolOper( other, BrxEnums.BrxBoolOperType.kBoolOperUnite );
+            if( BrxGeometry.BrxSolid.isValid( united ) )
+                solid.setSolid( united.getSolid() );
+            return solid;
+        }
+
+        /// <summary>
+        /// The base configuration of the walls (both lists, each once): the wall's body as the
+        /// element stands, stored as a copy in the wall's SolidBaseConfiguration, as the floor
+        /// and ceiling steps do.
+        /// </summary>
+        protected BrxEnums.ResultStatus getWallsBaseConfiguration( List<ElementId> wallList, List<ElementId> embeddedWallList )
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::getWallsBaseConfiguration" );
+            if( wallList == null || embeddedWallList == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            Document document = BrxUtils.BrxContext.currentContext().document();
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( contextData == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            foreach( ElementId wallId in wallList.Concat( embeddedWallList ).Distinct() )
+            {
+                Element wall = BrxData.BrxElementId.getElement( wallId, document );
+                BrxData.BrxCacheWallData wallData = contextData.getElementCacheData( wallId, BrxData.BrxBuildingBookCalculationContextData.ECacheDataType.kElement ) as BrxData.BrxCacheWallData;
+                if( wall == null || wallData == null || wallData.Computed )
+                    continue;
+
+                BrxGeometry.BrxSolid solid = BrxBodyManager.instance().getSolid( wall, 11 );
+                if( solid != null )
+                    wallData.SolidBaseConfiguration = new BrxGeometry.BrxSolid( solid.getSolid() );
+            }
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Deletes the sweeps (bRemoveSweeps) and the reveals (bRemoveReveals) of the walls and
+        /// regenerates, so that the wall solids read next stand without them.
+        /// </summary>
+        protected BrxEnums.ResultStatus removeSweepsAndReveals( BrxData.BrxElementIdArray wallIds, bool bRemoveSweeps, bool bRemoveReveals )
+        {
+            if( wallIds == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            List<ElementId> toDelete = new List<ElementId>();
+            using( BrxData.BrxElementIdArray ids = new BrxData.BrxElementIdArray() )
+            {
+                for( int ix = 0; ix < wallIds.Size; ix++ )
+                {
+                    Element wall = wallIds.getElementAt( ix );
+                    if( wall == null )
+                        continue;
+                    for( int pass = 0; pass < 2; pass++ )
+                    {
+                        bool bSweeps = pass == 0;
+                        if( bSweeps ? !bRemoveSweeps : !bRemoveReveals )
+                            continue;
+                        BrxData.BrxWallRevealData.getWallSweepRevealIds( wall, ids, bSweeps );
+                        for( int jx = 0; jx < ids.Size; jx++ )
+                        {
+                            ElementId id = ids.getElementIdAt( jx );
+                            if( id != null && !toDelete.Contains( id ) )
+                                toDelete.Add( id );
+                        }
+                    }
+                }
+            }
+
+            if( toDelete.Count == 0 )
+                return BrxEnums.ResultStatus.kOk;
+
+            BrxEnums.ResultStatus status = BrxUtils.BrxUtil.deleteElements( toDelete );
+            BrxUtils.BrxUtil.documentRegenerate( null );
+            return status;
+        }
+
+        /// <summary>
+        /// The gross geometry of the walls' reveals: each reveal of a wall gets an entry in the
+        /// wall's sweep/reveal insert data, holding the reveal's body (its profile swept along the
+        /// wall), unless it has one.
+        /// </summary>
+        protected BrxEnums.ResultStatus getWallRevealsGrossGeometry( BrxData.BrxElementIdArray wallIds )
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::getWallRevealsGrossGeometry" );
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( wallIds == null || contextData == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            using( BrxData.BrxElementIdArray revealIds = new BrxData.BrxElementIdArray() )
+            {
+                for( int ix = 0; ix < wallIds.Size; ix++ )
+                {
+                    Element wall = wallIds.getElementAt( ix );
+                    if( wall == null )
+                        continue;
+                    BrxData.BrxCacheWallData wallData = contextData.getElementCacheData( wall.Id, BrxData.BrxBuildingBookCalculationContextData.ECacheDataType.kElement ) as BrxData.BrxCacheWallData;
+                    if( wallData == null || wallData.Computed )
+                        continue;
+
+                    BrxData.BrxWallRevealData.getWallSweepRevealIds( wall, revealIds, false );
+                    for( int jx = 0; jx < revealIds.Size; jx++ )
+                    {
+                        Element reveal = revealIds.getElementAt( jx );
+                        if( reveal == null || wallData.SweepRevealInsertDataArray.Any( d => d != null && d.ElementId.ElementId == reveal.Id ) )
+                            continue;
+
+                        BrxGeometry.BrxSolid body = BrxBodyManager.instance().getSolid( reveal, 0 );
+                        if( !BrxGeometry.BrxSolid.isValid( body ) )
+                            continue;
+
+                        BrxData.BrxCacheInsertData revealData = new BrxData.BrxCacheInsertData();
+                        revealData.ElementId.setElement( reveal.Id );
+                        revealData.setSolid( new BrxGeometry.BrxSolid( body.getSolid() ) );
+                        wallData.SweepRevealInsertDataArray.Add( revealData );
+                    }
+                }
+            }
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The net geometry of the walls' reveals: each reveal body kept by
+        /// getWallRevealsGrossGeometry is cut down to the part that lies in the wall's body
+        /// without subtractions, which is what the reveal takes out of the wall.
+        /// </summary>
+        protected BrxEnums.ResultStatus computeWallRevealsNetGeometry( BrxData.BrxElementIdArray wallIds )
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::computeWallRevealsNetGeometry" );
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if( wallIds == null || contextData == null )
+                return BrxEnums.ResultStatus.kInvalidInput;
+
+            for( int ix = 0; ix < wallIds.Size; ix++ )
+            {
+                ElementId wallId = wallIds.getElementIdAt( ix );
+                BrxData.BrxCacheWallData wallData = contextData.getElementCacheData( wallId, BrxData.BrxBuildingBookCalculationContextData.ECacheDataType.kElement ) as BrxData.BrxCacheWallData;
+                if( wallData == null || wallData.Computed || !BrxGeometry.BrxSolid.isValid( wallData.SolidWithoutSubtractions ) )
+                    continue;
+
+                foreach( BrxData.BrxCacheInsertData revealData in wallData.SweepRevealInsertDataArray )
+                {
+                    if( revealData == null || !( revealData.ElementId.getElement() is WallSweep reveal && reveal.GetWallSweepInfo().WallSweepType == WallSweepType.Reveal ) || !BrxGeometry.BrxSolid.isValid( revealData.Solid ) )
+                        continue;
+
+                    BrxGeometry.BrxSolid net = revealData.Solid.boolOper( wallData.SolidWithoutSubtractions, BrxEnums.BrxBoolOperType.kBoolOperIntersect );
+                    if( BrxGeometry.BrxSolid.isValid( net ) )
+                        revealData.setSolid( net );
+                }
+            }
+            return BrxEnums.ResultStatus.kOk;
+        }
     }
 }
