@@ -450,5 +450,33 @@ namespace Jalranix.BrxDataManagers
             }
             return ResultStatus.kOk;
         }
+            /// <summary>
+        /// The solid of a sweep layer without subtractions: the union of its parts' solids
+        /// without subtractions (their solids where they have none), in solid; solid stays null
+        /// when the layer has no valid part solid.
+        /// </summary>
+        protected ResultStatus getSweepSolidWithoutSubtractions(BrxCacheWallData cacheWallData, BrxCacheLayerData sweepLayer, ref BrxSolid solid)
+        {
+            if (cacheWallData == null || sweepLayer == null)
+                return ResultStatus.kInvalidInput;
+
+            foreach (BrxCachePartData partData in sweepLayer.Parts)
+            {
+                if (partData == null)
+                    continue;
+                BrxSolid partSolid = BrxSolid.isValid(partData.SolidWithoutSubstraction) ? partData.SolidWithoutSubstraction : partData.Solid;
+                if (!BrxSolid.isValid(partSolid))
+                    continue;
+                if (solid == null)
+                {
+                    solid = new BrxSolid(partSolid.getSolid());
+                    continue;
+                }
+                BrxSolid united = solid.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
+                if (BrxSolid.isValid(united))
+                    solid = united;
+            }
+            return BrxSolid.isValid(solid) ? ResultStatus.kOk : ResultStatus.kNotFound;
+        }
     }
 }

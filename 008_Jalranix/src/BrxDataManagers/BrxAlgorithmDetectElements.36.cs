@@ -845,5 +845,104 @@ namespace Jalranix.BrxDataManagers
 
             return ret;
         }
+            /// <summary>
+        /// Unjoins every curtain panel from its inserts and removes the cuts between them, so
+        /// that the panels read next stand whole; regenerates when something changed.
+        /// </summary>
+        protected ResultStatus removeCurtainPanelIntersectingElementCuts()
+        {
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null || contextData.CurtainPanelIds == null)
+                return ResultStatus.kInvalidInput;
+
+            Document document = BrxContext.currentContext().document();
+            bool bChanged = false;
+            foreach (Element panel in contextData.CurtainPanelIds)
+            {
+                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
+                if (panelData == null)
+                    continue;
+                foreach (BrxCacheCurtainPanelInsertData insertData in panelData.Inserts)
+                {
+                    Element insert = insertData?.ElementId.getElement();
+                    if (insert == null)
+                        continue;
+                    if (JoinGeometryUtils.AreElementsJoined(document, panel, insert))
+                    {
+                        JoinGeometryUtils.UnjoinGeometry(document, panel, insert);
+                        bChanged = true;
+                    }
+                    SolidSolidCutUtils.RemoveCutBetweenSolids(document, panel, insert);
+                }
+            }
+            if (bChanged)
+                BrxUtil.documentRegenerate(null);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Every curtain panel not yet computed gets its body as it stands now (inserts deleted,
+        /// cuts removed) as its solid without subtractions.
+        /// </summary>
+        protected ResultStatus getPanelGeometryWithoutSubtractions()
+        {
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null || contextData.CurtainPanelIds == null)
+                return ResultStatus.kInvalidInput;
+
+            foreach (Element panel in contextData.CurtainPanelIds)
+            {
+                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
+                if (panelData == null || panelData.Computed)
+                    continue;
+                makeStep2();
+                panelData.setSolidWithoutSubstractions(BrxBodyManager.instance().getSolid(panel, 1, true));
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The opening bodies of the curtain panels' inserts: what the inserts take out of a
+        /// panel (its solid without subtractions less its solid), split into distinct bodies;
+        /// each insert gets the bodies it takes (findBodyForElement).
+        /// </summary>
+        protected ResultStatus getPanelSubareaGeometry()
+        {
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null || contextData.CurtainPanelIds == null)
+                return ResultStatus.kInvalidInput;
+
+            foreach (Element panel in contextData.CurtainPanelIds)
+            {
+                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
+                if (panelData == null || panelData.Computed || panelData.Inserts.Count == 0)
+                    continue;
+                if (!Jalranix.BrxGeometry.BrxSolid.isValid(panelData.SolidWithoutSubtractions) || !Jalranix.BrxGeometry.BrxSolid.isValid(panelData.Solid))
+                    continue;
+
+                Jalranix.BrxGeometry.BrxSolid openings = panelData.SolidWithoutSubtractions.boolOper(panelData.Solid, BrxBoolOperType.kBoolOperSubtract);
+                if (!Jalranix.BrxGeometry.BrxSolid.isValid(openings))
+                    continue;
+
+                BrxArray bodies = new BrxArray();
+                openings.splitInDistinctBodyArray(bodies);
+                foreach (BrxCacheCurtainPanelInsertData insertData in panelData.Inserts)
+                {
+                    Element insert = insertData?.ElementId.getElement();
+                    if (insert == null)
+                        continue;
+                    List<int> bodyIndexes = null;
+                    if (findBodyForElement(ref bodies, insert, panel, panelData, ref bodyIndexes) != ResultStatus.kOk)
+                        continue;
+                    foreach (int index in bodyIndexes)
+                    {
+                        Jalranix.BrxGeometry.BrxSolid body = bodies.getAt(index) as Jalranix.BrxGeometry.BrxSolid;
+                        if (Jalranix.BrxGeometry.BrxSolid.isValid(body))
+                            insertData.OpeningBodies.Add(new Jalranix.BrxGeometry.BrxSolid(body.getSolid()));
+                    }
+                }
+            }
+            return ResultStatus.kOk;
+        }
     }
 }

@@ -581,5 +581,38 @@ namespace Jalranix.BrxDataManagers
 		}
 		return resultStatus;
 		}
-	}
+			/// <summary>
+		/// The reveals of an insert of the wall: its opening body less the insert's own body,
+		/// split at the insert's location by a plane facing along the wall's orientation; the part
+		/// on the exterior side is the insert's exterior reveal, the rest its interior reveal.
+		/// </summary>
+		protected ResultStatus getInsertRevealsBodies(BrxCacheInsertData insertCacheData, BrxCacheWallData wallCacheData)
+		{
+			if(insertCacheData == null || wallCacheData == null || !BrxSolid.isValid(insertCacheData.Solid))
+				return ResultStatus.kInvalidInput;
+			DB.Wall wall = wallCacheData.Element as DB.Wall;
+			DB.Element insert = insertCacheData.ElementId.getElement();
+			DB.LocationPoint location = insert?.Location as DB.LocationPoint;
+			if(wall == null || location == null)
+				return ResultStatus.kInvalidInput;
+
+			BrxSolid body = new BrxSolid(insertCacheData.Solid.getSolid());
+			BrxSolid insertBody = BrxBodyManager.instance().getSolid(insert);
+			if(BrxSolid.isValid(insertBody))
+			{
+				BrxSolid rest = body.boolOper(insertBody, BrxBoolOperType.kBoolOperSubtract);
+				if(BrxSolid.isValid(rest))
+					body = rest;
+			}
+
+			BrxSolid exterior = null;
+			BrxSolid interior = null;
+			ResultStatus status = body.slice(DB.Line.CreateBound(location.Point, location.Point + DB.XYZ.BasisZ), wall.Orientation, true, ref exterior, ref interior);
+			if(status != ResultStatus.kOk)
+				return status;
+			insertCacheData.SolidExtReveal = BrxSolid.isValid(exterior) ? exterior : null;
+			insertCacheData.SolidIntReveal = BrxSolid.isValid(interior) ? interior : null;
+			return ResultStatus.kOk;
+		}
+    }
 }
