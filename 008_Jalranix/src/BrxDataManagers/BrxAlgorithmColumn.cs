@@ -319,5 +319,95 @@ namespace Jalranix.BrxDataManagers
         }
 
         #endregion BrxAlgorithm
+            /// <summary>
+        /// Gives every column, structural column, structural framing and truss member its column
+        /// cache data (with its body) and reads the element's parts into it: parts of one material
+        /// are grouped, their solids united and their volumes and areas summed; an excluded part
+        /// marks the element as having excluded parts. The calling algorithm is not changed.
+        /// </summary>
+        public static ResultStatus getColumnAndStructuralFramingElementGeometry(BrxAlgorithmStandard algorithm)
+        {
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null)
+                return ResultStatus.kInvalidInput;
+
+            Document document = BrxContext.currentContext().document();
+            var elementIds = new System.Collections.Generic.List<ElementId>();
+            foreach (BrxElementIdArray ids in new[] { contextData.ColumnIds, contextData.StructuralColumnIds, contextData.StructuralFramingIds })
+            {
+                for (int i = 0; ids != null && i < ids.Size; i++)
+                    elementIds.Add(ids.getElementIdAt(i));
+            }
+            for (int i = 0; contextData.TrussIds != null && i < contextData.TrussIds.Size; i++)
+            {
+                if (contextData.TrussIds.getElementAt(i) is Truss truss)
+                    elementIds.AddRange(truss.Members);
+            }
+
+            foreach (ElementId elementId in elementIds)
+            {
+                BrxCacheColumnData columnData = BrxCacheColumnData.getCacheColumnData(elementId, true);
+                if (columnData == null || columnData.Parts.Count > 0)
+                    continue;
+
+                System.Collections.Generic.ICollection<ElementId> partIds = PartUtils.GetAssociatedParts(document, elementId, false, true);
+                columnData.OriginalWithParts = partIds.Count > 0;
+                foreach (ElementId partId in partIds)
+                {
+                    Part part = BrxElementId.getElement(partId, document) as Part;
+                    if (part == null)
+                        continue;
+
+                    Material material = null;
+                    BrxUtil.getElementMaterial(part, false, false, ref material);
+                    ElementId materialId = material != null ? material.Id : ElementId.InvalidElementId;
+
+                    BrxCachePartData partData = null;
+                    foreach (BrxCachePartData existing in columnData.Parts)
+                    {
+                        if (existing != null && existing.Material.CompareTo(materialId) == 0)
+                        {
+                            partData = existing;
+                            break;
+                        }
+                    }
+                    if (partData == null)
+                    {
+                        partData = new BrxCachePartData();
+                        partData.Material = new BrxElementId(materialId);
+                        partData.IsExcluded = part.Excluded;
+                        columnData.Parts.Add(partData);
+                    }
+                    else if (!part.Excluded)
+                    {
+                        partData.IsExcluded = false;
+                    }
+                    partData.PartIds.add(part);
+
+                    if (part.Excluded)
+                    {
+                        columnData.HasExcludedParts = true;
+                        continue;
+                    }
+
+                    BrxSolid partSolid = BrxBodyManager.instance().getSolid(part);
+                    if (!BrxSolid.isValid(partSolid))
+                        continue;
+                    if (partData.Solid == null)
+                    {
+                        partData.Solid = new BrxSolid(partSolid.getSolid());
+                    }
+                    else
+                    {
+                        BrxSolid united = partData.Solid.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
+                        if (BrxSolid.isValid(united))
+                            partData.Solid = united;
+                    }
+                    partData.Volume += partSolid.Volume;
+                    partData.Area += partSolid.SurfaceArea;
+                }
+            }
+            return ResultStatus.kOk;
+        }
     }
 }

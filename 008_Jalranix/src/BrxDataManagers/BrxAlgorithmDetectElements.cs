@@ -727,5 +727,51 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.kOk;
             }
         }
+            /// <summary>
+        /// The subcomponents of the detected family instances (nested shared families, as a
+        /// window assembly holds) join the calculation under their own categories, unless they are
+        /// in it already. A subcomponent taken in makes the selection good.
+        /// </summary>
+        protected ResultStatus detectAssemblyElementSubComponentElements(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels, ref bool bGoodGraphSel)
+        {
+            if (contextData == null)
+                return ResultStatus.kInvalidInput;
+
+            BrxElementIdArray[] lists = { contextData.WallIds, contextData.StackedWallIds, contextData.CurtainWallIds, contextData.CurtainSystemIds,
+                contextData.CurtainPanelIds, contextData.MultiElementPartIds, contextData.WindowIds, contextData.DoorIds, contextData.OpeningIds,
+                contextData.CurtainMullionIds, contextData.FloorIds, contextData.FoundationSlabIds, contextData.IsolatedFoundationIds,
+                contextData.StructuralFramingIds, contextData.ColumnIds, contextData.StructuralColumnIds, contextData.BeamSystemIds,
+                contextData.TrussIds, contextData.BasicCeilingIds, contextData.CompoundCeilingIds, contextData.BasicRoofIds,
+                contextData.GlazingRoofIds, contextData.RoofSoffitIds, contextData.StairIds, contextData.RampIds, contextData.RailingIds };
+
+            var inCalculation = new System.Collections.Generic.HashSet<int>();
+            var instances = new System.Collections.Generic.List<FamilyInstance>();
+            foreach (BrxElementIdArray list in lists)
+            {
+                for (int i = 0; list != null && i < list.Size; i++)
+                {
+                    ElementId id = list.getElementIdAt(i);
+                    if (id == null)
+                        continue;
+                    inCalculation.Add(id.IntegerValue);
+                    if (list.getElementAt(i) is FamilyInstance instance)
+                        instances.Add(instance);
+                }
+            }
+
+            foreach (FamilyInstance instance in instances)
+            {
+                foreach (ElementId subId in instance.GetSubComponentIds())
+                {
+                    if (!inCalculation.Add(subId.IntegerValue))
+                        continue;
+                    if (BrxBuildingBookManager.getElementCategory(BrxElementId.getElement(subId)) == EElementCategory.kNone)
+                        continue;
+                    contextData.addElementToCalculation(subId, EElementCategory.kNone);
+                    bGoodSelection = true;
+                }
+            }
+            return ResultStatus.kOk;
+        }
     }
 }

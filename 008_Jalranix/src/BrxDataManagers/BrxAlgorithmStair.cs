@@ -127,5 +127,43 @@ namespace Jalranix.BrxDataManagers
             }
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }
+            /// <summary>
+        /// The queued subcomponents whose type leaves a material parameter unset: their
+        /// quantity entries (in their stair's components) that carry no material take the
+        /// material the subcomponent shows by its category. Each subcomponent is handled once.
+        /// </summary>
+        protected Jalranix.BrxEnums.ResultStatus postProcessStairSubcomponents(Jalranix.BrxData.BrxBuildingBookCalculationContextData calculationContextData)
+        {
+            if (calculationContextData == null)
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+
+            foreach (BrxStairSubcomponentPostProcessData data in System.Linq.Enumerable.Distinct(mStairRunsToPostProcess, new BrxStairPostprocessDataEqComparer()))
+            {
+                if (data.Subcomponent == null || data.StairData == null)
+                    continue;
+
+                Material material = null;
+                Jalranix.BrxUtils.BrxUtil.getElementMaterial(data.Subcomponent, false, true, ref material);
+                if (material == null)
+                    continue;
+
+                Jalranix.BrxData.BrxQuantityDataArray components = null;
+                data.StairData.getFieldValue((int)Jalranix.BrxData.BrxStairData.EFields.kComponents, ref components);
+                for (int i = 0; components != null && i < components.size(); i++)
+                {
+                    Jalranix.BrxData.BrxStairSubcomponentData component = components.getAt(i) as Jalranix.BrxData.BrxStairSubcomponentData;
+                    int index = -1;
+                    if (component == null || !component.ElementIds.find(data.Subcomponent.Id, ref index))
+                        continue;
+
+                    ElementId materialId = null;
+                    component.getFieldValueExt((int)Jalranix.BrxData.BrxStairSubcomponentData.EFields.kMaterial, ref materialId);
+                    if (materialId != null && materialId != ElementId.InvalidElementId)
+                        continue;
+                    component.setFieldValue((int)Jalranix.BrxData.BrxStairSubcomponentData.EFields.kMaterial, material.Id);
+                }
+            }
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
     }
 }
