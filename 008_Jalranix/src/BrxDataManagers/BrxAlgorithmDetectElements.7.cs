@@ -761,5 +761,135 @@ namespace Jalranix.BrxDataManagers
       completeProgressBar2();
       return resultStatu;
     }
+      /// <summary>
+    /// The wrap data of the wall for its free ends (insertId null) or for the insert insertId:
+    /// taken from wrapCache when a wrap data of the same wall type, filling type and flip stands
+    /// there, else made and added to it. Each layer of the wall type's structure gets its wrap
+    /// record: it wraps when the structure lets it take part in wrapping and the end cap (for
+    /// ends) or opening wrapping (for inserts) covers its side of the core; the wrapping layers
+    /// get their profiles (computeWrapGeometryProfiles, or computeWrapGeometryProfilesNiche for
+    /// an insert whose opening does not go through the wall, a niche). wrapData is null for a
+    /// wall without a compound structure.
+    /// </summary>
+    protected ResultStatus getWrapGeometry(Wall wall, ElementId insertId, ref BrxCacheWallWrapData wrapData, List<BrxCacheWallWrapData> wrapCache)
+    {
+      wrapData = null;
+      WallType wallType = wall?.WallType;
+      CompoundStructure structure = wallType?.GetCompoundStructure();
+      if (structure == null || wrapCache == null)
+        return ResultStatus.kInvalidInput;
+
+      Element insert = insertId == null ? null : BrxElementId.getElement(insertId);
+      ElementId fillingTypeId = insert == null ? ElementId.InvalidElementId : insert.GetTypeId();
+      foreach (BrxCacheWallWrapData cached in wrapCache)
+      {
+        if (cached.WallTypeId.CompareTo(wallType.Id) == 0 && cached.FillingTypeId.CompareTo(fillingTypeId) == 0 && cached.Flipped == wall.Flipped)
+        {
+          wrapData = cached;
+          return ResultStatus.kOk;
+        }
+      }
+
+      // A niche: the insert's opening body reaches less deep into the wall than the wall is wide.
+      double wallWidth = structure.GetWidth();
+      double nicheDepth = 0.0;
+      BrxCacheWallData wallData = BrxCacheWallData.getCacheWallData(wall, false);
+      BrxCacheInsertData insertData = insert == null || wallData == null ? null : wallData.getInsertCacheData(insertId);
+      if (insertData != null && BrxSolid.isValid(insertData.Solid) && insertData.Solid.BoundingBox != null)
+      {
+        BrxBoundingBoxXYZ box = insertData.Solid.BoundingBox;
+        XYZ diagonal = box.Max - box.Min;
+        double depth = Math.Abs(diagonal.DotProduct(wall.Orientation));
+        if (depth > 1e-6 && depth < wallWidth - 1e-6)
+          nicheDepth = depth;
+      }
+
+      wrapData = new BrxCacheWallWrapData();
+      wrapData.WallTypeId.setElement(wallType.Id);
+      wrapData.FillingTypeId.setElement(fillingTypeId);
+      wrapData.Flipped = wall.Flipped;
+      if (insert != null)
+        wrapData.FillingCategory = insert.GetType();
+      if (nicheDepth > 0.0)
+      {
+        wrapData.IsNiche = true;
+        wrapData.NicheId.setElement(insertId);
+      }
+
+      IList<CompoundStructureLayer> layers = structure.GetLayers();
+      int firstCore = structure.GetFirstCoreLayerIndex();
+      int lastCore = structure.GetLastCoreLayerIndex();
+      bool exteriorWraps = insert == null
+        ? structure.EndCap == EndCapCondition.EndCapExterior
+        : structure.OpeningWrapping == OpeningWrappingCondition.Exterior || structure.OpeningWrapping == OpeningWrappingCondition.ExteriorAndInterior;
+      bool interiorWraps = insert == null
+        ? structure.EndCap == EndCapCondition.EndCapInterior
+        : structure.OpeningWrapping == OpeningWrappingCondition.Interior || structure.OpeningWrapping == OpeningWrappingCondition.ExteriorAndInterior;
+
+      for (int i = 0; i < layers.Count; i++)
+      {
+        BrxCacheLayerWrapData layerWrap = new BrxCacheLayerWrapData();
+        layerWrap.mExterior = i < firstCore;
+        layerWrap.mWidth = layers[i].Width;
+        layerWrap.mFunction = layers[i].Function;
+        layerWrap.mWraps = structure.ParticipatesInWrapping(i) && (i < firstCore ? exteriorWraps : i > lastCore && interiorWraps);
+        layerWrap.mProfile = new BrxGeProfile();
+        layerWrap.mHalfProfile = new BrxGeProfile();
+        layerWrap.mHalfCutProfile = new BrxGeProfile();
+        wrapData.LayerWrapData.Add(layerWrap);
+      }
+
+      if (wrapData.IsNiche)
+        computeWrapGeometryProfilesNiche(wrapData, wallWidth, layers.Count, firstCore, lastCore, wallWidth, null, nicheDepth);
+      else
+        computeWrapGeometryProfiles(wrapData, wallWidth, layers.Count, firstCore, lastCore, wallWidth, null, null);
+
+      wrapCache.Add(wrapData);
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// Adds the wrap record of one insert of the wall to insertWrapData: the insert, its opening
+    /// body, its location on the wall's location curve and the curve parameter there, its
+    /// height, and its opening outline: a closed loop in the wall's plane around the opening
+    /// body, along the wall at the location, from the bottom to the top of the opening.
+    /// </summary>
+    protected ResultStatus getInsertWrapData(Wall wall, BrxCacheInsertData insertData, List<BrxCacheInsertWrapData> insertWrapData)
+    {
+      if (wall == null || insertData == null || insertWrapData == null)
+        return ResultStatus.kInvalidInput;
+
+      Curve wallCurve = (wall.Location as LocationCurve)?.Curve;
+      Element insert = insertData.ElementId.getElement();
+      if (wallCurve == null || insert == null)
+        return ResultStatus.kInvalidInput;
+
+      BrxSolid opening = BrxSolid.isValid(insertData.Solid) ? insertData.Solid : BrxBodyManager.instance().getSolid(insert);
+      BrxBoundingBoxXYZ box = BrxSolid.isValid(opening) ? opening.BoundingBox : null;
+      if (box == null)
+        return ResultStatus.kInvalidInput;
+
+      XYZ location = (insert.Location as LocationPoint)?.Point ?? (box.Min + box.Max) * 0.5;
+      IntersectionResult projection = wallCurve.Project(new XYZ(location.X, location.Y, wallCurve.GetEndPoint(0).Z));
+      if (projection == null)
+        return ResultStatus.kInvalidInput;
+
+      XYZ onCurve = projection.XYZPoint;
+      XYZ along = wallCurve.ComputeDerivatives(projection.Parameter, false).BasisX.Normalize();
+      double halfWidth = Math.Abs((box.Max - box.Min).DotProduct(along)) * 0.5;
+      XYZ bottom = new XYZ(onCurve.X, onCurve.Y, box.Min.Z);
+      XYZ top = new XYZ(onCurve.X, onCurve.Y, box.Max.Z);
+      XYZ p0 = bottom - along * halfWidth, p1 = bottom + along * halfWidth, p2 = top + along * halfWidth, p3 = top - along * halfWidth;
+
+      BrxCacheInsertWrapData wrap = new BrxCacheInsertWrapData();
+      wrap.mInsertId = new BrxElementId(insert.Id);
+      wrap.mDistinctOpeningSolid = new BrxSolid(opening.getSolid());
+      wrap.mLocationPoint = bottom;
+      wrap.mCurveParameter = projection.Parameter;
+      wrap.mInsertHeight = box.Max.Z - box.Min.Z;
+      wrap.mInsertProfile.Add(CurveLoop.Create(new List<Curve> { Line.CreateBound(p0, p1), Line.CreateBound(p1, p2), Line.CreateBound(p2, p3), Line.CreateBound(p3, p0) }));
+      insertWrapData.Add(wrap);
+      return ResultStatus.kOk;
+    }
   }
 }
