@@ -588,5 +588,110 @@ namespace Jalranix.BrxDataManagers
       return ResultStatus.kOk;
     }
 
+    /// <summary>
+    /// Reads the reference planes of the insert's family: each one that a dimension ties to a
+    /// wall of the family (getElementDistToWallComponent) goes, with its distance from the wall,
+    /// into the wrap data's filling reference planes. The family document is closed after unless
+    /// bKeepFamilyDocumentOpen. In-place families are not read.
+    /// </summary>
+    protected ResultStatus getInsertRefPlanesFromFamily(Element elem, bool bKeepFamilyDocumentOpen, BrxCacheWallWrapData wrapData)
+    {
+      Family family = (elem as FamilyInstance)?.Symbol?.Family;
+      if (family == null || family.IsInPlace || wrapData == null)
+        return ResultStatus.kInvalidInput;
+
+      Document famDoc = BrxContext.currentContext().document().EditFamily(family);
+      if (famDoc == null)
+        return ResultStatus.kFail;
+      try
+      {
+        foreach (Element refPlane in new FilteredElementCollector(famDoc).OfClass(typeof(ReferencePlane)).ToElements())
+        {
+          BrxCacheRefPlaneWrapData refPlaneData = null;
+          if (getElementDistToWallComponent(famDoc, refPlane, new List<ElementId>(), ref refPlaneData) == ResultStatus.kOk && refPlaneData.locked)
+            wrapData.FillingRefPlanes.Add(refPlaneData);
+        }
+      }
+      finally
+      {
+        if (!bKeepFamilyDocumentOpen)
+          famDoc.Close(false);
+      }
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// Reads the profile of a deck profile family: the curves of its curve elements go, as one
+    /// curve array, into familyData's profile curves, with their extent along X as its length
+    /// and along Y as its height. The family document is closed after unless
+    /// bKeepFamilyDocumentOpen.
+    /// </summary>
+    protected ResultStatus getProfileCurvesFromFamily(FamilySymbol profileSymbol, bool bKeepFamilyDocumentOpen, ref BrxCacheProfileFamilyData familyData)
+    {
+      if (profileSymbol == null || profileSymbol.Family == null)
+        return ResultStatus.kInvalidInput;
+      if (familyData == null)
+        familyData = new BrxCacheProfileFamilyData();
+
+      Document famDoc = BrxContext.currentContext().document().EditFamily(profileSymbol.Family);
+      if (famDoc == null)
+        return ResultStatus.kFail;
+      try
+      {
+        CurveArray curves = new CurveArray();
+        double minX = double.MaxValue, maxX = double.MinValue, minY = double.MaxValue, maxY = double.MinValue;
+        foreach (Element e in new FilteredElementCollector(famDoc).OfClass(typeof(CurveElement)).ToElements())
+        {
+          Curve curve = (e as CurveElement)?.GeometryCurve;
+          if (curve == null)
+            continue;
+          curves.Append(curve);
+          foreach (XYZ p in curve.Tessellate())
+          {
+            minX = Math.Min(minX, p.X); maxX = Math.Max(maxX, p.X);
+            minY = Math.Min(minY, p.Y); maxY = Math.Max(maxY, p.Y);
+          }
+        }
+        if (curves.Size == 0)
+          return ResultStatus.kNotFound;
+        familyData.ProfileCurves.Append(curves);
+        familyData.Length = maxX - minX;
+        familyData.Height = maxY - minY;
+      }
+      finally
+      {
+        if (!bKeepFamilyDocumentOpen)
+          famDoc.Close(false);
+      }
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// Reads a dimension of a family document that measures from the element elId to one other
+    /// reference: dist gets its value, fp the family parameter that labels it (null when none)
+    /// and otherRef that other reference. Returns kNotFound for a dimension that does not
+    /// measure between elId and exactly one other reference. elIds (the ids on the caller's
+    /// path) is the caller's to check.
+    /// </summary>
+    protected ResultStatus parseDimension(Dimension dim, ElementId elId, List<ElementId> elIds, ref double dist, ref FamilyParameter fp, ref Reference otherRef)
+    {
+      if (dim == null || elId == null)
+        return ResultStatus.kInvalidInput;
+      ReferenceArray references = dim.References;
+      if (references == null || references.Size != 2 || !dim.Value.HasValue)
+        return ResultStatus.kNotFound;
+
+      if (references.get_Item(0).ElementId == elId)
+        otherRef = references.get_Item(1);
+      else if (references.get_Item(1).ElementId == elId)
+        otherRef = references.get_Item(0);
+      else
+        return ResultStatus.kNotFound;
+
+      dist = dim.Value.Value;
+      fp = dim.FamilyLabel;
+      return ResultStatus.kOk;
+    }
+
   } // class BrxAlgorithmDetectElements
 } // namespace Jalranix.BrxDataManagers

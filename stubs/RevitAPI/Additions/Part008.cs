@@ -81,3 +81,16 @@ namespace Autodesk.Revit.DB
         public OpeningWrappingCondition OpeningWrapping { get; set; } = OpeningWrappingCondition.None;
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class ReferenceArray : ObjectArray<Reference> { }
+
+    public partial class Dimension
+    {
+        /// <summary>The references the dimension measures between (the model file sets them).</summary>
+        public ReferenceArray References { get; internal set; } = new ReferenceArray();
+        /// <summary>The family parameter that labels the dimension; null when none does.</summary>
+        public FamilyParameter FamilyLabel { get; set; }
+    }
+}
