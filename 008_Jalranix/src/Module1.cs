@@ -1072,6 +1072,73 @@ internal partial class Module1
 		}
 	}
 
+	/// <summary>
+	/// The railing's attributes, as setStairAttributes sets a stair's: the function its type
+	/// states. typeHeight (the type's height) is not needed for it.
+	/// </summary>
+	internal static void bcu(Element railing, BrxRailingData railingData, double typeHeight)
+	{
+		Element railingType = BrxElementId.getElement(railing.GetTypeId());
+		if (railingType == null)
+			return;
+		Parameter function = railingType.get_Parameter(FunctionParameter);
+		if (function != null && function.HasValue)
+			BrxUtil.convertWallFunctionToString((WallFunction)function.AsInteger(), ref railingData.Function);
+	}
+
+	/// <summary>The longest line of the sketched stair's sketch (its references); null when it has none.</summary>
+	private static Curve getLongestSketchCurve(ICollection<ElementId> references)
+	{
+		Curve longest = null;
+		foreach (ElementId referenceId in references)
+		{
+			Curve curve = (BrxElementId.getElement(referenceId) as ModelCurve)?.GeometryCurve;
+			if (curve != null && (longest == null || curve.Length > longest.Length))
+				longest = curve;
+		}
+		return longest;
+	}
+
+	/// <summary>
+	/// The length of a sketched stair: its longest sketch line (a run boundary), else the larger
+	/// horizontal side of its bounding box.
+	/// </summary>
+	internal static double bet(Element stairElement, ICollection<ElementId> references)
+	{
+		Curve longest = getLongestSketchCurve(references);
+		if (longest != null)
+			return longest.Length;
+		BoundingBoxXYZ bounds = stairElement.get_BoundingBox(null);
+		if (bounds == null)
+			return 0d;
+		return Math.Max(bounds.Max.X - bounds.Min.X, bounds.Max.Y - bounds.Min.Y);
+	}
+
+	/// <summary>
+	/// The width of a sketched stair: the greatest distance between its longest sketch line and
+	/// the sketch lines parallel to it (the other boundary); null when no line runs parallel.
+	/// </summary>
+	internal static double? beu(Element stairElement, ICollection<ElementId> references)
+	{
+		Curve longest = getLongestSketchCurve(references);
+		if (longest == null)
+			return null;
+		List<ElementId> parallelIds = new List<ElementId>();
+		copyElementIdsIf(references, parallelIds, new BrxProcessUtils.ParallelCurvesPredicate(longest));
+		Line axis = Line.CreateUnbound(longest.GetEndPoint(0), longest.GetEndPoint(1) - longest.GetEndPoint(0));
+		double? width = null;
+		foreach (ElementId parallelId in parallelIds)
+		{
+			Curve curve = (BrxElementId.getElement(parallelId) as ModelCurve).GeometryCurve;
+			XYZ mid = curve.Evaluate(0.5, true);
+			XYZ onAxis = axis.Project(mid).XYZPoint;
+			double distance = new XYZ(mid.X - onAxis.X, mid.Y - onAxis.Y, 0d).GetLength();
+			if (distance > 1e-9 && (!width.HasValue || distance > width.Value))
+				width = distance;
+		}
+		return width;
+	}
+
 	internal static bool isStairsRun(ElementId refEid)
 	{
 		Element element = BrxElementId.getElement(refEid);
