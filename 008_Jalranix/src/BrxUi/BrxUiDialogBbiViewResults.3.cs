@@ -4,6 +4,7 @@ using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -646,6 +647,276 @@ namespace Jalranix.BrxUi
 				mGrdDatas.add((int)surfType, state);
 			}
 			return state;
+		}
+
+		/// <summary>
+		/// The level a tree node stands under: the text of its root node, which is the level node
+		/// when the tree is grouped by level.
+		/// </summary>
+		protected string getLevelNameFromTree(TreeNode node)
+		{
+			if (node == null)
+			{
+				return null;
+			}
+			TreeNode root = node;
+			while (root.Parent != null)
+			{
+				root = root.Parent;
+			}
+			BrxUiTreeNodeExtended rootNode = root as BrxUiTreeNodeExtended;
+			if (rootNode != null && rootNode.VirtualNode != null)
+			{
+				return rootNode.VirtualNode.Text;
+			}
+			return root.Text;
+		}
+
+		/// <summary>
+		/// Expand is offered while some branch is collapsed, collapse while some branch is open;
+		/// highlight and the node menu need a selected node.
+		/// </summary>
+		protected void updateTreeControlStates()
+		{
+			bool hasSelection = mTreeCategory.SelectedNode != null;
+			mBtnExpandTree.Enabled = hasTreeNodeInState(mTreeCategory.Nodes, false);
+			mBtnCollapseTree.Enabled = hasTreeNodeInState(mTreeCategory.Nodes, true);
+			mBtnHighlightTreeItem.Enabled = hasSelection;
+			mnuTreeHighlight.Enabled = hasSelection;
+			mnuTreeExpand.Enabled = hasSelection;
+			mnuTreeCollapse.Enabled = hasSelection;
+		}
+
+		private static bool hasTreeNodeInState(TreeNodeCollection nodes, bool bExpanded)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				if (node.Nodes.Count > 0 && (node.IsExpanded == bExpanded || hasTreeNodeInState(node.Nodes, bExpanded)))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Fills the results grid with dataArray. Each category keeps its own column layout: one
+		/// shown before gets its saved layout back, a new one starts from its default widths.
+		/// </summary>
+		protected void updateGridCtrl(BrxArray dataArray)
+		{
+			mGridBbi.clear(false);
+			if (dataArray == null)
+			{
+				return;
+			}
+			BrxDataGridViewState state = getGrdState(mCurrentFilterCategory);
+			mGridBbi.DefaultColWidths = BrxBuildingbookFilterCategoryEnumHandleData.getGridDefaultSize(mCurrentFilterCategory);
+			mGridBbi.init(state.mColWidths.Count > 0 ? state : null);
+			mGridBbi.init(dataArray);
+		}
+
+		/// <summary>
+		/// Shows the totals of the selected tree node on the material totals tab. The summary is
+		/// computed on first use and again after the results were edited; a multiple selection
+		/// leaves the grid empty with its message.
+		/// </summary>
+		protected void updateProjectSummaryGrid()
+		{
+			if (tabCtrl.SelectedTab != tabMatTotals)
+			{
+				return;
+			}
+			if (!mCalculationSummary.Calculated)
+			{
+				BrxCalculationSummaryDataManager.instance().computeSummary(BrxBuildingBookManager.instance().CurrentEditedCalculationType, mCalculationSummary);
+			}
+			grdProjectSummary.clear(false);
+			if (!treeHasMultiSelection(true))
+			{
+				BrxCalculationSummarySubDataArray summaryArray = getCurrentProjectSummaryArray(mTreeCategory.SelectedNode);
+				if (summaryArray != null)
+				{
+					grdProjectSummary.init(summaryArray);
+				}
+			}
+			autoHideEmptyProjectSummaryColumns(true);
+		}
+
+		/// <summary>
+		/// Rebuilds the category tree from the building data for the grouping chosen in the tree
+		/// filter box: one root per level, discipline or the document, under it the element
+		/// categories (walls, openings, ceilings, roofs and structural foundations with their
+		/// sub-categories) and, for ByLevelAndType, the element types. Each node holds the
+		/// elements of its branch and shows their number, which hiding empty nodes tests.
+		/// </summary>
+		protected void updateTreeItems()
+		{
+			BrxBuildingData buildingData = mData as BrxBuildingData;
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+			if (buildingData == null || resourceManager == null)
+			{
+				return;
+			}
+			BrxIntArray allCategories = null;
+			BrxIntArray modelCategories = null;
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref allCategories);
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref modelCategories);
+			if (allCategories == null || modelCategories == null)
+			{
+				return;
+			}
+			BrxBuildingBookCategoryTreeFilter treeFilter = (BrxBuildingBookCategoryTreeFilter)mCmbTreeFilter.SelectedIndex;
+			// The roots in the order their first element is met.
+			List<string> rootNames = new List<string>();
+			for (int i = 0; i < allCategories.Count; i++)
+			{
+				BrxArray dataArray = getDataArray((EFilterCategory)allCategories[i]);
+				for (int j = 0; dataArray != null && j < dataArray.size(); j++)
+				{
+					BrxQuantityData quantityData = dataArray.getAt(j) as BrxQuantityData;
+					string rootName = quantityData != null ? getTreeRootName(quantityData, treeFilter, resourceManager) : null;
+					if (quantityData != null && !rootNames.Contains(rootName))
+					{
+						rootNames.Add(rootName);
+					}
+				}
+			}
+			mSelectedTreeData.removeAll();
+			mSelectedTreeData.DefaultData = null;
+			mTreeCategory.VirtualNodes.removeAll();
+			BrxBuildingbookFilterCategoryEnumHandleData categoryNames = new BrxBuildingbookFilterCategoryEnumHandleData();
+			foreach (string rootName in rootNames)
+			{
+				BrxUiVirtualTreeNode rootNode = new BrxUiVirtualTreeNode(0, rootName);
+				rootNode.Data = new BrxUiBuildingBookCategoryTreeData(null, BrxUiBuildingBookCategoryTreeData.BuildingBookCategoryTreeLevel.kLevel, null, EFilterCategory.kProject);
+				int count = 0;
+				for (int i = 0; i < modelCategories.Count; i++)
+				{
+					count += addCategoryTreeNode(rootNode, (EFilterCategory)modelCategories[i], rootName, treeFilter, categoryNames, resourceManager);
+				}
+				rootNode.NumberToDisplay = count;
+				mTreeCategory.VirtualNodes.add(rootNode);
+			}
+			mTreeCategory.reapplyFilter(true, false);
+			if (mTreeCategory.Nodes.Count > 0)
+			{
+				mTreeCategory.SelectedNode = mTreeCategory.Nodes[0];
+			}
+			updateTreeControlStates();
+		}
+
+		/// <summary>
+		/// The root an element goes under: its level, its discipline (structure when it is
+		/// structural) or the document.
+		/// </summary>
+		private static string getTreeRootName(BrxQuantityData quantityData, BrxBuildingBookCategoryTreeFilter treeFilter, BrxResourceManager resourceManager)
+		{
+			switch (treeFilter)
+			{
+			case BrxBuildingBookCategoryTreeFilter.BrxBookFilterByDiscipline:
+			{
+				bool bStructural = false;
+				quantityData.getGeneralFieldValueExt((int)GeneralFields.kStructural, ref bStructural);
+				return resourceManager.getString(bStructural ? "Tree_Discipline_Structure" : "Tree_Discipline_Architecture");
+			}
+			case BrxBuildingBookCategoryTreeFilter.BrxBookFilterByDocument:
+				return BrxContext.currentContext().document().Title;
+			default:
+			{
+				string levelName = null;
+				quantityData.getGeneralFieldValueExt((int)GeneralFields.kLevel, ref levelName);
+				return levelName;
+			}
+			}
+		}
+
+		/// <summary>
+		/// Adds the node of one category under parent, holding the category's elements under that
+		/// root, with its sub-categories or element types below; returns the number of elements
+		/// in the branch. A group (walls, ceilings, roofs, structural foundations) holds no
+		/// elements of its own.
+		/// </summary>
+		private int addCategoryTreeNode(BrxUiVirtualTreeNode parent, EFilterCategory category, string rootName, BrxBuildingBookCategoryTreeFilter treeFilter, BrxBuildingbookFilterCategoryEnumHandleData categoryNames, BrxResourceManager resourceManager)
+		{
+			BrxArray dataArray = null;
+			BrxArray categoryData = getDataArray(category);
+			if (categoryData != null)
+			{
+				dataArray = new BrxArray(false, false, -1);
+				dataArray.DefaultData = categoryData.DefaultData;
+				for (int i = 0; i < categoryData.size(); i++)
+				{
+					BrxQuantityData quantityData = categoryData.getAt(i) as BrxQuantityData;
+					if (quantityData != null && getTreeRootName(quantityData, treeFilter, resourceManager) == rootName)
+					{
+						dataArray.add(quantityData);
+					}
+				}
+			}
+			BrxUiVirtualTreeNode node = new BrxUiVirtualTreeNode(0, categoryNames.convertEnumItemToString((int)category));
+			node.Data = new BrxUiBuildingBookCategoryTreeData(parent, BrxUiBuildingBookCategoryTreeData.BuildingBookCategoryTreeLevel.kCategory, dataArray, category);
+			int count = dataArray != null ? dataArray.size() : 0;
+			BrxIntArray subCategories = null;
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(category, ref subCategories);
+			if (subCategories != null)
+			{
+				int subCount = 0;
+				for (int i = 0; i < subCategories.Count; i++)
+				{
+					subCount += addCategoryTreeNode(node, (EFilterCategory)subCategories[i], rootName, treeFilter, categoryNames, resourceManager);
+				}
+				if (dataArray == null)
+				{
+					count = subCount;
+				}
+			}
+			else if (dataArray != null && treeFilter == BrxBuildingBookCategoryTreeFilter.BrxBookFilterByLevelAndType)
+			{
+				addTypeTreeNodes(node, dataArray, category);
+			}
+			node.NumberToDisplay = count;
+			parent.Nodes.add(node);
+			return count;
+		}
+
+		/// <summary>
+		/// Adds one node per element type ("family : type") of dataArray under node.
+		/// </summary>
+		private static void addTypeTreeNodes(BrxUiVirtualTreeNode node, BrxArray dataArray, EFilterCategory category)
+		{
+			List<string> typeNames = new List<string>();
+			List<BrxArray> typeData = new List<BrxArray>();
+			for (int i = 0; i < dataArray.size(); i++)
+			{
+				BrxQuantityData quantityData = dataArray.getAt(i) as BrxQuantityData;
+				if (quantityData == null)
+				{
+					continue;
+				}
+				string familyName = null;
+				string typeName = null;
+				quantityData.getGeneralFieldValueExt((int)GeneralFields.kFamilyName, ref familyName);
+				quantityData.getGeneralFieldValueExt((int)GeneralFields.kTypeName, ref typeName);
+				string name = string.Format("{0} : {1}", familyName, typeName);
+				int index = typeNames.IndexOf(name);
+				if (index < 0)
+				{
+					BrxArray typeArray = new BrxArray(false, false, -1);
+					typeArray.DefaultData = dataArray.DefaultData;
+					typeNames.Add(name);
+					typeData.Add(typeArray);
+					index = typeNames.Count - 1;
+				}
+				typeData[index].add(quantityData);
+			}
+			for (int i = 0; i < typeNames.Count; i++)
+			{
+				BrxUiVirtualTreeNode typeNode = new BrxUiVirtualTreeNode(0, typeNames[i]);
+				typeNode.Data = new BrxUiBuildingBookCategoryTreeData(node, BrxUiBuildingBookCategoryTreeData.BuildingBookCategoryTreeLevel.kType, typeData[i], category);
+				typeNode.NumberToDisplay = typeData[i].size();
+				node.Nodes.add(typeNode);
+			}
 		}
 	}
 }
