@@ -4,7 +4,9 @@ namespace Jalranix.BrxEnums
 {
   /// <summary>
   /// Values are fixed numbers, not positions, so the groups below are out of numeric order and new
-  /// entries must take an unused number below kSize rather than the next value in the list.
+  /// entries must take an unused number rather than the next value in the list. The numbers below
+  /// kSize are all taken, so the later entries stand in one block after kSize, from 700 up, clear
+  /// of GeneralFields (473 up); the fields manager holds definitions only for numbers below kSize.
   /// </summary>
   public enum Fields
   {
@@ -677,6 +679,47 @@ namespace Jalranix.BrxEnums
     kBbiWallSubGroupClass = 311,
     kBbiWallKeynote = 312,
     /// End
-    kSize = 472
+    kSize = 472,
+
+    /// Begin fields the building-book data and results dialog call, past kSize and GeneralFields
+    kWindowProductionRatePerDay = 700,
+    kWindowProductionRatePerHour = 701,
+    kQuantity = 702,
+    kSubtype = 703,
+    kUnits = 704,
+    kOrientationChecked = 705,
+    kAdjustOrientation = 706,
+    kHighlight = 707,
+    kCreatedTime = 708,
+    kPriceForCalculation = 709,
+    kCost = 710,
+    kSubTypeComputed = 711,
+    kPhaseId = 712,
+    kPhaseId1 = 713,
+    kObjectCategory = 714,
+    kBuildingPartType = 715,
+    kEmbeddedEltLinkedCnt = 716,
+    kNotExportToScheduleRegexp = 717,
+    kMaterialDescription = 718,
+    kOpeningZOffset = 719,
+    kOpeningHost = 720,
+    kOpeningXOffset = 721,
+    kOpeningElementLength = 722,
+    kOpeningElementWidth = 723,
+    kOpeningElementHeight = 724,
+    kFieldNameWorkset = 725,
+    kFieldNameRoofFlagImage = 726,
+    kFieldNameRoofFlag = 727,
+    kLevelOrViewName = 728,
+    kAreaQTO = 729,
+    kSlopedLengthQTO = 730,
+    kVolumeQTO = 731,
+    kNrElemsQTO = 732,
+    kNrInvalidPartsQTO = 733,
+    kDimensionsQTO = 734,
+    kNrHaveOverridesQTO = 735,
+    kNrComputedQTO = 736,
+    kNrLayersQTO = 737
+    /// End
   }
 }

@@ -859,14 +859,15 @@ namespace Jalranix.BrxData
             pField4.UiEditable = true;
             pField4.UiProcessModified = true;
             // Ignore is the only field that is not read-only. Multi-edit is allowed, and its
-            // change is passed on to sub data through kModifyAppliesToSubComponent.
+            // change is applied through the foundation's components field,
+            // kBbiIsolatedFoundationComponents.
             pField4.UiReadOnly = false;
             pField4.UiProcessReadOnly = true;
             pField4.UiProcessModified = true;
             pField4.UiMultiEdit = true;
             pField4.UiValidationArray.add(pFieldsManager.ValidatorBool);
             pField4.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
-            pField4.UiApplyToSubDataField = Fields.kModifyAppliesToSubComponent;
+            pField4.UiApplyToSubDataField = Fields.kBbiIsolatedFoundationComponents;
             pField4.UIColumnCanBeHidden = false;
 
             // The ignore field is registered last, so its add result becomes the result of the

@@ -359,10 +359,10 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configurationData != null)
             {
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameAreaGross);
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameCircumference);
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameLength);
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameBeamSystemComponentInfo);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Area);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Circumference);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Length);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Components);
                 configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameWorkset);
                 // Height is one of the BNL-standard fields. Its definition comes from
                 // registerFields, which is called after the configuration is registered.

@@ -432,25 +432,24 @@ namespace Jalranix.BrxData
       // create different fields
       if (pQuantityConfiguration != null)
       {
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kType);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubType);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOName);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubtype);
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubTypeComputed);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kLevelId);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOLevel);
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPhaseId);
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPhaseId1);
 
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kObjectCategory);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kBuildingPartType);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kEmbeddedEltLinkedCnt);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kNotExportToScheduleRegexp);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kMaterialDescription);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kObjectCategory);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBuildingPartType);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kEmbeddedEltLinkedCnt);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kNotExportToScheduleRegexp);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kMaterialDescription);
 
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiHostOrMatrixParentIdArray);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiMaterialTags);
-        // The description key is cast to a field, like the comments field definition that uses the
-        // same key in registerFields.
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)BrxBbiKeys.kBbiDescriptionKey);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiObjectCategory);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiDoorHost);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiDoorMaterials);
+        // The comments field, the same one the comments field definition in registerFields uses.
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiDoorComments);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiDoorDIN);
       }
 
       // register through base
@@ -520,7 +519,7 @@ namespace Jalranix.BrxData
           pFieldElementId.UiEditable = true;
           pFieldElementId.UiMultiEdit = true;
 
-          eRetVal = pMgr.addFieldDefinition(Fields.kBbiHostOrMatrixParentIdArray,
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorHost,
           (BrxFieldDefinitionData)pFieldElementId);
         }
 
@@ -537,7 +536,7 @@ namespace Jalranix.BrxData
 
           pField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-          eRetVal = pMgr.addFieldDefinition(Fields.kBbiMaterialTags, (BrxFieldDefinitionData)pField);
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorMaterials, (BrxFieldDefinitionData)pField);
         }
 
         BrxFieldDefinitionDataString prtDesc = new BrxFieldDefinitionDataString();
@@ -554,7 +553,7 @@ namespace Jalranix.BrxData
 
           prtDesc.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-          eRetVal = pMgr.addFieldDefinition((Fields)BrxBbiKeys.kBbiDescriptionKey, (BrxFieldDefinitionData)prtDesc);
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorComments, (BrxFieldDefinitionData)prtDesc);
         }
 
         BrxFieldDefinitionDataInteger prtCateg = new BrxFieldDefinitionDataInteger();
@@ -571,7 +570,7 @@ namespace Jalranix.BrxData
           // uses to turn the stored value into text.
           prtCateg.EnumHandleData = pEnum;
 
-          eRetVal = pMgr.addFieldDefinition(Fields.kBbiObjectCategory, (BrxFieldDefinitionData)prtCateg);
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorDIN, (BrxFieldDefinitionData)prtCateg);
         }
       }
       // eRetVal holds the status of the last registration that ran, so an earlier failed

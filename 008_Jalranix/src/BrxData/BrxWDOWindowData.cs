@@ -361,7 +361,7 @@ namespace Jalranix.BrxData
 
             if (bbConfData != null)
             {
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kType);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOName);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kQuantity);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubtype);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kUnits);
@@ -490,9 +490,9 @@ namespace Jalranix.BrxData
         {
             BrxElementIdArray idArray = null;
 
-            // For the logic info field the stored hosts are formatted into sValue, but the base
+            // For the general host field the stored hosts are formatted into sValue, but the base
             // call below is still made with the same string and its status is returned.
-            if (nIndex == (int)Jalranix.BrxEnums.Fields.kWDOWindowLogicInfo)
+            if (nIndex == (int)Jalranix.BrxEnums.GeneralFields.kHost)
             {
                 var ret = getFieldValueExt((int)EFields.kHost, ref idArray);
 

@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
             // the order they are added.
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningZOffset);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningHost);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningType);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOName);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningXOffset);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementLength);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementWidth);

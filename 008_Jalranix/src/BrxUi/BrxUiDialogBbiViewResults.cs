@@ -490,7 +490,7 @@ namespace Jalranix.BrxUi
 				}
 				// Only quantity summary buttons open the subareas dialog; any other button click
 				// is accepted without action.
-				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.AreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.SlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.VolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.DimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrLayersQTO)
+				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.kAreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kSlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kVolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kDimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrLayersQTO)
 				{
 					return ResultStatus.kOk;
 				}
@@ -524,42 +524,42 @@ namespace Jalranix.BrxUi
 				mDialogSubareas.Data = quantityArray;
 				// Maps the clicked summary field to the summarized data type the subdialog works
 				// with; an unmatched field leaves kNONE, which skips recalculation below.
-				if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.AreaQTO)
+				if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kAreaQTO)
 				{
 					dataType = DataType.kBdFloatSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.SlopedLengthQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kSlopedLengthQTO)
 				{
 					dataType = DataType.kBdLengthSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.VolumeQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kVolumeQTO)
 				{
 					dataType = DataType.kBdVolumeSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrElemsQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrElemsQTO)
 				{
 					dataType = DataType.kBdNrElemsSummarize;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrInvalidPartsQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrInvalidPartsQTO)
 				{
 					dataType = DataType.kBdNrInvalidPartsSummary;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.DimensionsQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kDimensionsQTO)
 				{
 					dataType = DataType.kBdDimensionsSummarize;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrHaveOverridesQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrHaveOverridesQTO)
 				{
 					dataType = DataType.kBdNrHaveOverridesSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrLayersQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrLayersQTO)
 				{
 					dataType = DataType.kBdNrLayersSummarized;
 				}
 				else
 				{
 					DataType dataType2 = dataType;
-					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
+					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
 					dataType = dataType3;
 				}
 				BrxCacheManager.instance();
