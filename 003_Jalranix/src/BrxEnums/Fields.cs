@@ -6,7 +6,9 @@ namespace Jalranix.BrxEnums
   /// Values are fixed numbers, not positions, so the groups below are out of numeric order and new
   /// entries must take an unused number rather than the next value in the list. The numbers below
   /// kSize are all taken, so the later entries stand in one block after kSize, from 700 up, clear
-  /// of GeneralFields (473 up); the fields manager holds definitions only for numbers below kSize.
+  /// of GeneralFields (473 up). The fields manager holds definitions only for numbers below kSize,
+  /// so these get none: a quantity configuration that lists one drops it once all data is
+  /// registered, and a data object creates fields only for defined entries.
   /// </summary>
   public enum Fields
   {
@@ -684,42 +686,19 @@ namespace Jalranix.BrxEnums
     /// Begin fields the building-book data and results dialog call, past kSize and GeneralFields
     kWindowProductionRatePerDay = 700,
     kWindowProductionRatePerHour = 701,
-    kQuantity = 702,
-    kSubtype = 703,
-    kUnits = 704,
-    kOrientationChecked = 705,
-    kAdjustOrientation = 706,
-    kHighlight = 707,
-    kCreatedTime = 708,
-    kPriceForCalculation = 709,
-    kCost = 710,
-    kSubTypeComputed = 711,
-    kPhaseId = 712,
-    kPhaseId1 = 713,
-    kObjectCategory = 714,
-    kBuildingPartType = 715,
-    kEmbeddedEltLinkedCnt = 716,
-    kNotExportToScheduleRegexp = 717,
-    kMaterialDescription = 718,
-    kOpeningZOffset = 719,
-    kOpeningHost = 720,
-    kOpeningXOffset = 721,
-    kOpeningElementLength = 722,
-    kOpeningElementWidth = 723,
-    kOpeningElementHeight = 724,
-    kFieldNameWorkset = 725,
-    kFieldNameRoofFlagImage = 726,
-    kFieldNameRoofFlag = 727,
-    kLevelOrViewName = 728,
-    kAreaQTO = 729,
-    kSlopedLengthQTO = 730,
-    kVolumeQTO = 731,
-    kNrElemsQTO = 732,
-    kNrInvalidPartsQTO = 733,
-    kDimensionsQTO = 734,
-    kNrHaveOverridesQTO = 735,
-    kNrComputedQTO = 736,
-    kNrLayersQTO = 737
+    kFieldNameWorkset = 702,
+    kFieldNameRoofFlagImage = 703,
+    kFieldNameRoofFlag = 704,
+    kLevelOrViewName = 705,
+    kAreaQTO = 706,
+    kSlopedLengthQTO = 707,
+    kVolumeQTO = 708,
+    kNrElemsQTO = 709,
+    kNrInvalidPartsQTO = 710,
+    kDimensionsQTO = 711,
+    kNrHaveOverridesQTO = 712,
+    kNrComputedQTO = 713,
+    kNrLayersQTO = 714
     /// End
   }
 }

@@ -432,18 +432,20 @@ namespace Jalranix.BrxData
       // create different fields
       if (pQuantityConfiguration != null)
       {
+        // The eleven kBbiWDO* fields are the shared ones BrxWDOBaseData defines (data indexes 0 to
+        // 10); the door's host, materials, comments and DIN follow.
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOName);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubtype);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubTypeComputed);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOQuantityId);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOHeight);
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOLevel);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPhaseId);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPhaseId1);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOWidth);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOArea);
 
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kObjectCategory);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBuildingPartType);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kEmbeddedEltLinkedCnt);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kNotExportToScheduleRegexp);
-        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kMaterialDescription);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOElementArea);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOCircumference);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOElementCircumference);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOIgnore);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOHostQuantityId);
 
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiDoorHost);
         pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiDoorMaterials);

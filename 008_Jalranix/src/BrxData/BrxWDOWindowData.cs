@@ -320,9 +320,10 @@ namespace Jalranix.BrxData
 
         public override object createNew(Jalranix.BrxEnums.NewDataType newDataType)
         {
-            // A clone is a plain new object; all other kinds are created through the standard
-            // manager so the standard's own window type is used.
-            if (Jalranix.BrxEnums.NewDataType.kNewCompleteData == newDataType)
+            // A new instance is a plain new object (the standard manager asks for one); all other
+            // kinds are created through the standard manager so the standard's own window type is
+            // used.
+            if (Jalranix.BrxEnums.NewDataType.kNewInstance == newDataType)
                 return new BrxWDOWindowData();
 
             BrxIData data = null;
@@ -361,17 +362,19 @@ namespace Jalranix.BrxData
 
             if (bbConfData != null)
             {
+                // The eleven kBbiWDO* fields are the shared ones BrxWDOBaseData defines (data
+                // indexes 0 to 10); the window's host, materials and comments follow.
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOName);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kQuantity);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubtype);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kUnits);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kOrientationChecked);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kAdjustOrientation);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kHighlight);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kCreatedTime);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOQuantityId);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOHeight);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOWidth);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOArea);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOElementArea);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOCircumference);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOElementCircumference);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOLevel);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPriceForCalculation);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kCost);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOIgnore);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWDOHostQuantityId);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowHost);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowMaterials);
                 bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiWindowComments);
@@ -479,7 +482,7 @@ namespace Jalranix.BrxData
             if (wData == null)
                 return null;
 
-            return wData.createNew(Jalranix.BrxEnums.NewDataType.kNewInstance) as BrxWDOWindowData;
+            return wData.createNew(Jalranix.BrxEnums.NewDataType.kNewCompleteData) as BrxWDOWindowData;
         }
 
         /// @brief Gets a general field value as string.

@@ -192,15 +192,16 @@ namespace Jalranix.BrxData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if(quantityData!=null)
         {
-            // These are the quantity fields reported for openings under the EN 13370 function, in
-            // the order they are added.
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningZOffset);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningHost);
+            // These are the quantity fields reported for openings: the eleven kBbiWDO* fields
+            // BrxWDOBaseData defines (data indexes 0 to 10), then the opening's own. The
+            // configuration is ordered by data index once all data is registered.
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOQuantityId);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOLevel);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOName);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningXOffset);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementLength);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementWidth);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementHeight);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOElementArea);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOElementCircumference);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOIgnore);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOHostQuantityId);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOCircumference);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOArea);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiWDOWidth);
