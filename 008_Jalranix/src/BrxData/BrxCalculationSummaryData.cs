@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			if (filterCategory == EFilterCategory.kInvalid)
+			if (filterCategory == EFilterCategory.kProject)
 			{
 				return summaryDataForLevel;
 			}
@@ -218,7 +218,7 @@ namespace Jalranix.BrxData
 
 		public BrxCalculationSummarySubData getSummaryDataForCategory(EFilterCategory filterCategory)
 		{
-			if (filterCategory == EFilterCategory.kInvalid)
+			if (filterCategory == EFilterCategory.kProject)
 			{
 				return mRootByProject;
 			}

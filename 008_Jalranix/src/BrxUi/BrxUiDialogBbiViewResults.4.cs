@@ -32,7 +32,7 @@ namespace Jalranix.BrxUi
             System.Type firstDataType = null;
             int index = 0;
             int count = (int)this.mTreeCategory.SelectedNodes.size();
-            while (index <= count)
+            while (index < count)
             {
                 object item = this.mTreeCategory.SelectedNodes.getAt(index);
                 TreeNode treeNode;

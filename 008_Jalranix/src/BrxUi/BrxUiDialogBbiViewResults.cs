@@ -29,11 +29,12 @@ namespace Jalranix.BrxUi
 			}
 		}
 
-		public readonly List<BrxPropertyFilterSet> mFilters;
+		// One filter set per category, indexed by the category value, up to kBrxDocumentName.
+		public readonly List<BrxPropertyFilterSet> mFilters = Enumerable.Range(0, (int)EFilterCategory.kBrxDocumentName + 1).Select(i => new BrxPropertyFilterSet()).ToList();
 
-		public BrxCalculationSummaryData mCalculationSummary;
+		public BrxCalculationSummaryData mCalculationSummary = new BrxCalculationSummaryData();
 
-		public readonly BrxHighlightContext mHighlightContext;
+		public readonly BrxHighlightContext mHighlightContext = new BrxHighlightContext();
 
 		protected Button btnOK;
 
@@ -183,7 +184,7 @@ namespace Jalranix.BrxUi
 
 		protected BrxUiDialogSubareas mDialogSubareas;
 
-		protected readonly List<BrxViewData> mViews;
+		protected readonly List<BrxViewData> mViews = new List<BrxViewData>();
 
 		protected BrxQuantityData mQntDataBackup;
 
@@ -199,7 +200,7 @@ namespace Jalranix.BrxUi
 
 		protected bool mbUpdatingData;
 
-		protected readonly BrxMap mGrdDatas;
+		protected readonly BrxMap mGrdDatas = new BrxMap();
 
 		protected int mHighlightMethodSelected;
 
@@ -209,7 +210,7 @@ namespace Jalranix.BrxUi
 
 		protected readonly BrxIntArray mSummaryColumnContainsData;
 
-		protected BrxArray mSelectedTreeData;
+		protected BrxArray mSelectedTreeData = new BrxArray(false, false, -1);
 
 		public override void setDataToDialog()
 		{
@@ -240,6 +241,13 @@ namespace Jalranix.BrxUi
 					mCmbViewDisplayStyle.addItem(BrxViewsManager.getDisplayStyleName(DisplayStyle.FlatColors));
 					mCmbViewDisplayStyle.addItem(BrxViewsManager.getDisplayStyleName(DisplayStyle.Realistic));
 					mCmbViewDisplayStyle.addItem(BrxViewsManager.getDisplayStyleName(DisplayStyle.RealisticWithEdges));
+					// The tree groupings in the order of BrxBuildingBookCategoryTreeFilter, so the
+					// selected index is the filter.
+					mCmbTreeFilter.clear();
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByLevel"));
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByLevelAndType"));
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByDiscipline"));
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByDocument"));
 					cmbUseView.clear();
 					// Only views the kBB module supports are offered; mViews is kept parallel to
 					// the combo items, so index i in one matches index i in the other.
