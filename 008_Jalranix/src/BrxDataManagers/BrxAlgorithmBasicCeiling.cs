@@ -430,6 +430,73 @@ namespace Jalranix.BrxDataManagers
 		}
 
 		/// <summary>
+		/// One insert's opening: the part of the opening body inside the whole ceiling, measured on
+		/// its top faces, as a subtracted subarea. Its loops are added to the ceiling's loops, so
+		/// the first subarea's perimeter counts the opening edges too.
+		/// </summary>
+		public ResultStatus computeSubarea(int insertNumber, BrxCacheBasicCeilingInsertData insertData, BrxCacheBasicCeilingData cacheBasicCeilingData, BrxSolid openingBody, BrxQuantityDataArray quantityDataArray, BrxBasicCeilingData basicCeilingData, CurveArrArray curveLoops, BrxBuildingBookCalculationTypeData calculationType)
+		{
+			if (insertData == null || !BrxSolid.isValid(openingBody) || quantityDataArray == null || calculationType == null)
+			{
+				return ResultStatus.kError;
+			}
+			Element insert = insertData.ElementId.getElement();
+			if (insert == null)
+			{
+				return ResultStatus.kError;
+			}
+			BrxSolid cut = openingBody.boolOper(cacheBasicCeilingData.SolidWithoutSubtractions, BrxBoolOperType.kBoolOperIntersect);
+			if (!BrxSolid.isValid(cut))
+			{
+				return ResultStatus.kNotFound;
+			}
+			BrxBasicCeilingSubareaData subarea = BrxBasicCeilingSubareaData.createInstance();
+			if (subarea == null)
+			{
+				return ResultStatus.kError;
+			}
+			subarea.ElementIds.add(insert.Id);
+			subarea.Id = calculationType.BuildingData.NextDataID;
+			subarea.ParentData = basicCeilingData;
+			double area = 0.0;
+			using (FaceArray faces = new FaceArray())
+			using (CurveArrArray loops = new CurveArrArray())
+			{
+				cut.getTopBottomSolidFaces(true, faces);
+				foreach (Face face in faces)
+				{
+					if (face == null)
+					{
+						continue;
+					}
+					CurveArrArray faceLoops = loops;
+					BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref faceLoops);
+					area = face.Area + area;
+				}
+				subarea.addFaces(loops, EFaceType.kElementSlice);
+				subarea.setFieldValue(4, BrxGeometryUtils.getLength(loops));
+				foreach (CurveArray loop in loops)
+				{
+					curveLoops.Append(loop);
+				}
+			}
+			subarea.setGeometry(cut, false);
+			BrxIntArray quantityIds = null;
+			basicCeilingData.getFieldValue(3, ref quantityIds);
+			string name = string.Empty;
+			BrxBuildingBookManager.instance().formatElementName(insert, insertNumber, ref name);
+			subarea.setFieldValue(0, 1);
+			subarea.setFieldValue(1, name);
+			subarea.setFieldValue(2, quantityIds);
+			subarea.setFieldValue(3, area);
+			subarea.setFieldValue(5, false);
+			// An opening is subtracted from the ceiling total.
+			subarea.setFieldValue(6, false);
+			subarea.setFieldValue(7, 5);
+			return groupSubarea(subarea, quantityDataArray);
+		}
+
+		/// <summary>
 		/// A subarea merges into the first existing one with the same category, family name,
 		/// element name, area (field 3) and perimeter (field 4), each compared within 1e-05. A
 		/// merge adds the element, quantity ids, first face, solids and grid lines to the existing
