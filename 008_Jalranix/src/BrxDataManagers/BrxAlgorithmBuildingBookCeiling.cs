@@ -618,6 +618,148 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
+        /// The part's own subarea measured gross (slice of the solid without subtractions: surface,
+        /// volume, vertical side faces, perimeter), then one subtracted subarea per insert whose
+        /// opening body cuts the part. A membrane part has no solid: its surface is where its
+        /// neighbour layers touch, and it gets no opening subareas.
+        /// </summary>
+        protected ResultStatus computeSubareas(BrxCacheFloorData cacheCeilingData, BrxCeilingLayerData layerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheLayerData cacheLayerData, Level level, BrxIntArray ceilingQIds)
+        {
+            if (cacheCeilingData == null || layerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            Element element = cacheCeilingData.Element;
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (element == null || contextData == null || contextData.CurrentCalculationType == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+            this.computeCeilingLayerGeometry(cacheCeilingData, cacheLayerData, cachePartData, false);
+            double thickness = 0.0;
+            if (cacheLayerData.TypeLayerData != null)
+            {
+                thickness = cacheLayerData.TypeLayerData.Thickness;
+            }
+            BrxCeilingLayerSubareaData subarea = BrxCeilingLayerSubareaData.createInstance();
+            if (subarea == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            subarea.Id = buildingData.NextDataID;
+            subarea.ElementIds.add(element.Id);
+            subarea.ParentData = layerData;
+            double surface = 0.0;
+            double volume = 0.0;
+            double sideArea = 0.0;
+            double circumference = 0.0;
+            using (CurveArrArray curves = new CurveArrArray())
+            {
+                if (cachePartData.IsMembraneLayer)
+                {
+                    cacheLayerData.getCeilingFacesForMembrane(cacheCeilingData, cacheCeilingData.Layers.IndexOf(cacheLayerData), subarea, ref surface, curves);
+                }
+                else if (cachePartData.SolidWithoutSubstraction != null)
+                {
+                    foreach (Face face in cachePartData.FacesWithoutSubstractionSliced)
+                    {
+                        surface += face.Area;
+                        CurveArrArray loops = curves;
+                        BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref loops);
+                    }
+                    subarea.addFaces(cachePartData.FacesWithoutSubstractionSliced, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice);
+                    volume = cachePartData.SolidWithoutSubstraction.Volume;
+                    // Side faces are the vertical faces around the edge of the part.
+                    foreach (Face face in cachePartData.SolidWithoutSubstraction.getFaceArray())
+                    {
+                        PlanarFace planarFace = face as PlanarFace;
+                        if (planarFace == null || !BrxUtil.isZero(planarFace.FaceNormal.Z))
+                        {
+                            continue;
+                        }
+                        sideArea += face.Area;
+                        BrxFaceData faceData = new BrxFaceData();
+                        faceData.setGeometry(face);
+                        subarea.FacesSideArea.Add(faceData);
+                    }
+                    subarea.setGeometry(cachePartData.SolidWithoutSubstraction, false);
+                }
+                circumference = BrxGeometryUtils.getLength(curves);
+                if (subarea.FaceCircumference.GridLines == null)
+                {
+                    subarea.FaceCircumference.GridLines = new CurveArray();
+                }
+                foreach (CurveArray loop in curves)
+                {
+                    foreach (Curve curve in loop)
+                    {
+                        subarea.FaceCircumference.GridLines.Append(curve);
+                    }
+                }
+            }
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kCount, 1);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSign, true);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kThickness, thickness);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSurface, surface);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kVolume, volume);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSideArea, sideArea);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kCircumference, circumference);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, ceilingQIds);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, false);
+            subarea.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, 3);
+            this.groupSubarea(subarea, quantityDataArray);
+            if (cachePartData.IsMembraneLayer || cachePartData.SolidWithoutSubstraction == null)
+            {
+                return ResultStatus.kOk;
+            }
+            // Openings: the part of each insert body inside the part, measured on its top faces.
+            foreach (BrxCacheInsertData insertData in cacheCeilingData.Inserts)
+            {
+                if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
+                {
+                    continue;
+                }
+                BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+                if (!BrxSolid.isValid(cut))
+                {
+                    continue;
+                }
+                BrxCeilingLayerSubareaData opening = BrxCeilingLayerSubareaData.createInstance();
+                if (opening == null)
+                {
+                    continue;
+                }
+                opening.Id = buildingData.NextDataID;
+                opening.ElementIds.add(insertData.Element.Id);
+                opening.ParentData = layerData;
+                double openingSurface = 0.0;
+                using (FaceArray faces = new FaceArray())
+                {
+                    cut.getTopBottomSolidFaces(true, faces);
+                    foreach (Face face in faces)
+                    {
+                        openingSurface += face.Area;
+                    }
+                    opening.addFaces(faces, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice);
+                }
+                opening.setGeometry(cut, false);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kCount, 1);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSign, false);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kThickness, thickness);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSurface, openingSurface);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kVolume, cut.Volume);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kSideArea, 0.0);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kCircumference, 0.0);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, ceilingQIds);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, false);
+                opening.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, 5);
+                this.groupSubarea(opening, quantityDataArray);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Prepares sliced solids and faces for measuring a part. The part is cut by a plane
         /// parallel to the ceiling, located at the middle of its layer. Membrane parts, in-place
         /// ceilings and ceilings already computed are left untouched. If bIsSinglePartModified is

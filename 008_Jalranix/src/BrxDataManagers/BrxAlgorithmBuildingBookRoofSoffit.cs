@@ -567,6 +567,148 @@ namespace Jalranix.BrxDataManagers
 		}
 
 		/// <summary>
+		/// The part's own subarea measured gross (slice of the solid without subtractions: surface,
+		/// volume, vertical side faces, perimeter), then one subtracted subarea per insert whose
+		/// opening body cuts the part. A membrane part has no solid: its surface is where its
+		/// neighbour layers touch, and it gets no opening subareas.
+		/// </summary>
+		protected ResultStatus computeSubareas(BrxCacheFloorData cacheRoofSoffitData, BrxRoofSoffitLayerData layerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheLayerData cacheLayerData, Level level, BrxIntArray roofSoffitQIds)
+		{
+			if (cacheRoofSoffitData == null || layerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null)
+			{
+				return ResultStatus.kError;
+			}
+			Element element = cacheRoofSoffitData.Element;
+			BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+			if (element == null || contextData == null || contextData.CurrentCalculationType == null)
+			{
+				return ResultStatus.kError;
+			}
+			BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+			computeRoofSoffitLayerGeometry(cacheRoofSoffitData, cacheLayerData, cachePartData, false);
+			double thickness = 0.0;
+			if (cacheLayerData.TypeLayerData != null)
+			{
+				thickness = cacheLayerData.TypeLayerData.Thickness;
+			}
+			BrxRoofSoffitLayerSubareaData subarea = BrxRoofSoffitLayerSubareaData.createInstance();
+			if (subarea == null)
+			{
+				return ResultStatus.kError;
+			}
+			subarea.Id = buildingData.NextDataID;
+			subarea.ElementIds.add(element.Id);
+			subarea.ParentData = layerData;
+			double surface = 0.0;
+			double volume = 0.0;
+			double sideArea = 0.0;
+			double circumference = 0.0;
+			using (CurveArrArray curves = new CurveArrArray())
+			{
+				if (cachePartData.IsMembraneLayer)
+				{
+					cacheLayerData.getCeilingFacesForMembrane(cacheRoofSoffitData, cacheRoofSoffitData.Layers.IndexOf(cacheLayerData), subarea, ref surface, curves);
+				}
+				else if (cachePartData.SolidWithoutSubstraction != null)
+				{
+					foreach (Face face in cachePartData.FacesWithoutSubstractionSliced)
+					{
+						surface += face.Area;
+						CurveArrArray loops = curves;
+						BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref loops);
+					}
+					subarea.addFaces(cachePartData.FacesWithoutSubstractionSliced, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice);
+					volume = cachePartData.SolidWithoutSubstraction.Volume;
+					// Side faces are the vertical faces around the edge of the part.
+					foreach (Face face in cachePartData.SolidWithoutSubstraction.getFaceArray())
+					{
+						PlanarFace planarFace = face as PlanarFace;
+						if (planarFace == null || !BrxUtil.isZero(planarFace.FaceNormal.Z))
+						{
+							continue;
+						}
+						sideArea += face.Area;
+						BrxFaceData faceData = new BrxFaceData();
+						faceData.setGeometry(face);
+						subarea.FacesSideArea.Add(faceData);
+					}
+					subarea.setGeometry(cachePartData.SolidWithoutSubstraction, false);
+				}
+				circumference = BrxGeometryUtils.getLength(curves);
+				if (subarea.FaceCircumference.GridLines == null)
+				{
+					subarea.FaceCircumference.GridLines = new CurveArray();
+				}
+				foreach (CurveArray loop in curves)
+				{
+					foreach (Curve curve in loop)
+					{
+						subarea.FaceCircumference.GridLines.Append(curve);
+					}
+				}
+			}
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kCount, 1);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kSign, true);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kThickness, thickness);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kSurface, surface);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kVolume, volume);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kSideArea, sideArea);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kCircumference, circumference);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kQuantityId, roofSoffitQIds);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kIgnore, false);
+			subarea.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kQuantityType, 3);
+			groupSubarea(subarea, quantityDataArray);
+			if (cachePartData.IsMembraneLayer || cachePartData.SolidWithoutSubstraction == null)
+			{
+				return ResultStatus.kOk;
+			}
+			// Openings: the part of each insert body inside the part, measured on its top faces.
+			foreach (BrxCacheInsertData insertData in cacheRoofSoffitData.Inserts)
+			{
+				if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
+				{
+					continue;
+				}
+				BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+				if (!BrxSolid.isValid(cut))
+				{
+					continue;
+				}
+				BrxRoofSoffitLayerSubareaData opening = BrxRoofSoffitLayerSubareaData.createInstance();
+				if (opening == null)
+				{
+					continue;
+				}
+				opening.Id = buildingData.NextDataID;
+				opening.ElementIds.add(insertData.Element.Id);
+				opening.ParentData = layerData;
+				double openingSurface = 0.0;
+				using (FaceArray faces = new FaceArray())
+				{
+					cut.getTopBottomSolidFaces(true, faces);
+					foreach (Face face in faces)
+					{
+						openingSurface += face.Area;
+					}
+					opening.addFaces(faces, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice);
+				}
+				opening.setGeometry(cut, false);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kCount, 1);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kSign, false);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kThickness, thickness);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kSurface, openingSurface);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kVolume, cut.Volume);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kSideArea, 0.0);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kCircumference, 0.0);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kQuantityId, roofSoffitQIds);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kIgnore, false);
+				opening.setFieldValue((int)BrxRoofSoffitLayerSubareaData.EFields.kQuantityType, 5);
+				groupSubarea(opening, quantityDataArray);
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// Slices a part solid with a vertical plane placed inside the layer. It stores the slice
 		/// curve, the normal, the sliced solids and their faces. Membrane, in-place and already
 		/// computed elements return kOK without slicing.

@@ -566,6 +566,148 @@ namespace Jalranix.BrxDataManagers
 		}
 
 		/// <summary>
+		/// The part's own subarea measured gross (slice of the solid without subtractions: surface,
+		/// volume, vertical side faces, perimeter), then one subtracted subarea per insert whose
+		/// opening body cuts the part. A membrane part has no solid: its surface is where its
+		/// neighbour layers touch, and it gets no opening subareas.
+		/// </summary>
+		protected ResultStatus computeSubareas(BrxCacheFloorData cacheSlabData, BrxFoundationSlabLayerData layerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheLayerData cacheLayerData, Level level, BrxIntArray slabQIds)
+		{
+			if (cacheSlabData == null || layerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null)
+			{
+				return ResultStatus.kInvalidData;
+			}
+			Element element = cacheSlabData.Element;
+			BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+			if (element == null || contextData == null || contextData.CurrentCalculationType == null)
+			{
+				return ResultStatus.kInvalidData;
+			}
+			BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+			computeSlabLayerGeometry(cacheSlabData, cacheLayerData, cachePartData, false);
+			double thickness = 0.0;
+			if (cacheLayerData.TypeLayerData != null)
+			{
+				thickness = cacheLayerData.TypeLayerData.Thickness;
+			}
+			BrxFoundationSlabLayerSubareaData subarea = BrxFoundationSlabLayerSubareaData.createInstance();
+			if (subarea == null)
+			{
+				return ResultStatus.kInvalidData;
+			}
+			subarea.Id = buildingData.NextDataID;
+			subarea.ElementIds.add(element.Id);
+			subarea.ParentData = layerData;
+			double surface = 0.0;
+			double volume = 0.0;
+			double sideArea = 0.0;
+			double circumference = 0.0;
+			using (CurveArrArray curves = new CurveArrArray())
+			{
+				if (cachePartData.IsMembraneLayer)
+				{
+					cacheLayerData.getFloorFacesForMembrane(cacheSlabData, cacheSlabData.Layers.IndexOf(cacheLayerData), subarea, ref surface, curves);
+				}
+				else if (cachePartData.SolidWithoutSubstraction != null)
+				{
+					foreach (Face face in cachePartData.FacesWithoutSubstractionSliced)
+					{
+						surface += face.Area;
+						CurveArrArray loops = curves;
+						BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref loops);
+					}
+					subarea.addFaces(cachePartData.FacesWithoutSubstractionSliced, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice);
+					volume = cachePartData.SolidWithoutSubstraction.Volume;
+					// Side faces are the vertical faces around the edge of the part.
+					foreach (Face face in cachePartData.SolidWithoutSubstraction.getFaceArray())
+					{
+						PlanarFace planarFace = face as PlanarFace;
+						if (planarFace == null || !BrxUtil.isZero(planarFace.FaceNormal.Z))
+						{
+							continue;
+						}
+						sideArea += face.Area;
+						BrxFaceData faceData = new BrxFaceData();
+						faceData.setGeometry(face);
+						subarea.FacesSideArea.Add(faceData);
+					}
+					subarea.setGeometry(cachePartData.SolidWithoutSubstraction, false);
+				}
+				circumference = BrxGeometryUtils.getLength(curves);
+				if (subarea.FaceCircumference.GridLines == null)
+				{
+					subarea.FaceCircumference.GridLines = new CurveArray();
+				}
+				foreach (CurveArray loop in curves)
+				{
+					foreach (Curve curve in loop)
+					{
+						subarea.FaceCircumference.GridLines.Append(curve);
+					}
+				}
+			}
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCount, 1);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSign, true);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kThickness, thickness);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSurface, surface);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kVolume, volume);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSideArea, sideArea);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCircumference, circumference);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, slabQIds);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);
+			subarea.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, 3);
+			groupSubarea(subarea, quantityDataArray);
+			if (cachePartData.IsMembraneLayer || cachePartData.SolidWithoutSubstraction == null)
+			{
+				return ResultStatus.kOk;
+			}
+			// Openings: the part of each insert body inside the part, measured on its top faces.
+			foreach (BrxCacheInsertData insertData in cacheSlabData.Inserts)
+			{
+				if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
+				{
+					continue;
+				}
+				BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+				if (!BrxSolid.isValid(cut))
+				{
+					continue;
+				}
+				BrxFoundationSlabLayerSubareaData opening = BrxFoundationSlabLayerSubareaData.createInstance();
+				if (opening == null)
+				{
+					continue;
+				}
+				opening.Id = buildingData.NextDataID;
+				opening.ElementIds.add(insertData.Element.Id);
+				opening.ParentData = layerData;
+				double openingSurface = 0.0;
+				using (FaceArray faces = new FaceArray())
+				{
+					cut.getTopBottomSolidFaces(true, faces);
+					foreach (Face face in faces)
+					{
+						openingSurface += face.Area;
+					}
+					opening.addFaces(faces, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice);
+				}
+				opening.setGeometry(cut, false);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCount, 1);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSign, false);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kThickness, thickness);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSurface, openingSurface);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kVolume, cut.Volume);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kSideArea, 0.0);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCircumference, 0.0);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, slabQIds);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);
+				opening.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, 5);
+				groupSubarea(opening, quantityDataArray);
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// Builds a slice plane through the layer at the slab's top normal and stores the sliced
 		/// solids and faces on the part; membrane parts, in-place slabs and already computed slabs
 		/// are left unchanged.
