@@ -740,6 +740,208 @@ namespace Jalranix.BrxDataManagers
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// Roof-wide values before the layers: each part's geometry check, the slope, the ridge
+        /// height (highest point of the roof above its level) and the edge lengths of its upward
+        /// faces. An edge on one face only is an eave when level and a gable when sloped; an edge
+        /// shared by two faces is a ridge when level, else a hip where the faces meet convex and a
+        /// valley where they meet concave.
+        /// </summary>
+        protected ResultStatus computeRoof(Element elemRoof, BrxRoofData roofData, BrxCacheRoofData cacheRoofData, BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (elemRoof == null || roofData == null || cacheRoofData == null || typeData == null)
+                return ResultStatus.kFail;
+
+            foreach (BrxCacheRoofLayerData cacheLayerData in cacheRoofData.Layers)
+            {
+                if (cacheLayerData == null)
+                    continue;
+                foreach (BrxCachePartData cachePartData in cacheLayerData.Parts)
+                {
+                    if (cachePartData != null)
+                        computeRoofLayerGeometry(cacheRoofData, cacheLayerData, cachePartData, cachePartData.IsModified);
+                }
+            }
+
+            RoofBase roof = elemRoof as RoofBase;
+            if (roof != null)
+                roofData.setFieldValue((int)BrxRoofData.EFields.kSlope, BrxGeometryUtils.getSlopeAngle(roof));
+
+            BrxSolid solid = cacheRoofData.SolidWithoutSubtractions;
+            if (!BrxSolid.isValid(solid))
+                solid = cacheRoofData.Solid;
+            if (!BrxSolid.isValid(solid))
+                return ResultStatus.kOk;
+
+            Level level = null;
+            BrxUtil.getLevel(elemRoof, ref level);
+            roofData.setFieldValue((int)BrxRoofData.EFields.kRidgeHeight, solid.BoundingBox.Max.Z - (level != null ? level.Elevation : 0.0));
+
+            // Gable, eave, ridge, hip and valley, in this order.
+            double[] lengths = new double[5];
+            BrxFaceData[] edgeFaces = { roofData.FaceGableLength, roofData.FaceEaveLength, roofData.FaceRidgeLength, roofData.FaceHipRafterLength, roofData.FaceValleyLength };
+            foreach (BrxFaceData edgeFace in edgeFaces)
+            {
+                if (edgeFace.GridLines == null)
+                    edgeFace.GridLines = new CurveArray();
+            }
+            using (FaceArray faces = new FaceArray())
+            using (CurveArrArray loops = new CurveArrArray())
+            {
+                // One loop list per face, with the face it came from.
+                List<Face> loopFaces = new List<Face>();
+                solid.getTopBottomSolidFaces(true, faces);
+                foreach (Face face in faces)
+                {
+                    CurveArrArray faceLoops = new CurveArrArray();
+                    BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref faceLoops);
+                    foreach (CurveArray loop in faceLoops)
+                    {
+                        loops.Append(loop);
+                        loopFaces.Add(face);
+                    }
+                }
+                for (int i = 0; i < loops.Size; i++)
+                {
+                    foreach (Curve curve in loops[i])
+                    {
+                        bool bLevel = BrxUtilDb.compare(curve.GetEndPoint(0).Z, curve.GetEndPoint(1).Z) == CompareStatus.kEquals && BrxUtilDb.compare(curve.GetEndPoint(0).Z, curve.Evaluate(0.5, true).Z) == CompareStatus.kEquals;
+                        int nOther = -1;
+                        for (int j = 0; j < loops.Size && nOther < 0; j++)
+                        {
+                            if (j == i)
+                                continue;
+                            foreach (Curve otherCurve in loops[j])
+                            {
+                                if (BrxGeometryUtils.areCurvesEqualTol(curve, otherCurve, 0.01))
+                                {
+                                    nOther = j;
+                                    break;
+                                }
+                            }
+                        }
+                        int nKind;
+                        if (nOther < 0)
+                            nKind = bLevel ? 1 : 0;
+                        else if (nOther < i)
+                            continue; // a shared edge is counted from the first of its two faces
+                        else if (bLevel)
+                            nKind = 2;
+                        else
+                        {
+                            // The faces meet convex when this face lies below the other face's plane.
+                            Face otherFace = loopFaces[nOther];
+                            BoundingBoxUV box = loopFaces[i].GetBoundingBox();
+                            BoundingBoxUV otherBox = otherFace.GetBoundingBox();
+                            XYZ point = loopFaces[i].Evaluate(0.5 * (box.Min + box.Max));
+                            XYZ otherNormal = otherFace.ComputeNormal(0.5 * (otherBox.Min + otherBox.Max));
+                            nKind = (point - curve.Evaluate(0.5, true)).DotProduct(otherNormal) < 0.0 ? 3 : 4;
+                        }
+                        edgeFaces[nKind].GridLines.Append(curve);
+                        lengths[nKind] += curve.Length;
+                    }
+                }
+            }
+            roofData.setFieldValue((int)BrxRoofData.EFields.kGableLength, lengths[0]);
+            roofData.setFieldValue((int)BrxRoofData.EFields.kEaveLength, lengths[1]);
+            roofData.setFieldValue((int)BrxRoofData.EFields.kRidgeLength, lengths[2]);
+            roofData.setFieldValue((int)BrxRoofData.EFields.kHipRafterLength, lengths[3]);
+            roofData.setFieldValue((int)BrxRoofData.EFields.kValleyLength, lengths[4]);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The part's own subarea (its solid without subtractions), then one subtracted subarea per
+        /// insert whose opening body cuts the part. The exterior and interior surfaces are where each
+        /// solid touches the layer's exterior and interior faces. A membrane part has no solid and
+        /// keeps zero values.
+        /// </summary>
+        protected ResultStatus computeSubareas(BrxCacheRoofData cacheRoofData, BrxRoofLayerData layerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheRoofLayerData cacheLayerData, Level level, BrxIntArray roofQIds)
+        {
+            if (cacheRoofData == null || layerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null)
+                return ResultStatus.kFail;
+
+            Element elemRoof = cacheRoofData.Element;
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (elemRoof == null || contextData == null || contextData.CurrentCalculationType == null)
+                return ResultStatus.kFail;
+            BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+
+            double dThickness = 0.0;
+            if (cacheLayerData.TypeLayerData != null)
+                dThickness = cacheLayerData.TypeLayerData.Thickness;
+
+            // The part itself first, then the cut of each insert inside it.
+            List<BrxSolid> solids = new List<BrxSolid>();
+            List<ElementId> elementIds = new List<ElementId>();
+            solids.Add(cachePartData.SolidWithoutSubstraction);
+            elementIds.Add(elemRoof.Id);
+            if (BrxSolid.isValid(cachePartData.SolidWithoutSubstraction))
+            {
+                foreach (BrxCacheInsertData insertData in cacheRoofData.Inserts)
+                {
+                    if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
+                        continue;
+                    BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+                    if (!BrxSolid.isValid(cut))
+                        continue;
+                    solids.Add(cut);
+                    elementIds.Add(insertData.Element.Id);
+                }
+            }
+
+            for (int n = 0; n < solids.Count; n++)
+            {
+                BrxRoofLayerSubareaData subareaData = BrxRoofLayerSubareaData.createInstance();
+                if (subareaData == null)
+                    continue;
+                subareaData.Id = buildingData.NextDataID;
+                subareaData.ElementIds.add(elementIds[n]);
+                subareaData.ParentData = layerData;
+
+                double dExterior = 0.0, dInterior = 0.0, dVolume = 0.0;
+                if (BrxSolid.isValid(solids[n]))
+                {
+                    for (int side = 0; side < 2; side++)
+                    {
+                        bool bExterior = side == 0;
+                        double dArea = 0.0;
+                        List<CurveArrArray> faceCurvesTouching = new List<CurveArrArray>();
+                        List<Curve> faceCurves = new List<Curve>();
+                        List<XYZ> faceNormals = new List<XYZ>();
+                        FaceArray extraFaces = new FaceArray();
+                        getTouchingFacesSurface(solids[n], bExterior ? cacheLayerData.ExteriorFacesWS : cacheLayerData.InteriorFacesWS, ref dArea, faceCurvesTouching, faceCurves, faceNormals, extraFaces);
+                        for (int i = 0; i < faceCurvesTouching.Count && i < faceCurves.Count; i++)
+                        {
+                            if (faceCurves[i] != null && faceNormals[i] != null)
+                                subareaData.addFacesSurface(faceCurvesTouching[i], faceCurves[i], faceNormals[i], EFaceType.kElementSlice, bExterior);
+                        }
+                        foreach (Face extraFace in extraFaces)
+                            subareaData.addFacesSurfaceExtra(null, extraFace, EFaceType.kElementSlice, bExterior);
+                        if (bExterior)
+                            dExterior = dArea;
+                        else
+                            dInterior = dArea;
+                    }
+                    dVolume = solids[n].Volume;
+                    subareaData.setGeometry(solids[n], false);
+                }
+
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kCount, 1);
+                // An opening is subtracted from the layer total.
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kSign, n == 0);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kThickness, dThickness);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kExteriorSurface, dExterior);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kInteriorSurface, dInterior);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kVolume, dVolume);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kQuantityId, roofQIds);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kIgnore, false);
+                subareaData.setFieldValue((int)BrxRoofLayerSubareaData.EFields.kQuantityType, n == 0 ? 3 : 5);
+                groupSubarea(subareaData, quantityDataArray);
+            }
+            return ResultStatus.kOk;
+        }
+
         protected ResultStatus computeRoofLayerGeometry(BrxCacheRoofData cacheRoofData, BrxCacheRoofLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
         {
 

@@ -1137,6 +1137,152 @@ namespace Jalranix.BrxDataManagers
 			return result;
 		}
 
+		/// <summary>
+		/// The part's own subarea measured gross (slice of the solid without subtractions along the
+		/// location curve: area, volume, length along the slice, height), then one subtracted subarea
+		/// per insert whose opening body cuts the part, with its reveals. A membrane part has no solid:
+		/// its area is where its neighbour layers touch, and it gets no opening subareas.
+		/// </summary>
+		protected ResultStatus computeSubareas(BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxWallLayerData layerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheLayerData cacheLayerData, Level level, BrxIntArray wallQIds)
+		{
+			if (cacheWallData == null || layerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			Element element = cacheWallData.Element;
+			BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+			if (element == null || contextData == null || contextData.CurrentCalculationType == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+			this.computeWallLayerGeometry(cacheWallData, wallLocationCurve, cacheLayerData, cachePartData, false);
+			double thickness = 0.0;
+			if (cacheLayerData.TypeLayerData != null)
+			{
+				thickness = cacheLayerData.TypeLayerData.Thickness;
+			}
+			BrxWallLayerSubareaData subarea = BrxWallLayerSubareaData.createInstance();
+			if (subarea == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			subarea.Id = buildingData.NextDataID;
+			subarea.ElementIds.add(element.Id);
+			subarea.ParentData = layerData;
+			double area = 0.0;
+			double volume = 0.0;
+			double length = 0.0;
+			double height = 0.0;
+			if (cachePartData.IsMembraneLayer)
+			{
+				using (CurveArrArray curves = new CurveArrArray())
+				{
+					cacheLayerData.getWallWrapFacesForMembrane(cacheWallData, cacheWallData.Layers.IndexOf(cacheLayerData), subarea, wallLocationCurve, ref area, curves);
+				}
+				if (wallLocationCurve != null)
+				{
+					length = wallLocationCurve.Length;
+				}
+			}
+			else if (cachePartData.SolidWithoutSubstraction != null)
+			{
+				foreach (Face face in cachePartData.FacesWithoutSubstractionSliced)
+				{
+					area += face.Area;
+				}
+				subarea.addFaces(cachePartData.FacesWithoutSubstractionSliced, cachePartData.SliceCurve, XYZ.BasisZ, EFaceType.kElementSlice);
+				volume = cachePartData.SolidWithoutSubstraction.Volume;
+				if (cachePartData.SliceCurve != null)
+				{
+					length = cachePartData.SliceCurve.Length;
+				}
+				subarea.setGeometry(cachePartData.SolidWithoutSubstraction, false);
+			}
+			if (length > 1E-05)
+			{
+				height = area / length;
+			}
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kCount, 1);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, true);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kThickness, thickness);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, length);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, height);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, area);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, volume);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kInnerReveals, 0.0);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kOuterReveals, 0.0);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, wallQIds);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, false);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityType, 3);
+			this.groupSubarea(subarea, quantityDataArray);
+			if (cachePartData.IsMembraneLayer || cachePartData.SolidWithoutSubstraction == null)
+			{
+				return ResultStatus.kOk;
+			}
+			// Openings: the part of each insert body inside the part, measured on the same slice.
+			foreach (BrxCacheInsertData insertData in cacheWallData.Inserts)
+			{
+				if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
+				{
+					continue;
+				}
+				BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+				if (!BrxSolid.isValid(cut))
+				{
+					continue;
+				}
+				BrxWallLayerSubareaData opening = BrxWallLayerSubareaData.createInstance();
+				if (opening == null)
+				{
+					continue;
+				}
+				opening.Id = buildingData.NextDataID;
+				opening.ElementIds.add(insertData.Element.Id);
+				opening.ParentData = layerData;
+				double openingArea = 0.0;
+				BrxSolid cutSliced = null;
+				if (cachePartData.SliceCurve != null)
+				{
+					cut.slice(cachePartData.SliceCurve, XYZ.BasisZ, ref cutSliced);
+				}
+				if (cutSliced != null)
+				{
+					using (FaceArray faces = new FaceArray())
+					{
+						cutSliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, faces);
+						foreach (Face face in faces)
+						{
+							openingArea += face.Area;
+						}
+						opening.addFaces(faces, cachePartData.SliceCurve, XYZ.BasisZ, EFaceType.kElementSlice);
+					}
+				}
+				opening.setGeometry(cut, false);
+				double openingHeight = cut.BoundingBox.Height;
+				double openingLength = 0.0;
+				if (openingHeight > 1E-05)
+				{
+					openingLength = openingArea / openingHeight;
+				}
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kCount, 1);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, false);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kThickness, thickness);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, openingLength);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, openingHeight);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, openingArea);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, cut.Volume);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kInnerReveals, 0.0);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kOuterReveals, 0.0);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, wallQIds);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, false);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityType, 5);
+				this.computeInnerOuterReveals(opening, insertData.Element, insertData, cacheWallData, cacheLayerData, cachePartData);
+				this.groupSubarea(opening, quantityDataArray);
+			}
+			return ResultStatus.kOk;
+		}
+
 		protected ResultStatus computeWallLayerGeometry(BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
 		{
 			BrxSolid brxSolid = null;

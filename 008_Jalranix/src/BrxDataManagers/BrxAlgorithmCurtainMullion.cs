@@ -294,6 +294,55 @@ namespace Jalranix.BrxDataManagers
             return resultStatus;
         }
         /// <summary>
+        /// One subarea for the mullion: its length along the location curve and the volume of its
+        /// solid, grouped with equal mullions of the same family and type.
+        /// </summary>
+        protected ResultStatus computeSubareas(BrxCacheHostElementData pCacheHostElementData, BrxCurtainMullionData curtainMullionData, BrxQuantityDataArray quantityDataArray, BrxIntArray mullionQIds)
+        {
+            if (pCacheHostElementData is null || curtainMullionData is null || quantityDataArray is null)
+            {
+                return ResultStatus.kFail;
+            }
+            var pElement = pCacheHostElementData.Element;
+            var pType = BrxBuildingBookManager.instance().CalculationContextData?.CurrentCalculationType;
+            if (pElement is null || pType is null)
+            {
+                return ResultStatus.kFail;
+            }
+            if (BrxCurtainMullionSubareaData.createInstance() is not { } subarea)
+            {
+                return ResultStatus.kFail;
+            }
+            subarea.ElementIds.add(pElement.Id);
+            subarea.Id = pType.BuildingData.NextDataID;
+            subarea.ParentData = curtainMullionData;
+
+            double length = 0.0;
+            if (pElement.Location is LocationCurve locationCurve && locationCurve.Curve is not null)
+            {
+                length = locationCurve.Curve.Length;
+            }
+            double volume = 0.0;
+            if (BrxSolid.isValid(pCacheHostElementData.Solid))
+            {
+                volume = pCacheHostElementData.Solid.Volume;
+                subarea.setGeometry(pCacheHostElementData.Solid, false);
+            }
+
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kCount, 1);
+            BrxUiCmnStringResources.instance();
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kName, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBbDefaultSubareaLabel));
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kSign, true);
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kLength, length);
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kVolume, volume);
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kQuantityId, mullionQIds);
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kIgnore, false);
+            subarea.setFieldValue((int)BrxCurtainMullionSubareaData.EFields.kQuantityType, 3);
+            groupSubarea(subarea, quantityDataArray);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// group Subarea
         /// </summary>
         /// <param name="curtainMullionSubareaData"></param>
