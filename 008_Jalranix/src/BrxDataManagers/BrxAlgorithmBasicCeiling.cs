@@ -459,8 +459,9 @@ namespace Jalranix.BrxDataManagers
 			subarea.Id = calculationType.BuildingData.NextDataID;
 			subarea.ParentData = basicCeilingData;
 			double area = 0.0;
+			// The loops are handed on to the ceiling's loops, so they are not disposed here.
+			CurveArrArray loops = new CurveArrArray();
 			using (FaceArray faces = new FaceArray())
-			using (CurveArrArray loops = new CurveArrArray())
 			{
 				cut.getTopBottomSolidFaces(true, faces);
 				foreach (Face face in faces)
