@@ -9,8 +9,8 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheBasicCeilingInsertData : IDisposable
     {
-        private readonly BrxElementId mElementId;
-        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodies;
+        private readonly BrxElementId mElementId = new BrxElementId();
+        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodies = new List<Jalranix.BrxGeometry.BrxSolid>();
 
         private void cleanup()
         {
@@ -49,8 +49,8 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheBasicCeilingData : BrxCacheLayeredElementData
     {
-        private readonly List<BrxCacheBasicCeilingInsertData> mInserts;
-        private readonly BrxElementIdArray mIntersectingElements;
+        private readonly List<BrxCacheBasicCeilingInsertData> mInserts = new List<BrxCacheBasicCeilingInsertData>();
+        private readonly BrxElementIdArray mIntersectingElements = new BrxElementIdArray();
         private bool mbComputed;
         private bool mbIsValid;
         private BrxElementId mHost;

@@ -10,11 +10,11 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheColumnData : BrxCacheElementData
     {
-        private readonly BrxCachePartDataArray mParts;
+        private readonly BrxCachePartDataArray mParts = new BrxCachePartDataArray();
         private bool mbOriginalWithParts;
         private bool mbIsInPlace;
         private bool mbHasExcludedParts;
-        private readonly BrxElementIdArray mIntersectingElements;
+        private readonly BrxElementIdArray mIntersectingElements = new BrxElementIdArray();
 
         private void cleanup()
         {

@@ -9,8 +9,8 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheCurtainPanelInsertData : IDisposable
     {
-        private readonly BrxElementId mElementId;
-        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodies;
+        private readonly BrxElementId mElementId = new BrxElementId();
+        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodies = new List<Jalranix.BrxGeometry.BrxSolid>();
 
         private void cleanup()
         {
@@ -48,8 +48,8 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheCurtainPanelData : BrxCacheHostElementData
     {
-        private readonly BrxElementId mHostId;
-        private readonly List<BrxCacheCurtainPanelInsertData> mInserts;
+        private readonly BrxElementId mHostId = new BrxElementId();
+        private readonly List<BrxCacheCurtainPanelInsertData> mInserts = new List<BrxCacheCurtainPanelInsertData>();
         private bool mComputed;
 
         private void cleanup()

@@ -15,7 +15,7 @@ namespace Jalranix.BrxData
   /// </summary>
   public class BrxCacheElementData : IDisposable, System.IComparable
   {
-    protected readonly BrxElementId mElementId;
+    protected readonly BrxElementId mElementId = new BrxElementId();
     protected BrxSolid mSolid;
     protected bool bBodyInitialized;
 

@@ -14,7 +14,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheElementTypeData : BrxCacheElementData
     {
-        private readonly BrxCacheTypeLayerDataArray mTypeLayers;
+        private readonly BrxCacheTypeLayerDataArray mTypeLayers = new BrxCacheTypeLayerDataArray();
         private int mnCurrentLayer;
         private int mnLayerCount;
         private double mdDeletedLayersWidth;

@@ -11,7 +11,7 @@ namespace Jalranix.BrxData
     {
         private Autodesk.Revit.DB.Curve mCurve;
         private Jalranix.BrxGeometry.BrxSolid mBody;
-        private readonly BrxElementIdArray mExteriorElements;
+        private readonly BrxElementIdArray mExteriorElements = new BrxElementIdArray();
 
         private void cleanup()
         {

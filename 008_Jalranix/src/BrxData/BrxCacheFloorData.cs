@@ -11,10 +11,10 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheFloorData : BrxCacheLayeredElementData
     {
-        private readonly BrxCacheLayerDataArray mLayers;
-        private readonly BrxCacheInsertDataArray mInserts;
+        private readonly BrxCacheLayerDataArray mLayers = new BrxCacheLayerDataArray();
+        private readonly BrxCacheInsertDataArray mInserts = new BrxCacheInsertDataArray();
         private BrxCacheElementTypeData mElementTypeData;
-        private readonly BrxElementIdArray mIntersectingElements;
+        private readonly BrxElementIdArray mIntersectingElements = new BrxElementIdArray();
         private bool mbMembraneLayerSet;
         private bool mbComputed;
         private bool mbOriginalWithParts;

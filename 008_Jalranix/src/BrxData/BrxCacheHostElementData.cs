@@ -11,7 +11,7 @@ namespace Jalranix.BrxData
   /// </summary>
   public class BrxCacheHostElementData : BrxCacheElementData
   {
-    protected readonly BrxSolid mSolidWithoutSubtractions;
+    protected readonly BrxSolid mSolidWithoutSubtractions = new BrxSolid();
 
     public ResultStatus setSolidWithoutSubstractions(BrxSolid pSolid)
     {

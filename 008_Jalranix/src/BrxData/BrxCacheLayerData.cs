@@ -20,7 +20,7 @@ namespace Jalranix.BrxData
         // the parts this layer contain of, just one in most case,
         // just two for skirting(plinth/skirting line, on top of the plinth, which hangs over the plinth)
         // For the doors and windows, the part can be many more, one side.
-        private readonly BrxCachePartDataArray mParts;
+        private readonly BrxCachePartDataArray mParts = new BrxCachePartDataArray();
         /// <summary>
         /// Null for layers without type data. Neighbour searches skip such layers.
         /// </summary>
@@ -35,7 +35,7 @@ namespace Jalranix.BrxData
         /// <summary>
         /// Read-only reference; entries may be null and are skipped when used.
         /// </summary>
-        readonly List<BrxCacheLayerWrapData> mWallWrapDataArray;
+        readonly List<BrxCacheLayerWrapData> mWallWrapDataArray = new List<BrxCacheLayerWrapData>();
 
         private void uninitialize()
         {

@@ -15,7 +15,7 @@ namespace Jalranix.BrxData
 {
   public class BrxCachePartData : IDisposable
   {
-    private readonly BrxElementIdArray mPartIds;
+    private readonly BrxElementIdArray mPartIds = new BrxElementIdArray();
     private BrxSolid mSolid;
     private BrxSolid mSolidWithoutWrap;
     private BrxSolid mSolidWithoutSubstraction;
@@ -23,8 +23,8 @@ namespace Jalranix.BrxData
     private BrxSolid mSolidSliced;
     private BrxSolid mSolidSlicedWithoutWrap;
     private BrxSolid mSolidOfExcludedPart;
-    private readonly FaceArray mFacesWithoutSubstractionSliced;
-    private readonly FaceArray mFacesSliced;
+    private readonly FaceArray mFacesWithoutSubstractionSliced = new FaceArray();
+    private readonly FaceArray mFacesSliced = new FaceArray();
     private Curve mSliceCurve;
     private XYZ mSliceNormal;
 

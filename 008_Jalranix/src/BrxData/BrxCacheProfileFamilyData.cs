@@ -45,7 +45,7 @@ namespace Jalranix.BrxData
             GC.SuppressFinalize(this);
         }
 
-        private readonly CurveArrArray mProfileCurves;
+        private readonly CurveArrArray mProfileCurves = new CurveArrArray();
 
         private double mdLength;
 

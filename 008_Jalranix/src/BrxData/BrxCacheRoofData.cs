@@ -16,10 +16,10 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheRoofData : BrxCacheLayeredElementData
     {
-        readonly BrxCacheRoofLayerDataArray mLayers;
-        readonly BrxCacheInsertDataArray mInserts;
+        readonly BrxCacheRoofLayerDataArray mLayers = new BrxCacheRoofLayerDataArray();
+        readonly BrxCacheInsertDataArray mInserts = new BrxCacheInsertDataArray();
         BrxCacheElementTypeData mElementTypeData;
-        readonly BrxElementIdArray mIntersectingElements;
+        readonly BrxElementIdArray mIntersectingElements = new BrxElementIdArray();
         bool mbMembraneLayerSet;
         bool mbComputed;
         bool mbOriginalWithParts;

@@ -16,8 +16,8 @@ public class BrxCacheRoofLayerData : BrxCacheLayerData
     /// <summary>
     /// Geometry is owned by this record and released in Dispose(true).
     /// </summary>
-    private readonly FaceArray mExteriorFacesWS;
-    private readonly FaceArray mInteriorFacesWS;
+    private readonly FaceArray mExteriorFacesWS = new FaceArray();
+    private readonly FaceArray mInteriorFacesWS = new FaceArray();
 
     private void cleanup()
     {

@@ -24,8 +24,8 @@ namespace Jalranix.BrxData
         private double mdThickness;
         private MaterialFunctionAssignment mFunction;
         private StructDeckEmbeddingType mDeckType;
-        private readonly BrxElementId mMaterialId;
-        private readonly BrxElementId mNewMaterialId;
+        private readonly BrxElementId mMaterialId = new BrxElementId();
+        private readonly BrxElementId mNewMaterialId = new BrxElementId();
 
         private void cleanup()
         {

@@ -153,12 +153,12 @@ namespace Jalranix.BrxData
             }
         }
 
-        private readonly BrxElementIdArray mWindows;
-        private readonly BrxElementIdArray mDoors;
-        private readonly BrxElementIdArray mOpenings;
+        private readonly BrxElementIdArray mWindows = new BrxElementIdArray();
+        private readonly BrxElementIdArray mDoors = new BrxElementIdArray();
+        private readonly BrxElementIdArray mOpenings = new BrxElementIdArray();
 
-        private readonly Jalranix.BrxGeometry.BrxSolid mSolidWithoutWindowsDoorsOpenings;
-        private readonly Jalranix.BrxUtils.BrxArray mOpeningBodies;
+        private readonly Jalranix.BrxGeometry.BrxSolid mSolidWithoutWindowsDoorsOpenings = new Jalranix.BrxGeometry.BrxSolid();
+        private readonly Jalranix.BrxUtils.BrxArray mOpeningBodies = new Jalranix.BrxUtils.BrxArray();
 
         private bool_t mbOpeningBodyInitialised;
     }

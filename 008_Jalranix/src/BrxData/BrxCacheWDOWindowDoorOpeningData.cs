@@ -104,11 +104,11 @@ namespace Jalranix.BrxData
             }
         }
 
-        private readonly BrxElementId mHost;
+        private readonly BrxElementId mHost = new BrxElementId();
 
-        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodies;
+        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodies = new List<Jalranix.BrxGeometry.BrxSolid>();
 
-        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodiesWithoutCuts;
+        private readonly List<Jalranix.BrxGeometry.BrxSolid> mOpeningBodiesWithoutCuts = new List<Jalranix.BrxGeometry.BrxSolid>();
 
         private bool_t mComputed;
     }

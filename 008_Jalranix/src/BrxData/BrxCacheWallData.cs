@@ -16,14 +16,14 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCacheWallData : BrxCacheLayeredElementData
     {
-        private readonly BrxCacheLayerDataArray mLayers;
-        private readonly BrxCacheInsertDataArray mInserts;
-        private readonly BrxCacheInsertDataArray mSweepRevealInsertDataArray;
+        private readonly BrxCacheLayerDataArray mLayers = new BrxCacheLayerDataArray();
+        private readonly BrxCacheInsertDataArray mInserts = new BrxCacheInsertDataArray();
+        private readonly BrxCacheInsertDataArray mSweepRevealInsertDataArray = new BrxCacheInsertDataArray();
         private BrxCacheElementTypeData mElementTypeData;
-        private readonly List<BrxCacheCuttingWallData> mIntersectingWalls;
-        private readonly BrxElementIdArray mIntersectingElements;
-        private readonly BrxElementIdArray mEndsJoiningWallsIdsS;
-        private readonly BrxElementIdArray mEndsJoiningWallsIdsE;
+        private readonly List<BrxCacheCuttingWallData> mIntersectingWalls = new List<BrxCacheCuttingWallData>();
+        private readonly BrxElementIdArray mIntersectingElements = new BrxElementIdArray();
+        private readonly BrxElementIdArray mEndsJoiningWallsIdsS = new BrxElementIdArray();
+        private readonly BrxElementIdArray mEndsJoiningWallsIdsE = new BrxElementIdArray();
         private bool mbMembraneLayerSet;
         private bool mbComputed;
         private bool mbOriginalWithParts;
@@ -32,8 +32,8 @@ namespace Jalranix.BrxData
         private BrxElementId mHost;
         private bool mbIsInPlace;
         private bool mbIsVoidInPlace;
-        private readonly BrxSolid mSolidWithCrossedWallCuts;
-        private readonly CurveArray mSliceingCurves;
+        private readonly BrxSolid mSolidWithCrossedWallCuts = new BrxSolid();
+        private readonly CurveArray mSliceingCurves = new CurveArray();
 
         /// <summary>
         /// Clears the layer and intersection lists before their owners are disposed in Dispose.

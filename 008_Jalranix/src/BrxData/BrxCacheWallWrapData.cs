@@ -123,9 +123,9 @@ namespace Jalranix.BrxData
             GC.SuppressFinalize(this);
         }
 
-        private readonly BrxElementId mWallTypeId;
+        private readonly BrxElementId mWallTypeId = new BrxElementId();
 
-        private readonly BrxElementId mFillingTypeId;
+        private readonly BrxElementId mFillingTypeId = new BrxElementId();
 
         private Type mFillingCategory;
 
@@ -133,14 +133,14 @@ namespace Jalranix.BrxData
 
         private bool_t mbIsNiche;
 
-        private readonly BrxElementId mNicheId;
+        private readonly BrxElementId mNicheId = new BrxElementId();
 
-        private readonly List<CurveLoop> mFillingProfile;
+        private readonly List<CurveLoop> mFillingProfile = new List<CurveLoop>();
 
-        private readonly List<BrxCacheRefPlaneWrapData> mFillingRefPlanes;
+        private readonly List<BrxCacheRefPlaneWrapData> mFillingRefPlanes = new List<BrxCacheRefPlaneWrapData>();
 
-        private readonly List<Plane> mFillingRefCenter;
+        private readonly List<Plane> mFillingRefCenter = new List<Plane>();
 
-        private readonly List<BrxCacheLayerWrapData> mLayerWrapData;
+        private readonly List<BrxCacheLayerWrapData> mLayerWrapData = new List<BrxCacheLayerWrapData>();
     }
 }

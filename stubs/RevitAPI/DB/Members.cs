@@ -287,8 +287,11 @@ namespace Autodesk.Revit.DB
     {
         internal readonly HashSet<ModelCurve> mSloped = new HashSet<ModelCurve>();
         internal readonly Dictionary<ModelCurve, double> mSlopes = new Dictionary<ModelCurve, double>();
+        internal ModelCurveArrArray mProfiles;
+        /// <summary>The sketch's model lines, made on the first call and kept, so each call gives the same ones.</summary>
         public ModelCurveArrArray GetProfiles()
         {
+            if (mProfiles != null) return mProfiles;
             var r = new ModelCurveArrArray();
             foreach (CurveArray loop in mSketch)
             {
@@ -296,6 +299,7 @@ namespace Autodesk.Revit.DB
                 foreach (var c in loop) a.Append(new ModelLine { mDoc = mDoc, Location = new LocationCurve(c) });
                 r.Append(a);
             }
+            mProfiles = r;
             return r;
         }
         public bool get_DefinesSlope(ModelCurve c) => mSloped.Contains(c);
