@@ -642,13 +642,13 @@ namespace Jalranix.BrxData
       {
          // we need these helper funcs so that external dlls can access these values although the corresponding fieldinfo cannot be imported via idl
 
-         if (nIndex == (int)BrxTableFunctionValueFieldData.EBuildingBookFieldsExt.kBbiBasicCeilingSubareaAreaExt)
+         if (nIndex == (int)GeneralFields.kSurface)
          {
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kSurface, ref dValue);
          }
 
          // The deduction length external field reads the circumference slot.
-         if (nIndex == (int)BrxTableFunctionValueFieldData.EBuildingBookFieldsExt.kBbiBasicCeilingSubareaDeductionLengthExt)
+         if (nIndex == (int)GeneralFields.kCircumference)
          {
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kCircumference, ref dValue);
          }
@@ -660,7 +660,7 @@ namespace Jalranix.BrxData
       {
          // we need these helper funcs so that external dlls can access these values although the corresponding fieldinfo cannot be imported via idl
 
-         if (nIndex == (int)BrxTableFunctionValueFieldData.EBuildingBookFieldsExt.kBbiBasicCeilingSubareaQuantityTypeExt)
+         if (nIndex == (int)GeneralFields.kQuantityType)
          {
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kQuantityType, ref dValue);
          }
@@ -671,7 +671,7 @@ namespace Jalranix.BrxData
       {
          // we need these helper funcs so that external dlls can access these values although the corresponding fieldinfo cannot be imported via idl
 
-         if (nIndex == (int)BrxTableFunctionValueFieldData.EBuildingBookFieldsExt.kBbiBasicCeilingSubareaIgnoreExt)
+         if (nIndex == (int)GeneralFields.kIgnore)
          {
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kIgnore, ref bValue);
          }

@@ -75,7 +75,7 @@ namespace Jalranix.BrxData
                 // Hidden trusses, and those whose Id is at or above
                 // ReservedId.kFirstViewportFormsId, are left out of both the level and project
                 // totals.
-                if (!bIsHidden && trussData.Id < ReservedId.kFirstViewportFormsId)
+                if (!bIsHidden && trussData.Id < (int)ReservedId.kFirstViewportFormsId)
                 {
                     sLevelName = trussData.getLevel();
                     // Trusses with no level, or an empty level name, are grouped under the
@@ -388,7 +388,7 @@ namespace Jalranix.BrxData
                 columnData.getFieldValue((int)BrxColumnData.EFields.kIgnore, ref bIsHidden);
                 // Hidden columns and those with Id at or above ReservedId.kFirstViewportFormsId
                 // are skipped.
-                if (!bIsHidden && columnData.Id < ReservedId.kFirstViewportFormsId)
+                if (!bIsHidden && columnData.Id < (int)ReservedId.kFirstViewportFormsId)
                 {
                     sLevelName = columnData.getLevel();
                     if (String.IsNullOrEmpty(sLevelName))
@@ -691,7 +691,7 @@ namespace Jalranix.BrxData
                     continue;
 
                 ceilingData.getFieldValue((int)BrxBasicCeilingData.EFields.kIgnore, ref bIsHidden);
-                if (!bIsHidden && ceilingData.Id < ReservedId.kFirstViewportFormsId)
+                if (!bIsHidden && ceilingData.Id < (int)ReservedId.kFirstViewportFormsId)
                 {
                     // Get general node from level
                     sLevelName = ceilingData.getLevel();

@@ -259,7 +259,7 @@ namespace Jalranix.BrxData
             var res = BrxUiCmnStringResources.instance();
             // The branch is attached and registered in the project lookup before the children are
             // computed, because each child summary adds itself under this node.
-            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView), CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView), (int)CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
             parentNode.Components.add(branchType);
             branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWalls] = branchType;
@@ -325,12 +325,12 @@ namespace Jalranix.BrxData
 
             // The project-level nodes are created up front and removed at the end if no wall was
             // counted.
-            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
             parentNode.Components.add(branchType);
             branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasic_Walls] = branchType;
             branchType.FilterCategory = EFilterCategory.kBasic_Walls;
-            BrxCalculationSummarySubData allTypes = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+            BrxCalculationSummarySubData allTypes = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
             branchType.Components.add(allTypes);
             allTypes[BrxCalculationSummarySubData.EColumns.kCount] = true; // turn on count
             bool notInBuildingModel = false;
@@ -381,7 +381,7 @@ namespace Jalranix.BrxData
                 // nodes with the same localized text would merge.
                 if (!levelsumdata.Components.find(allTypesStr, ref foundNodeIndex1))
                 {
-                    branchType1 = new BrxCalculationSummarySubData(allTypesStr, CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+                    branchType1 = new BrxCalculationSummarySubData(allTypesStr, (int)CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
                     levelsumdata.Components.add(branchType1);
                     branchType1[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     branchType1[BrxCalculationSummarySubData.EColumns.kVolume] = true;
@@ -403,7 +403,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex = 0;
                 if (!branchType1.Components.find(resBM.getString("FamilyWallBasic"), ref foundNodeIndex))
                 {
-                    branchTypeSub = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+                    branchTypeSub = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
                     branchType1.Components.add(branchTypeSub);
                     branchTypeSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     branchTypeSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
@@ -423,7 +423,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex2 = 0;
                 if (!branchTypeSub.Components.find(resBB.getString("Summary_BasicWall_AllTypes"), ref foundNodeIndex2))
                 {
-                    allTypesSubSub = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                    allTypesSubSub = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
                     branchTypeSub.Components.add(allTypesSubSub);
                     allTypesSubSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     allTypesSubSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
@@ -488,7 +488,7 @@ namespace Jalranix.BrxData
             // node.
             if (!basicWallsNode.Components.find(wallType, ref foundNodeIndexT))
             {
-                branchWallType = new BrxCalculationSummarySubData(wallType, CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                branchWallType = new BrxCalculationSummarySubData(wallType, (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
                 basicWallsNode.Components.add(branchWallType);
                 branchWallType[BrxCalculationSummarySubData.EColumns.kCount] = true;
             }
@@ -554,7 +554,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex = 0;
                 if (!allTypesNode.Components.find(matName, ref foundNodeIndex))
                 {
-                    branchItem = new BrxCalculationSummarySubData(matName, CalculationSummaryHierarcyLevel.kHierarchylevelItem);
+                    branchItem = new BrxCalculationSummarySubData(matName, (int)CalculationSummaryHierarcyLevel.kHierarchylevelItem);
                     allTypesNode.Components.add(branchItem);
                     branchItem[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     branchItem[BrxCalculationSummarySubData.EColumns.kVolume] = true;
@@ -576,7 +576,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex1 = 0;
                 if (!branchWallType.Components.find(matName, ref foundNodeIndex1))
                 {
-                    branchType = new BrxCalculationSummarySubData(matName, CalculationSummaryHierarcyLevel.kHierarchylevelItem);
+                    branchType = new BrxCalculationSummarySubData(matName, (int)CalculationSummaryHierarcyLevel.kHierarchylevelItem);
                     branchWallType.Components.add(branchType);
                     branchType[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     branchType[BrxCalculationSummarySubData.EColumns.kVolume] = true;
@@ -633,7 +633,7 @@ namespace Jalranix.BrxData
 
             // Unlike basic walls, the stacked-wall node is created directly under parentNode with
             // no separate all-types level; the type nodes hang off it.
-            BrxCalculationSummarySubData allTypesNode = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+            BrxCalculationSummarySubData allTypesNode = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
             parentNode.Components.add(allTypesNode);
             allTypesNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStacked_Walls] = allTypesNode;
@@ -679,7 +679,7 @@ namespace Jalranix.BrxData
                 // category node.
                 if (!levelSumData.Components.find(allTypesStr, ref foundNodeIndex1))
                 {
-                    categoryNode = new BrxCalculationSummarySubData(allTypesStr, CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+                    categoryNode = new BrxCalculationSummarySubData(allTypesStr, (int)CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
                     levelSumData.Components.add(categoryNode);
                     categoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     categoryNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
@@ -698,7 +698,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex = 0;
                 if (!categoryNode.Components.find(resBM.getString("FamilyWallStacked"), ref foundNodeIndex))
                 {
-                    branchTypeForSub = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+                    branchTypeForSub = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
                     categoryNode.Components.add(branchTypeForSub);
                     branchTypeForSub[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     branchTypeForSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
@@ -718,7 +718,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex3 = 0;
                 if (!branchTypeForSub.Components.find(wallType, ref foundNodeIndex3))
                 {
-                    branchType = new BrxCalculationSummarySubData(wallType, CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                    branchType = new BrxCalculationSummarySubData(wallType, (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
                     branchTypeForSub.Components.add(branchType);
                     branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     branchType[BrxCalculationSummarySubData.EColumns.kArea] = true;
@@ -733,7 +733,7 @@ namespace Jalranix.BrxData
                 int foundNodeIndex2 = 0;
                 if (!allTypesNode.Components.find(wallType, ref foundNodeIndex2))
                 {
-                    branchType1 = new BrxCalculationSummarySubData(wallType, CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                    branchType1 = new BrxCalculationSummarySubData(wallType, (int)CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
                     allTypesNode.Components.add(branchType1);
                     branchType1[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     branchType1[BrxCalculationSummarySubData.EColumns.kArea] = true;

@@ -359,7 +359,7 @@ namespace Jalranix.BrxData
 		{
 			// For model elements the id is the layer index, which is -1 until set. In every other
 			// context it is the data id.
-			if (context == (int)BrxGetDataIdContext.eRevitElement)
+			if (context == 2)
 			{
 				return mnLayerIndex;
 			}
@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
 							// when the first face is not the bottom face, so an already prepared
 							// face set is not rebuilt again.
 							if (totalQuantityDataArray.size() > 0 &&
-								(Faces == null || Faces.Count == 0 || Faces[0].Info != (int)Face.EInfo.Bottom))
+								(Faces == null || Faces.Count == 0 || Faces[0].Info != (int)EFaceType.kElementSliceNoSubtract))
 							{
 								if (Faces == null)
 									Faces = new BrxFaceDataArray();
@@ -510,7 +510,7 @@ namespace Jalranix.BrxData
 										{
 											foreach (BrxFaceData brxFaceData in Faces)
 											{
-												if (brxFaceData.Info == (int)Face.EInfo.Side)
+												if (brxFaceData.Info == (int)EFaceType.kElementSlice)
 												{
 													foreach (BrxFaceData subareaFaceData in wallLayerSubareaData.Faces)
 													{
@@ -556,7 +556,7 @@ namespace Jalranix.BrxData
 													for(int counter = 0; counter < Faces.Count; counter++)
 													{
 														BrxFaceData face = Faces[counter];
-														if (face.Info == (int)Face.EInfo.Side)
+														if (face.Info == (int)EFaceType.kElementSlice)
 														{
 															if (bIsLineType && face.Curve != null)
 															{
@@ -608,7 +608,7 @@ namespace Jalranix.BrxData
 								{
 									foreach (BrxFaceData innerFace in Faces)
 									{
-										if (innerFace.Info == (int)Face.EInfo.Side)
+										if (innerFace.Info == (int)EFaceType.kElementSlice)
 										{
 											CurveArrArray innerLoopArr = new CurveArrArray();
 											try
@@ -695,7 +695,7 @@ namespace Jalranix.BrxData
 									foreach (BrxFaceData brxSurfaceData in ceilingLayerSubareaData.FacesSideArea)
 									{
 										brxSurfaceData.generateHashLines(highlightContext, tmpCurveArray);
-										highlightContext.addCurves(tmpCurveArray, (byte)Highlighter.ECurveType.eCECurve);
+										highlightContext.addCurves(tmpCurveArray, (int)HighlightObjectType.eEntityCurve);
 									}
 								}
 							}
@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
 								if (!bIgnoreSubarea && highlight)
 								{
 									// get the translated curve
-									highlightContext.addCurves(ceilingLayerSubareaData.FaceCircumference.GridLines, true, (byte)Highlighter.ECurveType.eCECurve);
+									highlightContext.addCurves(ceilingLayerSubareaData.FaceCircumference.GridLines, true, (int)HighlightObjectType.eEntityCurve);
 								}
 							}
 						}
@@ -835,7 +835,7 @@ namespace Jalranix.BrxData
 							// save the current row
 							int nCurrentRow = properties.CurrentRow;
 							
-							properties.setCurrentRowById(ceilingData.getDataId((int)BrxGetDataIdContext.eDefault));
+							properties.setCurrentRowById(ceilingData.getDataId((int)NewDataAdditionalContext.kUpdateDataChange));
 							
 							// update the dialog
 							context.Type = PropertiesContextType.kUpdateProperties;
@@ -901,7 +901,7 @@ namespace Jalranix.BrxData
 				// A delete request reports eRevitElementDeleted only while the parent ceiling is
 				// gone or invalid. Otherwise delete is answered with eOk, and other operations go
 				// to the base.
-				if (context.IntValue == (int)BrxCeilingData.EOperations.kDelete)
+				if (context.IntValue == (int)Operations.kDelete)
 				{
 					BrxCeilingData ceilingData = ParentData as BrxCeilingData;
 					if (

@@ -114,7 +114,7 @@ namespace Jalranix.BrxData
     public override Object getDataId(int context)
     {
       // QuantityElementsGroupInfo
-      if (context == (int)DataRelatedId.QuantityElementsGroupInfo)
+      if (context == 2)
         return mElementIds;
 
       return mnId;

@@ -100,7 +100,7 @@ namespace Jalranix.BrxData
 			int nRes = base.CompareTo(obj, context);
 			// Only the sort context gets the extra rule below. In every other context the base
 			// result stands.
-			if (context != BrxCompareContextData.kSort)
+			if (context != (int)QuantityDataContextTypes.kSorting)
 				return nRes;
 			//Check
 			BrxCurtainPanelSubareaData data = obj as BrxCurtainPanelSubareaData;
@@ -205,7 +205,7 @@ namespace Jalranix.BrxData
 			// uses the numeric id.
 			switch(context)
 			{
-				case BrxAccessContextData.kProperties:
+				case 2:
 					return mElementIds;
 
 				default:

@@ -410,13 +410,13 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// These overloads map the shared BrxStandardGhost field indexes onto this type's fields:
-        /// keep grid to ignore, include grid to components, quantity ids to the two id arrays, and
-        /// gross area to area. Any other index returns kNotFound.
+        /// These overloads map the shared GeneralFields indexes onto this type's fields: ignore,
+        /// sub data array to components, quantity ids to the two id arrays, and area. Any other
+        /// index returns kNotFound.
         /// </summary>
         override public ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
         {
-            if (nIndex == (int)BrxStandardGhost.EFields.kFOtherIsKeepGrid)
+            if (nIndex == (int)GeneralFields.kIgnore)
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
 
             return ResultStatus.kNotFound;
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
 
         override public ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
         {
-            if (nIndex == (int)BrxStandardGhost.EFields.kFOtherIncludeGrid)
+            if (nIndex == (int)GeneralFields.kSubDataArray)
                 return getFieldValueExt((int)EFields.kComponents, ref arr);
 
             return ResultStatus.kNotFound;
@@ -432,10 +432,10 @@ namespace Jalranix.BrxData
 
         override public ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
         {
-            if (nIndex == (int)BrxStandardGhost.EFields.kFQuantityId)
+            if (nIndex == (int)GeneralFields.kQuantityId)
                 return getFieldValueExt((int)EFields.kQuantityId, ref intArray);
 
-            if (nIndex == (int)BrxStandardGhost.EFields.kFHostQuantityId)
+            if (nIndex == (int)GeneralFields.kHostQuantityId)
                 return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 
             return ResultStatus.kNotFound;
@@ -443,7 +443,7 @@ namespace Jalranix.BrxData
 
         override public ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
         {
-            if (nIndex == (int)BrxStandardGhost.EFields.kFIAGrossArea)
+            if (nIndex == (int)GeneralFields.kArea)
                 return getFieldValueExt((int)EFields.kArea, ref dValue);
 
             return ResultStatus.kNotFound;

@@ -530,7 +530,7 @@ namespace Jalranix.BrxData
                                             {
                                                 foreach (BrxFaceData faceD in this.Faces)
                                                 {
-                                                    if (faceD.Info != (int)FaceDataInfo.kSideAreaSurface)
+                                                    if (faceD.Info != (int)EFaceType.kElementSlice)
                                                         continue;
                                                     foreach (BrxLoop loop2 in faceData.Loops)
                                                     {
@@ -580,7 +580,7 @@ namespace Jalranix.BrxData
                                                     for (int j = 0, m = this.Faces.Count; j < m; j++)
                                                     {
                                                         BrxFaceData subFace = this.Faces[j];
-                                                        if (subFace.Info != (int)FaceDataInfo.kSideAreaSurface)
+                                                        if (subFace.Info != (int)EFaceType.kElementSlice)
                                                             continue;
 
                                                         // The plane is only compared for a straight edge.
@@ -628,7 +628,7 @@ namespace Jalranix.BrxData
                             {
                                 foreach (BrxFaceData faceData in Faces)
                                 {
-                                    if (faceData.Info == (int)FaceDataInfo.kSideAreaSurface)
+                                    if (faceData.Info == (int)EFaceType.kElementSlice)
                                     {
                                         using (CurveArrArray curveArrArray = new CurveArrArray())
                                         {

@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
 		{
 			// The field group context is keyed by the element ids; every other context uses the
 			// numeric id.
-			if ((int)BrxDataContext.ECxt.kFieldGroupData == context)
+			if (2 == context)
 			{
 				return mElementIds;
 			}

@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
             // The faces are rebuilt only if they are not already seeded from the first subarea. A
             // first face marked TopLeftFace shows that this was done, so repeated highlighting
             // does not append loops again.
-            if (Faces == null || Faces.Count == 0 || Faces[0].Info != (byte)QuantityInformation.TopLeftFace)
+            if (Faces == null || Faces.Count == 0 || Faces[0].Info != (byte)EFaceType.kElementSliceNoSubtract)
             {
               if (Faces == null)
               {
@@ -592,7 +592,7 @@ namespace Jalranix.BrxData
                     {
                       foreach (BrxFaceData face in Faces)
                       {
-                        if (face.Info != (byte)QuantityInformation.LeftSideFace)
+                        if (face.Info != (byte)EFaceType.kElementSlice)
                         {
                           continue;
                         }
@@ -641,7 +641,7 @@ namespace Jalranix.BrxData
                           while (j < jl)
                           {
                             BrxFaceData df0 = Faces[j];
-                            if (df0.Info == (byte)QuantityInformation.LeftSideFace)
+                            if (df0.Info == (byte)EFaceType.kElementSlice)
                             {
                               bool sameFace = true;
 
@@ -697,7 +697,7 @@ namespace Jalranix.BrxData
                 // cut overlapping segments for BAS areas
                 foreach (BrxFaceData face in Faces)
                 {
-                  if (face.Info != (byte)QuantityInformation.LeftSideFace)
+                  if (face.Info != (byte)EFaceType.kElementSlice)
                   {
                     continue;
                   }

@@ -59,7 +59,7 @@ namespace Jalranix.BrxData
             int nResult = base.CompareTo(obj, context);
             // A lighter comparison keeps whatever the base decided and never reads the quantity
             // fields.
-            if (context != (int)BrxUtilCompare.ECompareExtensiveness.kCompareAllDependencies)
+            if (context != (int)QuantityDataContextTypes.kSorting)
             {
                 return nResult;
             }
@@ -238,7 +238,7 @@ namespace Jalranix.BrxData
         {
             //Retrieves this object’s persistent id
             //for the specified application-defined context.
-            if (context == (int)BrxDataContext.EContext.kLineItemInterface)
+            if (context == 2)
             {
                 // Boxed int. Callers must unbox it as int, not as the type mnId returns.
                 return mnSubcomponentIndex as object;

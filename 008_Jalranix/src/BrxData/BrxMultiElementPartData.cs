@@ -144,7 +144,7 @@ namespace Jalranix.BrxData
 
             // Only the Value context adds the area and volume checks; the other contexts keep the
             // base result unchanged.
-            if (context == (int)EquatableContext.Value) {
+            if (context == (int)QuantityDataContextTypes.kSorting) {
 
                 // check overrides
                 int compareOverridesResult = CompareOverrides(obj);

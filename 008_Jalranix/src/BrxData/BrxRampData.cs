@@ -649,7 +649,7 @@ namespace Jalranix.BrxData
     {
       // For this index sValue is first set to empty and then filled from the type's function
       // parameter, if any. The base call still runs afterwards and can change the value.
-      if ((int)BrxFieldsQdAttachAttributes.kDocumentBasedFamilyName == nIndex)
+      if ((int)GeneralFields.kFunction == nIndex)
       {
         sValue = "";
 
@@ -674,9 +674,9 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex,
                                                               ref bool bValue)
     {
-      // The manufacturing quantity flag is taken from the ignore field. Any other boolean index
+      // The general ignore flag is taken from the ignore field. Any other boolean index
       // gives kFieldNotFound without asking the base class.
-      if ((int)BrxFieldsQdAttachAttributes.kUseMCQuantityFlag == nIndex)
+      if ((int)GeneralFields.kIgnore == nIndex)
       {
         return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
       }
@@ -690,7 +690,7 @@ namespace Jalranix.BrxData
     public override ResultStatus getGeneralFieldValueExt(int nIndex,
                                                               ref BrxQuantityDataArray arr)
     {
-      if ((int)BrxFieldsDataMcAttachAttributes.kQuantityArray == nIndex)
+      if ((int)GeneralFields.kSubDataArray == nIndex)
       {
         return base.getFieldValueExt((int)EFields.kComponents, ref arr);
       }
@@ -702,11 +702,11 @@ namespace Jalranix.BrxData
     {
       // The element ids come from the quantity id field. The dependent ids of structural members
       // come from the host quantity id field.
-      if ((int)BrxFieldsDataMcAttachAttributes.kElementsId == nIndex)
+      if ((int)GeneralFields.kQuantityId == nIndex)
       {
         return base.getFieldValueExt((int)EFields.kQuantityId, ref intArray);
       }
-      else if ((int)BrxFieldsQdAttachAttributes.kDependantIdOfStructuralMembers == nIndex)
+      else if ((int)GeneralFields.kHostQuantityId == nIndex)
       {
         return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }
@@ -828,7 +828,7 @@ namespace Jalranix.BrxData
 
           if (null != elementName)
           {
-            subcomponentData.setFieldValue((int)BrxRampEdgeSubData.EFields.kName, elementName);
+            subcomponentData.setFieldValue((int)BrxSubcomponentWithMaterialData.EFields.kName, elementName);
           }
         }
       }

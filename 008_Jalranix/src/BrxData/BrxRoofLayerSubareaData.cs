@@ -300,9 +300,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
 
   public override object getDataId(int context)
   {
-    // context == (int)BrxEnums.DataIdContext.kElementId
+    // context 2 is the element-id context, as in the other subarea data
     //
-    if ((int)BrxEnums.DataIdContext.kElementId == context)
+    if (2 == context)
       return mElementIds;
 
     return mnId;

@@ -671,18 +671,18 @@ namespace Jalranix.BrxData
 			{
 				brxIntArray = new BrxIntArray();
 
-                brxIntArray.Add((int)BrxEnums.View.kSectionView);
-                brxIntArray.Add((int)BrxEnums.View.kPlanView);
+                brxIntArray.Add((int)EView.kSectionView);
+                brxIntArray.Add((int)EView.kPlanView);
 
 				// Schedules are offered only when data was found; the other views are always
 				// valid.
 				if (context.FoundData)
 				{
-					brxIntArray.Add((int)BrxEnums.View.kSchedule);
+					brxIntArray.Add((int)EView.kSchedule);
 				}
 
-                brxIntArray.Add((int)BrxEnums.View.kFaceMaterialView);
-                brxIntArray.Add((int)BrxEnums.View.kPrintView);
+                brxIntArray.Add((int)EView.kFaceMaterialView);
+                brxIntArray.Add((int)EView.kPrintView);
 
 				context.ExtraData = brxIntArray;
 			}

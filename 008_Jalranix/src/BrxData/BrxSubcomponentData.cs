@@ -175,7 +175,7 @@ namespace Jalranix.BrxData
 			var nRetValue = base.CompareTo(obj, context);
 
 			// Outside the UI context only the base comparison counts.
-			if (context != (int)BrxPropertiesContext.EParameters.kUi)
+			if (context != (int)QuantityDataContextTypes.kElementAutoSorting)
 				return nRetValue;
 
 			var anotherSubComp = obj as BrxSubcomponentData;

@@ -333,11 +333,11 @@ namespace Jalranix.BrxDataManagers
         if (standard == BuildingBookStandard.kInternational)
         {
           BrxBuildingBookOptionsData bbeData = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
-          retValue = bbeData.QuantityData.getFieldValue((int)WallOpeningFilter.IgnoreWallOpeningArea, ref bIgnoreWallOpeningArea);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByAreaEnabled, ref bIgnoreWallOpeningArea);
           if (retValue != ResultStatus.kOk)
             return retValue;
           BrxLogManager.instance().WriteLine("  Ignore wall openings by square measure: " + (bIgnoreWallOpeningArea));
-          retValue = bbeData.QuantityData.getFieldValue((int)WallOpeningFilter.WallOpeningAreaMin, ref wallOpeningAreaMin);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByAreaMaxValue, ref wallOpeningAreaMin);
           if (retValue != ResultStatus.kOk)
             return retValue;
           // The stored setting is in square feet; 0.09290304 converts it to square metres, e.g. 10
@@ -346,36 +346,36 @@ namespace Jalranix.BrxDataManagers
           BrxLogManager.instance().WriteLine("  Wall openings min area: " + (wallOpeningAreaMin) + "m");
           // bIgnoreWallOpeningArea is reused here for the volume flag, so only the last flag read
           // survives in it; the area flag is only logged.
-          retValue = bbeData.QuantityData.getFieldValue((int)WallOpeningFilter.IgnoreWallOpeningVolume, ref bIgnoreWallOpeningArea);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByVolumeEnabled, ref bIgnoreWallOpeningArea);
           if (retValue != ResultStatus.kOk)
             return retValue;
           BrxLogManager.instance().WriteLine("  Ignore wall openings by solid measure: " + (bIgnoreWallOpeningArea));
           // wallOpeningAreaMin is reused as a scratch variable for every remaining numeric
           // setting, so each value must be converted into its own variable before the next read
           // overwrites it.
-          retValue = bbeData.QuantityData.getFieldValue((int)WallOpeningFilter.WallOpeningVolumeMin, ref wallOpeningAreaMin);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByVolumeMaxValue, ref wallOpeningAreaMin);
           if (retValue != ResultStatus.kOk)
             return retValue;
           // The stored setting is in cubic feet; 0.028316846592 converts it to cubic metres, e.g.
           // 100 ft³ becomes about 2.83 m³.
           wallOpeningVolumeMin = wallOpeningAreaMin * 0.028316846592;
           BrxLogManager.instance().WriteLine("  Wall openings min volume: " + (wallOpeningVolumeMin));
-          retValue = bbeData.QuantityData.getFieldValue((int)FloorOpeningFilter.IgnoreFloorOpeningArea, ref bIgnoreFloorOpeningArea);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaEnabled, ref bIgnoreFloorOpeningArea);
           if (retValue != ResultStatus.kOk)
             return retValue;
           BrxLogManager.instance().WriteLine("  Ignore floor openings by square measure: " + (bIgnoreFloorOpeningArea));
-          retValue = bbeData.QuantityData.getFieldValue((int)FloorOpeningFilter.FloorOpeningAreaMin, ref wallOpeningAreaMin);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaMaxValue, ref wallOpeningAreaMin);
           if (retValue != ResultStatus.kOk)
             return retValue;
           floorOpeningAreaMin = wallOpeningAreaMin * 0.0929030400;
           BrxLogManager.instance().WriteLine("  Floor openings min area: " + (floorOpeningAreaMin) + "m");
           // bIgnoreFloorOpeningArea is reused here for the volume flag, so after this read it
           // holds the volume setting, not the area setting.
-          retValue = bbeData.QuantityData.getFieldValue((int)FloorOpeningFilter.IgnoreFloorOpeningVolume, ref bIgnoreFloorOpeningArea);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByVolumeEnabled, ref bIgnoreFloorOpeningArea);
           if (retValue != ResultStatus.kOk)
             return retValue;
           BrxLogManager.instance().WriteLine("  Ignore floor openings by solid measure: " + (bIgnoreFloorOpeningArea));
-          retValue = bbeData.QuantityData.getFieldValue((int)FloorOpeningFilter.FloorOpeningVolumeMin, ref wallOpeningAreaMin);
+          retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByVolumeMaxValue, ref wallOpeningAreaMin);
           if (retValue != ResultStatus.kOk)
             return retValue;
           floorOpeningVolumeMin = wallOpeningAreaMin * 0.028316846592;
@@ -585,12 +585,12 @@ namespace Jalranix.BrxDataManagers
                           // Special control for amgr on doors and windows
                           if (subComponentQuantityData.GetType() == typeof(BrxWDODoorData))
                           {
-                            (subComponentQuantityData as BrxWDODoorData).getFieldValueExt((int)BbiLabel.BbiLabelIdQuantityIdData, ref amgrQuantityId);
+                            (subComponentQuantityData as BrxWDODoorData).getFieldValueExt((int)BrxWDODoorData.EFields.kHost, ref amgrQuantityId);
                             amgrQuantityId.add(hostQuantityIdData.ElementId);
                           }
                           if (subComponentQuantityData.GetType() == typeof(BrxWDOWindowData))
                           {
-                            (subComponentQuantityData as BrxWDOWindowData).getFieldValueExt((int)BbiLabel.BbiLabelIdQuantityIdData, ref amgrQuantityId);
+                            (subComponentQuantityData as BrxWDOWindowData).getFieldValueExt((int)BrxWDOWindowData.EFields.kHost, ref amgrQuantityId);
                             amgrQuantityId.add(hostQuantityIdData.ElementId);
                           }
                         }

@@ -416,11 +416,12 @@ namespace Jalranix.BrxDataManagers
                                 }
                             }
 
-                            // Subareas that come from the database have no model elements and get
+                            // User-defined subareas (added by hand) have no model elements and get
                             // a single "---" entry. Other subareas list each element's comment
                             // under its quantity id.
-                            retStatus = layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, out int typeValue);
-                            if (typeValue == (int)BrxElementData.SourceType.eDatabase)
+                            int typeValue = 0;
+                            retStatus = layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, ref typeValue);
+                            if (typeValue == (int)QuantityType.eUserDefined)
                             {
                                 pExtraData.Strings.insertSorted("---", -1, BrxStringArray.getStringComparer());
                             }
@@ -745,7 +746,8 @@ namespace Jalranix.BrxDataManagers
 
                             // Count adds the subcomponent's own element count. For example, 4 on
                             // the first footing plus 4 on an equal one gives 8.
-                            retStatus = isolatedFoundationSubcomponent.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kElementCount, out int elementCount);
+                            int elementCount = 0;
+                            retStatus = isolatedFoundationSubcomponent.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kElementCount, ref elementCount);
                             extraData_t.Count += elementCount;
 
                             // A null subcomponent name is listed as an empty string so that
