@@ -357,7 +357,7 @@ namespace Jalranix.BrxData
 
 		override public object getDataId(int context)
 		{
-			// For model elements the id is the layer index, which is -1 until set. In every other
+			// In context 2 (model elements) the id is the layer index, which is -1 until set. In every other
 			// context it is the data id.
 			if (context == 2)
 			{

@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// For the group-info context the element id collection itself is returned, not a copy; every
+    /// For context 2 (the group info) the element id collection itself is returned, not a copy; every
     /// other context gets the plain id.
     /// </summary>
     public override Object getDataId(int context)

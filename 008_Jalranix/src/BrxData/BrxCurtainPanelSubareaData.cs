@@ -201,7 +201,7 @@ namespace Jalranix.BrxData
 		public override object getDataId(
             int context)
 		{
-			// The properties context identifies this entry by its element ids. Every other context
+			// Context 2 (the properties) identifies this entry by its element ids. Every other context
 			// uses the numeric id.
 			switch(context)
 			{

@@ -138,7 +138,7 @@ namespace Jalranix.BrxData
 
 		public override object getDataId(int context)
 		{
-			// The field group context is keyed by the element ids; every other context uses the
+			// Context 2 (the field group) is keyed by the element ids; every other context uses the
 			// numeric id.
 			if (2 == context)
 			{

@@ -230,7 +230,7 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// In the line item interface context the id is the subcomponent index. Siblings are
+        /// In context 2 (the line item interface) the id is the subcomponent index. Siblings are
         /// therefore told apart by position, and two subcomponents with the same index collide
         /// there.
         /// </summary>

@@ -138,11 +138,11 @@ namespace Jalranix.BrxData
         /// This method determines the likeness between objects and returns a comparison value indicating similarity.
         /// </returns>
         public override int CompareTo(Object obj, int context) {
-            // The base result is what the method returns whenever the Value context finds a
+            // The base result is what the method returns whenever the sorting context finds a
             // difference, so only a full match in that context can turn it into zero.
             int nCmp = base.CompareTo(obj, context);
 
-            // Only the Value context adds the area and volume checks; the other contexts keep the
+            // Only the sorting context adds the area and volume checks; the other contexts keep the
             // base result unchanged.
             if (context == (int)QuantityDataContextTypes.kSorting) {
 

@@ -174,7 +174,7 @@ namespace Jalranix.BrxData
 		{
 			var nRetValue = base.CompareTo(obj, context);
 
-			// Outside the UI context only the base comparison counts.
+			// Outside the element auto-sorting context only the base comparison counts.
 			if (context != (int)QuantityDataContextTypes.kElementAutoSorting)
 				return nRetValue;
 
