@@ -4,7 +4,11 @@ namespace Jalranix.BrxEnums
 {
   /// <summary>
   /// Values are fixed numbers, not positions, so the groups below are out of numeric order and new
-  /// entries must take an unused number below kSize rather than the next value in the list.
+  /// entries must take an unused number rather than the next value in the list. The numbers below
+  /// kSize are all taken, so the later entries stand in one block after kSize, from 700 up, clear
+  /// of GeneralFields (473 up). The fields manager holds definitions only for numbers below kSize,
+  /// so these get none: a quantity configuration that lists one drops it once all data is
+  /// registered, and a data object creates fields only for defined entries.
   /// </summary>
   public enum Fields
   {
@@ -677,6 +681,24 @@ namespace Jalranix.BrxEnums
     kBbiWallSubGroupClass = 311,
     kBbiWallKeynote = 312,
     /// End
-    kSize = 472
+    kSize = 472,
+
+    /// Begin fields the building-book data and results dialog call, past kSize and GeneralFields
+    kWindowProductionRatePerDay = 700,
+    kWindowProductionRatePerHour = 701,
+    kFieldNameWorkset = 702,
+    kFieldNameRoofFlagImage = 703,
+    kFieldNameRoofFlag = 704,
+    kLevelOrViewName = 705,
+    kAreaQTO = 706,
+    kSlopedLengthQTO = 707,
+    kVolumeQTO = 708,
+    kNrElemsQTO = 709,
+    kNrInvalidPartsQTO = 710,
+    kDimensionsQTO = 711,
+    kNrHaveOverridesQTO = 712,
+    kNrComputedQTO = 713,
+    kNrLayersQTO = 714
+    /// End
   }
 }
