@@ -100,7 +100,7 @@ namespace Jalranix.BrxData
 			int nRes = base.CompareTo(obj, context);
 			// Only the sort context gets the extra rule below. In every other context the base
 			// result stands.
-			if (context != BrxCompareContextData.kSort)
+			if (context != (int)QuantityDataContextTypes.kSorting)
 				return nRes;
 			//Check
 			BrxCurtainPanelSubareaData data = obj as BrxCurtainPanelSubareaData;
@@ -201,11 +201,11 @@ namespace Jalranix.BrxData
 		public override object getDataId(
             int context)
 		{
-			// The properties context identifies this entry by its element ids. Every other context
+			// Context 2 (the properties) identifies this entry by its element ids. Every other context
 			// uses the numeric id.
 			switch(context)
 			{
-				case BrxAccessContextData.kProperties:
+				case 2:
 					return mElementIds;
 
 				default:
