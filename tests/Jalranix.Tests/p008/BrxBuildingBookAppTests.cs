@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.BrxApplication;
+using Xunit;
+
+namespace Jalranix.Tests.p008
+{
+    public class BrxBuildingBookAppTests
+    {
+        const string Model = "<model title=\"p008\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wall id=\"100\" name=\"Wall\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>";
+
+        // The Building Book module starts in the host and puts its commands on its ribbon panel,
+        // the quantity-id toggles in their pull-down; showing the ids then runs through the
+        // module (started, run in the active document, ended).
+        [Fact]
+        public void AppStartsWithItsCommandsOnItsPanelAndTheQidToggleRuns()
+        {
+            BrxBuildingBookApp app = new BrxBuildingBookApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            List<string> classes = new List<string>();
+            foreach (RibbonPanel panel in host.Panels)
+                foreach (RibbonItem item in panel.GetItems())
+                {
+                    if (item is PushButton)
+                        classes.Add(((PushButton)item).ClassName);
+                    if (item is PulldownButton)
+                        foreach (PushButton button in ((PulldownButton)item).GetItems())
+                            classes.Add(button.ClassName);
+                }
+            foreach (string cmd in new[] { "BrxBuildingBookCalculationCmd", "BrxBuildingBookCalcOptCmd", "BrxBuildingBookSelectByQIDCmd",
+                "BrxHideShowByCategoryCmd", "BrxChangeUILanguageCmd", "BrxPurgeBPQ2014Cmd", "BrxShowQIDsCmd", "BrxHideQIDsCmd" })
+                Assert.Contains("Jalranix.BrxApplication." + cmd, classes);
+
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, Model);
+            try
+            {
+                host.UIApp.OpenAndActivateDocument(path);
+                string message = "";
+                Assert.Equal(Result.Succeeded, new BrxShowQIDsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new BrxHideQIDsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+            }
+        }
+    }
+}
