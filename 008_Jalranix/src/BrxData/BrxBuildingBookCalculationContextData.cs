@@ -11,57 +11,57 @@ namespace Jalranix.BrxData
         protected BrxBuildingBookCalculationTypeData mCurrentCalculationType;
 
         #region Calculation ids
-        protected readonly BrxElementIdArray mWallIds;
-        protected readonly BrxElementIdArray mStackedWallIds;
-        protected readonly BrxElementIdArray mCurtainWallIds;
-        protected readonly BrxElementIdArray mCurtainSystemIds;
-        protected readonly BrxElementIdArray mCurtainPanelIds;
-        protected readonly BrxElementIdArray mMultiElementPartIds;
-        protected readonly BrxElementIdArray mWindowIds;
-        protected readonly BrxElementIdArray mDoorIds;
-        protected readonly BrxElementIdArray mOpeningIds;
-        protected readonly BrxElementIdArray mWDOHosts;
-        protected readonly BrxElementIdArray mCurtainMullionIds;
-        protected readonly BrxElementIdArray mFloorIds;
-        protected readonly BrxElementIdArray mFoundationSlabIds;
-        protected readonly BrxElementIdArray mIsolatedFoundationIds;
-        protected readonly BrxElementIdArray mColumnIds;
-        protected readonly BrxElementIdArray mStructuralColumnIds;
-        protected readonly BrxElementIdArray mStructuralFramingIds;
-        protected readonly BrxElementIdArray mTrussIds;
-        protected readonly BrxElementIdArray mBeamSystemIds;
-        protected readonly BrxElementIdArray mBasicCeilingIds;
-        protected readonly BrxElementIdArray mCompoundCeilingIds;
-        protected readonly BrxElementIdArray mBasicRoofIds;
-        protected readonly BrxElementIdArray mGlazingRoofIds;
-        protected readonly BrxElementIdArray mRoofSoffitIds;
-        protected readonly BrxElementIdArray mStairIds;
-        protected readonly BrxElementIdArray mRampIds;
-        protected readonly BrxElementIdArray mRailingIds;
+        protected readonly BrxElementIdArray mWallIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mStackedWallIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mCurtainWallIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mCurtainSystemIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mCurtainPanelIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mMultiElementPartIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mWindowIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mDoorIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mOpeningIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mWDOHosts = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mCurtainMullionIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mFloorIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mFoundationSlabIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mIsolatedFoundationIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mColumnIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mStructuralColumnIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mStructuralFramingIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mTrussIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mBeamSystemIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mBasicCeilingIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mCompoundCeilingIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mBasicRoofIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mGlazingRoofIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mRoofSoffitIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mStairIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mRampIds = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mRailingIds = new BrxElementIdArray();
         #endregion // Calculation ids
 
         #region Cache data
         /// <summary>
         /// Element data cache map.
         /// </summary>
-        protected readonly BrxArray mCacheElementData; // BrxCacheElementData
+        protected readonly BrxArray mCacheElementData = new BrxArray(); // BrxCacheElementData
 
         /// <summary>
         /// Element data related to walls, doors, windows and openings.
         /// </summary>
-        protected readonly BrxArray mWDOCacheElementData; // BrxCacheWDOElementData
+        protected readonly BrxArray mWDOCacheElementData = new BrxArray(); // BrxCacheWDOElementData
 
         /// <summary>
         /// A list with levels data.
         /// </summary>
-        protected readonly List<BrxCacheLevelData> mCacheLevelData;
+        protected readonly List<BrxCacheLevelData> mCacheLevelData = new List<BrxCacheLevelData>();
         #endregion // Cache data
 
         #region Other data
         protected BrxBuildingBookCalculationTypeData mOldCalculationType;
-        protected readonly BrxIntArray mInvalidElements;
-        protected readonly BrxIntInfoSortedArray mCategoryAssignmentMap;
-        protected readonly BrxElementIdToElementIdArrayMap mElementHostIdToSubComponentIdsMap; // the subcomponents of a host element
+        protected readonly BrxIntArray mInvalidElements = new BrxIntArray();
+        protected readonly BrxIntInfoSortedArray mCategoryAssignmentMap = new BrxIntInfoSortedArray();
+        protected readonly BrxElementIdToElementIdArrayMap mElementHostIdToSubComponentIdsMap = new BrxElementIdToElementIdArrayMap(); // the subcomponents of a host element
         protected BrxIntInfoSortedArray mPropertyValueBackupArray;
         /// <summary>
         /// kElement selects the plain element cache. The other four values all select the shared

@@ -38,17 +38,17 @@ namespace Jalranix.BrxData
         /// <summary>
         /// Holds one flag per filter category; the accessors below accept only indices 0 to 36.
         /// </summary>
-        private readonly BrxBitFlag mQuantityIdVisibilityByCategory;
+        private readonly BrxBitFlag mQuantityIdVisibilityByCategory = new BrxBitFlag((uint)EFilterCategory.kNbr);
         /// <summary>
         /// Uses the same 0 to 36 index range as the quantity flags, read and written through the
         /// MaterialIdVisibilityByCategory indexer.
         /// </summary>
-        private readonly BrxBitFlag mMaterialIdVisibilityByCategory;
+        private readonly BrxBitFlag mMaterialIdVisibilityByCategory = new BrxBitFlag((uint)EFilterCategory.kNbr);
         /// <summary>
         /// Exposed read-only through CategoryAssignmentDataStorageId and disposed with the object;
         /// copyFrom does not copy it.
         /// </summary>
-        private readonly BrxElementId mCategoryAssignmentDataStorageId;
+        private readonly BrxElementId mCategoryAssignmentDataStorageId = new BrxElementId();
         
         /// <summary>
         /// Only kSize is defined, so this options type adds no generic fields of its own.

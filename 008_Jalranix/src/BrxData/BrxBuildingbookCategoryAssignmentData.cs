@@ -23,7 +23,7 @@ namespace Jalranix.BrxData
         }
 
         // #### member vairables
-        private readonly BrxExtensibleStorageDataHandler mExtensibleStorageDataHandler;
+        private readonly BrxExtensibleStorageDataHandler mExtensibleStorageDataHandler = new BrxExtensibleStorageDataHandler();
         private bool mbHideUnusedItems;
 
         public bool HideUnusedItems

@@ -66,10 +66,10 @@ namespace Jalranix.BrxData
         private const int kQuantityTypeSubarea = 3;
         private const int kQuantityTypeVob = 5;
 
-        protected readonly BrxElementIdArray mElementIds;
+        protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
         protected readonly List<BrxSolid> mSolidSolids = new();
         protected readonly List<BrxFaceData> mFacesSideArea = new();
-        protected readonly BrxFaceData mFaceCircumference;
+        protected readonly BrxFaceData mFaceCircumference = new BrxFaceData();
 
         /// <summary>
         /// Disposes this object and the base class first, then the circumference face and the

@@ -39,11 +39,11 @@ namespace Jalranix.BrxData
 
 		protected bool mbIsStructural;
 
-		protected readonly List<BrxFaceData> mFacesFootingArea;
+		protected readonly List<BrxFaceData> mFacesFootingArea = new List<BrxFaceData>();
 
-		protected readonly List<BrxFaceData> mFacesGirthedArea;
+		protected readonly List<BrxFaceData> mFacesGirthedArea = new List<BrxFaceData>();
 
-		protected readonly BrxFaceData mFaceCircumference;
+		protected readonly BrxFaceData mFaceCircumference = new BrxFaceData();
 
 		public bool IsStructural
 		{

@@ -55,9 +55,9 @@ namespace Jalranix.BrxData
         }
 #endregion
 
-        public readonly BrxElementIdArray mPartIds;
+        public readonly BrxElementIdArray mPartIds = new BrxElementIdArray();
 
-        public readonly List<Jalranix.BrxGeometry.BrxSolidConst> mSolidList;
+        public readonly List<Jalranix.BrxGeometry.BrxSolidConst> mSolidList = new List<Jalranix.BrxGeometry.BrxSolidConst>();
 
         public bool mbInit;
     }

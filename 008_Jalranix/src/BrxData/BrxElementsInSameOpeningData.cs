@@ -160,11 +160,11 @@ namespace Jalranix.BrxData
             Dispose(true);
             GC.SuppressFinalize(this);
         }
-        protected readonly BrxElementId mHostElementId;
-        protected readonly List<Autodesk.Revit.DB.ElementId> mSharingElements;
+        protected readonly BrxElementId mHostElementId = new BrxElementId();
+        protected readonly List<Autodesk.Revit.DB.ElementId> mSharingElements = new List<Autodesk.Revit.DB.ElementId>();
         protected Jalranix.BrxGeometry.BrxSolid[] mHostBodiesWithoutAnElement;
-        protected readonly Jalranix.BrxGeometry.BrxSolid mSharedSolid;
-        protected readonly Jalranix.BrxGeometry.BrxSolid mSharedSolidFree;
+        protected readonly Jalranix.BrxGeometry.BrxSolid mSharedSolid = new Jalranix.BrxGeometry.BrxSolid();
+        protected readonly Jalranix.BrxGeometry.BrxSolid mSharedSolidFree = new Jalranix.BrxGeometry.BrxSolid();
         protected bool mHasCommonElements;
         protected bool mSpecialCase;
     }

@@ -32,7 +32,7 @@ namespace Jalranix.BrxData
             GC.SuppressFinalize(this);
         }
 #endregion
-        public readonly BrxElementId mWallId;
+        public readonly BrxElementId mWallId = new BrxElementId();
 
         public BrxCacheWallData mCacheWallData;
 

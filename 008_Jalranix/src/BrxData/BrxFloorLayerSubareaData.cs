@@ -59,10 +59,10 @@ namespace Jalranix.BrxData
 
 		///////////////////////////////////////////////////////////////////////
 
-		protected readonly BrxElementIdArray  mElementIds;
-		protected readonly List<BrxSolid>     mSolidSolids;
-		protected readonly List<BrxFaceData>  mFacesSideArea;
-		protected readonly BrxFaceData        mFaceCircumference;
+		protected readonly BrxElementIdArray  mElementIds = new BrxElementIdArray();
+		protected readonly List<BrxSolid>     mSolidSolids = new List<BrxSolid>();
+		protected readonly List<BrxFaceData>  mFacesSideArea = new List<BrxFaceData>();
+		protected readonly BrxFaceData        mFaceCircumference = new BrxFaceData();
 
 		///////////////////////////////////////////////////////////////////////
 

@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
     /// <summary>
     /// @brief element id of layer original part location line
     /// </summary>
-    protected readonly BrxElementId mOriginalPartElement;
+    protected readonly BrxElementId mOriginalPartElement = new BrxElementId();
     #endregion
 
     #region IData implementation

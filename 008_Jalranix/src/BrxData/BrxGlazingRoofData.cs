@@ -18,11 +18,11 @@ namespace Jalranix.BrxData
         /// These five face records hold the grid lines used to count and draw the gable, eave,
         /// ridge, hip-rafter and valley faces. They are owned by this object and disposed with it.
         /// </summary>
-        protected readonly BrxFaceData mFaceGableLength;
-        protected readonly BrxFaceData mFaceEaveLength;
-        protected readonly BrxFaceData mFaceRidgeLength;
-        protected readonly BrxFaceData mFaceHipRafterLength;
-        protected readonly BrxFaceData mFaceValleyLength;
+        protected readonly BrxFaceData mFaceGableLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceEaveLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceRidgeLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceHipRafterLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceValleyLength = new BrxFaceData();
 
         private void destroy()
         {

@@ -22,7 +22,7 @@ namespace Jalranix.BrxData
         /// The array is created once and never replaced. copyFrom refills it in place and Dispose
         /// releases it.
         /// </summary>
-        protected readonly BrxElementIdArray mElementIds;
+        protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
         protected bool mbIsPart;
         protected int mnSubcomponentIndex;
 

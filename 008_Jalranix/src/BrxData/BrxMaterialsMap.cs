@@ -238,7 +238,7 @@ namespace Jalranix.BrxData
             Dispose(true);
             GC.SuppressFinalize(this);
         }
-        protected readonly BrxElementIdToObjectMap mMaterialIds;
+        protected readonly BrxElementIdToObjectMap mMaterialIds = new BrxElementIdToObjectMap();
         protected bool mbLayerMaterialCloneUsed;
         protected bool mbSweepMaterialCloneUsed;
         protected Autodesk.Revit.DB.Category mCategory;

@@ -52,8 +52,8 @@ namespace Jalranix.BrxData
         private const int kSortIndexFunction = 106;
         private const int kSortIndexHaveSubElements = 107;
 
-        protected readonly BrxElementId mElementId;
-        protected readonly BrxElementId mElementTypeId;
+        protected readonly BrxElementId mElementId = new BrxElementId();
+        protected readonly BrxElementId mElementTypeId = new BrxElementId();
         protected short mSharedStringsLevel;
         protected short mSharedStringsFamily;
         protected short mSharedStringsType;

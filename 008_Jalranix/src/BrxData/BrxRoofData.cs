@@ -14,11 +14,11 @@ namespace Jalranix.BrxData
     [Guid("49798C33-5585-42F1-8404-B682019BC3D1")]
     public class BrxRoofData : BrxQuantityElementBaseData
     {
-        protected readonly BrxFaceData mFaceGableLength;
-        protected readonly BrxFaceData mFaceEaveLength;
-        protected readonly BrxFaceData mFaceRidgeLength;
-        protected readonly BrxFaceData mFaceHipRafterLength;
-        protected readonly BrxFaceData mFaceValleyLength;
+        protected readonly BrxFaceData mFaceGableLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceEaveLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceRidgeLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceHipRafterLength = new BrxFaceData();
+        protected readonly BrxFaceData mFaceValleyLength = new BrxFaceData();
 
         /// <summary>
         /// Orders roofs for grouping. It is equal (0) only when the overrides, the surface, volume

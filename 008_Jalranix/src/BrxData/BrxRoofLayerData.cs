@@ -53,11 +53,11 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
     protected string msPartConstruction;
 
-    protected readonly BrxElementId mOriginalPartElement;
+    protected readonly BrxElementId mOriginalPartElement = new BrxElementId();
 
-    protected readonly List<BrxFaceData> mFacesExteriorSurface;
+    protected readonly List<BrxFaceData> mFacesExteriorSurface = new List<BrxFaceData>();
 
-    protected readonly List<BrxFaceData> mFacesInteriorSurface;
+    protected readonly List<BrxFaceData> mFacesInteriorSurface = new List<BrxFaceData>();
 
     /// <summary>
     /// The base runs first. Its failure, or a missing context or properties, stops the method

@@ -56,13 +56,13 @@ namespace Jalranix.BrxData
 			kSize = 14
 		}
 
-		protected readonly BrxElementIdArray mElementIds;
+		protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
 
-		protected readonly List<BrxSolid> mSolidSolids;
+		protected readonly List<BrxSolid> mSolidSolids = new List<BrxSolid>();
 
-		protected readonly List<BrxFaceData> mFacesSideArea;
+		protected readonly List<BrxFaceData> mFacesSideArea = new List<BrxFaceData>();
 
-		protected readonly BrxFaceData mFaceCircumference;
+		protected readonly BrxFaceData mFaceCircumference = new BrxFaceData();
 
 		public BrxElementIdArray ElementIds
 		{

@@ -588,7 +588,7 @@ namespace Jalranix.BrxData
 		public int ComponentIndex { get { return mnComponentIndex; } set { mnComponentIndex = value; } }
 		public BrxStairSubcomponentGeometricData FlightSubcomponentGeometricData { get { return mFlightSubcomponentGeometricData; } }
 
-		protected readonly BrxElementIdArray mElementIds;
+		protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
 		protected int mnComponentIndex;
 		protected readonly BrxStairSubcomponentGeometricData mFlightSubcomponentGeometricData = new BrxStairSubcomponentGeometricData();
 

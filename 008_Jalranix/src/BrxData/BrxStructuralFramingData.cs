@@ -15,11 +15,11 @@ namespace Jalranix.BrxData
   [Guid("AB551222-BC5D-41cf-A282-EC1160F57BE4")]
   public class BrxStructuralFramingData : BrxQuantityElementBaseData
   {
-    protected readonly List<BrxFaceData> mFrontFacesArea;
-    protected readonly List<BrxFaceData> mFacesGirthedArea;
-    protected readonly List<BrxFaceData> mFreeFacesArea;
-    protected readonly List<BrxFaceData> mUpperFacesArea;
-    protected readonly BrxFaceData mFaceCircumference;
+    protected readonly List<BrxFaceData> mFrontFacesArea = new List<BrxFaceData>();
+    protected readonly List<BrxFaceData> mFacesGirthedArea = new List<BrxFaceData>();
+    protected readonly List<BrxFaceData> mFreeFacesArea = new List<BrxFaceData>();
+    protected readonly List<BrxFaceData> mUpperFacesArea = new List<BrxFaceData>();
+    protected readonly BrxFaceData mFaceCircumference = new BrxFaceData();
 
     public override int CompareTo(object obj, int context)
     {

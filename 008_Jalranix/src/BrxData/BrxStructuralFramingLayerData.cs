@@ -35,7 +35,7 @@ namespace Jalranix.BrxData
         protected bool mbIsFromOriginalPart;
         protected bool mbIsInPlace;
         protected byte mLayerFunction;
-        protected readonly BrxElementIdArray mOriginalPartElements;
+        protected readonly BrxElementIdArray mOriginalPartElements = new BrxElementIdArray();
 
         public int LayerIndex
         {

@@ -679,6 +679,6 @@ namespace Jalranix.BrxData
 		/// This array is readonly and owned by this object. Dispose releases it, and ElementIds
 		/// exposes the same instance, not a copy.
 		/// </summary>
-		protected readonly BrxElementIdArray mElementIds;
+		protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
 	}
 }

@@ -8,7 +8,7 @@ namespace Jalranix.BrxData {
         protected bool mbIsInPlace;
         protected byte mLayerFunction;
         protected string msPartConstruction;
-        protected readonly BrxElementId mOriginalPartElement;
+        protected readonly BrxElementId mOriginalPartElement = new BrxElementId();
 
         private void releaseResources() {
         }

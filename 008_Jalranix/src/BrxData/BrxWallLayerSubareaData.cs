@@ -1286,7 +1286,7 @@ namespace Jalranix.BrxData
     private const int ET_CatWallLayerSubarea = 3;
     private const int ET_DatWallLayerSubarea = 5;
 
-    protected readonly BrxElementIdArray mElementIds;
+    protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
     protected readonly List<BrxSolid> mSolidSolids = new List<BrxSolid>();
     protected readonly List<BrxFaceData> mFacesInnerReveals = new List<BrxFaceData>();
     protected readonly List<BrxFaceData> mFacesOuterReveals = new List<BrxFaceData>();

@@ -163,6 +163,6 @@ namespace Jalranix.BrxData
         }
 #endregion
         protected Jalranix.BrxGeometry.BrxSolid mSolid;
-        protected readonly BrxElementIdArray mRevealIds;
+        protected readonly BrxElementIdArray mRevealIds = new BrxElementIdArray();
     }
 }

@@ -33,7 +33,7 @@ namespace Jalranix.BrxData
 		/// Readonly so the same array instance lives for the whole object; copyFrom refills it in
 		/// place and Dispose releases it.
 		/// </summary>
-		protected readonly BrxElementIdArray mElementIds;
+		protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
 		protected BrxElementId mMaterialId;
 
 		public BrxElementIdArray ElementIds

@@ -11,7 +11,7 @@ namespace Jalranix.BrxDataManagers
 {
 	public partial class BrxAlgorithmBasicCeiling : BrxAlgorithmStandard
 	{
-		private readonly BrxMap mSubareaNames;
+		private readonly BrxMap mSubareaNames = new BrxMap();
 
 		public override object createNew(NewDataType newDataType)
 		{

@@ -19,7 +19,7 @@ namespace Jalranix.BrxDataManagers
 {
    public partial class BrxAlgorithmBuildingBookFloor : BrxAlgorithmStandard
    {
-      protected readonly BrxUtils.BrxMap mSubareaNames;       // name -> counter
+      protected readonly BrxUtils.BrxMap mSubareaNames = new BrxUtils.BrxMap();       // name -> counter
       protected Revit.ElementId mLayerIndexFloorId;
       protected int mLayerIndexParts;
 

@@ -1248,7 +1248,7 @@ namespace Jalranix.BrxDataManagers
         }
 
 
-        protected  readonly Jalranix.BrxUtils.BrxMap mSubareaNames;    // list of total surface/volume per subarea type
+        protected  readonly Jalranix.BrxUtils.BrxMap mSubareaNames = new Jalranix.BrxUtils.BrxMap();    // list of total surface/volume per subarea type
         protected ElementId mLayerIndexRoofId;                 // current roof in array of Roof parts 
         protected int mLayerIndexParts;                    // next roof part index 
     };

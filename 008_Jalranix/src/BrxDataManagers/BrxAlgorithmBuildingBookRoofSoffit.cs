@@ -11,7 +11,7 @@ namespace Jalranix.BrxDataManagers
 {
 	public partial class BrxAlgorithmBuildingBookRoofSoffit : BrxAlgorithmStandard
 	{
-		protected readonly BrxMap mSubareaNames;
+		protected readonly BrxMap mSubareaNames = new BrxMap();
 
 		protected ElementId mLayerIndexRoofSoffitId;
 

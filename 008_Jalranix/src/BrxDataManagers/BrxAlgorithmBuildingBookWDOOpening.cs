@@ -41,7 +41,7 @@ namespace Jalranix.BrxDataManagers
 {
 	public class BrxAlgorithmBuildingBookWDOOpening : BrxAlgorithmStandard
 	{
-		private readonly BrxMap mSubareaNames;
+		private readonly BrxMap mSubareaNames = new BrxMap();
 
 		private void ReleaseResources()
 		{

@@ -24,7 +24,7 @@ namespace Jalranix.BrxDataManagers
         /// <summary>
         /// Disposed after base disposal in Dispose.
         /// </summary>
-        private readonly BrxMap mSubareaNames;
+        private readonly BrxMap mSubareaNames = new BrxMap();
 
         #endregion Class members
 

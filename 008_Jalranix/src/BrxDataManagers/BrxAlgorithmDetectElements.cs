@@ -25,9 +25,9 @@ namespace Jalranix.BrxDataManagers
 
         protected bool mbFullGeoManagerStatus;
 
-        protected readonly BrxElementIdArray mInitialPartIdList;
+        protected readonly BrxElementIdArray mInitialPartIdList = new BrxElementIdArray();
 
-        protected readonly BrxElementIdToObjectMap mWallToWallSweepInfoMap;
+        protected readonly BrxElementIdToObjectMap mWallToWallSweepInfoMap = new BrxElementIdToObjectMap();
 
         void bsu()
         {

@@ -26,7 +26,7 @@ namespace Jalranix.BrxDataManagers
     //! Manager that stores information about the current calculation,
     //! for performance optimization.
     //! </summary>
-    protected readonly BrxBuildingBookCalculationContextData mCalculationContextData;
+    protected readonly BrxBuildingBookCalculationContextData mCalculationContextData = new BrxBuildingBookCalculationContextData();
 
     //! <summary>
     //! Element corresponding to a material
@@ -35,9 +35,9 @@ namespace Jalranix.BrxDataManagers
 
 
 
-    private readonly BrxElementIdToObjectMap mCacheFamilyWallWrapData;
+    private readonly BrxElementIdToObjectMap mCacheFamilyWallWrapData = new BrxElementIdToObjectMap();
 
-    private readonly BrxElementIdToObjectMap mCacheFamilyProfileData;
+    private readonly BrxElementIdToObjectMap mCacheFamilyProfileData = new BrxElementIdToObjectMap();
     #endregion
 
     #region Methods

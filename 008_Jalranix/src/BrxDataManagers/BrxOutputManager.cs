@@ -66,7 +66,7 @@ namespace Jalranix.BrxDataManagers {
         /// <summary>
         /// Local copy of collected excel templates.
         /// </summary>
-        private readonly BrxArray mExcelTemplates;
+        private readonly BrxArray mExcelTemplates = new BrxArray();
 
         /// <summary>
         /// Request a list of available EXCEL templates from the configurator.

@@ -15,7 +15,7 @@ namespace Jalranix.BrxDataManagers
 {
 	public partial class BrxAlgorithmFoundationSlab : BrxAlgorithmStandard
 	{
-		protected readonly BrxMap mSubareaNames;
+		protected readonly BrxMap mSubareaNames = new BrxMap();
 
 		protected Autodesk.Revit.DB.ElementId mLayerIndexSlabId;
 

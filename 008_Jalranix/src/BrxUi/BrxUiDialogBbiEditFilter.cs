@@ -79,7 +79,7 @@ namespace Jalranix.BrxUi
         private readonly List<Element> stairTypes;
         private readonly List<Element> rampTypes;
         private readonly List<Element> railingTypes;
-        private readonly BrxBitFlag mElementsDetected;
+        private readonly BrxBitFlag mElementsDetected = new BrxBitFlag((uint)EFilterCategory.kNbr);
 
         // guards against re-entrance while the check state of the tree is updated
         private static bool sUpdatingMainNode;

@@ -72,7 +72,7 @@ namespace Jalranix.BrxUi
         /// current selection contains that category. It is filled by getCheksFromSelection and read
         /// with getAt by index, so it must hold an entry for every index returned for kCategoryAll.
         /// </summary>
-        private readonly BrxArray mbCheksFromSelection;
+        private readonly BrxArray mbCheksFromSelection = new BrxArray();
         /// <summary>
         /// True while the tree or the option check boxes are being set from code. AfterCheck and
         /// CheckedChanged then skip their work, so programmatic checks are not taken as user input.
@@ -84,7 +84,7 @@ namespace Jalranix.BrxUi
         /// no node. getDataFromDialog reads checks through this map, so a stale entry would write a
         /// removed node's state back.
         /// </summary>
-        private readonly List<System.Windows.Forms.TreeNode> mNodesForCategory;
+        private readonly List<System.Windows.Forms.TreeNode> mNodesForCategory = new List<System.Windows.Forms.TreeNode>();
 
         public override void setDataToDialog()
         {

@@ -38,7 +38,7 @@ namespace Jalranix.BrxUi
 		/// <summary>
 		/// Highlight context owned by this dialog; Dispose releases it after the base dialog.
 		/// </summary>
-		private readonly new BrxHighlightContext mHighlightContext;
+		private readonly new BrxHighlightContext mHighlightContext = new BrxHighlightContext();
 
 		private void Destructor()
 		{

@@ -20,10 +20,10 @@ namespace Jalranix.BrxUtils {
 	/// </summary>
 	public class BrxHostObjectCache : IDisposable {
 
-		public readonly List<BrxBoundingBoxXYZ> mHostBoxArray;
-		public readonly List<Element> mHostElemArray;
-		public readonly List<bool> mElemInitArray;
-		public readonly BrxElementIdArray mHostObjectIds;
+		public readonly List<BrxBoundingBoxXYZ> mHostBoxArray = new List<BrxBoundingBoxXYZ>();
+		public readonly List<Element> mHostElemArray = new List<Element>();
+		public readonly List<bool> mElemInitArray = new List<bool>();
+		public readonly BrxElementIdArray mHostObjectIds = new BrxElementIdArray();
 
 		/// <summary>
 		/// Appends one empty slot per id now held in mHostObjectIds. After a second call the lists

@@ -14,8 +14,8 @@ namespace Jalranix.BrxDataManagers.BrxDeu
     /// </summary>
     public class BrxManagerDeu : BrxICustomManager, IDisposable
     {
-        protected readonly BrxMap mAlgorithmMap;
-        protected readonly BrxArray mOptionsDataArray;
+        protected readonly BrxMap mAlgorithmMap = new BrxMap();
+        protected readonly BrxArray mOptionsDataArray = new BrxArray();
         private static BrxManagerDeu mInstance = null;
 
         public virtual ResultStatus registerProjectResourceHandler(BrxProjectResourceHandlerArray projectResourceHandlerArray)
