@@ -390,7 +390,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         View planView = null;
         XYZ direction = null;
         XYZ anchorPoint = null;
-        BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBuildingBookInternational, BrxUtil.getCommonAssembly());
+        BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project, BrxUtil.getCommonAssembly());
         if (resourceManager == null)
         {
             return ResultStatus.kInvalidInput;
@@ -867,7 +867,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         if (finishMaterialData == null)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBuildingBookInternational, BrxUtil.getCommonAssembly());
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project, BrxUtil.getCommonAssembly());
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -1170,7 +1170,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         ResultStatus result = ResultStatus.kOk;
         if (!mbIdsCacheChecked)
         {
-            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBuildingBookInternational, BrxUtil.getCommonAssembly(), Culture.kNeutral);
+            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project, BrxUtil.getCommonAssembly(), Culture.kNeutral);
             if (projectResourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
