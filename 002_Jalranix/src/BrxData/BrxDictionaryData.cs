@@ -156,6 +156,16 @@ namespace Jalranix.BrxData
 			}
 		}
 
+		/// <summary>
+		/// Reads the items stored with the project information. The items store nothing of their
+		/// own (their getParameters reads nothing), so none are read and open makes the default
+		/// item (written from its caller).
+		/// </summary>
+		public override ResultStatus getParameters(BrxPersistencyContext context)
+		{
+			return ResultStatus.kOk;
+		}
+
 		public override ResultStatus open()
 		{
 			ResultStatus resultStatus = ResultStatus.kOk;

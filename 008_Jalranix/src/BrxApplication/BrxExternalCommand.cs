@@ -12,8 +12,9 @@ namespace Jalranix.BrxApplication
     public partial class BrxExternalCommand
     {
         /// <summary>
-        /// Runs the command as the host calls it: sets up the context of the project, tells the
-        /// applications that a command starts, runs run() and tells them that it ended.
+        /// Runs the command as the host calls it: sets up the context of the project, opens the
+        /// command's transaction, tells the applications that a command starts, runs run(),
+        /// commits and tells them that it ended.
         /// </summary>
         protected Result init(Projects project, ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -25,6 +26,9 @@ namespace Jalranix.BrxApplication
 
             using (BrxContext context = new BrxContext(project, commandData, true))
             {
+                // The command's work, and the options written as it ends, stand in one transaction
+                // under the command's name (the commands commit it and go on in a new one).
+                BrxTransaction.transactionComitAndNew(name(), isWarningsDisabled());
                 CyvivikApplicationManager.instance().commandStarted(mApplication);
                 try
                 {
@@ -33,6 +37,7 @@ namespace Jalranix.BrxApplication
                 finally
                 {
                     CyvivikApplicationManager.instance().commandEnding(mApplication, mResult == Result.Succeeded);
+                    BrxTransaction.transactionComit();
                     CyvivikApplicationManager.instance().commandEnded(mApplication);
                     mActiveCommand = null;
                 }

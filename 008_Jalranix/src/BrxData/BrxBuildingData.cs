@@ -36,6 +36,16 @@ namespace Jalranix.BrxData
 		private void bob()
 		{
 		}
+
+		/// <summary>
+		/// One quantity array per element category, the slots the category accessors index
+		/// (written from its users).
+		/// </summary>
+		public BrxBuildingData()
+		{
+			for (int iElement = 0; iElement < (int)EElementCategory.kSize; iElement++)
+				mQuantityDataArrayArray.Add(new BrxQuantityDataArray());
+		}
 	
 		/// <summary>
 		/// Copies each category array from another BrxBuildingData and then the shared strings. An

@@ -209,7 +209,7 @@ namespace Jalranix.BrxData
 			{
 				// A copy is a plain new instance that gets its field values through copyFrom.
 				// Every other request is built by the standard manager so that its defaults apply.
-				case NewDataType.kNewCompleteData:
+				case NewDataType.kNewInstance:
 					return new BrxWallData();
 				default:
 					{
@@ -848,7 +848,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			return prototype.createNew(NewDataType.kNewInstance) as BrxWallData;
+			return prototype.createNew(NewDataType.kNewCompleteData) as BrxWallData;
 		}
 
 		#region Fields registration

@@ -69,7 +69,7 @@ namespace Jalranix.BrxDataManagers
 
             // Extract en calculation.
             // Extract calculation solver parameters (volume, area and so on).
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.FindHookParameter);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiDetectElements);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
@@ -163,7 +163,7 @@ namespace Jalranix.BrxDataManagers
             }
             // These steps are added only when creation reports Success, not merely when subOp is
             // non-null.
-            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumnFireProtection) == ResultStatus.kOk)
+            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiBasicCeiling) == ResultStatus.kOk)
             {
                 addAlgorithm(subOp);
             }
@@ -173,12 +173,12 @@ namespace Jalranix.BrxDataManagers
                 addAlgorithm(subOp);
             }
 
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCoveringExterior);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiFloor);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCoveringInterior);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiFoundationSlab);
             if (subOp != null)
             {
                 addAlgorithm(subOp);

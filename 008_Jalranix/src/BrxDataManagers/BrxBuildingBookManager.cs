@@ -330,7 +330,7 @@ namespace Jalranix.BrxDataManagers
         BuildingBookStandard standard = (BuildingBookStandard)BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard;
         BrxLogManager.instance().WriteLine("<Standard: " + BrxBuildingBookInternationalizationManager.instance().convertStandardToString((int)standard));
 
-        if (standard == BuildingBookStandard.kInternational)
+        if (standard == BuildingBookStandard.kDeu)
         {
           BrxBuildingBookOptionsData bbeData = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
           retValue = bbeData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByAreaEnabled, ref bIgnoreWallOpeningArea);

@@ -21,6 +21,7 @@ namespace Autodesk.Revit.DB
             Title = path == null ? "Project1" : System.IO.Path.GetFileNameWithoutExtension(path);
             Create = new Creation.Document(this);
             ProjectInformation = Add(new ProjectInfo { mName = "Project Information" }, BuiltInCategory.OST_ProjectInformation);
+            Add(new ViewFamilyType { mName = "3D View", ViewFamily = ViewFamily.ThreeDimensional }, BuiltInCategory.INVALID);
         }
         public ApplicationServices.Application Application { get; }
         public Creation.Document Create { get; }
