@@ -333,6 +333,17 @@ namespace Jalranix.BrxUi {
 
 		private void cleanup() {
 		}
+
+		/// <summary>
+		/// Each string's key is its member name without the leading "k" (as the building book's
+		/// string resources key theirs); no string is resolved yet (written from its callers).
+		/// </summary>
+		public BrxUiCmnStringResources() {
+			mStringKeys = Array.CreateInstance(typeof(string), (int)EStrings.kSize);
+			mStringResources = Array.CreateInstance(typeof(string), (int)EStrings.kSize);
+			for (int i = 0; i < (int)EStrings.kSize; i++)
+				mStringKeys.SetValue(((EStrings)i).ToString().Substring(1), i);
+		}
 		/// <summary>
 		/// Returns the shared instance and creates it on first use. getString calls this before
 		/// touching mInstance.

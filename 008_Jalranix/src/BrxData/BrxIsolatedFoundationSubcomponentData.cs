@@ -188,7 +188,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kNewCompleteData)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxIsolatedFoundationSubcomponentData();
             }
@@ -680,7 +680,7 @@ namespace Jalranix.BrxData
             {
                 return null;
             }
-            var cache = pCacheData.createNew(NewDataType.kNewInstance);
+            var cache = pCacheData.createNew(NewDataType.kNewCompleteData);
             return cache as BrxIsolatedFoundationSubcomponentData;
         }
 

@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
         protected ResultStatus registerData(BrxRegisterContextData registerContextData, Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData)
         {
             DataType dataType = getDataType();
-            ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.kNewCompleteData));
+            ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.kNewInstance));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(dataType);
             Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(dataType, quantityConfigurationData);

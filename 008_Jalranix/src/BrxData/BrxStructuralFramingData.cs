@@ -244,7 +244,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-      if (newDataType == NewDataType.kNewCompleteData)
+      if (newDataType == NewDataType.kNewInstance)
       {
         return new BrxStructuralFramingData();
       }
@@ -898,7 +898,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      return structuralFloorData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingData;
+      return structuralFloorData.createNew(NewDataType.kNewCompleteData) as BrxStructuralFramingData;
     }
 
     /// <summary>

@@ -84,7 +84,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.kNewCompleteData)
+			if (newDataType == NewDataType.kNewInstance)
 			{
 				return new BrxSubcomponentWithMaterialData();
 			}
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNewInstance) as BrxSubcomponentWithMaterialData;
+			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNewCompleteData) as BrxSubcomponentWithMaterialData;
 		}
 
 		/// <summary>

@@ -236,13 +236,16 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus run()
         {
             BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookCalculation::run");
-            if (base.run() == ResultStatus.kTransactionAborted)
+            // The chain runs once; its status is read twice (running it again counted every
+            // element twice).
+            ResultStatus runStatus = base.run();
+            if (runStatus == ResultStatus.kTransactionAborted)
             {
                 return ResultStatus.kOk;
             }
-            // Definition parameters are checked between the two chain runs.
+            // Definition parameters are checked after the chain run.
             BrxBuildingBookScheduleParametersManager.instance().checkDefinitionParameter();
-            if (base.run() == ResultStatus.kFail)
+            if (runStatus == ResultStatus.kFail)
             {
                 return ResultStatus.kFail;
             }

@@ -460,6 +460,8 @@ namespace Jalranix.BrxDataManagers
             foreach( Element e in hostIds )
             {
                 BrxBodyManager.instance().getSolidConst( e, true );
+                // The hosts' caches are built on their types' layer data, as the walls' are.
+                collectTypeLayerData( null, e.GetTypeId(), BrxBuildingBookManager.instance().NoMaterialElement?.Id );
             }
 
             List<ElementId> hostList = new List<ElementId>();
@@ -790,6 +792,34 @@ namespace Jalranix.BrxDataManagers
         /// no-material element where it has none. Walls are read once; a wall that already has
         /// its sweep layers gets none again.
         /// </summary>
+        /// <summary>
+        /// The cached layer data of a host type (given or by id), each layer with its material or
+        /// the no-material element; null when the type has none.
+        /// </summary>
+        private BrxData.BrxCacheElementTypeData collectTypeLayerData( HostObjAttributes hostType, ElementId hostTypeId, ElementId noMaterialId )
+        {
+            BrxData.BrxCacheElementTypeData typeData = null;
+            if( BrxData.BrxCacheElementTypeData.getElementTypeData( hostType, hostTypeId, true, ref typeData ) != BrxEnums.ResultStatus.kOk || typeData == null )
+                return null;
+
+            if( !typeData.Init )
+            {
+                foreach( BrxData.BrxCacheTypeLayerData typeLayer in typeData.TypeLayers )
+                {
+                    if( typeLayer == null )
+                        continue;
+                    ElementId materialId = typeLayer.MaterialId.ElementId;
+                    if( materialId != null && materialId != ElementId.InvalidElementId )
+                        typeLayer.NewMaterialId.setElement( materialId );
+                    else if( noMaterialId != null )
+                        typeLayer.NewMaterialId.setElement( noMaterialId );
+                }
+                typeData.LayerCount = typeData.TypeLayers.Count;
+                typeData.Init = true;
+            }
+            return typeData;
+        }
+
         protected BrxEnums.ResultStatus collectWallTypeLayerData()
         {
             BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::collectWallTypeLayerData" );
@@ -805,25 +835,9 @@ namespace Jalranix.BrxDataManagers
                 if( basicWall == null || basicWall.WallType == null )
                     continue;
 
-                BrxData.BrxCacheElementTypeData typeData = null;
-                if( BrxData.BrxCacheElementTypeData.getElementTypeData( basicWall.WallType, null, true, ref typeData ) != BrxEnums.ResultStatus.kOk || typeData == null )
+                BrxData.BrxCacheElementTypeData typeData = collectTypeLayerData( basicWall.WallType, null, noMaterialId );
+                if( typeData == null )
                     continue;
-
-                if( !typeData.Init )
-                {
-                    foreach( BrxData.BrxCacheTypeLayerData typeLayer in typeData.TypeLayers )
-                    {
-                        if( typeLayer == null )
-                            continue;
-                        ElementId materialId = typeLayer.MaterialId.ElementId;
-                        if( materialId != null && materialId != ElementId.InvalidElementId )
-                            typeLayer.NewMaterialId.setElement( materialId );
-                        else if( noMaterialId != null )
-                            typeLayer.NewMaterialId.setElement( noMaterialId );
-                    }
-                    typeData.LayerCount = typeData.TypeLayers.Count;
-                    typeData.Init = true;
-                }
 
                 BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
                 if( wallData == null || wallData.Layers.Any( l => l != null && l.isWallSweep() ) )
