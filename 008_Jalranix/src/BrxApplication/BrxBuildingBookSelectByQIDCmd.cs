@@ -12,8 +12,7 @@ using Autodesk.Revit.UI;
 namespace Jalranix.BrxApplication
 {
 	/// <summary>
-	/// Command that selects elements by quantity ID; it has no run override, so all of its
-	/// behaviour comes from the base command.
+	/// Command that selects elements by quantity ID through its dialog.
 	/// </summary>
 	[Transaction(TransactionMode.Manual)]
 	[Regeneration(RegenerationOption.Manual)]
@@ -40,6 +39,16 @@ namespace Jalranix.BrxApplication
 		public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
 			return base.init(Projects.kBuildingBook, commandData, ref message, elements);
+		}
+
+		/// <summary>
+		/// Opens the select-by-quantity-id dialog (written from the dialog, as the other commands
+		/// open theirs); Cancel gives Cancelled.
+		/// </summary>
+		public override Result run()
+		{
+			using (BrxUiDialogSelectElementByQID dlg = new BrxUiDialogSelectElementByQID(BrxPrompt.mDefaultData, BrxUtil.getHelpExecutor()))
+				return dlg.showDialog() == System.Windows.Forms.DialogResult.Cancel ? Result.Cancelled : Result.Succeeded;
 		}
 
 		public override string name()

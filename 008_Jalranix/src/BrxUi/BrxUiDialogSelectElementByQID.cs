@@ -40,6 +40,15 @@ namespace Jalranix.BrxUi
 		/// </summary>
 		private readonly new BrxHighlightContext mHighlightContext = new BrxHighlightContext();
 
+		/// <summary>
+		/// The dialog that selects the element of a typed quantity id (written from its command).
+		/// </summary>
+		public BrxUiDialogSelectElementByQID(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+			: base("DialogSelectElementByQID", prompt, helpExecutor)
+		{
+			InitializeComponent();
+		}
+
 		private void Destructor()
 		{
 		}
