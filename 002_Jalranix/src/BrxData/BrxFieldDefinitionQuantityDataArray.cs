@@ -322,6 +322,15 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
+        /// Creates the field data of this definition: an empty quantity array (as the other field
+        /// definitions create theirs).
+        /// </summary>
+        public override BrxFieldData createFieldData()
+        {
+            return new BrxFieldQuantityDataArray();
+        }
+
+        /// <summary>
         /// Copies only when both sides are quantity array fields. Any other pairing does nothing.
         /// </summary>
         public override void copyFieldData(BrxFieldData fieldDataTo,
