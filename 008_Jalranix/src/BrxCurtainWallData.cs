@@ -325,15 +325,15 @@ namespace Jalranix
         {
           // The order of these fields follows the EFields slots: name/count first, then
           // components, area, circumference, length, height, ignore and the two id arrays.
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallArea );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallCircumference );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallLength );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallHeight );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallIgnore );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallQuantityId );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallHostQuantityId );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallComponents );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallComponents );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallArea );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallCircumference );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallLength );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallHeight );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallIgnore );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallQuantityId );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallHostQuantityId );
         }
         registerData ( registerContextData, newQuantityConfigurationData );
         registerFields ();

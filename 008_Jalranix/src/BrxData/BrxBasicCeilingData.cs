@@ -508,14 +508,14 @@ namespace Jalranix.BrxData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingName);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSubareas);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingMaterial);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingQuantityId);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSurface);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingCircumference);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingIgnore);
-          configurationData.addField(Enums.BuildingBookStandard.kBrxTimberStandard, Enums.Fields.kBbiBasicCeilingHostQuantityId);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingName);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingSubareas);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingMaterial);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingQuantityId);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingSurface);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingCircumference);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingIgnore);
+          configurationData.addField(Enums.BuildingBookStandard.kInternational, Enums.Fields.kBbiBasicCeilingHostQuantityId);
         }
         registerData(registerContextData, configurationData);
         registerFields();

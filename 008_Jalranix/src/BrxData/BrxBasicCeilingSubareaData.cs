@@ -440,16 +440,16 @@ namespace Jalranix.BrxData
             {
                // These fields belong to the 2013 standard; the VOB surface flag below exists only
                // in the 2016 standard.
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCount);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaName);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaQuantityId);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSurface);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCircumference);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaIgnore);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSign);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaQuantityType);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaCount);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaName);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaQuantityId);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaSurface);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaCircumference);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaIgnore);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaSign);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaQuantityType);
 
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSurfaceVOB);
+               memberData.addField(BuildingBookStandard.kInternational, Fields.kBbiBasicCeilingSubareaSurfaceVOB);
             }
             registerData(registerContextData, memberData);
 

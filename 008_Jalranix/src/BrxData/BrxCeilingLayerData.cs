@@ -860,14 +860,14 @@ namespace Jalranix.BrxData
 				Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (configurationData != null)
 				{
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerMaterial);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerSubareas);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerSurface);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerVolume);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerSideArea);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerCircumference);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerIgnore);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerQuantityType);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerMaterial);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerSubareas);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerSurface);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerVolume);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerSideArea);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerCircumference);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerIgnore);
+					configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingLayerQuantityType);
 				}
 				registerData(registerContextData, configurationData);
 

@@ -903,14 +903,14 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (quantityConfigurationData != null)
             {
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerMaterial);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareas);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSurface);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerVolume);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSideArea);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerCircumference);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerIgnore);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerQuantityType);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerMaterial);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareas);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSurface);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerVolume);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSideArea);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerCircumference);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerIgnore);
+                quantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerQuantityType);
             }
 
             registerData(registerContextData, quantityConfigurationData);

@@ -402,21 +402,21 @@ namespace Jalranix.BrxData
 				var pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (null != pQuantityConfigurationData)
 				{
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaCount);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaName);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSign);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaThickness);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSurface);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaVolume);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSideArea);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaCircumference);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaQuantityId);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaIgnore);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaQuantityType);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaHostQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaCount);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaName);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaSign);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaThickness);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaSurface);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaVolume);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaSideArea);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaCircumference);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaIgnore);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaQuantityType);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaHostQuantityId);
 					// DEU
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSurfaceVOB);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaVolumeVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaSurfaceVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaVolumeVOB);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);

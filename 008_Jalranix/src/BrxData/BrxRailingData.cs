@@ -296,14 +296,14 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData dataConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (dataConfiguration != null) 
 			{
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Name);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Area);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Height);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_HostQuantityId);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Ignore);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Length);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_QuantityId);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_ElementCount);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_Name);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_Area);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_Height);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_HostQuantityId);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_Ignore);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_Length);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_QuantityId);
+				dataConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiRailing_ElementCount);
 			}
 
 			registerData(registerContextData, dataConfiguration);

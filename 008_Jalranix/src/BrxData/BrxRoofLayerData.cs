@@ -950,19 +950,19 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (brxQuantityConfigurationData != null)
         {
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerMaterial);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerSubareas);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerExteriorSurface);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerInteriorSurface);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerVolume);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerIgnore);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational,
                 Fields.kBbiRoofLayerQuantityType);
         }
 

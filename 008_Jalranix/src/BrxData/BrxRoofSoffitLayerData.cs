@@ -902,14 +902,14 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationDatum = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationDatum != null)
 			{
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerMaterial);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareas);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSurface);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerVolume);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSideArea);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerCircumference);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerIgnore);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerQuantityType);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerMaterial);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareas);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSurface);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerVolume);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSideArea);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerCircumference);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerIgnore);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerQuantityType);
 			}
 			this.registerData(registerContextData, brxQuantityConfigurationDatum);
 			BrxRoofSoffitLayerData.registerFields();

@@ -489,18 +489,18 @@ namespace Jalranix.BrxData
 			{
 				// Only the Austrian ÖNORM B 2061 standard gets a field configuration here. kSize
 				// and the DEU fields are not added.
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaCount);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaName);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaSign);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaThickness);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaSurface);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaVolume);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaSideArea);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaCircumference);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaIgnore);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaQuantityType);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaHostQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaCount);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaName);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaSign);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaThickness);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaSurface);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaVolume);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaSideArea);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaCircumference);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaIgnore);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaQuantityType);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSoffitLayerSubareaHostQuantityId);
 			}
 			registerData(registerContextData, brxQuantityConfigurationData);
 			registerFields();

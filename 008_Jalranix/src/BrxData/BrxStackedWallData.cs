@@ -522,17 +522,17 @@ namespace Jalranix.BrxData
             {
                 // These field registrations belong to the DIN 276 BIM standard. They map the
                 // standard's stacked-wall fields onto this data type.
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallName);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallArea);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallVolume);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallHeight);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallLength);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallName);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallArea);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallVolume);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallHeight);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallLength);
 
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallIgnore);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallQuantityId);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallIgnore);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallQuantityId);
 
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallSubElements);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallHostQuantityId);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallSubElements);
+                dataDesc.addField(BuildingBookStandard.kInternational, Fields.kBbiStackedWallHostQuantityId);
             }
 
             registerData(registerContextData, dataDesc);

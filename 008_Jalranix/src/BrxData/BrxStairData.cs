@@ -399,19 +399,19 @@ namespace Jalranix.BrxData
                 {
                     // Only these fields are included for the DIN 276 standard; kSize has no entry
                     // here and no field definition below.
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Name);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Components);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Height);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Length);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Width);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Ignore);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_QuantityId);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_HostQuantityId);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_FootprintArea);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_RiserHeight);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_TreadDepth);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_StepsCount);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_MultistoryTopLevel);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_Name);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_Components);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_Height);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_Length);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_Width);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_Ignore);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_QuantityId);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_HostQuantityId);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_FootprintArea);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_RiserHeight);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_TreadDepth);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_StepsCount);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiStair_MultistoryTopLevel);
                 }
 
                 registerData(registerContextData, pQuantityConfiguration);

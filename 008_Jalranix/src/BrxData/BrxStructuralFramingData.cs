@@ -604,20 +604,20 @@ namespace Jalranix.BrxData
         {
           // This list of fields is what the query element asks for, so a field left out here never
           // reaches the data.
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingName);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingIgnore);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLayers);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLength);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingWidth);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingDepth);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingFreeSurface);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingUpperFace);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingGirthedArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingFrontFaces);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingCircumference);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingName);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingIgnore);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kLevelOrViewName);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayers);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLength);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingWidth);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingDepth);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingFreeSurface);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingUpperFace);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingGirthedArea);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingFrontFaces);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingCircumference);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingQuantityId);
+          iConfigData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingQuantityId);
         }
 
         // General method to add context data

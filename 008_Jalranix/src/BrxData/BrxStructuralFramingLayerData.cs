@@ -519,12 +519,12 @@ namespace Jalranix.BrxData
                     // These Fields values make up the Dormebex quantity configuration. The order
                     // matches EFields, with the material stored as an element id and the area as a
                     // geometric area.
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerMaterial);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerVolume);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerIgnore);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerQuantityType);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerArea);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerCount);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayerMaterial);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayerVolume);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayerIgnore);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayerQuantityType);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayerArea);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStructuralFramingLayerCount);
                 }
                 registerData(registerContextData, lpQuantityConfigurationData);
 

@@ -344,9 +344,9 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialName);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kBbiSubcomponentWithMaterialMaterialId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentWithMaterialName);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentWithMaterialQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiSubcomponentWithMaterialMaterialId);
 			}
 			// The configuration must be registered before the field definitions are added.
 			registerData(registerContextData, brxQuantityConfigurationData);
