@@ -906,6 +906,25 @@ namespace Jalranix.BrxData
 				}
 
 
+				// The wall's totals of its layers (area, volume, inner and outer reveals) and its
+				// ignore flag, at the slots process fills and the configuration lists between the
+				// layers and the quantity ids (written from their users).
+				Fields[] totals = { Fields.kBbiWallCode, Fields.kBbiWallClass, Fields.kBbiWallSubClass, Fields.kBbiWallSubGroupClass };
+				for (int i = 0; i < totals.Length; i++)
+				{
+					BrxFieldDefinitionDataDouble total = new BrxFieldDefinitionDataDouble();
+					total.UiGroupData = dg;
+					total.UiIndex = 2 + i;
+					total.DataIndex = (int)EFields.kArea + i;
+					total.UiReadOnly = true;
+					status = f.addFieldDefinition(totals[i], total);
+				}
+				BrxFieldDefinitionDataBoolean ignore = new BrxFieldDefinitionDataBoolean();
+				ignore.UiGroupData = dg;
+				ignore.UiIndex = 6;
+				ignore.DataIndex = (int)EFields.kIgnore;
+				status = f.addFieldDefinition(Fields.kBbiWallKeynote, ignore);
+
 				BrxFieldDefinitionDataIntegerArray quantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (quantityId != null)
 				{

@@ -36,6 +36,22 @@ namespace Jalranix.Tests.p008
             }
         }
 
+        // The first subarea of an element's first layer (layers and subareas are the second field).
+        static BrxQuantityData firstSubarea(BrxQuantityData element)
+        {
+            BrxQuantityDataArray layers = null, subareas = null;
+            element.getFieldValue(1, ref layers);
+            (layers.getAt(0) as BrxQuantityData).getFieldValue(1, ref subareas);
+            return subareas.getAt(0) as BrxQuantityData;
+        }
+
+        static double value(BrxQuantityData data, int field)
+        {
+            double d = 0;
+            Assert.Equal(ResultStatus.kOk, data.getFieldValue(field, ref d));
+            return d;
+        }
+
         [Fact]
         public void CalculationGivesTheWallsAndTheFloorsQuantities()
         {
@@ -55,10 +71,19 @@ namespace Jalranix.Tests.p008
                 ComputeCmd cmd = new ComputeCmd();
                 string message = "";
                 Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                // One quantity each for the wall and the floor, made from their elements.
+                // One quantity each for the wall and the floor, made from their elements; the wall's
+                // layer 30 ft long, 0.5 ft thick, 150 ft3; the floor's layer 450 ft2 and 450 ft3.
                 Assert.Equal(2, cmd.Data.BuildingData.TotalCalculatedElements);
-                Assert.Equal(100, (cmd.Data.BuildingData.Walls.getAt(0) as BrxWallData).ElementId.ElementId.IntegerValue);
-                Assert.Equal(110, (cmd.Data.BuildingData.Floors.getAt(0) as BrxFloorData).ElementId.ElementId.IntegerValue);
+                BrxWallData wall = cmd.Data.BuildingData.Walls.getAt(0) as BrxWallData;
+                BrxFloorData floor = cmd.Data.BuildingData.Floors.getAt(0) as BrxFloorData;
+                Assert.Equal(100, wall.ElementId.ElementId.IntegerValue);
+                Assert.Equal(110, floor.ElementId.ElementId.IntegerValue);
+                BrxQuantityData wallPart = firstSubarea(wall), floorPart = firstSubarea(floor);
+                Assert.Equal(30, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kLength), 6);
+                Assert.Equal(0.5, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kThickness), 6);
+                Assert.Equal(150, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kVolume), 6);
+                Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kSurface), 6);
+                Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kVolume), 6);
             }
             finally
             {
