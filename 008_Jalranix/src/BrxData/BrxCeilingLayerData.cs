@@ -289,10 +289,10 @@ namespace Jalranix.BrxData
 
 		override public object createNew(NewDataType newDataType)
 		{
-			// Persistent data is a plain new instance. Every other kind is created by the standard
+			// A new instance is a plain new object. Every other kind is created by the standard
 			// manager, so the type that fits the active standard is used. null is returned if no
 			// manager is set or the result is not a ceiling layer.
-			if (newDataType == NewDataType.kNewCompleteData)
+			if (newDataType == NewDataType.kNewInstance)
 			{
 				return new BrxCeilingLayerData();
 			}
@@ -1375,7 +1375,7 @@ namespace Jalranix.BrxData
 			BrxCeilingLayerData cacheData = BrxCacheManager.getObject(DataType.kBbiCompoundCeilingLayerData) as BrxCeilingLayerData;
 			if (cacheData == null)
 				return null;
-			return cacheData.createNew(NewDataType.kNewInstance) as BrxCeilingLayerData;
+			return cacheData.createNew(NewDataType.kNewCompleteData) as BrxCeilingLayerData;
 		}
 
 		override public ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)

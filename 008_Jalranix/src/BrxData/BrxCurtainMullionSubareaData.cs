@@ -63,9 +63,9 @@ namespace Jalranix.BrxData
 
     public override object createNew(NewDataType newDataType)
     {
-      // A clone is a bare new instance. Every other request goes through the standard manager, so
+      // A new instance is a bare new object. Every other request goes through the standard manager, so
       // it fails while no manager is set.
-      if (newDataType == NewDataType.kNewCompleteData)
+      if (newDataType == NewDataType.kNewInstance)
         return new BrxCurtainMullionSubareaData();
 
       BrxIData realData = null;
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
       if (prototype == null)
         return null;
 
-      return prototype.createNew(NewDataType.kNewInstance) as BrxCurtainMullionSubareaData;
+      return prototype.createNew(NewDataType.kNewCompleteData) as BrxCurtainMullionSubareaData;
     }
 
     public BrxElementIdArray ElementIds

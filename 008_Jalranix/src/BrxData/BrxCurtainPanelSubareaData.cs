@@ -141,10 +141,9 @@ namespace Jalranix.BrxData
 		public override object createNew(
             NewDataType newDataType)
 		{
-			// A deep copy only needs an empty instance of this type, because the caller fills it
-			// afterwards. Every other request is built through the standard manager, so the
-			// instance matches the active building book standard.
-			if (newDataType == NewDataType.kNewCompleteData)
+			// A new instance is only an empty object of this type. Every other request is built
+			// through the standard manager, so the instance matches the active building book standard.
+			if (newDataType == NewDataType.kNewInstance)
 				return new BrxCurtainPanelSubareaData();
 
             BrxIData dataNew = null;
@@ -709,7 +708,7 @@ namespace Jalranix.BrxData
 			if (data == null)
 				return null;
 
-			return data.createNew(NewDataType.kNewInstance) as BrxCurtainPanelSubareaData;
+			return data.createNew(NewDataType.kNewCompleteData) as BrxCurtainPanelSubareaData;
 		}
 
 		/// <summary>

@@ -182,13 +182,13 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// A shallow copy is a bare new instance. Any other kind is built through the standard
+        /// A new instance is a bare new object. Any other kind is built through the standard
         /// manager, so the current standard picks the concrete class. This returns null when there
         /// is no manager or the result is not this type.
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kNewCompleteData)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxIsolatedFoundationSubcomponentData();
             }
@@ -680,7 +680,7 @@ namespace Jalranix.BrxData
             {
                 return null;
             }
-            var cache = pCacheData.createNew(NewDataType.kNewInstance);
+            var cache = pCacheData.createNew(NewDataType.kNewCompleteData);
             return cache as BrxIsolatedFoundationSubcomponentData;
         }
 

@@ -212,14 +212,14 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// Registers a prototype created from the whole data set in the cache under this data type.
+        /// Registers a plain new instance in the cache as the prototype of this data type.
         /// Internationalization and configuration registration follow. Only the cache result is
         /// returned, so failures of the later two registrations do not show in the result.
         /// </summary>
         protected ResultStatus registerData(BrxRegisterContextData registerContextData, Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData)
         {
             DataType dataType = getDataType();
-            ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.kNewCompleteData));
+            ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.kNewInstance));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(dataType);
             Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(dataType, quantityConfigurationData);

@@ -90,7 +90,7 @@ namespace Jalranix.BrxData
 
 		public override object createNew(NewDataType newDataType) 
 		{
-			if (newDataType == NewDataType.kNewCompleteData) 
+			if (newDataType == NewDataType.kNewInstance) 
 			{
 				return new BrxRailingData();
 			} 
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			return data.createNew(NewDataType.kNewInstance) as BrxRailingData;
+			return data.createNew(NewDataType.kNewCompleteData) as BrxRailingData;
 		}
 
 		/// <summary>

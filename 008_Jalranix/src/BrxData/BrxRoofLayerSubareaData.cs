@@ -209,10 +209,10 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   {
     BrxIData pData = null;
 
-    // A copy needs only an empty instance of this exact class, and copyFrom fills it afterwards.
+    // A new instance is only an empty object of this exact class.
     // Every other request goes through the standard manager, so the concrete type it registers for
     // kRoofLayerSubareaData is the one created.
-    if (newDataType == BrxEnums.NewDataType.kNewCompleteData) {
+    if (newDataType == BrxEnums.NewDataType.kNewInstance) {
       return new BrxRoofLayerSubareaData();
     }
 
@@ -1174,8 +1174,8 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   #endregion // 14. UI functions.
 
   /// <summary>
-  /// The cached prototype for this data type creates an empty instance. Without a prototype the
-  /// result is null.
+  /// The cached prototype for this data type creates the new data through the standard manager.
+  /// Without a prototype the result is null.
   /// </summary>
   public static BrxRoofLayerSubareaData createInstance()
   {
@@ -1183,7 +1183,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     if (pObject == null)
       return null;
 
-    return pObject.createNew(BrxEnums.NewDataType.kNewInstance) as BrxRoofLayerSubareaData;
+    return pObject.createNew(BrxEnums.NewDataType.kNewCompleteData) as BrxRoofLayerSubareaData;
   } // createInstance()
 
   /// <summary>

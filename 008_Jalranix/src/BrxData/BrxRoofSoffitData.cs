@@ -180,10 +180,10 @@ namespace Jalranix.BrxData
 		}
 		public override object createNew(BrxEnums.NewDataType newDataType)
 		{
-			// A deep copy starts from an empty instance, and the caller fills it through copyFrom;
+			// A new instance is an empty object;
 			// any other kind is built by the standard manager so that standard-specific data is
 			// used.
-			if (newDataType == BrxEnums.NewDataType.kNewCompleteData)
+			if (newDataType == BrxEnums.NewDataType.kNewInstance)
 			{
 				return (object)new BrxRoofSoffitData();
 			}

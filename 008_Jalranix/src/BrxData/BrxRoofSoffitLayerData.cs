@@ -345,13 +345,13 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// eMemoryMove gets a plain instance. Every other request goes through the standard
+		/// A new instance is a plain object. Every other request goes through the standard
 		/// manager, so the concrete subclass for the current building standard is created. Returns
 		/// null when no standard manager is set or the created object is not a roof-soffit layer.
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.kNewCompleteData)
+			if (newDataType == NewDataType.kNewInstance)
 			{
 				return new BrxRoofSoffitLayerData();
 			}

@@ -239,12 +239,12 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// A read request gets a bare instance, and any other request goes through the standard manager
+    /// A new instance is a bare object, and any other request goes through the standard manager
     /// so the standard's own subclass is built.
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-      if (newDataType == NewDataType.kNewCompleteData)
+      if (newDataType == NewDataType.kNewInstance)
       {
         return new BrxStructuralFramingData();
       }
@@ -898,7 +898,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      return structuralFloorData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingData;
+      return structuralFloorData.createNew(NewDataType.kNewCompleteData) as BrxStructuralFramingData;
     }
 
     /// <summary>

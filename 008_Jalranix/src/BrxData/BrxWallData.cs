@@ -207,9 +207,9 @@ namespace Jalranix.BrxData
 		{
 			switch (newDataType)
 			{
-				// A copy is a plain new instance that gets its field values through copyFrom.
+				// A new instance is a plain new object (the standard manager asks for one).
 				// Every other request is built by the standard manager so that its defaults apply.
-				case NewDataType.kNewCompleteData:
+				case NewDataType.kNewInstance:
 					return new BrxWallData();
 				default:
 					{
@@ -848,7 +848,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			return prototype.createNew(NewDataType.kNewInstance) as BrxWallData;
+			return prototype.createNew(NewDataType.kNewCompleteData) as BrxWallData;
 		}
 
 		#region Fields registration

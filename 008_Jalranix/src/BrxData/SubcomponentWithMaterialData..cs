@@ -78,13 +78,13 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// A duplicate is a bare instance that the caller is expected to fill via copyFrom; any
+		/// A new instance is a bare object; any
 		/// other request goes through the standard manager so the concrete type matches the active
 		/// standard, and yields null if no manager is set or it produces another type.
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.kNewCompleteData)
+			if (newDataType == NewDataType.kNewInstance)
 			{
 				return new BrxSubcomponentWithMaterialData();
 			}
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNewInstance) as BrxSubcomponentWithMaterialData;
+			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNewCompleteData) as BrxSubcomponentWithMaterialData;
 		}
 
 		/// <summary>
