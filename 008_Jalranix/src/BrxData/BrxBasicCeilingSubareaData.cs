@@ -698,7 +698,7 @@ namespace Jalranix.BrxData
             return null;
          }
 
-         return memberData.createNew(NewDataType.kNewInstance) as BrxBasicCeilingSubareaData;
+         return memberData.createNew(NewDataType.kNewCompleteData) as BrxBasicCeilingSubareaData;
       }
 
       /// <summary>

@@ -393,7 +393,7 @@ namespace Jalranix.BrxData
       BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBbiBeamSystemData) as BrxBeamSystemData;
       if (data == null)
         return null;
-      BrxBeamSystemData newData = data.createNew(NewDataType.kNewInstance) as BrxBeamSystemData;
+      BrxBeamSystemData newData = data.createNew(NewDataType.kNewCompleteData) as BrxBeamSystemData;
       return newData;
     }
     /// <summary>

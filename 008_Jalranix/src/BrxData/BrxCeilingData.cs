@@ -516,7 +516,7 @@ namespace Jalranix.BrxData
         return null;
       // A cached prototype is asked for an abstract instance. This returns null if the cache has
       // no ceiling object.
-      return pCeilingData.createNew(NewDataType.kNewInstance) as BrxCeilingData;
+      return pCeilingData.createNew(NewDataType.kNewCompleteData) as BrxCeilingData;
     }
 
     /// <summary>

@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
             if (curtainPanelData == null)
                 return null;
 
-            return curtainPanelData.createNew(NewDataType.kNewInstance) as BrxCurtainSystemData;
+            return curtainPanelData.createNew(NewDataType.kNewCompleteData) as BrxCurtainSystemData;
         }
 
         public static ResultStatus registerFields()

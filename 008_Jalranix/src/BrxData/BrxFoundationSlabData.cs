@@ -757,7 +757,7 @@ namespace Jalranix.BrxData
             if (null == dataManager)
                 return null;
 
-            return dataManager.createNew(NewDataType.kNewInstance) as BrxFoundationSlabData;
+            return dataManager.createNew(NewDataType.kNewCompleteData) as BrxFoundationSlabData;
         }
         public static ResultStatus registerFields()
         {

@@ -1542,7 +1542,7 @@ namespace Jalranix.BrxData
       // Takes the cached prototype for eBuildingSlabLayer and asks it for a dynamic copy, so the
       // instance comes from the standard manager. Returns null when the cache holds no prototype
       // of this type or the copy fails.
-      return BrxCacheManager.getObject(DataType.kBbiFoundationSlabLayerData) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerData);
+      return BrxCacheManager.getObject(DataType.kBbiFoundationSlabLayerData) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewCompleteData) as BrxFoundationSlabLayerData);
     } // createInstance()
 
     /// <summary>

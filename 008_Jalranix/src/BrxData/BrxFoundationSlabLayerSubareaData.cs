@@ -1383,7 +1383,7 @@ namespace Jalranix.BrxData
             if (dat == null)
                 return null;
 
-            return dat.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerSubareaData;
+            return dat.createNew(NewDataType.kNewCompleteData) as BrxFoundationSlabLayerSubareaData;
         }
     }
 }

@@ -751,7 +751,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxIsolatedFoundationData.createNew(NewDataType.kNewInstance) as BrxIsolatedFoundationData;
+			return brxIsolatedFoundationData.createNew(NewDataType.kNewCompleteData) as BrxIsolatedFoundationData;
 		}
 
 		/// <summary>

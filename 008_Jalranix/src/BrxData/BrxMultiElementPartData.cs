@@ -518,7 +518,7 @@ namespace Jalranix.BrxData
             BrxMultiElementPartData data = BrxCacheManager.getObject(DataType.kBbiMultiElementPartData) as BrxMultiElementPartData;
             if (data == null)
                 return null;
-            return data.createNew(NewDataType.kNewInstance) as BrxMultiElementPartData;
+            return data.createNew(NewDataType.kNewCompleteData) as BrxMultiElementPartData;
         }
 
         /// <summary>

@@ -1445,7 +1445,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return null;
         }
 
-        return brxRoofLayerData.createNew(NewDataType.kNewInstance) as BrxRoofLayerData;
+        return brxRoofLayerData.createNew(NewDataType.kNewCompleteData) as BrxRoofLayerData;
     }
 
     /// <summary>

@@ -1210,7 +1210,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxRoofSoffitLayerSubareaData.createNew(NewDataType.kNewInstance) as BrxRoofSoffitLayerSubareaData;
+			return brxRoofSoffitLayerSubareaData.createNew(NewDataType.kNewCompleteData) as BrxRoofSoffitLayerSubareaData;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

@@ -685,7 +685,7 @@ namespace Jalranix.BrxData
             if (stackedData == null)
                 return null;
 
-            return stackedData.createNew(NewDataType.kNewInstance) as BrxStackedWallData;
+            return stackedData.createNew(NewDataType.kNewCompleteData) as BrxStackedWallData;
         }
 
         /// <summary>

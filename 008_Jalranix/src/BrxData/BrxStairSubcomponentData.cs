@@ -372,7 +372,7 @@ namespace Jalranix.BrxData
 			if (pData == null)
 				return null;
 
-			return pData.createNew(NewDataType.kNewInstance) as BrxStairSubcomponentData;
+			return pData.createNew(NewDataType.kNewCompleteData) as BrxStairSubcomponentData;
 		}
 
 		/// <summary>

@@ -822,7 +822,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                return lpData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingLayerData;
+                return lpData.createNew(NewDataType.kNewCompleteData) as BrxStructuralFramingLayerData;
             }
         }
 

@@ -1249,7 +1249,7 @@ namespace Jalranix.BrxData
       BrxWallLayerSubareaData wallLayerSubareaData = BrxCacheManager.getObject(BrxEnums.DataType.kBbiWallLayerSubareaData) as BrxWallLayerSubareaData;
       if (wallLayerSubareaData == null)
         return null;
-      return wallLayerSubareaData.createNew(BrxEnums.NewDataType.kNewInstance) as BrxWallLayerSubareaData;
+      return wallLayerSubareaData.createNew(BrxEnums.NewDataType.kNewCompleteData) as BrxWallLayerSubareaData;
     }
 
     #endregion Operations
