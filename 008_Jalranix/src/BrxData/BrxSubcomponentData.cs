@@ -174,8 +174,8 @@ namespace Jalranix.BrxData
 		{
 			var nRetValue = base.CompareTo(obj, context);
 
-			// Outside the UI context only the base comparison counts.
-			if (context != (int)BrxPropertiesContext.EParameters.kUi)
+			// Outside the element auto-sorting context only the base comparison counts.
+			if (context != (int)QuantityDataContextTypes.kElementAutoSorting)
 				return nRetValue;
 
 			var anotherSubComp = obj as BrxSubcomponentData;
