@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			pStandardManager.createData(ref pData, DataType.kBbiFoundationSlabData);
+			pStandardManager.createData(ref pData, DataType.kBbiStairSubcomponentData);
 			BrxStairSubcomponentData pSubcomponentData = pData as BrxStairSubcomponentData;
 			if (pSubcomponentData == null)
 			{
@@ -283,7 +283,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kBbiFoundationSlabData;
+			return DataType.kBbiStairSubcomponentData;
 		}
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		new public static BrxStairSubcomponentData createInstance()
 		{
-			BrxStairSubcomponentData pData = BrxCacheManager.getObject(DataType.kBbiFoundationSlabData) as BrxStairSubcomponentData;
+			BrxStairSubcomponentData pData = BrxCacheManager.getObject(DataType.kBbiStairSubcomponentData) as BrxStairSubcomponentData;
 
 			if (pData == null)
 				return null;
