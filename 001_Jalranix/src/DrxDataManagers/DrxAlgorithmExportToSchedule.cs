@@ -149,5 +149,39 @@ namespace Jalranix.DrxDataManagers
             base.end();
             return DrxEnums.ResultStatus.kOk;
         }
+
+        /// <summary>
+        /// Deletes the schedule tags of the project that this export neither created nor moved:
+        /// their data is gone or no longer exports. (Written from its caller: the decompiled class
+        /// came without it.)
+        /// </summary>
+        protected DrxEnums.ResultStatus purgeUnusedExportToScheduleElements()
+        {
+            DrxAreaTagManager tagManager = DrxAreaTagManager.instance();
+            using (Autodesk.Revit.DB.ElementArray tags = new Autodesk.Revit.DB.ElementArray())
+            {
+                DrxEnums.ResultStatus resultStatus = tagManager.FinishMaterialFamily.getAllElementsInProject(tags);
+                if (resultStatus != DrxEnums.ResultStatus.kOk)
+                {
+                    return resultStatus;
+                }
+
+                System.Collections.Generic.List<Autodesk.Revit.DB.Element> unused = new System.Collections.Generic.List<Autodesk.Revit.DB.Element>();
+                foreach (Autodesk.Revit.DB.Element tag in tags)
+                {
+                    if (!tagManager.isFloorAreaScheduleTagExported(tag))
+                    {
+                        unused.Add(tag);
+                    }
+                }
+
+                foreach (Autodesk.Revit.DB.Element tag in unused)
+                {
+                    DrxUtil.deleteElement(tag, false);
+                }
+            }
+
+            return DrxEnums.ResultStatus.kOk;
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace Jalranix.DrxDataManagers
    // Start and Shutdow
    public partial class DrxExcelManager
    {
-      public static unsafe bool startExcel(p* sFileName)
+      public static unsafe bool startExcel(ATL.w* sFileName)
       {
          return startExcel(sFileName, false);
       }
