@@ -45,6 +45,10 @@ namespace Jalranix.DrxApplication
 				foreach (Modules resourceModule in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
 					DrxResourceManagerProvider.setResourceAssembly(resourceModule, System.Reflection.Assembly.GetExecutingAssembly());
 				DrxApplicationManager.instance().registerApplication(this);
+				// The host's events reach the module's handlers: the schedule export manager shows
+				// the schedule tags' 3D anchors while a file is exported (as RrxCommonApp does).
+				DrxApplicationEvents.instance().initApplicationEvents(application);
+				DrxApplicationEvents.instance().registerEventHandler(DrxScheduleExportManager.instance());
 				// registerApplication does not run registerObjects, so it is run here.
 				registerObjects();
 

@@ -29,11 +29,11 @@ namespace Jalranix.DrxUtils
         {
 		    // Turns 3D view on when a schedule starts and restores it when the schedule ends;
 		    // other events are ignored.
-		    if(eventType == EventType.EVT_AREA_SCHEDULE_STARTS)
+		    if(eventType == EventType.kFileExporting)
 		    {
 			    set3DViewParameterInMaterialFamily(true);
 		    }
-		    else if(eventType == EventType.EVT_AREA_SCHEDULE_ENDS)
+		    else if(eventType == EventType.kFileExported)
 		    {
 			    set3DViewParameterInMaterialFamily(false);
 		    }
@@ -65,8 +65,9 @@ namespace Jalranix.DrxUtils
         //!	\return		operation status.
         private ResultStatus set3DViewParameterInMaterialFamily(bool set)
         {
-	        using (DrxFamily pTypeFamilies = new DrxFamily("FileFamilyAreaScheduleTag", "", DrxFamily.Type.MATERIAL, FamilyId.MATERIALS))
+	        using (DrxFamily pTypeFamilies = new DrxFamily())
             {
+	            pTypeFamilies.init("FileFamilyAreaScheduleTag", "", DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIAreaTag);
 	            pTypeFamilies.getFamilyTypes();
                 ElementArray typeElems = pTypeFamilies.Types;
 	            if(typeElems == null)
@@ -103,6 +104,29 @@ namespace Jalranix.DrxUtils
             }
             return ResultStatus.kOk;
 
+        }
+
+        //!	Set the parameter controling 3D view materials visibility to 1 or 0; types without it,
+        //!	or with it read-only, stay as they are. (Written from its caller, after the Rrx copy.)
+        //!	\param pType	type containing the parameter
+        //!	\param bVisible	the value to set
+        //!	\return			operation status
+        private ResultStatus set3DViewParameterByType(ElementType pType, bool bVisible)
+        {
+	        Parameter  lParam = null;
+	        DrxResourceManager pManager = (DrxResourceManager)DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
+	        if(pManager == null)
+		        return ResultStatus.kNullReference;
+	        if(pType == null)
+		        return ResultStatus.kInvalidInput;
+
+	        DrxUtil.getParameterByName(pType, pManager.getString("ParamVisibility3DFinishAnchor"), ref lParam);
+	        if(lParam == null)
+		        return ResultStatus.kNotFound;
+	        if(lParam.IsReadOnly)
+		        return ResultStatus.kNotModified;
+	        lParam.Set(bVisible ? 1 : 0);
+	        return ResultStatus.kOk;
         }
 
         //!	Get the current value of parameter controling 3D view materials visibility
