@@ -71,12 +71,12 @@ namespace Jalranix.DrxUi
     private readonly DrxArray mAreaTypeDIN277_1 = new DrxArray();
     private readonly DrxArray mUseTypeDIN277_2 = new DrxArray();
     private readonly DrxArray mNFADivisionDIN277_2 = new DrxArray();
-    private readonly DrxArray mSector = new DrxArray();
-    private readonly DrxArray mRoomEnclosure = new DrxArray();
+    private readonly DrxArray mSector = new DrxArray(false, true, -1); // unsorted: to prevent weird sorting in combobox
+    private readonly DrxArray mRoomEnclosure = new DrxArray(false, true, -1); // unsorted: to prevent weird sorting in combobox
     private readonly DrxArray mAreaTypeDIN277_2016 = new DrxArray();
     private readonly DrxArray mNRASubdivisionDIN277_2016 = new DrxArray();
     private readonly DrxArray mComments = new DrxArray();
-    private readonly DrxArray mReductionTypes = new DrxArray();
+    private readonly DrxArray mReductionTypes = new DrxArray(false, true, -1); // unsorted: to prevent weird sorting in combobox
     private readonly DrxArray mReductionFixed = new DrxArray();
     private readonly DrxArray mReductionProp = new DrxArray();
     private string mRoomGroupName;
@@ -626,15 +626,15 @@ namespace Jalranix.DrxUi
     {
       using (DrxPropertyParameters param = new DrxPropertyParameters())
       {
-        if ((dlg.GetType() == typeof(DrxUiEditOffset)))
+        if ((dlg.GetType() == typeof(PrilavelUiEditOffset)))
         {
           if (res == DialogResult.OK)
           {
             if (grdSubareas.CurrentCell != null)
             {
               // Retrieve the current dialog
-              DrxUiEditOffset pDrxUiEditOffset = dlg as DrxUiEditOffset;
-              if (pDrxUiEditOffset != null)
+              PrilavelUiEditOffset pPrilavelUiEditOffset = dlg as PrilavelUiEditOffset;
+              if (pPrilavelUiEditOffset != null)
               {
                 DataGridViewRow pRow = grdSubareas.Rows[grdSubareas.CurrentCell.RowIndex];
                 if (pRow != null)
@@ -644,7 +644,7 @@ namespace Jalranix.DrxUi
 
                   // Retrieve data from the current dialog
                   DrxSubRoomData pNewSubRoomData = null;
-                  pDrxUiEditOffset.getDataFromDialog(ref pNewSubRoomData);
+                  pPrilavelUiEditOffset.getDataFromDialog(ref pNewSubRoomData);
                   if (pNewSubRoomData != null)
                   {
                     // Copy all data into current data set
@@ -716,7 +716,7 @@ namespace Jalranix.DrxUi
                   pSubRoomData = pSubRoomData.clone();
                   RoomState rmState = DrxRoomManager.instance().getRoomState(mRoomData.Element as Autodesk.Revit.DB.Architecture.Room);
                   // Retrieve Dialog, fill with data from DrxPropertyArray values, open it
-                  new DrxUiEditOffset(ref pSubRoomData, rmState, mPrompt).showDialog();
+                  new PrilavelUiEditOffset(ref pSubRoomData, rmState, mPrompt).showDialog();
                 }
               }
             }
@@ -1084,16 +1084,8 @@ namespace Jalranix.DrxUi
       mReductionTypes.removeAll();
       mReductionFixed.removeAll();
       mReductionProp.removeAll();
-      // Unsorted so reduction types keep the order in which they are added below.
-      mReductionTypes.mbIsSorted = false; // to prevent weird sorting in combobox
-      if (bStandard_DIN277_1)
-      {
-        mSector.mbIsSorted = false; // to prevent weird sorting in combobox
-      }
-      if (bStandard_DIN277_2016)
-      {
-        mRoomEnclosure.mbIsSorted = false; // to prevent weird sorting in combobox
-      }
+      // Reduction types, sectors and enclosures are unsorted (see their fields), so they keep the
+      // order in which they are added below.
 
       // mAccountability is always refilled with 0, 50 and 100 first, but it is only cleared under
       // one of the two DIN standards, so with neither standard active these values are added again

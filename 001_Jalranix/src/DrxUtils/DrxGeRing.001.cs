@@ -128,5 +128,63 @@ namespace Jalranix.DrxGeometry
                 return isCurveCollinearAndOverlapping(ring, 0);
             }
         }
+
+        /// <summary>
+        /// Adds to indices the segments of offsetRing that lie parallel to segment index of ring,
+        /// at the distance |distance| from it (on either side) and beside it. (Written from its
+        /// caller, the offset dialog's table of which offset segment comes from which edge.)
+        /// </summary>
+        public static void getIndexOfCorrespondingOffsetCurveFrom(long index, DrxGeRing ring, DrxGeRing offsetRing, List<long> indices, double distance)
+        {
+            if (ring == null || offsetRing == null || indices == null)
+                return;
+            Curve segment = ring.get_Segment((int)index);
+            for (int j = 0; j < offsetRing.SegmentCount; j++)
+            {
+                if (isOffsetSegment(segment, offsetRing.get_Segment(j), distance))
+                    indices.Add(j);
+            }
+        }
+
+        /// <summary>
+        /// The first segment of toRing that segment index of fromRing lies parallel to, at the
+        /// distance |distance| and beside it; -1 where there is none. (Written from its caller, as
+        /// getIndexOfCorrespondingOffsetCurveFrom.)
+        /// </summary>
+        public static long getIndexOfCorrespondingOffsetCurve(int index, DrxGeRing fromRing, DrxGeRing toRing, double distance)
+        {
+            if (fromRing == null || toRing == null)
+                return -1;
+            Curve segment = fromRing.get_Segment(index);
+            for (int j = 0; j < toRing.SegmentCount; j++)
+            {
+                if (isOffsetSegment(toRing.get_Segment(j), segment, distance))
+                    return j;
+            }
+            return -1;
+        }
+
+        private static bool isOffsetSegment(Curve source, Curve offset, double distance)
+        {
+            const double tol = 1e-5;
+            if (source == null || offset == null)
+                return false;
+            XYZ a = source.GetEndPoint(0), b = source.GetEndPoint(1);
+            XYZ c = offset.GetEndPoint(0), d = offset.GetEndPoint(1);
+            double dx = b.X - a.X, dy = b.Y - a.Y, len = Math.Sqrt(dx * dx + dy * dy);
+            if (len < tol)
+                return false;
+            dx /= len;
+            dy /= len;
+            // parallel: the offset segment has no extent across the source's direction
+            if (Math.Abs(dx * (d.Y - c.Y) - dy * (d.X - c.X)) > tol)
+                return false;
+            double mx = (c.X + d.X) / 2.0 - a.X, my = (c.Y + d.Y) / 2.0 - a.Y;
+            if (Math.Abs(Math.Abs(dx * my - dy * mx) - Math.Abs(distance)) > tol)
+                return false;
+            // beside it: the corners of an offset move along the edge by at most the distance
+            double along = dx * mx + dy * my, reach = Math.Abs(distance) + tol;
+            return along >= -reach && along <= len + reach;
+        }
     }
 }

@@ -198,7 +198,7 @@ namespace Jalranix.PrilavelUi
             if (!mInitialised)
                 return ResultStatus.kOk;
 
-            if (propEvent == PropertyEvent.EPropertyItemChanged)
+            if (propEvent == PropertyEvent.kPropertyModified)
             {
                 if (mEdgesOffsetDataArray == null)
                     return ResultStatus.kNullReference;
@@ -255,10 +255,9 @@ namespace Jalranix.PrilavelUi
                     List<double> mByEdgesdata = mSubRoomData.ByEdgesReduction;
                     int cnt = mByEdgesdata.Count;
 
-                    DrxArray elemArr = new DrxArray();
+                    DrxArray elemArr = new DrxArray(false, true, -1);
                     mEdgesOffsetDataArray = elemArr;
 
-                    elemArr.mbIsSorted = false;
                     long i = 0;
                     // Grid rows are created only when the room state is ENotComputed; in any other
                     // state the grid starts empty.
@@ -363,12 +362,11 @@ namespace Jalranix.PrilavelUi
         {
             if (this.drPrew != null)
             {
-                DrxArray profSelection = new DrxArray();
-                profSelection.mbIsSorted = false;
+                DrxArray profSelection = new DrxArray(false, true, -1);
                 if (grdOffset.SelectedCells.Count > 0)
                 {
                     DrxArray arr = new DrxArray();
-                    grdOffset.getSelectedData_Cells(mEdgesOffsetDataArray, arr);
+                    grdOffset.getSelectedData(mEdgesOffsetDataArray, arr);
 
                     for (int i = 0; i < arr.size(); i++)
                     {
@@ -380,8 +378,7 @@ namespace Jalranix.PrilavelUi
                     }
                 }
                 //update selection's preview               
-                DrxArray selection = new DrxArray();
-                selection.mbIsSorted = false;
+                DrxArray selection = new DrxArray(false, true, -1);
                 Size canvasSize = pictureBoxCtrl.Size;
                 // The scroll bars overlap the picture box, so the drawing area excludes their
                 // width and height.
@@ -461,7 +458,7 @@ namespace Jalranix.PrilavelUi
                                 // For sub-room types other than custom-area and perimeter kinds,
                                 // the offset goes the other way, so the sign is flipped before
                                 // matching curves.
-                                if (mSubRoomData.SubRoomType != SubRoomType.ECustomAreaSubRoom && mSubRoomData.SubRoomType != SubRoomType.EPerimeterSubRoom && mSubRoomData.SubRoomType != SubRoomType.EPerimeterStandardSubRoom)
+                                if (mSubRoomData.SubRoomType != SubRoomType.kManualArea && mSubRoomData.SubRoomType != SubRoomType.kMainArea && mSubRoomData.SubRoomType != SubRoomType.kSubArea)
                                     val *= -1;
 
                                 int acumulator = 0;
@@ -920,7 +917,7 @@ namespace Jalranix.PrilavelUi
                 {
                     // Entered values are checked against ±1e6 in feet and inches before being
                     // parsed as feet.
-                    DrxDataValidationRange val = new DrxDataValidationFloatRange(-1e+06, 1e+06, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
+                    DrxDataValidation val = new DrxDataValidationFloatRange(-1e+06, 1e+06, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
 
                     // The do/while(false) block lets each failure or no-change case break out to
                     // the shared Dispose.
