@@ -4,7 +4,11 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI.Selection;
+using Jalranix.DrxDataManagers;
 using Jalranix.DrxUi;
+using Jalranix.PrilavelData;
 using Jalranix.DrxEnums;
 
 namespace Jalranix.DrxApplication
@@ -24,6 +28,52 @@ namespace Jalranix.DrxApplication
         public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
+        }
+
+        /// <summary>
+        /// Edits the selected room (or the one the user picks): its data in the room edit dialog,
+        /// written back to the room on OK. (Written from the command's dialog and data: the
+        /// decompiled command came without it.)
+        /// </summary>
+        public override Result run()
+        {
+            UIDocument uiDocument = Jalranix.DrxUtils.DrxContext.currentContext().uiDocument();
+            if (uiDocument == null)
+                return Result.Failed;
+            Room room = null;
+            foreach (ElementId id in uiDocument.Selection.GetElementIds())
+            {
+                room = uiDocument.Document.GetElement(id) as Room;
+                if (room != null)
+                    break;
+            }
+            if (room == null)
+            {
+                try
+                {
+                    room = uiDocument.Document.GetElement(uiDocument.Selection.PickObject(ObjectType.Element)) as Room;
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    return Result.Cancelled;
+                }
+                if (room == null)
+                    return Result.Failed;
+            }
+
+            PrilavelRoomData roomData = null;
+            if (DrxRoomManager.instance().getRoomData(room, ref roomData) != ResultStatus.kOk || roomData == null)
+                return Result.Failed;
+            using (DrxUiEditRoom dialog = new DrxUiEditRoom(roomData, DrxPrompt.mDefaultData))
+            {
+                if (dialog.showDialog() != System.Windows.Forms.DialogResult.OK)
+                    return Result.Cancelled;
+            }
+            using (Jalranix.DrxData.DrxPersistencyContext context = new Jalranix.DrxData.DrxPersistencyContext(PersistencyType.kXML))
+            {
+                context.Element = room;
+                return (roomData.setParameters(context) == ResultStatus.kOk) ? Result.Succeeded : Result.Failed;
+            }
         }
 
         public override string name()

@@ -24,7 +24,7 @@ using Jalranix.PrilavelData;
 namespace Jalranix.DrxData
 {
     [Guid("759AC3A2-725D-4c4b-B789-2AD6E5CF6243")]
-    public class DrxSubRoomData : DrxRoomBaseData
+    public class DrxSubRoomData : DrxRoomBaseData, DrxIDataProperties
     {
         public static DrxSubRoomData mDefaultData = new DrxSubRoomData();
 
@@ -101,7 +101,7 @@ namespace Jalranix.DrxData
         /// Whether the subarea takes its outline from a profile group that is still in the
         /// document. (Written from its callers: the decompiled class came without it.)
         /// </summary>
-        private bool isProfileGroupUsed()
+        public bool isProfileGroupUsed()
         {
             return !mProfileGroup.isNull() && mProfileGroup.getElement() != null;
         }
@@ -1227,6 +1227,172 @@ namespace Jalranix.DrxData
         public DrxBitFlag OverrideFlags
         {
             get { return mOverrideFlags; }
+        }
+
+        #endregion
+
+        #region Sub-area grid of the room edit dialog
+
+        // One row a sub-area, its columns in EProperty order. (Written from their callers, the
+        // room edit dialog and its sub-area grid: the decompiled class came without them.)
+
+        /// <summary>
+        /// The sub-area's height class as the grid shows it: under the lower height (OtherData
+        /// 10) or above it (12); other sub-areas have none.
+        /// </summary>
+        private static DrxArray heightTexts()
+        {
+            DrxArray heights = new DrxArray(false, true, -1);
+            heights.add(DrxAreasPrompt.getTextForHeightLess(false) ?? "");
+            heights.add(DrxAreasPrompt.getTextForHeightMore(false) ?? "");
+            return heights;
+        }
+
+        private static DrxArray signTexts()
+        {
+            DrxArray signs = new DrxArray(false, true, -1);
+            signs.add(DrxUiConvertAreas.signYesNoToString(YesNo.kYes));
+            signs.add(DrxUiConvertAreas.signYesNoToString(YesNo.kNo));
+            return signs;
+        }
+
+        public virtual ResultStatus createProperties(DrxPropertiesContext context)
+        {
+            if (context == null || context.Properties == null)
+                return ResultStatus.kInvalidInput;
+            DrxPropertyArrayArray propertiesArray = context.Properties;
+            if (propertiesArray.DataGridView != null)
+                createContextMenu(propertiesArray);
+
+            DrxPropertyArray propertyArray = null;
+            propertiesArray.createPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup), 0);
+            if (propertyArray == null)
+                return ResultStatus.kFail;
+            DrxPropertyString.createProperty(getPropertyName(EProperty.kName), propertyArray, (int)EProperty.kName, false);
+            DrxPropertyStringList.createProperty(getPropertyName(EProperty.kSign), propertyArray, (int)EProperty.kSign, signTexts(), false);
+            DrxPropertyInteger.createProperty(getPropertyName(EProperty.kFactor), propertyArray, (int)EProperty.kFactor, false);
+            DrxPropertyStringButton.createProperty(getPropertyName(EProperty.kReduction), propertyArray, (int)EProperty.kReduction, "...", false);
+            DrxPropertyStringList.createProperty(getPropertyName(EProperty.kHeight), propertyArray, (int)EProperty.kHeight, heightTexts(), false);
+            DrxPropertyFloat.createProperty(getPropertyName(EProperty.kLArea), propertyArray, (int)EProperty.kLArea, Units.kArea, false);
+            DrxPropertyFloat.createProperty(getPropertyName(EProperty.kRArea), propertyArray, (int)EProperty.kRArea, Units.kArea, false);
+            DrxPropertyFloat.createProperty(getPropertyName(EProperty.kUArea), propertyArray, (int)EProperty.kUArea, Units.kArea, false);
+            DrxPropertyCheckBox.createProperty(getPropertyName(EProperty.kIgnore), propertyArray, (int)EProperty.kIgnore, false);
+            DrxPropertyString.createProperty(getPropertyName(EProperty.kType), propertyArray, (int)EProperty.kType, false);
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus setDataToDialog(DrxPropertiesContext context)
+        {
+            if (context == null || context.Properties == null)
+                return ResultStatus.kInvalidInput;
+            DrxPropertyArrayArray propertiesArray = context.Properties;
+            bool add = context.Add;
+            DrxPropertyArray propertyArray = null;
+            propertiesArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
+            if (propertyArray == null)
+            {
+                createProperties(context);
+                propertiesArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
+                if (propertyArray == null)
+                    return ResultStatus.kFail;
+            }
+
+            PrilavelRoomData roomData = null;
+            DrxRoomManager.instance().getRoomData(mRoom.getElement() as Room, ref roomData);
+
+            propertiesArray.beginSetingData(this, add);
+            using (DrxPropertyParameters parameters = new DrxPropertyParameters())
+            {
+                parameters.setStringValue(Name, add, getPropertyReadOnly(EProperty.kName, false), false);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kName), propertyArray, parameters);
+
+                parameters.setStringValue(DrxUiConvertAreas.signYesNoToString(SignPositive), add, getPropertyReadOnly(EProperty.kSign, false), false);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kSign), propertyArray, parameters);
+
+                parameters.setIntValue(Accountability, add, getPropertyReadOnly(EProperty.kFactor, false), false, null);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kFactor), propertyArray, parameters);
+
+                bool readOnly = true, textBtnEnabled = false;
+                string reduction = getReductionText(roomData, false, ref readOnly, ref textBtnEnabled);
+                parameters.setStringValue(reduction ?? "", add, readOnly, false);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kReduction), propertyArray, parameters);
+
+                bool hasHeight = mnOtherData >= 10 && mnOtherData <= 13;
+                string height = !hasHeight ? "" : (mnOtherData == 10 ? DrxAreasPrompt.getTextForHeightLess(false) : DrxAreasPrompt.getTextForHeightMore(false));
+                parameters.setStringValue(height ?? "", add, !hasHeight || getPropertyReadOnly(EProperty.kHeight, false), false);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kHeight), propertyArray, parameters);
+
+                parameters.setFloatValue(LivingArea, add, true, false, null);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kLArea), propertyArray, parameters);
+                parameters.setFloatValue(RealArea, add, true, false, null);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kRArea), propertyArray, parameters);
+                parameters.setFloatValue(UnfinishedArea, add, true, false, null);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kUArea), propertyArray, parameters);
+
+                parameters.setValue(Ignore == YesNo.kYes, add, getPropertyReadOnly(EProperty.kIgnore, false), false, null);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kIgnore), propertyArray, parameters);
+
+                parameters.setStringValue(DrxUiConvertAreas.subareaTypeToString(mSubRoomType, true) ?? "", add, true, false);
+                DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kType), propertyArray, parameters);
+            }
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus getDataFromDialog(DrxPropertiesContext context)
+        {
+            if (context == null || context.Properties == null)
+                return ResultStatus.kInvalidInput;
+            DrxPropertyArrayArray propertiesArray = context.Properties;
+            propertiesArray.beginGettingData(this);
+            DrxPropertyArray propertyArray = null;
+            propertiesArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
+            if (propertyArray == null)
+                return ResultStatus.kNotFound;
+
+            string text = null;
+            if (DrxPropertyString.getPropertyValue(ref text, getPropertyName(EProperty.kName), propertyArray) == ResultStatus.kOk)
+                Name = text;
+            if (DrxPropertyStringList.getPropertyValue(ref text, getPropertyName(EProperty.kSign), propertyArray) == ResultStatus.kOk)
+                SignPositive = text == DrxUiConvertAreas.signYesNoToString(YesNo.kYes) ? YesNo.kYes : YesNo.kNo;
+            int factor = 0;
+            if (DrxPropertyInteger.getPropertyValue(ref factor, getPropertyName(EProperty.kFactor), propertyArray) == ResultStatus.kOk)
+                Accountability = factor;
+            if (mnOtherData >= 10 && mnOtherData <= 13
+                && DrxPropertyStringList.getPropertyValue(ref text, getPropertyName(EProperty.kHeight), propertyArray) == ResultStatus.kOk)
+            {
+                if (text == DrxAreasPrompt.getTextForHeightLess(false))
+                    mnOtherData = 10;
+                else if (text == DrxAreasPrompt.getTextForHeightMore(false) && mnOtherData == 10)
+                    mnOtherData = 12;
+            }
+            bool ignore = false;
+            if (DrxPropertyCheckBox.getPropertyValue(ref ignore, getPropertyName(EProperty.kIgnore), propertyArray) == ResultStatus.kOk)
+                Ignore = ignore ? YesNo.kYes : YesNo.kNo;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Refreshes which cells of the sub-area's row can be edited (after the Ignore, factor or
+        /// height of the row changed), as DrxRoomGroupSubRoomData does for its rows.
+        /// </summary>
+        public ResultStatus updateGridRow(DrxPropertyArrayArray propertyArrayArray)
+        {
+            if (propertyArrayArray == null)
+                return ResultStatus.kInvalidInput;
+            DrxPropertyArray propertyArray = null;
+            ResultStatus result = propertyArrayArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
+            if (propertyArray == null)
+                return ResultStatus.kInvalidInput;
+            DrxUiPropertyGridView grid = propertyArrayArray.DataGridView as DrxUiPropertyGridView;
+            if (grid == null)
+                return ResultStatus.kInvalidInput;
+            foreach (EProperty prop in new[] { EProperty.kName, EProperty.kSign, EProperty.kFactor, EProperty.kReduction, EProperty.kHeight, EProperty.kIgnore })
+            {
+                DrxPropertyBase property = propertyArray.get(getPropertyName(prop)) as DrxPropertyBase;
+                if (property != null)
+                    grid.setStatus(property, PropertyStatus.kUiReadOnly, getPropertyReadOnly(prop, false));
+            }
+            return result;
         }
 
         #endregion

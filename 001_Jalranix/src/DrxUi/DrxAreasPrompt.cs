@@ -276,6 +276,37 @@ namespace Jalranix.DrxUi
     /// Switches to a plan view for the first element of the set, draws temporary contour elements,
     /// highlights them together with the given ids, and then deletes the temporary elements again.
     /// </summary>
+    /// <summary>
+    /// Lets the user pick a model or detail line of a closed chain in the active view; the
+    /// chain's contour becomes a manual sub-area of the room. (Written from its caller, the room
+    /// edit dialog's selection: the decompiled class came without it.)
+    /// </summary>
+    public static ResultStatus selectManualSubRoom(PrilavelRoomData roomData)
+    {
+      if (roomData == null || roomData.Element == null)
+        return ResultStatus.kInvalidInput;
+      DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+      Element line = null;
+      ResultStatus status = selectModelLine(resMgr != null ? resMgr.getString("MenuItem_AddManualSubareas") : "", ref line);
+      if (status != ResultStatus.kOk)
+        return status;
+      ElementArray curves = new ElementArray();
+      DrxGeRing ring = null;
+      status = DrxContourDetectionManager.instance().detectCurveCountour(line, curves, ref ring, DrxRoomManagerBase.instanceBase());
+      if (status != ResultStatus.kOk)
+        return status;
+      if (ring == null)
+        return ResultStatus.kFail;
+      DrxSubRoomData subRoom = new DrxSubRoomData();
+      string name = DrxUiConvertAreas.subareaTypeToString(SubRoomType.kManualArea) ?? string.Empty;
+      roomData.SubRoomDatas.getIndexedName(ref name);
+      status = subRoom.initFromManualSelection(ring, curves, name, roomData.Element);
+      if (status != ResultStatus.kOk)
+        return status;
+      subRoom.setDataId(roomData.SubRoomDatas.size());
+      return roomData.SubRoomDatas.add(subRoom);
+    }
+
     public static ResultStatus highlightContoursAndElements(ElementSet firstContourElements, List<DrxGeRing> contours, List<ElementId> elementIds)
     {
       ResultStatus lResult = ResultStatus.kOk;

@@ -20,6 +20,7 @@ using Jalranix.DrxData.DrxDeu;
 using Units = Jalranix.DrxEnums.Units;
 
 using Jalranix.PrilavelData;
+using Jalranix.PrilavelUi;
 
 namespace Jalranix.DrxUi
 {
@@ -81,6 +82,47 @@ namespace Jalranix.DrxUi
     private readonly DrxArray mReductionProp = new DrxArray();
     private string mRoomGroupName;
     private bool mbRoomNameNotChanged;
+
+    /// <summary>
+    /// The dialog for the room's data and its sub-areas; manual sub-areas are picked in one of
+    /// the project's plan views. (Written from its caller, the room edit command: the decompiled
+    /// dialog came without a constructor.)
+    /// </summary>
+    public DrxUiEditRoom(PrilavelRoomData roomData, DrxIFormatQuantityData prompt)
+      : base("EditRoom", prompt)
+    {
+      mRoomData = roomData;
+      mViews = new List<DrxViewData>();
+      mElementsToHighlight = new List<ElementId>();
+      mContoursToHighlight = new List<DrxGeRing>();
+      InitializeComponent();
+
+      string activeView = DrxViewsManager.instance().getActiveViewNameForUi();
+      foreach (DrxViewData view in DrxViewsManager.instance().Views)
+      {
+        if (DrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kAreaCalculationInternational) != ResultStatus.kOk)
+        {
+          continue;
+        }
+        mViews.Add(view);
+        cbUseView.Items.Add(view.nameForUi);
+        if (view.nameForUi == activeView)
+        {
+          cbUseView.SelectedIndex = cbUseView.Items.Count - 1;
+        }
+      }
+      if (cbUseView.SelectedIndex < 0 && cbUseView.Items.Count > 0)
+      {
+        cbUseView.SelectedIndex = 0;
+      }
+
+      if (grdSubareas.PropertyArrayArray != null)
+      {
+        grdSubareas.PropertyArrayArray.DataPropertyEditor = this;
+      }
+      initValidation(btnOK, btnCancel, Help);
+      mInitialised = true;
+    }
 
     public void InitializeComponent()
     {
@@ -344,7 +386,7 @@ namespace Jalranix.DrxUi
         if (pArrayArray != null)
         {
           DrxPropertyArrayArray paa = pArrayArray;
-          paa.EditMode = EditMode.READ_ONLY;
+          paa.EditMode = EditMode.kListSingleEdit;
           paa.WorkWithData = mRoomData;
           paa.DataPropertyEditor = this;
           // Passing true adds the room properties to the grid; showDataInMainPage later passes
@@ -535,7 +577,7 @@ namespace Jalranix.DrxUi
                 }
                 if ((pSubRoomData.Profile != null) && (pSubRoomData.Profile.RingCount > 0))
                 {
-                  mContoursToHighlight.Add(pSubRoomData.Profile.get_Ring(0));
+                  mContoursToHighlight.Add(pSubRoomData.Profile[0]);
                   // Only the first contour that has elements fills mFirstContourElements; later
                   // contours contribute just their ring.
                   if (mFirstContourElements == null)
@@ -611,7 +653,12 @@ namespace Jalranix.DrxUi
           UseView = mViews[cbUseView.SelectedIndex];
         }
         // Set "UseView" as active view
-        DrxViewsManager.instance().setActiveView(UseView);
+        Autodesk.Revit.DB.View useView = null;
+        if (UseView != null)
+        {
+          DrxViewsManager.instance().getViewByNameForUi(UseView.nameForUi, ref useView);
+        }
+        DrxViewsManager.instance().setActiveView(useView, true);
       }
       DrxAreasPrompt.selectManualSubRoom(mRoomData);
       fillSubAreasGrid();
@@ -734,7 +781,7 @@ namespace Jalranix.DrxUi
       {
         return ResultStatus.kFail;
       }
-      if (propEvent == PropertyEvent.SELECTED_MENU)
+      if (propEvent == PropertyEvent.kMenuItemStart)
       {
         MenuItems menuItem = (MenuItems)(obj);
         if (MenuItems.kAdd == menuItem)
@@ -856,7 +903,7 @@ namespace Jalranix.DrxUi
           }
         }
       }
-      else if (propEvent == PropertyEvent.PROPERTY_CHANGED)
+      else if (propEvent == PropertyEvent.kPropertyModified)
       {
         DrxPropertyBase pProperty = obj as DrxPropertyBase;
         if (pProperty == null)
@@ -1108,10 +1155,10 @@ namespace Jalranix.DrxUi
       }
 
       // Reductions
-      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.MIXED));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedBySubareas));
       mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kProportional));
       mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedGlobal));
-      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.INTERIOR_INNER_WALL));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kNone));
 
       mReductionProp.add(0.0);
       mReductionProp.add(0.01);
@@ -1338,6 +1385,9 @@ namespace Jalranix.DrxUi
     /// </summary>
     void fillSubAreasGrid()
     {
+      // The rows are keyed by the sub-areas' ids, which the dialog reads as their index.
+      for (int i = 0; i < mRoomData.SubRoomDatas.size(); i++)
+        (mRoomData.SubRoomDatas.getAt(i) as DrxSubRoomData)?.setDataId(i);
       grdSubareas.clear();
       grdSubareas.init(mRoomData.SubRoomDatas);
       grdSubareas.FirstRowDataId = -1;

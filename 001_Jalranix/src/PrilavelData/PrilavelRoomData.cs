@@ -26,7 +26,7 @@ namespace Jalranix.PrilavelData
     /// </summary>
 #pragma warning disable 1591
     [Guid("63A222C1-6821-45f4-A1DD-5FB3762E9FDB")]
-    public class PrilavelRoomData : DrxRoomBaseData
+    public class PrilavelRoomData : DrxRoomBaseData, DrxIDataProperties
     {
         // Static members shared by all instances
         static PrilavelRoomData mDefaultRoomData = null;
@@ -761,6 +761,154 @@ namespace Jalranix.PrilavelData
         }
 
         #endregion Properties
+
+        /// <summary>
+        /// Writes the room's edited data back to the room as the schema context reads it (see
+        /// getParameters): number, areas, circumference, accountability and the reduction.
+        /// (Written from its caller, the room edit command: the decompiled class came without
+        /// it.)
+        /// </summary>
+        public override ResultStatus setParameters(DrxPersistencyContext context)
+        {
+            if (context == null)
+                return ResultStatus.kNullReference;
+            if (context.Type != PersistencyType.kXML)
+                return ResultStatus.kOk;
+            Element room = context.Element;
+            if (room == null)
+                return ResultStatus.kNullReference;
+
+            Parameter number = room.get_Parameter(BuiltInParameter.ROOM_NUMBER);
+            if (number != null && mNumber != null)
+                number.Set(mNumber);
+            DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomLivingArea, mLivingArea);
+            DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomUnfinishedArea, mUnfinishedArea);
+            DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomRealArea, mRealArea);
+            DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomCircumference, mCircumference);
+            DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomAccountability, Accountability);
+            return mReductionData.setParameters(context);
+        }
+
+        #region Properties of the room edit dialog
+
+        // The room's page of the room edit dialog: the groups Room (type, factor, room group),
+        // Reduction (type, proportional, fixed) and Comments, the category adding its comments
+        // and the standard's rows. The choices come from the dialog's context. (Written from their
+        // caller, the room edit dialog: the decompiled class came without them.)
+
+        private static string uiString(DrxUi.DrxUiStringResources.EStrings key)
+        {
+            return DrxUi.DrxUiStringResources.getString(key);
+        }
+
+        public virtual ResultStatus createProperties(DrxPropertiesContext context)
+        {
+            if (context == null || context.Properties == null)
+                return ResultStatus.kInvalidInput;
+            context.Type = (int)ParametersType.kDlgRoomEdit;
+            DrxPropertiesContextRoomEdit roomEdit = context as DrxPropertiesContextRoomEdit;
+            DrxPropertyArrayArray properties = context.Properties;
+
+            DrxPropertyArray room = null;
+            properties.createPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom), 0);
+            if (room == null)
+                return ResultStatus.kFail;
+            DrxPropertyStringList.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomType), room, 0, roomEdit?.Type ?? new DrxArray(), false);
+            DrxPropertyList.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomFactor), room, 1, roomEdit?.Accountability ?? new DrxArray(), false);
+            DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomGroupName), room, 2, false);
+
+            DrxPropertyArray reduction = null;
+            properties.createPropertyArray(ref reduction, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatReduction), 1);
+            if (reduction == null)
+                return ResultStatus.kFail;
+            DrxPropertyStringList.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionType), reduction, 0, roomEdit?.ReductionTypes ?? new DrxArray(), false);
+            DrxPropertyList.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionProp), reduction, 1, roomEdit?.ReductionProp ?? new DrxArray(), false);
+            DrxPropertyStringList.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionFixed), reduction, 2, roomEdit?.ReductionFixed ?? new DrxArray(), false);
+
+            DrxPropertyArray comments = null;
+            properties.createPropertyArray(ref comments, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatComments), 2);
+
+            return CategoryData != null ? CategoryData.createProperties(context) : ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus setDataToDialog(DrxPropertiesContext context)
+        {
+            if (context == null || context.Properties == null)
+                return ResultStatus.kInvalidInput;
+            context.Type = (int)ParametersType.kDlgRoomEdit;
+            DrxPropertyArrayArray properties = context.Properties;
+            bool add = context.Add;
+            properties.beginSetingData(this, add);
+            using (DrxPropertyParameters parameters = new DrxPropertyParameters())
+            {
+                DrxPropertyArray room = null;
+                properties.getPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom));
+                if (room != null)
+                {
+                    parameters.setStringValue(CategoryData != null ? CategoryData.Category : "", add, false, false);
+                    DrxPropertyBase.setPropertyValue(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomType), room, parameters);
+                    parameters.setValue(Accountability, add, false, false, null);
+                    DrxPropertyBase.setPropertyValue(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomFactor), room, parameters);
+                    parameters.setStringValue(CategoryData != null ? CategoryData.RoomGroupName : "", add, true, false);
+                    DrxPropertyBase.setPropertyValue(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomGroupName), room, parameters);
+                }
+
+                DrxPropertyArray reduction = null;
+                properties.getPropertyArray(ref reduction, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatReduction));
+                if (reduction != null)
+                {
+                    // Only the value of the reduction type chosen can be edited.
+                    RoomReductionType type = ReductionData.ReductionType;
+                    parameters.setStringValue(PrilavelRoomReductionData.getReductionNameFromType(type) ?? "", add, false, false);
+                    DrxPropertyBase.setPropertyValue(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionType), reduction, parameters);
+                    parameters.setValue(ReductionData.ProportionalReduction, add, type != RoomReductionType.kProportional, false, null);
+                    DrxPropertyBase.setPropertyValue(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionProp), reduction, parameters);
+                    string fixedText = null;
+                    DrxUtilDb.unitConverter.toString(Jalranix.DrxEnums.Units.kLength, ReductionData.FixedReductionGlobal, ref fixedText);
+                    parameters.setStringValue(fixedText ?? "", add, type != RoomReductionType.kFixedGlobal, false);
+                    DrxPropertyBase.setPropertyValue(uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionFixed), reduction, parameters);
+                }
+            }
+            return CategoryData != null ? CategoryData.setDataToDialog(context) : ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus getDataFromDialog(DrxPropertiesContext context)
+        {
+            if (context == null || context.Properties == null)
+                return ResultStatus.kInvalidInput;
+            context.Type = (int)ParametersType.kDlgRoomEdit;
+            DrxPropertyArrayArray properties = context.Properties;
+            properties.beginGettingData(this);
+            string text = null;
+            object value = null;
+
+            DrxPropertyArray room = null;
+            properties.getPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom));
+            if (room != null)
+            {
+                if (CategoryData != null && DrxPropertyStringList.getPropertyValue(ref text, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomType), room) == ResultStatus.kOk)
+                    CategoryData.Category = text;
+                if (DrxPropertyList.getPropertyValue(ref value, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropRoomFactor), room) == ResultStatus.kOk)
+                    Accountability = Convert.ToInt32(value, System.Globalization.CultureInfo.InvariantCulture);
+            }
+
+            DrxPropertyArray reduction = null;
+            properties.getPropertyArray(ref reduction, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatReduction));
+            if (reduction != null)
+            {
+                if (DrxPropertyStringList.getPropertyValue(ref text, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionType), reduction) == ResultStatus.kOk)
+                    ReductionData.ReductionType = PrilavelRoomReductionData.getReductionTypeFromName(text);
+                if (DrxPropertyList.getPropertyValue(ref value, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionProp), reduction) == ResultStatus.kOk)
+                    ReductionData.ProportionalReduction = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
+                double fixedReduction = 0.0;
+                if (DrxPropertyStringList.getPropertyValue(ref text, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditPropReductionFixed), reduction) == ResultStatus.kOk
+                    && DrxUtilDb.unitConverter.fromString(Jalranix.DrxEnums.Units.kLength, text, ref fixedReduction) == ResultStatus.kOk)
+                    ReductionData.FixedReductionGlobal = fixedReduction;
+            }
+            return CategoryData != null ? CategoryData.getDataFromDialog(context) : ResultStatus.kOk;
+        }
+
+        #endregion
     }
 #pragma warning restore 1591
 }

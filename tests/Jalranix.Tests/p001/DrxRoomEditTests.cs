@@ -1,0 +1,72 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Jalranix.DrxData;
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUi;
+using Jalranix.DrxUtils;
+using Jalranix.PrilavelData;
+using Xunit;
+
+namespace Jalranix.Tests.p001
+{
+    [Collection("p004 WinForms")]
+    public class DrxRoomEditTests
+    {
+        const string Office = "<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<view id=\"30\" name=\"Plan A\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>"
+            + "<room id=\"20\" name=\"Office\" number=\"1\" level=\"10\"><loop>"
+            + "<segment><line from=\"0,0,0\" to=\"4,0,0\"/></segment><segment><line from=\"4,0,0\" to=\"4,3,0\"/></segment>"
+            + "<segment><line from=\"4,3,0\" to=\"0,3,0\"/></segment><segment><line from=\"0,3,0\" to=\"0,0,0\"/></segment></loop></room></model>";
+
+        // The room edit dialog shows the room's data (room, reduction and comments groups), its
+        // sub-areas one row each and the plan views to pick manual sub-areas in; the number typed
+        // goes back to the room's data and from there onto the room.
+        [Fact]
+        public void RoomEditDialogShowsTheRoomAndWritesItBack()
+        {
+            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
+                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
+            string path = Path.Combine(Path.GetTempPath(), "p001_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, Office);
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new DrxContext(document))
+                {
+                    DrxRoomManager.instance().reset();
+                    Element room = document.GetElement(new ElementId(20));
+                    PrilavelRoomData data = null;
+                    Assert.Equal(ResultStatus.kOk, DrxRoomManager.instance().getRoomData(room, ref data));
+                    using (DrxUiEditRoom dialog = new DrxUiEditRoom(data, DrxPrompt.mDefaultData))
+                    {
+                        dialog.setDataToDialog();
+                        Assert.Equal(new[] { "Plan A" }, ((ComboBox)dialog.Controls.Find("cbUseView", true).Single()).Items.Cast<string>());
+                        DataGridView list = (DataGridView)dialog.Controls.Find("grdList", true).Single();
+                        Assert.True(list.Rows.Count >= 3);
+                        DataGridView subareas = (DataGridView)dialog.Controls.Find("grdSubareas", true).Single();
+                        Assert.True(data.SubRoomDatas.size() > 0);
+                        Assert.Equal(data.SubRoomDatas.size(), subareas.Rows.Count);
+
+                        ((TextBox)dialog.Controls.Find("edtNumber", true).Single()).Text = "7";
+                        dialog.getDataFromDialog(false, null);
+                    }
+                    Assert.Equal("7", data.Number);
+                    using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kXML))
+                    {
+                        context.Element = room;
+                        data.setParameters(context);
+                    }
+                    Assert.Equal("7", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
+                    DrxRoomManager.instance().reset();
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
