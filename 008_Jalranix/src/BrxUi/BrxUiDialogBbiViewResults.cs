@@ -29,11 +29,12 @@ namespace Jalranix.BrxUi
 			}
 		}
 
-		public readonly List<BrxPropertyFilterSet> mFilters;
+		// One filter set per category, indexed by the category value, up to kBrxDocumentName.
+		public readonly List<BrxPropertyFilterSet> mFilters = Enumerable.Range(0, (int)EFilterCategory.kBrxDocumentName + 1).Select(i => new BrxPropertyFilterSet()).ToList();
 
-		public BrxCalculationSummaryData mCalculationSummary;
+		public BrxCalculationSummaryData mCalculationSummary = new BrxCalculationSummaryData();
 
-		public readonly BrxHighlightContext mHighlightContext;
+		public readonly BrxHighlightContext mHighlightContext = new BrxHighlightContext();
 
 		protected Button btnOK;
 
@@ -183,7 +184,7 @@ namespace Jalranix.BrxUi
 
 		protected BrxUiDialogSubareas mDialogSubareas;
 
-		protected readonly List<BrxViewData> mViews;
+		protected readonly List<BrxViewData> mViews = new List<BrxViewData>();
 
 		protected BrxQuantityData mQntDataBackup;
 
@@ -199,7 +200,7 @@ namespace Jalranix.BrxUi
 
 		protected bool mbUpdatingData;
 
-		protected readonly BrxMap mGrdDatas;
+		protected readonly BrxMap mGrdDatas = new BrxMap();
 
 		protected int mHighlightMethodSelected;
 
@@ -209,7 +210,7 @@ namespace Jalranix.BrxUi
 
 		protected readonly BrxIntArray mSummaryColumnContainsData;
 
-		protected BrxArray mSelectedTreeData;
+		protected BrxArray mSelectedTreeData = new BrxArray(false, false, -1);
 
 		public override void setDataToDialog()
 		{
@@ -240,6 +241,13 @@ namespace Jalranix.BrxUi
 					mCmbViewDisplayStyle.addItem(BrxViewsManager.getDisplayStyleName(DisplayStyle.FlatColors));
 					mCmbViewDisplayStyle.addItem(BrxViewsManager.getDisplayStyleName(DisplayStyle.Realistic));
 					mCmbViewDisplayStyle.addItem(BrxViewsManager.getDisplayStyleName(DisplayStyle.RealisticWithEdges));
+					// The tree groupings in the order of BrxBuildingBookCategoryTreeFilter, so the
+					// selected index is the filter.
+					mCmbTreeFilter.clear();
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByLevel"));
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByLevelAndType"));
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByDiscipline"));
+					mCmbTreeFilter.Items.Add(resourceManager.getString("Tree_Filter_ByDocument"));
 					cmbUseView.clear();
 					// Only views the kBB module supports are offered; mViews is kept parallel to
 					// the combo items, so index i in one matches index i in the other.
@@ -490,7 +498,7 @@ namespace Jalranix.BrxUi
 				}
 				// Only quantity summary buttons open the subareas dialog; any other button click
 				// is accepted without action.
-				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.AreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.SlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.VolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.DimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrLayersQTO)
+				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.kAreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kSlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kVolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kDimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrLayersQTO)
 				{
 					return ResultStatus.kOk;
 				}
@@ -524,42 +532,42 @@ namespace Jalranix.BrxUi
 				mDialogSubareas.Data = quantityArray;
 				// Maps the clicked summary field to the summarized data type the subdialog works
 				// with; an unmatched field leaves kNONE, which skips recalculation below.
-				if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.AreaQTO)
+				if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kAreaQTO)
 				{
 					dataType = DataType.kBdFloatSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.SlopedLengthQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kSlopedLengthQTO)
 				{
 					dataType = DataType.kBdLengthSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.VolumeQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kVolumeQTO)
 				{
 					dataType = DataType.kBdVolumeSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrElemsQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrElemsQTO)
 				{
 					dataType = DataType.kBdNrElemsSummarize;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrInvalidPartsQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrInvalidPartsQTO)
 				{
 					dataType = DataType.kBdNrInvalidPartsSummary;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.DimensionsQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kDimensionsQTO)
 				{
 					dataType = DataType.kBdDimensionsSummarize;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrHaveOverridesQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrHaveOverridesQTO)
 				{
 					dataType = DataType.kBdNrHaveOverridesSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrLayersQTO)
+				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrLayersQTO)
 				{
 					dataType = DataType.kBdNrLayersSummarized;
 				}
 				else
 				{
 					DataType dataType2 = dataType;
-					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.NrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
+					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
 					dataType = dataType3;
 				}
 				BrxCacheManager.instance();
