@@ -29,8 +29,8 @@ namespace Jalranix.DrxUi
         /// <summary>
         /// The CSV output (bCSV) writes one line a selected room - name, number, real, living and
         /// unfinished area - to the file the export manager was given plus the type's name. The
-        /// spreadsheet output goes through the Excel manager, which stands out of the build
-        /// (its COM wrappers are missing): kNotImplementable.
+        /// spreadsheet output needs Excel, whose automation has only a stand-in here (the Excel
+        /// manager starts no session): kNotImplementable.
         /// </summary>
         private ResultStatus doExcellOutput(bool bCSV)
         {
