@@ -20,6 +20,7 @@ using Jalranix.DrxData.DrxDeu;
 using Units = Jalranix.DrxEnums.Units;
 
 using Jalranix.PrilavelData;
+using Jalranix.PrilavelUi;
 
 namespace Jalranix.DrxUi
 {
@@ -71,16 +72,57 @@ namespace Jalranix.DrxUi
     private readonly DrxArray mAreaTypeDIN277_1 = new DrxArray();
     private readonly DrxArray mUseTypeDIN277_2 = new DrxArray();
     private readonly DrxArray mNFADivisionDIN277_2 = new DrxArray();
-    private readonly DrxArray mSector = new DrxArray();
-    private readonly DrxArray mRoomEnclosure = new DrxArray();
+    private readonly DrxArray mSector = new DrxArray(false, true, -1); // unsorted: to prevent weird sorting in combobox
+    private readonly DrxArray mRoomEnclosure = new DrxArray(false, true, -1); // unsorted: to prevent weird sorting in combobox
     private readonly DrxArray mAreaTypeDIN277_2016 = new DrxArray();
     private readonly DrxArray mNRASubdivisionDIN277_2016 = new DrxArray();
     private readonly DrxArray mComments = new DrxArray();
-    private readonly DrxArray mReductionTypes = new DrxArray();
+    private readonly DrxArray mReductionTypes = new DrxArray(false, true, -1); // unsorted: to prevent weird sorting in combobox
     private readonly DrxArray mReductionFixed = new DrxArray();
     private readonly DrxArray mReductionProp = new DrxArray();
     private string mRoomGroupName;
     private bool mbRoomNameNotChanged;
+
+    /// <summary>
+    /// The dialog for the room's data and its sub-areas; manual sub-areas are picked in one of
+    /// the project's plan views. (Written from its caller, the room edit command: the decompiled
+    /// dialog came without a constructor.)
+    /// </summary>
+    public DrxUiEditRoom(PrilavelRoomData roomData, DrxIFormatQuantityData prompt)
+      : base("EditRoom", prompt)
+    {
+      mRoomData = roomData;
+      mViews = new List<DrxViewData>();
+      mElementsToHighlight = new List<ElementId>();
+      mContoursToHighlight = new List<DrxGeRing>();
+      InitializeComponent();
+
+      string activeView = DrxViewsManager.instance().getActiveViewNameForUi();
+      foreach (DrxViewData view in DrxViewsManager.instance().Views)
+      {
+        if (DrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kAreaCalculationInternational) != ResultStatus.kOk)
+        {
+          continue;
+        }
+        mViews.Add(view);
+        cbUseView.Items.Add(view.nameForUi);
+        if (view.nameForUi == activeView)
+        {
+          cbUseView.SelectedIndex = cbUseView.Items.Count - 1;
+        }
+      }
+      if (cbUseView.SelectedIndex < 0 && cbUseView.Items.Count > 0)
+      {
+        cbUseView.SelectedIndex = 0;
+      }
+
+      if (grdSubareas.PropertyArrayArray != null)
+      {
+        grdSubareas.PropertyArrayArray.DataPropertyEditor = this;
+      }
+      initValidation(btnOK, btnCancel, Help);
+      mInitialised = true;
+    }
 
     public void InitializeComponent()
     {
@@ -344,7 +386,7 @@ namespace Jalranix.DrxUi
         if (pArrayArray != null)
         {
           DrxPropertyArrayArray paa = pArrayArray;
-          paa.EditMode = EditMode.READ_ONLY;
+          paa.EditMode = EditMode.kListSingleEdit;
           paa.WorkWithData = mRoomData;
           paa.DataPropertyEditor = this;
           // Passing true adds the room properties to the grid; showDataInMainPage later passes
@@ -535,7 +577,7 @@ namespace Jalranix.DrxUi
                 }
                 if ((pSubRoomData.Profile != null) && (pSubRoomData.Profile.RingCount > 0))
                 {
-                  mContoursToHighlight.Add(pSubRoomData.Profile.get_Ring(0));
+                  mContoursToHighlight.Add(pSubRoomData.Profile[0]);
                   // Only the first contour that has elements fills mFirstContourElements; later
                   // contours contribute just their ring.
                   if (mFirstContourElements == null)
@@ -611,7 +653,12 @@ namespace Jalranix.DrxUi
           UseView = mViews[cbUseView.SelectedIndex];
         }
         // Set "UseView" as active view
-        DrxViewsManager.instance().setActiveView(UseView);
+        Autodesk.Revit.DB.View useView = null;
+        if (UseView != null)
+        {
+          DrxViewsManager.instance().getViewByNameForUi(UseView.nameForUi, ref useView);
+        }
+        DrxViewsManager.instance().setActiveView(useView, true);
       }
       DrxAreasPrompt.selectManualSubRoom(mRoomData);
       fillSubAreasGrid();
@@ -626,15 +673,15 @@ namespace Jalranix.DrxUi
     {
       using (DrxPropertyParameters param = new DrxPropertyParameters())
       {
-        if ((dlg.GetType() == typeof(DrxUiEditOffset)))
+        if ((dlg.GetType() == typeof(PrilavelUiEditOffset)))
         {
           if (res == DialogResult.OK)
           {
             if (grdSubareas.CurrentCell != null)
             {
               // Retrieve the current dialog
-              DrxUiEditOffset pDrxUiEditOffset = dlg as DrxUiEditOffset;
-              if (pDrxUiEditOffset != null)
+              PrilavelUiEditOffset pPrilavelUiEditOffset = dlg as PrilavelUiEditOffset;
+              if (pPrilavelUiEditOffset != null)
               {
                 DataGridViewRow pRow = grdSubareas.Rows[grdSubareas.CurrentCell.RowIndex];
                 if (pRow != null)
@@ -644,7 +691,7 @@ namespace Jalranix.DrxUi
 
                   // Retrieve data from the current dialog
                   DrxSubRoomData pNewSubRoomData = null;
-                  pDrxUiEditOffset.getDataFromDialog(ref pNewSubRoomData);
+                  pPrilavelUiEditOffset.getDataFromDialog(ref pNewSubRoomData);
                   if (pNewSubRoomData != null)
                   {
                     // Copy all data into current data set
@@ -716,7 +763,7 @@ namespace Jalranix.DrxUi
                   pSubRoomData = pSubRoomData.clone();
                   RoomState rmState = DrxRoomManager.instance().getRoomState(mRoomData.Element as Autodesk.Revit.DB.Architecture.Room);
                   // Retrieve Dialog, fill with data from DrxPropertyArray values, open it
-                  new DrxUiEditOffset(ref pSubRoomData, rmState, mPrompt).showDialog();
+                  new PrilavelUiEditOffset(ref pSubRoomData, rmState, mPrompt).showDialog();
                 }
               }
             }
@@ -734,7 +781,7 @@ namespace Jalranix.DrxUi
       {
         return ResultStatus.kFail;
       }
-      if (propEvent == PropertyEvent.SELECTED_MENU)
+      if (propEvent == PropertyEvent.kMenuItemStart)
       {
         MenuItems menuItem = (MenuItems)(obj);
         if (MenuItems.kAdd == menuItem)
@@ -856,7 +903,7 @@ namespace Jalranix.DrxUi
           }
         }
       }
-      else if (propEvent == PropertyEvent.PROPERTY_CHANGED)
+      else if (propEvent == PropertyEvent.kPropertyModified)
       {
         DrxPropertyBase pProperty = obj as DrxPropertyBase;
         if (pProperty == null)
@@ -1084,16 +1131,8 @@ namespace Jalranix.DrxUi
       mReductionTypes.removeAll();
       mReductionFixed.removeAll();
       mReductionProp.removeAll();
-      // Unsorted so reduction types keep the order in which they are added below.
-      mReductionTypes.mbIsSorted = false; // to prevent weird sorting in combobox
-      if (bStandard_DIN277_1)
-      {
-        mSector.mbIsSorted = false; // to prevent weird sorting in combobox
-      }
-      if (bStandard_DIN277_2016)
-      {
-        mRoomEnclosure.mbIsSorted = false; // to prevent weird sorting in combobox
-      }
+      // Reduction types, sectors and enclosures are unsorted (see their fields), so they keep the
+      // order in which they are added below.
 
       // mAccountability is always refilled with 0, 50 and 100 first, but it is only cleared under
       // one of the two DIN standards, so with neither standard active these values are added again
@@ -1116,10 +1155,10 @@ namespace Jalranix.DrxUi
       }
 
       // Reductions
-      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.MIXED));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedBySubareas));
       mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kProportional));
       mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedGlobal));
-      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.INTERIOR_INNER_WALL));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kNone));
 
       mReductionProp.add(0.0);
       mReductionProp.add(0.01);
@@ -1346,6 +1385,9 @@ namespace Jalranix.DrxUi
     /// </summary>
     void fillSubAreasGrid()
     {
+      // The rows are keyed by the sub-areas' ids, which the dialog reads as their index.
+      for (int i = 0; i < mRoomData.SubRoomDatas.size(); i++)
+        (mRoomData.SubRoomDatas.getAt(i) as DrxSubRoomData)?.setDataId(i);
       grdSubareas.clear();
       grdSubareas.init(mRoomData.SubRoomDatas);
       grdSubareas.FirstRowDataId = -1;
