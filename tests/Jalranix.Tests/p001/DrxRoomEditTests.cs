@@ -68,5 +68,43 @@ namespace Jalranix.Tests.p001
                 File.Delete(path);
             }
         }
+
+        // The offset dialog of a sub-area reduced by edges lists one row per edge and draws the
+        // outline with its offset one in the preview; each offset edge is matched to its edge.
+        [Fact]
+        public void OffsetDialogListsTheEdgesAndDrawsTheOffsetOutline()
+        {
+            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
+                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
+            string path = Path.Combine(Path.GetTempPath(), "p001_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, Office);
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new DrxContext(document))
+                {
+                    CurveArray curves = new CurveArray();
+                    XYZ[] p = { new XYZ(0, 0, 0), new XYZ(4, 0, 0), new XYZ(4, 3, 0), new XYZ(0, 3, 0) };
+                    for (int i = 0; i < 4; i++)
+                        curves.Append(Line.CreateBound(p[i], p[(i + 1) % 4]));
+                    DrxSubRoomData subRoom = new DrxSubRoomData();
+                    subRoom.Profile.addRing(Jalranix.DrxGeometry.DrxGeRing.createFromCurves(curves));
+                    subRoom.IsReductionByEdges = true;
+                    subRoom.ByEdgesReduction.AddRange(new[] { 0.5, 0.0, 0.0, 0.0 });
+                    using (var dialog = new Jalranix.PrilavelUi.PrilavelUiEditOffset(ref subRoom, RoomState.kInvalid, DrxPrompt.mDefaultData))
+                    {
+                        Assert.Equal(4, ((DataGridView)dialog.Controls.Find("grdOffset", true).Single()).Rows.Count);
+                        Assert.NotNull(((PictureBox)dialog.Controls.Find("pictureBoxCtrl", true).Single()).Image);
+                        Assert.Equal(4, subRoom.ProfileWithFixedReduction[0].SegmentCount);
+                        for (int i = 0; i < 4; i++)
+                            Assert.Equal(i, Jalranix.DrxGeometry.DrxGeRing.getIndexOfCorrespondingOffsetCurve(i, subRoom.ProfileWithFixedReduction[0], subRoom.Profile[0], i == 0 ? 0.5 : 0.0));
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
