@@ -1290,12 +1290,7 @@ namespace Jalranix.DrxData
             DrxPropertyArray propertyArray = null;
             propertiesArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
             if (propertyArray == null)
-            {
-                createProperties(context);
-                propertiesArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
-                if (propertyArray == null)
-                    return ResultStatus.kFail;
-            }
+                return ResultStatus.kFail;
 
             PrilavelRoomData roomData = null;
             DrxRoomManager.instance().getRoomData(mRoom.getElement() as Room, ref roomData);
