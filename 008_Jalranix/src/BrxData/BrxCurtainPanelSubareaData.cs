@@ -100,7 +100,7 @@ namespace Jalranix.BrxData
 			int nRes = base.CompareTo(obj, context);
 			// Only the sort context gets the extra rule below. In every other context the base
 			// result stands.
-			if (context != BrxCompareContextData.kSort)
+			if (context != (int)QuantityDataContextTypes.kSorting)
 				return nRes;
 			//Check
 			BrxCurtainPanelSubareaData data = obj as BrxCurtainPanelSubareaData;
@@ -141,10 +141,9 @@ namespace Jalranix.BrxData
 		public override object createNew(
             NewDataType newDataType)
 		{
-			// A deep copy only needs an empty instance of this type, because the caller fills it
-			// afterwards. Every other request is built through the standard manager, so the
-			// instance matches the active building book standard.
-			if (newDataType == NewDataType.kNewCompleteData)
+			// A new instance is only an empty object of this type. Every other request is built
+			// through the standard manager, so the instance matches the active building book standard.
+			if (newDataType == NewDataType.kNewInstance)
 				return new BrxCurtainPanelSubareaData();
 
             BrxIData dataNew = null;
@@ -201,11 +200,11 @@ namespace Jalranix.BrxData
 		public override object getDataId(
             int context)
 		{
-			// The properties context identifies this entry by its element ids. Every other context
+			// Context 2 (the properties) identifies this entry by its element ids. Every other context
 			// uses the numeric id.
 			switch(context)
 			{
-				case BrxAccessContextData.kProperties:
+				case 2:
 					return mElementIds;
 
 				default:
@@ -709,7 +708,7 @@ namespace Jalranix.BrxData
 			if (data == null)
 				return null;
 
-			return data.createNew(NewDataType.kNewInstance) as BrxCurtainPanelSubareaData;
+			return data.createNew(NewDataType.kNewCompleteData) as BrxCurtainPanelSubareaData;
 		}
 
 		/// <summary>

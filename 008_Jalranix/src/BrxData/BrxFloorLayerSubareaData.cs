@@ -59,10 +59,10 @@ namespace Jalranix.BrxData
 
 		///////////////////////////////////////////////////////////////////////
 
-		protected readonly BrxElementIdArray  mElementIds;
-		protected readonly List<BrxSolid>     mSolidSolids;
-		protected readonly List<BrxFaceData>  mFacesSideArea;
-		protected readonly BrxFaceData        mFaceCircumference;
+		protected readonly BrxElementIdArray  mElementIds = new BrxElementIdArray();
+		protected readonly List<BrxSolid>     mSolidSolids = new List<BrxSolid>();
+		protected readonly List<BrxFaceData>  mFacesSideArea = new List<BrxFaceData>();
+		protected readonly BrxFaceData        mFaceCircumference = new BrxFaceData();
 
 		///////////////////////////////////////////////////////////////////////
 
@@ -138,9 +138,9 @@ namespace Jalranix.BrxData
 
 		public override object getDataId(int context)
 		{
-			// The field group context is keyed by the element ids; every other context uses the
+			// Context 2 (the field group) is keyed by the element ids; every other context uses the
 			// numeric id.
-			if ((int)BrxDataContext.ECxt.kFieldGroupData == context)
+			if (2 == context)
 			{
 				return mElementIds;
 			}

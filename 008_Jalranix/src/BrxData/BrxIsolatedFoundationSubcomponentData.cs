@@ -22,7 +22,7 @@ namespace Jalranix.BrxData
         /// The array is created once and never replaced. copyFrom refills it in place and Dispose
         /// releases it.
         /// </summary>
-        protected readonly BrxElementIdArray mElementIds;
+        protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
         protected bool mbIsPart;
         protected int mnSubcomponentIndex;
 
@@ -59,7 +59,7 @@ namespace Jalranix.BrxData
             int nResult = base.CompareTo(obj, context);
             // A lighter comparison keeps whatever the base decided and never reads the quantity
             // fields.
-            if (context != (int)BrxUtilCompare.ECompareExtensiveness.kCompareAllDependencies)
+            if (context != (int)QuantityDataContextTypes.kSorting)
             {
                 return nResult;
             }
@@ -182,13 +182,13 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// A shallow copy is a bare new instance. Any other kind is built through the standard
+        /// A new instance is a bare new object. Any other kind is built through the standard
         /// manager, so the current standard picks the concrete class. This returns null when there
         /// is no manager or the result is not this type.
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kNewCompleteData)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxIsolatedFoundationSubcomponentData();
             }
@@ -230,7 +230,7 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// In the line item interface context the id is the subcomponent index. Siblings are
+        /// In context 2 (the line item interface) the id is the subcomponent index. Siblings are
         /// therefore told apart by position, and two subcomponents with the same index collide
         /// there.
         /// </summary>
@@ -238,7 +238,7 @@ namespace Jalranix.BrxData
         {
             //Retrieves this object’s persistent id
             //for the specified application-defined context.
-            if (context == (int)BrxDataContext.EContext.kLineItemInterface)
+            if (context == 2)
             {
                 // Boxed int. Callers must unbox it as int, not as the type mnId returns.
                 return mnSubcomponentIndex as object;
@@ -680,7 +680,7 @@ namespace Jalranix.BrxData
             {
                 return null;
             }
-            var cache = pCacheData.createNew(NewDataType.kNewInstance);
+            var cache = pCacheData.createNew(NewDataType.kNewCompleteData);
             return cache as BrxIsolatedFoundationSubcomponentData;
         }
 

@@ -180,10 +180,10 @@ namespace Jalranix.BrxData
 		}
 		public override object createNew(BrxEnums.NewDataType newDataType)
 		{
-			// A deep copy starts from an empty instance, and the caller fills it through copyFrom;
+			// A new instance is an empty object;
 			// any other kind is built by the standard manager so that standard-specific data is
 			// used.
-			if (newDataType == BrxEnums.NewDataType.kNewCompleteData)
+			if (newDataType == BrxEnums.NewDataType.kNewInstance)
 			{
 				return (object)new BrxRoofSoffitData();
 			}
@@ -671,18 +671,18 @@ namespace Jalranix.BrxData
 			{
 				brxIntArray = new BrxIntArray();
 
-                brxIntArray.Add((int)BrxEnums.View.kSectionView);
-                brxIntArray.Add((int)BrxEnums.View.kPlanView);
+                brxIntArray.Add((int)EView.kSectionView);
+                brxIntArray.Add((int)EView.kPlanView);
 
 				// Schedules are offered only when data was found; the other views are always
 				// valid.
 				if (context.FoundData)
 				{
-					brxIntArray.Add((int)BrxEnums.View.kSchedule);
+					brxIntArray.Add((int)EView.kSchedule);
 				}
 
-                brxIntArray.Add((int)BrxEnums.View.kFaceMaterialView);
-                brxIntArray.Add((int)BrxEnums.View.kPrintView);
+                brxIntArray.Add((int)EView.kFaceMaterialView);
+                brxIntArray.Add((int)EView.kPrintView);
 
 				context.ExtraData = brxIntArray;
 			}

@@ -56,13 +56,13 @@ namespace Jalranix.BrxData
 			kSize = 14
 		}
 
-		protected readonly BrxElementIdArray mElementIds;
+		protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
 
-		protected readonly List<BrxSolid> mSolidSolids;
+		protected readonly List<BrxSolid> mSolidSolids = new List<BrxSolid>();
 
-		protected readonly List<BrxFaceData> mFacesSideArea;
+		protected readonly List<BrxFaceData> mFacesSideArea = new List<BrxFaceData>();
 
-		protected readonly BrxFaceData mFaceCircumference;
+		protected readonly BrxFaceData mFaceCircumference = new BrxFaceData();
 
 		public BrxElementIdArray ElementIds
 		{
@@ -1210,7 +1210,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxRoofSoffitLayerSubareaData.createNew(NewDataType.kNewInstance) as BrxRoofSoffitLayerSubareaData;
+			return brxRoofSoffitLayerSubareaData.createNew(NewDataType.kNewCompleteData) as BrxRoofSoffitLayerSubareaData;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

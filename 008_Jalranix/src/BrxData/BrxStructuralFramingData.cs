@@ -15,11 +15,11 @@ namespace Jalranix.BrxData
   [Guid("AB551222-BC5D-41cf-A282-EC1160F57BE4")]
   public class BrxStructuralFramingData : BrxQuantityElementBaseData
   {
-    protected readonly List<BrxFaceData> mFrontFacesArea;
-    protected readonly List<BrxFaceData> mFacesGirthedArea;
-    protected readonly List<BrxFaceData> mFreeFacesArea;
-    protected readonly List<BrxFaceData> mUpperFacesArea;
-    protected readonly BrxFaceData mFaceCircumference;
+    protected readonly List<BrxFaceData> mFrontFacesArea = new List<BrxFaceData>();
+    protected readonly List<BrxFaceData> mFacesGirthedArea = new List<BrxFaceData>();
+    protected readonly List<BrxFaceData> mFreeFacesArea = new List<BrxFaceData>();
+    protected readonly List<BrxFaceData> mUpperFacesArea = new List<BrxFaceData>();
+    protected readonly BrxFaceData mFaceCircumference = new BrxFaceData();
 
     public override int CompareTo(object obj, int context)
     {
@@ -239,12 +239,12 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// A read request gets a bare instance, and any other request goes through the standard manager
+    /// A new instance is a bare object, and any other request goes through the standard manager
     /// so the standard's own subclass is built.
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-      if (newDataType == NewDataType.kNewCompleteData)
+      if (newDataType == NewDataType.kNewInstance)
       {
         return new BrxStructuralFramingData();
       }
@@ -898,7 +898,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      return structuralFloorData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingData;
+      return structuralFloorData.createNew(NewDataType.kNewCompleteData) as BrxStructuralFramingData;
     }
 
     /// <summary>

@@ -174,8 +174,8 @@ namespace Jalranix.BrxData
 		{
 			var nRetValue = base.CompareTo(obj, context);
 
-			// Outside the UI context only the base comparison counts.
-			if (context != (int)BrxPropertiesContext.EParameters.kUi)
+			// Outside the element auto-sorting context only the base comparison counts.
+			if (context != (int)QuantityDataContextTypes.kElementAutoSorting)
 				return nRetValue;
 
 			var anotherSubComp = obj as BrxSubcomponentData;
@@ -679,6 +679,6 @@ namespace Jalranix.BrxData
 		/// This array is readonly and owned by this object. Dispose releases it, and ElementIds
 		/// exposes the same instance, not a copy.
 		/// </summary>
-		protected readonly BrxElementIdArray mElementIds;
+		protected readonly BrxElementIdArray mElementIds = new BrxElementIdArray();
 	}
 }
