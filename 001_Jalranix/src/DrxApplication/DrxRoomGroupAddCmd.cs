@@ -26,6 +26,22 @@ namespace Jalranix.DrxApplication
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
+        /// <summary>
+        /// Places an empty room group under the next free name and number, as the manager's
+        /// createEmptyRoomGroup does, and keeps that name and number as the last used.
+        /// </summary>
+        public override Result run()
+        {
+            Jalranix.DrxDataManagers.DrxRoomGroupManager manager = Jalranix.DrxDataManagers.DrxRoomGroupManager.instance();
+            Jalranix.DrxData.DrxRoomGroupData roomGroupData = new Jalranix.DrxData.DrxRoomGroupData();
+            manager.getNextAvailableRoomGroupNameAndNumber(roomGroupData);
+            Element roomGroup = null;
+            if (manager.createEmptyRoomGroup(roomGroupData, ref roomGroup) != ResultStatus.kOk)
+                return Result.Failed;
+            manager.saveLastUsedRoomGroupNameAndNumber(roomGroupData, false);
+            return Result.Succeeded;
+        }
+
         public override string name()
         {
             return DrxUiCmnStringResources.getTransactionName("TransactionAreaCalculationCommandAddRoomGroup");
