@@ -207,7 +207,7 @@ namespace Autodesk.Revit.Creation
             return f;
         }
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, View view)
-        { var f = Place(new FamilyInstance(), location, symbol, null, null); f.OwnerViewId = view.Id; return f; }
+        { var f = Place(symbol is AnnotationSymbolType ? new AnnotationSymbol() : new FamilyInstance(), location, symbol, null, null); f.OwnerViewId = view.Id; return f; }
         FamilyInstance Place(FamilyInstance f, XYZ location, FamilySymbol symbol, Element host, Level level)
         {
             mDoc.Add(f, symbol.Category?.BuiltInCategory ?? BuiltInCategory.OST_GenericModel);

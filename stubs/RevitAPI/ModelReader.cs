@@ -8,7 +8,7 @@
 //     <wall id name type level height [baseOffset] [flipped]> curve </wall>
 //     <floor|ceiling|roof id name type level [offset] [thickness]> <loop> curve* </loop>+ </...>
 //     <room id name number level [height]> <loop> <segment [element]> curve </segment>* </loop>+ </room>
-//     <family id name category="OST_Doors"> <symbol id name/>* </family>
+//     <family id name category="OST_Doors"> <symbol id name/>* </family>   (an OST_GenericAnnotation family's symbols are annotation symbol types)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
@@ -159,7 +159,7 @@ namespace Autodesk.Revit.DB
                     f.mName = x.GetAttribute("name"); f.mFamilyCategory = doc.Settings.Categories.get_Item(bic);
                     foreach (var s in Kids(x, "symbol"))
                     {
-                        var sym = Add(doc, s, new FamilySymbol { FamilyName = f.mName, mFamilyId = f.Id }, bic);
+                        var sym = Add(doc, s, bic == BuiltInCategory.OST_GenericAnnotation ? new AnnotationSymbolType { FamilyName = f.mName, mFamilyId = f.Id } : new FamilySymbol { FamilyName = f.mName, mFamilyId = f.Id }, bic);
                         sym.mName = s.GetAttribute("name");
                         f.mSymbols.Add(sym.Id);
                         foreach (var p in Kids(s, "param")) Param(doc, sym, p);

@@ -26,7 +26,7 @@ namespace Jalranix.DrxDataManagers
    public class DrxRoomGroupManager : DrxRoomGroupManagerBase, DrxIClonedElements, DrxIImportData
    {
       private readonly DrxSortedElementMap mCacheRoomGroups = new DrxSortedElementMap();
-      private string mRegPath;
+      private string mRegPath = @"SOFTWARE\Autodesk\AreabookRevit\27.0";
       private bool mbFixClonedElementDataCompleteNew;
 
       private static DrxRoomGroupManager mpManager = null;
@@ -1344,7 +1344,8 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// The next group number: one above the last one used in the project (kept in the area
-      /// calculation options), "1" when none was used yet.
+      /// calculation options), "1" when none was used yet; the name is the last one used (kept
+      /// in the registry by saveLastUsedRoomGroupNameAndNumber), empty when none was.
       /// </summary>
       public void getNextAvailableRoomGroupNameAndNumber(DrxRoomGroupData roomGroupData)
       {
@@ -1356,6 +1357,8 @@ namespace Jalranix.DrxDataManagers
             roomGroupData.Number = (lastNumber + 1).ToString();
          else
             roomGroupData.Number = "1";
+         using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(mRegPath))
+            roomGroupData.Name = (registryKey != null) ? registryKey.GetValue("RoomGroupName", string.Empty) as string : string.Empty;
       }
 
       /// <summary>
