@@ -555,126 +555,14 @@ namespace Jalranix.BrxDataManagers
 	}
 
 	/// <summary>
-	/// The part's own subarea measured gross (slice of the solid without subtractions: surface,
-	/// volume, vertical side faces, perimeter), then one subtracted subarea per insert whose
-	/// opening body cuts the part. A membrane part has no solid: its surface is where its
-	/// neighbour layers touch, and it gets no opening subareas.
+	/// The part's gross subarea and one subtracted subarea per cutting insert, measured as for
+	/// every floor-like layer (BrxLayerSubareaUtil.computeSubareas).
 	/// </summary>
 	protected ResultStatus computeSubareas( BrxCacheFloorData cacheFloorData, BrxFloorLayerData floorLayerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheLayerData cacheLayerData, Revit.Level level, BrxUtils.BrxIntArray floorQIds )
 	{
-		if ( cacheFloorData == null || floorLayerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null )
-			return ( Jalranix.BrxEnums.ResultStatus.kFail );
-
-		Revit.Element elemFloor = cacheFloorData.Element;
-		BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
-		if ( elemFloor == null || contextData == null || contextData.CurrentCalculationType == null )
-			return ( Jalranix.BrxEnums.ResultStatus.kFail );
-		BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
-
-		computeFloorLayerGeometry( cacheFloorData, cacheLayerData, cachePartData, false );
-
-		double dThickness = 0.0;
-		if ( cacheLayerData.TypeLayerData != null )
-			dThickness = cacheLayerData.TypeLayerData.Thickness;
-
-		BrxFloorLayerSubareaData sub = BrxFloorLayerSubareaData.createInstance();
-		if ( sub == null )
-			return ( Jalranix.BrxEnums.ResultStatus.kFail );
-		sub.Id = buildingData.NextDataID;
-		sub.ElementIds.add( elemFloor.Id );
-		sub.ParentData = floorLayerData;
-
-		double dSurface = 0.0, dVolume = 0.0, dSideArea = 0.0, dCircumference = 0.0;
-		using ( Revit.CurveArrArray curves = new Revit.CurveArrArray() )
-		{
-			if ( cachePartData.IsMembraneLayer )
-			{
-				cacheLayerData.getFloorFacesForMembrane( cacheFloorData, cacheFloorData.Layers.IndexOf( cacheLayerData ), sub, ref dSurface, curves );
-			}
-			else if ( cachePartData.SolidWithoutSubstraction != null )
-			{
-				foreach ( Revit.Face face in cachePartData.FacesWithoutSubstractionSliced )
-				{
-					dSurface += face.Area;
-					Revit.CurveArrArray loops = curves;
-					BrxUtils.BrxUtil.convertEdgeArrayArrayToCurveArrayArray( face.EdgeLoops, face, false, ref loops );
-				}
-				sub.addFaces( cachePartData.FacesWithoutSubstractionSliced, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice );
-				dVolume = cachePartData.SolidWithoutSubstraction.Volume;
-				// Side faces are the vertical faces around the edge of the part.
-				foreach ( Revit.Face face in cachePartData.SolidWithoutSubstraction.getFaceArray() )
-				{
-					Revit.PlanarFace planarFace = face as Revit.PlanarFace;
-					if ( planarFace == null || !BrxUtils.BrxUtil.isZero( planarFace.FaceNormal.Z ) )
-						continue;
-					dSideArea += face.Area;
-					BrxGeo.BrxFaceData faceData = new BrxGeo.BrxFaceData();
-					faceData.setGeometry( face );
-					sub.FacesSideArea.Add( faceData );
-				}
-				sub.setGeometry( cachePartData.SolidWithoutSubstraction, false );
-			}
-			dCircumference = BrxUtils.BrxGeometryUtils.getLength( curves );
-			if ( sub.FaceCircumference.GridLines == null )
-				sub.FaceCircumference.GridLines = new Revit.CurveArray();
-			foreach ( Revit.CurveArray loop in curves )
-				foreach ( Revit.Curve curve in loop )
-					sub.FaceCircumference.GridLines.Append( curve );
-		}
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCount, 1 );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSign, true );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kThickness, dThickness );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSurface, dSurface );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kVolume, dVolume );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSideArea, dSideArea );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCircumference, dCircumference );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityId, floorQIds );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kIgnore, false );
-		sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityType, 3 );
-		groupSubarea( sub, quantityDataArray );
-
-		if ( cachePartData.IsMembraneLayer || cachePartData.SolidWithoutSubstraction == null )
-			return ( Jalranix.BrxEnums.ResultStatus.kOk );
-
-		// openings: the part of each insert body inside the part, measured on its top faces
-		foreach ( BrxCacheInsertData insertData in cacheFloorData.Inserts )
-		{
-			if ( insertData == null || insertData.Element == null || !BrxGeo.BrxSolid.isValid( insertData.Solid ) )
-				continue;
-			BrxGeo.BrxSolid cut = insertData.Solid.boolOper( cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect );
-			if ( !BrxGeo.BrxSolid.isValid( cut ) )
-				continue;
-
-			BrxFloorLayerSubareaData opening = BrxFloorLayerSubareaData.createInstance();
-			if ( opening == null )
-				continue;
-			opening.Id = buildingData.NextDataID;
-			opening.ElementIds.add( insertData.Element.Id );
-			opening.ParentData = floorLayerData;
-
-			double dOpeningSurface = 0.0;
-			using ( Revit.FaceArray faces = new Revit.FaceArray() )
-			{
-				cut.getTopBottomSolidFaces( true, faces );
-				foreach ( Revit.Face face in faces )
-					dOpeningSurface += face.Area;
-				opening.addFaces( faces, cachePartData.SliceCurve, cachePartData.SliceNormal, EFaceType.kElementSlice );
-			}
-			opening.setGeometry( cut, false );
-
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCount, 1 );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSign, false );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kThickness, dThickness );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSurface, dOpeningSurface );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kVolume, cut.Volume );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSideArea, 0.0 );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCircumference, 0.0 );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityId, floorQIds );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kIgnore, false );
-			opening.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityType, 5 );
-			groupSubarea( opening, quantityDataArray );
-		}
-		return ( Jalranix.BrxEnums.ResultStatus.kOk );
+		return ( BrxLayerSubareaUtil.computeSubareas( cacheFloorData, floorLayerData, cachePartData, quantityDataArray, cacheLayerData, floorQIds, Jalranix.BrxEnums.ResultStatus.kFail, false,
+			() => computeFloorLayerGeometry( cacheFloorData, cacheLayerData, cachePartData, false ),
+			BrxFloorLayerSubareaData.createInstance, sub => sub.ElementIds, sub => sub.FacesSideArea, sub => sub.FaceCircumference, groupSubarea ) );
 	}
 
         /** compute Geometry data for a Floor's Layer

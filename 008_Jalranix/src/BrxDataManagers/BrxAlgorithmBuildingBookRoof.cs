@@ -878,13 +878,8 @@ namespace Jalranix.BrxDataManagers
             elementIds.Add(elemRoof.Id);
             if (BrxSolid.isValid(cachePartData.SolidWithoutSubstraction))
             {
-                foreach (BrxCacheInsertData insertData in cacheRoofData.Inserts)
+                foreach ((BrxCacheInsertData insertData, BrxSolid cut) in BrxLayerSubareaUtil.getInsertCuts(cacheRoofData.Inserts, cachePartData.SolidWithoutSubstraction))
                 {
-                    if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
-                        continue;
-                    BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
-                    if (!BrxSolid.isValid(cut))
-                        continue;
                     solids.Add(cut);
                     elementIds.Add(insertData.Element.Id);
                 }

@@ -1221,17 +1221,8 @@ namespace Jalranix.BrxDataManagers
 				return ResultStatus.kOk;
 			}
 			// Openings: the part of each insert body inside the part, measured on the same slice.
-			foreach (BrxCacheInsertData insertData in cacheWallData.Inserts)
+			foreach ((BrxCacheInsertData insertData, BrxSolid cut) in BrxLayerSubareaUtil.getInsertCuts(cacheWallData.Inserts, cachePartData.SolidWithoutSubstraction))
 			{
-				if (insertData == null || insertData.Element == null || !BrxSolid.isValid(insertData.Solid))
-				{
-					continue;
-				}
-				BrxSolid cut = insertData.Solid.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
-				if (!BrxSolid.isValid(cut))
-				{
-					continue;
-				}
 				BrxWallLayerSubareaData opening = BrxWallLayerSubareaData.createInstance();
 				if (opening == null)
 				{
