@@ -884,19 +884,8 @@ namespace Jalranix.BrxDataManagers
             resetProgressBar2( contextData.WallIds.Size * 2, BrxUi.BrxUiConvertBuildingBook.progressOperationString( BrxData.EProgressOperations.kGetWallGeometry ) );
 
             List<ElementId> newWalls = new List<ElementId>();
-            foreach( Element wall in contextData.WallIds )
+            foreach( (Element wall, BrxData.BrxCacheWallData wallData) in collectWalls( document, contextData, wallList, false ) )
             {
-                makeStep2();
-                if( PartUtils.HasAssociatedParts( document, wall.Id ) )
-                    continue;
-
-                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
-                if( wallData == null )
-                    continue;
-
-                wallData.OriginalWithParts = false;
-                wallData.WallHasLocationCurve = wall.Location is LocationCurve;
-                wallList.Add( wall.Id );
                 if( !wallData.Computed )
                     newWalls.Add( wall.Id );
             }
@@ -943,19 +932,8 @@ namespace Jalranix.BrxDataManagers
 
             resetProgressBar2( contextData.WallIds.Size, BrxUi.BrxUiConvertBuildingBook.progressOperationString( BrxData.EProgressOperations.kGetGeometryForExistingParts ) );
 
-            foreach( Element wall in contextData.WallIds )
+            foreach( (Element wall, BrxData.BrxCacheWallData wallData) in collectWalls( document, contextData, wallList, true ) )
             {
-                makeStep2();
-                if( !PartUtils.HasAssociatedParts( document, wall.Id ) )
-                    continue;
-
-                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
-                if( wallData == null )
-                    continue;
-
-                wallData.OriginalWithParts = true;
-                wallData.WallHasLocationCurve = wall.Location is LocationCurve;
-                wallList.Add( wall.Id );
                 if( wallData.Computed )
                     continue;
 
@@ -971,6 +949,29 @@ namespace Jalranix.BrxDataManagers
 
             completeProgressBar2();
             return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The calculation's walls with parts (bWithParts) or without, one by one: each gets its
+        /// cache record, marked so, and goes to wallList.
+        /// </summary>
+        private IEnumerable<(Element wall, BrxData.BrxCacheWallData wallData)> collectWalls( Document document, BrxData.BrxBuildingBookCalculationContextData contextData, List<ElementId> wallList, bool bWithParts )
+        {
+            foreach( Element wall in contextData.WallIds )
+            {
+                makeStep2();
+                if( PartUtils.HasAssociatedParts( document, wall.Id ) != bWithParts )
+                    continue;
+
+                BrxData.BrxCacheWallData wallData = BrxData.BrxCacheWallData.getCacheWallData( wall, true );
+                if( wallData == null )
+                    continue;
+
+                wallData.OriginalWithParts = bWithParts;
+                wallData.WallHasLocationCurve = wall.Location is LocationCurve;
+                wallList.Add( wall.Id );
+                yield return ( wall, wallData );
+            }
         }
 
         /// <summary>

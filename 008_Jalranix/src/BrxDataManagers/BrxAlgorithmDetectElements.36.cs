@@ -845,23 +845,40 @@ namespace Jalranix.BrxDataManagers
 
             return ret;
         }
+        /// <summary>
+        /// The curtain panels of the calculation that have a cache record, each with its record;
+        /// null without calculation context or panel list.
+        /// </summary>
+        private List<(Element panel, BrxCacheCurtainPanelData panelData)> getCurtainPanelsData()
+        {
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null || contextData.CurtainPanelIds == null)
+                return null;
+
+            var panels = new List<(Element panel, BrxCacheCurtainPanelData panelData)>();
+            foreach (Element panel in contextData.CurtainPanelIds)
+            {
+                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
+                if (panelData != null)
+                    panels.Add((panel, panelData));
+            }
+            return panels;
+        }
+
             /// <summary>
         /// Unjoins every curtain panel from its inserts and removes the cuts between them, so
         /// that the panels read next stand whole; regenerates when something changed.
         /// </summary>
         protected ResultStatus removeCurtainPanelIntersectingElementCuts()
         {
-            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
-            if (contextData == null || contextData.CurtainPanelIds == null)
+            var panels = getCurtainPanelsData();
+            if (panels == null)
                 return ResultStatus.kInvalidInput;
 
             Document document = BrxContext.currentContext().document();
             bool bChanged = false;
-            foreach (Element panel in contextData.CurtainPanelIds)
+            foreach (var (panel, panelData) in panels)
             {
-                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
-                if (panelData == null)
-                    continue;
                 foreach (BrxCacheCurtainPanelInsertData insertData in panelData.Inserts)
                 {
                     Element insert = insertData?.ElementId.getElement();
@@ -886,14 +903,13 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         protected ResultStatus getPanelGeometryWithoutSubtractions()
         {
-            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
-            if (contextData == null || contextData.CurtainPanelIds == null)
+            var panels = getCurtainPanelsData();
+            if (panels == null)
                 return ResultStatus.kInvalidInput;
 
-            foreach (Element panel in contextData.CurtainPanelIds)
+            foreach (var (panel, panelData) in panels)
             {
-                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
-                if (panelData == null || panelData.Computed)
+                if (panelData.Computed)
                     continue;
                 makeStep2();
                 panelData.setSolidWithoutSubstractions(BrxBodyManager.instance().getSolid(panel, 1, true));
@@ -908,14 +924,13 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         protected ResultStatus getPanelSubareaGeometry()
         {
-            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
-            if (contextData == null || contextData.CurtainPanelIds == null)
+            var panels = getCurtainPanelsData();
+            if (panels == null)
                 return ResultStatus.kInvalidInput;
 
-            foreach (Element panel in contextData.CurtainPanelIds)
+            foreach (var (panel, panelData) in panels)
             {
-                BrxCacheCurtainPanelData panelData = contextData.getElementCacheData(panel.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheCurtainPanelData;
-                if (panelData == null || panelData.Computed || panelData.Inserts.Count == 0)
+                if (panelData.Computed || panelData.Inserts.Count == 0)
                     continue;
                 if (!Jalranix.BrxGeometry.BrxSolid.isValid(panelData.SolidWithoutSubtractions) || !Jalranix.BrxGeometry.BrxSolid.isValid(panelData.Solid))
                     continue;
