@@ -289,7 +289,7 @@ namespace Jalranix.BrxData
 
 		override public object createNew(NewDataType newDataType)
 		{
-			// Persistent data is a plain new instance. Every other kind is created by the standard
+			// A new instance is a plain new object. Every other kind is created by the standard
 			// manager, so the type that fits the active standard is used. null is returned if no
 			// manager is set or the result is not a ceiling layer.
 			if (newDataType == NewDataType.kNewInstance)

@@ -63,7 +63,7 @@ namespace Jalranix.BrxData
 
     public override object createNew(NewDataType newDataType)
     {
-      // A clone is a bare new instance. Every other request goes through the standard manager, so
+      // A new instance is a bare new object. Every other request goes through the standard manager, so
       // it fails while no manager is set.
       if (newDataType == NewDataType.kNewInstance)
         return new BrxCurtainMullionSubareaData();

@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// A shallow copy is a bare new instance. Any other kind is built through the standard
+        /// A new instance is a bare new object. Any other kind is built through the standard
         /// manager, so the current standard picks the concrete class. This returns null when there
         /// is no manager or the result is not this type.
         /// </summary>

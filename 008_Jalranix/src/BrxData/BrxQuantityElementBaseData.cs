@@ -212,7 +212,7 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// Registers a prototype created from the whole data set in the cache under this data type.
+        /// Registers a plain new instance in the cache as the prototype of this data type.
         /// Internationalization and configuration registration follow. Only the cache result is
         /// returned, so failures of the later two registrations do not show in the result.
         /// </summary>

@@ -239,7 +239,7 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// A read request gets a bare instance, and any other request goes through the standard manager
+    /// A new instance is a bare object, and any other request goes through the standard manager
     /// so the standard's own subclass is built.
     /// </summary>
     public override object createNew(NewDataType newDataType)

@@ -78,7 +78,7 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// A duplicate is a bare instance that the caller is expected to fill via copyFrom; any
+		/// A new instance is a bare object; any
 		/// other request goes through the standard manager so the concrete type matches the active
 		/// standard, and yields null if no manager is set or it produces another type.
 		/// </summary>
