@@ -823,6 +823,23 @@ namespace Jalranix.BrxData
           status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayers, brxLayerHeadersDefinition);
         }
 
+        // The floor's totals of its layers and its ignore flag, at the slots EFields gives them and
+        // the configuration lists between the layers and the quantity ids (written from their
+        // users, as the wall's).
+        Fields[] totals = { Fields.kBbiFloorSurface, Fields.kBbiFloorSideArea, Fields.kBbiFloorCircumference, Fields.kBbiFloorVolume };
+        for (int i = 0; i < totals.Length; i++)
+        {
+          BrxFieldDefinitionDataDouble total = new BrxFieldDefinitionDataDouble();
+          total.UiGroupData = brxGroup;
+          total.UiIndex = total.DataIndex = (int)EFields.kSurface + i;
+          total.UiReadOnly = true;
+          status = brxFieldsManager.addFieldDefinition(totals[i], total);
+        }
+        BrxFieldDefinitionDataBoolean ignore = new BrxFieldDefinitionDataBoolean();
+        ignore.UiGroupData = brxGroup;
+        ignore.UiIndex = ignore.DataIndex = (int)EFields.kIgnore;
+        status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorIgnore, ignore);
+
         BrxFieldDefinitionDataIntegerArray brxQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
         if (null != brxQuantityIdDefinition)
         {
