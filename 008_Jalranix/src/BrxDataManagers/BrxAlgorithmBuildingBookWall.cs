@@ -1174,6 +1174,7 @@ namespace Jalranix.BrxDataManagers
 			double volume = 0.0;
 			double length = 0.0;
 			double height = 0.0;
+			XYZ alongNormal = null;
 			if (cachePartData.IsMembraneLayer)
 			{
 				using (CurveArrArray curves = new CurveArrArray())
@@ -1187,11 +1188,23 @@ namespace Jalranix.BrxDataManagers
 			}
 			else if (cachePartData.SolidWithoutSubstraction != null)
 			{
-				foreach (Face face in cachePartData.FacesWithoutSubstractionSliced)
+				// slice cuts by the plane through the curve's start with the normal given, so the
+				// cut along the slice curve takes the curve's horizontal perpendicular as its normal
+				// (as the Rrx room boxes cut along a line); its faces on the curve are the area.
+				FaceArray slicedFaces = cachePartData.FacesWithoutSubstractionSliced;
+				if (cachePartData.SliceCurve != null)
+				{
+					alongNormal = (cachePartData.SliceCurve.GetEndPoint(1) - cachePartData.SliceCurve.GetEndPoint(0)).CrossProduct(XYZ.BasisZ).Normalize();
+					BrxSolid half = null;
+					cachePartData.SolidWithoutSubstractionSliced.slice(cachePartData.SliceCurve, alongNormal, ref half);
+					slicedFaces = new FaceArray();
+					half.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, true, slicedFaces);
+				}
+				foreach (Face face in slicedFaces)
 				{
 					area += face.Area;
 				}
-				subarea.addFaces(cachePartData.FacesWithoutSubstractionSliced, cachePartData.SliceCurve, XYZ.BasisZ, EFaceType.kElementSlice);
+				subarea.addFaces(slicedFaces, cachePartData.SliceCurve, XYZ.BasisZ, EFaceType.kElementSlice);
 				volume = cachePartData.SolidWithoutSubstraction.Volume;
 				if (cachePartData.SliceCurve != null)
 				{
@@ -1235,7 +1248,7 @@ namespace Jalranix.BrxDataManagers
 				BrxSolid cutSliced = null;
 				if (cachePartData.SliceCurve != null)
 				{
-					cut.slice(cachePartData.SliceCurve, XYZ.BasisZ, ref cutSliced);
+					cut.slice(cachePartData.SliceCurve, alongNormal, ref cutSliced);
 				}
 				if (cutSliced != null)
 				{

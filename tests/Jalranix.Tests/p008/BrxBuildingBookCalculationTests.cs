@@ -72,7 +72,8 @@ namespace Jalranix.Tests.p008
                 string message = "";
                 Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 // One quantity each for the wall and the floor, made from their elements; the wall's
-                // layer 30 ft long, 0.5 ft thick, 150 ft3; the floor's layer 450 ft2 and 450 ft3.
+                // layer 30 ft long, 0.5 ft thick, 300 ft2 on its axis, 150 ft3; the floor's layer 450 ft2
+                // and 450 ft3.
                 Assert.Equal(2, cmd.Data.BuildingData.TotalCalculatedElements);
                 BrxWallData wall = cmd.Data.BuildingData.Walls.getAt(0) as BrxWallData;
                 BrxFloorData floor = cmd.Data.BuildingData.Floors.getAt(0) as BrxFloorData;
@@ -81,6 +82,7 @@ namespace Jalranix.Tests.p008
                 BrxQuantityData wallPart = firstSubarea(wall), floorPart = firstSubarea(floor);
                 Assert.Equal(30, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kLength), 6);
                 Assert.Equal(0.5, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kThickness), 6);
+                Assert.Equal(300, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kArea), 6);
                 Assert.Equal(150, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kVolume), 6);
                 Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kSurface), 6);
                 Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kVolume), 6);
