@@ -1257,7 +1257,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionData rxuiQuantityTypeArea = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSurface, BrxFieldCalculationData.EType.kNumericalQuantity);
+                BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSubareaSurface, BrxFieldCalculationData.EType.kNumericalQuantity);
                 if (fieldCalculationData != null)
                 {
                     fieldCalculationData.ParentFieldDefinitionData = rxuiQuantityTypeArea;
@@ -1286,7 +1286,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionData rxuiQuantityTypeVolume = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData ruiQuantityTypeVolumeCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerVolume, BrxFieldCalculationData.EType.kNumericalQuantity);
+                BrxFieldCalculationData ruiQuantityTypeVolumeCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSubareaVolume, BrxFieldCalculationData.EType.kNumericalQuantity);
                 if (ruiQuantityTypeVolumeCalc != null)
                 {
                     ruiQuantityTypeVolumeCalc.ParentFieldDefinitionData = rxuiQuantityTypeVolume;
@@ -1313,7 +1313,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionData areaFromSides = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData areaFromSidesCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSideArea, BrxFieldCalculationData.EType.kNumericalQuantityExt);
+                BrxFieldCalculationData areaFromSidesCalc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSubareaSideArea, BrxFieldCalculationData.EType.kNumericalQuantityExt);
                 if (areaFromSidesCalc != null)
                 {
                     areaFromSidesCalc.ParentFieldDefinitionData = areaFromSides;
@@ -1340,7 +1340,7 @@ namespace Jalranix.BrxData
                 }
 
                 layerPerimeter = new BrxFieldDefinitionDataDouble();
-                BrxFieldCalculationData fieldClcLayerPerimeter = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerCircumference, BrxFieldCalculationData.EType.kNumericalQuantityExt);
+                BrxFieldCalculationData fieldClcLayerPerimeter = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSubareaCircumference, BrxFieldCalculationData.EType.kNumericalQuantityExt);
                 if (fieldClcLayerPerimeter != null)
                 {
                     fieldClcLayerPerimeter.ParentFieldDefinitionData = layerPerimeter;

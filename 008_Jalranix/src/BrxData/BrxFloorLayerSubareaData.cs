@@ -415,8 +415,8 @@ namespace Jalranix.BrxData
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaQuantityType);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaHostQuantityId);
 					// DEU
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaSurfaceVOB);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayerSubareaVolumeVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSurfaceVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaVolumeVOB);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);

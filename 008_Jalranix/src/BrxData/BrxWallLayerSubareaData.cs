@@ -316,8 +316,8 @@ namespace Jalranix.BrxData
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaQuantityType);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaHostQuantityId);
         // Standard lv1_mul
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaAreaVOB);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaVolumeVOB);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kDeu, BrxEnums.Fields.kBbiWallLayerSubareaAreaVOB);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kDeu, BrxEnums.Fields.kBbiWallLayerSubareaVolumeVOB);
         //======================================================
       }
 
@@ -886,7 +886,7 @@ namespace Jalranix.BrxData
 
         pFdgUiWallLayerSubarea.Name.set("FieldGroupBbiWallLayerSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
         pFdgUiWallLayerSubarea.Index = 0;
-        retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kUiGroup, BrxEnums.DataType.kBbiWallLayerSubareaData, pFdgUiWallLayerSubarea);
+        retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kBbiWallLayerSubarea, BrxEnums.DataType.kBbiWallLayerSubareaData, pFdgUiWallLayerSubarea);
 
         //Standard layer subarea
         // kCount

@@ -249,7 +249,7 @@ namespace Jalranix.BrxDataManagers
 					computeFloorLayer( floorElem, computedFloorData, cacheFloorData, floorQIds, structure, bMembraneLayerSet, nLayerIndex, calcTypeData );
 
 				computedFloorData.ParentData = calcTypeData.BuildingData;
-				computedFloorData.process( Jalranix.BrxEnums.ProcessType.kRemoveOverrides, null );
+				computedFloorData.process( Jalranix.BrxEnums.ProcessType.kElement2Quantity, null );
 				cacheFloorData.Computed = true;
 				calcTypeData.BuildingData.addQuantityData( EElementCategory.kFloors, computedFloorData );
 			}
@@ -948,7 +948,7 @@ namespace Jalranix.BrxDataManagers
 			}
 
         floorData.ParentData = buildingData;
-		floorData.process( Jalranix.BrxEnums.ProcessType.kRemoveOverrides, null );
+		floorData.process( Jalranix.BrxEnums.ProcessType.kElement2Quantity, null );
 		cacheFloorData.Computed = true;
         return buildingData.addQuantityData(EElementCategory.kFloors, floorData);
 	}

@@ -86,6 +86,11 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(150, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kVolume), 6);
                 Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kSurface), 6);
                 Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kVolume), 6);
+                // The elements' totals summed from their layers.
+                Assert.Equal(300, value(wall, (int)BrxWallData.EFields.kArea), 6);
+                Assert.Equal(150, value(wall, (int)BrxWallData.EFields.kVolume), 6);
+                Assert.Equal(450, value(floor, (int)BrxFloorData.EFields.kSurface), 6);
+                Assert.Equal(450, value(floor, (int)BrxFloorData.EFields.kVolume), 6);
             }
             finally
             {
