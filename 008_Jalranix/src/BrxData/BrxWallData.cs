@@ -870,7 +870,7 @@ namespace Jalranix.BrxData
 				dg.TreeLevels = 0;
 				// Each field is added with its status held, and a later add overwrites an earlier
 				// one. Only the last status is returned, apart from the early failures.
-				status = f.addFieldDefinitionGroup(FieldGroups.kGroup0, DataType.kBbiWallData, dg);
+				status = f.addFieldDefinitionGroup(FieldGroups.kBbiWall, DataType.kBbiWallData, dg);
 
 				BrxFieldDefinitionDataString ws = new BrxFieldDefinitionDataString();
 				if (ws != null)
