@@ -433,8 +433,8 @@ namespace Jalranix.BrxEnums
 
     /// <summary>
     /// kFirst, kBbiFirst and kBbiDeuOptionsWallIgnoreByArea are all 0. Counting on from there,
-    /// kBbiLast and kLast are the last group, 58, and kSize is 59. Any member added after
-    /// kBbiIsolatedFoundation would need kBbiLast and kLast moved as well.
+    /// kBbiIsolatedFoundation is 50, the same value as kBbiLast and kLast, and kSize is 51.
+    /// kBrxMultiElementPart (51) lies outside the groups.
     /// </summary>
     public enum FieldGroups
     {
@@ -492,16 +492,9 @@ namespace Jalranix.BrxEnums
         kBbiRamp,
         kBbiRail,
         kBbiIsolatedFoundation,
-        kBbiGroup,
-        kBbiSourceData,
         kBrxMultiElementPart,
-        kChangeable,
-        kContextCategorySubcomponentData,
-        kFieldGroupBbiSubareaAreaEngineering,
-        kGroup0,
-        kUiGroup,
-        kBbiLast = 58,
-        kLast = 58,
+        kBbiLast = 50,
+        kLast = 50,
         kSize
     }
 

@@ -524,7 +524,7 @@ namespace Jalranix.BrxData
 
         // The result is overwritten by each later addFieldDefinition, so only the last call's
         // status is returned.
-        result = manager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiSubareaAreaEngineering, DataType.kBbiCurtainMullionSubareaData, fieldsGroup);
+        result = manager.addFieldDefinitionGroup(FieldGroups.kBbiCurtainMullionSubarea, DataType.kBbiCurtainMullionSubareaData, fieldsGroup);
 
         // count
         BrxFieldDefinitionDataInteger fieldCount1 = new BrxFieldDefinitionDataInteger();

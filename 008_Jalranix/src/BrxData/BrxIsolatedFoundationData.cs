@@ -780,7 +780,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 				// Each addition overwrites the result, so only the status of the last registration
 				// is returned.
-				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGroup, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
+				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiIsolatedFoundation, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (brxFieldDefinitionDataString != null)
 				{

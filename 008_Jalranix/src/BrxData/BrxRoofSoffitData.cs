@@ -965,7 +965,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.Index = 0;
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 
-                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kChangeable, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
+                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kBbiRoofSoffit, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
 
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 

@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionGroupData.TreeLevels = 1;
 				// res is overwritten by each later add, so the method returns the status of the
 				// last field definition registered.
-				res = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kContextCategorySubcomponentData, DataType.kBbiSubcomponentData, pFieldDefinitionGroupData);
+				res = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiSubcomponent, DataType.kBbiSubcomponentData, pFieldDefinitionGroupData);
 
 				var pFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (pFieldDefinitionDataString != null)

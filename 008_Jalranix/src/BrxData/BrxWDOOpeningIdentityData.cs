@@ -506,7 +506,7 @@ namespace Jalranix.BrxData
         ficheBbiWDODoorData.Index = 1;
         ficheBbiWDODoorData.TreeLevels = 0; // flat
 
-        eRetVal = pMgr.addFieldDefinitionGroup(FieldGroups.kBbiSourceData,
+        eRetVal = pMgr.addFieldDefinitionGroup(FieldGroups.kBbiWDODoor,
         Jalranix.BrxEnums.DataType.kBbiDoors, ficheBbiWDODoorData);
 
         BrxFieldDefinitionDataElementIdArray pFieldElementId = new BrxFieldDefinitionDataElementIdArray();
