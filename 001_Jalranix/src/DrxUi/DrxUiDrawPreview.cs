@@ -129,14 +129,11 @@ namespace Jalranix.DrxUi
         {
             if (profile == null)
                 yield break;
-            for (int r = 0; r < profile.RingCount; r++)
-            {
-                CurveArray ringCurves = new CurveArray();
-                if (profile[r] == null || profile[r].getCurves(ringCurves) != DrxEnums.ResultStatus.kOk)
-                    continue;
+            CurveArrArray rings = new CurveArrArray();
+            profile.getCurves(rings);
+            foreach (CurveArray ringCurves in rings)
                 foreach (Curve curve in ringCurves)
                     yield return curve;
-            }
         }
 
         private static IEnumerable<XYZ> points(DrxGeProfile profile)
