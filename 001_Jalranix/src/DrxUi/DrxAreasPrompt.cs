@@ -273,10 +273,6 @@ namespace Jalranix.DrxUi
 
     #region static methods
     /// <summary>
-    /// Switches to a plan view for the first element of the set, draws temporary contour elements,
-    /// highlights them together with the given ids, and then deletes the temporary elements again.
-    /// </summary>
-    /// <summary>
     /// Lets the user pick a model or detail line of a closed chain in the active view; the
     /// chain's contour becomes a manual sub-area of the room. (Written from its caller, the room
     /// edit dialog's selection: the decompiled class came without it.)
@@ -307,6 +303,10 @@ namespace Jalranix.DrxUi
       return roomData.SubRoomDatas.add(subRoom);
     }
 
+    /// <summary>
+    /// Switches to a plan view for the first element of the set, draws temporary contour elements,
+    /// highlights them together with the given ids, and then deletes the temporary elements again.
+    /// </summary>
     public static ResultStatus highlightContoursAndElements(ElementSet firstContourElements, List<DrxGeRing> contours, List<ElementId> elementIds)
     {
       ResultStatus lResult = ResultStatus.kOk;
