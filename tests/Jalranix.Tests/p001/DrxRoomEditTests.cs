@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -6,7 +5,6 @@ using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUi;
-using Jalranix.DrxUtils;
 using Jalranix.PrilavelData;
 using Xunit;
 
@@ -27,46 +25,34 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void RoomEditDialogShowsTheRoomAndWritesItBack()
         {
-            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
-                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
-            string path = Path.Combine(Path.GetTempPath(), "p001_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, Office);
-            try
+            DrxScheduleExportTests.withModel(Office, document =>
             {
-                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
-                using (new DrxContext(document))
-                {
-                    DrxRoomManager.instance().reset();
-                    Element room = document.GetElement(new ElementId(20));
-                    PrilavelRoomData data = null;
-                    Assert.Equal(ResultStatus.kOk, DrxRoomManager.instance().getRoomData(room, ref data));
-                    using (DrxUiEditRoom dialog = new DrxUiEditRoom(data, DrxPrompt.mDefaultData))
-                    {
-                        dialog.setDataToDialog();
-                        Assert.Equal(new[] { "Plan A" }, ((ComboBox)dialog.Controls.Find("cbUseView", true).Single()).Items.Cast<string>());
-                        DataGridView list = (DataGridView)dialog.Controls.Find("grdList", true).Single();
-                        Assert.True(list.Rows.Count >= 3);
-                        DataGridView subareas = (DataGridView)dialog.Controls.Find("grdSubareas", true).Single();
-                        Assert.True(data.SubRoomDatas.size() > 0);
-                        Assert.Equal(data.SubRoomDatas.size(), subareas.Rows.Count);
+            DrxRoomManager.instance().reset();
+            Element room = document.GetElement(new ElementId(20));
+            PrilavelRoomData data = null;
+            Assert.Equal(ResultStatus.kOk, DrxRoomManager.instance().getRoomData(room, ref data));
+            using (DrxUiEditRoom dialog = new DrxUiEditRoom(data, DrxPrompt.mDefaultData))
+            {
+                dialog.setDataToDialog();
+                Assert.Equal(new[] { "Plan A" }, ((ComboBox)dialog.Controls.Find("cbUseView", true).Single()).Items.Cast<string>());
+                DataGridView list = (DataGridView)dialog.Controls.Find("grdList", true).Single();
+                Assert.True(list.Rows.Count >= 3);
+                DataGridView subareas = (DataGridView)dialog.Controls.Find("grdSubareas", true).Single();
+                Assert.True(data.SubRoomDatas.size() > 0);
+                Assert.Equal(data.SubRoomDatas.size(), subareas.Rows.Count);
 
-                        ((TextBox)dialog.Controls.Find("edtNumber", true).Single()).Text = "7";
-                        dialog.getDataFromDialog(false, null);
-                    }
-                    Assert.Equal("7", data.Number);
-                    using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kXML))
-                    {
-                        context.Element = room;
-                        data.setParameters(context);
-                    }
-                    Assert.Equal("7", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
-                    DrxRoomManager.instance().reset();
-                }
+                ((TextBox)dialog.Controls.Find("edtNumber", true).Single()).Text = "7";
+                dialog.getDataFromDialog(false, null);
             }
-            finally
+            Assert.Equal("7", data.Number);
+            using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kXML))
             {
-                File.Delete(path);
+                context.Element = room;
+                data.setParameters(context);
             }
+            Assert.Equal("7", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
+            DrxRoomManager.instance().reset();
+            });
         }
 
         // The offset dialog of a sub-area reduced by edges lists one row per edge and draws the
@@ -74,37 +60,25 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void OffsetDialogListsTheEdgesAndDrawsTheOffsetOutline()
         {
-            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
-                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
-            string path = Path.Combine(Path.GetTempPath(), "p001_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, Office);
-            try
+            DrxScheduleExportTests.withModel(Office, document =>
             {
-                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
-                using (new DrxContext(document))
-                {
-                    CurveArray curves = new CurveArray();
-                    XYZ[] p = { new XYZ(0, 0, 0), new XYZ(4, 0, 0), new XYZ(4, 3, 0), new XYZ(0, 3, 0) };
-                    for (int i = 0; i < 4; i++)
-                        curves.Append(Line.CreateBound(p[i], p[(i + 1) % 4]));
-                    DrxSubRoomData subRoom = new DrxSubRoomData();
-                    subRoom.Profile.addRing(Jalranix.DrxGeometry.DrxGeRing.createFromCurves(curves));
-                    subRoom.IsReductionByEdges = true;
-                    subRoom.ByEdgesReduction.AddRange(new[] { 0.5, 0.0, 0.0, 0.0 });
-                    using (var dialog = new Jalranix.PrilavelUi.PrilavelUiEditOffset(ref subRoom, RoomState.kInvalid, DrxPrompt.mDefaultData))
-                    {
-                        Assert.Equal(4, ((DataGridView)dialog.Controls.Find("grdOffset", true).Single()).Rows.Count);
-                        Assert.NotNull(((PictureBox)dialog.Controls.Find("pictureBoxCtrl", true).Single()).Image);
-                        Assert.Equal(4, subRoom.ProfileWithFixedReduction[0].SegmentCount);
-                        for (int i = 0; i < 4; i++)
-                            Assert.Equal(i, Jalranix.DrxGeometry.DrxGeRing.getIndexOfCorrespondingOffsetCurve(i, subRoom.ProfileWithFixedReduction[0], subRoom.Profile[0], i == 0 ? 0.5 : 0.0));
-                    }
-                }
-            }
-            finally
+            CurveArray curves = new CurveArray();
+            XYZ[] p = { new XYZ(0, 0, 0), new XYZ(4, 0, 0), new XYZ(4, 3, 0), new XYZ(0, 3, 0) };
+            for (int i = 0; i < 4; i++)
+                curves.Append(Line.CreateBound(p[i], p[(i + 1) % 4]));
+            DrxSubRoomData subRoom = new DrxSubRoomData();
+            subRoom.Profile.addRing(Jalranix.DrxGeometry.DrxGeRing.createFromCurves(curves));
+            subRoom.IsReductionByEdges = true;
+            subRoom.ByEdgesReduction.AddRange(new[] { 0.5, 0.0, 0.0, 0.0 });
+            using (var dialog = new Jalranix.PrilavelUi.PrilavelUiEditOffset(ref subRoom, RoomState.kInvalid, DrxPrompt.mDefaultData))
             {
-                File.Delete(path);
+                Assert.Equal(4, ((DataGridView)dialog.Controls.Find("grdOffset", true).Single()).Rows.Count);
+                Assert.NotNull(((PictureBox)dialog.Controls.Find("pictureBoxCtrl", true).Single()).Image);
+                Assert.Equal(4, subRoom.ProfileWithFixedReduction[0].SegmentCount);
+                for (int i = 0; i < 4; i++)
+                    Assert.Equal(i, Jalranix.DrxGeometry.DrxGeRing.getIndexOfCorrespondingOffsetCurve(i, subRoom.ProfileWithFixedReduction[0], subRoom.Profile[0], i == 0 ? 0.5 : 0.0));
             }
+            });
         }
     }
 }

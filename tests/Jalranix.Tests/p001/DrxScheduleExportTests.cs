@@ -19,12 +19,14 @@ namespace Jalranix.Tests.p001
             + "<symbol id=\"32\" name=\"Floor Area\"><param name=\"Visibility 3D Finish Anchor\" type=\"int\" value=\"1\"/></symbol></family>"
             + "<instance id=\"40\" symbol=\"31\" level=\"10\" point=\"1,1,0\"/></model>";
 
-        static void withModel(Action<Document> job)
+        // Opens the model xml in a context of its own, with the module's resources known as its
+        // start makes them, and runs job on it.
+        internal static void withModel(string xml, Action<Document> job)
         {
-            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational })
+            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
                 DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
             string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, Tags);
+            File.WriteAllText(path, xml);
             try
             {
                 Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
@@ -47,7 +49,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void FileExportShowsTheTagAnchorsAndThenRestoresThem()
         {
-            withModel(document =>
+            withModel(Tags, document =>
             {
                 DrxScheduleExportManager manager = DrxScheduleExportManager.instance();
                 Assert.Equal(ResultStatus.kOk, manager.onEvent(document, EventArgs.Empty, EventType.kFileExporting));
@@ -64,7 +66,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void ExportToSchedulePurgesTagsNoDataExports()
         {
-            withModel(document =>
+            withModel(Tags, document =>
             {
                 DrxAreaTagManager.instance().resetTagsCache();
                 DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = new DrxAreaCalculationType();
