@@ -1237,8 +1237,8 @@ namespace Jalranix.DrxData
         // room edit dialog and its sub-area grid: the decompiled class came without them.)
 
         /// <summary>
-        /// The sub-area's height class as the grid shows it: under the lower height (OtherData
-        /// 10) or above it (12); other sub-areas have none.
+        /// The sub-area's height class as the grid shows it: under the lower height (k0_1mHeight)
+        /// or above it (k2_nmHeight); other sub-areas have none.
         /// </summary>
         private static DrxArray heightTexts()
         {
@@ -1312,8 +1312,8 @@ namespace Jalranix.DrxData
                 parameters.setStringValue(reduction ?? "", add, readOnly, false);
                 DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kReduction), propertyArray, parameters);
 
-                bool hasHeight = mnOtherData >= 10 && mnOtherData <= 13;
-                string height = !hasHeight ? "" : (mnOtherData == 10 ? DrxAreasPrompt.getTextForHeightLess(false) : DrxAreasPrompt.getTextForHeightMore(false));
+                bool hasHeight = mnOtherData >= (int)SubRoomUnderRoofType.k0_1mHeight && mnOtherData <= (int)SubRoomUnderRoofType.k1_nmHeight;
+                string height = !hasHeight ? "" : (mnOtherData == (int)SubRoomUnderRoofType.k0_1mHeight ? DrxAreasPrompt.getTextForHeightLess(false) : DrxAreasPrompt.getTextForHeightMore(false));
                 parameters.setStringValue(height ?? "", add, !hasHeight || getPropertyReadOnly(EProperty.kHeight, false), false);
                 DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kHeight), propertyArray, parameters);
 
@@ -1352,13 +1352,13 @@ namespace Jalranix.DrxData
             int factor = 0;
             if (DrxPropertyInteger.getPropertyValue(ref factor, getPropertyName(EProperty.kFactor), propertyArray) == ResultStatus.kOk)
                 Accountability = factor;
-            if (mnOtherData >= 10 && mnOtherData <= 13
+            if (mnOtherData >= (int)SubRoomUnderRoofType.k0_1mHeight && mnOtherData <= (int)SubRoomUnderRoofType.k1_nmHeight
                 && DrxPropertyStringList.getPropertyValue(ref text, getPropertyName(EProperty.kHeight), propertyArray) == ResultStatus.kOk)
             {
                 if (text == DrxAreasPrompt.getTextForHeightLess(false))
-                    mnOtherData = 10;
-                else if (text == DrxAreasPrompt.getTextForHeightMore(false) && mnOtherData == 10)
-                    mnOtherData = 12;
+                    mnOtherData = (int)SubRoomUnderRoofType.k0_1mHeight;
+                else if (text == DrxAreasPrompt.getTextForHeightMore(false) && mnOtherData == (int)SubRoomUnderRoofType.k0_1mHeight)
+                    mnOtherData = (int)SubRoomUnderRoofType.k2_nmHeight;
             }
             bool ignore = false;
             if (DrxPropertyCheckBox.getPropertyValue(ref ignore, getPropertyName(EProperty.kIgnore), propertyArray) == ResultStatus.kOk)
