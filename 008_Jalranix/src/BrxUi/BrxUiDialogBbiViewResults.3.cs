@@ -767,16 +767,23 @@ namespace Jalranix.BrxUi
 				return;
 			}
 			BrxBuildingBookCategoryTreeFilter treeFilter = (BrxBuildingBookCategoryTreeFilter)mCmbTreeFilter.SelectedIndex;
-			// The roots in the order their first element is met.
+			// The roots in the order their first element is met, and each element's root (every
+			// category the tree shows is one of all the categories).
 			List<string> rootNames = new List<string>();
+			Dictionary<BrxQuantityData, string> rootOf = new Dictionary<BrxQuantityData, string>();
 			for (int i = 0; i < allCategories.Count; i++)
 			{
 				BrxArray dataArray = getDataArray((EFilterCategory)allCategories[i]);
 				for (int j = 0; dataArray != null && j < dataArray.size(); j++)
 				{
 					BrxQuantityData quantityData = dataArray.getAt(j) as BrxQuantityData;
-					string rootName = quantityData != null ? getTreeRootName(quantityData, treeFilter, resourceManager) : null;
-					if (quantityData != null && !rootNames.Contains(rootName))
+					if (quantityData == null || rootOf.ContainsKey(quantityData))
+					{
+						continue;
+					}
+					string rootName = getTreeRootName(quantityData, treeFilter, resourceManager);
+					rootOf.Add(quantityData, rootName);
+					if (!rootNames.Contains(rootName))
 					{
 						rootNames.Add(rootName);
 					}
@@ -793,7 +800,7 @@ namespace Jalranix.BrxUi
 				int count = 0;
 				for (int i = 0; i < modelCategories.Count; i++)
 				{
-					count += addCategoryTreeNode(rootNode, (EFilterCategory)modelCategories[i], rootName, treeFilter, categoryNames, resourceManager);
+					count += addCategoryTreeNode(rootNode, (EFilterCategory)modelCategories[i], rootName, rootOf, treeFilter, categoryNames);
 				}
 				rootNode.NumberToDisplay = count;
 				mTreeCategory.VirtualNodes.add(rootNode);
@@ -837,7 +844,7 @@ namespace Jalranix.BrxUi
 		/// in the branch. A group (walls, ceilings, roofs, structural foundations) holds no
 		/// elements of its own.
 		/// </summary>
-		private int addCategoryTreeNode(BrxUiVirtualTreeNode parent, EFilterCategory category, string rootName, BrxBuildingBookCategoryTreeFilter treeFilter, BrxBuildingbookFilterCategoryEnumHandleData categoryNames, BrxResourceManager resourceManager)
+		private int addCategoryTreeNode(BrxUiVirtualTreeNode parent, EFilterCategory category, string rootName, Dictionary<BrxQuantityData, string> rootOf, BrxBuildingBookCategoryTreeFilter treeFilter, BrxBuildingbookFilterCategoryEnumHandleData categoryNames)
 		{
 			BrxArray dataArray = null;
 			BrxArray categoryData = getDataArray(category);
@@ -848,7 +855,7 @@ namespace Jalranix.BrxUi
 				for (int i = 0; i < categoryData.size(); i++)
 				{
 					BrxQuantityData quantityData = categoryData.getAt(i) as BrxQuantityData;
-					if (quantityData != null && getTreeRootName(quantityData, treeFilter, resourceManager) == rootName)
+					if (quantityData != null && rootOf[quantityData] == rootName)
 					{
 						dataArray.add(quantityData);
 					}
@@ -864,7 +871,7 @@ namespace Jalranix.BrxUi
 				int subCount = 0;
 				for (int i = 0; i < subCategories.Count; i++)
 				{
-					subCount += addCategoryTreeNode(node, (EFilterCategory)subCategories[i], rootName, treeFilter, categoryNames, resourceManager);
+					subCount += addCategoryTreeNode(node, (EFilterCategory)subCategories[i], rootName, rootOf, treeFilter, categoryNames);
 				}
 				if (dataArray == null)
 				{
