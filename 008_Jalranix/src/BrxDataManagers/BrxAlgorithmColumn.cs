@@ -393,16 +393,7 @@ namespace Jalranix.BrxDataManagers
                     BrxSolid partSolid = BrxBodyManager.instance().getSolid(part);
                     if (!BrxSolid.isValid(partSolid))
                         continue;
-                    if (partData.Solid == null)
-                    {
-                        partData.Solid = new BrxSolid(partSolid.getSolid());
-                    }
-                    else
-                    {
-                        BrxSolid united = partData.Solid.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
-                        if (BrxSolid.isValid(united))
-                            partData.Solid = united;
-                    }
+                    partData.Solid = BrxAlgorithmDetectElements.unite(partData.Solid, partSolid);
                     partData.Volume += partSolid.Volume;
                     partData.Area += partSolid.SurfaceArea;
                 }

@@ -465,16 +465,8 @@ namespace Jalranix.BrxDataManagers
                 if (partData == null)
                     continue;
                 BrxSolid partSolid = BrxSolid.isValid(partData.SolidWithoutSubstraction) ? partData.SolidWithoutSubstraction : partData.Solid;
-                if (!BrxSolid.isValid(partSolid))
-                    continue;
-                if (solid == null)
-                {
-                    solid = new BrxSolid(partSolid.getSolid());
-                    continue;
-                }
-                BrxSolid united = solid.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
-                if (BrxSolid.isValid(united))
-                    solid = united;
+                if (BrxSolid.isValid(partSolid))
+                    solid = unite(solid, partSolid);
             }
             return BrxSolid.isValid(solid) ? ResultStatus.kOk : ResultStatus.kNotFound;
         }

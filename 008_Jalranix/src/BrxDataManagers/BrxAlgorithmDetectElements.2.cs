@@ -1148,7 +1148,7 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>The union of the two solids (a copy of the second when the first is none); an invalid union keeps the first.</summary>
-        private static BrxGeometry.BrxSolid unite( BrxGeometry.BrxSolid solid, BrxGeometry.BrxSolid other )
+        internal static BrxGeometry.BrxSolid unite( BrxGeometry.BrxSolid solid, BrxGeometry.BrxSolid other )
         {
             if( other == null )
                 return solid;
