@@ -741,27 +741,16 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
-        /// Roof-wide values before the layers: each part's geometry check, the slope, the ridge
-        /// height (highest point of the roof above its level) and the edge lengths of its upward
-        /// faces. An edge on one face only is an eave when level and a gable when sloped; an edge
-        /// shared by two faces is a ridge when level, else a hip where the faces meet convex and a
-        /// valley where they meet concave.
+        /// Roof-wide values before the layers: the slope, the ridge height (highest point of the
+        /// roof above its level) and the edge lengths of its upward faces. An edge on one face
+        /// only is an eave when level and a gable when sloped; an edge shared by two faces is a
+        /// ridge when level, else a hip where the faces meet convex and a valley where they meet
+        /// concave.
         /// </summary>
         protected ResultStatus computeRoof(Element elemRoof, BrxRoofData roofData, BrxCacheRoofData cacheRoofData, BrxBuildingBookCalculationTypeData typeData)
         {
             if (elemRoof == null || roofData == null || cacheRoofData == null || typeData == null)
                 return ResultStatus.kFail;
-
-            foreach (BrxCacheRoofLayerData cacheLayerData in cacheRoofData.Layers)
-            {
-                if (cacheLayerData == null)
-                    continue;
-                foreach (BrxCachePartData cachePartData in cacheLayerData.Parts)
-                {
-                    if (cachePartData != null)
-                        computeRoofLayerGeometry(cacheRoofData, cacheLayerData, cachePartData, cachePartData.IsModified);
-                }
-            }
 
             RoofBase roof = elemRoof as RoofBase;
             if (roof != null)
