@@ -319,7 +319,7 @@ namespace Jalranix.BrxDataManagers
         }
 
         #endregion BrxAlgorithm
-            /// <summary>
+        /// <summary>
         /// Gives every column, structural column, structural framing and truss member its column
         /// cache data (with its body) and reads the element's parts into it: parts of one material
         /// are grouped, their solids united and their volumes and areas summed; an excluded part

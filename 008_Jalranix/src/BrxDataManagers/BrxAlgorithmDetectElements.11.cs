@@ -450,7 +450,7 @@ namespace Jalranix.BrxDataManagers
             }
             return ResultStatus.kOk;
         }
-            /// <summary>
+        /// <summary>
         /// The solid of a sweep layer without subtractions: the union of its parts' solids
         /// without subtractions (their solids where they have none), in solid; solid stays null
         /// when the layer has no valid part solid.

@@ -785,13 +785,6 @@ namespace Jalranix.BrxDataManagers
             BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::removeWallSweepGeometryFromSolidWithSubtractions done" );
             return BrxEnums.ResultStatus.kOk;
         }
-            /// <summary>
-        /// Gives every wall of the context its type's layer records and, for each of the wall's
-        /// sweeps, a sweep layer (type kSweep, the sweep's material): the parts made from a sweep
-        /// carry that material and so land on it. A type layer's new material is its own, or the
-        /// no-material element where it has none. Walls are read once; a wall that already has
-        /// its sweep layers gets none again.
-        /// </summary>
         /// <summary>
         /// The cached layer data of a host type (given or by id), each layer with its material or
         /// the no-material element; null when the type has none.
@@ -820,6 +813,13 @@ namespace Jalranix.BrxDataManagers
             return typeData;
         }
 
+        /// <summary>
+        /// Gives every wall of the context its type's layer records and, for each of the wall's
+        /// sweeps, a sweep layer (type kSweep, the sweep's material): the parts made from a sweep
+        /// carry that material and so land on it. A type layer's new material is its own, or the
+        /// no-material element where it has none. Walls are read once; a wall that already has
+        /// its sweep layers gets none again.
+        /// </summary>
         protected BrxEnums.ResultStatus collectWallTypeLayerData()
         {
             BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::collectWallTypeLayerData" );

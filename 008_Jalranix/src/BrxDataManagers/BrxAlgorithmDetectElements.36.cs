@@ -865,7 +865,7 @@ namespace Jalranix.BrxDataManagers
             return panels;
         }
 
-            /// <summary>
+        /// <summary>
         /// Unjoins every curtain panel from its inserts and removes the cuts between them, so
         /// that the panels read next stand whole; regenerates when something changed.
         /// </summary>

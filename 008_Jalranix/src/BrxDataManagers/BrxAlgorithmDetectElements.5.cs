@@ -581,7 +581,7 @@ namespace Jalranix.BrxDataManagers
 		}
 		return resultStatus;
 		}
-			/// <summary>
+		/// <summary>
 		/// The reveals of an insert of the wall: its opening body less the insert's own body,
 		/// split at the insert's location by a plane facing along the wall's orientation; the part
 		/// on the exterior side is the insert's exterior reveal, the rest its interior reveal.

@@ -761,7 +761,7 @@ namespace Jalranix.BrxDataManagers
       completeProgressBar2();
       return resultStatu;
     }
-      /// <summary>
+    /// <summary>
     /// The wrap data of the wall for its free ends (insertId null) or for the insert insertId:
     /// taken from wrapCache when a wrap data of the same wall type, filling type and flip stands
     /// there, else made and added to it. Each layer of the wall type's structure gets its wrap

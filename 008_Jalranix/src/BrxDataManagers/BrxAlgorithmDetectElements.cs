@@ -727,7 +727,7 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.kOk;
             }
         }
-            /// <summary>
+        /// <summary>
         /// The subcomponents of the detected family instances (nested shared families, as a
         /// window assembly holds) join the calculation under their own categories, unless they are
         /// in it already. A subcomponent taken in makes the selection good.

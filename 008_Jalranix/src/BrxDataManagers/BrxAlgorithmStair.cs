@@ -127,7 +127,7 @@ namespace Jalranix.BrxDataManagers
             }
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }
-            /// <summary>
+        /// <summary>
         /// The queued subcomponents whose type leaves a material parameter unset: their
         /// quantity entries (in their stair's components) that carry no material take the
         /// material the subcomponent shows by its category. Each subcomponent is handled once.
