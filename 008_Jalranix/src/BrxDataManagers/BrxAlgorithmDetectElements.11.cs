@@ -450,7 +450,7 @@ namespace Jalranix.BrxDataManagers
             }
             return ResultStatus.kOk;
         }
-            /// <summary>
+        /// <summary>
         /// The solid of a sweep layer without subtractions: the union of its parts' solids
         /// without subtractions (their solids where they have none), in solid; solid stays null
         /// when the layer has no valid part solid.
@@ -465,16 +465,8 @@ namespace Jalranix.BrxDataManagers
                 if (partData == null)
                     continue;
                 BrxSolid partSolid = BrxSolid.isValid(partData.SolidWithoutSubstraction) ? partData.SolidWithoutSubstraction : partData.Solid;
-                if (!BrxSolid.isValid(partSolid))
-                    continue;
-                if (solid == null)
-                {
-                    solid = new BrxSolid(partSolid.getSolid());
-                    continue;
-                }
-                BrxSolid united = solid.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
-                if (BrxSolid.isValid(united))
-                    solid = united;
+                if (BrxSolid.isValid(partSolid))
+                    solid = unite(solid, partSolid);
             }
             return BrxSolid.isValid(solid) ? ResultStatus.kOk : ResultStatus.kNotFound;
         }
