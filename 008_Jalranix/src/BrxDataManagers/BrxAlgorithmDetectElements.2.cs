@@ -818,7 +818,8 @@ namespace Jalranix.BrxDataManagers
         /// sweeps, a sweep layer (type kSweep, the sweep's material): the parts made from a sweep
         /// carry that material and so land on it. A type layer's new material is its own, or the
         /// no-material element where it has none. Walls are read once; a wall that already has
-        /// its sweep layers gets none again.
+        /// its sweep layers gets none again. Sweep layers stay on the wall's own record, not on
+        /// its type's layers, which all walls of the type share.
         /// </summary>
         protected BrxEnums.ResultStatus collectWallTypeLayerData()
         {
@@ -864,8 +865,6 @@ namespace Jalranix.BrxDataManagers
                             sweepLayer.MaterialId.setElement( sweepMaterialId );
                             sweepLayer.NewMaterialId.setElement( sweepMaterialId );
                         }
-                        typeData.TypeLayers.Add( sweepLayer );
-
                         BrxData.BrxCacheLayerData layerData = new BrxData.BrxCacheLayerData();
                         layerData.TypeLayerData = sweepLayer;
                         wallData.Layers.Add( layerData );
