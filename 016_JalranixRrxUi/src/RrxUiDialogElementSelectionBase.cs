@@ -16,7 +16,7 @@ namespace Jalranix.RrxUi
 	/// </summary>
 	public class RrxUiDialogElementSelectionBase : RrxUiDialog
 	{
-		public readonly RrxArray mDataFrom, mDataTo;
+		public readonly RrxArray mDataFrom = new RrxArray(), mDataTo = new RrxArray();
 		/// <summary>
 		/// Zero or less means no limit; checkLimitReached only enforces a positive value.
 		/// </summary>

@@ -440,11 +440,11 @@ namespace Jalranix.DrxData
 
         protected int mnIndex;
 
-        protected readonly PrilavelSolid mSolid;
+        protected readonly PrilavelSolid mSolid = new PrilavelSolid();
 
         protected DrxGeProfile mProfile;
 
-        protected readonly DrxBoundingBoxXYZ mBox;
+        protected readonly DrxBoundingBoxXYZ mBox = new DrxBoundingBoxXYZ();
 
         private void cleanup()
         {
@@ -753,7 +753,7 @@ namespace Jalranix.DrxData
     {
         protected readonly DrxElementId mElementId = new DrxElementId();
 
-        protected readonly PrilavelSolid mSolid;
+        protected readonly PrilavelSolid mSolid = new PrilavelSolid();
 
         private void cleanup()
         {

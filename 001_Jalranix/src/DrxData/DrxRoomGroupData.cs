@@ -19,15 +19,15 @@ namespace Jalranix.DrxData
 		/// Room group members as element ids, filled by getParameters and copied by copyFrom; the
 		/// instance keeps this array for its whole life and only clears and refills it.
 		/// </summary>
-		protected readonly DrxElementIdArray  mElements;
+		protected readonly DrxElementIdArray  mElements = new DrxElementIdArray();
 
 		// these are the results of drawing leaders
 		//
 		protected YesNo mLeaders;			
 		protected YesNo mRecreateLeaders;		
 		protected readonly DrxElementId mLastSavedElement = new DrxElementId();	
-		protected readonly DrxRoomGroupSubRoomDataArray mSubRoomDatas;
-		protected readonly DrxParamDataArray mLeaderDataArray;	
+		protected readonly DrxRoomGroupSubRoomDataArray mSubRoomDatas = new DrxRoomGroupSubRoomDataArray();
+		protected readonly DrxParamDataArray mLeaderDataArray = new DrxParamDataArray();	
 
 		////////////////////////////////////////////////////////////////
 		//

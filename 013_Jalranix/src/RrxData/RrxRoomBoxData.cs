@@ -19,9 +19,9 @@ namespace Jalranix.RrxData
     {
         #region Members
 
-        protected readonly RrxElementId mElementId;
-        protected readonly CurveArray mRoomSeparationLines;
-        protected readonly RrxSolid mRoomSolid;
+        protected readonly RrxElementId mElementId = new RrxElementId();
+        protected readonly CurveArray mRoomSeparationLines = new CurveArray();
+        protected readonly RrxSolid mRoomSolid = new RrxSolid();
         protected string msNumber;
 
         /// <summary>

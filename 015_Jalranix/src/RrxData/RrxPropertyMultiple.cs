@@ -18,7 +18,7 @@ namespace Jalranix.RrxData
             /// Holds the child properties; only one of them, the current property, is active at a
             /// time.
             /// </summary>
-            protected readonly RrxPropertyArray mProperties; // holds multiple properties within one single property.
+            protected readonly RrxPropertyArray mProperties = new RrxPropertyArray(); // holds multiple properties within one single property.
             /// <summary>
             /// validate, connectToControl, setValueToControl and Value are all passed on to this
             /// property; each returns kNullReference or null while it is unset.
@@ -28,7 +28,7 @@ namespace Jalranix.RrxData
             /// Caches one cell per child property, keyed by name. It is built the first time a cell
             /// is created and cleared when the current property changes.
             /// </summary>
-            protected readonly RrxMap mPropertyCells; // map equating the property name and its DataGridViewCell.
+            protected readonly RrxMap mPropertyCells = new RrxMap(); // map equating the property name and its DataGridViewCell.
 
             public RrxPropertyMultiple()
             {
