@@ -124,6 +124,86 @@ namespace Jalranix.RrxData
     }
 
     /// <summary>
+    /// With the standards file's parser: each record of the file, a Submodule naming a standard
+    /// that the file offers, and every record to the custom data (their defaults). Without a
+    /// context: the options stored in the project's options parameter (standard, detail level,
+    /// computation height, first culture and the custom data in their order); kFileNotFound when
+    /// the project holds none yet.
+    /// </summary>
+    public override ResultStatus getParameters(RrxPersistencyContext context)
+    {
+      if (context != null && context.XMLParser != null)
+      {
+        int nId = 0;
+        if (mCalculationStandardArray != null && context.XMLParser.CurrentRecordName == "Submodule"
+            && context.XMLParser.getAttributeValue("UID", ref nId) == ResultStatus.kOk
+            && RrxApplicationOptions.getRoomBookStandardFromId(nId) != RoomBookStandard.kInvalid)
+        {
+          mCalculationStandardArray.add(RrxApplicationOptions.getRoomBookStandardFromId(nId));
+        }
+        for (int i = 0; i < mCustomDataArray.size(); i++)
+        {
+          RrxCustomData data = mCustomDataArray.getAt(i) as RrxCustomData;
+          if (data != null)
+            data.getParameters(context);
+        }
+        return ResultStatus.kOk;
+      }
+
+      RrxParameterDefinitionShared definition = getParameterDefinition();
+      if (definition == null)
+        return ResultStatus.kSharedParameterDefinitionNotFound;
+      using (RrxParameterBufferData buffer = new RrxParameterBufferData())
+      using (RrxPersistencyContext dataContext = new RrxPersistencyContext(PersistencyType.kElementParameters))
+      {
+        int nVersion = 0, nStandard = 0, nDetailLevel = 0, nComputationHeight = 0, nCulture = 0, nCount = 0;
+        ResultStatus status = buffer.beginGetParameters(RrxContext.currentContext().document().ProjectInformation, definition, ref nVersion);
+        if (status != ResultStatus.kOk)
+          return status;
+        if (buffer.Length == 0)
+          return ResultStatus.kFileNotFound;
+        buffer.getParameter(ref nStandard);
+        buffer.getParameter(ref nDetailLevel);
+        buffer.getParameter(ref nComputationHeight);
+        buffer.getParameter(ref nCulture);
+        mCalculationStandard = (RoomBookStandard)nStandard;
+        mCalculationDetailLevel = (ViewDetailLevel)nDetailLevel;
+        mComputationHeight = (ComputationHeight)nComputationHeight;
+        mFirstCalculationCulture = (Culture)nCulture;
+        buffer.getParameter(ref nCount);
+        dataContext.BufferData = buffer;
+        for (int i = 0; i < nCount && i < mCustomDataArray.size(); i++)
+        {
+          RrxCustomData data = mCustomDataArray.getAt(i) as RrxCustomData;
+          if (data != null)
+            data.getParameters(dataContext);
+        }
+        return buffer.endGetParameters();
+      }
+    }
+
+    /// <summary>
+    /// Stores the options in the project's options parameter, as getParameters reads them.
+    /// </summary>
+    public override ResultStatus setParameters(RrxPersistencyContext context)
+    {
+      RrxParameterDefinitionShared definition = getParameterDefinition();
+      if (definition == null)
+        return ResultStatus.kSharedParameterDefinitionNotFound;
+      using (RrxParameterBufferData buffer = new RrxParameterBufferData())
+      using (RrxPersistencyContext dataContext = new RrxPersistencyContext(PersistencyType.kElementParameters))
+      {
+        buffer.beginSetParameters(0);
+        buffer.addParameter((int)mCalculationStandard);
+        buffer.addParameter((int)mCalculationDetailLevel);
+        buffer.addParameter((int)mComputationHeight);
+        buffer.addParameter((int)mFirstCalculationCulture);
+        buffer.addParameter(mCustomDataArray, dataContext);
+        return buffer.endSetParameters(RrxContext.currentContext().document().ProjectInformation, definition);
+      }
+    }
+
+    /// <summary>
     /// Defaults are medium detail, room height, and a minimum solid volume of 2e-05 cubic meters,
     /// about 0.000706 cubic feet in internal units.
     /// </summary>

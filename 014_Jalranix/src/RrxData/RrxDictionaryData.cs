@@ -66,6 +66,17 @@ namespace Jalranix.RrxData
 
 
         /// <summary>
+        /// Reads the items stored with the project information. The items store nothing of their
+        /// own (their getParameters reads nothing), so none are read and open makes the default
+        /// item (as the Brx copy does).
+        /// </summary>
+        public override ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return ResultStatus.kOk;
+        }
+
+
+        /// <summary>
         /// 
         /// This function will read dictionary item data
         /// items from an Extensible Storage object.

@@ -411,6 +411,54 @@ namespace Jalranix.RrxData.RrxDeu
     }
 
     /// <summary>
+    /// With the standards file's parser: the variation of this data's component (variation_wall
+    /// or variation_floor) under the German standard's (Submodule UID 101) calculation_options_VOB
+    /// gives IgnoreOpenings (0/1) and MinArea (m²). Otherwise the two values from the buffer, in
+    /// the order setParameters writes them.
+    /// </summary>
+    public override ResultStatus getParameters(RrxPersistencyContext context)
+    {
+      if (context == null)
+        return ResultStatus.kNullReference;
+      RrxXMLParser parser = context.XMLParser;
+      if (parser != null)
+      {
+        int nValue = 0;
+        string sValue = null;
+        string sVariation = mnType == (int)DeuComponents.kWallOpenings ? "variation_wall" : "variation_floor";
+        if (parser.CurrentRecordName == "Submodule" && parser.getAttributeValue("UID", ref nValue) == ResultStatus.kOk
+            && RrxApplicationOptions.getRoomBookStandardFromId(nValue) == Jalranix.RrxEnums.RoomBookStandard.kDeu)
+          parser.pushStatus((int)EXMLStatus.kSubModuleDeu);
+        else if (parser.isStatus((int)EXMLStatus.kSubModuleDeu) && parser.CurrentRecordName == "calculation_options_VOB")
+          parser.pushStatus((int)EXMLStatus.kVOB);
+        else if (parser.isStatus((int)EXMLStatus.kVOB) && parser.CurrentRecordName == sVariation)
+        {
+          if (parser.getAttributeValue("IgnoreOpenings", ref nValue) == ResultStatus.kOk)
+            mIgnoreOpenings = nValue != 0 ? Jalranix.RrxEnums.YesNo.kYes : Jalranix.RrxEnums.YesNo.kNo;
+          if (parser.getAttributeValue("MinArea", ref sValue) == ResultStatus.kOk)
+            mdMinArea = RrxContext.currentContext().units().convertMeterToFeetArea(double.Parse(sValue, System.Globalization.CultureInfo.InvariantCulture));
+        }
+        return ResultStatus.kOk;
+      }
+      if (context.BufferData == null)
+        return ResultStatus.kNullReference;
+      int nIgnoreOpenings = 0;
+      ResultStatus status = context.BufferData.getParameter(ref nIgnoreOpenings);
+      if (status == ResultStatus.kOk)
+        status = context.BufferData.getParameter(ref mdMinArea);
+      mIgnoreOpenings = (Jalranix.RrxEnums.YesNo)nIgnoreOpenings;
+      return status;
+    }
+
+    public override ResultStatus setParameters(RrxPersistencyContext context)
+    {
+      if (context == null || context.BufferData == null)
+        return ResultStatus.kNullReference;
+      context.BufferData.addParameter((int)mIgnoreOpenings);
+      return context.BufferData.addParameter(mdMinArea);
+    }
+
+    /// <summary>
     /// Execute a process
     /// </summary>
     /// <param name="processType">The process type to use.</param>
