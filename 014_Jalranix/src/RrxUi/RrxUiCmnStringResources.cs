@@ -99,6 +99,18 @@ namespace Jalranix.RrxUi
 		private static RrxUiCmnStringResources mInstance = null;
 
 		/// <summary>
+		/// Each string's key is its member name without the leading "k" (as the Brx copy keys
+		/// them); no string is resolved yet.
+		/// </summary>
+		public RrxUiCmnStringResources()
+		{
+			mStringKeys = Array.CreateInstance(typeof(string), (int)EStrings.kSize);
+			mStringResources = Array.CreateInstance(typeof(string), (int)EStrings.kSize);
+			for (int i = 0; i < (int)EStrings.kSize; i++)
+				mStringKeys.SetValue(((EStrings)i).ToString().Substring(1), i);
+		}
+
+		/// <summary>
 		/// Created on first call and reused after that. There is no locking, so the first call is
 		/// expected on one thread.
 		/// </summary>
