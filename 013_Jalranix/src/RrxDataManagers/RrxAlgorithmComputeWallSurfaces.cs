@@ -115,9 +115,10 @@ namespace Jalranix.RrxDataManagers
             {
                 return ResultStatus.kNullReference;
             }
-            // A cancelled base run is reported as success, so callers do not treat a user cancel
-            // as an error.
-            resultStatus = base.run();
+            // A cancelled base step is reported as success, so callers do not treat a user cancel
+            // as an error. (The base's run has run the sub-algorithms already and calls this
+            // step: calling it here again recursed without end.)
+            resultStatus = base.runAlgorithmStandard();
             if (resultStatus == ResultStatus.kTransactionAborted)
             {
                 return ResultStatus.kOk;

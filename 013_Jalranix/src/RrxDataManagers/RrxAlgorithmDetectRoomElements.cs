@@ -18,11 +18,11 @@ public class RrxAlgorithmDetectRoomElements :
 {
   #region Protected Member Variables
 
-  protected readonly RrxMap mRoomsByHeightMap = null;
+  protected readonly RrxMap mRoomsByHeightMap = new RrxMap();
 
   protected double mdSectionBoxZMax = 0;
 
-  protected readonly RrxElementIdArray mRoomReferenceElements = null;
+  protected readonly RrxElementIdArray mRoomReferenceElements = new RrxElementIdArray();
 
   protected View3D mView3d = null;
 

@@ -83,6 +83,14 @@ namespace Jalranix.RrxData.RrxProperties
 			return ResultStatus.kOk;
 		}
         
+		/// <summary>
+		/// A button cell, from the UI factory.
+		/// </summary>
+		public override System.Windows.Forms.DataGridViewCell createDataGridViewCell()
+		{
+			return RrxDbFactory.instanceDb().createRrxUiDataGridViewDisableButtonCell();
+		}
+
 		public override ResultStatus connectToControl(System.Windows.Forms.Control control)
         {
             ResultStatus resultStatus = base.connectToControl(control);

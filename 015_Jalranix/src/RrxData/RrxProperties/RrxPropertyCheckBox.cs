@@ -72,6 +72,14 @@ namespace Jalranix.RrxData.RrxProperties
 			return resultStatus;
 		}
 		
+		/// <summary>
+		/// A check box cell, as the property lists commit and read check boxes.
+		/// </summary>
+		public override System.Windows.Forms.DataGridViewCell createDataGridViewCell()
+		{
+			return new System.Windows.Forms.DataGridViewCheckBoxCell();
+		}
+
 		public override ResultStatus connectToControl(System.Windows.Forms.Control control)
         {
             ResultStatus resultStatus = base.connectToControl(control);

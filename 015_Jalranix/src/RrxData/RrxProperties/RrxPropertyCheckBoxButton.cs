@@ -46,6 +46,14 @@ namespace Jalranix.RrxData.RrxProperties
             return status;
         }
 
+        /// <summary>
+        /// The check box cell with its button, from the UI factory.
+        /// </summary>
+        public override DataGridViewCell createDataGridViewCell()
+        {
+            return Jalranix.RrxDataManagers.RrxDbFactory.instanceDb().createRrxUiCheckBoxButtonCell();
+        }
+
         public override ResultStatus connectToControl(Control control)
         {
             RrxPropertyValue propertyValue;

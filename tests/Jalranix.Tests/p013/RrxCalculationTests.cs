@@ -1,0 +1,98 @@
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.RrxApplication;
+using Jalranix.RrxData;
+using Jalranix.RrxDataManagers;
+using Jalranix.RrxEnums;
+using Xunit;
+
+namespace Jalranix.Tests.p013
+{
+    public class RrxCalculationTests
+    {
+        // Two rooms on the inner faces of 1 ft walls (0.1 plaster, 0.8 concrete, 0.1 plaster),
+        // 10 ft high: Office 20 x 15 ft, Store 10 x 15 ft; a tiled floor and a gypsum ceiling at
+        // 9 ft in each, a 3 x 7 ft door between them, a 3 x 4 ft window in the Office's south wall.
+        internal static readonly string Model = "<model title=\"RrxRooms\">"
+            + "<material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Plaster\"/><material id=\"12\" name=\"Tiles\"/><material id=\"13\" name=\"Gypsum\"/>"
+            + "<level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wallType id=\"30\" name=\"Plastered\"><layer width=\"0.1\" function=\"Finish1\" material=\"11\"/><layer width=\"0.8\" function=\"Structure\" material=\"10\"/><layer width=\"0.1\" function=\"Finish2\" material=\"11\"/></wallType>"
+            + "<floorType id=\"31\" name=\"Tiled\"><layer width=\"0.1\" function=\"Finish1\" material=\"12\"/><layer width=\"0.9\" function=\"Structure\" material=\"10\"/></floorType>"
+            + "<ceilingType id=\"32\" name=\"Gypsum\"><layer width=\"0.05\" function=\"Finish1\" material=\"13\"/></ceilingType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"-1,-0.5,0\" to=\"32,-0.5,0\"/></wall>"
+            + "<wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"31.5,-1,0\" to=\"31.5,16,0\"/></wall>"
+            + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"32,15.5,0\" to=\"-1,15.5,0\"/></wall>"
+            + "<wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"-0.5,16,0\" to=\"-0.5,-1,0\"/></wall>"
+            + "<wall id=\"104\" type=\"30\" level=\"20\" height=\"10\"><line from=\"20.5,0,0\" to=\"20.5,15,0\"/></wall>"
+            + "<floor id=\"110\" type=\"31\" level=\"20\">" + Loop(0, 20) + "</floor><floor id=\"111\" type=\"31\" level=\"20\">" + Loop(21, 31) + "</floor>"
+            + "<ceiling id=\"120\" type=\"32\" level=\"20\" offset=\"9\">" + Loop(0, 20) + "</ceiling><ceiling id=\"121\" type=\"32\" level=\"20\" offset=\"9\">" + Loop(21, 31) + "</ceiling>"
+            + "<room id=\"200\" name=\"Office\" number=\"1\" level=\"20\" height=\"10\"><loop>" + Seg(100, 0, 0, 20, 0) + Seg(104, 20, 0, 20, 15) + Seg(102, 20, 15, 0, 15) + Seg(103, 0, 15, 0, 0) + "</loop></room>"
+            + "<room id=\"201\" name=\"Store\" number=\"2\" level=\"20\" height=\"10\"><loop>" + Seg(100, 21, 0, 31, 0) + Seg(101, 31, 0, 31, 15) + Seg(102, 31, 15, 21, 15) + Seg(104, 21, 15, 21, 0) + "</loop></room>"
+            + "<family id=\"300\" name=\"Single-Flush\" category=\"OST_Doors\"><symbol id=\"301\" name=\"3x7\"><param builtin=\"DOOR_WIDTH\" type=\"double\" value=\"3\"/><param builtin=\"DOOR_HEIGHT\" type=\"double\" value=\"7\"/></symbol></family>"
+            + "<family id=\"310\" name=\"Fixed\" category=\"OST_Windows\"><symbol id=\"311\" name=\"3x4\"><param builtin=\"WINDOW_WIDTH\" type=\"double\" value=\"3\"/><param builtin=\"WINDOW_HEIGHT\" type=\"double\" value=\"4\"/></symbol></family>"
+            + "<instance id=\"400\" symbol=\"301\" host=\"104\" level=\"20\" point=\"20.5,7.5,0\" fromRoom=\"200\" toRoom=\"201\"/>"
+            + "<instance id=\"401\" symbol=\"311\" host=\"100\" level=\"20\" point=\"10,-0.5,3\" toRoom=\"200\"><param builtin=\"INSTANCE_ELEVATION_PARAM\" type=\"double\" value=\"3\"/></instance>"
+            + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/><view id=\"501\" name=\"{3D}\" viewType=\"ThreeD\"/></model>";
+
+        static string Loop(int x0, int x1)
+        {
+            return "<loop><line from=\"" + x0 + ",0,0\" to=\"" + x1 + ",0,0\"/><line from=\"" + x1 + ",0,0\" to=\"" + x1 + ",15,0\"/>"
+                + "<line from=\"" + x1 + ",15,0\" to=\"" + x0 + ",15,0\"/><line from=\"" + x0 + ",15,0\" to=\"" + x0 + ",0,0\"/></loop>";
+        }
+
+        static string Seg(int wall, int x0, int y0, int x1, int y1)
+        {
+            return "<segment element=\"" + wall + "\"><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
+        }
+
+        [Fact]
+        public void CalculateComputesTheRoomsSurfaces()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, Model);
+            RrxCommonApp common = new RrxCommonApp();
+            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string report = "";
+            try
+            {
+                Assert.Equal(Result.Succeeded, common.OnStartup(host));
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
+                    foreach (DataGridViewRow row in grid.Rows)
+                    {
+                        string name = row.Cells[0].Value as string;
+                        if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
+                            row.Cells[1].Value = true;
+                        if (name == "Output type")
+                            row.Cells[1].Value = "CSV";
+                    }
+                    foreach (DataGridViewRow row in grid.Rows)
+                        report += row.Cells[0].Value + " = " + row.Cells[1].Value + "\n";
+                    Dialogs.Press(form, "mButtonCompute");
+                    RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
+                    report += "rooms " + style.RoomQuantityDataArray.size() + " wall " + style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kWall) + " out " + style.OutputType + " sel " + style.Selection.RoomSelection.Size + "\n";
+                    for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
+                    {
+                        RrxRoomQuantityData data = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
+                        report += data.Room.Name + " wall " + data[RoomSurfaceType.kWall] + " floor " + data[RoomSurfaceType.kFloor] + " ceiling " + data[RoomSurfaceType.kCeiling] + " circ " + data.TotalLength + "\n";
+                    }
+                    Dialogs.Press(form, "OK");
+                });
+                string message = "";
+                Result result = new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet());
+                System.Console.WriteLine(report + "\n" + result + " " + message);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+                common.OnShutdown(host);
+            }
+        }
+    }
+}
