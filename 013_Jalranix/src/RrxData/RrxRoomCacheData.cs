@@ -319,6 +319,22 @@ namespace Jalranix.RrxData
 
     #endregion
 
+    /// <summary>
+    /// Takes the room's closed shell: the shells the calculation starts from (the closed shell,
+    /// the initial, Revit and full ones, the extrusions for walls and floors) are each a copy of
+    /// it (written from their readers: the decompiled class came without their making).
+    /// </summary>
+    public void setRoomClosedShell(RrxBody shell)
+    {
+      releaseElements();
+      mRoomClosedShell = new RrxBody(shell);
+      mRoomClosedShellInitial = new RrxBody(shell);
+      mRoomClosedShellRevit = new RrxBody(shell);
+      mFullRoomClosedShell = new RrxBody(shell);
+      mRoomExtrusion = new RrxBody(shell);
+      mRoomExtrusionForFloor = new RrxBody(shell);
+    }
+
     #region public products
 
 

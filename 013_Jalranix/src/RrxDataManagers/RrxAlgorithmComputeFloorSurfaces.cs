@@ -51,6 +51,59 @@ namespace Jalranix.RrxDataManagers
 			return result;
 		}
 
+		/// <summary>
+		/// The floor surfaces of each selected room: per floor under it, one surface with a face
+		/// per face of the floor the room stands on, measured, the thresholds of the room's doors
+		/// on its first face (written from the members it calls: the decompiled class came
+		/// without it).
+		/// </summary>
+		public override ResultStatus runAlgorithmStandard()
+		{
+			RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+			if (style == null)
+				return ResultStatus.kNullReference;
+			if (!style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFloor))
+				return ResultStatus.kOk;
+			foreach (Element element in style.Selection.RoomSelection)
+			{
+				makeStep();
+				Room room = element as Room;
+				RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+				RrxRoomQuantityData data = room != null ? style.getRoomQuantityData(room, true) : null;
+				if (roomCacheData == null || data == null)
+					continue;
+				data.FloorSurfaces.removeAll();
+				RrxElementIdArray computedDoors = new RrxElementIdArray();
+				foreach (Element floor in roomCacheData.FloorElements)
+				{
+					RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
+					Plane floorPlane = null;
+					RrxBody roomCutByFloor = null;
+					if (floor == null || detectFaces(floor, room, bodyTouchDataArray, ref floorPlane, ref roomCutByFloor) != ResultStatus.kOk)
+						continue;
+					RrxArray faces = new RrxArray(false, false, -1);
+					RrxFaceBodyTouchData.createFaceBodyTouchDataArray(bodyTouchDataArray, faces);
+					double dThresholdArea = 0.0;
+					computeThresholdArea(floor, RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floor).Body, room, false, roomCutByFloor, computedDoors, ref dThresholdArea);
+					RrxFloorSurfaceData surfaceData = null;
+					data.addFloorSurfaceData(floor, null, SurfaceType.kSurfaceAreaAutomatic, ref surfaceData);
+					for (int i = 0; i < faces.size(); i++)
+					{
+						RrxFaceBodyTouchData face = faces.getAt(i) as RrxFaceBodyTouchData;
+						double dArea = 0.0, dWidth = 0.0, dDepth = 0.0, dDiameter = 0.0;
+						if (face == null || computeFaceData(floor, room, face.BodyTouchDataArray, ref dArea, ref dWidth, ref dDepth, ref dDiameter) != ResultStatus.kOk)
+							continue;
+						RrxFloorFaceData faceData = null;
+						data.addFloorFaceData(surfaceData, SurfaceType.kSurfaceAreaAutomatic, dArea, i == 0 ? dThresholdArea : 0.0, dWidth, dDepth, dDiameter, null, face, true, ref faceData);
+					}
+					surfaceData.updateArea();
+					surfaceData.adjustQuantityParameters();
+					roomCutByFloor.Dispose();
+				}
+			}
+			return ResultStatus.kOk;
+		}
+
 		public override ResultStatus end()
 		{
 			base.end();

@@ -40,6 +40,41 @@ namespace Jalranix.RrxDataManagers
         }
 
         /*****************************************************************************************/
+        /// <summary>
+        /// The ceiling surfaces of each selected room: per ceiling over it, its area inside the
+        /// room (written from the members it calls: the decompiled class came without it).
+        /// </summary>
+        public override Jalranix.RrxEnums.ResultStatus runAlgorithmStandard()
+        {
+            Jalranix.RrxData.RrxRoomQuantityCalculationStyle oCalcStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+            if (oCalcStyle == null)
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
+            if (!oCalcStyle.CalculationRangeStyle.get_Calculate(Jalranix.RrxEnums.RoomSurfaceType.kCeiling))
+                return Jalranix.RrxEnums.ResultStatus.kOk;
+            foreach (Element element in oCalcStyle.Selection.RoomSelection)
+            {
+                makeStep();
+                Room room = element as Room;
+                RrxData.RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+                RrxData.RrxRoomQuantityData data = room != null ? oCalcStyle.getRoomQuantityData(room, true) : null;
+                if (roomCacheData == null || data == null)
+                    continue;
+                data.SlabSurfaces.removeAll();
+                foreach (Element slab in roomCacheData.SlabElements)
+                {
+                    double dArea = 0.0, dWidth = 0.0, dDepth = 0.0, dDiameter = 0.0;
+                    RrxGeometry.RrxGeProfile profile = null;
+                    RrxUtils.RrxArray bodyTouchDataArray = new RrxUtils.RrxArray(false, false, -1);
+                    if (slab == null || computeArea(slab, room, ref dArea, ref dWidth, ref dDepth, ref dDiameter, ref profile, ref bodyTouchDataArray) != Jalranix.RrxEnums.ResultStatus.kOk)
+                        continue;
+                    RrxData.RrxSlabFaceData faceData = null;
+                    data.addSlabSurface(slab, null, Jalranix.RrxEnums.SurfaceType.kSurfaceAreaAutomatic, dArea, dWidth, dDepth, dDiameter, profile, bodyTouchDataArray, null, true, true, ref faceData);
+                }
+            }
+            return Jalranix.RrxEnums.ResultStatus.kOk;
+        }
+
+        /*****************************************************************************************/
         ///return 0 if computed (or not necessary to compute)
         public override Jalranix.RrxEnums.ResultStatus end()
         {

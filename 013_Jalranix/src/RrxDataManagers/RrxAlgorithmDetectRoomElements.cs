@@ -71,6 +71,117 @@ public class RrxAlgorithmDetectRoomElements :
   //
   //----------------------------------------------------------------------------
   //
+  /// <summary>
+  /// Collects for each selected room what the later steps compute with (written from them: the
+  /// decompiled class came without it): the room's profile, its closed shell (its boundary
+  /// extruded over its height), the walls bounding it with the doors, windows and openings they
+  /// host, the floors under it and the ceilings over it, each cached with its body.
+  /// </summary>
+  public override ResultStatus runAlgorithmStandard ()
+  {
+    RrxRoomQuantityCalculationStyle a_Style = RrxRoomQuantityCalculationManager.instance ().CurrentRoomQuantityCalculationStyle;
+    if (a_Style == null)
+      return ResultStatus.kNullReference;
+    RrxRoomQuantityCalculationManager a_Manager = RrxRoomQuantityCalculationManager.instance ();
+    Document a_Document = RrxContext.currentContext ().document ();
+
+    foreach (Element a_Elem in a_Style.Selection.RoomSelection)
+    {
+      makeStep ();
+      Room a_Room = a_Elem as Room;
+      if (a_Room == null || a_Room.Level == null)
+        continue;
+      IList<IList<BoundarySegment>> a_Loops = a_Room.GetBoundarySegments (new SpatialElementBoundaryOptions ());
+      if (a_Loops == null || a_Loops.Count == 0)
+        continue;
+      RrxRoomCacheData a_RoomCacheData = a_Manager.getRoomCacheData (a_Room, true);
+
+      RrxGeRoomProfile a_Profile = new RrxGeRoomProfile ();
+      a_Profile.Room = a_Room;
+      a_Profile.addRingsFrom (a_Loops);
+      a_Manager.RoomProfiles.add (a_Profile);
+
+      double a_dBase = a_Room.Level.Elevation + a_Room.BaseOffset;
+      a_RoomCacheData.RoomHeight = a_Room.UnboundedHeight;
+      using (RrxBody a_Shell = new RrxBody ())
+      {
+        CurveArrArray a_Curves = new CurveArrArray ();
+        foreach (IList<BoundarySegment> a_Loop in a_Loops)
+        {
+          CurveArray a_LoopCurves = new CurveArray ();
+          foreach (BoundarySegment a_Segment in a_Loop)
+            a_LoopCurves.Append (a_Segment.GetCurve ());
+          a_Curves.Append (a_LoopCurves);
+        }
+        a_Shell.extrude (a_Curves, new XYZ (0, 0, a_Room.UnboundedHeight), a_Room.BaseOffset);
+        a_RoomCacheData.setRoomClosedShell (a_Shell);
+      }
+
+      // The walls bounding the room, with what they host.
+      foreach (IList<BoundarySegment> a_Loop in a_Loops)
+      {
+        foreach (BoundarySegment a_Segment in a_Loop)
+        {
+          Wall a_Wall = a_Document.GetElement (a_Segment.ElementId) as Wall;
+          int a_nIndex = 0;
+          if (a_Wall == null || a_RoomCacheData.WallElements.find (a_Wall, ref a_nIndex))
+            continue;
+          a_RoomCacheData.WallElements.add (a_Wall);
+          RrxCacheWallData a_WallCacheData = a_Manager.getWallCacheData (a_Wall);
+          if (a_WallCacheData == null || a_WallCacheData.Body != null)
+            continue;
+          a_WallCacheData.getBody ();
+          if (a_WallCacheData.Body == null)
+            continue;
+          a_WallCacheData.BodyWithoutSubtractions.setGeometryFromSolid (a_WallCacheData.Body.getSolid (), true);
+          a_WallCacheData.BodyWithRevealsSweeps.setGeometryFromSolid (a_WallCacheData.Body.getSolid (), true);
+          foreach (FamilyInstance a_Instance in new FilteredElementCollector (a_Document).OfClass (typeof (FamilyInstance)))
+          {
+            if (a_Instance.Host != null && a_Instance.Host.Id.IntegerValue == a_Wall.Id.IntegerValue)
+              a_WallCacheData.addHostedElement (a_Instance);
+          }
+        }
+      }
+
+      // The floors under the room (their top at its base) and the ceilings over it (their
+      // underside within its height), where their outlines meet the room's.
+      BoundingBoxXYZ a_RoomBox = a_RoomCacheData.RoomClosedShell.getSolid () != null ? a_RoomCacheData.RoomClosedShell.getSolid ().GetBoundingBox () : null;
+      if (a_RoomBox == null)
+        continue;
+      List<Element> a_Hosts = new List<Element> (new FilteredElementCollector (a_Document).OfClass (typeof (Floor)));
+      a_Hosts.AddRange (new FilteredElementCollector (a_Document).OfClass (typeof (Ceiling)));
+      foreach (Element a_Host in a_Hosts)
+      {
+        BoundingBoxXYZ a_Box = a_Host.get_BoundingBox (null);
+        if (a_Box == null || a_Box.Min.X >= a_RoomBox.Max.X || a_Box.Max.X <= a_RoomBox.Min.X || a_Box.Min.Y >= a_RoomBox.Max.Y || a_Box.Max.Y <= a_RoomBox.Min.Y)
+          continue;
+        RrxElementIdArray a_Elements = null;
+        if (a_Host is Floor && RrxUtilDb.isEqual (a_Box.Max.Z, a_dBase))
+          a_Elements = a_RoomCacheData.FloorElements;
+        else if (a_Host is Ceiling && a_Box.Min.Z > a_dBase && a_Box.Min.Z < a_dBase + a_Room.UnboundedHeight)
+          a_Elements = a_RoomCacheData.SlabElements;
+        if (a_Elements == null)
+        { System.Console.WriteLine("DBG skip " + a_Host.Id + " " + a_Box.Min + " " + a_Box.Max + " base " + a_dBase);
+          continue; }
+        a_Elements.add (a_Host);
+        RrxCacheFloorCeilingData a_HostCacheData = a_Manager.getFloorCeilingCacheData (a_Host);
+        if (a_HostCacheData == null || a_HostCacheData.Body != null)
+          continue;
+        a_HostCacheData.getBody ();
+        if (a_HostCacheData.Body == null)
+          continue;
+        foreach (RrxBody a_Copy in new[] { a_HostCacheData.BodyWithoutSubtractions, a_HostCacheData.BodyWithoutColumns,
+                                           a_HostCacheData.LiftedBodyWithoutSubtractions, a_HostCacheData.LiftedBodyWithoutSubtractionsAsFloor })
+          a_Copy.setGeometryFromSolid (a_HostCacheData.Body.getSolid (), true);
+      }
+      System.Console.WriteLine("DBG detect " + a_Room.Name + " walls " + a_RoomCacheData.WallElements.Size + " floors " + a_RoomCacheData.FloorElements.Size + " slabs " + a_RoomCacheData.SlabElements.Size + " shell " + a_RoomCacheData.RoomClosedShell.Volume);
+    }
+    return ResultStatus.kOk;
+  }
+
+  //
+  //----------------------------------------------------------------------------
+  //
   public override ResultStatus end ()
   {
     base.end ();

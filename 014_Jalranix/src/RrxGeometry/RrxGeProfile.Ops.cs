@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Clipper2Lib;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 
@@ -15,13 +16,6 @@ namespace Jalranix.RrxGeometry
         #region boolean operations
 
         public const int kIntersect = 0, kUnion = 1, kSubtract = 2;
-
-        class Node
-        {
-            public UV p;
-            public bool isect, entry, visited;
-            public Node neighbor;
-        }
 
         static List<UV> ccw(List<UV> pts)
         {
@@ -47,115 +41,32 @@ namespace Jalranix.RrxGeometry
         }
 
         /// <summary>
-        /// Intersection, union or difference (a less b) of two simple polygons whose outlines
-        /// cross, by walking their outlines and switching at each crossing. The loops come back
+        /// Intersection, union or difference (a less b) of two simple polygons, by the Clipper2
+        /// polygon library (outlines that share edges or corners included). The loops come back
         /// counter-clockwise for solid and clockwise for holes.
         /// </summary>
         internal static List<List<UV>> clip(List<UV> a, List<UV> b, int op)
         {
-            a = ccw(a); b = ccw(b);
-            List<Node>[] onA = new List<Node>[a.Count], onB = new List<Node>[b.Count];
-            List<double>[] tA = new List<double>[a.Count], tB = new List<double>[b.Count];
-            for (int i = 0; i < a.Count; i++) { onA[i] = new List<Node>(); tA[i] = new List<double>(); }
-            for (int j = 0; j < b.Count; j++) { onB[j] = new List<Node>(); tB[j] = new List<double>(); }
-            int count = 0;
-            for (int i = 0; i < a.Count; i++)
-            {
-                UV p0 = a[i], p1 = a[(i + 1) % a.Count];
-                for (int j = 0; j < b.Count; j++)
-                {
-                    UV q0 = b[j], q1 = b[(j + 1) % b.Count];
-                    UV r = p1 - p0, s = q1 - q0;
-                    double den = r.U * s.V - r.V * s.U;
-                    if (Math.Abs(den) < 1e-12) continue;
-                    double t = ((q0.U - p0.U) * s.V - (q0.V - p0.V) * s.U) / den;
-                    double u = ((q0.U - p0.U) * r.V - (q0.V - p0.V) * r.U) / den;
-                    if (t <= 1e-9 || t >= 1 - 1e-9 || u <= 1e-9 || u >= 1 - 1e-9) continue;
-                    UV x = p0 + r * t;
-                    Node na = new Node { p = x, isect = true }, nb = new Node { p = x, isect = true };
-                    na.neighbor = nb; nb.neighbor = na;
-                    insertSorted(onA[i], tA[i], na, t);
-                    insertSorted(onB[j], tB[j], nb, u);
-                    count++;
-                }
-            }
+            ClipType type = op == kIntersect ? ClipType.Intersection : op == kUnion ? ClipType.Union : ClipType.Difference;
+            PathsD paths = Clipper.BooleanOp(type, new PathsD { toPath(ccw(a)) }, new PathsD { toPath(ccw(b)) }, FillRule.NonZero, 8);
             List<List<UV>> loops = new List<List<UV>>();
-            if (count == 0)
-                return loops;
-            List<Node> la = build(a, onA), lb = build(b, onB);
-            mark(la, b, op != kIntersect);
-            mark(lb, a, op == kUnion);
-            foreach (Node start in la)
+            foreach (PathD path in paths)
             {
-                if (!start.isect || start.visited) continue;
                 List<UV> loop = new List<UV>();
-                List<Node> list = la;
-                Node cur = start;
-                int guard = 0;
-                do
-                {
-                    cur.visited = true; cur.neighbor.visited = true;
-                    int idx = list.IndexOf(cur);
-                    int dir = cur.entry ? 1 : -1;
-                    loop.Add(cur.p);
-                    do
-                    {
-                        idx = (idx + dir + list.Count) % list.Count;
-                        cur = list[idx];
-                        if (!cur.isect) loop.Add(cur.p);
-                    } while (!cur.isect && ++guard < 100000);
-                    cur = cur.neighbor;
-                    list = list == la ? lb : la;
-                } while (!cur.visited && ++guard < 100000);
+                foreach (PointD point in path)
+                    loop.Add(new UV(point.x, point.y));
                 if (loop.Count >= 3)
                     loops.Add(loop);
             }
-            // The walk may run either way round: a loop that lies in another is a hole and turns
-            // clockwise, every other loop counter-clockwise.
-            List<List<UV>> oriented = new List<List<UV>>();
-            for (int i = 0; i < loops.Count; i++)
-            {
-                bool bHole = false;
-                for (int j = 0; j < loops.Count && !bHole; j++)
-                    if (j != i && inside(centroid(loops[i]), loops[j]) && allInside(loops[i], loops[j]))
-                        bHole = true;
-                List<UV> o = ccw(loops[i]);
-                if (bHole)
-                    o.Reverse();
-                oriented.Add(o);
-            }
-            return oriented;
+            return loops;
         }
 
-        static void insertSorted(List<Node> nodes, List<double> ts, Node n, double t)
+        static PathD toPath(List<UV> pts)
         {
-            int k = 0;
-            while (k < ts.Count && ts[k] < t) k++;
-            nodes.Insert(k, n);
-            ts.Insert(k, t);
-        }
-
-        static List<Node> build(List<UV> pts, List<Node>[] on)
-        {
-            List<Node> list = new List<Node>();
-            for (int i = 0; i < pts.Count; i++)
-            {
-                list.Add(new Node { p = pts[i] });
-                list.AddRange(on[i]);
-            }
-            return list;
-        }
-
-        static void mark(List<Node> list, List<UV> other, bool flip)
-        {
-            bool bInside = inside(list[0].p, other);
-            foreach (Node n in list)
-            {
-                if (!n.isect) continue;
-                n.entry = !bInside;
-                bInside = !bInside;
-                if (flip) n.entry = !n.entry;
-            }
+            PathD path = new PathD(pts.Count);
+            foreach (UV p in pts)
+                path.Add(new PointD(p.U, p.V));
+            return path;
         }
 
         static List<UV> boundary(RrxGeRing ring)
@@ -279,26 +190,15 @@ namespace Jalranix.RrxGeometry
         static List<List<UV>> pair(List<UV> a, List<UV> b, int op)
         {
             List<List<UV>> loops = clip(a, b, op);
-            if (loops.Count > 0)
+            if (op == kIntersect)
                 return loops;
-            bool aInB = allInside(a, b), bInA = allInside(b, a);
-            List<List<UV>> res = new List<List<UV>>();
-            switch (op)
-            {
-                case kUnion:
-                    if (aInB) res.Add(b);
-                    else if (bInA) res.Add(a);
-                    else return null;
-                    return res;
-                case kIntersect:
-                    if (aInB) res.Add(a);
-                    else if (bInA) res.Add(b);
-                    return res;
-                default:
-                    if (aInB) return res;
-                    if (bInA) { res.Add(a); List<UV> h = new List<UV>(b); h.Reverse(); res.Add(h); return res; }
-                    return null;
-            }
+            // Outlines that share no area and (for a union) stay apart leave the first as it is.
+            double dCommon = 0;
+            foreach (List<UV> l in clip(a, b, kIntersect))
+                dCommon += area(l);
+            if (op == kUnion ? loops.Count > 1 && loops.TrueForAll(l => area(l) > 0) : dCommon <= 1e-9)
+                return null;
+            return loops;
         }
 
         public RrxGeProfile unionWith(RrxGeProfile profile)

@@ -18,7 +18,13 @@ namespace Jalranix.RrxUtils
 			if (normal == null || origin == null)
 				return ResultStatus.kInvalidInput;
 			mPlane = Plane.CreateByNormalAndOrigin(normal, origin);
-			mPlanePoint = origin;
+			// The plane point is the data id the faces are merged by (CompareTo): the plane's
+			// point nearest a fixed point off the model's planes, the same for every face in the
+			// plane, whichever way its normal points, and another for every other plane.
+			XYZ reference = new XYZ(14142.1356, 17320.5081, 22360.6798);
+			XYZ n = mPlane.Normal;
+			XYZ p = reference - n * n.DotProduct(reference - origin);
+			mPlanePoint = new XYZ(Math.Round(p.X, 6), Math.Round(p.Y, 6), Math.Round(p.Z, 6));
 			if (mAPlane == null)
 				mAPlane = (AModeler.Plane*)Marshal.AllocHGlobal(sizeof(AModeler.Plane));
 			mAPlane->mPoint.set(origin.X, origin.Y, origin.Z);

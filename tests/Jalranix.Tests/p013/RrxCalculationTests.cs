@@ -79,7 +79,9 @@ namespace Jalranix.Tests.p013
                     for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
                     {
                         RrxRoomQuantityData data = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
-                        report += data.Room.Name + " wall " + data[RoomSurfaceType.kWall] + " floor " + data[RoomSurfaceType.kFloor] + " ceiling " + data[RoomSurfaceType.kCeiling] + " circ " + data.TotalLength + "\n";
+                        report += data.Room.Name + " wall " + data[RoomSurfaceType.kWall] + " floor " + data[RoomSurfaceType.kFloor] + " ceiling " + data[RoomSurfaceType.kCeiling] + " circ " + data.TotalLength + " n " + data.WallSurfaces.size() + "/" + data.FloorSurfaces.size() + "/" + data.SlabSurfaces.size() + "\n";
+                        RrxRoomCacheData c = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(data.Room, false);
+                        if (c != null) report += " cache " + c.WallElements.Size + "/" + c.FloorElements.Size + "/" + c.SlabElements.Size + " shell " + (c.RoomClosedShell == null ? -1 : c.RoomClosedShell.Volume) + "\n";
                     }
                     Dialogs.Press(form, "OK");
                 });
