@@ -149,10 +149,19 @@ public static unsafe class NativeGeometry
         return a < 0.0 ? 1 : 0;
     }
 
+    /// <summary>A void contour runs clockwise, a solid one counter-clockwise: it is turned round when it runs the other way.</summary>
     public static void setContourVoid(contour2d* c, int value)
     {
         Contour contour = get(c);
-        if (contour != null) contour.Void = value != 0;
+        if (contour == null) return;
+        contour.Void = value != 0;
+        double a = 0.0;
+        foreach (double[] s in contour.Segments) a += s[0] * s[3] - s[2] * s[1];
+        if (a != 0.0 && (a < 0.0) != (value != 0))
+        {
+            contour.Segments.Reverse();
+            foreach (double[] s in contour.Segments) { double x = s[0], y = s[1]; s[0] = s[2]; s[1] = s[3]; s[2] = x; s[3] = y; }
+        }
     }
 
     /// <summary>Each segment's start is set to the previous segment's end.</summary>

@@ -187,7 +187,10 @@ namespace Jalranix.RrxDataManagers
             pBodyModified.boolOper2(pRoomExtr, (RrxEnums.RrxBoolOperType.kBoolOperIntersect));
 
             // get the face area for this body inside the room extrusion
-            RrxData.RrxRoomCacheData.getElementSurfaceArea(pBodyModified, null, RrxEnums.BodyTouchComputeMode.kIgnoreVertical, ref dArea, //For FloorBase there can be only one face
+            // The floor and ceiling computing mode: the body's own horizontal faces facing down,
+            // with no reference geometry (the body alone is valid geometry).
+            RrxData.RrxRoomCacheData.getElementSurfaceArea(pBodyModified, null, RrxEnums.BodyTouchComputeMode.kIgnoreVertical | RrxEnums.BodyTouchComputeMode.kGetDownFaces
+                | RrxEnums.BodyTouchComputeMode.kIgnoreInsideFaces | RrxEnums.BodyTouchComputeMode.kGetFaceMaterial, ref dArea, //For FloorBase there can be only one face
                 null, ref bodyTouchDataArray, null, ref bBodyTooSmall);
 
             if (pBodyModified != null)

@@ -2252,12 +2252,10 @@ namespace Jalranix.RrxDataManagers
             using (RrxObjectInstance objectInstance = new RrxObjectInstance())
             {
                 ResultStatus status = getRoomBody(elem, cacheWallData, roomCacheData.RoomProfile, roomCacheData, objectInstance, wallKind, ref bIsWallOnOuterContour, ref computeMode, ref roomBody);
-                System.Console.WriteLine("DBG wall " + elem.Id + " roomBody " + status + " " + (roomBody == null ? -1 : roomBody.Volume) + " wallBody " + cacheWallData.Body.Volume);
                 if (status != ResultStatus.kOk || roomBody == null)
                     return ResultStatus.kIgnoreElement;
                 RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
                 roomBody.getTouchingProfiles(cacheWallData.Body, bodyTouchDataArray, computeMode, false);
-                System.Console.WriteLine("DBG wall touch " + bodyTouchDataArray.size());
                 if (bodyTouchDataArray.size() == 0)
                     return ResultStatus.kIgnoreElement;
                 RrxArray touchingProfileList = new RrxArray(false, false, -1);

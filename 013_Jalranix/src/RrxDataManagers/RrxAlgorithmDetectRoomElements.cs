@@ -161,8 +161,7 @@ public class RrxAlgorithmDetectRoomElements :
         else if (a_Host is Ceiling && a_Box.Min.Z > a_dBase && a_Box.Min.Z < a_dBase + a_Room.UnboundedHeight)
           a_Elements = a_RoomCacheData.SlabElements;
         if (a_Elements == null)
-        { System.Console.WriteLine("DBG skip " + a_Host.Id + " " + a_Box.Min + " " + a_Box.Max + " base " + a_dBase);
-          continue; }
+          continue;
         a_Elements.add (a_Host);
         RrxCacheFloorCeilingData a_HostCacheData = a_Manager.getFloorCeilingCacheData (a_Host);
         if (a_HostCacheData == null || a_HostCacheData.Body != null)
@@ -174,7 +173,6 @@ public class RrxAlgorithmDetectRoomElements :
                                            a_HostCacheData.LiftedBodyWithoutSubtractions, a_HostCacheData.LiftedBodyWithoutSubtractionsAsFloor })
           a_Copy.setGeometryFromSolid (a_HostCacheData.Body.getSolid (), true);
       }
-      System.Console.WriteLine("DBG detect " + a_Room.Name + " walls " + a_RoomCacheData.WallElements.Size + " floors " + a_RoomCacheData.FloorElements.Size + " slabs " + a_RoomCacheData.SlabElements.Size + " shell " + a_RoomCacheData.RoomClosedShell.Volume);
     }
     return ResultStatus.kOk;
   }

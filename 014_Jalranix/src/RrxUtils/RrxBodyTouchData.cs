@@ -1155,34 +1155,34 @@ namespace Jalranix.RrxUtils {
 			bool bFirstProfileOnly = (((int)computeMode >> 6) & 1) != 0;
 			using (new RrxTolerance(0.003)) {
 				if (mPlane == null) {
-					{ System.Console.WriteLine("DBG pf line 1158 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+					return ResultStatus.kInvalidInput;
 				}
 				mTransform = Transform.Identity;
 				double angle = XYZ.BasisZ.AngleTo(mPlane.Normal);
 				// Bit 1 rejects horizontal planes, where the normal lies along +Z or -Z.
 				if (((int)computeMode & 1) != 0) {
 					if (RrxUtilDb.isEqual(angle, 0) || RrxUtilDb.isEqual(angle, Math.PI)) {
-						{ System.Console.WriteLine("DBG pf line 1165 n " + mPlane?.Normal); return ResultStatus.kFail; }
+						return ResultStatus.kFail;
 					}
 				}
 				// Bit 2 rejects planes whose normal is at a right angle to Z, i.e. vertical
 				// planes.
 				if (((int)computeMode & 2) != 0) {
 					if (RrxUtilDb.isEqual(angle, 1.5707963267948966d) || RrxUtilDb.isEqual(angle, 4.71238898038469d)) {
-						{ System.Console.WriteLine("DBG pf line 1172 n " + mPlane?.Normal); return ResultStatus.kFail; }
+						return ResultStatus.kFail;
 					}
 				}
 				// Bits 4 or 8 keep only planes whose normal points below the horizontal. Any angle
 				// to +Z of pi/2 or less fails.
 				if (((int)computeMode & 12) != 0) {
 					if (RrxUtilDb.isSmaller(angle, 1.5707963267948966) || RrxUtilDb.isEqual(angle, 1.5707963267948966)) {
-						{ System.Console.WriteLine("DBG pf line 1179 n " + mPlane?.Normal); return ResultStatus.kFail; }
+						return ResultStatus.kFail;
 					}
 				}
 				// Bit 512 keeps only near-vertical planes. A normal with |Z| above 0.01 fails.
 				if (((int)computeMode & 512) != 0) {
 					if (RrxUtilDb.isBigger(Math.Abs(mPlane.Normal.Z), 0.01)) {
-						{ System.Console.WriteLine("DBG pf line 1185 n " + mPlane?.Normal); return ResultStatus.kFail; }
+						return ResultStatus.kFail;
 					}
 				}
 				XYZ intersectionPoint = null;
@@ -1194,7 +1194,7 @@ namespace Jalranix.RrxUtils {
 				if (RrxUtilDb.isEqual(mPlane.Normal.Z, 0)) {
 					Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
 					if (plane == null) {
-						{ System.Console.WriteLine("DBG pf line 1197 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+						return ResultStatus.kInvalidInput;
 					}
 					mPlaneDirection = RrxBody.getPlanesIntersectionVector(mPlane, plane, ref intersectionPoint);
 				} else {
@@ -1228,7 +1228,7 @@ namespace Jalranix.RrxUtils {
 				// model space.
 				RrxGeometryUtils.getProfileElevation(mCurves, ref mPlanePoint);
 				if (mPlanePoint == null) {
-					{ System.Console.WriteLine("DBG pf line 1231 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+					return ResultStatus.kInvalidInput;
 				}
 				// Triangulated data goes straight to createProfile, without loop sorting or
 				// overlap cutting.
@@ -1246,7 +1246,7 @@ namespace Jalranix.RrxUtils {
 					prof = RrxGeProfile.createFromCurves(mCurves);
 				}
 				if (prof == null) {
-					{ System.Console.WriteLine("DBG pf line 1249 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+					return ResultStatus.kInvalidInput;
 				}
 				if (bFirstProfileOnly) {
 					int num2 = prof.RingCount;
@@ -1273,7 +1273,7 @@ namespace Jalranix.RrxUtils {
 				XYZ xYZ5 = null;
 				RrxGeometryUtils.getProfileElevation(mCurves1, ref xYZ5);
 				if (xYZ5 == null) {
-					{ System.Console.WriteLine("DBG pf line 1276 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+					return ResultStatus.kInvalidInput;
 				}
 				// The plane point ends up at the lower of the two faces' elevations.
 				if (RrxUtilDb.isSmaller(xYZ5.Z, mPlanePoint.Z)) {
@@ -1314,7 +1314,7 @@ namespace Jalranix.RrxUtils {
 						}
 					}
 					if (prof1 == null) {
-						{ System.Console.WriteLine("DBG pf line 1317 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+						return ResultStatus.kInvalidInput;
 					}
 					// Both profiles get exterior rings marked solid and self-intersections
 					// resolved before the boolean intersection.
@@ -1322,11 +1322,7 @@ namespace Jalranix.RrxUtils {
 					prof.validateSelfIntersecting2();
 					prof1.makeAllExteriorRingsNonVoid();
 					prof1.validateSelfIntersecting2();
-					System.Console.WriteLine("DBG prof " + prof.Area + " rings " + prof.RingCount + " prof1 " + prof1.Area + " rings " + prof1.RingCount + " tr " + mTransform.BasisX + mTransform.BasisY + mTransform.BasisZ);
-					foreach (CurveArray ca in mCurves) foreach (Curve c in ca) System.Console.WriteLine("DBG c " + c.GetEndPoint(0) + " " + c.GetEndPoint(1));
-					foreach (CurveArray ca in mCurves1) foreach (Curve c in ca) System.Console.WriteLine("DBG c1 " + c.GetEndPoint(0) + " " + c.GetEndPoint(1));
 					RrxGeProfile rrxGeProfile = prof.intersectWith(prof1);
-					System.Console.WriteLine("DBG inter " + (rrxGeProfile == null ? -1 : rrxGeProfile.Area));
 					mProfile = rrxGeProfile;
 					// When the plain intersection fails, triangulated data retries under looser
 					// options (0.01, 0.01), and other data uses intersectWithM2.
@@ -1348,14 +1344,14 @@ namespace Jalranix.RrxUtils {
 						RrxGeProfile insideProfile = new RrxGeProfile();
 						mProfile = insideProfile;
 						if (insideProfile == null) {
-							{ System.Console.WriteLine("DBG pf line 1347 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+							return ResultStatus.kInvalidInput;
 						}
 						insideProfile.addRingsFrom(prof);
 					} else if (RrxGeometryUtils.isCurveLoopInsideCurveLoop(mCurves1, prof1.pointInsideProfile(), mCurves, prof, ref bInside) == ResultStatus.kOk && bInside) {
 						RrxGeProfile insideProfile1 = new RrxGeProfile();
 						mProfile = insideProfile1;
 						if (insideProfile1 == null) {
-							{ System.Console.WriteLine("DBG pf line 1354 n " + mPlane?.Normal); return ResultStatus.kInvalidInput; }
+							return ResultStatus.kInvalidInput;
 						}
 						insideProfile1.addRingsFrom(prof1);
 					}
@@ -1373,7 +1369,7 @@ namespace Jalranix.RrxUtils {
 					}
 				}
 				if (mProfile == null) {
-					{ System.Console.WriteLine("DBG pf line 1372 n " + mPlane?.Normal); return ResultStatus.kFail; }
+					return ResultStatus.kFail;
 				}
 				// All flattened curves share one Z, so the first curve's start gives the elevation
 				// that get3DCurves adds back.
@@ -1386,7 +1382,7 @@ namespace Jalranix.RrxUtils {
 				if (((int)computeMode & 16) != 0) {
 					RrxGeProfile outerContour2 = mProfile.getOuterContour();
 					if (outerContour2 == null) {
-						{ System.Console.WriteLine("DBG pf line 1385 n " + mPlane?.Normal); return ResultStatus.kFail; }
+						return ResultStatus.kFail;
 					}
 					RrxGeProfile mProfile4 = this.mProfile;
 					if (mProfile4 != null) {

@@ -46,6 +46,9 @@ namespace Jalranix.Tests.p013
             return "<segment element=\"" + wall + "\"><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
         }
 
+        // Calculate, as a user runs it: the default style's ranges ticked (furniture aside) and the
+        // CSV output picked, Compute, then OK (the framework module started first, as the host does).
+        // The Office is 20 x 15 ft and 10 ft high.
         [Fact]
         public void CalculateComputesTheRoomsSurfaces()
         {
@@ -54,7 +57,7 @@ namespace Jalranix.Tests.p013
             RrxCommonApp common = new RrxCommonApp();
             RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            string report = "";
+            RrxRoomQuantityData office = null;
             try
             {
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
@@ -62,8 +65,7 @@ namespace Jalranix.Tests.p013
                 host.UIApp.OpenAndActivateDocument(path);
                 Dialogs.Answer(form =>
                 {
-                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
-                    foreach (DataGridViewRow row in grid.Rows)
+                    foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
                     {
                         string name = row.Cells[0].Value as string;
                         if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
@@ -71,23 +73,20 @@ namespace Jalranix.Tests.p013
                         if (name == "Output type")
                             row.Cells[1].Value = "CSV";
                     }
-                    foreach (DataGridViewRow row in grid.Rows)
-                        report += row.Cells[0].Value + " = " + row.Cells[1].Value + "\n";
                     Dialogs.Press(form, "mButtonCompute");
                     RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
-                    report += "rooms " + style.RoomQuantityDataArray.size() + " wall " + style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kWall) + " out " + style.OutputType + " sel " + style.Selection.RoomSelection.Size + "\n";
                     for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
-                    {
-                        RrxRoomQuantityData data = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
-                        report += data.Room.Name + " wall " + data[RoomSurfaceType.kWall] + " floor " + data[RoomSurfaceType.kFloor] + " ceiling " + data[RoomSurfaceType.kCeiling] + " circ " + data.TotalLength + " n " + data.WallSurfaces.size() + "/" + data.FloorSurfaces.size() + "/" + data.SlabSurfaces.size() + "\n";
-                        RrxRoomCacheData c = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(data.Room, false);
-                        if (c != null) report += " cache " + c.WallElements.Size + "/" + c.FloorElements.Size + "/" + c.SlabElements.Size + " shell " + (c.RoomClosedShell == null ? -1 : c.RoomClosedShell.Volume) + "\n";
-                    }
+                        if ((style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData).Room.Id.IntegerValue == 200)
+                            office = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
                     Dialogs.Press(form, "OK");
                 });
                 string message = "";
-                Result result = new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet());
-                System.Console.WriteLine(report + "\n" + result + " " + message);
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.NotNull(office);
+                Assert.Equal(70, office.TotalLength, 6);
+                Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
+                Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
+                Assert.Equal(700, office[RoomSurfaceType.kWall], 6);
             }
             finally
             {
