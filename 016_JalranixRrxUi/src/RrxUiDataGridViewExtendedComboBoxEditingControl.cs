@@ -32,9 +32,10 @@ namespace Jalranix.RrxUi
     public void ExtCombo_SelectedIndexChanged(System.Object sender, System.EventArgs e)
     {
       this.EditingControlValueChanged = true;
-      // Needs a grid to have been assigned through EditingControlDataGridView before the selection
-      // first changes.
-      this.dataGridView.NotifyCurrentCellDirty(true);
+      // Mono's grid selects the cell's value in the control before it assigns
+      // EditingControlDataGridView; that first selection has no grid to notify yet.
+      if (this.dataGridView != null)
+        this.dataGridView.NotifyCurrentCellDirty(true);
       GC.KeepAlive(this);
     }
 

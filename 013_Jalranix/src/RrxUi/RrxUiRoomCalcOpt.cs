@@ -191,7 +191,7 @@ namespace Jalranix.RrxUi
                 options.CalculationStandard = standard.RoomBookStandard;
                 // The manager may hand back a different options object after the reset, so mData
                 // is taken from it again before the grid is rebuilt.
-                this.mData = (RrxIFormatQuantityData)RrxRoomQuantityCalculationManager.instance().CalculationOptions;
+                this.mData = RrxRoomQuantityCalculationManager.instance().CalculationOptions;
                 this.mGrdOptions.reset();
                 RrxRoomQuantityCalculationManager.instance().KeepSurfaceMaterials = false;
                 this.setDataToDialog();

@@ -235,6 +235,41 @@ namespace Jalranix.RrxData.RrxDeu
     }
 
     /// <summary>
+    /// Reads the values the user changed in this data's group back: IgnoreOpenings (Yes/No) and
+    /// MinArea. A value left unchanged keeps the data's value.
+    /// </summary>
+    /// <param name="properties">The dialog's properties.</param>
+    /// <returns>kOk; the read's status when a changed value cannot be read.</returns>
+    public override ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
+    {
+      string propertyGroupName = getPropertyGroupName();
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
+      if (resourceManager == null || propertyGroupName == null || properties == null)
+        return ResultStatus.kError;
+
+      RrxPropertyArray propertyArray = null;
+      properties.getPropertyArray(ref propertyArray, propertyGroupName);
+      if (propertyArray == null)
+        return ResultStatus.kOk;
+
+      bool bIgnoreOpenings = false;
+      ResultStatus status = RrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreOpenings, resourceManager.getString("CalculationOptionsDeuVOB_PropIgnore"), propertyArray);
+      if (status == ResultStatus.kOk)
+        IgnoreOpenings = bIgnoreOpenings ? Jalranix.RrxEnums.YesNo.kYes : Jalranix.RrxEnums.YesNo.kNo;
+      else if (status != ResultStatus.kNotModified)
+        return status;
+
+      double dMinArea = MinArea;
+      status = RrxPropertyFloat.getPropertyValue(ref dMinArea, resourceManager.getString("CalculationOptionsDeuVOB_PropMinArea"), propertyArray, true);
+      if (status == ResultStatus.kOk)
+        MinArea = dMinArea;
+      else if (status != ResultStatus.kNotModified)
+        return status;
+
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
     /// Handles the property's ModifiedEvent notification by updating the
     /// read-only status of the minimum area property.
     /// </summary>

@@ -89,6 +89,53 @@ namespace Jalranix.RrxData.RrxProperties {
          set { mbUseUnitConversion = value; }
       }
 
+      /// <summary>
+      /// Takes a number, or a text read through the unit converter in this range's unit, and
+      /// checks it against the range's bounds (an infinite side is not checked). The number is
+      /// handed back as interpretedValue and kept in InterpretedValue; a number outside the range
+      /// gives the kRange... status of the side it falls out of (open or closed, smaller or
+      /// larger), a value that is no number kInvalidInput.
+      /// </summary>
+      public override ResultStatus validate(object value, ref object interpretedValue) {
+         double dValue = 0.0;
+         string text = value as string;
+         if (text != null) {
+            if (Jalranix.RrxUtils.RrxUtilDb.unitConverter == null
+                || Jalranix.RrxUtils.RrxUtilDb.unitConverter.fromString(mUnit, text, ref dValue) != ResultStatus.kOk)
+               return ResultStatus.kInvalidInput;
+         }
+         else if (value is double || value is float || value is int) {
+            dValue = System.Convert.ToDouble(value);
+         }
+         else {
+            return ResultStatus.kInvalidInput;
+         }
+
+         bool leftOpen = mRangeType == ValidationRangeType.kLeftOpenedRightClosed || mRangeType == ValidationRangeType.kLeftOpenedRightOpened
+                         || mRangeType == ValidationRangeType.kLeftOpenedRightInfinite;
+         bool leftClosed = mRangeType == ValidationRangeType.kLeftClosedRightClosed || mRangeType == ValidationRangeType.kLeftClosedRightOpened
+                           || mRangeType == ValidationRangeType.kLeftClosedRightInfinite;
+         bool rightOpen = mRangeType == ValidationRangeType.kLeftClosedRightOpened || mRangeType == ValidationRangeType.kLeftOpenedRightOpened
+                          || mRangeType == ValidationRangeType.kLeftInfiniteRightOpened;
+         bool rightClosed = mRangeType == ValidationRangeType.kLeftClosedRightClosed || mRangeType == ValidationRangeType.kLeftOpenedRightClosed
+                            || mRangeType == ValidationRangeType.kLeftInfiniteRightClosed;
+
+         CompareStatus toMin = Jalranix.RrxUtils.RrxUtilDb.compare(dValue, mdRangeMin);
+         CompareStatus toMax = Jalranix.RrxUtils.RrxUtilDb.compare(dValue, mdRangeMax);
+         if (leftClosed && toMin == CompareStatus.kSmaller)
+            return ResultStatus.kRangeClosedSmaller;
+         if (leftOpen && toMin != CompareStatus.kBigger)
+            return ResultStatus.kRangeOpenSmaller;
+         if (rightClosed && toMax == CompareStatus.kBigger)
+            return ResultStatus.kRangeClosedLarger;
+         if (rightOpen && toMax != CompareStatus.kSmaller)
+            return ResultStatus.kRangeOpenLarger;
+
+         mdInterpretedValue = dValue;
+         interpretedValue = dValue;
+         return ResultStatus.kOk;
+      }
+
       protected override void Dispose( bool disposing ) {
          base.Dispose(disposing);
       }

@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.RrxApplication;
+using Jalranix.RrxDataManagers;
+using Xunit;
+
+namespace Jalranix.Tests.p013
+{
+    public class RrxCalculationOptionsTests
+    {
+        static Result runOptions(UIApplication app)
+        {
+            string message = "";
+            return new RrxCalculationOptionsCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet());
+        }
+
+        static DataGridViewRow row(Form form, string name)
+        {
+            return Dialogs.Find<DataGridView>(form).Rows.Cast<DataGridViewRow>().First(r => (r.Cells[0].Value as string) == name);
+        }
+
+        // Options, as a user works them: Change... to the German standard (keeping the materials),
+        // the floor openings' "Ignore small openings" switched, OK. The options are stored in the
+        // project; the next run, on options read again from there, shows the German standard with
+        // the switched option, and Restore defaults brings the standards file's value back.
+        [Fact]
+        public void OptionChangedAndConfirmedIsReadBackFromTheProject()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, RrxCalculationTests.Model);
+            RrxCommonApp common = new RrxCommonApp();
+            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string before = null, chosen = null, standard = null, readBack = null, restored = null;
+            try
+            {
+                Assert.Equal(Result.Succeeded, common.OnStartup(host));
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                // Buttons that open further dialogs are pressed from the dialog's message loop, so
+                // that the answers reach the dialogs they open.
+                Dialogs.Answer(
+                    options => options.BeginInvoke((MethodInvoker)(() =>
+                    {
+                        before = Dialogs.Find<TextBox>(options, "textActiveStandard").Text;
+                        Dialogs.Press(options, "Change...");
+                        DataGridView grid = Dialogs.Find<DataGridView>(options);
+                        grid.CurrentCell = row(options, "Ignore small openings").Cells[1];
+                        grid.BeginEdit(true);
+                        ComboBox combo = (ComboBox)grid.EditingControl;
+                        combo.SelectedItem = combo.Items.Cast<object>().First(item => item.ToString() != combo.Text);
+                        chosen = combo.Text;
+                        grid.EndEdit();
+                        Dialogs.Press(options, "OK");
+                    })),
+                    change =>
+                    {
+                        Dialogs.Find<ComboBox>(change, "mComboBoxStandard").Text = "German (DIN/VOB)";
+                        change.BeginInvoke((MethodInvoker)(() => Dialogs.Press(change, "OK")));
+                    },
+                    confirm => Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Change the standard and keep")).PerformClick());
+                Assert.Equal(Result.Succeeded, runOptions(host.UIApp));
+                Assert.Equal("International", before);
+                Assert.Equal("Yes", chosen);
+                Parameter stored = host.UIApp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("RoomBookInternationalOptions");
+                Assert.False(string.IsNullOrEmpty(stored?.AsString()));
+
+                RrxRoomQuantityCalculationManager.instance().reset(true);
+                Dialogs.Answer(options => options.BeginInvoke((MethodInvoker)(() =>
+                {
+                    standard = Dialogs.Find<TextBox>(options, "textActiveStandard").Text;
+                    readBack = (string)row(options, "Ignore small openings").Cells[1].Value;
+                    Dialogs.Press(options, "Restore defaults");
+                    restored = (string)row(options, "Ignore small openings").Cells[1].Value;
+                    Dialogs.Press(options, "Cancel");
+                })));
+                Assert.Equal(Result.Cancelled, runOptions(host.UIApp));
+                Assert.Equal("German (DIN/VOB)", standard);
+                Assert.Equal("Yes", readBack);
+                Assert.Equal("No", restored);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+                common.OnShutdown(host);
+            }
+        }
+    }
+}
