@@ -158,9 +158,8 @@ namespace Jalranix.RrxData
       {
         int nVersion = 0, nStandard = 0, nDetailLevel = 0, nComputationHeight = 0, nCulture = 0, nCount = 0;
         ResultStatus status = buffer.beginGetParameters(RrxContext.currentContext().document().ProjectInformation, definition, ref nVersion);
-        if (status != ResultStatus.kOk)
-          return status;
-        if (buffer.Length == 0)
+        // A project whose options parameter is missing or empty holds no options yet.
+        if (status != ResultStatus.kOk || buffer.Length == 0)
           return ResultStatus.kFileNotFound;
         buffer.getParameter(ref nStandard);
         buffer.getParameter(ref nDetailLevel);

@@ -27,6 +27,9 @@ namespace Jalranix.RrxParameters
             }
             if (parameter == null && bCreateIfNotExist)
             {
+                // A definition resolved in another document is not bound in this one: it is
+                // looked up again among this document's bindings, and bound when missing.
+                mDefinition = null;
                 if (RrxParametersManager.instance().createParameterDefinition(this) == ResultStatus.kOk && mDefinition != null)
                 {
                     parameter = elem.get_Parameter(mDefinition);

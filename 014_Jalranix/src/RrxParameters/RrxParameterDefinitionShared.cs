@@ -158,11 +158,11 @@ namespace Jalranix.RrxParameters
         {
             get
             {
-                // Built lazily and cached; a null return leaves the cache null only when no
-                // application is available, so a later call retries.
-                if (mCategorySet == null)
+                // Built again on each call from the current document's category: a set cached
+                // from the document of an earlier command would bind nothing in another one.
                 {
                     Category cat = null;
+                    mCategorySet = null;
                     if (RrxContext.currentContext().isApplicationValid())
                     {
                         mCategorySet = RrxContext.currentContext().application().Create.NewCategorySet();
@@ -173,8 +173,6 @@ namespace Jalranix.RrxParameters
                     }
 
                     RrxCacheManager.instance().getCategory(mBuiltInCategory, ref cat);
-                    // If the category cannot be found the empty set stays cached, and later calls
-                    // return that empty set instead of null.
                     if (cat == null)
                     {
                         return null;
