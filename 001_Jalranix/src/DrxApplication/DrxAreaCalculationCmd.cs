@@ -67,7 +67,7 @@ namespace Jalranix.DrxApplication
          Autodesk.Revit.DB.Parameter vParam = null;
          DrxResourceManager vAreaCalculationResMgr = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
          DrxResourceManager vResMgr = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
-         DrxResourceManager vCmnResMgr = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase, Jalranix.DrxUtils.DrxUtil.getCommonAssembly());
+         DrxResourceManager vCmnResMgr = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase_Project, Jalranix.DrxUtils.DrxUtil.getCommonAssembly());
          if (vAreaCalculationResMgr == null)
             return Result.Failed;
          if (vResMgr == null)

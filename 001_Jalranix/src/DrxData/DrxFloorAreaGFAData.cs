@@ -61,7 +61,7 @@ namespace Jalranix.DrxData
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
             DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
-            DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.kNone /* always English */);
+            DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Culture.kNeutral) /* always English */;
 
             if (rm == null)
             {
