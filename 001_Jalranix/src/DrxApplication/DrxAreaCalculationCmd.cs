@@ -95,10 +95,11 @@ namespace Jalranix.DrxApplication
             using (Jalranix.DrxDataManagers.DrxClonedElementsInstance clonedElements = new Jalranix.DrxDataManagers.DrxClonedElementsInstance())
             {
                Jalranix.DrxEnums.TaskDialogButtons button = Jalranix.DrxEnums.TaskDialogButtons.kInvalid;
-               // Any answer other than Yes cancels the command before the dialog opens. The
+               // A No to the repair of cloned elements (given back as Cancel) cancels the command
+               // before the dialog opens; without clones no question is asked (kInvalid). The
                // cloned-elements instance is disposed before returning.
                Jalranix.DrxUi.DrxAreasPrompt.checkForClonedElements(true, vAreaCalculationResMgr.getString("Command_Name_AreaCalculation"), ref button);
-               if (button != Jalranix.DrxEnums.TaskDialogButtons.kYes)
+               if (button == Jalranix.DrxEnums.TaskDialogButtons.kCancel)
                {
                   return Result.Cancelled;
                }

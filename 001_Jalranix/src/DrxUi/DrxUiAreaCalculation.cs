@@ -130,7 +130,10 @@ namespace Jalranix.DrxUi
 
                 mButtonCompute.Text = resMgr.getString(resXPath + "mButtonCompute.Text");
                 
-                dlgPropsData = null;
+                dlgPropsData = new DrxUiDialogPropertiesData(this, this);
+                dlgPropsData.setDialogControls(btnOK, btnCancel, btnHelp, mComboBoxFamily, mComboBoxType,
+                                               mButtonLoad, mButtonDuplicate, mButtonRename, mButtonDelete,
+                                               mDataGridView);
 
                 mDialogRoomSelection = null;
 

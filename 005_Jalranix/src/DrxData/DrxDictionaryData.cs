@@ -54,6 +54,15 @@ namespace Jalranix.DrxData
             }
         }
 
+        /// <summary>
+        /// Reads the items stored with the project information. The items store nothing of their
+        /// own, so none are read and open makes the default item (as the Brx copy).
+        /// </summary>
+        public override ResultStatus getParameters(DrxPersistencyContext context)
+        {
+            return ResultStatus.kOk;
+        }
+
         public override ResultStatus open()
         {
             using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
