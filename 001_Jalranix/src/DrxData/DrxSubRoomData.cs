@@ -574,10 +574,6 @@ namespace Jalranix.DrxData
                     }
                     else
                     {
-                        // Accountability is a percentage. Example: 50 gives a factor of 0.5, so an
-                        // area of 20 yields a living area of 10.
-                        double accEnt = mAccountability / 100.0;
-
                         // If the area is unchanged, the stored profile and areas are kept as they
                         // are.
                         if (DrxUtilDb.compare(ring.Area, mUnfinishedArea) != CompareStatus.kEquals)
@@ -600,66 +596,79 @@ namespace Jalranix.DrxData
                             
                             mUnfinishedArea = mProfile.Area;
 
-                            // The branches follow the room's reduction type:
-                            if (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedGlobal && (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedBySubareas || mbIsReductionByEdges))
-                            {
-                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedBySubareas && mbIsReductionByEdges)
-                                {
-                                    createProfileWithByEdgesReduction(mByEdgesReduction);
-
-                                    double profileWithFixedReductionArea;
-                                    // A failed offset counts as an area of 0, not as the unreduced
-                                    // area.
-                                    if (mProfileWithFixedReductionFailed)
-                                        profileWithFixedReductionArea = 0.0;
-                                    else
-                                        profileWithFixedReductionArea = Math.Abs(mProfileWithFixedReduction.Area);
-
-                                    mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
-                                    mRealArea = profileWithFixedReductionArea;
-                                    mLivingArea = profileWithFixedReductionArea * accEnt;
-                                }
-                                else
-                                {
-                                    // Here the reduction is a multiplier. Example: area 20, factor
-                                    // 0.9 and accountability 50 give a real area of 18 and a
-                                    // living area of 9.
-                                    double reduction = context.Room.ReductionData.getReduction(this);
-                                    double uArea = mUnfinishedArea;
-                                    mRealArea = uArea * reduction;
-                                    mLivingArea = uArea * accEnt * reduction;
-                                }
-                            }
-                            else
-                            {
-                                double offset;
-
-                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedGlobal)
-                                    offset = context.Room.ReductionData.FixedReductionGlobal;
-                                else
-                                    offset = mdFixedReduction;
-
-                                // For a subarea with a negative sign, the offset is flipped so it
-                                // moves the other way.
-                                if (SignPositive == YesNo.kNo)
-                                    offset = offset * -1;
-
-                                createProfileWithFixedReduction(offset);
-
-                                double profileWithFixedReductionArea;
-                                if (mProfileWithFixedReductionFailed)
-                                    profileWithFixedReductionArea = 0.0;
-                                else
-                                    profileWithFixedReductionArea = Math.Abs(mProfileWithFixedReduction.Area);
-
-                                mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
-                                mRealArea = profileWithFixedReductionArea;
-                                mLivingArea = profileWithFixedReductionArea * accEnt;
-                            }
+                            computeReducedAreas(context);
                         }
                     }
                     return stat;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The real and living areas of the subarea's profile (its unfinished area) under the
+        /// room's reduction and the subarea's accountability.
+        /// </summary>
+        public void computeReducedAreas(DrxAreaCalculationContext context)
+        {
+            // Accountability is a percentage. Example: 50 gives a factor of 0.5, so an
+            // area of 20 yields a living area of 10.
+            double accEnt = mAccountability / 100.0;
+
+            // The branches follow the room's reduction type:
+            if (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedGlobal && (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedBySubareas || mbIsReductionByEdges))
+            {
+                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedBySubareas && mbIsReductionByEdges)
+                {
+                    createProfileWithByEdgesReduction(mByEdgesReduction);
+
+                    double profileWithFixedReductionArea;
+                    // A failed offset counts as an area of 0, not as the unreduced
+                    // area.
+                    if (mProfileWithFixedReductionFailed)
+                        profileWithFixedReductionArea = 0.0;
+                    else
+                        profileWithFixedReductionArea = Math.Abs(mProfileWithFixedReduction.Area);
+
+                    mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
+                    mRealArea = profileWithFixedReductionArea;
+                    mLivingArea = profileWithFixedReductionArea * accEnt;
+                }
+                else
+                {
+                    // Here the reduction is a multiplier. Example: area 20, factor
+                    // 0.9 and accountability 50 give a real area of 18 and a
+                    // living area of 9.
+                    double reduction = context.Room.ReductionData.getReduction(this);
+                    double uArea = mUnfinishedArea;
+                    mRealArea = uArea * reduction;
+                    mLivingArea = uArea * accEnt * reduction;
+                }
+            }
+            else
+            {
+                double offset;
+
+                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedGlobal)
+                    offset = context.Room.ReductionData.FixedReductionGlobal;
+                else
+                    offset = mdFixedReduction;
+
+                // For a subarea with a negative sign, the offset is flipped so it
+                // moves the other way.
+                if (SignPositive == YesNo.kNo)
+                    offset = offset * -1;
+
+                createProfileWithFixedReduction(offset);
+
+                double profileWithFixedReductionArea;
+                if (mProfileWithFixedReductionFailed)
+                    profileWithFixedReductionArea = 0.0;
+                else
+                    profileWithFixedReductionArea = Math.Abs(mProfileWithFixedReduction.Area);
+
+                mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
+                mRealArea = profileWithFixedReductionArea;
+                mLivingArea = profileWithFixedReductionArea * accEnt;
             }
         }
 

@@ -131,10 +131,14 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kInvalidInput;
          using (ElementArray rooms = new ElementArray())
          {
-            getAllRoomsInProject(rooms);
+            areaCalculationType.Selection.updateRoomSelection();
+            DrxUtil.copy(rooms, areaCalculationType.Selection.RoomSelection);
+            if (rooms.Size == 0)
+               getAllRoomsInProject(rooms);
             using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
             {
                ResultStatus status = computeRoomDatas(context, rooms);
+               DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
                completeAreaCalculation();
                return status;
             }
@@ -142,8 +146,8 @@ namespace Jalranix.DrxDataManagers
       }
 
       /// <summary>
-      /// Takes the areas and the circumference of each placed room from the host, with the
-      /// room's accountability applied to its living area.
+      /// Computes each placed room's areas from its subareas (PrilavelRoomData.computeArea) and
+      /// writes them to the room.
       /// </summary>
       public ResultStatus computeRoomDatas(DrxAreaCalculationContext context, ElementArray rooms)
       {
@@ -156,15 +160,18 @@ namespace Jalranix.DrxDataManagers
             if (room == null || !isRoomNotDeleted(room))
                continue;
             DrxCacheRoomData cachedData = null;
-            if (getRoomFromCache(room, ref cachedData) != ResultStatus.kOk || cachedData == null)
+            if (getRoomFromCache(room, ref cachedData) != ResultStatus.kOk || cachedData == null
+               || cachedData.mRoomData.computeArea(context) != ResultStatus.kOk)
             {
                status = ResultStatus.kFail;
                continue;
             }
-            PrilavelRoomData roomData = cachedData.mRoomData;
-            roomData[AreaCalculationType.kReal] = room.Area;
-            roomData[AreaCalculationType.kLiving] = room.Area * roomData.Accountability / 100.0;
-            roomData.Circumference = room.Perimeter;
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+            {
+               persistencyContext.Element = room;
+               if (cachedData.mRoomData.setParameters(persistencyContext) != ResultStatus.kOk)
+                  status = ResultStatus.kFail;
+            }
             cachedData.Computed = true;
          }
          return status;

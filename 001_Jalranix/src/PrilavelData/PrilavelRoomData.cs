@@ -496,6 +496,52 @@ namespace Jalranix.PrilavelData
         }
 
         /// <summary>
+        /// The room's areas summed from its subareas: the main area is the room's outline, its
+        /// real and living areas under the room's reduction and accountability; each further
+        /// subarea (not ignored) adds with its sign. A room group in the context adds the room's
+        /// areas. (Written from its callers, the area calculation and the room edit dialog: the
+        /// decompiled class came without it.)
+        /// </summary>
+        public override ResultStatus computeArea(DrxAreaCalculationContext context)
+        {
+            if (context == null)
+                return ResultStatus.kNullReference;
+            Room room = Element as Room;
+            DrxSubRoomData mainSubRoom = mSubRoomDatas.checkMainArea(true);
+            if (room == null || mainSubRoom == null)
+                return ResultStatus.kInvalidData;
+            context.Room = this;
+
+            mainSubRoom.Profile.removeAllRings();
+            ResultStatus status = mainSubRoom.Profile.addRingsFrom(room.GetBoundarySegments(DrxGeometryUtils.getSpatialElementBoundaryOptions()));
+            if (status != ResultStatus.kOk)
+                return status;
+            mainSubRoom.UnfinishedArea = Math.Abs(mainSubRoom.Profile.Area);
+            mainSubRoom.Circumference = mainSubRoom.Profile.Perimeter;
+            mainSubRoom.computeReducedAreas(context);
+
+            mLivingArea = mUnfinishedArea = mUnfinishedFixedReductionArea = mRealArea = 0.0;
+            for (int i = 0; i < mSubRoomDatas.size(); ++i)
+            {
+                DrxSubRoomData subRoom = mSubRoomDatas.getAt(i) as DrxSubRoomData;
+                if (subRoom == null)
+                    continue;
+                if (subRoom != mainSubRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
+                    subRoom.validateData(context);
+                if (subRoom.Ignore == YesNo.kYes)
+                    continue;
+                double sign = subRoom.SignPositive == YesNo.kNo ? -1.0 : 1.0;
+                mLivingArea += sign * subRoom.LivingArea;
+                mUnfinishedArea += sign * subRoom.UnfinishedArea;
+                mUnfinishedFixedReductionArea += sign * subRoom.UnfinishedFixedReductionArea;
+                mRealArea += sign * subRoom.RealArea;
+            }
+            mCircumference = mainSubRoom.Circumference;
+            context.RoomGroupData?.addArea(context.AreaCalculationType, this);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Clones this object  (reference counted).
         /// </summary>
         /// <returns>The new copy.</returns>
