@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 
+using Jalranix.DrxData.DrxProperties;
+using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
@@ -12,7 +14,7 @@ namespace Jalranix.DrxData
     /// in which form (output format and template), which rooms and room groups it takes
     /// (selection) and what it exports to schedules. Written from its callers.
     /// </summary>
-    public class DrxAreaCalculationType : DrxDictionaryItemData
+    public class DrxAreaCalculationType : DrxDictionaryItemData, DrxIDataProperties
     {
         public enum EOutputFormat
         {
@@ -30,6 +32,8 @@ namespace Jalranix.DrxData
         private readonly DrxAreaCalculationSelectionData mSelection;
         /// <summary>Export-to-schedule flags; bit 0 switches the export on.</summary>
         private readonly DrxBitFlag mExportToSchedule;
+        /// <summary>The subareas looked for (under stairs, under the roof, niches) and the contours drawn of them.</summary>
+        private bool mbDetectUnderStair, mbDetectUnderRoof, mbDetectNiche, mbStairContours, mbRoofContours, mbNicheContours;
 
         public DrxAreaCalculationType()
         {
@@ -69,7 +73,172 @@ namespace Jalranix.DrxData
             mOutputTemplate = source.mOutputTemplate;
             mSelection.copyFrom(source.mSelection);
             mExportToSchedule.op_Assign(source.mExportToSchedule);
+            mbDetectUnderStair = source.mbDetectUnderStair;
+            mbDetectUnderRoof = source.mbDetectUnderRoof;
+            mbDetectNiche = source.mbDetectNiche;
+            mbStairContours = source.mbStairContours;
+            mbRoofContours = source.mbRoofContours;
+            mbNicheContours = source.mbNicheContours;
         }
+
+        #region Properties of the area calculation dialog
+
+        // The type's page of the area calculation dialog: the groups and rows its dialog looks up
+        // by name (selection, range, visual representation, project data, output). (Written from
+        // their caller, the area calculation dialog, after the Rrx calculation style: the
+        // decompiled class came without them.)
+
+        private static readonly string[] sGenerateFlags = { "AreaCalculationType_PropGenerateProjectData", "AreaCalculationType_PropGenerateRoom",
+            "AreaCalculationType_PropGenerateSubroom", "AreaCalculationType_PropGenerateRoomgroup", "AreaCalculationType_PropGenerateFloorArea" };
+        private static readonly DrxUiStringResources.EStrings[] sOutputFormats = { DrxUiStringResources.EStrings.kAreaCalculationType_PropOutputTypeExcel,
+            DrxUiStringResources.EStrings.kAreaCalculationType_PropOutputTypeCSV, DrxUiStringResources.EStrings.kAreaCalculationType_PropOutputTypeQTO };
+
+        private static string res(string key)
+        {
+            return DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational).getString(key);
+        }
+
+        private bool[] flags()
+        {
+            return new[] { mbDetectUnderStair, mbDetectUnderRoof, mbDetectNiche, mbStairContours, mbRoofContours, mbNicheContours };
+        }
+
+        private static readonly string[] sFlagNames = { "AreaCalculationType_PropDetectUnderStair", "AreaCalculationType_PropDetectUnderRoof",
+            "AreaCalculationType_PropDetectNiche", "AreaCalculationType_PropStairContours", "AreaCalculationType_PropRoofContours", "AreaCalculationType_PropNicheContours" };
+
+        public virtual ResultStatus createProperties(DrxPropertiesContext context)
+        {
+            DrxPropertyArrayArray properties = context?.Properties;
+            if (properties == null)
+                return ResultStatus.kNullReference;
+            int index = 0;
+            DrxPropertyArray array = null;
+            properties.createPropertyArray(ref array, res("AreaCalculationType_PropGroupSelection"), 0);
+            if (array != null)
+            {
+                DrxPropertyInteger.createProperty(res("AreaCalculationType_RoomNumber"), array, index++, false);
+                DrxPropertyInteger.createProperty(res("AreaCalculationType_RoomGroupNumber"), array, index++, false);
+                DrxPropertyButton.createProperty(res("AreaCalculationType_PropSelection"), array, index++, "...");
+            }
+            properties.createPropertyArray(ref array, res("AreaCalculationType_PropGroupRange"), 1);
+            for (int i = 0; i < 3 && array != null; i++)
+                DrxPropertyCheckBox.createProperty(res(sFlagNames[i]), array, index++, false);
+            properties.createPropertyArray(ref array, res("AreaCalculationType_PropGroupVisualRepresentation"), 2);
+            for (int i = 3; i < 6 && array != null; i++)
+                DrxPropertyCheckBox.createProperty(res(sFlagNames[i]), array, index++, false);
+            properties.createPropertyArray(ref array, res("AreaCalculationType_PropGroupGenerateProjectData"), 3);
+            for (int i = 0; i < sGenerateFlags.Length && array != null; i++)
+                DrxPropertyCheckBox.createProperty(res(sGenerateFlags[i]), array, index++, false);
+            properties.createPropertyArray(ref array, res("AreaCalculationType_PropGroupOutput"), 4);
+            if (array != null)
+            {
+                DrxArray formats = new DrxArray();
+                foreach (DrxUiStringResources.EStrings format in sOutputFormats)
+                    formats.add(DrxUiStringResources.getString(format));
+                DrxPropertyStringList.createProperty(res("AreaCalculationType_PropOutputFormat"), array, index++, formats, false);
+            }
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus setDataToDialog(DrxPropertiesContext context)
+        {
+            DrxPropertyArrayArray properties = context?.Properties;
+            if (properties == null)
+                return ResultStatus.kNullReference;
+            bool bAdd = context.Add;
+            properties.beginSetingData(this, bAdd);
+            DrxPropertyArray array = null;
+            using (DrxPropertyParameters parameters = new DrxPropertyParameters())
+            {
+                mSelection.updateRoomSelection();
+                properties.getPropertyArray(ref array, res("AreaCalculationType_PropGroupSelection"));
+                if (array != null)
+                {
+                    parameters.setIntValue(DrxRoomManagerBase.instanceBase().countNotDeletedRooms(mSelection.Rooms), bAdd, true, false, null);
+                    DrxPropertyBase.setPropertyValue(res("AreaCalculationType_RoomNumber"), array, parameters);
+                    parameters.setIntValue(mSelection.RoomGroups.Size, bAdd, true, false, null);
+                    DrxPropertyBase.setPropertyValue(res("AreaCalculationType_RoomGroupNumber"), array, parameters);
+                    // The button works on a copy; getDataFromDialog takes it over.
+                    DrxAreaCalculationSelectionData selection = new DrxAreaCalculationSelectionData();
+                    selection.copyFrom(mSelection);
+                    parameters.setValue(selection, bAdd, false, false, null);
+                    DrxPropertyBase.setPropertyValue(res("AreaCalculationType_PropSelection"), array, parameters);
+                }
+                bool[] values = flags();
+                for (int i = 0; i < sFlagNames.Length; i++)
+                {
+                    properties.getPropertyArray(ref array, res(i < 3 ? "AreaCalculationType_PropGroupRange" : "AreaCalculationType_PropGroupVisualRepresentation"));
+                    parameters.setValue(values[i], bAdd, false, false, null);
+                    if (array != null)
+                        DrxPropertyBase.setPropertyValue(res(sFlagNames[i]), array, parameters);
+                }
+                properties.getPropertyArray(ref array, res("AreaCalculationType_PropGroupGenerateProjectData"));
+                for (int i = 0; i < sGenerateFlags.Length && array != null; i++)
+                {
+                    parameters.setValue(mExportToSchedule.isSetFlag((uint)i), bAdd, false, false, null);
+                    DrxPropertyBase.setPropertyValue(res(sGenerateFlags[i]), array, parameters);
+                }
+                properties.getPropertyArray(ref array, res("AreaCalculationType_PropGroupOutput"));
+                if (array != null)
+                {
+                    parameters.setStringValue(DrxUiStringResources.getString(sOutputFormats[(int)mOutputFormat]), bAdd, false, false);
+                    DrxPropertyBase.setPropertyValue(res("AreaCalculationType_PropOutputFormat"), array, parameters);
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus getDataFromDialog(DrxPropertiesContext context)
+        {
+            DrxPropertyArrayArray properties = context?.Properties;
+            if (properties == null)
+                return ResultStatus.kNullReference;
+            properties.beginGettingData(this);
+            DrxPropertyArray array = null;
+            object selection = null;
+            properties.getPropertyArray(ref array, res("AreaCalculationType_PropGroupSelection"));
+            if (array != null && DrxPropertyButton.getPropertyValue(ref selection, res("AreaCalculationType_PropSelection"), array) == ResultStatus.kOk
+                && selection is DrxAreaCalculationSelectionData selectionData)
+            {
+                mSelection.copyFrom(selectionData);
+                mSelection.updateRoomSelection();
+            }
+            bool value = false;
+            for (int i = 0; i < sFlagNames.Length; i++)
+            {
+                properties.getPropertyArray(ref array, res(i < 3 ? "AreaCalculationType_PropGroupRange" : "AreaCalculationType_PropGroupVisualRepresentation"));
+                if (array == null || DrxPropertyCheckBox.getPropertyValue(ref value, res(sFlagNames[i]), array) != ResultStatus.kOk)
+                    continue;
+                if (i == 0) mbDetectUnderStair = value;
+                else if (i == 1) mbDetectUnderRoof = value;
+                else if (i == 2) mbDetectNiche = value;
+                else if (i == 3) mbStairContours = value;
+                else if (i == 4) mbRoofContours = value;
+                else mbNicheContours = value;
+            }
+            properties.getPropertyArray(ref array, res("AreaCalculationType_PropGroupGenerateProjectData"));
+            for (int i = 0; i < sGenerateFlags.Length && array != null; i++)
+            {
+                if (DrxPropertyCheckBox.getPropertyValue(ref value, res(sGenerateFlags[i]), array) == ResultStatus.kOk)
+                    mExportToSchedule.setFlag((uint)i, value);
+            }
+            string format = null;
+            properties.getPropertyArray(ref array, res("AreaCalculationType_PropGroupOutput"));
+            if (array != null && DrxPropertyStringList.getPropertyValue(ref format, res("AreaCalculationType_PropOutputFormat"), array) == ResultStatus.kOk)
+            {
+                int found = System.Array.FindIndex(sOutputFormats, f => DrxUiStringResources.getString(f) == format);
+                if (found >= 0)
+                    mOutputFormat = (EOutputFormat)found;
+            }
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
+        {
+            return ResultStatus.kOk;
+        }
+
+        #endregion
 
         public override string dictionaryName()
         {

@@ -68,7 +68,7 @@ namespace Jalranix.DrxData
         public override ResultStatus createDefaultItem()
         {
             base.createDefaultItem();
-            if (mDictionaryItems.get(msDefaultItemName) as DrxAreaCalculationType != null)
+            if (mDictionaryItems.get(msDefaultItemName, -2) as DrxAreaCalculationType != null)
                 return ResultStatus.kOk;
             else
                 return ResultStatus.kNotSet;

@@ -97,13 +97,13 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
             }
 
-            if (this.mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
+            if (this.mDictionaryItems.get(dictionaryItemNewName, -2) is DrxDictionaryItemData)
             {
                 return ResultStatus.kAlreadyInList;
             }
@@ -130,7 +130,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kNotExecutable;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
@@ -147,7 +147,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;

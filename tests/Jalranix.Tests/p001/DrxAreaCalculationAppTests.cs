@@ -9,9 +9,11 @@ using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxGeometry;
+using Jalranix.DrxData.DrxProperties;
 using Jalranix.DrxUtils;
 using Jalranix.PrilavelData;
 using Jalranix.PrilavelGeometry;
+using Jalranix.DrxUi;
 using Xunit;
 
 namespace Jalranix.Tests.p001
@@ -59,34 +61,75 @@ namespace Jalranix.Tests.p001
             }
         }
 
-        // The room manager reads a placed room into its cache once and computes its real area
-        // from the host room; the living area is the real area times the room's accountability.
+        // A room's areas follow its subareas: the main area is the room's outline (4 x 3 = 12),
+        // a proportional reduction of 10 % takes the real area to 10.8 and a calculation factor
+        // of 50 the living area to 5.4; a manual subarea of 2 x 1 with negative sign is taken off
+        // (10 unfinished, 9 real, 4.5 living); the areas are written to the room.
         [Fact]
-        public void RoomAreasAreComputedFromTheHostRoom()
+        public void RoomAreasFollowSubareasReductionAndFactor()
         {
-            // The module's start registers where its resources are; here no module started.
-            foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational })
-                DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
-            string path = model(Office);
+            DrxScheduleExportTests.withModel("<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>" + Office + "</model>", document =>
+            {
+                Element room = document.GetElement(new ElementId(20));
+                DrxRoomManager manager = DrxRoomManager.instance();
+                manager.reset();
+                ElementArray rooms = new ElementArray();
+                rooms.Append(room);
+                PrilavelRoomData data = null;
+                Assert.Equal(ResultStatus.kOk, manager.getRoomData(room, ref data));
+                data.ReductionData.ReductionType = RoomReductionType.kProportional;
+                data.ReductionData.ProportionalReduction = 10;
+                data.Accountability = 50;
+                using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+                    Assert.Equal(ResultStatus.kOk, manager.computeRoomDatas(context, rooms));
+                Assert.Equal(12.0, data[AreaCalculationType.kUnfinished], 9);
+                Assert.Equal(10.8, data[AreaCalculationType.kReal], 9);
+                Assert.Equal(5.4, data[AreaCalculationType.kLiving], 9);
+                Assert.Equal(14.0, data.Circumference, 9);
+                Assert.Equal(10.8, room.LookupParameter("Real Area").AsDouble(), 9);
+
+                DrxSubRoomData niche = new DrxSubRoomData { UnfinishedArea = 2.0, RealArea = 1.8, LivingArea = 0.9, SignPositive = YesNo.kNo };
+                data.SubRoomDatas.add(niche);
+                using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+                    Assert.Equal(ResultStatus.kOk, manager.computeRoomDatas(context, rooms));
+                Assert.Equal(10.0, data[AreaCalculationType.kUnfinished], 9);
+                Assert.Equal(9.0, data[AreaCalculationType.kReal], 9);
+                Assert.Equal(4.5, data[AreaCalculationType.kLiving], 9);
+                manager.reset();
+            });
+        }
+
+        // Calculate as the host runs it: the dialog's selection button opens the room selection,
+        // where all rooms are checked; Compute writes each selected room's areas (office 4 x 3,
+        // store 2 x 2) and OK closes the dialog.
+        [Fact]
+        public void CalculateComputesTheSelectedRoomsAreas()
+        {
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            string store = Office.Replace("id=\"20\" name=\"Office\" number=\"1\"", "id=\"21\" name=\"Store\" number=\"2\"").Replace("4,", "2,").Replace(",3,", ",2,");
+            string path = model(Office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>");
             try
             {
-                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
-                using (new DrxContext(document))
+                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                // The selection opens its dialog from the form's own message loop, as a click does.
+                Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
                 {
-                    DrxRoomManager manager = DrxRoomManager.instance();
-                    manager.reset();
-                    ElementArray rooms = new ElementArray();
-                    rooms.Append(document.GetElement(new ElementId(20)));
-                    using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
-                        Assert.Equal(ResultStatus.kOk, manager.computeRoomDatas(context, rooms));
-                    PrilavelRoomData data = null;
-                    Assert.Equal(ResultStatus.kOk, manager.getRoomData(document.GetElement(new ElementId(20)), ref data));
-                    Assert.Equal(12.0, data[AreaCalculationType.kReal], 9);
-                    Assert.Equal(12.0 * data.Accountability / 100.0, data[AreaCalculationType.kLiving], 9);
-                    Assert.Same(data, manager.getCachedRoomData(document.GetElement(new ElementId(20))).mRoomData);
-                    manager.reset();
-                    Assert.Null(manager.getCachedRoomData(document.GetElement(new ElementId(20))));
-                }
+                    DrxPropertyArray selection = null;
+                    Dialogs.Find<DrxUiPropertyListView>(form).PropertyArrayArray.getPropertyArray(ref selection, "Selection");
+                    Dialogs.Press(form, "Compute");
+                    Dialogs.Press(form, "OK");
+                })), rooms =>
+                {
+                    Dialogs.Press(rooms, "btnRoomsCheckAll");
+                    Dialogs.Press(rooms, "OK");
+                });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new DrxAreaCalculationCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(12.0, document.GetElement(new ElementId(20)).LookupParameter("Real Area").AsDouble(), 9);
+                Assert.Equal(4.0, document.GetElement(new ElementId(21)).LookupParameter("Living Area").AsDouble(), 9);
+                app.OnShutdown(host);
             }
             finally
             {
