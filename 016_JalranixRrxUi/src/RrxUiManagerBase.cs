@@ -99,7 +99,7 @@ namespace Jalranix.RrxUi
 			files.removeAll();
 
 			// only template file for Excel v.12 or above support
-			FileInfo[] rgFiles = di.GetFiles("*.xlt");
+			FileInfo[] rgFiles = di.GetFiles("*.xlt*");
 			for (int i = 0; i < rgFiles.Length; i++)
 			{
 				FileInfo fi = rgFiles[i];

@@ -9,10 +9,6 @@ internal unsafe partial class Module1
     /// <summary>The kernel's bridge flag on an edge.</summary>
     internal static int aaq = AModeler.Entity.kBridgeFlag;
 
-    /// <summary>Copy-constructs an 8-byte ATL handle.</summary>
-    internal static void agz(void* target, void* source) { *(long*)target = *(long*)source; }
-    /// <summary>Destructs an 8-byte ATL handle.</summary>
-    internal static void aho(void* target) { *(long*)target = 0; }
 
     /// <summary>Sets flags on an entity.</summary>
     internal static void coc(AModeler.Entity* entity, int flags) { entity->setFlags(flags); }

@@ -1,54 +1,78 @@
-// Stand-in for the native Excel automation behind BrxExcelManager (the MFC Excel wrappers
-// CApplication/CWorkbook/CWorksheet, the native wide-string type ATL.w and the native half of
-// BrxExcelManager). There is no Excel here: no session starts and no placeholder is found.
-using System;
-
-namespace ATL
-{
-    /// <summary>Opaque native wide string.</summary>
-    public struct w { }
-}
-
-/// <summary>Opaque Excel application wrapper.</summary>
-public struct CApplication { }
-
-/// <summary>Opaque Excel workbook wrapper.</summary>
-public struct CWorkbook { }
-
-/// <summary>Opaque Excel worksheet wrapper.</summary>
-public struct CWorksheet { }
+// Stand-in for the native half of BrxExcelManager: the Excel session (through the wrappers in
+// Excel.cs) and the cells the output managers write, which go to the CSV export manager instead
+// when the output is CSV.
+using System.Globalization;
+using System.IO;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxDataManagers
 {
     public partial class BrxExcelManager
     {
         /// <summary>
-        /// Starting Excel needs the native automation; without it no session starts.
+        /// Starts Excel with a new workbook made from the template sFileName; for CSV output, a new
+        /// CSV file instead. False when the template can't be opened.
         /// </summary>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-        public unsafe static Boolean startExcel(ATL.w* sFileName, Boolean bVisible)
+        public unsafe static bool startExcel(ATL.w* sFileName, bool bVisible)
         {
             cleanVariables();
-            return false;
+            if (BrxCSVExportManager.instance().IsCSVOutput)
+                return BrxCSVExportManager.instance().init() == ResultStatus.kOk;
+            return ExcelSession.start(sFileName->ToString(), bVisible, ref mApp, ref mBook, ref mSheet);
         }
 
         /// <summary>
-        /// Drops the session pointers.
+        /// Closes the session and drops its pointers.
         /// </summary>
         public unsafe static void cleanVariables()
         {
-            mSheet = null;
-            mBook = null;
-            mApp = null;
+            ExcelSession.stop(ref mApp, ref mBook, ref mSheet);
         }
 
         /// <summary>
-        /// No sheet is open, so no placeholder is found; row and col are left as they are.
+        /// The row and col (1-based) of the sheet's first cell holding placeHolder (bStarting), or of
+        /// the next one after row and col; false, leaving them as they are, when there is none.
         /// </summary>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-        public static Boolean getPlaceholderPosition(String placeHolder, Boolean bStarting, ref int row, ref int col)
+        public unsafe static bool getPlaceholderPosition(string placeHolder, bool bStarting, ref int row, ref int col)
         {
-            return false;
+            return ExcelSession.find(mSheet, placeHolder, bStarting, ref row, ref col);
+        }
+
+        /// <summary>
+        /// Writes text to the cell at row and col (1-based; the column shift is added).
+        /// </summary>
+        public unsafe static bool setCellValue(int row, int col, string value)
+        {
+            if (BrxCSVExportManager.instance().IsCSVOutput)
+                return BrxCSVExportManager.instance().insertStr(row - 1, col - 1 + dColShift, value ?? "") == ResultStatus.kOk;
+            return ExcelSession.setValue(mSheet, row, col + dColShift, new COleVariant(value ?? ""), null);
+        }
+
+        /// <summary>
+        /// Writes a number in the given format to the cell at row and col.
+        /// </summary>
+        public unsafe static bool setCellValue(int row, int col, double value, string format)
+        {
+            if (BrxCSVExportManager.instance().IsCSVOutput)
+                return setCellValue(row, col, value.ToString(format, CultureInfo.CurrentCulture));
+            return ExcelSession.setValue(mSheet, row, col + dColShift, new COleVariant(value), format);
+        }
+
+        /// <summary>
+        /// Saves the workbook as fileName; for CSV output, writes the CSV file fileName (put after the
+        /// export manager's path when it names no folder).
+        /// </summary>
+        public unsafe static bool saveWorkbook(string fileName)
+        {
+            BrxCSVExportManager csv = BrxCSVExportManager.instance();
+            if (!csv.IsCSVOutput)
+                return ExcelSession.saveAs(mBook, fileName);
+            if (csv.CSVFiler == null || csv.setOutputFilename(fileName) != ResultStatus.kOk)
+                return false;
+            csv.CSVFiler.writeToStringBuilder();
+            File.WriteAllText(csv.CSVFileName, csv.CSVFiler.StringBuilderContent.ToString());
+            return true;
         }
     }
 }

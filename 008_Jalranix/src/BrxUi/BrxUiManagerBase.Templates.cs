@@ -29,7 +29,7 @@ namespace Jalranix.BrxUi
 			files.removeAll();
 
 			// only template file for Excel v.12 or above support
-			FileInfo[] rgFiles = di.GetFiles("*.xlt");
+			FileInfo[] rgFiles = di.GetFiles("*.xlt*");
 			for (int i = 0; i < rgFiles.Length; i++)
 			{
 				FileInfo fi = rgFiles[i];

@@ -1,6 +1,5 @@
 using Jalranix.RrxUtils;
 using Jalranix.RrxDataManagers;
-using ATL;
 
 namespace Jalranix.RrxDataManagers
 {
@@ -32,7 +31,7 @@ namespace Jalranix.RrxDataManagers
         /// <summary>
         /// Always starts without the second option; use the two-argument overload to pass true.
         /// </summary>
-        public static unsafe bool startExcel(m* sFileName)
+        public static unsafe bool startExcel(ATL.w* sFileName)
         {
             return startExcel(sFileName, false);
         }
@@ -49,30 +48,5 @@ namespace Jalranix.RrxDataManagers
         {
             dColShift = column;
         }
-    }
-}
-
-namespace ATL
-{
-    [System.Runtime.CompilerServices.NativeCppClassAttribute()]
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
-    public struct m
-    {
-        /// <summary>
-        /// Opaque 8-byte handle; copies and destruction must go through copyConstruct and destruct.
-        /// </summary>
-        private long data;
-        [System.Runtime.CompilerServices.SpecialName]
-        public static unsafe void copyConstruct(m* target, m* source)
-        {
-            Module1.agz(target, source);
-        }
-
-        [System.Runtime.CompilerServices.SpecialName]
-        public static unsafe void destruct(m* target)
-        {
-            Module1.aho(target);
-        }
-
     }
 }
