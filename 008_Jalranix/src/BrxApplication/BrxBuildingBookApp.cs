@@ -65,12 +65,12 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             if (application == null)
                 return Result.Failed;
 
-            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, false))
+            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, true))
             {
                 mApplication = this;
                 // The module's resources sit in this assembly; the panel and the data registered
                 // below read them, so the assembly is made known first (as the Drx start does).
-                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational })
+                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational, Modules.kBuildingBookInternational_Excel })
                     BrxResourceManagerProvider.setResourceAssembly(resourceModule, Assembly.GetExecutingAssembly());
                 CyvivikApplicationManager.instance().registerApplication(this);
                 BrxApplicationEvents.instance().initApplicationEvents(application);

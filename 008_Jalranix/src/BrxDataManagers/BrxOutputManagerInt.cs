@@ -42,31 +42,40 @@ namespace Jalranix.BrxDataManagers
 		}
 
     /// <summary>
-    /// The format strings start empty; the workbook formats are Excel's, outside code.
+    /// The number formats of lengths and areas in the output.
     /// </summary>
     public virtual void initData()
     {
-      sFormatLength = string.Empty;
-      sFormatArea = string.Empty;
+      sFormatLength = "0.00";
+      sFormatArea = "0.00";
       mbHasOverrides = false;
     }
 
     /// <summary>
     /// Writes the calculation type's output, one section per element kind and the project summary
-    /// last. The workbook is written through Excel automation, outside code; the CSV output (the
-    /// calculation style dialog sets IsCSVOutput and CSVPath) is written to one file.
+    /// last, from the template's "#START#" cell on: a workbook made from the template fileName, kept
+    /// beside the project as its title and the type's name (.xlsx), or, for CSV output (the
+    /// calculation style dialog sets IsCSVOutput and CSVPath), the same rows in one CSV file.
     /// </summary>
-    public virtual ResultStatus doOutput(string fileName, BrxBuildingBookCalculationTypeData typeData, BrxCalculationSummaryData summaryData)
+    public virtual unsafe ResultStatus doOutput(string fileName, BrxBuildingBookCalculationTypeData typeData, BrxCalculationSummaryData summaryData)
     {
       if (typeData == null)
         return ResultStatus.kInvalidInput;
 
-      BrxCSVExportManager csv = BrxCSVExportManager.instance();
-      if (!csv.IsCSVOutput)
-        return ResultStatus.kNotImplementable;
+      initData();
+      ATL.w sTemplate = new ATL.w(fileName ?? "");
+      bool bStarted = BrxExcelManager.startExcel(&sTemplate);
+      sTemplate.destruct();
+      if (!bStarted)
+      {
+        BrxExcelManager.stopExcel();
+        return ResultStatus.kFileNotFound;
+      }
 
-      csv.init();
-      mRow = 0;
+      mRow = 1;
+      int col = 1;
+      BrxExcelManager.getStartingPlaceholder("#START#", ref mRow, ref col);
+      BrxExcelManager.setColumnShift(col - 1);
       BrxOutputManager outMan = BrxOutputManager.instance();
 
       BrxOutputLevelDataArray aStackedWall = new BrxOutputLevelDataArray();
@@ -157,11 +166,19 @@ namespace Jalranix.BrxDataManagers
 
       // The calculation style dialog passes no file name for CSV: CSVPath is then the chosen
       // file's base path, and the output goes to that path with the .csv extension.
-      if (csv.setOutputFilename(string.IsNullOrEmpty(fileName) ? ".csv" : fileName) != ResultStatus.kOk)
-        return ResultStatus.kInvalidInput;
-      csv.CSVFiler.writeToStringBuilder();
-      System.IO.File.WriteAllText(csv.CSVFileName, csv.CSVFiler.StringBuilderContent.ToString());
-      return ResultStatus.kOk;
+      string output;
+      if (BrxCSVExportManager.instance().IsCSVOutput)
+        output = string.IsNullOrEmpty(fileName) ? ".csv" : fileName;
+      else
+      {
+        Autodesk.Revit.DB.Document doc = BrxContext.currentContext().document();
+        output = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(doc.PathName) ?? "",
+          System.IO.Path.GetFileNameWithoutExtension(doc.Title) + "_" + typeData.Name + ".xlsx");
+      }
+      bool bSaved = BrxExcelManager.saveWorkbook(output);
+      BrxExcelManager.stopExcel();
+      BrxExcelManager.setColumnShift(0);
+      return bSaved ? ResultStatus.kOk : ResultStatus.kInvalidInput;
     }
 
     public ResultStatus exportStackedWallData(BrxOutputLevelDataArray stackedWallDataArr)
@@ -263,7 +280,7 @@ namespace Jalranix.BrxDataManagers
     {
       if (cmDataArr == null)
         return ResultStatus.kInvalidInput;
-      BrxCSVExportManager.instance().insertStr(mRow++, 0, "CurtainMullion");
+      BrxExcelManager.setCellValue(mRow++, 1, "CurtainMullion");
       return exportItems(cmDataArr);
     }
 
@@ -274,16 +291,15 @@ namespace Jalranix.BrxDataManagers
     {
       if (summaryData == null || summaryData.SummaryDataByProjectPt == null)
         return ResultStatus.kInvalidInput;
-      BrxCSVExportManager csv = BrxCSVExportManager.instance();
       foreach (BrxCalculationSummarySubData sub in summaryData.SummaryDataByProjectPt)
       {
         if (sub == null)
           continue;
-        csv.insertStr(mRow, 0, sub.Name);
-        csv.insertStr(mRow, 1, sub.Count.ToString());
-        csv.insertStr(mRow, 2, sub.Area.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        csv.insertStr(mRow, 3, sub.Volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        csv.insertStr(mRow, 4, sub.Length.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        BrxExcelManager.setCellValue(mRow, 1, sub.Name);
+        BrxExcelManager.setCellValue(mRow, 2, sub.Count, "0");
+        BrxExcelManager.setCellValue(mRow, 3, sub.Area, sFormatArea);
+        BrxExcelManager.setCellValue(mRow, 4, sub.Volume, sFormatArea);
+        BrxExcelManager.setCellValue(mRow, 5, sub.Length, sFormatLength);
         mRow++;
       }
       return ResultStatus.kOk;
@@ -296,14 +312,13 @@ namespace Jalranix.BrxDataManagers
     {
       if (levels == null)
         return ResultStatus.kInvalidInput;
-      BrxCSVExportManager csv = BrxCSVExportManager.instance();
-      csv.insertStr(mRow++, 0, section);
+      BrxExcelManager.setCellValue(mRow++, 1, section);
       for (int i = 0; i < levels.size(); i++)
       {
         BrxOutputLevelData level = levels.getAt(i) as BrxOutputLevelData;
         if (level == null)
           continue;
-        csv.insertStr(mRow++, 0, level.LevelName);
+        BrxExcelManager.setCellValue(mRow++, 1, level.LevelName);
         exportItems(level.Items);
       }
       return ResultStatus.kOk;
@@ -316,16 +331,15 @@ namespace Jalranix.BrxDataManagers
     {
       if (items == null)
         return ResultStatus.kInvalidInput;
-      BrxCSVExportManager csv = BrxCSVExportManager.instance();
       for (int i = 0; i < items.size(); i++)
       {
         BrxOutputItemData item = items.getAt(i) as BrxOutputItemData;
         if (item == null)
           continue;
-        csv.insertStr(mRow, 1, item.Name);
-        csv.insertStr(mRow, 2, item.Description);
-        csv.insertStr(mRow, 3, item.Function);
-        csv.insertStr(mRow, 4, item.QuantityDataArray == null ? "0" : item.QuantityDataArray.size().ToString());
+        BrxExcelManager.setCellValue(mRow, 2, item.Name);
+        BrxExcelManager.setCellValue(mRow, 3, item.Description);
+        BrxExcelManager.setCellValue(mRow, 4, item.Function);
+        BrxExcelManager.setCellValue(mRow, 5, item.QuantityDataArray == null ? 0 : item.QuantityDataArray.size(), "0");
         mRow++;
       }
       return ResultStatus.kOk;

@@ -11,10 +11,12 @@ namespace Jalranix.Tests.p008
     public class BrxBuildingBookCalculationTests
     {
         // Runs what the calculation dialog's Compute button runs, with the default calculation
-        // type, inside the module's command (started, run in the active document, ended).
-        class ComputeCmd : BrxExternalCommand
+        // type, inside the module's command (started, run in the active document, ended); then
+        // Then, as the dialog's Output button would.
+        internal class ComputeCmd : BrxExternalCommand
         {
             public BrxBuildingBookCalculationTypeData Data;
+            public System.Action<BrxBuildingBookCalculationTypeData> Then = data => { };
             public Result Execute(ExternalCommandData data, ref string message, ElementSet elements)
             {
                 return init(Projects.kBuildingBook, data, ref message, elements);
@@ -32,6 +34,7 @@ namespace Jalranix.Tests.p008
                 BrxBuildingBookManager.instance().CurrentEditedCalculationType = Data;
                 BrxBuildingBookManager.instance().CalculationContextData.reset();
                 Assert.Equal(ResultStatus.kOk, BrxBuildingBookManager.instance().computeBuildingBookCalculation(Data));
+                Then(Data);
                 return Result.Succeeded;
             }
         }

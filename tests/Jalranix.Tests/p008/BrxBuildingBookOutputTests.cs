@@ -1,0 +1,85 @@
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using ClosedXML.Excel;
+using Jalranix.BrxApplication;
+using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
+using Xunit;
+
+namespace Jalranix.Tests.p008
+{
+    public class BrxBuildingBookOutputTests
+    {
+        // The calculation of a wall and a floor on one level, then its output as the calculation
+        // style dialog's Output button writes it (the template of the type, else CSV).
+        static string output(bool bCSV)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "p008o_" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, "house.xml");
+            File.WriteAllText(path, "<model title=\"house\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
+                + "<floorType id=\"31\" name=\"Slab\"><layer width=\"1\" function=\"Structure\" material=\"10\"/></floorType>"
+                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
+                + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"30,0,0\"/><line from=\"30,0,0\" to=\"30,15,0\"/>"
+                + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>");
+            BrxBuildingBookApp app = new BrxBuildingBookApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            try
+            {
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                string name = null;
+                BrxBuildingBookCalculationTests.ComputeCmd cmd = new BrxBuildingBookCalculationTests.ComputeCmd();
+                cmd.Then = data =>
+                {
+                    BrxCalculationSummaryData summary = new BrxCalculationSummaryData();
+                    BrxCalculationSummaryDataManager.instance().computeSummary(data, summary);
+                    BrxCSVExportManager.instance().IsCSVOutput = bCSV;
+                    BrxCSVExportManager.instance().CSVPath = Path.Combine(dir, "out");
+                    string template = bCSV ? "" : BrxOutputManager.instance().getOutputFullPath() + "\\Standard.xltx";
+                    Assert.Equal(ResultStatus.kOk, BrxOutputManager.instance().doOutput(template, data, summary));
+                    BrxCSVExportManager.instance().IsCSVOutput = false;
+                    name = data.Name;
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                return bCSV ? Path.Combine(dir, "out.csv") : Path.Combine(dir, "house_" + name + ".xlsx");
+            }
+            finally
+            {
+                app.OnShutdown(host);
+            }
+        }
+
+        // The sections start at the template's "#START#" cell (A1), each a title row, the levels
+        // and their items below it; after the last (CurtainMullion) the project summary, one row a
+        // category with its count: the wall, its floor category and the detailed view, one each.
+        [Fact]
+        public void OutputWritesTheWorkbookFromTheTemplate()
+        {
+            using (XLWorkbook book = new XLWorkbook(output(false)))
+            {
+                IXLWorksheet sheet = book.Worksheet(1);
+                Assert.Equal("StackedWall", sheet.Cell(1, 1).GetString());
+                int last = sheet.Column(1).CellsUsed().First(c => c.GetString() == "CurtainMullion").Address.RowNumber;
+                Assert.Equal(new[] { 1.0, 1.0, 1.0 }, sheet.Column(2).CellsUsed().Where(c => c.Address.RowNumber > last).Select(c => c.GetDouble()));
+                Assert.Equal("0.00", sheet.Cell(last + 1, 3).Style.NumberFormat.Format);
+            }
+        }
+
+        // The CSV file (no template) holds the same rows.
+        [Fact]
+        public void OutputWritesTheCsvFile()
+        {
+            string[] lines = File.ReadAllLines(output(true));
+            Assert.StartsWith("StackedWall", lines[0]);
+            int last = System.Array.FindIndex(lines, l => l.StartsWith("CurtainMullion"));
+            Assert.Equal(3, lines.Skip(last + 1).Count(l => l.Split(',', ';')[1] == "1"));
+        }
+    }
+}
