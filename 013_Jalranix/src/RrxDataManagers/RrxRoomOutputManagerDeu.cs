@@ -27,18 +27,20 @@ namespace Jalranix.RrxDataManagers
 		}
 
 		/// <summary>
-		/// The workbook output runs through Excel automation, which is outside code; the format
-		/// strings start empty.
+		/// The number formats of lengths and areas in the output.
 		/// </summary>
 		public virtual void initData()
 		{
-			sFormatLength = string.Empty;
-			sFormatArea = string.Empty;
+			sFormatLength = "0.00";
+			sFormatArea = "0.00";
 		}
 
+		/// <summary>
+		/// The rooms as the international output lays them out, from this standard's template.
+		/// </summary>
 		public virtual ResultStatus doRoomQntOutput(string xltFile, RrxRoomQuantityCalculationStyle style)
 		{
-			return ResultStatus.kNotImplementable;
+			return RrxRoomOutputManagerInt.writeRoomQntOutput(getOutputFullPath() + @"\" + xltFile, style);
 		}
 
 		public virtual string getOutputFullPath()

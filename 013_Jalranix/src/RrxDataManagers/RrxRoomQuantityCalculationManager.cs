@@ -453,7 +453,7 @@ namespace Jalranix.RrxDataManagers
                 resultStatus = roomQuantityCalculationStyle.updateCalculationOptions(CalculationOptions);
                 mCurrentRoomQuantityCalculationStyle = roomQuantityCalculationStyle;
 
-                if (roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kInvalid ||
+                if (roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kExcel ||
                     roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kCSV ||
                     roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kQTO)
                 {

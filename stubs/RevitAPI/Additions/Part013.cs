@@ -1,12 +1,5 @@
 // Revit API stand-in: members part 013 calls.
-// Also plain stand-ins for outside code: the Excel automation variant (COleVariant) that the
-// Room Book output managers keep pointers to, and the WPF interop host (ElementHost).
-
-/// <summary>Excel automation variant: an opaque value the output managers point to.</summary>
-public struct COleVariant
-{
-    private long mData;
-}
+// Also a plain stand-in for outside code: the WPF interop host (ElementHost).
 
 namespace System.Windows.Forms.Integration
 {
