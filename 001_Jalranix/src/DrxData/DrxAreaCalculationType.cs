@@ -35,7 +35,8 @@ namespace Jalranix.DrxData
         {
             mOutputType = EOutputType.kRoom;
             mOutputFormat = EOutputFormat.kExcel;
-            mOutputTemplate = new DrxFileInfo();
+            // The plain template shipped beside the add-in.
+            mOutputTemplate = new DrxFileInfo("Standard.xltx", DrxUtilDb.getRevitExtendedApplicationPath() + "Standard.xltx", ".xltx");
             mSelection = new DrxAreaCalculationSelectionData();
             mExportToSchedule = new DrxBitFlag(32u);
         }

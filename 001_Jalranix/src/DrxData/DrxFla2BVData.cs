@@ -57,15 +57,15 @@ namespace Jalranix.DrxData
          System.GC.SuppressFinalize( this );
       }
 
-      public readonly DrxRoomDataArray mRoomDatas = null;
+      public readonly DrxRoomDataArray mRoomDatas = new DrxRoomDataArray();
 
       /// <summary>
       /// Shared reference, cleared but never disposed by this class.
       /// </summary>
       public DrxRoomGroupData mRoomGroupData = null;
 
-      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsRoomRed = null;
-      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsGrpRed = null;
+      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsRoomRed = new Jalranix.DrxUtils.DrxStringArray();
+      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsGrpRed = new Jalranix.DrxUtils.DrxStringArray();
 
       /// <summary>
       /// Flag set for groups that do not stand for a real room group.

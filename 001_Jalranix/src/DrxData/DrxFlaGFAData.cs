@@ -54,30 +54,30 @@ namespace Jalranix.DrxData
          System.GC.SuppressFinalize( this );
       }
 
-      public readonly DrxFloorAreaGFADataArray mGFASelectionData = null;
-      public readonly DrxFloorAreaCFADataArray mCFASelectionData = null;
-      public readonly DrxFloorAreaNFADataArray mNFASelectionData = null;
+      public readonly DrxFloorAreaGFADataArray mGFASelectionData = new DrxFloorAreaGFADataArray();
+      public readonly DrxFloorAreaCFADataArray mCFASelectionData = new DrxFloorAreaCFADataArray();
+      public readonly DrxFloorAreaNFADataArray mNFASelectionData = new DrxFloorAreaNFADataArray();
       /// <summary>
       /// Rows for the spreadsheet output; the list is not disposed, as entries are not released
       /// here.
       /// </summary>
-      public readonly List<DrxFlaGFAEntryData> mExcelData = null;
+      public readonly List<DrxFlaGFAEntryData> mExcelData = new List<DrxFlaGFAEntryData>();
 
       /// <summary>
       /// Flag with no effect inside this class; it is only stored for callers.
       /// </summary>
       public bool hasContaining = false;
 
-      public DrxFloorDataBase mTotalNFA = null;
-      public DrxFloorDataBase mTotalCFA = null;
-      public DrxFloorDataBase mTotalGFA = null;
+      public DrxFloorDataBase mTotalNFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mTotalCFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mTotalGFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
 
       /// <summary>
       /// The mPer fields sit beside the mTotal fields and are neither cleared nor disposed by this
       /// class.
       /// </summary>
-      public DrxFloorDataBase mPerNFA = null;
-      public DrxFloorDataBase mPerCFA = null;
-      public DrxFloorDataBase mPerGFA = null;
+      public DrxFloorDataBase mPerNFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mPerCFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mPerGFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
    }
 }

@@ -13,15 +13,15 @@ namespace Jalranix.DrxData
    /// </summary>
    public class DrxFlaGFADataArray : System.IDisposable
    {
-      public DrxFloorDataBase mTotalNFA = null;
-      public DrxFloorDataBase mTotalCFA = null;
-      public DrxFloorDataBase mTotalGFA = null;
+      public DrxFloorDataBase mTotalNFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mTotalCFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mTotalGFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
 
-      public DrxFloorDataBase mPerNFA = null;
-      public DrxFloorDataBase mPerCFA = null;
-      public DrxFloorDataBase mPerGFA = null;
+      public DrxFloorDataBase mPerNFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mPerCFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+      public DrxFloorDataBase mPerGFA = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
 
-      public readonly DrxStringArray mData = null;
+      public readonly DrxStringArray mData = new DrxStringArray();
 
       /// <summary>
       /// Always succeeds without reordering mData.

@@ -23,7 +23,7 @@ namespace Jalranix.DrxData
       /// Owned by the entry and released in Dispose.
       /// </summary>
       public readonly DrxElementId mRoom = new DrxElementId();
-      public DrxFloorDataBase mRangeData;
+      public DrxFloorDataBase mRangeData = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
 
       public void onRelease()
       {

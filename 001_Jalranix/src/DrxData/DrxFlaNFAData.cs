@@ -70,14 +70,14 @@ namespace Jalranix.DrxData
 
 
 
-      public readonly DrxRoomDataArray mRoomDatas = null;
+      public readonly DrxRoomDataArray mRoomDatas = new DrxRoomDataArray();
       public string mLevelName = null;
-      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsByType = null;
-      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsByNFADivision = null;
-      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsByComments = null;
+      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsByType = new Jalranix.DrxUtils.DrxStringArray();
+      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsByNFADivision = new Jalranix.DrxUtils.DrxStringArray();
+      public readonly Jalranix.DrxUtils.DrxStringArray mTotalsByComments = new Jalranix.DrxUtils.DrxStringArray();
       /// <summary>
       /// Per-level sums over all rooms, alongside the keyed breakdowns above.
       /// </summary>
-      public DrxFloorDataBase mTotals = null;
+      public DrxFloorDataBase mTotals = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
    }
 }

@@ -69,12 +69,12 @@ namespace Jalranix.DrxData
          System.GC.SuppressFinalize( this );
       }
 
-      public readonly DrxStringArray mTotalsByType = null;
-      public readonly DrxStringArray mTotalsByNFADivision = null;
-      public readonly DrxStringArray mTotalsByComments = null;
+      public readonly DrxStringArray mTotalsByType = new DrxStringArray();
+      public readonly DrxStringArray mTotalsByNFADivision = new DrxStringArray();
+      public readonly DrxStringArray mTotalsByComments = new DrxStringArray();
       /// <summary>
       /// Grand totals over all levels in this list; not released by Dispose.
       /// </summary>
-      public DrxFloorDataBase mTotals = null;
+      public DrxFloorDataBase mTotals = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
    }
 }

@@ -19,8 +19,8 @@ namespace Jalranix.DrxData
 
         public DrxFlaNFATotalsData()
         {
-            mLow = DrxFloorDataBase.createInstance();
-            mHigh = DrxFloorDataBase.createInstance();
+            mLow = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+            mHigh = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
             reset();
         }
 

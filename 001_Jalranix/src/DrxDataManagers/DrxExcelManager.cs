@@ -48,6 +48,45 @@ namespace Jalranix.DrxDataManagers
          return getPlaceholderPosition(placeHolder, true, ref row, ref col);
       }
 
+      /// <summary>
+      /// Starts an area calculation type's output: a new CSV file for CSV output, else a workbook
+      /// from the type's template; row and col come to the template's "#START#" cell, where the
+      /// rows begin (the columns shift to it).
+      /// </summary>
+      public static unsafe bool startOutput(DrxAreaCalculationType type, ref int row, ref int col)
+      {
+         ATL.w sTemplate = new ATL.w(type.OutputTemplate.Path ?? "");
+         bool bStarted = startExcel(&sTemplate);
+         sTemplate.destruct();
+         if (!bStarted)
+         {
+            stopExcel();
+            return false;
+         }
+         getStartingPlaceholder("#START#", ref row, ref col);
+         setColumnShift(col - 1);
+         return true;
+      }
+
+      /// <summary>
+      /// Ends the output: the workbook is kept beside the project as its title and the type's
+      /// name; the CSV file is named after the kind of output (after the export manager's path).
+      /// </summary>
+      public static bool endOutput(DrxAreaCalculationType type, string kind)
+      {
+         string fileName = kind + ".csv";
+         if (!DrxCSVExportManager.instance().IsCSVOutput)
+         {
+            Document doc = DrxContext.currentContext().document();
+            fileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(doc.PathName) ?? "",
+               System.IO.Path.GetFileNameWithoutExtension(doc.Title) + "_" + type.Name + ".xlsx");
+         }
+         bool bSaved = saveWorkbook(fileName);
+         stopExcel();
+         setColumnShift(0);
+         return bSaved;
+      }
+
       #endregion
       /// <summary>
       /// Static format settings shared by every export in the process.

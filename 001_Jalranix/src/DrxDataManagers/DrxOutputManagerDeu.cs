@@ -32,6 +32,64 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
+        /// The number formats of lengths and areas in the output.
+        /// </summary>
+        public virtual void initData()
+        {
+            sFormatLength = "0.00";
+            sFormatArea = "0.00";
+            DrxOutputManagerInt.instance().initData();
+        }
+
+        public virtual ResultStatus computeOutputData(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFlaNFADataArray datasNFA)
+        {
+            return DrxOutputManagerInt.collectNFA(rooms, datasNFA, computeFlaNFATotalsData);
+        }
+
+        public virtual ResultStatus computeOutputData(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFla2BVDataArray datas2BV)
+        {
+            return DrxOutputManagerInt.collect2BV(groups, datas2BV, (DrxRoomGroupData groupData, ref DrxFla2BVData data) =>
+            {
+                DrxElementIdArray elements = groupData.Elements;
+                return _update2BVFormGroup(0, ref elements, ref data);
+            });
+        }
+
+        public virtual ResultStatus computeOutputData_2BVForm(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFla2BVDataArray datas2BV)
+        {
+            return DrxOutputManagerInt.collect2BVForm(rooms, groups, datas2BV, _compute2BVFormGroup);
+        }
+
+        /// <summary>
+        /// The outputs are laid out as the international ones, with the areas summed over their
+        /// ranges; the II. BV and WoFlV forms as the 2BV list.
+        /// </summary>
+        public virtual ResultStatus doNFAOutput(DrxAreaCalculationType type, DrxFlaNFADataArray data)
+        {
+            return DrxOutputManagerInt.writeNFA(type, data);
+        }
+
+        public virtual ResultStatus doGFAOutput(DrxAreaCalculationType type, DrxFlaGFADataArray data)
+        {
+            return DrxOutputManagerInt.writeGFA(type, data);
+        }
+
+        public virtual ResultStatus doIIBVOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
+        {
+            return DrxOutputManagerInt.write2BV(type, data, "2BV");
+        }
+
+        public virtual ResultStatus doIIBVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
+        {
+            return DrxOutputManagerInt.write2BV(type, data, "2BVForm");
+        }
+
+        public virtual ResultStatus doWoflVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
+        {
+            return DrxOutputManagerInt.write2BV(type, data, "WoFlVForm");
+        }
+
+        /// <summary>
         /// Update the per area and overall area data, in the given floor data.
         /// </summary>
         /// <param name="floorData">The floor data with the total area data fields.</param>

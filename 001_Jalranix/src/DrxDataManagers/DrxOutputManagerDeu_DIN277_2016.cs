@@ -399,13 +399,13 @@ namespace Jalranix.DrxDataManagers
                     {
                         groupData = null;
                         eStatus = DrxRoomGroupManager.instance().getRoomGroupData(element, ref groupData);
-                        // kDBOperationFailed and kNone still let the subgroup be walked, just like
-                        // kSuccess. Any other status ends the whole update and is returned.
+                        // kFail and kNotFound still let the subgroup be walked, just like
+                        // kOk. Any other status ends the whole update and is returned.
                         switch (eStatus)
                         {
                             case ResultStatus.kOk:
                             case ResultStatus.kFail:
-                            case ResultStatus.kNone:
+                            case ResultStatus.kNotFound:
                                 DrxElementIdArray subGroupElements = groupData.Elements;
                                 _update2BVFormGroup(callLevel + 1,
                                                     ref subGroupElements,

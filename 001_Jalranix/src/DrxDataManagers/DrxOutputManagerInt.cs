@@ -29,6 +29,249 @@ namespace Jalranix.DrxDataManagers
         static private DrxIAreasOutputManager mInstance;
 
         public DrxOutputManagerInt() { }
+
+        /// <summary>
+        /// The number formats of lengths and areas in the output.
+        /// </summary>
+        virtual public void initData()
+        {
+            sFormatLength = "0.00";
+            sFormatArea = "0.00";
+        }
+
+        virtual public ResultStatus computeOutputData(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFlaNFADataArray datasNFA)
+        {
+            return collectNFA(rooms, datasNFA, computeFlaNFATotalsData);
+        }
+
+        /// <summary>
+        /// One 2BV group a room group of the selection, each with the rooms it holds (those of its
+        /// nested groups too).
+        /// </summary>
+        virtual public ResultStatus computeOutputData(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFla2BVDataArray datas2BV)
+        {
+            return collect2BV(groups, datas2BV, (DrxRoomGroupData groupData, ref DrxFla2BVData data) =>
+            {
+                DrxElementIdArray elements = groupData.Elements;
+                return _update2BVFormGroup(0, ref elements, ref data);
+            });
+        }
+
+        /// <summary>
+        /// As computeOutputData, each room once, in the first group that holds it; the selected rooms
+        /// that no group holds form one virtual group at the end.
+        /// </summary>
+        virtual public ResultStatus computeOutputData_2BVForm(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFla2BVDataArray datas2BV)
+        {
+            return collect2BVForm(rooms, groups, datas2BV, _compute2BVFormGroup);
+        }
+
+        virtual public ResultStatus doNFAOutput(DrxAreaCalculationType type, DrxFlaNFADataArray data)
+        {
+            return writeNFA(type, data);
+        }
+
+        virtual public ResultStatus doGFAOutput(DrxAreaCalculationType type, DrxFlaGFADataArray data)
+        {
+            return writeGFA(type, data);
+        }
+
+        virtual public ResultStatus doIIBVOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
+        {
+            return write2BV(type, data, "2BV");
+        }
+
+        internal delegate ResultStatus NFATotals(PrilavelRoomData roomData, DrxFlaNFAData flaNFAData, DrxFlaNFADataArray flaNFADataArray);
+        internal delegate ResultStatus GroupRooms(DrxRoomGroupData groupData, ref DrxFla2BVData data);
+        internal delegate ResultStatus GroupFormRooms(int callLevel, Element group, DrxIntSortedArray roomsForVirtualGroup, ref DrxFla2BVData outputGroupData, ElementArray allRooms, DrxFla2BVDataArray datas2BV);
+
+        /// <summary>
+        /// The computed rooms of the selection by level (in level name order), each level with its
+        /// totals, by the standard's totals rule.
+        /// </summary>
+        internal static ResultStatus collectNFA(DrxElementIdArray rooms, DrxFlaNFADataArray datasNFA, NFATotals totals)
+        {
+            if (rooms == null || datasNFA == null)
+                return ResultStatus.kInvalidData;
+            foreach (Element room in rooms)
+            {
+                PrilavelRoomData roomData = null;
+                if (DrxRoomManager.instance().getRoomData(room, ref roomData) != ResultStatus.kOk || roomData == null)
+                    continue;
+                Level level = null;
+                string levelName = DrxUtil.getLevel(room, ref level) == ResultStatus.kOk && level != null ? level.Name : "UnKnOnWn";
+                DrxFlaNFAData levelData = datasNFA.Find(d => d.mLevelName == levelName);
+                if (levelData == null)
+                {
+                    levelData = new DrxFlaNFAData { mLevelName = levelName };
+                    datasNFA.Add(levelData);
+                    datasNFA.Sort((a, b) => string.CompareOrdinal(a.mLevelName, b.mLevelName));
+                }
+                levelData.mRoomDatas.add(roomData);
+                totals(roomData, levelData, datasNFA);
+            }
+            return ResultStatus.kOk;
+        }
+
+        internal static ResultStatus collect2BV(DrxElementIdArray groups, DrxFla2BVDataArray datas2BV, GroupRooms groupRooms)
+        {
+            if (groups == null || datas2BV == null)
+                return ResultStatus.kInvalidData;
+            foreach (Element group in groups)
+            {
+                DrxRoomGroupData groupData = null;
+                if (DrxRoomGroupManager.instance().getRoomGroupData(group, ref groupData) != ResultStatus.kOk || groupData == null)
+                    continue;
+                DrxFla2BVData data = new DrxFla2BVData { mRoomGroupData = groupData };
+                groupRooms(groupData, ref data);
+                datas2BV.Add(data);
+            }
+            return ResultStatus.kOk;
+        }
+
+        internal static ResultStatus collect2BVForm(DrxElementIdArray rooms, DrxElementIdArray groups, DrxFla2BVDataArray datas2BV, GroupFormRooms groupRooms)
+        {
+            if (rooms == null || groups == null || datas2BV == null)
+                return ResultStatus.kInvalidData;
+            DrxIntSortedArray roomsForVirtualGroup = new DrxIntSortedArray();
+            foreach (Element room in rooms)
+                roomsForVirtualGroup.Add(room.Id.IntegerValue);
+            ElementArray allRooms = new ElementArray();
+            foreach (Element group in groups)
+            {
+                DrxFla2BVData data = new DrxFla2BVData();
+                if (groupRooms(0, group, roomsForVirtualGroup, ref data, allRooms, datas2BV) == ResultStatus.kOk || data.mRoomDatas.size() > 0)
+                    datas2BV.Add(data);
+            }
+            DrxFla2BVData virtualGroup = new DrxFla2BVData { mbIsVirtualRoomGroup = true };
+            foreach (Element room in rooms)
+            {
+                DrxRoomDataForExport roomData = null;
+                if (roomsForVirtualGroup.Contains(room.Id.IntegerValue)
+                    && DrxRoomManager.instance().getRoomDataForExport(room, null, ref roomData) == ResultStatus.kOk && roomData != null)
+                    virtualGroup.mRoomDatas.add(roomData);
+            }
+            if (virtualGroup.mRoomDatas.size() > 0)
+                datas2BV.Add(virtualGroup);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// An area of the output: the total of its ranges where the standard keeps them by range.
+        /// </summary>
+        internal static double area(DrxFloorDataBase data)
+        {
+            DrxData.DrxDeu.DrxDeuFloorDataBase ranges = data.CustomDataArray.size() > 0 ? data.CustomDataArray.getAt(0) as DrxData.DrxDeu.DrxDeuFloorDataBase : null;
+            return ranges != null ? ranges.getAreaByRange(RoomAreaRange.kTotal) : data.Area;
+        }
+
+        /// <summary>
+        /// Per level: its name, one row a room (number, name, area), and the level's total; the total
+        /// of all levels last.
+        /// </summary>
+        internal static ResultStatus writeNFA(DrxAreaCalculationType type, DrxFlaNFADataArray data)
+        {
+            int row = 1, col = 1;
+            if (data == null || !DrxExcelManager.startOutput(type, ref row, ref col))
+                return ResultStatus.kFail;
+            string total = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational).getString("XLS_TOTAL");
+            foreach (DrxFlaNFAData level in data)
+            {
+                DrxExcelManager.setCellValue(row++, 1, level.mLevelName);
+                for (int i = 0; i < level.mRoomDatas.size(); i++)
+                {
+                    PrilavelRoomData room = level.mRoomDatas.getAt(i) as PrilavelRoomData;
+                    if (room == null)
+                        continue;
+                    DrxExcelManager.setCellValue(row, 2, room.Number);
+                    DrxExcelManager.setCellValue(row, 3, room.Name);
+                    DrxExcelManager.setCellValue(row++, 4, room[AreaCalculationType.kReal], sFormatArea);
+                }
+                DrxExcelManager.setCellValue(row, 3, total);
+                DrxExcelManager.setCellValue(row++, 4, area(level.mTotals), sFormatArea);
+            }
+            DrxExcelManager.setCellValue(row, 1, total);
+            DrxExcelManager.setCellValue(row, 4, area(data.mTotals), sFormatArea);
+            return DrxExcelManager.endOutput(type, "NFA") ? ResultStatus.kOk : ResultStatus.kFail;
+        }
+
+        /// <summary>
+        /// Per level: its name, one row an area (name, description, area), and the level's net,
+        /// construction and gross totals with their shares of the gross area; the totals of all
+        /// levels last.
+        /// </summary>
+        internal static ResultStatus writeGFA(DrxAreaCalculationType type, DrxFlaGFADataArray data)
+        {
+            int row = 1, col = 1;
+            if (data == null || !DrxExcelManager.startOutput(type, ref row, ref col))
+                return ResultStatus.kFail;
+            string levelName = null;
+            object info = null;
+            for (int i = 0; i < data.mData.Count; i++)
+            {
+                data.mData.getAt(i, ref levelName, ref info);
+                DrxFlaGFAData level = info as DrxFlaGFAData;
+                if (level == null)
+                    continue;
+                DrxExcelManager.setCellValue(row++, 1, levelName);
+                foreach (DrxFlaGFAEntryData entry in level.mExcelData)
+                {
+                    DrxExcelManager.setCellValue(row, 2, entry.mName);
+                    DrxExcelManager.setCellValue(row, 3, entry.mDescription);
+                    DrxExcelManager.setCellValue(row++, 4, area(entry.mRangeData), sFormatArea);
+                }
+                row = writeGFATotals(row, level.mTotalNFA, level.mTotalCFA, level.mTotalGFA, level.mPerNFA, level.mPerCFA, level.mPerGFA);
+            }
+            writeGFATotals(row, data.mTotalNFA, data.mTotalCFA, data.mTotalGFA, data.mPerNFA, data.mPerCFA, data.mPerGFA);
+            return DrxExcelManager.endOutput(type, "GFA") ? ResultStatus.kOk : ResultStatus.kFail;
+        }
+
+        private static int writeGFATotals(int row, params DrxFloorDataBase[] totals)
+        {
+            DrxResourceManager rmgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+            string[] names = { "XLS_TOTAL_NFA", "XLS_TOTAL_CFA", "XLS_TOTAL_GFA" };
+            for (int i = 0; i < 3; i++)
+            {
+                DrxExcelManager.setCellValue(row, 3, rmgr.getString(names[i]));
+                DrxExcelManager.setCellValue(row, 4, area(totals[i]), sFormatArea);
+                DrxExcelManager.setCellValue(row++, 5, totals[i + 3].Area, "0.00\\%");
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// Per room group: its number and name, and one row a room (number, name, area, living area);
+        /// the virtual group of the rooms no group holds under its own title.
+        /// </summary>
+        internal static ResultStatus write2BV(DrxAreaCalculationType type, DrxFla2BVDataArray data, string kind)
+        {
+            int row = 1, col = 1;
+            if (data == null || !DrxExcelManager.startOutput(type, ref row, ref col))
+                return ResultStatus.kFail;
+            DrxResourceManager rmgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+            foreach (DrxFla2BVData group in data)
+            {
+                if (group.mbIsVirtualRoomGroup || group.mRoomGroupData == null)
+                    DrxExcelManager.setCellValue(row++, 1, rmgr.getString("XLS_NO_ROOM_GROUP"));
+                else
+                {
+                    DrxExcelManager.setCellValue(row, 1, group.mRoomGroupData.Number);
+                    DrxExcelManager.setCellValue(row++, 2, group.mRoomGroupData.Name);
+                }
+                for (int i = 0; i < group.mRoomDatas.size(); i++)
+                {
+                    PrilavelRoomData room = group.mRoomDatas.getAt(i) as PrilavelRoomData;
+                    if (room == null)
+                        continue;
+                    DrxExcelManager.setCellValue(row, 2, room.Number);
+                    DrxExcelManager.setCellValue(row, 3, room.Name);
+                    DrxExcelManager.setCellValue(row, 4, room[AreaCalculationType.kReal], sFormatArea);
+                    DrxExcelManager.setCellValue(row++, 5, room[AreaCalculationType.kLiving], sFormatArea);
+                }
+            }
+            return DrxExcelManager.endOutput(type, kind) ? ResultStatus.kOk : ResultStatus.kFail;
+        }
+
         virtual public ResultStatus doIIBVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
         {
             return ResultStatus.kNotImplementedYet;

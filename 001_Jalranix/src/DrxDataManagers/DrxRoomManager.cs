@@ -84,13 +84,19 @@ namespace Jalranix.DrxDataManagers
       }
 
       /// <summary>
-      /// The room's data for an output: a copy of the cached data of the room.
+      /// The room's data for an output: a copy of the cached data of the room, with the room group
+      /// it is put out in (none for a room no group holds).
       /// </summary>
-      public ResultStatus getRoomDataForExport(Element room, Element roomGroup, ref PrilavelRoomData roomData)
+      public ResultStatus getRoomDataForExport(Element room, Element roomGroup, ref DrxRoomDataForExport roomData)
       {
          PrilavelRoomData cached = null;
          ResultStatus status = getRoomData(room, ref cached);
-         roomData = cached?.clone();
+         roomData = null;
+         if (cached == null)
+            return status;
+         roomData = new DrxRoomDataForExport();
+         roomData.copyFrom(cached);
+         roomData.GroupId.setElement(roomGroup);
          return status;
       }
 

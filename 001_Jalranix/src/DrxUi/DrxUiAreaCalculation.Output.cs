@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using Autodesk.Revit.DB;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
@@ -27,33 +24,50 @@ namespace Jalranix.DrxUi
         }
 
         /// <summary>
-        /// The CSV output (bCSV) writes one line a selected room - name, number, real, living and
-        /// unfinished area - to the file the export manager was given plus the type's name. The
-        /// spreadsheet output needs Excel, whose automation has only a stand-in here (the Excel
-        /// manager starts no session): kNotImplementable.
+        /// The output of the current calculation type by its project's standard: the floor areas
+        /// (GFA), the room groups (2BV) or the rooms by level (NFA), as a workbook from the type's
+        /// template, or for CSV (bCSV) as a CSV file with the same rows.
         /// </summary>
         private ResultStatus doExcellOutput(bool bCSV)
         {
             DrxAreaCalculationType areaCalcType = getCurrentCalculationType();
             if (areaCalcType == null)
                 return ResultStatus.kFail;
-            if (!bCSV)
-                return ResultStatus.kNotImplementable;
 
-            List<string> lines = new List<string> { "Name;Number;Real;Living;Unfinished" };
-            foreach (Element room in areaCalcType.Selection.Rooms)
+            DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+            int standard = options == null ? (int)AreaCalculationStandard.kInternational : options.CurrentStandard;
+            DrxIAreasOutputManager manager = standard == (int)AreaCalculationStandard.kDeu ? DrxOutputManagerDeu.instance()
+                : standard == (int)AreaCalculationStandard.kDeuDIN277_2016 ? DrxOutputManagerDeu_DIN277_2016.instance()
+                : DrxOutputManagerInt.instance();
+            DrxElementIdArray rooms = new DrxElementIdArray(), groups = new DrxElementIdArray();
+            rooms.add(areaCalcType.Selection.Rooms);
+            groups.add(areaCalcType.Selection.RoomGroups);
+            manager.initData();
+            DrxCSVExportManager.instance().IsCSVOutput = bCSV;
+            try
             {
-                PrilavelRoomData roomData = null;
-                if (DrxRoomManager.instance().getRoomData(room, ref roomData) != ResultStatus.kOk || roomData == null)
-                    continue;
-                lines.Add(string.Join(";", roomData.Name, roomData.Number,
-                    roomData[AreaCalculationType.kReal].ToString(CultureInfo.InvariantCulture),
-                    roomData[AreaCalculationType.kLiving].ToString(CultureInfo.InvariantCulture),
-                    roomData[AreaCalculationType.kUnfinished].ToString(CultureInfo.InvariantCulture)));
+                switch (areaCalcType.OutputType)
+                {
+                    case EOutputType.kFloorArea:
+                    case EOutputType.kGFA:
+                        DrxFlaGFADataArray datasGFA = new DrxFlaGFADataArray();
+                        manager.computeOutputData(DrxFloorManager.instance().FloorAreaData, datasGFA);
+                        return manager.doGFAOutput(areaCalcType, datasGFA);
+                    case EOutputType.kRoomGroup:
+                    case EOutputType.k2BV:
+                        DrxFla2BVDataArray datas2BV = new DrxFla2BVDataArray();
+                        manager.computeOutputData(rooms, groups, datas2BV);
+                        return manager.doIIBVOutput(areaCalcType, datas2BV);
+                    default:
+                        DrxFlaNFADataArray datasNFA = new DrxFlaNFADataArray();
+                        manager.computeOutputData(rooms, groups, datasNFA);
+                        return manager.doNFAOutput(areaCalcType, datasNFA);
+                }
             }
-            DrxCSVExportManager.instance().setOutputFilename(areaCalcType.Name + ".csv");
-            File.WriteAllLines(DrxCSVExportManager.instance().CSVFileName, lines);
-            return ResultStatus.kOk;
+            finally
+            {
+                DrxCSVExportManager.instance().IsCSVOutput = false;
+            }
         }
     }
 }
