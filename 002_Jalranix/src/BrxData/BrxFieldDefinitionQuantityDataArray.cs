@@ -269,6 +269,9 @@ namespace Jalranix.BrxData
                 BrxFieldQuantityDataArray fdef = qd.FieldArray[mnDataIndex] as BrxFieldQuantityDataArray;
                 if (fdef == null)
                     return ResultStatus.kInvalidInput;
+                // The items read back are made of the definition's default data type.
+                if (fdef.Value.DefaultData == null)
+                    fdef.Value.DefaultData = BrxCacheManager.getObject(mDefaultDataType) as BrxICreate;
                 res = fdef.Value.getParameters(context);
             }
 

@@ -20,14 +20,54 @@ namespace Jalranix.BrxData
 [System.Runtime.InteropServices.Guid("CAB0BDB3-B907-48FA-AD64-95439273F5C2")]
 public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegisterData, IDisposable
 {
+    /// <summary>
+    /// Reads the fields from the context's buffer as setParameters wrote them: their count, then
+    /// each field's id and its value, read by the definition of the field with that id.
+    /// </summary>
     public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
     {
-        return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        if (context == null || context.BufferData == null)
+            return ResultStatus.kInvalidInput;
+
+        int count = 0;
+        ResultStatus res = context.BufferData.getParameter(ref count);
+        for (int i = 0; res == ResultStatus.kOk && i < count; i++)
+        {
+            short field = 0;
+            res = context.BufferData.getParameter(ref field);
+            BrxFieldData fieldData = null;
+            for (int j = 0; j < mFieldArray.Count && fieldData == null; j++)
+            {
+                if (mFieldArray[j] != null && mFieldArray[j].FieldDefinitionData != null && (short)mFieldArray[j].FieldDefinitionData.DataField == field)
+                    fieldData = mFieldArray[j];
+            }
+            // A value whose field this data lacks can't be skipped: its length is unknown.
+            if (fieldData == null)
+                return ResultStatus.kInvalidData;
+            context.AdditionalData = this;
+            res = fieldData.FieldDefinitionData.getParameters(context);
+        }
+        return res;
     }
 
+    /// <summary>
+    /// Writes the fields to the context's buffer: their count, then each field as its definition
+    /// writes it (the field's id, then its value).
+    /// </summary>
     public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
     {
-        return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        if (context == null || context.BufferData == null)
+            return ResultStatus.kInvalidInput;
+
+        ResultStatus res = context.BufferData.addParameter(mFieldArray.Count);
+        for (int i = 0; res == ResultStatus.kOk && i < mFieldArray.Count; i++)
+        {
+            if (mFieldArray[i] == null || mFieldArray[i].FieldDefinitionData == null)
+                return ResultStatus.kInvalidData;
+            context.AdditionalData = this;
+            res = mFieldArray[i].FieldDefinitionData.setParameters(context);
+        }
+        return res;
     }
 
     #region Private Members

@@ -16,14 +16,24 @@ namespace Jalranix.BrxData
   [Guid("8D565872-03E4-45B1-BDB6-E0E368FC1CD1")]
   public class BrxQuantityDataArray : BrxArray, BrxIPersistency
   {
+      /// <summary>
+      /// Reads the items from the context's buffer, each made from DefaultData.
+      /// </summary>
       public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
       {
-          return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+          if (context == null || context.BufferData == null)
+              return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+          return context.BufferData.getParameter(this, context);
       }
 
+      /// <summary>
+      /// Writes the items' count and each item to the context's buffer.
+      /// </summary>
       public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
       {
-          return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+          if (context == null || context.BufferData == null)
+              return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+          return context.BufferData.addParameter(this, context);
       }
 
     /// <summary>

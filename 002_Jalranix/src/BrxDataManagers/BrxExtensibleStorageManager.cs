@@ -332,6 +332,36 @@ namespace Jalranix.BrxDataManagers
 
 
         /// <summary>
+        /// Find the first storage element of a chain: the one whose entity names the given element
+        /// as its logical parent
+        /// </summary>
+        /// <param name="parentElem">The logical parent <see cref="Element"/></param>
+        /// <returns>The storage <see cref="Element"/>, or null when there is none</returns>
+        public Element findEntity(Element parentElem)
+        {
+            if (parentElem == null)
+            {
+                return null;
+            }
+            if (mSchema == null)
+            {
+                createSchema();
+            }
+            if (mSchema == null)
+            {
+                return null;
+            }
+            foreach (Element storageElem in new FilteredElementCollector(parentElem.Document).OfClass(typeof(DataStorage)))
+            {
+                Entity entity = storageElem.GetEntity(mSchema);
+                if (entity != null && entity.IsValid() && entity.Get<ElementId>("ParentElementId") == parentElem.Id)
+                {
+                    return storageElem;
+                }
+            }
+            return null;
+        }
+        /// <summary>
         /// Go thru the element chain and delete all elements in this chain
         /// </summary>
         /// <param name="storageElem">The <see cref="Element"/> to delete</param>

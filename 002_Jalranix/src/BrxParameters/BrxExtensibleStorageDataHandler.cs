@@ -13,6 +13,7 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
 using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
 
 #endregion
 
@@ -29,14 +30,74 @@ namespace Jalranix.BrxParameters
     /// <seealso cref="BrxIPersistency" />
     public partial class BrxExtensibleStorageDataHandler : BrxIPersistency, IDisposable
     {
-        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        public BrxExtensibleStorageDataHandler()
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
+        /// <summary>
+        /// A handler that reads and writes data through extensible storage.
+        /// </summary>
+        public BrxExtensibleStorageDataHandler(BrxIPersistency data)
+        {
+            mData = data;
+        }
+
+        /// <summary>
+        /// Reads the data from its storage element: the one read or written last, else the one
+        /// whose entity names the context's element as its parent. kNotFound when there is none.
+        /// </summary>
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            if (context == null || mData == null)
+                return ResultStatus.kInvalidInput;
+
+            Element storageElem = mStorageElemId.getElement() ?? BrxExtensibleStorageManager.instance().findEntity(context.Element);
+            if (storageElem == null)
+                return ResultStatus.kNotFound;
+            mStorageElemId.setElement(storageElem);
+
+            using (BrxExtensibleStorageBufferData bufferData = new BrxExtensibleStorageBufferData())
+            {
+                int version = 0;
+                bufferData.beginGetParametersES(storageElem);
+                ResultStatus res = bufferData.beginGetParameters(ref version);
+                context.BufferData = bufferData;
+                if (res == ResultStatus.kOk)
+                    res = mData.getParameters(context);
+                if (res == ResultStatus.kOk)
+                    res = bufferData.endGetParameters();
+                context.BufferData = null;
+                mbDataGetParameters = true;
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Writes the data to its storage element (see getParameters); a new one names the
+        /// context's element as its parent, so that a later run finds it.
+        /// </summary>
         public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+            if (context == null || mData == null)
+                return ResultStatus.kInvalidInput;
+
+            Element storageElem = mStorageElemId.getElement() ?? BrxExtensibleStorageManager.instance().findEntity(context.Element);
+            Element nextStorageElem = null;
+            if (storageElem == null && context.Element != null)
+                BrxExtensibleStorageManager.instance().createEntity(context.Element.Id, ref storageElem, new byte[0], 0, false, ref nextStorageElem);
+
+            using (BrxExtensibleStorageBufferData bufferData = new BrxExtensibleStorageBufferData())
+            {
+                bufferData.StorageElem = storageElem;
+                bufferData.beginSetParameters(1);
+                context.BufferData = bufferData;
+                ResultStatus res = mData.setParameters(context);
+                context.BufferData = null;
+                bufferData.endSetParameters();
+                bufferData.endSetParametersES(ref storageElem);
+                mStorageElemId.setElement(bufferData.StorageElem);
+                return res;
+            }
         }
 
         /// <summary/>

@@ -23,7 +23,7 @@ namespace Jalranix.BrxData
         }
 
         // #### member vairables
-        private readonly BrxExtensibleStorageDataHandler mExtensibleStorageDataHandler = new BrxExtensibleStorageDataHandler();
+        private readonly BrxExtensibleStorageDataHandler mExtensibleStorageDataHandler;
         private bool mbHideUnusedItems;
 
         public bool HideUnusedItems
@@ -34,6 +34,7 @@ namespace Jalranix.BrxData
 
         private BrxBuildingbookCategoryAssignmentData() : base()
         {
+            mExtensibleStorageDataHandler = new BrxExtensibleStorageDataHandler(this);
         }
 
         /// <summary>
@@ -58,6 +59,71 @@ namespace Jalranix.BrxData
         }
 
         // ##### override functions
+
+        /// <summary>
+        /// With a buffer in the context, reads the fields from it. Else reads the assignments
+        /// stored with the project information and adds the model's generic model families that
+        /// have none yet, with the default category; IsUsedInProject marks the families the model
+        /// holds.
+        /// </summary>
+        public override ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            if (context != null && context.BufferData != null)
+                return base.getParameters(context);
+
+            Autodesk.Revit.DB.Document document = BrxContext.currentContext().document();
+            if (document == null)
+                return ResultStatus.kNullReference;
+            using (BrxPersistencyContext storageContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                storageContext.Element = document.ProjectInformation;
+                mExtensibleStorageDataHandler.getParameters(storageContext);
+            }
+
+            BrxQuantityDataArray assignments = null;
+            getCategoryAssignmentDataArray(ECategoryAssignment.kIdNoSubarea)?.getFieldValue((int)BrxCategoryAssignmentDataArray.EFields.kCategoryAssignmentDataArray, ref assignments);
+            if (assignments == null)
+                return ResultStatus.kNullReference;
+            foreach (Autodesk.Revit.DB.Family family in new Autodesk.Revit.DB.FilteredElementCollector(document).OfClass(typeof(Autodesk.Revit.DB.Family)))
+            {
+                if (family.FamilyCategory == null || family.FamilyCategory.Id.IntegerValue != (int)Autodesk.Revit.DB.BuiltInCategory.OST_GenericModel)
+                    continue;
+                BrxCategoryAssignmentData data = null;
+                for (int i = 0; i < assignments.size() && data == null; i++)
+                {
+                    string name = null;
+                    data = assignments.getAt(i) as BrxCategoryAssignmentData;
+                    data?.getFieldValue((int)BrxCategoryAssignmentData.EFields.kFamilyName, ref name);
+                    if (name != family.Name)
+                        data = null;
+                }
+                if (data == null)
+                {
+                    data = BrxCategoryAssignmentData.createInstance();
+                    data.setFieldValue((int)BrxCategoryAssignmentData.EFields.kFamilyName, family.Name);
+                    data.setFieldValue((int)BrxCategoryAssignmentData.EFields.kJALRANIXCategory, (int)ECategoryAssignment.kDefault);
+                    assignments.add(data);
+                }
+                data.IsUsedInProject = true;
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// With a buffer in the context, writes the fields to it. Else stores the assignments with
+        /// the project information.
+        /// </summary>
+        public override ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            if (context != null && context.BufferData != null)
+                return base.setParameters(context);
+
+            using (BrxPersistencyContext storageContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                storageContext.Element = BrxContext.currentContext().document()?.ProjectInformation;
+                return mExtensibleStorageDataHandler.setParameters(storageContext);
+            }
+        }
 
         public override object createNew(NewDataType newDataType)
         {

@@ -2,13 +2,15 @@ namespace Jalranix.BrxData
 {
     /// <summary>
     /// Category assignment of a generic model opening family: kNo and kDefault leave it an
-    /// opening, the kAs values move it into that element list; kIdNoSubarea keys the list of
-    /// assignments, kProhibited is the answer where no assignment can be read.
+    /// opening, the kAs values move it into that element list; kIdNoSubarea (0, the key the
+    /// calculation's map is filled under) keys the list of assignments, kDefault (2) is what
+    /// Restore defaults sets, kProhibited is the answer where no assignment can be read.
     /// </summary>
     public enum ECategoryAssignment
     {
         kProhibited = -1,
-        kNo = 0,
+        kIdNoSubarea = 0,
+        kNo,
         kDefault,
         kAsWall,
         kAsWindow,
@@ -16,7 +18,6 @@ namespace Jalranix.BrxData
         kAsFloor,
         kAsCurtainPanel,
         kAsCurtainMullion,
-        kIdNoSubarea,
         kArchicad,
         kBuilding,
         kComplex,

@@ -245,6 +245,9 @@ namespace Jalranix.BrxDataManagers
 
                     result = detectElements();
 
+                    // Generic model openings whose family the project assigns to another category
+                    // move to that category's list.
+                    BrxBuildingbookCategoryAssignmentData.applyBuildingbookCategoryAssignment(contextData);
 
                     BrxCacheManager.instance();
                     result = BrxCacheManager.getElementsByCategory(

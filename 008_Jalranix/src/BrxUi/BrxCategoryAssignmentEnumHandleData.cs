@@ -39,6 +39,18 @@ namespace Jalranix.BrxUi
             // Special types
             switch ((ECategoryAssignment)item)
             {
+                // The list of the generic model families, and the building book categories they
+                // can be counted as
+                case ECategoryAssignment.kIdNoSubarea:
+                case ECategoryAssignment.kDefault:
+                case ECategoryAssignment.kAsWall:
+                case ECategoryAssignment.kAsWindow:
+                case ECategoryAssignment.kAsDoor:
+                case ECategoryAssignment.kAsFloor:
+                case ECategoryAssignment.kAsCurtainPanel:
+                case ECategoryAssignment.kAsCurtainMullion:
+                    return BrxUiCmnStringResources.getString(mAssignmentNames[item]);
+
                 // Project Parameter
                 case ECategoryAssignment.kProjectparameterrules:
                     return BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsFqProjectParameters));
@@ -60,6 +72,12 @@ namespace Jalranix.BrxUi
         public override int convertStringToEnumItem(String str)
         {
             int item = -1;
+            for (int assignment = (int)ECategoryAssignment.kIdNoSubarea; assignment <= (int)ECategoryAssignment.kAsCurtainMullion; assignment++)
+            {
+                if (mAssignmentNames[assignment] != BrxUiCmnStringResources.EStrings.kInvalid &&
+                    string.Compare(str, BrxUiCmnStringResources.getString(mAssignmentNames[assignment])) == 0)
+                    return assignment;
+            }
             BrxBuildingbookFilterCategoryEnumHandleData enumCategoryAssignment = new BrxBuildingbookFilterCategoryEnumHandleData();
             item = enumCategoryAssignment.convertStringToEnumItem(str);
 
@@ -125,32 +143,34 @@ namespace Jalranix.BrxUi
         }
 
         /// <summary>
-        /// Fills the list in display order, with the tick box first and project parameters between
-        /// facility and room. TEXT and FAMILYELEM are not offered even though they convert.
+        /// Fills the list with the building book categories a family can be counted as, the
+        /// default (it stays an opening) first.
         /// </summary>
         public override void getAllEnumItemStrings(BrxArray arr)
         {
-            BrxBuildingbookFilterCategoryEnumHandleData enumCategoryAssignment = new BrxBuildingbookFilterCategoryEnumHandleData();
-
             // With a null array nothing is added.
             if (arr != null)
             {
-                arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsWySet)));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kAdmin));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kDocumentProperties));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kExtendedArchicadParameters));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuilding));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingComplexNew));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingLocationNew));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingSiteNew));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingStoreyNew));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kBuildingFacilityNew));
-                //Projekt Parameter
-                arr.add(BrxUiCmnStringResources.getString((BrxUiCmnStringResources.EStrings.kIdsFqProjectParameters)));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kRoom));
-                arr.add(enumCategoryAssignment.convertEnumItemToString((int)EFilterCategory.kQuantityModel));
+                for (int assignment = (int)ECategoryAssignment.kDefault; assignment <= (int)ECategoryAssignment.kAsCurtainMullion; assignment++)
+                    arr.add(convertEnumItemToString(assignment));
             }
         }
+
+        /// <summary>
+        /// The names of the assignment list and of the categories, by ECategoryAssignment value.
+        /// </summary>
+        private static readonly BrxUiCmnStringResources.EStrings[] mAssignmentNames =
+        {
+            BrxUiCmnStringResources.EStrings.kElementGenericModelOpening,
+            BrxUiCmnStringResources.EStrings.kInvalid,
+            BrxUiCmnStringResources.EStrings.kElementOpening,
+            BrxUiCmnStringResources.EStrings.kElementWall,
+            BrxUiCmnStringResources.EStrings.kElementWindow,
+            BrxUiCmnStringResources.EStrings.kElementDoor,
+            BrxUiCmnStringResources.EStrings.kElementFloor,
+            BrxUiCmnStringResources.EStrings.kElementCategoryCurtainPanels,
+            BrxUiCmnStringResources.EStrings.kElementCategoryCurtainMullions
+        };
 
         /// <summary>
         /// Forward mapping from assignment to filter category. Items without a filter counterpart,

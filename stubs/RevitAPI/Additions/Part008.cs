@@ -94,3 +94,12 @@ namespace Autodesk.Revit.DB
         public FamilyParameter FamilyLabel { get; set; }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Family
+    {
+        /// <summary>The category of the family's instances (the model file's family category).</summary>
+        public Category FamilyCategory => mFamilyCategory;
+    }
+}

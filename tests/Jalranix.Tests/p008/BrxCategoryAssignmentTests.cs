@@ -1,0 +1,75 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.BrxApplication;
+using Jalranix.BrxData;
+using Jalranix.BrxUi;
+using Xunit;
+
+namespace Jalranix.Tests.p008
+{
+    public class BrxCategoryAssignmentTests
+    {
+        internal const string Model = "<model title=\"p008\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
+            + "<family id=\"320\" name=\"Niche Opening\" category=\"OST_GenericModel\"><symbol id=\"321\" name=\"Niche 60\"/></family>"
+            + "<instance id=\"403\" symbol=\"321\" host=\"100\" level=\"20\" point=\"10,0,2\"/></model>";
+
+        // Starts the Building Book, opens the model and runs the job; the module shuts down after.
+        internal static void withBook(string xml, System.Action<UIApplication> job)
+        {
+            BrxBuildingBookApp app = new BrxBuildingBookApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, xml);
+            try
+            {
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                job(host.UIApp);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+            }
+        }
+
+        static string name(ECategoryAssignment category)
+        {
+            return new BrxCategoryAssignmentEnumHandleData().convertEnumItemToString((int)category);
+        }
+
+        // The dialog lists the model's generic model family with the default category; the one
+        // chosen with OK is stored in the project and shown by the next run.
+        [Fact]
+        public void AssignmentListsTheFamilyAndKeepsTheChosenCategory()
+        {
+            withBook(Model, uiapp =>
+            {
+                string[] rows = null, categories = null, shownAgain = null;
+                Dialogs.Answer(form =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mGridBbi");
+                    categories = Dialogs.Find<ComboBox>(form, "cmbCategory").Items.Cast<string>().ToArray();
+                    rows = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + "|" + r.Cells[0].Value).ToArray();
+                    grid.Rows[0].Cells[0].Value = name(ECategoryAssignment.kAsWall);
+                    Dialogs.Press(form, "btnOK");
+                }, form =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mGridBbi");
+                    shownAgain = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + "|" + r.Cells[0].Value).ToArray();
+                    Dialogs.Press(form, "btnCancel");
+                });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new BrxCategoryAssignmentCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(Result.Cancelled, new BrxCategoryAssignmentCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { name(ECategoryAssignment.kIdNoSubarea) }, categories);
+                Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kDefault) }, rows);
+                Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kAsWall) }, shownAgain);
+            });
+        }
+    }
+}
