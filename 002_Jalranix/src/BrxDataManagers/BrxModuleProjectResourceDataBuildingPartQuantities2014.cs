@@ -28,7 +28,7 @@ namespace Jalranix.BrxDataManagers
             try
             {
                 this.mModule =
-                    Modules.kBrxBase;
+                    Modules.kBuildingPartQuantities;
                 // Set only after every step above completes, so that the finally block can tell a
                 // normal exit from an exception.
                 success =

@@ -242,7 +242,7 @@ namespace Jalranix.BrxUtils
         if (this.mFlags.isSetFlag(0U))
           return this.mFlags.isSetFlag(1U);
         this.mFlags.setFlag(0U, true);
-        if (BrxEnums.ResultStatus.kOk == BrxUtil.isFamilyLoaded(this.mFamilyName.StringValue, ref pFamily))
+        if (BrxEnums.ResultStatus.kOk == BrxUtil.isFamilyLoaded(BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue), ref pFamily))
         {
           this.mFlags.setFlag(1U, true);
           // An already assigned family is kept and not replaced by the one just found.
@@ -260,7 +260,7 @@ namespace Jalranix.BrxUtils
         this.mFamilyName.reset(culture2);
         // A success status with a null family still counts as not found, so the next culture is
         // tried.
-        while (BrxEnums.ResultStatus.kOk != BrxUtil.isFamilyLoaded(this.mFamilyName.StringValue, ref pFamily) || pFamily == null)
+        while (BrxEnums.ResultStatus.kOk != BrxUtil.isFamilyLoaded(BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue), ref pFamily) || pFamily == null)
         {
           ++culture2;
           if (culture2 > BrxEnums.Culture.kLast)

@@ -9,6 +9,8 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Jalranix.BrxApplication
 {
@@ -52,10 +54,14 @@ namespace Jalranix.BrxApplication
 			// The project resources must be initialised before asking whether the module data
 			// exists.
 			BrxProjectResourceManager.instance().init();
-			// With no such data present, the command ends with success and no dialog is shown.
-			if (BrxProjectResourceManager.instance().areProjectResourceCreated(Modules.kBuildingBookInternational) == ResultStatus.kOk)
+			// With no such data present, the command says so and ends with success.
+			if (BrxProjectResourceManager.instance().areProjectResourceCreated(Modules.kBuildingPartQuantities) != ResultStatus.kFound)
 			{
-				BrxBuildNumberData brxBuildNumberData = new BrxBuildNumberData(Modules.kBuildingBookInternational);
+				BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), resourceManager.getString("TaskDialog_PurgeBPQ2014_NothingFound"), TaskDialogButtons.kOk);
+			}
+			else
+			{
+				BrxBuildNumberData brxBuildNumberData = new BrxBuildNumberData(Modules.kBuildingPartQuantities);
 				try
 				{
 					// The build number is read from the project information element of the current
@@ -71,12 +77,16 @@ namespace Jalranix.BrxApplication
 						// The last build number recorded for that data replaces the {BUILD_NUMBER}
 						// placeholder.
 						text2 = text2.Replace("{BUILD_NUMBER}", text);
-						// The second command link returns the Cancel code, so the purge option
-						// maps to Cancel; the dialog's own default result is No, which leaves the
-						// data in place.
-						if (BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), text2, null, TaskDialogButtons.kCancel, resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_Purge"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_Purge"), null, null, null, null, TaskDialogButtons.kNo) == TaskDialogButtons.kCancel)
+						// The purge option is the second command link; leaving the data, closing
+						// or cancelling the dialog leaves the data in place.
+						if (BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), text2, null, TaskDialogButtons.kCancel, resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_Purge"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_Purge"), null, null, null, null, TaskDialogButtons.kNo) == TaskDialogButtons.kOption2)
 						{
-							BrxProjectResourceManager.instance().purgeProjectResourceData(Modules.kBuildingBookInternational);
+							Document document = BrxContext.currentContext().document();
+							List<string> before = projectResources(document);
+							BrxProjectResourceManager.instance().purgeProjectResourceData(Modules.kBuildingPartQuantities);
+							// Says what the purge removed: the elements and parameter bindings gone since.
+							string removed = string.Join(Environment.NewLine, before.Except(projectResources(document)));
+							BrxUiManager.instance().showTaskDialog_InstructionContent(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Purged"), removed, TaskDialogButtons.kOk);
 							// After purging, the command is disabled because there is nothing left
 							// to purge.
 							BrxUiManager.instance().enableCommandPurgeBPQ2014(false);
@@ -93,6 +103,18 @@ namespace Jalranix.BrxApplication
 				}
 			}
 			return Result.Succeeded;
+		}
+
+		/// <summary>
+		/// The document's elements and parameter bindings, one line each.
+		/// </summary>
+		private static List<string> projectResources(Document document)
+		{
+			List<string> resources = new FilteredElementCollector(document).WhereElementIsNotElementType().Select(e => e.GetType().Name + " " + e.Id.IntegerValue + " \"" + e.Name + "\"").ToList();
+			DefinitionBindingMapIterator binding = document.ParameterBindings.ForwardIterator();
+			while (binding.MoveNext())
+				resources.Add("Parameter \"" + binding.Key.Name + "\"");
+			return resources;
 		}
 
 		public override string name()

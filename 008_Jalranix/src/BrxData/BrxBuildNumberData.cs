@@ -30,6 +30,8 @@ namespace Jalranix.BrxData
         {
             if (module == Modules.kBuildingBookInternational)
                 return Parameters.kBbiBuildNumber;
+            if (module == Modules.kBuildingPartQuantities)
+                return Parameters.kParBPQBuildNumber;
             return Parameters.kParInvalid;
         }
 

@@ -64,8 +64,9 @@ namespace Autodesk.Revit.DB
             var e = GetElement(id);
             var deleted = new List<ElementId>();
             if (e == null) return deleted;
-            // hosted and dependent elements go with their host
-            foreach (var d in mElements.Values.Where(x => x is FamilyInstance fi && fi.Host == e).ToList())
+            // hosted and dependent elements go with their host, a family's types and a type's
+            // instances with them
+            foreach (var d in mElements.Values.Where(x => x is FamilyInstance fi && (fi.Host == e || fi.Symbol == e) || x is FamilySymbol fs && fs.mFamilyId == id).ToList())
                 deleted.AddRange(Delete(d.Id));
             mElements.Remove(id.IntegerValue);
             if (mTransaction != null) { mDeleted.Add(id); mUndo.Add(() => mElements[id.IntegerValue] = e); }
