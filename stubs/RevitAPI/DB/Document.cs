@@ -1,6 +1,7 @@
 // Revit API stand-in: Autodesk.Revit.DB Document, Settings, transactions and parameter bindings.
 // The document keeps its elements by id; changes made in a transaction are journaled so that
-// RollBack undoes them; Commit runs the registered updaters and raises DocumentChanged.
+// RollBack undoes them; Commit runs the registered updaters and raises DocumentChanged, during
+// which no transaction may start (as in Revit).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace Autodesk.Revit.DB
         internal int mNextId = 100000;
         internal readonly List<Action> mUndo = new List<Action>();
         internal Transaction mTransaction;
+        internal bool mNotifying;
         internal readonly HashSet<ElementId> mAdded = new HashSet<ElementId>(), mModified = new HashSet<ElementId>(), mDeleted = new HashSet<ElementId>();
 
         internal Document(ApplicationServices.Application app, string path)
@@ -105,6 +107,8 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Start()
         {
             if (mDoc.mTransaction != null) throw new Exceptions.InvalidOperationException("A transaction is already open in the document.");
+            // DocumentChanged is a read-only event: no transaction may start while it is raised.
+            if (mDoc.mNotifying) throw new Exceptions.InvalidOperationException("Starting a new transaction is not permitted: the document is in a read-only state while DocumentChanged is raised.");
             mDoc.mTransaction = this; mDoc.mUndo.Clear(); mDoc.mAdded.Clear(); mDoc.mModified.Clear(); mDoc.mDeleted.Clear();
             return mStatus = TransactionStatus.Started;
         }
@@ -115,7 +119,9 @@ namespace Autodesk.Revit.DB
             var args = new Events.DocumentChangedEventArgs(mDoc, mName, mDoc.mAdded.ToList(), mDoc.mModified.ToList(), mDoc.mDeleted.ToList());
             mDoc.mTransaction = null; mDoc.mUndo.Clear();
             if (args.GetAddedElementIds().Count + args.GetModifiedElementIds().Count + args.GetDeletedElementIds().Count > 0) mDoc.IsModified = true;
-            mDoc.Application.RaiseDocumentChanged(args);
+            mDoc.mNotifying = true;
+            try { mDoc.Application.RaiseDocumentChanged(args); }
+            finally { mDoc.mNotifying = false; }
             return mStatus = TransactionStatus.Committed;
         }
         public TransactionStatus RollBack()

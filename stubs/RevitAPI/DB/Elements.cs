@@ -246,8 +246,15 @@ namespace Autodesk.Revit.DB
         readonly HashSet<ElementId> mHidden = new HashSet<ElementId>();
         readonly HashSet<int> mHiddenCategories = new HashSet<int>();
         readonly Dictionary<ElementId, OverrideGraphicSettings> mOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
-        public void HideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Add(i); }
-        public void UnhideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Remove(i); }
+        /// <summary>Hides or shows elements in the view: a change of the view, journaled as such.</summary>
+        public void HideElements(ICollection<ElementId> ids) => SetHidden(ids, true);
+        public void UnhideElements(ICollection<ElementId> ids) => SetHidden(ids, false);
+        void SetHidden(ICollection<ElementId> ids, bool hide)
+        {
+            var old = mHidden.ToList();
+            mDoc?.Changed(this, () => { mHidden.Clear(); mHidden.UnionWith(old); });
+            foreach (var i in ids) if (hide) mHidden.Add(i); else mHidden.Remove(i);
+        }
         public void SetElementOverrides(ElementId id, OverrideGraphicSettings o) => mOverrides[id] = o;
         public OverrideGraphicSettings GetElementOverrides(ElementId id) => mOverrides.TryGetValue(id, out var o) ? o : new OverrideGraphicSettings();
         public bool IsHidden(ElementId id) => mHidden.Contains(id);

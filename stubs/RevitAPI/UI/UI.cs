@@ -266,31 +266,50 @@ namespace Autodesk.Revit.UI.Selection
     public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
     public interface ISelectionFilter { bool AllowElement(Element elem); bool AllowReference(Reference reference, XYZ position); }
 
-    /// <summary>The current selection: set by the host (SetElementIds) before a command runs.</summary>
+    /// <summary>
+    /// The current selection: set by the host (SetElementIds) before a command runs. No interactive
+    /// picking here: PickObject answers the selected elements that pass its filter one after the
+    /// other, PickObjects the rest of them; PickPoint answers the host's Points in order. When none
+    /// is left the user "cancels".
+    /// </summary>
     public partial class Selection
     {
         readonly Document mDoc;
         readonly List<ElementId> mIds = new List<ElementId>();
+        int mPicked;
         internal Selection(Document doc) { mDoc = doc; }
+        /// <summary>The points PickPoint answers, in order (set by the host or a test).</summary>
+        public List<XYZ> Points { get; } = new List<XYZ>();
         public ICollection<ElementId> GetElementIds() => mIds.ToList();
-        public void SetElementIds(ICollection<ElementId> ids) { mIds.Clear(); mIds.AddRange(ids); }
+        public void SetElementIds(ICollection<ElementId> ids) { mIds.Clear(); mIds.AddRange(ids); mPicked = 0; }
         public ElementSet Elements { get { var s = new ElementSet(); foreach (var id in mIds) { var e = mDoc.GetElement(id); if (e != null) s.Insert(e); } return s; } }
-        /// <summary>No interactive picking here: the first selected element that passes the filter, else the user "cancels".</summary>
         public Reference PickObject(ObjectType type) => PickObject(type, null, "");
         public Reference PickObject(ObjectType type, string prompt) => PickObject(type, null, prompt);
         public Reference PickObject(ObjectType type, ISelectionFilter filter) => PickObject(type, filter, "");
         public Reference PickObject(ObjectType type, ISelectionFilter filter, string prompt)
         {
-            var r = PickObjects(type, filter, prompt).FirstOrDefault();
-            if (r == null) throw new Exceptions.OperationCanceledException("No element picked.");
-            return r;
+            for (; mPicked < mIds.Count; mPicked++)
+            {
+                var e = mDoc.GetElement(mIds[mPicked]);
+                if (e != null && (filter == null || filter.AllowElement(e))) { mPicked++; return new Reference(e); }
+            }
+            throw new Exceptions.OperationCanceledException("No element picked.");
         }
         public IList<Reference> PickObjects(ObjectType type) => PickObjects(type, null, "");
         public IList<Reference> PickObjects(ObjectType type, string prompt) => PickObjects(type, null, prompt);
         public IList<Reference> PickObjects(ObjectType type, ISelectionFilter filter) => PickObjects(type, filter, "");
         public IList<Reference> PickObjects(ObjectType type, ISelectionFilter filter, string prompt)
-            => mIds.Select(mDoc.GetElement).Where(e => e != null && (filter == null || filter.AllowElement(e))).Select(e => new Reference(e)).ToList();
+        {
+            var picked = mIds.Skip(mPicked).Select(mDoc.GetElement).Where(e => e != null && (filter == null || filter.AllowElement(e))).Select(e => new Reference(e)).ToList();
+            mPicked = mIds.Count;
+            return picked;
+        }
         public XYZ PickPoint() => PickPoint("");
-        public XYZ PickPoint(string prompt) => throw new Exceptions.OperationCanceledException("No point picked.");
+        public XYZ PickPoint(string prompt)
+        {
+            if (Points.Count == 0) throw new Exceptions.OperationCanceledException("No point picked.");
+            var p = Points[0]; Points.RemoveAt(0);
+            return p;
+        }
     }
 }
