@@ -1,15 +1,24 @@
 // Stand-in for the Revit host program (Revit.exe): it does Revit's part and no more. It reads an
 // .addin manifest, loads the add-in assembly, starts each application (OnStartup), opens a model
-// file, runs the command named on its command line as Revit does when its ribbon button is pressed
-// (the availability class first), prints the result, the message and what the command changed in
-// the model or wrote to disk, and shuts the applications down (OnShutdown).
+// file, runs the commands named on its command line one after the other as Revit does when their
+// ribbon buttons are pressed (the availability class first), prints after each the result, the
+// message and what the command changed in the model (elements added, modified with the parameter
+// values written, deleted; elements hidden or shown in a view; the selection it leaves) or wrote to
+// disk, and raises Idling. At the end it closes the document and shuts the applications down
+// (OnShutdown).
 //
-//   Revit.exe <manifest.addin> <model.xml> [command class, full or short name]
+//   Revit.exe <manifest.addin> <model.xml> [command[:id,id,...][@x,y,z]... ...]
 //
-// Exit code: 0 when the command succeeded or was cancelled (or none was named), 1 when it failed,
+// command: the command class, full or short name. ":id,id,..." are the element ids it works on:
+// they become the selection, and PickObject/PickObjects answer them in order. Each "@x,y,z" is a
+// point (feet) that PickPoint answers, in order. Without ids the selection stays as the previous
+// command left it.
+//
+// Exit code: 0 when every command succeeded or was cancelled (or none was named), 1 when one failed,
 // was not available, or could not be found.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -33,7 +42,7 @@ namespace RevitHost
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Revit.exe <manifest.addin> <model.xml> [command class]");
+                Console.Error.WriteLine("usage: Revit.exe <manifest.addin> <model.xml> [command[:id,id,...][@x,y,z]...]...");
                 return 2;
             }
             string manifest = Path.GetFullPath(args[0]);
@@ -63,28 +72,45 @@ namespace RevitHost
             }
 
             UIApplication uiapp = uicapp.UIApp;
-            var changes = new List<string>();
+            var added = new List<ElementId>();
+            var modified = new List<ElementId>();
+            var deleted = new List<ElementId>();
             app.DocumentChanged += (s, e) =>
             {
-                foreach (ElementId id in e.GetAddedElementIds()) changes.Add("added " + Describe(e.GetDocument(), id));
-                foreach (ElementId id in e.GetModifiedElementIds()) changes.Add("modified " + Describe(e.GetDocument(), id));
-                foreach (ElementId id in e.GetDeletedElementIds()) changes.Add("deleted element " + id.IntegerValue);
+                added.AddRange(e.GetAddedElementIds().Except(added));
+                modified.AddRange(e.GetModifiedElementIds().Except(modified).Except(added));
+                deleted.AddRange(e.GetDeletedElementIds().Except(deleted));
             };
             string model = Path.GetFullPath(args[1]);
             UIDocument uidoc = uiapp.OpenAndActivateDocument(model);
             Console.WriteLine($"model {model}: {new FilteredElementCollector(uidoc.Document).WhereElementIsNotElementType().ToElements().Count} elements");
 
             int exit = 0;
-            if (args.Length > 2)
-                exit = RunCommand(args[2], addIns, uicapp, uiapp, changes);
+            foreach (string arg in args.Skip(2))
+            {
+                string[] parts = arg.Split('@');
+                string[] named = parts[0].Split(new[] { ':' }, 2);
+                if (named.Length > 1)
+                    uidoc.Selection.SetElementIds(named[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(i => new ElementId(int.Parse(i))).ToList());
+                uidoc.Selection.Points.Clear();
+                uidoc.Selection.Points.AddRange(parts.Skip(1).Select(Point));
+                added.Clear(); modified.Clear(); deleted.Clear();
+                var values = uidoc.Document.Elements().ToDictionary(e => e.Id.IntegerValue, Values);
+                var hidden = Hidden(uidoc.Document);
+                if (RunCommand(named[0], addIns, uicapp, uiapp) != 0) exit = 1;
+                uiapp.RaiseIdling();
+                Report(uidoc, added, modified, deleted, values, hidden);
+            }
 
             uiapp.RaiseApplicationClosing();
+            foreach (Document doc in app.Documents.Cast<Document>().ToList())
+                Console.WriteLine($"document {doc.Title}: closed {app.CloseDocument(doc)}");
             foreach (var a in started.AsEnumerable().Reverse())
                 Console.WriteLine($"application {a.Item1.ClassName}: OnShutdown {a.Item2.OnShutdown(uicapp)}");
             return exit;
         }
 
-        static int RunCommand(string name, List<AddIn> addIns, UIControlledApplication uicapp, UIApplication uiapp, List<string> changes)
+        static int RunCommand(string name, List<AddIn> addIns, UIControlledApplication uicapp, UIApplication uiapp)
         {
             bool Named(string className) => className == name || className.EndsWith("." + name);
             // A button that an application put on the ribbon names the command; the manifest's own
@@ -117,11 +143,69 @@ namespace RevitHost
             try { result = command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()); }
             catch (Exception ex) { result = Result.Failed; message = ex.ToString(); }
             Console.WriteLine($"command {className}: {result}" + (string.IsNullOrEmpty(message) ? "" : $", message: {message}"));
-            foreach (string change in changes) Console.WriteLine("  " + change);
             foreach (string dir in new[] { Environment.CurrentDirectory, folder }.Distinct())
                 foreach (string file in Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) >= before))
                     Console.WriteLine("  wrote " + file);
             return result == Result.Failed ? 1 : 0;
+        }
+
+        /// <summary>What the command changed: elements added (with their parameter values), modified
+        /// (with the values written), deleted; elements hidden or shown per view; the selection.</summary>
+        static void Report(UIDocument uidoc, List<ElementId> added, List<ElementId> modified, List<ElementId> deleted,
+                           Dictionary<int, Dictionary<string, string>> before, Dictionary<View, HashSet<ElementId>> hidden)
+        {
+            Document doc = uidoc.Document;
+            foreach (ElementId id in added.Concat(modified))
+            {
+                Element e = doc.GetElement(id);
+                if (e == null) continue;
+                before.TryGetValue(id.IntegerValue, out var old);
+                var written = Values(e).Where(v => old == null ? v.Value != "" : !old.TryGetValue(v.Key, out var o) || o != v.Value);
+                Console.WriteLine($"  {(old == null ? "added" : "modified")} {Describe(doc, id)}" + string.Concat(written.Select(v => $"\n    {v.Key} = {v.Value}")));
+            }
+            foreach (ElementId id in deleted) Console.WriteLine("  deleted element " + id.IntegerValue);
+            foreach (var view in Hidden(doc))
+            {
+                hidden.TryGetValue(view.Key, out var was);
+                was = was ?? new HashSet<ElementId>();
+                string Ids(IEnumerable<ElementId> ids) => string.Join(", ", ids.OrderBy(i => i.IntegerValue));
+                if (view.Value.Except(was).Any()) Console.WriteLine($"  view {Describe(doc, view.Key.Id)}: hid {Ids(view.Value.Except(was))}");
+                if (was.Except(view.Value).Any()) Console.WriteLine($"  view {Describe(doc, view.Key.Id)}: shows again {Ids(was.Except(view.Value))}");
+            }
+            Console.WriteLine("  selection: " + string.Join(", ", uidoc.Selection.GetElementIds().Select(i => Describe(doc, i))));
+        }
+
+        static IEnumerable<Element> Elements(this Document doc) => new FilteredElementCollector(doc).ToElements();
+
+        /// <summary>The element's parameter values by name, as text.</summary>
+        static Dictionary<string, string> Values(Element e)
+        {
+            var values = new Dictionary<string, string>();
+            foreach (Parameter p in e.Parameters)
+            {
+                if (!p.HasValue) { values[p.Definition.Name] = ""; continue; }
+                switch (p.StorageType)
+                {
+                    case StorageType.Double: values[p.Definition.Name] = p.AsDouble().ToString("0.####", CultureInfo.InvariantCulture); break;
+                    case StorageType.Integer: values[p.Definition.Name] = p.AsInteger().ToString(CultureInfo.InvariantCulture); break;
+                    case StorageType.ElementId: values[p.Definition.Name] = "id " + p.AsElementId().IntegerValue; break;
+                    default: values[p.Definition.Name] = p.AsString() == null ? "" : "\"" + p.AsString() + "\""; break;
+                }
+            }
+            return values;
+        }
+
+        /// <summary>The elements hidden in each view.</summary>
+        static Dictionary<View, HashSet<ElementId>> Hidden(Document doc)
+        {
+            var elements = doc.Elements().ToList();
+            return elements.OfType<View>().ToDictionary(v => v, v => new HashSet<ElementId>(elements.Where(e => e.IsHidden(v)).Select(e => e.Id)));
+        }
+
+        static XYZ Point(string text)
+        {
+            double[] c = text.Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            return new XYZ(c[0], c[1], c.Length > 2 ? c[2] : 0);
         }
 
         static IEnumerable<PushButton> Buttons(RibbonPanel panel)
