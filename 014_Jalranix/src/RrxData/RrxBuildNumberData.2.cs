@@ -129,7 +129,8 @@ namespace Jalranix.RrxData
         /// <summary>
         /// Records the running build of every registered module in the project information when it
         /// is not stored there yet. Writing needs the document to accept a transaction; where it
-        /// does not (read-only documents, or inside a change notification) nothing is written.
+        /// does not (read-only documents, or inside a change notification, where Revit refuses to
+        /// start one) nothing is written.
         /// </summary>
         public void setBuildNumberForAllModules()
         {
@@ -161,9 +162,11 @@ namespace Jalranix.RrxData
                         {
                             using (Transaction transaction = new Transaction(document, "Build number"))
                             {
-                                if (transaction.Start() == TransactionStatus.Started)
+                                // A write that fails is rolled back: an empty commit would
+                                // notify a change that brings this handler back.
+                                if (transaction.Start() == TransactionStatus.Started
+                                    && data.setParameters(document.ProjectInformation) == ResultStatus.kOk)
                                 {
-                                    data.setParameters(document.ProjectInformation);
                                     transaction.Commit();
                                 }
                             }

@@ -20,6 +20,36 @@ namespace Jalranix.Tests.p014
             Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
+        // After a Room Book command, the framework's build-number handler meets the next change
+        // of the model inside DocumentChanged, where no transaction may start: the change commits
+        // once, with one notification.
+        [Fact]
+        public void AChangeAfterARoomBookCommandIsNotifiedOnce()
+        {
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            RrxCommonApp common = new RrxCommonApp();
+            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
+            Assert.Equal(Result.Succeeded, common.OnStartup(host));
+            Assert.Equal(Result.Succeeded, module.OnStartup(host));
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p014_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p014\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/></model>");
+            Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+            System.IO.File.Delete(path);
+            string message = "";
+            Assert.Equal(Result.Succeeded, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+            int notified = 0;
+            host.ControlledApplication.DocumentChanged += (s, e) => notified++;
+            using (Transaction transaction = new Transaction(document, "Rename"))
+            {
+                transaction.Start();
+                document.GetElement(new ElementId(20)).Name = "Ground";
+                Assert.Equal(TransactionStatus.Committed, transaction.Commit());
+            }
+            Assert.Equal(1, notified);
+            module.OnShutdown(host);
+            common.OnShutdown(host);
+        }
+
         static RrxGeProfile square(double x, double y, double size)
         {
             RrxGeProfile profile = new RrxGeProfile();
