@@ -94,10 +94,10 @@ namespace Autodesk.Revit.ApplicationServices
             DocumentSaved?.Invoke(this, new DocumentSavedEventArgs { Document = doc });
         }
 
-        /// <summary>Reads the shared-parameter file named by SharedParametersFilename (created when missing).</summary>
+        /// <summary>Reads the shared-parameter file named by SharedParametersFilename; null when there is none on disk.</summary>
         public DefinitionFile OpenSharedParameterFile()
         {
-            if (string.IsNullOrEmpty(SharedParametersFilename)) return null;
+            if (!System.IO.File.Exists(SharedParametersFilename)) return null;
             return DefinitionFile.Open(SharedParametersFilename);
         }
     }
@@ -214,6 +214,7 @@ namespace Autodesk.Revit.Creation
             f.mTypeId = symbol.Id; f.mHost = host; f.Location = new LocationPoint(location);
             f.LevelId = level?.Id ?? host?.LevelId ?? ElementId.InvalidElementId;
             f.mName = symbol.Name;
+            symbol.Family?.AddInstanceParameters(f);
             return f;
         }
         /// <summary>A new instance of a group type at a point: copies of the type's members moved there.</summary>

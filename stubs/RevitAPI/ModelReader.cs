@@ -8,11 +8,16 @@
 //     <wall id name type level height [baseOffset] [flipped]> curve </wall>
 //     <floor|ceiling|roof id name type level [offset] [thickness]> <loop> curve* </loop>+ </...>
 //     <room id name number level [height]> <loop> <segment [element]> curve </segment>* </loop>+ </room>
-//     <family id name category="OST_Doors"> <symbol id name/>* </family>   (an OST_GenericAnnotation family's symbols are annotation symbol types)
+//     <family id name category="OST_Doors"> <param instance="true"/>* <symbol id name> <param/>* </symbol>* </family>
+//       (an OST_GenericAnnotation family's symbols are annotation symbol types; a symbol's params are
+//       its type parameters; a family's params with instance="true" are given to each instance of
+//       it, placed in the model or later, with these values; its other params are the family's own.
+//       A family file, loaded by Document.LoadFamily, holds one <family> without ids, named by its file.)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
-//   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" type="double|int|string|id" value=""/>.
+//   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" [guid] type="double|int|string|id" value=""/>
+//   (with a guid, a shared parameter).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,6 +61,19 @@ namespace Autodesk.Revit.DB
                 if (x.HasAttribute("name")) e.mName = x.GetAttribute("name");
                 foreach (var p in Kids(x, "param")) Param(doc, e, p);
             }
+        }
+
+        /// <summary>Reads a family file (one &lt;family&gt; element) into the document: the family takes the file's name.</summary>
+        internal static Family ReadFamily(Document doc, string path)
+        {
+            var xml = new XmlDocument();
+            xml.Load(path);
+            foreach (XmlElement x in xml.SelectNodes("//*[@id]")) x.RemoveAttribute("id");
+            var f = (Family)Make(doc, xml.DocumentElement);
+            f.mName = System.IO.Path.GetFileNameWithoutExtension(path);
+            foreach (var p in Kids(xml.DocumentElement, "param")) Param(doc, f, p);
+            foreach (var id in f.mSymbols) ((FamilySymbol)doc.GetElement(id)).FamilyName = f.mName;
+            return f;
         }
 
         static T Add<T>(Document doc, XmlElement x, T e, BuiltInCategory bic) where T : Element
@@ -173,6 +191,7 @@ namespace Autodesk.Revit.DB
                                 sym?.Category?.BuiltInCategory ?? BuiltInCategory.OST_GenericModel);
                     i.mTypeId = sym?.Id ?? ElementId.InvalidElementId;
                     i.mName = sym?.Name ?? "";
+                    sym?.Family?.AddInstanceParameters(i);
                     if (i.LevelId == ElementId.InvalidElementId && i.mHost != null) i.LevelId = i.mHost.LevelId;
                     i.FromRoom = doc.GetElement(Id(x, "fromRoom")) as Room;
                     i.ToRoom = doc.GetElement(Id(x, "toRoom")) as Room;
@@ -194,18 +213,20 @@ namespace Autodesk.Revit.DB
             return null;
         }
 
-        /// <summary>A parameter value: a built-in parameter, or a named one (a project parameter).</summary>
+        /// <summary>A parameter value: a built-in parameter, or a named one (a project parameter, or with
+        /// a guid a shared one); a family's instance parameter is kept for its instances.</summary>
         static void Param(Document doc, Element e, XmlElement p)
         {
             string type = p.HasAttribute("type") ? p.GetAttribute("type") : "string", v = p.GetAttribute("value");
             object value = type == "double" ? double.Parse(v, Inv) : type == "int" ? int.Parse(v, Inv) : type == "id" ? (object)new ElementId(int.Parse(v, Inv)) : v;
             if (p.HasAttribute("builtin")) { e.SetBuiltIn((BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), p.GetAttribute("builtin")), value); return; }
-            var def = new InternalDefinition
-            {
-                Name = p.GetAttribute("name"),
-                ParameterType = type == "double" ? ParameterType.Number : type == "int" ? ParameterType.Integer : type == "id" ? ParameterType.Material : ParameterType.Text
-            };
-            e.AddParameter(def, value);
+            var pt = type == "double" ? ParameterType.Number : type == "int" ? ParameterType.Integer : type == "id" ? ParameterType.Material : ParameterType.Text;
+            string name = p.GetAttribute("name");
+            // An instance's value for a parameter its family gives it sets that parameter.
+            var def = e.mParams.FirstOrDefault(q => q.Definition.Name == name)?.Definition
+                ?? (p.HasAttribute("guid") ? new ExternalDefinition { Name = name, ParameterType = pt, GUID = new Guid(p.GetAttribute("guid")) } : (Definition)new InternalDefinition { Name = name, ParameterType = pt });
+            if (e is Family f && p.GetAttribute("instance") == "true") f.mInstanceParams.Add(Tuple.Create(def, value));
+            else e.AddParameter(def, value);
         }
     }
 }

@@ -6,8 +6,8 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         /// <summary>
-        /// Loads a family file: the stand-in does not read the file's content; it adds a family
-        /// named after the file, with one type of the same name (a family of that name already in
+        /// Loads a family file (the model's XML &lt;family&gt; form, see ModelReader): the family, named
+        /// after the file, with its category, types and parameters (a family of that name already in
         /// the document is returned as it is).
         /// </summary>
         public bool LoadFamily(string filename, out Family family)
@@ -24,12 +24,7 @@ namespace Autodesk.Revit.DB
                     return true;
                 }
             }
-            Family f = Add(new Family(), BuiltInCategory.OST_GenericModel);
-            f.mName = name;
-            FamilySymbol symbol = Add(new FamilySymbol { FamilyName = name, mFamilyId = f.Id }, BuiltInCategory.OST_GenericModel);
-            symbol.mName = name;
-            f.mSymbols.Add(symbol.Id);
-            family = f;
+            family = ModelReader.ReadFamily(this, filename);
             return true;
         }
     }

@@ -102,7 +102,8 @@ namespace Autodesk.Revit.DB
                 bool type = this is ElementType;
                 if ((kv.Value is TypeBinding) != type) continue;
                 if (!kv.Value.Categories.Contains(Category)) continue;
-                if (!mParams.Any(p => p.Definition == kv.Key)) mParams.Add(new Parameter(this, kv.Key));
+                if (!mParams.Any(p => p.Definition == kv.Key || p.Definition is ExternalDefinition e && kv.Key is ExternalDefinition b && e.GUID == b.GUID))
+                    mParams.Add(new Parameter(this, kv.Key));
             }
         }
     }

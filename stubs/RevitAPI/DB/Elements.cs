@@ -34,6 +34,7 @@ namespace Autodesk.Revit.DB
             mDoc.Add(t, Category?.BuiltInCategory ?? BuiltInCategory.INVALID);
             t.mName = name;
             foreach (var p in mParams) t.AddParameter(p.Definition, p.mValue, p.IsReadOnly);
+            if (t is FamilySymbol s) s.Family?.mSymbols.Add(t.Id);
             return t;
         }
     }
@@ -158,6 +159,9 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> mSymbols = new List<ElementId>();
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(mSymbols);
         internal Category mFamilyCategory;
+        /// <summary>The instance parameters each instance of the family gets, with their values as loaded.</summary>
+        internal readonly List<Tuple<Definition, object>> mInstanceParams = new List<Tuple<Definition, object>>();
+        internal void AddInstanceParameters(Element instance) { foreach (var p in mInstanceParams) instance.AddParameter(p.Item1, p.Item2); }
         public bool IsInPlace { get; internal set; }
         public bool IsEditable => true;
     }

@@ -16,7 +16,6 @@ namespace Autodesk.Revit.DB
         internal static DefinitionFile Open(string path)
         {
             var f = new DefinitionFile(path);
-            if (!File.Exists(path)) { f.Write(); return f; }
             var groups = new Dictionary<string, DefinitionGroup>();
             foreach (var line in File.ReadAllLines(path))
             {
