@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Starts the add-ins in the stand-in host: builds Jalranix.dll and the host, then runs
-#   Revit.exe bin/Debug/net48/Jalranix.addin <model> [command]
+#   Revit.exe bin/Debug/net48/Jalranix.addin <model> [command...]
 # under Mono (xvfb gives the dialogs a display when there is none). Installs mono-complete and xvfb where missing.
-#   ./start.sh [model.xml] [command class]     (model defaults to the sample model)
+#   ./start.sh [model.xml] [command[:id,id...][@x,y,z]...]...   (model defaults to the sample model; README)
 set -euo pipefail
 cd "$(dirname "$0")"
 if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
