@@ -34,6 +34,7 @@ namespace Autodesk.Revit.DB
             mDoc.Add(t, Category?.BuiltInCategory ?? BuiltInCategory.INVALID);
             t.mName = name;
             foreach (var p in mParams) t.AddParameter(p.Definition, p.mValue, p.IsReadOnly);
+            if (t is FamilySymbol s) s.Family?.mSymbols.Add(t.Id);
             return t;
         }
     }
@@ -158,6 +159,9 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> mSymbols = new List<ElementId>();
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(mSymbols);
         internal Category mFamilyCategory;
+        /// <summary>The instance parameters each instance of the family gets, with their values as loaded.</summary>
+        internal readonly List<Tuple<Definition, object>> mInstanceParams = new List<Tuple<Definition, object>>();
+        internal void AddInstanceParameters(Element instance) { foreach (var p in mInstanceParams) instance.AddParameter(p.Item1, p.Item2); }
         public bool IsInPlace { get; internal set; }
         public bool IsEditable => true;
     }
@@ -246,8 +250,15 @@ namespace Autodesk.Revit.DB
         readonly HashSet<ElementId> mHidden = new HashSet<ElementId>();
         readonly HashSet<int> mHiddenCategories = new HashSet<int>();
         readonly Dictionary<ElementId, OverrideGraphicSettings> mOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
-        public void HideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Add(i); }
-        public void UnhideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Remove(i); }
+        /// <summary>Hides or shows elements in the view: a change of the view, journaled as such.</summary>
+        public void HideElements(ICollection<ElementId> ids) => SetHidden(ids, true);
+        public void UnhideElements(ICollection<ElementId> ids) => SetHidden(ids, false);
+        void SetHidden(ICollection<ElementId> ids, bool hide)
+        {
+            var old = mHidden.ToList();
+            mDoc?.Changed(this, () => { mHidden.Clear(); mHidden.UnionWith(old); });
+            foreach (var i in ids) if (hide) mHidden.Add(i); else mHidden.Remove(i);
+        }
         public void SetElementOverrides(ElementId id, OverrideGraphicSettings o) => mOverrides[id] = o;
         public OverrideGraphicSettings GetElementOverrides(ElementId id) => mOverrides.TryGetValue(id, out var o) ? o : new OverrideGraphicSettings();
         public bool IsHidden(ElementId id) => mHidden.Contains(id);
