@@ -17,7 +17,16 @@ namespace Jalranix.BrxData
         /// <summary>
         /// Default constructor.
         /// </summary>
-        public BrxUpdater() { }
+        public BrxUpdater()
+        {
+            // The add-in id is the one of the application that creates the updater (at its
+            // start), so the id stays the same whatever context asks for it later.
+            BrxContext context = BrxContext.currentContext();
+            mAddInId = context.uiControlledApplication() != null
+                ? context.uiControlledApplication().ActiveAddInId : context.uiApplication().ActiveAddInId;
+        }
+
+        private readonly AddInId mAddInId;
         #endregion
 
         #region Destructors
@@ -94,23 +103,10 @@ namespace Jalranix.BrxData
         /// </summary>
         public virtual UpdaterId GetUpdaterId()
         {
-            UpdaterId updaterId = null;
-              // The GUID must stay fixed: with the add-in id it forms the id this updater is known
-              // by, so changing it yields a different updater.
-              Guid updaterGuid = new Guid(
-    "1668C408-8A49-4159-9842-832DAFB2ABC8");
-            // The family has no common application holding the add-in id: it is read from the
-            // host application of the current context (the start's or a command's).
-            BrxContext context = BrxContext.currentContext();
-            AddInId addInId = context.uiControlledApplication() != null
-                ? context.uiControlledApplication().ActiveAddInId : context.uiApplication().ActiveAddInId;
-            updaterId = new UpdaterId(addInId, 
-                updaterGuid);
-            if (updaterId != null)
-            {
-                return updaterId;
-            }
-            return updaterId;
+            // The GUID must stay fixed: with the add-in id it forms the id this updater is known
+            // by, so changing it yields a different updater. It is the building book's own, apart
+            // from the framework updater's.
+            return new UpdaterId(mAddInId, new Guid("5B7E2A61-3C94-4D0F-A8E2-91F6C3B5D470"));
         }
 
         /// <summary>

@@ -186,6 +186,18 @@ namespace Jalranix.BrxDataManagers
       mUpdateParent = updater;
     }
 
+    /// <summary>
+    /// The manager starts on, with nothing to update and one document map per data type (as the
+    /// Rrx manager's reset lays them out).
+    /// </summary>
+    public BrxUpdaterManager()
+    {
+      mId = new Guid("0E2F4B3C-7D85-4F3A-9B61-2C5D8E4A7F10");
+      mUpdateStatus = UpdateStatus.kUpdated;
+      mbOn = true;
+      reset();
+    }
+
     public static BrxUpdaterManager instance()
     {
       if (mInstance == null)
@@ -246,9 +258,15 @@ namespace Jalranix.BrxDataManagers
       }
     }
 
+    /// <summary>
+    /// One map per EDataType value below kSize, at the data type's index; registerUpdaterElementData
+    /// must be called again after it.
+    /// </summary>
     public void reset()
     {
       mUpdaterElementDataArray.removeAll();
+      for (int dataType = 0; dataType < (int)EDataType.kSize; dataType++)
+        mUpdaterElementDataArray.add(new BrxDocumentMap());
     }
 
     public int UpdateMaxTime

@@ -40,6 +40,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         #endregion
 
         private string ribbonName;
+        private BrxUpdater mUpdater;
 
         public BrxBuildingBookApp() { }
 
@@ -51,6 +52,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         public Result OnShutdown(UIControlledApplication application)
         {
             CyvivikApplicationManager.instance().unregisterApplication(this);
+            if (mUpdater != null)
+                UpdaterRegistry.UnregisterUpdater(mUpdater.GetUpdaterId());
             return Result.Succeeded;
         }
 
@@ -76,6 +79,19 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 BrxApplicationEvents.instance().initApplicationEvents(application);
                 BrxApplicationEvents.instance().registerEventHandler(BrxUpdaterManager.instance());
                 BrxApplicationEvents.instance().registerEventHandler(BrxCacheManager.instance());
+
+                // The updater and the element data it keeps up to date, as the Rrx start creates
+                // and registers them; its triggers are geometry changes of the calculated
+                // categories.
+                BrxUpdaterManager.instance().registerUpdaterElementData(BrxUpdaterElementBodyData.mDefaultData, BrxUpdaterManager.EDataType.kElementBodyData);
+                mUpdater = new BrxUpdater();
+                UpdaterRegistry.RegisterUpdater(mUpdater);
+                foreach (BuiltInCategory category in new[] { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Windows, BuiltInCategory.OST_Doors,
+                    (BuiltInCategory)(-2000997), (BuiltInCategory)(-2000999), (BuiltInCategory)(-2000182), (BuiltInCategory)(-2000181),
+                    BuiltInCategory.OST_Floors, (BuiltInCategory)(-2000898), BuiltInCategory.OST_Roofs, BuiltInCategory.OST_Ceilings,
+                    (BuiltInCategory)(-2000899), BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns, BuiltInCategory.OST_StructuralFraming,
+                    BuiltInCategory.OST_StructuralFramingSystem, (BuiltInCategory)(-2000321), BuiltInCategory.OST_CurtainWallPanels, BuiltInCategory.OST_CurtainWallMullions })
+                    UpdaterRegistry.AddTrigger(mUpdater.GetUpdaterId(), new ElementCategoryFilter(category), Element.GetChangeTypeGeometry());
 
                 RibbonPanel panel = null;
                 if (BrxUiUtil.getApplicationRibbonPannel(ref panel) != ResultStatus.kOk || panel == null)
