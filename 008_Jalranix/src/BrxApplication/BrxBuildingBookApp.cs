@@ -40,6 +40,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         #endregion
 
         private string ribbonName;
+        private BrxUpdater mUpdater;
 
         public BrxBuildingBookApp() { }
 
@@ -51,6 +52,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         public Result OnShutdown(UIControlledApplication application)
         {
             CyvivikApplicationManager.instance().unregisterApplication(this);
+            if (mUpdater != null)
+                UpdaterRegistry.UnregisterUpdater(mUpdater.GetUpdaterId());
             return Result.Succeeded;
         }
 
@@ -65,17 +68,30 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             if (application == null)
                 return Result.Failed;
 
-            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, false))
+            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, true))
             {
                 mApplication = this;
                 // The module's resources sit in this assembly; the panel and the data registered
                 // below read them, so the assembly is made known first (as the Drx start does).
-                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational })
+                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational, Modules.kBuildingBookInternational_Excel })
                     BrxResourceManagerProvider.setResourceAssembly(resourceModule, Assembly.GetExecutingAssembly());
                 CyvivikApplicationManager.instance().registerApplication(this);
                 BrxApplicationEvents.instance().initApplicationEvents(application);
                 BrxApplicationEvents.instance().registerEventHandler(BrxUpdaterManager.instance());
                 BrxApplicationEvents.instance().registerEventHandler(BrxCacheManager.instance());
+
+                // The updater and the element data it keeps up to date, as the Rrx start creates
+                // and registers them; its triggers are geometry changes of the calculated
+                // categories.
+                BrxUpdaterManager.instance().registerUpdaterElementData(BrxUpdaterElementBodyData.mDefaultData, BrxUpdaterManager.EDataType.kElementBodyData);
+                mUpdater = new BrxUpdater();
+                UpdaterRegistry.RegisterUpdater(mUpdater);
+                foreach (BuiltInCategory category in new[] { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Windows, BuiltInCategory.OST_Doors,
+                    (BuiltInCategory)(-2000997), (BuiltInCategory)(-2000999), (BuiltInCategory)(-2000182), (BuiltInCategory)(-2000181),
+                    BuiltInCategory.OST_Floors, (BuiltInCategory)(-2000898), BuiltInCategory.OST_Roofs, BuiltInCategory.OST_Ceilings,
+                    (BuiltInCategory)(-2000899), BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns, BuiltInCategory.OST_StructuralFraming,
+                    BuiltInCategory.OST_StructuralFramingSystem, (BuiltInCategory)(-2000321), BuiltInCategory.OST_CurtainWallPanels, BuiltInCategory.OST_CurtainWallMullions })
+                    UpdaterRegistry.AddTrigger(mUpdater.GetUpdaterId(), new ElementCategoryFilter(category), Element.GetChangeTypeGeometry());
 
                 RibbonPanel panel = null;
                 if (BrxUiUtil.getApplicationRibbonPannel(ref panel) != ResultStatus.kOk || panel == null)
