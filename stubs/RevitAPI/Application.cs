@@ -54,8 +54,14 @@ namespace Autodesk.Revit.ApplicationServices
 
         readonly List<string> mJournal = new List<string>();
         public void WriteJournalComment(string comment, bool timeStamp) => mJournal.Add((timeStamp ? DateTime.Now.ToString("s") + " " : "") + comment);
-        /// <summary>Library name to folder (the stand-in's only library is the temp folder).</summary>
-        public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() } };
+        /// <summary>Library name to folder: the temp folder, and the room and area book libraries, which
+        /// stand beside the add-in that asks (where its install puts its family files).</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public IDictionary<string, string> GetLibraryPaths()
+        {
+            string addin = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location) + System.IO.Path.DirectorySeparatorChar;
+            return new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() }, { "Roombook Library", addin }, { "Areabook Library", addin } };
+        }
         internal void RaiseDocumentChanged(DocumentChangedEventArgs a) => DocumentChanged?.Invoke(this, a);
 
         /// <summary>Opens a model from its plain XML file (see ModelReader); raises DocumentOpening/Opened.</summary>

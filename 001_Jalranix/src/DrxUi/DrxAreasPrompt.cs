@@ -608,9 +608,10 @@ namespace Jalranix.DrxUi
       int lFamilyCount = 0;
       foreach (DrxFamily lDrxFamily in lListFamilies)
       {
-        // Null families are skipped and left out of the listed names; the list shows every
-        // required family, not only the missing ones.
-        if (null != lDrxFamily)
+        // Null families and families the module names no file for (dissection and height under
+        // roof) are skipped and left out of the listed names; the list shows every required
+        // family, not only the missing ones.
+        if (null != lDrxFamily && !String.IsNullOrEmpty(lDrxFamily.Name))
         {
           if (lFamilyCount > 0) lMissingFamilies += System.Environment.NewLine;
           lMissingFamilies += "    ";

@@ -231,9 +231,9 @@ namespace Jalranix.DrxUi
                                 return;
                             }
 
-                            // The selection button becomes read-only once the room selection
-                            // subdialog returns OK.
-                            propSelection.Value[PropertyStatus.kUiReadOnly] = true;
+                            // The selection counts as modified once the room selection subdialog
+                            // returns OK, so the type takes it over (getDataFromDialog).
+                            propSelection.Value[PropertyStatus.kModified] = true;
 
                             DrxAreaCalculationSelectionData selData = mDialogRoomSelection.Data as DrxAreaCalculationSelectionData;
                             if (null == selData)

@@ -118,6 +118,7 @@ namespace Jalranix.Tests.p001
                 {
                     DrxPropertyArray selection = null;
                     Dialogs.Find<DrxUiPropertyListView>(form).PropertyArrayArray.getPropertyArray(ref selection, "Selection");
+                    ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
                     Dialogs.Press(form, "Compute");
                     Dialogs.Press(form, "OK");
                 })), rooms =>
