@@ -196,6 +196,30 @@ namespace Jalranix.DrxData
             }
         }
 
+        /// <summary>
+        /// Keeps the options in the project (kElementParameters): the standard, the height lines,
+        /// the factors under the roof, whether level plan view data is copied, the DIN 277 (2016)
+        /// status, whether the area calculation ran and the last used room group number, in this
+        /// order, in the options parameter of the project information, where the room manager
+        /// reads them (getAreaCalculationOptionsDataParameters). (Written from its callers, the
+        /// options dialog and the command end: the decompiled class came without it.)
+        /// </summary>
+        public override ResultStatus setParameters(DrxPersistencyContext context)
+        {
+            if (context == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (context.Type != PersistencyType.kElementParameters)
+            {
+                return base.setParameters(context);
+            }
+            object[] values = { this.CurrentStandard, this.mdHeightLine1, this.mdHeightLine2, this.mbUseHeightLine2, this.mnUnderH1, this.mnBetweenH1andH2,
+                this.mnAboveH2, this.mbCopyDataOnLevelPlanViewChange, (int)this.mDIN277_2016Status, (int)this.mAreaCalculationFirstTimeExecuted, this.mRoomGroupLastUsedNumber ?? string.Empty };
+            string text = string.Join(";", Array.ConvertAll(values, v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)));
+            return DrxParametersManager.instance().setParameter(DrxContext.currentContext().document().ProjectInformation, this.Parameter, text);
+        }
+
         public override object createNew()
         {
             return new DrxAreaCalculationOptionsData();

@@ -129,7 +129,7 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// Computes the rooms of the calculation type's selection (all rooms of the project when it
-      /// selects none) and marks the calculation done.
+      /// selects none) and marks the calculation done (in the options kept in the project).
       /// </summary>
       public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
       {
@@ -146,6 +146,14 @@ namespace Jalranix.DrxDataManagers
                ResultStatus status = computeRoomDatas(context, rooms);
                DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
                completeAreaCalculation();
+               // The calculation ran: the options kept in the project say so (Output reads it).
+               DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+               if (status == ResultStatus.kOk && options != null)
+               {
+                  options.AreaCalculationFirstTimeExecuted = YesNo.kYes;
+                  using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+                     options.setParameters(persistencyContext);
+               }
                return status;
             }
          }
@@ -333,6 +341,38 @@ namespace Jalranix.DrxDataManagers
       }
 
       #endregion
+
+      /// <summary>
+      /// Reads the area calculation's options kept in the project's options parameter, in the
+      /// order DrxAreaCalculationOptionsData.setParameters writes them; kNotFound (the values as
+      /// passed in) when the project holds none yet.
+      /// </summary>
+      public override ResultStatus getAreaCalculationOptionsDataParameters(DrxPersistencyContext context, DrxOptionsData options,
+         ref double dHeightLine1, ref double dHeightLine2, ref bool bUseHeightLine2, DrxLevelPlanViewData levelPlanViewData,
+         ref int nUnderH1, ref int nBetweenH1andH2, ref int nAboveH2, ref string roomGroupLastUsedNumber,
+         ref YesNo areaCalculationFirstTimeExecuted, ref bool bCopyDataOnLevelPlanViewChange, ref EDIN277_2016Status DIN277_2016Status)
+      {
+         if (options == null)
+            return ResultStatus.kInvalidInput;
+         string text = null;
+         DrxParametersManager.instance().getParameter(DrxContext.currentContext().document().ProjectInformation, options.Parameter, ref text);
+         string[] values = string.IsNullOrEmpty(text) ? new string[0] : text.Split(';');
+         if (values.Length < 11)
+            return ResultStatus.kNotFound;
+         System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+         options.CurrentStandard = int.Parse(values[0], invariant);
+         dHeightLine1 = double.Parse(values[1], invariant);
+         dHeightLine2 = double.Parse(values[2], invariant);
+         bUseHeightLine2 = bool.Parse(values[3]);
+         nUnderH1 = int.Parse(values[4], invariant);
+         nBetweenH1andH2 = int.Parse(values[5], invariant);
+         nAboveH2 = int.Parse(values[6], invariant);
+         bCopyDataOnLevelPlanViewChange = bool.Parse(values[7]);
+         DIN277_2016Status = (EDIN277_2016Status)int.Parse(values[8], invariant);
+         areaCalculationFirstTimeExecuted = (YesNo)int.Parse(values[9], invariant);
+         roomGroupLastUsedNumber = values[10];
+         return ResultStatus.kOk;
+      }
 
       #region DrxIImportData, DrxIClonedElements
 

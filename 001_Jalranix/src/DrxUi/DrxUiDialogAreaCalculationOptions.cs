@@ -144,7 +144,7 @@ namespace Jalranix.DrxUi
         /// state.</summary>
         public ResultStatus _getDataFromDialog()
         {
-            using (DrxPersistencyContext persistContext = new DrxPersistencyContext(PersistencyType.kInvalid))
+            using (DrxPersistencyContext persistContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
                 if (areaCalculationOptions == null)
@@ -164,7 +164,7 @@ namespace Jalranix.DrxUi
                     {
                         // The transient save has already run; switching the same context to
                         // permanent and saving again writes the settings as defaults as well.
-                        persistContext.Type = PersistencyType.kElementParameters;
+                        persistContext.Type = PersistencyType.kXML;
                         areaCalculationOptions.setParameters(persistContext);
                     }
 

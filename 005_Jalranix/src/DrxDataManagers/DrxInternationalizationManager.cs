@@ -326,6 +326,8 @@ namespace Jalranix.DrxDataManagers
             // The current standard is set before checkWorkingFamilies, which therefore works
             // against the newly chosen standard.
             pOptionsData.CurrentStandard = standard;
+            // The options are kept in the module's options parameter.
+            pOptionsData.Parameter = mOptionsParameter;
             mOptionsData.checkWorkingFamilies();
             return ResultStatus.kOk;
         }

@@ -46,6 +46,26 @@ public class DrxDataValidation : DrxIDataValidation, System.IDisposable
 		return ResultStatus.kNotImplementable;
 	}
 
+	/// <summary>
+	/// Whether value lies in the range of min and max its range type gives (its bounds taken in
+	/// or left out; an infinite side has no bound). Used by the range validators.
+	/// </summary>
+	protected static bool isInRange(double value, double min, double max, ValidationRangeType rangeType)
+	{
+		switch (rangeType)
+		{
+			case ValidationRangeType.kLeftClosedRightClosed: return min <= value && value <= max;
+			case ValidationRangeType.kLeftClosedRightOpened: return min <= value && value < max;
+			case ValidationRangeType.kLeftOpenedRightClosed: return min < value && value <= max;
+			case ValidationRangeType.kLeftOpenedRightOpened: return min < value && value < max;
+			case ValidationRangeType.kLeftInfiniteRightClosed: return value <= max;
+			case ValidationRangeType.kLeftInfiniteRightOpened: return value < max;
+			case ValidationRangeType.kLeftOpenedRightInfinite: return min < value;
+			case ValidationRangeType.kLeftClosedRightInfinite: return min <= value;
+		}
+		return true;
+	}
+
 	public virtual CompareStatus compare(object value1, object value2)
 	{
 		return CompareStatus.kInvalid;

@@ -98,6 +98,33 @@ public class DrxDataValidationFloatRange : DrxDataValidation
     }
 
     /// <summary>
+    /// A number, or a text read as a number (in the unit, when the unit converter is used), is
+    /// taken when it lies in the range and handed back as the interpreted value; one outside the
+    /// range gives kOutOfRange, whose message names the range. (Written from its callers, the
+    /// validation array and the error provider: the decompiled class came without it.)
+    /// </summary>
+    public override Jalranix.DrxEnums.ResultStatus validate(object value, ref object interpretedValue)
+    {
+        double number = 0.0;
+        if (value is string text)
+        {
+            Jalranix.DrxEnums.ResultStatus status = mbUseUnitConversion ? Jalranix.DrxUtils.DrxUtilDb.unitConverter.fromString(mUnit, text, ref number)
+                : (double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out number) ? Jalranix.DrxEnums.ResultStatus.kOk : Jalranix.DrxEnums.ResultStatus.kNotNumeric);
+            if (status != Jalranix.DrxEnums.ResultStatus.kOk)
+                return status;
+        }
+        else if (value is double d)
+            number = d;
+        else
+            return value == null ? Jalranix.DrxEnums.ResultStatus.kNullReference : Jalranix.DrxEnums.ResultStatus.kNotNumeric;
+        if (!isInRange(number, mdRangeMin, mdRangeMax, mRangeType))
+            return Jalranix.DrxEnums.ResultStatus.kOutOfRange;
+        mdInterpretedValue = number;
+        interpretedValue = number;
+        return Jalranix.DrxEnums.ResultStatus.kOk;
+    }
+
+    /// <summary>
     /// Both paths reach the base Dispose with the flag unchanged.
     /// </summary>
     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

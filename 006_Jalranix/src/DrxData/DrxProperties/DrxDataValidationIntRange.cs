@@ -101,6 +101,31 @@ public class DrxDataValidationIntRange : DrxDataValidation
     }
 
     /// <summary>
+    /// A whole number, or a text read as one, is taken when it lies in the range and handed back
+    /// as the interpreted value; one outside the range gives kOutOfRange, whose message names the
+    /// range (in the unit, when the unit converter is used). (Written from its callers, as the
+    /// decimal range's.)
+    /// </summary>
+    public override ResultStatus validate(object value, ref object interpretedValue)
+    {
+        int number = 0;
+        if (value is string text)
+        {
+            if (!int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.CurrentCulture, out number))
+                return ResultStatus.kNotInteger;
+        }
+        else if (value is int n)
+            number = n;
+        else
+            return value == null ? ResultStatus.kNullReference : ResultStatus.kNotInteger;
+        if (!isInRange(number, mnRangeMin, mnRangeMax, mRangeType))
+            return ResultStatus.kOutOfRange;
+        mnInterpretedValue = number;
+        interpretedValue = number;
+        return ResultStatus.kOk;
+    }
+
+    /// <summary>
     /// Both paths end in the base Dispose, with the disposing flag passed through unchanged.
     /// </summary>
     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
