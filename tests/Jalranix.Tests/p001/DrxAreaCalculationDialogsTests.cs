@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.DrxApplication;
 using Jalranix.DrxData;
+using Jalranix.DrxData.DrxProperties;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUi;
@@ -83,6 +84,55 @@ namespace Jalranix.Tests.p001
             }
         }
     
+        // Options: a height line inside its range is taken and one outside refused with the
+        // range's status (whole-number factors too); what OK confirms is kept in the project and
+        // read back when the next command starts (the manager's options made anew).
+        [Fact]
+        public void OptionsInTheirRangeAreKeptInTheProjectAndReadBack()
+        {
+            object value = null;
+            var heights = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, false, Jalranix.DrxEnums.Units.kLength);
+            Assert.Equal(ResultStatus.kOk, heights.validate("1.5", ref value));
+            Assert.Equal(1.5, value);
+            Assert.Equal(ResultStatus.kOutOfRange, heights.validate("-1", ref value));
+            var factors = new DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Jalranix.DrxEnums.Units.kPercent);
+            Assert.Equal(ResultStatus.kOutOfRange, factors.validate("101", ref value));
+
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            app.OnStartup(host);
+            string path = model("<level id=\"10\" name=\"Level 1\" elevation=\"0\"/><view id=\"30\" name=\"Plan A\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>");
+            try
+            {
+                host.UIApp.OpenAndActivateDocument(path);
+                string message = "";
+                DrxAreaCalculationOptionsData shown = null;
+                Dialogs.Answer(form =>
+                {
+                    DrxPropertyArray heightLines = null;
+                    Dialogs.Find<DrxUiPropertyListView>(form, "mGrdOptions").PropertyArrayArray.getPropertyArray(ref heightLines, "Height lines");
+                    Assert.Equal(ResultStatus.kOk, (heightLines.get("Height line 1") as DrxPropertyBase).validate("1.5"));
+                    ((DrxAreaCalculationOptionsData)((DrxUiDialog)form).Data).RoomGroupLastUsedNumber = "7";
+                    Dialogs.Press(form, "OK");
+                }, form =>
+                {
+                    shown = (DrxAreaCalculationOptionsData)((DrxUiDialog)form).Data;
+                    Dialogs.Press(form, "Cancel");
+                });
+                Assert.Equal(Result.Succeeded, new DrxAreaCalculationOptionsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                DrxAreaCalculationInternationalizationManager.instance().reset();
+                Assert.Equal(Result.Cancelled, new DrxAreaCalculationOptionsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(1.5, shown.HeightLine1 * 0.3048, 9);   // typed in the project's meters, kept in feet
+                Assert.Equal("7", shown.RoomGroupLastUsedNumber);
+                app.OnShutdown(host);
+            }
+            finally
+            {
+                DrxAreaCalculationInternationalizationManager.instance().reset();
+                File.Delete(path);
+            }
+        }
+
         // The floor area dialog offers the plan views to select in (no 3D view), the active one
         // chosen.
         [Fact]
