@@ -129,7 +129,8 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// Computes the rooms of the calculation type's selection (all rooms of the project when it
-      /// selects none) and marks the calculation done (in the options kept in the project).
+      /// selects none), writes their areas to them and marks the calculation done (in the options
+      /// kept in the project).
       /// </summary>
       public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
       {
@@ -144,6 +145,18 @@ namespace Jalranix.DrxDataManagers
             using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
             {
                ResultStatus status = computeRoomDatas(context, rooms);
+               foreach (Element room in rooms)
+               {
+                  DrxCacheRoomData cachedData = getCachedRoomData(room);
+                  if (cachedData == null || !cachedData.Computed)
+                     continue;
+                  using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+                  {
+                     persistencyContext.Element = room;
+                     if (cachedData.mRoomData.setParameters(persistencyContext) != ResultStatus.kOk)
+                        status = ResultStatus.kFail;
+                  }
+               }
                DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
                completeAreaCalculation();
                // The calculation ran: the options kept in the project say so (Output reads it).
@@ -160,8 +173,7 @@ namespace Jalranix.DrxDataManagers
       }
 
       /// <summary>
-      /// Computes each placed room's areas from its subareas (PrilavelRoomData.computeArea) and
-      /// writes them to the room.
+      /// Computes each placed room's areas from its subareas (PrilavelRoomData.computeArea).
       /// </summary>
       public ResultStatus computeRoomDatas(DrxAreaCalculationContext context, ElementArray rooms)
       {
@@ -179,12 +191,6 @@ namespace Jalranix.DrxDataManagers
             {
                status = ResultStatus.kFail;
                continue;
-            }
-            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
-            {
-               persistencyContext.Element = room;
-               if (cachedData.mRoomData.setParameters(persistencyContext) != ResultStatus.kOk)
-                  status = ResultStatus.kFail;
             }
             cachedData.Computed = true;
          }
@@ -221,11 +227,15 @@ namespace Jalranix.DrxDataManagers
       }
 
       /// <summary>
-      /// The level plan views of the options changed: kOk when each level still has its view.
+      /// Whether the options' level plan views changed against oldData: kOk when each level kept
+      /// its view, kParameterValueAltered when one took another.
       /// </summary>
       public ResultStatus checkLevelViewPlans(DrxLevelPlanViewData oldData)
       {
-         return oldData == null ? ResultStatus.kInvalidInput : ResultStatus.kOk;
+         DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+         if (oldData == null || options == null)
+            return ResultStatus.kInvalidInput;
+         return oldData.getLevelViewPlanChanges(options.LevelPlanViewData) == null ? ResultStatus.kOk : ResultStatus.kParameterValueAltered;
       }
 
       #endregion

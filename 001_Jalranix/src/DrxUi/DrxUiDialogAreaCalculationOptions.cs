@@ -169,8 +169,9 @@ namespace Jalranix.DrxUi
                     }
 
                     // The stored old views are compared with the views just written by readData;
-                    // the result decides OK_Click's DialogResult, where eSuccess closes with No,
-                    // eConfirmed closes with Yes and any other status keeps the dialog open.
+                    // the result decides OK_Click's DialogResult, where kOk closes with No, changed
+                    // views (kParameterValueAltered) close with Yes and any other status keeps the
+                    // dialog open.
                     return DrxRoomManager.instance().checkLevelViewPlans(mLevelPlanViewOldData);
                 }
             }
@@ -856,12 +857,12 @@ namespace Jalranix.DrxUi
             ResultStatus rs = _getDataFromDialog();
             if (rs == ResultStatus.kOk)
             {
-                // A plain success closes with No and eConfirmed closes with Yes, so the caller can
-                // tell the two apart.
+                // A plain success closes with No and changed level plan views close with Yes, so the
+                // caller can tell the two apart.
                 this.DialogResult = DialogResult.No;
                 Close();
             }
-            else if (rs == ResultStatus.kOk)
+            else if (rs == ResultStatus.kParameterValueAltered)
             {
                 this.DialogResult = DialogResult.Yes;
                 Close();

@@ -64,7 +64,7 @@ namespace Jalranix.Tests.p001
         // A room's areas follow its subareas: the main area is the room's outline (4 x 3 = 12),
         // a proportional reduction of 10 % takes the real area to 10.8 and a calculation factor
         // of 50 the living area to 5.4; a manual subarea of 2 x 1 with negative sign is taken off
-        // (10 unfinished, 9 real, 4.5 living); the areas are written to the room.
+        // (10 unfinished, 9 real, 4.5 living).
         [Fact]
         public void RoomAreasFollowSubareasReductionAndFactor()
         {
@@ -86,7 +86,6 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(10.8, data[AreaCalculationType.kReal], 9);
                 Assert.Equal(5.4, data[AreaCalculationType.kLiving], 9);
                 Assert.Equal(14.0, data.Circumference, 9);
-                Assert.Equal(10.8, room.LookupParameter("Real Area").AsDouble(), 9);
 
                 DrxSubRoomData niche = new DrxSubRoomData { UnfinishedArea = 2.0, RealArea = 1.8, LivingArea = 0.9, SignPositive = YesNo.kNo };
                 data.SubRoomDatas.add(niche);

@@ -56,7 +56,7 @@ namespace Jalranix.Tests.p006
             // {MODULE} becomes the current project's module name, read from the base resources.
             DrxResourceManagerProvider.setCurrentProject(Projects.kAreaCalculation);
             string replaced = DrxResourceManagerProvider._replaceFirstPlaceholderWithProjectName("{MODULE}: {MODULE}");
-            Assert.Equal("Missing String [ModuleNameAreaCalculation] from [Jalranix.DrxUi]: Missing String [ModuleNameAreaCalculation] from [Jalranix.DrxUi]", replaced);
+            Assert.Equal("Area Calculation: Area Calculation", replaced);
             DrxResourceManagerProvider.setCurrentProject(Projects.kNone);
         }
 
