@@ -407,13 +407,16 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
-        /// The culture the project's area calculation options parameter was made in; kNotFound
-        /// when the project has none. (Written from its caller, the previous-version detection.)
+        /// The culture the project's options parameter of the previous module version (the
+        /// first release's area calculation, whose data the import takes over) was made in;
+        /// kNotFound when the project has none. The module's own options, kept in the project
+        /// since, are no previous version. (Written from its caller, the previous-version
+        /// detection.)
         /// </summary>
         public DrxEnums.ResultStatus getProjectCulture(DrxEnums.Modules module, ref DrxEnums.Culture culture)
         {
             DrxParameterDefinitionShared definition = null;
-            if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParACIAreaCalculationOptions, ref definition) != DrxEnums.ResultStatus.kOk || definition == null)
+            if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParACLAreaCalculationOptions, ref definition) != DrxEnums.ResultStatus.kOk || definition == null)
                 return DrxEnums.ResultStatus.kNotFound;
             return definition.isCreatedInCurrentProject(ref culture) ? DrxEnums.ResultStatus.kOk : DrxEnums.ResultStatus.kNotFound;
         }
