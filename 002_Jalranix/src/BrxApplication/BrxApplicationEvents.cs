@@ -551,8 +551,8 @@ namespace Jalranix.BrxApplication
                 return ResultStatus.kInvalidInput;
 
             // Only these events are hooked up; the other static handlers in this class, such as
-            // documentOpening, printing, import, view activating and idling, are public but never
-            // registered here.
+            // documentOpening, printing, import and view activating, are public but never
+            // registered here (idling is hooked by registerIdlingEventHandler).
             pApp.ControlledApplication.FailuresProcessing += new EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs>(doFailureProcessing);
             pApp.ControlledApplication.DocumentCreated += new EventHandler<Autodesk.Revit.DB.Events.DocumentCreatedEventArgs>(documentCreated);
             pApp.ControlledApplication.DocumentOpened += new EventHandler<Autodesk.Revit.DB.Events.DocumentOpenedEventArgs>(documentOpened);
@@ -588,14 +588,23 @@ namespace Jalranix.BrxApplication
         }
 
         /// <summary>
-        /// Does nothing.
+        /// Hooks idling to the host once (again after unregisterIdlingEventHandler), so the
+        /// handlers get kIdling while they have work pending.
         /// </summary>
         public ResultStatus registerIdlingEventHandler()
         {
+            if (mUiApp == null)
+                return ResultStatus.kNullReference;
+            if (mEventHandlerIdle == null)
+                mEventHandlerIdle = new EventHandler<IdlingEventArgs>(idling);
+            mUiApp.Idling -= mEventHandlerIdle;
+            mUiApp.Idling += mEventHandlerIdle;
             return ResultStatus.kOk;
         }
         public ResultStatus unregisterIdlingEventHandler()
         {
+            if (mUiApp != null && mEventHandlerIdle != null)
+                mUiApp.Idling -= mEventHandlerIdle;
             return ResultStatus.kOk;
         }
         /// <summary>

@@ -287,7 +287,7 @@ namespace Jalranix.BrxData
 			if (eventType == EventType.kDocumentOpened
 				|| eventType == EventType.kFileImported
 				|| eventType == EventType.kDocumentChanged
-				|| eventType == EventType.kDocumentCreated)
+				|| eventType == EventType.kJALRANIXCommandExecutedFirstTime)
 			{
 				Autodesk.Revit.DB.Events.DocumentOpenedEventArgs eventArgs = args as Autodesk.Revit.DB.Events.DocumentOpenedEventArgs;
 				Document document = null;
@@ -295,8 +295,9 @@ namespace Jalranix.BrxData
 				{
 					document = eventArgs.Document;
 				}
-				else if (eventType == EventType.kDocumentCreated)
+				else if (eventType == EventType.kJALRANIXCommandExecutedFirstTime)
 				{
+					// The module raises its first command's event with the document as sender.
 					document = obj as Document;
 				}
 

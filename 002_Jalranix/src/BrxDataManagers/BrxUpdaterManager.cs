@@ -47,7 +47,7 @@ namespace Jalranix.BrxDataManagers
             Doc3 = postDocEventArgs.Document;
           else if (revitApipDocEventArgs != null)
             Doc3 = revitApipDocEventArgs.Document;
-          else if (eventType == EventType.kDocumentSavedAs)
+          else if (eventType == EventType.kDocumentSavedAs || eventType == EventType.kJALRANIXCommandExecutedFirstTime)
             Doc3 = obj as Document;
           // Closing and save-as always re-arm idle updates; view activation does so only when the
           // new view allows it. A null document on these paths returns before any
@@ -63,14 +63,15 @@ namespace Jalranix.BrxDataManagers
           for (var size = mUpdaterElementDataArray.size(); index1 < size; ++index1)
           {
             var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
-            // The first command start is forwarded even to maps whose default element data is not
+            // The first command that created work in the document (the application raises it
+            // with the document) is forwarded even to maps whose default element data is not
             // yet available; every other event needs isAvailable.
             if (data != null && (eventType == EventType.kJALRANIXCommandExecutedFirstTime || isAvailable(data)))
             {
               resultStatus = data.onEvent(obj, args, eventType);
               // After the map has handled the event, its per-document records are rebuilt from
-              // scratch for these three event types.
-              if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs)
+              // scratch for these event types (the first command's map entry is new).
+              if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs || eventType == EventType.kJALRANIXCommandExecutedFirstTime)
                 resultStatus = onDocumentOpened(Doc3, data);
             }
           }
@@ -294,11 +295,6 @@ namespace Jalranix.BrxDataManagers
     }
 
     /// <summary>
-    /// Rebuilds one document's records from the registered prototype: one fresh full record per
-    /// working element, each parented to the document's array, which is marked as needing an
-    /// update.
-    /// </summary>
-    /// <summary>
     /// Brings the document's element data up to date with one change (after the Rrx copy): data
     /// is created for the working elements among the added ones, the data of modified elements is
     /// marked for the next update, and the data of deleted elements is dropped.
@@ -350,6 +346,11 @@ namespace Jalranix.BrxDataManagers
       return resultStatus;
     }
 
+    /// <summary>
+    /// Rebuilds one document's records from the registered prototype: one fresh full record per
+    /// working element, each parented to the document's array, which is marked as needing an
+    /// update.
+    /// </summary>
     protected ResultStatus onDocumentOpened(Document document, BrxDocumentMap map)
     {
       if (!mbOn)

@@ -75,7 +75,11 @@ namespace Jalranix.BrxGeometry
 
       var oElem = BrxElementId.getElement(updateContext.ElementId);
 
-      return getSolid(oElem);
+      // The body is up to date once it holds the element's solid.
+      ResultStatus status = getSolid(oElem);
+      if (status == ResultStatus.kOk)
+        mUpdateStatus = UpdateStatus.kUpdated;
+      return status;
     }
 
     virtual public BrxIUpdater getUpdateParent()

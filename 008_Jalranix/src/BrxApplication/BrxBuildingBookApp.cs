@@ -41,6 +41,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
         private string ribbonName;
         private BrxUpdater mUpdater;
+        // Does the current document have work created by the building book.
+        private bool mbCurrentDocumentHasWork = false;
 
         public BrxBuildingBookApp() { }
 
@@ -117,14 +119,22 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             return Result.Succeeded;
         }
 
+        /// <summary>
+        /// Before a command of this module, notes whether the document has building book work
+        /// already (as the room book's start does), so commandEnded can tell the command that
+        /// created it.
+        /// </summary>
         public override ResultStatus commandStarted()
         {
+            if (isModuleCommand() && BrxUpdaterElementBodyData.mDefaultData != null)
+                mbCurrentDocumentHasWork = BrxUpdaterElementBodyData.mDefaultData.isAvailable();
             return ResultStatus.kOk;
         }
 
         /// <summary>
         /// Runs after each command. The three managers are reset unconditionally, and the method
-        /// always reports success.
+        /// always reports success. The command of this module that first created work in the
+        /// document tells the updater manager, which lays out the element data of the document.
         /// </summary>
         public override ResultStatus commandEnded()
         {
@@ -134,7 +144,21 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             BrxComputationHeightManager.instance().reset();
             BrxBuildingBookManager.instance().reset();
 
+            if (isModuleCommand() && BrxExternalCommand.getActiveCommand().Result == Result.Succeeded
+                && BrxUpdaterElementBodyData.mDefaultData != null && !mbCurrentDocumentHasWork
+                && BrxUpdaterElementBodyData.mDefaultData.isAvailable())
+            {
+                mbCurrentDocumentHasWork = true;
+                BrxUpdaterManager.instance().onEvent(BrxContext.currentContext().document(), null, EventType.kJALRANIXCommandExecutedFirstTime);
+            }
+
             return ResultStatus.kOk;
+        }
+
+        private static bool isModuleCommand()
+        {
+            BrxExternalCommand command = BrxExternalCommand.getActiveCommand();
+            return command != null && command.externalApplication() != null && command.externalApplication().module() == Modules.kBuildingBookInternational;
         }
         /// <summary>
         /// Returns null when the calculation module's resource manager is unavailable.
