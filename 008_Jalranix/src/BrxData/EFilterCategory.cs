@@ -96,10 +96,6 @@ namespace Jalranix.BrxData
         kFoundationParent,
         kFoundationSlabLayers,
         kFoundationSubcomponent,
-        kInplaced,
-        kInplacepart,
-        kInplacepartsubassembly,
-        kInplacesubassembly,
         kMiscellaneous,
         kModel,
         kProject,
@@ -107,15 +103,12 @@ namespace Jalranix.BrxData
         kReserved,
         kRoofSoffitLayers,
         kRoom,
-        kRoot,
         kScan3D,
         kScheduledOpeningGenericModel,
         kStructuralOpenings,
         kTextParameters,
         kToggledCategories,
         kTopLevel,
-        kUserDefinedTags,
-        kWayfinding,
         kExtendedArchicadParameters
     }
 }

@@ -117,7 +117,7 @@ namespace Jalranix.BrxUi
                 BrxBuildingbookFilterCategoryEnumHandleData catEnumHandle = new BrxBuildingbookFilterCategoryEnumHandleData();
 
                 itemList = null;
-                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kRoot, ref itemList);
+                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref itemList);
                 if (null != itemList)
                 {
                     for (int idx = 0; idx < itemList.Count; idx++)
@@ -135,27 +135,27 @@ namespace Jalranix.BrxUi
 
                             // The five group parents are remembered here so their child rows can
                             // be attached after the root pass; other root items need no reference.
-                            if ((int)EFilterCategory.kInplaced == itemKey)
+                            if ((int)EFilterCategory.kWalls == itemKey)
                             {
                                 rootInPlace = item;
                                 continue;
                             }
-                            if ((int)EFilterCategory.kInplacepart == itemKey)
+                            if ((int)EFilterCategory.kOpenings == itemKey)
                             {
                                 rootInPlacePart = item;
                                 continue;
                             }
-                            else if ((int)EFilterCategory.kInplacesubassembly == itemKey)
+                            else if ((int)EFilterCategory.kCeilings_Result == itemKey)
                             {
                                 rootInPlaceSubassembly = item;
                                 continue;
                             }
-                            else if ((int)EFilterCategory.kInplacepartsubassembly == itemKey)
+                            else if ((int)EFilterCategory.kRoofs_Result == itemKey)
                             {
                                 rootInPlacePartSubassembly = item;
                                 continue;
                             }
-                            else if ((int)EFilterCategory.kWayfinding == itemKey)
+                            else if ((int)EFilterCategory.kStructural_Result == itemKey)
                             {
                                 rootWayFinding = item;
                                 continue;
@@ -166,7 +166,7 @@ namespace Jalranix.BrxUi
                     // Each later list is fetched only when the one before it came back non-null,
                     // so a null list for any group leaves all following groups unfilled and the
                     // grid never initialised.
-                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kInplaced, ref itemList);
+                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kWalls, ref itemList);
                     if (null != itemList)
                     {
                         for (int idx = 0; idx < itemList.Count; idx++)
@@ -190,7 +190,7 @@ namespace Jalranix.BrxUi
                             }
                         }
 
-                        BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kInplacepart, ref itemList);
+                        BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kOpenings, ref itemList);
                         if (null != itemList)
                         {
                             for (int idx = 0; idx < itemList.Count; idx++)
@@ -209,7 +209,7 @@ namespace Jalranix.BrxUi
                                 }
                             }
 
-                            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kInplacesubassembly, ref itemList);
+                            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCeilings_Result, ref itemList);
                             if (null != itemList)
                             {
                                 for (int idx = 0; idx < itemList.Count; idx++)
@@ -228,7 +228,7 @@ namespace Jalranix.BrxUi
                                     }
                                 }
 
-                                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kInplacepartsubassembly, ref itemList);
+                                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kRoofs_Result, ref itemList);
                                 if (null != itemList)
                                 {
                                     for (int idx = 0; idx < itemList.Count; idx++)
@@ -247,7 +247,7 @@ namespace Jalranix.BrxUi
                                         }
                                     }
                                     
-                                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kWayfinding, ref itemList);
+                                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kStructural_Result, ref itemList);
                                     if (null != itemList)
                                     {
                                         for (int idx = 0; idx < itemList.Count; idx++)
@@ -293,7 +293,7 @@ namespace Jalranix.BrxUi
                 BrxIntArray itemList = null;
                 // Writing back walks the UserDefinedTags id list rather than the tree, so only
                 // categories in that list are saved; rows without a matching id are ignored.
-                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUserDefinedTags, ref itemList);
+                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref itemList);
                 if (null != itemList)
                 {
                     for (int idx = 0; idx < itemList.Count; idx++)
@@ -399,7 +399,7 @@ namespace Jalranix.BrxUi
                 // Subelement lookups recurse once to find their parent root row; the parent id
                 // must fall in the 0 to 20 range or the recursion would not end in the root
                 // branch.
-                BrxBbiHideShowByCategoryData dataInplace = getDataById(EFilterCategory.kInplaced);
+                BrxBbiHideShowByCategoryData dataInplace = getDataById(EFilterCategory.kWalls);
                 if (null == dataInplace)
                     return null;
                 if (null == dataInplace.Subelements)
@@ -418,7 +418,7 @@ namespace Jalranix.BrxUi
                     foundData = null;
             }
             else if ((int)itemID >= (int)24 && (int)itemID < (int)31) { /* 7 in-place part subelements */
-                BrxBbiHideShowByCategoryData dataInplacePart = getDataById(EFilterCategory.kInplacepart);
+                BrxBbiHideShowByCategoryData dataInplacePart = getDataById(EFilterCategory.kOpenings);
                 if (null == dataInplacePart)
                     return null;
                 if (null == dataInplacePart.Subelements)
@@ -434,7 +434,7 @@ namespace Jalranix.BrxUi
             }
             else if ((int)itemID >= (int)31 && (int)itemID < (int)33)
             { /* 2 in-place subassembly subelements */
-                BrxBbiHideShowByCategoryData dataInplaceSub = getDataById(EFilterCategory.kInplacesubassembly);
+                BrxBbiHideShowByCategoryData dataInplaceSub = getDataById(EFilterCategory.kCeilings_Result);
                 if (null == dataInplaceSub)
                     return null;
                 if (null == dataInplaceSub.Subelements)
@@ -450,7 +450,7 @@ namespace Jalranix.BrxUi
             }
             else if ((int)itemID >= (int)33 && (int)itemID < (int)35)
             { /* 2 in-place part subassembly subelements */
-                BrxBbiHideShowByCategoryData dataInplacePartSub = getDataById(EFilterCategory.kInplacepartsubassembly);
+                BrxBbiHideShowByCategoryData dataInplacePartSub = getDataById(EFilterCategory.kRoofs_Result);
                 if (null == dataInplacePartSub)
                     return null;
                 if (null == dataInplacePartSub.Subelements)
@@ -466,7 +466,7 @@ namespace Jalranix.BrxUi
             }
             else if ((int)itemID >= (int)35 && (int)itemID < (int)37)
             { /* 2 wayfinding subelements */
-                BrxBbiHideShowByCategoryData dataWayFind = getDataById(EFilterCategory.kWayfinding);
+                BrxBbiHideShowByCategoryData dataWayFind = getDataById(EFilterCategory.kStructural_Result);
                 if (null == dataWayFind)
                     return null;
                 if (null == dataWayFind.Subelements)
@@ -489,7 +489,7 @@ namespace Jalranix.BrxUi
         {
             BrxIntArray itemList = null;
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUserDefinedTags, ref itemList);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref itemList);
             if (null != itemList)
             {
                 for (int idx = 0; idx < itemList.Count; idx++)
@@ -519,7 +519,7 @@ namespace Jalranix.BrxUi
             cntMatIDUnchecked = cntMatIDChecked = cntQIDUnchecked = cntQIDChecked = 0;
             BrxIntArray itemList = null;
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUserDefinedTags, ref itemList);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref itemList);
             if (null != itemList)
             {
                 for (int idx = 0; idx < itemList.Count; idx++)
