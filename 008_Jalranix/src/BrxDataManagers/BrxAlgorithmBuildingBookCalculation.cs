@@ -203,7 +203,7 @@ namespace Jalranix.BrxDataManagers
             BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ProcessViewsQuantities);
             addAlgorithm(subOp);
             // Clean Unused Parameters information
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.RemoveUnusedQuantityIds);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiQuantityIDs);
             if (subOp != null)
             {
                 addAlgorithm(subOp);

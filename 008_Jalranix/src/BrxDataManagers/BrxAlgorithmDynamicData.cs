@@ -29,7 +29,6 @@ namespace Jalranix.BrxDataManagers
             ApplyDefinitionParameterNames,
             ComputeMeasureTag,
             ProcessViewsQuantities,
-            RemoveUnusedQuantityIds,
             CorrectingTool,
         }
     }
