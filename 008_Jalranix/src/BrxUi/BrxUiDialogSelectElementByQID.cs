@@ -222,14 +222,33 @@ namespace Jalranix.BrxUi
 			return true;
 		}
 
+		/// <summary>
+		/// Tells the user that no element has the quantity id typed in the box.
+		/// </summary>
+		private void showQidNotFound()
+		{
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+			if (resourceManager == null)
+			{
+				return;
+			}
+			BrxUiManager.instance().showTaskDialog_Instruction(this, this.Text, string.Format(resourceManager.getString("TaskDialog_SelectElementByQID_NotFound"), this.textBoxQID.Text.Trim()), TaskDialogButtons.kOk);
+		}
+
 		private void btnShow_Click(object sender, EventArgs e)
 		{
-			this.selectElementByQid();
+			if (!this.selectElementByQid())
+			{
+				this.showQidNotFound();
+			}
 		}
 
 		private void OK_Click(object sender, EventArgs e)
 		{
-			this.selectElementByQid();
+			if (!this.selectElementByQid())
+			{
+				this.showQidNotFound();
+			}
 		}
 
 		private void buttonsAlignment()
