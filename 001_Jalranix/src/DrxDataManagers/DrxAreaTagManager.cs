@@ -515,7 +515,8 @@ namespace Jalranix.DrxDataManagers
         /// Maps a view id to the measured elevation as a double.
         /// </summary>
         private readonly DrxMap mViewPlanElevations = new DrxMap(); //viewPlan (for which tag was wrongly created) / Tag Elevation relation
-        private bool mbTagsVisible = false;
+        // The tags show in the views they are placed in until the toggle hides them.
+        private bool mbTagsVisible = true;
         private DrxAlgorithm mAlgorithm = null;
 
 #region IDisposable

@@ -60,9 +60,10 @@ namespace Jalranix.DrxApplication
 		#endregion
 
 		/// <summary>
-		/// Runs the command as the host calls it: sets up the context of the project, tells the
-		/// applications that a command starts, runs run() and tells them that it ended (after the
-		/// Brx family's command driver; the decompiled part came without it).
+		/// Runs the command as the host calls it: sets up the context of the project, opens the
+		/// command's transaction, tells the applications that a command starts, runs run(),
+		/// commits and tells them that it ended (after the Brx family's command driver; the
+		/// decompiled part came without it).
 		/// </summary>
 		protected RUI.Result init(DrxE.Projects project, RUI.ExternalCommandData commandData, ref string message, RDB.ElementSet elements)
 		{
@@ -74,6 +75,9 @@ namespace Jalranix.DrxApplication
 
 			using (DrxContext context = new DrxContext(project, commandData, true))
 			{
+				// The command's work stands in one transaction under the command's name (the
+				// commands commit it and go on in a new one through DrxUtil.transactionComitAndNew).
+				DrxUtil.transactionComitAndNew(name());
 				DrxApplicationManager.instance().commandStarted(mApplication);
 				try
 				{
@@ -82,6 +86,9 @@ namespace Jalranix.DrxApplication
 				finally
 				{
 					DrxApplicationManager.instance().commandEnding(mApplication, mResult == RUI.Result.Succeeded);
+					if (mTransaction != null && mTransaction.HasStarted())
+						mTransaction.Commit();
+					mTransaction = null;
 					DrxApplicationManager.instance().commandEnded(mApplication);
 					mActiveCommand = null;
 				}

@@ -33,10 +33,9 @@ namespace Jalranix.Tests.p001
             + "<segment><line from=\"4,3,0\" to=\"0,3,0\"/></segment><segment><line from=\"0,3,0\" to=\"0,0,0\"/></segment></loop></room>";
 
         // The module starts as the host starts it and puts one push button a command on its panel,
-        // each naming its command class; the toggle of the area book IDs then runs through the
-        // command driver (start, run, end of the command) and succeeds.
+        // each naming its command class (the commands run in DrxRoomCommandsTests).
         [Fact]
-        public void AppStartsWithItsCommandsOnItsPanelAndTheToggleRuns()
+        public void AppStartsWithItsCommandsOnItsPanel()
         {
             DrxAreaCalculationApp app = new DrxAreaCalculationApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
@@ -44,19 +43,7 @@ namespace Jalranix.Tests.p001
             Assert.Same(app, DrxAreaCalculationApp.getApplication());
             List<string> classes = host.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>().Select(b => b.ClassName).ToList();
             Assert.Equal(Commands.Select(c => "Jalranix.DrxApplication." + c), classes);
-
-            string path = model(Office);
-            try
-            {
-                host.UIApp.OpenAndActivateDocument(path);
-                string message = "";
-                Assert.Equal(Result.Succeeded, new DrxAreaToggleIDsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Equal(Result.Succeeded, app.OnShutdown(host));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
         // The room manager reads a placed room into its cache once and computes its real area

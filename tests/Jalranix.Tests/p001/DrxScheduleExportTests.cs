@@ -31,7 +31,11 @@ namespace Jalranix.Tests.p001
             {
                 Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
                 using (new DrxContext(document))
+                {
                     job(document);
+                    // The host's command end clears the caches of what was read; here no command ran.
+                    DrxCacheManager.instance().reset();
+                }
             }
             finally
             {

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.DrxApplication;
+using Xunit;
+
+namespace Jalranix.Tests.p001
+{
+    // The room commands run as the host runs them, on the selection set in the active view.
+    [Collection("p004 WinForms")]
+    public class DrxRoomCommandsTests
+    {
+        // Level 1: Office 20 x 10 (room 200) and Kitchen 10 x 10 (room 201); the room group tag,
+        // room assignment type (Living 1.0, Storage 0.5), area schedule tag and floor area tag
+        // families; two area schedule tags placed (410, 411) and the room group tag "Ground" 1 (420).
+        internal const string Rooms = "<model title=\"p001\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<room id=\"200\" name=\"Office\" number=\"101\" level=\"20\" height=\"10\"><loop>"
+            + "<segment><line from=\"0,0,0\" to=\"20,0,0\"/></segment><segment><line from=\"20,0,0\" to=\"20,10,0\"/></segment>"
+            + "<segment><line from=\"20,10,0\" to=\"0,10,0\"/></segment><segment><line from=\"0,10,0\" to=\"0,0,0\"/></segment></loop></room>"
+            + "<room id=\"201\" name=\"Kitchen\" number=\"102\" level=\"20\" height=\"10\"><loop>"
+            + "<segment><line from=\"20,0,0\" to=\"30,0,0\"/></segment><segment><line from=\"30,0,0\" to=\"30,10,0\"/></segment>"
+            + "<segment><line from=\"30,10,0\" to=\"20,10,0\"/></segment><segment><line from=\"20,10,0\" to=\"20,0,0\"/></segment></loop></room>"
+            + "<family id=\"320\" name=\"Room Group Tag\" category=\"OST_GenericAnnotation\"><symbol id=\"321\" name=\"Room Group Tag\"/></family>"
+            + "<family id=\"330\" name=\"Room Assignment Type\" category=\"OST_GenericAnnotation\">"
+            + "<param name=\"Roof Signature\" type=\"string\" value=\"Room Assignment Type\"/>"
+            + "<symbol id=\"331\" name=\"Living\"><param name=\"Roof Signature\" type=\"string\" value=\"Room Assignment Type\"/><param name=\"Room Type\" type=\"string\" value=\"Living\"/>"
+            + "<param name=\"Calculation Factor\" type=\"double\" value=\"1\"/><param name=\"Comments\" type=\"string\" value=\"full\"/></symbol>"
+            + "<symbol id=\"332\" name=\"Storage\"><param name=\"Roof Signature\" type=\"string\" value=\"Room Assignment Type\"/><param name=\"Room Type\" type=\"string\" value=\"Storage\"/>"
+            + "<param name=\"Calculation Factor\" type=\"double\" value=\"0.5\"/><param name=\"Comments\" type=\"string\" value=\"half\"/></symbol></family>"
+            + "<instance id=\"420\" symbol=\"321\" level=\"20\" point=\"15,5,0\"><param name=\"Room Group Name\" type=\"string\" value=\"Ground\"/>"
+            + "<param name=\"Room Group Number\" type=\"string\" value=\"1\"/></instance>"
+            + "<family id=\"340\" name=\"Area Schedule Tag\" category=\"OST_GenericAnnotation\"><symbol id=\"341\" name=\"Room\"/></family>"
+            + "<instance id=\"410\" symbol=\"341\" level=\"20\" point=\"10,5,0\"/><instance id=\"411\" symbol=\"341\" level=\"20\" point=\"25,5,0\"/>"
+            + "<family id=\"350\" name=\"Floor Area Tag\" category=\"OST_GenericAnnotation\"><symbol id=\"351\" name=\"Floor Area\"/></family>"
+            + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/></model>";
+
+        // Starts the module as the host does, opens the model xml and runs job on the host's
+        // application.
+        internal static void withApp(string xml, Action<UIApplication> job)
+        {
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, xml);
+            try
+            {
+                host.UIApp.OpenAndActivateDocument(path);
+                job(host.UIApp);
+            }
+            finally
+            {
+                app.OnShutdown(host);
+                File.Delete(path);
+            }
+        }
+
+        // Runs the command as its button does, with the given elements selected.
+        internal static Result run(UIApplication uiapp, IExternalCommand command, params int[] selection)
+        {
+            uiapp.ActiveUIDocument.Selection.SetElementIds(selection.Select(i => new ElementId(i)).ToList());
+            string message = "";
+            return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+        }
+
+        // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
+        // them again on the next.
+        [Fact]
+        public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                View plan = uiapp.ActiveUIDocument.Document.ActiveView;
+                ElementId[] tags = { new ElementId(410), new ElementId(411) };
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
+                Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
+                Assert.False(plan.IsHidden(new ElementId(420)));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
+                Assert.All(tags, id => Assert.False(plan.IsHidden(id)));
+            });
+        }
+    }
+}
