@@ -68,6 +68,8 @@ namespace Jalranix.DrxApplication
             {
                 if (dialog.showDialog() != System.Windows.Forms.DialogResult.OK)
                     return Result.Cancelled;
+                // The number and name typed in their fields, with the grids.
+                dialog.getDataFromDialog(false, roomData);
             }
             using (Jalranix.DrxData.DrxPersistencyContext context = new Jalranix.DrxData.DrxPersistencyContext(PersistencyType.kXML))
             {

@@ -403,6 +403,57 @@ namespace Jalranix.DrxData {
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// Reads the category from the element it is kept on: a room holds its name and its
+        /// category (the current parameters under kXML, the previous version's otherwise) and
+        /// the name of its room group; a type of the room assignment type family holds the
+        /// category under its type name, with its room type, calculation factor (1.0 is 100
+        /// percent) and comments. A value missing on the element stays as it was. (Written from
+        /// its callers, the room data and the room assignment dictionary: the decompiled class
+        /// came without it.)
+        /// </summary>
+        public override ResultStatus getParameters(DrxPersistencyContext context){
+            Autodesk.Revit.DB.Element elem = context != null ? context.Element : null;
+            if ( elem == null )
+                return ResultStatus.kNullReference;
+            DrxParameters.DrxParametersManager parameters = DrxParameters.DrxParametersManager.instance();
+            if ( elem is Autodesk.Revit.DB.Architecture.Room ) {
+                parameters.getParameterRoomName(elem, ref msName);
+                parameters.getParameter(elem, context.Type == PersistencyType.kXML ? Parameters.kParACIRoomCategory : Parameters.kParACLRoomCategory, ref mCategory);
+                parameters.getParameter(elem, Parameters.kParACIRoomGroupName, ref msRoomGroupName);
+                return ResultStatus.kOk;
+            }
+            msName = elem.Name;
+            double factor = 0.0;
+            parameters.getParameter(elem, DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kRoomType), ref mCategory);
+            if ( parameters.getParameter(elem, DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kCalculationFactor), ref factor) == ResultStatus.kOk )
+                mAccountability = (int)Math.Round(factor * 100.0);
+            parameters.getParameter(elem, DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kComments), ref mComments);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Writes the category back where getParameters reads it: a room takes the name and
+        /// the category; a room assignment type takes the room type, calculation factor and
+        /// comments (its name is the type's, renamed through the dictionary).
+        /// </summary>
+        public override ResultStatus setParameters(DrxPersistencyContext context){
+            Autodesk.Revit.DB.Element elem = context != null ? context.Element : null;
+            if ( elem == null )
+                return ResultStatus.kNullReference;
+            DrxParameters.DrxParametersManager parameters = DrxParameters.DrxParametersManager.instance();
+            if ( elem is Autodesk.Revit.DB.Architecture.Room ) {
+                elem.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ROOM_NAME)?.Set(msName);
+                return parameters.setParameter(elem, Parameters.kParACIRoomCategory, mCategory);
+            }
+            ResultStatus status = parameters.setParameter(elem, DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kRoomType), mCategory);
+            if ( status == ResultStatus.kOk )
+                status = parameters.setParameter(elem, DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kCalculationFactor), mAccountability / 100.0);
+            if ( status == ResultStatus.kOk )
+                status = parameters.setParameter(elem, DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.kComments), mComments);
+            return status;
+        }
+
         public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified){
             return ResultStatus.kOk;
         }

@@ -57,7 +57,7 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kOk;
 
          PrilavelRoomData roomData = new PrilavelRoomData();
-         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kXML))
          {
             context.Element = room;
             roomData.getParameters(context);

@@ -400,6 +400,8 @@ namespace Jalranix.DrxUi
           else
           {
             grdList.init();
+            // The number and name fields show the room before updateRoomData reads them back.
+            showDataInDialog(false);
             updateRoomData(false, false);
             fillSubAreasGrid();
           }

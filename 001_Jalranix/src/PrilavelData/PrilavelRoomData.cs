@@ -764,7 +764,7 @@ namespace Jalranix.PrilavelData
 
         /// <summary>
         /// Writes the room's edited data back to the room as the schema context reads it (see
-        /// getParameters): number, areas, circumference, accountability and the reduction.
+        /// getParameters): number, areas, circumference, accountability, category and reduction.
         /// (Written from its caller, the room edit command: the decompiled class came without
         /// it.)
         /// </summary>
@@ -786,6 +786,7 @@ namespace Jalranix.PrilavelData
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomRealArea, mRealArea);
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomCircumference, mCircumference);
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomAccountability, Accountability);
+            mCategoryData.setParameters(context);
             return mReductionData.setParameters(context);
         }
 

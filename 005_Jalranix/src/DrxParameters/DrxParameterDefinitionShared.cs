@@ -32,6 +32,24 @@ namespace Jalranix.DrxParameters
         --i;
       } while (i > 0);
     }
+    /// <summary>
+    /// The element's parameter of this definition, found through the project's bindings; with
+    /// bCreateIfNotExist_ a definition not bound yet is created and bound first. kNotFound when
+    /// the element has none. (After the Rrx family's copy: the decompiled class came without it.)
+    /// </summary>
+    public override ResultStatus getParameter(Element elem_, bool bCreateIfNotExist_, ref Parameter parameter_)
+    {
+      parameter_ = null;
+      if(elem_ == null)
+      {
+        return ResultStatus.kInvalidInput;
+      }
+      if(DrxParametersManager.instance().checkParameterDefinition(this, bCreateIfNotExist_) == ResultStatus.kOk && mDefinition != null)
+      {
+        parameter_ = elem_.get_Parameter(mDefinition);
+      }
+      return parameter_ != null ? ResultStatus.kOk : ResultStatus.kNotFound;
+    }
     public override ResultStatus remove()
     {
       ResultStatus status = ResultStatus.kOk;

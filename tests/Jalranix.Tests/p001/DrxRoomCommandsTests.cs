@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.DrxApplication;
@@ -65,6 +66,29 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
+        // Edit Rooms shows the selected room's name and number; what is typed and confirmed with
+        // OK is written to the room, with the room's area data in its shared parameters.
+        [Fact]
+        public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Dialogs.Answer(form =>
+                {
+                    Assert.Equal("Office", Dialogs.Find<ComboBox>(form, "cmbName").Text);
+                    Assert.Equal("101", Dialogs.Find<TextBox>(form, "edtNumber").Text);
+                    Dialogs.Find<ComboBox>(form, "cmbName").Text = "Lab";
+                    Dialogs.Find<TextBox>(form, "edtNumber").Text = "105";
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
+                Element room = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200));
+                Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
+                Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
+                Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
+            });
+        }
+
         // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
         // them again on the next.
         [Fact]
@@ -72,7 +96,7 @@ namespace Jalranix.Tests.p001
         {
             withApp(Rooms, uiapp =>
             {
-                View plan = uiapp.ActiveUIDocument.Document.ActiveView;
+                Autodesk.Revit.DB.View plan = uiapp.ActiveUIDocument.Document.ActiveView;
                 ElementId[] tags = { new ElementId(410), new ElementId(411) };
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
