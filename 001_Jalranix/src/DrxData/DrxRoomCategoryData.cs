@@ -359,14 +359,13 @@ namespace Jalranix.DrxData {
                 if(null != pPropertyArray)
                 {
                     ResultStatus qResultStatus = DrxPropertyString.getPropertyValue(ref sPropertyValue, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentRoomType), pPropertyArray);
-                    // A missing property leaves the field unchanged; any other failure stops
-                    // reading, so the fields read before it stay updated and the ones after it are
-                    // not.
+                    // An unchanged value leaves the field as it is; any failure stops reading, so
+                    // the fields read before it stay updated and the ones after it are not.
                     if(ResultStatus.kOk == qResultStatus)
                     {
                         this.mCategory = sPropertyValue;
                     }
-                    else if (ResultStatus.kNotFound != qResultStatus)
+                    else if (ResultStatus.kNotModified != qResultStatus)
                     {
                         return qResultStatus;
                     }
@@ -377,7 +376,7 @@ namespace Jalranix.DrxData {
                     {
                         this.mAccountability = c;
                     }
-                    else if (ResultStatus.kNotFound != qResultStatus)
+                    else if (ResultStatus.kNotModified != qResultStatus)
                     {
                         return qResultStatus;
                     }
@@ -386,7 +385,7 @@ namespace Jalranix.DrxData {
                     {
                         this.mComments = sPropertyValue;
                     }
-                    else if (ResultStatus.kNotFound != qResultStatus)
+                    else if (ResultStatus.kNotModified != qResultStatus)
                     {
                         return qResultStatus;
                     }

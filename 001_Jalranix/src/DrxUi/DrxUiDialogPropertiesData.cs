@@ -333,7 +333,7 @@ namespace Jalranix.DrxUi
                 if (mDictionary != null)
                 {
                     // The data in the dialog is related to a dictionary.
-                    data = mDictionary.getDictionaryItems().get(msCurrentTypeName) as DrxIDataProperties;
+                    data = mDictionary.getDictionaryItems().get(msCurrentTypeName, -2) as DrxIDataProperties;
                     if (data == null)
                         return ResultStatus.kNullReference;
                 }
@@ -469,7 +469,7 @@ namespace Jalranix.DrxUi
             propArr.getDataFromDialog(mDictionary.getDictionaryItems());
             if (dictData != null)
             {
-                DrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName) as DrxDictionaryItemData;
+                DrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName, -2) as DrxDictionaryItemData;
                 if (item != null)
                     dictData.LastItemCalculatedHandle.setHandle(item.getHandle());
             }
@@ -543,13 +543,13 @@ namespace Jalranix.DrxUi
                     // cheap; from then on the list reuses the rows created by that first call.
                     bool bAdd = mbFirstDataSetToDialog;
 
-                    DrxArray arrDictItems = mDictionary.getDictionaryItems();
+                    DrxArrayContext arrDictItems = mDictionary.getDictionaryItems();
                     if (arrDictItems == null)
                     {
                         return ResultStatus.kNullReference;
                     }
 
-                    DrxDictionaryItemData item = arrDictItems.get(name) as DrxDictionaryItemData;
+                    DrxDictionaryItemData item = arrDictItems.get(name, -2) as DrxDictionaryItemData;
                     if (item == null)
                     {
                         return ResultStatus.kNullReference;
@@ -633,7 +633,7 @@ namespace Jalranix.DrxUi
                 {
                     // The data is related to a dictionary.
 
-                    DrxIDataProperties data = mDictionary.getDictionaryItems().get(name) as DrxIDataProperties;
+                    DrxIDataProperties data = mDictionary.getDictionaryItems().get(name, -2) as DrxIDataProperties;
                     dataProperty = data;
                     if (data == null)
                         return ResultStatus.kNullReference;

@@ -230,7 +230,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus addItem(string dictionaryItemName, DrxDictionaryItemData dictionaryItemData)
         {
-            if (this.mDictionaryItems.get(dictionaryItemName) is DrxDictionaryItemData)
+            if (this.mDictionaryItems.get(dictionaryItemName, -2) is DrxDictionaryItemData)
             {
                 return ResultStatus.kAlreadyInList;
             }
@@ -258,13 +258,13 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
             }
 
-            if (this.mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
+            if (this.mDictionaryItems.get(dictionaryItemNewName, -2) is DrxDictionaryItemData)
             {
                 return ResultStatus.kAlreadyInList;
             }
@@ -296,7 +296,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kNotExecutable;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
@@ -318,7 +318,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;

@@ -308,20 +308,20 @@ namespace Jalranix.DrxData
 			// dictionary before returning.
 			if (changeActiveFamilyDictionary(familyDictionaryName))
 			{
-				if (String.IsNullOrEmpty(typeName) || mDictionaryItems.get(typeName) == null)
+				if (String.IsNullOrEmpty(typeName) || mDictionaryItems.get(typeName, -2) == null)
 				{
 					// An empty or unknown type name falls back to the dictionary's default item,
 					// and then to its first item.
 					typeName = getActiveFamilyDictionary().DefaultItemName;
 
-                    if (mDictionaryItems.get(typeName) == null)
+                    if (mDictionaryItems.get(typeName, -2) == null)
                     {
                         DrxDictionaryItemData item = mDictionaryItems.getAt(0) as DrxDictionaryItemData;
                         changeActiveFamilyDictionary(strCurrentFamilyDictName);
                         return item;
                     }
 				}
-				DrxDictionaryItemData itemData = mDictionaryItems.get(typeName) as DrxDictionaryItemData; 
+				DrxDictionaryItemData itemData = mDictionaryItems.get(typeName, -2) as DrxDictionaryItemData; 
                 changeActiveFamilyDictionary(strCurrentFamilyDictName);
 				return itemData;        //退出设置当前族类型字典。
 			}

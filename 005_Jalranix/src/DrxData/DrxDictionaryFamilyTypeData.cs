@@ -177,7 +177,7 @@ namespace Jalranix.DrxData
 			if (template == null)
 				return (ResultStatus.kFail);
 
-			if (mDictionaryItems.get(dictionaryItemName) is DrxDictionaryItemData)
+			if (mDictionaryItems.get(dictionaryItemName, -2) is DrxDictionaryItemData)
 				return (ResultStatus.kAlreadyInList);
 
             Autodesk.Revit.DB.ElementType newElementType;
@@ -233,12 +233,12 @@ namespace Jalranix.DrxData
 			if (dictionaryItemNewName == null)
 				return (ResultStatus.kFail);
 
-			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);
 
-			if (mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
+			if (mDictionaryItems.get(dictionaryItemNewName, -2) is DrxDictionaryItemData)
 				return (ResultStatus.kAlreadyInList);
 
             Autodesk.Revit.DB.ElementType newElementType;
@@ -288,7 +288,7 @@ namespace Jalranix.DrxData
 			if (mbHasDefaultDictionaryItem == true && mDictionaryItems.size() < 2)
 				return (ResultStatus.kNotImplementable);
 
-			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);
@@ -321,7 +321,7 @@ namespace Jalranix.DrxData
 			if (dictionaryItemNewName == null)
 				return (ResultStatus.kFail);
 
-			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);

@@ -89,6 +89,41 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // Room Assignments lists the types of the room assignment type family with the first
+        // one's data; a value edited, a type duplicated and one deleted are kept in the family
+        // on OK. (The answer goes on after the dialog shows, so that the duplicate dialog it
+        // opens gets the next answer.)
+        [Fact]
+        public void RoomAssignmentsEditsAddsAndDeletesTypesOfTheFamily()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    ComboBox types = Dialogs.Find<ComboBox>(form, "mComboBoxType");
+                    Assert.Equal(new[] { "Living", "Storage" }, types.Items.Cast<string>());
+                    DataGridView grid = Dialogs.Find<DataGridView>(form);
+                    Assert.Equal(new[] { "Living", "100", "full" }, grid.Rows.Cast<DataGridViewRow>().Skip(1).Select(r => "" + r.Cells[1].FormattedValue));
+                    grid.CurrentCell = grid.Rows[3].Cells[1];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "whole";
+                    grid.EndEdit();
+                    Dialogs.Answer(duplicate => { Dialogs.Find<TextBox>(duplicate, "mTextBoxName").Text = "Office"; Dialogs.Press(duplicate, "OK"); });
+                    Dialogs.Press(form, "mButtonDuplicate");
+                    types.Text = "Storage";
+                    Dialogs.Press(form, "mButtonDelete");
+                    Dialogs.Press(form, "btnOK");
+                })));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomAssignmentsEditCmd()));
+                var family = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                    .Where(t => t.Family.Name == "Room Assignment Type").ToDictionary(t => t.Name);
+                Assert.Equal(new[] { "Living", "Office" }, family.Keys.OrderBy(n => n));
+                Assert.Equal("whole", family["Living"].LookupParameter("Comments").AsString());
+                Assert.Equal("Living", family["Office"].LookupParameter("Room Type").AsString());
+                Assert.Equal(1.0, family["Office"].LookupParameter("Calculation Factor").AsDouble());
+            });
+        }
+
         // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
         // them again on the next.
         [Fact]

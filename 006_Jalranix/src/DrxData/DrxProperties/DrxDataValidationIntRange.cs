@@ -101,6 +101,44 @@ public class DrxDataValidationIntRange : DrxDataValidation
     }
 
     /// <summary>
+    /// A whole number, or its text, inside the range, each end closed, open or infinite as the
+    /// range type says: kOk with the number as interpreted value, kOutOfRange outside, kNotInteger
+    /// for text that is no whole number. (Written from its callers, the integer properties: the
+    /// decompiled class came without it.)
+    /// </summary>
+    public override ResultStatus validate(object value, ref object interpretedValue)
+    {
+        int n;
+        if (value is int i)
+            n = i;
+        else if (value is string text)
+        {
+            if (!int.TryParse(text.Trim(), out n))
+                return ResultStatus.kNotInteger;
+        }
+        else
+            return (value == null) ? ResultStatus.kNullReference : ResultStatus.kNotThatKindOfElement;
+
+        bool inside = true;
+        switch (mRangeType)
+        {
+            case ValidationRangeType.kLeftClosedRightClosed: inside = mnRangeMin <= n && n <= mnRangeMax; break;
+            case ValidationRangeType.kLeftClosedRightOpened: inside = mnRangeMin <= n && n < mnRangeMax; break;
+            case ValidationRangeType.kLeftOpenedRightClosed: inside = mnRangeMin < n && n <= mnRangeMax; break;
+            case ValidationRangeType.kLeftOpenedRightOpened: inside = mnRangeMin < n && n < mnRangeMax; break;
+            case ValidationRangeType.kLeftInfiniteRightClosed: inside = n <= mnRangeMax; break;
+            case ValidationRangeType.kLeftInfiniteRightOpened: inside = n < mnRangeMax; break;
+            case ValidationRangeType.kLeftOpenedRightInfinite: inside = mnRangeMin < n; break;
+            case ValidationRangeType.kLeftClosedRightInfinite: inside = mnRangeMin <= n; break;
+        }
+        if (!inside)
+            return ResultStatus.kOutOfRange;
+        mnInterpretedValue = n;
+        interpretedValue = n;
+        return ResultStatus.kOk;
+    }
+
+    /// <summary>
     /// Both paths end in the base Dispose, with the disposing flag passed through unchanged.
     /// </summary>
     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
