@@ -42,7 +42,8 @@ namespace Jalranix.DrxApplication
             {
                 return Result.Cancelled;
             }
-            Jalranix.DrxData.DrxFloorData floorData = new Jalranix.DrxData.DrxFloorData();
+            // The floor area algorithms compute the manager's floor data, which the dialog edits.
+            Jalranix.DrxData.DrxFloorData floorData = Jalranix.DrxDataManagers.DrxFloorManager.instance().FloorAreaData;
             using (DrxUiFloorArea dialog = new DrxUiFloorArea(location.ToString(), DrxPrompt.mDefaultData))
             {
                 dialog.FloorData = floorData;

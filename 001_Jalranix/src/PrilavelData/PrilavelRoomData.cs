@@ -802,13 +802,39 @@ namespace Jalranix.PrilavelData
             return DrxUi.DrxUiStringResources.getString(key);
         }
 
+        // A row of the floor area dialog's net floor areas (any context but the room edit one)
+        // shows the room's level, number, name and area in the net floor area group, the category
+        // adding its comment; its name and comment are edited.
+
+        private static bool isNetFloorArea(DrxPropertiesContext context)
+        {
+            DrxPropertyArray nfa = null;
+            context.Properties.getPropertyArray(ref nfa, uiString(DrxUi.DrxUiStringResources.EStrings.kNFAPropertyGroup));
+            if (nfa != null)
+                context.Type = (int)ParametersType.kDlgNFA;
+            return nfa != null;
+        }
+
         public virtual ResultStatus createProperties(DrxPropertiesContext context)
         {
             if (context == null || context.Properties == null)
                 return ResultStatus.kInvalidInput;
-            context.Type = (int)ParametersType.kDlgRoomEdit;
             DrxPropertiesContextRoomEdit roomEdit = context as DrxPropertiesContextRoomEdit;
             DrxPropertyArrayArray properties = context.Properties;
+            if (roomEdit == null)
+            {
+                context.Type = (int)ParametersType.kDlgNFA;
+                DrxPropertyArray nfa = null;
+                properties.createPropertyArray(ref nfa, uiString(DrxUi.DrxUiStringResources.EStrings.kNFAPropertyGroup), 0);
+                if (nfa == null)
+                    return ResultStatus.kFail;
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFALevel), nfa, 0, false);
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFANumber), nfa, 1, false);
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFAName), nfa, 2, false);
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFANFA), nfa, 3, false);
+                return CategoryData != null ? CategoryData.createProperties(context) : ResultStatus.kOk;
+            }
+            context.Type = (int)ParametersType.kDlgRoomEdit;
 
             DrxPropertyArray room = null;
             properties.createPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom), 0);
@@ -836,12 +862,31 @@ namespace Jalranix.PrilavelData
         {
             if (context == null || context.Properties == null)
                 return ResultStatus.kInvalidInput;
-            context.Type = (int)ParametersType.kDlgRoomEdit;
             DrxPropertyArrayArray properties = context.Properties;
             bool add = context.Add;
             properties.beginSetingData(this, add);
             using (DrxPropertyParameters parameters = new DrxPropertyParameters())
             {
+                if (isNetFloorArea(context))
+                {
+                    DrxPropertyArray nfa = null;
+                    properties.getPropertyArray(ref nfa, uiString(DrxUi.DrxUiStringResources.EStrings.kNFAPropertyGroup));
+                    Element level = Element != null ? Element.Document.GetElement(Element.LevelId) : null;
+                    string area = null;
+                    DrxUtilDb.unitConverter.toString(Jalranix.DrxEnums.Units.kArea, mRealArea, ref area);
+                    string[,] values = { { uiString(DrxUi.DrxUiStringResources.EStrings.kNFALevel), level != null ? level.Name : "" },
+                        { uiString(DrxUi.DrxUiStringResources.EStrings.kNFANumber), Number ?? "" },
+                        { uiString(DrxUi.DrxUiStringResources.EStrings.kNFAName), CategoryData != null ? CategoryData.Name : "" },
+                        { uiString(DrxUi.DrxUiStringResources.EStrings.kNFANFA), area ?? "" } };
+                    for (int i = 0; i < 4; i++)
+                    {
+                        // Only the name is edited here.
+                        parameters.setStringValue(values[i, 1], add, i != 2, false);
+                        DrxPropertyBase.setPropertyValue(values[i, 0], nfa, parameters);
+                    }
+                    return CategoryData != null ? CategoryData.setDataToDialog(context) : ResultStatus.kOk;
+                }
+                context.Type = (int)ParametersType.kDlgRoomEdit;
                 DrxPropertyArray room = null;
                 properties.getPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom));
                 if (room != null)
@@ -877,9 +922,11 @@ namespace Jalranix.PrilavelData
         {
             if (context == null || context.Properties == null)
                 return ResultStatus.kInvalidInput;
-            context.Type = (int)ParametersType.kDlgRoomEdit;
             DrxPropertyArrayArray properties = context.Properties;
             properties.beginGettingData(this);
+            if (isNetFloorArea(context))
+                return CategoryData != null ? CategoryData.getDataFromDialog(context) : ResultStatus.kOk;
+            context.Type = (int)ParametersType.kDlgRoomEdit;
             string text = null;
             object value = null;
 
