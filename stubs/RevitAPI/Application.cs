@@ -214,6 +214,12 @@ namespace Autodesk.Revit.Creation
             f.mTypeId = symbol.Id; f.mHost = host; f.Location = new LocationPoint(location);
             f.LevelId = level?.Id ?? host?.LevelId ?? ElementId.InvalidElementId;
             f.mName = symbol.Name;
+            // A family's instances share its instance parameters: the new one gets those the
+            // family's placed instances carry (the model defines no family file), unset.
+            var placed = mDoc.mElements.Values.OfType<FamilyInstance>().FirstOrDefault(i => i != f && (i.Symbol?.Family?.Id ?? ElementId.InvalidElementId) == symbol.Family?.Id);
+            if (placed != null)
+                foreach (var p in placed.mParams.Where(p => !(p.Definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID)))
+                    f.AddParameter(p.Definition, null);
             return f;
         }
         /// <summary>A new instance of a group type at a point: copies of the type's members moved there.</summary>

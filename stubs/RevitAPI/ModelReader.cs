@@ -169,8 +169,11 @@ namespace Autodesk.Revit.DB
                 case "instance":
                 {
                     var sym = doc.GetElement(Id(x, "symbol")) as FamilySymbol;
-                    var i = Add(doc, x, new FamilyInstance { mHost = doc.GetElement(Id(x, "host")), Location = new LocationPoint(P(x.GetAttribute("point"))) { Rotation = D(x, "rotation") } },
+                    // A placed generic annotation is an annotation symbol.
+                    var i = Add(doc, x, sym is AnnotationSymbolType ? new AnnotationSymbol() : new FamilyInstance(),
                                 sym?.Category?.BuiltInCategory ?? BuiltInCategory.OST_GenericModel);
+                    i.mHost = doc.GetElement(Id(x, "host"));
+                    i.Location = new LocationPoint(P(x.GetAttribute("point"))) { Rotation = D(x, "rotation") };
                     i.mTypeId = sym?.Id ?? ElementId.InvalidElementId;
                     i.mName = sym?.Name ?? "";
                     if (i.LevelId == ElementId.InvalidElementId && i.mHost != null) i.LevelId = i.mHost.LevelId;

@@ -28,6 +28,63 @@ namespace Jalranix.DrxApplication
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
+        /// <summary>
+        /// The user picks a room group's tag, then the rooms and room groups to put into it or, when
+        /// they are in it already, to take out of it; the group's areas are computed again and its
+        /// tag and those of the groups holding it are brought up to date. (Written from the
+        /// members it calls: the decompiled command came without it.)
+        /// </summary>
+        public override Result run()
+        {
+            Autodesk.Revit.UI.Selection.Selection selection = Jalranix.DrxUtils.DrxContext.currentContext().uiDocument().Selection;
+            Document document = Jalranix.DrxUtils.DrxContext.currentContext().document();
+            DrxRoomGroupManager manager = DrxRoomGroupManager.instance();
+            Element roomGroup;
+            System.Collections.Generic.IList<Reference> picked;
+            try
+            {
+                roomGroup = document.GetElement(selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new DrxRoomGroupsElementsFilter()));
+                picked = selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, new DrxRoomsAndRoomGroupsElementsFilter());
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
+            DrxRoomGroupData roomGroupData = null;
+            if (manager.getRoomGroupData(roomGroup, ref roomGroupData) != ResultStatus.kOk)
+                return Result.Failed;
+            foreach (Reference reference in picked)
+            {
+                Element elem = document.GetElement(reference);
+                if (elem is RoomTag tag)
+                    elem = tag.Room;
+                if (elem == null || elem.Id == roomGroup.Id)
+                    continue;
+                if (manager.isElemInsideRoomGroup(elem, roomGroup) == YesNo.kYes)
+                    manager.removeElemFromRoomGroup(elem, roomGroup);
+                else
+                    manager.addElemToRoomGroup(elem, roomGroup);
+            }
+            // setRoomGroupData takes the members as the cache holds them now; their areas and the
+            // group's are computed, then the group's tag and those of the groups holding it show
+            // them.
+            if (manager.setRoomGroupData(roomGroup, roomGroupData) != ResultStatus.kOk || _updateGroupTag(roomGroup, roomGroupData) != ResultStatus.kOk)
+                return Result.Failed;
+            manager.computeRoomGroupDatas();
+            manager.setRoomGroupData(roomGroup, roomGroupData);
+            using (DrxUtils.DrxArray parents = new DrxUtils.DrxArray())
+            {
+                manager.getRoomGroupParents(roomGroup, parents);
+                for (int i = 0; i < parents.size(); i++)
+                {
+                    DrxRoomGroupData parent = parents.getAt(i) as DrxRoomGroupData;
+                    if (parent?.Element != null)
+                        manager.setRoomGroupData(parent.Element, parent);
+                }
+            }
+            return Result.Succeeded;
+        }
+
         public override string name()
         {
             return DrxUiCmnStringResources.getTransactionName("TransactionAreaCalculationCommandEditRoomGroup");

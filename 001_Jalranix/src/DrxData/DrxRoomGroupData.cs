@@ -23,7 +23,7 @@ namespace Jalranix.DrxData
 
 		// these are the results of drawing leaders
 		//
-		protected YesNo mLeaders;			
+		protected YesNo mLeaders = YesNo.kYes;	// a group starts with leaders, as reset leaves it
 		protected YesNo mRecreateLeaders;		
 		protected readonly DrxElementId mLastSavedElement = new DrxElementId();	
 		protected readonly DrxRoomGroupSubRoomDataArray mSubRoomDatas = new DrxRoomGroupSubRoomDataArray();
@@ -86,6 +86,29 @@ namespace Jalranix.DrxData
 			return rStatus;
 		}
 				
+		/// <summary>
+		/// Writes the group to its tag: the name and number into the tag's parameters and the ids
+		/// of its members (rooms and room groups) into the tag's extended data, where the manager
+		/// reads them back for getParameters. (Written from its caller, the room group manager's
+		/// setRoomGroupData: the decompiled class came without it.)
+		/// </summary>
+		public override DrxEnums.ResultStatus setParameters(DrxPersistencyContext context)
+		{
+			if(context == null || context.Element == null)
+				return DrxEnums.ResultStatus.kInvalidInput;
+			if(context.Type != DrxEnums.PersistencyType.kElementParameters)
+				return DrxEnums.ResultStatus.kOk;
+			DrxResourceManager resMgr = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kDrxBase_Project);
+			if(resMgr == null)
+				return DrxEnums.ResultStatus.kInvalidData;
+			DrxParametersManager.instance().setParameter(context.Element, resMgr.getString("ParamRoomGroupTagName"), mName);
+			DrxEnums.ResultStatus rStatus = DrxParametersManager.instance().setParameter(context.Element, resMgr.getString("ParamRoomGroupTagNumber"), mNumber);
+			System.Collections.Generic.List<int> ids = new System.Collections.Generic.List<int>();
+			for(int i = 0; i < mElements.Size; ++i)
+				ids.Add(mElements.getElementIdAt(i).IntegerValue);
+			DrxParametersManager.instance().setParameter(context.Element, DrxEnums.Parameters.kParACIGenericAnnotationExtendedData, ids);
+			return rStatus;
+		}
 		///////////////////////////////////////////////////////////////////////////
 		//
 		//-------------------------------------------------------------------------

@@ -15,6 +15,7 @@ using Jalranix.DrxGeometry;
 
 
 using Jalranix.PrilavelData;
+using Jalranix.DrxParameters;
 
 namespace Jalranix.DrxDataManagers
 {
@@ -1299,7 +1300,8 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// The cache entry of a room group: kFound when it was read in this command, kAdded when it
-      /// is read (with the group tag's data) now, kNotFound when the element is no room group.
+      /// is read (with the group tag's data, its members kept in the tag's extended data joining
+      /// it) now, kNotFound when the element is no room group.
       /// </summary>
       public ResultStatus getRoomGroupFromCache(Element roomGroup, ref DrxCacheTreeRoomGroupData cachedData)
       {
@@ -1320,6 +1322,19 @@ namespace Jalranix.DrxDataManagers
          cachedData.mRoomGroup.setElement(roomGroup);
          cachedData.mRoomGroupData = roomGroupData;
          mCacheRoomGroups.insertSorted(roomGroup, cachedData);
+         List<int> memberIds = new List<int>();
+         DrxParametersManager.instance().getParameter(roomGroup, Parameters.kParACIGenericAnnotationExtendedData, memberIds);
+         foreach (int memberId in memberIds)
+         {
+            Element member = roomGroup.Document.GetElement(new ElementId(memberId));
+            if (member != null)
+               addElemToRoomGroup(member, roomGroup);
+         }
+         using (ElementArray members = new ElementArray())
+         {
+            cachedData.getElements(members);
+            roomGroupData.Elements.add(members);
+         }
          return ResultStatus.kAdded;
       }
 
@@ -1344,7 +1359,7 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// The next group number: one above the last one used in the project (kept in the area
-      /// calculation options), "1" when none was used yet; the name is the last one used (kept
+      /// calculation options) and above those its group tags carry, "1" when none was used yet; the name is the last one used (kept
       /// in the registry by saveLastUsedRoomGroupNameAndNumber), empty when none was.
       /// </summary>
       public void getNextAvailableRoomGroupNameAndNumber(DrxRoomGroupData roomGroupData)
@@ -1352,11 +1367,19 @@ namespace Jalranix.DrxDataManagers
          if (roomGroupData == null)
             return;
          DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-         int lastNumber;
-         if (options != null && int.TryParse(options.RoomGroupLastUsedNumber, out lastNumber))
-            roomGroupData.Number = (lastNumber + 1).ToString();
-         else
-            roomGroupData.Number = "1";
+         int lastNumber = 0, number = 0;
+         if (options != null)
+            int.TryParse(options.RoomGroupLastUsedNumber, out lastNumber);
+         // A number a group of the project already carries is not free.
+         using (ElementArray tags = new ElementArray())
+         {
+            mRoomGroupFamily.getAllElementsInProject(tags);
+            string name = null, groupNumber = null;
+            foreach (Element tag in tags)
+               if (getRoomGroupDataParameters(tag, ref name, ref groupNumber) == ResultStatus.kOk && int.TryParse(groupNumber, out number))
+                  lastNumber = Math.Max(lastNumber, number);
+         }
+         roomGroupData.Number = (lastNumber + 1).ToString();
          using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(mRegPath))
             roomGroupData.Name = (registryKey != null) ? registryKey.GetValue("RoomGroupName", string.Empty) as string : string.Empty;
       }

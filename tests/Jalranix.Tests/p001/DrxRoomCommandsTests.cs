@@ -124,6 +124,42 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        static AnnotationSymbol groupTag(UIApplication uiapp, int id)
+        {
+            return uiapp.ActiveUIDocument.Document.GetElement(new ElementId(id)) as AnnotationSymbol;
+        }
+
+        // Add Room Group groups the picked rooms under the next free number (the project's group
+        // "Ground" has 1): its tag stands amid them with a leader to each.
+        [Fact]
+        public void AddRoomGroupGroupsThePickedRoomsUnderTheNextFreeNumber()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupAddCmd(), 200, 201));
+                AnnotationSymbol tag = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
+                    .Cast<AnnotationSymbol>().Single(t => t.Id.IntegerValue != 420 && t.AnnotationSymbolType.Id.IntegerValue == 321);
+                Assert.Equal("2", tag.LookupParameter("Room Group Number").AsString());
+                Assert.True(new XYZ(17.5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
+                Assert.Equal(new[] { 10.0, 25.0 }, tag.GetLeaders().Select(l => l.End.X).OrderBy(x => x));
+            });
+        }
+
+        // Edit Room Groups puts the rooms picked after a group's tag into the group, and takes
+        // out again a room that is in it; the tag's leaders follow its rooms.
+        [Fact]
+        public void EditRoomGroupsAddsAndRemovesThePickedRooms()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200, 201));
+                Assert.Equal(new[] { 10.0, 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X).OrderBy(x => x));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200));
+                Assert.Equal(new[] { 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X));
+                Assert.Equal("Ground", groupTag(uiapp, 420).LookupParameter("Room Group Name").AsString());
+            });
+        }
+
         // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
         // them again on the next.
         [Fact]
