@@ -125,6 +125,27 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // Add Floor Area opens its dialog at the picked point, its net floor area rows built
+        // without the room edit's lists, and places the floor area's tag there in the plan.
+        [Fact]
+        public void AddFloorAreaPlacesItsTagAtThePickedPoint()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
+                Dialogs.Answer(form =>
+                {
+                    Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
+                    Dialogs.Press(form, "btnOk");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd()));
+                AnnotationSymbol tag = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
+                    .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
+                Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
+                Assert.Equal(500, tag.OwnerViewId.IntegerValue);
+            });
+        }
+
         static AnnotationSymbol groupTag(UIApplication uiapp, int id)
         {
             return uiapp.ActiveUIDocument.Document.GetElement(new ElementId(id)) as AnnotationSymbol;
