@@ -13,7 +13,7 @@
 //       its type parameters; a family's params with instance="true" are given to each instance of
 //       it, placed in the model or later, with these values; its other params are the family's own.
 //       A family file, loaded by Document.LoadFamily, holds one <family> without ids, named by its file.)
-//     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
+//     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" [guid] type="double|int|string|id" value=""/>

@@ -44,36 +44,38 @@ namespace Jalranix.DrxApplication
                 return Result.Cancelled;
             }
             Document document = Jalranix.DrxUtils.DrxContext.currentContext().document();
-            ElementArray rooms = new ElementArray();
-            XYZ center = XYZ.Zero;
-            foreach (Reference reference in picked)
+            using (ElementArray rooms = new ElementArray())
             {
-                Element room = document.GetElement(reference);
-                if (room is Autodesk.Revit.DB.Architecture.RoomTag tag)
-                    room = tag.Room;
-                if (!(room?.Location is LocationPoint point))
-                    continue;
-                rooms.Append(room);
-                center = center + point.Point;
-            }
-            if (rooms.Size == 0)
-                return Result.Cancelled;
+                XYZ center = XYZ.Zero;
+                foreach (Reference reference in picked)
+                {
+                    Element room = document.GetElement(reference);
+                    if (room is Autodesk.Revit.DB.Architecture.RoomTag tag)
+                        room = tag.Room;
+                    if (!(room?.Location is LocationPoint point))
+                        continue;
+                    rooms.Append(room);
+                    center = center + point.Point;
+                }
+                if (rooms.Size == 0)
+                    return Result.Cancelled;
 
-            Jalranix.DrxDataManagers.DrxRoomGroupManager manager = Jalranix.DrxDataManagers.DrxRoomGroupManager.instance();
-            Jalranix.DrxData.DrxRoomGroupData roomGroupData = new Jalranix.DrxData.DrxRoomGroupData();
-            manager.getNextAvailableRoomGroupNameAndNumber(roomGroupData);
-            Element roomGroup = null;
-            if (manager.createEmptyRoomGroup(roomGroupData, ref roomGroup) != ResultStatus.kOk)
-                return Result.Failed;
-            roomGroup.Location.Move(center / rooms.Size - (roomGroup.Location as LocationPoint).Point);
-            foreach (Element room in rooms)
-                manager.addElemToRoomGroup(room, roomGroup);
-            using (Jalranix.DrxData.DrxAreaCalculationContext context = new Jalranix.DrxData.DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
-                Jalranix.DrxDataManagers.DrxRoomManager.instance().computeRoomDatas(context, rooms);
-            manager.computeRoomGroupDatas();
-            if (manager.setRoomGroupData(roomGroup, roomGroupData) != ResultStatus.kOk)
-                return Result.Failed;
-            manager.saveLastUsedRoomGroupNameAndNumber(roomGroupData, false);
+                Jalranix.DrxDataManagers.DrxRoomGroupManager manager = Jalranix.DrxDataManagers.DrxRoomGroupManager.instance();
+                Jalranix.DrxData.DrxRoomGroupData roomGroupData = new Jalranix.DrxData.DrxRoomGroupData();
+                manager.getNextAvailableRoomGroupNameAndNumber(roomGroupData);
+                Element roomGroup = null;
+                if (manager.createEmptyRoomGroup(roomGroupData, ref roomGroup) != ResultStatus.kOk)
+                    return Result.Failed;
+                roomGroup.Location.Move(center / rooms.Size - (roomGroup.Location as LocationPoint).Point);
+                foreach (Element room in rooms)
+                    manager.addElemToRoomGroup(room, roomGroup);
+                using (Jalranix.DrxData.DrxAreaCalculationContext context = new Jalranix.DrxData.DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+                    Jalranix.DrxDataManagers.DrxRoomManager.instance().computeRoomDatas(context, rooms);
+                manager.computeRoomGroupDatas();
+                if (manager.setRoomGroupData(roomGroup, roomGroupData) != ResultStatus.kOk)
+                    return Result.Failed;
+                manager.saveLastUsedRoomGroupNameAndNumber(roomGroupData, false);
+            }
             return Result.Succeeded;
         }
 

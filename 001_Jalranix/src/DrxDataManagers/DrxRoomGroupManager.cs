@@ -1359,8 +1359,9 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// The next group number: one above the last one used in the project (kept in the area
-      /// calculation options) and above those its group tags carry, "1" when none was used yet; the name is the last one used (kept
-      /// in the registry by saveLastUsedRoomGroupNameAndNumber), empty when none was.
+      /// calculation options) and above those its group tags carry, "1" when none was used yet;
+      /// the name is the last one used (kept in the registry by saveLastUsedRoomGroupNameAndNumber),
+      /// empty when none was.
       /// </summary>
       public void getNextAvailableRoomGroupNameAndNumber(DrxRoomGroupData roomGroupData)
       {
