@@ -16,7 +16,7 @@ namespace Jalranix.Tests.p001
         // Level 1: Office 20 x 10 (room 200) and Kitchen 10 x 10 (room 201); the room group tag,
         // room assignment type (Living 1.0, Storage 0.5), area schedule tag and floor area tag
         // families; two area schedule tags placed (410, 411) and the room group tag "Ground" 1 (420).
-        internal const string Rooms = "<model title=\"p001\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+        const string Rooms = "<model title=\"p001\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
             + "<room id=\"200\" name=\"Office\" number=\"101\" level=\"20\" height=\"10\"><loop>"
             + "<segment><line from=\"0,0,0\" to=\"20,0,0\"/></segment><segment><line from=\"20,0,0\" to=\"20,10,0\"/></segment>"
             + "<segment><line from=\"20,10,0\" to=\"0,10,0\"/></segment><segment><line from=\"0,10,0\" to=\"0,0,0\"/></segment></loop></room>"
@@ -40,7 +40,7 @@ namespace Jalranix.Tests.p001
 
         // Starts the module as the host does, opens the model xml and runs job on the host's
         // application.
-        internal static void withApp(string xml, Action<UIApplication> job)
+        static void withApp(string xml, Action<UIApplication> job)
         {
             DrxAreaCalculationApp app = new DrxAreaCalculationApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
@@ -60,7 +60,7 @@ namespace Jalranix.Tests.p001
         }
 
         // Runs the command as its button does, with the given elements selected.
-        internal static Result run(UIApplication uiapp, IExternalCommand command, params int[] selection)
+        static Result run(UIApplication uiapp, IExternalCommand command, params int[] selection)
         {
             uiapp.ActiveUIDocument.Selection.SetElementIds(selection.Select(i => new ElementId(i)).ToList());
             string message = "";
