@@ -290,6 +290,10 @@ namespace Jalranix.BrxUi
 			return ResultStatus.kOk;
 		}
 
+		/// <summary>
+		/// A flag edited in the grid is read back into this row's data, which the dialog writes to
+		/// the options.
+		/// </summary>
 		public virtual ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
 			ResultStatus result;
@@ -299,7 +303,7 @@ namespace Jalranix.BrxUi
 			}
 			else
 			{
-				result = ResultStatus.kOk;
+				result = this.getDataFromDialog(context);
 			}
 			return result;
 		}
