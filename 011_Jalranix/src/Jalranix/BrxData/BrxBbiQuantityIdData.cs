@@ -621,7 +621,7 @@ namespace Jalranix.BrxData
 
 			// Fields in setParameters' order, separated by '|'.
 			string[] fields = text.Split('|');
-			if (fields.Length < 11)
+			if (fields.Length < 12)
 				return ResultStatus.kInvalidData;
 
 			int.TryParse(fields[0], out this.mId);
@@ -649,6 +649,7 @@ namespace Jalranix.BrxData
 				materialData.Index = int.Parse(parts[3]);
 				this.mMaterialTags.add(materialData);
 			}
+			setElementFromText(this.mTagElement, fields[11]);
 			this.mState = BrxIdTagState.kOld;
 
 			BrxBbiQuantityIdManager.instance().getSharedParameterDefinitionBBIQuantityId(ref idDefinition);
@@ -691,7 +692,7 @@ namespace Jalranix.BrxData
 			string text = string.Join("|", new[] {
 				this.mId.ToString(), elementText(this.mOwningElementId), pointText(this.mTagPosition), pointText(this.mLeaderPosition),
 				elementText(this.mTagType), elementText(this.mFinishSurfaceSymbolType), elementText(this.mFinishMaterialSymbolType),
-				elementText(this.mPlanView), this.mbIsImported ? "1" : "0", pointText(this.mBodyCentroid), tags.ToString() });
+				elementText(this.mPlanView), this.mbIsImported ? "1" : "0", pointText(this.mBodyCentroid), tags.ToString(), elementText(this.mTagElement) });
 
 			ResultStatus result = extended.setParameter(element, text);
 			if (result != ResultStatus.kOk)
