@@ -12,7 +12,8 @@
 //       (an OST_GenericAnnotation family's symbols are annotation symbol types; a symbol's params are
 //       its type parameters; a family's params with instance="true" are given to each instance of
 //       it, placed in the model or later, with these values; its other params are the family's own.
-//       A family file, loaded by Document.LoadFamily, holds one <family> without ids, named by its file.)
+//       A family file, loaded by Document.LoadFamily, holds one <family> without ids, named by its file.
+//       A named param of a placed instance is one its family defines: instances placed later get it, empty.)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
@@ -230,6 +231,9 @@ namespace Autodesk.Revit.DB
                 ?? (p.HasAttribute("guid") ? new ExternalDefinition { Name = name, ParameterType = pt, GUID = new Guid(p.GetAttribute("guid")) } : (Definition)new InternalDefinition { Name = name, ParameterType = pt });
             if (e is Family f && p.GetAttribute("instance") == "true") f.mInstanceParams.Add(Tuple.Create(def, value));
             else e.AddParameter(def, value);
+            // A placed instance's parameter is one its family defines: later instances get it too, empty.
+            if (e is FamilyInstance fi && fi.Symbol?.Family is Family family && family.mInstanceParams.All(q => q.Item1.Name != name))
+                family.mInstanceParams.Add(Tuple.Create(def, type == "double" ? 0.0 : type == "int" ? 0 : type == "id" ? (object)ElementId.InvalidElementId : ""));
         }
     }
 }

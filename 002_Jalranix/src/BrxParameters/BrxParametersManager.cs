@@ -71,8 +71,8 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Resolves the definition's Revit definition from the document's parameter bindings, by
-        /// name; when the document has none, creates it in the shared parameter file and binds
-        /// it. bGeneratesWarnings is not read.
+        /// name; kNotFound when the document has no such parameter bound. bGeneratesWarnings is
+        /// not read.
         /// </summary>
         public ResultStatus checkParameterDefinition(BrxParameterDefinitionShared definition, bool bGeneratesWarnings)
         {
@@ -96,34 +96,7 @@ namespace Jalranix.BrxParameters
                     return ResultStatus.kOk;
                 }
             }
-
-            ResultStatus status = getSharedParametersFile();
-            if (status != ResultStatus.kOk)
-                return status;
-
-            string groupName = (definition.ParameterGroup != null && definition.ParameterGroup.Name != null) ? definition.ParameterGroup.Name : "Jalranix";
-            DefinitionGroup definitionGroup = mDefinitionFile.Groups.get_Item(groupName);
-            if (definitionGroup == null)
-                definitionGroup = mDefinitionFile.Groups.Create(groupName);
-
-            Definition externalDefinition = definitionGroup.Definitions.get_Item(definition.Name);
-            if (externalDefinition == null)
-            {
-                ExternalDefinitionCreationOptions options = new ExternalDefinitionCreationOptions(definition.Name, definition.Type);
-                options.Visible = definition.Visible;
-                object guid = definition[mProjectCulture];
-                if (guid != null && (Guid)guid != Guid.Empty)
-                    options.GUID = (Guid)guid;
-                externalDefinition = definitionGroup.Definitions.Create(options);
-            }
-
-            CategorySet categorySet = definition.Categoryset;
-            if (categorySet == null)
-                return ResultStatus.kNotFound;
-            InstanceBinding binding = context.application().Create.NewInstanceBinding(categorySet);
-            document.ParameterBindings.Insert(externalDefinition, binding, definition.RevitParameterGroup);
-            definition.Definition = externalDefinition;
-            return ResultStatus.kOk;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
