@@ -140,6 +140,8 @@ namespace Jalranix.BrxDataManagers
                 return "Jalranix.BrxUi.ResBuildingBook";
             else if (Modules.kBuildingBookInternational_Excel == module)
                 return "Jalranix.BrxUi.ResBuildingBookExcel";
+            else if (Modules.kBuildingPartQuantities == module)
+                return "Jalranix.BrxUi.ResBuildingPartQuantities";
 
             return string.Empty;
         }

@@ -70,7 +70,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 mApplication = this;
                 // The module's resources sit in this assembly; the panel and the data registered
                 // below read them, so the assembly is made known first (as the Drx start does).
-                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational })
+                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational, Modules.kBuildingPartQuantities })
                     BrxResourceManagerProvider.setResourceAssembly(resourceModule, Assembly.GetExecutingAssembly());
                 CyvivikApplicationManager.instance().registerApplication(this);
                 BrxApplicationEvents.instance().initApplicationEvents(application);

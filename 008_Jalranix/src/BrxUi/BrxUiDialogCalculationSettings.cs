@@ -55,7 +55,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public override void setDataToDialog()
         {
-            BrxResourceManager resMngr = BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
+            BrxResourceManager resMngr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resMngr == null)
             {
                 return;
@@ -110,7 +110,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
         {
-            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
+            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (res == null)
             {
                 return null;

@@ -111,7 +111,7 @@ namespace Jalranix.BrxUi
         public override string getHelpContextId()
         {
             BrxResourceManager res =
-                BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
+                BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             return res.getString("Help_ChangeStandard");
         }
 
@@ -267,7 +267,7 @@ namespace Jalranix.BrxUi
         private void OK_Click(object sender, EventArgs e)
         {
             bool doIt = true;
-            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
+            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
             if (res != null)
             {
