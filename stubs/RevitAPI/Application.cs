@@ -55,7 +55,11 @@ namespace Autodesk.Revit.ApplicationServices
         readonly List<string> mJournal = new List<string>();
         public void WriteJournalComment(string comment, bool timeStamp) => mJournal.Add((timeStamp ? DateTime.Now.ToString("s") + " " : "") + comment);
         /// <summary>Library name to folder (the stand-in's only library is the temp folder).</summary>
-        public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() } };
+        /// <summary>Revit's library paths, and the building book library its installer registers: the family files
+        /// ship beside the add-in that asks (the folder ends with a separator, as the add-in joins file names to it).</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() },
+            { "Buildingbook Library", System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location) + System.IO.Path.DirectorySeparatorChar } };
         internal void RaiseDocumentChanged(DocumentChangedEventArgs a) => DocumentChanged?.Invoke(this, a);
 
         /// <summary>Opens a model from its plain XML file (see ModelReader); raises DocumentOpening/Opened.</summary>

@@ -294,55 +294,59 @@ namespace Jalranix.BrxData
 			if ( propertyArrayArray == null )
 				return ResultStatus.kInvalidInput;
 
-			mSelectionFilter.setDataToDialog( propertyArrayArray, false );
+			// The values are added to the properties the first time the type is shown (context.Add),
+			// as the other families' styles fill theirs.
+			bool bAdd = context.Add;
+			propertyArrayArray.beginSetingData( this, bAdd );
+			mSelectionFilter.setDataToDialog( propertyArrayArray, bAdd );
 
 			using ( BrxPropertyParameters properties = new BrxPropertyParameters() )
 			{
 				propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupRange ) );
 				if ( propertyArray != null )
 				{
-					properties.setStringValue( BrxUiConvertBuildingBook.detailLevelToString( mDetailLevel ), false, false, false );
+					properties.setStringValue( BrxUiConvertBuildingBook.detailLevelToString( mDetailLevel ), bAdd, false, false );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropDetailLevel ), propertyArray, properties );
 
-					properties.setStringValue( BrxUiConvertBuildingBook.consideredHeightWidthToString( mConsideredHeightWidth ), false, false, false );
+					properties.setStringValue( BrxUiConvertBuildingBook.consideredHeightWidthToString( mConsideredHeightWidth ), bAdd, false, false );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsideredHeightWidth ), propertyArray, properties );
 
-					properties.setValue( mbConsiderExistingParts, false, false, false, null );
+					properties.setValue( mbConsiderExistingParts, bAdd, false, false, null );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderExistingParts ), propertyArray, properties );
 
-					properties.setValue( mbReverseDoorStop, false, false, false, null );
+					properties.setValue( mbReverseDoorStop, bAdd, false, false, null );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropReverseDoorStop ), propertyArray, properties );
 
-					properties.setValue( mbConsiderWallWrap, false, false, false, null );
+					properties.setValue( mbConsiderWallWrap, bAdd, false, false, null );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderWallWrap ), propertyArray, properties );
 
-					properties.setValue( mbConsiderStructuralDeck, false, false, false, null );
+					properties.setValue( mbConsiderStructuralDeck, bAdd, false, false, null );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderStructuralDeck ), propertyArray, properties );
 				}
 
 				propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupOutput ) );
 				if ( propertyArray != null )
 				{
-					properties.setStringValue( BrxUiConvertBuildingBook.outputFormatToString( mOutputFormat ), false, false, false );
+					properties.setStringValue( BrxUiConvertBuildingBook.outputFormatToString( mOutputFormat ), bAdd, false, false );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputFormat ), propertyArray, properties );
 
 					if ( propertyArray.@get( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutput ) ) is BrxPropertyMultiple propertyMultiple && !string.IsNullOrEmpty( mOutputTemplate.Path ) )
 					{
-						properties.setStringValue( mOutputTemplate.Path, false, false, false );
+						properties.setStringValue( mOutputTemplate.Path, bAdd, false, false );
 						BrxPropertyBase.setPropertyValue( "Template_Excel", propertyMultiple.Properties, properties );
 					}
 
-					properties.setValue( mbIncludeSketch, false, false, false, null );
+					properties.setValue( mbIncludeSketch, bAdd, false, false, null );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputIncludeSketch ), propertyArray, properties );
 				}
 
 				propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupExportToSchedule ) );
 				if ( propertyArray != null )
 				{
-					properties.setValue( mbExportToSchedule, false, false, false, null );
+					properties.setValue( mbExportToSchedule, bAdd, false, false, null );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule ), propertyArray, properties );
 
-					properties.setTextButtonValue( getSelectedScheduleCategorieFilterAsString(), false, false, false, true, true );
+					properties.setTextButtonValue( getSelectedScheduleCategorieFilterAsString(), bAdd, false, false, true, true );
 					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule_CategoryFilter ), propertyArray, properties );
 				}
 			}

@@ -71,7 +71,11 @@ namespace Jalranix.BrxUi
 			{
 				InitializeComponent();
 
-				initValidation(OK, Cancel, Help);
+				// The calculation types are edited through the properties data, as the other
+				// families' style dialogs do (it sets up the OK, Cancel and Help validation too).
+				mDialogPropertiesData = new BrxUiDialogPropertiesData(this, this);
+				mDialogPropertiesData.setDialogControls(OK, Cancel, Help, mComboBoxFamily, mComboBoxType,
+					mButtonLoad, mButtonDuplicate, mButtonRename, mButtonDelete, mDataGridView);
 				mCalculationSummary = new Jalranix.BrxData.BrxCalculationSummaryData();
 			}
 			catch

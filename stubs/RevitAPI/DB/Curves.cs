@@ -64,7 +64,7 @@ namespace Autodesk.Revit.DB
             if (this is Line && other is Arc || this is Arc && other is Line)
             {
                 var line = this as Line ?? (Line)other; var arc = this as Arc ?? (Arc)other;
-                foreach (var q in LineArc(line, arc)) Add(results, q);
+                foreach (var q in LineArc(line, arc)) Add(results, q, other);
                 return results.Size == 0 ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
             }
             IList<XYZ> a = Tessellate(), b = other.Tessellate();
@@ -82,13 +82,13 @@ namespace Autodesk.Revit.DB
                         {
                             double t0 = (q - p).DotProduct(r) / r.DotProduct(r), t1 = (q + s - p).DotProduct(r) / r.DotProduct(r);
                             if (Math.Max(t0, t1) > 1e-9 && Math.Min(t0, t1) < 1 - 1e-9) overlap = true;
-                            else foreach (double t in new[] { t0, t1 }) if (Math.Abs(t) < 1e-9 || Math.Abs(t - 1) < 1e-9) Add(results, p + r * t);
+                            else foreach (double t in new[] { t0, t1 }) if (Math.Abs(t) < 1e-9 || Math.Abs(t - 1) < 1e-9) Add(results, p + r * t, other);
                         }
                         continue;
                     }
                     double tt = (q - p).CrossProduct(s).DotProduct(rxs) / den, u = (q - p).CrossProduct(r).DotProduct(rxs) / den;
                     XYZ pa = p + r * tt, pb = q + s * u;
-                    if (tt >= -1e-9 && tt <= 1 + 1e-9 && u >= -1e-9 && u <= 1 + 1e-9 && pa.DistanceTo(pb) < 1e-6) Add(results, pa);
+                    if (tt >= -1e-9 && tt <= 1 + 1e-9 && u >= -1e-9 && u <= 1 + 1e-9 && pa.DistanceTo(pb) < 1e-6) Add(results, pa, other);
                 }
             if (overlap) return SetComparisonResult.Equal;
             return results.Size == 0 ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
@@ -112,10 +112,13 @@ namespace Autodesk.Revit.DB
                 if (!arc.IsBound || ang <= s1 + 1e-9) yield return p;
             }
         }
-        void Add(IntersectionResultArray res, XYZ p)
+        /// <summary>A meeting point: its parameter on this curve, and as in Revit the UV point holds the
+        /// parameters on this curve (U) and on the other (V).</summary>
+        void Add(IntersectionResultArray res, XYZ p, Curve other)
         {
             foreach (var r in res) if (r.XYZPoint.IsAlmostEqualTo(p, 1e-6)) return;
-            res.Append(new IntersectionResult { XYZPoint = p, Parameter = Project(p).Parameter });
+            double u = Project(p).Parameter;
+            res.Append(new IntersectionResult { XYZPoint = p, Parameter = u, UVPoint = new UV(u, other.Project(p).Parameter) });
         }
     }
 

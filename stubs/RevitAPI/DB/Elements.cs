@@ -95,7 +95,9 @@ namespace Autodesk.Revit.DB
             AddComputed(BuiltInParameter.HOST_AREA_COMPUTED, StorageType.Double, () => ((Location as LocationCurve)?.Curve.Length ?? 0) * Height);
         }
         /// <summary>The wall as a box: its location curve offset by half its width, extruded by its height.</summary>
-        public override GeometryElement get_Geometry(Options options)
+        public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
+        /// <summary>The part of the box between the fractions a and b of its width, counted from the exterior face.</summary>
+        internal GeometryElement Slab(double a, double b)
         {
             var c = (Location as LocationCurve)?.Curve;
             if (c == null) return new GeometryElement();
@@ -106,7 +108,7 @@ namespace Autodesk.Revit.DB
                 XYZ d = (pts[Math.Min(i + 1, pts.Count - 1)] - pts[Math.Max(i - 1, 0)]).Normalize();
                 return pts[i] + new XYZ(d.Y, -d.X, 0) * s;
             }
-            var ring = Enumerable.Range(0, pts.Count).Select(i => Side(i, w)).Concat(Enumerable.Range(0, pts.Count).Reverse().Select(i => Side(i, -w))).ToList();
+            var ring = Enumerable.Range(0, pts.Count).Select(i => Side(i, w - 2 * w * a)).Concat(Enumerable.Range(0, pts.Count).Reverse().Select(i => Side(i, w - 2 * w * b))).ToList();
             var loop = new CurveLoop();
             for (int i = 0; i < ring.Count; i++) loop.Append(Line.CreateBound(ring[i], ring[(i + 1) % ring.Count]));
             return new GeometryElement(Solid.Extrude(new[] { loop }, XYZ.BasisZ, h));
@@ -120,13 +122,15 @@ namespace Autodesk.Revit.DB
         internal double mThickness = 0.5;
         internal double mOffset;
         internal CurveArrArray Sketch => mSketch;
-        public override GeometryElement get_Geometry(Options options)
+        public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
+        /// <summary>The part of the slab between the fractions a and b of its thickness, counted from the top.</summary>
+        internal GeometryElement Slab(double a, double b)
         {
             if (mSketch.IsEmpty) return new GeometryElement();
             double z = BaseElevation + mOffset;
-            var t = Transform.CreateTranslation(new XYZ(0, 0, z - mThickness));
-            var loops = mSketch.Select(a => CurveLoop.Create(a.Select(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).CreateTransformed(t)).ToList())).ToList();
-            return new GeometryElement(Solid.Extrude(loops, XYZ.BasisZ, mThickness));
+            var t = Transform.CreateTranslation(new XYZ(0, 0, z - mThickness * b));
+            var loops = mSketch.Select(l => CurveLoop.Create(l.Select(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).CreateTransformed(t)).ToList())).ToList();
+            return new GeometryElement(Solid.Extrude(loops, XYZ.BasisZ, mThickness * (b - a)));
         }
         internal double SketchArea()
         {
@@ -357,6 +361,9 @@ namespace Autodesk.Revit.DB
         internal readonly List<LinkElementId> mSources = new List<LinkElementId>();
         public ICollection<LinkElementId> GetSourceElementIds() => mSources.ToList();
         public ElementId OriginalCategoryId { get; internal set; } = ElementId.InvalidElementId;
+        internal Func<GeometryElement> mShape;
+        /// <summary>The part's share of its host's geometry (its layer).</summary>
+        public override GeometryElement get_Geometry(Options options) => mShape?.Invoke() ?? new GeometryElement();
     }
     public partial class LinkElementId
     {
@@ -376,11 +383,21 @@ namespace Autodesk.Revit.DB
         {
             foreach (var id in ids)
             {
+                // One part per layer of the host's structure, with the layer's material and its share of
+                // the host's geometry (walls counted from the exterior face, slabs from the top).
                 var host = doc.GetElement(id);
-                var p = doc.Add(new Part { OriginalCategoryId = host.Category?.Id ?? ElementId.InvalidElementId, LevelId = host.LevelId }, BuiltInCategory.OST_Parts);
-                p.mSources.Add(new LinkElementId(id)); p.mName = host.Name;
-                p.SetBuiltIn(BuiltInParameter.DPART_MATERIAL_BY_ORIGINAL, 1);
-                p.SetBuiltIn(BuiltInParameter.DPART_IS_USED_IN_QUANTITY_TAKEOFF, 1);
+                var layers = (doc.GetElement(host.GetTypeId()) as HostObjAttributes)?.GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>();
+                double total = layers.Sum(l => l.Width), at = 0;
+                foreach (var layer in layers.Count > 0 && total > 0 ? layers : new List<CompoundStructureLayer> { null })
+                {
+                    var p = doc.Add(new Part { OriginalCategoryId = host.Category?.Id ?? ElementId.InvalidElementId, LevelId = host.LevelId }, BuiltInCategory.OST_Parts);
+                    p.mSources.Add(new LinkElementId(id)); p.mName = host.Name;
+                    p.SetBuiltIn(BuiltInParameter.DPART_MATERIAL_BY_ORIGINAL, 1);
+                    p.SetBuiltIn(BuiltInParameter.DPART_IS_USED_IN_QUANTITY_TAKEOFF, 1);
+                    double a = layer == null ? 0 : at / total, b = layer == null ? 1 : (at += layer.Width) / total;
+                    p.mShape = () => host is Wall w ? w.Slab(a, b) : host is CeilingAndFloor c ? c.Slab(a, b) : host.get_Geometry(new Options());
+                    if (layer != null) p.SetBuiltIn(BuiltInParameter.ELEMENT_MATERIAL_PARAM, layer.MaterialId);
+                }
             }
         }
     }
