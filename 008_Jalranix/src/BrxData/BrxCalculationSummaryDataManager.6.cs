@@ -99,8 +99,8 @@ namespace Jalranix.BrxData
                                     // When a node is created, it is also registered in the level's
                                     // pointer list under its filter category, so filtering can
                                     // reach it directly.
-                                    levelDataPt[(int)EFilterCategory.categAll_Result] = catNode;
-                                    catNode.FilterCategory = EFilterCategory.categAll_Result;
+                                    levelDataPt[(int)EFilterCategory.kCeilings_Result] = catNode;
+                                    catNode.FilterCategory = EFilterCategory.kCeilings_Result;
                                 }
 
                                 if (catNode != null)
