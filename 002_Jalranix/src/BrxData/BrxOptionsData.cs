@@ -20,14 +20,70 @@ namespace Jalranix.BrxData
 	/// </summary>
 	public partial class BrxOptionsData : BrxIPersistency, BrxIDataProperties, BrxIRegisterData, IDisposable
     {
+		/// <summary>
+		/// Reads the options the project holds (kElementParameters): the options parameter on the
+		/// project information gives the standard they were stored under and, when that is the
+		/// current standard, the option values (each field's id, then its value, as the field
+		/// definitions write them). The standards file (kXML) is read by the module's options.
+		/// </summary>
 		public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
 		{
-		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+			if (context == null)
+				return ResultStatus.kInvalidInput;
+			if (context.Type != PersistencyType.kElementParameters)
+				return ResultStatus.kOk;
+			Autodesk.Revit.DB.Element projectInfo = BrxContext.currentContext()?.document()?.ProjectInformation;
+			using (BrxParameterBufferData buffer = new BrxParameterBufferData())
+			{
+				int version = 0, standard = -1, count = 0;
+				if (projectInfo == null || buffer.beginGetParameters(projectInfo, mParameter, ref version) != ResultStatus.kOk || buffer.getParameter(ref standard) != ResultStatus.kOk)
+					return ResultStatus.kNotFound;
+				if (standard != mnCurrentStandard)
+					return ResultStatus.kNotThatKindOfElement;
+				if (mQuantityData == null || buffer.getParameter(ref count) != ResultStatus.kOk)
+					return ResultStatus.kOk;
+				context.BufferData = buffer;
+				context.AdditionalData = mQuantityData;
+				for (int i = 0; i < count; i++)
+				{
+					short field = 0;
+					BrxFieldDefinitionData definition = buffer.getParameter(ref field) == ResultStatus.kOk ? BrxFieldsManager.instance().getFieldDefinition((Fields)field) : null;
+					if (definition == null || definition.getParameters(context) != ResultStatus.kOk)
+						return ResultStatus.kInvalidData;
+				}
+				return buffer.endGetParameters();
+			}
 		}
 
+		/// <summary>
+		/// Stores the options in the project (kElementParameters): the current standard and the
+		/// option values, in the options parameter of the project information.
+		/// </summary>
 		public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
 		{
-		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+			if (context == null)
+				return ResultStatus.kInvalidInput;
+			if (context.Type != PersistencyType.kElementParameters)
+				return ResultStatus.kOk;
+			Autodesk.Revit.DB.Element projectInfo = BrxContext.currentContext()?.document()?.ProjectInformation;
+			if (projectInfo == null)
+				return ResultStatus.kNullReference;
+			using (BrxParameterBufferData buffer = new BrxParameterBufferData())
+			{
+				buffer.beginSetParameters(1);
+				buffer.addParameter(mnCurrentStandard);
+				int count = mQuantityData != null ? mQuantityData.FieldArray.Count : 0;
+				buffer.addParameter(count);
+				context.BufferData = buffer;
+				context.AdditionalData = mQuantityData;
+				for (int i = 0; i < count; i++)
+				{
+					BrxFieldDefinitionData definition = mQuantityData.FieldArray[i]?.FieldDefinitionData;
+					if (definition == null || definition.setParameters(context) != ResultStatus.kOk)
+						return ResultStatus.kInvalidData;
+				}
+				return buffer.endSetParameters(projectInfo, mParameter);
+			}
 		}
 
 		/// <summary>
@@ -38,21 +94,29 @@ namespace Jalranix.BrxData
 		    return null;
 		}
 
-		// The dialog hooks are no-ops by default; derived options override the ones they take
-		// part in.
+		// The options show, fill and read back their rows through the data of their model: the
+		// standard's custom data, or the quantity data's fields.
 		public virtual Jalranix.BrxEnums.ResultStatus createProperties(BrxPropertiesContext context)
 		{
-		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+			BrxIDataProperties data = optionsDataProperties();
+			return data != null ? data.createProperties(context) : ResultStatus.kOk;
 		}
 
 		public virtual Jalranix.BrxEnums.ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
-		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+			BrxIDataProperties data = optionsDataProperties();
+			return data != null ? data.setDataToDialog(context) : ResultStatus.kOk;
 		}
 
 		public virtual Jalranix.BrxEnums.ResultStatus getDataFromDialog(BrxPropertiesContext context)
 		{
-		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+			BrxIDataProperties data = optionsDataProperties();
+			return data != null ? data.getDataFromDialog(context) : ResultStatus.kOk;
+		}
+
+		private BrxIDataProperties optionsDataProperties()
+		{
+			return mDataModel == InternationalizationDataModel.kFieldArray ? mQuantityData : (BrxIDataProperties)mStandardData;
 		}
 
         #region enums

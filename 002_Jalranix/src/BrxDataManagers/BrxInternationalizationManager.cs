@@ -161,6 +161,11 @@ namespace Jalranix.BrxDataManagers
 
             mOptionsData.CurrentStandard = standard;
             readStandardsXMLFile(mOptionsData);
+            // The options the project holds from an earlier command, as the Drx family reads them.
+            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                mOptionsData.getParameters(persistencyContext);
+            }
             mOptionsData.setWorkingFamiliesDefaultFamily(false, bPreviousVersion, this);
 
             if (bPreviousVersion)
@@ -297,6 +302,8 @@ namespace Jalranix.BrxDataManagers
             {
                 return ResultStatus.kInvalidInput;
             }
+            // The options are stored in the module's options parameter.
+            pOptionsData.Parameter = mOptionsParameter;
 
             mOptionsData.checkWorkingFamilies();
             return ResultStatus.kOk;

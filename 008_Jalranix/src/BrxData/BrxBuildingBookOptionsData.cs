@@ -196,6 +196,41 @@ return 1;
         /// </summary>
         /// <param name="context"> context reference for properties run </param>
         /// <returns></returns>
+        /// <summary>
+        /// From the standards file (kXML): each standard's Itemlist goes to the list of standards
+        /// being collected, and the current standard's gets its option fields with their defaults
+        /// and gives the project language; from the project, the stored options (base).
+        /// </summary>
+        public override Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            if (context == null)
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            if (context.Type != Jalranix.BrxEnums.PersistencyType.kXML)
+                return base.getParameters(context);
+            BrxXMLParser parser = context.XMLParser;
+            if (parser == null)
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            int standard = -1;
+            string language = null;
+            if (parser.isStatus(0) && parser.CurrentRecordName == "Itemlist" && parser.getAttributeValue("UID", ref standard) == Jalranix.BrxEnums.ResultStatus.kOk)
+            {
+                BrxBuildingBookInternationalizationManager.instance().StandardNameArray?.add(standard);
+                if (standard == mnCurrentStandard)
+                {
+                    parser.pushStatus((int)EXMLStatus.kBuildingBookStandard);
+                    if (mQuantityData == null || mQuantityData.FieldArray.Count == 0)
+                        createFields(standard);
+                    restoreDefaults();
+                }
+            }
+            else if (parser.isStatus((int)EXMLStatus.kBuildingBookStandard) && parser.CurrentRecordName == "Default"
+                && parser.getAttributeValue("ProjectLanguage", ref language) == Jalranix.BrxEnums.ResultStatus.kOk && language != null)
+            {
+                mFirstProjectCulture = BrxLocalisation.getCultureFromText(language);
+            }
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+
         public override Jalranix.BrxEnums.ResultStatus createProperties(BrxPropertiesContext context)
         {
             // Both the context and its property list must be present before the base class fills
@@ -391,13 +426,15 @@ return 1;
         {
             if (null == mQuantityData)
             {
-                BrxQuantityIntIdData intIdQuantityData = new BrxQuantityIntIdData();
+                BrxQuantityIntIdData intIdQuantityData = new OptionsQuantityData();
                 if (null == intIdQuantityData)
                     return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                 // Id 1 is the same value getDataId returns.
                 intIdQuantityData.Id = 1;
                 mQuantityData = intIdQuantityData;
+                // The options are the quantity data's fields.
+                mDataModel = InternationalizationDataModel.kFieldArray;
             }
 
             if ((int)Jalranix.BrxEnums.BuildingBookStandard.kDeu == context)
@@ -414,6 +451,18 @@ return 1;
         /// Static: it registers field definitions once for the whole type. eStatus keeps only the
         /// result of the last add, so earlier failures are overwritten.
         /// </summary>
+        /// <summary>
+        /// The options' fields: quantity data of the options' data type, whose configured fields
+        /// (registerData) createFields builds.
+        /// </summary>
+        private class OptionsQuantityData : BrxQuantityIntIdData
+        {
+            public override DataType getDataType()
+            {
+                return DataType.kBbiOptionsData;
+            }
+        }
+
         public static Jalranix.BrxEnums.ResultStatus registerFields()
         {
             Jalranix.BrxEnums.ResultStatus eStatus = Jalranix.BrxEnums.ResultStatus.kOk;

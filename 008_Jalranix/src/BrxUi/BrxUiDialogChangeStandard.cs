@@ -293,7 +293,7 @@ namespace Jalranix.BrxUi
 
                     // Only this result adopts the selected standard. Any other result keeps the
                     // original value in mBuildingBookStandard.
-                    if (TaskDialogButtons.kOk == resultChangeProjectStd)
+                    if (TaskDialogButtons.kOption1 == resultChangeProjectStd)
                     {
                         String strActiveStandard = this.mComboBoxStandard.Text;
                         msStandardName = strActiveStandard;

@@ -52,25 +52,40 @@ namespace Jalranix.Tests.p008
             return d;
         }
 
-        [Fact]
-        public void CalculationGivesTheWallsAndTheFloorsQuantities()
+        // Starts the module as the host does, opens the model (xml) and hands the host's
+        // application to the job; the module is shut down after.
+        internal static void withBuildingBook(string xml, System.Action<UIApplication> job)
         {
             string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, "<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
-                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
-                + "<floorType id=\"31\" name=\"Slab\"><layer width=\"1\" function=\"Structure\" material=\"10\"/></floorType>"
-                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
-                + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"30,0,0\"/><line from=\"30,0,0\" to=\"30,15,0\"/>"
-                + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>");
+            System.IO.File.WriteAllText(path, xml);
             BrxBuildingBookApp app = new BrxBuildingBookApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
             try
             {
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
                 host.UIApp.OpenAndActivateDocument(path);
+                job(host.UIApp);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+            }
+        }
+
+        [Fact]
+        public void CalculationGivesTheWallsAndTheFloorsQuantities()
+        {
+            withBuildingBook("<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
+                + "<floorType id=\"31\" name=\"Slab\"><layer width=\"1\" function=\"Structure\" material=\"10\"/></floorType>"
+                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
+                + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"30,0,0\"/><line from=\"30,0,0\" to=\"30,15,0\"/>"
+                + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>", uiapp =>
+            {
                 ComputeCmd cmd = new ComputeCmd();
                 string message = "";
-                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 // One quantity each for the wall and the floor, made from their elements; the wall's
                 // layer 30 ft long, 0.5 ft thick, 300 ft2 on its axis, 150 ft3; the floor's layer 450 ft2
                 // and 450 ft3.
@@ -91,12 +106,7 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(150, value(wall, (int)BrxWallData.EFields.kVolume), 6);
                 Assert.Equal(450, value(floor, (int)BrxFloorData.EFields.kSurface), 6);
                 Assert.Equal(450, value(floor, (int)BrxFloorData.EFields.kVolume), 6);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-            }
+            });
         }
     }
 }
