@@ -71,7 +71,11 @@ namespace Autodesk.Revit.DB
         public ElementSetIterator ForwardIterator() => new ElementSetIterator(mItems);
     }
     public partial class ElementSetIterator : ObjectIterator<Element> { internal ElementSetIterator(IEnumerable<Element> i) : base(i) { } }
-    public partial class CategorySet : ObjectSet<Category> { }
+    public partial class CategorySet : ObjectSet<Category>
+    {
+        /// <summary>A category of any document counts by its id, as Revit's categories do.</summary>
+        public override bool Contains(Category c) => c != null && mItems.Exists(x => x.Id == c.Id);
+    }
     public partial class ViewSet : ObjectSet<View> { }
     public partial class ParameterSet : ObjectSet<Parameter> { public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(mItems); }
     public partial class ParameterSetIterator : ObjectIterator<Parameter> { internal ParameterSetIterator(IEnumerable<Parameter> i) : base(i) { } }
