@@ -23,8 +23,8 @@ namespace Jalranix.BrxData
 		/// <summary>
 		/// Reads the options the project holds (kElementParameters): the options parameter on the
 		/// project information gives the standard they were stored under and, when that is the
-		/// current standard, the option values (each field's id, then its value, as the field
-		/// definitions write them). The standards file (kXML) is read by the module's options.
+		/// current standard, the option values (as the quantity data lays its fields out). The
+		/// standards file (kXML) is read by the module's options.
 		/// </summary>
 		public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
 		{
@@ -35,23 +35,16 @@ namespace Jalranix.BrxData
 			Autodesk.Revit.DB.Element projectInfo = BrxContext.currentContext()?.document()?.ProjectInformation;
 			using (BrxParameterBufferData buffer = new BrxParameterBufferData())
 			{
-				int version = 0, standard = -1, count = 0;
+				int version = 0, standard = -1;
 				if (projectInfo == null || buffer.beginGetParameters(projectInfo, mParameter, ref version) != ResultStatus.kOk || buffer.getParameter(ref standard) != ResultStatus.kOk)
 					return ResultStatus.kNotFound;
 				if (standard != mnCurrentStandard)
 					return ResultStatus.kNotThatKindOfElement;
-				if (mQuantityData == null || buffer.getParameter(ref count) != ResultStatus.kOk)
+				if (mQuantityData == null)
 					return ResultStatus.kOk;
 				context.BufferData = buffer;
-				context.AdditionalData = mQuantityData;
-				for (int i = 0; i < count; i++)
-				{
-					short field = 0;
-					BrxFieldDefinitionData definition = buffer.getParameter(ref field) == ResultStatus.kOk ? BrxFieldsManager.instance().getFieldDefinition((Fields)field) : null;
-					if (definition == null || definition.getParameters(context) != ResultStatus.kOk)
-						return ResultStatus.kInvalidData;
-				}
-				return buffer.endGetParameters();
+				ResultStatus status = mQuantityData.getParameters(context);
+				return status == ResultStatus.kOk ? buffer.endGetParameters() : status;
 			}
 		}
 
@@ -72,17 +65,9 @@ namespace Jalranix.BrxData
 			{
 				buffer.beginSetParameters(1);
 				buffer.addParameter(mnCurrentStandard);
-				int count = mQuantityData != null ? mQuantityData.FieldArray.Count : 0;
-				buffer.addParameter(count);
 				context.BufferData = buffer;
-				context.AdditionalData = mQuantityData;
-				for (int i = 0; i < count; i++)
-				{
-					BrxFieldDefinitionData definition = mQuantityData.FieldArray[i]?.FieldDefinitionData;
-					if (definition == null || definition.setParameters(context) != ResultStatus.kOk)
-						return ResultStatus.kInvalidData;
-				}
-				return buffer.endSetParameters(projectInfo, mParameter);
+				ResultStatus status = mQuantityData != null ? mQuantityData.setParameters(context) : buffer.addParameter(0);
+				return status == ResultStatus.kOk ? buffer.endSetParameters(projectInfo, mParameter) : status;
 			}
 		}
 
