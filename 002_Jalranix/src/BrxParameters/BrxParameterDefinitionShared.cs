@@ -26,17 +26,19 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Finds the element's parameter of this definition (as the Rrx copy does). When the element
-        /// lacks it and bCreateIfNotExist is set, the shared parameter is created and bound first
-        /// (the manager resolves or binds the definition); kNotFound when there is still none.
+        /// lacks it and bCreateIfNotExist is set, the shared parameter is created and bound first;
+        /// kNotFound when there is still none.
         /// </summary>
         public override ResultStatus getParameter(Element elem, [MarshalAs(UnmanagedType.U1)] bool bCreateIfNotExist, ref Parameter parameter)
         {
             parameter = null;
             if (elem == null)
                 return ResultStatus.kInvalidInput;
+            if (mDefinition == null)
+                BrxParametersManager.instance().checkParameterDefinition(this, false);
             if (mDefinition != null)
                 parameter = elem.get_Parameter(mDefinition);
-            if (parameter == null && bCreateIfNotExist && BrxParameters.BrxParametersManager.instance().checkParameterDefinition(this, false) == ResultStatus.kOk && mDefinition != null)
+            if (parameter == null && bCreateIfNotExist && BrxParametersManager.instance().createParameterDefinition(this) == ResultStatus.kOk && mDefinition != null)
                 parameter = elem.get_Parameter(mDefinition);
             return parameter != null ? ResultStatus.kOk : ResultStatus.kNotFound;
         }

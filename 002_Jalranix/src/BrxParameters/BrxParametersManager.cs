@@ -71,8 +71,8 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Resolves the definition's Revit definition from the document's parameter bindings, by
-        /// name; when the document has none, creates it in the shared parameter file and binds
-        /// it. bGeneratesWarnings is not read.
+        /// name; kNotFound when the document has none (createParameterDefinition binds it).
+        /// bGeneratesWarnings is not read.
         /// </summary>
         public ResultStatus checkParameterDefinition(BrxParameterDefinitionShared definition, bool bGeneratesWarnings)
         {
@@ -96,6 +96,22 @@ namespace Jalranix.BrxParameters
                     return ResultStatus.kOk;
                 }
             }
+
+            return ResultStatus.kNotFound;
+        }
+
+        /// <summary>
+        /// Creates the definition in the shared parameter file (when the file lacks it) and binds
+        /// it to the document (as the Rrx copy does); the definition then holds it.
+        /// </summary>
+        public ResultStatus createParameterDefinition(BrxParameterDefinitionShared definition)
+        {
+            if (definition == null || definition.Name == null)
+                return ResultStatus.kInvalidInput;
+            BrxContext context = BrxContext.currentContext();
+            Document document = (context != null) ? context.document() : null;
+            if (document == null)
+                return ResultStatus.kNullReference;
 
             ResultStatus status = getSharedParametersFile();
             if (status != ResultStatus.kOk)
