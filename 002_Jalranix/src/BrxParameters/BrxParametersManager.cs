@@ -71,8 +71,8 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Resolves the definition's Revit definition from the document's parameter bindings, by
-        /// name; kNotFound when the document has no such parameter bound. bGeneratesWarnings is
-        /// not read.
+        /// name; kNotFound when the document has none (createParameterDefinition binds it).
+        /// bGeneratesWarnings is not read.
         /// </summary>
         public ResultStatus checkParameterDefinition(BrxParameterDefinitionShared definition, bool bGeneratesWarnings)
         {
@@ -96,7 +96,50 @@ namespace Jalranix.BrxParameters
                     return ResultStatus.kOk;
                 }
             }
+
             return ResultStatus.kNotFound;
+        }
+
+        /// <summary>
+        /// Creates the definition in the shared parameter file (when the file lacks it) and binds
+        /// it to the document (as the Rrx copy does); the definition then holds it.
+        /// </summary>
+        public ResultStatus createParameterDefinition(BrxParameterDefinitionShared definition)
+        {
+            if (definition == null || definition.Name == null)
+                return ResultStatus.kInvalidInput;
+            BrxContext context = BrxContext.currentContext();
+            Document document = (context != null) ? context.document() : null;
+            if (document == null)
+                return ResultStatus.kNullReference;
+
+            ResultStatus status = getSharedParametersFile();
+            if (status != ResultStatus.kOk)
+                return status;
+
+            string groupName = (definition.ParameterGroup != null && definition.ParameterGroup.Name != null) ? definition.ParameterGroup.Name : "Jalranix";
+            DefinitionGroup definitionGroup = mDefinitionFile.Groups.get_Item(groupName);
+            if (definitionGroup == null)
+                definitionGroup = mDefinitionFile.Groups.Create(groupName);
+
+            Definition externalDefinition = definitionGroup.Definitions.get_Item(definition.Name);
+            if (externalDefinition == null)
+            {
+                ExternalDefinitionCreationOptions options = new ExternalDefinitionCreationOptions(definition.Name, definition.Type);
+                options.Visible = definition.Visible;
+                object guid = definition[mProjectCulture];
+                if (guid != null && (Guid)guid != Guid.Empty)
+                    options.GUID = (Guid)guid;
+                externalDefinition = definitionGroup.Definitions.Create(options);
+            }
+
+            CategorySet categorySet = definition.Categoryset;
+            if (categorySet == null)
+                return ResultStatus.kNotFound;
+            InstanceBinding binding = context.application().Create.NewInstanceBinding(categorySet);
+            document.ParameterBindings.Insert(externalDefinition, binding, definition.RevitParameterGroup);
+            definition.Definition = externalDefinition;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
