@@ -671,26 +671,6 @@ namespace Jalranix.BrxParameters
         {
         }
 
-        /// <summary>
-        /// Finds the element's parameter of this definition (after the Rrx copy). When it is to be
-        /// created, the definition is resolved from the project's bindings or created and bound
-        /// there first; a read only looks the parameter up by name. kNotFound when there is none.
-        /// </summary>
-        public override ResultStatus getParameter(Element elem, [MarshalAs(UnmanagedType.U1)] bool bCreateIfNotExist, ref Parameter parameter)
-        {
-            parameter = null;
-            if (elem == null)
-            {
-                return ResultStatus.kInvalidInput;
-            }
-            if (mDefinition == null && bCreateIfNotExist)
-            {
-                BrxParametersManager.instance().checkParameterDefinition(this, false);
-            }
-            parameter = (mDefinition != null) ? elem.get_Parameter(mDefinition) : elem.LookupParameter(Name);
-            return parameter != null ? ResultStatus.kOk : ResultStatus.kNotFound;
-        }
-
         /////////////////////////////////////////////////////////////////////////////
         /// protected members
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
