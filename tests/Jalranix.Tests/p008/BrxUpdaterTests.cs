@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
@@ -13,20 +12,15 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void AfterACalculationAChangedWallsBodyFollowsAtIdling()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, "<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            BrxBuildingBookCalculationTests.withBuildingBook("<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
                 + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
                 + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
-                + "<view id=\"500\" name=\"Level 1\" level=\"20\" active=\"true\"/></model>");
-            BrxBuildingBookApp app = new BrxBuildingBookApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
+                + "<view id=\"500\" name=\"Level 1\" level=\"20\" active=\"true\"/></model>", uiapp =>
             {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
                 string message = "";
-                Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationTests.ComputeCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationTests.ComputeCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 // The wall is raised from 10 to 20 ft, as a user would after the calculation.
+                Document document = uiapp.ActiveUIDocument.Document;
                 Element wall = document.GetElement(new ElementId(100));
                 using (Transaction transaction = new Transaction(document, "Raise"))
                 {
@@ -34,19 +28,14 @@ namespace Jalranix.Tests.p008
                     wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).Set(20.0);
                     transaction.Commit();
                 }
+                uiapp.RaiseIdling();
                 BrxUpdaterElementData data = null;
-                host.UIApp.RaiseIdling();
                 Assert.Equal(ResultStatus.kOk, BrxUpdaterManager.instance().getElementData(wall, BrxUpdaterManager.EDataType.kElementBodyData, ref data));
                 // Its body is the raised wall's: 30 ft by 0.5 ft by 20 ft.
                 BrxUpdaterElementBodyData body = Assert.IsType<BrxUpdaterElementBodyData>(data);
                 Assert.Equal(UpdateStatus.kUpdated, body.getUpdateStatus());
                 Assert.Equal(300, body.Body.Volume, 6);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-            }
+            });
         }
     }
 }
