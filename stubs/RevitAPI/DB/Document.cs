@@ -51,7 +51,7 @@ namespace Autodesk.Revit.DB
             e.Id = new ElementId(mNextId++);
             if (bic != BuiltInCategory.INVALID) e.Category = Settings.Categories.get_Item(bic);
             mElements[e.Id.IntegerValue] = e;
-            if (mTransaction != null) { mAdded.Add(e.Id); mUndo.Add(() => mElements.Remove(e.Id.IntegerValue)); }
+            if (mTransaction != null) { mAdded.Add(e.Id); mUndo.Add(() => { mElements.Remove(e.Id.IntegerValue); mAdded.Remove(e.Id); }); }
             return e;
         }
         /// <summary>Journals a change of an element made inside a transaction.</summary>
@@ -71,7 +71,7 @@ namespace Autodesk.Revit.DB
             foreach (var d in mElements.Values.Where(x => x is FamilyInstance fi && (fi.Host == e || fi.Symbol == e) || x is FamilySymbol fs && fs.mFamilyId == id).ToList())
                 deleted.AddRange(Delete(d.Id));
             mElements.Remove(id.IntegerValue);
-            if (mTransaction != null) { mDeleted.Add(id); mUndo.Add(() => mElements[id.IntegerValue] = e); }
+            if (mTransaction != null) { mDeleted.Add(id); mUndo.Add(() => { mElements[id.IntegerValue] = e; mDeleted.Remove(id); }); }
             deleted.Add(id);
             return deleted;
         }
