@@ -54,13 +54,15 @@ namespace Autodesk.Revit.ApplicationServices
 
         readonly List<string> mJournal = new List<string>();
         public void WriteJournalComment(string comment, bool timeStamp) => mJournal.Add((timeStamp ? DateTime.Now.ToString("s") + " " : "") + comment);
-        /// <summary>Library name to folder: the temp folder, and the room and area book libraries, which
-        /// stand beside the add-in that asks (where its install puts its family files).</summary>
+        /// <summary>Revit's library paths, and the building, room and area book libraries their installers
+        /// register: the family files ship beside the add-in that asks (the folder ends with a separator,
+        /// as the add-in joins file names to it).</summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public IDictionary<string, string> GetLibraryPaths()
         {
             string addin = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location) + System.IO.Path.DirectorySeparatorChar;
-            return new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() }, { "Roombook Library", addin }, { "Areabook Library", addin } };
+            return new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() }, { "Buildingbook Library", addin },
+                { "Roombook Library", addin }, { "Areabook Library", addin } };
         }
         internal void RaiseDocumentChanged(DocumentChangedEventArgs a) => DocumentChanged?.Invoke(this, a);
 

@@ -12,8 +12,9 @@
 //       (an OST_GenericAnnotation family's symbols are annotation symbol types; a symbol's params are
 //       its type parameters; a family's params with instance="true" are given to each instance of
 //       it, placed in the model or later, with these values; its other params are the family's own.
-//       A family file, loaded by Document.LoadFamily, holds one <family> without ids, named by its file.)
-//     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
+//       A family file, loaded by Document.LoadFamily, holds one <family> without ids, named by its file.
+//       A named param of a placed instance is one its family defines: instances placed later get it, empty.)
+//     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" [guid] type="double|int|string|id" value=""/>
@@ -187,8 +188,11 @@ namespace Autodesk.Revit.DB
                 case "instance":
                 {
                     var sym = doc.GetElement(Id(x, "symbol")) as FamilySymbol;
-                    var i = Add(doc, x, new FamilyInstance { mHost = doc.GetElement(Id(x, "host")), Location = new LocationPoint(P(x.GetAttribute("point"))) { Rotation = D(x, "rotation") } },
+                    // A placed generic annotation is an annotation symbol.
+                    var i = Add(doc, x, sym is AnnotationSymbolType ? new AnnotationSymbol() : new FamilyInstance(),
                                 sym?.Category?.BuiltInCategory ?? BuiltInCategory.OST_GenericModel);
+                    i.mHost = doc.GetElement(Id(x, "host"));
+                    i.Location = new LocationPoint(P(x.GetAttribute("point"))) { Rotation = D(x, "rotation") };
                     i.mTypeId = sym?.Id ?? ElementId.InvalidElementId;
                     i.mName = sym?.Name ?? "";
                     sym?.Family?.AddInstanceParameters(i);
@@ -227,6 +231,9 @@ namespace Autodesk.Revit.DB
                 ?? (p.HasAttribute("guid") ? new ExternalDefinition { Name = name, ParameterType = pt, GUID = new Guid(p.GetAttribute("guid")) } : (Definition)new InternalDefinition { Name = name, ParameterType = pt });
             if (e is Family f && p.GetAttribute("instance") == "true") f.mInstanceParams.Add(Tuple.Create(def, value));
             else e.AddParameter(def, value);
+            // A placed instance's parameter is one its family defines: later instances get it too, empty.
+            if (e is FamilyInstance fi && fi.Symbol?.Family is Family family && family.mInstanceParams.All(q => q.Item1.Name != name))
+                family.mInstanceParams.Add(Tuple.Create(def, type == "double" ? 0.0 : type == "int" ? 0 : type == "id" ? (object)ElementId.InvalidElementId : ""));
         }
     }
 }

@@ -101,27 +101,29 @@ public class DrxDataValidationIntRange : DrxDataValidation
     }
 
     /// <summary>
-    /// A whole number, or a text read as one, is taken when it lies in the range and handed back
-    /// as the interpreted value; one outside the range gives kOutOfRange, whose message names the
-    /// range (in the unit, when the unit converter is used). (Written from its callers, as the
-    /// decimal range's.)
+    /// A whole number, or its text, inside the range, each end closed, open or infinite as the
+    /// range type says: kOk with the number as interpreted value, kOutOfRange outside, kNotInteger
+    /// for text that is no whole number. (Written from its callers, the integer properties: the
+    /// decompiled class came without it.)
     /// </summary>
     public override ResultStatus validate(object value, ref object interpretedValue)
     {
-        int number = 0;
-        if (value is string text)
+        int n;
+        if (value is int i)
+            n = i;
+        else if (value is string text)
         {
-            if (!int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.CurrentCulture, out number))
+            if (!int.TryParse(text.Trim(), out n))
                 return ResultStatus.kNotInteger;
         }
-        else if (value is int n)
-            number = n;
         else
-            return value == null ? ResultStatus.kNullReference : ResultStatus.kNotInteger;
-        if (!isInRange(number, mnRangeMin, mnRangeMax, mRangeType))
+            return (value == null) ? ResultStatus.kNullReference : ResultStatus.kNotThatKindOfElement;
+
+        bool inside = isInRange(n, mnRangeMin, mnRangeMax, mRangeType);
+        if (!inside)
             return ResultStatus.kOutOfRange;
-        mnInterpretedValue = number;
-        interpretedValue = number;
+        mnInterpretedValue = n;
+        interpretedValue = n;
         return ResultStatus.kOk;
     }
 
