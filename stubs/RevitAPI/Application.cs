@@ -54,8 +54,16 @@ namespace Autodesk.Revit.ApplicationServices
 
         readonly List<string> mJournal = new List<string>();
         public void WriteJournalComment(string comment, bool timeStamp) => mJournal.Add((timeStamp ? DateTime.Now.ToString("s") + " " : "") + comment);
-        /// <summary>Library name to folder (the stand-in's only library is the temp folder).</summary>
-        public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() } };
+        /// <summary>Revit's library paths, and the building, room and area book libraries their installers
+        /// register: the family files ship beside the add-in that asks (the folder ends with a separator,
+        /// as the add-in joins file names to it).</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public IDictionary<string, string> GetLibraryPaths()
+        {
+            string addin = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetCallingAssembly().Location) + System.IO.Path.DirectorySeparatorChar;
+            return new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() }, { "Buildingbook Library", addin },
+                { "Roombook Library", addin }, { "Areabook Library", addin } };
+        }
         internal void RaiseDocumentChanged(DocumentChangedEventArgs a) => DocumentChanged?.Invoke(this, a);
 
         /// <summary>Opens a model from its plain XML file (see ModelReader); raises DocumentOpening/Opened.</summary>
@@ -94,10 +102,10 @@ namespace Autodesk.Revit.ApplicationServices
             DocumentSaved?.Invoke(this, new DocumentSavedEventArgs { Document = doc });
         }
 
-        /// <summary>Reads the shared-parameter file named by SharedParametersFilename (created when missing).</summary>
+        /// <summary>Reads the shared-parameter file named by SharedParametersFilename; null when there is none on disk.</summary>
         public DefinitionFile OpenSharedParameterFile()
         {
-            if (string.IsNullOrEmpty(SharedParametersFilename)) return null;
+            if (!System.IO.File.Exists(SharedParametersFilename)) return null;
             return DefinitionFile.Open(SharedParametersFilename);
         }
     }
@@ -214,6 +222,7 @@ namespace Autodesk.Revit.Creation
             f.mTypeId = symbol.Id; f.mHost = host; f.Location = new LocationPoint(location);
             f.LevelId = level?.Id ?? host?.LevelId ?? ElementId.InvalidElementId;
             f.mName = symbol.Name;
+            symbol.Family?.AddInstanceParameters(f);
             return f;
         }
         /// <summary>A new instance of a group type at a point: copies of the type's members moved there.</summary>

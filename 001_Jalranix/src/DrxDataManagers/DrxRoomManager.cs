@@ -57,7 +57,7 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kOk;
 
          PrilavelRoomData roomData = new PrilavelRoomData();
-         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kXML))
          {
             context.Element = room;
             roomData.getParameters(context);
@@ -84,13 +84,19 @@ namespace Jalranix.DrxDataManagers
       }
 
       /// <summary>
-      /// The room's data for an output: a copy of the cached data of the room.
+      /// The room's data for an output: a copy of the cached data of the room, with the room group
+      /// it is put out in (none for a room no group holds).
       /// </summary>
-      public ResultStatus getRoomDataForExport(Element room, Element roomGroup, ref PrilavelRoomData roomData)
+      public ResultStatus getRoomDataForExport(Element room, Element roomGroup, ref DrxRoomDataForExport roomData)
       {
          PrilavelRoomData cached = null;
          ResultStatus status = getRoomData(room, ref cached);
-         roomData = cached?.clone();
+         roomData = null;
+         if (cached == null)
+            return status;
+         roomData = new DrxRoomDataForExport();
+         roomData.copyFrom(cached);
+         roomData.GroupId.setElement(roomGroup);
          return status;
       }
 
@@ -123,7 +129,8 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// Computes the rooms of the calculation type's selection (all rooms of the project when it
-      /// selects none) and marks the calculation done.
+      /// selects none), writes their areas to them and marks the calculation done (in the options
+      /// kept in the project).
       /// </summary>
       public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
       {
@@ -131,19 +138,42 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kInvalidInput;
          using (ElementArray rooms = new ElementArray())
          {
-            getAllRoomsInProject(rooms);
+            areaCalculationType.Selection.updateRoomSelection();
+            DrxUtil.copy(rooms, areaCalculationType.Selection.RoomSelection);
+            if (rooms.Size == 0)
+               getAllRoomsInProject(rooms);
             using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
             {
                ResultStatus status = computeRoomDatas(context, rooms);
+               foreach (Element room in rooms)
+               {
+                  DrxCacheRoomData cachedData = getCachedRoomData(room);
+                  if (cachedData == null || !cachedData.Computed)
+                     continue;
+                  using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+                  {
+                     persistencyContext.Element = room;
+                     if (cachedData.mRoomData.setParameters(persistencyContext) != ResultStatus.kOk)
+                        status = ResultStatus.kFail;
+                  }
+               }
+               DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
                completeAreaCalculation();
+               // The calculation ran: the options kept in the project say so (Output reads it).
+               DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+               if (status == ResultStatus.kOk && options != null)
+               {
+                  options.AreaCalculationFirstTimeExecuted = YesNo.kYes;
+                  using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+                     options.setParameters(persistencyContext);
+               }
                return status;
             }
          }
       }
 
       /// <summary>
-      /// Takes the areas and the circumference of each placed room from the host, with the
-      /// room's accountability applied to its living area.
+      /// Computes each placed room's areas from its subareas (PrilavelRoomData.computeArea).
       /// </summary>
       public ResultStatus computeRoomDatas(DrxAreaCalculationContext context, ElementArray rooms)
       {
@@ -156,15 +186,12 @@ namespace Jalranix.DrxDataManagers
             if (room == null || !isRoomNotDeleted(room))
                continue;
             DrxCacheRoomData cachedData = null;
-            if (getRoomFromCache(room, ref cachedData) != ResultStatus.kOk || cachedData == null)
+            if (getRoomFromCache(room, ref cachedData) != ResultStatus.kOk || cachedData == null
+               || cachedData.mRoomData.computeArea(context) != ResultStatus.kOk)
             {
                status = ResultStatus.kFail;
                continue;
             }
-            PrilavelRoomData roomData = cachedData.mRoomData;
-            roomData[AreaCalculationType.kReal] = room.Area;
-            roomData[AreaCalculationType.kLiving] = room.Area * roomData.Accountability / 100.0;
-            roomData.Circumference = room.Perimeter;
             cachedData.Computed = true;
          }
          return status;
@@ -200,11 +227,15 @@ namespace Jalranix.DrxDataManagers
       }
 
       /// <summary>
-      /// The level plan views of the options changed: kOk when each level still has its view.
+      /// Whether the options' level plan views changed against oldData: kOk when each level kept
+      /// its view, kParameterValueAltered when one took another.
       /// </summary>
       public ResultStatus checkLevelViewPlans(DrxLevelPlanViewData oldData)
       {
-         return oldData == null ? ResultStatus.kInvalidInput : ResultStatus.kOk;
+         DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+         if (oldData == null || options == null)
+            return ResultStatus.kInvalidInput;
+         return oldData.getLevelViewPlanChanges(options.LevelPlanViewData) == null ? ResultStatus.kOk : ResultStatus.kParameterValueAltered;
       }
 
       #endregion
@@ -320,6 +351,38 @@ namespace Jalranix.DrxDataManagers
       }
 
       #endregion
+
+      /// <summary>
+      /// Reads the area calculation's options kept in the project's options parameter, in the
+      /// order DrxAreaCalculationOptionsData.setParameters writes them; kNotFound (the values as
+      /// passed in) when the project holds none yet.
+      /// </summary>
+      public override ResultStatus getAreaCalculationOptionsDataParameters(DrxPersistencyContext context, DrxOptionsData options,
+         ref double dHeightLine1, ref double dHeightLine2, ref bool bUseHeightLine2, DrxLevelPlanViewData levelPlanViewData,
+         ref int nUnderH1, ref int nBetweenH1andH2, ref int nAboveH2, ref string roomGroupLastUsedNumber,
+         ref YesNo areaCalculationFirstTimeExecuted, ref bool bCopyDataOnLevelPlanViewChange, ref EDIN277_2016Status DIN277_2016Status)
+      {
+         if (options == null)
+            return ResultStatus.kInvalidInput;
+         string text = null;
+         DrxParametersManager.instance().getParameter(DrxContext.currentContext().document().ProjectInformation, options.Parameter, ref text);
+         string[] values = string.IsNullOrEmpty(text) ? new string[0] : text.Split(';');
+         if (values.Length < 11)
+            return ResultStatus.kNotFound;
+         System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+         options.CurrentStandard = int.Parse(values[0], invariant);
+         dHeightLine1 = double.Parse(values[1], invariant);
+         dHeightLine2 = double.Parse(values[2], invariant);
+         bUseHeightLine2 = bool.Parse(values[3]);
+         nUnderH1 = int.Parse(values[4], invariant);
+         nBetweenH1andH2 = int.Parse(values[5], invariant);
+         nAboveH2 = int.Parse(values[6], invariant);
+         bCopyDataOnLevelPlanViewChange = bool.Parse(values[7]);
+         DIN277_2016Status = (EDIN277_2016Status)int.Parse(values[8], invariant);
+         areaCalculationFirstTimeExecuted = (YesNo)int.Parse(values[9], invariant);
+         roomGroupLastUsedNumber = values[10];
+         return ResultStatus.kOk;
+      }
 
       #region DrxIImportData, DrxIClonedElements
 

@@ -144,7 +144,7 @@ namespace Jalranix.DrxUi
         /// state.</summary>
         public ResultStatus _getDataFromDialog()
         {
-            using (DrxPersistencyContext persistContext = new DrxPersistencyContext(PersistencyType.kInvalid))
+            using (DrxPersistencyContext persistContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
                 if (areaCalculationOptions == null)
@@ -164,13 +164,14 @@ namespace Jalranix.DrxUi
                     {
                         // The transient save has already run; switching the same context to
                         // permanent and saving again writes the settings as defaults as well.
-                        persistContext.Type = PersistencyType.kElementParameters;
+                        persistContext.Type = PersistencyType.kXML;
                         areaCalculationOptions.setParameters(persistContext);
                     }
 
                     // The stored old views are compared with the views just written by readData;
-                    // the result decides OK_Click's DialogResult, where eSuccess closes with No,
-                    // eConfirmed closes with Yes and any other status keeps the dialog open.
+                    // the result decides OK_Click's DialogResult, where kOk closes with No, changed
+                    // views (kParameterValueAltered) close with Yes and any other status keeps the
+                    // dialog open.
                     return DrxRoomManager.instance().checkLevelViewPlans(mLevelPlanViewOldData);
                 }
             }
@@ -856,12 +857,12 @@ namespace Jalranix.DrxUi
             ResultStatus rs = _getDataFromDialog();
             if (rs == ResultStatus.kOk)
             {
-                // A plain success closes with No and eConfirmed closes with Yes, so the caller can
-                // tell the two apart.
+                // A plain success closes with No and changed level plan views close with Yes, so the
+                // caller can tell the two apart.
                 this.DialogResult = DialogResult.No;
                 Close();
             }
-            else if (rs == ResultStatus.kOk)
+            else if (rs == ResultStatus.kParameterValueAltered)
             {
                 this.DialogResult = DialogResult.Yes;
                 Close();

@@ -496,6 +496,52 @@ namespace Jalranix.PrilavelData
         }
 
         /// <summary>
+        /// The room's areas summed from its subareas: the main area is the room's outline, its
+        /// real and living areas under the room's reduction and accountability; each further
+        /// subarea (not ignored) adds with its sign. A room group in the context adds the room's
+        /// areas. (Written from its callers, the area calculation and the room edit dialog: the
+        /// decompiled class came without it.)
+        /// </summary>
+        public override ResultStatus computeArea(DrxAreaCalculationContext context)
+        {
+            if (context == null)
+                return ResultStatus.kNullReference;
+            Room room = Element as Room;
+            DrxSubRoomData mainSubRoom = mSubRoomDatas.checkMainArea(true);
+            if (room == null || mainSubRoom == null)
+                return ResultStatus.kInvalidData;
+            context.Room = this;
+
+            mainSubRoom.Profile.removeAllRings();
+            ResultStatus status = mainSubRoom.Profile.addRingsFrom(room.GetBoundarySegments(DrxGeometryUtils.getSpatialElementBoundaryOptions()));
+            if (status != ResultStatus.kOk)
+                return status;
+            mainSubRoom.UnfinishedArea = Math.Abs(mainSubRoom.Profile.Area);
+            mainSubRoom.Circumference = mainSubRoom.Profile.Perimeter;
+            mainSubRoom.computeReducedAreas(context);
+
+            mLivingArea = mUnfinishedArea = mUnfinishedFixedReductionArea = mRealArea = 0.0;
+            for (int i = 0; i < mSubRoomDatas.size(); ++i)
+            {
+                DrxSubRoomData subRoom = mSubRoomDatas.getAt(i) as DrxSubRoomData;
+                if (subRoom == null)
+                    continue;
+                if (subRoom != mainSubRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
+                    subRoom.validateData(context);
+                if (subRoom.Ignore == YesNo.kYes)
+                    continue;
+                double sign = subRoom.SignPositive == YesNo.kNo ? -1.0 : 1.0;
+                mLivingArea += sign * subRoom.LivingArea;
+                mUnfinishedArea += sign * subRoom.UnfinishedArea;
+                mUnfinishedFixedReductionArea += sign * subRoom.UnfinishedFixedReductionArea;
+                mRealArea += sign * subRoom.RealArea;
+            }
+            mCircumference = mainSubRoom.Circumference;
+            context.RoomGroupData?.addArea(context.AreaCalculationType, this);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Clones this object  (reference counted).
         /// </summary>
         /// <returns>The new copy.</returns>
@@ -764,7 +810,7 @@ namespace Jalranix.PrilavelData
 
         /// <summary>
         /// Writes the room's edited data back to the room as the schema context reads it (see
-        /// getParameters): number, areas, circumference, accountability and the reduction.
+        /// getParameters): number, areas, circumference, accountability, category and reduction.
         /// (Written from its caller, the room edit command: the decompiled class came without
         /// it.)
         /// </summary>
@@ -786,6 +832,7 @@ namespace Jalranix.PrilavelData
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomRealArea, mRealArea);
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomCircumference, mCircumference);
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomAccountability, Accountability);
+            mCategoryData.setParameters(context);
             return mReductionData.setParameters(context);
         }
 
@@ -801,13 +848,39 @@ namespace Jalranix.PrilavelData
             return DrxUi.DrxUiStringResources.getString(key);
         }
 
+        // A row of the floor area dialog's net floor areas (any context but the room edit one)
+        // shows the room's level, number, name and area in the net floor area group, the category
+        // adding its comment; its name and comment are edited.
+
+        private static bool isNetFloorArea(DrxPropertiesContext context)
+        {
+            DrxPropertyArray nfa = null;
+            context.Properties.getPropertyArray(ref nfa, uiString(DrxUi.DrxUiStringResources.EStrings.kNFAPropertyGroup));
+            if (nfa != null)
+                context.Type = (int)ParametersType.kDlgNFA;
+            return nfa != null;
+        }
+
         public virtual ResultStatus createProperties(DrxPropertiesContext context)
         {
             if (context == null || context.Properties == null)
                 return ResultStatus.kInvalidInput;
-            context.Type = (int)ParametersType.kDlgRoomEdit;
             DrxPropertiesContextRoomEdit roomEdit = context as DrxPropertiesContextRoomEdit;
             DrxPropertyArrayArray properties = context.Properties;
+            if (roomEdit == null)
+            {
+                context.Type = (int)ParametersType.kDlgNFA;
+                DrxPropertyArray nfa = null;
+                properties.createPropertyArray(ref nfa, uiString(DrxUi.DrxUiStringResources.EStrings.kNFAPropertyGroup), 0);
+                if (nfa == null)
+                    return ResultStatus.kFail;
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFALevel), nfa, 0, false);
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFANumber), nfa, 1, false);
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFAName), nfa, 2, false);
+                DrxPropertyString.createProperty(uiString(DrxUi.DrxUiStringResources.EStrings.kNFANFA), nfa, 3, false);
+                return CategoryData != null ? CategoryData.createProperties(context) : ResultStatus.kOk;
+            }
+            context.Type = (int)ParametersType.kDlgRoomEdit;
 
             DrxPropertyArray room = null;
             properties.createPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom), 0);
@@ -835,12 +908,31 @@ namespace Jalranix.PrilavelData
         {
             if (context == null || context.Properties == null)
                 return ResultStatus.kInvalidInput;
-            context.Type = (int)ParametersType.kDlgRoomEdit;
             DrxPropertyArrayArray properties = context.Properties;
             bool add = context.Add;
             properties.beginSetingData(this, add);
             using (DrxPropertyParameters parameters = new DrxPropertyParameters())
             {
+                if (isNetFloorArea(context))
+                {
+                    DrxPropertyArray nfa = null;
+                    properties.getPropertyArray(ref nfa, uiString(DrxUi.DrxUiStringResources.EStrings.kNFAPropertyGroup));
+                    Element level = Element != null ? Element.Document.GetElement(Element.LevelId) : null;
+                    string area = null;
+                    DrxUtilDb.unitConverter.toString(Jalranix.DrxEnums.Units.kArea, mRealArea, ref area);
+                    string[,] values = { { uiString(DrxUi.DrxUiStringResources.EStrings.kNFALevel), level != null ? level.Name : "" },
+                        { uiString(DrxUi.DrxUiStringResources.EStrings.kNFANumber), Number ?? "" },
+                        { uiString(DrxUi.DrxUiStringResources.EStrings.kNFAName), CategoryData != null ? CategoryData.Name : "" },
+                        { uiString(DrxUi.DrxUiStringResources.EStrings.kNFANFA), area ?? "" } };
+                    for (int i = 0; i < 4; i++)
+                    {
+                        // Only the name is edited here.
+                        parameters.setStringValue(values[i, 1], add, i != 2, false);
+                        DrxPropertyBase.setPropertyValue(values[i, 0], nfa, parameters);
+                    }
+                    return CategoryData != null ? CategoryData.setDataToDialog(context) : ResultStatus.kOk;
+                }
+                context.Type = (int)ParametersType.kDlgRoomEdit;
                 DrxPropertyArray room = null;
                 properties.getPropertyArray(ref room, uiString(DrxUi.DrxUiStringResources.EStrings.kRoomEditCatRoom));
                 if (room != null)
@@ -876,9 +968,11 @@ namespace Jalranix.PrilavelData
         {
             if (context == null || context.Properties == null)
                 return ResultStatus.kInvalidInput;
-            context.Type = (int)ParametersType.kDlgRoomEdit;
             DrxPropertyArrayArray properties = context.Properties;
             properties.beginGettingData(this);
+            if (isNetFloorArea(context))
+                return CategoryData != null ? CategoryData.getDataFromDialog(context) : ResultStatus.kOk;
+            context.Type = (int)ParametersType.kDlgRoomEdit;
             string text = null;
             object value = null;
 

@@ -54,6 +54,15 @@ namespace Jalranix.DrxData
             }
         }
 
+        /// <summary>
+        /// Reads the items stored with the project information. The items store nothing of their
+        /// own, so none are read and open makes the default item (as the Brx copy).
+        /// </summary>
+        public override ResultStatus getParameters(DrxPersistencyContext context)
+        {
+            return ResultStatus.kOk;
+        }
+
         public override ResultStatus open()
         {
             using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
@@ -88,13 +97,13 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
             }
 
-            if (this.mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
+            if (this.mDictionaryItems.get(dictionaryItemNewName, -2) is DrxDictionaryItemData)
             {
                 return ResultStatus.kAlreadyInList;
             }
@@ -121,7 +130,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kNotExecutable;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
@@ -138,7 +147,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName, -2) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;

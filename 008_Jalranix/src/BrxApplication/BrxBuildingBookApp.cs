@@ -40,6 +40,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         #endregion
 
         private string ribbonName;
+        private BrxUpdater mUpdater;
+        // Does the current document have work created by the building book.
+        private bool mbCurrentDocumentHasWork = false;
 
         public BrxBuildingBookApp() { }
 
@@ -51,6 +54,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         public Result OnShutdown(UIControlledApplication application)
         {
             CyvivikApplicationManager.instance().unregisterApplication(this);
+            if (mUpdater != null)
+                UpdaterRegistry.UnregisterUpdater(mUpdater.GetUpdaterId());
             return Result.Succeeded;
         }
 
@@ -65,17 +70,30 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             if (application == null)
                 return Result.Failed;
 
-            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, false))
+            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, true))
             {
                 mApplication = this;
                 // The module's resources sit in this assembly; the panel and the data registered
                 // below read them, so the assembly is made known first (as the Drx start does).
-                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational })
+                foreach (Modules resourceModule in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational, Modules.kBuildingBookInternational_Excel, Modules.kBuildingPartQuantities })
                     BrxResourceManagerProvider.setResourceAssembly(resourceModule, Assembly.GetExecutingAssembly());
                 CyvivikApplicationManager.instance().registerApplication(this);
                 BrxApplicationEvents.instance().initApplicationEvents(application);
                 BrxApplicationEvents.instance().registerEventHandler(BrxUpdaterManager.instance());
                 BrxApplicationEvents.instance().registerEventHandler(BrxCacheManager.instance());
+
+                // The updater and the element data it keeps up to date, as the Rrx start creates
+                // and registers them; its triggers are geometry changes of the calculated
+                // categories.
+                BrxUpdaterManager.instance().registerUpdaterElementData(BrxUpdaterElementBodyData.mDefaultData, BrxUpdaterManager.EDataType.kElementBodyData);
+                mUpdater = new BrxUpdater();
+                UpdaterRegistry.RegisterUpdater(mUpdater);
+                foreach (BuiltInCategory category in new[] { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Windows, BuiltInCategory.OST_Doors,
+                    (BuiltInCategory)(-2000997), (BuiltInCategory)(-2000999), (BuiltInCategory)(-2000182), (BuiltInCategory)(-2000181),
+                    BuiltInCategory.OST_Floors, (BuiltInCategory)(-2000898), BuiltInCategory.OST_Roofs, BuiltInCategory.OST_Ceilings,
+                    (BuiltInCategory)(-2000899), BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns, BuiltInCategory.OST_StructuralFraming,
+                    BuiltInCategory.OST_StructuralFramingSystem, (BuiltInCategory)(-2000321), BuiltInCategory.OST_CurtainWallPanels, BuiltInCategory.OST_CurtainWallMullions })
+                    UpdaterRegistry.AddTrigger(mUpdater.GetUpdaterId(), new ElementCategoryFilter(category), Element.GetChangeTypeGeometry());
 
                 RibbonPanel panel = null;
                 if (BrxUiUtil.getApplicationRibbonPannel(ref panel) != ResultStatus.kOk || panel == null)
@@ -101,14 +119,22 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             return Result.Succeeded;
         }
 
+        /// <summary>
+        /// Before a command of this module, notes whether the document has building book work
+        /// already (as the room book's start does), so commandEnded can tell the command that
+        /// created it.
+        /// </summary>
         public override ResultStatus commandStarted()
         {
+            if (isModuleCommand() && BrxUpdaterElementBodyData.mDefaultData != null)
+                mbCurrentDocumentHasWork = BrxUpdaterElementBodyData.mDefaultData.isAvailable();
             return ResultStatus.kOk;
         }
 
         /// <summary>
         /// Runs after each command. The three managers are reset unconditionally, and the method
-        /// always reports success.
+        /// always reports success. The command of this module that first created work in the
+        /// document tells the updater manager, which lays out the element data of the document.
         /// </summary>
         public override ResultStatus commandEnded()
         {
@@ -118,7 +144,21 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             BrxComputationHeightManager.instance().reset();
             BrxBuildingBookManager.instance().reset();
 
+            if (isModuleCommand() && BrxExternalCommand.getActiveCommand().Result == Result.Succeeded
+                && BrxUpdaterElementBodyData.mDefaultData != null && !mbCurrentDocumentHasWork
+                && BrxUpdaterElementBodyData.mDefaultData.isAvailable())
+            {
+                mbCurrentDocumentHasWork = true;
+                BrxUpdaterManager.instance().onEvent(BrxContext.currentContext().document(), null, EventType.kJALRANIXCommandExecutedFirstTime);
+            }
+
             return ResultStatus.kOk;
+        }
+
+        private static bool isModuleCommand()
+        {
+            BrxExternalCommand command = BrxExternalCommand.getActiveCommand();
+            return command != null && command.externalApplication() != null && command.externalApplication().module() == Modules.kBuildingBookInternational;
         }
         /// <summary>
         /// Returns null when the calculation module's resource manager is unavailable.
