@@ -35,10 +35,11 @@ namespace Jalranix.RrxApplication
 
             using( RrxContext startupContext = new RrxContext( Projects.kRoomBook, application, false ) )
             {
-                // Register this module with the framework; registerApplication only lists it.
+                // Register this module with the framework; registerApplication only lists it (the
+                // framework hooks the application events, and registers the module's objects as the
+                // first command starts).
                 mApplication = this;
                 RrxApplicationManager.instance().registerApplication( this );
-                RrxApplicationEvents.instance().initApplicationEvents( application );
                 // The module's resources (with its Excel output and quantities strings), the base dialog strings
                 // and the project strings it reads come from this assembly; registered before the objects, whose constructors read
                 // their strings.
@@ -47,7 +48,6 @@ namespace Jalranix.RrxApplication
                 RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational_Excel, Assembly.GetExecutingAssembly() );
                 RrxResourceManagerProvider.getResourceManager( Modules.kRoomQuantities, Assembly.GetExecutingAssembly() );
                 RrxResourceManagerProvider.getProjectResourceManager( Modules.kRrxBase_Project, RrxUtil.getCommonAssembly() );
-                registerObjects();
 
                 // The module's panel on the quantification tab, its buttons named by command class.
                 RibbonPanel panel = null;
