@@ -51,9 +51,14 @@ namespace Jalranix.RrxUi
         /// </summary>
         protected readonly List<MenuItems> mDisabledMenuItems = new List<MenuItems>();
 
+        /// <summary>
+        /// Every row is a data item of its own, so the property values are kept per row
+        /// (kGridMultiEdit, as in the Brx copy).
+        /// </summary>
         public RrxUiPropertyGridView()
         {
             mPropertyArrayArray = new RrxPropertyArrayArray();
+            mPropertyArrayArray.EditMode = Jalranix.RrxEnums.EditMode.kGridMultiEdit;
             mPropertyArrayArray.DataGridView = this;
             mNewPropertyDataAdded = new RrxArray();
             mHeaderAlignment = DataGridViewContentAlignment.MiddleLeft;
@@ -294,8 +299,9 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// Clears the grid, lets every data object of data put its properties and values into
-        /// PropertyArrayArray, and builds the grid from them.
+        /// Clears the grid, lets the array's default object (the callers set it before) create
+        /// the properties, and be the data worked with where the caller named none, every data
+        /// object of data put its values into PropertyArrayArray, and builds the grid from them.
         /// </summary>
         public virtual ResultStatus init(RrxArray data)
         {
@@ -303,6 +309,15 @@ namespace Jalranix.RrxUi
             if (data == null)
             {
                 return ResultStatus.kNullReference;
+            }
+            RrxIDataProperties defaultData = data.DefaultData as RrxIDataProperties;
+            if (defaultData != null)
+            {
+                defaultData.createProperties(mPropertyArrayArray);
+                if (mPropertyArrayArray.WorkWithData == null)
+                {
+                    mPropertyArrayArray.WorkWithData = defaultData;
+                }
             }
             for (int nData = 0; nData < data.size(); nData++)
             {

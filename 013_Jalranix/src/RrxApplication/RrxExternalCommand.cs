@@ -12,8 +12,9 @@ namespace Jalranix.RrxApplication
     public partial class RrxExternalCommand
     {
         /// <summary>
-        /// Runs the command as the host calls it: sets up the context of the project, tells the
-        /// applications that a command starts, runs run() and tells them that it ended.
+        /// Runs the command as the host calls it: sets up the context of the project, opens the
+        /// command's transaction, tells the applications that a command starts, runs run(),
+        /// commits and tells them that it ended.
         /// </summary>
         protected Result init(Projects project, ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -25,6 +26,9 @@ namespace Jalranix.RrxApplication
 
             using (RrxContext context = new RrxContext(project, commandData.Application, true))
             {
+                // The command's work stands in one transaction under the command's name (the
+                // commands commit it and go on in a new one).
+                RrxUtil.transactionComitAndNew(name());
                 RrxApplicationManager.instance().commandStarted(mApplication);
                 try
                 {
@@ -32,6 +36,7 @@ namespace Jalranix.RrxApplication
                 }
                 finally
                 {
+                    RrxUtil.transactionComit();
                     RrxApplicationManager.instance().commandEnded(mApplication);
                     mActiveCommand = null;
                 }

@@ -88,6 +88,71 @@ namespace Jalranix.RrxData
 		{
 			return "DACH_DICTIONARY_RBI_MATERIAL_STYLE";
 		}
+
+		/// <summary>
+		/// Reads the style from its family type (the context's element): its name and, for each
+		/// material kind, the source parameter (non-zero: by element) and the material parameters
+		/// 1 to 10, under the names the material style family group checks. Written from the
+		/// family type dictionary that reads its items so: the decompiled class came without it.
+		/// </summary>
+		public override ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			Element type = context == null ? null : context.Element;
+			if (type == null)
+			{
+				return ResultStatus.kInvalidInput;
+			}
+			Element = type;
+			msName = type.Name;
+			for (MaterialType kind = MaterialType.kWall; kind < MaterialType.kSize; kind++)
+			{
+				RrxMaterialsData materials = this[kind];
+				materials.Type = kind;
+				Parameter parameter = null;
+				RrxUtil.getParameterByName(type, RrxMaterialsData.getSourceParameterName(kind), ref parameter);
+				materials.Source = (parameter == null || parameter.AsInteger() != 0) ? MaterialSource.kByElement : MaterialSource.kCustom;
+				materials.Materials.clear();
+				for (int i = 1; i <= 10; i++)
+				{
+					RrxUtil.getParameterByName(type, RrxMaterialsData.getMaterialParameterName(kind) + " " + i, ref parameter);
+					Element material = parameter == null ? null : RrxElementId.getElement(parameter.AsElementId());
+					if (material != null)
+					{
+						materials.Materials.add(material);
+					}
+				}
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// Writes the sources and materials back to the family type, as getParameters reads them.
+		/// </summary>
+		public override ResultStatus setParameters(RrxPersistencyContext context)
+		{
+			Element type = context == null ? null : context.Element;
+			if (type == null)
+			{
+				return ResultStatus.kInvalidInput;
+			}
+			for (MaterialType kind = MaterialType.kWall; kind < MaterialType.kSize; kind++)
+			{
+				RrxMaterialsData materials = this[kind];
+				Parameter parameter = null;
+				if (RrxUtil.getParameterByName(type, RrxMaterialsData.getSourceParameterName(kind), ref parameter) == ResultStatus.kOk)
+				{
+					parameter.Set(materials.Source == MaterialSource.kCustom ? 0 : 1);
+				}
+				for (int i = 1; i <= 10; i++)
+				{
+					if (RrxUtil.getParameterByName(type, RrxMaterialsData.getMaterialParameterName(kind) + " " + i, ref parameter) == ResultStatus.kOk)
+					{
+						parameter.Set(i <= materials.Materials.Size ? materials.Materials.getElementIdAt(i - 1) : ElementId.InvalidElementId);
+					}
+				}
+			}
+			return ResultStatus.kOk;
+		}
 		#endregion
 		#region RrxIData Members
 		/// <summary>

@@ -54,15 +54,11 @@ namespace Jalranix.RrxDataManagers
             if (ids.Count == 0)
                 return ResultStatus.kNotFound;
             bool anyShown = ids.Exists(id => !view.IsHidden(id));
-            using (Transaction transaction = new Transaction(context.document(), bFinishSymbols ? "Toggle finish symbols" : "Toggle quantity ids"))
-            {
-                transaction.Start();
-                if (anyShown)
-                    view.HideElements(ids);
-                else
-                    view.UnhideElements(ids);
-                transaction.Commit();
-            }
+            // The toggle command's transaction is open.
+            if (anyShown)
+                view.HideElements(ids);
+            else
+                view.UnhideElements(ids);
             return ResultStatus.kOk;
         }
 

@@ -333,7 +333,7 @@ namespace Jalranix.RrxUi
                 if (mDictionary != null)
                 {
                     // The data in the dialog is related to a dictionary.
-                    data = mDictionary.DictionaryItems.get(msCurrentTypeName) as RrxIDataProperties;
+                    data = mDictionary.DictionaryItems.get(msCurrentTypeName, -2) as RrxIDataProperties;
                     if (data == null)
                         return ResultStatus.kNullReference;
                 }
@@ -519,13 +519,13 @@ namespace Jalranix.RrxUi
                     // cheap; from then on the list reuses the rows created by that first call.
                     bool bAdd = mbFirstDataSetToDialog;
 
-                    RrxArray arrDictItems = mDictionary.DictionaryItems;
+                    RrxArrayContext arrDictItems = mDictionary.DictionaryItems;
                     if (arrDictItems == null)
                     {
                         return ResultStatus.kNullReference;
                     }
 
-                    RrxDictionaryItemData item = arrDictItems.get(name) as RrxDictionaryItemData;
+                    RrxDictionaryItemData item = arrDictItems.get(name, -2) as RrxDictionaryItemData;
                     if (item == null)
                     {
                         return ResultStatus.kNullReference;
@@ -603,7 +603,7 @@ namespace Jalranix.RrxUi
                 {
                     // The data is related to a dictionary.
 
-                    RrxIDataProperties data = mDictionary.DictionaryItems.get(name) as RrxIDataProperties;
+                    RrxIDataProperties data = mDictionary.DictionaryItems.get(name, -2) as RrxIDataProperties;
                     dataProperty = data;
                     if (data == null)
                         return ResultStatus.kNullReference;

@@ -280,22 +280,22 @@ namespace Jalranix.RrxUtils
         {
             // All four material kinds must match in the same culture; the first mismatch rejects
             // that culture.
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kWall, culture, "Wall material source by element", "Wall material", 10))
+            if (false == RrdDataBaseDTO.FamilyParameterUtil.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kWall, culture, "Wall material source by element", "Wall material", 10))
             {
                 return false;
             }
 
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kFloor, culture, "Floor material source by element", "Floor material", 10))
+            if (false == RrdDataBaseDTO.FamilyParameterUtil.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kFloor, culture, "Floor material source by element", "Floor material", 10))
             {
                 return false;
             }
 
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kSlab, culture, "Ceiling material source by element", "Ceiling material", 10))
+            if (false == RrdDataBaseDTO.FamilyParameterUtil.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kSlab, culture, "Ceiling material source by element", "Ceiling material", 10))
             {
                 return false;
             }
 
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kCircumference, culture, "Circumference material source by element", "Circumference material", 10))
+            if (false == RrdDataBaseDTO.FamilyParameterUtil.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kCircumference, culture, "Circumference material source by element", "Circumference material", 10))
             {
                 return false;
             }

@@ -318,20 +318,20 @@ namespace Jalranix.RrxData
 			// dictionary before returning.
 			if (changeActiveFamilyDictionary(familyDictionaryName))
 			{
-				if (String.IsNullOrEmpty(typeName) || mDictionaryItems.get(typeName) == null)
+				if (String.IsNullOrEmpty(typeName) || mDictionaryItems.get(typeName, -2) == null)
 				{
 					// An empty or unknown type name falls back to the dictionary's default item,
 					// and then to its first item.
 					typeName = getActiveFamilyDictionary().msDefaultItemName;
 
-                    if (mDictionaryItems.get(typeName) == null)
+                    if (mDictionaryItems.get(typeName, -2) == null)
                     {
                         RrxDictionaryItemData item = mDictionaryItems.getAt(0) as RrxDictionaryItemData;
                         changeActiveFamilyDictionary(strCurrentFamilyDictName);
                         return item;
                     }
 				}
-				RrxDictionaryItemData itemData = mDictionaryItems.get(typeName) as RrxDictionaryItemData; 
+				RrxDictionaryItemData itemData = mDictionaryItems.get(typeName, -2) as RrxDictionaryItemData; 
                 changeActiveFamilyDictionary(strCurrentFamilyDictName);
 				return itemData;        //退出设置当前族类型字典。
 			}

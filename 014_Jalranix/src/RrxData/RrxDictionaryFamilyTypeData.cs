@@ -173,7 +173,7 @@ namespace Jalranix.RrxData
 			if (template == null)
 				return (ResultStatus.kFail);
 
-			if (mDictionaryItems.get(dictionaryItemName) is RrxDictionaryItemData)
+			if (mDictionaryItems.get(dictionaryItemName, -2) is RrxDictionaryItemData)
 				return (ResultStatus.kAlreadyInList);
 
             Autodesk.Revit.DB.ElementType newElementType;
@@ -229,12 +229,12 @@ namespace Jalranix.RrxData
 			if (dictionaryItemNewName == null)
 				return (ResultStatus.kFail);
 
-			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
+			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);
 
-			if (mDictionaryItems.get(dictionaryItemNewName) is RrxDictionaryItemData)
+			if (mDictionaryItems.get(dictionaryItemNewName, -2) is RrxDictionaryItemData)
 				return (ResultStatus.kAlreadyInList);
 
             Autodesk.Revit.DB.ElementType newElementType;
@@ -284,7 +284,7 @@ namespace Jalranix.RrxData
 			if (mbHasDefaultDictionaryItem == true && mDictionaryItems.size() < 2)
 				return (ResultStatus.kNotImplementable);
 
-			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
+			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);
@@ -317,7 +317,7 @@ namespace Jalranix.RrxData
 			if (dictionaryItemNewName == null)
 				return (ResultStatus.kFail);
 
-			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
+			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);

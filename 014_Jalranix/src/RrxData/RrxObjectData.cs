@@ -19,10 +19,12 @@ namespace Jalranix.RrxData {
         protected readonly RrxHandleArray mReferencesToMe;
         
         /// <summary>
-        /// Every object data owns a fresh handle and an empty list of the handles referring to it.
+        /// Every object data owns a fresh handle, which leads to it, and an empty list of the
+        /// handles referring to it.
         /// </summary>
         protected RrxObjectData() {
             this.mHandle = new RrxHandle(false);
+            this.mHandle.ObjectData = this;
             this.mReferencesToMe = new RrxHandleArray();
         }
         

@@ -71,7 +71,8 @@ namespace Autodesk.Revit.DB
         public ElementSetIterator ForwardIterator() => new ElementSetIterator(mItems);
     }
     public partial class ElementSetIterator : ObjectIterator<Element> { internal ElementSetIterator(IEnumerable<Element> i) : base(i) { } }
-    public partial class CategorySet : ObjectSet<Category> { }
+    /// <summary>Holds categories by their ids: a built-in category is the same in every document.</summary>
+    public partial class CategorySet : ObjectSet<Category> { public override bool Contains(Category item) => mItems.Exists(c => c.Id == item?.Id); }
     public partial class ViewSet : ObjectSet<View> { }
     public partial class ParameterSet : ObjectSet<Parameter> { public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(mItems); }
     public partial class ParameterSetIterator : ObjectIterator<Parameter> { internal ParameterSetIterator(IEnumerable<Parameter> i) : base(i) { } }

@@ -198,9 +198,9 @@ namespace Autodesk.Revit.DB
 
     public static partial class LabelUtils
     {
-        /// <summary>Built-in parameter names as words: ROOM_AREA gives "Room Area".</summary>
+        /// <summary>Built-in parameter names as words: ROOM_AREA gives "Room Area"; a room's name and number are its "Name" and "Number".</summary>
         public static string GetLabelFor(BuiltInParameter bip)
-            => string.Join(" ", bip.ToString().Split('_').Where(w => w.Length > 0).Select(w => w.Substring(0, 1) + w.Substring(1).ToLowerInvariant()));
+            => bip == BuiltInParameter.ROOM_NAME ? "Name" : bip == BuiltInParameter.ROOM_NUMBER ? "Number" : string.Join(" ", bip.ToString().Split('_').Where(w => w.Length > 0).Select(w => w.Substring(0, 1) + w.Substring(1).ToLowerInvariant()));
         public static string GetLabelFor(BuiltInCategory bic) => bic.ToString().Replace("OST_", "");
         public static string GetLabelFor(BuiltInParameterGroup g) => g.ToString();
         public static string GetLabelFor(ParameterType t) => t.ToString();

@@ -58,6 +58,15 @@ namespace Jalranix.RrxData.RrxProperties
 
         #endregion
 
+        /// <summary>
+        /// A list's cell in a grid is the factory's drop-down cell, which setDataSource fills
+        /// with the entries (as the tree grid property takes its cell from the factory).
+        /// </summary>
+        public override DataGridViewCell createDataGridViewCell()
+        {
+            return RrxDbFactory.instanceDb().createRrxUiDataGridViewExtendedComboBoxCell();
+        }
+
         public override ResultStatus validate (object value)
         {
             // CompareTo result is taken before base.validate runs, so diffValue reflects the value

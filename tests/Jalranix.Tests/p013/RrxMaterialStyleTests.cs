@@ -1,0 +1,129 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.RrxApplication;
+using Jalranix.RrxUi;
+using Xunit;
+
+namespace Jalranix.Tests.p013
+{
+    public class RrxMaterialStyleTests
+    {
+        // Two rooms and the room material type family with one style, every material by element.
+        static string Model()
+        {
+            string parameters = "<param name=\"Room Material Type DACH Signature\" value=\"Room Material Type\"/>";
+            foreach (string kind in new[] { "Wall", "Floor", "Ceiling", "Circumference" })
+            {
+                parameters += "<param name=\"" + kind + " source\" type=\"int\" value=\"1\"/>";
+                for (int i = 1; i <= 10; i++)
+                    parameters += "<param name=\"" + kind + " material " + i + "\" type=\"id\" value=\"-1\"/>";
+            }
+            return "<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+                + room(200, "Office", 0) + room(201, "Store", 15)
+                + "<family id=\"600\" name=\"RoomMaterialType\"><symbol id=\"601\" name=\"Standard\">" + parameters + "</symbol></family></model>";
+        }
+
+        static string room(int id, string name, int x)
+        {
+            string[] p = { x + ",0,0", (x + 15) + ",0,0", (x + 15) + ",15,0", x + ",15,0" };
+            string loop = "";
+            for (int i = 0; i < 4; i++)
+                loop += "<segment><line from=\"" + p[i] + "\" to=\"" + p[(i + 1) % 4] + "\"/></segment>";
+            return "<room id=\"" + id + "\" name=\"" + name + "\" number=\"" + id + "\" level=\"20\" height=\"10\"><loop>" + loop + "</loop></room>";
+        }
+
+        // The host starts the framework and the Room Book, opens the model and runs the command.
+        static Result run(IExternalCommand command, out Document document)
+        {
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            RrxCommonApp common = new RrxCommonApp();
+            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
+            common.OnStartup(host);
+            module.OnStartup(host);
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, Model());
+            try
+            {
+                document = host.UIApp.OpenAndActivateDocument(path).Document;
+                string message = "";
+                return command.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet());
+            }
+            finally
+            {
+                module.OnShutdown(host);
+                common.OnShutdown(host);
+                System.IO.File.Delete(path);
+            }
+        }
+
+        static string[] types(Form form)
+        {
+            return Dialogs.Find<ComboBox>(form, "mComboBoxType").Items.Cast<object>().Select(o => o.ToString()).ToArray();
+        }
+
+        // Edit Material Styles lists the family's types; a duplicate under a name in use is
+        // refused, one under a new name, a rename and a delete are kept in the project.
+        [Fact]
+        public void EditMaterialStylesDuplicatesRenamesAndDeletesTheFamilyTypes()
+        {
+            string[] listed = null;
+            bool refused = false;
+            Action<Form, string> name = (form, text) => { Dialogs.Find<TextBox>(form, "mTextBoxName").Text = text; Dialogs.Press(form, "OK"); };
+            // The buttons open their dialogs after the answer returns, so that those are answered.
+            Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+            {
+                listed = types(form);
+                Dialogs.Press(form, "mButtonDuplicate");
+                Dialogs.Press(form, "mButtonDuplicate");
+                Dialogs.Press(form, "mButtonRename");
+                Dialogs.Find<ComboBox>(form, "mComboBoxType").SelectedItem = "Standard";
+                Dialogs.Press(form, "mButtonDelete");
+                Dialogs.Press(form, "OK");
+            })),
+            form => name(form, "Tiled"),
+            form => name(form, "Tiled"),
+            form =>
+            {
+                // The name in use is refused with a message.
+                refused = true;
+                form.DialogResult = DialogResult.OK;
+            },
+            form => name(form, "Oak"));
+            Document document;
+            Assert.Equal(Result.Succeeded, run(new RrxMaterialStyleCmd(), out document));
+            Assert.Equal(new[] { "Standard" }, listed);
+            Assert.True(refused);
+            Assert.Equal(new[] { "Oak" }, new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Select(e => e.Name).ToArray());
+        }
+
+        // Apply Material Style lists the rooms with their names and styles, and sets the style
+        // chosen on the rooms chosen.
+        [Fact]
+        public void ApplyMaterialStyleSetsTheChosenStyleOnTheChosenRooms()
+        {
+            string[] rooms = null, styles = null;
+            Dialogs.Answer(form =>
+            {
+                DataGridView grid = Dialogs.Find<DataGridView>(form);
+                int name = grid.Columns["Name"].Index, style = grid.Columns["Material style"].Index;
+                rooms = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[name].Value + ": " + r.Cells[style].Value).ToArray();
+                ComboBox choice = Dialogs.Find<ComboBox>(form, "mMaterialStylesComboBox");
+                styles = choice.Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                choice.SelectedItem = "RoomMaterialType : Standard";
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[name].Value == "Office").Selected = true;
+                Dialogs.Press(form, "mApplyButton");
+                Dialogs.Press(form, "OK");
+            });
+            Document document;
+            Assert.Equal(Result.Succeeded, run(new RrxApplyMaterialStyleCmd(), out document));
+            Assert.Equal(new[] { "Office: Default", "Store: Default" }, rooms);
+            Assert.Equal(new[] { "Default", "RoomMaterialType : Standard" }, styles.OrderBy(n => n));
+            Assert.Equal("RoomMaterialType : Standard", document.GetElement(new ElementId(200)).LookupParameter("Room material type").AsString());
+            Assert.True(string.IsNullOrEmpty(document.GetElement(new ElementId(201)).LookupParameter("Room material type")?.AsString()));
+        }
+    }
+}
