@@ -379,13 +379,35 @@ namespace Jalranix.RrxApplication
             
         }
 
+        /// <summary>
+        /// Hooks the idling forwarder to the application the events were initialised with, once:
+        /// the handlers get the next idle (written from its callers, the updater manager, and the
+        /// idle handler field).
+        /// </summary>
         public ResultStatus registerIdlingEventHandler()
         {
+            if (mUiApp == null)
+            {
+                return ResultStatus.kNullReference;
+            }
+            if (mEventHandlerIdle == null)
+            {
+                mEventHandlerIdle = new EventHandler<IdlingEventArgs>(RrxApplicationEvents.idling);
+                mUiApp.Idling += mEventHandlerIdle;
+            }
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// Unhooks the idling forwarder once the handlers have nothing more to do at idle.
+        /// </summary>
         public ResultStatus unregisterIdlingEventHandler()
         {
+            if (mUiApp != null && mEventHandlerIdle != null)
+            {
+                mUiApp.Idling -= mEventHandlerIdle;
+            }
+            mEventHandlerIdle = null;
             return ResultStatus.kOk;
         }
 

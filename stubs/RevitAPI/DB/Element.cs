@@ -63,7 +63,7 @@ namespace Autodesk.Revit.DB
         public Parameter LookupParameter(string name) { BindParameters(); return mParams.FirstOrDefault(p => p.Definition.Name == name); }
 
         public ElementId GetTypeId() => mTypeId;
-        public virtual ElementId ChangeTypeId(ElementId typeId) { var old = mTypeId; mDoc?.Changed(this, () => mTypeId = old); mTypeId = typeId; return Id; }
+        public virtual ElementId ChangeTypeId(ElementId typeId) { var old = mTypeId; mDoc?.GeometryChanged(this, () => mTypeId = old); mTypeId = typeId; return Id; }
         public virtual GeometryElement get_Geometry(Options options) => null;
         /// <summary>Box of the element's geometry, or of its location.</summary>
         public virtual BoundingBoxXYZ get_BoundingBox(View view)
@@ -132,7 +132,7 @@ namespace Autodesk.Revit.DB
         {
             if (IsReadOnly) return false;
             var old = mValue;
-            Element?.Document?.Changed(Element, () => mValue = old);
+            Element?.Document?.ParameterChanged(this, () => mValue = old);
             mValue = v;
             return true;
         }

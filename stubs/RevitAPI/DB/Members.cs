@@ -223,7 +223,7 @@ namespace Autodesk.Revit.DB
     {
         public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
         public ElementId StackedWallOwnerId { get; internal set; } = ElementId.InvalidElementId;
-        public void Flip() { var old = Flipped; mDoc?.Changed(this, () => Flipped = old); Flipped = !Flipped; }
+        public void Flip() { var old = Flipped; mDoc?.GeometryChanged(this, () => Flipped = old); Flipped = !Flipped; }
     }
 
     public partial class Part { public bool Excluded { get; set; } }
@@ -527,8 +527,8 @@ namespace Autodesk.Revit.DB
             var t = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
             switch (e?.Location)
             {
-                case LocationPoint lp: { var old = (lp.Point, lp.Rotation); doc.Changed(e, () => { lp.Point = old.Item1; lp.Rotation = old.Item2; }); lp.Point = t.OfPoint(lp.Point); lp.Rotation += angle; break; }
-                case LocationCurve lc: { var old = lc.Curve; doc.Changed(e, () => lc.Curve = old); lc.Curve = lc.Curve.CreateTransformed(t); break; }
+                case LocationPoint lp: { var old = (lp.Point, lp.Rotation); doc.GeometryChanged(e, () => { lp.Point = old.Item1; lp.Rotation = old.Item2; }); lp.Point = t.OfPoint(lp.Point); lp.Rotation += angle; break; }
+                case LocationCurve lc: { var old = lc.Curve; doc.GeometryChanged(e, () => lc.Curve = old); lc.Curve = lc.Curve.CreateTransformed(t); break; }
             }
             if (e is FamilyInstance fi) { fi.FacingOrientation = t.OfVector(fi.FacingOrientation); fi.HandOrientation = t.OfVector(fi.HandOrientation); }
         }

@@ -99,8 +99,11 @@ namespace Autodesk.Revit.DB
                     bool any = type.mKind == ChangeType.Kind.Any;
                     if (any || type.mKind == ChangeType.Kind.Addition)
                         added.AddRange(doc.mAdded.Where(i => doc.GetElement(i) is Element x && filter.PassesFilter(x) && !added.Contains(i)));
-                    if (any || type.mKind == ChangeType.Kind.Geometry || type.mKind == ChangeType.Kind.Parameter)
-                        modified.AddRange(doc.mModified.Where(i => doc.GetElement(i) is Element x && filter.PassesFilter(x) && !modified.Contains(i)));
+                    // A geometry trigger takes the elements whose location, shape or type changed,
+                    // a parameter trigger those whose parameter of its id was set.
+                    var changed = any ? doc.mModified : type.mKind == ChangeType.Kind.Geometry ? doc.mGeometryChanged
+                        : type.mKind == ChangeType.Kind.Parameter ? new HashSet<ElementId>(doc.mParameterChanged.Where(c => c.Item2 == type.mParam).Select(c => c.Item1)) : new HashSet<ElementId>();
+                    modified.AddRange(changed.Where(i => doc.mModified.Contains(i) && doc.GetElement(i) is Element x && filter.PassesFilter(x) && !modified.Contains(i)));
                     if (any || type.mKind == ChangeType.Kind.Deletion)
                         deleted.AddRange(doc.mDeleted.Where(i => !deleted.Contains(i)));
                 }
