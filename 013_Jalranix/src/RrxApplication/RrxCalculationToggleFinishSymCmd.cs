@@ -41,8 +41,8 @@ namespace Jalranix.RrxApplication
         {
             // true toggles finish symbol visibility; the quantity ID command passes false to the
             // same call.
-            RrxQuantityIdManager.instance().toggleHide(true);
-            return Autodesk.Revit.UI.Result.Succeeded;
+            // Nothing placed to show or hide (no calculation yet) fails the command.
+            return RrxQuantityIdManager.instance().toggleHide(true) == ResultStatus.kOk ? Autodesk.Revit.UI.Result.Succeeded : Autodesk.Revit.UI.Result.Failed;
         }
 
         public override string name()

@@ -41,8 +41,8 @@ namespace Jalranix.RrxApplication
         {
             // false toggles quantity ID visibility; the finish symbol command passes true to the
             // same call.
-            RrxQuantityIdManager.instance().toggleHide(false);
-            return Autodesk.Revit.UI.Result.Succeeded;
+            // Nothing placed to show or hide (no calculation yet) fails the command.
+            return RrxQuantityIdManager.instance().toggleHide(false) == ResultStatus.kOk ? Autodesk.Revit.UI.Result.Succeeded : Autodesk.Revit.UI.Result.Failed;
         }
 
         public override string name()

@@ -59,7 +59,8 @@ namespace Jalranix.Tests.p013
             Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
-        // The toggle commands run through the module: started, run in the active document, ended.
+        // The toggle commands run through the module: started, run in the active document, ended;
+        // with no calculation there is nothing placed to show or hide.
         [Fact]
         public void ToggleCommandsRunThroughTheModule()
         {
@@ -69,8 +70,8 @@ namespace Jalranix.Tests.p013
             Document document;
             UIApplication app = openModel(out document);
             string message = "";
-            Assert.Equal(Result.Succeeded, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
-            Assert.Equal(Result.Succeeded, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+            Assert.Equal(Result.Failed, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+            Assert.Equal(Result.Failed, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
             Assert.Null(RrxExternalCommand.getActiveCommand());
             module.OnShutdown(host);
         }

@@ -36,7 +36,7 @@ namespace Jalranix.Tests.p014
             Document document = host.UIApp.OpenAndActivateDocument(path).Document;
             System.IO.File.Delete(path);
             string message = "";
-            Assert.Equal(Result.Succeeded, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+            new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet());
             int notified = 0;
             host.ControlledApplication.DocumentChanged += (s, e) => notified++;
             using (Transaction transaction = new Transaction(document, "Rename"))
