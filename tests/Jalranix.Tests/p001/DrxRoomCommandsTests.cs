@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.DrxApplication;
+using Xunit;
+
+namespace Jalranix.Tests.p001
+{
+    // The room commands run as the host runs them, on the selection set in the active view.
+    [Collection("p004 WinForms")]
+    public class DrxRoomCommandsTests
+    {
+        // Level 1: Office 20 x 10 (room 200) and Kitchen 10 x 10 (room 201); the room group tag,
+        // room assignment type (Living 1.0, Storage 0.5), area schedule tag and floor area tag
+        // families; two area schedule tags placed (410, 411) and the room group tag "Ground" 1 (420).
+        const string Rooms = "<model title=\"p001\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<room id=\"200\" name=\"Office\" number=\"101\" level=\"20\" height=\"10\"><loop>"
+            + "<segment><line from=\"0,0,0\" to=\"20,0,0\"/></segment><segment><line from=\"20,0,0\" to=\"20,10,0\"/></segment>"
+            + "<segment><line from=\"20,10,0\" to=\"0,10,0\"/></segment><segment><line from=\"0,10,0\" to=\"0,0,0\"/></segment></loop></room>"
+            + "<room id=\"201\" name=\"Kitchen\" number=\"102\" level=\"20\" height=\"10\"><loop>"
+            + "<segment><line from=\"20,0,0\" to=\"30,0,0\"/></segment><segment><line from=\"30,0,0\" to=\"30,10,0\"/></segment>"
+            + "<segment><line from=\"30,10,0\" to=\"20,10,0\"/></segment><segment><line from=\"20,10,0\" to=\"20,0,0\"/></segment></loop></room>"
+            + "<family id=\"320\" name=\"Room Group Tag\" category=\"OST_GenericAnnotation\"><param name=\"Room Group Name\" type=\"string\" value=\"\" instance=\"true\"/>"
+            + "<param name=\"Room Group Number\" type=\"string\" value=\"\" instance=\"true\"/><symbol id=\"321\" name=\"Room Group Tag\"/></family>"
+            + "<family id=\"330\" name=\"Room Assignment Type\" category=\"OST_GenericAnnotation\">"
+            + "<param name=\"Roof Signature\" type=\"string\" value=\"Room Assignment Type\"/>"
+            + "<symbol id=\"331\" name=\"Living\"><param name=\"Roof Signature\" type=\"string\" value=\"Room Assignment Type\"/><param name=\"Room Type\" type=\"string\" value=\"Living\"/>"
+            + "<param name=\"Calculation Factor\" type=\"double\" value=\"1\"/><param name=\"Comments\" type=\"string\" value=\"full\"/></symbol>"
+            + "<symbol id=\"332\" name=\"Storage\"><param name=\"Roof Signature\" type=\"string\" value=\"Room Assignment Type\"/><param name=\"Room Type\" type=\"string\" value=\"Storage\"/>"
+            + "<param name=\"Calculation Factor\" type=\"double\" value=\"0.5\"/><param name=\"Comments\" type=\"string\" value=\"half\"/></symbol></family>"
+            + "<instance id=\"420\" symbol=\"321\" level=\"20\" point=\"15,5,0\"><param name=\"Room Group Name\" type=\"string\" value=\"Ground\"/>"
+            + "<param name=\"Room Group Number\" type=\"string\" value=\"1\"/></instance>"
+            + "<family id=\"340\" name=\"Area Schedule Tag\" category=\"OST_GenericAnnotation\"><symbol id=\"341\" name=\"Room\"/></family>"
+            + "<instance id=\"410\" symbol=\"341\" level=\"20\" point=\"10,5,0\"/><instance id=\"411\" symbol=\"341\" level=\"20\" point=\"25,5,0\"/>"
+            + "<family id=\"350\" name=\"Floor Area Tag\" category=\"OST_GenericAnnotation\"><symbol id=\"351\" name=\"Floor Area\"/></family>"
+            + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/></model>";
+
+        // Starts the module as the host does, opens the model xml and runs job on the host's
+        // application.
+        static void withApp(string xml, Action<UIApplication> job)
+        {
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, app.OnStartup(host));
+            string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, xml);
+            try
+            {
+                host.UIApp.OpenAndActivateDocument(path);
+                job(host.UIApp);
+            }
+            finally
+            {
+                app.OnShutdown(host);
+                File.Delete(path);
+            }
+        }
+
+        // Runs the command as its button does, with the given elements selected.
+        static Result run(UIApplication uiapp, IExternalCommand command, params int[] selection)
+        {
+            uiapp.ActiveUIDocument.Selection.SetElementIds(selection.Select(i => new ElementId(i)).ToList());
+            string message = "";
+            return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+        }
+
+        // Edit Rooms shows the selected room's name and number; what is typed and confirmed with
+        // OK is written to the room, with the room's area data in its shared parameters.
+        [Fact]
+        public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Dialogs.Answer(form =>
+                {
+                    Assert.Equal("Office", Dialogs.Find<ComboBox>(form, "cmbName").Text);
+                    Assert.Equal("101", Dialogs.Find<TextBox>(form, "edtNumber").Text);
+                    Dialogs.Find<ComboBox>(form, "cmbName").Text = "Lab";
+                    Dialogs.Find<TextBox>(form, "edtNumber").Text = "105";
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
+                Element room = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200));
+                Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
+                Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
+                Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
+            });
+        }
+
+        // Room Assignments lists the types of the room assignment type family with the first
+        // one's data; a value edited, a type duplicated and one deleted are kept in the family
+        // on OK. (The answer goes on after the dialog shows, so that the duplicate dialog it
+        // opens gets the next answer.)
+        [Fact]
+        public void RoomAssignmentsEditsAddsAndDeletesTypesOfTheFamily()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    ComboBox types = Dialogs.Find<ComboBox>(form, "mComboBoxType");
+                    Assert.Equal(new[] { "Living", "Storage" }, types.Items.Cast<string>());
+                    DataGridView grid = Dialogs.Find<DataGridView>(form);
+                    Assert.Equal(new[] { "Living", "100", "full" }, grid.Rows.Cast<DataGridViewRow>().Skip(1).Select(r => "" + r.Cells[1].FormattedValue));
+                    grid.CurrentCell = grid.Rows[3].Cells[1];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "whole";
+                    grid.EndEdit();
+                    Dialogs.Answer(duplicate => { Dialogs.Find<TextBox>(duplicate, "mTextBoxName").Text = "Office"; Dialogs.Press(duplicate, "OK"); });
+                    Dialogs.Press(form, "mButtonDuplicate");
+                    types.Text = "Storage";
+                    Dialogs.Press(form, "mButtonDelete");
+                    Dialogs.Press(form, "btnOK");
+                })));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomAssignmentsEditCmd()));
+                var family = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                    .Where(t => t.Family.Name == "Room Assignment Type").ToDictionary(t => t.Name);
+                Assert.Equal(new[] { "Living", "Office" }, family.Keys.OrderBy(n => n));
+                Assert.Equal("whole", family["Living"].LookupParameter("Comments").AsString());
+                Assert.Equal("Living", family["Office"].LookupParameter("Room Type").AsString());
+                Assert.Equal(1.0, family["Office"].LookupParameter("Calculation Factor").AsDouble());
+            });
+        }
+
+        // Add Floor Area opens its dialog at the picked point, its net floor area rows built
+        // without the room edit's lists, and places the floor area's tag there in the plan.
+        [Fact]
+        public void AddFloorAreaPlacesItsTagAtThePickedPoint()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
+                Dialogs.Answer(form =>
+                {
+                    Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
+                    Dialogs.Press(form, "btnOk");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd()));
+                AnnotationSymbol tag = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
+                    .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
+                Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
+                Assert.Equal(500, tag.OwnerViewId.IntegerValue);
+            });
+        }
+
+        static AnnotationSymbol groupTag(UIApplication uiapp, int id)
+        {
+            return uiapp.ActiveUIDocument.Document.GetElement(new ElementId(id)) as AnnotationSymbol;
+        }
+
+        // Add Room Group groups the picked rooms under the next free number (the project's group
+        // "Ground" has 1): its tag stands amid them with a leader to each.
+        [Fact]
+        public void AddRoomGroupGroupsThePickedRoomsUnderTheNextFreeNumber()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupAddCmd(), 200, 201));
+                AnnotationSymbol tag = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
+                    .Cast<AnnotationSymbol>().Single(t => t.Id.IntegerValue != 420 && t.AnnotationSymbolType.Id.IntegerValue == 321);
+                Assert.Equal("2", tag.LookupParameter("Room Group Number").AsString());
+                Assert.True(new XYZ(17.5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
+                Assert.Equal(new[] { 10.0, 25.0 }, tag.GetLeaders().Select(l => l.End.X).OrderBy(x => x));
+            });
+        }
+
+        // Edit Room Groups puts the rooms picked after a group's tag into the group, and takes
+        // out again a room that is in it; the tag's leaders follow its rooms.
+        [Fact]
+        public void EditRoomGroupsAddsAndRemovesThePickedRooms()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200, 201));
+                Assert.Equal(new[] { 10.0, 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X).OrderBy(x => x));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200));
+                Assert.Equal(new[] { 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X));
+                Assert.Equal("Ground", groupTag(uiapp, 420).LookupParameter("Room Group Name").AsString());
+            });
+        }
+
+        // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
+        // them again on the next.
+        [Fact]
+        public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Autodesk.Revit.DB.View plan = uiapp.ActiveUIDocument.Document.ActiveView;
+                ElementId[] tags = { new ElementId(410), new ElementId(411) };
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
+                Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
+                Assert.False(plan.IsHidden(new ElementId(420)));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
+                Assert.All(tags, id => Assert.False(plan.IsHidden(id)));
+            });
+        }
+    }
+}
