@@ -132,14 +132,6 @@ namespace Jalranix.RrxData.RrxProperties
             return status;
         }
 
-        /// <summary>
-        /// A combo box cell (from the UI factory) whose items setDataSource fills with the entries.
-        /// </summary>
-        public override DataGridViewCell createDataGridViewCell()
-        {
-            return RrxDbFactory.instanceDb().createRrxUiDataGridViewExtendedComboBoxCell();
-        }
-
         public override ResultStatus connectToControl (Control control)
         {
             ResultStatus status =  base.connectToControl (control); 
