@@ -1174,14 +1174,17 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// mButtonCompute_Click handler (written from the designer's wiring: the decompiled class
-        /// came without it): computes the quantities of the style shown, from scratch.
+        /// came without it): computes the quantities of the style shown, from scratch. The
+        /// updater's element data stays: the updater keeps it current, and its reset would drop
+        /// the element data registered at the start.
         /// </summary>
         protected virtual void mButtonCompute_Click(object sender, EventArgs e)
         {
             RrxRoomQuantityCalculationStyle style = getCurrentCalculationType();
             if (style == null)
                 return;
-            resetCaches();
+            RrxRoomQuantityCalculationManager.instance().reset(resetCalcOptions: true);
+            RrxBodyManager.instance().reset();
             if (RrxRoomQuantityCalculationManager.instance().computeRoomQuantityCalculation(style) == RrxEnums.ResultStatus.kOk)
                 RrxRoomQuantityCalculationManager.instance().completeRoomQuantityCalculation();
         }

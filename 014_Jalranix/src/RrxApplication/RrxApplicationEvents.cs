@@ -380,9 +380,10 @@ namespace Jalranix.RrxApplication
         }
 
         /// <summary>
-        /// Hooks the idling forwarder to the application the events were initialised with, once:
-        /// the handlers get the next idle (written from its callers, the updater manager, and the
-        /// idle handler field).
+        /// Hooks the idling forwarder to the application the events were initialised with, once
+        /// (as the Brx copy: unhooked first, so a handler kept from an earlier application does
+        /// not stand for it): the handlers get the next idle (written from its callers, the
+        /// updater manager, and the idle handler field).
         /// </summary>
         public ResultStatus registerIdlingEventHandler()
         {
@@ -393,8 +394,9 @@ namespace Jalranix.RrxApplication
             if (mEventHandlerIdle == null)
             {
                 mEventHandlerIdle = new EventHandler<IdlingEventArgs>(RrxApplicationEvents.idling);
-                mUiApp.Idling += mEventHandlerIdle;
             }
+            mUiApp.Idling -= mEventHandlerIdle;
+            mUiApp.Idling += mEventHandlerIdle;
             return ResultStatus.kOk;
         }
 

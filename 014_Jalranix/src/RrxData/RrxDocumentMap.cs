@@ -79,19 +79,19 @@ namespace Jalranix.RrxData
             Autodesk.Revit.DB.Events.PostDocEventArgs sdevent = args as Autodesk.Revit.DB.Events.PostDocEventArgs;
             Autodesk.Revit.DB.Events.RevitAPIPostDocEventArgs rdevent = args as Autodesk.Revit.DB.Events.RevitAPIPostDocEventArgs;
 
-            // New, open and idling events all try to add a fresh data object. For a document that
-            // is already mapped, the result depends on how add treats a duplicate key.
-            if (eventType == EventType.kDocumentCreated || eventType == EventType.kDocumentOpened || eventType == EventType.kIdling)
+            // New, open and first-work events all try to add a fresh data object. For a document
+            // that is already mapped, the result depends on how add treats a duplicate key.
+            if (eventType == EventType.kDocumentCreated || eventType == EventType.kDocumentOpened || eventType == EventType.kDACHCommandExecutedFirstTime)
             {
                 Document doc = null;
                 if (sdevent != null)
                     doc = sdevent.Document;
                 else if (rdevent != null)
                     doc = rdevent.Document;
-                else if (eventType == EventType.kIdling)
+                else if (eventType == EventType.kDACHCommandExecutedFirstTime)
                 {
-                    // Idling arguments do not carry a document, so the caller has to pass it as
-                    // obj.
+                    // The module's first command that created work in the document raises it
+                    // without arguments, with the document as obj.
                     doc = obj as Document;
                 }
 

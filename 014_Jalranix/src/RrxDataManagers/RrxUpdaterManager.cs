@@ -93,9 +93,9 @@ namespace Jalranix.RrxDataManagers
                             }
                         }
 
-                        // Idle work is scheduled only when the active view resolves to a
-                        // perspective 3D view. When args is not a DocumentChangedEventArgs the
-                        // check returns false.
+                        // Idle work is scheduled unless the active view is a perspective 3D view
+                        // or a schedule. An updater's trigger (args is not a
+                        // DocumentChangedEventArgs) always schedules it.
                         if (canRegisterIdlingEventHandler(document, documentChangedEventArgs))
                         {
                             resultStatus = RrxApplicationEvents.instance().registerIdlingEventHandler();                            
@@ -112,7 +112,8 @@ namespace Jalranix.RrxDataManagers
                     case (EventType.kDocumentSavedAs):
                         {
                             // The document comes from whichever post-document args type was
-                            // passed. Save-as may instead pass the document itself as obj.
+                            // passed. Save-as and the first command's work may instead pass the
+                            // document itself as obj.
                             var eventArgs = args as PostDocEventArgs;
                             var revitEventArgs = args as RevitAPIPostDocEventArgs;
 
@@ -120,19 +121,19 @@ namespace Jalranix.RrxDataManagers
                                 document = eventArgs.Document;
                             else if (revitEventArgs != null)
                                 document = revitEventArgs.Document;
-                            else if (eventType == EventType.kDocumentSavedAs)
+                            else if (eventType == EventType.kDocumentSavedAs || eventType == EventType.kDACHCommandExecutedFirstTime)
                                 document = obj as Document;
 
                             // Close, delete and save-as always reschedule idle work, but a view
-                            // change does so only for a perspective 3D view. The view check runs
-                            // only for kViewChanged because || stops early.
+                            // change does so only where canRegisterIdlingEventHandler allows. The
+                            // view check runs only for kViewChanged because || stops early.
                             if (eventType == EventType.kDocumentClosing ||
                                 eventType == EventType.kDocumentClosed ||
                                 eventType == EventType.kDocumentSavedAs ||
                                 (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(document, args)))
                             {
-                                // kApplicationStarting never enters this block, so it goes on to
-                                // the map loop with a null document.
+                                // The first command's work never enters this block; it goes on to
+                                // the map loop.
                                 if (document == null)
                                     return ResultStatus.kFail;
                                 resultStatus = RrxApplicationEvents.instance().registerIdlingEventHandler();
@@ -153,7 +154,7 @@ namespace Jalranix.RrxDataManagers
 
                     if (map != null)
                     {
-                        // Maps get the application-start event even when isAvailable is false for
+                        // Maps get the first command's work even when isAvailable is false for
                         // them.
                         if (eventType == EventType.kDACHCommandExecutedFirstTime || isAvailable(map))
                         {
@@ -161,10 +162,12 @@ namespace Jalranix.RrxDataManagers
 
                             if (eventType == EventType.kDocumentClosing ||
                                 eventType == EventType.kDocumentClosed ||
-                                eventType == EventType.kDocumentSavedAs)
+                                eventType == EventType.kDocumentSavedAs ||
+                                eventType == EventType.kDACHCommandExecutedFirstTime)
                             {
                                 // After a document event, the map's data for that document is
-                                // rebuilt from the registered prototype.
+                                // rebuilt from the registered prototype (the first command's work
+                                // lays it out in the entry the map just made).
                                 resultStatus = onDocumentOpened(document, map);
                             }
                         }
@@ -240,6 +243,16 @@ namespace Jalranix.RrxDataManagers
             mUpdateParent = updater;
         }
         
+        /// <summary>
+        /// The manager starts on, with one document map per data type for
+        /// registerUpdaterElementData to fill (as the Brx manager starts).
+        /// </summary>
+        public RrxUpdaterManager()
+        {
+            mbOn = true;
+            reset();
+        }
+
         public static RrxUpdaterManager instance()
         {
             // Created on first call, without locking.
@@ -487,8 +500,10 @@ namespace Jalranix.RrxDataManagers
                 bool bIsNotUpdate = false;
                 View3D isActiveView = null;
 
+                // An updater's trigger comes without either: there is no view to look at (as in
+                // the Brx copy).
                 if ((viewChangedEvent == null) && (docChangedEvent == null))
-                    return false;
+                    return true;
 
                 if (document == null)
                     return false;
@@ -545,10 +560,11 @@ namespace Jalranix.RrxDataManagers
                 else
                     return false;
 
-                // A non-perspective result also unregisters the idle handler, except when a
-                // schedule view is active. With no active view and no view event, the method has
-                // already returned false without unregistering.
-                if (isActiveView == null || isActiveView.IsPerspective == false)
+                // A perspective 3D view or a schedule gets no idle work (as in the Brx copy; the
+                // test stood the other way round, so that only a perspective view got it); the
+                // perspective view also unregisters the idle handler. With no active view and no
+                // view event, the method has already returned false without unregistering.
+                if (bIsNotUpdate || (isActiveView != null && isActiveView.IsPerspective))
                 {
                     if (bIsNotUpdate == false)
                     {
