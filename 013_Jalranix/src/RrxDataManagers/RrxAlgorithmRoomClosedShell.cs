@@ -122,9 +122,12 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// Gives each room of the project its closed shell: the grid boxes reached from the box
-        /// holding the room's point, united (written from runAlgorithmStandard: the decompiled
-        /// class came without it). The room boxes are kept for drawing.
+        /// Gives each room of the project its closed shell (written from runAlgorithmStandard: the
+        /// decompiled class came without it): the body of the grid box that holds a point of the
+        /// room's air (half its height above its point, which stands on its floor) starts it, and
+        /// the bodies of the boxes reached from there that touch it join it (computeRoomSpace).
+        /// A body goes to one room only; the boxes are visited anew for each room. The room boxes
+        /// are kept for drawing.
         /// </summary>
         protected void operationUnionBoxesToRoomClosedShells()
         {
@@ -139,23 +142,29 @@ namespace Jalranix.RrxDataManagers
                     LocationPoint location = room == null ? null : room.Location as LocationPoint;
                     if (location == null)
                         continue;
-                    XYZ offset = location.Point - mBoxMax.Min;
+                    XYZ point = location.Point + XYZ.BasisZ * (room.UnboundedHeight / 2);
+                    XYZ offset = point - mBoxMax.Min;
                     RrxBoxData start = getBoxData(
                         mLength.X > 0 ? (int)(offset.X / mLength.X) : 0,
                         mLength.Y > 0 ? (int)(offset.Y / mLength.Y) : 0,
                         mLength.Z > 0 ? (int)(offset.Z / mLength.Z) : 0, true, true);
                     if (start == null)
                         continue;
+                    start.getDistinctSolidArray();
+                    RrxSolid air = start.getSolidFromDistinctSolidArray(point);
+                    if (air == null)
+                        continue;
+                    foreach (RrxBoxData box in mBoxArray)
+                        if (box != null)
+                            box.Processed = false;
                     RrxRoomBoxData roomBox = new RrxRoomBoxData();
                     roomBox.initFromRoom(room);
+                    roomBox.Solid.setSolid(air.getSolid());
                     RrxRoomSpaceContextData context = new RrxRoomSpaceContextData();
                     context.RoomBoxData = roomBox;
                     start.Processed = true;
                     context.BoxesToProcess.Add(start);
                     computeRoomSpace(context);
-                    foreach (RrxBoxData box in context.BoxesProcessed)
-                        if (box != null && RrxSolid.isValid(box.Solid))
-                            roomBox.Solid.boolOper2(box.Solid, RrxBoolOperType.kBoolOperUnite);
                     mRoomBoxArray.Add(roomBox);
                 }
             }

@@ -10,9 +10,11 @@ namespace Jalranix.RrxGeometry
 {
     public partial class RrxSolid
     {
-        /// <summary>The planar faces of the solid that lie in the plane, added to faces.</summary>
+        /// <summary>The planar faces of the solid that lie in the plane, in faces.</summary>
         public void getSolidFacesInPlane(RrxPlane plane, List<PlanarFace> faces)
         {
+            if (faces != null)
+                faces.Clear();
             if (mSolid == null || plane == null || faces == null)
                 return;
             foreach (Face face in mSolid.Faces)
@@ -24,15 +26,22 @@ namespace Jalranix.RrxGeometry
             }
         }
 
-        /// <summary>True when the point lies inside the solid.</summary>
+        /// <summary>
+        /// True when the point lies in the solid, on its boundary too: on a piece of a line through
+        /// the point (along no face's plane of a box) that lies inside the solid.
+        /// </summary>
         public bool isPointInsideSolid(XYZ point)
         {
             if (mSolid == null || point == null)
                 return false;
+            XYZ direction = new XYZ(1.0e4, 0.3e4, 0.2e4);
             using (SolidCurveIntersectionOptions options = new SolidCurveIntersectionOptions())
             {
-                SolidCurveIntersection inside = mSolid.IntersectWithCurve(Line.CreateBound(point, point + new XYZ(1e4, 0, 0)), options);
-                return inside.SegmentCount > 0 && inside.GetCurveSegment(0).GetEndPoint(0).IsAlmostEqualTo(point);
+                SolidCurveIntersection inside = mSolid.IntersectWithCurve(Line.CreateBound(point - direction, point + direction), options);
+                for (int i = 0; i < inside.SegmentCount; i++)
+                    if (inside.GetCurveSegment(i).Distance(point) < 1e-9)
+                        return true;
+                return false;
             }
         }
 
