@@ -176,7 +176,8 @@ namespace Autodesk.Revit.DB
 
     public partial class GeometryObject
     {
-        public bool IsElementGeometry => true;
+        /// <summary>Given by an element's geometry (a geometry element holds it); made by code otherwise.</summary>
+        public bool IsElementGeometry { get; internal set; }
         public int Id { get; internal set; } = -1;
         public Visibility Visibility { get; set; } = Visibility.Visible;
     }

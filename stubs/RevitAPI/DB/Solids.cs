@@ -204,7 +204,7 @@ namespace Autodesk.Revit.DB
     public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         internal readonly List<GeometryObject> mObjects = new List<GeometryObject>();
-        internal GeometryElement(params GeometryObject[] objs) { mObjects.AddRange(objs.Where(o => o != null)); }
+        internal GeometryElement(params GeometryObject[] objs) { mObjects.AddRange(objs.Where(o => o != null)); mObjects.ForEach(o => o.IsElementGeometry = true); }
         public GeometryElement GetTransformed(Transform t)
             => new GeometryElement(mObjects.Select(o => o is Solid s ? s.CreateTransformed(t) : o is Curve c ? (GeometryObject)c.CreateTransformed(t) : o).ToArray());
         public IEnumerator<GeometryObject> GetEnumerator() => mObjects.GetEnumerator();
