@@ -37,7 +37,7 @@ namespace Jalranix.DrxApplication
 			if (application == null)
 				return Result.Failed;
 
-			using (DrxContext context = new DrxContext(Projects.kNone, application, true))
+			using (DrxContext context = new DrxContext(Projects.kAreaCalculation, application, true))
 			{
 				mApplication = this;
 				// The module's resources sit in this assembly; the data registered below already

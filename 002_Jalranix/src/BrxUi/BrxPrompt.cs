@@ -67,10 +67,9 @@ namespace Jalranix.BrxUi
     {
       using (Jalranix.CyvivikUi.CyvivikUiLanguageSelectionDialog languageDialog = new Jalranix.CyvivikUi.CyvivikUiLanguageSelectionDialog(mDefaultData, helpFileName, helpPage))
       {
-        // Cancelling the dialog returns English, not -1 as the summary says.
         if (languageDialog.showDialog() != DialogResult.OK)
         {
-          return Culture.kNeutral;
+          return Culture.kInvalid;
         }
 
         return languageDialog.getSelectedCulture();

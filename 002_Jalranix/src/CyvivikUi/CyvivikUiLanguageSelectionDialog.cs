@@ -50,6 +50,19 @@ namespace Jalranix.CyvivikUi
                 // Owner drawing is switched on only after setup, overriding the false set in
                 // InitializeComponent.
                 cmbLanguages.OwnerDraw = true;
+
+                // The combo lists every culture the add-in knows, each with its flag, the current
+                // UI culture selected.
+                Culture current = BrxLocalisation.getUiCulture();
+                for (Culture culture = Culture.kFirst; culture <= Culture.kLast; culture++)
+                {
+                    string text = BrxLocalisation.getTextFromCulture(culture);
+                    availableCultures.Add(culture);
+                    cmbLanguages.setImageIndexToItem(text, getImageIndexForCulture(culture));
+                    int index = cmbLanguages.addItem(text);
+                    if (culture == current)
+                        cmbLanguages.SelectedIndex = index;
+                }
             }
 
             catch

@@ -53,6 +53,7 @@ namespace Jalranix.DrxUtils
 		{
 			// Used while the add-in starts up; ribbon methods then fall back to the
 			// UIControlledApplication because no UIApplication exists yet.
+			Jalranix.DrxDataManagers.DrxResourceManagerProvider.setCurrentProject(project);
 			reset();
 			setApplication(application);
 			initializations();

@@ -47,6 +47,15 @@ namespace Jalranix.RrxUi
             // imgFlags.
             this.cmbLanguages.OwnerDraw = true;
 
+            // The combo lists every culture the add-in knows, the current UI culture selected.
+            Culture current = RrxLocalisation.getUiCulture();
+            for (Culture culture = Culture.kFirst; culture <= Culture.kLast; culture++)
+            {
+                availableCultures.Add(culture);
+                int index = this.cmbLanguages.addItem(RrxLocalisation.getTextForUiFromCulture(culture));
+                if (culture == current)
+                    this.cmbLanguages.SelectedIndex = index;
+            }
 
             Projects currentProject = RrxResourceManagerProvider.getCurrentProject();
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational_Excel);
