@@ -48,6 +48,48 @@ namespace Jalranix.Tests.p001
             Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
+        // The language chosen in the Language dialog is kept in the module's configuration file
+        // (Cancel leaves it) and is in force at the next start: read back there, the dialog shows
+        // it selected.
+        [Fact]
+        public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
+        {
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string config = DrxApplicationOptions.getXMLConfigurationFile(), saved = File.ReadAllText(config), path = model(Office), message = "", shown = null;
+            try
+            {
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                Culture before = DrxLocalisation.getUiCulture();
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
+                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Contains("UILanguage=\"deu\"", File.ReadAllText(config));
+
+                // The next start stands for a new process: no culture is held, no project is current
+                // and the file is read once more.
+                app.OnShutdown(host);
+                DrxLocalisation.setUiCulture(Culture.kInvalid);
+                DrxResourceManagerProvider.setCurrentProject(Projects.kNone);
+                typeof(DrxContext).Assembly.GetType("Module1").GetField("it", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal("de-de", shown);
+                DrxLocalisation.setUiCulture(before);
+            }
+            finally
+            {
+                File.WriteAllText(config, saved);
+                File.Delete(path);
+                app.OnShutdown(host);
+            }
+        }
+
         // A room's areas follow its subareas: the main area is the room's outline (4 x 3 = 12),
         // a proportional reduction of 10 % takes the real area to 10.8 and a calculation factor
         // of 50 the living area to 5.4; a manual subarea of 2 x 1 with negative sign is taken off
