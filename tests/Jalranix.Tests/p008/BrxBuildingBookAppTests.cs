@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxApplication;
+using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
 using Xunit;
 
 namespace Jalranix.Tests.p008
@@ -45,6 +48,48 @@ namespace Jalranix.Tests.p008
             }
             finally
             {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+            }
+        }
+
+        // The language chosen in the Language dialog is kept in the module's configuration file
+        // (Cancel leaves it) and is in force at the next start: read back there, the dialog shows
+        // it selected.
+        [Fact]
+        public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
+        {
+            BrxBuildingBookApp app = new BrxBuildingBookApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string config = BrxApplicationOptions.getXMLConfigurationFile(), saved = System.IO.File.ReadAllText(config), message = "", shown = null;
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, Model);
+            try
+            {
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                Culture before = BrxLocalisation.getUiCulture();
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
+                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Contains("UILanguage=\"deu\"", System.IO.File.ReadAllText(config));
+
+                // The next start stands for a new process: no culture is held and the file is read once more.
+                app.OnShutdown(host);
+                BrxLocalisation.setUiCulture(Culture.kInvalid);
+                typeof(BrxApplicationOptions).Assembly.GetType("Module1").GetField("db", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal("de-de", shown);
+                BrxLocalisation.setUiCulture(before);
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(config, saved);
                 System.IO.File.Delete(path);
                 app.OnShutdown(host);
             }

@@ -174,5 +174,44 @@ namespace Jalranix.Tests.p013
             Assert.Equal(11.0, max, 6);
             Assert.Equal(22.0, body.Volume, 6);
         }
+
+        // The language chosen in the Language dialog is kept in the module's configuration file
+        // (Cancel leaves it) and is in force at the next start: read back there, the dialog shows
+        // it selected.
+        [Fact]
+        public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
+        {
+            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Assert.Equal(Result.Succeeded, module.OnStartup(host));
+            Culture before = RrxLocalisation.getUiCulture();
+            string config = RrxApplicationOptions.getXMLConfigurationFile(), saved = System.IO.File.ReadAllText(config), message = "", shown = null;
+            Document document;
+            UIApplication app = openModel(out document);
+            try
+            {
+                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "German"; Dialogs.Press(form, "OK"); },
+                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "French"; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                Assert.Contains("UILanguage=\"deu\"", System.IO.File.ReadAllText(config));
+
+                // The next start stands for a new process: no culture is held and the file is read once more.
+                module.OnShutdown(host);
+                RrxLocalisation.setUiCulture(Culture.kInvalid);
+                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+                Assert.Equal(Result.Succeeded, module.OnStartup(host));
+                app = openModel(out document);
+                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                Assert.Equal("German", shown);
+                RrxLocalisation.setUiCulture(before);
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(config, saved);
+                module.OnShutdown(host);
+            }
+        }
     }
 }
