@@ -76,8 +76,6 @@ namespace Jalranix.DrxDataManagers
                 DrxFullGeometryManager.instance().done();
             }
 
-            // Fails with kInvalidArguments when no room manager was set, and then the room manager
-            // is never told the calculation is complete.
             mRoomManager.completeAreaCalculation();
             return DrxEnums.ResultStatus.kOk;
         }

@@ -162,7 +162,7 @@ namespace Jalranix.RrxData {
                 context.DataType = contextType;
                 status = this.getParameters(context);
                 // On a failed load mbOpened stays false, so a later getDictionary call with open
-                // set tries again. The base getParameters always returns EwwUnimplemented, so a
+                // set tries again. The base getParameters always returns kNotImplementedYet, so a
                 // derived class must override it to open at all.
                 if ((status == Jalranix.RrxEnums.ResultStatus.kOk) == false) {
                     return status;
@@ -194,7 +194,7 @@ namespace Jalranix.RrxData {
         
         /// <summary>
         /// Writes through setParameters to the same ProjectInformation element that open reads. The
-        /// base setParameters returns EwwUnimplemented.
+        /// base setParameters returns kNotImplementedYet.
         /// </summary>
         public virtual Jalranix.RrxEnums.ResultStatus save() {
             RrxPersistencyContext context = null;

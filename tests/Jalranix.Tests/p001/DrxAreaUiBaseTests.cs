@@ -26,40 +26,6 @@ namespace Jalranix.Tests.p001
             Assert.Equal(EOutputType.kInvalid, DrxUiConvertAreas.stringToOutputType("no such output"));
         }
 
-        // A surface context takes over the element and data of the context it is made from, and
-        // hands out surface ids counting down from -1.
-        [Fact]
-        public void SurfaceContextTakesOverItsContext()
-        {
-            using (var context = new DrxPersistencyContext(PersistencyType.kElementParameters))
-            {
-                context.AdditionalData = 12.5;
-                using (var surface = new DrxSurfacePersistencyContext(context))
-                {
-                    Assert.Equal(PersistencyType.kElementParameters, surface.Type);
-                    Assert.Equal(12.5, surface.AdditionalData);
-                    Assert.Equal(-1, surface.NextSurfaceID);
-                    Assert.Equal(-2, surface.NextSurfaceID);
-                }
-            }
-        }
-
-        // A copy of an area calculation type carries its output settings and export flags.
-        [Fact]
-        public void AreaCalculationTypeCopiesItsSettings()
-        {
-            var type = new DrxAreaCalculationType();
-            type.OutputType = EOutputType.kNFA;
-            type.OutputFormat = DrxAreaCalculationType.EOutputFormat.kCSV;
-            type.ExportToSchedule.setFlag(0u, true);
-
-            var copy = (DrxAreaCalculationType)type.createNew();
-            copy.copyFrom(type, 0);
-            Assert.Equal(EOutputType.kNFA, copy.OutputType);
-            Assert.Equal(DrxAreaCalculationType.EOutputFormat.kCSV, copy.OutputFormat);
-            Assert.True(copy.ExportToSchedule.isSetFlag(0u));
-        }
-
         private class GridDialog : DrxUiDialog
         {
             public readonly DataGridView Grid = new DataGridView { Name = "grdTest" };

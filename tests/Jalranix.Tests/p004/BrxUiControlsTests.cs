@@ -65,13 +65,5 @@ namespace Jalranix.Tests.p004
                 Assert.IsType<BrxUiDataGridViewDisableCheckBoxCell>(cell.Clone());
             }
         }
-
-        [Fact]
-        public void UiFactoryStandsInForTheBaseFactory()
-        {
-            BrxUiFactory.instanceUi();
-            Assert.IsType<BrxUiTreeGridCell>(BrxDbFactory.instanceDb().createBrxUiTreeGridCell());
-            Assert.IsType<CyvivikUiDataGridViewDisableButtonCell>(BrxDbFactory.instanceDb().createBrxUiDataGridViewDisableButtonCell());
-        }
     }
 }

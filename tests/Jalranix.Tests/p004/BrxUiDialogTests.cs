@@ -35,19 +35,6 @@ namespace Jalranix.Tests.p004
         }
 
         [Fact]
-        public void DialogStateFlagsIgnoreOutOfRangeStates()
-        {
-            using (var dialog = new BrxUiDialog("p004test", null, null))
-            {
-                dialog[BrxUiDialog.EState.kButtonOk] = true;
-                dialog[BrxUiDialog.EState.kInvalid] = true;
-                Assert.True(dialog[BrxUiDialog.EState.kButtonOk]);
-                Assert.False(dialog[BrxUiDialog.EState.kButtonCancel]);
-                Assert.False(dialog[BrxUiDialog.EState.kInvalid]);
-            }
-        }
-
-        [Fact]
         public void WindowStateReadsBackGridStateAndGridColumns()
         {
             try

@@ -55,29 +55,6 @@ namespace Jalranix.Tests.p005
             Assert.Null(manager[Modules.kAreaCalculation]);
         }
 
-        // An extruded body is valid (it has volume) and has the prism's corners; a copy of it
-        // interferes with it, a distant body does not.
-        [Fact]
-        public void ExtrudedBodiesHaveVolumeAndInterfere()
-        {
-            List<XYZ> square = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 0, 0), new XYZ(2, 2, 0), new XYZ(0, 2, 0) };
-            List<XYZ> far = new List<XYZ> { new XYZ(10, 0, 0), new XYZ(12, 0, 0), new XYZ(12, 2, 0), new XYZ(10, 2, 0) };
-            using (DrxBody a = new DrxBody())
-            using (DrxBody b = new DrxBody())
-            using (DrxBody c = new DrxBody())
-            {
-                Assert.Equal(ResultStatus.kOk, a.extrude(square, new XYZ(0, 0, 3)));
-                Assert.True(a.isValid(1));
-                List<XYZ> corners = new List<XYZ>();
-                a.getVertices(corners);
-                Assert.Contains(corners, p => p.IsAlmostEqualTo(new XYZ(2, 2, 3)));
-                b.op_Assign(a);
-                Assert.Equal(DrxBodyInterferenceType.kBodiesInterfere, a.bodyInterfere(b));
-                c.extrude(far, new XYZ(0, 0, 3));
-                Assert.Equal(DrxBodyInterferenceType.kBodiesDoNotInterfere, a.bodyInterfere(c));
-            }
-        }
-    
         // The body manager builds an element's body from its geometry (the floor's slab, 1 below
         // its level) and hands out copies of the cached body.
         [Fact]

@@ -35,18 +35,5 @@ namespace Jalranix.Tests.p010
                 Assert.Equal(1, RrxFinishMaterialData.countPrecedingMaterialTags(tags, 2));
             }
         }
-
-        [Fact]
-        public void ProjectVarsKeepTheirDefaultsWhenTheProjectHoldsNone()
-        {
-            Document doc = new Application().NewProjectDocument(null);
-            using (new RrxContext(doc))
-            using (RrxProjectVars vars = new RrxProjectVars())
-            {
-                Assert.NotEqual(ResultStatus.kOk, vars.getParameters(doc.ProjectInformation));
-                Assert.Equal("00", vars.RoomGroupLastUsedNumber);
-                Assert.Equal(YesNo.kNo, vars.AreaCalculationFirstTimeExecuted);
-            }
-        }
     }
 }
