@@ -1,6 +1,6 @@
-// Stand-in for the native AModeler solid kernel that the Drx family's bodies point into
-// (part 005 calls it). Only the entities and members the callers use, plain: the kernel's
-// solid modelling is not reproduced; nothing in the first commit creates a kernel body.
+// Stand-in for the native AModeler solid kernel that the Drx and Rrx families' bodies point into
+// (parts 005, 013, 014 call it). Only the entities and members the callers use, plain: the
+// booleans, sections and merges are in AModelerDrx.cs (Kernel).
 namespace AModeler
 {
     public unsafe struct Entity
@@ -74,7 +74,19 @@ namespace AModeler
         public Body* getNext() { return mNext; }
         public double volume() { return mdVolume; }
         public bool isValid(int validityCheckingLevel) { return mFaces != null; }
-        public void initiateBodyFaces() { }
-        public void doThreadSafeMergeCoplanarEntities(bool bMergeEdges, bool bMergeVertices, int flags) { }
+        /// <summary>Sets each face's area from its loop.</summary>
+        public void initiateBodyFaces()
+        {
+            for (Face* f = mFaces; f != null; f = f->mNext)
+            {
+                Face* g = Kernel.newFace(Kernel.facePoints(f));
+                f->mdArea = g->mdArea;
+                Kernel.deleteFace(g);
+            }
+        }
+        public void doThreadSafeMergeCoplanarEntities(bool bMergeEdges, bool bMergeVertices, int flags)
+        {
+            fixed (Body* b = &this) Kernel.merge(b);
+        }
     }
 }

@@ -1,11 +1,13 @@
 // Stand-in for the native AModeler kernel's body building and body-to-body operations that the
-// Drx family's DrxBody calls (part 005), over the structs in AModeler.cs. Plain: a body is a chain
-// of lumps, each a list of planar faces with one edge loop; the kernel's solid booleans are not
-// reproduced: a union chains the lumps, and subtraction, intersection and sectioning keep a body
-// only as far as its extents allow (an intersection of bodies whose extents do not meet is empty).
+// Drx family's DrxBody and the Rrx family's RrxBody call (parts 005, 014), over the structs in
+// AModeler.cs. Plain: a body is a chain of lumps, each a list of planar faces with one edge loop
+// (holes joined by bridge edges). Bodies of extruded planar profiles (every face horizontal or
+// vertical) are united, subtracted, intersected, sectioned and merged as stacks of plan regions by
+// Clipper2 (NuGet); other bodies only as far as their extents allow.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Clipper2Lib;
 
 namespace AModeler
 {
@@ -182,12 +184,226 @@ namespace AModeler
         }
 
         /// <summary>
+        /// A body as a stack of horizontal slabs, each a plan region between two heights: every
+        /// face of the body horizontal or vertical (extruded planar profiles). A point is inside
+        /// where an odd number of horizontal faces lie below it, so the region of each slab is
+        /// the exclusive-or of the faces at and under its floor. Null for other bodies.
+        /// </summary>
+        sealed class Stack
+        {
+            public readonly List<double> Levels = new List<double>();
+            public readonly List<PathsD> Regions = new List<PathsD>(); // Regions[i]: Levels[i] to Levels[i + 1]
+
+            public PathsD regionAt(double z)
+            {
+                for (int i = 0; i < Regions.Count; i++)
+                    if (z > Levels[i] && z < Levels[i + 1])
+                        return Regions[i];
+                return new PathsD();
+            }
+
+            public double volume()
+            {
+                double v = 0.0;
+                for (int i = 0; i < Regions.Count; i++)
+                    v += Math.Abs(Clipper.Area(Regions[i])) * (Levels[i + 1] - Levels[i]);
+                return v;
+            }
+        }
+
+        const double kTol = 1e-6;
+        const int kPrecision = 6;
+
+        static Stack stack(Body* body)
+        {
+            SortedDictionary<double, PathsD> caps = new SortedDictionary<double, PathsD>();
+            for (; body != null; body = body->mNext)
+                for (Face* f = body->mFaces; f != null; f = f->mNext)
+                {
+                    List<Point3d> loop = facePoints(f);
+                    if (loop.Count < 3)
+                        continue;
+                    double zMin = double.MaxValue, zMax = double.MinValue;
+                    foreach (Point3d p in loop) { zMin = Math.Min(zMin, p.z); zMax = Math.Max(zMax, p.z); }
+                    if (zMax - zMin > kTol)
+                    {
+                        // A side face: vertical when its points lie on one line in plan.
+                        Point3d a = loop[0], b = a;
+                        foreach (Point3d p in loop)
+                            if (Math.Abs(p.x - a.x) + Math.Abs(p.y - a.y) > Math.Abs(b.x - a.x) + Math.Abs(b.y - a.y)) b = p;
+                        foreach (Point3d p in loop)
+                            if (Math.Abs((b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x)) > kTol * Math.Max(1.0, Math.Abs(b.x - a.x) + Math.Abs(b.y - a.y)))
+                                return null;
+                        continue;
+                    }
+                    double z = Math.Round(zMin / kTol) * kTol;
+                    PathD path = new PathD();
+                    foreach (Point3d p in loop)
+                        path.Add(new PointD(p.x, p.y));
+                    PathsD face = Clipper.Union(new PathsD { path }, new PathsD(), FillRule.EvenOdd, kPrecision);
+                    caps[z] = caps.ContainsKey(z) ? Clipper.Xor(caps[z], face, FillRule.NonZero, kPrecision) : face;
+                }
+            if (caps.Count < 2)
+                return null;
+            Stack s = new Stack();
+            PathsD region = new PathsD();
+            foreach (KeyValuePair<double, PathsD> cap in caps)
+            {
+                if (s.Levels.Count > 0)
+                    s.Regions.Add(region);
+                s.Levels.Add(cap.Key);
+                region = Clipper.Xor(region, cap.Value, FillRule.NonZero, kPrecision);
+            }
+            return s;
+        }
+
+        static PathsD op(PathsD a, PathsD b, int type)
+        {
+            ClipType clip = type == 0 ? ClipType.Union : type == 1 ? ClipType.Difference : ClipType.Intersection;
+            return Clipper.BooleanOp(clip, a, b, FillRule.NonZero, kPrecision);
+        }
+
+        static double xorArea(PathsD a, PathsD b)
+        {
+            return Math.Abs(Clipper.Area(Clipper.Xor(a, b, FillRule.NonZero, kPrecision)));
+        }
+
+        /// <summary>The slabs of a and b at the heights of both, each combined by op; null where neither is a stack.</summary>
+        static Stack combine(Stack a, Stack b, int type)
+        {
+            SortedSet<double> levels = new SortedSet<double>(a.Levels);
+            levels.UnionWith(b.Levels);
+            Stack r = new Stack();
+            double last = double.NaN;
+            foreach (double z in levels)
+            {
+                if (!double.IsNaN(last))
+                {
+                    double mid = 0.5 * (last + z);
+                    r.Regions.Add(op(a.regionAt(mid), b.regionAt(mid), type));
+                }
+                r.Levels.Add(z);
+                last = z;
+            }
+            return r;
+        }
+
+        /// <summary>
+        /// The body of a stack: slabs with the same region are joined; at each height the faces
+        /// where material ends (up) or starts (down), and each slab's side faces.
+        /// </summary>
+        static Body* build(Stack s)
+        {
+            List<double> levels = new List<double>();
+            List<PathsD> regions = new List<PathsD>();
+            for (int i = 0; i < s.Regions.Count; i++)
+            {
+                bool empty = Math.Abs(Clipper.Area(s.Regions[i])) < kTol;
+                if (regions.Count > 0 && xorArea(regions[regions.Count - 1], s.Regions[i]) < kTol)
+                    levels[levels.Count - 1] = s.Levels[i + 1];
+                else if (empty && regions.Count == 0)
+                    continue;
+                else
+                {
+                    if (levels.Count == 0) levels.Add(s.Levels[i]);
+                    regions.Add(s.Regions[i]);
+                    levels.Add(s.Levels[i + 1]);
+                }
+            }
+            while (regions.Count > 0 && Math.Abs(Clipper.Area(regions[regions.Count - 1])) < kTol)
+            {
+                regions.RemoveAt(regions.Count - 1);
+                levels.RemoveAt(levels.Count - 1);
+            }
+            if (regions.Count == 0)
+                return null;
+            List<IntPtr> faces = new List<IntPtr>();
+            double volume = 0.0;
+            for (int k = 0; k < levels.Count; k++)
+            {
+                PathsD below = k > 0 ? regions[k - 1] : new PathsD(), above = k < regions.Count ? regions[k] : new PathsD();
+                capFaces(faces, op(below, above, 1), levels[k], true);
+                capFaces(faces, op(above, below, 1), levels[k], false);
+                if (k == regions.Count)
+                    continue;
+                double z0 = levels[k], z1 = levels[k + 1];
+                volume += Math.Abs(Clipper.Area(above)) * (z1 - z0);
+                foreach (PathD path in above)
+                    for (int i = 0; i < path.Count; i++)
+                    {
+                        PointD a = path[i], b = path[(i + 1) % path.Count];
+                        faces.Add((IntPtr)newFace(new[] { point(a, z0), point(b, z0), point(b, z1), point(a, z1) }));
+                    }
+            }
+            return newBody(faces, volume);
+        }
+
+        static Point3d point(PointD p, double z)
+        {
+            Point3d q = new Point3d();
+            q.set(p.x, p.y, z);
+            return q;
+        }
+
+        /// <summary>
+        /// A face per outer boundary of the region at height z, its holes joined to it by bridge
+        /// edges; counter-clockwise seen from above for an upward face.
+        /// </summary>
+        static void capFaces(List<IntPtr> faces, PathsD region, double z, bool up)
+        {
+            if (Math.Abs(Clipper.Area(region)) < kTol)
+                return;
+            PolyTreeD tree = new PolyTreeD();
+            ClipperD clipper = new ClipperD(kPrecision);
+            clipper.AddSubject(region);
+            clipper.Execute(ClipType.Union, FillRule.NonZero, tree);
+            capFaces(faces, tree, z, up);
+        }
+
+        static void capFaces(List<IntPtr> faces, PolyPathD node, double z, bool up)
+        {
+            for (int i = 0; i < node.Count; i++)
+            {
+                PolyPathD outer = node[i];
+                List<Point3d> loop = new List<Point3d>();
+                List<bool> bridges = new List<bool>();
+                foreach (PointD p in outer.Polygon) { loop.Add(point(p, z)); bridges.Add(false); }
+                for (int j = 0; j < outer.Count; j++)
+                {
+                    // The hole enters the loop after its outer boundary's first corner: a bridge there
+                    // and back again.
+                    PathD hole = outer[j].Polygon;
+                    int at = loop.Count;
+                    bridges[at - 1] = true;
+                    foreach (PointD p in hole) { loop.Add(point(p, z)); bridges.Add(false); }
+                    loop.Add(point(hole[0], z)); bridges.Add(true);
+                    loop.Add(loop[at - 1]); bridges.Add(false);
+                    capFaces(faces, outer[j], z, up);
+                }
+                if (!up) { loop.Reverse(); bridges.Reverse(); bridges.Add(bridges[0]); bridges.RemoveAt(0); }
+                Face* face = newFace(loop);
+                int n = 0;
+                for (Edge* e = face->mEdges; e != null; e = e->mNext, n++)
+                    if (bridges[n]) e->mEntity.setFlags(Entity.kBridgeFlag);
+                faces.Add((IntPtr)face);
+            }
+        }
+
+        /// <summary>
         /// The boolean operation of a with b (0 unite, 1 subtract, 2 intersect), in place of a.
-        /// Unite appends b's lumps (copied) to a's chain; intersecting bodies whose extents do not
-        /// meet gives nothing; otherwise a is kept as it is (no solid boolean in the stand-in).
+        /// Bodies of extruded planar profiles are combined slab by slab as plan regions; for
+        /// others a union chains b's lumps to a's, and intersecting bodies whose extents do not
+        /// meet gives nothing, otherwise a is kept as it is.
         /// </summary>
         public static Body* boolOper(Body* a, Body* b, int type)
         {
+            Stack sa = stack(a), sb = b == null ? null : stack(b);
+            if (sa != null && sb != null)
+            {
+                Body* result = build(combine(sa, sb, type));
+                deleteBody(a);
+                return result;
+            }
             if (type == 0)
                 return unite(a, b);
             if (type == 2 && (b == null || extentsGap(a, b) >= 0.0))
@@ -199,11 +415,40 @@ namespace AModeler
         }
 
         /// <summary>
-        /// Sections the body by the plane (through origin, with normal), keeping the part below it:
-        /// nothing when every corner lies above, the body as it is otherwise.
+        /// Sections the body by the plane (through origin, with normal), keeping the part below
+        /// it. A stack is cut exactly by a horizontal or vertical plane; otherwise the body
+        /// goes when every corner lies above and stays whole when one lies below.
         /// </summary>
         public static Body* section(Body* body, Point3d origin, Vector3d normal)
         {
+            Stack s = stack(body);
+            if (s != null && (Math.Abs(normal.z) < kTol || Math.Abs(normal.x) + Math.Abs(normal.y) < kTol))
+            {
+                double[] e = extents(body);
+                double size = 2.0 * (Math.Abs(e[0]) + Math.Abs(e[1]) + Math.Abs(e[3]) + Math.Abs(e[4]) + Math.Abs(origin.x) + Math.Abs(origin.y)) + 1.0;
+                Stack keep = new Stack();
+                if (Math.Abs(normal.z) >= kTol)
+                {
+                    // Below a horizontal plane (above when the normal points down).
+                    keep.Levels.Add(normal.z > 0 ? e[2] : Math.Min(origin.z, e[5]));
+                    keep.Levels.Add(normal.z > 0 ? Math.Max(origin.z, e[2]) : e[5]);
+                    keep.Regions.Add(new PathsD { Clipper.MakePath(new[] { -size, -size, size, -size, size, size, -size, size }) });
+                }
+                else
+                {
+                    // Behind a vertical plane: the half plane against the normal, as a large square.
+                    double nl = Math.Sqrt(normal.x * normal.x + normal.y * normal.y);
+                    double nx = normal.x / nl, ny = normal.y / nl, tx = -ny * size, ty = nx * size;
+                    PathD half = new PathD { new PointD(origin.x + tx, origin.y + ty), new PointD(origin.x - tx, origin.y - ty),
+                        new PointD(origin.x - tx - nx * size, origin.y - ty - ny * size), new PointD(origin.x + tx - nx * size, origin.y + ty - ny * size) };
+                    keep.Levels.Add(e[2]);
+                    keep.Levels.Add(e[5]);
+                    keep.Regions.Add(new PathsD { half });
+                }
+                Body* result = build(combine(s, keep, 2));
+                deleteBody(body);
+                return result;
+            }
             foreach (Point3d p in vertices(body))
                 if ((p.x - origin.x) * normal.x + (p.y - origin.y) * normal.y + (p.z - origin.z) * normal.z < 0.0)
                     return body;
@@ -211,13 +456,41 @@ namespace AModeler
             return null;
         }
 
-        /// <summary>Interference by extents: 0 apart (gap over tol), 1 touching (within tol), 2 overlapping.</summary>
+        /// <summary>
+        /// Interference: 2 where the bodies share volume (for stacks, their common part; else
+        /// where their extents overlap), 1 touching (extents within tol), 0 apart.
+        /// </summary>
         public static int interfere(Body* a, Body* b, double tol)
         {
             if (a == null || b == null)
                 return 0;
             double gap = extentsGap(a, b);
-            return gap > tol ? 0 : gap >= -tol ? 1 : 2;
+            if (gap > tol)
+                return 0;
+            Stack sa = stack(a), sb = stack(b);
+            if (sa != null && sb != null)
+                return combine(sa, sb, 2).volume() > kTol ? 2 : 1;
+            return gap >= -tol ? 1 : 2;
+        }
+
+        /// <summary>
+        /// Merges a stack's coplanar faces and edges: the body is built anew from its slabs
+        /// (faces split at heights or along lines join again); other bodies stay as they are.
+        /// </summary>
+        public static void merge(Body* body)
+        {
+            Stack s = stack(body);
+            Body* merged = s == null ? null : build(s);
+            if (merged == null)
+                return;
+            Body* rest = body->mNext;
+            body->mNext = null;
+            Face* old = body->mFaces;
+            body->mFaces = merged->mFaces;
+            body->mdVolume = merged->mdVolume;
+            merged->mFaces = old;
+            deleteBody(merged);
+            deleteBody(rest);
         }
 
         /// <summary>Appends the lumps of b (copied) to the chain a.</summary>

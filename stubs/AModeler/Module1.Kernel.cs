@@ -1,6 +1,6 @@
 // Stand-in for the native AModeler kernel's entry points that the Rrx family calls through
-// Module1 (parts 013 and 014): plain, over the structs in AModeler.cs. No body has faces unless
-// built, chains end with null, and the measures of nothing are 0.
+// Module1 (parts 013 and 014): plain, over the structs in AModeler.cs and the Kernel's merge.
+// Chains end with null, and the measures of nothing are 0.
 internal unsafe partial class Module1
 {
     /// <summary>Native function-pointer type the merge takes for its progress callback.</summary>
@@ -63,7 +63,7 @@ internal unsafe partial class Module1
     /// <summary>A body's vertex count (one per edge).</summary>
     internal static int crg(AModeler.Entity* body) { return cpw(body); }
 
-    /// <summary>Merges coplanar faces and edges of a body (the stand-in merges nothing).</summary>
+    /// <summary>Merges coplanar faces and edges of a body.</summary>
     internal static void cqb(AModeler.Entity* body, bool bMergeEdges, bool bMergeVertices, voidF* callback)
     {
         ((AModeler.Body*)body)->doThreadSafeMergeCoplanarEntities(bMergeEdges, bMergeVertices, 0);
@@ -73,6 +73,10 @@ internal unsafe partial class Module1
     /// <summary>A body's volume.</summary>
     internal static double cqt(AModeler.Entity* body) { return ((AModeler.Body*)body)->volume(); }
 
-    /// <summary>Repairs an invalid body (the stand-in has nothing to repair).</summary>
-    internal static void localRepairInvalidBody(AModeler.Body* body, bool bEqualEdges, bool bOverlappingEdges, bool bEqualFaces, bool bNonPlanarVertices) { }
+    /// <summary>Repairs an invalid body: built anew from its faces, equal edges and faces join (AModeler.Kernel.merge).</summary>
+    internal static void localRepairInvalidBody(AModeler.Body* body, bool bEqualEdges, bool bOverlappingEdges, bool bEqualFaces, bool bNonPlanarVertices)
+    {
+        if (body != null)
+            AModeler.Kernel.merge(body);
+    }
 }
