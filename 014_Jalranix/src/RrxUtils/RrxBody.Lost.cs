@@ -1,7 +1,7 @@
 //============================================================================//
 // Members of RrxBody that its callers use and the first commit does not hold, written from the
 // callers. In solid mode they work on the host's solid; in modeler mode on the AModeler kernel
-// body (whose stand-in builds no bodies of its own).
+// body.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
@@ -191,14 +191,40 @@ namespace Jalranix.RrxUtils
         }
 
         /// <summary>
-        /// A modeler body from the faces. The kernel stand-in builds no bodies, so this reports
-        /// kFail and the body stays without a modeler body.
+        /// A modeler body from the faces: one kernel face per face, through its edge loops (the
+        /// inner ones joined to the outer by bridges, as the kernel holds holes); the volume is
+        /// the solid's.
         /// </summary>
-        protected ResultStatus setGeometryFromFaceArray(FaceArray faces)
+        protected unsafe ResultStatus setGeometryFromFaceArray(FaceArray faces)
         {
             if (faces == null)
                 return ResultStatus.kInvalidData;
-            return ResultStatus.kFail;
+            List<IntPtr> kernelFaces = new List<IntPtr>();
+            foreach (Face face in faces)
+            {
+                List<XYZ> points = new List<XYZ>();
+                foreach (EdgeArray loop in face.EdgeLoops)
+                {
+                    List<UV> uv = null;
+                    if (getArrangedPointsFromEdges(face, loop, ref uv) != ResultStatus.kOk || uv.Count < 3)
+                        continue;
+                    XYZ join = points.Count > 0 ? points[points.Count - 1] : null;
+                    foreach (UV p in uv)
+                        points.Add(face.Evaluate(p));
+                    if (join != null)
+                    {
+                        points.Add(face.Evaluate(uv[0]));
+                        points.Add(join);
+                    }
+                }
+                AModeler.Face* pFace = null;
+                if (pointListToAModelerFace(points, face, new AModeler.Vector3d(), &pFace) == ResultStatus.kOk && pFace != null)
+                    kernelFaces.Add((IntPtr)pFace);
+            }
+            if (kernelFaces.Count == 0)
+                return ResultStatus.kFail;
+            m_Body = AModeler.Kernel.newBody(kernelFaces, m_Solid == null ? 0 : m_Solid.Volume);
+            return stitchFacesTolerant(null, m_Body);
         }
 
         /// <summary>A modeler body counts as valid when the kernel finds it so and it has volume.</summary>
@@ -209,11 +235,20 @@ namespace Jalranix.RrxUtils
             return global::Module1.cqp((AModeler.Entity*)pBody, 1) && RrxUtilDb.isBigger(global::Module1.cqt((AModeler.Entity*)pBody), 0);
         }
 
-        /// <summary>Combines body into this one (solid mode); modeler bodies have no booleans here.</summary>
-        public ResultStatus boolOper2(RrxBody body, RrxBoolOperType boolOperType)
+        /// <summary>Combines body into this one: solids in solid mode, kernel bodies in modeler mode.</summary>
+        public unsafe ResultStatus boolOper2(RrxBody body, RrxBoolOperType boolOperType)
         {
             if (body == null)
                 return ResultStatus.kInvalidData;
+            if (!mbUseSolid && !body.mbUseSolid)
+            {
+                if (m_Body == null || body.m_Body == null)
+                    return ResultStatus.kInvalidInput;
+                // Bodies share kernel bodies (op_Assign), so the operation works on a copy.
+                m_Body = AModeler.Kernel.boolOper(AModeler.Kernel.copyBody(m_Body), body.m_Body, (int)boolOperType);
+                setIsModified();
+                return ResultStatus.kOk;
+            }
             if (mbUseSolid && m_Solid == null && boolOperType == RrxBoolOperType.kBoolOperUnite && body.m_Solid != null)
             {
                 setSolid(RrxSolid.copySolid(body.m_Solid));
@@ -346,17 +381,24 @@ namespace Jalranix.RrxUtils
             return points;
         }
 
-        /// <summary>Stitches the faces of a modeler body; the kernel stand-in holds no open faces to stitch.</summary>
+        /// <summary>Joins the faces into the body (the stand-in's faces already share their corners); marks the bridges.</summary>
         protected unsafe ResultStatus stitchFacesTolerant(RrxArray faces, AModeler.Body* pBody)
         {
-            return pBody == null ? ResultStatus.kInvalidData : ResultStatus.kOk;
+            return pBody == null ? ResultStatus.kInvalidData : setBodyBridges(pBody);
         }
 
-        /// <summary>A modeler face from 3D points; the kernel stand-in builds none.</summary>
+        /// <summary>A modeler face through the 3D points (aNorm is the normal the kernel orients by).</summary>
         protected unsafe ResultStatus pointListToAModelerFace(List<XYZ> points, Face face, AModeler.Vector3d aNorm, AModeler.Face** pFace)
         {
             *pFace = null;
-            return points == null || points.Count < 3 ? ResultStatus.kInvalidData : ResultStatus.kFail;
+            if (points == null || points.Count < 3)
+                return ResultStatus.kInvalidData;
+            List<AModeler.Point3d> loop = new List<AModeler.Point3d>();
+            AModeler.Point3d point = new AModeler.Point3d();
+            foreach (XYZ p in points)
+                loop.Add(*global::Module1.cok(&point, p.X, p.Y, p.Z));
+            *pFace = AModeler.Kernel.newFace(loop);
+            return ResultStatus.kOk;
         }
     }
 }
