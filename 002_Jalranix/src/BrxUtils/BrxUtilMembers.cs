@@ -146,14 +146,29 @@ namespace Jalranix.BrxUtils
         }
 
         /// <summary>
-        /// Adds the elements the panel's adaptive placement points lie on. The Revit stand-in
-        /// places panels by their host only, so none are added (kNotFound).
+        /// Adds the elements the panel's adaptive placement points lie on (each once): those whose
+        /// extents hold a point, other than the panel and the points themselves.
         /// </summary>
         public static ResultStatus getPanelHostsFromReferencePoints(Panel panel, BrxElementIdArray hosts)
         {
             if (panel == null || hosts == null)
                 return ResultStatus.kInvalidInput;
-            return ResultStatus.kNotFound;
+            int nCount = hosts.Count;
+            foreach (ElementId pointId in AdaptiveComponentInstanceUtils.GetInstancePointElementRefIds(panel))
+            {
+                ReferencePoint point = panel.Document.GetElement(pointId) as ReferencePoint;
+                if (point == null)
+                    continue;
+                Outline outline = new Outline(point.Position, point.Position);
+                foreach (Element host in new FilteredElementCollector(panel.Document).WhereElementIsNotElementType().WherePasses(new BoundingBoxIntersectsFilter(outline, 1e-6)))
+                {
+                    int index = -1;
+                    if (host.Id == panel.Id || host is ReferencePoint || host is Panel || hosts.find(host.Id, ref index))
+                        continue;
+                    hosts.add(host.Id);
+                }
+            }
+            return hosts.Count > nCount ? ResultStatus.kOk : ResultStatus.kNotFound;
         }
         /// <summary>
         /// arrTo gets the elements of arrFrom appended.
