@@ -29,12 +29,29 @@ namespace Jalranix.PrilavelGeometry
 
         /// <summary>
         /// Extrudes each loop, moved up by zOffset, along extrusionVector (its length is the
-        /// height). The stand-in extrudes curves as they are, so the two flags change nothing.
+        /// height). With bDoNotTesselate the loops go in as their curves; else each as the polygon
+        /// of its curves' tessellation (bTransformVerticalGeometry handed on), the loops united.
         /// </summary>
         public ResultStatus extrude(CurveArrArray arr, XYZ extrusionVector, double zOffset, bool bTransformVerticalGeometry, bool bDoNotTesselate)
         {
             if (arr == null)
                 return ResultStatus.kInvalidInput;
+            if (!bDoNotTesselate)
+            {
+                ResultStatus rs = ResultStatus.kInvalidInput;
+                foreach (CurveArray curves in arr)
+                    using (PrilavelSolid solid = new PrilavelSolid())
+                    {
+                        rs = solid.extrude(curves, extrusionVector, zOffset, bTransformVerticalGeometry, false);
+                        if (rs != ResultStatus.kOk)
+                            return rs;
+                        if (mSolid == null)
+                            setSolid(copySolid(solid.mSolid));
+                        else
+                            rs = boolOper(solid, DrxBoolOperType.kBoolOperUnite);
+                    }
+                return rs;
+            }
             Transform move = Transform.CreateTranslation(new XYZ(0.0, 0.0, zOffset));
             List<CurveLoop> loops = new List<CurveLoop>();
             foreach (CurveArray curves in arr)
