@@ -232,8 +232,8 @@ namespace Jalranix.BrxGeometry
         }
     
         /// <summary>
-        /// The section of the solid at height z as a profile: the solid's plan outline when z lies
-        /// within its height (the bodies here stand vertically), else null.
+        /// The section of the solid at height z as a profile: where the horizontal plane cuts its
+        /// faces (a plane through a bottom or top face cuts just inside), else null.
         /// </summary>
         public ResultStatus elevationSectionProfile(double z, ref BrxGeProfile profile)
         {
@@ -241,8 +241,54 @@ namespace Jalranix.BrxGeometry
             BrxBoundingBoxXYZ box = BoundingBox;
             if (mSolid == null || box == null || box.Min == null || z < box.Min.Z || z > box.Max.Z)
                 return ResultStatus.kNotFound;
-            profile = BrxFullGeometryManager.instance().getProjectedProfile(this);
-            return profile == null ? ResultStatus.kNotFound : ResultStatus.kOk;
+            z = Math.Min(Math.Max(z + 1e-7, box.Min.Z + 1e-6), box.Max.Z - 1e-6);
+            List<XYZ[]> pieces = new List<XYZ[]>();
+            foreach (Face face in mSolid.Faces)
+            {
+                // The plane crosses the face's loops at points that pair up, in order along the
+                // line it cuts the face in, as the pieces inside the face.
+                List<XYZ> hits = new List<XYZ>();
+                foreach (EdgeArray loop in face.EdgeLoops)
+                    foreach (Edge edge in loop)
+                    {
+                        IList<XYZ> pts = edge.Tessellate();
+                        for (int i = 0; i + 1 < pts.Count; i++)
+                            if ((pts[i].Z - z) * (pts[i + 1].Z - z) < 0)
+                                hits.Add(pts[i] + (pts[i + 1] - pts[i]) * ((z - pts[i].Z) / (pts[i + 1].Z - pts[i].Z)));
+                    }
+                if (hits.Count < 2)
+                    continue;
+                XYZ dir = hits[1] - hits[0];
+                hits.Sort((a, b) => a.DotProduct(dir).CompareTo(b.DotProduct(dir)));
+                for (int i = 0; i + 1 < hits.Count; i += 2)
+                    if (!hits[i].IsAlmostEqualTo(hits[i + 1]))
+                        pieces.Add(new XYZ[] { hits[i], hits[i + 1] });
+            }
+            // The pieces chain into closed loops.
+            CurveArrArray loops = new CurveArrArray();
+            while (pieces.Count > 0)
+            {
+                CurveArray curves = new CurveArray();
+                XYZ start = pieces[0][0], end = pieces[0][1];
+                curves.Append(Line.CreateBound(start, end));
+                pieces.RemoveAt(0);
+                int next;
+                while ((next = pieces.FindIndex(p => p[0].IsAlmostEqualTo(end) || p[1].IsAlmostEqualTo(end))) >= 0)
+                {
+                    XYZ other = pieces[next][0].IsAlmostEqualTo(end) ? pieces[next][1] : pieces[next][0];
+                    pieces.RemoveAt(next);
+                    curves.Append(Line.CreateBound(end, other));
+                    end = other;
+                    if (end.IsAlmostEqualTo(start))
+                        break;
+                }
+                if (curves.Size > 2)
+                    loops.Append(curves);
+            }
+            if (loops.Size == 0)
+                return ResultStatus.kNotFound;
+            profile = BrxGeProfile.createFromCurves(loops);
+            return ResultStatus.kOk;
         }
 
         /// <summary>The solid's separate volumes into solids, each as a BrxSolid.</summary>
