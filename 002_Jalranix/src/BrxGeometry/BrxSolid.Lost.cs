@@ -210,7 +210,8 @@ namespace Jalranix.BrxGeometry
         /// <summary>
         /// The faces of this solid that touch faces of solid: their overlap areas and outlines, and
         /// the faces lying wholly on the other solid (extraFaces). With bReverse the faces of solid
-        /// are tested against this one. extraAreas and extraCurves receive nothing more here.
+        /// are tested against this one; extraFaces may be null (the layer cache passes none).
+        /// extraAreas and extraCurves receive nothing more here.
         /// </summary>
         public ResultStatus getTouchingAreaOfFaces(BrxSolid solid, HatchDetailLevel hatchDetails, bool bReverse,
             List<double> areas, List<CurveArrArray> profiles, List<double> extraAreas, List<CurveArrArray> extraCurves, FaceArray extraFaces)
@@ -218,8 +219,8 @@ namespace Jalranix.BrxGeometry
             if (solid == null || solid.getSolid() == null || mSolid == null)
                 return ResultStatus.kInvalidInput;
             return bReverse
-                ? BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(solid, mSolid.Faces, areas, profiles, extraFaces)
-                : BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(this, solid.getSolid().Faces, areas, profiles, extraFaces);
+                ? BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(solid, mSolid.Faces, areas, profiles, extraFaces ?? new FaceArray())
+                : BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(this, solid.getSolid().Faces, areas, profiles, extraFaces ?? new FaceArray());
         }
 
         /// <summary>Draws the solid's triangulation in the current view.</summary>
