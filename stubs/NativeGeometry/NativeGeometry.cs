@@ -1,6 +1,6 @@
-// Stand-in for the native 2D contour kernel (contour2d) behind the Drx family's rings
-// (part 005 calls it): a contour is a list of 2D segments kept by its address; only the members the
-// callers use.
+// Stand-in for the native 2D contour kernel (contour2d) behind the three families' rings
+// (parts 002, 005, 014 call it): a contour is a list of 2D segments kept by its address, a segment
+// an arc where it carries a bulge; only the members the callers use.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -47,6 +47,15 @@ public static unsafe class NativeGeometry
         else contour.Segments.Insert(index, seg);
     }
 
+    /// <summary>Makes a segment an arc: bulge is the tangent of a quarter of its sweep, counter-clockwise positive.</summary>
+    public static void setSegmentBulge(contour2d* c, int index, double bulge)
+    {
+        Contour contour = get(c);
+        if (contour == null || index < 0 || index >= contour.Segments.Count) return;
+        double[] s = contour.Segments[index];
+        contour.Segments[index] = new double[] { s[0], s[1], s[2], s[3], bulge };
+    }
+
     public static double[] getSegment(contour2d* c, int index)
     {
         Contour contour = get(c);
@@ -69,7 +78,11 @@ public static unsafe class NativeGeometry
         if (contour == null) return 0.0;
         double length = 0.0;
         foreach (double[] s in contour.Segments)
-            length += Math.Sqrt((s[2] - s[0]) * (s[2] - s[0]) + (s[3] - s[1]) * (s[3] - s[1]));
+        {
+            double chord = Math.Sqrt((s[2] - s[0]) * (s[2] - s[0]) + (s[3] - s[1]) * (s[3] - s[1]));
+            double sweep = s.Length > 4 ? 4 * Math.Atan(Math.Abs(s[4])) : 0.0;
+            length += sweep > 1e-12 ? chord * sweep / (2 * Math.Sin(sweep / 2)) : chord;
+        }
         return length;
     }
 

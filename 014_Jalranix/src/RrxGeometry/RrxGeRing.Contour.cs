@@ -15,6 +15,9 @@ namespace Jalranix.RrxGeometry
         /// <summary>The element id each segment comes from (-1 when none), kept beside the segments.</summary>
         List<int> mSegmentIds = new List<int>();
 
+        /// <summary>The arcs added as their tessellation, for untessellate to put back.</summary>
+        List<Arc> mArcs = new List<Arc>();
+
         #region segments
 
         /// <summary>The element id of the segment at index.</summary>
@@ -48,6 +51,8 @@ namespace Jalranix.RrxGeometry
             for (int i = 0; i < segs.Count; i++)
             {
                 NativeGeometry.addSegment(mSegments, -1, segs[i][0], segs[i][1], segs[i][2], segs[i][3]);
+                if (segs[i].Length > 4)
+                    NativeGeometry.setSegmentBulge(mSegments, i, segs[i][4]);
                 mSegmentIds.Add(ids != null && i < ids.Count ? ids[i] : -1);
             }
             if (bVoid)
@@ -86,6 +91,8 @@ namespace Jalranix.RrxGeometry
         {
             if (segment == null)
                 return ResultStatus.kInvalidInput;
+            if (segment is Arc)
+                mArcs.Add((Arc)segment);
             IList<XYZ> pts = (segment is Line) ? new List<XYZ> { segment.GetEndPoint(0), segment.GetEndPoint(1) } : segment.Tessellate();
             addPoints(index, pts, elementId == null ? -1 : Convert.ToInt32(elementId));
             return ResultStatus.kOk;
@@ -177,7 +184,13 @@ namespace Jalranix.RrxGeometry
             if (s == null)
                 return null;
             XYZ a = new XYZ(s[0], s[1], 0), b = new XYZ(s[2], s[3], 0);
-            return a.IsAlmostEqualTo(b, 1e-9) ? null : Line.CreateBound(a, b);
+            if (a.IsAlmostEqualTo(b, 1e-9))
+                return null;
+            if (s.Length < 5 || s[4] == 0)
+                return Line.CreateBound(a, b);
+            // The arc's middle lies the sagitta (bulge times half the chord) right of the chord.
+            XYZ right = new XYZ(s[3] - s[1], s[0] - s[2], 0) * (s[4] / 2);
+            return Arc.Create(a, b, (a + b) / 2 + right);
         }
 
         public ResultStatus getCurves(CurveArray curves)
@@ -206,9 +219,52 @@ namespace Jalranix.RrxGeometry
             return ResultStatus.kOk;
         }
 
-        /// <summary>The segments are straight already: nothing to put back.</summary>
+        /// <summary>
+        /// Puts back the arcs added as their tessellation: each run of segments along one of them
+        /// becomes one arc segment (its bulge, the tangent of a quarter of its sweep, kept in the
+        /// contour).
+        /// </summary>
         public void untessellate()
         {
+            if (mArcs.Count == 0)
+                return;
+            List<double[]> segs = segments(), result = new List<double[]>();
+            List<int> ids = new List<int>();
+            for (int i = 0; i < segs.Count; i++)
+            {
+                double[] s = segs[i];
+                Arc arc = s.Length > 4 ? null : mArcs.Find(a => onArc(a, s));
+                ids.Add(this[i]);
+                if (arc == null)
+                {
+                    result.Add(s);
+                    continue;
+                }
+                double sweep = sweepOf(arc, s);
+                while (i + 1 < segs.Count && segs[i + 1].Length == 4 && onArc(arc, segs[i + 1]))
+                    sweep += sweepOf(arc, segs[++i]);
+                result.Add(new double[] { s[0], s[1], segs[i][2], segs[i][3], Math.Tan(sweep / 4) });
+            }
+            if (result.Count < segs.Count)
+                setSegments(result, ids);
+        }
+
+        /// <summary>A chord of the arc's tessellation: its ends and the point of the circle between them on the arc, a short sweep.</summary>
+        static bool onArc(Arc arc, double[] s)
+        {
+            XYZ c = arc.Center, a = new XYZ(s[0], s[1], c.Z), b = new XYZ(s[2], s[3], c.Z);
+            double sweep = sweepOf(arc, s);
+            if (Math.Abs(sweep) > Math.PI / 4 || arc.Distance(a) > 1e-6 || arc.Distance(b) > 1e-6)
+                return false;
+            XYZ u = (a - c).Normalize(), v = XYZ.BasisZ.CrossProduct(u);
+            return arc.Distance(c + (u * Math.Cos(sweep / 2) + v * Math.Sin(sweep / 2)) * arc.Radius) < 1e-6;
+        }
+
+        /// <summary>The angle the segment turns through about the arc's centre, counter-clockwise positive.</summary>
+        static double sweepOf(Arc arc, double[] s)
+        {
+            double ax = s[0] - arc.Center.X, ay = s[1] - arc.Center.Y, bx = s[2] - arc.Center.X, by = s[3] - arc.Center.Y;
+            return Math.Atan2(ax * by - ay * bx, ax * bx + ay * by);
         }
 
         #endregion
@@ -222,7 +278,16 @@ namespace Jalranix.RrxGeometry
             {
                 double a = 0;
                 foreach (double[] s in segments())
+                {
                     a += s[0] * s[3] - s[2] * s[1];
+                    if (s.Length > 4 && s[4] != 0)
+                    {
+                        // An arc segment adds the circular segment between its chord and arc.
+                        double sweep = 4 * Math.Atan(Math.Abs(s[4])), chord = Math.Sqrt((s[2] - s[0]) * (s[2] - s[0]) + (s[3] - s[1]) * (s[3] - s[1]));
+                        double r = chord / (2 * Math.Sin(sweep / 2));
+                        a += Math.Sign(s[4]) * r * r * (sweep - Math.Sin(sweep));
+                    }
+                }
                 return a / 2;
             }
         }
