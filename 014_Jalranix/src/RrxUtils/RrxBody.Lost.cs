@@ -368,17 +368,10 @@ namespace Jalranix.RrxUtils
             RrxUtil.addCurvesToProject(curves, Plane.CreateByNormalAndOrigin(normal.Normalize(), pts[0]), color, elementIDs, null);
         }
 
-        /// <summary>The edge's points in the face's UV frame.</summary>
+        /// <summary>The edge's points in the face's UV frame (as the Drx copy, Edge.TessellateOnFace: a projection misses the face's boundary).</summary>
         protected List<UV> tessellateEdge(Edge edge, Face face)
         {
-            List<UV> points = new List<UV>();
-            foreach (XYZ p in edge.Tessellate())
-            {
-                IntersectionResult r = face.Project(p);
-                if (r != null)
-                    points.Add(r.UVPoint);
-            }
-            return points;
+            return new List<UV>(edge.TessellateOnFace(face));
         }
 
         /// <summary>Joins the faces into the body (the stand-in's faces already share their corners); marks the bridges.</summary>

@@ -5,6 +5,8 @@ using Jalranix.RrxApplication;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxUtils;
 using Xunit;
 
 namespace Jalranix.Tests.p013
@@ -94,6 +96,41 @@ namespace Jalranix.Tests.p013
                 app.OnShutdown(host);
                 common.OnShutdown(host);
             }
+        }
+
+        static RrxBody box(double x0, double y0, double x1, double y1, double height)
+        {
+            RrxBody body = new RrxBody();
+            body.extrude(new System.Collections.Generic.List<XYZ> { new XYZ(x0, y0, 0), new XYZ(x1, y0, 0), new XYZ(x1, y1, 0), new XYZ(x0, y1, 0) }, new XYZ(0, 0, height), true);
+            return body;
+        }
+
+        // A wall's body in modeler mode (as the opening and interference checks switch it) loses
+        // the volume of the door through it: 10 x 1 x 10 ft less 3 x 7 ft.
+        [Fact]
+        public void ModelerBodyOfAWallLosesItsDoorsVolume()
+        {
+            RrxBody wall = box(0, 0, 10, 1, 10), door = box(4, -1, 7, 2, 7);
+            Assert.Equal(ResultStatus.kOk, wall.switchToAModelerBody());
+            Assert.Equal(ResultStatus.kOk, door.switchToAModelerBody());
+            Assert.Equal(ResultStatus.kOk, wall.boolOper2(door, RrxBoolOperType.kBoolOperSubtract));
+            Assert.Equal(79, wall.Volume, 6);
+            Assert.True(wall.isValid(1));
+        }
+
+        // An arc in a room's outline is put back after tessellation: a half disc of radius 5 ft
+        // has 12.5 pi sq ft and 10 + 5 pi ft of perimeter.
+        [Fact]
+        public void UntessellatedOutlineMeasuresItsArc()
+        {
+            CurveArray curves = new CurveArray();
+            curves.Append(Line.CreateBound(new XYZ(-5, 0, 0), new XYZ(5, 0, 0)));
+            curves.Append(Arc.Create(new XYZ(5, 0, 0), new XYZ(-5, 0, 0), new XYZ(0, 5, 0)));
+            RrxGeProfile profile = new RrxGeProfile();
+            profile.addRing(RrxGeRing.createFromCurves(curves, null));
+            profile.untessellate();
+            Assert.Equal(12.5 * System.Math.PI, profile.Area, 6);
+            Assert.Equal(10 + 5 * System.Math.PI, profile.Perimeter, 6);
         }
     }
 }
