@@ -162,5 +162,27 @@ namespace Jalranix.Tests.p001
             Assert.Equal(4.0, System.Math.Abs(section.Area), 6);
             Assert.Equal(ResultStatus.kFail, solid.slice(Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, new XYZ(0, 0, 5)), ref section, null));
         }
+
+        static DrxBody box(double x0, double y0, double x1, double y1, double height)
+        {
+            DrxBody body = new DrxBody();
+            body.extrude(new List<XYZ> { new XYZ(x0, y0, 0), new XYZ(x1, y0, 0), new XYZ(x1, y1, 0), new XYZ(x0, y1, 0) }, new XYZ(0, 0, height), true);
+            return body;
+        }
+
+        // A wall body less a door through it only touches the door; their common part is the
+        // door's 3 x 1 x 7 ft in the wall; cut at 4 ft the wall keeps what lies below.
+        [Fact]
+        public void WallBodyLessADoorOnlyTouchesIt()
+        {
+            DrxBody wall = box(0, 0, 10, 1, 10), door = box(4, -1, 7, 2, 7);
+            Assert.Equal(DrxBodyInterferenceType.kBodiesTouch, (wall - door).bodyInterfere(door, 1e-6));
+            List<XYZ> common = new List<XYZ>();
+            (wall * door).getVertices(common);
+            Assert.Equal(new[] { 4.0, 0.0, 0.0, 7.0, 1.0, 7.0 }, new[] { common.Min(p => p.X), common.Min(p => p.Y), common.Min(p => p.Z), common.Max(p => p.X), common.Max(p => p.Y), common.Max(p => p.Z) });
+            List<XYZ> below = new List<XYZ>();
+            (wall - Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, 4))).getVertices(below);
+            Assert.Equal(4.0, below.Max(p => p.Z), 9);
+        }
     }
 }
