@@ -242,7 +242,7 @@ namespace Jalranix.BrxGeometry
             BrxBoundingBoxXYZ box = BoundingBox;
             if (mSolid == null || box == null || box.Min == null || z < box.Min.Z || z > box.Max.Z)
                 return ResultStatus.kNotFound;
-            z = Math.Min(Math.Max(z + 1e-7, box.Min.Z + 1e-6), box.Max.Z - 1e-6);
+            z = Math.Min(Math.Max(z + 1e-9, box.Min.Z + 1e-6), box.Max.Z - 1e-6);
             List<XYZ[]> pieces = new List<XYZ[]>();
             foreach (Face face in mSolid.Faces)
             {

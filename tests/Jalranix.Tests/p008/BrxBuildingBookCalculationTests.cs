@@ -165,5 +165,21 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(200, value(layered, (int)BrxWallData.EFields.kVolume), 6);
             });
         }
+
+        // A gable roof's body (10 ft wide, 5 ft high, 4 ft deep) cut at half its height gives
+        // the 5 x 4 ft it spans there, not its 10 x 4 ft plan; above it there is none.
+        [Fact]
+        public void RoofSectionIsItsOutlineAtThatHeight()
+        {
+            XYZ[] gable = { new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(5, 0, 5) };
+            CurveLoop loop = CurveLoop.Create(new System.Collections.Generic.List<Curve> {
+                Line.CreateBound(gable[0], gable[1]), Line.CreateBound(gable[1], gable[2]), Line.CreateBound(gable[2], gable[0]) });
+            Jalranix.BrxGeometry.BrxSolid roof = new Jalranix.BrxGeometry.BrxSolid();
+            roof.setSolid(GeometryCreationUtilities.CreateExtrusionGeometry(new[] { loop }, XYZ.BasisY, 4));
+            Jalranix.BrxGeometry.BrxGeProfile section = null;
+            Assert.Equal(ResultStatus.kOk, roof.elevationSectionProfile(2.5, ref section));
+            Assert.Equal(20, System.Math.Abs(section.Area), 6);
+            Assert.Equal(ResultStatus.kNotFound, roof.elevationSectionProfile(6, ref section));
+        }
     }
 }
