@@ -370,8 +370,8 @@ namespace AModeler
                 foreach (PointD p in outer.Polygon) { loop.Add(point(p, z)); bridges.Add(false); }
                 for (int j = 0; j < outer.Count; j++)
                 {
-                    // The hole enters the loop after its outer boundary's first corner: a bridge there
-                    // and back again.
+                    // The hole enters the loop after the outer boundary's last corner: a bridge to
+                    // the hole's first corner, round the hole, and back.
                     PathD hole = outer[j].Polygon;
                     int at = loop.Count;
                     bridges[at - 1] = true;
