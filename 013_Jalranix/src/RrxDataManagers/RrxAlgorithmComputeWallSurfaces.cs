@@ -2118,7 +2118,8 @@ namespace Jalranix.RrxDataManagers
                     }
                     while (--mnLastRoomSteps > 0);
                 }
-                this.mnLastRoomSteps = (int)this.mRoomToSegmentCountMap.getValue(roomId);
+                // A room without a budget (init found nothing to compute) takes no steps.
+                this.mnLastRoomSteps = (int)(this.mRoomToSegmentCountMap.getValue(roomId) ?? 0);
                 this.mnLastRoomId = roomId;
             }
             // Once a room's budget is used up, further calls for that room do nothing.
