@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxApplication;
 using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
 using Jalranix.BrxUi;
 using Xunit;
 
@@ -43,7 +44,8 @@ namespace Jalranix.Tests.p008
         }
 
         // The dialog lists the model's generic model family with the default category; the one
-        // chosen with OK is stored in the project and shown by the next run.
+        // chosen with OK is stored in the project and shown by the next run, and the calculation
+        // counts the family's niche with the walls, no longer with the openings.
         [Fact]
         public void AssignmentListsTheFamilyAndKeepsTheChosenCategory()
         {
@@ -66,6 +68,18 @@ namespace Jalranix.Tests.p008
                 string message = "";
                 Assert.Equal(Result.Succeeded, new BrxCategoryAssignmentCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 Assert.Equal(Result.Cancelled, new BrxCategoryAssignmentCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                // Compute, as Calculate's button runs it on this model's elements.
+                int[] walls = null, openings = null;
+                BrxBuildingBookCalculationTests.ComputeCmd compute = new BrxBuildingBookCalculationTests.ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxBuildingBookCalculationContextData context = BrxBuildingBookManager.instance().CalculationContextData;
+                    walls = context.WallIds.Cast<Element>().Select(e => e.Id.IntegerValue).OrderBy(id => id).ToArray();
+                    openings = context.OpeningIds.Cast<Element>().Select(e => e.Id.IntegerValue).ToArray();
+                };
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { 100, 403 }, walls);
+                Assert.Empty(openings);
                 Assert.Equal(new[] { name(ECategoryAssignment.kIdNoSubarea) }, categories);
                 Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kDefault) }, rows);
                 Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kAsWall) }, shownAgain);
