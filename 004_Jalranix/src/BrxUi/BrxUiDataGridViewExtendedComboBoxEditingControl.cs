@@ -27,9 +27,10 @@ namespace Jalranix.BrxUi
         public void ExtCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
             EditingControlValueChanged = true;
-            // Assumes the grid has set EditingControlDataGridView before any selection change
-            // fires; otherwise this throws.
-            dataGridView.NotifyCurrentCellDirty(true);
+            // Mono's grid selects the cell's value in the control before it assigns
+            // EditingControlDataGridView; that first selection has no grid to notify yet.
+            if (dataGridView != null)
+                dataGridView.NotifyCurrentCellDirty(true);
             GC.KeepAlive(this);
         }
 

@@ -144,7 +144,7 @@ namespace Jalranix.BrxData
                     pEnumField.UiMultiEdit = true;
                     // The category is stored as an integer and shown through the assignment enum
                     // handler, so stored values must be ECategoryAssignment values.
-                    pEnumField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
+                    pEnumField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kListEnumItem;
                     pEnumField.EnumHandleData = enumHandleData;
 
                     res = fieldManager.addFieldDefinition(Fields.kBbiCategoryAssignmentJALRANIXCategory, pEnumField);

@@ -43,20 +43,22 @@ namespace Jalranix.Tests.p008
             return new BrxCategoryAssignmentEnumHandleData().convertEnumItemToString((int)category);
         }
 
-        // The dialog lists the model's generic model family with the default category; the one
-        // chosen with OK is stored in the project and shown by the next run, and the calculation
-        // counts the family's niche with the walls, no longer with the openings.
+        // The dialog lists the model's generic model family with the default category, and the
+        // categories it can be counted as in its drop-down; the one chosen with OK is stored in
+        // the project and shown by the next run, and the calculation counts the family's niche
+        // with the walls, no longer with the openings.
         [Fact]
         public void AssignmentListsTheFamilyAndKeepsTheChosenCategory()
         {
             withBook(Model, uiapp =>
             {
-                string[] rows = null, categories = null, shownAgain = null;
+                string[] rows = null, categories = null, choices = null, shownAgain = null;
                 Dialogs.Answer(form =>
                 {
                     DataGridView grid = Dialogs.Find<DataGridView>(form, "mGridBbi");
                     categories = Dialogs.Find<ComboBox>(form, "cmbCategory").Items.Cast<string>().ToArray();
                     rows = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + "|" + r.Cells[0].Value).ToArray();
+                    choices = (grid.Rows[0].Cells[0] as DataGridViewComboBoxCell)?.Items.Cast<string>().ToArray();
                     grid.Rows[0].Cells[0].Value = name(ECategoryAssignment.kAsWall);
                     Dialogs.Press(form, "btnOK");
                 }, form =>
@@ -82,6 +84,8 @@ namespace Jalranix.Tests.p008
                 Assert.Empty(openings);
                 Assert.Equal(new[] { name(ECategoryAssignment.kIdNoSubarea) }, categories);
                 Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kDefault) }, rows);
+                Assert.Equal(new[] { ECategoryAssignment.kDefault, ECategoryAssignment.kAsWall, ECategoryAssignment.kAsWindow, ECategoryAssignment.kAsDoor,
+                    ECategoryAssignment.kAsFloor, ECategoryAssignment.kAsCurtainPanel, ECategoryAssignment.kAsCurtainMullion }.Select(name), choices);
                 Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kAsWall) }, shownAgain);
             });
         }

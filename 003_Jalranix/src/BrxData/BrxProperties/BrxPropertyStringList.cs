@@ -117,6 +117,15 @@ namespace Jalranix.BrxData.BrxProperties
 			return resultStatus;
 		}
 
+		/// <summary>
+		/// A list's cell in a grid is the factory's drop-down cell, which setDataSource fills with
+		/// the entries (as the tree grid property takes its cell from the factory).
+		/// </summary>
+		public override DataGridViewCell createDataGridViewCell()
+		{
+			return Jalranix.BrxDataManagers.BrxDbFactory.instanceDb().createBrxUiDataGridViewExtendedComboBoxCell();
+		}
+
 		public override ResultStatus connectToControl(Control control, BrxPropertiesContext context)
 		{
 			ResultStatus result = base.connectToControl(control, context);
@@ -147,7 +156,8 @@ namespace Jalranix.BrxData.BrxProperties
 			{
 				return ResultStatus.kNullReference;
 			}
-			int num = mDataSource.IndexOf(value);
+			// connectToControl's base sets the value before setDataSource has made the data source.
+			int num = mDataSource?.IndexOf(value) ?? -1;
 			// A value not in the list is shown in the cell only when new entries are allowed; the
 			// data source is not extended here.
 			if (mbAddNewStringEntry && num < 0)
