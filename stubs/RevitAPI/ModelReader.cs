@@ -16,6 +16,8 @@
 //       A named param of a placed instance is one its family defines: instances placed later get it, empty.)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
+//     <binding name [guid] type="double|int|string" category="OST_..."/>   (a project or, with a guid, shared
+//       parameter bound to the elements of the category, an instance binding; not an element)
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" [guid] type="double|int|string|id" value=""/>
 //   (with a guid, a shared parameter).
@@ -202,6 +204,17 @@ namespace Autodesk.Revit.DB
                     if (i.mHost != null) i.SetBuiltIn(BuiltInParameter.HOST_ID_PARAM, i.mHost.Id, true);
                     i.SetBuiltIn(BuiltInParameter.FAMILY_LEVEL_PARAM, i.LevelId, true);
                     return i;
+                }
+                case "binding":
+                {
+                    var t = x.GetAttribute("type");
+                    var pt = t == "double" ? ParameterType.Number : t == "int" ? ParameterType.Integer : ParameterType.Text;
+                    var def = x.HasAttribute("guid") ? new ExternalDefinition { Name = x.GetAttribute("name"), ParameterType = pt, GUID = new Guid(x.GetAttribute("guid")) }
+                        : (Definition)new InternalDefinition { Name = x.GetAttribute("name"), ParameterType = pt };
+                    var categories = new CategorySet();
+                    categories.Insert(doc.Settings.Categories.get_Item((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), x.GetAttribute("category"))));
+                    doc.ParameterBindings.Insert(def, new InstanceBinding(categories));
+                    return null;
                 }
                 case "view":
                 {

@@ -13,7 +13,9 @@ namespace Jalranix.Tests.p008
     {
         const string Bpq = "<family id=\"600\" name=\"BPQ_Anchor\" category=\"OST_SpecialityEquipment\"><symbol id=\"601\" name=\"Anchor\"/></family>"
             + "<family id=\"610\" name=\"BPQ_Info\" category=\"OST_SpecialityEquipment\"><symbol id=\"611\" name=\"Info\"/></family>"
-            + "<instance id=\"620\" symbol=\"601\" level=\"20\" point=\"5,0,0\"/><instance id=\"621\" symbol=\"611\" level=\"20\" point=\"0,0,0\"/></model>";
+            + "<instance id=\"620\" symbol=\"601\" level=\"20\" point=\"5,0,0\"/><instance id=\"621\" symbol=\"611\" level=\"20\" point=\"0,0,0\"/>"
+            + "<binding name=\"DACH_DICTIONARY_BPQ_CALCULATION_STYLE\" category=\"OST_ProjectInformation\"/>"
+            + "<binding name=\"BPQ Element name\" guid=\"5F96657A-0D9B-4e45-A5FB-552D02EBB0B4\" category=\"OST_SpecialityEquipment\"/></model>";
 
         // Presses the command link of the option whose text the resource key names.
         static void option(Form form, string key)
@@ -44,6 +46,11 @@ namespace Jalranix.Tests.p008
                 foreach (int id in new[] { 600, 601, 610, 611, 620, 621 })
                     Assert.Null(document.GetElement(new ElementId(id)));
                 Assert.NotNull(document.GetElement(new ElementId(100)));
+                // Of the bindings only the building book's own options are left.
+                System.Collections.Generic.List<string> bound = new System.Collections.Generic.List<string>();
+                for (DefinitionBindingMapIterator binding = document.ParameterBindings.ForwardIterator(); binding.MoveNext(); )
+                    bound.Add(binding.Key.Name);
+                Assert.Equal(new[] { "BuildingbookInternationalOptions" }, bound);
             });
             return said;
         }
@@ -54,7 +61,8 @@ namespace Jalranix.Tests.p008
         public void PurgeRemovesTheBpqFamiliesAndSaysWhat()
         {
             string[] said = purge(BrxCategoryAssignmentTests.Model.Replace("</model>", Bpq), true);
-            Assert.Contains(said, t => t.Contains("Family 600 \"BPQ_Anchor\"") && t.Contains("FamilyInstance 621"));
+            Assert.Contains(said, t => t.Contains("Family 600 \"BPQ_Anchor\"") && t.Contains("FamilyInstance 621")
+                && t.Contains("Parameter \"DACH_DICTIONARY_BPQ_CALCULATION_STYLE\"") && t.Contains("Parameter \"BPQ Element name\""));
         }
 
         // On a project without them the command asks nothing and says so.
