@@ -67,8 +67,12 @@ namespace Jalranix.Tests.p008
                     shownAgain = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + "|" + r.Cells[0].Value).ToArray();
                     Dialogs.Press(form, "btnCancel");
                 });
+                // The assignment is stored in the command's transaction (a storage element added).
+                System.Collections.Generic.List<Element> added = new System.Collections.Generic.List<Element>();
+                uiapp.Application.DocumentChanged += (s, e) => added.AddRange(e.GetAddedElementIds().Select(e.GetDocument().GetElement));
                 string message = "";
                 Assert.Equal(Result.Succeeded, new BrxCategoryAssignmentCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Contains(added, e => e is Autodesk.Revit.DB.ExtensibleStorage.DataStorage);
                 Assert.Equal(Result.Cancelled, new BrxCategoryAssignmentCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 // Compute, as Calculate's button runs it on this model's elements.
                 int[] walls = null, openings = null;
