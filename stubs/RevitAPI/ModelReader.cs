@@ -16,7 +16,7 @@
 //       A named param of a placed instance is one its family defines: instances placed later get it, empty.)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
-//     <binding name [guid] type="double|int|string" category="OST_..."/>   (a project or, with a guid, shared
+//     <binding name [guid] [type="double|int|string"] category="OST_..."/>   (a project or, with a guid, shared
 //       parameter bound to the elements of the category, an instance binding; not an element)
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" [guid] type="double|int|string|id" value=""/>
