@@ -48,6 +48,48 @@ namespace Jalranix.Tests.p001
             Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
+        // The language chosen in the Language dialog is kept in the module's configuration file
+        // (Cancel leaves it) and is in force at the next start: read back there, the dialog shows
+        // it selected.
+        [Fact]
+        public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
+        {
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string config = DrxApplicationOptions.getXMLConfigurationFile(), saved = File.ReadAllText(config), path = model(Office), message = "", shown = null;
+            try
+            {
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                Culture before = DrxLocalisation.getUiCulture();
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
+                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Contains("UILanguage=\"deu\"", File.ReadAllText(config));
+
+                // The next start stands for a new process: no culture is held, no project is current
+                // and the file is read once more.
+                app.OnShutdown(host);
+                DrxLocalisation.setUiCulture(Culture.kInvalid);
+                DrxResourceManagerProvider.setCurrentProject(Projects.kNone);
+                typeof(DrxContext).Assembly.GetType("Module1").GetField("it", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal("de-de", shown);
+                DrxLocalisation.setUiCulture(before);
+            }
+            finally
+            {
+                File.WriteAllText(config, saved);
+                File.Delete(path);
+                app.OnShutdown(host);
+            }
+        }
+
         // A room's areas follow its subareas: the main area is the room's outline (4 x 3 = 12),
         // a proportional reduction of 10 % takes the real area to 10.8 and a calculation factor
         // of 50 the living area to 5.4; a manual subarea of 2 x 1 with negative sign is taken off
@@ -161,6 +203,28 @@ namespace Jalranix.Tests.p001
             Assert.Equal(ResultStatus.kOk, solid.slice(Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, new XYZ(0, 0, 1)), ref section, new DrxBoundingBoxXYZ()));
             Assert.Equal(4.0, System.Math.Abs(section.Area), 6);
             Assert.Equal(ResultStatus.kFail, solid.slice(Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, new XYZ(0, 0, 5)), ref section, null));
+        }
+
+        static DrxBody box(double x0, double y0, double x1, double y1, double height)
+        {
+            DrxBody body = new DrxBody();
+            body.extrude(new List<XYZ> { new XYZ(x0, y0, 0), new XYZ(x1, y0, 0), new XYZ(x1, y1, 0), new XYZ(x0, y1, 0) }, new XYZ(0, 0, height), true);
+            return body;
+        }
+
+        // A wall body less a door through it only touches the door; their common part is the
+        // door's 3 x 1 x 7 ft in the wall; cut at 4 ft the wall keeps what lies below.
+        [Fact]
+        public void WallBodyLessADoorOnlyTouchesIt()
+        {
+            DrxBody wall = box(0, 0, 10, 1, 10), door = box(4, -1, 7, 2, 7);
+            Assert.Equal(DrxBodyInterferenceType.kBodiesTouch, (wall - door).bodyInterfere(door, 1e-6));
+            List<XYZ> common = new List<XYZ>();
+            (wall * door).getVertices(common);
+            Assert.Equal(new[] { 4.0, 0.0, 0.0, 7.0, 1.0, 7.0 }, new[] { common.Min(p => p.X), common.Min(p => p.Y), common.Min(p => p.Z), common.Max(p => p.X), common.Max(p => p.Y), common.Max(p => p.Z) });
+            List<XYZ> below = new List<XYZ>();
+            (wall - Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, 4))).getVertices(below);
+            Assert.Equal(4.0, below.Max(p => p.Z), 9);
         }
     }
 }
