@@ -1394,8 +1394,11 @@ namespace Jalranix.DrxUi
 					DataGridViewCell? newCell = property_.createDataGridViewCell();
 					if (newCell != null)
 					{
+						// Replaced by removing and inserting: Mono's cell collection inserts on
+						// an indexed set, leaving the row a cell more than the grid's columns.
 						cell = newCell;
-						row.Cells[1] = newCell;
+						row.Cells.RemoveAt(1);
+						row.Cells.Insert(1, newCell);
 					}
 					cell.Tag = property_;
 					Color cellColor = this[nEColor];

@@ -75,6 +75,15 @@ public class DrxPropertyCheckBox : DrxPropertyBase
         return status;
     }
 
+    /// <summary>
+    /// The grid shows the value in a check box cell: the property list view takes a checkbox's
+    /// value only from one. (Written from its caller: the decompiled class came without it.)
+    /// </summary>
+    public override DataGridViewCell createDataGridViewCell()
+    {
+        return new DataGridViewCheckBoxCell();
+    }
+
     public override ResultStatus setValueToControl(object value)
     {
         if (value == null)
