@@ -505,17 +505,18 @@ namespace Jalranix.DrxUi
                         // generate-project-data property holds one.
                         bool bCheckValueCurrent = (bool)propChanged.Value.ValueCurrent;
                         bool bConfirmed = true;
-                        // Only switching the option on needs confirmation. Switching it off goes
-                        // straight to re-enabling the export-to-schedule flags.
+                        // Only switching the option on needs confirmation (its first command
+                        // link, kOption1, as the other command-link prompts answer). Switching it
+                        // off goes straight to re-enabling the export-to-schedule flags.
                         if (bCheckValueCurrent)
                         {
-                            if(TaskDialogButtons.kYes != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(
+                            if(TaskDialogButtons.kOption1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(
                                                                                     DrxUiManager.instance().getCurrentDialog(), /* Parent Form  */
                                                                                     resMgr.getString("TaskDialog_Title_EnableGenerateProjectData"), /* Title  */
                                                                                     resMgr.getString("WARNING_EnableGenerateProjectData"), /* Instruction  */
                                                                                     null, /* Text  */
                                                                                     TaskDialogButtons.kYesNo, /* Which buttons*/
-                                                                                    resMgr.getString("Task_Dialog_ContinueAndEnableGenerateProjectData"), // Command Link with Yes button result
+                                                                                    resMgr.getString("Task_Dialog_ContinueAndEnableGenerateProjectData"), // Command Link answering kOption1
                                                                                     resMgr.getString("Task_Dialog_ContinueAndEnableGenerateProjectDataDetailed"), // Command Link detailed info
                                                                                     resMgr.getString("Task_Dialog_ReturnAndDisableGenerateProjectData"), // Command Link with Cancel button result
                                                                                     resMgr.getString("Task_Dialog_ReturnAndDisableGenerateProjectDataDetailed"), // Command Link detailed info
