@@ -53,11 +53,10 @@ namespace Jalranix.DrxData
                 return null;
             //set new handle
             loItemData.getHandle().setNewId();
-            //set empty preview file
-            string emptyPreviewFile = "";
-            // The same empty string is passed for both file fields, so a new type starts with no
-            // output template.
-            loItemData.OutputTemplate = (new DrxFileInfo(emptyPreviewFile, emptyPreviewFile, emptyPreviewFile));
+            // A new type puts out on the default item's template (the plain template shipped
+            // beside the add-in): no property of the type chooses another, and Output writes no
+            // workbook without one.
+            loItemData.OutputTemplate = DrxAreaCalculationType.mDefaultData.OutputTemplate;
             return loItemData;            
         }
 

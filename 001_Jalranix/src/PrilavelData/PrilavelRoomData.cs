@@ -252,6 +252,12 @@ namespace Jalranix.PrilavelData
                 {
                     mNumber = param.AsString();
                 }
+                // The room's name, as its number (the outputs list the rooms by both).
+                param = elem.get_Parameter(BuiltInParameter.ROOM_NAME);
+                if (param != null)
+                {
+                    mName = param.AsString();
+                }
 
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomLivingArea, ref mLivingArea);
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomUnfinishedArea, ref mUnfinishedArea);
