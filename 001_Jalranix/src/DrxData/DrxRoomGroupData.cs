@@ -109,6 +109,32 @@ namespace Jalranix.DrxData
 			DrxParametersManager.instance().setParameter(context.Element, DrxEnums.Parameters.kParACIGenericAnnotationExtendedData, ids);
 			return rStatus;
 		}
+		/// <summary>
+		/// The group's areas summed from its members: each room adds itself to the group in the
+		/// context while it is computed (PrilavelRoomData.computeArea), each sub-group (computed
+		/// before, DrxCacheTreeRoomGroupData.computeArea) adds its areas. (Written from its
+		/// callers: the decompiled class came without it.)
+		/// </summary>
+		public override DrxEnums.ResultStatus computeArea(DrxAreaCalculationContext context)
+		{
+			if(context == null)
+				return DrxEnums.ResultStatus.kNullReference;
+			mLivingArea = mUnfinishedArea = mUnfinishedFixedReductionArea = mRealArea = 0.0;
+			context.RoomGroupData = this;
+			using(Autodesk.Revit.DB.ElementArray rooms = new Autodesk.Revit.DB.ElementArray())
+			{
+				foreach(Autodesk.Revit.DB.Element member in mElements)
+				{
+					DrxRoomGroupData subGroup = null;
+					if(member is Autodesk.Revit.DB.Architecture.Room)
+						rooms.Append(member);
+					else if(DrxRoomGroupManager.instance().getRoomGroupData(member, ref subGroup) == DrxEnums.ResultStatus.kOk)
+						addArea(context.AreaCalculationType, subGroup);
+				}
+				return DrxRoomManager.instance().computeRoomDatas(context, rooms);
+			}
+		}
+
 		///////////////////////////////////////////////////////////////////////////
 		//
 		//-------------------------------------------------------------------------
