@@ -241,6 +241,39 @@ namespace Jalranix.DrxData
 
         #endregion
 
+        /// <summary>
+        /// The type's export to schedule (kSchedule surface context, DrxAlgorithmExportToSchedule's
+        /// counting and export passes): the rooms, then the room groups of its selection each put
+        /// their row out, with their data as the calculation left it. (Written from its caller:
+        /// the decompiled class came without it.)
+        /// </summary>
+        public override ResultStatus setParameters(DrxPersistencyContext context)
+        {
+            DrxSurfacePersistencyContext scheduleContext = context as DrxSurfacePersistencyContext;
+            if (scheduleContext == null || context.Type != PersistencyType.kSchedule)
+                return base.setParameters(context);
+            ResultStatus status = ResultStatus.kOk;
+            scheduleContext.TagType = AreaBookScheduleTagType.kRoom;
+            scheduleContext.ExportToScheduleStep = AreaBookScheduleExportStep.kRoom;
+            foreach (Autodesk.Revit.DB.Element room in mSelection.RoomSelection)
+            {
+                PrilavelData.PrilavelRoomData roomData = null;
+                scheduleContext.Element = room;
+                if (DrxRoomManager.instance().getRoomData(room, ref roomData) != ResultStatus.kOk || roomData.setParameters(scheduleContext) != ResultStatus.kOk)
+                    status = ResultStatus.kFail;
+            }
+            scheduleContext.TagType = AreaBookScheduleTagType.kRoomGroup;
+            scheduleContext.ExportToScheduleStep = AreaBookScheduleExportStep.kRoomGroup;
+            foreach (Autodesk.Revit.DB.Element roomGroup in mSelection.RoomGroups)
+            {
+                DrxRoomGroupData roomGroupData = null;
+                scheduleContext.Element = roomGroup;
+                if (DrxRoomGroupManager.instance().getRoomGroupData(roomGroup, false, ref roomGroupData) != ResultStatus.kOk || roomGroupData.setParameters(scheduleContext) != ResultStatus.kOk)
+                    status = ResultStatus.kFail;
+            }
+            return status;
+        }
+
         public override string dictionaryName()
         {
             return "JALRANIX_DICTIONARY_AREA_CALCULATION_TYPE";

@@ -56,6 +56,59 @@ namespace Jalranix.DrxData
         }
 
         /// <summary>
+        /// The data's row of the area schedules, for the export to schedule of a calculation type
+        /// (context kSchedule, DrxAlgorithmExportToSchedule) that generates project data of this
+        /// kind: counted in the counting pass; in the export pass written to its schedule tag
+        /// (the one the data knows, else the project's tag holding the owner's id in idParameter,
+        /// else one placed by the owner), with the owner's id and level and the data's areas;
+        /// the tag is kept from the export's purge. (Written from its callers, the room and room
+        /// group rows, after the floor areas' export: the decompiled classes came without it.)
+        /// </summary>
+        protected ResultStatus exportToSchedule(DrxSurfacePersistencyContext context, AreaBookExportToSchedule kind,
+            AreaBookScheduleTagType tagType, Parameters idParameter, Parameters levelParameter, ref Autodesk.Revit.DB.Element tag)
+        {
+            tag = null;
+            if (context == null || context.AreaCalculationType == null || context.Element == null)
+                return ResultStatus.kInvalidInput;
+            DrxUtils.DrxBitFlag flags = context.AreaCalculationType.ExportToSchedule;
+            if (!flags.isSetFlag((uint)AreaBookExportToSchedule.kGenerateProjectData) || !flags.isSetFlag((uint)kind))
+                return ResultStatus.kOk;
+            if (context.ExportToScheduleType == DrxSurfacePersistencyContext.EExportToScheduleType.kCountItems)
+            {
+                context.ExportToScheduleItemNumber++;
+                return ResultStatus.kOk;
+            }
+            if (context.ExportToScheduleType != DrxSurfacePersistencyContext.EExportToScheduleType.kExportData)
+                return ResultStatus.kOk;
+
+            DrxDataManagers.DrxAreaTagManager tagManager = DrxDataManagers.DrxAreaTagManager.instance();
+            tag = mScheduleElementId.getElement() ?? tagManager.getScheduleTag(context.Element, idParameter);
+            if (tag == null)
+                tagManager.createScheduleTag(context.Element, tagType, ref tag);
+            else
+                tagManager.repositionScheduleTag(context.Element, tagType, false, false, tag);
+            if (tag == null)
+                return ResultStatus.kFail;
+            mScheduleElementId.setElement(tag);
+            context.ElementIdArray.add(tag.Id);
+            if (context.ExportToScheduleAlgorithm != null)
+            {
+                context.ExportToScheduleAlgorithm.makeStep();
+                context.ExportToScheduleAlgorithm.makeStep2();
+            }
+
+            DrxParameters.DrxParametersManager manager = DrxParameters.DrxParametersManager.instance();
+            Autodesk.Revit.DB.Level level = null;
+            DrxUtils.DrxUtil.getLevel(context.Element, true, ref level);
+            manager.setParameter(tag, idParameter, context.Element.Id.IntegerValue);
+            manager.setParameter(tag, levelParameter, level != null ? level.Name : string.Empty);
+            manager.setParameter(tag, Parameters.kABLivingArea, mLivingArea);
+            manager.setParameter(tag, Parameters.kABUnfinishedArea, mUnfinishedArea);
+            manager.setParameter(tag, Parameters.kABRealArea, mRealArea);
+            return manager.setParameter(tag, Parameters.kABCircumference, mCircumference);
+        }
+
+        /// <summary>
         /// Derived types must override this; otherwise kNoImplementation is returned.
         /// </summary>
         public virtual ResultStatus computeArea(DrxAreaCalculationContext context)

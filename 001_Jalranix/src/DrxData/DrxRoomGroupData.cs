@@ -96,6 +96,16 @@ namespace Jalranix.DrxData
 		{
 			if(context == null || context.Element == null)
 				return DrxEnums.ResultStatus.kInvalidInput;
+			if(context.Type == DrxEnums.PersistencyType.kSchedule)
+			{
+				// The group's row of the area schedules: its tag gets its name and number too.
+				Autodesk.Revit.DB.Element tag = null;
+				DrxEnums.ResultStatus status = exportToSchedule(context as DrxSurfacePersistencyContext, DrxEnums.AreaBookExportToSchedule.kRoomgroupData,
+					DrxEnums.AreaBookScheduleTagType.kRoomGroup, DrxEnums.Parameters.kABRoomGroupID, DrxEnums.Parameters.kABRoomGroupLevel, ref tag);
+				DrxParametersManager.instance().setParameter(tag, DrxEnums.Parameters.kABRoomGroupName, mName ?? string.Empty);
+				DrxParametersManager.instance().setParameter(tag, DrxEnums.Parameters.kABRoomGroupNumber, mNumber ?? string.Empty);
+				return status;
+			}
 			if(context.Type != DrxEnums.PersistencyType.kElementParameters)
 				return DrxEnums.ResultStatus.kOk;
 			DrxResourceManager resMgr = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kDrxBase_Project);

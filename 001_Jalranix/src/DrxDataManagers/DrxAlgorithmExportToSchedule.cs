@@ -137,7 +137,7 @@ namespace Jalranix.DrxDataManagers
                         makeStep();
                     }
 
-                    resultStatus = purgeUnusedExportToScheduleElements();
+                    resultStatus = purgeUnusedExportToScheduleElements(exportToSchedulePersistencyContext.ElementIdArray);
                 }
             }
 
@@ -151,11 +151,11 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
-        /// Deletes the schedule tags of the project that this export neither created nor moved:
-        /// their data is gone or no longer exports. (Written from its caller: the decompiled class
-        /// came without it.)
+        /// Deletes the schedule tags of the project that this export neither wrote (used) nor
+        /// created or moved for a floor area: their data is gone or no longer exports. (Written
+        /// from its caller: the decompiled class came without it.)
         /// </summary>
-        protected DrxEnums.ResultStatus purgeUnusedExportToScheduleElements()
+        protected DrxEnums.ResultStatus purgeUnusedExportToScheduleElements(DrxElementIdArray used)
         {
             DrxAreaTagManager tagManager = DrxAreaTagManager.instance();
             using (Autodesk.Revit.DB.ElementArray tags = new Autodesk.Revit.DB.ElementArray())
@@ -169,7 +169,8 @@ namespace Jalranix.DrxDataManagers
                 System.Collections.Generic.List<Autodesk.Revit.DB.Element> unused = new System.Collections.Generic.List<Autodesk.Revit.DB.Element>();
                 foreach (Autodesk.Revit.DB.Element tag in tags)
                 {
-                    if (!tagManager.isFloorAreaScheduleTagExported(tag))
+                    int index = -1;
+                    if (!tagManager.isFloorAreaScheduleTagExported(tag) && !used.find(tag.Id, ref index))
                     {
                         unused.Add(tag);
                     }

@@ -138,6 +138,31 @@ namespace Jalranix.DrxDataManagers
         }//createScheduleTag
 
         /// <summary>
+        /// The project's schedule tag whose idParameter holds the owner's id (the tag an earlier
+        /// export wrote the owner's row to), else null. (Written from its caller, the rows'
+        /// export to schedule.)
+        /// </summary>
+        public Element getScheduleTag(Element owningElement, Parameters idParameter)
+        {
+            using (ElementArray tags = new ElementArray())
+            {
+                if (null == owningElement || mFinishMaterialFamily.getAllElementsInProject(tags) != ResultStatus.kOk)
+                {
+                    return null;
+                }
+                foreach (Element tag in tags)
+                {
+                    int id = 0;
+                    if (DrxParameters.DrxParametersManager.instance().getParameter(tag, idParameter, ref id) == ResultStatus.kOk && id == owningElement.Id.IntegerValue)
+                    {
+                        return tag;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Moves an existing tag to where getScheduleTagLocation would place a new one. The
         /// returned status is the location status, not whether the move happened.
         /// </summary>

@@ -129,8 +129,8 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// Computes the rooms of the calculation type's selection (all rooms of the project when it
-      /// selects none), writes their areas to them and marks the calculation done (in the options
-      /// kept in the project).
+      /// selects none), writes their areas to them, computes its room groups, exports both to the
+      /// area schedules and marks the calculation done (in the options kept in the project).
       /// </summary>
       public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
       {
@@ -158,6 +158,21 @@ namespace Jalranix.DrxDataManagers
                   }
                }
                DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
+               // The selection's room groups sum their rooms' areas; then the rows of the rooms
+               // and groups go to the area schedules (the export's purge takes the tags whose data
+               // no longer exports), as the calculation's last step.
+               foreach (Element roomGroup in areaCalculationType.Selection.RoomGroups)
+               {
+                  DrxRoomGroupData roomGroupData = null;
+                  DrxRoomGroupManager.instance().getRoomGroupData(roomGroup, false, ref roomGroupData);
+               }
+               DrxRoomGroupManager.instance().computeRoomGroupDatas();
+               using (DrxAlgorithmExportToSchedule export = new DrxAlgorithmExportToSchedule())
+               {
+                  if (export.init() != ResultStatus.kOk || export.run() != ResultStatus.kOk)
+                     status = ResultStatus.kFail;
+                  export.end();
+               }
                completeAreaCalculation();
                // The calculation ran: the options kept in the project say so (Output reads it).
                DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;

@@ -824,6 +824,16 @@ namespace Jalranix.PrilavelData
         {
             if (context == null)
                 return ResultStatus.kNullReference;
+            if (context.Type == PersistencyType.kSchedule)
+            {
+                // The room's row of the area schedules: its tag gets its name and number too.
+                Element tag = null;
+                ResultStatus status = exportToSchedule(context as DrxSurfacePersistencyContext, AreaBookExportToSchedule.kRoomData,
+                    AreaBookScheduleTagType.kRoom, Parameters.kABRoomID, Parameters.kABRoomLevel, ref tag);
+                DrxParametersManager.instance().setParameter(tag, Parameters.kABRoomName, mName ?? string.Empty);
+                DrxParametersManager.instance().setParameter(tag, Parameters.kABRoomNumber, mNumber ?? string.Empty);
+                return status;
+            }
             if (context.Type != PersistencyType.kXML)
                 return ResultStatus.kOk;
             Element room = context.Element;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
@@ -86,8 +87,9 @@ namespace Jalranix.Tests.p001
         }
 
         // Calculate as the host runs it: the dialog's selection button opens the room selection,
-        // where all rooms are checked; Compute writes each selected room's areas (office 4 x 3,
-        // store 2 x 2) and OK closes the dialog.
+        // where all rooms are checked; the project data of the rooms is generated (confirmed);
+        // Compute writes each selected room's areas (office 4 x 3, store 2 x 2) to the room and
+        // to its area schedule tag, and OK closes the dialog.
         [Fact]
         public void CalculateComputesTheSelectedRoomsAreas()
         {
@@ -102,20 +104,28 @@ namespace Jalranix.Tests.p001
                 // The selection opens its dialog from the form's own message loop, as a click does.
                 Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
                 {
-                    DrxPropertyArray selection = null;
-                    Dialogs.Find<DrxUiPropertyListView>(form).PropertyArrayArray.getPropertyArray(ref selection, "Selection");
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray selection = null, projectData = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref selection, "Selection");
                     ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
+                    grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
+                    grid.getCell((DrxPropertyBase)projectData.get("Generate project data")).Value = true;
+                    grid.getCell((DrxPropertyBase)projectData.get("Generate room")).Value = true;
                     Dialogs.Press(form, "Compute");
                     Dialogs.Press(form, "OK");
                 })), rooms =>
                 {
                     Dialogs.Press(rooms, "btnRoomsCheckAll");
                     Dialogs.Press(rooms, "OK");
-                });
+                }, confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Continue")).Text));
                 string message = "";
                 Assert.Equal(Result.Succeeded, new DrxAreaCalculationCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 Assert.Equal(12.0, document.GetElement(new ElementId(20)).LookupParameter("Real Area").AsDouble(), 9);
                 Assert.Equal(4.0, document.GetElement(new ElementId(21)).LookupParameter("Living Area").AsDouble(), 9);
+                Element tag = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_SpecialityEquipment).WhereElementIsNotElementType()
+                    .Single(e => e.LookupParameter("AB Room ID").AsInteger() == 20);
+                Assert.Equal("Office", tag.LookupParameter("AB Room Name").AsString());
+                Assert.Equal(12.0, tag.LookupParameter("AB Real Area").AsDouble(), 9);
                 app.OnShutdown(host);
             }
             finally
