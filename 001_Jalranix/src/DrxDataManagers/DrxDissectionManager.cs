@@ -55,17 +55,48 @@ namespace Jalranix.DrxDataManagers
          return ResultStatus.kNotExecutable;
       }
 
+      /// <summary>
+      /// A cloned dissection number that lost its room is deleted (as the height-under-roof
+      /// manager does with its cloned symbols); one that still has its room stays.
+      /// </summary>
       public virtual ResultStatus fixClonedElementData(DrxParametersData data)
       {
-         return ResultStatus.kOk;
+         if (data == null || data.Element == null)
+            return ResultStatus.kInvalidData;
+         DrxDissectionNumberData numberData = data as DrxDissectionNumberData;
+         if (data.GetType() != typeof(DrxDissectionNumberData))
+            return ResultStatus.kNotCompatible;
+         return numberData.Room == null ? DrxUtil.deleteElement(data.Element, true) : ResultStatus.kOk;
+      }
+
+      /// <summary>
+      /// Places a dissection number for imported number data at its stored location, in its
+      /// owner view, and writes the number's parameters onto it (as the room group and floor
+      /// managers do for their tags).
+      /// </summary>
+      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+      {
+         if (data == null)
+            return ResultStatus.kInvalidData;
+         if (context != WorkingElementDataContext.kImportData || !(data.ParametersData is DrxDissectionNumberData))
+            return ResultStatus.kOk;
+         mDissectionNumberFamily.getFamilyTypes();
+         AnnotationSymbolType symbolType = mDissectionNumberFamily.FirstAnnotationSymbolType;
+         if (symbolType == null)
+            return ResultStatus.kFail;
+         View view = data.OwnerViewId.getElementView();
+         AnnotationSymbol symbol = null;
+         DrxElementFactory.instance().newInstance(data.Location, symbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
+         if (symbol == null)
+            return ResultStatus.kFail;
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         {
+            persistencyContext.Element = symbol;
+            return data.setParameters(persistencyContext);
+         }
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
-      {
-         return ResultStatus.kOk;
-      }
-
-      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
       {
          return ResultStatus.kOk;
       }

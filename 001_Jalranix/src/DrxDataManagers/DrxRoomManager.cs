@@ -430,17 +430,46 @@ namespace Jalranix.DrxDataManagers
          return roomData == null ? ResultStatus.kNotExecutable : status;
       }
 
+      /// <summary>
+      /// A cloned room keeps its room (the host's) but gives up the references its data copied
+      /// from the original: the original's schedule tag and room groups (the next calculation
+      /// exports its own row); its data is written to it again.
+      /// </summary>
       public virtual ResultStatus fixClonedElementData(DrxParametersData data)
       {
-         return ResultStatus.kOk;
+         if (data == null || data.Element == null)
+            return ResultStatus.kInvalidData;
+         PrilavelRoomData roomData = data as PrilavelRoomData;
+         if (data.GetType() != typeof(PrilavelRoomData))
+            return ResultStatus.kNotCompatible;
+         roomData.ScheduleElementId.reset();
+         roomData.RoomGroupIds.Clear();
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+         {
+            persistencyContext.Element = data.Element;
+            return roomData.setParameters(persistencyContext);
+         }
+      }
+
+      /// <summary>
+      /// Imported (or cloned) room data is written to its room in the module's own form; the
+      /// room itself stays, and the pass that updates references has nothing to do for it.
+      /// </summary>
+      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+      {
+         if (data == null)
+            return ResultStatus.kInvalidData;
+         PrilavelRoomData roomData = data.ParametersData as PrilavelRoomData;
+         if ((context != WorkingElementDataContext.kImportData && context != WorkingElementDataContext.kClonedElements) || roomData?.Element == null)
+            return ResultStatus.kOk;
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+         {
+            persistencyContext.Element = roomData.Element;
+            return roomData.setParameters(persistencyContext);
+         }
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
-      {
-         return ResultStatus.kOk;
-      }
-
-      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
       {
          return ResultStatus.kOk;
       }
