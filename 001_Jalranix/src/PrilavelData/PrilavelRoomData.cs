@@ -517,6 +517,10 @@ namespace Jalranix.PrilavelData
             if (room == null || mainSubRoom == null)
                 return ResultStatus.kInvalidData;
             context.Room = this;
+            // Heights under the roof are gathered anew on an update (computeHeightUnderRoofData
+            // appends): the ones of an earlier computation are dropped.
+            if (context.UpdateHeightUnderRoof == YesNo.kYes)
+                mHeightUnderRoofDataArray.Clear();
 
             mainSubRoom.Profile.removeAllRings();
             ResultStatus status = mainSubRoom.Profile.addRingsFrom(room.GetBoundarySegments(DrxGeometryUtils.getSpatialElementBoundaryOptions()));
