@@ -87,6 +87,14 @@ namespace Jalranix.DrxData.DrxProperties
         }
 
         /// <summary>
+        /// The grid shows the text in a combo box cell, which the list fills with the entries.
+        /// </summary>
+        public override DataGridViewCell createDataGridViewCell()
+        {
+            return new DataGridViewComboBoxCell();
+        }
+
+        /// <summary>
         /// A grid's combo box lets the user type only when new entries are allowed.
         /// </summary>
         public override ResultStatus eventBeginEdit(DataGridViewCell cell, DataGridViewEditingControlShowingEventArgs e)
