@@ -23,7 +23,7 @@ namespace Jalranix.Tests.p001
 
         // The computed rooms put out by the international standard's NFA output: per level its
         // name, one row a room (number, name, area) and the level's total; the total of both levels
-        // last. The rows without the rooms' names (whose reading the calculation owns).
+        // last.
         static string[][] output(bool bCSV)
         {
             string[][] rows = null;
@@ -56,14 +56,14 @@ namespace Jalranix.Tests.p001
                 }
                 if (bCSV)
                 {
-                    rows = File.ReadAllLines(Path.Combine(dir, type.Name + "_NFA.csv")).Select(l => l.Split(',', ';').Take(4).Select(c => c.Trim()).Where((c, i) => i != 2 || c == "Total").ToArray()).ToArray();
+                    rows = File.ReadAllLines(Path.Combine(dir, type.Name + "_NFA.csv")).Select(l => l.Split(',', ';').Take(4).Select(c => c.Trim()).ToArray()).ToArray();
                     return;
                 }
                 using (XLWorkbook book = new XLWorkbook(Path.Combine(dir, "areas_" + type.Name + ".xlsx")))
                 {
                     IXLWorksheet sheet = book.Worksheet(1);
                     rows = Enumerable.Range(1, sheet.LastRowUsed().RowNumber())
-                        .Select(r => Enumerable.Range(1, 4).Select(c => sheet.Cell(r, c).GetFormattedString()).Where((c, i) => i != 2 || c == "Total").ToArray()).ToArray();
+                        .Select(r => Enumerable.Range(1, 4).Select(c => sheet.Cell(r, c).GetFormattedString()).ToArray()).ToArray();
                 }
             });
             return rows;
@@ -71,9 +71,9 @@ namespace Jalranix.Tests.p001
 
         static readonly string[][] Expected =
         {
-            new[] { "Level 1", "", "" }, new[] { "", "1", "12.00" }, new[] { "", "", "Total", "12.00" },
-            new[] { "Level 2", "", "" }, new[] { "", "2", "10.00" }, new[] { "", "", "Total", "10.00" },
-            new[] { "Total", "", "22.00" },
+            new[] { "Level 1", "", "", "" }, new[] { "", "1", "Office", "12.00" }, new[] { "", "", "Total", "12.00" },
+            new[] { "Level 2", "", "", "" }, new[] { "", "2", "Store", "10.00" }, new[] { "", "", "Total", "10.00" },
+            new[] { "Total", "", "", "22.00" },
         };
 
         [Fact]
