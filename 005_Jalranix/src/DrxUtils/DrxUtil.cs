@@ -1025,7 +1025,8 @@ namespace Jalranix.DrxUtils
 
         /// <summary>
         /// The element's level; with bCheckHost an element without a level of its own takes its
-        /// host's level. (Written from the callers.)
+        /// host's level, or a view's element (a group or floor area tag) the level of the plan it
+        /// stands in. (Written from the callers.)
         /// </summary>
         public static ResultStatus getLevel(Element elem, bool bCheckHost, ref Level level)
         {
@@ -1035,6 +1036,8 @@ namespace Jalranix.DrxUtils
             level = elem.Document.GetElement(elem.LevelId) as Level;
             if (level == null && bCheckHost && elem is FamilyInstance instance && instance.Host != null)
                 level = elem.Document.GetElement(instance.Host.LevelId) as Level;
+            if (level == null && bCheckHost && elem.OwnerViewId != null)
+                level = (elem.Document.GetElement(elem.OwnerViewId) as View)?.GenLevel;
             return (level != null) ? ResultStatus.kOk : ResultStatus.kNotFound;
         }
 
