@@ -86,10 +86,36 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Calculate as the host runs it: the dialog's selection button opens the room selection,
-        // where all rooms are checked; the project data of the rooms is generated (confirmed);
-        // Compute writes each selected room's areas (office 4 x 3, store 2 x 2) to the room and
-        // to its area schedule tag, and OK closes the dialog.
+        // Runs Calculate as its button does: the dialog's selection button opens the room
+        // selection (from the form's own message loop, as a click does), where all rooms and room
+        // groups are checked; the project data of the given kinds ("room", "roomgroup") is
+        // generated (confirmed); Compute, then OK.
+        internal static Result calculate(UIApplication uiapp, params string[] generate)
+        {
+            Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
+            {
+                DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                DrxPropertyArray selection = null, projectData = null;
+                grid.PropertyArrayArray.getPropertyArray(ref selection, "Selection");
+                ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
+                grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
+                foreach (string kind in new[] { "project data" }.Concat(generate))
+                    grid.getCell((DrxPropertyBase)projectData.get("Generate " + kind)).Value = true;
+                Dialogs.Press(form, "Compute");
+                Dialogs.Press(form, "OK");
+            })), rooms =>
+            {
+                Dialogs.Press(rooms, "btnRoomsCheckAll");
+                Dialogs.Press(rooms, "btnGroupsCheckAll");
+                Dialogs.Press(rooms, "OK");
+            }, confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Continue")).Text));
+            string message = "";
+            return new DrxAreaCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+        }
+
+        // Calculate writes each selected room's areas (office 4 x 3, store 2 x 2) to the room and
+        // to its area schedule tag, and the areas of the group of both (added before) to the
+        // group's schedule tag.
         [Fact]
         public void CalculateComputesTheSelectedRoomsAreas()
         {
@@ -101,31 +127,18 @@ namespace Jalranix.Tests.p001
             try
             {
                 Document document = host.UIApp.OpenAndActivateDocument(path).Document;
-                // The selection opens its dialog from the form's own message loop, as a click does.
-                Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
-                {
-                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
-                    DrxPropertyArray selection = null, projectData = null;
-                    grid.PropertyArrayArray.getPropertyArray(ref selection, "Selection");
-                    ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
-                    grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
-                    grid.getCell((DrxPropertyBase)projectData.get("Generate project data")).Value = true;
-                    grid.getCell((DrxPropertyBase)projectData.get("Generate room")).Value = true;
-                    Dialogs.Press(form, "Compute");
-                    Dialogs.Press(form, "OK");
-                })), rooms =>
-                {
-                    Dialogs.Press(rooms, "btnRoomsCheckAll");
-                    Dialogs.Press(rooms, "OK");
-                }, confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Continue")).Text));
+                host.UIApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20), new ElementId(21) });
                 string message = "";
-                Assert.Equal(Result.Succeeded, new DrxAreaCalculationCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new DrxRoomGroupAddCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, calculate(host.UIApp, "room", "roomgroup"));
                 Assert.Equal(12.0, document.GetElement(new ElementId(20)).LookupParameter("Real Area").AsDouble(), 9);
                 Assert.Equal(4.0, document.GetElement(new ElementId(21)).LookupParameter("Living Area").AsDouble(), 9);
-                Element tag = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_SpecialityEquipment).WhereElementIsNotElementType()
-                    .Single(e => e.LookupParameter("AB Room ID").AsInteger() == 20);
+                Element[] tags = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_SpecialityEquipment).WhereElementIsNotElementType().ToArray();
+                Element tag = tags.Single(e => e.LookupParameter("AB Room ID").AsInteger() == 20);
                 Assert.Equal("Office", tag.LookupParameter("AB Room Name").AsString());
                 Assert.Equal(12.0, tag.LookupParameter("AB Real Area").AsDouble(), 9);
+                Element groupTag = tags.Single(e => e.LookupParameter("AB Room Group Number")?.AsString() == "1");
+                Assert.Equal(16.0, groupTag.LookupParameter("AB Real Area").AsDouble(), 9);
                 app.OnShutdown(host);
             }
             finally
