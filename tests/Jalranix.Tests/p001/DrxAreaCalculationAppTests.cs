@@ -89,7 +89,7 @@ namespace Jalranix.Tests.p001
         // Runs Calculate as its button does: the dialog's selection button opens the room
         // selection (from the form's own message loop, as a click does), where all rooms and room
         // groups are checked; the project data of the given kinds ("room", "roomgroup") is
-        // generated (confirmed); Compute, then OK.
+        // generated (confirmed where it was off); Compute, then OK.
         internal static Result calculate(UIApplication uiapp, params string[] generate)
         {
             Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
@@ -100,7 +100,12 @@ namespace Jalranix.Tests.p001
                 ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
                 grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
                 foreach (string kind in new[] { "project data" }.Concat(generate))
-                    grid.getCell((DrxPropertyBase)projectData.get("Generate " + kind)).Value = true;
+                {
+                    DataGridViewCell cell = grid.getCell((DrxPropertyBase)projectData.get("Generate " + kind));
+                    if (kind == "project data" && !(bool)cell.Value)
+                        Dialogs.Answer(confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Continue")).Text));
+                    cell.Value = true;
+                }
                 Dialogs.Press(form, "Compute");
                 Dialogs.Press(form, "OK");
             })), rooms =>
@@ -108,7 +113,7 @@ namespace Jalranix.Tests.p001
                 Dialogs.Press(rooms, "btnRoomsCheckAll");
                 Dialogs.Press(rooms, "btnGroupsCheckAll");
                 Dialogs.Press(rooms, "OK");
-            }, confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Continue")).Text));
+            });
             string message = "";
             return new DrxAreaCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }

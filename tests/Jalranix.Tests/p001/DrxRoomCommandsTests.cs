@@ -182,15 +182,21 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
-        // them again on the next.
+        // After a calculation that generated the rooms' project data (their area schedule tags
+        // placed anew, the two the model held purged), Show/Hide IDs hides the area book's tags in
+        // the active view on its first press and shows them again on the next.
         [Fact]
         public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
         {
             withApp(Rooms, uiapp =>
             {
-                Autodesk.Revit.DB.View plan = uiapp.ActiveUIDocument.Document.ActiveView;
-                ElementId[] tags = { new ElementId(410), new ElementId(411) };
+                Document document = uiapp.ActiveUIDocument.Document;
+                Autodesk.Revit.DB.View plan = document.ActiveView;
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
+                ElementId[] tags = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
+                    .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id).ToArray();
+                Assert.Equal(2, tags.Length);
+                Assert.DoesNotContain(new ElementId(410), tags);
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
                 Assert.False(plan.IsHidden(new ElementId(420)));
