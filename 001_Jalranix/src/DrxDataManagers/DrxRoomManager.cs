@@ -295,7 +295,26 @@ namespace Jalranix.DrxDataManagers
 
       public DrxRoomTagMap RoomTagMap { get { return mRoomTagMap; } }
 
-      public List<DrxRoomCategoryData> RoomCategories { get { return mRoomCategories; } }
+      /// <summary>
+      /// The room categories: the room assignment types of the project (the items of the room
+      /// assignment dictionary, read from its family's types), read anew on each call.
+      /// </summary>
+      public List<DrxRoomCategoryData> RoomCategories
+      {
+         get
+         {
+            mRoomCategories.Clear();
+            DrxDictionaryBaseData dictionary = DrxDictionaryManager.instance().getDictionary("JALRANIX_DICTIONARY_ROOM_ASSIGNEMENT_STYLE");
+            DrxArrayContext items = dictionary?.getDictionaryItems();
+            for (int i = 0; items != null && i < items.size(); ++i)
+            {
+               DrxRoomCategoryData category = (items.getAt(i) as DrxRoomCategoryDictionaryItemData)?.RoomCategoryData;
+               if (category != null)
+                  mRoomCategories.Add(category);
+            }
+            return mRoomCategories;
+         }
+      }
 
       public YesNo RoomAssignmentsFileFound { get { return mRoomAssignmentsFileFound; } }
 
