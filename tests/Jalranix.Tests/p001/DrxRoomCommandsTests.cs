@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.DrxApplication;
+using Jalranix.DrxData.DrxProperties;
+using Jalranix.DrxUi;
 using Xunit;
 
 namespace Jalranix.Tests.p001
@@ -67,8 +69,9 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Edit Rooms shows the selected room's name and number; what is typed and confirmed with
-        // OK is written to the room, with the room's area data in its shared parameters.
+        // Edit Rooms shows the selected room's name and number and offers the room assignment
+        // types of the family as room types; what is typed or chosen and confirmed with OK is
+        // written to the room, with the room's area data in its shared parameters.
         [Fact]
         public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
         {
@@ -80,6 +83,12 @@ namespace Jalranix.Tests.p001
                     Assert.Equal("101", Dialogs.Find<TextBox>(form, "edtNumber").Text);
                     Dialogs.Find<ComboBox>(form, "cmbName").Text = "Lab";
                     Dialogs.Find<TextBox>(form, "edtNumber").Text = "105";
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray room = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref room, "Room");
+                    DataGridViewComboBoxCell type = (DataGridViewComboBoxCell)grid.getCell((DrxPropertyBase)room.get("Room type"));
+                    Assert.Equal(new[] { "Living", "Not defined", "Storage" }, type.Items.Cast<string>().OrderBy(t => t));
+                    type.Value = "Storage";
                     Dialogs.Press(form, "btnOK");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
@@ -87,6 +96,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
                 Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
+                Assert.Equal("Storage", room.LookupParameter("Room Category").AsString());
             });
         }
 
