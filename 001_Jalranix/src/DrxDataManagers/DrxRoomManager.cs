@@ -129,8 +129,8 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// Computes the rooms of the calculation type's selection (all rooms of the project when it
-      /// selects none), writes their areas to them and marks the calculation done (in the options
-      /// kept in the project).
+      /// selects none), writes their areas to them, computes its room groups, exports both to the
+      /// area schedules and marks the calculation done (in the options kept in the project).
       /// </summary>
       public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
       {
@@ -158,6 +158,21 @@ namespace Jalranix.DrxDataManagers
                   }
                }
                DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
+               // The selection's room groups sum their rooms' areas; then the rows of the rooms
+               // and groups go to the area schedules (the export's purge takes the tags whose data
+               // no longer exports), as the calculation's last step.
+               foreach (Element roomGroup in areaCalculationType.Selection.RoomGroups)
+               {
+                  DrxRoomGroupData roomGroupData = null;
+                  DrxRoomGroupManager.instance().getRoomGroupData(roomGroup, false, ref roomGroupData);
+               }
+               DrxRoomGroupManager.instance().computeRoomGroupDatas();
+               using (DrxAlgorithmExportToSchedule export = new DrxAlgorithmExportToSchedule())
+               {
+                  if (export.init() != ResultStatus.kOk || export.run() != ResultStatus.kOk)
+                     status = ResultStatus.kFail;
+                  export.end();
+               }
                completeAreaCalculation();
                // The calculation ran: the options kept in the project say so (Output reads it).
                DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -280,7 +295,26 @@ namespace Jalranix.DrxDataManagers
 
       public DrxRoomTagMap RoomTagMap { get { return mRoomTagMap; } }
 
-      public List<DrxRoomCategoryData> RoomCategories { get { return mRoomCategories; } }
+      /// <summary>
+      /// The room categories: the room assignment types of the project (the items of the room
+      /// assignment dictionary, read from its family's types), read anew on each call.
+      /// </summary>
+      public List<DrxRoomCategoryData> RoomCategories
+      {
+         get
+         {
+            mRoomCategories.Clear();
+            DrxDictionaryBaseData dictionary = DrxDictionaryManager.instance().getDictionary("JALRANIX_DICTIONARY_ROOM_ASSIGNEMENT_STYLE");
+            DrxArrayContext items = dictionary?.getDictionaryItems();
+            for (int i = 0; items != null && i < items.size(); ++i)
+            {
+               DrxRoomCategoryData category = (items.getAt(i) as DrxRoomCategoryDictionaryItemData)?.RoomCategoryData;
+               if (category != null)
+                  mRoomCategories.Add(category);
+            }
+            return mRoomCategories;
+         }
+      }
 
       public YesNo RoomAssignmentsFileFound { get { return mRoomAssignmentsFileFound; } }
 
@@ -415,17 +449,46 @@ namespace Jalranix.DrxDataManagers
          return roomData == null ? ResultStatus.kNotExecutable : status;
       }
 
+      /// <summary>
+      /// A cloned room keeps its room (the host's) but gives up the references its data copied
+      /// from the original: the original's schedule tag and room groups (the next calculation
+      /// exports its own row); its data is written to it again.
+      /// </summary>
       public virtual ResultStatus fixClonedElementData(DrxParametersData data)
       {
-         return ResultStatus.kOk;
+         if (data == null || data.Element == null)
+            return ResultStatus.kInvalidData;
+         PrilavelRoomData roomData = data as PrilavelRoomData;
+         if (data.GetType() != typeof(PrilavelRoomData))
+            return ResultStatus.kNotCompatible;
+         roomData.ScheduleElementId.reset();
+         roomData.RoomGroupIds.Clear();
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+         {
+            persistencyContext.Element = data.Element;
+            return roomData.setParameters(persistencyContext);
+         }
+      }
+
+      /// <summary>
+      /// Imported (or cloned) room data is written to its room in the module's own form; the
+      /// room itself stays, and the pass that updates references has nothing to do for it.
+      /// </summary>
+      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+      {
+         if (data == null)
+            return ResultStatus.kInvalidData;
+         PrilavelRoomData roomData = data.ParametersData as PrilavelRoomData;
+         if ((context != WorkingElementDataContext.kImportData && context != WorkingElementDataContext.kClonedElements) || roomData?.Element == null)
+            return ResultStatus.kOk;
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
+         {
+            persistencyContext.Element = roomData.Element;
+            return roomData.setParameters(persistencyContext);
+         }
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
-      {
-         return ResultStatus.kOk;
-      }
-
-      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
       {
          return ResultStatus.kOk;
       }

@@ -252,6 +252,12 @@ namespace Jalranix.PrilavelData
                 {
                     mNumber = param.AsString();
                 }
+                // The room's name, as its number (the outputs list the rooms by both).
+                param = elem.get_Parameter(BuiltInParameter.ROOM_NAME);
+                if (param != null)
+                {
+                    mName = param.AsString();
+                }
 
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomLivingArea, ref mLivingArea);
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomUnfinishedArea, ref mUnfinishedArea);
@@ -511,6 +517,10 @@ namespace Jalranix.PrilavelData
             if (room == null || mainSubRoom == null)
                 return ResultStatus.kInvalidData;
             context.Room = this;
+            // Heights under the roof are gathered anew on an update (computeHeightUnderRoofData
+            // appends): the ones of an earlier computation are dropped.
+            if (context.UpdateHeightUnderRoof == YesNo.kYes)
+                mHeightUnderRoofDataArray.Clear();
 
             mainSubRoom.Profile.removeAllRings();
             ResultStatus status = mainSubRoom.Profile.addRingsFrom(room.GetBoundarySegments(DrxGeometryUtils.getSpatialElementBoundaryOptions()));
@@ -818,6 +828,16 @@ namespace Jalranix.PrilavelData
         {
             if (context == null)
                 return ResultStatus.kNullReference;
+            if (context.Type == PersistencyType.kSchedule)
+            {
+                // The room's row of the area schedules: its tag gets its name and number too.
+                Element tag = null;
+                ResultStatus status = exportToSchedule(context as DrxSurfacePersistencyContext, AreaBookExportToSchedule.kRoomData,
+                    AreaBookScheduleTagType.kRoom, Parameters.kABRoomID, Parameters.kABRoomLevel, ref tag);
+                DrxParametersManager.instance().setParameter(tag, Parameters.kABRoomName, mName ?? string.Empty);
+                DrxParametersManager.instance().setParameter(tag, Parameters.kABRoomNumber, mNumber ?? string.Empty);
+                return status;
+            }
             if (context.Type != PersistencyType.kXML)
                 return ResultStatus.kOk;
             Element room = context.Element;

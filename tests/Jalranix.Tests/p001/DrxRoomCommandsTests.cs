@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.DrxApplication;
+using Jalranix.DrxData.DrxProperties;
+using Jalranix.DrxUi;
 using Xunit;
 
 namespace Jalranix.Tests.p001
@@ -67,8 +69,9 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Edit Rooms shows the selected room's name and number; what is typed and confirmed with
-        // OK is written to the room, with the room's area data in its shared parameters.
+        // Edit Rooms shows the selected room's name and number and offers the room assignment
+        // types of the family as room types; what is typed or chosen and confirmed with OK is
+        // written to the room, with the room's area data in its shared parameters.
         [Fact]
         public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
         {
@@ -80,6 +83,12 @@ namespace Jalranix.Tests.p001
                     Assert.Equal("101", Dialogs.Find<TextBox>(form, "edtNumber").Text);
                     Dialogs.Find<ComboBox>(form, "cmbName").Text = "Lab";
                     Dialogs.Find<TextBox>(form, "edtNumber").Text = "105";
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray room = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref room, "Room");
+                    DataGridViewComboBoxCell type = (DataGridViewComboBoxCell)grid.getCell((DrxPropertyBase)room.get("Room type"));
+                    Assert.Equal(new[] { "Living", "Not defined", "Storage" }, type.Items.Cast<string>().OrderBy(t => t));
+                    type.Value = "Storage";
                     Dialogs.Press(form, "btnOK");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
@@ -87,6 +96,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
                 Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
+                Assert.Equal("Storage", room.LookupParameter("Room Category").AsString());
             });
         }
 
@@ -182,15 +192,21 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
-        // them again on the next.
+        // After a calculation that generated the rooms' project data (their area schedule tags
+        // placed anew, the two the model held purged), Show/Hide IDs hides the area book's tags in
+        // the active view on its first press and shows them again on the next.
         [Fact]
         public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
         {
             withApp(Rooms, uiapp =>
             {
-                Autodesk.Revit.DB.View plan = uiapp.ActiveUIDocument.Document.ActiveView;
-                ElementId[] tags = { new ElementId(410), new ElementId(411) };
+                Document document = uiapp.ActiveUIDocument.Document;
+                Autodesk.Revit.DB.View plan = document.ActiveView;
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
+                ElementId[] tags = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
+                    .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id).ToArray();
+                Assert.Equal(2, tags.Length);
+                Assert.DoesNotContain(new ElementId(410), tags);
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
                 Assert.False(plan.IsHidden(new ElementId(420)));
