@@ -839,6 +839,11 @@ namespace Jalranix.RrxData
             get { return mLeaderPosition; }
         }
 
+        public XYZ TagPosition
+        {
+            get { return mTagPosition; }
+        }
+
         public bool IsValid
         {
             // Valid means a positive id, an owning element that still resolves, and a state other

@@ -98,12 +98,14 @@ namespace Jalranix.RrxDataManagers
                 mIdsCache.RemoveAt(mIdsCache.Count - 1);
             mbIdsCacheChecked = false;
             mQuantityIdFamily.reset();
+            mFinishSymbolFamily.reset();
+            mFinishMaterialFamily.reset();
         }
 
         /// <summary>
-        /// Reads every quantity-id tag instance of the project once; entries without valid stored
-        /// data are skipped. The flag is set before the scan, so a failed scan is not repeated until
-        /// resetIdsCache.
+        /// Reads every finish symbol of the project once (the symbol keeps its quantity id's
+        /// data, as getParameters reads it); entries without valid stored data are skipped. The
+        /// flag is set before the scan, so a failed scan is not repeated until resetIdsCache.
         /// </summary>
         private ResultStatus checkIdsCache()
         {
@@ -112,7 +114,7 @@ namespace Jalranix.RrxDataManagers
             mbIdsCacheChecked = true;
             using (ElementArray elements = new ElementArray())
             {
-                ResultStatus result = mQuantityIdFamily.getAllElementsInProject(elements);
+                ResultStatus result = mFinishSymbolFamily.getAllElementsInProject(elements);
                 if (result != ResultStatus.kOk)
                     return result;
                 foreach (Element element in elements)

@@ -600,7 +600,7 @@ namespace Jalranix.RrxData
       if (msRoomGroupName == null)
         msRoomGroupName = string.Empty;
       RrxArray ids = new RrxArray(false, false, -1);
-      if (RrxQuantityIdManager.instance().getQuantityId(room, room, ref ids) == ResultStatus.kAlreadyInList)
+      if (RrxQuantityIdManager.instance().getQuantityId(room, room, ref ids) == ResultStatus.kNotModified)
       {
         RrxQuantityIdData data = ids.getAt(0) as RrxQuantityIdData;
         if (data != null)

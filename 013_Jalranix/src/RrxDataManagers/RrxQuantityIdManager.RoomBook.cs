@@ -38,6 +38,8 @@ namespace Jalranix.RrxDataManagers
                         ids.Add(data.TagElement.Id);
                     continue;
                 }
+                if (data.Element != null)
+                    ids.Add(data.Element.Id);
                 for (int tag = 0; tag < data.MaterialTags.size(); tag++)
                 {
                     RrxFinishMaterialData materialData = data.MaterialTags.getAt(tag) as RrxFinishMaterialData;
@@ -66,7 +68,7 @@ namespace Jalranix.RrxDataManagers
         // the finish symbols and finish materials, and the ids created while a dialog records.
         private RrxAlgorithm mAlgorithm;
         private readonly RrxFinishSymbolFamily mFinishSymbolFamily = new RrxFinishSymbolFamily();
-        private readonly RrxFinishMaterialFurnitureElementsFamily mFinishMaterialFamily = new RrxFinishMaterialFurnitureElementsFamily();
+        private readonly RrxFamily mFinishMaterialFamily = new RrxFamily("FileFamilyFinishMaterial", "", RrxFamily.Type.kSpecialtyEquipmentType);
         private List<RrxQuantityIdData> mRecordedNewIds;
 
         public RrxAlgorithm Algorithm
@@ -175,10 +177,35 @@ namespace Jalranix.RrxDataManagers
                 ElementId created = null;
                 ElementId inView = null;
                 ResultStatus result = data.flushData(ref created, ref inView);
+                if (result == ResultStatus.kOk && created != null && inView != null)
+                    result = createTag(data, created, inView);
                 if (result != ResultStatus.kOk && result != ResultStatus.kRemoved)
                     status = result;
             }
             return status;
+        }
+
+        /// <summary>
+        /// The finish symbol created (or found without its tag) by a flush gets its quantity id in
+        /// the view, its leader ending at the symbol; the symbol keeps the id's data.
+        /// </summary>
+        private ResultStatus createTag(RrxQuantityIdData data, ElementId symbolId, ElementId viewId)
+        {
+            Document document = RrxContext.currentContext().document();
+            Element symbol = document.GetElement(symbolId);
+            View view = document.GetElement(viewId) as View;
+            AnnotationSymbolType tagType = mQuantityIdFamily.FirstAnnotationSymbolType;
+            if (symbol == null || view == null || tagType == null || data.TagPosition == null)
+                return ResultStatus.kInvalidInput;
+            AnnotationSymbol tag = document.Create.NewFamilyInstance(data.TagPosition, tagType, view) as AnnotationSymbol;
+            if (tag == null)
+                return ResultStatus.kError;
+            tag.addLeader();
+            foreach (Leader leader in tag.GetLeaders())
+                leader.End = data.LeaderPosition;
+            data.TagElement = tag;
+            data.State = 1;
+            return data.setParameters(symbol);
         }
 
         /// <summary>
@@ -248,6 +275,16 @@ namespace Jalranix.RrxDataManagers
             data.OwningUniqueId = surfaceId;
             data.OwningSegment = segment;
             data.Trans = trans;
+            // The tag and the finish symbol are the first types of their families, shown in the
+            // floor plan of the room's level.
+            Level level = null;
+            View planView = null;
+            if (room != null)
+                RrxUtil.getLevel(room, ref level);
+            RrxUtil.getFirstFloorPlanViewByHeight(level == null ? 0.0 : level.ProjectElevation, ref planView);
+            mQuantityIdFamily.getFamilyTypes();
+            mFinishSymbolFamily.getFamilyTypes();
+            data.setTagParameters(null, null, mQuantityIdFamily.FirstSymbol, mFinishSymbolFamily.FirstSymbol, planView);
             // A new id gets its tag at the next flush.
             data.State = 2;
             mIdsCache.Add(data);
@@ -275,7 +312,8 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// All ids of the element in the room; kAlreadyInList when there is one at least.
+        /// All ids of the element in the room; kNotModified when there is one at least (a found id,
+        /// as the other lookups answer and setQuantityId takes it).
         /// </summary>
         public ResultStatus getQuantityId(Element elem, Element room, Transform trans, ref RrxArray ids)
         {
@@ -294,7 +332,7 @@ namespace Jalranix.RrxDataManagers
                     && (room == null || (data.OwningRoom != null && data.OwningRoom.Id == room.Id)))
                     ids.add(data);
             }
-            return ids.size() > 0 ? ResultStatus.kAlreadyInList : ResultStatus.kNotFound;
+            return ids.size() > 0 ? ResultStatus.kNotModified : ResultStatus.kNotFound;
         }
 
         public ResultStatus createQuantityId(int surfaceId, Element elem, Element room, ref RrxQuantityIdData data)
