@@ -63,6 +63,73 @@ namespace Jalranix.RrxData
 
     #region Class Methods
 
+    #region Public Persistency Methods
+    /// <summary>
+    /// RrxIPersistency: the export to the schedule, when the style exports this kind of surface
+    /// (written from the face array that hands it on: the decompiled class came without it). In
+    /// the counting pass the face counts one item; then its quantity, room and host are written
+    /// onto the finish symbol of its quantity id, a row of the room book's schedule.
+    /// </summary>
+    public override ResultStatus setParameters(RrxPersistencyContext context)
+    {
+      RrxSurfacePersistencyContext surfaceContext = context as RrxSurfacePersistencyContext;
+      RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+      if (surfaceContext == null || context.Type != PersistencyType.kSchedule)
+        return base.setParameters(context);
+      if (style == null || !style.ExportToScheduleType.isSetFlag((uint)getRoomSurfaceType()))
+        return ResultStatus.kOk;
+      if (surfaceContext.ExportToScheduleType == RrxSurfacePersistencyContext.EExportToScheduleType.kCountItems)
+      {
+        surfaceContext.ExportToScheduleItemNumber = Math.Max(surfaceContext.ExportToScheduleItemNumber, 0) + 1;
+        return ResultStatus.kOk;
+      }
+      RrxQuantityIdData quantityId = null;
+      Element symbol = null;
+      if (QuantityIds.Count > 0 && RrxQuantityIdManager.instance().getQuantityIdDataFromId(QuantityIds[0], ref quantityId) == ResultStatus.kOk)
+        symbol = quantityId.Element;
+      Autodesk.Revit.DB.Architecture.Room room = surfaceContext.RoomQuantityData == null ? null : surfaceContext.RoomQuantityData.Room;
+      if (symbol == null || room == null)
+        return ResultStatus.kOk;
+      RrxScheduleParametersManager schedule = RrxScheduleParametersManager.instance();
+      schedule.setParameter(symbol, Parameters.kRbiScheduleQuantityElementId, symbol.Id.IntegerValue);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleQuantityId, quantityId.Id);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleMainCategory, RrxUiConvertRmq.roomSurfaceTypeToString(getRoomSurfaceType()));
+      schedule.setParameter(symbol, Parameters.kRbiScheduleRoomId, room.Id.IntegerValue);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleRoomNumber, room.Number);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleRoomName, room.Name);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleRoomLevel, room.Level == null ? string.Empty : room.Level.Name);
+      if (Element != null)
+      {
+        schedule.setParameter(symbol, Parameters.kRbiScheduleHostElementId, Element.Id.IntegerValue);
+        schedule.setParameter(symbol, Parameters.kRbiScheduleHostElementName, Element.Name);
+      }
+      schedule.setParameter(symbol, Parameters.kRbiScheduleHostFaceId, ID);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleHostElementSurfaceName, Description);
+      Material material = mMaterialsData.Materials.Size > 0 ? mMaterialsData.Materials.getElementAt(0) as Material : null;
+      if (material != null)
+      {
+        schedule.setParameter(symbol, Parameters.kRbiScheduleMaterialFinishing, material.Name);
+        schedule.setParameter(symbol, Parameters.kRbiScheduleMaterialId, material.Id);
+      }
+      RrxWallFaceData wallFace = this as RrxWallFaceData;
+      if (wallFace != null)
+        schedule.setParameter(symbol, Parameters.kRbiScheduleHeightDepth, wallFace.Height);
+      schedule.setParameter(symbol, Parameters.kRbiScheduleSurfaceNet, Area);
+      // The gross area is the face's before its openings and other negative subareas.
+      double gross = 0.0;
+      for (int i = 0; i < mSubareas.size(); i++)
+      {
+        RrxSurfaceSubareaData subarea = mSubareas.getAt(i) as RrxSurfaceSubareaData;
+        if (subarea != null && subarea.SignPositive == YesNo.kYes)
+          gross += subarea.Area;
+      }
+      schedule.setParameter(symbol, Parameters.kRbiScheduleSurfaceGross, gross);
+      if (surfaceContext.ExportToScheduleAlgorithm != null)
+        surfaceContext.ExportToScheduleAlgorithm.makeStep2();
+      return ResultStatus.kOk;
+    }
+    #endregion
+
     #region Public Dialog Methods
     public ResultStatus createProperties(RrxProperties.RrxPropertyArray properties, 
                                          int propIndexArea, 

@@ -156,6 +156,24 @@ namespace Jalranix.RrxData
             return "DACH_DICTIONARY_RBI_CALCULATION_STYLE";
         }
         /// <summary>
+        /// RrxIPersistency: the export to the schedule hands each room's quantities on, in the
+        /// surface context the export step passes (written from that caller: the decompiled
+        /// class came without it); other contexts are not written here.
+        /// </summary>
+        public override ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.Type != PersistencyType.kSchedule)
+                return base.setParameters(context);
+            ResultStatus status = ResultStatus.kOk;
+            for (int i = 0; i < mRoomQuantityDataArray.size() && status == ResultStatus.kOk; i++)
+            {
+                RrxRoomQuantityData roomQuantityData = mRoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
+                if (roomQuantityData != null)
+                    status = roomQuantityData.setParameters(context);
+            }
+            return status;
+        }
+        /// <summary>
         /// RrxIDictionaryItemData.createProperties
         /// </summary>
         public virtual ResultStatus createProperties(RrxPropertyArrayArray properties)

@@ -74,6 +74,17 @@ namespace Jalranix.RrxData
             return new RrxSurfaceData();
         }
 
+        /// <summary>
+        /// RrxIPersistency: the export to the schedule goes on to the faces (written from the
+        /// room's surfaces, which hand the export on: the decompiled class came without it).
+        /// </summary>
+        public override ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.Type != PersistencyType.kSchedule)
+                return base.setParameters(context);
+            return mFaceArray.setParameters(context);
+        }
+
         public override ResultStatus createProperties(
             RrxPropertyArrayArray properties
         )

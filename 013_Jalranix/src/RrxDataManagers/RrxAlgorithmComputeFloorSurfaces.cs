@@ -478,6 +478,12 @@ namespace Jalranix.RrxDataManagers
 						rrxGeProfile.unionWith2(rrxBodyTouchData.Profile);
 					}
 				}
+				// A total of zero counts as empty (a face the floor touches along an edge only),
+				// as the slab copy answers.
+				if (RrxUtilDb.isEqual(dArea, 0.0))
+				{
+					return ResultStatus.kEmptyArray;
+				}
 				XYZ dirX = XYZ.BasisY;
 				FamilyInstance familyInstance = floorElem as FamilyInstance;
 				if (familyInstance != null)

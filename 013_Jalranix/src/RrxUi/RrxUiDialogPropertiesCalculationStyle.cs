@@ -1174,19 +1174,21 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// mButtonCompute_Click handler (written from the designer's wiring: the decompiled class
-        /// came without it): computes the quantities of the style shown, from scratch. The
-        /// updater's element data stays: the updater keeps it current, and its reset would drop
-        /// the element data registered at the start.
+        /// came without it): computes the quantities of the style shown, from scratch, once the
+        /// families it places are at hand (as the Brx copy checks them); its results and output
+        /// are then open. The updater's element data stays: the updater keeps it current, and
+        /// its reset would drop the element data registered at the start.
         /// </summary>
         protected virtual void mButtonCompute_Click(object sender, EventArgs e)
         {
             RrxRoomQuantityCalculationStyle style = getCurrentCalculationType();
-            if (style == null)
+            if (style == null || RrxRoomQuantitiesPrompt.checkFamilyFiles(false, style.ExportToSchedule) != RrxEnums.ResultStatus.kOk)
                 return;
             RrxRoomQuantityCalculationManager.instance().reset(resetCalcOptions: true);
             RrxBodyManager.instance().reset();
             if (RrxRoomQuantityCalculationManager.instance().computeRoomQuantityCalculation(style) == RrxEnums.ResultStatus.kOk)
                 RrxRoomQuantityCalculationManager.instance().completeRoomQuantityCalculation();
+            mButtonResults.Enabled = mButtonOutput.Enabled = style.RoomQuantityDataArray.size() > 0;
         }
 
         /// <summary>

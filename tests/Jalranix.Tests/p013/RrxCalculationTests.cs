@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -64,10 +66,13 @@ namespace Jalranix.Tests.p013
             {
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                Dialogs.Answer(form =>
+                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                // The project data prompt that the export opens is answered to generate them (the
+                // answer runs after the dialog shows, so that the prompt is answered in turn).
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
-                    foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
+                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
+                    foreach (DataGridViewRow row in grid.Rows)
                     {
                         string name = row.Cells[0].Value as string;
                         if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
@@ -75,13 +80,20 @@ namespace Jalranix.Tests.p013
                         if (name == "Output type")
                             row.Cells[1].Value = "CSV";
                     }
+                    // Export to schedules, then its surfaces (their rows open once it is set).
+                    foreach (DataGridViewRow row in grid.Rows)
+                        if (row.Cells[0].Value as string == "Export to schedules" && !row.Cells[1].ReadOnly)
+                            row.Cells[1].Value = true;
+                    foreach (DataGridViewRow row in grid.Rows)
+                        if (new[] { "Wall surfaces", "Floor surfaces", "Ceiling surfaces" }.Contains(row.Cells[0].Value as string))
+                            row.Cells[1].Value = true;
                     Dialogs.Press(form, "mButtonCompute");
                     RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
                     for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
                         if ((style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData).Room.Id.IntegerValue == 200)
                             office = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
                     Dialogs.Press(form, "OK");
-                });
+                })), form => Dialogs.All<Button>(form).First(b => b.Text.StartsWith("Generate")).PerformClick());
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 Assert.NotNull(office);
@@ -89,6 +101,11 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
                 Assert.Equal(700, office[RoomSurfaceType.kWall], 6);
+                // Exported to the schedule: each quantity id's finish symbol holds its surface.
+                Assert.Equal(new[] { "100: 200/200", "102: 200/200", "103: 150/150", "104: 150/150", "110: 300/300", "120: 300/300" },
+                    new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
+                        .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 6) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 6))
+                        .OrderBy(row => row).ToArray());
             }
             finally
             {
