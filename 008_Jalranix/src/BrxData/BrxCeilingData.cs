@@ -998,6 +998,21 @@ namespace Jalranix.BrxData
           resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingLayers, pFieldDefinitionDataArrayQuantityItem);
         }
       }
+      // The ceiling's totals of its layers and its ignore flag, at the slots EFields gives them and
+      // the configuration lists between the layers and the quantity ids (as the floor's).
+      Fields[] totals = { Fields.kBbiCeilingSurface, Fields.kBbiCeilingVolume, Fields.kBbiCeilingSideArea, Fields.kBbiCeilingCircumference };
+      for (int i = 0; i < totals.Length; i++)
+      {
+        BrxFieldDefinitionDataDouble total = new BrxFieldDefinitionDataDouble();
+        total.UiGroupData = pFieldDefinitionGroupData;
+        total.UiIndex = total.DataIndex = (int)EFields.kSurface + i;
+        total.UiReadOnly = true;
+        resultStatus = pFieldManager.addFieldDefinition(totals[i], total);
+      }
+      BrxFieldDefinitionDataBoolean ignore = new BrxFieldDefinitionDataBoolean();
+      ignore.UiGroupData = pFieldDefinitionGroupData;
+      ignore.UiIndex = ignore.DataIndex = (int)EFields.kIgnore;
+      resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingIgnore, ignore);
       {
         BrxFieldDefinitionDataIntegerArray pFieldDefinitionDataInteger;
 

@@ -1206,7 +1206,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
 				// Surface and volume are built from the subarea values with simple min/max
 				// calculations; side area and circumference use related min/max.
-				cdArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSurface, BrxFieldCalculationData.EType.kSimpleMinMax);
+				cdArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSurface, BrxFieldCalculationData.EType.kSimpleMinMax);
 				if (cdArea != null)
 				{
 					cdArea.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1236,7 +1236,7 @@ namespace Jalranix.BrxData
 				// volume
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerVolume, BrxFieldCalculationData.EType.kSimpleMinMax);
+				cdVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaVolume, BrxFieldCalculationData.EType.kSimpleMinMax);
 				if (cdVolume != null)
 				{
 					cdVolume.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1266,7 +1266,7 @@ namespace Jalranix.BrxData
 				// side area
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdSideArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSideArea, BrxFieldCalculationData.EType.kRelatedMinMax);
+				cdSideArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSideArea, BrxFieldCalculationData.EType.kRelatedMinMax);
 				if (cdSideArea != null)
 				{
 					cdSideArea.ParentFieldDefinitionData = fieldDefinitionData;
@@ -1296,7 +1296,7 @@ namespace Jalranix.BrxData
 				// circumference
 
 				fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				cdCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerCircumference, BrxFieldCalculationData.EType.kRelatedMinMax);
+				cdCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaCircumference, BrxFieldCalculationData.EType.kRelatedMinMax);
 				if (cdCircumference != null)
 				{
 					cdCircumference.ParentFieldDefinitionData = fieldDefinitionData;

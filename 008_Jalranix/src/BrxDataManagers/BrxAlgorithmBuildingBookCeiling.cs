@@ -294,7 +294,7 @@ namespace Jalranix.BrxDataManagers
                                         ceilingData.ParentData = currentCalculationType.BuildingData;
                                         // Totals are aggregated only after all layers and subareas
                                         // have been attached.
-                                        ceilingData.process(ProcessType.kProcessQuantities, null);
+                                        ceilingData.process(ProcessType.kUpdateQuantitySummation, null);
                                         cacheElementData.Computed = true;
                                         currentCalculationType.BuildingData.addQuantityData(EElementCategory.kCeilingsCompound, ceilingData);
                                     }
@@ -972,7 +972,7 @@ namespace Jalranix.BrxDataManagers
                 index++;
             }
             ceilingData.ParentData = buildingData;
-            ceilingData.process(ProcessType.kProcessQuantities, null);
+            ceilingData.process(ProcessType.kUpdateQuantitySummation, null);
             cacheCeilingData.Computed = true;
             return buildingData.addQuantityData(EElementCategory.kCeilingsCompound, ceilingData);
         }
