@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers
     {
       if (pData == null || elem == null)
         return null;
-      List<Solid> solids = BrxUtil.getSolids(elem);
+      List<Solid> solids = type == (int)ECommonBodyType.kBody_WithSubtractions ? getSolidsWithoutInsertCuts(elem) : BrxUtil.getSolids(elem);
       if (solids == null || solids.Count == 0)
         return null;
       Solid union = null;
@@ -53,6 +53,36 @@ namespace Jalranix.BrxDataManagers
       pData.Solid = brxSolid;
       this.mSolidCache.add(pData);
       return brxSolid;
+    }
+
+    /// <summary>
+    /// The solids of the element as it stands without the cuts its inserts (doors, windows,
+    /// openings) make in it, the body its callers keep as the solid without subtractions: read
+    /// with the inserts deleted in a sub-transaction that is rolled back. The inserts are kept as
+    /// the element's references (the elements its opening bodies are matched to). An element
+    /// without inserts, or read outside a transaction, gives its solids as they stand.
+    /// </summary>
+    private static List<Solid> getSolidsWithoutInsertCuts(Element elem)
+    {
+      IList<ElementId> inserts = (elem as HostObject)?.FindInserts(true, false, true, true);
+      if (inserts == null || inserts.Count == 0)
+        return BrxUtil.getSolids(elem);
+      BrxCacheManager.instance().setElementReferences(elem, new List<ElementId>(inserts));
+      using (BrxApplication.BrxSubTransaction subTransaction = new BrxApplication.BrxSubTransaction())
+      {
+        if (subTransaction.start() != Jalranix.BrxEnums.ResultStatus.kOk)
+          return BrxUtil.getSolids(elem);
+        try
+        {
+          BrxUtil.deleteElements(new List<ElementId>(inserts));
+          BrxUtil.documentRegenerate(elem.Document);
+          return BrxUtil.getSolids(elem);
+        }
+        finally
+        {
+          subTransaction.rollBack();
+        }
+      }
     }
   }
 }

@@ -1252,14 +1252,17 @@ namespace Jalranix.BrxDataManagers
 				}
 				if (cutSliced != null)
 				{
+					// The opening stands above the slice curve: its faces on the slice lie along the
+					// curve raised to the opening's foot.
+					Curve openingCurve = cachePartData.SliceCurve.CreateTransformed(Transform.CreateTranslation(XYZ.BasisZ * (cut.BoundingBox.Min.Z - cachePartData.SliceCurve.GetEndPoint(0).Z)));
 					using (FaceArray faces = new FaceArray())
 					{
-						cutSliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, faces);
+						cutSliced.getFacesOnTopOfCurve(openingCurve, XYZ.BasisZ, true, false, faces);
 						foreach (Face face in faces)
 						{
 							openingArea += face.Area;
 						}
-						opening.addFaces(faces, cachePartData.SliceCurve, XYZ.BasisZ, EFaceType.kElementSlice);
+						opening.addFaces(faces, openingCurve, XYZ.BasisZ, EFaceType.kElementSlice);
 					}
 				}
 				opening.setGeometry(cut, false);

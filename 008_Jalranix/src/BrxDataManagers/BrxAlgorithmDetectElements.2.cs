@@ -1075,12 +1075,22 @@ namespace Jalranix.BrxDataManagers
                     }
                     else
                     {
+                        // The first layer of the part's material that holds no part yet (the
+                        // finish layers on both faces may share a material), else the first of it.
+                        int firstOfMaterial = -1;
                         for( int ix = 0; ix < wallData.Layers.Count && layerIndex < 0; ix++ )
                         {
                             BrxData.BrxCacheLayerData candidate = wallData.Layers[ix];
                             if( candidate != null && candidate.TypeLayerData != null && candidate.TypeLayerData.NewMaterialId.CompareTo( materialId ) == 0 )
-                                layerIndex = ix;
+                            {
+                                if( firstOfMaterial < 0 )
+                                    firstOfMaterial = ix;
+                                if( candidate.Parts.Count == 0 )
+                                    layerIndex = ix;
+                            }
                         }
+                        if( layerIndex < 0 )
+                            layerIndex = firstOfMaterial;
                         if( layerIndex < 0 )
                             continue;
                     }

@@ -584,7 +584,8 @@ namespace Jalranix.BrxDataManagers
 		/// <summary>
 		/// The reveals of an insert of the wall: its opening body less the insert's own body,
 		/// split at the insert's location by a plane facing along the wall's orientation; the part
-		/// on the exterior side is the insert's exterior reveal, the rest its interior reveal.
+		/// on the exterior side is the insert's exterior reveal, the rest its interior reveal. An
+		/// insert that fills its opening has none.
 		/// </summary>
 		protected ResultStatus getInsertRevealsBodies(BrxCacheInsertData insertCacheData, BrxCacheWallData wallCacheData)
 		{
@@ -600,9 +601,10 @@ namespace Jalranix.BrxDataManagers
 			BrxSolid insertBody = BrxBodyManager.instance().getSolid(insert);
 			if(BrxSolid.isValid(insertBody))
 			{
-				BrxSolid rest = body.boolOper(insertBody, BrxBoolOperType.kBoolOperSubtract);
-				if(BrxSolid.isValid(rest))
-					body = rest;
+				// An insert that fills its opening leaves no reveals.
+				body = body.boolOper(insertBody, BrxBoolOperType.kBoolOperSubtract);
+				if(!BrxSolid.isValid(body))
+					return ResultStatus.kOk;
 			}
 
 			BrxSolid exterior = null;

@@ -11,6 +11,17 @@ namespace Autodesk.Revit.DB
         /// <summary>The solid's separate volumes: its faces grouped by shared corners.</summary>
         public static IList<Solid> SplitVolumes(Solid solid)
         {
+            // A solid of boxes: its boxes grouped by the faces they share.
+            if (solid.mBoxes != null)
+            {
+                var boxes = solid.mBoxes;
+                var owner = Enumerable.Range(0, boxes.Count).ToArray();
+                int top(int i) { while (owner[i] != i) i = owner[i] = owner[owner[i]]; return i; }
+                for (int i = 0; i < boxes.Count; i++)
+                    for (int j = i + 1; j < boxes.Count; j++)
+                        if (Solid.Touch(boxes[i], boxes[j])) owner[top(i)] = top(j);
+                return Enumerable.Range(0, boxes.Count).GroupBy(top).Select(g => Solid.FromBoxes(g.Select(i => boxes[i]).ToList())).ToList();
+            }
             var faces = solid.mFaces;
             var group = Enumerable.Range(0, faces.Count).ToArray();
             int root(int i) { while (group[i] != i) i = group[i] = group[group[i]]; return i; }

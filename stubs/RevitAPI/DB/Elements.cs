@@ -1,6 +1,7 @@
 // Revit API stand-in: Autodesk.Revit.DB element kinds (levels, walls, floors, roofs, ceilings,
 // families and instances, materials, views, groups, openings, model/detail curves, ...).
-// Geometry is built plainly: walls and floors are extrusions of their sketch.
+// Geometry is built plainly: walls and floors are extrusions of their sketch; a door or window
+// in a wall is the box of its type's width and height, cut out of the wall.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,8 +95,18 @@ namespace Autodesk.Revit.DB
             AddComputed(BuiltInParameter.CURVE_ELEM_LENGTH, StorageType.Double, () => (Location as LocationCurve)?.Curve.Length ?? 0);
             AddComputed(BuiltInParameter.HOST_AREA_COMPUTED, StorageType.Double, () => ((Location as LocationCurve)?.Curve.Length ?? 0) * Height);
         }
-        /// <summary>The wall as a box: its location curve offset by half its width, extruded by its height.</summary>
-        public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
+        /// <summary>
+        /// The wall as a box: its location curve offset by half its width, extruded by its height,
+        /// less the openings its doors and windows cut in it.
+        /// </summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var solid = Slab(0, 1).OfType<Solid>().FirstOrDefault();
+            if (solid == null) return new GeometryElement();
+            foreach (var opening in FindInserts(true, false, false, false).Select(id => mDoc.GetElement(id) as FamilyInstance).Select(i => i?.OpeningBox()).Where(b => b != null))
+                solid = BooleanOperationsUtils.ExecuteBooleanOperation(solid, opening, BooleanOperationsType.Difference);
+            return new GeometryElement(solid);
+        }
         /// <summary>The part of the box between the fractions a and b of its width, counted from the exterior face.</summary>
         internal GeometryElement Slab(double a, double b)
         {
@@ -212,7 +223,25 @@ namespace Autodesk.Revit.DB
         public override GeometryElement get_Geometry(Options options)
         {
             var g = Symbol?.get_Geometry(options);
+            if (g == null && OpeningBox() is Solid box) return new GeometryElement(box);
             return g == null ? null : new GeometryElement(new GeometryInstance(g, GetTransform()));
+        }
+        /// <summary>
+        /// A door or window in a wall, without geometry of its own: the box its type's width and
+        /// height take through the wall, centred on its point and standing on it; else null.
+        /// </summary>
+        internal Solid OpeningBox()
+        {
+            double Size(BuiltInParameter door, BuiltInParameter window) =>
+                (get_Parameter(door) ?? Symbol?.get_Parameter(door) ?? get_Parameter(window) ?? Symbol?.get_Parameter(window))?.AsDouble() ?? 0;
+            double width = Size(BuiltInParameter.DOOR_WIDTH, BuiltInParameter.WINDOW_WIDTH), height = Size(BuiltInParameter.DOOR_HEIGHT, BuiltInParameter.WINDOW_HEIGHT);
+            if (!(mHost is Wall wall) || !(Location is LocationPoint lp) || !((wall.Location as LocationCurve)?.Curve is Curve c) || width <= 0 || height <= 0) return null;
+            XYZ d = (c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize(), n = new XYZ(d.Y, -d.X, 0) * (wall.Width / 2), p = lp.Point;
+            d = d * (width / 2);
+            var loop = new CurveLoop();
+            XYZ[] corners = { p - d - n, p + d - n, p + d + n, p - d + n };
+            for (int i = 0; i < 4; i++) loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+            return Solid.Extrude(new[] { loop }, XYZ.BasisZ, height);
         }
     }
     public partial class Panel : FamilyInstance { }

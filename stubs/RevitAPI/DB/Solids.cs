@@ -187,7 +187,74 @@ namespace Autodesk.Revit.DB
         {
             var s = new Solid();
             foreach (var f in mFaces) s.mFaces.Add(new PlanarFace(f.mLoops.Select(l => l.Select(t.OfPoint).ToList()).ToList()));
+            // A move keeps the boxes a solid is made of.
+            if (mBoxes != null && t.BasisX.IsAlmostEqualTo(XYZ.BasisX) && t.BasisY.IsAlmostEqualTo(XYZ.BasisY) && t.BasisZ.IsAlmostEqualTo(XYZ.BasisZ))
+                s.mBoxes = mBoxes.Select(b => new[] { b[0] + t.Origin, b[1] + t.Origin }).ToList();
             return s;
+        }
+
+        /// <summary>The disjoint axis-aligned boxes (min, max) a solid cut from boxes is made of.</summary>
+        internal List<XYZ[]> mBoxes;
+        /// <summary>
+        /// The axis-aligned boxes the solid is made of: those it was cut into, or the solid itself
+        /// when it is one box (six faces across the axes filling its bounding box); else null.
+        /// </summary>
+        internal List<XYZ[]> Boxes()
+        {
+            if (mBoxes != null || mFaces.Count != 6) return mBoxes;
+            var b = GetBoundingBox();
+            XYZ d = b.Max - b.Min;
+            bool axes = mFaces.All(f => Math.Abs(Math.Abs(f.mNormal.X) + Math.Abs(f.mNormal.Y) + Math.Abs(f.mNormal.Z) - 1) < 1e-9);
+            return axes && Math.Abs(Volume - d.X * d.Y * d.Z) < 1e-9 * Math.Max(1, d.X * d.Y * d.Z) ? new List<XYZ[]> { new[] { b.Min, b.Max } } : null;
+        }
+        /// <summary>The solid of disjoint boxes: the parts of their faces that no other box covers.</summary>
+        internal static Solid FromBoxes(List<XYZ[]> boxes)
+        {
+            var s = new Solid { mBoxes = boxes };
+            for (int i = 0; i < boxes.Count; i++)
+                for (int axis = 0; axis < 3; axis++)
+                    foreach (int side in new[] { 0, 1 })
+                    {
+                        // The face as a flat box; what boxes on its other side cover is cut away.
+                        XYZ[] face = { boxes[i][0], boxes[i][1] };
+                        face[1 - side] = With(face[1 - side], axis, Get(boxes[i][side], axis));
+                        var rest = new List<XYZ[]> { face };
+                        for (int j = 0; j < boxes.Count; j++)
+                            if (j != i && Math.Abs(Get(boxes[j][1 - side], axis) - Get(face[0], axis)) < 1e-9)
+                                rest = rest.SelectMany(r => Subtract(r, new[] { With(boxes[j][0], axis, Get(face[0], axis)), With(boxes[j][1], axis, Get(face[0], axis)) }, axis)).ToList();
+                        foreach (var r in rest) s.mFaces.Add(new PlanarFace(new List<List<XYZ>> { Rectangle(r, axis, side == 1) }));
+                    }
+            return s;
+        }
+        /// <summary>The two boxes share a face (or part of one).</summary>
+        internal static bool Touch(XYZ[] p, XYZ[] q)
+        {
+            var overlaps = Enumerable.Range(0, 3).Select(k => Math.Min(Get(p[1], k), Get(q[1], k)) - Math.Max(Get(p[0], k), Get(q[0], k))).ToList();
+            return overlaps.All(o => o > -1e-9) && overlaps.Count(o => o > 1e-9) >= 2;
+        }
+        static double Get(XYZ p, int axis) => axis == 0 ? p.X : axis == 1 ? p.Y : p.Z;
+        static XYZ With(XYZ p, int axis, double v) => new XYZ(axis == 0 ? v : p.X, axis == 1 ? v : p.Y, axis == 2 ? v : p.Z);
+        /// <summary>The corners of a flat box across the axis, counter-clockwise seen from its outer side.</summary>
+        static List<XYZ> Rectangle(XYZ[] r, int axis, bool positive)
+        {
+            int u = (axis + 1) % 3, v = (axis + 2) % 3;
+            XYZ P(int a, int b) { var p = r[0]; p = With(p, u, Get(r[a], u)); return With(p, v, Get(r[b], v)); }
+            var pts = new List<XYZ> { P(0, 0), P(1, 0), P(1, 1), P(0, 1) };
+            if (!positive) pts.Reverse();
+            return pts;
+        }
+        /// <summary>Box a less box b (boxes as min, max), as disjoint boxes; flat boxes keep their flat axis.</summary>
+        internal static IEnumerable<XYZ[]> Subtract(XYZ[] a, XYZ[] b, int flatAxis = -1)
+        {
+            for (int k = 0; k < 3; k++)
+                if (k != flatAxis && (Get(b[0], k) >= Get(a[1], k) - 1e-9 || Get(b[1], k) <= Get(a[0], k) + 1e-9)) { yield return a; yield break; }
+            XYZ min = a[0], max = a[1];
+            for (int k = 0; k < 3; k++)
+            {
+                if (k == flatAxis) continue;
+                if (Get(b[0], k) > Get(min, k) + 1e-9) { yield return new[] { min, With(max, k, Get(b[0], k)) }; min = With(min, k, Get(b[0], k)); }
+                if (Get(b[1], k) < Get(max, k) - 1e-9) { yield return new[] { With(min, k, Get(b[1], k)), max }; max = With(max, k, Get(b[1], k)); }
+            }
         }
     }
 
