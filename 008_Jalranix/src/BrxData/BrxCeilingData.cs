@@ -654,11 +654,11 @@ namespace Jalranix.BrxData
     /// <returns>the result of the operation</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
-      if (nIndex == (int)Fields.kBbiCeilingQuantityId)
+      if (nIndex == (int)GeneralFields.kQuantityId)
       {
         return getFieldValueExt((int)EFields.kQuantityId, ref intArray);
       }
-      if (nIndex == (int)Fields.kBbiCeilingHostQuantityId)
+      if (nIndex == (int)GeneralFields.kHostQuantityId)
       {
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }

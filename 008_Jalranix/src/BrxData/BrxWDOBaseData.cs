@@ -117,6 +117,16 @@ namespace Jalranix.BrxData
             return mgr.addFieldDefinition(field, def);
         }
 
+        /// @brief The quantity ids and the host's quantity ids by their general fields.
+        public override ResultStatus getGeneralFieldValueExt(int nIndex, ref Jalranix.BrxUtils.BrxIntArray intArray)
+        {
+            if (nIndex == (int)GeneralFields.kQuantityId)
+                return getFieldValueExt((int)EFields.kQuantityIds, ref intArray);
+            if (nIndex == (int)GeneralFields.kHostQuantityId)
+                return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
+            return base.getGeneralFieldValueExt(nIndex, ref intArray);
+        }
+
         /// @brief Values of the shared fields.
         public enum EFields
         {

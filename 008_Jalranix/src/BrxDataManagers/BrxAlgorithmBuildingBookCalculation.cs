@@ -199,8 +199,8 @@ namespace Jalranix.BrxDataManagers
             // Compute Sheet Tags
             BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeMeasureTag);
             addAlgorithm(subOp);
-            // Process Views Quantities
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ProcessViewsQuantities);
+            // Process Views Quantities: the quantity ids placed and shown in the views
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiQuantityIDs);
             addAlgorithm(subOp);
             // Clean Unused Parameters information
             BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.RemoveUnusedQuantityIds);

@@ -1,6 +1,7 @@
 namespace Jalranix.BrxDataManagers
 {
     using Jalranix.BrxData;
+    using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB;
@@ -62,6 +63,23 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
             return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The calculation's doors, each with its opening's measures and its DIN side.
+        /// </summary>
+        public override ResultStatus runAlgorithmStandard()
+        {
+            BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWDODoor::runAlgorithmStandard");
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null)
+            {
+                return ResultStatus.kNotFound;
+            }
+            ResultStatus status = BrxWDOCalculationManager.instance().computeWindowsDoors(contextData.DoorIds, EElementCategory.kDoors, BrxWDODoorData.createInstance,
+                (data, door) => data.setFieldValue((int)BrxWDODoorData.EFields.kDIN, (int)computeDoorDINLeftRight(door)));
+            base.makeStep();
+            return status;
         }
 
         protected WDODoorDIN computeDoorDINLeftRight(FamilyInstance door)

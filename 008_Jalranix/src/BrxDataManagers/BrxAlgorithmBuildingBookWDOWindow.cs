@@ -1,6 +1,7 @@
 namespace Jalranix.BrxDataManagers
 {
     using Jalranix.BrxData;
+    using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB;
@@ -58,6 +59,22 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
             return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The calculation's windows, each with its opening's measures.
+        /// </summary>
+        public override ResultStatus runAlgorithmStandard()
+        {
+            BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWDOWindow::runAlgorithmStandard");
+            BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (contextData == null)
+            {
+                return ResultStatus.kNotFound;
+            }
+            ResultStatus status = BrxWDOCalculationManager.instance().computeWindowsDoors(contextData.WindowIds, EElementCategory.kWindows, BrxWDOWindowData.createInstance, null);
+            base.makeStep();
+            return status;
         }
 
         [HandleProcessCorruptedStateExceptions]

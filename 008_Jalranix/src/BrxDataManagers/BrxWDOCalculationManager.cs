@@ -38,6 +38,82 @@ namespace Jalranix.BrxDataManagers
         // methods to calculate openings
 
         /// <summary>
+        /// The window or door data of the calculation's elements of ids, one each, added to the
+        /// building data under category: its name, level (and type and family), quantity id and
+        /// host, the width and height of its opening as the opening step
+        /// measures them (its opening body, or its own body where the detection made none) with
+        /// their area and perimeter, its material and comments; ownFields sets what the kind adds.
+        /// </summary>
+        public Jalranix.BrxEnums.ResultStatus computeWindowsDoors(Jalranix.BrxData.BrxElementIdArray ids, Jalranix.BrxData.EElementCategory category, Func<Jalranix.BrxData.BrxWDOBaseData> createInstance, Action<Jalranix.BrxData.BrxWDOBaseData, Autodesk.Revit.DB.FamilyInstance> ownFields)
+        {
+            Jalranix.BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            if (null == ids || null == contextData || null == contextData.CurrentCalculationType)
+            {
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            }
+
+            Jalranix.BrxData.BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+            using (BrxAlgorithmBuildingBookWDOOpening openingStep = new BrxAlgorithmBuildingBookWDOOpening())
+            {
+                for (int i = 0; i < ids.Size; i++)
+                {
+                    Autodesk.Revit.DB.FamilyInstance element = ids.getElementAt(i) as Autodesk.Revit.DB.FamilyInstance;
+                    Jalranix.BrxData.BrxWDOBaseData data = null == element ? null : createInstance();
+                    if (null == data)
+                    {
+                        continue;
+                    }
+
+                    data.ElementId.setElement(element.Id);
+                    data.ElementTypeId.setElement(element.GetTypeId());
+                    data.Id = buildingData.NextDataID;
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kType, Jalranix.BrxUtils.BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element, category, false, i + 1));
+                    Autodesk.Revit.DB.Level level = null;
+                    getLevel(element, ref level);
+                    if (null != level)
+                    {
+                        data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kLevel, level.Id);
+                    }
+                    data.setSharedStringLevelTypeFamily(element, level, null, buildingData);
+                    data.setQuantityId(element, true);
+
+                    Jalranix.BrxData.BrxElementIdArray hosts = null;
+                    data.getFieldValueExt((int)Jalranix.BrxData.BrxWDOWindowData.EFields.kHost, ref hosts);
+                    if (null != element.Host && null != hosts)
+                    {
+                        hosts.add(element.Host);
+                    }
+
+                    double width = 0, height = 0, depth = 0;
+                    Jalranix.BrxData.BrxCacheWDOWindowDoorOpeningData cacheData = contextData.getWDOWindowDoorOpeningCacheData(element);
+                    Jalranix.BrxGeometry.BrxSolid body = cacheData?.OpeningBodies.Find(b => Jalranix.BrxGeometry.BrxSolid.isValid(b)) ?? BrxBodyManager.instance().getSolid(element);
+                    if (null != cacheData && Jalranix.BrxGeometry.BrxSolid.isValid(body))
+                    {
+                        openingStep.ComputeOpeningDimensions(cacheData, body, body.Centroid, ref height, ref width, ref depth);
+                    }
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kMeasuredWidth, width);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kMeasuredHeight, height);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kQuantity, width * height);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kElementArea, width * height);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kCost, 2 * (width + height));
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kElementCircumference, 2 * (width + height));
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kOriented, false);
+
+                    Autodesk.Revit.DB.Material material = null;
+                    Jalranix.BrxData.BrxQuantityElementBaseData.getElementMaterial(element, true, ref material);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOWindowData.EFields.kMaterials, null != material ? material.Name : string.Empty);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOWindowData.EFields.kComments, element.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS)?.AsString() ?? string.Empty);
+                    ownFields?.Invoke(data, element);
+
+                    data.ParentData = buildingData;
+                    buildingData.addQuantityData(category, data);
+                }
+            }
+
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Fills each instance group's ComputedOpeningBodies with copies of the opening bodies
         /// the detection cached for the group's first element (the caller disposes them).
         /// </summary>
