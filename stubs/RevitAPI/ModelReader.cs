@@ -153,6 +153,7 @@ namespace Autodesk.Revit.DB
                     var r = Add(doc, x, new FootPrintRoof(), BuiltInCategory.OST_Roofs);
                     r.mSketch = Loops(x);
                     r.SetBuiltIn(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, D(x, "offset"));
+                    r.AddComputed(BuiltInParameter.HOST_AREA_COMPUTED, StorageType.Double, () => CeilingAndFloor.SketchArea(r.mSketch));
                     return r;
                 }
                 case "room":

@@ -978,6 +978,23 @@ namespace Jalranix.BrxData
                     valleyLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
                     status = manager.addFieldDefinition(Fields.kBbiRoofValleyLength, valleyLengthDefinition);
                 }
+                // The roof's totals of its layers (exterior and interior surface, volume) and its
+                // ignore flag, at the slots EFields gives them and the configuration lists between
+                // the layers and the quantity ids (as the floor's).
+                Fields[] totals = { Fields.kBbiRoofFilterValue1, Fields.kBbiRoofFilterValue2, Fields.kBbiRoofFilterValue3 };
+                for (int i = 0; i < totals.Length; i++)
+                {
+                    BrxFieldDefinitionDataDouble total = new BrxFieldDefinitionDataDouble();
+                    total.UiGroupData = definition;
+                    total.UiIndex = total.DataIndex = (int)EFields.kExteriorSurface + i;
+                    total.UiReadOnly = true;
+                    status = manager.addFieldDefinition(totals[i], total);
+                }
+                BrxFieldDefinitionDataBoolean ignore = new BrxFieldDefinitionDataBoolean();
+                ignore.UiGroupData = definition;
+                ignore.UiIndex = ignore.DataIndex = (int)EFields.kIgnore;
+                status = manager.addFieldDefinition(Fields.kBbiRoofFilterValue4, ignore);
+
                 BrxFieldDefinitionDataIntegerArray quantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
                 if (quantityIdDefinition != null)
                 {

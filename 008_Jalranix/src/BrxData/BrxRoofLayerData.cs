@@ -1292,8 +1292,8 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble1 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerExteriorSurface,
-                    BrxFieldCalculationData.EType.kSum);
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerSubareaExteriorSurface,
+                    BrxFieldCalculationData.EType.kIgnoreSignCount);
             if (fieldCalculationData != null)
             {
                 fieldCalculationData.ParentFieldDefinitionData = brxFieldDefinitionDataDouble1;
@@ -1325,8 +1325,8 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData2 =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerInteriorSurface,
-                    BrxFieldCalculationData.EType.kSum);
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerSubareaInteriorSurface,
+                    BrxFieldCalculationData.EType.kIgnoreSignCount);
             if (fieldCalculationData2 != null)
             {
                 fieldCalculationData2.ParentFieldDefinitionData = brxFieldDefinitionDataDouble2;
@@ -1358,8 +1358,8 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 =
                 new BrxFieldDefinitionDataDouble();
             BrxFieldCalculationData fieldCalculationData3 =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerVolume,
-                    BrxFieldCalculationData.EType.kSum);
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofLayerSubareaVolume,
+                    BrxFieldCalculationData.EType.kIgnoreSignCount);
             if (fieldCalculationData3 != null)
             {
                 fieldCalculationData3.ParentFieldDefinitionData = brxFieldDefinitionDataDouble3;

@@ -1068,7 +1068,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // data is returned, no link is made and the field is still defined.
       BrxFieldCalculationData pFieldCalculationData =
         BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiRoofLayerExteriorSurface,
-        BrxFieldCalculationData.EType.kNoForce);
+        BrxFieldCalculationData.EType.kIgnoreSignCount);
       if (pFieldCalculationData != null)
       {
         pFieldCalculationData.ChildFieldDefinitionData = pUiPropertyExteriorSurface;
@@ -1101,7 +1101,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       BrxFieldDefinitionDataDouble pUiPropertyInteriorSurface = new BrxFieldDefinitionDataDouble();
       BrxFieldCalculationData pFieldCalculationDataInterior =
         BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiRoofLayerInteriorSurface,
-        BrxFieldCalculationData.EType.kNoForce);
+        BrxFieldCalculationData.EType.kIgnoreSignCount);
       if (pFieldCalculationDataInterior != null)
       {
         pFieldCalculationDataInterior.ChildFieldDefinitionData = pUiPropertyInteriorSurface;
@@ -1135,7 +1135,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       BrxFieldDefinitionDataDouble pUiPropertyVolume = new BrxFieldDefinitionDataDouble();
       BrxFieldCalculationData pFieldCalculationDataVolume =
         BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiRoofLayerVolume,
-        BrxFieldCalculationData.EType.kNoForce);
+        BrxFieldCalculationData.EType.kIgnoreSignCount);
       if (pFieldCalculationDataVolume != null)
       {
         pFieldCalculationDataVolume.ChildFieldDefinitionData = pUiPropertyVolume;

@@ -322,7 +322,7 @@ namespace Jalranix.BrxDataManagers
 
                     // Calculation runs after all layers are attached, because the roof totals
                     // depend on its child layer data.
-                    pNewRoofData.process(ProcessType.kProcessCalculate, null);
+                    pNewRoofData.process(ProcessType.kCheckForChanges, null);
 
                     pCacheRoofData.Computed = true;
                     pCalculationTypeData.BuildingData.addQuantityData(EElementCategory.kRoofsBasic, pNewRoofData);

@@ -535,30 +535,107 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
-        /// Roofs: the solids of basic and glazing roofs are cached, the basic roofs' parts are
-        /// read when the calculation considers existing parts, then the intersecting elements.
+        /// Roofs: the glazing roofs' solids are cached; the basic roofs go through the steps of the
+        /// other layered hosts: their parts give their layers (with the existing parts when the
+        /// calculation considers them), then their intersecting elements and their geometry
+        /// without subtractions.
         /// </summary>
         protected BrxEnums.ResultStatus detectRoofElements( BrxData.BrxBuildingBookCalculationContextData contextData )
         {
             if( contextData == null || contextData.CurrentCalculationType == null )
                 return BrxEnums.ResultStatus.kInvalidInput;
 
-            foreach( Element e in contextData.BasicRoofIds )
-            {
-                BrxBodyManager.instance().getSolidConst( e, true );
-            }
             foreach( Element e in contextData.GlazingRoofIds )
             {
                 BrxBodyManager.instance().getSolidConst( e, true );
             }
-            makeStep();
+            return detectLayeredHostElements( contextData, contextData.BasicRoofIds, getRoofsGeometry,
+                ( roofList, deletedItems ) => { roofList.AddRange( contextData.BasicRoofIds.Cast<Element>().Select( e => e.Id ) ); return getRoofsWithExistingPartsGeometry( contextData.BasicRoofIds ); },
+                roofList => getRoofsIntersectingElements( contextData.BasicRoofIds ), getRoofsGeometryWithoutSubtractions, roofList => BrxEnums.ResultStatus.kOk );
+        }
 
-            if( contextData.CurrentCalculationType.ConsiderExistingParts )
-                getRoofsWithExistingPartsGeometry( contextData.BasicRoofIds );
+        /// <summary>
+        /// The basic roofs' gross geometry, as the ceilings' (getCeilingsGeometry): parts are made
+        /// for the roofs that have none, and each part goes with its solid and its material's area
+        /// and volume to the first layer of its material that holds none yet (else the first of
+        /// it); a roof without parts is marked invalid. roofList gets the roofs read.
+        /// </summary>
+        protected BrxEnums.ResultStatus getRoofsGeometry( List<ElementId> roofList, List<ElementId> deletedItems )
+        {
+            BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::getRoofsGeometry" );
+            Document document = BrxUtils.BrxContext.currentContext().document();
+            BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+            List<ElementId> newRoofs = new List<ElementId>();
+            foreach( Element roof in contextData.BasicRoofIds )
+            {
+                BrxData.BrxCacheRoofData roofData = BrxData.BrxCacheRoofData.getCacheRoofData( roof, true );
+                if( roofData == null || roofData.Computed )
+                    continue;
+                roofData.OriginalWithParts = PartUtils.HasAssociatedParts( document, roof.Id );
+                roofList.Add( roof.Id );
+                if( !roofData.OriginalWithParts && PartUtils.AreElementsValidForCreateParts( document, new List<ElementId> { roof.Id } ) )
+                    newRoofs.Add( roof.Id );
+            }
+            if( newRoofs.Count > 0 )
+            {
+                PartUtils.CreateParts( document, newRoofs );
+                BrxUtils.BrxUtil.documentRegenerate( null );
+            }
 
-            BrxEnums.ResultStatus retValue = getRoofsIntersectingElements( contextData.BasicRoofIds );
-            makeStep();
-            return retValue;
+            foreach( ElementId roofId in roofList )
+            {
+                Element roof = BrxData.BrxElementId.getElement( roofId, document );
+                BrxData.BrxCacheRoofData roofData = BrxData.BrxCacheRoofData.getCacheRoofData( roofId );
+                ICollection<ElementId> partIds = PartUtils.GetAssociatedParts( document, roofId, false, true );
+                roofData.IsValid = partIds.Count > 0;
+                foreach( ElementId partId in partIds )
+                {
+                    Part part = BrxData.BrxElementId.getElement( partId, document ) as Part;
+                    Material material = null;
+                    BrxUtils.BrxUtil.getElementMaterial( part, false, false, ref material );
+                    if( material == null )
+                        continue;
+                    var layers = roofData.Layers.Where( l => l != null && l.TypeLayerData != null && l.TypeLayerData.NewMaterialId.CompareTo( material.Id ) == 0 ).ToList();
+                    BrxData.BrxCacheRoofLayerData layer = layers.FirstOrDefault( l => l.Parts.Count == 0 ) ?? layers.FirstOrDefault();
+                    if( layer == null )
+                        continue;
+                    BrxData.BrxCachePartData partData = new BrxData.BrxCachePartData();
+                    partData.PartIds.add( part );
+                    partData.Material = new BrxData.BrxElementId( material.Id );
+                    partData.MaterialByLayer = new BrxData.BrxElementId( material.Id );
+                    partData.IsExcluded = part.Excluded;
+                    partData.Solid = BrxBodyManager.instance().getSolid( part );
+                    partData.Area = roof.GetMaterialArea( material.Id, false );
+                    partData.Volume = roof.GetMaterialVolume( material.Id );
+                    layer.Parts.Add( partData );
+                }
+            }
+            return BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The roofs' solids without subtractions, their parts' (their own solids: roofs take no
+        /// openings here) and their layers' (the union of their parts').
+        /// </summary>
+        protected BrxEnums.ResultStatus getRoofsGeometryWithoutSubtractions( List<ElementId> roofList )
+        {
+            foreach( ElementId roofId in roofList )
+            {
+                BrxData.BrxCacheRoofData roofData = BrxData.BrxCacheRoofData.getCacheRoofData( roofId );
+                if( roofData == null || roofData.Computed )
+                    continue;
+                roofData.setSolidWithoutSubstractions( BrxBodyManager.instance().getSolid( BrxData.BrxElementId.getElement( roofId ), 1 ) );
+                foreach( BrxData.BrxCacheRoofLayerData layer in roofData.Layers )
+                {
+                    foreach( BrxData.BrxCachePartData partData in layer?.Parts ?? new List<BrxData.BrxCachePartData>() )
+                    {
+                        if( partData?.Solid != null )
+                            partData.SolidWithoutSubstraction = partData.Solid.clone();
+                    }
+                    layer?.computeSolids();
+                }
+            }
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>Structural framings: their solids are cached, then the elements intersecting them.</summary>

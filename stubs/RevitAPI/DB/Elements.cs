@@ -1,6 +1,6 @@
 // Revit API stand-in: Autodesk.Revit.DB element kinds (levels, walls, floors, roofs, ceilings,
 // families and instances, materials, views, groups, openings, model/detail curves, ...).
-// Geometry is built plainly: walls and floors are extrusions of their sketch; a door or window
+// Geometry is built plainly: walls, floors and roofs are extrusions of their sketch; a door or window
 // in a wall is the box of its type's width and height, cut out of the wall.
 using System;
 using System.Collections.Generic;
@@ -135,18 +135,20 @@ namespace Autodesk.Revit.DB
         internal CurveArrArray Sketch => mSketch;
         public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
         /// <summary>The part of the slab between the fractions a and b of its thickness, counted from the top.</summary>
-        internal GeometryElement Slab(double a, double b)
+        internal GeometryElement Slab(double a, double b) => Slab(mSketch, BaseElevation + mOffset, mThickness, a, b);
+        /// <summary>The part of a sketch extruded down from top by thickness, between the fractions a and b of it from the top.</summary>
+        internal static GeometryElement Slab(CurveArrArray sketch, double top, double thickness, double a, double b)
         {
-            if (mSketch.IsEmpty) return new GeometryElement();
-            double z = BaseElevation + mOffset;
-            var t = Transform.CreateTranslation(new XYZ(0, 0, z - mThickness * b));
-            var loops = mSketch.Select(l => CurveLoop.Create(l.Select(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).CreateTransformed(t)).ToList())).ToList();
-            return new GeometryElement(Solid.Extrude(loops, XYZ.BasisZ, mThickness * (b - a)));
+            if (sketch.IsEmpty) return new GeometryElement();
+            var t = Transform.CreateTranslation(new XYZ(0, 0, top - thickness * b));
+            var loops = sketch.Select(l => CurveLoop.Create(l.Select(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).CreateTransformed(t)).ToList())).ToList();
+            return new GeometryElement(Solid.Extrude(loops, XYZ.BasisZ, thickness * (b - a)));
         }
-        internal double SketchArea()
+        internal double SketchArea() => SketchArea(mSketch);
+        internal static double SketchArea(CurveArrArray sketch)
         {
             double a = 0;
-            foreach (CurveArray loop in mSketch)
+            foreach (CurveArray loop in sketch)
             {
                 var pts = loop.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
                 double s = 0; for (int i = 0; i < pts.Count; i++) s += pts[i].X * pts[(i + 1) % pts.Count].Y - pts[(i + 1) % pts.Count].X * pts[i].Y;
@@ -160,11 +162,20 @@ namespace Autodesk.Revit.DB
         public FloorType FloorType { get => mDoc.GetElement(mTypeId) as FloorType; set => ChangeTypeId(value.Id); }
     }
     public partial class Ceiling : CeilingAndFloor { }
+    /// <summary>A roof: its footprint sketch at its level (and offset), flat, its type's thickness thick.</summary>
     public partial class RoofBase : HostObject
     {
         internal CurveArrArray mSketch = new CurveArrArray();
         public RoofType RoofType { get => mDoc.GetElement(mTypeId) as RoofType; set => ChangeTypeId(value.Id); }
-        public CurtainGridSet CurtainGrids => new CurtainGridSet();
+        /// <summary>Only a curtain (glazing) roof, whose type has no layers, has curtain grids.</summary>
+        public CurtainGridSet CurtainGrids => RoofType?.GetCompoundStructure() != null ? null : new CurtainGridSet();
+        public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
+        /// <summary>The part of the roof between the fractions a and b of its thickness, counted from the top.</summary>
+        internal GeometryElement Slab(double a, double b)
+        {
+            double thickness = RoofType?.GetCompoundStructure()?.GetWidth() ?? 0;
+            return CeilingAndFloor.Slab(mSketch, BaseElevation + (get_Parameter(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM)?.AsDouble() ?? 0) + thickness, thickness, a, b);
+        }
     }
     public partial class FootPrintRoof : RoofBase { }
     public partial class ExtrusionRoof : RoofBase { }
@@ -424,7 +435,7 @@ namespace Autodesk.Revit.DB
                     p.SetBuiltIn(BuiltInParameter.DPART_MATERIAL_BY_ORIGINAL, 1);
                     p.SetBuiltIn(BuiltInParameter.DPART_IS_USED_IN_QUANTITY_TAKEOFF, 1);
                     double a = layer == null ? 0 : at / total, b = layer == null ? 1 : (at += layer.Width) / total;
-                    p.mShape = () => host is Wall w ? w.Slab(a, b) : host is CeilingAndFloor c ? c.Slab(a, b) : host.get_Geometry(new Options());
+                    p.mShape = () => host is Wall w ? w.Slab(a, b) : host is CeilingAndFloor c ? c.Slab(a, b) : host is RoofBase r ? r.Slab(a, b) : host.get_Geometry(new Options());
                     if (layer != null) p.SetBuiltIn(BuiltInParameter.ELEMENT_MATERIAL_PARAM, layer.MaterialId);
                 }
             }

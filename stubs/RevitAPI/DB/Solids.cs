@@ -75,13 +75,19 @@ namespace Autodesk.Revit.DB
             if (!IsInside(uv)) return null;
             return new IntersectionResult { UVPoint = uv, XYZPoint = Evaluate(uv), Distance = Math.Abs((p - mOrigin).DotProduct(mNormal)) };
         }
-        /// <summary>Point in the outer loop and in none of the holes (even-odd over all loops).</summary>
+        /// <summary>Point in the outer loop and in none of the holes (even-odd over all loops), or on an edge.</summary>
         public bool IsInside(UV p)
         {
             bool inside = false;
             foreach (var l in mLoops)
             {
                 var uv = l.Select(ToUV).ToList();
+                for (int i = 0, j = uv.Count - 1; i < uv.Count; j = i++)
+                {
+                    UV e = uv[i] - uv[j], d = p - uv[j];
+                    double t = e.DotProduct(e) > 0 ? Math.Max(0, Math.Min(1, d.DotProduct(e) / e.DotProduct(e))) : 0;
+                    if ((d - e * t).GetLength() < 1e-9) return true;
+                }
                 for (int i = 0, j = uv.Count - 1; i < uv.Count; j = i++)
                     if ((uv[i].V > p.V) != (uv[j].V > p.V) && p.U < (uv[j].U - uv[i].U) * (p.V - uv[i].V) / (uv[j].V - uv[i].V) + uv[i].U) inside = !inside;
             }
