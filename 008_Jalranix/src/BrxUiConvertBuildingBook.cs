@@ -913,7 +913,7 @@ namespace Jalranix
           return ( null );
         }
 
-        if ( BrxEnums.HighlightIsolateMethod.kHideOtherVisibleElements == value )
+        if ( BrxEnums.HighlightIsolateMethod.kNone == value )
         {
           return ( resman.getString ( "HIGHTLIGHT_ISOLATE_NONE" ) );
         }
@@ -947,7 +947,7 @@ namespace Jalranix
 
         if ( value == resman.getString ( "HIGHTLIGHT_ISOLATE_NONE" ) )
         {
-          return ( BrxEnums.HighlightIsolateMethod.kHideOtherVisibleElements );
+          return ( BrxEnums.HighlightIsolateMethod.kNone );
         }
 
         if ( value == resman.getString ( "HIGHTLIGHT_ISOLATE_RELATED_ELEMENTS" ) )

@@ -228,7 +228,7 @@ namespace Jalranix.BrxUi
 					BrxBuildingBookCalculationTypeData currentEditedCalculationType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
 					cmbHighlightIsolateType.clear();
 					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kNone));
-					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kTemporary));
+					cmbHighlightIsolateType.Items.Add(BrxUiConvertBuildingBook.highlightIsolateMethodToString(HighlightIsolateMethod.kRelatedElements));
 					// Defaults to the first entry (kOff) unless a saved setting overrides it
 					// below.
 					cmbHighlightIsolateType.SelectedIndex = 0;
