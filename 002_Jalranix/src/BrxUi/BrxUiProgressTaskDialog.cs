@@ -19,12 +19,10 @@ namespace Jalranix.BrxUi
         public BrxAlgorithm mAlgorithm;
         EventHandler mStartCalculation;
         private Boolean mbUpdateFromUIOnly;
-        private BrxUiTemporaryForm mTempFrm;
         private DateTime oldTime;
 
         public BrxUiProgressTaskDialog(string title, string message, string message2, BrxAlgorithm algorithm)
         {
-            mTempFrm = null;
             initialize(title, message, message2);
             mAlgorithm = algorithm;
             mbUpdateFromUIOnly = false;
@@ -32,7 +30,6 @@ namespace Jalranix.BrxUi
 
         public BrxUiProgressTaskDialog(string title, string message, string message2, bool bUpdateFromUIOnly)
         {
-            mTempFrm = null;
             initialize(title, message, message2);
             mAlgorithm = null;
             mbUpdateFromUIOnly = bUpdateFromUIOnly;
@@ -40,7 +37,6 @@ namespace Jalranix.BrxUi
 
         public BrxUiProgressTaskDialog(string title, string message, BrxAlgorithm algorithm)
         {
-            mTempFrm = null;
             initialize(title, message, "");
             mAlgorithm = algorithm;
             mbUpdateFromUIOnly = false;
@@ -49,7 +45,6 @@ namespace Jalranix.BrxUi
 
         public BrxUiProgressTaskDialog(string title, string message, bool bUpdateFromUIOnly)
         {
-            mTempFrm = null;
             initialize(title, message, "");
             mAlgorithm = null;
             mbUpdateFromUIOnly = bUpdateFromUIOnly;
@@ -280,7 +275,7 @@ namespace Jalranix.BrxUi
             InitializeComponent();
 
             BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBaseUi);
-            // Fonts, colours, texts and the off-screen temporary form are set up only when the UI
+            // Fonts, colours and texts are set up only when the UI
             // resource manager is available.
             if (rm != null)
             {
@@ -328,22 +323,6 @@ namespace Jalranix.BrxUi
                     lblMessage2.Text = rm.getString("Progress_EmptySuboperation");
                 }
 
-                if (mTempFrm == null)
-                {
-                    // The 1x1 borderless form sits off-screen at (-100,-100) and stays out of the
-                    // taskbar, so showing it to pump messages is not visible to the user.
-                    mTempFrm = new BrxUiTemporaryForm();
-                    mTempFrm.Text = "Temporary Form";
-                    mTempFrm.HelpButton = false;
-                    mTempFrm.Size = new System.Drawing.Size(1, 1);
-                    mTempFrm.FormBorderStyle = FormBorderStyle.None;
-                    mTempFrm.MaximizeBox = false;
-                    mTempFrm.MinimizeBox = false;
-                    mTempFrm.StartPosition = FormStartPosition.Manual;
-                    mTempFrm.Location = new System.Drawing.Point(-100, -100);
-                    mTempFrm.ShowInTaskbar = false;
-                }
-
                 DateTime currTime = DateTime.Now;
                 // The throttle starts counting from construction, so the first forced redraw can
                 // happen only one second after the dialog is built.
@@ -368,14 +347,14 @@ namespace Jalranix.BrxUi
         {
             TimeSpan diff = DateTime.Now - oldTime;
             // Redraws are throttled to at most one per second. oldTime is reset after each one, so
-            // a caller stepping every few milliseconds pays for the modal round trip only about
+            // a caller stepping every few milliseconds pays for the repaint only about
             // once a second.
             if (diff.TotalSeconds >= 1.0)
             {
-                // ShowDialog runs a nested message loop, so pending paint messages for this dialog
-                // are handled while the task keeps the UI thread busy. This relies on the
-                // temporary form closing itself, since otherwise the call blocks here.
-                mTempFrm.ShowDialog();
+                // The dialog paints itself at once while the task keeps the UI thread busy (a
+                // nested modal loop of a temporary form, closed when shown, hung where it was not
+                // shown).
+                Refresh();
 
                 DateTime currTime = DateTime.Now;
                 oldTime = currTime;
