@@ -711,6 +711,9 @@ namespace Jalranix.BrxUi
 				return;
 			}
 			BrxDataGridViewState state = getGrdState(mCurrentFilterCategory);
+			// The rows' edits go to the data of their kind, as the subareas dialog's go to its
+			// kind's prototype: here the first row's data, which also makes the columns.
+			((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray().WorkWithData = dataArray.getAt(0) as BrxIDataProperties;
 			mGridBbi.DefaultColWidths = BrxBuildingbookFilterCategoryEnumHandleData.getGridDefaultSize(mCurrentFilterCategory);
 			mGridBbi.init(state.mColWidths.Count > 0 ? state : null);
 			mGridBbi.init(dataArray);

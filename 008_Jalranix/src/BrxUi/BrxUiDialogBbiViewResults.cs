@@ -29,8 +29,9 @@ namespace Jalranix.BrxUi
 			}
 		}
 
-		// One filter set per category, indexed by the category value, up to kBrxDocumentName.
-		public readonly List<BrxPropertyFilterSet> mFilters = Enumerable.Range(0, (int)EFilterCategory.kBrxDocumentName + 1).Select(i => new BrxPropertyFilterSet()).ToList();
+		// One filter set per category, indexed by the category value: every category a tree node
+		// can carry (the project's root node's, kProject, lay past kBrxDocumentName).
+		public readonly List<BrxPropertyFilterSet> mFilters = Enumerable.Range(0, System.Enum.GetValues(typeof(EFilterCategory)).Cast<int>().Max() + 1).Select(i => new BrxPropertyFilterSet()).ToList();
 
 		public BrxCalculationSummaryData mCalculationSummary = new BrxCalculationSummaryData();
 
