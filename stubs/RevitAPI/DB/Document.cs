@@ -71,7 +71,8 @@ namespace Autodesk.Revit.DB
             foreach (var d in mElements.Values.Where(x => x is FamilyInstance fi && (fi.Host == e || fi.Symbol == e) || x is FamilySymbol fs && fs.mFamilyId == id).ToList())
                 deleted.AddRange(Delete(d.Id));
             mElements.Remove(id.IntegerValue);
-            if (mTransaction != null) { mDeleted.Add(id); mUndo.Add(() => mElements[id.IntegerValue] = e); }
+            // a deletion rolled back (a sub-transaction's) restores the element and is no change
+            if (mTransaction != null) { mDeleted.Add(id); mUndo.Add(() => { mElements[id.IntegerValue] = e; mDeleted.Remove(id); }); }
             deleted.Add(id);
             return deleted;
         }
