@@ -130,7 +130,10 @@ namespace Jalranix.DrxUi
 
                 mButtonCompute.Text = resMgr.getString(resXPath + "mButtonCompute.Text");
                 
-                dlgPropsData = null;
+                dlgPropsData = new DrxUiDialogPropertiesData(this, this);
+                dlgPropsData.setDialogControls(btnOK, btnCancel, btnHelp, mComboBoxFamily, mComboBoxType,
+                                               mButtonLoad, mButtonDuplicate, mButtonRename, mButtonDelete,
+                                               mDataGridView);
 
                 mDialogRoomSelection = null;
 
@@ -228,9 +231,9 @@ namespace Jalranix.DrxUi
                                 return;
                             }
 
-                            // The selection button becomes read-only once the room selection
-                            // subdialog returns OK.
-                            propSelection.Value[PropertyStatus.kUiReadOnly] = true;
+                            // The selection counts as modified once the room selection subdialog
+                            // returns OK, so the type takes it over (getDataFromDialog).
+                            propSelection.Value[PropertyStatus.kModified] = true;
 
                             DrxAreaCalculationSelectionData selData = mDialogRoomSelection.Data as DrxAreaCalculationSelectionData;
                             if (null == selData)

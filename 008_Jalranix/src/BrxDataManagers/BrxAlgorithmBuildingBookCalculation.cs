@@ -199,11 +199,11 @@ namespace Jalranix.BrxDataManagers
             // Compute Sheet Tags
             BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeMeasureTag);
             addAlgorithm(subOp);
-            // Process Views Quantities: the quantity ids placed and shown in the views
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiQuantityIDs);
+            // Process Views Quantities
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ProcessViewsQuantities);
             addAlgorithm(subOp);
             // Clean Unused Parameters information
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.RemoveUnusedQuantityIds);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiQuantityIDs);
             if (subOp != null)
             {
                 addAlgorithm(subOp);

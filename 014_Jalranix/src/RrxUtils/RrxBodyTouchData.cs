@@ -18,7 +18,7 @@ namespace Jalranix.RrxUtils {
 		/// <summary>
 		/// Face loops of the first body; mCurves1 holds those of the second.
 		/// </summary>
-		readonly CurveArrArray mCurves;
+		readonly CurveArrArray mCurves = new CurveArrArray();
 		readonly CurveArrArray mCurves1 = new CurveArrArray();
 		readonly RrxArray mFaceGeometry1 = new RrxArray();
 		RrxGeProfile mProfile;

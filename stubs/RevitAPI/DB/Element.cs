@@ -63,7 +63,7 @@ namespace Autodesk.Revit.DB
         public Parameter LookupParameter(string name) { BindParameters(); return mParams.FirstOrDefault(p => p.Definition.Name == name); }
 
         public ElementId GetTypeId() => mTypeId;
-        public virtual ElementId ChangeTypeId(ElementId typeId) { var old = mTypeId; mDoc?.Changed(this, () => mTypeId = old); mTypeId = typeId; return Id; }
+        public virtual ElementId ChangeTypeId(ElementId typeId) { var old = mTypeId; mDoc?.GeometryChanged(this, () => mTypeId = old); mTypeId = typeId; return Id; }
         public virtual GeometryElement get_Geometry(Options options) => null;
         /// <summary>Box of the element's geometry, or of its location.</summary>
         public virtual BoundingBoxXYZ get_BoundingBox(View view)
@@ -132,7 +132,7 @@ namespace Autodesk.Revit.DB
         {
             if (IsReadOnly) return false;
             var old = mValue;
-            Element?.Document?.Changed(Element, () => mValue = old);
+            Element?.Document?.ParameterChanged(this, () => mValue = old);
             mValue = v;
             return true;
         }
@@ -198,9 +198,9 @@ namespace Autodesk.Revit.DB
 
     public static partial class LabelUtils
     {
-        /// <summary>Built-in parameter names as words: ROOM_AREA gives "Room Area".</summary>
+        /// <summary>Built-in parameter names as words: ROOM_AREA gives "Room Area"; a room's name and number are its "Name" and "Number".</summary>
         public static string GetLabelFor(BuiltInParameter bip)
-            => string.Join(" ", bip.ToString().Split('_').Where(w => w.Length > 0).Select(w => w.Substring(0, 1) + w.Substring(1).ToLowerInvariant()));
+            => bip == BuiltInParameter.ROOM_NAME ? "Name" : bip == BuiltInParameter.ROOM_NUMBER ? "Number" : string.Join(" ", bip.ToString().Split('_').Where(w => w.Length > 0).Select(w => w.Substring(0, 1) + w.Substring(1).ToLowerInvariant()));
         public static string GetLabelFor(BuiltInCategory bic) => bic.ToString().Replace("OST_", "");
         public static string GetLabelFor(BuiltInParameterGroup g) => g.ToString();
         public static string GetLabelFor(ParameterType t) => t.ToString();

@@ -119,18 +119,7 @@ public class DrxDataValidationIntRange : DrxDataValidation
         else
             return (value == null) ? ResultStatus.kNullReference : ResultStatus.kNotThatKindOfElement;
 
-        bool inside = true;
-        switch (mRangeType)
-        {
-            case ValidationRangeType.kLeftClosedRightClosed: inside = mnRangeMin <= n && n <= mnRangeMax; break;
-            case ValidationRangeType.kLeftClosedRightOpened: inside = mnRangeMin <= n && n < mnRangeMax; break;
-            case ValidationRangeType.kLeftOpenedRightClosed: inside = mnRangeMin < n && n <= mnRangeMax; break;
-            case ValidationRangeType.kLeftOpenedRightOpened: inside = mnRangeMin < n && n < mnRangeMax; break;
-            case ValidationRangeType.kLeftInfiniteRightClosed: inside = n <= mnRangeMax; break;
-            case ValidationRangeType.kLeftInfiniteRightOpened: inside = n < mnRangeMax; break;
-            case ValidationRangeType.kLeftOpenedRightInfinite: inside = mnRangeMin < n; break;
-            case ValidationRangeType.kLeftClosedRightInfinite: inside = mnRangeMin <= n; break;
-        }
+        bool inside = isInRange(n, mnRangeMin, mnRangeMax, mRangeType);
         if (!inside)
             return ResultStatus.kOutOfRange;
         mnInterpretedValue = n;
