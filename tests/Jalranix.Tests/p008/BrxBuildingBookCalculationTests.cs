@@ -40,20 +40,19 @@ namespace Jalranix.Tests.p008
             }
         }
 
-        // The first subarea of an element's first layer (layers and subareas are the second field).
-        static BrxQuantityData firstSubarea(BrxQuantityData element)
-        {
-            BrxQuantityDataArray layers = null, subareas = null;
-            element.getFieldValue(1, ref layers);
-            (layers.getAt(0) as BrxQuantityData).getFieldValue(1, ref subareas);
-            return subareas.getAt(0) as BrxQuantityData;
-        }
-
         static double value(BrxQuantityData data, int field)
         {
             double d = 0;
             Assert.Equal(ResultStatus.kOk, data.getFieldValue(field, ref d));
             return d;
+        }
+
+        // The quantity data of an element's layers (their second field).
+        static BrxQuantityDataArray layersOf(BrxQuantityData element)
+        {
+            BrxQuantityDataArray layers = null;
+            element.getFieldValue(1, ref layers);
+            return layers;
         }
 
         // Starts the module as the host does, opens the model (xml) and hands the host's
@@ -77,92 +76,139 @@ namespace Jalranix.Tests.p008
             }
         }
 
+        // A 20 x 10 ft plan: a 3-layer wall 20 ft long and 10 ft high (plaster 0.1, brick 0.8,
+        // plaster 0.1) with a 3 x 7 ft door and a 4 x 5 ft window, a 2-layer floor (0.1 + 0.9 ft),
+        // a 0.1 ft ceiling at 9 ft and a 1 ft roof at 10 ft.
+        const string Model = "<model title=\"p008 calculate\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Plaster\"/>"
+            + "<material id=\"12\" name=\"Tiles\"/><material id=\"13\" name=\"Brick\"/><material id=\"14\" name=\"Gypsum\"/>"
+            + "<level id=\"20\" name=\"Level 1\" elevation=\"0\"/><level id=\"21\" name=\"Level 2\" elevation=\"10\"/>"
+            + "<wallType id=\"30\" name=\"Ext 1.0\"><layer width=\"0.1\" function=\"Finish1\" material=\"11\"/><layer width=\"0.8\" function=\"Structure\" material=\"13\"/>"
+            + "<layer width=\"0.1\" function=\"Finish2\" material=\"11\"/></wallType>"
+            + "<floorType id=\"31\" name=\"Slab 1.0\"><layer width=\"0.1\" function=\"Finish1\" material=\"12\"/><layer width=\"0.9\" function=\"Structure\" material=\"10\"/></floorType>"
+            + "<ceilingType id=\"33\" name=\"Ceil 0.1\"><layer width=\"0.1\" function=\"Finish1\" material=\"14\"/></ceilingType>"
+            + "<roofType id=\"34\" name=\"Roof 1.0\"><layer width=\"1.0\" function=\"Structure\" material=\"10\"/></roofType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"20,0,0\"/></wall>"
+            + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"20,0,0\"/><line from=\"20,0,0\" to=\"20,10,0\"/>"
+            + "<line from=\"20,10,0\" to=\"0,10,0\"/><line from=\"0,10,0\" to=\"0,0,0\"/></loop></floor>"
+            + "<ceiling id=\"120\" type=\"33\" level=\"20\" offset=\"9\"><loop><line from=\"0,0,9\" to=\"20,0,9\"/><line from=\"20,0,9\" to=\"20,10,9\"/>"
+            + "<line from=\"20,10,9\" to=\"0,10,9\"/><line from=\"0,10,9\" to=\"0,0,9\"/></loop></ceiling>"
+            + "<roof id=\"130\" type=\"34\" level=\"21\"><loop><line from=\"0,0,10\" to=\"20,0,10\"/><line from=\"20,0,10\" to=\"20,10,10\"/>"
+            + "<line from=\"20,10,10\" to=\"0,10,10\"/><line from=\"0,10,10\" to=\"0,0,10\"/></loop></roof>"
+            + "<family id=\"300\" name=\"Single-Flush\" category=\"OST_Doors\"><symbol id=\"301\" name=\"D 3x7\">"
+            + "<param builtin=\"DOOR_WIDTH\" type=\"double\" value=\"3\"/><param builtin=\"DOOR_HEIGHT\" type=\"double\" value=\"7\"/></symbol></family>"
+            + "<family id=\"310\" name=\"Fixed\" category=\"OST_Windows\"><symbol id=\"311\" name=\"W 4x5\">"
+            + "<param builtin=\"WINDOW_WIDTH\" type=\"double\" value=\"4\"/><param builtin=\"WINDOW_HEIGHT\" type=\"double\" value=\"5\"/></symbol></family>"
+            + "<instance id=\"400\" symbol=\"301\" host=\"100\" level=\"20\" point=\"5,0,0\"/>"
+            + "<instance id=\"401\" symbol=\"311\" host=\"100\" level=\"20\" point=\"14,0,3\"><param builtin=\"INSTANCE_ELEVATION_PARAM\" type=\"double\" value=\"3\"/></instance>"
+            + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/></model>";
+
         // Calculate as the host runs it: the style dialog shows the default style, Compute
-        // calculates (Results opens up) and OK ends the command; the quantity ids' anchor and tag
-        // families come from the building book library.
+        // calculates (Results opens up), Results shows the results and OK ends the command; the
+        // quantity ids' anchor and tag families come from the building book library, and each
+        // calculated element has its quantity id in the model.
         [Fact]
         public void CalculateComputesAndEndsWithOK()
         {
-            withBuildingBook("<model title=\"p008 calculate\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
-                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
-                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>", uiapp =>
+            withBuildingBook(Model, uiapp =>
             {
-                string type = null;
+                string type = null, results = null;
                 bool computed = false;
+                int resultRows = 0;
+                BrxBuildingData building = null;
                 Dialogs.Answer(style =>
                 {
                     type = Dialogs.Find<Jalranix.CyvivikUi.CyvivikUiComboBoxExtended>(style, "mComboBoxType").Text;
                     Dialogs.Press(style, "mButtonCompute");
                     computed = Dialogs.Find<System.Windows.Forms.Button>(style, "mButtonResults").Enabled;
-                    Dialogs.Press(style, "OK");
+                    building = BrxBuildingBookManager.instance().CurrentEditedCalculationType.BuildingData;
+                    // Results opens its dialog once this answer has returned (an answer is not
+                    // given while another is under way).
+                    style.BeginInvoke(new System.Action(() =>
+                    {
+                        Dialogs.Press(style, "mButtonResults");
+                        Dialogs.Press(style, "OK");
+                    }));
+                }, view =>
+                {
+                    results = view.GetType().Name;
+                    resultRows = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "mGridBbi").Rows.Count;
+                    view.DialogResult = System.Windows.Forms.DialogResult.Cancel;
                 });
                 string message = "";
                 Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 Assert.Equal("Standard", type);
                 Assert.True(computed);
+                Assert.Equal("BrxUiDialogBbiViewResults", results);
+                Assert.True(resultRows > 0);
+                // The wall, its door and window, the floor, the ceiling and the roof.
+                Assert.Equal(6, building.TotalCalculatedElements);
                 Document document = uiapp.ActiveUIDocument.Document;
                 Assert.Contains(new FilteredElementCollector(document).OfClass(typeof(Family)).ToElements(), f => f.Name == "BB_Anchor");
                 Assert.Contains(new FilteredElementCollector(document).OfClass(typeof(Family)).ToElements(), f => f.Name == "BB_QuantityIdTag");
-            });
-        }
+                Assert.Equal(6, System.Linq.Enumerable.Count(new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).ToElements(),
+                    e => (e as FamilyInstance).Symbol.Family.Name == "BB_Anchor"));
+                // The door and the window stand after the calculation (it read their host without
+                // them in a sub-transaction it rolled back).
+                Assert.NotNull(document.GetElement(new ElementId(400)));
+                Assert.NotNull(document.GetElement(new ElementId(401)));
 
-        [Fact]
-        public void CalculationGivesTheWallsAndTheFloorsQuantities()
-        {
-            withBuildingBook("<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Plaster\"/><material id=\"12\" name=\"Tiles\"/>"
-                + "<level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
-                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
-                + "<wallType id=\"32\" name=\"Layered\"><layer width=\"0.1\" function=\"Finish1\" material=\"11\"/><layer width=\"0.8\" function=\"Structure\" material=\"10\"/>"
-                + "<layer width=\"0.1\" function=\"Finish2\" material=\"12\"/></wallType>"
-                + "<wall id=\"101\" type=\"32\" level=\"20\" height=\"10\"><line from=\"0,20,0\" to=\"20,20,0\"/></wall>"
-                + "<floorType id=\"31\" name=\"Slab\"><layer width=\"1\" function=\"Structure\" material=\"10\"/></floorType>"
-                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
-                + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"30,0,0\"/><line from=\"30,0,0\" to=\"30,15,0\"/>"
-                + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>", uiapp =>
-            {
-                ComputeCmd cmd = new ComputeCmd();
-                string message = "";
-                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-                // One quantity each for the wall and the floor, made from their elements; the wall's
-                // layer 30 ft long, 0.5 ft thick, 300 ft2 on its axis, 150 ft3; the floor's layer 450 ft2
-                // and 450 ft3.
-                Assert.Equal(3, cmd.Data.BuildingData.TotalCalculatedElements);
-                BrxWallData wall = cmd.Data.BuildingData.Walls.getAt(0) as BrxWallData;
-                if (wall.ElementId.ElementId.IntegerValue != 100)
-                    wall = cmd.Data.BuildingData.Walls.getAt(1) as BrxWallData;
-                BrxFloorData floor = cmd.Data.BuildingData.Floors.getAt(0) as BrxFloorData;
-                Assert.Equal(100, wall.ElementId.ElementId.IntegerValue);
-                Assert.Equal(110, floor.ElementId.ElementId.IntegerValue);
-                BrxQuantityData wallPart = firstSubarea(wall), floorPart = firstSubarea(floor);
-                Assert.Equal(30, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kLength), 6);
-                Assert.Equal(0.5, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kThickness), 6);
-                Assert.Equal(300, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kArea), 6);
-                Assert.Equal(150, value(wallPart, (int)BrxWallLayerSubareaData.EFields.kVolume), 6);
-                Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kSurface), 6);
-                Assert.Equal(450, value(floorPart, (int)BrxFloorLayerSubareaData.EFields.kVolume), 6);
-                // The elements' totals summed from their layers.
-                Assert.Equal(300, value(wall, (int)BrxWallData.EFields.kArea), 6);
-                Assert.Equal(150, value(wall, (int)BrxWallData.EFields.kVolume), 6);
-                Assert.Equal(450, value(floor, (int)BrxFloorData.EFields.kSurface), 6);
-                Assert.Equal(450, value(floor, (int)BrxFloorData.EFields.kVolume), 6);
-                // The layered wall, 20 ft long, by its parts: one layer each, 200 ft2 on its axis,
-                // 20, 160 and 20 ft3; 200 ft2 and 200 ft3 in all.
-                BrxWallData layered = cmd.Data.BuildingData.Walls.getAt(cmd.Data.BuildingData.Walls.getAt(0) == wall ? 1 : 0) as BrxWallData;
-                BrxQuantityDataArray layers = null;
-                layered.getFieldValue(1, ref layers);
+                // The wall by layer: 200 ft2 on its axis less the door's 21 and the window's 20 ft2,
+                // 159 ft2 each; 15.9, 127.2 and 15.9 ft3 by thickness; the wall 159 ft2, 159 ft3.
+                BrxWallData wall = building.Walls.getAt(0) as BrxWallData;
+                BrxQuantityDataArray layers = layersOf(wall);
                 Assert.Equal(3, layers.size());
                 double[] volumes = new double[3];
                 for (int i = 0; i < 3; i++)
                 {
-                    BrxQuantityDataArray subareas = null;
-                    (layers.getAt(i) as BrxQuantityData).getFieldValue(1, ref subareas);
-                    Assert.Equal(200, value(subareas.getAt(0) as BrxQuantityData, (int)BrxWallLayerSubareaData.EFields.kArea), 6);
-                    volumes[i] = value(subareas.getAt(0) as BrxQuantityData, (int)BrxWallLayerSubareaData.EFields.kVolume);
+                    BrxQuantityData layer = layers.getAt(i) as BrxQuantityData;
+                    Assert.Equal(159, value(layer, (int)BrxWallLayerData.EFields.kArea), 6);
+                    volumes[i] = System.Math.Round(value(layer, (int)BrxWallLayerData.EFields.kVolume), 6);
+                    // The layer's part, then the openings the sum deducts.
+                    BrxQuantityDataArray subareas = layersOf(layer);
+                    Assert.Equal(3, subareas.size());
+                    for (int k = 1; k < 3; k++)
+                    {
+                        bool sign = true;
+                        (subareas.getAt(k) as BrxQuantityData).getFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, ref sign);
+                        Assert.False(sign);
+                    }
                 }
                 System.Array.Sort(volumes);
-                Assert.Equal(new[] { 20.0, 20.0, 160.0 }, System.Linq.Enumerable.Select(volumes, v => System.Math.Round(v, 6)));
-                Assert.Equal(200, value(layered, (int)BrxWallData.EFields.kArea), 6);
-                Assert.Equal(200, value(layered, (int)BrxWallData.EFields.kVolume), 6);
+                Assert.Equal(new[] { 15.9, 15.9, 127.2 }, volumes);
+                Assert.Equal(159, value(wall, (int)BrxWallData.EFields.kArea), 6);
+                Assert.Equal(159, value(wall, (int)BrxWallData.EFields.kVolume), 6);
+
+                // The door and the window: their openings' width, height, area and perimeter.
+                BrxQuantityData door = building.Doors.getAt(0) as BrxQuantityData, window = building.Windows.getAt(0) as BrxQuantityData;
+                Assert.Equal(new double[] { 3, 7, 21, 20, 4, 5, 20, 18 }, System.Linq.Enumerable.Select(new[] {
+                    value(door, (int)BrxWDOBaseData.EFields.kMeasuredWidth), value(door, (int)BrxWDOBaseData.EFields.kMeasuredHeight),
+                    value(door, (int)BrxWDOBaseData.EFields.kElementArea), value(door, (int)BrxWDOBaseData.EFields.kElementCircumference),
+                    value(window, (int)BrxWDOBaseData.EFields.kMeasuredWidth), value(window, (int)BrxWDOBaseData.EFields.kMeasuredHeight),
+                    value(window, (int)BrxWDOBaseData.EFields.kElementArea), value(window, (int)BrxWDOBaseData.EFields.kElementCircumference) },
+                    v => System.Math.Round(v, 6)));
+
+                // The floor's layers 200 ft2 each, 20 and 180 ft3; the floor 200 ft2, 200 ft3.
+                BrxFloorData floor = building.Floors.getAt(0) as BrxFloorData;
+                Assert.Equal(20, value(layersOf(floor).getAt(0) as BrxQuantityData, (int)BrxFloorLayerData.EFields.kVolume), 6);
+                Assert.Equal(180, value(layersOf(floor).getAt(1) as BrxQuantityData, (int)BrxFloorLayerData.EFields.kVolume), 6);
+                Assert.Equal(200, value(floor, (int)BrxFloorData.EFields.kSurface), 6);
+                Assert.Equal(200, value(floor, (int)BrxFloorData.EFields.kVolume), 6);
+
+                // The compound ceiling summed from its layer: 200 ft2, 20 ft3.
+                BrxQuantityData ceiling = building.CeilingsCompound.getAt(0) as BrxQuantityData;
+                Assert.Equal(200, value(ceiling, (int)BrxCeilingData.EFields.kSurface), 6);
+                Assert.Equal(20, value(ceiling, (int)BrxCeilingData.EFields.kVolume), 6);
+
+                // The roof, 1 ft thick: its layer's and its own exterior and interior surfaces
+                // 200 ft2, volume 200 ft3; its eaves 60 ft around.
+                BrxRoofData roof = building.RoofsBasic.getAt(0) as BrxRoofData;
+                BrxQuantityData roofLayer = layersOf(roof).getAt(0) as BrxQuantityData;
+                Assert.Equal(200, value(roofLayer, (int)BrxRoofLayerData.EFields.kExteriorSurface), 6);
+                Assert.Equal(200, value(roofLayer, (int)BrxRoofLayerData.EFields.kInteriorSurface), 6);
+                Assert.Equal(200, value(roofLayer, (int)BrxRoofLayerData.EFields.kVolume), 6);
+                Assert.Equal(200, value(roof, (int)BrxRoofData.EFields.kExteriorSurface), 6);
+                Assert.Equal(200, value(roof, (int)BrxRoofData.EFields.kVolume), 6);
+                Assert.Equal(60, value(roof, (int)BrxRoofData.EFields.kEaveLength), 6);
             });
         }
     }
