@@ -202,6 +202,15 @@ namespace Autodesk.Revit.DB
                     if (i.LevelId == ElementId.InvalidElementId && i.mHost != null) i.LevelId = i.mHost.LevelId;
                     i.FromRoom = doc.GetElement(Id(x, "fromRoom")) as Room;
                     i.ToRoom = doc.GetElement(Id(x, "toRoom")) as Room;
+                    // In a wall it faces across the wall, toward its ToRoom (away from its FromRoom),
+                    // its hand along the wall.
+                    if (i.mHost is Wall w && w.Location is LocationCurve && i.Location is LocationPoint at)
+                    {
+                        BoundingBoxXYZ to = i.ToRoom?.get_BoundingBox(null), from = i.FromRoom?.get_BoundingBox(null);
+                        double side = to != null ? ((to.Min + to.Max) / 2 - at.Point).DotProduct(w.Orientation) : from != null ? (at.Point - (from.Min + from.Max) / 2).DotProduct(w.Orientation) : 1;
+                        i.FacingOrientation = side < 0 ? -w.Orientation : w.Orientation;
+                        i.HandOrientation = i.FacingOrientation.CrossProduct(XYZ.BasisZ);
+                    }
                     if (i.mHost != null) i.SetBuiltIn(BuiltInParameter.HOST_ID_PARAM, i.mHost.Id, true);
                     i.SetBuiltIn(BuiltInParameter.FAMILY_LEVEL_PARAM, i.LevelId, true);
                     return i;

@@ -2224,8 +2224,9 @@ namespace Jalranix.RrxDataManagers
         /// <summary>
         /// Adds the faces by which the wall touches the room to the room's wall surfaces (written
         /// from its callers: the decompiled class came without it). The room body comes from
-        /// getRoomBody, the touching profiles are split at the T-walls and added as faces. A wall
-        /// that does not touch the room gives kIgnoreElement.
+        /// getRoomBody, its touching profiles on the wall's body without subtractions (the gross
+        /// faces, whose openings come off as subareas) are split at the T-walls and added as
+        /// faces. A wall that does not touch the room gives kIgnoreElement.
         /// </summary>
         protected ResultStatus addWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxWallSurfaceData useThisWallSurfaceData, ref RrxWallFaceData wallFaceData)
         {
@@ -2256,7 +2257,7 @@ namespace Jalranix.RrxDataManagers
                 if (status != ResultStatus.kOk || roomBody == null)
                     return ResultStatus.kIgnoreElement;
                 RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
-                roomBody.getTouchingProfiles(cacheWallData.Body, bodyTouchDataArray, computeMode, false);
+                roomBody.getTouchingProfiles(cacheWallData.BodyWithoutSubtractions, bodyTouchDataArray, computeMode, false);
                 if (bodyTouchDataArray.size() == 0)
                     return ResultStatus.kIgnoreElement;
                 RrxArray touchingProfileList = new RrxArray(false, false, -1);

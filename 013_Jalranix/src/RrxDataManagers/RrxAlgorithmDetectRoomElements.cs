@@ -133,8 +133,11 @@ public class RrxAlgorithmDetectRoomElements :
           a_WallCacheData.getBody ();
           if (a_WallCacheData.Body == null)
             continue;
-          a_WallCacheData.BodyWithoutSubtractions.setGeometryFromSolid (a_WallCacheData.Body.getSolid (), true);
-          a_WallCacheData.BodyWithRevealsSweeps.setGeometryFromSolid (a_WallCacheData.Body.getSolid (), true);
+          // The wall with its openings filled: the opening bodies are what it has more than the
+          // wall as it stands.
+          Solid a_WithoutSubtractions = getSolidWithoutInserts (a_Wall) ?? a_WallCacheData.Body.getSolid ();
+          a_WallCacheData.BodyWithoutSubtractions.setGeometryFromSolid (a_WithoutSubtractions, true);
+          a_WallCacheData.BodyWithRevealsSweeps.setGeometryFromSolid (a_WithoutSubtractions, true);
           foreach (FamilyInstance a_Instance in new FilteredElementCollector (a_Document).OfClass (typeof (FamilyInstance)))
           {
             if (a_Instance.Host != null && a_Instance.Host.Id.IntegerValue == a_Wall.Id.IntegerValue)
@@ -175,6 +178,42 @@ public class RrxAlgorithmDetectRoomElements :
       }
     }
     return ResultStatus.kOk;
+  }
+
+  //
+  //----------------------------------------------------------------------------
+  //
+  /// <summary>
+  /// The host's solid without the cuts its inserts (doors, windows, openings) make in it: read
+  /// with the inserts deleted in a sub-transaction that is rolled back (the union of its solids);
+  /// null where it hosts none or no sub-transaction can start.
+  /// </summary>
+  protected static Solid getSolidWithoutInserts (HostObject a_Host)
+  {
+    Document a_Document = a_Host.Document;
+    IList<ElementId> a_Inserts = a_Host.FindInserts (true, false, true, true);
+    if (a_Inserts.Count == 0 || !a_Document.IsModifiable)
+      return null;
+    using (SubTransaction a_SubTransaction = new SubTransaction (a_Document))
+    {
+      if (a_SubTransaction.Start () != TransactionStatus.Started)
+        return null;
+      try
+      {
+        a_Document.Delete (a_Inserts);
+        a_Document.Regenerate ();
+        List<Solid> a_Solids = new List<Solid> ();
+        RrxGeometryUtils.getSolidsOrdered (a_Host.get_Geometry (RrxBodyManager.instance ().getGeometryOptions ()), false, 1e-6, null, a_Solids);
+        Solid a_United = null;
+        foreach (Solid a_Solid in a_Solids)
+          a_United = a_United == null ? RrxSolid.copySolid (a_Solid) : BooleanOperationsUtils.ExecuteBooleanOperation (a_United, a_Solid, BooleanOperationsType.Union);
+        return a_United;
+      }
+      finally
+      {
+        a_SubTransaction.RollBack ();
+      }
+    }
   }
 
   //

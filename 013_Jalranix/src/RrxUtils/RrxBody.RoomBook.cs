@@ -124,7 +124,7 @@ namespace Jalranix.RrxUtils
             foreach (Solid piece in SolidUtils.SplitVolumes(m_Solid))
             {
                 RrxBody body = new RrxBody();
-                body.setSolid(piece);
+                body.setGeometryFromSolid(piece, false);
                 bodies.add(body);
             }
             return ResultStatus.kOk;

@@ -367,7 +367,10 @@ namespace Autodesk.Revit.DB
         public SolidCurveIntersectionMode ResultType { get; set; } = SolidCurveIntersectionMode.CurveSegmentsInside;
         public void Dispose() { }
     }
-    /// <summary>The pieces of a line inside (or outside) a solid, from its crossings of the faces.</summary>
+    /// <summary>
+    /// The pieces of a line inside (or outside) a solid, from its crossings of the faces; as in
+    /// Revit, a piece lying on a face counts as inside.
+    /// </summary>
     public partial class SolidCurveIntersection : IDisposable
     {
         readonly List<Curve> mSegments;
@@ -391,7 +394,7 @@ namespace Autodesk.Revit.DB
             {
                 if (ts[i + 1] - ts[i] < 1e-9) continue;
                 XYZ m = a + (b - a) * ((ts[i] + ts[i + 1]) / 2);
-                bool inside = Contains(m);
+                bool inside = Contains(m) || mFaces.Any(f => f.Project(m)?.Distance < 1e-9);
                 if (inside == (options?.ResultType != SolidCurveIntersectionMode.CurveSegmentsOutside))
                     segs.Add(Line.CreateBound(a + (b - a) * ts[i], a + (b - a) * ts[i + 1]));
             }

@@ -52,7 +52,8 @@ namespace Jalranix.Tests.p013
 
         // Calculate, as a user runs it: the default style's ranges ticked (furniture aside) and the
         // CSV output picked, Compute, then OK (the framework module started first, as the host does).
-        // The Office is 20 x 15 ft and 10 ft high.
+        // The Office is 20 x 15 ft and 10 ft high: its walls 700 sq ft less its window (3 x 4 ft,
+        // from its south wall) and the door (3 x 7 ft, from its east wall); the Store's 500 less the door.
         [Fact]
         public void CalculateComputesTheRoomsSurfaces()
         {
@@ -61,7 +62,7 @@ namespace Jalranix.Tests.p013
             RrxCommonApp common = new RrxCommonApp();
             RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            RrxRoomQuantityData office = null;
+            RrxRoomQuantityData office = null, store = null;
             try
             {
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
@@ -92,6 +93,8 @@ namespace Jalranix.Tests.p013
                     for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
                         if ((style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData).Room.Id.IntegerValue == 200)
                             office = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
+                        else
+                            store = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
                     Dialogs.Press(form, "OK");
                 })), form => Dialogs.All<Button>(form).First(b => b.Text.StartsWith("Generate")).PerformClick());
                 string message = "";
@@ -100,9 +103,10 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(70, office.TotalLength, 6);
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
-                Assert.Equal(700, office[RoomSurfaceType.kWall], 6);
+                Assert.Equal(700 - 12 - 21, office[RoomSurfaceType.kWall], 6);
+                Assert.Equal(500 - 21, store[RoomSurfaceType.kWall], 6);
                 // Exported to the schedule: each quantity id's finish symbol holds its surface.
-                Assert.Equal(new[] { "100: 200/200", "102: 200/200", "103: 150/150", "104: 150/150", "110: 300/300", "120: 300/300" },
+                Assert.Equal(new[] { "100: 188/200", "102: 200/200", "103: 150/150", "104: 129/150", "110: 300/300", "120: 300/300" },
                     new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
                         .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 6) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 6))
                         .OrderBy(row => row).ToArray());
