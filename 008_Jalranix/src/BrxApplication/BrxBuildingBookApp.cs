@@ -126,6 +126,10 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         /// </summary>
         public override ResultStatus commandStarted()
         {
+            // A command of this module opens the calculation styles anew (as the Room Book opens
+            // its dictionaries), so a style never keeps an earlier document's types.
+            if (isModuleCommand())
+                BrxDictionaryManager.instance().getDictionary("JALRANIX_DICTIONARY_BUILDINGBOOK_CALCULATION_TYPE", false)?.reset();
             if (isModuleCommand() && BrxUpdaterElementBodyData.mDefaultData != null)
                 mbCurrentDocumentHasWork = BrxUpdaterElementBodyData.mDefaultData.isAvailable();
             return ResultStatus.kOk;

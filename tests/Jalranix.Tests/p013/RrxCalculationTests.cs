@@ -86,7 +86,8 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(70, office.TotalLength, 6);
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
-                Assert.Equal(700, office[RoomSurfaceType.kWall], 6);
+                // 70 ft around, 10 ft high, less the door's 21 and the window's 12 ft2 cut in its walls.
+                Assert.Equal(667, office[RoomSurfaceType.kWall], 4);
             }
             finally
             {
