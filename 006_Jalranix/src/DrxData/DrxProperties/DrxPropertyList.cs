@@ -27,7 +27,11 @@ namespace Jalranix.DrxData.DrxProperties
             {
                 return ResultStatus.kNullReference;
             }
-            ResultStatus status = mValidationArray.validate(value, ref input);
+            ResultStatus status = validateAndConvert(value, ref value);
+            if (status == ResultStatus.kOk)
+            {
+                status = mValidationArray.validate(value, ref input);
+            }
             if (status == ResultStatus.kOk && !DataSource.find(input))
             {
                 status = ResultStatus.kInvalidData;
@@ -42,6 +46,27 @@ namespace Jalranix.DrxData.DrxProperties
                 status = base.validate(input);
             }
             return status;
+        }
+
+        /// <summary>
+        /// A text (as typed into a grid cell) stands for the entry shown as that text, so that
+        /// entries that are numbers keep their type; a text that no such entry shows is invalid.
+        /// </summary>
+        public override ResultStatus validateAndConvert(object value, ref object converted)
+        {
+            if (value is string text && DataSource.size() > 0 && !(DataSource.getAt(0) is string))
+            {
+                for (int i = 0; i < DataSource.size(); i++)
+                {
+                    if (DataSource.getAt(i).ToString() == text.Trim())
+                    {
+                        converted = DataSource.getAt(i);
+                        return ResultStatus.kOk;
+                    }
+                }
+                return ResultStatus.kInvalidData;
+            }
+            return base.validateAndConvert(value, ref converted);
         }
 
         public override ResultStatus connectToControl(Control control)
