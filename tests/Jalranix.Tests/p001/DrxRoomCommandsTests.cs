@@ -70,8 +70,9 @@ namespace Jalranix.Tests.p001
         }
 
         // Edit Rooms shows the selected room's name and number and offers the room assignment
-        // types of the family as room types; what is typed or chosen and confirmed with OK is
-        // written to the room, with the room's area data in its shared parameters.
+        // types of the family as room types; what is typed or chosen and confirmed with OK (a
+        // room factor typed into its cell too) is written to the room, with the room's area data
+        // in its shared parameters.
         [Fact]
         public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
         {
@@ -89,6 +90,10 @@ namespace Jalranix.Tests.p001
                     DataGridViewComboBoxCell type = (DataGridViewComboBoxCell)grid.getCell((DrxPropertyBase)room.get("Room type"));
                     Assert.Equal(new[] { "Living", "Not defined", "Storage" }, type.Items.Cast<string>().OrderBy(t => t));
                     type.Value = "Storage";
+                    grid.CurrentCell = grid.getCell((DrxPropertyBase)room.get("Room factor"));
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "50";
+                    grid.EndEdit();
                     Dialogs.Press(form, "btnOK");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
@@ -97,6 +102,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
                 Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
                 Assert.Equal("Storage", room.LookupParameter("Room Category").AsString());
+                Assert.Equal(50, room.LookupParameter("Room Calculation Factor").AsInteger());
             });
         }
 
