@@ -23,7 +23,9 @@ namespace Jalranix.DrxData
       private double mdAreaWOReduction;
       private int mnPieces;
       private double mdPercent;
-      private YesNo mUseSelection = YesNo.kNone;
+      // A new floor area takes each total from its selection (the floor area dialog's selection
+      // buttons are checked by default); the dialog lets one of the three become the formula.
+      private YesNo mUseSelection = YesNo.kYes;
       private EGFAType mGFAType = EGFAType.kGFA;
 
       /// <summary>
