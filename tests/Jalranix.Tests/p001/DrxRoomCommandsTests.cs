@@ -141,8 +141,9 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Add Floor Area opens its dialog at the picked point, its net floor area rows built
-        // without the room edit's lists, and places the floor area's tag there in the plan.
+        // Add Floor Area opens its dialog at the picked point, its net floor area rows (the
+        // project's rooms, added with the net floor area's selection) built without the room
+        // edit's lists, and places the floor area's tag there in the plan.
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
@@ -152,6 +153,9 @@ namespace Jalranix.Tests.p001
                 Dialogs.Answer(form =>
                 {
                     Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
+                    Dialogs.Find<TabControl>(form).SelectedIndex = 2;
+                    Dialogs.Press(form, "butNFASel");
+                    Assert.Equal(new[] { "101", "102" }, Dialogs.Find<DataGridView>(form, "gridNFA").Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[3].Value));
                     Dialogs.Press(form, "btnOk");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd()));
