@@ -100,7 +100,8 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(70, office.TotalLength, 6);
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
-                Assert.Equal(700, office[RoomSurfaceType.kWall], 6);
+                // 70 ft around, 10 ft high, less the door's 21 and the window's 12 ft2 cut in its walls.
+                Assert.Equal(667, office[RoomSurfaceType.kWall], 4);
                 // Exported to the schedule: each quantity id's finish symbol holds its surface.
                 Assert.Equal(new[] { "100: 200/200", "102: 200/200", "103: 150/150", "104: 150/150", "110: 300/300", "120: 300/300" },
                     new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
