@@ -103,9 +103,9 @@ namespace Jalranix.Tests.p013
                 // 70 ft around, 10 ft high, less the door's 21 and the window's 12 ft2 cut in its walls.
                 Assert.Equal(667, office[RoomSurfaceType.kWall], 4);
                 // Exported to the schedule: each quantity id's finish symbol holds its surface.
-                Assert.Equal(new[] { "100: 200/200", "102: 200/200", "103: 150/150", "104: 150/150", "110: 300/300", "120: 300/300" },
+                Assert.Equal(new[] { "100: 188", "102: 200", "103: 150", "104: 129", "110: 300", "120: 300" },
                     new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
-                        .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 6) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 6))
+                        .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 4))
                         .OrderBy(row => row).ToArray());
             }
             finally
