@@ -1,54 +1,26 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using ClosedXML.Excel;
 using Jalranix.RrxApplication;
-using Jalranix.RrxData;
-using Jalranix.RrxDataManagers;
-using Jalranix.RrxEnums;
-using Jalranix.RrxUtils;
 using Xunit;
 
 namespace Jalranix.Tests.p013
 {
     public class RrxRoomOutputTests
     {
-        // The style's output, as its Output button writes it, of a room computed with 300 ft2 of
-        // walls, 200 ft2 of floor and ceiling and a 60 ft circumference.
-        class OutputCmd : RrxExternalCommand
+        // Calculate as a user runs it on RrxCalculationTests' two rooms: the ranges ticked (furniture
+        // aside) and the output type picked (the default, a workbook, when null), Compute, Output,
+        // OK. The output is written beside the project as its title and the style's name.
+        static string output(string type, string extension)
         {
-            public RrxRoomQuantityCalculationStyle.EOutputType Type;
-            public Result Execute(ExternalCommandData data, ref string message, ElementSet elements)
-            {
-                return init(Projects.kRoomBook, data, ref message, elements);
-            }
-            public override Result run()
-            {
-                // The first language, whose folder the template is in (the config file names it).
-                RrxLocalisation.setUiCulture(Culture.kFirst);
-                RrxRoomQuantityCalculationStyle style = new RrxRoomQuantityCalculationStyle { Name = "Rooms", OutputType = Type, OutputTemplate = "Standard.xltx" };
-                RrxRoomQuantityData room = new RrxRoomQuantityData { Room = RrxContext.currentContext().document().GetElement(new ElementId(200)) as Room };
-                room.WallSurfaces.add(new RrxWallSurfaceData { Area = 300 });
-                room.FloorSurfaces.add(new RrxFloorSurfaceData { Area = 200 });
-                room.SlabSurfaces.add(new RrxSlabSurfaceData { Area = 200 });
-                room.Circumferences.add(new RrxRoomCircumferenceData { Length = 60, SignPositive = YesNo.kYes });
-                style.RoomQuantityDataArray.add(room);
-                Assert.Equal(ResultStatus.kOk, RrxRoomOutputManagerInt.instance().doRoomQntOutput(style.OutputTemplate, style));
-                return Result.Succeeded;
-            }
-        }
-
-        static string output(RrxRoomQuantityCalculationStyle.EOutputType type, string extension)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "p013o_" + System.Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "p013o_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, "flat.xml");
-            File.WriteAllText(path, "<model title=\"flat\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
-                + "<room id=\"200\" name=\"Office\" number=\"1\" level=\"20\" height=\"10\"><loop><segment><line from=\"0,0,0\" to=\"20,0,0\"/></segment>"
-                + "<segment><line from=\"20,0,0\" to=\"20,10,0\"/></segment><segment><line from=\"20,10,0\" to=\"0,10,0\"/></segment>"
-                + "<segment><line from=\"0,10,0\" to=\"0,0,0\"/></segment></loop></room></model>");
+            string path = Path.Combine(dir, "rooms.xml");
+            File.WriteAllText(path, RrxCalculationTests.Model);
             RrxCommonApp common = new RrxCommonApp();
             RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
@@ -57,9 +29,23 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
                 host.UIApp.OpenAndActivateDocument(path);
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
+                    {
+                        string name = row.Cells[0].Value as string;
+                        if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
+                            row.Cells[1].Value = true;
+                        if (name == "Output type" && type != null)
+                            row.Cells[1].Value = type;
+                    }
+                    Dialogs.Press(form, "mButtonCompute");
+                    Dialogs.Press(form, "mButtonOutput");
+                    Dialogs.Press(form, "OK");
+                })));
                 string message = "";
-                Assert.Equal(Result.Succeeded, new OutputCmd { Type = type }.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                return Path.Combine(dir, "flat_Rooms" + extension);
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                return Path.Combine(dir, "RrxRooms_Default" + extension);
             }
             finally
             {
@@ -68,25 +54,27 @@ namespace Jalranix.Tests.p013
             }
         }
 
-        // The workbook, from the template's "#START#" cell (A1): the header, then the room's row.
+        // The workbook, from the template's "#START#" cell (A1): the header, then a row a room
+        // (Office 20 x 15 ft, Store 10 x 15 ft, both 10 ft high; openings not deducted).
         [Fact]
         public void OutputWritesTheWorkbookFromTheTemplate()
         {
-            using (XLWorkbook book = new XLWorkbook(output(RrxRoomQuantityCalculationStyle.EOutputType.kExcel, ".xlsx")))
+            using (XLWorkbook book = new XLWorkbook(output(null, ".xlsx")))
             {
                 IXLWorksheet sheet = book.Worksheet(1);
                 Assert.Equal(new[] { "Number", "Name", "Walls", "Floors", "Ceilings", "Circumference", "Furniture" }, sheet.Row(1).CellsUsed().Select(c => c.GetString()));
-                Assert.Equal(new[] { "1", "Office", "300.00", "200.00", "200.00", "60.00", "0" }, sheet.Row(2).CellsUsed().Select(c => c.GetFormattedString()));
+                Assert.Equal(new[] { "1", "Office", "700.00", "300.00", "300.00", "70.00", "0" }, sheet.Row(2).CellsUsed().Select(c => c.GetFormattedString()));
+                Assert.Equal(new[] { "2", "Store", "500.00", "150.00", "150.00", "50.00", "0" }, sheet.Row(3).CellsUsed().Select(c => c.GetFormattedString()));
             }
         }
 
-        // The CSV output writes the same rows to a CSV file beside the project.
+        // The CSV output writes the same rows to a CSV file.
         [Fact]
         public void OutputWritesTheCsvFile()
         {
-            string[] lines = File.ReadAllLines(output(RrxRoomQuantityCalculationStyle.EOutputType.kCSV, ".csv"));
-            Assert.Equal(2, lines.Length);
-            Assert.Equal(new[] { "1", "Office", "300.00", "200.00", "200.00", "60.00", "0" }, lines[1].Split(',', ';').Take(7));
+            string[] lines = File.ReadAllLines(output("CSV", ".csv"));
+            Assert.Equal(3, lines.Length);
+            Assert.Equal(new[] { "1", "Office", "700.00", "300.00", "300.00", "70.00", "0" }, lines[1].Split(',', ';').Take(7));
         }
     }
 }
