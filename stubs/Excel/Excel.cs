@@ -114,10 +114,10 @@ public struct CWorkbooks
 {
     public IntPtr m_lpDispatch;
 
-    /// <summary>A new workbook made from the template file (its sheets and cells); blank without one.</summary>
+    /// <summary>A new workbook made from the template file (its sheets and cells, not tied to the file: saved as a plain workbook); blank without one.</summary>
     public CWorkbook Add(COleVariant template)
     {
-        XLWorkbook book = string.IsNullOrEmpty(template.String) ? new XLWorkbook() : new XLWorkbook(template.String);
+        XLWorkbook book = string.IsNullOrEmpty(template.String) ? new XLWorkbook() : XLWorkbook.OpenFromTemplate(template.String);
         if (book.Worksheets.Count == 0)
             book.AddWorksheet("Sheet1");
         Dispatch.get<List<XLWorkbook>>(m_lpDispatch).Add(book);
