@@ -55,7 +55,7 @@ namespace Jalranix.Tests.p013
         }
 
         // The workbook, from the template's "#START#" cell (A1): the header, then a row a room
-        // (Office 20 x 15 ft, Store 10 x 15 ft, both 10 ft high; openings not deducted).
+        // (Office 20 x 15 ft, Store 10 x 15 ft, both 10 ft high; less the door and window cut from their walls).
         [Fact]
         public void OutputWritesTheWorkbookFromTheTemplate()
         {
@@ -63,8 +63,8 @@ namespace Jalranix.Tests.p013
             {
                 IXLWorksheet sheet = book.Worksheet(1);
                 Assert.Equal(new[] { "Number", "Name", "Walls", "Floors", "Ceilings", "Circumference", "Furniture" }, sheet.Row(1).CellsUsed().Select(c => c.GetString()));
-                Assert.Equal(new[] { "1", "Office", "700.00", "300.00", "300.00", "70.00", "0" }, sheet.Row(2).CellsUsed().Select(c => c.GetFormattedString()));
-                Assert.Equal(new[] { "2", "Store", "500.00", "150.00", "150.00", "50.00", "0" }, sheet.Row(3).CellsUsed().Select(c => c.GetFormattedString()));
+                Assert.Equal(new[] { "1", "Office", "667.00", "300.00", "300.00", "70.00", "0" }, sheet.Row(2).CellsUsed().Select(c => c.GetFormattedString()));
+                Assert.Equal(new[] { "2", "Store", "479.00", "150.00", "150.00", "50.00", "0" }, sheet.Row(3).CellsUsed().Select(c => c.GetFormattedString()));
             }
         }
 
@@ -74,7 +74,7 @@ namespace Jalranix.Tests.p013
         {
             string[] lines = File.ReadAllLines(output("CSV", ".csv"));
             Assert.Equal(3, lines.Length);
-            Assert.Equal(new[] { "1", "Office", "700.00", "300.00", "300.00", "70.00", "0" }, lines[1].Split(',', ';').Take(7));
+            Assert.Equal(new[] { "1", "Office", "667.00", "300.00", "300.00", "70.00", "0" }, lines[1].Split(',', ';').Take(7));
         }
     }
 }
