@@ -55,8 +55,9 @@ namespace Jalranix.BrxData
         protected readonly BrxElementId mElementId = new BrxElementId();
         protected readonly BrxElementId mElementTypeId = new BrxElementId();
         protected short mSharedStringsLevel;
-        protected short mSharedStringsFamily;
-        protected short mSharedStringsType;
+        // -1: no family or type name stored (a part of an element, a layer, has none of its own).
+        protected short mSharedStringsFamily = -1;
+        protected short mSharedStringsType = -1;
         protected BrxFaceDataArray mFaces;
         protected BrxFaceDataArray mSolids;
         protected bool mbIsValid;
@@ -518,6 +519,9 @@ namespace Jalranix.BrxData
         /// </summary>
         public virtual string getFamily()
         {
+            // A layer without a name of its own shows its element's.
+            if (mSharedStringsFamily < 0 && mParentData is BrxQuantityElementBaseData parent)
+                return parent.getFamily();
             string sValue = null;
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContextData == null) return "";
@@ -533,6 +537,9 @@ namespace Jalranix.BrxData
 
         public virtual string getType()
         {
+            // A layer without a name of its own shows its element's.
+            if (mSharedStringsType < 0 && mParentData is BrxQuantityElementBaseData parent)
+                return parent.getType();
             string sValue = null;
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContextData == null) return "";

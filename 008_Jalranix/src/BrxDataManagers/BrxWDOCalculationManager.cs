@@ -67,7 +67,11 @@ namespace Jalranix.BrxDataManagers
                     data.ElementId.setElement(element.Id);
                     data.ElementTypeId.setElement(element.GetTypeId());
                     data.Id = buildingData.NextDataID;
-                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kType, Jalranix.BrxUtils.BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element, category, false, i + 1));
+                    // A family instance is named by its category, family and type, as the other
+                    // family instances (mullions, isolated foundations) are.
+                    string name = string.Empty;
+                    BrxBuildingBookManager.instance().formatElementName(element, i + 1, ref name);
+                    data.setFieldValue((int)Jalranix.BrxData.BrxWDOBaseData.EFields.kType, name);
                     Autodesk.Revit.DB.Level level = null;
                     getLevel(element, ref level);
                     if (null != level)

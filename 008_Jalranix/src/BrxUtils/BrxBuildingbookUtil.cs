@@ -309,7 +309,9 @@ namespace Jalranix.BrxUtils
             }
             if (sElementCategory == null)
             {
-                BrxBuildingbookElementCategoryEnumHandleData elementEnum = new BrxBuildingbookElementCategoryEnumHandleData();
+                // The element categories' names are the filter categories' (the element category
+                // handler's tables are numbered by other categories).
+                BrxBuildingbookFilterCategoryEnumHandleData elementEnum = new BrxBuildingbookFilterCategoryEnumHandleData();
 
                 // kNone means "work out the category from the element". The resolved value is
                 // reused for the family lookup further down.
@@ -320,8 +322,7 @@ namespace Jalranix.BrxUtils
                     elementCategory = BrxBuildingBookManager.getElementCategory(element);
                 }
                 // Element category
-                elementEnum.UsePlural = false;
-                sElementCategory = elementEnum.convertEnumItemToString((Int32)elementCategory);
+                sElementCategory = elementEnum.convertEnumItemToString((Int32)BrxBuildingbookFilterCategoryEnumHandleData.elementCategoryToFilterCategory(elementCategory));
             }
 
             // A supplied sElementFamily skips the lookup below completely.
@@ -385,7 +386,7 @@ namespace Jalranix.BrxUtils
         {
             string toBeReturned = string.Empty;
             string cardName = "---";
-            BrxBuildingbookElementCategoryEnumHandleData elementEnum = new BrxBuildingbookElementCategoryEnumHandleData();
+            BrxBuildingbookFilterCategoryEnumHandleData elementEnum = new BrxBuildingbookFilterCategoryEnumHandleData();
             if (element == null)
             {
                 return toBeReturned;
@@ -406,7 +407,7 @@ namespace Jalranix.BrxUtils
             }
 
             // Element category
-            string sElementCategory = elementEnum.convertEnumItemToString((Int32)elementCategory);
+            string sElementCategory = elementEnum.convertEnumItemToString((Int32)BrxBuildingbookFilterCategoryEnumHandleData.elementCategoryToFilterCategory(elementCategory));
 
             toBeReturned = string.Format("{0}: {1}", sElementCategory, cardName);
             return toBeReturned;

@@ -4,6 +4,7 @@ using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
+using System.Linq;
 using Xunit;
 
 namespace Jalranix.Tests.p008
@@ -114,6 +115,7 @@ namespace Jalranix.Tests.p008
                 string type = null, results = null;
                 bool computed = false;
                 int resultRows = 0;
+                System.Collections.Generic.List<string> families = null;
                 BrxBuildingData building = null;
                 Dialogs.Answer(style =>
                 {
@@ -131,7 +133,10 @@ namespace Jalranix.Tests.p008
                 }, view =>
                 {
                     results = view.GetType().Name;
-                    resultRows = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "mGridBbi").Rows.Count;
+                    System.Windows.Forms.DataGridView grid = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "mGridBbi");
+                    resultRows = grid.Rows.Count;
+                    families = System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Windows.Forms.DataGridViewRow>(grid.Rows),
+                        r => r.Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().First(c => c.HeaderText == "Family").Index].FormattedValue as string).ToList();
                     view.DialogResult = System.Windows.Forms.DialogResult.Cancel;
                 });
                 string message = "";
@@ -140,6 +145,9 @@ namespace Jalranix.Tests.p008
                 Assert.True(computed);
                 Assert.Equal("BrxUiDialogBbiViewResults", results);
                 Assert.True(resultRows > 0);
+                // The wall's layer rows show its family (not the first shared name, the level).
+                Assert.Contains("Basic Wall", families);
+                Assert.DoesNotContain("Level 1", families);
                 // The wall, its door and window, the floor, the ceiling and the roof.
                 Assert.Equal(6, building.TotalCalculatedElements);
                 Document document = uiapp.ActiveUIDocument.Document;
@@ -155,6 +163,12 @@ namespace Jalranix.Tests.p008
                 // The wall by layer: 200 ft2 on its axis less the door's 21 and the window's 20 ft2,
                 // 159 ft2 each; 15.9, 127.2 and 15.9 ft3 by thickness; the wall 159 ft2, 159 ft3.
                 BrxWallData wall = building.Walls.getAt(0) as BrxWallData;
+                // Named by category, number, family and type.
+                string wallName = null, windowName = null;
+                wall.getFieldValue((int)BrxWallData.EFields.kName, ref wallName);
+                (building.Windows.getAt(0) as BrxQuantityData).getFieldValue((int)BrxWDOBaseData.EFields.kType, ref windowName);
+                Assert.Equal("Basic walls1: Basic wall: Ext 1.0", wallName);
+                Assert.Equal("Window1: Fixed: W 4x5", windowName);
                 BrxQuantityDataArray layers = layersOf(wall);
                 Assert.Equal(3, layers.size());
                 double[] volumes = new double[3];
