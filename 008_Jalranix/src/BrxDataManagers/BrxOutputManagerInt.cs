@@ -78,6 +78,10 @@ namespace Jalranix.BrxDataManagers
       BrxExcelManager.setColumnShift(col - 1);
       BrxOutputManager outMan = BrxOutputManager.instance();
 
+      BrxOutputLevelDataArray aWall = new BrxOutputLevelDataArray();
+      outMan.computeWallOutputData(typeData, aWall);
+      exportLevels("Wall", aWall);
+
       BrxOutputLevelDataArray aStackedWall = new BrxOutputLevelDataArray();
       outMan.computeStackedWallOutputData(typeData, aStackedWall);
       exportStackedWallData(aStackedWall);
@@ -97,6 +101,10 @@ namespace Jalranix.BrxDataManagers
       BrxOutputLevelDataArray aOpening = new BrxOutputLevelDataArray();
       outMan.computeOpeningOutputData(typeData, aOpening);
       exportOpeningData(aOpening);
+
+      BrxOutputLevelDataArray aFloor = new BrxOutputLevelDataArray();
+      outMan.computeFloorOutputData(typeData, aFloor);
+      exportLevels("Floor", aFloor);
 
       BrxOutputLevelDataArray aCurtainWall = new BrxOutputLevelDataArray();
       outMan.computeCurtainWallOutputData(typeData, aCurtainWall);
@@ -122,6 +130,14 @@ namespace Jalranix.BrxDataManagers
       outMan.computeStructuralFramingOutputData(typeData, aStructuralFraming);
       exportStructuralFramingData(aStructuralFraming);
 
+      BrxOutputLevelDataArray aCeilingBasic = new BrxOutputLevelDataArray();
+      outMan.computeCeilingBasicOutputData(typeData, aCeilingBasic);
+      exportLevels("CeilingBasic", aCeilingBasic);
+
+      BrxOutputLevelDataArray aCeilingCompound = new BrxOutputLevelDataArray();
+      outMan.computeCeilingCompoundOutputData(typeData, aCeilingCompound);
+      exportLevels("CeilingCompound", aCeilingCompound);
+
       BrxOutputLevelDataArray aRoofBasic = new BrxOutputLevelDataArray();
       outMan.computeRoofBasicOutputData(typeData, aRoofBasic);
       exportRoofBasicData(aRoofBasic);
@@ -133,6 +149,10 @@ namespace Jalranix.BrxDataManagers
       BrxOutputLevelDataArray aRoofSoffit = new BrxOutputLevelDataArray();
       outMan.computeRoofSoffitOutputData(typeData, aRoofSoffit);
       exportRoofSoffitData(aRoofSoffit);
+
+      BrxOutputLevelDataArray aStructuralFoundationSlab = new BrxOutputLevelDataArray();
+      outMan.computeStructuralFoundationSlabOutputData(typeData, aStructuralFoundationSlab);
+      exportLevels("StructuralFoundationSlab", aStructuralFoundationSlab);
 
       BrxOutputLevelDataArray aStructuralFoundationIsolated = new BrxOutputLevelDataArray();
       outMan.computeStructuralFoundationIsolatedOutputData(typeData, aStructuralFoundationIsolated);
@@ -285,24 +305,32 @@ namespace Jalranix.BrxDataManagers
     }
 
     /// <summary>
-    /// One row per category of the project summary: name, count, area, volume and length.
+    /// One row per category of the project summary, each followed by the nodes below it (a
+    /// category counts its elements, its family, type and material nodes carry the sums; a node
+    /// is written once): name, count, area, volume and length.
     /// </summary>
     public ResultStatus exportProjectSummary(BrxCalculationSummaryData summaryData)
     {
       if (summaryData == null || summaryData.SummaryDataByProjectPt == null)
         return ResultStatus.kInvalidInput;
+      System.Collections.Generic.HashSet<BrxCalculationSummarySubData> written = new System.Collections.Generic.HashSet<BrxCalculationSummarySubData>();
       foreach (BrxCalculationSummarySubData sub in summaryData.SummaryDataByProjectPt)
-      {
-        if (sub == null)
-          continue;
-        BrxExcelManager.setCellValue(mRow, 1, sub.Name);
-        BrxExcelManager.setCellValue(mRow, 2, sub.Count, "0");
-        BrxExcelManager.setCellValue(mRow, 3, sub.Area, sFormatArea);
-        BrxExcelManager.setCellValue(mRow, 4, sub.Volume, sFormatArea);
-        BrxExcelManager.setCellValue(mRow, 5, sub.Length, sFormatLength);
-        mRow++;
-      }
+        exportSummaryNode(sub, written);
       return ResultStatus.kOk;
+    }
+
+    private void exportSummaryNode(BrxCalculationSummarySubData sub, System.Collections.Generic.HashSet<BrxCalculationSummarySubData> written)
+    {
+      if (sub == null || !written.Add(sub))
+        return;
+      BrxExcelManager.setCellValue(mRow, 1, sub.Name);
+      BrxExcelManager.setCellValue(mRow, 2, sub.Count, "0");
+      BrxExcelManager.setCellValue(mRow, 3, sub.Area, sFormatArea);
+      BrxExcelManager.setCellValue(mRow, 4, sub.Volume, sFormatArea);
+      BrxExcelManager.setCellValue(mRow, 5, sub.Length, sFormatLength);
+      mRow++;
+      for (int i = 0; i < sub.Components.size(); i++)
+        exportSummaryNode(sub.Components.getAt(i) as BrxCalculationSummarySubData, written);
     }
 
     /// <summary>
