@@ -306,31 +306,36 @@ namespace Jalranix.BrxDataManagers
 
     /// <summary>
     /// One row per category of the project summary, each followed by the nodes below it (a
-    /// category counts its elements, its family, type and material nodes carry the sums; a node
-    /// is written once): name, count, area, volume and length.
+    /// category counts its elements, its family, type and material nodes carry the sums): name,
+    /// count, area, volume, length, circumference and exterior surfaces.
     /// </summary>
     public ResultStatus exportProjectSummary(BrxCalculationSummaryData summaryData)
     {
       if (summaryData == null || summaryData.SummaryDataByProjectPt == null)
         return ResultStatus.kInvalidInput;
-      System.Collections.Generic.HashSet<BrxCalculationSummarySubData> written = new System.Collections.Generic.HashSet<BrxCalculationSummarySubData>();
       foreach (BrxCalculationSummarySubData sub in summaryData.SummaryDataByProjectPt)
-        exportSummaryNode(sub, written);
+      {
+        // The sub-categories (basic walls, ...) stand below their category already.
+        if (sub != null && sub.GridLevel <= 1)
+          exportSummaryNode(sub);
+      }
       return ResultStatus.kOk;
     }
 
-    private void exportSummaryNode(BrxCalculationSummarySubData sub, System.Collections.Generic.HashSet<BrxCalculationSummarySubData> written)
+    private void exportSummaryNode(BrxCalculationSummarySubData sub)
     {
-      if (sub == null || !written.Add(sub))
+      if (sub == null)
         return;
       BrxExcelManager.setCellValue(mRow, 1, sub.Name);
       BrxExcelManager.setCellValue(mRow, 2, sub.Count, "0");
       BrxExcelManager.setCellValue(mRow, 3, sub.Area, sFormatArea);
       BrxExcelManager.setCellValue(mRow, 4, sub.Volume, sFormatArea);
       BrxExcelManager.setCellValue(mRow, 5, sub.Length, sFormatLength);
+      BrxExcelManager.setCellValue(mRow, 6, sub.Circumference, sFormatLength);
+      BrxExcelManager.setCellValue(mRow, 7, sub.ExteriorSurfaces, sFormatArea);
       mRow++;
       for (int i = 0; i < sub.Components.size(); i++)
-        exportSummaryNode(sub.Components.getAt(i) as BrxCalculationSummarySubData, written);
+        exportSummaryNode(sub.Components.getAt(i) as BrxCalculationSummarySubData);
     }
 
     /// <summary>
