@@ -57,17 +57,21 @@ namespace Jalranix.Tests.p008
         }
 
         // The sections start at the template's "#START#" cell (A1), each a title row, the levels
-        // and their items below it; after the last (CurtainMullion) the project summary, one row a
-        // category with its count: the wall, its floor category and the detailed view, one each.
+        // and their items below it, the walls' first (the wall's type on Level 1) and the floors';
+        // after the last (CurtainMullion) the project summary, each category with the nodes below
+        // it: the wall's and the floor's material carry their 300 and 450 ft2.
         [Fact]
         public void OutputWritesTheWorkbookFromTheTemplate()
         {
             using (XLWorkbook book = new XLWorkbook(output(false)))
             {
                 IXLWorksheet sheet = book.Worksheet(1);
-                Assert.Equal("StackedWall", sheet.Cell(1, 1).GetString());
+                Assert.Equal(new[] { "Wall", "Level 1" }, new[] { sheet.Cell(1, 1).GetString(), sheet.Cell(2, 1).GetString() });
+                Assert.Equal("Generic", sheet.Cell(3, 2).GetString());
+                int floor = sheet.Column(1).CellsUsed().First(c => c.GetString() == "Floor").Address.RowNumber;
+                Assert.Equal("Slab", sheet.Cell(floor + 2, 2).GetString());
                 int last = sheet.Column(1).CellsUsed().First(c => c.GetString() == "CurtainMullion").Address.RowNumber;
-                Assert.Equal(new[] { 1.0, 1.0, 1.0 }, sheet.Column(2).CellsUsed().Where(c => c.Address.RowNumber > last).Select(c => c.GetDouble()));
+                Assert.Equal(new[] { 300.0, 450.0 }, sheet.Column(3).CellsUsed().Where(c => c.Address.RowNumber > last && c.GetDouble() > 0).Select(c => c.GetDouble()));
                 Assert.Equal("0.00", sheet.Cell(last + 1, 3).Style.NumberFormat.Format);
             }
         }
@@ -77,9 +81,9 @@ namespace Jalranix.Tests.p008
         public void OutputWritesTheCsvFile()
         {
             string[] lines = File.ReadAllLines(output(true));
-            Assert.StartsWith("StackedWall", lines[0]);
+            Assert.StartsWith("Wall", lines[0]);
             int last = System.Array.FindIndex(lines, l => l.StartsWith("CurtainMullion"));
-            Assert.Equal(3, lines.Skip(last + 1).Count(l => l.Split(',', ';')[1] == "1"));
+            Assert.Equal(2, lines.Skip(last + 1).Count(l => l.Split(',', ';')[2].StartsWith("300") || l.Split(',', ';')[2].StartsWith("450")));
         }
     }
 }
