@@ -16,6 +16,8 @@
 //       A named param of a placed instance is one its family defines: instances placed later get it, empty.)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
+//     <binding name [guid] [type="double|int|string"] category="OST_..."/>   (a project or, with a guid, shared
+//       parameter bound to the elements of the category, an instance binding; not an element)
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" [guid] type="double|int|string|id" value=""/>
 //   (with a guid, a shared parameter).
@@ -153,6 +155,7 @@ namespace Autodesk.Revit.DB
                     var r = Add(doc, x, new FootPrintRoof(), BuiltInCategory.OST_Roofs);
                     r.mSketch = Loops(x);
                     r.SetBuiltIn(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, D(x, "offset"));
+                    r.AddComputed(BuiltInParameter.HOST_AREA_COMPUTED, StorageType.Double, () => CeilingAndFloor.SketchArea(r.mSketch));
                     return r;
                 }
                 case "room":
@@ -199,9 +202,29 @@ namespace Autodesk.Revit.DB
                     if (i.LevelId == ElementId.InvalidElementId && i.mHost != null) i.LevelId = i.mHost.LevelId;
                     i.FromRoom = doc.GetElement(Id(x, "fromRoom")) as Room;
                     i.ToRoom = doc.GetElement(Id(x, "toRoom")) as Room;
+                    // In a wall it faces across the wall, toward its ToRoom (away from its FromRoom),
+                    // its hand along the wall.
+                    if (i.mHost is Wall w && w.Location is LocationCurve && i.Location is LocationPoint at)
+                    {
+                        BoundingBoxXYZ to = i.ToRoom?.get_BoundingBox(null), from = i.FromRoom?.get_BoundingBox(null);
+                        double side = to != null ? ((to.Min + to.Max) / 2 - at.Point).DotProduct(w.Orientation) : from != null ? (at.Point - (from.Min + from.Max) / 2).DotProduct(w.Orientation) : 1;
+                        i.FacingOrientation = side < 0 ? -w.Orientation : w.Orientation;
+                        i.HandOrientation = i.FacingOrientation.CrossProduct(XYZ.BasisZ);
+                    }
                     if (i.mHost != null) i.SetBuiltIn(BuiltInParameter.HOST_ID_PARAM, i.mHost.Id, true);
                     i.SetBuiltIn(BuiltInParameter.FAMILY_LEVEL_PARAM, i.LevelId, true);
                     return i;
+                }
+                case "binding":
+                {
+                    var t = x.GetAttribute("type");
+                    var pt = t == "double" ? ParameterType.Number : t == "int" ? ParameterType.Integer : ParameterType.Text;
+                    var def = x.HasAttribute("guid") ? new ExternalDefinition { Name = x.GetAttribute("name"), ParameterType = pt, GUID = new Guid(x.GetAttribute("guid")) }
+                        : (Definition)new InternalDefinition { Name = x.GetAttribute("name"), ParameterType = pt };
+                    var categories = new CategorySet();
+                    categories.Insert(doc.Settings.Categories.get_Item((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), x.GetAttribute("category"))));
+                    doc.ParameterBindings.Insert(def, new InstanceBinding(categories));
+                    return null;
                 }
                 case "view":
                 {

@@ -367,7 +367,10 @@ namespace Autodesk.Revit.DB
         public SolidCurveIntersectionMode ResultType { get; set; } = SolidCurveIntersectionMode.CurveSegmentsInside;
         public void Dispose() { }
     }
-    /// <summary>The pieces of a line inside (or outside) a solid, from its crossings of the faces.</summary>
+    /// <summary>
+    /// The pieces of a line inside (or outside) a solid, from its crossings of the faces; as in
+    /// Revit, a piece lying on a face counts as inside.
+    /// </summary>
     public partial class SolidCurveIntersection : IDisposable
     {
         readonly List<Curve> mSegments;
@@ -391,7 +394,7 @@ namespace Autodesk.Revit.DB
             {
                 if (ts[i + 1] - ts[i] < 1e-9) continue;
                 XYZ m = a + (b - a) * ((ts[i] + ts[i + 1]) / 2);
-                bool inside = Contains(m);
+                bool inside = Contains(m) || mFaces.Any(f => f.Project(m)?.Distance < 1e-9);
                 if (inside == (options?.ResultType != SolidCurveIntersectionMode.CurveSegmentsOutside))
                     segs.Add(Line.CreateBound(a + (b - a) * ts[i], a + (b - a) * ts[i + 1]));
             }
@@ -423,12 +426,17 @@ namespace Autodesk.Revit.DB
     /// <summary>
     /// Booleans of solids, plainly: the common part is the overlap of the two boxes; union and
     /// difference keep both solids' faces with the common part's faces reversed, so that volumes
-    /// (and the areas of disjoint solids) come out right for box-like solids.
+    /// (and the areas of disjoint solids) come out right for box-like solids. The difference of
+    /// solids made of axis-aligned boxes is exact (a wall less the openings cut in it, the wall
+    /// without its openings less the wall with them).
     /// </summary>
     public static partial class BooleanOperationsUtils
     {
         public static Solid ExecuteBooleanOperation(Solid a, Solid b, BooleanOperationsType type)
         {
+            List<XYZ[]> boxesA = a.Boxes(), boxesB = b.Boxes();
+            if (type == BooleanOperationsType.Difference && boxesA != null && boxesB != null)
+                return Solid.FromBoxes(boxesA.SelectMany(x => boxesB.Aggregate((IEnumerable<XYZ[]>)new[] { x }, (rest, y) => rest.SelectMany(r => Solid.Subtract(r, y)).ToList())).ToList());
             var ba = a.GetBoundingBox(); var bb = b.GetBoundingBox();
             XYZ min = new XYZ(Math.Max(ba.Min.X, bb.Min.X), Math.Max(ba.Min.Y, bb.Min.Y), Math.Max(ba.Min.Z, bb.Min.Z));
             XYZ max = new XYZ(Math.Min(ba.Max.X, bb.Max.X), Math.Min(ba.Max.Y, bb.Max.Y), Math.Min(ba.Max.Z, bb.Max.Z));

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.DrxApplication;
+using Jalranix.DrxData.DrxProperties;
+using Jalranix.DrxUi;
 using Xunit;
 
 namespace Jalranix.Tests.p001
@@ -67,8 +69,10 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Edit Rooms shows the selected room's name and number; what is typed and confirmed with
-        // OK is written to the room, with the room's area data in its shared parameters.
+        // Edit Rooms shows the selected room's name and number and offers the room assignment
+        // types of the family as room types; what is typed or chosen and confirmed with OK (a
+        // room factor typed into its cell too) is written to the room, with the room's area data
+        // in its shared parameters.
         [Fact]
         public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
         {
@@ -80,6 +84,16 @@ namespace Jalranix.Tests.p001
                     Assert.Equal("101", Dialogs.Find<TextBox>(form, "edtNumber").Text);
                     Dialogs.Find<ComboBox>(form, "cmbName").Text = "Lab";
                     Dialogs.Find<TextBox>(form, "edtNumber").Text = "105";
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray room = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref room, "Room");
+                    DataGridViewComboBoxCell type = (DataGridViewComboBoxCell)grid.getCell((DrxPropertyBase)room.get("Room type"));
+                    Assert.Equal(new[] { "Living", "Not defined", "Storage" }, type.Items.Cast<string>().OrderBy(t => t));
+                    type.Value = "Storage";
+                    grid.CurrentCell = grid.getCell((DrxPropertyBase)room.get("Room factor"));
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "50";
+                    grid.EndEdit();
                     Dialogs.Press(form, "btnOK");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
@@ -87,6 +101,8 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
                 Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
+                Assert.Equal("Storage", room.LookupParameter("Room Category").AsString());
+                Assert.Equal(50, room.LookupParameter("Room Calculation Factor").AsInteger());
             });
         }
 
@@ -125,8 +141,9 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Add Floor Area opens its dialog at the picked point, its net floor area rows built
-        // without the room edit's lists, and places the floor area's tag there in the plan.
+        // Add Floor Area opens its dialog at the picked point, its net floor area rows (the
+        // project's rooms, added with the net floor area's selection) built without the room
+        // edit's lists, and places the floor area's tag there in the plan.
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
@@ -136,6 +153,9 @@ namespace Jalranix.Tests.p001
                 Dialogs.Answer(form =>
                 {
                     Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
+                    Dialogs.Find<TabControl>(form).SelectedIndex = 2;
+                    Dialogs.Press(form, "butNFASel");
+                    Assert.Equal(new[] { "101", "102" }, Dialogs.Find<DataGridView>(form, "gridNFA").Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[3].Value));
                     Dialogs.Press(form, "btnOk");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd()));
@@ -182,15 +202,21 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Show/Hide IDs hides the area book's tags in the active view on its first press and shows
-        // them again on the next.
+        // After a calculation that generated the rooms' project data (their area schedule tags
+        // placed anew, the two the model held purged), Show/Hide IDs hides the area book's tags in
+        // the active view on its first press and shows them again on the next.
         [Fact]
         public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
         {
             withApp(Rooms, uiapp =>
             {
-                Autodesk.Revit.DB.View plan = uiapp.ActiveUIDocument.Document.ActiveView;
-                ElementId[] tags = { new ElementId(410), new ElementId(411) };
+                Document document = uiapp.ActiveUIDocument.Document;
+                Autodesk.Revit.DB.View plan = document.ActiveView;
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
+                ElementId[] tags = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
+                    .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id).ToArray();
+                Assert.Equal(2, tags.Length);
+                Assert.DoesNotContain(new ElementId(410), tags);
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
                 Assert.False(plan.IsHidden(new ElementId(420)));

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -5,6 +7,8 @@ using Jalranix.RrxApplication;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxUtils;
 using Xunit;
 
 namespace Jalranix.Tests.p013
@@ -48,7 +52,8 @@ namespace Jalranix.Tests.p013
 
         // Calculate, as a user runs it: the default style's ranges ticked (furniture aside) and the
         // CSV output picked, Compute, then OK (the framework module started first, as the host does).
-        // The Office is 20 x 15 ft and 10 ft high.
+        // The Office is 20 x 15 ft and 10 ft high: its walls 700 sq ft less its window (3 x 4 ft,
+        // from its south wall) and the door (3 x 7 ft, from its east wall); the Store's 500 less the door.
         [Fact]
         public void CalculateComputesTheRoomsSurfaces()
         {
@@ -57,15 +62,18 @@ namespace Jalranix.Tests.p013
             RrxCommonApp common = new RrxCommonApp();
             RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            RrxRoomQuantityData office = null;
+            RrxRoomQuantityData office = null, store = null;
             try
             {
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                Dialogs.Answer(form =>
+                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                // The project data prompt that the export opens is answered to generate them (the
+                // answer runs after the dialog shows, so that the prompt is answered in turn).
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
-                    foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
+                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
+                    foreach (DataGridViewRow row in grid.Rows)
                     {
                         string name = row.Cells[0].Value as string;
                         if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
@@ -73,20 +81,35 @@ namespace Jalranix.Tests.p013
                         if (name == "Output type")
                             row.Cells[1].Value = "CSV";
                     }
+                    // Export to schedules, then its surfaces (their rows open once it is set).
+                    foreach (DataGridViewRow row in grid.Rows)
+                        if (row.Cells[0].Value as string == "Export to schedules" && !row.Cells[1].ReadOnly)
+                            row.Cells[1].Value = true;
+                    foreach (DataGridViewRow row in grid.Rows)
+                        if (new[] { "Wall surfaces", "Floor surfaces", "Ceiling surfaces" }.Contains(row.Cells[0].Value as string))
+                            row.Cells[1].Value = true;
                     Dialogs.Press(form, "mButtonCompute");
                     RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
                     for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
                         if ((style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData).Room.Id.IntegerValue == 200)
                             office = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
+                        else
+                            store = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
                     Dialogs.Press(form, "OK");
-                });
+                })), form => Dialogs.All<Button>(form).First(b => b.Text.StartsWith("Generate")).PerformClick());
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 Assert.NotNull(office);
                 Assert.Equal(70, office.TotalLength, 6);
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
-                Assert.Equal(700, office[RoomSurfaceType.kWall], 6);
+                Assert.Equal(700 - 12 - 21, office[RoomSurfaceType.kWall], 6);
+                Assert.Equal(500 - 21, store[RoomSurfaceType.kWall], 6);
+                // Exported to the schedule: each quantity id's finish symbol holds its surface.
+                Assert.Equal(new[] { "100: 188/200", "102: 200/200", "103: 150/150", "104: 129/150", "110: 300/300", "120: 300/300" },
+                    new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
+                        .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 6) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 6))
+                        .OrderBy(row => row).ToArray());
             }
             finally
             {
@@ -94,6 +117,41 @@ namespace Jalranix.Tests.p013
                 app.OnShutdown(host);
                 common.OnShutdown(host);
             }
+        }
+
+        static RrxBody box(double x0, double y0, double x1, double y1, double height)
+        {
+            RrxBody body = new RrxBody();
+            body.extrude(new System.Collections.Generic.List<XYZ> { new XYZ(x0, y0, 0), new XYZ(x1, y0, 0), new XYZ(x1, y1, 0), new XYZ(x0, y1, 0) }, new XYZ(0, 0, height), true);
+            return body;
+        }
+
+        // A wall's body in modeler mode (as the opening and interference checks switch it) loses
+        // the volume of the door through it: 10 x 1 x 10 ft less 3 x 7 ft.
+        [Fact]
+        public void ModelerBodyOfAWallLosesItsDoorsVolume()
+        {
+            RrxBody wall = box(0, 0, 10, 1, 10), door = box(4, -1, 7, 2, 7);
+            Assert.Equal(ResultStatus.kOk, wall.switchToAModelerBody());
+            Assert.Equal(ResultStatus.kOk, door.switchToAModelerBody());
+            Assert.Equal(ResultStatus.kOk, wall.boolOper2(door, RrxBoolOperType.kBoolOperSubtract));
+            Assert.Equal(79, wall.Volume, 6);
+            Assert.True(wall.isValid(1));
+        }
+
+        // An arc in a room's outline is put back after tessellation: a half disc of radius 5 ft
+        // has 12.5 pi sq ft and 10 + 5 pi ft of perimeter.
+        [Fact]
+        public void UntessellatedOutlineMeasuresItsArc()
+        {
+            CurveArray curves = new CurveArray();
+            curves.Append(Line.CreateBound(new XYZ(-5, 0, 0), new XYZ(5, 0, 0)));
+            curves.Append(Arc.Create(new XYZ(5, 0, 0), new XYZ(-5, 0, 0), new XYZ(0, 5, 0)));
+            RrxGeProfile profile = new RrxGeProfile();
+            profile.addRing(RrxGeRing.createFromCurves(curves, null));
+            profile.untessellate();
+            Assert.Equal(12.5 * System.Math.PI, profile.Area, 6);
+            Assert.Equal(10 + 5 * System.Math.PI, profile.Perimeter, 6);
         }
     }
 }
