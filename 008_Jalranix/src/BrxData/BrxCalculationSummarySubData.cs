@@ -144,6 +144,8 @@ namespace Jalranix.BrxData
         {
             msName = sName;
             mnGridLevel = nGridLevel;
+            // No category until the caller gives one: such rows order by name among their siblings.
+            mFilterCategory = EFilterCategory.kInvalid;
             mFilledColumns = new BrxBitFlag((uint)EColumns.kSize);
             mComponents = new BrxCalculationSummarySubDataArray();
         }
