@@ -212,7 +212,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string windows = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleWindows);
+            string windows = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryWindows);
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
@@ -266,7 +266,7 @@ namespace Jalranix.BrxData
                 BrxCalculationSummarySubData levelWindowsNode;
                 // This looks up the same localized string held in windows, so it finds the node
                 // created under that name.
-                if (levelNode.Components.find(Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleWindows), ref index))
+                if (levelNode.Components.find(Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryWindows), ref index))
                 {
                     levelWindowsNode = levelNode.Components.getAt(index) as BrxCalculationSummarySubData;
                 }
@@ -437,7 +437,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string doors = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleDoors);
+            string doors = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryDoors);
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
-            string openings = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kSssStrUpdateUndoTitleOpenings);
+            string openings = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryOpenings);
             Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData LocalizeBuildingbookFilterCategoryEnumHandleData = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData();
             Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)

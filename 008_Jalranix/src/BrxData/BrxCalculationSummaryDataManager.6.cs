@@ -35,7 +35,7 @@ namespace Jalranix.BrxData
             // The string resources are initialised before any getString call in this method.
             BrxUi.BrxUiCmnStringResources.instance();
 
-            string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameAllItems);
+            string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryCeilings);
             Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catFacesResMgr == null)
                 return ResultStatus.kInvalidInput;
@@ -86,9 +86,9 @@ namespace Jalranix.BrxData
 
                                 BrxCalculationSummarySubData catNode;
                                 int index2 = 0;
-                                // Child nodes are looked up by their display text. A level's "all
-                                // items" node is reused across categories and only created on
-                                // first use.
+                                // Child nodes are looked up by their display text. A level's
+                                // ceilings node is shared with the basic ceilings and only created
+                                // on first use.
                                 if (levelData.Components.find(summaryText, ref index2))
                                     catNode = levelData.Components.getAt(index2) as BrxCalculationSummarySubData;
                                 else
@@ -190,7 +190,7 @@ namespace Jalranix.BrxData
             // create tree node per family type. 
             BrxUi.BrxUiCmnStringResources.instance();
 
-            BrxCalculationSummarySubData roofsNode = new BrxCalculationSummarySubData(BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameRoof), 1);
+            BrxCalculationSummarySubData roofsNode = new BrxCalculationSummarySubData(BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryRoofs), 1);
             parentNode.Components.add(roofsNode);
             roofsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Result] = roofsNode;
@@ -402,7 +402,7 @@ namespace Jalranix.BrxData
 
             BrxUi.BrxUiCmnStringResources.instance();
 
-            string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameRoof);
+            string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryRoofs);
 
             Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catFacesResMgr == null)
@@ -562,7 +562,7 @@ namespace Jalranix.BrxData
             string catFamily = catFacesResMgr.getString("FamilyRoofGlazing");
             BrxUi.BrxUiCmnStringResources.instance();
 
-            string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameRoof);
+            string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kElementCategoryRoofs);
 
             // create tree node per family type. 
             BrxCalculationSummarySubData roofGlazingsNode = new BrxCalculationSummarySubData(catFamily, 2);

@@ -259,7 +259,7 @@ namespace Jalranix.BrxData
             var res = BrxUiCmnStringResources.instance();
             // The branch is attached and registered in the project lookup before the children are
             // computed, because each child summary adds itself under this node.
-            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView), (int)CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryWalls), (int)CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
             parentNode.Components.add(branchType);
             branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWalls] = branchType;
@@ -314,7 +314,7 @@ namespace Jalranix.BrxData
             }
 
             var res = BrxUiCmnStringResources.instance();
-            string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView);
+            string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryWalls);
 
             var resBM = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBM == null)
@@ -621,7 +621,7 @@ namespace Jalranix.BrxData
             }
 
             var res = BrxUiCmnStringResources.instance();
-            string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView);
+            string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryWalls);
 
             var resBM = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBM == null)
