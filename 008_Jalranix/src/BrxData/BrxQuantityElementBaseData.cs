@@ -466,13 +466,17 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// Only the level field is answered, and the result is eNoData even when sValue was set.
-        /// Callers must read sValue rather than rely on the return code for this field.
+        /// The level, family and type fields are answered, and the result is eNoData even when
+        /// sValue was set. Callers must read sValue rather than rely on the return code.
         /// </summary>
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
         {
             if (nIndex == kFieldLevel)
                 sValue = BrxUtil.getLevelAsString(mElementId.getElement());
+            else if (nIndex == (int)GeneralFields.kFamilyName)
+                sValue = getFamily();
+            else if (nIndex == (int)GeneralFields.kTypeName)
+                sValue = getType();
 
             return ResultStatus.kNotFound;
         }

@@ -358,7 +358,8 @@ namespace Jalranix.BrxDataManagers
     }
 
     /// <summary>
-    /// One row per item: name, description, function and the number of quantities it holds.
+    /// One row per item: name, description, function and the number of quantities it holds,
+    /// followed by the rows of its quantities (exportQuantities).
     /// </summary>
     private ResultStatus exportItems(BrxOutputItemDataArray items)
     {
@@ -374,8 +375,57 @@ namespace Jalranix.BrxDataManagers
         BrxExcelManager.setCellValue(mRow, 4, item.Function);
         BrxExcelManager.setCellValue(mRow, 5, item.QuantityDataArray == null ? 0 : item.QuantityDataArray.size(), "0");
         mRow++;
+        exportQuantities(item.QuantityDataArray, 0);
       }
       return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// The quantities below an item: a group (an item within the item, the walls' structural
+    /// usage, the windows' type) gives a row with its name and then its own quantities; an
+    /// element's record a row with its name, the number of elements it stands for and its numbers
+    /// from column 6 on, followed by a row per layer (its second field) with the layer's material
+    /// and numbers.
+    /// </summary>
+    private void exportQuantities(BrxQuantityDataArray quantities, int depth)
+    {
+      if (quantities == null)
+        return;
+      for (int i = 0; i < quantities.size(); i++)
+      {
+        BrxOutputItemData group = quantities.getAt(i) as BrxOutputItemData;
+        if (group != null)
+        {
+          BrxExcelManager.setCellValue(mRow++, 3, group.Name);
+          exportQuantities(group.QuantityDataArray, depth);
+          continue;
+        }
+        BrxQuantityData data = quantities.getAt(i) as BrxQuantityData;
+        if (data == null)
+          continue;
+        string name = null;
+        Autodesk.Revit.DB.ElementId id = null;
+        if (data.getFieldValue(0, ref name) != ResultStatus.kOk && data.getFieldValue(0, ref id) == ResultStatus.kOk)
+          name = BrxElementId.getElement(id)?.Name;
+        BrxExcelManager.setCellValue(mRow, 3 + depth, name);
+        BrxOutputExtraData extra = data.ExtraData as BrxOutputExtraData;
+        if (depth == 0)
+          BrxExcelManager.setCellValue(mRow, 5, extra == null ? 1 : extra.Count, "0");
+        int col = 6;
+        foreach (BrxFieldData field in data.FieldArray)
+        {
+          BrxFieldDataDouble value = field as BrxFieldDataDouble;
+          if (value != null)
+            BrxExcelManager.setCellValue(mRow, col++, value.Value, sFormatArea);
+        }
+        mRow++;
+        if (depth == 0)
+        {
+          BrxQuantityDataArray layers = null;
+          data.getFieldValue(1, ref layers);
+          exportQuantities(layers, 1);
+        }
+      }
     }
 
     public bool IncludeSketch
