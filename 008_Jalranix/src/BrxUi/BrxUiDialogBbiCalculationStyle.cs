@@ -970,7 +970,7 @@ namespace Jalranix.BrxUi
 								}
 
 								returnElem = 0;
-								BrxBuildingbookElementCategoryEnumHandleData buildingbookElementCategoryEnumHandleData = new BrxBuildingbookElementCategoryEnumHandleData();
+								BrxBuildingbookFilterCategoryEnumHandleData buildingbookFilterCategoryEnumHandleData = new BrxBuildingbookFilterCategoryEnumHandleData();
 
 								// Counts invalid elements over every category index below kLast.
 								// The dialog appears only when the total is positive, listing each
@@ -987,7 +987,7 @@ namespace Jalranix.BrxUi
 										if (context.InvalidElements[j] > 0)
 										{
 											instruction += System.Environment.NewLine;
-											instruction += string.Format("{0} : {1}", buildingbookElementCategoryEnumHandleData.convertEnumItemToString(j), context.InvalidElements[j]);
+											instruction += string.Format("{0} : {1}", buildingbookFilterCategoryEnumHandleData.convertEnumItemToString((int)BrxBuildingbookFilterCategoryEnumHandleData.elementCategoryToFilterCategory((BrxData.EElementCategory)j)), context.InvalidElements[j]);
 										}
 									}
 

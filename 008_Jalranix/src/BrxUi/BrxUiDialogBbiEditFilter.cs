@@ -946,8 +946,7 @@ namespace Jalranix.BrxUi
             // without the family name parameter joins the previous stair's group.
             string nodeText = "-";
 
-            BrxBuildingbookElementCategoryEnumHandleData categoryEnumHandleData = new BrxBuildingbookElementCategoryEnumHandleData();
-            categoryEnumHandleData.UsePlural = false;
+            BrxBuildingbookFilterCategoryEnumHandleData categoryEnumHandleData = new BrxBuildingbookFilterCategoryEnumHandleData();
 
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
@@ -998,7 +997,7 @@ namespace Jalranix.BrxUi
                 }
                 else if (bGroupedByCategory)
                 {
-                    nodeText = categoryEnumHandleData.convertEnumItemToString((int)BrxBuildingbookFilterCategoryEnumHandleData.filterCategoryToElementCategory(enumIndex));
+                    nodeText = categoryEnumHandleData.convertEnumItemToString((int)enumIndex);
                     bool bChecked = selectedNodes.find(element, ref foundIndex) || checkType == CheckType.kCheckAll;
 
                     BrxUiTreeNodeExtended categoryNode = new BrxUiTreeNodeExtended(nodeText);
@@ -1034,7 +1033,7 @@ namespace Jalranix.BrxUi
 
                 if (bGroupedByCategory || enumIndex == EFilterCategory.kStairs)
                 {
-                    nodeText = categoryEnumHandleData.convertEnumItemToString((int)BrxBuildingbookFilterCategoryEnumHandleData.filterCategoryToElementCategory(enumIndex));
+                    nodeText = categoryEnumHandleData.convertEnumItemToString((int)enumIndex);
                     BrxUiTreeNodeExtended categoryNode = new BrxUiTreeNodeExtended(nodeText);
                     categoryNode.Checked = checkedCount > 0;
                     mainNode.Nodes.Add(categoryNode);
@@ -1117,7 +1116,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         private ResultStatus addNodesForSystemFamilyItems(EFilterCategory enumIndex, List<Element> elemList, BrxUiTreeNodeExtended mainNode, BrxElementIdArray selectedNodes, CheckType checkType)
         {
-            BrxBuildingbookElementCategoryEnumHandleData categoryEnumHandleData = new BrxBuildingbookElementCategoryEnumHandleData();
+            BrxBuildingbookFilterCategoryEnumHandleData categoryEnumHandleData = new BrxBuildingbookFilterCategoryEnumHandleData();
 
             // Only floors and beam systems map to a category here; other categories fall back to
             // kFirst.
@@ -1127,8 +1126,7 @@ namespace Jalranix.BrxUi
             else if (enumIndex == EFilterCategory.kBeamSystems)
                 elementCategory = EElementCategory.kBeamSystems;
 
-            categoryEnumHandleData.UsePlural = false;
-            BrxUiTreeNodeExtended familyNode = new BrxUiTreeNodeExtended(categoryEnumHandleData.convertEnumItemToString((int)elementCategory));
+            BrxUiTreeNodeExtended familyNode = new BrxUiTreeNodeExtended(categoryEnumHandleData.convertEnumItemToString((int)BrxBuildingbookFilterCategoryEnumHandleData.elementCategoryToFilterCategory(elementCategory)));
             familyNode.Tag = -1;
             mainNode.Nodes.Add(familyNode);
 

@@ -21,9 +21,9 @@ namespace Jalranix.Tests.p008
             string dir = Path.Combine(Path.GetTempPath(), "p008o_" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, "house.xml");
-            File.WriteAllText(path, "<model title=\"house\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            File.WriteAllText(path, "<model title=\"house\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Tiles\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
                 + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
-                + "<floorType id=\"31\" name=\"Slab\"><layer width=\"1\" function=\"Structure\" material=\"10\"/></floorType>"
+                + "<floorType id=\"31\" name=\"Slab\"><layer width=\"0.1\" function=\"Finish1\" material=\"11\"/><layer width=\"0.9\" function=\"Structure\" material=\"10\"/></floorType>"
                 + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
                 + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"30,0,0\"/><line from=\"30,0,0\" to=\"30,15,0\"/>"
                 + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>");
@@ -57,9 +57,10 @@ namespace Jalranix.Tests.p008
         }
 
         // The sections start at the template's "#START#" cell (A1), each a title row, the levels
-        // and their items below it, the walls' first (the wall's type on Level 1) and the floors';
-        // after the last (CurtainMullion) the project summary, each category with the nodes below
-        // it: the wall's and the floor's material carry their 300 and 450 ft2.
+        // and their items below it, the walls' first (the wall's type on Level 1, its record and
+        // its layer's material and area) and the floors'; after the last (CurtainMullion) the
+        // project summary, each category with the nodes below it: all types and each type carry
+        // their materials' areas (the wall's concrete 300 ft2, the floor's concrete and tiles 450).
         [Fact]
         public void OutputWritesTheWorkbookFromTheTemplate()
         {
@@ -68,10 +69,12 @@ namespace Jalranix.Tests.p008
                 IXLWorksheet sheet = book.Worksheet(1);
                 Assert.Equal(new[] { "Wall", "Level 1" }, new[] { sheet.Cell(1, 1).GetString(), sheet.Cell(2, 1).GetString() });
                 Assert.Equal("Generic", sheet.Cell(3, 2).GetString());
+                Assert.Equal(new[] { "Concrete", "300" }, new[] { sheet.Cell(6, 4).GetString(), sheet.Cell(6, 6).GetString() });
                 int floor = sheet.Column(1).CellsUsed().First(c => c.GetString() == "Floor").Address.RowNumber;
                 Assert.Equal("Slab", sheet.Cell(floor + 2, 2).GetString());
                 int last = sheet.Column(1).CellsUsed().First(c => c.GetString() == "CurtainMullion").Address.RowNumber;
-                Assert.Equal(new[] { 300.0, 450.0 }, sheet.Column(3).CellsUsed().Where(c => c.Address.RowNumber > last && c.GetDouble() > 0).Select(c => c.GetDouble()));
+                Assert.Equal("Walls", sheet.Cell(last + 1, 1).GetString());
+                Assert.Equal(new[] { 300.0, 300.0, 450.0, 450.0, 450.0, 450.0 }, sheet.Column(3).CellsUsed().Where(c => c.Address.RowNumber > last && c.GetDouble() > 0).Select(c => c.GetDouble()));
                 Assert.Equal("0.00", sheet.Cell(last + 1, 3).Style.NumberFormat.Format);
             }
         }
@@ -83,7 +86,7 @@ namespace Jalranix.Tests.p008
             string[] lines = File.ReadAllLines(output(true));
             Assert.StartsWith("Wall", lines[0]);
             int last = System.Array.FindIndex(lines, l => l.StartsWith("CurtainMullion"));
-            Assert.Equal(2, lines.Skip(last + 1).Count(l => l.Split(',', ';')[2].StartsWith("300") || l.Split(',', ';')[2].StartsWith("450")));
+            Assert.Equal(6, lines.Skip(last + 1).Count(l => l.Split(',', ';')[2].StartsWith("300") || l.Split(',', ';')[2].StartsWith("450")));
         }
     }
 }
