@@ -28,6 +28,7 @@ namespace Jalranix.Tests
                 if (form == null)
                     return;
                 sAnswered.Add(form);
+                form.VisibleChanged += (o, a) => { if (!form.Visible) sAnswered.Remove(form); }; // shown again (after a pick): the next answer
                 if (sAnswers.Count > 0)
                     sAnswers.Dequeue()(form);
                 else

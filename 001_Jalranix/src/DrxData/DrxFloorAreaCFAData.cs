@@ -261,8 +261,15 @@ namespace Jalranix.DrxData
                     DrxPropertyStringList.createProperty(getPropertyName(EProperty.kLevel), parray, 1, mDrxArray, false);
                     DrxPropertyString.createProperty(getPropertyName(EProperty.kName), parray, 2, false);
                     // CFA is passed false here, in line with getPropertyReadOnly reporting it as
-                    // read-only.
-                    DrxPropertyString.createProperty(getPropertyName(EProperty.kCFA), parray, (int)EProperty.kCFA, false);
+                    // read-only. A gross floor area row shows its sign and area under the names its
+                    // setDataToDialog writes (kSign, kGFA).
+                    if (this is DrxFloorAreaGFAData)
+                    {
+                        DrxPropertyString.createProperty(getPropertyName(EProperty.kSign), parray, (int)EProperty.kSign, false);
+                        DrxPropertyFloat.createProperty(getPropertyName(EProperty.kGFA), parray, (int)EProperty.kGFA, Units.kArea, false);
+                    }
+                    else
+                        DrxPropertyString.createProperty(getPropertyName(EProperty.kCFA), parray, (int)EProperty.kCFA, false);
                     DrxPropertyString.createProperty(getPropertyName(EProperty.kComment), parray, (int)EProperty.kComment, false);
                 }
                 for (int i = 0, iN = CustomDataArray.size(); i < iN; i++)

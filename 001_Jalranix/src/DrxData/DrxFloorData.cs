@@ -114,7 +114,9 @@ namespace Jalranix.DrxData
       }
 
       /// <summary>
-      /// Writes the three totals to the floor area tag (element parameters).
+      /// Writes the three totals' country data to the floor area tag (the DIN 277-2016 enclosure
+      /// areas are named parameters of its family); the rows' schedule parameters are written by
+      /// the calculation's schedule export onto the area schedule tags.
       /// </summary>
       public override ResultStatus setParameters(DrxPersistencyContext context)
       {
@@ -123,10 +125,11 @@ namespace Jalranix.DrxData
          if (context.Type != PersistencyType.kElementParameters)
             return ResultStatus.kOk;
 
-         DrxParametersManager manager = DrxParametersManager.instance();
-         manager.setParameter(context.Element, Parameters.kABFloorAreaGFA, mGFAData.Area);
-         manager.setParameter(context.Element, Parameters.kABFloorAreaCFA, mCFAData.Area);
-         manager.setParameter(context.Element, Parameters.kABFloorAreaNFA, mNFAData.Area);
+         foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
+         {
+            for (int i = 0; i < total.CustomDataArray.size(); i++)
+               (total.CustomDataArray.getAt(i) as DrxCustomData)?.setParameters(context);
+         }
          return ResultStatus.kOk;
       }
 

@@ -98,6 +98,8 @@ namespace Jalranix.DrxDataManagers
             }
 
             detectedContour = null;
+            // Only a contour found below succeeds (the level lookup's kOk stood until the end).
+            status = ResultStatus.kInvalidData;
 
             DrxGeProfile outerProfile = DrxFullGeometryManager.instance().getProjectedProfile(initialWall, true);
 

@@ -304,6 +304,38 @@ namespace Jalranix.DrxUi
     }
 
     /// <summary>
+    /// Lets the user pick the elements of gross floor areas (walls, curtain systems or lines for
+    /// the automatic detection, kSelectElements; one line of a closed chain for a contour,
+    /// kPickOneElement) and adds a gross floor area entry for each contour detected from them.
+    /// (Written from its callers, the floor area dialog's selection and GFA_AutomaticDetection,
+    /// which works on the picked references: the decompiled class came without it.)
+    /// </summary>
+    public static ResultStatus selectGFAContours(DrxFloorData floorData, PromptType promptType)
+    {
+      if (floorData == null)
+        return ResultStatus.kInvalidInput;
+      DrxAreasPrompt prompt = new DrxAreasPrompt();
+      prompt.mFloorData = floorData;
+      DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
+      string statusPrompt = resMgr != null ? resMgr.getString("PROMPT_GFA_Contour") : "";
+      Autodesk.Revit.UI.Selection.Selection selection = DrxContext.currentContext().uiDocument().Selection;
+      try
+      {
+        if (promptType == PromptType.kPickOneElement)
+          prompt.mContourElementsList = new List<Reference> { selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new DrxGFAClosedContoursElementsFilter(), statusPrompt) };
+        else
+          prompt.mContourElementsList = selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, new DrxGFAAutomaticDetectionElementsFilter(), statusPrompt);
+      }
+      catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+      {
+        return ResultStatus.kNoSelection;
+      }
+      int count = floorData.GFASelectionData.size();
+      prompt.GFA_AutomaticDetection(prompt, EventArgs.Empty);
+      return (floorData.GFASelectionData.size() > count) ? ResultStatus.kOk : ResultStatus.kNoSelection;
+    }
+
+    /// <summary>
     /// Switches to a plan view for the first element of the set, draws temporary contour elements,
     /// highlights them together with the given ids, and then deletes the temporary elements again.
     /// </summary>

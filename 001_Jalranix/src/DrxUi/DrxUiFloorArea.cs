@@ -473,6 +473,30 @@ namespace Jalranix.DrxUi
 		{
 		}
 
+		/// <summary>
+		/// Runs the selection the gross floor area buttons started, in the view chosen for it
+		/// (the grids were read back before), and shows the entries it added with the new totals.
+		/// </summary>
+		public override void doSelection()
+		{
+			if (mFloorAreaType != FloorAreaType.kGFA)
+			{
+				return;
+			}
+			Autodesk.Revit.DB.View useView = null;
+			if (mUseView != null)
+			{
+				DrxViewsManager.instance().getViewByNameForUi(mUseView.nameForUi, ref useView);
+			}
+			DrxViewsManager.instance().setActiveView(useView, true);
+			if (DrxAreasPrompt.selectGFAContours(mFloorData, mPromptType) == ResultStatus.kOk)
+			{
+				using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
+				mFloorData.computeAreas(drxFloorAreaCalculationContext);
+				applyDataGrid(FloorAreaType.kGFA, YesNo.kYes);
+			}
+		}
+
 		public override void getHelpPage(ref string helpFileName, ref string helpPage)
 		{
 			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
@@ -1137,7 +1161,7 @@ namespace Jalranix.DrxUi
 		private void butGFASelContours_Click(object sender, EventArgs e)
 		{
 			mFloorAreaType = FloorAreaType.kGFA;
-			mPromptType = PromptType.kSelectElements;
+			mPromptType = PromptType.kPickOneElement;
 			if (cbGFAUseView.SelectedIndex >= 0 && cbGFAUseView.SelectedIndex < mViews.Count)
 			{
 				mUseView = mViews[cbGFAUseView.SelectedIndex];

@@ -197,7 +197,8 @@ namespace Jalranix.DrxGeometry
         /// Union, subtraction (a less b) or intersection of two sets of rings, where a point lies
         /// in a set when more of its solid rings than of its void rings hold it (as
         /// isPointInsideContour2 counts); the union counts the rings of both sets together, so
-        /// void rings stay holes. The edges of each set are cut where the other's cross them;
+        /// void rings stay holes. The edges are cut where any other edge crosses them (rings of one
+        /// set may overlap each other too);
         /// a piece with the result on one side only is kept, running with the result on its left,
         /// and the pieces are joined into rings: counterclockwise ones solid, clockwise ones holes.
         /// </summary>
@@ -206,8 +207,10 @@ namespace Jalranix.DrxGeometry
             List<DrxGeRing> both = new List<DrxGeRing>(a);
             both.AddRange(b);
             List<UV[]> ea = orientedEdges(a), eb = orientedEdges(b);
-            List<UV[]> pieces = splitEdges(ea, eb);
-            pieces.AddRange(splitEdges(eb, ea));
+            List<UV[]> all = new List<UV[]>(ea);
+            all.AddRange(eb);
+            List<UV[]> pieces = splitEdges(ea, all);
+            pieces.AddRange(splitEdges(eb, all));
             List<UV[]> kept = new List<UV[]>();
             foreach (UV[] e in pieces)
             {

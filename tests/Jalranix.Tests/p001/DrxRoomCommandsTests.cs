@@ -141,24 +141,32 @@ namespace Jalranix.Tests.p001
             });
         }
 
-        // Add Floor Area opens its dialog at the picked point, its net floor area rows (the
-        // project's rooms, added with the net floor area's selection) built without the room
-        // edit's lists, and places the floor area's tag there in the plan.
+        // Add Floor Area opens its dialog at the picked point; Automatic detection on a wall of the
+        // four 0.6562 ft walls around the rooms adds a gross floor area row of their outline
+        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25); its net floor
+        // area rows (the project's rooms, added with the net floor area's selection) are built
+        // without the room edit's lists. OK places the floor area's tag there in the plan.
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
-            withApp(Rooms, uiapp =>
+            string walls = "<material id=\"10\" name=\"Concrete\"/><wallType id=\"30\" name=\"W\"><layer width=\"0.6562\" function=\"Structure\" material=\"10\"/></wallType>"
+                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall><wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,0,0\" to=\"30,10,0\"/></wall>"
+                + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,10,0\" to=\"0,10,0\"/></wall><wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall>";
+            withApp(Rooms.Replace("<room id=\"200\"", walls + "<room id=\"200\""), uiapp =>
             {
                 uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
-                Dialogs.Answer(form =>
+                Dialogs.Answer(form => Dialogs.Press(form, "butGFASelAutomaticDetection"), form =>
                 {
                     Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
+                    DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
+                    DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
+                    Assert.Equal(new[] { 326.2 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
                     Dialogs.Find<TabControl>(form).SelectedIndex = 2;
                     Dialogs.Press(form, "butNFASel");
                     Assert.Equal(new[] { "101", "102" }, Dialogs.Find<DataGridView>(form, "gridNFA").Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[3].Value));
                     Dialogs.Press(form, "btnOk");
                 });
-                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd()));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), 100));
                 AnnotationSymbol tag = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
                     .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
                 Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
