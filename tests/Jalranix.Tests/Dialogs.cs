@@ -19,8 +19,9 @@ namespace Jalranix.Tests
         {
             foreach (Action<Form> answer in answers)
                 sAnswers.Enqueue(answer);
+            // A fresh timer for each test: Mono's timer stays stopped after a tick that threw.
             if (sTimer != null)
-                return;
+                sTimer.Dispose();
             sTimer = new Timer { Interval = 100 };
             sTimer.Tick += (s, e) =>
             {

@@ -23,7 +23,8 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
                 Document document = host.UIApp.OpenAndActivateDocument(path).Document;
-                Dialogs.Answer(form =>
+                // The answer runs once the dialog has filled its grid (as in RrxCalculationTests).
+                Dialogs.Answer(form => form.BeginInvoke(new System.Action(() =>
                 {
                     foreach (System.Windows.Forms.DataGridViewRow row in Dialogs.Find<System.Windows.Forms.DataGridView>(form, "mDataGridView").Rows)
                     {
@@ -35,7 +36,7 @@ namespace Jalranix.Tests.p013
                     }
                     Dialogs.Press(form, "mButtonCompute");
                     Dialogs.Press(form, "OK");
-                });
+                })));
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 // Each calculated surface got a finish symbol and its quantity id in the active view
