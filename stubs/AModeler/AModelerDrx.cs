@@ -2,8 +2,8 @@
 // Drx family's DrxBody and the Rrx family's RrxBody call (parts 005, 014), over the structs in
 // AModeler.cs. Plain: a body is a chain of lumps, each a list of planar faces with one edge loop
 // (holes joined by bridge edges). Bodies of extruded planar profiles (every face horizontal or
-// vertical) are united, subtracted, intersected, sectioned and merged as stacks of plan regions by
-// Clipper2 (NuGet); other bodies only as far as their extents allow.
+// vertical) are united, subtracted, intersected, sectioned and merged as stacks of plan regions
+// (SlabStack.cs, Clipper2); other bodies only as far as their extents allow.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -183,147 +183,41 @@ namespace AModeler
             return gap;
         }
 
-        /// <summary>
-        /// A body as a stack of horizontal slabs, each a plan region between two heights: every
-        /// face of the body horizontal or vertical (extruded planar profiles). A point is inside
-        /// where an odd number of horizontal faces lie below it, so the region of each slab is
-        /// the exclusive-or of the faces at and under its floor. Null for other bodies.
-        /// </summary>
-        sealed class Stack
+        const double kTol = SlabStack.kTol;
+
+        /// <summary>The body as a stack of slabs (SlabStack.of); null unless every face is horizontal or vertical.</summary>
+        static SlabStack stack(Body* body)
         {
-            public readonly List<double> Levels = new List<double>();
-            public readonly List<PathsD> Regions = new List<PathsD>(); // Regions[i]: Levels[i] to Levels[i + 1]
-
-            public PathsD regionAt(double z)
-            {
-                for (int i = 0; i < Regions.Count; i++)
-                    if (z > Levels[i] && z < Levels[i + 1])
-                        return Regions[i];
-                return new PathsD();
-            }
-
-            public double volume()
-            {
-                double v = 0.0;
-                for (int i = 0; i < Regions.Count; i++)
-                    v += Math.Abs(Clipper.Area(Regions[i])) * (Levels[i + 1] - Levels[i]);
-                return v;
-            }
-        }
-
-        const double kTol = 1e-6;
-        const int kPrecision = 6;
-
-        static Stack stack(Body* body)
-        {
-            SortedDictionary<double, PathsD> caps = new SortedDictionary<double, PathsD>();
+            List<(PathD, double, double)> faces = new List<(PathD, double, double)>();
             for (; body != null; body = body->mNext)
                 for (Face* f = body->mFaces; f != null; f = f->mNext)
                 {
-                    List<Point3d> loop = facePoints(f);
-                    if (loop.Count < 3)
-                        continue;
-                    double zMin = double.MaxValue, zMax = double.MinValue;
-                    foreach (Point3d p in loop) { zMin = Math.Min(zMin, p.z); zMax = Math.Max(zMax, p.z); }
-                    if (zMax - zMin > kTol)
-                    {
-                        // A side face: vertical when its points lie on one line in plan.
-                        Point3d a = loop[0], b = a;
-                        foreach (Point3d p in loop)
-                            if (Math.Abs(p.x - a.x) + Math.Abs(p.y - a.y) > Math.Abs(b.x - a.x) + Math.Abs(b.y - a.y)) b = p;
-                        foreach (Point3d p in loop)
-                            if (Math.Abs((b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x)) > kTol * Math.Max(1.0, Math.Abs(b.x - a.x) + Math.Abs(b.y - a.y)))
-                                return null;
-                        continue;
-                    }
-                    double z = Math.Round(zMin / kTol) * kTol;
                     PathD path = new PathD();
-                    foreach (Point3d p in loop)
-                        path.Add(new PointD(p.x, p.y));
-                    PathsD face = Clipper.Union(new PathsD { path }, new PathsD(), FillRule.EvenOdd, kPrecision);
-                    caps[z] = caps.ContainsKey(z) ? Clipper.Xor(caps[z], face, FillRule.NonZero, kPrecision) : face;
+                    double zMin = double.MaxValue, zMax = double.MinValue;
+                    foreach (Point3d p in facePoints(f)) { path.Add(new PointD(p.x, p.y)); zMin = Math.Min(zMin, p.z); zMax = Math.Max(zMax, p.z); }
+                    faces.Add((path, zMin, zMax));
                 }
-            if (caps.Count < 2)
-                return null;
-            Stack s = new Stack();
-            PathsD region = new PathsD();
-            foreach (KeyValuePair<double, PathsD> cap in caps)
-            {
-                if (s.Levels.Count > 0)
-                    s.Regions.Add(region);
-                s.Levels.Add(cap.Key);
-                region = Clipper.Xor(region, cap.Value, FillRule.NonZero, kPrecision);
-            }
-            return s;
-        }
-
-        static PathsD op(PathsD a, PathsD b, int type)
-        {
-            ClipType clip = type == 0 ? ClipType.Union : type == 1 ? ClipType.Difference : ClipType.Intersection;
-            return Clipper.BooleanOp(clip, a, b, FillRule.NonZero, kPrecision);
-        }
-
-        static double xorArea(PathsD a, PathsD b)
-        {
-            return Math.Abs(Clipper.Area(Clipper.Xor(a, b, FillRule.NonZero, kPrecision)));
-        }
-
-        /// <summary>The slabs of a and b at the heights of both, each combined by op; null where neither is a stack.</summary>
-        static Stack combine(Stack a, Stack b, int type)
-        {
-            SortedSet<double> levels = new SortedSet<double>(a.Levels);
-            levels.UnionWith(b.Levels);
-            Stack r = new Stack();
-            double last = double.NaN;
-            foreach (double z in levels)
-            {
-                if (!double.IsNaN(last))
-                {
-                    double mid = 0.5 * (last + z);
-                    r.Regions.Add(op(a.regionAt(mid), b.regionAt(mid), type));
-                }
-                r.Levels.Add(z);
-                last = z;
-            }
-            return r;
+            return SlabStack.of(faces);
         }
 
         /// <summary>
         /// The body of a stack: slabs with the same region are joined; at each height the faces
         /// where material ends (up) or starts (down), and each slab's side faces.
         /// </summary>
-        static Body* build(Stack s)
+        static Body* build(SlabStack s)
         {
-            List<double> levels = new List<double>();
-            List<PathsD> regions = new List<PathsD>();
-            for (int i = 0; i < s.Regions.Count; i++)
-            {
-                bool empty = Math.Abs(Clipper.Area(s.Regions[i])) < kTol;
-                if (regions.Count > 0 && xorArea(regions[regions.Count - 1], s.Regions[i]) < kTol)
-                    levels[levels.Count - 1] = s.Levels[i + 1];
-                else if (empty && regions.Count == 0)
-                    continue;
-                else
-                {
-                    if (levels.Count == 0) levels.Add(s.Levels[i]);
-                    regions.Add(s.Regions[i]);
-                    levels.Add(s.Levels[i + 1]);
-                }
-            }
-            while (regions.Count > 0 && Math.Abs(Clipper.Area(regions[regions.Count - 1])) < kTol)
-            {
-                regions.RemoveAt(regions.Count - 1);
-                levels.RemoveAt(levels.Count - 1);
-            }
-            if (regions.Count == 0)
+            s = s.joined();
+            if (s == null)
                 return null;
+            List<double> levels = s.Levels;
+            List<PathsD> regions = s.Regions;
             List<IntPtr> faces = new List<IntPtr>();
             double volume = 0.0;
             for (int k = 0; k < levels.Count; k++)
             {
                 PathsD below = k > 0 ? regions[k - 1] : new PathsD(), above = k < regions.Count ? regions[k] : new PathsD();
-                capFaces(faces, op(below, above, 1), levels[k], true);
-                capFaces(faces, op(above, below, 1), levels[k], false);
+                capFaces(faces, SlabStack.op(below, above, 1), levels[k], true);
+                capFaces(faces, SlabStack.op(above, below, 1), levels[k], false);
                 if (k == regions.Count)
                     continue;
                 double z0 = levels[k], z1 = levels[k + 1];
@@ -353,32 +247,21 @@ namespace AModeler
         {
             if (Math.Abs(Clipper.Area(region)) < kTol)
                 return;
-            PolyTreeD tree = new PolyTreeD();
-            ClipperD clipper = new ClipperD(kPrecision);
-            clipper.AddSubject(region);
-            clipper.Execute(ClipType.Union, FillRule.NonZero, tree);
-            capFaces(faces, tree, z, up);
-        }
-
-        static void capFaces(List<IntPtr> faces, PolyPathD node, double z, bool up)
-        {
-            for (int i = 0; i < node.Count; i++)
+            foreach (PathsD part in SlabStack.parts(region))
             {
-                PolyPathD outer = node[i];
                 List<Point3d> loop = new List<Point3d>();
                 List<bool> bridges = new List<bool>();
-                foreach (PointD p in outer.Polygon) { loop.Add(point(p, z)); bridges.Add(false); }
-                for (int j = 0; j < outer.Count; j++)
+                foreach (PointD p in part[0]) { loop.Add(point(p, z)); bridges.Add(false); }
+                for (int j = 1; j < part.Count; j++)
                 {
                     // The hole enters the loop after the outer boundary's last corner: a bridge to
                     // the hole's first corner, round the hole, and back.
-                    PathD hole = outer[j].Polygon;
+                    PathD hole = part[j];
                     int at = loop.Count;
                     bridges[at - 1] = true;
                     foreach (PointD p in hole) { loop.Add(point(p, z)); bridges.Add(false); }
                     loop.Add(point(hole[0], z)); bridges.Add(true);
                     loop.Add(loop[at - 1]); bridges.Add(false);
-                    capFaces(faces, outer[j], z, up);
                 }
                 if (!up) { loop.Reverse(); bridges.Reverse(); bridges.Add(bridges[0]); bridges.RemoveAt(0); }
                 Face* face = newFace(loop);
@@ -397,10 +280,10 @@ namespace AModeler
         /// </summary>
         public static Body* boolOper(Body* a, Body* b, int type)
         {
-            Stack sa = stack(a), sb = b == null ? null : stack(b);
+            SlabStack sa = stack(a), sb = b == null ? null : stack(b);
             if (sa != null && sb != null)
             {
-                Body* result = build(combine(sa, sb, type));
+                Body* result = build(SlabStack.combine(sa, sb, type));
                 deleteBody(a);
                 return result;
             }
@@ -421,12 +304,12 @@ namespace AModeler
         /// </summary>
         public static Body* section(Body* body, Point3d origin, Vector3d normal)
         {
-            Stack s = stack(body);
+            SlabStack s = stack(body);
             if (s != null && (Math.Abs(normal.z) < kTol || Math.Abs(normal.x) + Math.Abs(normal.y) < kTol))
             {
                 double[] e = extents(body);
                 double size = 2.0 * (Math.Abs(e[0]) + Math.Abs(e[1]) + Math.Abs(e[3]) + Math.Abs(e[4]) + Math.Abs(origin.x) + Math.Abs(origin.y)) + 1.0;
-                Stack keep = new Stack();
+                SlabStack keep = new SlabStack();
                 if (Math.Abs(normal.z) >= kTol)
                 {
                     // Below a horizontal plane (above when the normal points down).
@@ -445,7 +328,7 @@ namespace AModeler
                     keep.Levels.Add(e[5]);
                     keep.Regions.Add(new PathsD { half });
                 }
-                Body* result = build(combine(s, keep, 2));
+                Body* result = build(SlabStack.combine(s, keep, 2));
                 deleteBody(body);
                 return result;
             }
@@ -467,9 +350,9 @@ namespace AModeler
             double gap = extentsGap(a, b);
             if (gap > tol)
                 return 0;
-            Stack sa = stack(a), sb = stack(b);
+            SlabStack sa = stack(a), sb = stack(b);
             if (sa != null && sb != null)
-                return combine(sa, sb, 2).volume() > kTol ? 2 : 1;
+                return SlabStack.combine(sa, sb, 2).volume() > kTol ? 2 : 1;
             return gap >= -tol ? 1 : 2;
         }
 
@@ -479,7 +362,7 @@ namespace AModeler
         /// </summary>
         public static void merge(Body* body)
         {
-            Stack s = stack(body);
+            SlabStack s = stack(body);
             Body* merged = s == null ? null : build(s);
             if (merged == null)
                 return;

@@ -188,7 +188,7 @@ public class RrxAlgorithmDetectRoomElements :
   /// with the inserts deleted in a sub-transaction that is rolled back (the union of its solids);
   /// null where it hosts none or no sub-transaction can start.
   /// </summary>
-  protected static Solid getSolidWithoutInserts (HostObject a_Host)
+  protected internal static Solid getSolidWithoutInserts (HostObject a_Host)
   {
     Document a_Document = a_Host.Document;
     IList<ElementId> a_Inserts = a_Host.FindInserts (true, false, true, true);

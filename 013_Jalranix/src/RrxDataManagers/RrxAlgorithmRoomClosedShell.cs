@@ -846,16 +846,18 @@ namespace Jalranix.RrxDataManagers
         #endregion
 
         /// <summary>
-        /// The element's geometry as a constant solid (written from its caller: the solid manager
-        /// holds no such lookup).
+        /// The element's geometry without subtractions (a host's without the cuts its doors and
+        /// windows make, so that a room's air ends at its walls) as a constant solid (written from
+        /// its caller: the solid manager holds no such lookup).
         /// </summary>
         private static RrxSolidConst getSolidConst(Element element)
         {
+            Solid withoutInserts = element is HostObject host ? RrxAlgorithmDetectRoomElements.getSolidWithoutInserts(host) : null;
             RrxBody body = new RrxBody();
-            if (body.setGeometry(element) != ResultStatus.kOk || body.getSolid() == null)
+            if (withoutInserts == null && (body.setGeometry(element) != ResultStatus.kOk || body.getSolid() == null))
                 return null;
             RrxSolid solid = new RrxSolid();
-            solid.setSolid(body.getSolid());
+            solid.setSolid(withoutInserts ?? body.getSolid());
             return new RrxSolidConst(solid);
         }
     }

@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
     {
         public static Solid Clone(Solid solid) => solid.CreateTransformed(Transform.Identity);
 
-        /// <summary>The solid's separate volumes: its faces grouped by shared corners.</summary>
+        /// <summary>The solid's separate volumes: its boxes or slab stack's pieces, else its faces grouped by shared corners.</summary>
         public static IList<Solid> SplitVolumes(Solid solid)
         {
             // A solid of boxes: its boxes grouped by the faces they share.
@@ -21,6 +21,16 @@ namespace Autodesk.Revit.DB
                     for (int j = i + 1; j < boxes.Count; j++)
                         if (Solid.Touch(boxes[i], boxes[j])) owner[top(i)] = top(j);
                 return Enumerable.Range(0, boxes.Count).GroupBy(top).Select(g => Solid.FromBoxes(g.Select(i => boxes[i]).ToList())).ToList();
+            }
+            // A solid of extruded planar profiles: the pieces of its slab stack.
+            var stack = solid.Stack();
+            if (stack != null)
+            {
+                var pieces = stack.pieces();
+                if (pieces.Count != 1) return pieces.Select(Solid.FromStack).ToList();
+                var whole = new Solid();
+                whole.mFaces.AddRange(solid.mFaces);
+                return new List<Solid> { whole };
             }
             var faces = solid.mFaces;
             var group = Enumerable.Range(0, faces.Count).ToArray();

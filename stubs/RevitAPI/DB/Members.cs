@@ -424,11 +424,12 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// Booleans of solids, plainly: the common part is the overlap of the two boxes; union and
-    /// difference keep both solids' faces with the common part's faces reversed, so that volumes
-    /// (and the areas of disjoint solids) come out right for box-like solids. The difference of
-    /// solids made of axis-aligned boxes is exact (a wall less the openings cut in it, the wall
-    /// without its openings less the wall with them).
+    /// Booleans of solids. The difference of solids made of axis-aligned boxes is exact (a wall
+    /// less the openings cut in it, the wall without its openings less the wall with them), and so
+    /// is every boolean of solids of extruded planar profiles (every face horizontal or vertical:
+    /// walls, grid boxes, slabs), slab by slab as plan regions. Others, plainly: the common part
+    /// is the overlap of the two boxes; union and difference keep both solids' faces with the
+    /// common part's faces reversed, so that volumes come out right for box-like solids.
     /// </summary>
     public static partial class BooleanOperationsUtils
     {
@@ -437,6 +438,9 @@ namespace Autodesk.Revit.DB
             List<XYZ[]> boxesA = a.Boxes(), boxesB = b.Boxes();
             if (type == BooleanOperationsType.Difference && boxesA != null && boxesB != null)
                 return Solid.FromBoxes(boxesA.SelectMany(x => boxesB.Aggregate((IEnumerable<XYZ[]>)new[] { x }, (rest, y) => rest.SelectMany(r => Solid.Subtract(r, y)).ToList())).ToList());
+            var stackA = a.Stack(); var stackB = stackA == null ? null : b.Stack();
+            if (stackA != null && stackB != null)
+                return Solid.FromStack(AModeler.SlabStack.combine(stackA, stackB, (int)type));
             var ba = a.GetBoundingBox(); var bb = b.GetBoundingBox();
             XYZ min = new XYZ(Math.Max(ba.Min.X, bb.Min.X), Math.Max(ba.Min.Y, bb.Min.Y), Math.Max(ba.Min.Z, bb.Min.Z));
             XYZ max = new XYZ(Math.Min(ba.Max.X, bb.Max.X), Math.Min(ba.Max.Y, bb.Max.Y), Math.Min(ba.Max.Z, bb.Max.Z));
@@ -454,7 +458,7 @@ namespace Autodesk.Revit.DB
         public static void ExecuteBooleanOperationModifyingOriginalSolid(Solid original, Solid tool, BooleanOperationsType type)
         {
             var r = ExecuteBooleanOperation(original, tool, type);
-            original.mFaces.Clear(); original.mFaces.AddRange(r.mFaces);
+            original.mFaces.Clear(); original.mFaces.AddRange(r.mFaces); original.mBoxes = r.mBoxes;
         }
     }
 

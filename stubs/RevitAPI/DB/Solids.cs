@@ -1,9 +1,12 @@
 // Revit API stand-in: Autodesk.Revit.DB solids, faces and edges as plain polyhedra
-// (planar polygon faces, straight edges), and GeometryElement/GeometryInstance.
+// (planar polygon faces, straight edges), and GeometryElement/GeometryInstance. Solids of
+// extruded planar profiles convert to and from slab stacks (stubs/AModeler/SlabStack.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using AModeler;
+using Clipper2Lib;
 
 namespace Autodesk.Revit.DB
 {
@@ -32,7 +35,8 @@ namespace Autodesk.Revit.DB
             mLoops = loops;
             var pts = loops[0];
             XYZ n = XYZ.Zero;
-            for (int i = 0; i < pts.Count; i++) n = n + pts[i].CrossProduct(pts[(i + 1) % pts.Count]);
+            // About the first corner, so that a face across an axis gets its normal exactly along it.
+            for (int i = 0; i < pts.Count; i++) n = n + (pts[i] - pts[0]).CrossProduct(pts[(i + 1) % pts.Count] - pts[0]);
             mNormal = n.IsZeroLength() ? XYZ.BasisZ : n.Normalize();
             mOrigin = pts[0];
             mXVec = (pts.Count > 1 ? pts[1] - pts[0] : XYZ.BasisX).Normalize();
@@ -162,8 +166,15 @@ namespace Autodesk.Revit.DB
             get
             {
                 double v = 0;
-                foreach (var f in mFaces) foreach (var l in f.mLoops.Take(1))
-                        for (int i = 1; i + 1 < l.Count; i++) v += l[0].DotProduct(l[i].CrossProduct(l[i + 1])) / 6;
+                foreach (var f in mFaces)
+                    for (int k = 0; k < f.mLoops.Count; k++)
+                    {
+                        // A hole counts against its face's outer loop, whichever way it turns.
+                        var l = f.mLoops[k];
+                        double c = 0; XYZ n = XYZ.Zero;
+                        for (int i = 1; i + 1 < l.Count; i++) { c += l[0].DotProduct(l[i].CrossProduct(l[i + 1])) / 6; n = n + (l[i] - l[0]).CrossProduct(l[i + 1] - l[0]); }
+                        v += k == 0 || n.DotProduct(f.mNormal) < 0 ? c : -c;
+                    }
                 return Math.Abs(v);
             }
         }
@@ -231,6 +242,46 @@ namespace Autodesk.Revit.DB
                         foreach (var r in rest) s.mFaces.Add(new PlanarFace(new List<List<XYZ>> { Rectangle(r, axis, side == 1) }));
                     }
             return s;
+        }
+        /// <summary>The solid as a stack of slabs (stubs/AModeler/SlabStack.cs); null unless every face is horizontal or vertical.</summary>
+        internal SlabStack Stack()
+            => SlabStack.of(mFaces.SelectMany(f => f.mLoops).Where(l => l.Count > 0).Select(l => (new PathD(l.Select(p => new PointD(p.X, p.Y))), l.Min(p => p.Z), l.Max(p => p.Z))));
+        /// <summary>
+        /// The solid of a stack: at each height the faces (with their holes) where material ends
+        /// (up) or starts (down), and each slab's side faces; no faces for an empty stack.
+        /// </summary>
+        internal static Solid FromStack(SlabStack stack)
+        {
+            var s = new Solid();
+            stack = stack.joined();
+            for (int k = 0; stack != null && k < stack.Levels.Count; k++)
+            {
+                double z = stack.Levels[k];
+                PathsD below = k > 0 ? stack.Regions[k - 1] : new PathsD(), above = k < stack.Regions.Count ? stack.Regions[k] : new PathsD();
+                foreach (bool up in new[] { true, false })
+                    foreach (var part in SlabStack.parts(SlabStack.op(up ? below : above, up ? above : below, 1)))
+                        s.mFaces.Add(new PlanarFace(part.Select((l, i) => Ring(l, z, (i == 0) == up)).ToList()));
+                if (k == stack.Regions.Count) continue;
+                XYZ height = new XYZ(0, 0, stack.Levels[k + 1] - z);
+                foreach (var part in SlabStack.parts(above))
+                    for (int i = 0; i < part.Count; i++)
+                    {
+                        var r = Ring(part[i], z, i == 0);
+                        for (int j = 0; j < r.Count; j++)
+                        {
+                            XYZ a = r[j], b = r[(j + 1) % r.Count];
+                            s.mFaces.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + height, a + height } }));
+                        }
+                    }
+            }
+            return s;
+        }
+        /// <summary>The plan loop at height z, counter-clockwise seen from above when positive.</summary>
+        static List<XYZ> Ring(PathD loop, double z, bool positive)
+        {
+            var r = loop.Select(p => new XYZ(p.x, p.y, z)).ToList();
+            if (Clipper.IsPositive(loop) != positive) r.Reverse();
+            return r;
         }
         /// <summary>The two boxes share a face (or part of one).</summary>
         internal static bool Touch(XYZ[] p, XYZ[] q)
