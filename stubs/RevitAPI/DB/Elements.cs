@@ -134,8 +134,11 @@ namespace Autodesk.Revit.DB
         internal double mOffset;
         internal CurveArrArray Sketch => mSketch;
         public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
-        /// <summary>The part of the slab between the fractions a and b of its thickness, counted from the top.</summary>
-        internal GeometryElement Slab(double a, double b) => Slab(mSketch, BaseElevation + mOffset, mThickness, a, b);
+        /// <summary>
+        /// The part of the slab between the fractions a and b of its thickness, counted from the top:
+        /// a floor's offset is its top, a ceiling's its underside.
+        /// </summary>
+        internal GeometryElement Slab(double a, double b) => Slab(mSketch, BaseElevation + mOffset + (this is Ceiling ? mThickness : 0), mThickness, a, b);
         /// <summary>The part of a sketch extruded down from top by thickness, between the fractions a and b of it from the top.</summary>
         internal static GeometryElement Slab(CurveArrArray sketch, double top, double thickness, double a, double b)
         {
