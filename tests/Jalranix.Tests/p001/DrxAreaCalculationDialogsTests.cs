@@ -107,14 +107,15 @@ namespace Jalranix.Tests.p001
                 host.UIApp.OpenAndActivateDocument(path);
                 string message = "";
                 DrxAreaCalculationOptionsData shown = null;
-                Dialogs.Answer(form =>
+                // The first answer runs once the dialog has filled its options.
+                Dialogs.Answer(form => form.BeginInvoke(new System.Action(() =>
                 {
                     DrxPropertyArray heightLines = null;
                     Dialogs.Find<DrxUiPropertyListView>(form, "mGrdOptions").PropertyArrayArray.getPropertyArray(ref heightLines, "Height lines");
                     Assert.Equal(ResultStatus.kOk, (heightLines.get("Height line 1") as DrxPropertyBase).validate("1.5"));
                     ((DrxAreaCalculationOptionsData)((DrxUiDialog)form).Data).RoomGroupLastUsedNumber = "7";
                     Dialogs.Press(form, "OK");
-                }, form =>
+                })), form =>
                 {
                     shown = (DrxAreaCalculationOptionsData)((DrxUiDialog)form).Data;
                     Dialogs.Press(form, "Cancel");
