@@ -81,19 +81,7 @@ namespace Jalranix.DrxDataManagers
          if (context != WorkingElementDataContext.kImportData || !(data.ParametersData is DrxDissectionNumberData))
             return ResultStatus.kOk;
          mDissectionNumberFamily.getFamilyTypes();
-         AnnotationSymbolType symbolType = mDissectionNumberFamily.FirstAnnotationSymbolType;
-         if (symbolType == null)
-            return ResultStatus.kFail;
-         View view = data.OwnerViewId.getElementView();
-         AnnotationSymbol symbol = null;
-         DrxElementFactory.instance().newInstance(data.Location, symbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
-         if (symbol == null)
-            return ResultStatus.kFail;
-         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
-         {
-            persistencyContext.Element = symbol;
-            return data.setParameters(persistencyContext);
-         }
+         return DrxElementFactory.instance().newInstance(data, mDissectionNumberFamily.FirstAnnotationSymbolType);
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)

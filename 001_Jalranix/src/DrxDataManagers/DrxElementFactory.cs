@@ -122,6 +122,26 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
+        /// Places a symbol of the type for imported data at its stored location, in its owner
+        /// view, and writes the data's parameters onto it.
+        /// </summary>
+        public ResultStatus newInstance(DrxImportData data, AnnotationSymbolType annotationSymbolType)
+        {
+            if (annotationSymbolType == null)
+                return ResultStatus.kFail;
+            View view = data.OwnerViewId.getElementView();
+            AnnotationSymbol symbol = null;
+            this.newInstance(data.Location, annotationSymbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
+            if (symbol == null)
+                return ResultStatus.kFail;
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                persistencyContext.Element = symbol;
+                return data.setParameters(persistencyContext);
+            }
+        }
+
+        /// <summary>
         /// Returns msSucceeded only when the created element is an AnnotationSymbol. Any exception
         /// maps to msFailed.
         /// </summary>

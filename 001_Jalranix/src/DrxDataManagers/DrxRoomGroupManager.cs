@@ -400,19 +400,7 @@ namespace Jalranix.DrxDataManagers
          if (context != WorkingElementDataContext.kImportData || roomGroupData == null)
             return ResultStatus.kOk;
 
-         AnnotationSymbolType symbolType = mRoomGroupFamily.FirstAnnotationSymbolType;
-         if (symbolType == null)
-            return ResultStatus.kFail;
-         View view = data.OwnerViewId.getElementView();
-         AnnotationSymbol symbol = null;
-         DrxElementFactory.instance().newInstance(data.Location, symbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
-         if (symbol == null)
-            return ResultStatus.kFail;
-         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
-         {
-            persistencyContext.Element = symbol;
-            return data.setParameters(persistencyContext);
-         }
+         return DrxElementFactory.instance().newInstance(data, mRoomGroupFamily.FirstAnnotationSymbolType);
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
