@@ -620,18 +620,7 @@ namespace Jalranix.DrxData
                 if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedBySubareas && mbIsReductionByEdges)
                 {
                     createProfileWithByEdgesReduction(mByEdgesReduction);
-
-                    double profileWithFixedReductionArea;
-                    // A failed offset counts as an area of 0, not as the unreduced
-                    // area.
-                    if (mProfileWithFixedReductionFailed)
-                        profileWithFixedReductionArea = 0.0;
-                    else
-                        profileWithFixedReductionArea = Math.Abs(mProfileWithFixedReduction.Area);
-
-                    mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
-                    mRealArea = profileWithFixedReductionArea;
-                    mLivingArea = profileWithFixedReductionArea * accEnt;
+                    takeFixedReductionAreas(accEnt);
                 }
                 else
                 {
@@ -659,17 +648,18 @@ namespace Jalranix.DrxData
                     offset = offset * -1;
 
                 createProfileWithFixedReduction(offset);
-
-                double profileWithFixedReductionArea;
-                if (mProfileWithFixedReductionFailed)
-                    profileWithFixedReductionArea = 0.0;
-                else
-                    profileWithFixedReductionArea = Math.Abs(mProfileWithFixedReduction.Area);
-
-                mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
-                mRealArea = profileWithFixedReductionArea;
-                mLivingArea = profileWithFixedReductionArea * accEnt;
+                takeFixedReductionAreas(accEnt);
             }
+        }
+
+        // The areas of the profile with its fixed reduction; a failed offset counts as an area
+        // of 0, not as the unreduced area.
+        private void takeFixedReductionAreas(double accEnt)
+        {
+            double profileWithFixedReductionArea = mProfileWithFixedReductionFailed ? 0.0 : Math.Abs(mProfileWithFixedReduction.Area);
+            mUnfinishedFixedReductionArea = profileWithFixedReductionArea;
+            mRealArea = profileWithFixedReductionArea;
+            mLivingArea = profileWithFixedReductionArea * accEnt;
         }
 
         public DrxSubRoomData clone()
