@@ -26,7 +26,7 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
                 Document document = host.UIApp.OpenAndActivateDocument(path).Document;
-                Dialogs.Answer(form => Dialogs.Press(form, "OK"), progress => { });
+                Dialogs.Answer(form => Dialogs.Press(form, "OK"));
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxTestCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 List<List<XYZ>> groups = new FilteredElementCollector(document).OfClass(typeof(Group)).Cast<Group>()
