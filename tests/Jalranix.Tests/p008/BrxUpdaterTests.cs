@@ -28,11 +28,13 @@ namespace Jalranix.Tests.p008
                     wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).Set(20.0);
                     transaction.Commit();
                 }
-                uiapp.RaiseIdling();
                 BrxUpdaterElementData data = null;
                 Assert.Equal(ResultStatus.kOk, BrxUpdaterManager.instance().getElementData(wall, BrxUpdaterManager.EDataType.kElementBodyData, ref data));
-                // Its body is the raised wall's: 30 ft by 0.5 ft by 20 ft.
+                // Its body is the raised wall's: 30 ft by 0.5 ft by 20 ft. Each idle pass updates
+                // one document (another test's may come first).
                 BrxUpdaterElementBodyData body = Assert.IsType<BrxUpdaterElementBodyData>(data);
+                for (int i = 0; i < 20 && body.getUpdateStatus() != UpdateStatus.kUpdated; i++)
+                    uiapp.RaiseIdling();
                 Assert.Equal(UpdateStatus.kUpdated, body.getUpdateStatus());
                 Assert.Equal(300, body.Body.Volume, 6);
             });
