@@ -3,6 +3,7 @@
 // callers over the host's solids.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
@@ -211,16 +212,50 @@ namespace Jalranix.BrxGeometry
         /// The faces of this solid that touch faces of solid: their overlap areas and outlines, and
         /// the faces lying wholly on the other solid (extraFaces). With bReverse the faces of solid
         /// are tested against this one; extraFaces may be null (the layer cache passes none).
-        /// extraAreas and extraCurves receive nothing more here.
+        /// A curved face has no outline in one plane: where it partly lies on a face of the other
+        /// solid, the triangles of its mesh that do so (finer the higher hatchDetails) go into
+        /// extraCurves, their area into extraAreas, one entry a pair of faces.
         /// </summary>
         public ResultStatus getTouchingAreaOfFaces(BrxSolid solid, HatchDetailLevel hatchDetails, bool bReverse,
             List<double> areas, List<CurveArrArray> profiles, List<double> extraAreas, List<CurveArrArray> extraCurves, FaceArray extraFaces)
         {
             if (solid == null || solid.getSolid() == null || mSolid == null)
                 return ResultStatus.kInvalidInput;
-            return bReverse
-                ? BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(solid, mSolid.Faces, areas, profiles, extraFaces ?? new FaceArray())
-                : BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(this, solid.getSolid().Faces, areas, profiles, extraFaces ?? new FaceArray());
+            BrxSolid first = bReverse ? solid : this;
+            FaceArray faces2 = (bReverse ? this : solid).getSolid().Faces, onOther = extraFaces ?? new FaceArray();
+            ResultStatus status = BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(first, faces2, areas, profiles, onOther);
+            if (status != ResultStatus.kOk || extraAreas == null || extraCurves == null)
+                return status;
+            double detail = Math.Max(0, (int)hatchDetails) / (double)HatchDetailLevel.kWithAccumulatedPoints;
+            foreach (Face face1 in first.getFaceArray())
+            {
+                if (face1 == null || face1 is PlanarFace || onOther.Cast<Face>().Contains(face1))
+                    continue;
+                Mesh mesh = face1.Triangulate(detail);
+                foreach (Face face2 in faces2)
+                {
+                    if (face2 == null || face2.GetType() != face1.GetType())
+                        continue;
+                    double area = 0;
+                    CurveArrArray triangles = new CurveArrArray();
+                    for (int i = 0; i < mesh.NumTriangles; i++)
+                    {
+                        XYZ[] p = { mesh.get_Triangle(i).get_Vertex(0), mesh.get_Triangle(i).get_Vertex(1), mesh.get_Triangle(i).get_Vertex(2) };
+                        if (p.Any(v => { IntersectionResult r = face2.Project(v); return r == null || r.Distance > 1e-4; }))
+                            continue;
+                        CurveArray triangle = new CurveArray();
+                        for (int k = 0; k < 3; k++)
+                            triangle.Append(Line.CreateBound(p[k], p[(k + 1) % 3]));
+                        triangles.Append(triangle);
+                        area += (p[1] - p[0]).CrossProduct(p[2] - p[0]).GetLength() / 2;
+                    }
+                    if (triangles.Size == 0)
+                        continue;
+                    extraAreas.Add(area);
+                    extraCurves.Add(triangles);
+                }
+            }
+            return status;
         }
 
         /// <summary>Draws the solid's triangulation in the current view.</summary>
