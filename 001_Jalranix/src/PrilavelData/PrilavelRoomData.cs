@@ -526,6 +526,8 @@ namespace Jalranix.PrilavelData
             ResultStatus status = mainSubRoom.Profile.addRingsFrom(room.GetBoundarySegments(DrxGeometryUtils.getSpatialElementBoundaryOptions()));
             if (status != ResultStatus.kOk)
                 return status;
+            // The outline's arcs, added as their tessellation, are measured as arcs.
+            mainSubRoom.Profile.untessellate();
             mainSubRoom.UnfinishedArea = Math.Abs(mainSubRoom.Profile.Area);
             mainSubRoom.Circumference = mainSubRoom.Profile.Perimeter;
             mainSubRoom.computeReducedAreas(context);

@@ -10,11 +10,14 @@ namespace Jalranix.DrxGeometry
     /// <summary>
     /// The ring's segment building and plain 2D operations (the part of the class the first commit
     /// does not hold), written from its callers. Segments are straight: a curved segment is added
-    /// as its tessellation.
+    /// as its tessellation, and an arc is put back by untessellate (after the Rrx copy).
     /// </summary>
     public unsafe partial class DrxGeRing
     {
         const double kAlignTol = 0.001;
+
+        /// <summary>The arcs added as their tessellation, for untessellate to put back.</summary>
+        List<Arc> mArcs = new List<Arc>();
 
         contour2d* contour()
         {
@@ -72,7 +75,11 @@ namespace Jalranix.DrxGeometry
             double[] s = NativeGeometry.getSegment(mSegments, index);
             if (s == null)
                 return null;
-            return Line.CreateBound(new XYZ(s[0], s[1], 0.0), new XYZ(s[2], s[3], 0.0));
+            XYZ a = new XYZ(s[0], s[1], 0.0), b = new XYZ(s[2], s[3], 0.0);
+            if (s.Length < 5 || s[4] == 0)
+                return Line.CreateBound(a, b);
+            // The arc's middle lies the sagitta (bulge times half the chord) right of the chord.
+            return Arc.Create(a, b, (a + b) / 2 + new XYZ(s[3] - s[1], s[0] - s[2], 0) * (s[4] / 2));
         }
 
         /// <summary>
@@ -83,6 +90,8 @@ namespace Jalranix.DrxGeometry
         {
             if (segment == null)
                 return ResultStatus.kInvalidInput;
+            if (segment is Arc)
+                mArcs.Add((Arc)segment);
             IList<XYZ> pts = segment is Line
                 ? new List<XYZ> { segment.GetEndPoint(0), segment.GetEndPoint(1) }
                 : segment.Tessellate();
@@ -175,7 +184,18 @@ namespace Jalranix.DrxGeometry
         {
             get
             {
-                double a = Math.Abs(signedArea(getPoints()));
+                double a = signedArea(getPoints());
+                for (int i = 0; i < SegmentCount; i++)
+                {
+                    // An arc segment adds the circular segment between its chord and arc.
+                    double[] s = NativeGeometry.getSegment(mSegments, i);
+                    if (s.Length < 5 || s[4] == 0)
+                        continue;
+                    double sweep = 4 * Math.Atan(Math.Abs(s[4])), chord = Math.Sqrt((s[2] - s[0]) * (s[2] - s[0]) + (s[3] - s[1]) * (s[3] - s[1]));
+                    double r = chord / (2 * Math.Sin(sweep / 2));
+                    a += Math.Sign(s[4]) * r * r * (sweep - Math.Sin(sweep)) / 2;
+                }
+                a = Math.Abs(a);
                 return IsVoid ? -a : a;
             }
         }
@@ -564,14 +584,70 @@ namespace Jalranix.DrxGeometry
                 rings.Add(fromPoints(loop, IsVoid));
         }
 
-        /// <summary>Puts back the original (untessellated) segments where the ring keeps them.</summary>
+        /// <summary>
+        /// Puts back the original (untessellated) segments where the ring keeps them, else the arcs
+        /// added as their tessellation: each run of segments along one of them becomes one arc
+        /// segment (its bulge, the tangent of a quarter of its sweep, kept in the contour).
+        /// </summary>
         public void untessellate()
         {
-            if (mSegmentsUntessellated == null)
+            if (mSegmentsUntessellated != null)
+            {
+                NativeGeometry.deleteContour(mSegments);
+                mSegments = mSegmentsUntessellated;
+                mSegmentsUntessellated = null;
                 return;
+            }
+            if (mArcs.Count == 0)
+                return;
+            List<double[]> segs = new List<double[]>(), result = new List<double[]>();
+            for (int i = 0; i < SegmentCount; i++)
+                segs.Add(NativeGeometry.getSegment(mSegments, i));
+            for (int i = 0; i < segs.Count; i++)
+            {
+                double[] s = segs[i];
+                Arc arc = s.Length > 4 ? null : mArcs.Find(a => onArc(a, s));
+                if (arc == null)
+                {
+                    result.Add(s);
+                    continue;
+                }
+                double sweep = sweepOf(arc, s);
+                while (i + 1 < segs.Count && segs[i + 1].Length == 4 && onArc(arc, segs[i + 1]))
+                    sweep += sweepOf(arc, segs[++i]);
+                result.Add(new double[] { s[0], s[1], segs[i][2], segs[i][3], Math.Tan(sweep / 4) });
+            }
+            if (result.Count == segs.Count)
+                return;
+            bool bVoid = IsVoid;
             NativeGeometry.deleteContour(mSegments);
-            mSegments = mSegmentsUntessellated;
-            mSegmentsUntessellated = null;
+            mSegments = NativeGeometry.newContour();
+            for (int i = 0; i < result.Count; i++)
+            {
+                NativeGeometry.addSegment(mSegments, -1, result[i][0], result[i][1], result[i][2], result[i][3]);
+                if (result[i].Length > 4)
+                    NativeGeometry.setSegmentBulge(mSegments, i, result[i][4]);
+            }
+            NativeGeometry.setContourClosed(mSegments);
+            IsVoid = bVoid;
+        }
+
+        /// <summary>A chord of the arc's tessellation: its ends and the point of the circle between them on the arc, a short sweep.</summary>
+        static bool onArc(Arc arc, double[] s)
+        {
+            XYZ c = arc.Center, a = new XYZ(s[0], s[1], c.Z), b = new XYZ(s[2], s[3], c.Z);
+            double sweep = sweepOf(arc, s);
+            if (Math.Abs(sweep) > Math.PI / 4 || arc.Distance(a) > 1e-6 || arc.Distance(b) > 1e-6)
+                return false;
+            XYZ u = (a - c).Normalize(), v = XYZ.BasisZ.CrossProduct(u);
+            return arc.Distance(c + (u * Math.Cos(sweep / 2) + v * Math.Sin(sweep / 2)) * arc.Radius) < 1e-6;
+        }
+
+        /// <summary>The angle the segment turns through about the arc's centre, counter-clockwise positive.</summary>
+        static double sweepOf(Arc arc, double[] s)
+        {
+            double ax = s[0] - arc.Center.X, ay = s[1] - arc.Center.Y, bx = s[2] - arc.Center.X, by = s[3] - arc.Center.Y;
+            return Math.Atan2(ax * by - ay * bx, ax * bx + ay * by);
         }
 
         /// <summary>Drops segments shorter than dTol; the neighbours are joined at the dropped segment's start.</summary>

@@ -160,9 +160,9 @@ namespace Jalranix.Tests.p001
             return new DrxAreaCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Calculate writes each selected room's areas (office 4 x 3, store 2 x 2) to the room and
-        // to its area schedule tag, and the areas of the group of both (added before) to the
-        // group's schedule tag.
+        // Calculate writes each selected room's areas (office 4 x 3 with a half disc of radius 1.5
+        // on its east side, 12 + 1.125 pi; store 2 x 2) to the room and to its area schedule tag,
+        // and the areas of the group of both (added before) to the group's schedule tag.
         [Fact]
         public void CalculateComputesTheSelectedRoomsAreas()
         {
@@ -170,7 +170,8 @@ namespace Jalranix.Tests.p001
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
             Assert.Equal(Result.Succeeded, app.OnStartup(host));
             string store = Office.Replace("id=\"20\" name=\"Office\" number=\"1\"", "id=\"21\" name=\"Store\" number=\"2\"").Replace("4,", "2,").Replace(",3,", ",2,");
-            string path = model(Office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>");
+            string office = Office.Replace("<line from=\"4,0,0\" to=\"4,3,0\"/>", "<arc from=\"4,0,0\" to=\"4,3,0\" through=\"5.5,1.5,0\"/>");
+            string path = model(office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>");
             try
             {
                 Document document = host.UIApp.OpenAndActivateDocument(path).Document;
@@ -178,14 +179,14 @@ namespace Jalranix.Tests.p001
                 string message = "";
                 Assert.Equal(Result.Succeeded, new DrxRoomGroupAddCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
                 Assert.Equal(Result.Succeeded, calculate(host.UIApp, "room", "roomgroup"));
-                Assert.Equal(12.0, document.GetElement(new ElementId(20)).LookupParameter("Real Area").AsDouble(), 9);
+                Assert.Equal(12 + 1.125 * System.Math.PI, document.GetElement(new ElementId(20)).LookupParameter("Real Area").AsDouble(), 9);
                 Assert.Equal(4.0, document.GetElement(new ElementId(21)).LookupParameter("Living Area").AsDouble(), 9);
                 Element[] tags = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_SpecialityEquipment).WhereElementIsNotElementType().ToArray();
                 Element tag = tags.Single(e => e.LookupParameter("AB Room ID").AsInteger() == 20);
                 Assert.Equal("Office", tag.LookupParameter("AB Room Name").AsString());
-                Assert.Equal(12.0, tag.LookupParameter("AB Real Area").AsDouble(), 9);
+                Assert.Equal(12 + 1.125 * System.Math.PI, tag.LookupParameter("AB Real Area").AsDouble(), 9);
                 Element groupTag = tags.Single(e => e.LookupParameter("AB Room Group Number")?.AsString() == "1");
-                Assert.Equal(16.0, groupTag.LookupParameter("AB Real Area").AsDouble(), 9);
+                Assert.Equal(16 + 1.125 * System.Math.PI, groupTag.LookupParameter("AB Real Area").AsDouble(), 9);
                 app.OnShutdown(host);
             }
             finally
