@@ -107,14 +107,22 @@ namespace Jalranix.RrxUtils
             }
             if (m_Body != null)
                 for (AModeler.Face* pFace = global::Module1.cox(m_Body); pFace != null; pFace = global::Module1.cpl(pFace))
-                    for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
-                    {
-                        AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
-                        if (pVertex == null)
-                            continue;
-                        AModeler.Point3d* p = global::Module1.cpo(pVertex);
-                        list.Add(new XYZ(p->x, p->y, p->z));
-                    }
+                    list.AddRange(facePoints(pFace));
+        }
+
+        /// <summary>The corners of a modeler face, in the order of its edges.</summary>
+        internal static unsafe List<XYZ> facePoints(AModeler.Face* pFace)
+        {
+            List<XYZ> pts = new List<XYZ>();
+            for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
+            {
+                AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
+                if (pVertex == null)
+                    continue;
+                AModeler.Point3d* p = global::Module1.cpo(pVertex);
+                pts.Add(new XYZ(p->x, p->y, p->z));
+            }
+            return pts;
         }
 
         /// <summary>A copy of the body moved up by dElevation.</summary>
@@ -348,15 +356,7 @@ namespace Jalranix.RrxUtils
         protected unsafe void drawAModelerFace(AModeler.Face* pFace, Colors color, List<ElementId> elementIDs, bool groupFaces)
         {
             CurveArray curves = new CurveArray();
-            List<XYZ> pts = new List<XYZ>();
-            for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
-            {
-                AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
-                if (pVertex == null)
-                    continue;
-                AModeler.Point3d* p = global::Module1.cpo(pVertex);
-                pts.Add(new XYZ(p->x, p->y, p->z));
-            }
+            List<XYZ> pts = facePoints(pFace);
             if (pts.Count < 3)
                 return;
             for (int i = 0; i < pts.Count; i++)

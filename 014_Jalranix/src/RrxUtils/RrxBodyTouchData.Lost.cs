@@ -76,15 +76,7 @@ namespace Jalranix.RrxUtils
 			if (pFace == null)
 				return ResultStatus.kInvalidInput;
 			CurveArray curves = new CurveArray();
-			System.Collections.Generic.List<XYZ> pts = new System.Collections.Generic.List<XYZ>();
-			for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
-			{
-				AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
-				if (pVertex == null)
-					continue;
-				AModeler.Point3d* p = global::Module1.cpo(pVertex);
-				pts.Add(new XYZ(p->x, p->y, p->z));
-			}
+			System.Collections.Generic.List<XYZ> pts = RrxBody.facePoints(pFace);
 			for (int i = 0; i < pts.Count; i++)
 				if (pts[i].DistanceTo(pts[(i + 1) % pts.Count]) > 1e-9)
 					curves.Append(Line.CreateBound(pts[i], pts[(i + 1) % pts.Count]));

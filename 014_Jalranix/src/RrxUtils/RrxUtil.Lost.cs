@@ -87,13 +87,9 @@ namespace Jalranix.RrxUtils
             for (AModeler.Face* pFace = global::Module1.cox(pBody); pFace != null; pFace = global::Module1.cpl(pFace))
             {
                 List<XYZ> pts = new List<XYZ>();
-                for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
+                foreach (XYZ p in RrxBody.facePoints(pFace))
                 {
-                    AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
-                    if (pVertex == null)
-                        continue;
-                    AModeler.Point3d* p = global::Module1.cpo(pVertex);
-                    XYZ q = new XYZ(p->x, p->y, p->z) - plane.Origin;
+                    XYZ q = p - plane.Origin;
                     pts.Add(new XYZ(q.DotProduct(plane.XVec), q.DotProduct(plane.YVec), 0));
                 }
                 if (pts.Count < 3)
