@@ -94,13 +94,6 @@ namespace Autodesk.Revit.ApplicationServices
             DocumentClosed?.Invoke(this, new DocumentClosedEventArgs { DocumentId = a.DocumentId });
             return true;
         }
-        /// <summary>Saves a document (the stand-in does not write the model back); raises DocumentSaving/Saved.</summary>
-        public void SaveDocument(Document doc)
-        {
-            DocumentSaving?.Invoke(this, new DocumentSavingEventArgs { Document = doc });
-            doc.IsModified = false;
-            DocumentSaved?.Invoke(this, new DocumentSavedEventArgs { Document = doc });
-        }
 
         /// <summary>Reads the shared-parameter file named by SharedParametersFilename; null when there is none on disk.</summary>
         public DefinitionFile OpenSharedParameterFile()
@@ -163,8 +156,6 @@ namespace Autodesk.Revit.Creation
         public CategorySet NewCategorySet() => new CategorySet();
         public InstanceBinding NewInstanceBinding(CategorySet c) => new InstanceBinding(c);
         public InstanceBinding NewInstanceBinding() => new InstanceBinding();
-        public TypeBinding NewTypeBinding(CategorySet c) => new TypeBinding(c);
-        public TypeBinding NewTypeBinding() => new TypeBinding();
         public CurveArray NewCurveArray() => new CurveArray();
         public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
         public Options NewGeometryOptions() => new Options();

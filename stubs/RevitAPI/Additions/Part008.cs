@@ -63,20 +63,15 @@ namespace Autodesk.Revit.DB
 
     public partial class CompoundStructure
     {
-        internal readonly HashSet<int> mNotWrapping = new HashSet<int>();
         /// <summary>The last core layer: the last structure layer (the first core layer when there is none).</summary>
         public int GetLastCoreLayerIndex()
         {
             int last = mLayers.FindLastIndex(l => l.Function == MaterialFunctionAssignment.Structure);
             return last < 0 ? GetFirstCoreLayerIndex() : last;
         }
-        /// <summary>Whether the layer wraps at ends and inserts: every layer outside the core, unless set off.</summary>
+        /// <summary>Whether the layer wraps at ends and inserts: every layer outside the core.</summary>
         public bool ParticipatesInWrapping(int layerIdx)
-            => layerIdx >= 0 && layerIdx < mLayers.Count && (layerIdx < GetFirstCoreLayerIndex() || layerIdx > GetLastCoreLayerIndex()) && !mNotWrapping.Contains(layerIdx);
-        public void SetParticipatesInWrapping(int layerIdx, bool participates)
-        {
-            if (participates) mNotWrapping.Remove(layerIdx); else mNotWrapping.Add(layerIdx);
-        }
+            => layerIdx >= 0 && layerIdx < mLayers.Count && (layerIdx < GetFirstCoreLayerIndex() || layerIdx > GetLastCoreLayerIndex());
         public EndCapCondition EndCap { get; set; } = EndCapCondition.NoEndCap;
         public OpeningWrappingCondition OpeningWrapping { get; set; } = OpeningWrappingCondition.None;
     }

@@ -16,9 +16,8 @@ namespace Autodesk.Revit.DB
         internal Transaction mTransaction;
         internal bool mNotifying;
         internal readonly HashSet<ElementId> mAdded = new HashSet<ElementId>(), mModified = new HashSet<ElementId>(), mDeleted = new HashSet<ElementId>();
-        /// <summary>Of the modified elements: those whose location, shape or type changed, and the parameters (element, parameter id) set.</summary>
+        /// <summary>Of the modified elements: those whose location, shape or type changed.</summary>
         internal readonly HashSet<ElementId> mGeometryChanged = new HashSet<ElementId>();
-        internal readonly HashSet<Tuple<ElementId, ElementId>> mParameterChanged = new HashSet<Tuple<ElementId, ElementId>>();
 
         internal Document(ApplicationServices.Application app, string path)
         {
@@ -59,8 +58,6 @@ namespace Autodesk.Revit.DB
         }
         /// <summary>Journals a change of an element's location, shape or type (a geometry change).</summary>
         internal void GeometryChanged(Element e, Action undo) { Changed(e, undo); if (mTransaction != null) mGeometryChanged.Add(e.Id); }
-        /// <summary>Journals the setting of one of an element's parameters.</summary>
-        internal void ParameterChanged(Parameter p, Action undo) { Changed(p.Element, undo); if (mTransaction != null) mParameterChanged.Add(Tuple.Create(p.Element.Id, p.Id)); }
         /// <summary>Journals a change of an element made inside a transaction.</summary>
         internal void Changed(Element e, Action undo)
         {
@@ -107,7 +104,6 @@ namespace Autodesk.Revit.DB
         public Transaction(Document doc, string name) { mDoc = doc; mName = name; }
         public bool IsValidObject => true;
         public string GetName() => mName;
-        public TransactionStatus GetStatus() => mStatus;
         public bool HasStarted() => mStatus == TransactionStatus.Started;
         public FailureHandlingOptions GetFailureHandlingOptions() => mOptions;
         public void SetFailureHandlingOptions(FailureHandlingOptions o) => mOptions = o;
@@ -117,7 +113,7 @@ namespace Autodesk.Revit.DB
             if (mDoc.mTransaction != null) throw new Exceptions.InvalidOperationException("A transaction is already open in the document.");
             // DocumentChanged is a read-only event: no transaction may start while it is raised.
             if (mDoc.mNotifying) throw new Exceptions.InvalidOperationException("Starting a new transaction is not permitted: the document is in a read-only state while DocumentChanged is raised.");
-            mDoc.mTransaction = this; mDoc.mUndo.Clear(); mDoc.mAdded.Clear(); mDoc.mModified.Clear(); mDoc.mDeleted.Clear(); mDoc.mGeometryChanged.Clear(); mDoc.mParameterChanged.Clear();
+            mDoc.mTransaction = this; mDoc.mUndo.Clear(); mDoc.mAdded.Clear(); mDoc.mModified.Clear(); mDoc.mDeleted.Clear(); mDoc.mGeometryChanged.Clear();
             return mStatus = TransactionStatus.Started;
         }
         public TransactionStatus Commit()
@@ -149,7 +145,6 @@ namespace Autodesk.Revit.DB
         int mMark = -1;
         TransactionStatus mStatus = TransactionStatus.Uninitialized;
         public SubTransaction(Document doc) { mDoc = doc; }
-        public TransactionStatus GetStatus() => mStatus;
         public bool HasStarted() => mStatus == TransactionStatus.Started;
         public TransactionStatus Start()
         {

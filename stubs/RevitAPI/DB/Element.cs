@@ -132,7 +132,7 @@ namespace Autodesk.Revit.DB
         {
             if (IsReadOnly) return false;
             var old = mValue;
-            Element?.Document?.ParameterChanged(this, () => mValue = old);
+            Element?.Document?.Changed(Element, () => mValue = old);
             mValue = v;
             return true;
         }

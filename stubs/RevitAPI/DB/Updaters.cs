@@ -28,15 +28,13 @@ namespace Autodesk.Revit.DB
     /// <summary>Kinds of change an updater is triggered by.</summary>
     public partial class ChangeType
     {
-        internal enum Kind { Any, Addition, Deletion, Geometry, Parameter }
-        internal Kind mKind; internal ElementId mParam;
+        internal enum Kind { Any, Addition, Deletion, Geometry }
+        internal Kind mKind;
     }
 
     public partial class Element
     {
         public static ChangeType GetChangeTypeGeometry() => new ChangeType { mKind = ChangeType.Kind.Geometry };
-        public static ChangeType GetChangeTypeParameter(ElementId p) => new ChangeType { mKind = ChangeType.Kind.Parameter, mParam = p };
-        public static ChangeType GetChangeTypeParameter(Parameter p) => new ChangeType { mKind = ChangeType.Kind.Parameter, mParam = p.Id };
     }
 
     public partial class UpdaterData
@@ -73,8 +71,6 @@ namespace Autodesk.Revit.DB
         }
         public static void UnregisterUpdater(UpdaterId id) => sEntries.RemoveAll(e => e.Updater.GetUpdaterId().Equals(id));
         public static void UnregisterUpdater(UpdaterId id, Document doc) => UnregisterUpdater(id);
-        public static bool IsUpdaterRegistered(UpdaterId id) => Find(id) != null;
-        public static bool IsUpdaterRegistered(UpdaterId id, Document doc) => Find(id) != null;
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType type) => Find(id)?.Triggers.Add((filter, type));
         public static void AddTrigger(UpdaterId id, Document doc, ElementFilter filter, ChangeType type) => Find(id)?.Triggers.Add((filter, type));
         public static void AddTrigger(UpdaterId id, Document doc, ICollection<ElementId> ids, ChangeType type)
@@ -99,10 +95,8 @@ namespace Autodesk.Revit.DB
                     bool any = type.mKind == ChangeType.Kind.Any;
                     if (any || type.mKind == ChangeType.Kind.Addition)
                         added.AddRange(doc.mAdded.Where(i => doc.GetElement(i) is Element x && filter.PassesFilter(x) && !added.Contains(i)));
-                    // A geometry trigger takes the elements whose location, shape or type changed,
-                    // a parameter trigger those whose parameter of its id was set.
-                    var changed = any ? doc.mModified : type.mKind == ChangeType.Kind.Geometry ? doc.mGeometryChanged
-                        : type.mKind == ChangeType.Kind.Parameter ? new HashSet<ElementId>(doc.mParameterChanged.Where(c => c.Item2 == type.mParam).Select(c => c.Item1)) : new HashSet<ElementId>();
+                    // A geometry trigger takes the elements whose location, shape or type changed.
+                    var changed = any ? doc.mModified : type.mKind == ChangeType.Kind.Geometry ? doc.mGeometryChanged : new HashSet<ElementId>();
                     modified.AddRange(changed.Where(i => doc.mModified.Contains(i) && doc.GetElement(i) is Element x && filter.PassesFilter(x) && !modified.Contains(i)));
                     if (any || type.mKind == ChangeType.Kind.Deletion)
                         deleted.AddRange(doc.mDeleted.Where(i => !deleted.Contains(i)));

@@ -178,9 +178,6 @@ namespace Autodesk.Revit.UI
         public List<RibbonItem> Items { get; } = new List<RibbonItem>();
         public IList<RibbonItem> GetItems() => Items.ToList();
         public RibbonItem AddItem(RibbonItemData data) { var i = data.Create(); Items.Add(i); return i; }
-        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b) => new[] { AddItem(a), AddItem(b) };
-        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b, RibbonItemData c) => new[] { AddItem(a), AddItem(b), AddItem(c) };
-        public void AddSeparator() { }
     }
 
     public abstract partial class RibbonItemData
@@ -253,7 +250,6 @@ namespace Autodesk.Revit.UI
         public List<PushButton> Buttons { get; } = new List<PushButton>();
         public PushButton AddPushButton(PushButtonData data) { var b = (PushButton)data.Create(); Buttons.Add(b); return b; }
         public IList<PushButton> GetItems() => Buttons.ToList();
-        public void AddSeparator() { }
     }
     public partial class SplitButton : PulldownButton
     {
