@@ -313,17 +313,7 @@ namespace Jalranix.RrxUtils
 			XYZ normal = dir.CrossProduct(XYZ.BasisZ);
 			if (normal.GetLength() < 1e-9)
 				normal = dir.CrossProduct(XYZ.BasisX);
-			normal = normal.Normalize();
-			XYZ origin = normal * normal.DotProduct(line.GetEndPoint(0));
-			RrxPlane key = new RrxPlane(normal, origin);
-			CurveArray ca = plnMap.getValue(key) as CurveArray;
-			if (ca == null)
-			{
-				ca = new CurveArray();
-				plnMap.add(key, ca);
-			}
-			ca.Append(line);
-			return ResultStatus.kOk;
+			return RrxUtil.addCurveToPlanesMap(line, normal.Normalize(), plnMap);
 		}
 
 		/// <summary>Model curves on a sketch plane of plane; their ids go into elemIds.</summary>
