@@ -18,26 +18,6 @@ namespace Jalranix.Tests.p008
             + "<family id=\"320\" name=\"Niche Opening\" category=\"OST_GenericModel\"><symbol id=\"321\" name=\"Niche 60\"/></family>"
             + "<instance id=\"403\" symbol=\"321\" host=\"100\" level=\"20\" point=\"10,0,2\"/></model>";
 
-        // Starts the Building Book, opens the model and runs the job; the module shuts down after.
-        internal static void withBook(string xml, System.Action<UIApplication> job)
-        {
-            BrxBuildingBookApp app = new BrxBuildingBookApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, xml);
-            try
-            {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                job(host.UIApp);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-            }
-        }
-
         static string name(ECategoryAssignment category)
         {
             return new BrxCategoryAssignmentEnumHandleData().convertEnumItemToString((int)category);
@@ -50,7 +30,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void AssignmentListsTheFamilyAndKeepsTheChosenCategory()
         {
-            withBook(Model, uiapp =>
+            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
             {
                 string[] rows = null, categories = null, choices = null, shownAgain = null;
                 Dialogs.Answer(form =>

@@ -29,7 +29,7 @@ namespace Jalranix.Tests.p008
         static string[] purge(string xml, bool asks)
         {
             string[] said = null;
-            BrxCategoryAssignmentTests.withBook(xml, uiapp =>
+            BrxBuildingBookCalculationTests.withBuildingBook(xml, uiapp =>
             {
                 System.Action<Form> saying = form =>
                 {
