@@ -27,9 +27,10 @@ namespace Jalranix.DrxApplication
         }
 
         /// <summary>
-        /// The floor area tag's location is picked first and shown in the floor area dialog; on OK
-        /// the floor area is made there from the dialog's floor data. A cancelled pick or dialog
-        /// cancels the command.
+        /// The floor area tag's location is picked first and the floor area made there; the floor
+        /// area dialog then edits its floor data, which the floor area algorithm computes and
+        /// writes to that tag (the manager's valid floor area). A cancelled pick cancels the
+        /// command, a cancelled dialog takes the tag away again.
         /// </summary>
         public override Result run()
         {
@@ -44,14 +45,19 @@ namespace Jalranix.DrxApplication
             }
             // The floor area algorithms compute the manager's floor data, which the dialog edits.
             Jalranix.DrxData.DrxFloorData floorData = Jalranix.DrxDataManagers.DrxFloorManager.instance().FloorAreaData;
+            Element floorArea = null;
+            if (Jalranix.DrxDataManagers.DrxFloorManager.instance().createFloorArea(location, floorData, ref floorArea, null) != ResultStatus.kOk)
+                return Result.Failed;
             using (DrxUiFloorArea dialog = new DrxUiFloorArea(location.ToString(), DrxPrompt.mDefaultData))
             {
                 dialog.FloorData = floorData;
                 if (dialog.showDialog() != System.Windows.Forms.DialogResult.OK)
+                {
+                    Jalranix.DrxUtils.DrxUtil.deleteElement(floorArea, false);
                     return Result.Cancelled;
+                }
             }
-            Element floorArea = null;
-            return (Jalranix.DrxDataManagers.DrxFloorManager.instance().createFloorArea(location, floorData, ref floorArea, null) == ResultStatus.kOk) ? Result.Succeeded : Result.Failed;
+            return Result.Succeeded;
         }
 
         public override string name()

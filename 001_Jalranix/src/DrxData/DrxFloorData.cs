@@ -114,6 +114,25 @@ namespace Jalranix.DrxData
       }
 
       /// <summary>
+      /// Reads the three totals' country data back from the floor area tag (as setParameters
+      /// writes it).
+      /// </summary>
+      public override ResultStatus getParameters(DrxPersistencyContext context)
+      {
+         if (context == null || context.Element == null)
+            return ResultStatus.kInvalidInput;
+         if (context.Type != PersistencyType.kElementParameters)
+            return ResultStatus.kOk;
+
+         foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
+         {
+            for (int i = 0; i < total.CustomDataArray.size(); i++)
+               (total.CustomDataArray.getAt(i) as DrxCustomData)?.getParameters(context);
+         }
+         return ResultStatus.kOk;
+      }
+
+      /// <summary>
       /// Writes the three totals' country data to the floor area tag (the DIN 277-2016 enclosure
       /// areas are named parameters of its family); the rows' schedule parameters are written by
       /// the calculation's schedule export onto the area schedule tags.

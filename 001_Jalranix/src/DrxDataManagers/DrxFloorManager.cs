@@ -60,6 +60,9 @@ namespace Jalranix.DrxDataManagers {
                 importData.Location = (elem.Location as LocationPoint)?.Point;
                 importData.HasFamilyInstance = true;
                 DrxEnums.ResultStatus status = importData.getParameters(persistencyContext);
+                if (status == DrxEnums.ResultStatus.kOk) {
+                    status = floorData.getParameters(persistencyContext);
+                }
                 data = importData;
                 return status;
             }

@@ -336,6 +336,60 @@ namespace Jalranix.DrxUi
     }
 
     /// <summary>
+    /// Lets the user pick the elements of construction floor areas and adds a construction floor
+    /// area entry for each: a construction element (wall, column, curtain system;
+    /// kConstructionElements) with its projected outer contour and the floor manager's
+    /// construction area, or each closed contour that the picked lines form (kClosedContours).
+    /// (Written from its callers, the floor area dialog's selection and its filter type, and
+    /// DrxFloorManager.getElementConstructionArea: the decompiled class came without it.)
+    /// </summary>
+    public static unsafe ResultStatus selectCFAContours(DrxFloorData floorData, SelectCFAElementsFilterType filterType)
+    {
+      if (floorData == null)
+        return ResultStatus.kInvalidInput;
+      Autodesk.Revit.UI.Selection.ISelectionFilter filter = (filterType == SelectCFAElementsFilterType.kConstructionElements)
+        ? new DrxCFAConstructionElementsFilter() : (Autodesk.Revit.UI.Selection.ISelectionFilter)new DrxCFAClosedContoursElementsFilter();
+      IList<Reference> references;
+      try
+      {
+        references = DrxContext.currentContext().uiDocument().Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, filter);
+      }
+      catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+      {
+        return ResultStatus.kNoSelection;
+      }
+      int count = floorData.CFASelectionData.size();
+      ElementArray elements = new ElementArray();
+      foreach (Reference reference in references)
+        elements.Append(DrxContext.currentContext().document().GetElement(reference.ElementId));
+      if (filterType == SelectCFAElementsFilterType.kConstructionElements)
+      {
+        foreach (Element element in elements)
+        {
+          double area = 0.0;
+          DrxGeProfile profile = DrxFullGeometryManager.instance().getProjectedProfile(element, true)?.getOuterContour();
+          if (profile == null || profile.RingCount == 0 || DrxFloorManager.instance().getElementConstructionArea(element, &area) != ResultStatus.kOk)
+            continue;
+          ElementArray entryElements = new ElementArray();
+          entryElements.Append(element);
+          floorData.CFASelectionData.addData(profile[0], entryElements);
+          ((DrxFloorAreaCFAData)floorData.CFASelectionData.getAt(floorData.CFASelectionData.size() - 1)).Area = area;
+        }
+      }
+      else
+      {
+        List<ElementArray> contourCurves = new List<ElementArray>();
+        List<DrxGeRing> contours = new List<DrxGeRing>();
+        if (DrxContourDetectionManager.instance().filterCurveCountours(elements, contourCurves, contours) == ResultStatus.kOk)
+        {
+          for (int i = 0; i < contours.Count; i++)
+            floorData.CFASelectionData.addData(contours[i], contourCurves[i]);
+        }
+      }
+      return (floorData.CFASelectionData.size() > count) ? ResultStatus.kOk : ResultStatus.kNoSelection;
+    }
+
+    /// <summary>
     /// Switches to a plan view for the first element of the set, draws temporary contour elements,
     /// highlights them together with the given ids, and then deletes the temporary elements again.
     /// </summary>

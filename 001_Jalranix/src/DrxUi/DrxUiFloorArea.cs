@@ -474,12 +474,13 @@ namespace Jalranix.DrxUi
 		}
 
 		/// <summary>
-		/// Runs the selection the gross floor area buttons started, in the view chosen for it
-		/// (the grids were read back before), and shows the entries it added with the new totals.
+		/// Runs the selection the gross or construction floor area buttons started, in the view
+		/// chosen for it (the grids were read back before), and shows the entries it added with the
+		/// new totals.
 		/// </summary>
 		public override void doSelection()
 		{
-			if (mFloorAreaType != FloorAreaType.kGFA)
+			if (mFloorAreaType != FloorAreaType.kGFA && mFloorAreaType != FloorAreaType.kCFA)
 			{
 				return;
 			}
@@ -489,11 +490,13 @@ namespace Jalranix.DrxUi
 				DrxViewsManager.instance().getViewByNameForUi(mUseView.nameForUi, ref useView);
 			}
 			DrxViewsManager.instance().setActiveView(useView, true);
-			if (DrxAreasPrompt.selectGFAContours(mFloorData, mPromptType) == ResultStatus.kOk)
+			ResultStatus status = (mFloorAreaType == FloorAreaType.kGFA) ? DrxAreasPrompt.selectGFAContours(mFloorData, mPromptType)
+				: DrxAreasPrompt.selectCFAContours(mFloorData, mCFAElementsFilterType);
+			if (status == ResultStatus.kOk)
 			{
 				using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kGFA, YesNo.kYes);
+				applyDataGrid(mFloorAreaType, YesNo.kYes);
 			}
 		}
 

@@ -185,13 +185,13 @@ namespace Autodesk.Revit.DB
 
     public partial class LocationCurve
     {
-        /// <summary>Walls whose location curves meet this one's end.</summary>
+        /// <summary>Walls (lines, for a model or detail line) whose location curves meet this one's end.</summary>
         public ElementArray get_ElementsAtJoin(int end)
         {
             var a = new ElementArray();
             if (mOwner?.Document == null) return a;
             XYZ p = Curve.GetEndPoint(end);
-            foreach (var w in mOwner.Document.mElements.Values.OfType<Wall>())
+            foreach (var w in mOwner.Document.mElements.Values.Where(e => mOwner is CurveElement ? e is CurveElement : e is Wall))
                 if (w != mOwner && w.Location is LocationCurve lc && (lc.Curve.GetEndPoint(0).IsAlmostEqualTo(p, 1e-6) || lc.Curve.GetEndPoint(1).IsAlmostEqualTo(p, 1e-6))) a.Append(w);
             return a;
         }
