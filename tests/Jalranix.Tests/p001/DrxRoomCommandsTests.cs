@@ -143,9 +143,11 @@ namespace Jalranix.Tests.p001
 
         // Add Floor Area opens its dialog at the picked point; Automatic detection on a wall of the
         // four 0.6562 ft walls around the rooms adds a gross floor area row of their outline
-        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25); its net floor
-        // area rows (the project's rooms, added with the net floor area's selection) are built
-        // without the room edit's lists. OK places the floor area's tag there in the plan.
+        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25); Construction
+        // elements on two walls adds a construction floor area row each (30 x 0.6562 = 19.69 ft2,
+        // 1.83 m2; 10 x 0.6562 = 6.56 ft2, 0.61 m2); its net floor area rows (the project's rooms,
+        // added with the net floor area's selection) are built without the room edit's lists. The
+        // floor area's tag stands there in the plan.
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
@@ -161,6 +163,14 @@ namespace Jalranix.Tests.p001
                     DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
                     DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
                     Assert.Equal(new[] { 326.2 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
+                    uiapp.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(100), new ElementId(101) });
+                    Dialogs.Find<TabControl>(form).SelectedIndex = 1;
+                    Dialogs.Press(form, "butCFASelConstructionElements");
+                }, form =>
+                {
+                    DataGridView cfa = Dialogs.Find<DataGridView>(form, "gridCFA");
+                    DataGridViewColumn cfaArea = cfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area CFA total");
+                    Assert.Equal(new[] { "1.83", "0.61" }, cfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[cfaArea.Index].FormattedValue));
                     Dialogs.Find<TabControl>(form).SelectedIndex = 2;
                     Dialogs.Press(form, "butNFASel");
                     Assert.Equal(new[] { "101", "102" }, Dialogs.Find<DataGridView>(form, "gridNFA").Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[3].Value));
@@ -171,6 +181,36 @@ namespace Jalranix.Tests.p001
                     .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
                 Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
                 Assert.Equal(500, tag.OwnerViewId.IntegerValue);
+            });
+        }
+
+        // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
+        // row of the chain the line is joined into (300).
+        [Fact]
+        public void AddFloorAreaContoursFollowTheJoinedLines()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                XYZ[] p = { new XYZ(0, 0, 0), new XYZ(30, 0, 0), new XYZ(30, 10, 0), new XYZ(0, 10, 0) };
+                ModelCurve[] lines = new ModelCurve[4];
+                using (Transaction t = new Transaction(doc, "lines"))
+                {
+                    t.Start();
+                    SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
+                    for (int i = 0; i < 4; i++)
+                        lines[i] = doc.Create.NewModelCurve(Line.CreateBound(p[i], p[(i + 1) % 4]), plane);
+                    t.Commit();
+                }
+                uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
+                Dialogs.Answer(form => Dialogs.Press(form, "butGFASelContours"), form =>
+                {
+                    DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
+                    DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
+                    Assert.Equal(new[] { 300.0 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
+                    Dialogs.Press(form, "btnOk");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), lines[0].Id.IntegerValue));
             });
         }
 
