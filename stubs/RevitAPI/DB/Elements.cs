@@ -116,7 +116,8 @@ namespace Autodesk.Revit.DB
             var pts = c.Tessellate().Select(p => new XYZ(p.X, p.Y, z)).ToList();
             XYZ Side(int i, double s)
             {
-                XYZ d = (pts[Math.Min(i + 1, pts.Count - 1)] - pts[Math.Max(i - 1, 0)]).Normalize();
+                // Along an arc the sides are offset along its radius (its ends radial, as a curved wall's).
+                XYZ d = c is Arc arc ? arc.Normal.CrossProduct(pts[i] - new XYZ(arc.Center.X, arc.Center.Y, z)).Normalize() : (pts[Math.Min(i + 1, pts.Count - 1)] - pts[Math.Max(i - 1, 0)]).Normalize();
                 return pts[i] + new XYZ(d.Y, -d.X, 0) * s;
             }
             var ring = Enumerable.Range(0, pts.Count).Select(i => Side(i, w - 2 * w * a)).Concat(Enumerable.Range(0, pts.Count).Reverse().Select(i => Side(i, w - 2 * w * b))).ToList();

@@ -39,6 +39,11 @@ namespace Jalranix.Tests.p013
             + "<instance id=\"401\" symbol=\"311\" host=\"100\" level=\"20\" point=\"10,-0.5,3\" toRoom=\"200\"><param builtin=\"INSTANCE_ELEVATION_PARAM\" type=\"double\" value=\"3\"/></instance>"
             + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/><view id=\"501\" name=\"{3D}\" viewType=\"ThreeD\"/></model>";
 
+        // The Store's east wall a half circle about (31, 7.5), 8 ft to its axis: the Store's outline,
+        // floor and ceiling end in the half circle of its inner face, 7.5 ft.
+        static readonly string ArcModel = Model.Replace("<line from=\"31.5,-1,0\" to=\"31.5,16,0\"/>", "<arc from=\"31,-0.5,0\" to=\"31,15.5,0\" through=\"39,7.5,0\"/>")
+            .Replace("<line from=\"31,0,0\" to=\"31,15,0\"/>", "<arc from=\"31,0,0\" to=\"31,15,0\" through=\"38.5,7.5,0\"/>");
+
         static string Loop(int x0, int x1)
         {
             return "<loop><line from=\"" + x0 + ",0,0\" to=\"" + x1 + ",0,0\"/><line from=\"" + x1 + ",0,0\" to=\"" + x1 + ",15,0\"/>"
@@ -50,37 +55,62 @@ namespace Jalranix.Tests.p013
             return "<segment element=\"" + wall + "\"><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
         }
 
-        // Calculate, as a user runs it: the default style's ranges ticked (furniture aside) and the
-        // CSV output picked, Compute, then OK (the framework module started first, as the host does).
-        // The Office is 20 x 15 ft and 10 ft high: its walls 700 sq ft less its window (3 x 4 ft,
-        // from its south wall) and the door (3 x 7 ft, from its east wall); the Store's 500 less the door.
-        [Fact]
-        public void CalculateComputesTheRoomsSurfaces()
+        // The host starts the framework and the Room Book, opens the model (written to a folder of
+        // its own, where outputs go) and hands its application to the job; both are shut down after.
+        internal static void withRoomBook(string xml, Action<UIApplication> job)
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, Model);
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + Guid.NewGuid().ToString("N"), "rooms.xml");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            System.IO.File.WriteAllText(path, xml);
             RrxCommonApp common = new RrxCommonApp();
             RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            RrxRoomQuantityData office = null, store = null;
             try
             {
                 Assert.Equal(Result.Succeeded, common.OnStartup(host));
                 Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                host.UIApp.OpenAndActivateDocument(path);
+                job(host.UIApp);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                app.OnShutdown(host);
+                common.OnShutdown(host);
+            }
+        }
+
+        // In the calculation style dialog: the default style's ranges ticked (furniture aside) and
+        // the output type picked (kept when null).
+        internal static void tickRanges(Form form, string outputType)
+        {
+            foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
+            {
+                string name = row.Cells[0].Value as string;
+                if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
+                    row.Cells[1].Value = true;
+                if (name == "Output type" && outputType != null)
+                    row.Cells[1].Value = outputType;
+            }
+        }
+
+        // Calculate, as a user runs it: the default style's ranges ticked (furniture aside) and the
+        // CSV output picked, Compute, then OK (the framework module started first, as the host does).
+        // The Office is 20 x 15 ft and 10 ft high: its walls 700 sq ft less its window (3 x 4 ft,
+        // from its south wall) and the door (3 x 7 ft, from its east wall); the Store's end in a half circle.
+        [Fact]
+        public void CalculateComputesTheRoomsSurfaces()
+        {
+            RrxRoomQuantityData office = null, store = null;
+            withRoomBook(ArcModel, uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
                 // The project data prompt that the export opens is answered to generate them (the
                 // answer runs after the dialog shows, so that the prompt is answered in turn).
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
+                    tickRanges(form, "CSV");
                     DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
-                    foreach (DataGridViewRow row in grid.Rows)
-                    {
-                        string name = row.Cells[0].Value as string;
-                        if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
-                            row.Cells[1].Value = true;
-                        if (name == "Output type")
-                            row.Cells[1].Value = "CSV";
-                    }
                     // Export to schedules, then its surfaces (their rows open once it is set).
                     foreach (DataGridViewRow row in grid.Rows)
                         if (row.Cells[0].Value as string == "Export to schedules" && !row.Cells[1].ReadOnly)
@@ -98,25 +128,22 @@ namespace Jalranix.Tests.p013
                     Dialogs.Press(form, "OK");
                 })), form => Dialogs.All<Button>(form).First(b => b.Text.StartsWith("Generate")).PerformClick());
                 string message = "";
-                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 Assert.NotNull(office);
                 Assert.Equal(70, office.TotalLength, 6);
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
                 Assert.Equal(700 - 12 - 21, office[RoomSurfaceType.kWall], 6);
-                Assert.Equal(500 - 21, store[RoomSurfaceType.kWall], 6);
+                // The Store ends in the half circle (radius 7.5 ft): 35 + 7.5 pi ft round, its walls
+                // 10 ft high less the door; the stand-in's wall faces are its 24 chords (0.17 sq ft short).
+                Assert.Equal(35 + 7.5 * Math.PI, store.TotalLength, 6);
+                Assert.Equal(350 + 75 * Math.PI - 21, store[RoomSurfaceType.kWall], 0.2);
                 // Exported to the schedule: each quantity id's finish symbol holds its surface.
                 Assert.Equal(new[] { "100: 188/200", "102: 200/200", "103: 150/150", "104: 129/150", "110: 300/300", "120: 300/300" },
                     new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
                         .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 6) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 6))
                         .OrderBy(row => row).ToArray());
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
+            });
         }
 
         static RrxBody box(double x0, double y0, double x1, double y1, double height)
