@@ -28,17 +28,9 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void OptionChangedAndConfirmedIsReadBackFromTheProject()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, RrxCalculationTests.Model);
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
             string before = null, chosen = null, standard = null, readBack = null, restored = null;
-            try
+            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
             {
-                Assert.Equal(Result.Succeeded, common.OnStartup(host));
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
                 // Buttons that open further dialogs are pressed from the dialog's message loop, so
                 // that the answers reach the dialogs they open.
                 Dialogs.Answer(
@@ -61,10 +53,10 @@ namespace Jalranix.Tests.p013
                         change.BeginInvoke((MethodInvoker)(() => Dialogs.Press(change, "OK")));
                     },
                     confirm => Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Change the standard and keep")).PerformClick());
-                Assert.Equal(Result.Succeeded, runOptions(host.UIApp));
+                Assert.Equal(Result.Succeeded, runOptions(uiapp));
                 Assert.Equal("International", before);
                 Assert.Equal("Yes", chosen);
-                Parameter stored = host.UIApp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("RoomBookInternationalOptions");
+                Parameter stored = uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("RoomBookInternationalOptions");
                 Assert.False(string.IsNullOrEmpty(stored?.AsString()));
 
                 RrxRoomQuantityCalculationManager.instance().reset(true);
@@ -76,17 +68,11 @@ namespace Jalranix.Tests.p013
                     restored = (string)row(options, "Ignore small openings").Cells[1].Value;
                     Dialogs.Press(options, "Cancel");
                 })));
-                Assert.Equal(Result.Cancelled, runOptions(host.UIApp));
+                Assert.Equal(Result.Cancelled, runOptions(uiapp));
                 Assert.Equal("German (DIN/VOB)", standard);
                 Assert.Equal("Yes", readBack);
                 Assert.Equal("No", restored);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
+            });
         }
     }
 }

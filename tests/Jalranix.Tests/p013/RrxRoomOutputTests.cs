@@ -17,41 +17,21 @@ namespace Jalranix.Tests.p013
         // OK. The output is written beside the project as its title and the style's name.
         static string output(string type, string extension)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "p013o_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, "rooms.xml");
-            File.WriteAllText(path, RrxCalculationTests.Model);
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
+            string dir = null;
+            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
             {
-                Assert.Equal(Result.Succeeded, common.OnStartup(host));
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
+                dir = Path.GetDirectoryName(uiapp.ActiveUIDocument.Document.PathName);
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
-                    foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
-                    {
-                        string name = row.Cells[0].Value as string;
-                        if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
-                            row.Cells[1].Value = true;
-                        if (name == "Output type" && type != null)
-                            row.Cells[1].Value = type;
-                    }
+                    RrxCalculationTests.tickRanges(form, type);
                     Dialogs.Press(form, "mButtonCompute");
                     Dialogs.Press(form, "mButtonOutput");
                     Dialogs.Press(form, "OK");
                 })));
                 string message = "";
-                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                return Path.Combine(dir, "RrxRooms_Default" + extension);
-            }
-            finally
-            {
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            });
+            return Path.Combine(dir, "RrxRooms_Default" + extension);
         }
 
         // The workbook, from the template's "#START#" cell (A1): the header, then a row a room

@@ -16,19 +16,12 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void TestCommandComputesAndDrawsTheRoomsAirSpace()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, RrxCalculationTests.Model);
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
+            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
             {
-                Assert.Equal(Result.Succeeded, common.OnStartup(host));
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                Document document = uiapp.ActiveUIDocument.Document;
                 Dialogs.Answer(form => Dialogs.Press(form, "OK"));
                 string message = "";
-                Assert.Equal(Result.Succeeded, new RrxTestCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new RrxTestCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 List<List<XYZ>> groups = new FilteredElementCollector(document).OfClass(typeof(Group)).Cast<Group>()
                     .Select(g => g.GetMemberIds().Select(id => ((CurveElement)document.GetElement(id)).GeometryCurve).SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList()).ToList();
                 Assert.Contains(groups, g => g.All(p => p.Z == -2));
@@ -40,13 +33,7 @@ namespace Jalranix.Tests.p013
                     .Where(e => e[1] > e[0] && e[3] > e[2] && e[5] > e[4]).OrderBy(e => e[0])
                     .Select(e => $"{e[0]:0.##}..{e[1]:0.##} x {e[2]:0.##}..{e[3]:0.##} x {e[4]:0.##}..{e[5]:0.##}: {(e[1] - e[0]) * (e[3] - e[2]) * (e[5] - e[4]):0.##}").ToList();
                 Assert.Equal(new[] { "0..20 x 0..15 x 0..9: 2700", "21..31 x 0..15 x 0..9: 1350" }, air);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
+            });
         }
     }
 }

@@ -13,32 +13,18 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void TogglesHideAndShowWhatTheCalculationPlaced()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, RrxCalculationTests.Model);
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
+            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
             {
-                Assert.Equal(Result.Succeeded, common.OnStartup(host));
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                Document document = uiapp.ActiveUIDocument.Document;
                 // The answer runs once the dialog has filled its grid (as in RrxCalculationTests).
                 Dialogs.Answer(form => form.BeginInvoke(new System.Action(() =>
                 {
-                    foreach (System.Windows.Forms.DataGridViewRow row in Dialogs.Find<System.Windows.Forms.DataGridView>(form, "mDataGridView").Rows)
-                    {
-                        string name = row.Cells[0].Value as string;
-                        if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
-                            row.Cells[1].Value = true;
-                        if (name == "Output type")
-                            row.Cells[1].Value = "CSV";
-                    }
+                    RrxCalculationTests.tickRanges(form, "CSV");
                     Dialogs.Press(form, "mButtonCompute");
                     Dialogs.Press(form, "OK");
                 })));
                 string message = "";
-                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 // Each calculated surface got a finish symbol and its quantity id in the active view
                 // (the Office's and the Store's floor, ceiling and four walls).
                 View view = document.ActiveView;
@@ -48,23 +34,17 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(12, ids.Count);
                 foreach (bool hidden in new[] { true, false })
                 {
-                    Assert.Equal(Result.Succeeded, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                    Assert.Equal(Result.Succeeded, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                     Assert.All(ids, id => Assert.Equal(hidden, view.IsHidden(id)));
                     Assert.All(symbols, id => Assert.False(view.IsHidden(id)));
                 }
                 foreach (bool hidden in new[] { true, false })
                 {
-                    Assert.Equal(Result.Succeeded, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                    Assert.Equal(Result.Succeeded, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                     Assert.All(symbols, id => Assert.Equal(hidden, view.IsHidden(id)));
                     Assert.All(ids, id => Assert.False(view.IsHidden(id)));
                 }
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
+            });
         }
     }
 }

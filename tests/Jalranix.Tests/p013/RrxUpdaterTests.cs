@@ -13,31 +13,17 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void AfterACalculationAMovedWallsBodyFollowsAtIdling()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, RrxCalculationTests.Model);
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
+            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
             {
-                Assert.Equal(Result.Succeeded, common.OnStartup(host));
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                Document document = uiapp.ActiveUIDocument.Document;
                 Dialogs.Answer(form =>
                 {
-                    foreach (System.Windows.Forms.DataGridViewRow row in Dialogs.Find<System.Windows.Forms.DataGridView>(form, "mDataGridView").Rows)
-                    {
-                        string name = row.Cells[0].Value as string;
-                        if (name != null && name.StartsWith("Calculate ") && !name.Contains("furniture"))
-                            row.Cells[1].Value = true;
-                        if (name == "Output type")
-                            row.Cells[1].Value = "CSV";
-                    }
+                    RrxCalculationTests.tickRanges(form, "CSV");
                     Dialogs.Press(form, "mButtonCompute");
                     Dialogs.Press(form, "OK");
                 });
                 string message = "";
-                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 // The Store's east wall (31 to 32 ft) is moved 2 ft east, twice: its body follows
                 // at the next idle each time (the second time from a body already up to date).
                 Element wall = document.GetElement(new ElementId(101));
@@ -54,17 +40,11 @@ namespace Jalranix.Tests.p013
                     RrxUpdaterElementBodyData body = Assert.IsType<RrxUpdaterElementBodyData>(data);
                     // Each idle pass updates at least one pending body of the document.
                     for (int i = 0; i < 20 && body.getUpdateStatus() != UpdateStatus.kUpdated; i++)
-                        host.UIApp.RaiseIdling();
+                        uiapp.RaiseIdling();
                     Assert.Equal(UpdateStatus.kUpdated, body.getUpdateStatus());
                     Assert.Equal(minX, body.Body.BoundingBox.Min.X, 6);
                 }
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
+            });
         }
     }
 }
