@@ -149,6 +149,18 @@ namespace Jalranix.DrxDataManagers
                 }
                 setStandardAndCustomManager(standard);
                 createOptionsData(standard);
+                // A project keeps the standard chosen for it (the options' Change...): where the
+                // options it holds name another, that standard's managers and options are taken.
+                using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+                {
+                    mOptionsData?.getParameters(persistencyContext);
+                }
+                if (mOptionsData != null && mOptionsData.CurrentStandard != standard && convertStandardToString(mOptionsData.CurrentStandard) != null)
+                {
+                    standard = mOptionsData.CurrentStandard;
+                    setStandardAndCustomManager(standard);
+                    createOptionsData(standard);
+                }
             }
             if (mOptionsData == null)
             {
