@@ -143,7 +143,8 @@ namespace Jalranix.Tests.p001
 
         // Add Floor Area opens its dialog at the picked point; Automatic detection on a wall of the
         // four 0.6562 ft walls around the rooms adds a gross floor area row of their outline
-        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25); Construction
+        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25 ft2, 30.31 m2
+        // in the project's unit as the construction rows); Construction
         // elements on two walls adds a construction floor area row each (30 x 0.6562 = 19.69 ft2,
         // 1.83 m2; 10 x 0.6562 = 6.56 ft2, 0.61 m2); its net floor area rows (the project's rooms,
         // added with the net floor area's selection) are built without the room edit's lists. The
@@ -162,7 +163,7 @@ namespace Jalranix.Tests.p001
                     Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
                     DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
                     DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
-                    Assert.Equal(new[] { 326.2 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
+                    Assert.Equal(new[] { "30.31" }, gfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[area.Index].FormattedValue));
                     uiapp.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(100), new ElementId(101) });
                     Dialogs.Find<TabControl>(form).SelectedIndex = 1;
                     Dialogs.Press(form, "butCFASelConstructionElements");
@@ -185,7 +186,7 @@ namespace Jalranix.Tests.p001
         }
 
         // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
-        // row of the chain the line is joined into (300).
+        // row of the chain the line is joined into (300 ft2, 27.87 m2).
         [Fact]
         public void AddFloorAreaContoursFollowTheJoinedLines()
         {
@@ -207,7 +208,7 @@ namespace Jalranix.Tests.p001
                 {
                     DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
                     DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
-                    Assert.Equal(new[] { 300.0 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
+                    Assert.Equal(new[] { "27.87" }, gfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[area.Index].FormattedValue));
                     Dialogs.Press(form, "btnOk");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), lines[0].Id.IntegerValue));
