@@ -141,6 +141,11 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // The rooms inside four 0.6562 ft walls around them (100-103).
+        static readonly string RoomsInWalls = Rooms.Replace("<room id=\"200\"", "<material id=\"10\" name=\"Concrete\"/><wallType id=\"30\" name=\"W\"><layer width=\"0.6562\" function=\"Structure\" material=\"10\"/></wallType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall><wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,0,0\" to=\"30,10,0\"/></wall>"
+            + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,10,0\" to=\"0,10,0\"/></wall><wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall><room id=\"200\"");
+
         // Add Floor Area opens its dialog at the picked point; Automatic detection on a wall of the
         // four 0.6562 ft walls around the rooms adds a gross floor area row of their outline
         // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25 ft2, 30.31 m2
@@ -152,10 +157,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
-            string walls = "<material id=\"10\" name=\"Concrete\"/><wallType id=\"30\" name=\"W\"><layer width=\"0.6562\" function=\"Structure\" material=\"10\"/></wallType>"
-                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall><wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,0,0\" to=\"30,10,0\"/></wall>"
-                + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,10,0\" to=\"0,10,0\"/></wall><wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall>";
-            withApp(Rooms.Replace("<room id=\"200\"", walls + "<room id=\"200\""), uiapp =>
+            withApp(RoomsInWalls, uiapp =>
             {
                 uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
                 Dialogs.Answer(form => Dialogs.Press(form, "butGFASelAutomaticDetection"), form =>
@@ -182,6 +184,30 @@ namespace Jalranix.Tests.p001
                     .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
                 Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
                 Assert.Equal(500, tag.OwnerViewId.IntegerValue);
+            });
+        }
+
+        // Under DIN 277-2016, chosen with the options' Change..., the next command takes the
+        // project's standard: the gross floor area of Automatic detection (326.25 ft2, regular
+        // case R by default) is written to the DIN 277-2016 floor area tag's R parameter.
+        [Fact]
+        public void AddFloorAreaUnderDIN277_2016WritesTheTotalsToItsTag()
+        {
+            withApp(RoomsInWalls, uiapp =>
+            {
+                uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() => { Dialogs.Press(form, "btnChange"); Dialogs.Press(form, "OK"); })), form =>
+                {
+                    Dialogs.Find<ComboBox>(form, "mComboBoxStandard").Text = "DIN 277 (2016)";
+                    Dialogs.Press(form, "OK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationOptionsCmd()));
+                uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
+                Dialogs.Answer(form => Dialogs.Press(form, "butGFASelAutomaticDetection"), form => Dialogs.Press(form, "btnOk"));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), 100));
+                Parameter gross = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
+                    .Select(t => t.LookupParameter("GFA Regular Case R")).Single(p => p != null);
+                Assert.Equal(326.25, gross.AsDouble(), 2);
             });
         }
 
