@@ -126,9 +126,9 @@ namespace Jalranix.DrxDataManagers
         /// Sets up the options at the start of a command (written from its callers: the
         /// application manager's commandStarted and the modules' overrides, which read
         /// mOptionsData and mbImportDataInCurrentCommand afterwards). The first command
-        /// initializes the manager; the standard comes from the configuration file, its managers
-        /// and options are created, the options are read from the project, and a project of a
-        /// previous module version is imported once.
+        /// initializes the manager; the standard comes from the configuration file unless the
+        /// project keeps another, its managers and options are created, the options are read from
+        /// the project, and a project of a previous module version is imported once.
         /// </summary>
         public virtual ResultStatus onCommandStarted()
         {
@@ -149,6 +149,18 @@ namespace Jalranix.DrxDataManagers
                 }
                 setStandardAndCustomManager(standard);
                 createOptionsData(standard);
+                // A project keeps the standard chosen for it (the options' Change...): where the
+                // options it holds name another, that standard's managers and options are taken.
+                using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+                {
+                    mOptionsData?.getParameters(persistencyContext);
+                }
+                if (mOptionsData != null && mOptionsData.CurrentStandard != standard && convertStandardToString(mOptionsData.CurrentStandard) != null)
+                {
+                    standard = mOptionsData.CurrentStandard;
+                    setStandardAndCustomManager(standard);
+                    createOptionsData(standard);
+                }
             }
             if (mOptionsData == null)
             {

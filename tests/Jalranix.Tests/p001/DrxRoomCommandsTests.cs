@@ -141,9 +141,15 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // The rooms inside four 0.6562 ft walls around them (100-103).
+        static readonly string RoomsInWalls = Rooms.Replace("<room id=\"200\"", "<material id=\"10\" name=\"Concrete\"/><wallType id=\"30\" name=\"W\"><layer width=\"0.6562\" function=\"Structure\" material=\"10\"/></wallType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall><wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,0,0\" to=\"30,10,0\"/></wall>"
+            + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,10,0\" to=\"0,10,0\"/></wall><wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall><room id=\"200\"");
+
         // Add Floor Area opens its dialog at the picked point; Automatic detection on a wall of the
         // four 0.6562 ft walls around the rooms adds a gross floor area row of their outline
-        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25); Construction
+        // (30.6562 x 10.6562 less the four open corners of 0.3281 x 0.3281: 326.25 ft2, 30.31 m2
+        // in the project's unit as the construction rows); Construction
         // elements on two walls adds a construction floor area row each (30 x 0.6562 = 19.69 ft2,
         // 1.83 m2; 10 x 0.6562 = 6.56 ft2, 0.61 m2); its net floor area rows (the project's rooms,
         // added with the net floor area's selection) are built without the room edit's lists. The
@@ -151,10 +157,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
-            string walls = "<material id=\"10\" name=\"Concrete\"/><wallType id=\"30\" name=\"W\"><layer width=\"0.6562\" function=\"Structure\" material=\"10\"/></wallType>"
-                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall><wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,0,0\" to=\"30,10,0\"/></wall>"
-                + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"30,10,0\" to=\"0,10,0\"/></wall><wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall>";
-            withApp(Rooms.Replace("<room id=\"200\"", walls + "<room id=\"200\""), uiapp =>
+            withApp(RoomsInWalls, uiapp =>
             {
                 uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
                 Dialogs.Answer(form => Dialogs.Press(form, "butGFASelAutomaticDetection"), form =>
@@ -162,7 +165,7 @@ namespace Jalranix.Tests.p001
                     Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
                     DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
                     DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
-                    Assert.Equal(new[] { 326.2 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
+                    Assert.Equal(new[] { "30.31" }, gfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[area.Index].FormattedValue));
                     uiapp.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(100), new ElementId(101) });
                     Dialogs.Find<TabControl>(form).SelectedIndex = 1;
                     Dialogs.Press(form, "butCFASelConstructionElements");
@@ -184,8 +187,32 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // Under DIN 277-2016, chosen with the options' Change..., the next command takes the
+        // project's standard: the gross floor area of Automatic detection (326.25 ft2, regular
+        // case R by default) is written to the DIN 277-2016 floor area tag's R parameter.
+        [Fact]
+        public void AddFloorAreaUnderDIN277_2016WritesTheTotalsToItsTag()
+        {
+            withApp(RoomsInWalls, uiapp =>
+            {
+                uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() => { Dialogs.Press(form, "btnChange"); Dialogs.Press(form, "OK"); })), form =>
+                {
+                    Dialogs.Find<ComboBox>(form, "mComboBoxStandard").Text = "DIN 277 (2016)";
+                    Dialogs.Press(form, "OK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationOptionsCmd()));
+                uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
+                Dialogs.Answer(form => Dialogs.Press(form, "butGFASelAutomaticDetection"), form => Dialogs.Press(form, "btnOk"));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), 100));
+                Parameter gross = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
+                    .Select(t => t.LookupParameter("GFA Regular Case R")).Single(p => p != null);
+                Assert.Equal(326.25, gross.AsDouble(), 2);
+            });
+        }
+
         // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
-        // row of the chain the line is joined into (300).
+        // row of the chain the line is joined into (300 ft2, 27.87 m2).
         [Fact]
         public void AddFloorAreaContoursFollowTheJoinedLines()
         {
@@ -207,7 +234,7 @@ namespace Jalranix.Tests.p001
                 {
                     DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
                     DataGridViewColumn area = gfa.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Floor area GFA total");
-                    Assert.Equal(new[] { 300.0 }, gfa.Rows.Cast<DataGridViewRow>().Select(r => Math.Round(double.Parse("" + r.Cells[area.Index].FormattedValue), 1)));
+                    Assert.Equal(new[] { "27.87" }, gfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[area.Index].FormattedValue));
                     Dialogs.Press(form, "btnOk");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), lines[0].Id.IntegerValue));
