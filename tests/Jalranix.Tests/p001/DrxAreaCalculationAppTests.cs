@@ -145,7 +145,7 @@ namespace Jalranix.Tests.p001
                 {
                     DataGridViewCell cell = grid.getCell((DrxPropertyBase)projectData.get("Generate " + kind));
                     if (kind == "project data" && !(bool)cell.Value)
-                        Dialogs.Answer(confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Continue")).Text));
+                        Dialogs.Answer(confirm => Dialogs.Press(confirm, Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Generate the project data")).Text));
                     cell.Value = true;
                 }
                 Dialogs.Press(form, "Compute");

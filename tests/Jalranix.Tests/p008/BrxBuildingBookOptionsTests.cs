@@ -43,7 +43,7 @@ namespace Jalranix.Tests.p008
         // The change of the project's standard confirmed.
         static void confirm(Form taskDialog)
         {
-            System.Linq.Enumerable.First(Dialogs.All<Button>(taskDialog), b => b.Text.StartsWith("Continue and change")).PerformClick();
+            System.Linq.Enumerable.First(Dialogs.All<Button>(taskDialog), b => b.Text.StartsWith("Change the standard")).PerformClick();
         }
 
         static Result options(UIApplication uiapp)
