@@ -155,6 +155,11 @@ namespace Jalranix.RrxGeometry
             foreach (List<UV> v in voids)
                 foreach (List<UV> s in solids)
                     if (inside(centroid(v), s)) { res.mRings.Add(newRing(v, true)); break; }
+            // The arcs of both profiles' rings go with the result's rings (untessellate puts them back).
+            foreach (RrxGeRing r in res.mRings)
+                foreach (List<RrxGeRing> rings in new[] { mRings, profile.mRings })
+                    foreach (RrxGeRing from in rings)
+                        if (from != null) r.addArcsFrom(from);
             return res;
         }
 

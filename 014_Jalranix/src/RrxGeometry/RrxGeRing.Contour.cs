@@ -132,8 +132,11 @@ namespace Jalranix.RrxGeometry
             for (int i = 0; i < segs.Count; i++)
             {
                 NativeGeometry.addSegment(mSegments, -1, segs[i][0], segs[i][1], segs[i][2], segs[i][3]);
+                if (segs[i].Length > 4)
+                    NativeGeometry.setSegmentBulge(mSegments, mSegmentIds.Count, segs[i][4]);
                 mSegmentIds.Add(ring[i]);
             }
+            addArcsFrom(ring);
             return ResultStatus.kOk;
         }
 
@@ -723,6 +726,9 @@ namespace Jalranix.RrxGeometry
         internal List<UV> Vertices { get { return vertices(); } }
 
         internal void setFromVertices(List<UV> pts) { setVertices(pts); }
+
+        /// <summary>Takes the other ring's arcs, for untessellate to put back where its chords lie in this ring.</summary>
+        internal void addArcsFrom(RrxGeRing ring) { mArcs.AddRange(ring.mArcs); }
 
         #endregion
 

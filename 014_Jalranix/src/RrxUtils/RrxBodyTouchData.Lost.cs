@@ -47,7 +47,7 @@ namespace Jalranix.RrxUtils
 			mAPlane = null;
 		}
 
-		/// <summary>The loop's curves put onto the plane: each end point dropped onto it, curves other than lines by their tessellation.</summary>
+		/// <summary>The loop's curves put onto the plane: each end point dropped onto it, an arc parallel to it moved onto it, other curves by their tessellation.</summary>
 		static unsafe void convertCurveArrayToGeometryFace(CurveArray curves, AModeler.Plane* pPlane, ref CurveArray result)
 		{
 			result = null;
@@ -60,6 +60,11 @@ namespace Jalranix.RrxUtils
 			{
 				if (c == null)
 					continue;
+				if (c is Arc && ((Arc)c).Normal.CrossProduct(n).IsZeroLength())
+				{
+					result.Append(c.CreateTransformed(Transform.CreateTranslation(-n * (((Arc)c).Center - o).DotProduct(n))));
+					continue;
+				}
 				System.Collections.Generic.IList<XYZ> pts = c is Line ? new XYZ[] { c.GetEndPoint(0), c.GetEndPoint(1) } : c.Tessellate();
 				for (int i = 0; i + 1 < pts.Count; i++)
 				{
@@ -85,12 +90,49 @@ namespace Jalranix.RrxUtils
 
 		/// <summary>
 		/// A host face's outer loop (in the solid's frame), merged into arr as addFace(CurveArray, ...)
-		/// does; with kIgnoreUpFacesNPlan upward-facing faces are left out.
+		/// does; a curved face by the triangles of its mesh, each with the plane it lies in.
 		/// </summary>
 		public static ResultStatus addFace(Face face, RrxArray arr, bool bFirstBody, bool ignoreInsideFace, BodyTouchComputeMode computeMode, Solid solid)
 		{
 			if (face == null)
 				return ResultStatus.kInvalidInput;
+			if (!(face is PlanarFace))
+			{
+				// Coplanar triangles that follow each other across a shared edge make one polygon (a facet).
+				Mesh mesh = face.Triangulate();
+				System.Collections.Generic.List<XYZ> poly = new System.Collections.Generic.List<XYZ>();
+				XYZ normal = null;
+				for (int i = 0; mesh != null && i <= mesh.NumTriangles; i++)
+				{
+					MeshTriangle t = i < mesh.NumTriangles ? mesh.get_Triangle(i) : null;
+					XYZ n = t == null ? null : (t.get_Vertex(1) - t.get_Vertex(0)).CrossProduct(t.get_Vertex(2) - t.get_Vertex(0));
+					if (n != null && n.IsZeroLength())
+						continue;
+					int at = -1;
+					XYZ third = null;
+					for (int k = 0; n != null && normal != null && n.Normalize().IsAlmostEqualTo(normal) && at < 0 && k < 3; k++)
+						for (int j = 0; j < poly.Count && at < 0; j++)
+							if (poly[j].IsAlmostEqualTo(t.get_Vertex((k + 1) % 3)) && poly[(j + 1) % poly.Count].IsAlmostEqualTo(t.get_Vertex(k)))
+							{
+								at = j + 1;
+								third = t.get_Vertex((k + 2) % 3);
+							}
+					if (at >= 0)
+					{
+						poly.Insert(at, third);
+						continue;
+					}
+					CurveArray loop = new CurveArray();
+					for (int j = 0; j < poly.Count; j++)
+						loop.Append(Line.CreateBound(poly[j], poly[(j + 1) % poly.Count]));
+					if (loop.Size > 2)
+						addFace(loop, arr, bFirstBody, ignoreInsideFace);
+					if (t != null)
+						poly = new System.Collections.Generic.List<XYZ> { t.get_Vertex(0), t.get_Vertex(1), t.get_Vertex(2) };
+					normal = n == null ? null : n.Normalize();
+				}
+				return ResultStatus.kOk;
+			}
 			EdgeArrayArray loops = face.EdgeLoops;
 			if (loops == null || loops.Size == 0)
 				return ResultStatus.kInvalidData;

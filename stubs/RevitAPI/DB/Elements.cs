@@ -122,7 +122,17 @@ namespace Autodesk.Revit.DB
             }
             var ring = Enumerable.Range(0, pts.Count).Select(i => Side(i, w - 2 * w * a)).Concat(Enumerable.Range(0, pts.Count).Reverse().Select(i => Side(i, w - 2 * w * b))).ToList();
             var loop = new CurveLoop();
-            for (int i = 0; i < ring.Count; i++) loop.Append(Line.CreateBound(ring[i], ring[(i + 1) % ring.Count]));
+            int n = pts.Count;
+            if (c is Arc)
+            {
+                // Its sides arcs (through their ends and midpoints), its ends lines.
+                loop.Append(Arc.Create(ring[0], ring[n - 1], ring[n / 2]));
+                loop.Append(Line.CreateBound(ring[n - 1], ring[n]));
+                loop.Append(Arc.Create(ring[n], ring[2 * n - 1], ring[2 * n - 1 - n / 2]));
+                loop.Append(Line.CreateBound(ring[2 * n - 1], ring[0]));
+            }
+            else
+                for (int i = 0; i < ring.Count; i++) loop.Append(Line.CreateBound(ring[i], ring[(i + 1) % ring.Count]));
             return new GeometryElement(Solid.Extrude(new[] { loop }, XYZ.BasisZ, h));
         }
     }

@@ -23,10 +23,17 @@ namespace Autodesk.Revit.DB
         public Reference Reference => null;
     }
 
-    /// <summary>A face: one or more closed polygons in a plane (the first is the outer one).</summary>
+    /// <summary>
+    /// A face: one or more closed polygons in a plane (the first is the outer one), with the
+    /// curves of its loops where they are known (an extruded arc's). A curved face (a cylinder's
+    /// side) stands on its planar facets, which its solid holds, and measures through them.
+    /// </summary>
     public abstract partial class Face : GeometryObject
     {
         internal List<List<XYZ>> mLoops = new List<List<XYZ>>();
+        internal List<List<Curve>> mCurves;
+        internal List<Face> mFacets;
+        internal Face mWhole;
         internal XYZ mNormal = XYZ.BasisZ, mOrigin = XYZ.Zero, mXVec = XYZ.BasisX, mYVec = XYZ.BasisY;
         public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
         public Reference Reference { get; internal set; }
@@ -48,6 +55,7 @@ namespace Autodesk.Revit.DB
         {
             get
             {
+                if (mFacets != null) return mFacets.Sum(f => f.Area);
                 double outer = Math.Abs(LoopArea(mLoops[0].Select(ToUV).ToList()));
                 return outer - mLoops.Skip(1).Sum(l => Math.Abs(LoopArea(l.Select(ToUV).ToList())));
             }
@@ -57,6 +65,11 @@ namespace Autodesk.Revit.DB
             get
             {
                 var r = new EdgeArrayArray();
+                if (mCurves != null)
+                {
+                    foreach (var l in mCurves) { var ea = new EdgeArray(); foreach (var c in l) ea.Append(new Edge(c, this)); r.Append(ea); }
+                    return r;
+                }
                 foreach (var l in mLoops)
                 {
                     var ea = new EdgeArray();
@@ -117,6 +130,11 @@ namespace Autodesk.Revit.DB
         public Mesh Triangulate(double detail)
         {
             var m = new Mesh();
+            if (mFacets != null)
+            {
+                foreach (var f in mFacets) { var t = f.Triangulate(detail); m.mTriangles.AddRange(t.mTriangles); m.mVertices.AddRange(t.mVertices); }
+                return m;
+            }
             var l = mLoops[0];
             for (int i = 1; i + 1 < l.Count; i++) { m.mTriangles.Add(new MeshTriangle(l[0], l[i], l[i + 1])); }
             m.mVertices.AddRange(l);
@@ -133,8 +151,22 @@ namespace Autodesk.Revit.DB
         public XYZ XVector => mXVec;
         public XYZ YVector => mYVec;
     }
+    /// <summary>An extruded arc's side: its loop the arc, the line up its end, the arc back on top and the line down.</summary>
     public partial class CylindricalFace : Face
     {
+        internal CylindricalFace(List<Curve> loop, List<Face> facets)
+        {
+            var arc = (Arc)loop[0];
+            var pts = arc.Tessellate();
+            XYZ off = loop[1].GetEndPoint(1) - loop[1].GetEndPoint(0);
+            SetLoops(new List<List<XYZ>> { pts.Concat(pts.Reverse().Select(p => p + off)).ToList() });
+            mCurves = new List<List<Curve>> { loop };
+            mFacets = facets;
+            facets.ForEach(f => f.mWhole = this);
+            Axis = off.Normalize();
+            mOrigin = arc.Center;
+            mRadius = new[] { arc.XDirection * arc.Radius, arc.YDirection * arc.Radius };
+        }
         public XYZ Axis { get; internal set; } = XYZ.BasisZ;
         public XYZ Origin => mOrigin;
     }
@@ -157,8 +189,9 @@ namespace Autodesk.Revit.DB
     public partial class Solid : GeometryObject
     {
         internal readonly List<Face> mFaces = new List<Face>();
-        public FaceArray Faces { get { var a = new FaceArray(); foreach (var f in mFaces) a.Append(f); return a; } }
-        public EdgeArray Edges { get { var a = new EdgeArray(); foreach (var f in mFaces) foreach (var l in f.EdgeLoops) foreach (var e in l) a.Append(e); return a; } }
+        /// <summary>The faces, a curved face once in place of its facets.</summary>
+        public FaceArray Faces { get { var a = new FaceArray(); foreach (var f in mFaces) if (f.mWhole == null) a.Append(f); else if (f.mWhole.mFacets[0] == f) a.Append(f.mWhole); return a; } }
+        public EdgeArray Edges { get { var a = new EdgeArray(); foreach (Face f in Faces) foreach (var l in f.EdgeLoops) foreach (var e in l) a.Append(e); return a; } }
         public double SurfaceArea => mFaces.Sum(f => f.Area);
         /// <summary>Divergence theorem over the triangulated faces.</summary>
         public double Volume
@@ -189,21 +222,38 @@ namespace Autodesk.Revit.DB
             var s = new Solid();
             var rings = loops.Select(l => l.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList()).ToList();
             XYZ off = dir.Normalize() * dist;
+            var up = Transform.CreateTranslation(off);
             var bottom = rings.Select(r => r.AsEnumerable().Reverse().ToList()).ToList();
             var top = rings.Select(r => r.Select(p => p + off).ToList()).ToList();
-            s.mFaces.Add(new PlanarFace(bottom)); s.mFaces.Add(new PlanarFace(top));
-            foreach (var r in rings)
-                for (int i = 0; i < r.Count; i++)
+            s.mFaces.Add(new PlanarFace(bottom) { mCurves = loops.Select(l => l.Select(c => c.CreateReversed()).Reverse().ToList()).ToList() });
+            s.mFaces.Add(new PlanarFace(top) { mCurves = loops.Select(l => l.Select(c => c.CreateTransformed(up)).ToList()).ToList() });
+            for (int k = 0; k < rings.Count; k++)
+            {
+                var r = rings[k];
+                int i = 0;
+                foreach (var c in loops[k])
                 {
-                    XYZ a = r[i], b = r[(i + 1) % r.Count];
-                    s.mFaces.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + off, a + off } }));
+                    // One face along each curve: a planar one along a line, a cylinder on its facets along an arc.
+                    var facets = new List<Face>();
+                    for (int n = c.Tessellate().Count - 1; n > 0; n--, i++)
+                    {
+                        XYZ a = r[i], b = r[(i + 1) % r.Count];
+                        facets.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + off, a + off } }));
+                    }
+                    s.mFaces.AddRange(facets);
+                    if (c is Arc && facets.Count > 1)
+                        new CylindricalFace(new List<Curve> { c, Line.CreateBound(c.GetEndPoint(1), c.GetEndPoint(1) + off), c.CreateTransformed(up).CreateReversed(), Line.CreateBound(c.GetEndPoint(0) + off, c.GetEndPoint(0)) }, facets);
                 }
+            }
             return s;
         }
         public Solid CreateTransformed(Transform t)
         {
             var s = new Solid();
-            foreach (var f in mFaces) s.mFaces.Add(new PlanarFace(f.mLoops.Select(l => l.Select(t.OfPoint).ToList()).ToList()));
+            List<List<Curve>> Moved(List<List<Curve>> curves) => curves?.Select(l => l.Select(c => c.CreateTransformed(t)).ToList()).ToList();
+            foreach (var f in mFaces) s.mFaces.Add(new PlanarFace(f.mLoops.Select(l => l.Select(t.OfPoint).ToList()).ToList()) { mCurves = Moved(f.mCurves) });
+            foreach (var f in mFaces.Where(f => f.mWhole?.mFacets[0] == f))
+                new CylindricalFace(Moved(f.mWhole.mCurves)[0], f.mWhole.mFacets.Select(x => s.mFaces[mFaces.IndexOf(x)]).ToList());
             // A move keeps the boxes a solid is made of.
             if (mBoxes != null && t.BasisX.IsAlmostEqualTo(XYZ.BasisX) && t.BasisY.IsAlmostEqualTo(XYZ.BasisY) && t.BasisZ.IsAlmostEqualTo(XYZ.BasisZ))
                 s.mBoxes = mBoxes.Select(b => new[] { b[0] + t.Origin, b[1] + t.Origin }).ToList();
