@@ -93,7 +93,15 @@ namespace Jalranix.RrxGeometry
                 return ResultStatus.kInvalidInput;
             if (segment is Arc)
                 mArcs.Add((Arc)segment);
-            IList<XYZ> pts = (segment is Line) ? new List<XYZ> { segment.GetEndPoint(0), segment.GetEndPoint(1) } : segment.Tessellate();
+            List<XYZ> pts = (segment is Line) ? new List<XYZ> { segment.GetEndPoint(0), segment.GetEndPoint(1) } : new List<XYZ>(segment.Tessellate());
+            // A curve appended the other way round (a loop's curves need not run one way) goes in from its end.
+            List<double[]> segs = index < 0 ? segments() : null;
+            if (segs != null && segs.Count > 0)
+            {
+                UV last = new UV(segs[segs.Count - 1][2], segs[segs.Count - 1][3]);
+                if (last.DistanceTo(new UV(pts[pts.Count - 1].X, pts[pts.Count - 1].Y)) < 1e-6 && last.DistanceTo(new UV(pts[0].X, pts[0].Y)) >= 1e-6)
+                    pts.Reverse();
+            }
             addPoints(index, pts, elementId == null ? -1 : Convert.ToInt32(elementId));
             return ResultStatus.kOk;
         }

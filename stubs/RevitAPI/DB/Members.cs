@@ -440,7 +440,7 @@ namespace Autodesk.Revit.DB
                 return Solid.FromBoxes(boxesA.SelectMany(x => boxesB.Aggregate((IEnumerable<XYZ[]>)new[] { x }, (rest, y) => rest.SelectMany(r => Solid.Subtract(r, y)).ToList())).ToList());
             var stackA = a.Stack(); var stackB = stackA == null ? null : b.Stack();
             if (stackA != null && stackB != null)
-                return Solid.FromStack(AModeler.SlabStack.combine(stackA, stackB, (int)type));
+                return Solid.FromStack(AModeler.SlabStack.combine(stackA, stackB, (int)type), a.Arcs().Concat(b.Arcs()).ToList());
             var ba = a.GetBoundingBox(); var bb = b.GetBoundingBox();
             XYZ min = new XYZ(Math.Max(ba.Min.X, bb.Min.X), Math.Max(ba.Min.Y, bb.Min.Y), Math.Max(ba.Min.Z, bb.Min.Z));
             XYZ max = new XYZ(Math.Min(ba.Max.X, bb.Max.X), Math.Min(ba.Max.Y, bb.Max.Y), Math.Min(ba.Max.Z, bb.Max.Z));

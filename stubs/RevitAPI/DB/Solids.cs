@@ -296,11 +296,16 @@ namespace Autodesk.Revit.DB
         /// <summary>The solid as a stack of slabs (stubs/AModeler/SlabStack.cs); null unless every face is horizontal or vertical.</summary>
         internal SlabStack Stack()
             => SlabStack.of(mFaces.SelectMany(f => f.mLoops).Where(l => l.Count > 0).Select(l => (new PathD(l.Select(p => new PointD(p.X, p.Y))), l.Min(p => p.Z), l.Max(p => p.Z))));
+        /// <summary>The arcs in the loops of the solid's horizontal faces.</summary>
+        internal List<Arc> Arcs() => mFaces.Where(f => f.mCurves != null).SelectMany(f => f.mCurves.SelectMany(l => l.OfType<Arc>())).Where(a => a.Normal.CrossProduct(XYZ.BasisZ).IsZeroLength()).ToList();
         /// <summary>
         /// The solid of a stack: at each height the faces (with their holes) where material ends
-        /// (up) or starts (down), and each slab's side faces; no faces for an empty stack.
+        /// (up) or starts (down), and each slab's side faces; no faces for an empty stack. Where a
+        /// ring's corners follow one of the arcs (the tessellated arcs of the solids the stack was
+        /// made of), its loop has that arc again and the side along it is one curved face.
         /// </summary>
-        internal static Solid FromStack(SlabStack stack)
+        internal static Solid FromStack(SlabStack stack) => FromStack(stack, null);
+        internal static Solid FromStack(SlabStack stack, List<Arc> arcs)
         {
             var s = new Solid();
             stack = stack.joined();
@@ -310,21 +315,78 @@ namespace Autodesk.Revit.DB
                 PathsD below = k > 0 ? stack.Regions[k - 1] : new PathsD(), above = k < stack.Regions.Count ? stack.Regions[k] : new PathsD();
                 foreach (bool up in new[] { true, false })
                     foreach (var part in SlabStack.parts(SlabStack.op(up ? below : above, up ? above : below, 1)))
-                        s.mFaces.Add(new PlanarFace(part.Select((l, i) => Ring(l, z, (i == 0) == up)).ToList()));
+                    {
+                        var rings = part.Select((l, i) => Ring(l, z, (i == 0) == up)).ToList();
+                        var runs = rings.Select(r => ArcRuns(r, arcs)).ToList();
+                        s.mFaces.Add(new PlanarFace(rings) { mCurves = runs.Any(l => l.Any(c => c is Arc)) ? runs : null });
+                    }
                 if (k == stack.Regions.Count) continue;
                 XYZ height = new XYZ(0, 0, stack.Levels[k + 1] - z);
+                var up1 = Transform.CreateTranslation(height);
                 foreach (var part in SlabStack.parts(above))
                     for (int i = 0; i < part.Count; i++)
                     {
                         var r = Ring(part[i], z, i == 0);
-                        for (int j = 0; j < r.Count; j++)
+                        int j = 0;
+                        foreach (var c in ArcRuns(r, arcs))
                         {
-                            XYZ a = r[j], b = r[(j + 1) % r.Count];
-                            s.mFaces.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + height, a + height } }));
+                            var facets = new List<Face>();
+                            for (int n = c is Arc ? c.Tessellate().Count - 1 : 1; n > 0; n--, j++)
+                            {
+                                XYZ a = r[j], b = r[(j + 1) % r.Count];
+                                facets.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + height, a + height } }));
+                            }
+                            s.mFaces.AddRange(facets);
+                            if (c is Arc)
+                                new CylindricalFace(new List<Curve> { c, Line.CreateBound(c.GetEndPoint(1), c.GetEndPoint(1) + height), c.CreateTransformed(up1).CreateReversed(), Line.CreateBound(c.GetEndPoint(0) + height, c.GetEndPoint(0)) }, facets);
                         }
                     }
             }
             return s;
+        }
+        /// <summary>
+        /// The ring's edges as curves (the ring turned first to start where a run starts): a run
+        /// of edges that are neighbouring chords of one of the arcs' tessellation is the arc
+        /// between the run's ends (the arc's own end points where they are the run's); the other
+        /// edges lines.
+        /// </summary>
+        static List<Curve> ArcRuns(List<XYZ> r, List<Arc> arcs)
+        {
+            int n = r.Count;
+            Arc[] on = new Arc[n];
+            for (int j = 0; arcs != null && j < n; j++)
+                foreach (var arc in arcs)
+                {
+                    var pts = arc.Tessellate();
+                    XYZ lift = new XYZ(0, 0, r[j].Z - arc.Center.Z);
+                    int ia = pts.ToList().FindIndex(p => (p + lift).IsAlmostEqualTo(r[j], 1e-5)), ib = pts.ToList().FindIndex(p => (p + lift).IsAlmostEqualTo(r[(j + 1) % n], 1e-5));
+                    if (ia >= 0 && ib >= 0 && Math.Abs(ia - ib) == 1) { on[j] = arc; break; }
+                }
+            int first = Enumerable.Range(0, n).FirstOrDefault(j => on[j] == null || on[j] != on[(j + n - 1) % n]);
+            var turned = r.Skip(first).Concat(r.Take(first)).ToList();
+            r.Clear(); r.AddRange(turned);
+            on = on.Skip(first).Concat(on.Take(first)).ToArray();
+            var curves = new List<Curve>();
+            for (int j = 0; j < n; j++)
+            {
+                if (on[j] == null) { curves.Add(Line.CreateBound(r[j], r[(j + 1) % n])); continue; }
+                int e = j;
+                while (e + 1 < n && on[e + 1] == on[j]) e++;
+                Arc arc = on[j];
+                XYZ lift = new XYZ(0, 0, r[j].Z - arc.Center.Z);
+                XYZ Snap(XYZ p) => new[] { arc.GetEndPoint(0) + lift, arc.GetEndPoint(1) + lift }.FirstOrDefault(q => q.IsAlmostEqualTo(p, 1e-5)) ?? p;
+                XYZ a = Snap(r[j]), b = Snap(r[(e + 1) % n]);
+                if (e == j)
+                    curves.Add(Line.CreateBound(a, b));
+                else if (a.IsAlmostEqualTo(arc.GetEndPoint(0) + lift) && b.IsAlmostEqualTo(arc.GetEndPoint(1) + lift))
+                    curves.Add(arc.CreateTransformed(Transform.CreateTranslation(lift)));
+                else if (a.IsAlmostEqualTo(arc.GetEndPoint(1) + lift) && b.IsAlmostEqualTo(arc.GetEndPoint(0) + lift))
+                    curves.Add(arc.CreateTransformed(Transform.CreateTranslation(lift)).CreateReversed());
+                else
+                    curves.Add(Arc.Create(a, b, r[(j + e + 1) / 2]));
+                j = e;
+            }
+            return curves;
         }
         /// <summary>The plan loop at height z, counter-clockwise seen from above when positive.</summary>
         static List<XYZ> Ring(PathD loop, double z, bool positive)

@@ -137,6 +137,10 @@ namespace Jalranix.Tests.p013
                 // The Store ends in the half circle (radius 7.5 ft): 35 + 7.5 pi ft round, its walls
                 // 10 ft high less the door; the stand-in's wall faces are its 24 chords (0.17 sq ft short).
                 Assert.Equal(35 + 7.5 * Math.PI, store.TotalLength, 6);
+                // Its floor and ceiling 150 sq ft and the half disc (the stand-in's booleans put
+                // corners on a 1e-6 ft grid, so the arc comes back to 5 places).
+                Assert.Equal(150 + 28.125 * Math.PI, store[RoomSurfaceType.kFloor], 5);
+                Assert.Equal(150 + 28.125 * Math.PI, store[RoomSurfaceType.kCeiling], 5);
                 Assert.Equal(350 + 75 * Math.PI - 21, store[RoomSurfaceType.kWall], 0.2);
                 // Exported to the schedule: each quantity id's finish symbol holds its surface.
                 Assert.Equal(new[] { "100: 188/200", "102: 200/200", "103: 150/150", "104: 129/150", "110: 300/300", "120: 300/300" },
