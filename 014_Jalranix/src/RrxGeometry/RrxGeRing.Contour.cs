@@ -93,7 +93,15 @@ namespace Jalranix.RrxGeometry
                 return ResultStatus.kInvalidInput;
             if (segment is Arc)
                 mArcs.Add((Arc)segment);
-            IList<XYZ> pts = (segment is Line) ? new List<XYZ> { segment.GetEndPoint(0), segment.GetEndPoint(1) } : segment.Tessellate();
+            List<XYZ> pts = (segment is Line) ? new List<XYZ> { segment.GetEndPoint(0), segment.GetEndPoint(1) } : new List<XYZ>(segment.Tessellate());
+            // A curve appended the other way round (a loop's curves need not run one way) goes in from its end.
+            List<double[]> segs = index < 0 ? segments() : null;
+            if (segs != null && segs.Count > 0)
+            {
+                UV last = new UV(segs[segs.Count - 1][2], segs[segs.Count - 1][3]);
+                if (last.DistanceTo(new UV(pts[pts.Count - 1].X, pts[pts.Count - 1].Y)) < 1e-6 && last.DistanceTo(new UV(pts[0].X, pts[0].Y)) >= 1e-6)
+                    pts.Reverse();
+            }
             addPoints(index, pts, elementId == null ? -1 : Convert.ToInt32(elementId));
             return ResultStatus.kOk;
         }
@@ -132,8 +140,11 @@ namespace Jalranix.RrxGeometry
             for (int i = 0; i < segs.Count; i++)
             {
                 NativeGeometry.addSegment(mSegments, -1, segs[i][0], segs[i][1], segs[i][2], segs[i][3]);
+                if (segs[i].Length > 4)
+                    NativeGeometry.setSegmentBulge(mSegments, mSegmentIds.Count, segs[i][4]);
                 mSegmentIds.Add(ring[i]);
             }
+            addArcsFrom(ring);
             return ResultStatus.kOk;
         }
 
@@ -723,6 +734,9 @@ namespace Jalranix.RrxGeometry
         internal List<UV> Vertices { get { return vertices(); } }
 
         internal void setFromVertices(List<UV> pts) { setVertices(pts); }
+
+        /// <summary>Takes the other ring's arcs, for untessellate to put back where its chords lie in this ring.</summary>
+        internal void addArcsFrom(RrxGeRing ring) { mArcs.AddRange(ring.mArcs); }
 
         #endregion
 
