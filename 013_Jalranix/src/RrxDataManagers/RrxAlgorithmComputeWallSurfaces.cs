@@ -2256,12 +2256,18 @@ namespace Jalranix.RrxDataManagers
                 ResultStatus status = getRoomBody(elem, cacheWallData, roomCacheData.RoomProfile, roomCacheData, objectInstance, wallKind, ref bIsWallOnOuterContour, ref computeMode, ref roomBody);
                 if (status != ResultStatus.kOk || roomBody == null)
                     return ResultStatus.kIgnoreElement;
-                RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
-                roomBody.getTouchingProfiles(cacheWallData.BodyWithoutSubtractions, bodyTouchDataArray, computeMode, false);
-                if (bodyTouchDataArray.size() == 0)
-                    return ResultStatus.kIgnoreElement;
+                // One entry per face of the wall that the room touches, with that face's touch
+                // data (a curved face's facets together, so that it makes one face).
                 RrxArray touchingProfileList = new RrxArray(false, false, -1);
-                RrxFaceBodyTouchData.createFaceBodyTouchDataArray(bodyTouchDataArray, touchingProfileList);
+                foreach (Face face in cacheWallData.BodyWithoutSubtractions.getSolidFaces())
+                {
+                    RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
+                    roomBody.getTouchingProfiles(face, bodyTouchDataArray, computeMode, false);
+                    if (bodyTouchDataArray.size() > 0)
+                        touchingProfileList.add(new RrxFaceBodyTouchData { Face = face, BodyTouchDataArray = bodyTouchDataArray });
+                }
+                if (touchingProfileList.size() == 0)
+                    return ResultStatus.kIgnoreElement;
                 splitFaceWithTWalls(elem, roomQuantityData, roomCacheData, bHasSubAreas, ref touchingProfileList, wallSurfaceData);
                 return addFacesToWallSurface(elem, roomQuantityData, roomCacheData, bHasSubAreas, touchingProfileList, wallSurfaceData, ref wallFaceData);
             }
