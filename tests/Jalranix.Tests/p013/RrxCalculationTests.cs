@@ -133,26 +133,27 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(70, office.TotalLength, 6);
                 Assert.Equal(300, office[RoomSurfaceType.kFloor], 6);
                 Assert.Equal(300, office[RoomSurfaceType.kCeiling], 6);
-                Assert.Equal(700 - 12 - 21, office[RoomSurfaceType.kWall], 6);
+                // Openings cut through the stand-in's booleans put corners on a 1e-6 ft grid:
+                // surfaces summed over several faces hold to 5 places.
+                Assert.Equal(700 - 12 - 21, office[RoomSurfaceType.kWall], 5);
                 // The Store ends in the half circle (radius 7.5 ft): 35 + 7.5 pi ft round, its walls
                 // 10 ft high less the door; the stand-in's wall faces are its 24 chords (0.17 sq ft short).
                 Assert.Equal(35 + 7.5 * Math.PI, store.TotalLength, 6);
-                // Its floor and ceiling 150 sq ft and the half disc (the stand-in's booleans put
-                // corners on a 1e-6 ft grid, so the arc comes back to 5 places).
+                // Its floor and ceiling 150 sq ft and the half disc (the arc comes back to 5 places).
                 Assert.Equal(150 + 28.125 * Math.PI, store[RoomSurfaceType.kFloor], 5);
                 Assert.Equal(150 + 28.125 * Math.PI, store[RoomSurfaceType.kCeiling], 5);
                 Assert.Equal(350 + 75 * Math.PI - 21, store[RoomSurfaceType.kWall], 0.17);
                 // Exported to the schedule: each quantity id's finish symbol holds its surface.
                 Assert.Equal(new[] { "100: 188/200", "102: 200/200", "103: 150/150", "104: 129/150", "110: 300/300", "120: 300/300" },
                     new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Office")
-                        .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 6) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 6))
+                        .Select(e => e.LookupParameter("RB Host Element ID").AsInteger() + ": " + Math.Round(e.LookupParameter("RB Surface Net").AsDouble(), 5) + "/" + Math.Round(e.LookupParameter("RB Surface Gross").AsDouble(), 5))
                         .OrderBy(row => row).ToArray());
                 // The Store's: the half circle's wall is one row of its whole curved side, 75 pi sq ft
                 // less what the stand-in's 24 chords cut off (0.17 sq ft).
                 System.Collections.Generic.Dictionary<int, double> storeRows = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.LookupParameter("RB Room Name")?.AsString() == "Store")
                     .ToDictionary(e => e.LookupParameter("RB Host Element ID").AsInteger(), e => e.LookupParameter("RB Surface Net").AsDouble());
                 Assert.Equal(new[] { 100, 101, 102, 104, 111, 121 }, storeRows.Keys.OrderBy(id => id));
-                Assert.Equal(new[] { 100.0, 100, 129 }, new[] { 100, 102, 104 }.Select(id => Math.Round(storeRows[id], 6)));
+                Assert.Equal(new[] { 100.0, 100, 129 }, new[] { 100, 102, 104 }.Select(id => Math.Round(storeRows[id], 5)));
                 Assert.Equal(75 * Math.PI, storeRows[101], 0.17);
             });
         }
