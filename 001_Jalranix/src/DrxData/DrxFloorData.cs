@@ -113,6 +113,17 @@ namespace Jalranix.DrxData
          mCFAFormulaData.checkCustomData();
       }
 
+      /// <summary>The three totals' country data, which the floor area tag keeps.</summary>
+      System.Collections.Generic.IEnumerable<DrxCustomData> totalsCustomData()
+      {
+         foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
+         {
+            for (int i = 0; i < total.CustomDataArray.size(); i++)
+               if (total.CustomDataArray.getAt(i) is DrxCustomData data)
+                  yield return data;
+         }
+      }
+
       /// <summary>
       /// Reads the three totals' country data back from the floor area tag (as setParameters
       /// writes it).
@@ -124,11 +135,8 @@ namespace Jalranix.DrxData
          if (context.Type != PersistencyType.kElementParameters)
             return ResultStatus.kOk;
 
-         foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
-         {
-            for (int i = 0; i < total.CustomDataArray.size(); i++)
-               (total.CustomDataArray.getAt(i) as DrxCustomData)?.getParameters(context);
-         }
+         foreach (DrxCustomData data in totalsCustomData())
+            data.getParameters(context);
          return ResultStatus.kOk;
       }
 
@@ -144,11 +152,8 @@ namespace Jalranix.DrxData
          if (context.Type != PersistencyType.kElementParameters)
             return ResultStatus.kOk;
 
-         foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
-         {
-            for (int i = 0; i < total.CustomDataArray.size(); i++)
-               (total.CustomDataArray.getAt(i) as DrxCustomData)?.setParameters(context);
-         }
+         foreach (DrxCustomData data in totalsCustomData())
+            data.setParameters(context);
          return ResultStatus.kOk;
       }
 
