@@ -232,18 +232,7 @@ namespace Autodesk.Revit.DB
                 var r = rings[k];
                 int i = 0;
                 foreach (var c in loops[k])
-                {
-                    // One face along each curve: a planar one along a line, a cylinder on its facets along an arc.
-                    var facets = new List<Face>();
-                    for (int n = c.Tessellate().Count - 1; n > 0; n--, i++)
-                    {
-                        XYZ a = r[i], b = r[(i + 1) % r.Count];
-                        facets.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + off, a + off } }));
-                    }
-                    s.mFaces.AddRange(facets);
-                    if (c is Arc && facets.Count > 1)
-                        new CylindricalFace(new List<Curve> { c, Line.CreateBound(c.GetEndPoint(1), c.GetEndPoint(1) + off), c.CreateTransformed(up).CreateReversed(), Line.CreateBound(c.GetEndPoint(0) + off, c.GetEndPoint(0)) }, facets);
-                }
+                    AddSides(s, r, ref i, c.Tessellate().Count - 1, c, off);
             }
             return s;
         }
@@ -322,35 +311,42 @@ namespace Autodesk.Revit.DB
                     }
                 if (k == stack.Regions.Count) continue;
                 XYZ height = new XYZ(0, 0, stack.Levels[k + 1] - z);
-                var up1 = Transform.CreateTranslation(height);
                 foreach (var part in SlabStack.parts(above))
                     for (int i = 0; i < part.Count; i++)
                     {
                         var r = Ring(part[i], z, i == 0);
                         int j = 0;
-                        foreach (var c in ArcRuns(r, arcs))
-                        {
-                            var facets = new List<Face>();
-                            for (int n = c is Arc ? c.Tessellate().Count - 1 : 1; n > 0; n--, j++)
-                            {
-                                XYZ a = r[j], b = r[(j + 1) % r.Count];
-                                facets.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + height, a + height } }));
-                            }
-                            s.mFaces.AddRange(facets);
-                            if (c is Arc)
-                                new CylindricalFace(new List<Curve> { c, Line.CreateBound(c.GetEndPoint(1), c.GetEndPoint(1) + height), c.CreateTransformed(up1).CreateReversed(), Line.CreateBound(c.GetEndPoint(0) + height, c.GetEndPoint(0)) }, facets);
-                        }
+                        var edges = new List<int>();
+                        var curves = ArcRuns(r, arcs, edges);
+                        for (int m = 0; m < curves.Count; m++)
+                            AddSides(s, r, ref j, edges[m], curves[m], height);
                     }
             }
             return s;
         }
         /// <summary>
+        /// The side faces up by off along curve c, over the given number of edges of ring r from i
+        /// on (i moves past them): a planar face per edge, and along an arc one curved face on them.
+        /// </summary>
+        static void AddSides(Solid s, List<XYZ> r, ref int i, int edges, Curve c, XYZ off)
+        {
+            var facets = new List<Face>();
+            for (int n = edges; n > 0; n--, i++)
+            {
+                XYZ a = r[i], b = r[(i + 1) % r.Count];
+                facets.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + off, a + off } }));
+            }
+            s.mFaces.AddRange(facets);
+            if (c is Arc && facets.Count > 1)
+                new CylindricalFace(new List<Curve> { c, Line.CreateBound(c.GetEndPoint(1), c.GetEndPoint(1) + off), c.CreateTransformed(Transform.CreateTranslation(off)).CreateReversed(), Line.CreateBound(c.GetEndPoint(0) + off, c.GetEndPoint(0)) }, facets);
+        }
+        /// <summary>
         /// The ring's edges as curves (the ring turned first to start where a run starts): a run
         /// of edges that are neighbouring chords of one of the arcs' tessellation is the arc
         /// between the run's ends (the arc's own end points where they are the run's); the other
-        /// edges lines.
+        /// edges lines. edges, where given, takes the number of the ring's edges each curve runs over.
         /// </summary>
-        static List<Curve> ArcRuns(List<XYZ> r, List<Arc> arcs)
+        static List<Curve> ArcRuns(List<XYZ> r, List<Arc> arcs, List<int> edges = null)
         {
             int n = r.Count;
             Arc[] on = new Arc[n];
@@ -369,9 +365,10 @@ namespace Autodesk.Revit.DB
             var curves = new List<Curve>();
             for (int j = 0; j < n; j++)
             {
-                if (on[j] == null) { curves.Add(Line.CreateBound(r[j], r[(j + 1) % n])); continue; }
                 int e = j;
-                while (e + 1 < n && on[e + 1] == on[j]) e++;
+                while (on[j] != null && e + 1 < n && on[e + 1] == on[j]) e++;
+                edges?.Add(e - j + 1);
+                if (on[j] == null) { curves.Add(Line.CreateBound(r[j], r[(j + 1) % n])); continue; }
                 Arc arc = on[j];
                 XYZ lift = new XYZ(0, 0, r[j].Z - arc.Center.Z);
                 XYZ Snap(XYZ p) => new[] { arc.GetEndPoint(0) + lift, arc.GetEndPoint(1) + lift }.FirstOrDefault(q => q.IsAlmostEqualTo(p, 1e-5)) ?? p;
