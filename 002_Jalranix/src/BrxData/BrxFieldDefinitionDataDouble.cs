@@ -314,6 +314,62 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
+        /// Gets the data from the property array: an edited number is written to the field, which
+        /// is marked set and modified.
+        /// </summary>
+        /// <param name="context">The context.</param>
+        /// <returns>A Jalranix.BrxEnums.ResultStatus enum.</returns>
+        public override ResultStatus getDataFromDialog(BrxPropertiesContext context)
+        {
+            if (!this.mbUiEditable)
+            {
+                return ResultStatus.kOk;
+            }
+            if (context == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxPropertyArrayArray properties = context.Properties;
+            if (properties == null || this.mUiGroupData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxQuantityData brxQuantityData = (BrxQuantityData)context.ExtraData;
+            if (brxQuantityData == null)
+            {
+                BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::getDataFromDialog, context extra data must be BrxQuantityData!");
+                return ResultStatus.kInvalidData;
+            }
+            if (this.mnDataIndex >= brxQuantityData.FieldArray.Count)
+            {
+                BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataDouble::getDataFromDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), this.mnDataIndex.ToString()));
+                return ResultStatus.kInvalidData;
+            }
+            BrxFieldData brxFieldData = brxQuantityData.FieldArray[this.mnDataIndex];
+            if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataDouble))
+            {
+                BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::getDataFromDialog, invalid field data type!");
+                return ResultStatus.kInvalidData;
+            }
+            BrxFieldDataDouble brxFieldDataDouble = (BrxFieldDataDouble)brxFieldData;
+            BrxPropertyArray brxPropertyArray = null;
+            properties.getPropertyArray(ref brxPropertyArray, this.mUiGroupData.Name.StringValue);
+            if (brxPropertyArray == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            // The field is changed only when the dialog gives back an edited value.
+            double value = 0.0;
+            if (BrxPropertyFloat.getPropertyValue(ref value, this.mName.StringValue, brxPropertyArray, true) == ResultStatus.kOk)
+            {
+                brxFieldDataDouble.Value = value;
+                brxFieldDataDouble.ValueNotSet = false;
+                brxQuantityData.ModifiedFields.addSorted((int)this.mDataField);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// An Xml context only checks for a parser and reads nothing. A Buffer context reads one
         /// double into the field. Other context types return Ok.
         /// </summary>
