@@ -97,6 +97,22 @@ namespace Jalranix.BrxUtils
         }
 
         /// <summary>
+        /// A text in user units (as toString writes it, with its unit symbol after the number) to
+        /// internal units: the number it starts with, scaled back through fromDouble;
+        /// kConversionFailed when it starts with no number.
+        /// </summary>
+        override public ResultStatus fromString(Units unitType, string str, ref double newVal)
+        {
+            if (str == null)
+                return ResultStatus.kNullReference;
+            System.Text.RegularExpressions.Match number = System.Text.RegularExpressions.Regex.Match(str.Trim(), @"^[-+]?[0-9]*[.,]?[0-9]+([eE][-+]?[0-9]+)?");
+            double value;
+            if (!number.Success || !double.TryParse(number.Value.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                return ResultStatus.kConversionFailed;
+            return fromDouble(unitType, value, ref newVal);
+        }
+
+        /// <summary>
         /// This reverses the scaling done in toString. With a length scale of 2, an input of 10
         /// gives 5. A scale of zero yields infinity or NaN. INT, DOUBLESTRING and other units pass
         /// through unchanged.

@@ -104,5 +104,47 @@ namespace Jalranix.Tests.p008
                 Assert.Equal((int)BuildingBookStandard.kInternational, BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard);
             });
         }
+
+        // The value cell of the row named in the group named.
+        static DataGridViewCell cell(Form settings, string group, string name)
+        {
+            DataGridView list = Dialogs.Find<Jalranix.BrxUi.BrxUiPropertyListView>(settings, "mGrdOptions");
+            int row = 0;
+            while ((string)list.Rows[row].Cells[0].Value != group)
+                row++;
+            while ((string)list.Rows[row].Cells[0].Value != name)
+                row++;
+            return list.Rows[row].Cells[1];
+        }
+
+        // Options under the German standard: a number typed in the grid (walls ignored under
+        // 3.75 m2) is what OK keeps, 40.36 ft2, and the next run shows it.
+        [Fact]
+        public void OptionsKeepATypedNumber()
+        {
+            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            {
+                Assert.Equal(Result.Succeeded, options(uiapp, "German"));
+                Dialogs.Answer(settings =>
+                {
+                    cell(settings, "Ignore walls by area", "Maximum area").Value = "3.75";
+                    Dialogs.Press(settings, "OK");
+                });
+                Assert.Equal(Result.Succeeded, options(uiapp));
+                double maxArea = 0;
+                BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByAreaMaxValue, ref maxArea);
+                Assert.Equal(3.75 / 0.09290304, maxArea, 6);
+
+                string shown = null;
+                Dialogs.Answer(settings =>
+                {
+                    shown = cell(settings, "Ignore walls by area", "Maximum area").FormattedValue as string;
+                    Dialogs.Press(settings, "Cancel");
+                });
+                Assert.Equal(Result.Cancelled, options(uiapp));
+                Assert.Equal("3.75", shown);
+                Assert.Equal(Result.Succeeded, options(uiapp, "International"));
+            });
+        }
     }
 }

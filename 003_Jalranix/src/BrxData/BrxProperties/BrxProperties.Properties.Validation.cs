@@ -146,6 +146,44 @@ namespace Jalranix.BrxData.BrxProperties
         }
 
         #endregion
+        /// <summary>
+        /// A number, or a text read as a number (in the unit, when the unit converter is used), is
+        /// taken when it lies in the range and handed back as the interpreted value; one outside
+        /// the range gives kOutOfRange, whose message names the range.
+        /// </summary>
+        public override ResultStatus validate(object value, BrxPropertyBase property, BrxPropertiesContext context, ref object interpretedValue)
+        {
+            double number = 0.0;
+            if (value is string text)
+            {
+                ResultStatus status = mbUseUnitConversion ? BrxUtilDb.unitConverter.fromString(mUnit, text, ref number)
+                    : (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out number) ? ResultStatus.kOk : ResultStatus.kNotNumeric);
+                if (status != ResultStatus.kOk)
+                    return status;
+            }
+            else if (value is double d)
+                number = d;
+            else
+                return value == null ? ResultStatus.kNullReference : ResultStatus.kNotNumeric;
+            bool inRange = true;
+            switch (mRangeType)
+            {
+                case ValidationRangeType.kLeftClosedRightClosed: inRange = mdRangeMin <= number && number <= mdRangeMax; break;
+                case ValidationRangeType.kLeftClosedRightOpened: inRange = mdRangeMin <= number && number < mdRangeMax; break;
+                case ValidationRangeType.kLeftOpenedRightClosed: inRange = mdRangeMin < number && number <= mdRangeMax; break;
+                case ValidationRangeType.kLeftOpenedRightOpened: inRange = mdRangeMin < number && number < mdRangeMax; break;
+                case ValidationRangeType.kLeftInfiniteRightClosed: inRange = number <= mdRangeMax; break;
+                case ValidationRangeType.kLeftInfiniteRightOpened: inRange = number < mdRangeMax; break;
+                case ValidationRangeType.kLeftOpenedRightInfinite: inRange = mdRangeMin < number; break;
+                case ValidationRangeType.kLeftClosedRightInfinite: inRange = mdRangeMin <= number; break;
+            }
+            if (!inRange)
+                return ResultStatus.kOutOfRange;
+            mdInterpretedValue = number;
+            interpretedValue = number;
+            return ResultStatus.kOk;
+        }
+
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (disposing)
