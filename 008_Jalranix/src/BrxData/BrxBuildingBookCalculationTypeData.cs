@@ -120,6 +120,17 @@ namespace Jalranix.BrxData
 			return "JALRANIX_DICTIONARY_BUILDINGBOOK_CALCULATION_TYPE";
 		}
 
+		/// <summary>
+		/// The export to the schedule (kSchedule, BrxAlgorithmExportToSchedule): the calculated
+		/// building data hands its elements' quantities on; other contexts are not written here.
+		/// </summary>
+		public override ResultStatus setParameters( BrxPersistencyContext context )
+		{
+			if ( context == null || context.Type != PersistencyType.kSchedule )
+				return base.setParameters( context );
+			return BuildingData.setParameters( context );
+		}
+
 		public override ResultStatus updateElementReferences( BrxElementIdClonedArray elementIdClonedArray )
 		{
 			if ( elementIdClonedArray != null )

@@ -21,9 +21,21 @@ namespace Jalranix.BrxData
             return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
+        /// <summary>
+        /// The export to the schedule (kSchedule): each calculated element of each category hands
+        /// its quantities on (those whose category the export leaves out write nothing); other
+        /// contexts are not written here.
+        /// </summary>
         public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+            if (context == null || context.Type != PersistencyType.kSchedule)
+                return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+            foreach (BrxQuantityDataArray quantityDataArray in mQuantityDataArrayArray)
+            {
+                for (int i = 0; quantityDataArray != null && i < quantityDataArray.size(); i++)
+                    (quantityDataArray.getAt(i) as BrxQuantityData)?.setParameters(context);
+            }
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
       protected readonly List<BrxQuantityDataArray> mQuantityDataArrayArray = new List<BrxQuantityDataArray>();

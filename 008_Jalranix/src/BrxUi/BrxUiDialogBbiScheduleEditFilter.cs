@@ -248,6 +248,10 @@ namespace Jalranix.BrxUi
                 if (bCreateParent)
                 {
                     mTreeView.Nodes.Clear();
+                    // One slot per category, as mbCheksFromSelection holds them; the nodes made
+                    // below fill theirs.
+                    mNodesForCategory.Clear();
+                    mNodesForCategory.AddRange(new System.Windows.Forms.TreeNode[mbCheksFromSelection.size()]);
 
                     enumIndexMainNodes = null;
                     BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref enumIndexMainNodes);
