@@ -206,7 +206,7 @@ namespace Jalranix.BrxData
                     // stored host gives no host QId or no hosts are stored.
                     if (host2idArray != null && host2idArray.Count > 0)
                     {
-                        getHostNameIdQID(host2idArray, ref hostName, ref hostId, ref hostQId);
+                        getHostNameIdQID(host2idArray, ref hostId, ref hostQId, ref hostName);
 
                         if (string.IsNullOrEmpty(hostQId))
                         {
@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
                     {
                         Jalranix.BrxUtils.BrxUtil.getElementHost(host, ref hostElem);
                         if (hostElem != null)
-                            getHostNameIdQID(hostElem.Id, ref hostName, ref hostId, ref hostQId);
+                            getHostNameIdQID(hostElem.Id, ref hostId, ref hostQId, ref hostName);
                     }
 
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleHostElementID, hostId);

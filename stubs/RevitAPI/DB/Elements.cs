@@ -295,6 +295,8 @@ namespace Autodesk.Revit.DB
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
         public int Scale { get; set; } = 100;
+        /// <summary>As in Revit, a view's scale is also its built-in VIEW_SCALE parameter.</summary>
+        public View() { AddComputed(BuiltInParameter.VIEW_SCALE, StorageType.Integer, () => Scale); }
         public bool IsTemplate { get; internal set; }
         public bool CanBePrinted => !IsTemplate;
         public Level GenLevel => mDoc.GetElement(LevelId) as Level;

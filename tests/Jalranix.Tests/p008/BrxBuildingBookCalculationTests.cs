@@ -17,7 +17,7 @@ namespace Jalranix.Tests.p008
         internal class ComputeCmd : BrxExternalCommand
         {
             public BrxBuildingBookCalculationTypeData Data;
-            public System.Action<BrxBuildingBookCalculationTypeData> Then = data => { };
+            public System.Action<BrxBuildingBookCalculationTypeData> Before = data => { }, Then = data => { };
             public Result Execute(ExternalCommandData data, ref string message, ElementSet elements)
             {
                 return init(Projects.kBuildingBook, data, ref message, elements);
@@ -33,6 +33,7 @@ namespace Jalranix.Tests.p008
                 // The dialog shows the default selection method as it opens.
                 Data.SelectionFilter.SelectionMethod = BuildingBookSelectionMethod.kFilterElementsOnDialog;
                 Data.SelectionFilter.initData();
+                Before(Data);
                 BrxBuildingBookManager.instance().CurrentEditedCalculationType = Data;
                 BrxBuildingBookManager.instance().CalculationContextData.reset();
                 Assert.Equal(ResultStatus.kOk, BrxBuildingBookManager.instance().computeBuildingBookCalculation(Data));
@@ -80,7 +81,7 @@ namespace Jalranix.Tests.p008
         // A 20 x 10 ft plan: a 3-layer wall 20 ft long and 10 ft high (plaster 0.1, brick 0.8,
         // plaster 0.1) with a 3 x 7 ft door and a 4 x 5 ft window, a 2-layer floor (0.1 + 0.9 ft),
         // a 0.1 ft ceiling at 9 ft and a 1 ft roof at 10 ft.
-        const string Model = "<model title=\"p008 calculate\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Plaster\"/>"
+        internal const string Model = "<model title=\"p008 calculate\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Plaster\"/>"
             + "<material id=\"12\" name=\"Tiles\"/><material id=\"13\" name=\"Brick\"/><material id=\"14\" name=\"Gypsum\"/>"
             + "<level id=\"20\" name=\"Level 1\" elevation=\"0\"/><level id=\"21\" name=\"Level 2\" elevation=\"10\"/>"
             + "<wallType id=\"30\" name=\"Ext 1.0\"><layer width=\"0.1\" function=\"Finish1\" material=\"11\"/><layer width=\"0.8\" function=\"Structure\" material=\"13\"/>"

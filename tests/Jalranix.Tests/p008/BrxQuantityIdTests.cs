@@ -76,6 +76,37 @@ namespace Jalranix.Tests.p008
             });
         }
 
+        // A calculation that exports windows and doors to the schedule places one material label
+        // each (the window's names its host wall); Show and Hide Material IDs show and hide them.
+        [Fact]
+        public void MaterialIdsShowAndHideTheLabelsAnExportPlaces()
+        {
+            BrxBuildingBookCalculationTests.withBuildingBook(BrxBuildingBookCalculationTests.Model, uiapp =>
+            {
+                // Export to schedule on, windows and doors checked in its Categories.
+                string message = "";
+                Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationTests.ComputeCmd
+                {
+                    Before = type =>
+                    {
+                        type.ExportToSchedule = true;
+                        type[Jalranix.BrxData.EFilterCategory.kWindows] = true;
+                        type[Jalranix.BrxData.EFilterCategory.kDoors] = true;
+                    }
+                }.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Document document = uiapp.ActiveUIDocument.Document;
+                Element[] labels = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).ToElements()
+                    .Where(e => (e as FamilyInstance).Symbol.Family.Name == "BB_MaterialLabel").ToArray();
+                Assert.Equal(2, labels.Length);
+                Assert.Contains(labels, label => label.LookupParameter("BB Element ID")?.AsInteger() == 401 && label.LookupParameter("BB Host element ID").AsString() == "100");
+
+                Assert.Equal(Result.Succeeded, run(uiapp, new BrxShowMaterialIDsCmd()));
+                Assert.All(labels, label => Assert.False(document.ActiveView.IsHidden(label.Id)));
+                Assert.Equal(Result.Succeeded, run(uiapp, new BrxHideMaterialIDsCmd()));
+                Assert.All(labels, label => Assert.True(document.ActiveView.IsHidden(label.Id)));
+            });
+        }
+
         // Sets the check of a category's column in Hide/Show by Category's grid, as a user edits it.
         static void check(Form form, string category, bool value)
         {
