@@ -551,7 +551,7 @@ namespace Jalranix.BrxUtils
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Ceilings)
             {
                 // Ceilings and roofs are split into basic and other forms by BrxUtil.
-                category = BrxUtil.isBasicCeiling(elem) ? EFilterCategory.kCeilings_Basic : EFilterCategory.kNbr;
+                category = BrxUtil.isBasicCeiling(elem) ? EFilterCategory.kCeilings_Basic : EFilterCategory.kCeilings_Compound;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Roofs)
             {
