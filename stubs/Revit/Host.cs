@@ -5,7 +5,8 @@
 // message and what the command changed in the model (elements added, modified with the parameter
 // values written, deleted; elements hidden or shown in a view; the selection it leaves) or wrote to
 // disk, and raises Idling. At the end it closes the document and shuts the applications down
-// (OnShutdown).
+// (OnShutdown). Beside commands it makes a user's edits: a move of elements, in a transaction of its
+// own (the updaters and DocumentChanged run as it is committed), and an export of the model.
 //
 //   Revit.exe <manifest.addin> <model.xml> [command[:id,id,...][@x,y,z]... ...]
 //
@@ -13,6 +14,10 @@
 // they become the selection, and PickObject/PickObjects answer them in order. Each "@x,y,z" is a
 // point (feet) that PickPoint answers, in order. Without ids the selection stays as the previous
 // command left it.
+// "Move[:id,id,...]@x,y,z": the user moves the selected elements by the vector (feet).
+// "Export": the user exports the model to <model>.txt beside it, FileExporting and FileExported
+// raised around it as Revit does; the file lists each element with its parameter values as they
+// stand during the export.
 //
 // Exit code: 0 when every command succeeded or was cancelled (or none was named), 1 when one failed,
 // was not available, or could not be found.
@@ -97,7 +102,9 @@ namespace RevitHost
                 added.Clear(); modified.Clear(); deleted.Clear();
                 var values = uidoc.Document.Elements().ToDictionary(e => e.Id.IntegerValue, Values);
                 var hidden = Hidden(uidoc.Document);
-                if (RunCommand(named[0], addIns, uicapp, uiapp) != 0) exit = 1;
+                if (named[0] == "Move") { if (!Move(uidoc, uidoc.Selection.Points)) exit = 1; }
+                else if (named[0] == "Export") Export(uiapp, uidoc.Document, values, modified);
+                else if (RunCommand(named[0], addIns, uicapp, uiapp) != 0) exit = 1;
                 uiapp.RaiseIdling();
                 Report(uidoc, added, modified, deleted, values, hidden);
             }
@@ -149,6 +156,46 @@ namespace RevitHost
             return result == Result.Failed ? 1 : 0;
         }
 
+        /// <summary>A user's move of the selected elements by the vector, in a transaction of its own:
+        /// its commit runs the updaters whose triggers match and raises DocumentChanged.</summary>
+        static bool Move(UIDocument uidoc, List<XYZ> vector)
+        {
+            Document doc = uidoc.Document;
+            var ids = uidoc.Selection.GetElementIds();
+            if (vector.Count != 1 || ids.Count == 0) { Console.WriteLine("move: needs the elements and one vector, Move:ID,...@X,Y,Z"); return false; }
+            using (var transaction = new Transaction(doc, "Move"))
+            {
+                transaction.Start();
+                foreach (ElementId id in ids)
+                    if (doc.GetElement(id)?.Location?.Move(vector[0]) != true) { Console.WriteLine($"move: {Describe(doc, id)} can't be moved"); return false; }
+                transaction.Commit();
+            }
+            Console.WriteLine($"move by {vector[0]}: Committed");
+            return true;
+        }
+
+        /// <summary>A user's export of the model to a file beside it; what the export's handlers changed
+        /// for it is printed, and what they left changed goes into modified.</summary>
+        static void Export(UIApplication uiapp, Document doc, Dictionary<int, Dictionary<string, string>> before, List<ElementId> modified)
+        {
+            string path = Path.ChangeExtension(doc.PathName, ".txt");
+            bool done = uiapp.Application.ExportFile(doc, path, () =>
+            {
+                foreach (Element e in doc.Elements().Where(e => Written(e, before).Any()))
+                    Console.WriteLine($"  while exporting: {Describe(doc, e.Id)}" + string.Concat(Written(e, before).Select(v => $"\n    {v.Key} = {v.Value}")));
+                File.WriteAllLines(path, doc.Elements().Select(e => Describe(doc, e.Id) + string.Concat(Values(e).Select(v => $"\t{v.Key} = {v.Value}"))));
+            });
+            Console.WriteLine($"export {path}: " + (done ? "Succeeded" : "Cancelled"));
+            modified.AddRange(doc.Elements().Where(e => Written(e, before).Any()).Select(e => e.Id).Except(modified));
+        }
+
+        /// <summary>The parameter values of an element that differ from those it had before.</summary>
+        static IEnumerable<KeyValuePair<string, string>> Written(Element e, Dictionary<int, Dictionary<string, string>> before)
+        {
+            before.TryGetValue(e.Id.IntegerValue, out var old);
+            return Values(e).Where(v => old == null ? v.Value != "" : !old.TryGetValue(v.Key, out var o) || o != v.Value);
+        }
+
         /// <summary>What the command changed: elements added (with their parameter values), modified
         /// (with the values written), deleted; elements hidden or shown per view; the selection.</summary>
         static void Report(UIDocument uidoc, List<ElementId> added, List<ElementId> modified, List<ElementId> deleted,
@@ -159,9 +206,7 @@ namespace RevitHost
             {
                 Element e = doc.GetElement(id);
                 if (e == null) continue;
-                before.TryGetValue(id.IntegerValue, out var old);
-                var written = Values(e).Where(v => old == null ? v.Value != "" : !old.TryGetValue(v.Key, out var o) || o != v.Value);
-                Console.WriteLine($"  {(old == null ? "added" : "modified")} {Describe(doc, id)}" + string.Concat(written.Select(v => $"\n    {v.Key} = {v.Value}")));
+                Console.WriteLine($"  {(before.ContainsKey(id.IntegerValue) ? "modified" : "added")} {Describe(doc, id)}" + string.Concat(Written(e, before).Select(v => $"\n    {v.Key} = {v.Value}")));
             }
             foreach (ElementId id in deleted) Console.WriteLine("  deleted element " + id.IntegerValue);
             foreach (var view in Hidden(doc))

@@ -65,6 +65,22 @@ namespace Autodesk.Revit.ApplicationServices
                 { "Roombook Library", addin }, { "Areabook Library", addin } };
         }
         internal void RaiseDocumentChanged(DocumentChangedEventArgs a) => DocumentChanged?.Invoke(this, a);
+        /// <summary>The host calls this for a user's export of the document to path: FileExporting, then
+        /// the export itself unless a handler cancelled it, then FileExported with its status (raised
+        /// too when the export failed or was cancelled). True when the export was made.</summary>
+        public bool ExportFile(Document doc, string path, Action export)
+        {
+            var a = new FileExportingEventArgs { Document = doc, Path = path };
+            FileExporting?.Invoke(this, a);
+            var status = RevitAPIEventStatus.Failed;
+            try
+            {
+                if (a.IsCancelled()) status = RevitAPIEventStatus.Cancelled;
+                else { export(); status = RevitAPIEventStatus.Succeeded; }
+            }
+            finally { FileExported?.Invoke(this, new FileExportedEventArgs { Document = doc, Path = path, Status = status }); }
+            return status == RevitAPIEventStatus.Succeeded;
+        }
 
         /// <summary>Opens a model from its plain XML file (see ModelReader); raises DocumentOpening/Opened.</summary>
         public Document OpenDocumentFile(string path)
