@@ -103,7 +103,7 @@ namespace RevitHost
                 var values = uidoc.Document.Elements().ToDictionary(e => e.Id.IntegerValue, Values);
                 var hidden = Hidden(uidoc.Document);
                 if (named[0] == "Move") { if (!Move(uidoc, uidoc.Selection.Points)) exit = 1; }
-                else if (named[0] == "Export") Export(uiapp, uidoc.Document, values, modified);
+                else if (named[0] == "Export") { if (!Export(uiapp, uidoc.Document, values, modified)) exit = 1; }
                 else if (RunCommand(named[0], addIns, uicapp, uiapp) != 0) exit = 1;
                 uiapp.RaiseIdling();
                 Report(uidoc, added, modified, deleted, values, hidden);
@@ -176,17 +176,23 @@ namespace RevitHost
 
         /// <summary>A user's export of the model to a file beside it; what the export's handlers changed
         /// for it is printed, and what they left changed goes into modified.</summary>
-        static void Export(UIApplication uiapp, Document doc, Dictionary<int, Dictionary<string, string>> before, List<ElementId> modified)
+        static bool Export(UIApplication uiapp, Document doc, Dictionary<int, Dictionary<string, string>> before, List<ElementId> modified)
         {
             string path = Path.ChangeExtension(doc.PathName, ".txt");
-            bool done = uiapp.Application.ExportFile(doc, path, () =>
+            bool done = false;
+            try
             {
-                foreach (Element e in doc.Elements().Where(e => Written(e, before).Any()))
-                    Console.WriteLine($"  while exporting: {Describe(doc, e.Id)}" + string.Concat(Written(e, before).Select(v => $"\n    {v.Key} = {v.Value}")));
-                File.WriteAllLines(path, doc.Elements().Select(e => Describe(doc, e.Id) + string.Concat(Values(e).Select(v => $"\t{v.Key} = {v.Value}"))));
-            });
+                done = uiapp.Application.ExportFile(doc, path, () =>
+                {
+                    foreach (Element e in doc.Elements().Where(e => Written(e, before).Any()))
+                        Console.WriteLine($"  while exporting: {Describe(doc, e.Id)}" + string.Concat(Written(e, before).Select(v => $"\n    {v.Key} = {v.Value}")));
+                    File.WriteAllLines(path, doc.Elements().Select(e => Describe(doc, e.Id) + string.Concat(Values(e).Select(v => $"\t{v.Key} = {v.Value}"))));
+                });
+            }
+            catch (Exception ex) { Console.WriteLine($"export {path}: Failed, message: {ex.Message}"); return false; }
+            finally { modified.AddRange(doc.Elements().Where(e => Written(e, before).Any()).Select(e => e.Id).Except(modified)); }
             Console.WriteLine($"export {path}: " + (done ? "Succeeded" : "Cancelled"));
-            modified.AddRange(doc.Elements().Where(e => Written(e, before).Any()).Select(e => e.Id).Except(modified));
+            return done;
         }
 
         /// <summary>The parameter values of an element that differ from those it had before.</summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.DrxApplication;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
@@ -12,12 +14,12 @@ namespace Jalranix.Tests.p001
     public class DrxScheduleExportTests
     {
         // The area schedule tag family: one type with its 3D anchor off, one with it on, and one
-        // tag placed.
+        // tag placed; the plan the host activates.
         const string Tags = "<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>"
             + "<family id=\"30\" name=\"Area Schedule Tag\" category=\"OST_GenericAnnotation\">"
             + "<symbol id=\"31\" name=\"Room\"><param name=\"Visibility 3D Finish Anchor\" type=\"int\" value=\"0\"/></symbol>"
             + "<symbol id=\"32\" name=\"Floor Area\"><param name=\"Visibility 3D Finish Anchor\" type=\"int\" value=\"1\"/></symbol></family>"
-            + "<instance id=\"40\" symbol=\"31\" level=\"10\" point=\"1,1,0\"/></model>";
+            + "<instance id=\"40\" symbol=\"31\" level=\"10\" point=\"1,1,0\"/><view id=\"50\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/></model>";
 
         // Opens the model xml in a context of its own, with the module's resources known as its
         // start makes them, and runs job on it.
@@ -48,21 +50,33 @@ namespace Jalranix.Tests.p001
             return document.GetElement(new ElementId(typeId)).LookupParameter("Visibility 3D Finish Anchor").AsInteger();
         }
 
-        // While a file is exported the schedule tags show their 3D anchors; afterwards only the
-        // types that had them off are switched back.
+        // While the host exports a file (FileExporting and FileExported raised around it) the
+        // schedule tags show their 3D anchors; afterwards only the types that had them off are
+        // switched back.
         [Fact]
         public void FileExportShowsTheTagAnchorsAndThenRestoresThem()
         {
-            withModel(Tags, document =>
+            // The start stands for a new process: no handler is held from the module's earlier starts.
+            typeof(DrxApplicationEvents).GetField("mInstance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
+            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, Tags);
+            try
             {
-                DrxScheduleExportManager manager = DrxScheduleExportManager.instance();
-                Assert.Equal(ResultStatus.kOk, manager.onEvent(document, EventArgs.Empty, EventType.kFileExporting));
-                Assert.Equal(1, anchor(document, 31));
-                Assert.Equal(1, anchor(document, 32));
-                Assert.Equal(ResultStatus.kOk, manager.onEvent(document, EventArgs.Empty, EventType.kFileExported));
+                Assert.Equal(Result.Succeeded, app.OnStartup(host));
+                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                int[] during = null;
+                Assert.True(host.UIApp.Application.ExportFile(document, path + ".txt", () => during = new[] { anchor(document, 31), anchor(document, 32) }));
+                Assert.Equal(new[] { 1, 1 }, during);
                 Assert.Equal(0, anchor(document, 31));
                 Assert.Equal(1, anchor(document, 32));
-            });
+            }
+            finally
+            {
+                File.Delete(path);
+                app.OnShutdown(host);
+            }
         }
 
         // An export to schedule of a calculation that exports nothing purges the schedule tags
