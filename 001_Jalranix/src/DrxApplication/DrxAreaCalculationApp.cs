@@ -161,8 +161,8 @@ namespace Jalranix.DrxApplication
 		/// </summary>
 		public override string name()
 		{
-			// The display name comes from the kAreaCalculation resources, although module()
-			// reports kAreaCalculationInternational.
+			// The display name comes from the kAreaCalculationInternational resources, the module
+			// that module() reports.
 			DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (pModuleResourceManager == null)
 				return null;
@@ -188,8 +188,8 @@ namespace Jalranix.DrxApplication
 			DrxParameterDefinitionExtended paramDefExtended = null;
 			paramDefGroup = null;
 
-			// English US is set first so that resource lookups during registration have a culture
-			// before the project's own UI language is known.
+			// The neutral culture is set first so that resource lookups during registration have a
+			// culture before the project's own UI language is known.
 			DrxResourceManagerProvider.setProjectCulture(Culture.kNeutral); // initial value until the default ui language need to be retrieved from the revit database.
 
 			// register the computation height default data  (Caution: needs to be registered before the data will be read from the dictionaries)
@@ -224,8 +224,8 @@ namespace Jalranix.DrxApplication
 			// All definitions below are added to this single array, so the order of the add calls
 			// sets the order of the entries.
 			paramDefArray = DrxParametersManager.instance().ParameterDefinitionGroupArray.ParameterDefinitionArray;
-			// The room-module project resources supply the localised names used for the redundant
-			// and version parameters further down.
+			// The base library's project resources (kDrxBase_Project) supply the localised names used
+			// for the redundant and version parameters further down.
 			pModuleResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
 			DrxLocalisation.getUiCulture();
 
