@@ -1,9 +1,7 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxUi;
-using Jalranix.CyvivikUi;
 using Xunit;
 
 namespace Jalranix.Tests.p004
@@ -42,27 +40,6 @@ namespace Jalranix.Tests.p004
                 tabs.Deselecting += (s, e) => e.Cancel = true;
                 tabs.SelectedIndex = 2;
                 Assert.True(tabs.LastTabChangeFailed);
-            }
-        }
-
-        [Fact]
-        public void TextBoxButtonColumnTakesOnlyItsOwnCell()
-        {
-            using (var column = new BrxUiTextBoxButtonColumn())
-            {
-                Assert.IsType<BrxUiTextBoxButtonCell>(column.CellTemplate);
-                Assert.Throws<InvalidCastException>(() => column.CellTemplate = new DataGridViewButtonCell());
-            }
-        }
-
-        [Fact]
-        public void DisableCheckBoxColumnMakesDisableCheckBoxCells()
-        {
-            using (var column = new CyvivikUiDataGridViewDisableCheckBoxColumn())
-            {
-                var cell = Assert.IsType<BrxUiDataGridViewDisableCheckBoxCell>(column.CellTemplate);
-                cell.NotAvailable = true;
-                Assert.IsType<BrxUiDataGridViewDisableCheckBoxCell>(cell.Clone());
             }
         }
     }

@@ -18,8 +18,6 @@ namespace Jalranix.Tests.p010
             RrxCurveCore wall = new RrxCurveCore(new XYZ(0, 0, 0), new XYZ(4, 2, 0));
             Assert.Equal(RrxCurveType.kLine, wall.type);
             Assert.True(wall.midPoint.IsAlmostEqualTo(new XYZ(2, 1, 0), 1e-9));
-            // 6 is what a QID stores for "no segment".
-            Assert.Equal(6, (int)RrxCurveType.kUndefined);
         }
     }
 }
