@@ -26,9 +26,7 @@ namespace Jalranix.Tests.p001
 
         static string model(string rooms)
         {
-            string path = Path.Combine(Path.GetTempPath(), "p001_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, "<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>" + rooms + "</model>");
-            return path;
+            return "<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>" + rooms + "</model>";
         }
 
         const string Office = "<room id=\"20\" name=\"Office\" number=\"1\" level=\"10\"><loop>"
@@ -36,7 +34,8 @@ namespace Jalranix.Tests.p001
             + "<segment><line from=\"4,3,0\" to=\"0,3,0\"/></segment><segment><line from=\"0,3,0\" to=\"0,0,0\"/></segment></loop></room>";
 
         // The module starts as the host starts it and puts one push button a command on its panel,
-        // each naming its command class (the commands run in DrxRoomCommandsTests).
+        // each naming its command class (the commands run in DrxRoomCommandsTests), with its text
+        // from the module's resources.
         [Fact]
         public void AppStartsWithItsCommandsOnItsPanel()
         {
@@ -44,8 +43,10 @@ namespace Jalranix.Tests.p001
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
             Assert.Equal(Result.Succeeded, app.OnStartup(host));
             Assert.Same(app, DrxAreaCalculationApp.getApplication());
-            List<string> classes = host.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>().Select(b => b.ClassName).ToList();
-            Assert.Equal(Commands.Select(c => "Jalranix.DrxApplication." + c), classes);
+            List<PushButton> buttons = host.Panels.SelectMany(p => p.GetItems()).OfType<PushButton>().ToList();
+            Assert.Equal(Commands.Select(c => "Jalranix.DrxApplication." + c), buttons.Select(b => b.ClassName));
+            Assert.Equal("Room Assignments", buttons[3].ItemText);
+            Assert.All(buttons, b => Assert.DoesNotContain("Missing String", b.ItemText));
             Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
@@ -56,38 +57,36 @@ namespace Jalranix.Tests.p001
         public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
         {
             DrxAreaCalculationApp app = new DrxAreaCalculationApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            string config = DrxApplicationOptions.getXMLConfigurationFile(), saved = File.ReadAllText(config), path = model(Office), message = "", shown = null;
+            Culture before = Culture.kInvalid;
+            string config = DrxApplicationOptions.getXMLConfigurationFile(), saved = File.ReadAllText(config), message = "", shown = null;
             try
             {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Culture before = DrxLocalisation.getUiCulture();
-                host.UIApp.OpenAndActivateDocument(path);
-                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
-                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
-                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Contains("UILanguage=\"deu\"", File.ReadAllText(config));
+                Host.Open(model(Office), uiapp =>
+                {
+                    before = DrxLocalisation.getUiCulture();
+                    Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
+                        form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
+                    Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                    Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                    Assert.Contains("UILanguage=\"deu\"", File.ReadAllText(config));
+                }, app);
 
                 // The next start stands for a new process: no culture is held, no project is current
                 // and the file is read once more.
-                app.OnShutdown(host);
                 DrxLocalisation.setUiCulture(Culture.kInvalid);
                 DrxResourceManagerProvider.setCurrentProject(Projects.kNone);
                 typeof(DrxContext).Assembly.GetType("Module1").GetField("it", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
-                Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Host.Open(model(Office), uiapp =>
+                {
+                    Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                    Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                }, app);
                 Assert.Equal("de-de", shown);
                 DrxLocalisation.setUiCulture(before);
             }
             finally
             {
                 File.WriteAllText(config, saved);
-                File.Delete(path);
-                app.OnShutdown(host);
             }
         }
 
@@ -166,19 +165,15 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void CalculateComputesTheSelectedRoomsAreas()
         {
-            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            Assert.Equal(Result.Succeeded, app.OnStartup(host));
             string store = Office.Replace("id=\"20\" name=\"Office\" number=\"1\"", "id=\"21\" name=\"Store\" number=\"2\"").Replace("4,", "2,").Replace(",3,", ",2,");
             string office = Office.Replace("<line from=\"4,0,0\" to=\"4,3,0\"/>", "<arc from=\"4,0,0\" to=\"4,3,0\" through=\"5.5,1.5,0\"/>");
-            string path = model(office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>");
-            try
+            Host.Open(model(office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>"), uiapp =>
             {
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
-                host.UIApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20), new ElementId(21) });
+                Document document = uiapp.ActiveUIDocument.Document;
+                uiapp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20), new ElementId(21) });
                 string message = "";
-                Assert.Equal(Result.Succeeded, new DrxRoomGroupAddCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Equal(Result.Succeeded, calculate(host.UIApp, "room", "roomgroup"));
+                Assert.Equal(Result.Succeeded, new DrxRoomGroupAddCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, calculate(uiapp, "room", "roomgroup"));
                 Assert.Equal(12 + 1.125 * System.Math.PI, document.GetElement(new ElementId(20)).LookupParameter("Real Area").AsDouble(), 9);
                 Assert.Equal(4.0, document.GetElement(new ElementId(21)).LookupParameter("Living Area").AsDouble(), 9);
                 Element[] tags = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_SpecialityEquipment).WhereElementIsNotElementType().ToArray();
@@ -187,12 +182,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(12 + 1.125 * System.Math.PI, tag.LookupParameter("AB Real Area").AsDouble(), 9);
                 Element groupTag = tags.Single(e => e.LookupParameter("AB Room Group Number")?.AsString() == "1");
                 Assert.Equal(16 + 1.125 * System.Math.PI, groupTag.LookupParameter("AB Real Area").AsDouble(), 9);
-                app.OnShutdown(host);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            }, new DrxAreaCalculationApp());
         }
 
         static DrxGeRing square(double x, double y, double size)

@@ -40,27 +40,6 @@ namespace Jalranix.Tests.p001
             + "<family id=\"350\" name=\"Floor Area Tag\" category=\"OST_GenericAnnotation\"><symbol id=\"351\" name=\"Floor Area\"/></family>"
             + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/></model>";
 
-        // Starts the module as the host does, opens the model xml and runs job on the host's
-        // application.
-        static void withApp(string xml, Action<UIApplication> job)
-        {
-            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            Assert.Equal(Result.Succeeded, app.OnStartup(host));
-            string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, xml);
-            try
-            {
-                host.UIApp.OpenAndActivateDocument(path);
-                job(host.UIApp);
-            }
-            finally
-            {
-                app.OnShutdown(host);
-                File.Delete(path);
-            }
-        }
-
         // Runs the command as its button does, with the given elements selected.
         static Result run(UIApplication uiapp, IExternalCommand command, params int[] selection)
         {
@@ -69,19 +48,22 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Edit Rooms shows the selected room's name and number and offers the room assignment
-        // types of the family as room types; what is typed or chosen and confirmed with OK (a
+        // Edit Rooms shows the selected room's name and number, its sub-area (one row) and the plan
+        // views to pick manual sub-areas in, and offers the room assignment types of the family as
+        // room types; what is typed or chosen and confirmed with OK (a
         // room factor typed into its cell too) is written to the room, with the room's area data
         // in its shared parameters.
         [Fact]
         public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
         {
-            withApp(Rooms, uiapp =>
+            Host.Open(Rooms, uiapp =>
             {
                 Dialogs.Answer(form =>
                 {
                     Assert.Equal("Office", Dialogs.Find<ComboBox>(form, "cmbName").Text);
                     Assert.Equal("101", Dialogs.Find<TextBox>(form, "edtNumber").Text);
+                    Assert.Equal(new[] { "Level 1" }, Dialogs.Find<ComboBox>(form, "cbUseView").Items.Cast<string>());
+                    Assert.Equal(1, Dialogs.Find<DataGridView>(form, "grdSubareas").Rows.Count);
                     Dialogs.Find<ComboBox>(form, "cmbName").Text = "Lab";
                     Dialogs.Find<TextBox>(form, "edtNumber").Text = "105";
                     DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
@@ -103,7 +85,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("None", room.LookupParameter("Reduction Type").AsString());
                 Assert.Equal("Storage", room.LookupParameter("Room Category").AsString());
                 Assert.Equal(50, room.LookupParameter("Room Calculation Factor").AsInteger());
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         // Room Assignments lists the types of the room assignment type family with the first
@@ -113,7 +95,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void RoomAssignmentsEditsAddsAndDeletesTypesOfTheFamily()
         {
-            withApp(Rooms, uiapp =>
+            Host.Open(Rooms, uiapp =>
             {
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
@@ -138,7 +120,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("whole", family["Living"].LookupParameter("Comments").AsString());
                 Assert.Equal("Living", family["Office"].LookupParameter("Room Type").AsString());
                 Assert.Equal(1.0, family["Office"].LookupParameter("Calculation Factor").AsDouble());
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         // The rooms inside four 0.6562 ft walls around them (100-103).
@@ -153,14 +135,21 @@ namespace Jalranix.Tests.p001
         // elements on two walls adds a construction floor area row each (30 x 0.6562 = 19.69 ft2,
         // 1.83 m2; 10 x 0.6562 = 6.56 ft2, 0.61 m2); its net floor area rows (the project's rooms,
         // added with the net floor area's selection) are built without the room edit's lists. The
-        // floor area's tag stands there in the plan.
+        // floor area's tag stands there in the plan. The dialog offers the plan views to select in
+        // (no 3D view), the active one chosen.
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
-            withApp(RoomsInWalls, uiapp =>
+            Host.Open(RoomsInWalls.Replace("</model>", "<view id=\"501\" name=\"{3D}\" viewType=\"ThreeD\"/></model>"), uiapp =>
             {
                 uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
-                Dialogs.Answer(form => Dialogs.Press(form, "butGFASelAutomaticDetection"), form =>
+                Dialogs.Answer(form =>
+                {
+                    ComboBox views = Dialogs.Find<ComboBox>(form, "cbGFAUseView");
+                    Assert.Equal(new[] { "Level 1" }, views.Items.Cast<string>());
+                    Assert.Equal("Level 1", views.Text);
+                    Dialogs.Press(form, "butGFASelAutomaticDetection");
+                }, form =>
                 {
                     Assert.Contains("(5, 5, 0)", Dialogs.Find<Label>(form, "labelTagLocation").Text);
                     DataGridView gfa = Dialogs.Find<DataGridView>(form, "gridGFA");
@@ -184,7 +173,7 @@ namespace Jalranix.Tests.p001
                     .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
                 Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
                 Assert.Equal(500, tag.OwnerViewId.IntegerValue);
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         // Under DIN 277-2016, chosen with the options' Change..., the next command takes the
@@ -193,7 +182,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void AddFloorAreaUnderDIN277_2016WritesTheTotalsToItsTag()
         {
-            withApp(RoomsInWalls, uiapp =>
+            Host.Open(RoomsInWalls, uiapp =>
             {
                 uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() => { Dialogs.Press(form, "btnChange"); Dialogs.Press(form, "OK"); })), form =>
@@ -208,7 +197,7 @@ namespace Jalranix.Tests.p001
                 Parameter gross = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
                     .Select(t => t.LookupParameter("GFA Regular Case R")).Single(p => p != null);
                 Assert.Equal(326.25, gross.AsDouble(), 2);
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
@@ -216,7 +205,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void AddFloorAreaContoursFollowTheJoinedLines()
         {
-            withApp(Rooms, uiapp =>
+            Host.Open(Rooms, uiapp =>
             {
                 Document doc = uiapp.ActiveUIDocument.Document;
                 XYZ[] p = { new XYZ(0, 0, 0), new XYZ(30, 0, 0), new XYZ(30, 10, 0), new XYZ(0, 10, 0) };
@@ -238,7 +227,7 @@ namespace Jalranix.Tests.p001
                     Dialogs.Press(form, "btnOk");
                 });
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), lines[0].Id.IntegerValue));
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         static AnnotationSymbol groupTag(UIApplication uiapp, int id)
@@ -251,7 +240,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void AddRoomGroupGroupsThePickedRoomsUnderTheNextFreeNumber()
         {
-            withApp(Rooms, uiapp =>
+            Host.Open(Rooms, uiapp =>
             {
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupAddCmd(), 200, 201));
                 AnnotationSymbol tag = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
@@ -259,7 +248,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("2", tag.LookupParameter("Room Group Number").AsString());
                 Assert.True(new XYZ(17.5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
                 Assert.Equal(new[] { 10.0, 25.0 }, tag.GetLeaders().Select(l => l.End.X).OrderBy(x => x));
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         // Edit Room Groups puts the rooms picked after a group's tag into the group, and takes
@@ -267,14 +256,14 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void EditRoomGroupsAddsAndRemovesThePickedRooms()
         {
-            withApp(Rooms, uiapp =>
+            Host.Open(Rooms, uiapp =>
             {
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200, 201));
                 Assert.Equal(new[] { 10.0, 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X).OrderBy(x => x));
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200));
                 Assert.Equal(new[] { 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X));
                 Assert.Equal("Ground", groupTag(uiapp, 420).LookupParameter("Room Group Name").AsString());
-            });
+            }, new DrxAreaCalculationApp());
         }
 
         // After a calculation that generated the rooms' project data (their area schedule tags
@@ -283,7 +272,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
         {
-            withApp(Rooms, uiapp =>
+            Host.Open(Rooms, uiapp =>
             {
                 Document document = uiapp.ActiveUIDocument.Document;
                 Autodesk.Revit.DB.View plan = document.ActiveView;
@@ -297,7 +286,7 @@ namespace Jalranix.Tests.p001
                 Assert.False(plan.IsHidden(new ElementId(420)));
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.False(plan.IsHidden(id)));
-            });
+            }, new DrxAreaCalculationApp());
         }
     }
 }

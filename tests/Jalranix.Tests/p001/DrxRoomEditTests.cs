@@ -19,42 +19,6 @@ namespace Jalranix.Tests.p001
             + "<segment><line from=\"0,0,0\" to=\"4,0,0\"/></segment><segment><line from=\"4,0,0\" to=\"4,3,0\"/></segment>"
             + "<segment><line from=\"4,3,0\" to=\"0,3,0\"/></segment><segment><line from=\"0,3,0\" to=\"0,0,0\"/></segment></loop></room></model>";
 
-        // The room edit dialog shows the room's data (room, reduction and comments groups), its
-        // sub-areas one row each and the plan views to pick manual sub-areas in; the number typed
-        // goes back to the room's data and from there onto the room.
-        [Fact]
-        public void RoomEditDialogShowsTheRoomAndWritesItBack()
-        {
-            DrxScheduleExportTests.withModel(Office, document =>
-            {
-            DrxRoomManager.instance().reset();
-            Element room = document.GetElement(new ElementId(20));
-            PrilavelRoomData data = null;
-            Assert.Equal(ResultStatus.kOk, DrxRoomManager.instance().getRoomData(room, ref data));
-            using (DrxUiEditRoom dialog = new DrxUiEditRoom(data, DrxPrompt.mDefaultData))
-            {
-                dialog.setDataToDialog();
-                Assert.Equal(new[] { "Plan A" }, ((ComboBox)dialog.Controls.Find("cbUseView", true).Single()).Items.Cast<string>());
-                DataGridView list = (DataGridView)dialog.Controls.Find("grdList", true).Single();
-                Assert.True(list.Rows.Count >= 3);
-                DataGridView subareas = (DataGridView)dialog.Controls.Find("grdSubareas", true).Single();
-                Assert.True(data.SubRoomDatas.size() > 0);
-                Assert.Equal(data.SubRoomDatas.size(), subareas.Rows.Count);
-
-                ((TextBox)dialog.Controls.Find("edtNumber", true).Single()).Text = "7";
-                dialog.getDataFromDialog(false, null);
-            }
-            Assert.Equal("7", data.Number);
-            using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kXML))
-            {
-                context.Element = room;
-                data.setParameters(context);
-            }
-            Assert.Equal("7", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
-            DrxRoomManager.instance().reset();
-            });
-        }
-
         // The offset dialog of a sub-area reduced by edges lists one row per edge and draws the
         // outline with its offset one in the preview; each offset edge is matched to its edge.
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Autodesk.Revit.DB;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
@@ -25,22 +24,15 @@ namespace Jalranix.Tests.p001
         {
             foreach (Modules module in new[] { Modules.kDrxBase, Modules.kDrxBase_Project, Modules.kAreaCalculation, Modules.kAreaCalculationInternational, Modules.kBaseUi })
                 DrxResourceManagerProvider.setResourceAssembly(module, typeof(DrxRoomManager).Assembly);
-            string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, xml);
-            try
+            Host.Open(xml, uiapp =>
             {
-                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
-                using (new DrxContext(document))
+                using (new DrxContext(uiapp.ActiveUIDocument.Document))
                 {
-                    job(document);
+                    job(uiapp.ActiveUIDocument.Document);
                     // The host's command end clears the caches of what was read; here no command ran.
                     DrxCacheManager.instance().reset();
                 }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            });
         }
 
         static int anchor(Document document, int typeId)

@@ -15,10 +15,9 @@ namespace Jalranix.Tests.p008
             + "<wall id=\"100\" name=\"Wall\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>";
 
         // The Building Book module starts in the host and puts its commands on its ribbon panel,
-        // the quantity-id toggles in their pull-down; showing the ids then runs through the
-        // module (started, run in the active document, ended).
+        // the quantity-id toggles in their pull-down (they run in BrxQuantityIdTests).
         [Fact]
-        public void AppStartsWithItsCommandsOnItsPanelAndTheQidToggleRuns()
+        public void AppStartsWithItsCommandsOnItsPanel()
         {
             BrxBuildingBookApp app = new BrxBuildingBookApp();
             UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
@@ -36,21 +35,7 @@ namespace Jalranix.Tests.p008
             foreach (string cmd in new[] { "BrxBuildingBookCalculationCmd", "BrxBuildingBookCalcOptCmd", "BrxBuildingBookSelectByQIDCmd",
                 "BrxHideShowByCategoryCmd", "BrxChangeUILanguageCmd", "BrxPurgeBPQ2014Cmd", "BrxShowQIDsCmd", "BrxHideQIDsCmd" })
                 Assert.Contains("Jalranix.BrxApplication." + cmd, classes);
-
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, Model);
-            try
-            {
-                host.UIApp.OpenAndActivateDocument(path);
-                string message = "";
-                Assert.Equal(Result.Succeeded, new BrxShowQIDsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Equal(Result.Succeeded, new BrxHideQIDsCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-            }
+            Assert.Equal(Result.Succeeded, app.OnShutdown(host));
         }
 
         // The language chosen in the Language dialog is kept in the module's configuration file
@@ -60,38 +45,34 @@ namespace Jalranix.Tests.p008
         public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
         {
             BrxBuildingBookApp app = new BrxBuildingBookApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+            Culture before = Culture.kInvalid;
             string config = BrxApplicationOptions.getXMLConfigurationFile(), saved = System.IO.File.ReadAllText(config), message = "", shown = null;
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, Model);
             try
             {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Culture before = BrxLocalisation.getUiCulture();
-                host.UIApp.OpenAndActivateDocument(path);
-                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
-                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
-                Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                Assert.Contains("UILanguage=\"deu\"", System.IO.File.ReadAllText(config));
+                Host.Open(Model, uiapp =>
+                {
+                    before = BrxLocalisation.getUiCulture();
+                    Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
+                        form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "fr-fr"; Dialogs.Press(form, "Cancel"); });
+                    Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                    Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                    Assert.Contains("UILanguage=\"deu\"", System.IO.File.ReadAllText(config));
+                }, app);
 
                 // The next start stands for a new process: no culture is held and the file is read once more.
-                app.OnShutdown(host);
                 BrxLocalisation.setUiCulture(Culture.kInvalid);
                 typeof(BrxApplicationOptions).Assembly.GetType("Module1").GetField("db", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
-                Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
+                Host.Open(Model, uiapp =>
+                {
+                    Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                    Assert.Equal(Result.Succeeded, new BrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                }, app);
                 Assert.Equal("de-de", shown);
                 BrxLocalisation.setUiCulture(before);
             }
             finally
             {
                 System.IO.File.WriteAllText(config, saved);
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
             }
         }
     }

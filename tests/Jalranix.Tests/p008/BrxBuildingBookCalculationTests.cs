@@ -56,27 +56,6 @@ namespace Jalranix.Tests.p008
             return layers;
         }
 
-        // Starts the module as the host does, opens the model (xml) and hands the host's
-        // application to the job; the module is shut down after.
-        internal static void withBuildingBook(string xml, System.Action<UIApplication> job)
-        {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, xml);
-            BrxBuildingBookApp app = new BrxBuildingBookApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
-            {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                job(host.UIApp);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-            }
-        }
-
         // A 20 x 10 ft plan: a 3-layer wall 20 ft long and 10 ft high (plaster 0.1, brick 0.8,
         // plaster 0.1) with a 3 x 7 ft door and a 4 x 5 ft window, a 2-layer floor (0.1 + 0.9 ft),
         // a 0.1 ft ceiling at 9 ft and a 1 ft roof at 10 ft.
@@ -110,7 +89,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void CalculateComputesAndEndsWithOK()
         {
-            withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 string type = null, results = null;
                 bool computed = false;
@@ -223,7 +202,7 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(200, value(roof, (int)BrxRoofData.EFields.kExteriorSurface), 6);
                 Assert.Equal(200, value(roof, (int)BrxRoofData.EFields.kVolume), 6);
                 Assert.Equal(60, value(roof, (int)BrxRoofData.EFields.kEaveLength), 6);
-            });
+            }, new BrxBuildingBookApp());
         }
 
         // A gable roof's body (10 ft wide, 5 ft high, 4 ft deep) cut at half its height gives

@@ -58,7 +58,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void OptionsSwitchToTheChosenStandardAndKeepItsOptions()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 string[] standards = null;
                 string active = null;
@@ -102,7 +102,7 @@ namespace Jalranix.Tests.p008
                 // Back to the standard the other tests run under.
                 Assert.Equal(Result.Succeeded, options(uiapp, "International"));
                 Assert.Equal((int)BuildingBookStandard.kInternational, BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard);
-            });
+            }, new BrxBuildingBookApp());
         }
     }
 }

@@ -18,21 +18,15 @@ namespace Jalranix.Tests.p008
         // style dialog's Output button writes it (the template of the type, else CSV).
         static string output(bool bCSV)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "p008o_" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, "house.xml");
-            File.WriteAllText(path, "<model title=\"house\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Tiles\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            string file = null;
+            Host.Open("<model title=\"house\"><material id=\"10\" name=\"Concrete\"/><material id=\"11\" name=\"Tiles\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
                 + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
                 + "<floorType id=\"31\" name=\"Slab\"><layer width=\"0.1\" function=\"Finish1\" material=\"11\"/><layer width=\"0.9\" function=\"Structure\" material=\"10\"/></floorType>"
                 + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
                 + "<floor id=\"110\" type=\"31\" level=\"20\"><loop><line from=\"0,0,0\" to=\"30,0,0\"/><line from=\"30,0,0\" to=\"30,15,0\"/>"
-                + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>");
-            BrxBuildingBookApp app = new BrxBuildingBookApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
+                + "<line from=\"30,15,0\" to=\"0,15,0\"/><line from=\"0,15,0\" to=\"0,0,0\"/></loop></floor></model>", uiapp =>
             {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
+                string dir = Path.GetDirectoryName(uiapp.ActiveUIDocument.Document.PathName);
                 string name = null;
                 BrxBuildingBookCalculationTests.ComputeCmd cmd = new BrxBuildingBookCalculationTests.ComputeCmd();
                 cmd.Then = data =>
@@ -47,13 +41,10 @@ namespace Jalranix.Tests.p008
                     name = data.Name;
                 };
                 string message = "";
-                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet()));
-                return bCSV ? Path.Combine(dir, "out.csv") : Path.Combine(dir, "house_" + name + ".xlsx");
-            }
-            finally
-            {
-                app.OnShutdown(host);
-            }
+                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                file = bCSV ? Path.Combine(dir, "out.csv") : Path.Combine(dir, "house_" + name + ".xlsx");
+            }, new BrxBuildingBookApp());
+            return file;
         }
 
         // The sections start at the template's "#START#" cell (A1), each a title row, the levels

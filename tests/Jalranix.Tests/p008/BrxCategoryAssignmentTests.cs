@@ -30,7 +30,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void AssignmentListsTheFamilyAndKeepsTheChosenCategory()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 string[] rows = null, categories = null, choices = null, shownAgain = null;
                 Dialogs.Answer(form =>
@@ -71,7 +71,7 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(new[] { ECategoryAssignment.kDefault, ECategoryAssignment.kAsWall, ECategoryAssignment.kAsWindow, ECategoryAssignment.kAsDoor,
                     ECategoryAssignment.kAsFloor, ECategoryAssignment.kAsCurtainPanel, ECategoryAssignment.kAsCurtainMullion }.Select(name), choices);
                 Assert.Equal(new[] { "Niche Opening|" + name(ECategoryAssignment.kAsWall) }, shownAgain);
-            });
+            }, new BrxBuildingBookApp());
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Jalranix.Tests.p008
         static string[] purge(string xml, bool asks)
         {
             string[] said = null;
-            BrxBuildingBookCalculationTests.withBuildingBook(xml, uiapp =>
+            Host.Open(xml, uiapp =>
             {
                 System.Action<Form> saying = form =>
                 {
@@ -51,7 +51,7 @@ namespace Jalranix.Tests.p008
                 for (DefinitionBindingMapIterator binding = document.ParameterBindings.ForwardIterator(); binding.MoveNext(); )
                     bound.Add(binding.Key.Name);
                 Assert.Equal(new[] { "BuildingbookInternationalOptions" }, bound);
-            });
+            }, new BrxBuildingBookApp());
             return said;
         }
 

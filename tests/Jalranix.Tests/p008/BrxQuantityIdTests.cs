@@ -54,7 +54,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void SelectByQidSelectsItsElementAndTheTogglesShowAndHideTheIds()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 calculate(uiapp);
                 Document document = uiapp.ActiveUIDocument.Document;
@@ -73,7 +73,7 @@ namespace Jalranix.Tests.p008
                 Assert.False(hidden(document, idsOf(document, 100)) || hidden(document, idsOf(document, 110)));
                 Assert.Equal(Result.Succeeded, run(uiapp, new BrxHideQIDsCmd()));
                 Assert.True(hidden(document, idsOf(document, 100)) && hidden(document, idsOf(document, 110)));
-            });
+            }, new BrxBuildingBookApp());
         }
 
         // Sets the check of a category's column in Hide/Show by Category's grid, as a user edits it.
@@ -90,7 +90,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void HideShowByCategoryHidesAndShowsTheIdsOfACategory()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 calculate(uiapp);
                 Document document = uiapp.ActiveUIDocument.Document;
@@ -109,7 +109,7 @@ namespace Jalranix.Tests.p008
                 Dialogs.Answer(form => { check(form, "Basic walls", true); Dialogs.Press(form, "OK"); });
                 Assert.Equal(Result.Succeeded, run(uiapp, new BrxHideShowByCategoryCmd()));
                 Assert.False(hidden(document, idsOf(document, 100)));
-            });
+            }, new BrxBuildingBookApp());
         }
     }
 }

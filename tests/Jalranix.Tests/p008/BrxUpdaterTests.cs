@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
@@ -12,7 +13,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void AfterACalculationAChangedWallsBodyFollowsAtIdling()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook("<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            Host.Open("<model title=\"p008\"><material id=\"10\" name=\"Concrete\"/><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
                 + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\" material=\"10\"/></wallType>"
                 + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
                 + "<view id=\"500\" name=\"Level 1\" level=\"20\" active=\"true\"/></model>", uiapp =>
@@ -37,7 +38,7 @@ namespace Jalranix.Tests.p008
                     uiapp.RaiseIdling();
                 Assert.Equal(UpdateStatus.kUpdated, body.getUpdateStatus());
                 Assert.Equal(300, body.Body.Volume, 6);
-            });
+            }, new BrxBuildingBookApp());
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Jalranix.Tests.p013
         public void OptionChangedAndConfirmedIsReadBackFromTheProject()
         {
             string before = null, chosen = null, standard = null, readBack = null, restored = null;
-            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
+            Host.Open(RrxCalculationTests.Model, uiapp =>
             {
                 // Buttons that open further dialogs are pressed from the dialog's message loop, so
                 // that the answers reach the dialogs they open.
@@ -72,7 +72,7 @@ namespace Jalranix.Tests.p013
                 Assert.Equal("German (DIN/VOB)", standard);
                 Assert.Equal("Yes", readBack);
                 Assert.Equal("No", restored);
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
     }
 }

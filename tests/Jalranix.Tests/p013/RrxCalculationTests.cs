@@ -55,31 +55,6 @@ namespace Jalranix.Tests.p013
             return "<segment element=\"" + wall + "\"><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
         }
 
-        // The host starts the framework and the Room Book, opens the model (written to a folder of
-        // its own, where outputs go) and hands its application to the job; both are shut down after.
-        internal static void withRoomBook(string xml, Action<UIApplication> job)
-        {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + Guid.NewGuid().ToString("N"), "rooms.xml");
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-            System.IO.File.WriteAllText(path, xml);
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp app = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            try
-            {
-                Assert.Equal(Result.Succeeded, common.OnStartup(host));
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                host.UIApp.OpenAndActivateDocument(path);
-                job(host.UIApp);
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-                app.OnShutdown(host);
-                common.OnShutdown(host);
-            }
-        }
-
         // In the calculation style dialog: the default style's ranges ticked (furniture aside) and
         // the output type picked (kept when null).
         internal static void tickRanges(Form form, string outputType)
@@ -102,7 +77,7 @@ namespace Jalranix.Tests.p013
         public void CalculateComputesTheRoomsSurfaces()
         {
             RrxRoomQuantityData office = null, store = null;
-            withRoomBook(ArcModel, uiapp =>
+            Host.Open(ArcModel, uiapp =>
             {
                 Document document = uiapp.ActiveUIDocument.Document;
                 // The project data prompt that the export opens is answered to generate them (the
@@ -155,7 +130,7 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(new[] { 100, 101, 102, 104, 111, 121 }, storeRows.Keys.OrderBy(id => id));
                 Assert.Equal(new[] { 100.0, 100, 129 }, new[] { 100, 102, 104 }.Select(id => Math.Round(storeRows[id], 5)));
                 Assert.Equal(75 * Math.PI, storeRows[101], 0.17);
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
 
         static RrxBody box(double x0, double y0, double x1, double y1, double height)

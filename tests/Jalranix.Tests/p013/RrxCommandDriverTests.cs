@@ -30,24 +30,16 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void InitRunsTheCommandInTheActiveDocumentsContext()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, "<model title=\"p013\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/></model>");
-            try
+            Host.Open("<model title=\"p013\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/></model>", app =>
             {
-                UIApplication app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-                Document document = app.OpenAndActivateDocument(path).Document;
                 ProbeCmd cmd = new ProbeCmd();
                 string message = "";
                 Assert.Equal(Result.Cancelled, cmd.Execute(new ExternalCommandData(app), ref message, new ElementSet()));
                 Assert.Same(cmd, cmd.ActiveDuringRun);
-                Assert.Same(document, cmd.DocumentDuringRun);
+                Assert.Same(app.ActiveUIDocument.Document, cmd.DocumentDuringRun);
                 Assert.Equal(Result.Cancelled, cmd.Result);
                 Assert.Null(RrxExternalCommand.getActiveCommand());
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-            }
+            });
         }
     }
 }

@@ -35,30 +35,6 @@ namespace Jalranix.Tests.p013
             return "<room id=\"" + id + "\" name=\"" + name + "\" number=\"" + id + "\" level=\"20\" height=\"10\"><loop>" + loop + "</loop></room>";
         }
 
-        // The host starts the framework and the Room Book, opens the model and runs the command.
-        static Result run(IExternalCommand command, out Document document)
-        {
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
-            common.OnStartup(host);
-            module.OnStartup(host);
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, Model());
-            try
-            {
-                document = host.UIApp.OpenAndActivateDocument(path).Document;
-                string message = "";
-                return command.Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet());
-            }
-            finally
-            {
-                module.OnShutdown(host);
-                common.OnShutdown(host);
-                System.IO.File.Delete(path);
-            }
-        }
-
         static string[] types(Form form)
         {
             return Dialogs.Find<ComboBox>(form, "mComboBoxType").Items.Cast<object>().Select(o => o.ToString()).ToArray();
@@ -92,11 +68,14 @@ namespace Jalranix.Tests.p013
                 form.DialogResult = DialogResult.OK;
             },
             form => name(form, "Oak"));
-            Document document;
-            Assert.Equal(Result.Succeeded, run(new RrxMaterialStyleCmd(), out document));
-            Assert.Equal(new[] { "Standard" }, listed);
-            Assert.True(refused);
-            Assert.Equal(new[] { "Oak" }, new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Select(e => e.Name).ToArray());
+            Host.Open(Model(), uiapp =>
+            {
+                string message = "";
+                Assert.Equal(Result.Succeeded, new RrxMaterialStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { "Standard" }, listed);
+                Assert.True(refused);
+                Assert.Equal(new[] { "Oak" }, new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(FamilySymbol)).Select(e => e.Name).ToArray());
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
 
         // Apply Material Style lists the rooms with their names and styles, and sets the style
@@ -118,12 +97,16 @@ namespace Jalranix.Tests.p013
                 Dialogs.Press(form, "mApplyButton");
                 Dialogs.Press(form, "OK");
             });
-            Document document;
-            Assert.Equal(Result.Succeeded, run(new RrxApplyMaterialStyleCmd(), out document));
-            Assert.Equal(new[] { "Office: Default", "Store: Default" }, rooms);
-            Assert.Equal(new[] { "Default", "RoomMaterialType : Standard" }, styles.OrderBy(n => n));
-            Assert.Equal("RoomMaterialType : Standard", document.GetElement(new ElementId(200)).LookupParameter("Room material type").AsString());
-            Assert.True(string.IsNullOrEmpty(document.GetElement(new ElementId(201)).LookupParameter("Room material type")?.AsString()));
+            Host.Open(Model(), uiapp =>
+            {
+                string message = "";
+                Assert.Equal(Result.Succeeded, new RrxApplyMaterialStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Document document = uiapp.ActiveUIDocument.Document;
+                Assert.Equal(new[] { "Office: Default", "Store: Default" }, rooms);
+                Assert.Equal(new[] { "Default", "RoomMaterialType : Standard" }, styles.OrderBy(n => n));
+                Assert.Equal("RoomMaterialType : Standard", document.GetElement(new ElementId(200)).LookupParameter("Room material type").AsString());
+                Assert.True(string.IsNullOrEmpty(document.GetElement(new ElementId(201)).LookupParameter("Room material type")?.AsString()));
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
     }
 }

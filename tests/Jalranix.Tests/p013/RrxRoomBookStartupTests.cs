@@ -25,16 +25,6 @@ namespace Jalranix.Tests.p013
             common.OnShutdown(host);
         }
 
-        static UIApplication openModel(out Document document)
-        {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, Model);
-            UIApplication app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            document = app.OpenAndActivateDocument(path).Document;
-            System.IO.File.Delete(path);
-            return app;
-        }
-
         // The Room Book module starts in the host and puts its commands on its ribbon panel.
         [Fact]
         public void StartupPutsTheRoomBookCommandsOnItsPanel()
@@ -64,16 +54,13 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void ToggleCommandsRunThroughTheModule()
         {
-            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            Assert.Equal(Result.Succeeded, module.OnStartup(host));
-            Document document;
-            UIApplication app = openModel(out document);
-            string message = "";
-            Assert.Equal(Result.Failed, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
-            Assert.Equal(Result.Failed, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
-            Assert.Null(RrxExternalCommand.getActiveCommand());
-            module.OnShutdown(host);
+            Host.Open(Model, app =>
+            {
+                string message = "";
+                Assert.Equal(Result.Failed, new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                Assert.Equal(Result.Failed, new RrxCalculationToggleFinishSymCmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                Assert.Null(RrxExternalCommand.getActiveCommand());
+            }, new RrxRoomBookInternationalApp());
         }
 
         // Quantity ids made while a dialog records are taken back when it is cancelled; a manual
@@ -81,10 +68,11 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void QuantityIdsFollowRecordingAndTheCountOfAManualArea()
         {
-            Document document;
-            openModel(out document);
-            using (new RrxContext(document))
-                checkQuantityIds(document);
+            Host.Open(Model, app =>
+            {
+                using (new RrxContext(app.ActiveUIDocument.Document))
+                    checkQuantityIds(app.ActiveUIDocument.Document);
+            });
         }
 
         static void checkQuantityIds(Document document)
@@ -115,26 +103,24 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void MaterialStyleRowsListEachRoomWithItsSelection()
         {
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p013_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, "<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
-                + room(200, 0) + room(201, 15) + "</model>");
-            UIApplication app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            Document document = app.OpenAndActivateDocument(path).Document;
-            System.IO.File.Delete(path);
-            using (new RrxContext(document))
-            using (RrxRoomMaterialStyleDataArray rows = new RrxRoomMaterialStyleDataArray())
+            Host.Open("<model title=\"p013\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>" + room(200, 0) + room(201, 15) + "</model>", app =>
             {
-                ElementArray selected = new ElementArray();
-                selected.Append(document.GetElement(new ElementId(200)));
-                RrxRoomManagerBase.instanceBase().reset();
-                Assert.Equal(ResultStatus.kOk, RrxMaterialsManager.instance().getAllRoomMaterialStyleData(rows, RrxRoomMaterialStyleData.EStatus.kRoomSelection, selected));
-                Assert.Equal(2, rows.size());
-                for (int i = 0; i < rows.size(); i++)
+                Document document = app.ActiveUIDocument.Document;
+                using (new RrxContext(document))
+                using (RrxRoomMaterialStyleDataArray rows = new RrxRoomMaterialStyleDataArray())
                 {
-                    RrxRoomMaterialStyleData data = (RrxRoomMaterialStyleData)rows.getAt(i);
-                    Assert.Equal(data.Room.Id.IntegerValue == 200, data.Selected);
+                    ElementArray selected = new ElementArray();
+                    selected.Append(document.GetElement(new ElementId(200)));
+                    RrxRoomManagerBase.instanceBase().reset();
+                    Assert.Equal(ResultStatus.kOk, RrxMaterialsManager.instance().getAllRoomMaterialStyleData(rows, RrxRoomMaterialStyleData.EStatus.kRoomSelection, selected));
+                    Assert.Equal(2, rows.size());
+                    for (int i = 0; i < rows.size(); i++)
+                    {
+                        RrxRoomMaterialStyleData data = (RrxRoomMaterialStyleData)rows.getAt(i);
+                        Assert.Equal(data.Room.Id.IntegerValue == 200, data.Selected);
+                    }
                 }
-            }
+            });
         }
 
         static string room(int id, int x)
@@ -150,13 +136,14 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void ScheduleParametersTakeOnlyValuesOfTheirKind()
         {
-            Document document;
-            openModel(out document);
-            Element wall = document.GetElement(new ElementId(100));
-            RrxScheduleParametersManager schedule = RrxScheduleParametersManager.instance();
-            Assert.Equal(ResultStatus.kNotFound, schedule.setParameter(wall, Parameters.kRbiScheduleRoomName, 1.0));
-            Assert.Equal(ResultStatus.kNotFound, schedule.setParameter(wall, Parameters.kRbiScheduleSurfaceNet, "text"));
-            Assert.Equal(ResultStatus.kNullReference, schedule.setParameter(null, Parameters.kRbiScheduleSurfaceNet, 1.0));
+            Host.Open(Model, app =>
+            {
+                Element wall = app.ActiveUIDocument.Document.GetElement(new ElementId(100));
+                RrxScheduleParametersManager schedule = RrxScheduleParametersManager.instance();
+                Assert.Equal(ResultStatus.kNotFound, schedule.setParameter(wall, Parameters.kRbiScheduleRoomName, 1.0));
+                Assert.Equal(ResultStatus.kNotFound, schedule.setParameter(wall, Parameters.kRbiScheduleSurfaceNet, "text"));
+                Assert.Equal(ResultStatus.kNullReference, schedule.setParameter(null, Parameters.kRbiScheduleSurfaceNet, 1.0));
+            });
         }
 
         // Walls are stretched upwards only: the bottom stays, the top rises by the factor.
@@ -182,35 +169,33 @@ namespace Jalranix.Tests.p013
         public void ChosenLanguageIsKeptAndInForceAtTheNextStart()
         {
             RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            Assert.Equal(Result.Succeeded, module.OnStartup(host));
-            Culture before = RrxLocalisation.getUiCulture();
+            Culture before = Culture.kInvalid;
             string config = RrxApplicationOptions.getXMLConfigurationFile(), saved = System.IO.File.ReadAllText(config), message = "", shown = null;
-            Document document;
-            UIApplication app = openModel(out document);
             try
             {
-                Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "German"; Dialogs.Press(form, "OK"); },
-                    form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "French"; Dialogs.Press(form, "Cancel"); });
-                Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
-                Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
-                Assert.Contains("UILanguage=\"deu\"", System.IO.File.ReadAllText(config));
+                Host.Open(Model, app =>
+                {
+                    before = RrxLocalisation.getUiCulture();
+                    Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "German"; Dialogs.Press(form, "OK"); },
+                        form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "French"; Dialogs.Press(form, "Cancel"); });
+                    Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                    Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                    Assert.Contains("UILanguage=\"deu\"", System.IO.File.ReadAllText(config));
+                }, module);
 
                 // The next start stands for a new process: no culture is held and the file is read once more.
-                module.OnShutdown(host);
                 RrxLocalisation.setUiCulture(Culture.kInvalid);
-                host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-                Assert.Equal(Result.Succeeded, module.OnStartup(host));
-                app = openModel(out document);
-                Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
-                Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                Host.Open(Model, app =>
+                {
+                    Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
+                    Assert.Equal(Result.Succeeded, new RrxChangeUILanguageRBICmd().Execute(new ExternalCommandData(app), ref message, new ElementSet()));
+                }, module);
                 Assert.Equal("German", shown);
                 RrxLocalisation.setUiCulture(before);
             }
             finally
             {
                 System.IO.File.WriteAllText(config, saved);
-                module.OnShutdown(host);
             }
         }
     }

@@ -18,7 +18,7 @@ namespace Jalranix.Tests.p013
         static string output(string type, string extension)
         {
             string dir = null;
-            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
+            Host.Open(RrxCalculationTests.Model, uiapp =>
             {
                 dir = Path.GetDirectoryName(uiapp.ActiveUIDocument.Document.PathName);
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
@@ -30,7 +30,7 @@ namespace Jalranix.Tests.p013
                 })));
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
             return Path.Combine(dir, "RrxRooms_Default" + extension);
         }
 

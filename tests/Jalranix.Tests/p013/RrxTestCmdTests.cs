@@ -16,7 +16,7 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void TestCommandComputesAndDrawsTheRoomsAirSpace()
         {
-            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
+            Host.Open(RrxCalculationTests.Model, uiapp =>
             {
                 Document document = uiapp.ActiveUIDocument.Document;
                 Dialogs.Answer(form => Dialogs.Press(form, "OK"));
@@ -33,7 +33,7 @@ namespace Jalranix.Tests.p013
                     .Where(e => e[1] > e[0] && e[3] > e[2] && e[5] > e[4]).OrderBy(e => e[0])
                     .Select(e => $"{e[0]:0.##}..{e[1]:0.##} x {e[2]:0.##}..{e[3]:0.##} x {e[4]:0.##}..{e[5]:0.##}: {(e[1] - e[0]) * (e[3] - e[2]) * (e[5] - e[4]):0.##}").ToList();
                 Assert.Equal(new[] { "0..20 x 0..15 x 0..9: 2700", "21..31 x 0..15 x 0..9: 1350" }, air);
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
     }
 }

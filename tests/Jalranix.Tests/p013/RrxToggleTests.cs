@@ -13,7 +13,7 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void TogglesHideAndShowWhatTheCalculationPlaced()
         {
-            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
+            Host.Open(RrxCalculationTests.Model, uiapp =>
             {
                 Document document = uiapp.ActiveUIDocument.Document;
                 // The answer runs once the dialog has filled its grid (as in RrxCalculationTests).
@@ -44,7 +44,7 @@ namespace Jalranix.Tests.p013
                     Assert.All(symbols, id => Assert.Equal(hidden, view.IsHidden(id)));
                     Assert.All(ids, id => Assert.False(view.IsHidden(id)));
                 }
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Jalranix.Tests.p013
         [Fact]
         public void AfterACalculationAMovedWallsBodyFollowsAtIdling()
         {
-            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
+            Host.Open(RrxCalculationTests.Model, uiapp =>
             {
                 Document document = uiapp.ActiveUIDocument.Document;
                 Dialogs.Answer(form =>
@@ -44,7 +44,7 @@ namespace Jalranix.Tests.p013
                     Assert.Equal(UpdateStatus.kUpdated, body.getUpdateStatus());
                     Assert.Equal(minX, body.Body.BoundingBox.Min.X, 6);
                 }
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
     }
 }

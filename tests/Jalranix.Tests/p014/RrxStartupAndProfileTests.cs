@@ -26,28 +26,21 @@ namespace Jalranix.Tests.p014
         [Fact]
         public void AChangeAfterARoomBookCommandIsNotifiedOnce()
         {
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            RrxCommonApp common = new RrxCommonApp();
-            RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
-            Assert.Equal(Result.Succeeded, common.OnStartup(host));
-            Assert.Equal(Result.Succeeded, module.OnStartup(host));
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p014_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, "<model title=\"p014\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/></model>");
-            Document document = host.UIApp.OpenAndActivateDocument(path).Document;
-            System.IO.File.Delete(path);
-            string message = "";
-            new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(host.UIApp), ref message, new ElementSet());
-            int notified = 0;
-            host.ControlledApplication.DocumentChanged += (s, e) => notified++;
-            using (Transaction transaction = new Transaction(document, "Rename"))
+            Host.Open("<model title=\"p014\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/></model>", uiapp =>
             {
-                transaction.Start();
-                document.GetElement(new ElementId(20)).Name = "Ground";
-                Assert.Equal(TransactionStatus.Committed, transaction.Commit());
-            }
-            Assert.Equal(1, notified);
-            module.OnShutdown(host);
-            common.OnShutdown(host);
+                Document document = uiapp.ActiveUIDocument.Document;
+                string message = "";
+                new RrxCalculationToggleQIDCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+                int notified = 0;
+                uiapp.Application.DocumentChanged += (s, e) => notified++;
+                using (Transaction transaction = new Transaction(document, "Rename"))
+                {
+                    transaction.Start();
+                    document.GetElement(new ElementId(20)).Name = "Ground";
+                    Assert.Equal(TransactionStatus.Committed, transaction.Commit());
+                }
+                Assert.Equal(1, notified);
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
 
         static RrxGeProfile square(double x, double y, double size)
