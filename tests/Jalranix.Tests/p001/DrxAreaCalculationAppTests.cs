@@ -24,7 +24,8 @@ namespace Jalranix.Tests.p001
         static readonly string[] Commands = { "DrxAreaCalculationCmd", "DrxAreaCalculationOptionsCmd", "DrxRoomEditCmd", "DrxRoomAssignmentsEditCmd",
             "DrxRoomGroupAddCmd", "DrxRoomGroupEditCmd", "DrxFloorAreaAddCmd", "DrxAreaToggleIDsCmd", "DrxChangeUILanguageCmd" };
 
-        static string model(string rooms)
+        // The model xml of the rooms on Level 1.
+        static string onLevel1(string rooms)
         {
             return "<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>" + rooms + "</model>";
         }
@@ -61,7 +62,7 @@ namespace Jalranix.Tests.p001
             string config = DrxApplicationOptions.getXMLConfigurationFile(), saved = File.ReadAllText(config), message = "", shown = null;
             try
             {
-                Host.Open(model(Office), uiapp =>
+                Host.Open(onLevel1(Office), uiapp =>
                 {
                     before = DrxLocalisation.getUiCulture();
                     Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "de-de"; Dialogs.Press(form, "OK"); },
@@ -76,7 +77,7 @@ namespace Jalranix.Tests.p001
                 DrxLocalisation.setUiCulture(Culture.kInvalid);
                 DrxResourceManagerProvider.setCurrentProject(Projects.kNone);
                 typeof(DrxContext).Assembly.GetType("Module1").GetField("it", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-                Host.Open(model(Office), uiapp =>
+                Host.Open(onLevel1(Office), uiapp =>
                 {
                     Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
                     Assert.Equal(Result.Succeeded, new DrxChangeUILanguageCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
@@ -97,7 +98,7 @@ namespace Jalranix.Tests.p001
         [Fact]
         public void RoomAreasFollowSubareasReductionAndFactor()
         {
-            DrxScheduleExportTests.withModel("<model title=\"p001\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>" + Office + "</model>", document =>
+            DrxScheduleExportTests.withModel(onLevel1(Office), document =>
             {
                 Element room = document.GetElement(new ElementId(20));
                 DrxRoomManager manager = DrxRoomManager.instance();
@@ -167,7 +168,7 @@ namespace Jalranix.Tests.p001
         {
             string store = Office.Replace("id=\"20\" name=\"Office\" number=\"1\"", "id=\"21\" name=\"Store\" number=\"2\"").Replace("4,", "2,").Replace(",3,", ",2,");
             string office = Office.Replace("<line from=\"4,0,0\" to=\"4,3,0\"/>", "<arc from=\"4,0,0\" to=\"4,3,0\" through=\"5.5,1.5,0\"/>");
-            Host.Open(model(office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>"), uiapp =>
+            Host.Open(onLevel1(office + store + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>"), uiapp =>
             {
                 Document document = uiapp.ActiveUIDocument.Document;
                 uiapp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20), new ElementId(21) });
