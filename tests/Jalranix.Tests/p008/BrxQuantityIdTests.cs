@@ -54,7 +54,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void SelectByQidSelectsItsElementAndTheTogglesShowAndHideTheIds()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 calculate(uiapp);
                 Document document = uiapp.ActiveUIDocument.Document;
@@ -73,7 +73,7 @@ namespace Jalranix.Tests.p008
                 Assert.False(hidden(document, idsOf(document, 100)) || hidden(document, idsOf(document, 110)));
                 Assert.Equal(Result.Succeeded, run(uiapp, new BrxHideQIDsCmd()));
                 Assert.True(hidden(document, idsOf(document, 100)) && hidden(document, idsOf(document, 110)));
-            });
+            }, new BrxBuildingBookApp());
         }
 
         // A calculation that exports windows and doors to the schedule places one material label
@@ -121,7 +121,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void HideShowByCategoryHidesAndShowsTheIdsOfACategory()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 calculate(uiapp);
                 Document document = uiapp.ActiveUIDocument.Document;
@@ -140,7 +140,7 @@ namespace Jalranix.Tests.p008
                 Dialogs.Answer(form => { check(form, "Basic walls", true); Dialogs.Press(form, "OK"); });
                 Assert.Equal(Result.Succeeded, run(uiapp, new BrxHideShowByCategoryCmd()));
                 Assert.False(hidden(document, idsOf(document, 100)));
-            });
+            }, new BrxBuildingBookApp());
         }
     }
 }
