@@ -50,25 +50,15 @@ namespace Jalranix.Tests.p001
         {
             // The start stands for a new process: no handler is held from the module's earlier starts.
             typeof(DrxApplicationEvents).GetField("mInstance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-            DrxAreaCalculationApp app = new DrxAreaCalculationApp();
-            UIControlledApplication host = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
-            string path = Path.Combine(Path.GetTempPath(), "p001_" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, Tags);
-            try
+            Host.Open(Tags, uiapp =>
             {
-                Assert.Equal(Result.Succeeded, app.OnStartup(host));
-                Document document = host.UIApp.OpenAndActivateDocument(path).Document;
+                Document document = uiapp.ActiveUIDocument.Document;
                 int[] during = null;
-                Assert.True(host.UIApp.Application.ExportFile(document, path + ".txt", () => during = new[] { anchor(document, 31), anchor(document, 32) }));
+                Assert.True(uiapp.Application.ExportFile(document, document.PathName + ".txt", () => during = new[] { anchor(document, 31), anchor(document, 32) }));
                 Assert.Equal(new[] { 1, 1 }, during);
                 Assert.Equal(0, anchor(document, 31));
                 Assert.Equal(1, anchor(document, 32));
-            }
-            finally
-            {
-                File.Delete(path);
-                app.OnShutdown(host);
-            }
+            }, new DrxAreaCalculationApp());
         }
 
         // An export to schedule of a calculation that exports nothing purges the schedule tags

@@ -122,7 +122,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void OptionsKeepATypedNumber()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 Assert.Equal(Result.Succeeded, options(uiapp, "German"));
                 Dialogs.Answer(settings =>
@@ -144,7 +144,7 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(Result.Cancelled, options(uiapp));
                 Assert.Equal("3.75", shown);
                 Assert.Equal(Result.Succeeded, options(uiapp, "International"));
-            });
+            }, new BrxBuildingBookApp());
         }
     }
 }

@@ -81,7 +81,7 @@ namespace Jalranix.Tests.p008
         [Fact]
         public void MaterialIdsShowAndHideTheLabelsAnExportPlaces()
         {
-            BrxBuildingBookCalculationTests.withBuildingBook(BrxBuildingBookCalculationTests.Model, uiapp =>
+            Host.Open(BrxBuildingBookCalculationTests.Model, uiapp =>
             {
                 // Export to schedule on, windows and doors checked in its Categories.
                 string message = "";
@@ -104,7 +104,7 @@ namespace Jalranix.Tests.p008
                 Assert.All(labels, label => Assert.False(document.ActiveView.IsHidden(label.Id)));
                 Assert.Equal(Result.Succeeded, run(uiapp, new BrxHideMaterialIDsCmd()));
                 Assert.All(labels, label => Assert.True(document.ActiveView.IsHidden(label.Id)));
-            });
+            }, new BrxBuildingBookApp());
         }
 
         // Sets the check of a category's column in Hide/Show by Category's grid, as a user edits it.
