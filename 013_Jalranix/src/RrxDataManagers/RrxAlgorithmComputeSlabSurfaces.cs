@@ -168,7 +168,7 @@ namespace Jalranix.RrxDataManagers
             pBodyModified = new Jalranix.RrxUtils.RrxBody();
             // The copy is made from the body without subtractions, so openings in the slab do not
             // reduce the area.
-            pBodyModified.op_Assign(pFloorCeilingData.BodyWithoutSubtractions);
+            pBodyModified.copyFrom(pFloorCeilingData.BodyWithoutSubtractions);
             // Very thin bodies are replaced with a lifted copy; makeBodyThicker may swap the
             // reference, so the null check has to come after it.
             makeBodyThicker(ref pBodyModified);
