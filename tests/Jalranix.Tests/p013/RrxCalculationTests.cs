@@ -133,6 +133,35 @@ namespace Jalranix.Tests.p013
             }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
 
+        // The Store's ceiling and floor reach 1 ft into the Office (from x 19): each room gets its
+        // part of them, the Office its own 300 sq ft and 1 x 15 ft of the Store's, the Store 150.
+        [Fact]
+        public void ACeilingAndFloorOverTwoRoomsCountInEach()
+        {
+            string model = Model.Replace("\"20\">" + Loop(21, 31), "\"20\">" + Loop(19, 31)).Replace("offset=\"9\">" + Loop(21, 31), "offset=\"9\">" + Loop(19, 31));
+            double[] surfaces = new double[4];
+            Host.Open(model, uiapp =>
+            {
+                Dialogs.Answer(form =>
+                {
+                    tickRanges(form, "CSV");
+                    Dialogs.Press(form, "mButtonCompute");
+                    RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
+                    for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)
+                    {
+                        RrxRoomQuantityData data = style.RoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
+                        int store = data.Room.Id.IntegerValue == 201 ? 2 : 0;
+                        surfaces[store] = data[RoomSurfaceType.kCeiling];
+                        surfaces[store + 1] = data[RoomSurfaceType.kFloor];
+                    }
+                    Dialogs.Press(form, "OK");
+                });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
+            Assert.Equal(new[] { 315.0, 315, 150, 150 }, surfaces.Select(a => Math.Round(a, 5)));
+        }
+
         static RrxBody box(double x0, double y0, double x1, double y1, double height)
         {
             RrxBody body = new RrxBody();
