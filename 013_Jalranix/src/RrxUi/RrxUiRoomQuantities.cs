@@ -144,12 +144,50 @@ namespace Jalranix.RrxUi
             {
                 InitializeComponent();
                 initValidation(mBtnOK, mBtnCancel, mBtnHelp);
+                initOptions();
             }
             catch
             {
                 Dispose(true);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Fills the preview options: the highlight filter, mode and isolate method (the first of
+        /// each until the saved one is loaded), the display styles, and the views the room book
+        /// supports, mViews parallel to the "use view" items; the view used last (or the active
+        /// one, else the first) is selected. Written from the callers: the views are needed before
+        /// the dialog is shown (resetViewDisplay).
+        /// </summary>
+        private void initOptions()
+        {
+            foreach (HighlightFilter filter in new[] { HighlightFilter.kRoomAndSelected, HighlightFilter.kSelectedOnly })
+                mCmbHighlightFilter.addItem(RrxUiConvert.highlightFilterToString(filter));
+            foreach (HighlightMode mode in new[] { HighlightMode.kLines, HighlightMode.kFill })
+                mCmbHighlightMode.addItem(RrxUiConvert.highlightModeToString(mode));
+            for (IsolateAndSectionBox method = IsolateAndSectionBox.kNone; method <= IsolateAndSectionBox.kRoomIsolateOnly; method++)
+                mCmbIsolateMethod.addItem(RrxUiConvert.isolateAndSectionBoxToString(method));
+            mCmbHighlightFilter.SelectedIndex = mCmbHighlightMode.SelectedIndex = mCmbIsolateMethod.SelectedIndex = 0;
+            foreach (DisplayStyle style in new[] { DisplayStyle.Wireframe, DisplayStyle.HLR, DisplayStyle.Shading, DisplayStyle.ShadingWithEdges,
+                DisplayStyle.Rendering, DisplayStyle.FlatColors, DisplayStyle.Realistic, DisplayStyle.RealisticWithEdges })
+                mCmbViewDisplayStyle.addItem(RrxViewsManager.getDisplayStyleName(style));
+            foreach (RrxViewData view in RrxViewsManager.instance().Views)
+            {
+                if (RrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kRoomQuantities) == ResultStatus.kOk)
+                {
+                    mCmbUseView.addItem(view.nameForUi);
+                    mViews.Add(view);
+                }
+            }
+            string activeViewName = RrxViewsManager.instance().getActiveViewNameForUi(), viewName = activeViewName;
+            mWindowState.loadStringFromReg(mCmbUseView.Name, "Value", ref viewName, activeViewName);
+            int idx = mCmbUseView.Items.IndexOf(viewName);
+            if (idx < 0)
+                idx = mCmbUseView.Items.IndexOf(activeViewName);
+            if (idx < 0 && mViews.Count > 0)
+                idx = 0;
+            changeSelectedView(false, idx);
         }
 
         #region RrxIDataPropertiesEditor Members
@@ -3960,7 +3998,12 @@ namespace Jalranix.RrxUi
                         mGrdQuatities.getDataGridViewState(ref poGridState);
                     }
                 }
-                getDlgData();
+                // The grid's edits go back to the data shown before (none before the first
+                // selection), as getDataFromDialog writes them.
+                if (mCurrentData.RoomQuantityData != null && mCurrentData.SurfaceType != RoomSurfaceType.kInvalid)
+                {
+                    getDlgData();
+                }
                 RrxUiRoomQuantitiesTreeData variant;
                 variant = e.Node.Tag as RrxUiRoomQuantitiesTreeData;
                 if (variant != null)

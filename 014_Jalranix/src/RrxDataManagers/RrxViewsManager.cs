@@ -36,6 +36,52 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
+        /// The non-template views of the current document, as the dialogs list them (written from
+        /// its caller, the room quantities dialog): the name shown is the view's name.
+        /// </summary>
+        public System.Collections.Generic.List<RrxViewData> Views
+        {
+            get
+            {
+                var views = new System.Collections.Generic.List<RrxViewData>();
+                Document document = RrxContext.currentContext() != null ? RrxContext.currentContext().document() : null;
+                if (document == null)
+                    return views;
+                foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(View)))
+                {
+                    if (element is View v && !v.IsTemplate)
+                    {
+                        views.Add(new RrxViewData { viewName = v.Name, nameForUi = v.Name, uniqueId = v.UniqueId, viewType = v.ViewType,
+                            elementId = v.Id, displayStyle = v.DisplayStyle });
+                    }
+                }
+                return views;
+            }
+        }
+
+        /// <summary>
+        /// The room book shows its surfaces in plans, sections, elevations and 3D views; other
+        /// modules and view types are not supported (written from its caller, the room quantities
+        /// dialog).
+        /// </summary>
+        public ResultStatus checkViewSupportByModule(ViewType viewType, Modules module)
+        {
+            if (module != Modules.kRoomQuantities && module != Modules.kRoomBookInternational && module != Modules.kRoomBookInternational_Excel)
+                return ResultStatus.kNotImplementedYet;
+            if (viewType == ViewType.FloorPlan || viewType == ViewType.CeilingPlan || viewType == ViewType.ThreeD
+                || viewType == ViewType.Section || viewType == ViewType.Elevation)
+                return ResultStatus.kOk;
+            return ResultStatus.kInvalidInput;
+        }
+
+        /// <summary>The name the dialogs list the active view under; empty without an active view.</summary>
+        public string getActiveViewNameForUi()
+        {
+            Autodesk.Revit.UI.UIDocument uiDocument = RrxContext.currentContext() != null ? RrxContext.currentContext().uiDocument() : null;
+            return (uiDocument != null && uiDocument.ActiveView != null) ? uiDocument.ActiveView.Name : string.Empty;
+        }
+
+        /// <summary>
         /// Looks for a non-template 3D view of the temporary name in the current document.
         /// </summary>
         public ResultStatus findTemporary3DView(ref View view)
