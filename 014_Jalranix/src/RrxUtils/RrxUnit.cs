@@ -122,6 +122,23 @@ namespace Jalranix.RrxUtils
       return ResultStatus.kOk;
     }
 
+    /// <summary>
+    /// A text in user units (as toString writes it, with its unit symbol after the number) to
+    /// internal units: the number it starts with, scaled back through fromDouble; kConversionFailed
+    /// when it starts with no number. (Written from its callers, the number properties and the
+    /// range checks of the dialogs, after the Drx copy: the decompiled class came without it.)
+    /// </summary>
+    public override ResultStatus fromString(Units unitType, string str, ref double newVal)
+    {
+      if (str == null)
+        return ResultStatus.kNullReference;
+      System.Text.RegularExpressions.Match number = System.Text.RegularExpressions.Regex.Match(str.Trim(), @"^[-+]?[0-9]*[.,]?[0-9]+([eE][-+]?[0-9]+)?");
+      double value;
+      if (!number.Success || !double.TryParse(number.Value.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+        return ResultStatus.kConversionFailed;
+      return fromDouble(unitType, value, ref newVal);
+    }
+
     public UnitType RrxUnit2UnitType(Units unit)
     {
       if (unit == Units.kLength)

@@ -93,8 +93,8 @@ namespace Jalranix.RrxData.RrxProperties {
       /// Takes a number, or a text read through the unit converter in this range's unit, and
       /// checks it against the range's bounds (an infinite side is not checked). The number is
       /// handed back as interpretedValue and kept in InterpretedValue; a number outside the range
-      /// gives the kRange... status of the side it falls out of (open or closed, smaller or
-      /// larger), a value that is no number kInvalidInput.
+      /// gives kOutOfRange, whose message (the error provider's) names the range, a value that
+      /// is no number kInvalidInput.
       /// </summary>
       public override ResultStatus validate(object value, ref object interpretedValue) {
          double dValue = 0.0;
@@ -122,14 +122,9 @@ namespace Jalranix.RrxData.RrxProperties {
 
          CompareStatus toMin = Jalranix.RrxUtils.RrxUtilDb.compare(dValue, mdRangeMin);
          CompareStatus toMax = Jalranix.RrxUtils.RrxUtilDb.compare(dValue, mdRangeMax);
-         if (leftClosed && toMin == CompareStatus.kSmaller)
-            return ResultStatus.kRangeClosedSmaller;
-         if (leftOpen && toMin != CompareStatus.kBigger)
-            return ResultStatus.kRangeOpenSmaller;
-         if (rightClosed && toMax == CompareStatus.kBigger)
-            return ResultStatus.kRangeClosedLarger;
-         if (rightOpen && toMax != CompareStatus.kSmaller)
-            return ResultStatus.kRangeOpenLarger;
+         if ((leftClosed && toMin == CompareStatus.kSmaller) || (leftOpen && toMin != CompareStatus.kBigger)
+             || (rightClosed && toMax == CompareStatus.kBigger) || (rightOpen && toMax != CompareStatus.kSmaller))
+            return ResultStatus.kOutOfRange;
 
          mdInterpretedValue = dValue;
          interpretedValue = dValue;
