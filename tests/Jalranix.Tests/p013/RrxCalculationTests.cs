@@ -158,6 +158,50 @@ namespace Jalranix.Tests.p013
             });
         }
 
+        // Calculate, Compute, then Results, as a user checks the figures (rrx-rooms): the results
+        // dialog lists both rooms and, for the Office's walls, its four faces in the project's m2
+        // (188, 200, 150 and 129 sq ft: 667 less the window and the door); OK on both ends the
+        // command Succeeded with the rooms' figures. "Rooms to calculate" shows its button.
+        [Fact]
+        public void ResultsListsBothRoomsQuantities()
+        {
+            string selection = null;
+            string[] rooms = null, walls = null, figures = null;
+            withRoomBook(Model, uiapp =>
+            {
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                    {
+                        tickRanges(form, null);
+                        selection = "" + Dialogs.Find<DataGridView>(form, "mDataGridView").Rows.Cast<DataGridViewRow>()
+                            .First(row => row.Cells[0].Value as string == "Rooms to calculate").Cells[1].FormattedValue;
+                        Dialogs.Press(form, "mButtonCompute");
+                        RrxArray computed = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.RoomQuantityDataArray;
+                        figures = Enumerable.Range(0, computed.size()).Select(i => computed.getAt(i) as RrxRoomQuantityData).Select(room => string.Join(" ",
+                            new[] { room[RoomSurfaceType.kWall], room[RoomSurfaceType.kFloor], room[RoomSurfaceType.kCeiling], room.TotalLength }.Select(value => Math.Round(value, 5)))).ToArray();
+                        Dialogs.Press(form, "mButtonResults");
+                        Dialogs.Press(form, "OK");
+                    })),
+                    results =>
+                    {
+                        Jalranix.RrxUi.RrxUiTreeViewExtended tree = Dialogs.Find<Jalranix.RrxUi.RrxUiTreeViewExtended>(results, "mTreeRooms");
+                        rooms = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(node => node.Text).ToArray();
+                        tree.Nodes[0].Nodes[0].Expand();
+                        tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
+                        DataGridView grid = Dialogs.Find<DataGridView>(results, "mGrdQuatities");
+                        int area = grid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == "Area").Index;
+                        walls = grid.Rows.Cast<DataGridViewRow>().Where(row => row.Visible).Select(row => "" + row.Cells[area].FormattedValue).OrderBy(text => text).ToArray();
+                        Dialogs.Press(results, "OK");
+                    });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            });
+            Assert.Equal("Select...", selection);
+            Assert.Equal(new[] { "Office : 1", "Store : 2" }, rooms);
+            Assert.Equal(new[] { "11.98", "13.94", "17.47", "18.58" }, walls);
+            // Office 667 / 300 / 300 sq ft and 70 ft round, Store 479 / 150 / 150 and 50.
+            Assert.Equal(new[] { "667 300 300 70", "479 150 150 50" }, figures);
+        }
+
         static RrxBody box(double x0, double y0, double x1, double y1, double height)
         {
             RrxBody body = new RrxBody();
