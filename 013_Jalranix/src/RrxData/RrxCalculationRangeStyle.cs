@@ -94,6 +94,52 @@ namespace Jalranix.RrxData {
 		}
 
 		//===============================================================
+		/// <summary>
+		/// RrxIPersistency: the ranges as the calculation style stores them in its dictionary
+		/// (written from that caller, after copyFrom's members).
+		/// </summary>
+		public override ResultStatus getParameters(RrxPersistencyContext context) {
+			if (context == null || context.BufferData == null)
+				return ResultStatus.kInvalidInput;
+			RrxParameters.RrxParameterBufferData buffer = context.BufferData;
+			int nCalculate = 0, nDetailLevel = 0, nComputationHeight = 0, nHeightWidth = 0, nMaterials = 0, nFurniture = 0, nStructural = 0;
+			buffer.getParameter(ref msName);
+			buffer.getParameter(ref nCalculate);
+			buffer.getParameter(ref nDetailLevel);
+			buffer.getParameter(ref nComputationHeight);
+			buffer.getParameter(ref mdTopCeilingFactor);
+			buffer.getParameter(ref nHeightWidth);
+			buffer.getParameter(ref nMaterials);
+			buffer.getParameter(ref nFurniture);
+			buffer.getParameter(ref mIncludeLink);
+			ResultStatus status = buffer.getParameter(ref nStructural);
+			mCalculate.op_Assign(nCalculate);
+			mDetailLevel = (ViewDetailLevel)nDetailLevel;
+			mComputationHeight = (ComputationHeight)nComputationHeight;
+			mConsideredHeightWidth = (ConsideredHeightWidth)nHeightWidth;
+			mConsiderMaterials = (ConsiderMaterials)nMaterials;
+			mCalculateFurnitureTypes.op_Assign(nFurniture);
+			mStructuralElementsOverrideMaterialsType = (StructuralElementsOverrideMaterialsType)nStructural;
+			return status;
+		}
+
+		public override ResultStatus setParameters(RrxPersistencyContext context) {
+			if (context == null || context.BufferData == null)
+				return ResultStatus.kInvalidInput;
+			RrxParameters.RrxParameterBufferData buffer = context.BufferData;
+			buffer.addParameter(msName ?? "");
+			buffer.addParameter(mCalculate.toInt());
+			buffer.addParameter((int)mDetailLevel);
+			buffer.addParameter((int)mComputationHeight);
+			buffer.addParameter(mdTopCeilingFactor);
+			buffer.addParameter((int)mConsideredHeightWidth);
+			buffer.addParameter((int)mConsiderMaterials);
+			buffer.addParameter(mCalculateFurnitureTypes.toInt());
+			buffer.addParameter(mIncludeLink);
+			return buffer.addParameter((int)mStructuralElementsOverrideMaterialsType);
+		}
+
+		//===============================================================
 		public override object createNew() {
 			// Returns a style with default settings; no values are taken from this instance.
 			RrxCalculationRangeStyle data = new RrxCalculationRangeStyle();

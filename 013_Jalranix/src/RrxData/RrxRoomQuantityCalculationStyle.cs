@@ -156,12 +156,52 @@ namespace Jalranix.RrxData
             return "DACH_DICTIONARY_RBI_CALCULATION_STYLE";
         }
         /// <summary>
-        /// RrxIPersistency: the export to the schedule hands each room's quantities on, in the
-        /// surface context the export step passes (written from that caller: the decompiled
-        /// class came without it); other contexts are not written here.
+        /// RrxIPersistency: the style's settings as its dictionary stores them in the project
+        /// (written from that caller, RrxDictionaryData, after copyFrom's members): the name, the
+        /// output, the export to the schedule, the selection and the calculation ranges.
+        /// </summary>
+        public override ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.BufferData == null)
+                return ResultStatus.kInvalidInput;
+            RrxParameters.RrxParameterBufferData buffer = context.BufferData;
+            int nOutputType = (int)mOutputType, nExportToScheduleType = 0;
+            buffer.getParameter(ref msName);
+            buffer.getParameter(ref nOutputType);
+            buffer.getParameter(ref msOutputTemplate);
+            buffer.getParameter(ref mbExportToSchedule);
+            buffer.getParameter(ref nExportToScheduleType);
+            ResultStatus status = buffer.getParameter(ref mbIncludeSketch);
+            if (status != ResultStatus.kOk)
+                return status;
+            mOutputType = (EOutputType)nOutputType;
+            mExportToScheduleType.op_Assign(nExportToScheduleType);
+            // A room deleted since is left out of the selection (kInvalidInput), the rest is read.
+            status = mSelection.getParameters(context);
+            if (status != ResultStatus.kOk && status != ResultStatus.kInvalidInput)
+                return status;
+            return mCalculationRangeStyle.getParameters(context);
+        }
+
+        /// <summary>
+        /// RrxIPersistency: writes what getParameters reads; the export to the schedule hands each
+        /// room's quantities on, in the surface context the export step passes (written from that
+        /// caller: the decompiled class came without it).
         /// </summary>
         public override ResultStatus setParameters(RrxPersistencyContext context)
         {
+            if (context != null && context.Type == PersistencyType.kElementParameters && context.BufferData != null)
+            {
+                RrxParameters.RrxParameterBufferData buffer = context.BufferData;
+                buffer.addParameter(msName ?? "");
+                buffer.addParameter((int)mOutputType);
+                buffer.addParameter(msOutputTemplate ?? "");
+                buffer.addParameter(mbExportToSchedule);
+                buffer.addParameter(mExportToScheduleType.toInt());
+                buffer.addParameter(mbIncludeSketch);
+                ResultStatus written = mSelection.setParameters(context);
+                return written != ResultStatus.kOk ? written : mCalculationRangeStyle.setParameters(context);
+            }
             if (context == null || context.Type != PersistencyType.kSchedule)
                 return base.setParameters(context);
             ResultStatus status = ResultStatus.kOk;

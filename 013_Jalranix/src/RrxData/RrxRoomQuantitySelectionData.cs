@@ -238,14 +238,18 @@ namespace Jalranix.RrxData {
             if (status != ResultStatus.kOk)
                 return status;
             mbAddAllNewRoomsToSelection = bAddAll;
+            // An element deleted since is left out (kInvalidInput) and the next lists are read.
+            ResultStatus result = ResultStatus.kOk;
             foreach (ElementArray elements in new ElementArray[] { mRooms, mRoomGroups, mRoomSelection })
             {
                 ElementArray read = elements;
                 status = buffer.getParameter(ref read);
-                if (status != ResultStatus.kOk)
+                if (status == ResultStatus.kInvalidInput)
+                    result = status;
+                else if (status != ResultStatus.kOk)
                     return status;
             }
-            return ResultStatus.kOk;
+            return result;
         }
 
         /// <summary>

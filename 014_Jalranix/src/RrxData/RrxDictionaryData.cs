@@ -66,14 +66,72 @@ namespace Jalranix.RrxData
 
 
         /// <summary>
-        /// Reads the items stored with the project information. The items store nothing of their
-        /// own (their getParameters reads nothing), so none are read and open makes the default
-        /// item (as the Brx copy does).
+        /// Reads the items that setParameters stored in the dictionary's parameter of the project
+        /// information (the context's element): their count, then each item as createNewItem makes
+        /// it. A project without that parameter, or with it empty, holds none, and open makes the
+        /// default item.
         /// </summary>
         public override ResultStatus getParameters(RrxPersistencyContext context)
         {
-            return ResultStatus.kOk;
-        }
+            if (context == null || context.Element == null)
+                return (ResultStatus.kInvalidInput);
+            if (!isCreated())
+                return (ResultStatus.kOk);
+
+            using (RrxParameterBufferData buffer = new RrxParameterBufferData())
+            {
+                int nVersion = 0, nCount = 0;
+                ResultStatus result = buffer.beginGetParameters(context.Element, mParameterDefinition, ref nVersion);
+                if (result != ResultStatus.kOk || buffer.Length == 0)
+                    return (ResultStatus.kOk);
+
+                buffer.getParameter(ref nCount);
+                context.BufferData = buffer;
+                mDictionaryItems.deleteAll();
+                for (int i = 0; i < nCount; i++)
+                {
+                    RrxDictionaryItemData dictionaryItemData = createNewItem();
+                    if (dictionaryItemData == null)
+                        return (ResultStatus.kFail);
+                    result = dictionaryItemData.getParameters(context);
+                    if (result != ResultStatus.kOk)
+                        return (result);
+                    mDictionaryItems.add(dictionaryItemData);
+                }
+                context.BufferData = null;
+                return (buffer.endGetParameters());
+            }
+        } //getParameters()
+
+
+        /// <summary>
+        /// Writes the items to the dictionary's parameter of the project information (the
+        /// context's element), as getParameters reads them.
+        /// </summary>
+        public override ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.Element == null)
+                return (ResultStatus.kInvalidInput);
+            ResultStatus result = checkParameterDefinition(true);
+            if (result != ResultStatus.kOk)
+                return (result);
+
+            using (RrxParameterBufferData buffer = new RrxParameterBufferData())
+            {
+                buffer.beginSetParameters(0);
+                buffer.addParameter(mDictionaryItems.size());
+                context.BufferData = buffer;
+                for (int i = 0; i < mDictionaryItems.size(); i++)
+                {
+                    RrxDictionaryItemData dictionaryItemData = mDictionaryItems.getAt(i) as RrxDictionaryItemData;
+                    result = dictionaryItemData == null ? ResultStatus.kFail : dictionaryItemData.setParameters(context);
+                    if (result != ResultStatus.kOk)
+                        return (result);
+                }
+                context.BufferData = null;
+                return (buffer.endSetParameters(context.Element, mParameterDefinition));
+            }
+        } //setParameters()
 
 
         /// <summary>
@@ -151,14 +209,14 @@ namespace Jalranix.RrxData
 			if (dictionaryItemNewName == null)
 				return (ResultStatus.kFail);
 
-			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
+			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);
 
 			// A name that is already in use is refused, so item names stay unique within the
 			// dictionary.
-			if (mDictionaryItems.get(dictionaryItemNewName) is RrxDictionaryItemData)
+			if (mDictionaryItems.get(dictionaryItemNewName, -2) is RrxDictionaryItemData)
 				return (ResultStatus.kAlreadyInList);
 
 			RrxDictionaryItemData duplicateItemData = this.createNewItem();
@@ -193,7 +251,7 @@ namespace Jalranix.RrxData
 			if (mbHasDefaultDictionaryItem == true && mDictionaryItems.size() < 2)
 				return (ResultStatus.kNotImplementable);
 
-			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
+			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);
@@ -222,7 +280,7 @@ namespace Jalranix.RrxData
 			if (dictionaryItemNewName == null)
 				return (ResultStatus.kFail);
 
-			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
+			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData;
 
 			if (idata == null)
 				return (ResultStatus.kFail);

@@ -115,8 +115,10 @@ namespace Jalranix.RrxParameters
                 chunk += (nChunk == nChunks - 1) ? "0" : "1";
 
                 Parameter param = null;
+                // The first one through the definition's own lookup, which an extended definition
+                // also starts its numbered walk from (getNextParameter goes on from that element).
                 if (nChunk == 0)
-                    parameterDefinition.getParameter(elem, true, ref param);
+                    parameterDefinition.getParameter(elem, ref param);
                 else
                     param = extParameterDefinition.getNextParameter(true);
                 if (param == null)

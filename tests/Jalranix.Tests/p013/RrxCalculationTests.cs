@@ -202,6 +202,40 @@ namespace Jalranix.Tests.p013
             Assert.Equal(new[] { "667 300 300 70", "479 150 150 50" }, figures);
         }
 
+        // Calculate, Duplicate... (the name offered, "Default 2"), its ranges ticked, OK: the next
+        // Calculate of the run (the dictionaries read again from the project) lists both styles,
+        // and the duplicate keeps its ticks.
+        [Fact]
+        public void DuplicatedStyleIsListedByTheNextCalculate()
+        {
+            string[] styles = null;
+            object walls = null;
+            withRoomBook(Model, uiapp =>
+            {
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                    {
+                        Dialogs.Press(form, "mButtonDuplicate");
+                        tickRanges(form, null);
+                        Dialogs.Press(form, "OK");
+                    })),
+                    duplicate => Dialogs.Press(duplicate, "OK"),
+                    form =>
+                    {
+                        ComboBox type = Dialogs.Find<ComboBox>(form, "mComboBoxType");
+                        styles = type.Items.Cast<object>().Select(item => "" + item).ToArray();
+                        type.Text = "Default 2";
+                        walls = Dialogs.Find<DataGridView>(form, "mDataGridView").Rows.Cast<DataGridViewRow>()
+                            .First(row => row.Cells[0].Value as string == "Calculate walls").Cells[1].Value;
+                        form.DialogResult = DialogResult.Cancel;
+                    });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(Result.Cancelled, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            });
+            Assert.Equal(new[] { "Default", "Default 2" }, styles);
+            Assert.Equal(true, walls);
+        }
+
         static RrxBody box(double x0, double y0, double x1, double y1, double height)
         {
             RrxBody body = new RrxBody();
