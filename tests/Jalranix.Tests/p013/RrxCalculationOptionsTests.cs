@@ -43,7 +43,7 @@ namespace Jalranix.Tests.p013
         {
             bool typed = false, refused = false;
             string shown = null, kept = null, message = null;
-            RrxCalculationTests.withRoomBook(RrxCalculationTests.Model, uiapp =>
+            Host.Open(RrxCalculationTests.Model, uiapp =>
             {
                 Dialogs.Answer(
                     options => options.BeginInvoke((MethodInvoker)(() =>
@@ -79,7 +79,7 @@ namespace Jalranix.Tests.p013
                         error.DialogResult = DialogResult.OK;
                     });
                 Assert.Equal(Result.Cancelled, runOptions(uiapp));
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
             Assert.True(typed);
             Assert.Equal("25.00", shown);
             Assert.True(refused);

@@ -171,7 +171,7 @@ namespace Jalranix.Tests.p013
         {
             string selection = null;
             string[] rooms = null, walls = null, figures = null;
-            withRoomBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                     {
@@ -198,7 +198,7 @@ namespace Jalranix.Tests.p013
                     });
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
             Assert.Equal("Select...", selection);
             Assert.Equal(new[] { "Office : 1", "Store : 2" }, rooms);
             Assert.Equal(new[] { "11.98", "13.94", "17.47", "18.58" }, walls);
@@ -214,7 +214,7 @@ namespace Jalranix.Tests.p013
         {
             string[] styles = null;
             object walls = null;
-            withRoomBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                     {
@@ -235,7 +235,7 @@ namespace Jalranix.Tests.p013
                 string message = "";
                 Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 Assert.Equal(Result.Cancelled, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            });
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
             Assert.Equal(new[] { "Default", "Default 2" }, styles);
             Assert.Equal(true, walls);
         }
