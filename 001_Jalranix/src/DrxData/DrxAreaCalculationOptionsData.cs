@@ -378,10 +378,10 @@ namespace Jalranix.DrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            // eOutTolerance counts as success here and in every read below. Only other statuses
-            // stop the read.
+            // A value left unmodified in the dialog (kNotModified) counts as success here and in
+            // every read below. Only other statuses stop the read.
             status = base.getDataFromDialog(context);
-            if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+            if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
             {
                 return status;
             }
@@ -400,17 +400,17 @@ namespace Jalranix.DrxData
                 // Each value is written straight into its field. If a later read fails, the
                 // earlier fields keep their new values, so a partial failure is not rolled back.
                 status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), array3, true);
-                if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+                if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                 {
                     return status;
                 }
                 status = DrxProperties.DrxPropertyUtil.getPropertyValueStringListYesNo(ref this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), array3);
-                if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+                if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                 {
                     return status;
                 }
                 status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), array3, true);
-                if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+                if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                 {
                     return status;
                 }
@@ -421,17 +421,17 @@ namespace Jalranix.DrxData
                 if (array3 != null)
                 {
                     status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnUnderH1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), array3, true);
-                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                     {
                         return status;
                     }
                     status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnBetweenH1andH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), array3, true);
-                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                     {
                         return status;
                     }
                     status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnAboveH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), array3, true);
-                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
+                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                     {
                         return status;
                     }

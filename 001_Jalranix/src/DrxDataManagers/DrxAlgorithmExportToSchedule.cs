@@ -151,9 +151,10 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
-        /// Deletes the schedule tags of the project that this export neither wrote (used) nor
-        /// created or moved for a floor area: their data is gone or no longer exports. (Written
-        /// from its caller: the decompiled class came without it.)
+        /// Deletes the export's schedule tags that this export did not write (used) and whose room
+        /// or room group (the id the export wrote to the tag) is gone from the project; the
+        /// project's other tags stay. (Written from its caller: the decompiled class came without
+        /// it.)
         /// </summary>
         protected DrxEnums.ResultStatus purgeUnusedExportToScheduleElements(DrxElementIdArray used)
         {
@@ -170,7 +171,7 @@ namespace Jalranix.DrxDataManagers
                 foreach (Autodesk.Revit.DB.Element tag in tags)
                 {
                     int index = -1;
-                    if (!tagManager.isFloorAreaScheduleTagExported(tag) && !used.find(tag.Id, ref index))
+                    if (!used.find(tag.Id, ref index) && (isOwnerGone(tag, DrxEnums.Parameters.kABRoomID) || isOwnerGone(tag, DrxEnums.Parameters.kABRoomGroupID)))
                     {
                         unused.Add(tag);
                     }
@@ -183,6 +184,15 @@ namespace Jalranix.DrxDataManagers
             }
 
             return DrxEnums.ResultStatus.kOk;
+        }
+
+        // Whether the tag holds an owner's id in idParameter and that element is no longer in the
+        // project.
+        private static bool isOwnerGone(Autodesk.Revit.DB.Element tag, DrxEnums.Parameters idParameter)
+        {
+            int id = 0;
+            return DrxParameters.DrxParametersManager.instance().getParameter(tag, idParameter, ref id) == DrxEnums.ResultStatus.kOk
+                && id > 0 && tag.Document.GetElement(new Autodesk.Revit.DB.ElementId(id)) == null;
         }
     }
 }

@@ -451,20 +451,6 @@ namespace Jalranix.DrxDataManagers
             return mExportedRooms.find(room.Id.IntegerValue);
         }
 
-        /// <summary>
-        /// Whether this export created or moved the schedule tag. (Written for the export's purge
-        /// of unused tags, beside markFloorAreaScheduleTagExported.)
-        /// </summary>
-        public bool isFloorAreaScheduleTagExported(Element scheduleTag)
-        {
-            if (null == scheduleTag)
-            {
-                return false;
-            }
-
-            return mFloorAreaTags.find(scheduleTag.Id.IntegerValue);
-        }
-
         public ResultStatus markFloorAreaScheduleTagExported(Element scheduleTag)
         {
             if (null == scheduleTag)

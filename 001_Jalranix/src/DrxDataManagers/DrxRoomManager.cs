@@ -130,7 +130,7 @@ namespace Jalranix.DrxDataManagers
       /// <summary>
       /// Computes the rooms of the calculation type's selection (all rooms of the project when it
       /// selects none), writes their areas to them, computes its room groups, exports both to the
-      /// area schedules and marks the calculation done (in the options kept in the project).
+      /// area schedules when it generates project data and marks the calculation done (in the options kept in the project).
       /// </summary>
       public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
       {
@@ -158,20 +158,24 @@ namespace Jalranix.DrxDataManagers
                   }
                }
                DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = areaCalculationType;
-               // The selection's room groups sum their rooms' areas; then the rows of the rooms
-               // and groups go to the area schedules (the export's purge takes the tags whose data
-               // no longer exports), as the calculation's last step.
+               // The selection's room groups sum their rooms' areas; then, when the calculation
+               // type generates project data, the rows of the rooms and groups go to the area
+               // schedules (the export's purge takes its tags whose room or group is gone), as the
+               // calculation's last step.
                foreach (Element roomGroup in areaCalculationType.Selection.RoomGroups)
                {
                   DrxRoomGroupData roomGroupData = null;
                   DrxRoomGroupManager.instance().getRoomGroupData(roomGroup, false, ref roomGroupData);
                }
                DrxRoomGroupManager.instance().computeRoomGroupDatas();
-               using (DrxAlgorithmExportToSchedule export = new DrxAlgorithmExportToSchedule())
+               if (areaCalculationType.ExportToSchedule.isSetFlag((uint)AreaBookExportToSchedule.kGenerateProjectData))
                {
-                  if (export.init() != ResultStatus.kOk || export.run() != ResultStatus.kOk)
-                     status = ResultStatus.kFail;
-                  export.end();
+                  using (DrxAlgorithmExportToSchedule export = new DrxAlgorithmExportToSchedule())
+                  {
+                     if (export.init() != ResultStatus.kOk || export.run() != ResultStatus.kOk)
+                        status = ResultStatus.kFail;
+                     export.end();
+                  }
                }
                completeAreaCalculation();
                // The calculation ran: the options kept in the project say so (Output reads it).

@@ -211,6 +211,37 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // Options: after Change... to DIN 277 (Germany) the grid shows the new standard's options;
+        // Height line 1 typed there (2.5 m, in feet 8.2021) is what the project keeps on OK.
+        [Fact]
+        public void OptionsKeepAValueTypedAfterChange()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    Dialogs.Press(form, "btnChange");
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray lines = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref lines, "Height lines");
+                    grid.CurrentCell = grid.getCell((DrxPropertyBase)lines.get("Height line 1"));
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "2.5";
+                    grid.EndEdit();
+                    Dialogs.Press(form, "OK");
+                })), form =>
+                {
+                    Dialogs.Find<ComboBox>(form, "mComboBoxStandard").Text = "DIN 277 (Germany)";
+                    Dialogs.Press(form, "OK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationOptionsCmd()));
+                string[] kept = uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("AreaCalculationInternationalOptions").AsString().Split(';');
+                Assert.Equal("152", kept[0]);
+                Assert.Equal(2.5 / 0.3048, double.Parse(kept[1], System.Globalization.CultureInfo.InvariantCulture), 9);
+            });
+        }
+
         // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
         // row of the chain the line is joined into (300 ft2, 27.87 m2).
         [Fact]

@@ -323,7 +323,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -334,7 +334,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -351,7 +351,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -362,7 +362,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -379,7 +379,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -390,7 +390,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -407,7 +407,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -418,7 +418,7 @@ namespace Jalranix.DrxData.DrxDeu
             switch (vStatus)
             {
                case Jalranix.DrxEnums.ResultStatus.kOk:
-               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
+               case Jalranix.DrxEnums.ResultStatus.kNotModified:
                   //No Error
                   //No Warnings - no such indication
                   break;
