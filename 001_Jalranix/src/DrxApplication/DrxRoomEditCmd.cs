@@ -31,51 +31,56 @@ namespace Jalranix.DrxApplication
         }
 
         /// <summary>
-        /// Edits the selected room (or the one the user picks): its data in the room edit dialog,
-        /// written back to the room on OK. (Written from the command's dialog and data: the
-        /// decompiled command came without it.)
+        /// Edits each selected room (or the one the user picks) in turn: its data in the room edit
+        /// dialog, written back to the room on OK; a cancelled dialog cancels the command.
+        /// (Written from the command's dialog and data: the decompiled command came without it.)
         /// </summary>
         public override Result run()
         {
             UIDocument uiDocument = Jalranix.DrxUtils.DrxContext.currentContext().uiDocument();
             if (uiDocument == null)
                 return Result.Failed;
-            Room room = null;
+            System.Collections.Generic.List<Room> rooms = new System.Collections.Generic.List<Room>();
             foreach (ElementId id in uiDocument.Selection.GetElementIds())
             {
-                room = uiDocument.Document.GetElement(id) as Room;
-                if (room != null)
-                    break;
+                Room selected = uiDocument.Document.GetElement(id) as Room;
+                if (selected != null)
+                    rooms.Add(selected);
             }
-            if (room == null)
+            if (rooms.Count == 0)
             {
                 try
                 {
-                    room = uiDocument.Document.GetElement(uiDocument.Selection.PickObject(ObjectType.Element)) as Room;
+                    rooms.Add(uiDocument.Document.GetElement(uiDocument.Selection.PickObject(ObjectType.Element)) as Room);
                 }
                 catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                 {
                     return Result.Cancelled;
                 }
-                if (room == null)
+                if (rooms[0] == null)
                     return Result.Failed;
             }
 
-            PrilavelRoomData roomData = null;
-            if (DrxRoomManager.instance().getRoomData(room, ref roomData) != ResultStatus.kOk || roomData == null)
-                return Result.Failed;
-            using (DrxUiEditRoom dialog = new DrxUiEditRoom(roomData, DrxPrompt.mDefaultData))
+            foreach (Room room in rooms)
             {
-                if (dialog.showDialog() != System.Windows.Forms.DialogResult.OK)
-                    return Result.Cancelled;
-                // The number and name typed in their fields, with the grids.
-                dialog.getDataFromDialog(false, roomData);
+                PrilavelRoomData roomData = null;
+                if (DrxRoomManager.instance().getRoomData(room, ref roomData) != ResultStatus.kOk || roomData == null)
+                    return Result.Failed;
+                using (DrxUiEditRoom dialog = new DrxUiEditRoom(roomData, DrxPrompt.mDefaultData))
+                {
+                    if (dialog.showDialog() != System.Windows.Forms.DialogResult.OK)
+                        return Result.Cancelled;
+                    // The number and name typed in their fields, with the grids.
+                    dialog.getDataFromDialog(false, roomData);
+                }
+                using (Jalranix.DrxData.DrxPersistencyContext context = new Jalranix.DrxData.DrxPersistencyContext(PersistencyType.kXML))
+                {
+                    context.Element = room;
+                    if (roomData.setParameters(context) != ResultStatus.kOk)
+                        return Result.Failed;
+                }
             }
-            using (Jalranix.DrxData.DrxPersistencyContext context = new Jalranix.DrxData.DrxPersistencyContext(PersistencyType.kXML))
-            {
-                context.Element = room;
-                return (roomData.setParameters(context) == ResultStatus.kOk) ? Result.Succeeded : Result.Failed;
-            }
+            return Result.Succeeded;
         }
 
         public override string name()

@@ -131,7 +131,8 @@ namespace Jalranix.Tests.p001
         // Runs Calculate as its button does: the dialog's selection button opens the room
         // selection (from the form's own message loop, as a click does), where all rooms and room
         // groups are checked; the project data of the given kinds ("room", "roomgroup") is
-        // generated (confirmed where it was off); Compute, then OK.
+        // generated (confirmed where it was off), none (switched off) with no kinds given;
+        // Compute, then OK.
         internal static Result calculate(UIApplication uiapp, params string[] generate)
         {
             Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
@@ -141,7 +142,9 @@ namespace Jalranix.Tests.p001
                 grid.PropertyArrayArray.getPropertyArray(ref selection, "Selection");
                 ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
                 grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
-                foreach (string kind in new[] { "project data" }.Concat(generate))
+                if (generate.Length == 0)
+                    grid.getCell((DrxPropertyBase)projectData.get("Generate project data")).Value = false;
+                foreach (string kind in (generate.Length > 0 ? new[] { "project data" } : new string[0]).Concat(generate))
                 {
                     DataGridViewCell cell = grid.getCell((DrxPropertyBase)projectData.get("Generate " + kind));
                     if (kind == "project data" && !(bool)cell.Value)

@@ -69,12 +69,12 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Edit Rooms shows the selected room's name and number and offers the room assignment
-        // types of the family as room types; what is typed or chosen and confirmed with OK (a
-        // room factor typed into its cell too) is written to the room, with the room's area data
-        // in its shared parameters.
+        // Edit Rooms shows each selected room's name and number in turn and offers the room
+        // assignment types of the family as room types; what is typed or chosen and confirmed with
+        // OK (a room factor typed into its cell too) is written to that room, with the room's area
+        // data in its shared parameters.
         [Fact]
-        public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
+        public void EditRoomsWritesTheConfirmedDataToEachSelectedRoom()
         {
             withApp(Rooms, uiapp =>
             {
@@ -95,8 +95,14 @@ namespace Jalranix.Tests.p001
                     grid.EditingControl.Text = "50";
                     grid.EndEdit();
                     Dialogs.Press(form, "btnOK");
+                }, form =>
+                {
+                    Assert.Equal("Kitchen", Dialogs.Find<ComboBox>(form, "cmbName").Text);
+                    Dialogs.Find<TextBox>(form, "edtNumber").Text = "106";
+                    Dialogs.Press(form, "btnOK");
                 });
-                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 201));
+                Assert.Equal("106", uiapp.ActiveUIDocument.Document.GetElement(new ElementId(201)).get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Element room = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200));
                 Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
@@ -308,9 +314,32 @@ namespace Jalranix.Tests.p001
             });
         }
 
+        // Calculate without project data writes the rooms' areas (Office 20 x 10, Kitchen 10 x 10)
+        // and leaves the area schedule tags as they are; with the rooms' project data it places a
+        // tag for each room, keeps the model's own tags (410, 411) and purges the one whose room
+        // (299) is gone.
+        [Fact]
+        public void CalculatePurgesOnlyTheTagsWhoseRoomIsGone()
+        {
+            string gone = "<instance id=\"412\" symbol=\"341\" level=\"20\" point=\"40,5,0\"><param name=\"AB Room ID\" guid=\"70546a10-d2f9-4013-96eb-32fff5f66fcf\" type=\"int\" value=\"299\"/></instance>";
+            withApp(Rooms.Replace("<family id=\"350\"", gone + "<family id=\"350\""), uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                Func<int[]> tags = () => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
+                    .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id.IntegerValue).OrderBy(i => i).ToArray();
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp));
+                Assert.Equal(200.0, document.GetElement(new ElementId(200)).LookupParameter("Real Area").AsDouble(), 9);
+                Assert.Equal(100.0, document.GetElement(new ElementId(201)).LookupParameter("Real Area").AsDouble(), 9);
+                Assert.Equal(new[] { 410, 411, 412 }, tags());
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
+                Assert.Equal(4, tags().Length);
+                Assert.Equal(new[] { 410, 411 }, tags().Take(2));
+            });
+        }
+
         // After a calculation that generated the rooms' project data (their area schedule tags
-        // placed anew, the two the model held purged), Show/Hide IDs hides the area book's tags in
-        // the active view on its first press and shows them again on the next.
+        // placed beside the two the model held), Show/Hide IDs hides the area book's tags in the
+        // active view on its first press and shows them again on the next.
         [Fact]
         public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
         {
@@ -321,8 +350,8 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
                 ElementId[] tags = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
                     .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id).ToArray();
-                Assert.Equal(2, tags.Length);
-                Assert.DoesNotContain(new ElementId(410), tags);
+                Assert.Equal(4, tags.Length);
+                Assert.Contains(new ElementId(410), tags);
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
                 Assert.False(plan.IsHidden(new ElementId(420)));

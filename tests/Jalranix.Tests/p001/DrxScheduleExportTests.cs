@@ -64,31 +64,5 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(1, anchor(document, 32));
             });
         }
-
-        // An export to schedule of a calculation that exports nothing purges the schedule tags
-        // left in the project.
-        [Fact]
-        public void ExportToSchedulePurgesTagsNoDataExports()
-        {
-            withModel(Tags, document =>
-            {
-                DrxAreaTagManager.instance().resetTagsCache();
-                DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = new DrxAreaCalculationType();
-                try
-                {
-                    using (DrxAlgorithmExportToSchedule algorithm = new DrxAlgorithmExportToSchedule())
-                    {
-                        Assert.Equal(ResultStatus.kOk, algorithm.init());
-                        Assert.Equal(ResultStatus.kOk, algorithm.run());
-                    }
-                    Assert.Null(document.GetElement(new ElementId(40)));
-                }
-                finally
-                {
-                    DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType = null;
-                    DrxAreaTagManager.instance().resetTagsCache();
-                }
-            });
-        }
     }
 }
