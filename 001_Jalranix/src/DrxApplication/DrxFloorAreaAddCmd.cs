@@ -28,9 +28,9 @@ namespace Jalranix.DrxApplication
 
         /// <summary>
         /// The floor area tag's location is picked first and the floor area made there; the floor
-        /// area dialog then edits its floor data, which the floor area algorithm computes and
-        /// writes to that tag (the manager's valid floor area). A cancelled pick cancels the
-        /// command, a cancelled dialog takes the tag away again.
+        /// area dialog then edits its floor data, which the floor area algorithm computes; on OK
+        /// the floor data is written to that tag. A cancelled pick cancels the command, a
+        /// cancelled dialog takes the tag away again.
         /// </summary>
         public override Result run()
         {
@@ -57,7 +57,12 @@ namespace Jalranix.DrxApplication
                     return Result.Cancelled;
                 }
             }
-            return Result.Succeeded;
+            // The floor data as the dialog left it goes to the tag.
+            using (Jalranix.DrxData.DrxPersistencyContext context = new Jalranix.DrxData.DrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                context.Element = floorArea;
+                return (floorData.setParameters(context) == ResultStatus.kOk) ? Result.Succeeded : Result.Failed;
+            }
         }
 
         public override string name()

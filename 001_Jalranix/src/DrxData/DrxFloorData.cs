@@ -125,8 +125,8 @@ namespace Jalranix.DrxData
       }
 
       /// <summary>
-      /// Reads the three totals' country data back from the floor area tag (as setParameters
-      /// writes it).
+      /// Reads the three totals back from the floor area tag (as setParameters writes them), with
+      /// their country data.
       /// </summary>
       public override ResultStatus getParameters(DrxPersistencyContext context)
       {
@@ -135,15 +135,31 @@ namespace Jalranix.DrxData
          if (context.Type != PersistencyType.kElementParameters)
             return ResultStatus.kOk;
 
+         string text = null;
+         DrxParametersManager.instance().getParameter(context.Element, Parameters.kParACIGenericAnnotationExtendedData, ref text);
+         foreach (string entry in (text ?? "").Split(';'))
+         {
+            string[] pair = entry.Split('=');
+            double area;
+            if (pair.Length == 2 && double.TryParse(pair[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out area))
+            {
+               foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
+                  if (pair[0].Trim() == total.GFAType.ToString().Substring(1))
+                     total.Area = area;
+            }
+         }
          foreach (DrxCustomData data in totalsCustomData())
             data.getParameters(context);
          return ResultStatus.kOk;
       }
 
       /// <summary>
-      /// Writes the three totals' country data to the floor area tag (the DIN 277-2016 enclosure
-      /// areas are named parameters of its family); the rows' schedule parameters are written by
-      /// the calculation's schedule export onto the area schedule tags.
+      /// Writes the floor area to its tag: the three totals and the rows of gross, construction
+      /// and net floor area (name and area, the gross ones with their sign) to the tag's generic
+      /// annotation data, which every standard's tag has, as "GFA=326.25; CFA=0; NRA=0; GFA
+      /// area1=+326.25" (areas in square feet, the net rows by room number); the totals' country data to the parameters its
+      /// family names (the DIN 277-2016 enclosure areas). The rows' schedule parameters are written
+      /// by the calculation's schedule export onto the area schedule tags.
       /// </summary>
       public override ResultStatus setParameters(DrxPersistencyContext context)
       {
@@ -152,9 +168,29 @@ namespace Jalranix.DrxData
          if (context.Type != PersistencyType.kElementParameters)
             return ResultStatus.kOk;
 
+         System.Collections.Generic.List<string> entries = new System.Collections.Generic.List<string>();
+         foreach (DrxFloorDataBase total in new[] { mGFAData, mCFAData, mNFAData })
+            entries.Add(total.GFAType.ToString().Substring(1) + "=" + format(total.Area, false));
+         for (int i = 0; i < mGFASelectionData.size(); i++)
+            if (mGFASelectionData.getAt(i) is DrxFloorAreaGFAData row)
+               entries.Add(row.Name + "=" + format(row.Sign == YesNo.kYes ? row.Area : -row.Area, true));
+         for (int i = 0; i < mCFASelectionData.size(); i++)
+            if (mCFASelectionData.getAt(i) is DrxFloorAreaCFAData row)
+               entries.Add(row.Name + "=" + format(row.Area, false));
+         for (int i = 0; i < mNFASelectionData.size(); i++)
+            if (mNFASelectionData.getAt(i) is PrilavelRoomData room)
+               entries.Add("NFA " + room.Number + "=" + format(room[AreaCalculationType.kReal], false));
+         ResultStatus status = DrxParametersManager.instance().setParameter(context.Element, Parameters.kParACIGenericAnnotationExtendedData, string.Join("; ", entries));
+
          foreach (DrxCustomData data in totalsCustomData())
             data.setParameters(context);
-         return ResultStatus.kOk;
+         return status;
+      }
+
+      static string format(double area, bool bSigned)
+      {
+         string text = area.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture);
+         return (bSigned && area >= 0.0) ? "+" + text : text;
       }
 
       protected override void Dispose(bool disposing)

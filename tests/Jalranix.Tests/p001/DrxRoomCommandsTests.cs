@@ -159,7 +159,7 @@ namespace Jalranix.Tests.p001
         // elements on two walls adds a construction floor area row each (30 x 0.6562 = 19.69 ft2,
         // 1.83 m2; 10 x 0.6562 = 6.56 ft2, 0.61 m2); its net floor area rows (the project's rooms,
         // added with the net floor area's selection) are built without the room edit's lists. The
-        // floor area's tag stands there in the plan.
+        // floor area's tag stands there in the plan and keeps its totals and rows (in ft2).
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
@@ -190,6 +190,9 @@ namespace Jalranix.Tests.p001
                     .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
                 Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
                 Assert.Equal(500, tag.OwnerViewId.IntegerValue);
+                string kept = tag.LookupParameter("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION").AsString();
+                Assert.StartsWith("GFA=326.248; CFA=26.248; ", kept);
+                Assert.Contains("; GFA area1=+326.248; CFA lines1=19.686; CFA lines2=6.562", kept);
             });
         }
 
@@ -218,23 +221,32 @@ namespace Jalranix.Tests.p001
         }
 
         // Options: after Change... to DIN 277 (Germany) the grid shows the new standard's options;
-        // Height line 1 typed there (2.5 m, in feet 8.2021) is what the project keeps on OK.
+        // a text that is no length ("abc") typed in Height line 1 is refused with the base
+        // library's message, and 2.5 (m, in feet 8.2021) typed then is what the project keeps on OK.
         [Fact]
         public void OptionsKeepAValueTypedAfterChange()
         {
             withApp(Rooms, uiapp =>
             {
-                uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
+                System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+                uiapp.DialogBoxShowing += (s, e) =>
+                {
+                    messages.Add(((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).Message);
+                    ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
+                };
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
                     Dialogs.Press(form, "btnChange");
                     DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
                     DrxPropertyArray lines = null;
                     grid.PropertyArrayArray.getPropertyArray(ref lines, "Height lines");
-                    grid.CurrentCell = grid.getCell((DrxPropertyBase)lines.get("Height line 1"));
-                    grid.BeginEdit(true);
-                    grid.EditingControl.Text = "2.5";
-                    grid.EndEdit();
+                    foreach (string typed in new[] { "abc", "2.5" })
+                    {
+                        grid.CurrentCell = grid.getCell((DrxPropertyBase)lines.get("Height line 1"));
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = typed;
+                        grid.EndEdit();
+                    }
                     Dialogs.Press(form, "OK");
                 })), form =>
                 {
@@ -245,6 +257,7 @@ namespace Jalranix.Tests.p001
                 string[] kept = uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("AreaCalculationInternationalOptions").AsString().Split(';');
                 Assert.Equal("152", kept[0]);
                 Assert.Equal(2.5 / 0.3048, double.Parse(kept[1], System.Globalization.CultureInfo.InvariantCulture), 9);
+                Assert.Contains("The value could not be read.", messages);
             });
         }
 
@@ -311,6 +324,27 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomGroupEditCmd(), 420, 200));
                 Assert.Equal(new[] { 25.0 }, groupTag(uiapp, 420).GetLeaders().Select(l => l.End.X));
                 Assert.Equal("Ground", groupTag(uiapp, 420).LookupParameter("Room Group Name").AsString());
+            });
+        }
+
+        // A calculation type made with Duplicate... in the calculation dialog is listed by the next
+        // Calculate of the same run.
+        [Fact]
+        public void CalculateListsTheTypeDuplicatedBefore()
+        {
+            withApp(Rooms, uiapp =>
+            {
+                string[] types = null;
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    Dialogs.Answer(duplicate => { Dialogs.Find<TextBox>(duplicate, "mTextBoxName").Text = "Upper floors"; Dialogs.Press(duplicate, "OK"); });
+                    Dialogs.Press(form, "mButtonDuplicate");
+                    Dialogs.Press(form, "OK");
+                })));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationCmd()));
+                Dialogs.Answer(form => { types = Dialogs.Find<ComboBox>(form, "mComboBoxType").Items.Cast<string>().ToArray(); Dialogs.Press(form, "Cancel"); });
+                run(uiapp, new DrxAreaCalculationCmd());
+                Assert.Contains("Upper floors", types);
             });
         }
 
