@@ -155,11 +155,11 @@ namespace Jalranix.DrxData
 
       /// <summary>
       /// Writes the floor area to its tag: the three totals and the rows of gross, construction
-      /// and net floor area (name and area, the gross ones with their sign) to the tag's generic
-      /// annotation data, which every standard's tag has, as "GFA=326.25; CFA=0; NRA=0; GFA
-      /// area1=+326.25" (areas in square feet, the net rows by room number); the totals' country data to the parameters its
-      /// family names (the DIN 277-2016 enclosure areas). The rows' schedule parameters are written
-      /// by the calculation's schedule export onto the area schedule tags.
+      /// and net floor area (name and area, the gross ones with their sign, the net ones by room
+      /// number) to the tag's generic annotation data, which every standard's tag has, as
+      /// "GFA=326.25; CFA=0; NRA=0; GFA area1=+326.25" (square feet); the totals' country data to
+      /// the parameters its family names (the DIN 277-2016 enclosure areas). The rows' schedule
+      /// parameters are written by the calculation's schedule export onto the area schedule tags.
       /// </summary>
       public override ResultStatus setParameters(DrxPersistencyContext context)
       {
@@ -179,7 +179,7 @@ namespace Jalranix.DrxData
                entries.Add(row.Name + "=" + format(row.Area, false));
          for (int i = 0; i < mNFASelectionData.size(); i++)
             if (mNFASelectionData.getAt(i) is PrilavelRoomData room)
-               entries.Add("NFA " + room.Number + "=" + format(room[AreaCalculationType.kReal], false));
+               entries.Add("NRA " + room.Number + "=" + format(room[AreaCalculationType.kReal], false));
          ResultStatus status = DrxParametersManager.instance().setParameter(context.Element, Parameters.kParACIGenericAnnotationExtendedData, string.Join("; ", entries));
 
          foreach (DrxCustomData data in totalsCustomData())
