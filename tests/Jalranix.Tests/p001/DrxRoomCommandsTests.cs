@@ -48,13 +48,13 @@ namespace Jalranix.Tests.p001
             return command.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
         }
 
-        // Edit Rooms shows the selected room's name and number, its sub-area (one row) and the plan
-        // views to pick manual sub-areas in, and offers the room assignment types of the family as
-        // room types; what is typed or chosen and confirmed with OK (a
-        // room factor typed into its cell too) is written to the room, with the room's area data
-        // in its shared parameters.
+        // Edit Rooms shows each selected room's name and number in turn, its sub-area (one row) and
+        // the plan views to pick manual sub-areas in, and offers the room assignment types of the
+        // family as room types; what is typed or chosen and confirmed with OK (a room factor typed
+        // into its cell too) is written to that room, with the room's area data in its shared
+        // parameters.
         [Fact]
-        public void EditRoomsWritesTheConfirmedDataToTheSelectedRoom()
+        public void EditRoomsWritesTheConfirmedDataToEachSelectedRoom()
         {
             Host.Open(Rooms, uiapp =>
             {
@@ -77,8 +77,14 @@ namespace Jalranix.Tests.p001
                     grid.EditingControl.Text = "50";
                     grid.EndEdit();
                     Dialogs.Press(form, "btnOK");
+                }, form =>
+                {
+                    Assert.Equal("Kitchen", Dialogs.Find<ComboBox>(form, "cmbName").Text);
+                    Dialogs.Find<TextBox>(form, "edtNumber").Text = "106";
+                    Dialogs.Press(form, "btnOK");
                 });
-                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 201));
+                Assert.Equal("106", uiapp.ActiveUIDocument.Document.GetElement(new ElementId(201)).get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Element room = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200));
                 Assert.Equal("105", room.get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString());
                 Assert.Equal("Lab", room.get_Parameter(BuiltInParameter.ROOM_NAME).AsString());
@@ -135,8 +141,8 @@ namespace Jalranix.Tests.p001
         // elements on two walls adds a construction floor area row each (30 x 0.6562 = 19.69 ft2,
         // 1.83 m2; 10 x 0.6562 = 6.56 ft2, 0.61 m2); its net floor area rows (the project's rooms,
         // added with the net floor area's selection) are built without the room edit's lists. The
-        // floor area's tag stands there in the plan. The dialog offers the plan views to select in
-        // (no 3D view), the active one chosen.
+        // floor area's tag stands there in the plan and keeps its totals and rows (in ft2). The
+        // dialog offers the plan views to select in (no 3D view), the active one chosen.
         [Fact]
         public void AddFloorAreaPlacesItsTagAtThePickedPoint()
         {
@@ -173,6 +179,9 @@ namespace Jalranix.Tests.p001
                     .Cast<AnnotationSymbol>().Single(t => t.AnnotationSymbolType.Id.IntegerValue == 351);
                 Assert.True(new XYZ(5, 5, 0).IsAlmostEqualTo((tag.Location as LocationPoint).Point));
                 Assert.Equal(500, tag.OwnerViewId.IntegerValue);
+                string kept = tag.LookupParameter("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION").AsString();
+                Assert.StartsWith("GFA=326.248; CFA=26.248; ", kept);
+                Assert.Contains("; GFA area1=+326.248; CFA lines1=19.686; CFA lines2=6.562", kept);
             }, new DrxAreaCalculationApp());
         }
 
@@ -197,6 +206,47 @@ namespace Jalranix.Tests.p001
                 Parameter gross = new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(AnnotationSymbol))
                     .Select(t => t.LookupParameter("GFA Regular Case R")).Single(p => p != null);
                 Assert.Equal(326.25, gross.AsDouble(), 2);
+            }, new DrxAreaCalculationApp());
+        }
+
+        // Options: after Change... to DIN 277 (Germany) the grid shows the new standard's options;
+        // a text that is no length ("abc") typed in Height line 1 is refused with the base
+        // library's message, and 2.5 (m, in feet 8.2021) typed then is what the project keeps on OK.
+        [Fact]
+        public void OptionsKeepAValueTypedAfterChange()
+        {
+            Host.Open(Rooms, uiapp =>
+            {
+                System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+                uiapp.DialogBoxShowing += (s, e) =>
+                {
+                    messages.Add(((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).Message);
+                    ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.CommandLink1);
+                };
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    Dialogs.Press(form, "btnChange");
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray lines = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref lines, "Height lines");
+                    foreach (string typed in new[] { "abc", "2.5" })
+                    {
+                        grid.CurrentCell = grid.getCell((DrxPropertyBase)lines.get("Height line 1"));
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = typed;
+                        grid.EndEdit();
+                    }
+                    Dialogs.Press(form, "OK");
+                })), form =>
+                {
+                    Dialogs.Find<ComboBox>(form, "mComboBoxStandard").Text = "DIN 277 (Germany)";
+                    Dialogs.Press(form, "OK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationOptionsCmd()));
+                string[] kept = uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("AreaCalculationInternationalOptions").AsString().Split(';');
+                Assert.Equal("152", kept[0]);
+                Assert.Equal(2.5 / 0.3048, double.Parse(kept[1], System.Globalization.CultureInfo.InvariantCulture), 9);
+                Assert.Contains("The value could not be read.", messages);
             }, new DrxAreaCalculationApp());
         }
 
@@ -266,9 +316,53 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // A calculation type made with Duplicate... in the calculation dialog is listed by the next
+        // Calculate of the same run.
+        [Fact]
+        public void CalculateListsTheTypeDuplicatedBefore()
+        {
+            Host.Open(Rooms, uiapp =>
+            {
+                string[] types = null;
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                {
+                    Dialogs.Answer(duplicate => { Dialogs.Find<TextBox>(duplicate, "mTextBoxName").Text = "Upper floors"; Dialogs.Press(duplicate, "OK"); });
+                    Dialogs.Press(form, "mButtonDuplicate");
+                    Dialogs.Press(form, "OK");
+                })));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationCmd()));
+                Dialogs.Answer(form => { types = Dialogs.Find<ComboBox>(form, "mComboBoxType").Items.Cast<string>().ToArray(); Dialogs.Press(form, "Cancel"); });
+                run(uiapp, new DrxAreaCalculationCmd());
+                Assert.Contains("Upper floors", types);
+            }, new DrxAreaCalculationApp());
+        }
+
+        // Calculate without project data writes the rooms' areas (Office 20 x 10, Kitchen 10 x 10)
+        // and leaves the area schedule tags as they are; with the rooms' project data it places a
+        // tag for each room, keeps the model's own tags (410, 411) and purges the one whose room
+        // (299) is gone.
+        [Fact]
+        public void CalculatePurgesOnlyTheTagsWhoseRoomIsGone()
+        {
+            string gone = "<instance id=\"412\" symbol=\"341\" level=\"20\" point=\"40,5,0\"><param name=\"AB Room ID\" guid=\"70546a10-d2f9-4013-96eb-32fff5f66fcf\" type=\"int\" value=\"299\"/></instance>";
+            Host.Open(Rooms.Replace("<family id=\"350\"", gone + "<family id=\"350\""), uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                Func<int[]> tags = () => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
+                    .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id.IntegerValue).OrderBy(i => i).ToArray();
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp));
+                Assert.Equal(200.0, document.GetElement(new ElementId(200)).LookupParameter("Real Area").AsDouble(), 9);
+                Assert.Equal(100.0, document.GetElement(new ElementId(201)).LookupParameter("Real Area").AsDouble(), 9);
+                Assert.Equal(new[] { 410, 411, 412 }, tags());
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
+                Assert.Equal(4, tags().Length);
+                Assert.Equal(new[] { 410, 411 }, tags().Take(2));
+            }, new DrxAreaCalculationApp());
+        }
+
         // After a calculation that generated the rooms' project data (their area schedule tags
-        // placed anew, the two the model held purged), Show/Hide IDs hides the area book's tags in
-        // the active view on its first press and shows them again on the next.
+        // placed beside the two the model held), Show/Hide IDs hides the area book's tags in the
+        // active view on its first press and shows them again on the next.
         [Fact]
         public void ShowHideIDsHidesTheTagsThenShowsThemAgain()
         {
@@ -279,8 +373,8 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "room"));
                 ElementId[] tags = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance))
                     .Where(e => e.GetTypeId().IntegerValue == 341).Select(e => e.Id).ToArray();
-                Assert.Equal(2, tags.Length);
-                Assert.DoesNotContain(new ElementId(410), tags);
+                Assert.Equal(4, tags.Length);
+                Assert.Contains(new ElementId(410), tags);
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaToggleIDsCmd()));
                 Assert.All(tags, id => Assert.True(plan.IsHidden(id)));
                 Assert.False(plan.IsHidden(new ElementId(420)));
