@@ -805,7 +805,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             context.IntValue = 0;
         }
       }
-      else if (processType == ProcessType.kUiCanBeOverriden)
+      else if (processType == ProcessType.kUiPropertyResettable)
       {
         int contextOverride = -1;
 
@@ -1946,7 +1946,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                 // when the edited boolean value is false and the field is resettable. ValueCurrent
                 // must be a bool or the cast throws.
                 uiPropertyGridView.setStatus(property, PropertyStatus.kUiReadOnly, (consultContext.IntValue == 1));
-                result = process(ProcessType.kUiCanBeOverriden, consultContext);
+                result = process(ProcessType.kUiPropertyResettable, consultContext);
 
                 uiPropertyGridView.setStatus(property, PropertyStatus.kForceValueModified, (((bool)propertyValue.ValueCurrent) == false && consultContext.IntValue == 1));
               }

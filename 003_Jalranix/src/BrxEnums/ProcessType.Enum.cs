@@ -206,6 +206,9 @@ namespace Jalranix.BrxEnums
         kSyncQuantityDataWithComponentData,
         kTestAssociativity,
         kTransform,
+        // Whether a property offers a reset: the data asks its field definition, which may ask
+        // the data back (kUiCanBeOverriden).
+        kUiPropertyResettable,
         kUpdate,
         kUpdateBackgroundColor,
         kUpdateChildPosition,

@@ -61,8 +61,9 @@ namespace Jalranix.BrxUi
 				for (int i = 0; i < count; ++i)
 				{
 					EFilterCategory filterCatType = (EFilterCategory)filterCategories[i];
-					// Categories 24 to 31 are skipped in the project total.
-					if ((int)filterCatType >= 24 && (int)filterCatType <= 31)
+					// Categories 24 to 30, the openings by kind, are skipped in the project total
+					// (kOpenings counts them all).
+					if ((int)filterCatType >= 24 && (int)filterCatType <= 30)
 					{
 						continue;
 					}
@@ -706,7 +707,10 @@ namespace Jalranix.BrxUi
 		protected void updateGridCtrl(BrxArray dataArray)
 		{
 			mGridBbi.clear(false);
-			if (dataArray == null)
+			// A group node (a level or the project, walls, ceilings, roofs) holds no elements of
+			// its own: the elements of its sub-categories are of several kinds, which one set of
+			// columns cannot show, and the grid stays empty with the group's message.
+			if (dataArray == null || (mTreeCategory.SelectedNode?.Tag as BrxUiBuildingBookCategoryTreeData)?.DataArray == null)
 			{
 				return;
 			}

@@ -308,6 +308,7 @@ namespace Jalranix.BrxUi
 						// one, it is enabled.
 						byte overrideSupportEnabled = (byte)((currentEditedCalculationType != null && !currentEditedCalculationType.UiUpdated) ? 0u : 1u);
 						mGridBbi.OverrideSupportEnabled = (overrideSupportEnabled != 0);
+						mGridBbi.ShowMessageWhenEmpty = true;
 						this.grdProjectSummary.ShowMessageWhenEmpty = true;
 						this.grdProjectSummary.MessageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForMultiSelection");
 						mTreeCategory.expandToLevel(2);
