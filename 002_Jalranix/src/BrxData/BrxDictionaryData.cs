@@ -157,13 +157,63 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// Reads the items stored with the project information. The items store nothing of their
-		/// own (their getParameters reads nothing), so none are read and open makes the default
-		/// item (written from its caller).
+		/// Reads the items stored with the project information (the context's element), in the
+		/// dictionary's parameter, as setParameters writes them. Nothing stored leaves the list
+		/// empty, and open makes the default item.
 		/// </summary>
 		public override ResultStatus getParameters(BrxPersistencyContext context)
 		{
-			return ResultStatus.kOk;
+			if (context == null || context.Element == null)
+			{
+				return ResultStatus.kInvalidInput;
+			}
+			if (checkParameterDefinition(false) != ResultStatus.kOk || mWorkWithData == null)
+			{
+				return ResultStatus.kOk;
+			}
+			using (BrxParameterBufferData buffer = new BrxParameterBufferData())
+			{
+				int version = 0;
+				if (buffer.beginGetParameters(context.Element, mParameterDefinition, ref version) != ResultStatus.kOk)
+				{
+					return ResultStatus.kOk;
+				}
+				// Each item is made from the work-with data and reads itself.
+				mDictionaryItems.DefaultData = mWorkWithData;
+				ResultStatus resultStatus = buffer.getParameter(mDictionaryItems, context);
+				for (int i = 0, size = mDictionaryItems.size(); i < size; i++)
+				{
+					BrxDictionaryItemData item = mDictionaryItems.getAt(i) as BrxDictionaryItemData;
+					if (item != null)
+					{
+						item.OwnerDictionary = this;
+					}
+				}
+				return resultStatus == ResultStatus.kOk ? buffer.endGetParameters() : resultStatus;
+			}
+		}
+
+		/// <summary>
+		/// Stores the items with the project information (the context's element), in the
+		/// dictionary's parameter: their number, then each item as it writes itself.
+		/// </summary>
+		public override ResultStatus setParameters(BrxPersistencyContext context)
+		{
+			if (context == null || context.Element == null)
+			{
+				return ResultStatus.kInvalidInput;
+			}
+			ResultStatus resultStatus = checkParameterDefinition(true);
+			if (resultStatus != ResultStatus.kOk)
+			{
+				return resultStatus;
+			}
+			using (BrxParameterBufferData buffer = new BrxParameterBufferData())
+			{
+				buffer.beginSetParameters(1);
+				resultStatus = buffer.addParameter(mDictionaryItems, context);
+				return resultStatus == ResultStatus.kOk ? buffer.endSetParameters(context.Element, mParameterDefinition) : resultStatus;
+			}
 		}
 
 		public override ResultStatus open()

@@ -5,14 +5,21 @@ namespace Jalranix.BrxData
 {
    public partial class BrxHandle : BrxIData, BrxIPersistency, IDisposable
    {
+       /// <summary>
+       /// Reads the id from the context's buffer (as the element id arrays read theirs).
+       /// </summary>
        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
        {
-           return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+           if (context == null || context.BufferData == null)
+               return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+           return context.BufferData.getParameter(ref mId);
        }
 
        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
        {
-           return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+           if (context == null || context.BufferData == null)
+               return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+           return context.BufferData.addParameter(mId);
        }
 
       //

@@ -122,13 +122,67 @@ namespace Jalranix.BrxData
 
 		/// <summary>
 		/// The export to the schedule (kSchedule, BrxAlgorithmExportToSchedule): the calculated
-		/// building data hands its elements' quantities on; other contexts are not written here.
+		/// building data hands its elements' quantities on. In a buffer (the calculation types
+		/// stored with the project, BrxDictionaryData): the type's id, name and settings, as
+		/// getParameters reads them.
 		/// </summary>
 		public override ResultStatus setParameters( BrxPersistencyContext context )
 		{
-			if ( context == null || context.Type != PersistencyType.kSchedule )
+			if ( context != null && context.Type == PersistencyType.kSchedule )
+				return BuildingData.setParameters( context );
+			BrxParameterBufferData buffer = context?.BufferData;
+			if ( buffer == null )
 				return base.setParameters( context );
-			return BuildingData.setParameters( context );
+			getHandle().setParameters( context );
+			buffer.addParameter( msName );
+			buffer.addParameter( (int)mDetailLevel );
+			buffer.addParameter( (int)mConsideredHeightWidth );
+			buffer.addParameter( (int)mOutputFormat );
+			buffer.addParameter( mOutputTemplate?.DisplayName ?? "" );
+			buffer.addParameter( mOutputTemplate?.Path ?? "" );
+			buffer.addParameter( mExportToSchedule.Bits );
+			buffer.addParameter( mbExportToSchedule );
+			buffer.addParameter( mbConsiderExistingParts );
+			buffer.addParameter( mbConsiderWallWrap );
+			buffer.addParameter( mbConsiderStructuralDeck );
+			buffer.addParameter( mbReverseDoorStop );
+			buffer.addParameter( mbIncludeSketch );
+			buffer.addParameter( mExportToScheduleCategoryFilter.Bits );
+			buffer.addParameter( mbExportToScheduleCategoryFilterHideCategoriesNotIncludedAtSelection );
+			buffer.addParameter( mbExportToScheduleCategoryFilterHideCategoriesNotChecked );
+			return mSelectionFilter.setParameters( context );
+		}
+
+		public override ResultStatus getParameters( BrxPersistencyContext context )
+		{
+			BrxParameterBufferData buffer = context?.BufferData;
+			if ( buffer == null )
+				return base.getParameters( context );
+			int detailLevel = (int)mDetailLevel, heightWidth = (int)mConsideredHeightWidth, outputFormat = (int)mOutputFormat;
+			string templateName = null, templatePath = null;
+			ResultStatus status = getHandle().getParameters( context );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref msName );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref detailLevel );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref heightWidth );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref outputFormat );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref templateName );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref templatePath );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( mExportToSchedule.Bits );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbExportToSchedule );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbConsiderExistingParts );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbConsiderWallWrap );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbConsiderStructuralDeck );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbReverseDoorStop );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbIncludeSketch );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( mExportToScheduleCategoryFilter.Bits );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbExportToScheduleCategoryFilterHideCategoriesNotIncludedAtSelection );
+			if ( status == ResultStatus.kOk ) status = buffer.getParameter( ref mbExportToScheduleCategoryFilterHideCategoriesNotChecked );
+			if ( status == ResultStatus.kOk ) status = mSelectionFilter.getParameters( context );
+			mDetailLevel = (ViewDetailLevel)detailLevel;
+			mConsideredHeightWidth = (BuildingBookConsideredHeightWidth)heightWidth;
+			mOutputFormat = (EOutputFormat)outputFormat;
+			mOutputTemplate = new BrxFileInfo( templateName ?? "", templatePath ?? "" );
+			return status;
 		}
 
 		public override ResultStatus updateElementReferences( BrxElementIdClonedArray elementIdClonedArray )

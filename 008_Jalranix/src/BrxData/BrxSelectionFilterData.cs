@@ -90,14 +90,64 @@ namespace Jalranix.BrxData
                 arr.add(typeId);
         }
 
+        /// <summary>
+        /// The element id arrays in the order copyFrom copies them.
+        /// </summary>
+        private BrxElementIdArray[] elementIdArrays()
+        {
+            return new[] { mSelectedWallFamiliesAndTypes, mSelectedStackedWallFamiliesAndTypes, mSelectedCurtainWallFamiliesAndTypes, mSelectedCurtainSystemFamiliesAndTypes,
+                mSelectedCurtainPanelFamiliesAndTypes, mSelectedCurtainMullionFamiliesAndTypes, mSelectedWindowFamiliesAndTypes, mSelectedDoorFamiliesAndTypes,
+                mSelectedFloorFamiliesAndTypes, mSelectedColumnFamiliesAndTypes, mSelectedStructuralColumnFamiliesAndTypes, mSelectedStructuralFramingFamiliesAndTypes,
+                mSelectedTrussesFamiliesAndTypes, mSelectedBeamSystemFamiliesAndTypes, mSelectedCeilingBasicFamiliesAndTypes, mSelectedCeilingCompoundFamiliesAndTypes,
+                mSelectedRoofBasicFamiliesAndTypes, mSelectedRoofGlazingFamiliesAndTypes, mSelectedRoofSoffitFamiliesAndTypes, mSelectedFoundationSlabFamiliesAndTypes,
+                mSelectedIsolatedFoundationFamiliesAndTypes, mSelectedStairFamiliesAndTypes, mSelectedRampFamiliesAndTypes, mSelectedRailingFamiliesAndTypes,
+                mSelectedOpeningGenericModelFamiliesAndTypes, mSelectedLevels, mAllUsedElementFamiliesAndTypes, mAllLevels, mSelectedElements };
+        }
+
+        /// <summary>
+        /// Reads from the context's buffer the settings setParameters writes there (the
+        /// calculation type stored with the project).
+        /// </summary>
         public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+            Jalranix.BrxParameters.BrxParameterBufferData buffer = context?.BufferData;
+            if (buffer == null)
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            int method = (int)mSelectionMethod;
+            ResultStatus status = buffer.getParameter(ref method);
+            mSelectionMethod = (BuildingBookSelectionMethod)method;
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref mbAutocheckNewUsedElementFamiliesAndTypes);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref mbAutocheckNewLevels);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref mbHideUncheckedTypes);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(mElementCategoryChecked.Bits);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref mbNonAssociatedLevelChecked);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref mbNoIsolatedFoundation);
+            foreach (BrxElementIdArray ids in elementIdArrays())
+            {
+                ids.clear();
+                if (status == ResultStatus.kOk) status = ids.getParameters(context);
+            }
+            return status;
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+            Jalranix.BrxParameters.BrxParameterBufferData buffer = context?.BufferData;
+            if (buffer == null)
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            buffer.addParameter((int)mSelectionMethod);
+            buffer.addParameter(mbAutocheckNewUsedElementFamiliesAndTypes);
+            buffer.addParameter(mbAutocheckNewLevels);
+            buffer.addParameter(mbHideUncheckedTypes);
+            buffer.addParameter(mElementCategoryChecked.Bits);
+            buffer.addParameter(mbNonAssociatedLevelChecked);
+            buffer.addParameter(mbNoIsolatedFoundation);
+            ResultStatus status = ResultStatus.kOk;
+            foreach (BrxElementIdArray ids in elementIdArrays())
+            {
+                if (status == ResultStatus.kOk) status = ids.setParameters(context);
+            }
+            return status;
         }
 
         /// <summary>
