@@ -135,6 +135,9 @@ namespace Jalranix.Tests.p008
                 {
                     results = view.GetType().Name;
                     System.Windows.Forms.DataGridView grid = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "mGridBbi");
+                    // The basic walls of Level 1 (a level's node shows no rows of its own).
+                    Jalranix.BrxUi.BrxUiTreeViewExtended tree = Dialogs.Find<Jalranix.BrxUi.BrxUiTreeViewExtended>(view, "mTreeCategory");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
                     resultRows = grid.Rows.Count;
                     families = System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Windows.Forms.DataGridViewRow>(grid.Rows),
                         r => r.Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().First(c => c.HeaderText == "Family").Index].FormattedValue as string).ToList();
@@ -224,6 +227,74 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(200, value(roof, (int)BrxRoofData.EFields.kExteriorSurface), 6);
                 Assert.Equal(200, value(roof, (int)BrxRoofData.EFields.kVolume), 6);
                 Assert.Equal(60, value(roof, (int)BrxRoofData.EFields.kEaveLength), 6);
+            });
+        }
+
+        // Results as the user reads them, with the ceiling of a type without layers (a basic
+        // ceiling, which the calculation lists as invalid): Level 1, selected as the dialog
+        // opens, counts the wall, floor, door and window and the invalid ceiling, and its grid
+        // stays empty; the Windows node shows its window's row, and Level 2's basic roofs their
+        // roof.
+        [Fact]
+        public void ResultsCountTheLevelAndShowACategorysRows()
+        {
+            string model = Model.Replace("<ceilingType id=\"33\" name=\"Ceil 0.1\"><layer width=\"0.1\" function=\"Finish1\" material=\"14\"/></ceilingType>",
+                "<ceilingType id=\"33\" name=\"Ceil 0.1\"/>");
+            withBuildingBook(model, uiapp =>
+            {
+                string valid = null, invalid = null, window = null;
+                int levelRows = -1, roofRows = -1;
+                Dialogs.Answer(style =>
+                {
+                    Dialogs.Press(style, "mButtonCompute");
+                    style.BeginInvoke(new System.Action(() => { Dialogs.Press(style, "mButtonResults"); Dialogs.Press(style, "OK"); }));
+                }, invalidElements => invalidElements.DialogResult = System.Windows.Forms.DialogResult.OK, view =>
+                {
+                    System.Windows.Forms.DataGridView grid = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "mGridBbi");
+                    Jalranix.BrxUi.BrxUiTreeViewExtended tree = Dialogs.Find<Jalranix.BrxUi.BrxUiTreeViewExtended>(view, "mTreeCategory");
+                    valid = Dialogs.Find<System.Windows.Forms.Label>(view, "lblComputedCount").Text;
+                    invalid = Dialogs.Find<System.Windows.Forms.Label>(view, "lblInvalidPartCount").Text;
+                    levelRows = grid.Rows.Count;
+                    tree.SelectedNode = tree.Nodes[0].Nodes.Cast<System.Windows.Forms.TreeNode>().First(n => n.Text == "Windows");
+                    window = grid.Rows[0].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().First(c => c.HeaderText == "Element").Index].FormattedValue as string;
+                    tree.SelectedNode = tree.Nodes[1].Nodes.Cast<System.Windows.Forms.TreeNode>().First(n => n.Text == "Roofs").Nodes[0];
+                    roofRows = grid.Rows.Count;
+                    view.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal("4", valid);
+                Assert.Equal("1", invalid);
+                Assert.Equal(0, levelRows);
+                Assert.Equal("Window1: Fixed: W 4x5", window);
+                Assert.Equal(1, roofRows);
+            });
+        }
+
+        // A type made with Duplicate... and kept with OK is listed by the next Calculate.
+        [Fact]
+        public void ADuplicatedTypeIsListedByTheNextCalculate()
+        {
+            withBuildingBook(Model, uiapp =>
+            {
+                string[] types = null;
+                Dialogs.Answer(style => style.BeginInvoke(new System.Action(() =>
+                {
+                    Dialogs.Press(style, "mButtonDuplicate");
+                    Dialogs.Press(style, "OK");
+                })), duplicate =>
+                {
+                    Dialogs.Find<System.Windows.Forms.TextBox>(duplicate, "mTextBoxName").Text = "Dup";
+                    Dialogs.Press(duplicate, "OK");
+                }, style =>
+                {
+                    types = Dialogs.Find<Jalranix.CyvivikUi.CyvivikUiComboBoxExtended>(style, "mComboBoxType").Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                    style.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                });
+                string message = "";
+                Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+                Assert.Equal(new[] { "Dup", "Standard" }, types.OrderBy(t => t).ToArray());
             });
         }
 
