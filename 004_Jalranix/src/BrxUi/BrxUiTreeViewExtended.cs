@@ -935,6 +935,8 @@ namespace Jalranix.BrxUi
 					base.OnAfterSelect (eTmp) ;
 				}
 			}
+			// The tree's own mouse handling (a click selects the node) follows.
+			base.OnMouseDown (e) ;
 		}
 
 
