@@ -219,7 +219,7 @@ namespace Jalranix.Tests.p008
         {
             string model = Model.Replace("<ceilingType id=\"33\" name=\"Ceil 0.1\"><layer width=\"0.1\" function=\"Finish1\" material=\"14\"/></ceilingType>",
                 "<ceilingType id=\"33\" name=\"Ceil 0.1\"/>");
-            withBuildingBook(model, uiapp =>
+            Host.Open(model, uiapp =>
             {
                 string valid = null, invalid = null, window = null;
                 int levelRows = -1, roofRows = -1;
@@ -247,14 +247,14 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(0, levelRows);
                 Assert.Equal("Window1: Fixed: W 4x5", window);
                 Assert.Equal(1, roofRows);
-            });
+            }, new BrxBuildingBookApp());
         }
 
         // A type made with Duplicate... and kept with OK is listed by the next Calculate.
         [Fact]
         public void ADuplicatedTypeIsListedByTheNextCalculate()
         {
-            withBuildingBook(Model, uiapp =>
+            Host.Open(Model, uiapp =>
             {
                 string[] types = null;
                 Dialogs.Answer(style => style.BeginInvoke(new System.Action(() =>
@@ -274,7 +274,7 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
                 Assert.Equal(new[] { "Dup", "Standard" }, types.OrderBy(t => t).ToArray());
-            });
+            }, new BrxBuildingBookApp());
         }
 
         // A gable roof's body (10 ft wide, 5 ft high, 4 ft deep) cut at half its height gives
