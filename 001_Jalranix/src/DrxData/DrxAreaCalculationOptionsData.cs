@@ -353,7 +353,7 @@ namespace Jalranix.DrxData
                 }
                 // This only reads the factor group if it exists. The null check below covers
                 // standards for which createProperties did not build it.
-                if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDeu)
+                if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu)
                 {
                     properties.getPropertyArray(ref array2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
                     if (array2 != null)
@@ -415,7 +415,7 @@ namespace Jalranix.DrxData
                     return status;
                 }
             }
-            if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDeu)
+            if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu)
             {
                 properties.getPropertyArray(ref array3, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
                 if (array3 != null)

@@ -211,7 +211,8 @@ namespace Jalranix.Tests.p001
 
         // Options: after Change... to DIN 277 (Germany) the grid shows the new standard's options;
         // a text that is no length ("abc") typed in Height line 1 is refused with the base
-        // library's message, and 2.5 (m, in feet 8.2021) typed then is what the project keeps on OK.
+        // library's message, and 2.5 (m, in feet 8.2021) typed then and 10 (%) under H1 in its
+        // factors are what the project keeps on OK.
         [Fact]
         public void OptionsKeepAValueTypedAfterChange()
         {
@@ -227,11 +228,12 @@ namespace Jalranix.Tests.p001
                 {
                     Dialogs.Press(form, "btnChange");
                     DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
-                    DrxPropertyArray lines = null;
+                    DrxPropertyArray lines = null, factors = null;
                     grid.PropertyArrayArray.getPropertyArray(ref lines, "Height lines");
-                    foreach (string typed in new[] { "abc", "2.5" })
+                    grid.PropertyArrayArray.getPropertyArray(ref factors, "Factors");
+                    foreach (var (group, name, typed) in new[] { (lines, "Height line 1", "abc"), (lines, "Height line 1", "2.5"), (factors, "Under H1", "10") })
                     {
-                        grid.CurrentCell = grid.getCell((DrxPropertyBase)lines.get("Height line 1"));
+                        grid.CurrentCell = grid.getCell((DrxPropertyBase)group.get(name));
                         grid.BeginEdit(true);
                         grid.EditingControl.Text = typed;
                         grid.EndEdit();
@@ -246,6 +248,7 @@ namespace Jalranix.Tests.p001
                 string[] kept = uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("AreaCalculationInternationalOptions").AsString().Split(';');
                 Assert.Equal("152", kept[0]);
                 Assert.Equal(2.5 / 0.3048, double.Parse(kept[1], System.Globalization.CultureInfo.InvariantCulture), 9);
+                Assert.Equal("10", kept[4]);
                 Assert.Contains("The value could not be read.", messages);
             }, new DrxAreaCalculationApp());
         }
