@@ -17,10 +17,10 @@ namespace Jalranix.RrxUi
 			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// These defaults remain for any status not handled by the switch, including kSuccess.
-			this.msTitle = "ErRoR";
+			this.msTitle = resMgr.getString("TaskDialog_Error_Title");
 			this.msMainInstruction = "";
-			this.msContentText = "NoTiMpLeMeNtEdYeT";
-			this.msDetailText = "---";
+			this.msContentText = resMgr.getString("TaskDialog_Error_Content");
+			this.msDetailText = "";
 			switch (status)
 			{
 				case RrxEnums.ResultStatus.kInvalidInput:
@@ -31,12 +31,14 @@ namespace Jalranix.RrxUi
 					break;
 				}
 				case RrxEnums.ResultStatus.kFail:
-					// Only the instruction is set for this status, so the title and content keep
-					// their defaults.
-					this.MainInstruction = "kFail";
+					this.Title = resMgr.getString("TaskDialog_Fail_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_Fail_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_Fail_Content");
 					break;
 				case RrxEnums.ResultStatus.kConversionFailed:
-					this.MainInstruction = "kConversionFailed";
+					this.Title = resMgr.getString("TaskDialog_ConversionFailed_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_ConversionFailed_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_ConversionFailed_Content");
 					break;
 				case RrxEnums.ResultStatus.kConvertWrongUnitType:
 					this.Title = resMgr.getString("TaskDialog_ConvertWrongUnit_Title");
@@ -62,7 +64,9 @@ namespace Jalranix.RrxUi
 					break;
 				}
 				case RrxEnums.ResultStatus.kNotNumeric:
-					this.MainInstruction = "kNotNumeric";
+					this.Title = resMgr.getString("TaskDialog_NotNumeric_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_NotNumeric_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_NotNumeric_Content");
 					break;
 				case RrxEnums.ResultStatus.kNotInteger:
 				{
@@ -72,7 +76,9 @@ namespace Jalranix.RrxUi
 					break;
 				}
 				case RrxEnums.ResultStatus.kNotAlphaNumeric:
-					this.MainInstruction = "kNotAlphaNumeric";
+					this.Title = resMgr.getString("TaskDialog_NotAlphaNumeric_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_NotAlphaNumeric_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_NotAlphaNumeric_Content");
 					break;
 				case RrxEnums.ResultStatus.kEmptyString:
 				{
