@@ -40,7 +40,8 @@ namespace Autodesk.Revit.DB
         public Document Document => mDoc;
         public virtual string Name { get => mName; set { string old = mName; mDoc?.Changed(this, () => mName = old); mName = value; } }
         public Category Category { get; internal set; }
-        public string UniqueId => "stub-" + Id.IntegerValue.ToString("D8");
+        // Revit's form, 45 characters: the GUID of the episode that made it, then the id in 8 hex digits.
+        public string UniqueId => "60f91daf-3dd7-4283-a86d-24137b73f3da-" + Id.IntegerValue.ToString("x8");
         public ElementId LevelId { get; internal set; } = ElementId.InvalidElementId;
         Location mLocation;
         public Location Location { get => mLocation; internal set { mLocation = value; if (value != null) value.mOwner = this; } }

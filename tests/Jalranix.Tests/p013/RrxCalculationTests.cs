@@ -240,6 +240,43 @@ namespace Jalranix.Tests.p013
             Assert.Equal(true, walls);
         }
 
+        // Calculate, the wall between the rooms moved 2 ft east in a transaction of its own (as the
+        // host's Move), Idling, Calculate again: the style read back from the project keeps its
+        // rooms, and the grown Office 22 x 15 ft (walls 740 less the window and the door, floor and
+        // ceiling its own 300 and 15 of the Store's) and the Store 8 x 15 are computed.
+        [Fact]
+        public void TheNextCalculateComputesTheRoomsAfterAMove()
+        {
+            var figures = new System.Collections.Generic.List<string>();
+            Host.Open(Model, uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                foreach (XYZ move in new[] { null, new XYZ(2, 0, 0) })
+                {
+                    if (move != null)
+                        using (Transaction transaction = new Transaction(document, "Move"))
+                        {
+                            transaction.Start();
+                            document.GetElement(new ElementId(104)).Location.Move(move);
+                            transaction.Commit();
+                        }
+                    uiapp.RaiseIdling();
+                    Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                        {
+                            tickRanges(form, null);
+                            Dialogs.Press(form, "mButtonCompute");
+                            RrxArray computed = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.RoomQuantityDataArray;
+                            figures.Add(string.Join(" | ", Enumerable.Range(0, computed.size()).Select(i => computed.getAt(i) as RrxRoomQuantityData).Select(room => string.Join(" ",
+                                new[] { room[RoomSurfaceType.kWall], room[RoomSurfaceType.kFloor], room[RoomSurfaceType.kCeiling], room.TotalLength }.Select(value => Math.Round(value, 4))))));
+                            Dialogs.Press(form, "OK");
+                        })));
+                    string message = "";
+                    Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                }
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
+            Assert.Equal(new[] { "667 300 300 70 | 479 150 150 50", "707 315 315 74 | 439 120 120 46" }, figures);
+        }
+
         static RrxBody box(double x0, double y0, double x1, double y1, double height)
         {
             RrxBody body = new RrxBody();
