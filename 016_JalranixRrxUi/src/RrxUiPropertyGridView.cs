@@ -629,7 +629,8 @@ namespace Jalranix.RrxUi
                 if (value != null)
                 {
                     property_.connectToControl(this);
-                    row.Cells[nCol].Value = value[PropertyStatus.kUiCustomValue] ? value.ValueCustom : value.ValueCurrent;
+                    // A button shows its caption (its value is the data it edits).
+                    row.Cells[nCol].Value = property_ is RrxPropertyButton button ? button.Text : value[PropertyStatus.kUiCustomValue] ? value.ValueCustom : value.ValueCurrent;
                 }
             }
             mPropertyArrayArray.setCurrentRowByIndex(nCurrentRow);

@@ -165,11 +165,12 @@ namespace Jalranix.Tests.p013
         // Calculate, Compute, then Results, as a user checks the figures (rrx-rooms): the results
         // dialog lists both rooms and, for the Office's walls, its four faces in the project's m2
         // (188, 200, 150 and 129 sq ft: 667 less the window and the door); OK on both ends the
-        // command Succeeded with the rooms' figures. "Rooms to calculate" shows its button.
+        // command Succeeded with the rooms' figures. "Rooms to calculate" and a face's Subareas show
+        // their buttons.
         [Fact]
         public void ResultsListsBothRoomsQuantities()
         {
-            string selection = null;
+            string selection = null, subareas = null;
             string[] rooms = null, walls = null, figures = null;
             Host.Open(Model, uiapp =>
             {
@@ -194,6 +195,7 @@ namespace Jalranix.Tests.p013
                         DataGridView grid = Dialogs.Find<DataGridView>(results, "mGrdQuatities");
                         int area = grid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == "Area").Index;
                         walls = grid.Rows.Cast<DataGridViewRow>().Where(row => row.Visible).Select(row => "" + row.Cells[area].FormattedValue).OrderBy(text => text).ToArray();
+                        subareas = "" + grid.Rows[0].Cells[grid.Columns["Subareas"].Index].FormattedValue;
                         Dialogs.Press(results, "OK");
                     });
                 string message = "";
@@ -202,6 +204,7 @@ namespace Jalranix.Tests.p013
             Assert.Equal("Select...", selection);
             Assert.Equal(new[] { "Office : 1", "Store : 2" }, rooms);
             Assert.Equal(new[] { "11.98", "13.94", "17.47", "18.58" }, walls);
+            Assert.Equal("Edit...", subareas);
             // Office 667 / 300 / 300 sq ft and 70 ft round, Store 479 / 150 / 150 and 50.
             Assert.Equal(new[] { "667 300 300 70", "479 150 150 50" }, figures);
         }
