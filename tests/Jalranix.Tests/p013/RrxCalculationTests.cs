@@ -165,11 +165,12 @@ namespace Jalranix.Tests.p013
         // Calculate, Compute, then Results, as a user checks the figures (rrx-rooms): the results
         // dialog lists both rooms and, for the Office's walls, its four faces in the project's m2
         // (188, 200, 150 and 129 sq ft: 667 less the window and the door); OK on both ends the
-        // command Succeeded with the rooms' figures. "Rooms to calculate" shows its button.
+        // command Succeeded with the rooms' figures. "Rooms to calculate" and a face's Subareas show
+        // their buttons.
         [Fact]
         public void ResultsListsBothRoomsQuantities()
         {
-            string selection = null;
+            string selection = null, subareas = null;
             string[] rooms = null, walls = null, figures = null;
             Host.Open(Model, uiapp =>
             {
@@ -194,6 +195,7 @@ namespace Jalranix.Tests.p013
                         DataGridView grid = Dialogs.Find<DataGridView>(results, "mGrdQuatities");
                         int area = grid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == "Area").Index;
                         walls = grid.Rows.Cast<DataGridViewRow>().Where(row => row.Visible).Select(row => "" + row.Cells[area].FormattedValue).OrderBy(text => text).ToArray();
+                        subareas = "" + grid.Rows[0].Cells[grid.Columns["Subareas"].Index].FormattedValue;
                         Dialogs.Press(results, "OK");
                     });
                 string message = "";
@@ -202,6 +204,7 @@ namespace Jalranix.Tests.p013
             Assert.Equal("Select...", selection);
             Assert.Equal(new[] { "Office : 1", "Store : 2" }, rooms);
             Assert.Equal(new[] { "11.98", "13.94", "17.47", "18.58" }, walls);
+            Assert.Equal("Edit...", subareas);
             // Office 667 / 300 / 300 sq ft and 70 ft round, Store 479 / 150 / 150 and 50.
             Assert.Equal(new[] { "667 300 300 70", "479 150 150 50" }, figures);
         }
@@ -238,6 +241,43 @@ namespace Jalranix.Tests.p013
             }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
             Assert.Equal(new[] { "Default", "Default 2" }, styles);
             Assert.Equal(true, walls);
+        }
+
+        // Calculate, the wall between the rooms moved 2 ft east in a transaction of its own (as the
+        // host's Move), Idling, Calculate again: the style read back from the project keeps its
+        // rooms, and the grown Office 22 x 15 ft (walls 740 less the window and the door, floor and
+        // ceiling its own 300 and 15 of the Store's) and the Store 8 x 15 are computed.
+        [Fact]
+        public void TheNextCalculateComputesTheRoomsAfterAMove()
+        {
+            var figures = new System.Collections.Generic.List<string>();
+            Host.Open(Model, uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                foreach (XYZ move in new[] { null, new XYZ(2, 0, 0) })
+                {
+                    if (move != null)
+                        using (Transaction transaction = new Transaction(document, "Move"))
+                        {
+                            transaction.Start();
+                            document.GetElement(new ElementId(104)).Location.Move(move);
+                            transaction.Commit();
+                        }
+                    uiapp.RaiseIdling();
+                    Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                        {
+                            tickRanges(form, null);
+                            Dialogs.Press(form, "mButtonCompute");
+                            RrxArray computed = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.RoomQuantityDataArray;
+                            figures.Add(string.Join(" | ", Enumerable.Range(0, computed.size()).Select(i => computed.getAt(i) as RrxRoomQuantityData).Select(room => string.Join(" ",
+                                new[] { room[RoomSurfaceType.kWall], room[RoomSurfaceType.kFloor], room[RoomSurfaceType.kCeiling], room.TotalLength }.Select(value => Math.Round(value, 4))))));
+                            Dialogs.Press(form, "OK");
+                        })));
+                    string message = "";
+                    Assert.Equal(Result.Succeeded, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                }
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
+            Assert.Equal(new[] { "667 300 300 70 | 479 150 150 50", "707 315 315 74 | 439 120 120 46" }, figures);
         }
 
         static RrxBody box(double x0, double y0, double x1, double y1, double height)
