@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -35,6 +36,21 @@ namespace Jalranix.Tests.p013
             return false;
         }
 
+        // Answers Options with answer, which presses its Change...: the standard chosen there is
+        // German (DIN/VOB), the materials kept. Buttons that open further dialogs are pressed from
+        // the dialog's message loop, so that the answers reach the dialogs they open.
+        static void answerChangingToGerman(Action<Form> answer)
+        {
+            Dialogs.Answer(
+                options => options.BeginInvoke((MethodInvoker)(() => answer(options))),
+                change =>
+                {
+                    Dialogs.Find<ComboBox>(change, "mComboBoxStandard").Text = "German (DIN/VOB)";
+                    change.BeginInvoke((MethodInvoker)(() => Dialogs.Press(change, "OK")));
+                },
+                confirm => Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Change the standard and keep")).PerformClick());
+        }
+
         // Options, Change... to German (DIN/VOB), the floor openings' "Ignore small openings" on
         // and a minimum area of 25 typed (m2, the project's unit), OK: the next Options shows
         // 25.00; -5 is refused there with the range's message (0 to 1000000 m2) and 25.00 stays.
@@ -45,8 +61,7 @@ namespace Jalranix.Tests.p013
             string shown = null, kept = null, message = null;
             Host.Open(RrxCalculationTests.Model, uiapp =>
             {
-                Dialogs.Answer(
-                    options => options.BeginInvoke((MethodInvoker)(() =>
+                answerChangingToGerman(options =>
                     {
                         Dialogs.Press(options, "Change...");
                         DataGridView grid = Dialogs.Find<DataGridView>(options);
@@ -56,13 +71,7 @@ namespace Jalranix.Tests.p013
                         grid.EndEdit();
                         typed = type(options, "Minimum area", "25");
                         Dialogs.Press(options, "OK");
-                    })),
-                    change =>
-                    {
-                        Dialogs.Find<ComboBox>(change, "mComboBoxStandard").Text = "German (DIN/VOB)";
-                        change.BeginInvoke((MethodInvoker)(() => Dialogs.Press(change, "OK")));
-                    },
-                    confirm => Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Change the standard and keep")).PerformClick());
+                    });
                 Assert.Equal(Result.Succeeded, runOptions(uiapp));
 
                 Dialogs.Answer(
@@ -97,10 +106,7 @@ namespace Jalranix.Tests.p013
             string before = null, chosen = null, standard = null, readBack = null, restored = null;
             Host.Open(RrxCalculationTests.Model, uiapp =>
             {
-                // Buttons that open further dialogs are pressed from the dialog's message loop, so
-                // that the answers reach the dialogs they open.
-                Dialogs.Answer(
-                    options => options.BeginInvoke((MethodInvoker)(() =>
+                answerChangingToGerman(options =>
                     {
                         before = Dialogs.Find<TextBox>(options, "textActiveStandard").Text;
                         Dialogs.Press(options, "Change...");
@@ -112,13 +118,7 @@ namespace Jalranix.Tests.p013
                         chosen = combo.Text;
                         grid.EndEdit();
                         Dialogs.Press(options, "OK");
-                    })),
-                    change =>
-                    {
-                        Dialogs.Find<ComboBox>(change, "mComboBoxStandard").Text = "German (DIN/VOB)";
-                        change.BeginInvoke((MethodInvoker)(() => Dialogs.Press(change, "OK")));
-                    },
-                    confirm => Dialogs.All<Button>(confirm).First(b => b.Text.StartsWith("Change the standard and keep")).PerformClick());
+                    });
                 Assert.Equal(Result.Succeeded, runOptions(uiapp));
                 Assert.Equal("International", before);
                 Assert.Equal("Yes", chosen);
