@@ -629,8 +629,10 @@ namespace Jalranix.RrxUi
                 if (value != null)
                 {
                     property_.connectToControl(this);
-                    // A button shows its caption (its value is the data it edits).
-                    row.Cells[nCol].Value = property_ is RrxPropertyButton button ? button.Text : value[PropertyStatus.kUiCustomValue] ? value.ValueCustom : value.ValueCurrent;
+                    // A button shows its caption (its value is the data it edits); a value not
+                    // available for the row's data (a wall surface's height) shows none, as
+                    // RrxPropertyBase.setValue leaves its cell unwritten.
+                    row.Cells[nCol].Value = property_ is RrxPropertyButton button ? button.Text : value[PropertyStatus.kNotAvailable] ? null : value[PropertyStatus.kUiCustomValue] ? value.ValueCustom : value.ValueCurrent;
                 }
             }
             mPropertyArrayArray.setCurrentRowByIndex(nCurrentRow);
