@@ -746,6 +746,16 @@ namespace Jalranix
           return ( resman.getString ( "HIGHLIGHT_VERTICAL_AREA" ) );
         }
 
+        else if ( BrxEnums.HighlightMethod.kOnlySolidElements == value )
+        {
+          return ( resman.getString ( "HIGHTLIGHT_ONLYSOLIDELEMENTS" ) );
+        }
+
+        else if ( BrxEnums.HighlightMethod.kOnlySolidVoids == value )
+        {
+          return ( resman.getString ( "HIGHTLIGHT_ONLYSOLIDVOIDS" ) );
+        }
+
         return ( null );
       }
 
@@ -894,6 +904,16 @@ namespace Jalranix
         if ( value == resman.getString ( "HIGHLIGHT_VERTICAL_AREA" ) )
         {
           return ( BrxEnums.HighlightMethod.kVerticalArea );
+        }
+
+        if ( value == resman.getString ( "HIGHTLIGHT_ONLYSOLIDELEMENTS" ) )
+        {
+          return ( BrxEnums.HighlightMethod.kOnlySolidElements );
+        }
+
+        if ( value == resman.getString ( "HIGHTLIGHT_ONLYSOLIDVOIDS" ) )
+        {
+          return ( BrxEnums.HighlightMethod.kOnlySolidVoids );
         }
 
         return ( BrxEnums.HighlightMethod.kUndefined );

@@ -353,13 +353,14 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (fieldDefinitionData == null)
           continue;
 
-        // Workbook-format data arrays are skipped here. They are filled only after the other
-        // fields and the backfill pass below, because they depend on those values.
+        // Data arrays written into the same grid (their items as sub-rows) are skipped here. They
+        // are written after the other fields and the backfill pass below, so that all this
+        // record's values stand in its own row before its sub-rows follow.
         if (fieldDefinitionData.GetType() == typeof(BrxFieldDefinitionQuantityDataArray))
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog)
             continue;
         }
 
@@ -432,7 +433,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             {
               BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
               if (fieldDefinitionQuantityDataArray != null &&
-                    fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
+                    fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog)
               {
                 fieldDefinitionData.setDataToDialog(context);
               }
@@ -488,7 +489,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog)
             continue;
         }
 
@@ -512,7 +513,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog)
             fieldDefinitionData.getDataFromDialog(context);
         }
       }

@@ -208,7 +208,7 @@ namespace Jalranix.BrxData
             BrxIntArray? categoryFilter = null;
             // The category list is a set of enum indices for the all-category range; a null result
             // means the range could not be resolved, and nothing is computed.
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref categoryFilter);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref categoryFilter);
             if (categoryFilter == null)
             {
                 return ResultStatus.kFail;

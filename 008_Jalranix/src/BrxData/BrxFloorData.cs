@@ -819,7 +819,7 @@ namespace Jalranix.BrxData
           brxLayerHeadersDefinition.UiEditable = true;
           brxLayerHeadersDefinition.DefaultDataType = DataType.kBbiFloorLayerData;
           brxLayerHeadersDefinition.UIColumnCanBeHidden = false; // no name column
-          brxLayerHeadersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatHeaderNone;
+          brxLayerHeadersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
           status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayers, brxLayerHeadersDefinition);
         }
 

@@ -744,7 +744,11 @@ namespace Jalranix.BrxUi
 				BrxCalculationSummarySubDataArray summaryArray = getCurrentProjectSummaryArray(mTreeCategory.SelectedNode);
 				if (summaryArray != null)
 				{
-					grdProjectSummary.init(summaryArray);
+					// Its rows stand at their grid level less the first row's (the grid's top).
+					BrxPropertiesContext context = new BrxPropertiesContext();
+					context.IntData = (summaryArray.getAt(0) as BrxCalculationSummarySubData)?.GridLevel ?? 0;
+					context.ExtraDataArray.Add(summaryArray);
+					grdProjectSummary.init(summaryArray, context);
 				}
 			}
 			autoHideEmptyProjectSummaryColumns(true);

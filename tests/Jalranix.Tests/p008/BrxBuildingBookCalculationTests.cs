@@ -213,7 +213,10 @@ namespace Jalranix.Tests.p008
         // ceiling, which the calculation lists as invalid): Level 1, selected as the dialog
         // opens, counts the wall, floor, door and window and the invalid ceiling, and its grid
         // stays empty; the Windows node shows its window's row, and Level 2's basic roofs their
-        // roof.
+        // roof. The wall's and the floor's rows hold their level and quantity id, their layers'
+        // rows none; the empty Railings node can be selected; Level 1's material totals count
+        // each wall once, its brick 159 ft2 under its type and under all types, a material's
+        // row under its type's.
         [Fact]
         public void ResultsCountTheLevelAndShowACategorysRows()
         {
@@ -221,7 +224,8 @@ namespace Jalranix.Tests.p008
                 "<ceilingType id=\"33\" name=\"Ceil 0.1\"/>");
             Host.Open(model, uiapp =>
             {
-                string valid = null, invalid = null, window = null;
+                string valid = null, invalid = null, window = null, typeCount = null;
+                string[] wallLevels = null, floorLevels = null, brickAreas = null;
                 int levelRows = -1, roofRows = -1;
                 Dialogs.Answer(style =>
                 {
@@ -238,6 +242,25 @@ namespace Jalranix.Tests.p008
                     window = grid.Rows[0].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().First(c => c.HeaderText == "Element").Index].FormattedValue as string;
                     tree.SelectedNode = tree.Nodes[1].Nodes.Cast<System.Windows.Forms.TreeNode>().First(n => n.Text == "Roofs").Nodes[0];
                     roofRows = grid.Rows.Count;
+                    System.Func<System.Windows.Forms.DataGridView, string, string[]> column = (g, header) =>
+                    {
+                        (g as Jalranix.BrxUi.BrxUiPropertyTreeGridView).expandAll();
+                        int index = g.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().First(c => c.HeaderText == header).Index;
+                        return g.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => r.Cells[index].FormattedValue as string).ToArray();
+                    };
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
+                    wallLevels = column(grid, "Level").Concat(column(grid, "Quantity ID")).ToArray();
+                    tree.SelectedNode = tree.Nodes[0].Nodes.Cast<System.Windows.Forms.TreeNode>().First(n => n.Text == "Floors");
+                    floorLevels = column(grid, "Level");
+                    tree.SelectedNode = tree.Nodes[0].Nodes.Cast<System.Windows.Forms.TreeNode>().First(n => n.Text == "Railings");
+                    tree.SelectedNode = tree.Nodes[0];
+                    Dialogs.Find<System.Windows.Forms.TabControl>(view, "tabCtrl").SelectedIndex = 1;
+                    System.Windows.Forms.DataGridView totals = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "grdProjectSummary");
+                    string[] names = column(totals, "Name"), counts = column(totals, "Count"), areas = column(totals, "Area surface");
+                    typeCount = counts[System.Array.IndexOf(names, "Ext 1.0")];
+                    // Each with the depth of its row in the tree (category, family, type, material).
+                    brickAreas = Enumerable.Range(0, names.Length).Where(i => names[i] == "Brick")
+                        .Select(i => areas[i] + " at " + (totals as Jalranix.BrxUi.BrxUiPropertyGridView).getRowDisplayName(i).Split('.').Length).ToArray();
                     view.DialogResult = System.Windows.Forms.DialogResult.Cancel;
                 });
                 string message = "";
@@ -247,6 +270,11 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(0, levelRows);
                 Assert.Equal("Window1: Fixed: W 4x5", window);
                 Assert.Equal(1, roofRows);
+                Assert.Equal(new[] { "Level 1", "", "", "", "", "", "" }, wallLevels.Where((v, i) => i != 4));
+                Assert.NotEmpty(wallLevels[4]);
+                Assert.Equal(new[] { "Level 1", "", "" }, floorLevels);
+                Assert.Equal("1", typeCount);
+                Assert.Equal(new[] { "159 at 4", "159 at 4" }, brickAreas);
             }, new BrxBuildingBookApp());
         }
 

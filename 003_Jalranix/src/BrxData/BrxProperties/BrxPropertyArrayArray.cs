@@ -91,7 +91,7 @@ namespace Jalranix.BrxData.BrxProperties
         public BrxPropertyArrayArray() : base(true, -1, true, 0)
         {
             mEditMode = Jalranix.BrxEnums.EditMode.kListSingleEdit;
-            mDataInfoArray = new Jalranix.BrxUtils.BrxArray(false, true, -1);
+            mDataInfoArray = new Jalranix.BrxUtils.BrxArray(false, false, -1);
             mDataIdRemovedArray = new Jalranix.BrxUtils.BrxArray(false, false, -1);
             mDataInfoRemovedArray = new Jalranix.BrxUtils.BrxArray(false, false, -1);
         }
