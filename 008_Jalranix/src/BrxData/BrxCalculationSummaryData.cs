@@ -77,7 +77,7 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// Resizes the category list to one null slot per known category. If the category indexes
+		/// Resizes the category list to one null slot per known category and one for kNbr. If the category indexes
 		/// cannot be read, the root and the per-level data are left untouched.
 		/// </summary>
 		public void clear()
@@ -95,7 +95,8 @@ namespace Jalranix.BrxData
 			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref intArray);
 			if (intArray != null)
 			{
-				int count = intArray.Count;
+				// One slot more for kNbr, the openings of no kind (niches) the summary groups by family.
+				int count = intArray.Count + 1;
 				if (0 < count)
 				{
 					for (int num = count; num > 0; num = checked(num - 1))
@@ -167,7 +168,7 @@ namespace Jalranix.BrxData
 						brxCalculationSummaryDataByLevel2.SummaryDataPt = new List<BrxCalculationSummarySubData>();
 						brxCalculationSummaryDataByLevel2.copyFrom(brxCalculationSummaryDataByLevel, -1);
 						mRootByLevel.add(brxCalculationSummaryDataByLevel2);
-						int num3 = intArray.Count;
+						int num3 = intArray.Count + 1;
 						if (0 < num3)
 						{
 							for (int num4 = num3; num4 > 0; num4 = checked(num4 - 1))

@@ -32,7 +32,8 @@ namespace Jalranix.BrxData
 				{
 					return null;
 				}
-				int count = intArray.Count;
+				// One slot more for kNbr, as the project's list.
+				int count = intArray.Count + 1;
 				if (0 < count)
 				{
 					do

@@ -789,8 +789,9 @@ namespace Jalranix.BrxData
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            // The category node is named after the localized text of the opening's category.
-            string _localize = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)openingData.OpeningCategory);
+            // The category node is named after the localized text of the opening's category; an
+            // opening of no kind (kNbr: a generic model's, a niche) after the openings' node.
+            string _localize = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)openingData.OpeningCategory) ?? openingsNode.Name;
             // Create or find family node for this opening
             Jalranix.BrxEnums.ResultStatus rv;
             string family;

@@ -79,6 +79,21 @@ namespace Jalranix.BrxDataManagers
 			return ResultStatus.kOk;
 		}
 
+		/// <summary>
+		/// The calculation's openings (the generic model openings, niches, its selection takes),
+		/// each with its measures, as the window and door steps compute theirs.
+		/// </summary>
+		public override ResultStatus runAlgorithmStandard()
+		{
+			Jalranix.BrxDiagnosis.BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWDOOpening::runAlgorithmStandard");
+			BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+			if (contextData == null)
+				return ResultStatus.kNotFound;
+			ResultStatus status = BrxWDOCalculationManager.instance().computeWindowsDoors(contextData.OpeningIds, EElementCategory.kOpenings, BrxWDOOpeningData.createInstance, null);
+			base.makeStep();
+			return status;
+		}
+
 		public ResultStatus ComputeOpeningDimensions(
 		  BrxCacheWDOWindowDoorOpeningData cacheData,
 		  BrxSolid pBody,

@@ -211,20 +211,20 @@ namespace Jalranix.Tests.p008
 
         // Results as the user reads them, with the ceiling of a type without layers (a basic
         // ceiling, which the calculation lists as invalid): Level 1, selected as the dialog
-        // opens, counts the wall, floor, door and window and the invalid ceiling, and its grid
+        // opens, counts the wall, floor, door, window and niche and the invalid ceiling, and its grid
         // stays empty; the Windows node shows its window's row, and Level 2's basic roofs their
         // roof. The wall's and the floor's rows hold their level and quantity id, their layers'
         // rows none; the empty Railings node can be selected; Level 1's material totals count
         // each wall once, its brick 159 ft2 under its type and under all types, a material's
-        // row under its type's.
+        // row under its type's, and the niche under the openings by its family and type.
         [Fact]
         public void ResultsCountTheLevelAndShowACategorysRows()
         {
             string model = Model.Replace("<ceilingType id=\"33\" name=\"Ceil 0.1\"><layer width=\"0.1\" function=\"Finish1\" material=\"14\"/></ceilingType>",
-                "<ceilingType id=\"33\" name=\"Ceil 0.1\"/>");
+                "<ceilingType id=\"33\" name=\"Ceil 0.1\"/>").Replace("<view ", BrxCategoryAssignmentTests.Niche + "<view ");
             Host.Open(model, uiapp =>
             {
-                string valid = null, invalid = null, window = null, typeCount = null;
+                string valid = null, invalid = null, window = null, typeCount = null, niches = null;
                 string[] wallLevels = null, floorLevels = null, brickAreas = null;
                 int levelRows = -1, roofRows = -1;
                 Dialogs.Answer(style =>
@@ -258,6 +258,7 @@ namespace Jalranix.Tests.p008
                     System.Windows.Forms.DataGridView totals = Dialogs.Find<System.Windows.Forms.DataGridView>(view, "grdProjectSummary");
                     string[] names = column(totals, "Name"), counts = column(totals, "Count"), areas = column(totals, "Area surface");
                     typeCount = counts[System.Array.IndexOf(names, "Ext 1.0")];
+                    niches = counts[System.Array.IndexOf(names, "Niche Opening: Niche 60")];
                     // Each with the depth of its row in the tree (category, family, type, material).
                     brickAreas = Enumerable.Range(0, names.Length).Where(i => names[i] == "Brick")
                         .Select(i => areas[i] + " at " + (totals as Jalranix.BrxUi.BrxUiPropertyGridView).getRowDisplayName(i).Split('.').Length).ToArray();
@@ -265,7 +266,7 @@ namespace Jalranix.Tests.p008
                 });
                 string message = "";
                 Assert.Equal(Result.Succeeded, new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-                Assert.Equal("4", valid);
+                Assert.Equal("5", valid);
                 Assert.Equal("1", invalid);
                 Assert.Equal(0, levelRows);
                 Assert.Equal("Window1: Fixed: W 4x5", window);
@@ -274,6 +275,7 @@ namespace Jalranix.Tests.p008
                 Assert.NotEmpty(wallLevels[4]);
                 Assert.Equal(new[] { "Level 1", "", "" }, floorLevels);
                 Assert.Equal("1", typeCount);
+                Assert.Equal("1", niches);
                 Assert.Equal(new[] { "159 at 4", "159 at 4" }, brickAreas);
             }, new BrxBuildingBookApp());
         }

@@ -15,8 +15,11 @@ namespace Jalranix.Tests.p008
         internal const string Model = "<model title=\"p008\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
             + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
             + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
-            + "<family id=\"320\" name=\"Niche Opening\" category=\"OST_GenericModel\"><symbol id=\"321\" name=\"Niche 60\"/></family>"
-            + "<instance id=\"403\" symbol=\"321\" host=\"100\" level=\"20\" point=\"10,0,2\"/></model>";
+            + Niche + "</model>";
+
+        // A niche (a generic model opening) in wall 100 on level 20.
+        internal const string Niche = "<family id=\"320\" name=\"Niche Opening\" category=\"OST_GenericModel\"><symbol id=\"321\" name=\"Niche 60\"/></family>"
+            + "<instance id=\"403\" symbol=\"321\" host=\"100\" level=\"20\" point=\"10,0,2\"/>";
 
         static string name(ECategoryAssignment category)
         {
