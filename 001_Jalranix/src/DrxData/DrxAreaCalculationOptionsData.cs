@@ -29,6 +29,11 @@ namespace Jalranix.DrxData
         private EDIN277_2016Status mDIN277_2016Status;
         private string mRoomGroupLastUsedNumber;
         private YesNo mAreaCalculationFirstTimeExecuted;
+
+        public DrxAreaCalculationOptionsData()
+        {
+            this.init();
+        }
                 
         private void disposeManagedResources()
         {

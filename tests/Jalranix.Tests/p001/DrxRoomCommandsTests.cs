@@ -212,7 +212,7 @@ namespace Jalranix.Tests.p001
         // Options: after Change... to DIN 277 (Germany) the grid shows the new standard's options;
         // a text that is no length ("abc") typed in Height line 1 is refused with the base
         // library's message, and 2.5 (m, in feet 8.2021) typed then and 10 (%) under H1 in its
-        // factors are what the project keeps on OK.
+        // factors are what the project keeps on OK, beside the default 50 (%) between H1 and H2.
         [Fact]
         public void OptionsKeepAValueTypedAfterChange()
         {
@@ -249,6 +249,7 @@ namespace Jalranix.Tests.p001
                 Assert.Equal("152", kept[0]);
                 Assert.Equal(2.5 / 0.3048, double.Parse(kept[1], System.Globalization.CultureInfo.InvariantCulture), 9);
                 Assert.Equal("10", kept[4]);
+                Assert.Equal("50", kept[5]);
                 Assert.Contains("The value could not be read.", messages);
             }, new DrxAreaCalculationApp());
         }
