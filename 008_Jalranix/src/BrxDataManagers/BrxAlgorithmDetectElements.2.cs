@@ -117,7 +117,9 @@ namespace Jalranix.BrxDataManagers
                                 resultStatus = getWallSweepsGeometry();
 
                                 // then compute gross cache geometry of wall type layers (get sweeps, subsurfasses, polyline projections,...,etc
-                                resultStatus = collectWallTypeLayerData();
+                                // (the repeated materials of a type copied for the parts made below)
+                                using( BrxData.BrxMaterialsMap materials = new BrxData.BrxMaterialsMap() )
+                                    resultStatus = collectWallTypeLayerData( materials );
 
                                 makeStep();
 
@@ -458,11 +460,7 @@ namespace Jalranix.BrxDataManagers
                 return BrxEnums.ResultStatus.kInvalidInput;
 
             foreach( Element e in hostIds )
-            {
                 BrxBodyManager.instance().getSolidConst( e, true );
-                // The hosts' caches are built on their types' layer data, as the walls' are.
-                collectTypeLayerData( null, e.GetTypeId(), BrxBuildingBookManager.instance().NoMaterialElement?.Id );
-            }
 
             List<ElementId> hostList = new List<ElementId>();
             List<ElementId> deletedItems = new List<ElementId>();
@@ -474,6 +472,12 @@ namespace Jalranix.BrxDataManagers
                     BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements - Start sub transaction" );
                     BrxEnums.ResultStatus resultStatus = activeTransaction.start();
                     makeStep();
+
+                    // The hosts' caches are built on their types' layer data, as the walls' are
+                    // (the repeated materials of a type copied for the parts made below).
+                    using( BrxData.BrxMaterialsMap materials = new BrxData.BrxMaterialsMap() )
+                        foreach( Element e in hostIds )
+                            collectTypeLayerData( null, e.GetTypeId(), BrxBuildingBookManager.instance().NoMaterialElement?.Id, materials );
 
                     if( contextData.CurrentCalculationType.ConsiderExistingParts )
                         resultStatus = getWithExistingPartsGeometry( hostList, deletedItems );
@@ -864,29 +868,44 @@ namespace Jalranix.BrxDataManagers
         }
         /// <summary>
         /// The cached layer data of a host type (given or by id), each layer with its material or
-        /// the no-material element; null when the type has none.
+        /// the no-material element; null when the type has none. With a materials map (inside the
+        /// pass's transaction, before the parts are made) the second and later layers of one
+        /// material get their copy of it (addMaterial), set on the type's structure and as the
+        /// layer's new material, so that their parts and quantities stay apart; the rollback takes
+        /// the copies out again. The map is reset for each type, so that a type called again
+        /// gets the copies it has.
         /// </summary>
-        private BrxData.BrxCacheElementTypeData collectTypeLayerData( HostObjAttributes hostType, ElementId hostTypeId, ElementId noMaterialId )
+        private BrxData.BrxCacheElementTypeData collectTypeLayerData( HostObjAttributes hostType, ElementId hostTypeId, ElementId noMaterialId, BrxData.BrxMaterialsMap materials = null )
         {
             BrxData.BrxCacheElementTypeData typeData = null;
             if( BrxData.BrxCacheElementTypeData.getElementTypeData( hostType, hostTypeId, true, ref typeData ) != BrxEnums.ResultStatus.kOk || typeData == null )
                 return null;
 
-            if( !typeData.Init )
+            hostType = hostType ?? BrxData.BrxElementId.getElement( hostTypeId ) as HostObjAttributes;
+            CompoundStructure structure = null;
+            materials?.resetMaterialData();
+            for( int ix = 0; ix < typeData.TypeLayers.Count; ix++ )
             {
-                foreach( BrxData.BrxCacheTypeLayerData typeLayer in typeData.TypeLayers )
+                BrxData.BrxCacheTypeLayerData typeLayer = typeData.TypeLayers[ix];
+                if( typeLayer == null )
+                    continue;
+                ElementId materialId = typeLayer.MaterialId.ElementId, copyId = null;
+                Material material = materials != null && hostType != null ? BrxData.BrxElementId.getElement( materialId ) as Material : null;
+                if( material != null && materials.addMaterial( material, true, ref copyId ) == BrxEnums.ResultStatus.kOk && copyId != null )
                 {
-                    if( typeLayer == null )
-                        continue;
-                    ElementId materialId = typeLayer.MaterialId.ElementId;
-                    if( materialId != null && materialId != ElementId.InvalidElementId )
-                        typeLayer.NewMaterialId.setElement( materialId );
-                    else if( noMaterialId != null )
-                        typeLayer.NewMaterialId.setElement( noMaterialId );
+                    structure = structure ?? hostType.GetCompoundStructure();
+                    structure.SetMaterialId( ix, copyId );
+                    materialId = copyId;
                 }
-                typeData.LayerCount = typeData.TypeLayers.Count;
-                typeData.Init = true;
+                if( materialId != null && materialId != ElementId.InvalidElementId )
+                    typeLayer.NewMaterialId.setElement( materialId );
+                else if( noMaterialId != null )
+                    typeLayer.NewMaterialId.setElement( noMaterialId );
             }
+            if( structure != null )
+                hostType.SetCompoundStructure( structure );
+            typeData.LayerCount = typeData.TypeLayers.Count;
+            typeData.Init = true;
             return typeData;
         }
 
@@ -898,7 +917,7 @@ namespace Jalranix.BrxDataManagers
         /// its sweep layers gets none again. Sweep layers stay on the wall's own record, not on
         /// its type's layers, which all walls of the type share.
         /// </summary>
-        protected BrxEnums.ResultStatus collectWallTypeLayerData()
+        protected BrxEnums.ResultStatus collectWallTypeLayerData( BrxData.BrxMaterialsMap materials = null )
         {
             BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::collectWallTypeLayerData" );
             BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
@@ -913,7 +932,7 @@ namespace Jalranix.BrxDataManagers
                 if( basicWall == null || basicWall.WallType == null )
                     continue;
 
-                BrxData.BrxCacheElementTypeData typeData = collectTypeLayerData( basicWall.WallType, null, noMaterialId );
+                BrxData.BrxCacheElementTypeData typeData = collectTypeLayerData( basicWall.WallType, null, noMaterialId, materials );
                 if( typeData == null )
                     continue;
 

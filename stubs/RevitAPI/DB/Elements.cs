@@ -50,7 +50,14 @@ namespace Autodesk.Revit.DB
     public partial class HostObjAttributes : ElementType
     {
         internal CompoundStructure mStructure;
-        public CompoundStructure GetCompoundStructure() => mStructure;
+        /// <summary>A copy of the type's structure: a change of it reaches the type by SetCompoundStructure.</summary>
+        public CompoundStructure GetCompoundStructure() => mStructure?.Copy();
+        public void SetCompoundStructure(CompoundStructure structure)
+        {
+            var old = mStructure;
+            mStructure = structure.Copy();
+            mDoc.Changed(this, () => mStructure = old);
+        }
     }
     public partial class WallType : HostObjAttributes
     {
@@ -492,12 +499,19 @@ namespace Autodesk.Revit.DB
 
     public partial class CompoundStructure
     {
-        internal readonly List<CompoundStructureLayer> mLayers = new List<CompoundStructureLayer>();
+        internal List<CompoundStructureLayer> mLayers = new List<CompoundStructureLayer>();
         public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) { var c = new CompoundStructure(); c.mLayers.AddRange(layers); return c; }
         public IList<CompoundStructureLayer> GetLayers() => mLayers.ToList();
         public int LayerCount => mLayers.Count;
         public double GetWidth() => mLayers.Sum(l => l.Width);
         public int GetFirstCoreLayerIndex() => Math.Max(0, mLayers.FindIndex(l => l.Function == MaterialFunctionAssignment.Structure));
+        public void SetMaterialId(int layerIdx, ElementId materialId) => mLayers[layerIdx].MaterialId = materialId;
+        internal CompoundStructure Copy()
+        {
+            var c = (CompoundStructure)MemberwiseClone();
+            c.mLayers = mLayers.Select(l => l.Copy()).ToList();
+            return c;
+        }
     }
     public partial class CompoundStructureLayer
     {
@@ -507,6 +521,7 @@ namespace Autodesk.Revit.DB
         public MaterialFunctionAssignment Function { get; set; }
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
         public StructDeckEmbeddingType DeckEmbeddingType { get; set; } = StructDeckEmbeddingType.Bound;
+        internal CompoundStructureLayer Copy() => (CompoundStructureLayer)MemberwiseClone();
     }
 
     public partial class CurtainGrid

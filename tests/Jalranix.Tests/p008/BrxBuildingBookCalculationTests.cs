@@ -280,6 +280,32 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
+        // A floor (20 x 10 ft) of two Tiles layers, 0.1 and 0.6 ft: each layer counts its own
+        // 200 ft2 and 20 / 120 ft3 (both parts landed on the first layer, with the floor's whole
+        // Tiles quantities each); the copy of Tiles that tells the layers apart is gone after.
+        [Fact]
+        public void LayersOfOneMaterialCountEachItsOwn()
+        {
+            string model = Model.Replace("<layer width=\"0.9\" function=\"Structure\" material=\"10\"/></floorType>",
+                "<layer width=\"0.6\" function=\"Structure\" material=\"12\"/></floorType>");
+            Host.Open(model, uiapp =>
+            {
+                double[] layers = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxQuantityDataArray floorLayers = layersOf(data.BuildingData.Floors.getAt(0) as BrxQuantityData);
+                    layers = Enumerable.Range(0, floorLayers.size()).SelectMany(i => new[] {
+                        value(floorLayers.getAt(i) as BrxQuantityData, (int)BrxFloorLayerData.EFields.kSurface),
+                        value(floorLayers.getAt(i) as BrxQuantityData, (int)BrxFloorLayerData.EFields.kVolume) }).Select(v => System.Math.Round(v, 6)).ToArray();
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new double[] { 200, 20, 200, 120 }, layers);
+                Assert.DoesNotContain(new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(Material)).ToElements(), m => m.Name.StartsWith("Tiles_"));
+            }, new BrxBuildingBookApp());
+        }
+
         // A type made with Duplicate... and kept with OK is listed by the next Calculate.
         [Fact]
         public void ADuplicatedTypeIsListedByTheNextCalculate()
