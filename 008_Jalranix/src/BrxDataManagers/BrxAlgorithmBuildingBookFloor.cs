@@ -283,13 +283,16 @@ namespace Jalranix.BrxDataManagers
 		ResultStatus rStatus = quantityDataArray.add(subareaData);
 		
 		// Custom algorithms run in reverse order; every one gets the add notification, but only
-		// the status from the adjust call of the last one run (index 0) is returned.
+		// the status from the adjust call of the last one run (index 0) is returned. They take
+		// the subarea's rental and usable area first (a standard's rule for which openings count).
 		for ( int i = mAlgorithmCustomArray.Size - 1 ; i >= 0 ; i-- )
 		{
 			BrxAlgorithmCustom algorithmCustom = mAlgorithmCustomArray[i] as BrxAlgorithmCustom;
 			if ( algorithmCustom == null )
 				continue;
 
+			algorithmCustom.process(Jalranix.BrxEnums.ProcessType.kGetRentalOat, subareaData);
+			algorithmCustom.process(Jalranix.BrxEnums.ProcessType.kGetUsableOat, subareaData);
 			algorithmCustom.process(Jalranix.BrxEnums.ProcessType.kAddBuildingBookFloorLayerSubareaData, subareaData);		
 			rStatus = algorithmCustom.process(Jalranix.BrxEnums.ProcessType.kAdjustBuildingBookFloorLayerSubareaData, subareaData);
 		}

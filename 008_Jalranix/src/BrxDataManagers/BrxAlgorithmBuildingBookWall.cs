@@ -297,7 +297,8 @@ namespace Jalranix.BrxDataManagers
 					ResultStatus resultStatus = quantityDataArray.add(subareaData);
 					// Custom algorithms are notified in reverse order; the returned status is the
 					// one from the last notified algorithm (index 0), or the add result if none
-					// are custom.
+					// are custom. They fill the subarea's data first (a standard's rule for which
+					// openings the layer's area and volume deduct).
 					int num = this.mAlgorithmCustomArray.Size - 1;
 					while (num >= 0)
 					{
@@ -305,6 +306,8 @@ namespace Jalranix.BrxDataManagers
 						bool flag3 = brxAlgorithmCustom != null;
 						if (flag3)
 						{
+							brxAlgorithmCustom.process(ProcessType.kFillBuildingBookWallLayerSubareaData, subareaData);
+							brxAlgorithmCustom.process(ProcessType.kFillGDBookWallLayerSubareaData, subareaData);
 							brxAlgorithmCustom.process(ProcessType.kAddNewQuantityMappingKey, subareaData);
 							resultStatus = brxAlgorithmCustom.process(ProcessType.kAddNewQuantityElement, subareaData);
 						}

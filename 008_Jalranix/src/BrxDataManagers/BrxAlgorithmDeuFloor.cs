@@ -75,7 +75,7 @@ namespace Jalranix.BrxDataManagers
       // only one type is ever handled per call.
       if (processType == ProcessType.kGetRentalOat)
       {
-        returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled, ref bIncAll);
+        returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaEnabled, ref bIncAll);
         if (returnResult != ResultStatus.kOk)
           return returnResult;
 
@@ -90,7 +90,7 @@ namespace Jalranix.BrxDataManagers
           // test entirely.
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               // Only the first element of the subarea decides whether the threshold applies; with
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers
 
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
@@ -174,7 +174,7 @@ namespace Jalranix.BrxDataManagers
 
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
@@ -213,7 +213,7 @@ namespace Jalranix.BrxDataManagers
 
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByAreaMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
@@ -249,7 +249,7 @@ namespace Jalranix.BrxDataManagers
       // after each type; the status from the last write or read is returned.
       if (processType == ProcessType.kGetUsableOat)
       {
-        returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled, ref bIncAll);
+        returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByVolumeEnabled, ref bIncAll);
         if (returnResult != ResultStatus.kOk)
           return returnResult;
 
@@ -263,7 +263,7 @@ namespace Jalranix.BrxDataManagers
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
             // Usable area uses its own threshold and compares net area for every handled type.
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByVolumeMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
@@ -300,7 +300,7 @@ namespace Jalranix.BrxDataManagers
 
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByVolumeMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
@@ -337,7 +337,7 @@ namespace Jalranix.BrxDataManagers
 
           if (bIncAll == true && nKind != (int)QuantityType.kShaft)
           {
-            returnResult = options.QuantityData.getFieldValue((int)Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, ref dProportion);
+            returnResult = options.QuantityData.getFieldValue((int)BrxBuildingBookOptionsData.EFieldsDEU.kFloorIgnoreByVolumeMaxValue, ref dProportion);
             if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;

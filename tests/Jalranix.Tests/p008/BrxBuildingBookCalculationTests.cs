@@ -306,6 +306,31 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
+        // Under the German standard, wall openings of at most 1.9 m2 ignored: the 4 x 5 ft window
+        // (1.86 m2) is not deducted from the wall's layers, the 3 x 7 ft door (1.95 m2) is: 200 ft2
+        // less the door's 21 (the rule reached nothing: both deducted, 159).
+        [Fact]
+        public void GermanRuleLeavesSmallOpeningsInTheWall()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                Assert.Equal(Result.Succeeded, BrxBuildingBookOptionsTests.options(uiapp, "German"));
+                BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.QuantityData.setFieldValue(
+                    (int)BrxBuildingBookOptionsData.EFieldsDEU.kWallIgnoreByAreaMaxValue, 1.9 / 0.09290304);
+                double[] areas = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxQuantityDataArray layers = layersOf(data.BuildingData.Walls.getAt(0) as BrxQuantityData);
+                    areas = Enumerable.Range(0, layers.size()).Select(i => System.Math.Round(value(layers.getAt(i) as BrxQuantityData, (int)BrxWallLayerData.EFields.kArea), 6)).ToArray();
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(Result.Succeeded, BrxBuildingBookOptionsTests.options(uiapp, "International"));
+                Assert.Equal(new double[] { 179, 179, 179 }, areas);
+            }, new BrxBuildingBookApp());
+        }
+
         // A type made with Duplicate... and kept with OK is listed by the next Calculate.
         [Fact]
         public void ADuplicatedTypeIsListedByTheNextCalculate()

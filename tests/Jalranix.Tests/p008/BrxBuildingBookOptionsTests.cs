@@ -14,7 +14,7 @@ namespace Jalranix.Tests.p008
         const string Model = "<model title=\"p008 options\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/></model>";
 
         // Runs Options, choosing the standard named (Change..., then confirming the change) before OK.
-        static Result options(UIApplication uiapp, string standard)
+        internal static Result options(UIApplication uiapp, string standard)
         {
             Dialogs.Answer(settings => change(settings), change =>
             {

@@ -53,7 +53,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             }
             else
             {
-                if ((dataType) == DataType.kBbiWallData || (dataType) == DataType.kBbiWallData ||
+                if ((dataType) == DataType.kBbiWallData || (dataType) == DataType.kBbiWallLayerSubareaData ||
                     (dataType) == DataType.kBbiFoundationSlabData || (dataType) == DataType.kBbiFoundationSlabData ||
                     (dataType) == DataType.kBbiOpenings || (dataType) == DataType.kBbiOpenings ||
                     (dataType) == DataType.kBbiWindows || (dataType) == DataType.kBbiDoors ||
