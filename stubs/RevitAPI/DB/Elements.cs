@@ -55,8 +55,10 @@ namespace Autodesk.Revit.DB
         public void SetCompoundStructure(CompoundStructure structure)
         {
             var old = mStructure;
+            bool modified = mDoc.mModified.Contains(Id);
             mStructure = structure.Copy();
-            mDoc.Changed(this, () => mStructure = old);
+            // undone, the type is no longer among the transaction's changes
+            mDoc.Changed(this, () => { mStructure = old; if (!modified) mDoc.mModified.Remove(Id); });
         }
     }
     public partial class WallType : HostObjAttributes
