@@ -77,7 +77,8 @@ namespace Jalranix.Tests.p008
         }
 
         // A calculation that exports windows and doors to the schedule places one material label
-        // each (the window's names its host wall); Show and Hide Material IDs show and hide them.
+        // each (the window's names its host wall, neither a demolished phase); Show and Hide
+        // Material IDs show and hide them.
         [Fact]
         public void MaterialIdsShowAndHideTheLabelsAnExportPlaces()
         {
@@ -99,6 +100,8 @@ namespace Jalranix.Tests.p008
                     .Where(e => (e as FamilyInstance).Symbol.Family.Name == "BB_MaterialLabel").ToArray();
                 Assert.Equal(2, labels.Length);
                 Assert.Contains(labels, label => label.LookupParameter("BB Element ID")?.AsInteger() == 401 && label.LookupParameter("BB Host element ID").AsString() == "100");
+                // Neither is demolished in a phase.
+                Assert.All(labels, label => Assert.Equal("None", label.LookupParameter("BB Phase demolished").AsString()));
 
                 Assert.Equal(Result.Succeeded, run(uiapp, new BrxShowMaterialIDsCmd()));
                 Assert.All(labels, label => Assert.False(document.ActiveView.IsHidden(label.Id)));
