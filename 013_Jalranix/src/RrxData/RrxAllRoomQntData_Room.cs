@@ -65,6 +65,101 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
+        /// RrxIPersistency: exports the room's totals (calculateTotals first) to the schedule, in
+        /// the surface context the export step passes (written from the export and the tag
+        /// fillers: the decompiled class came without it). In the counting pass the room counts
+        /// its row and one per total; then each row is a finish symbol placed at the room, whose
+        /// subcategory deleteOldAllRoomQIDs looks for on the next export.
+        /// </summary>
+        public virtual ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            RrxSurfacePersistencyContext surfaceContext = context as RrxSurfacePersistencyContext;
+            if ((surfaceContext == null) || (context.Type != PersistencyType.kSchedule) || (mRoom == null))
+            {
+                return (ResultStatus.kInvalidInput);
+            }
+
+            int dWallSurfaces = 0, dFloorSurface = 0, dSlabSurfaces = 0, dFurnishing = 0, dRoomCircumf = 0, dDoorThreshold = 0;
+            int nTags = getNumberOfMaterialTags(ref dWallSurfaces, ref dFloorSurface, ref dSlabSurfaces, ref dFurnishing, ref dRoomCircumf, ref dDoorThreshold);
+
+            if (surfaceContext.ExportToScheduleType == RrxSurfacePersistencyContext.EExportToScheduleType.kCountItems)
+            {
+                surfaceContext.ExportToScheduleItemNumber = Math.Max(surfaceContext.ExportToScheduleItemNumber, 0) + 1 + nTags;
+                return (ResultStatus.kOk);
+            }
+
+            RrxScheduleParametersManager scheduleParametersManager = RrxScheduleParametersManager.instance();
+            Element scheduleTag = createScheduleTag();
+            if (scheduleTag == null)
+            {
+                return (ResultStatus.kFail);
+            }
+
+            fillRoomTag(scheduleParametersManager, scheduleTag, mLinkInstance);
+            if (surfaceContext.ExportToScheduleAlgorithm != null)
+            {
+                surfaceContext.ExportToScheduleAlgorithm.makeStep2();
+            }
+
+            // One row per total used, in the order of AllRoomQuantitiesScheduleQntType.
+            int tagId = 0;
+            IComparable key = null;
+            object value = null;
+            for (int i = 0, s = mTotalsMap.size(); i < s; i++)
+            {
+                mTotalsMap.getAt(i, ref key, ref value);
+                RrxARQFinalTotalsData totalsData = value as RrxARQFinalTotalsData;
+                if (totalsData == null)
+                {
+                    continue;
+                }
+
+                RrxARQTotalsData[] totals = { totalsData.WallSurfaces, totalsData.FloorSurf, totalsData.SlabSurfaces, totalsData.RoomCircumf, totalsData.Furnishing, totalsData.DoorThreshold };
+                for (int type = 0; type < totals.Length; type++)
+                {
+                    if (!totals[type].AddUsed)
+                    {
+                        continue;
+                    }
+
+                    scheduleTag = createScheduleTag();
+                    if (scheduleTag == null)
+                    {
+                        return (ResultStatus.kFail);
+                    }
+
+                    fillMaterialTag(key as string, scheduleParametersManager, scheduleTag, totalsData.MaterialId, totalsData, (AllRoomQuantitiesScheduleQntType)type, tagId++);
+                    if (surfaceContext.ExportToScheduleAlgorithm != null)
+                    {
+                        surfaceContext.ExportToScheduleAlgorithm.makeStep2();
+                    }
+                }
+            }
+
+            return (ResultStatus.kOk);
+        }
+
+        /// <summary>
+        /// A new schedule row: the first finish symbol type placed at the room's point on its level.
+        /// </summary>
+        protected Element createScheduleTag()
+        {
+            RrxFamily family = RrxQuantityIdManager.instance().FinishSymbolFamily;
+            family.getFamilyTypes();
+            LocationPoint location = mRoom.Location as LocationPoint;
+            if ((family.FirstSymbol == null) || (location == null))
+            {
+                return (null);
+            }
+
+            Level level = null;
+            RrxUtil.getLevel(mRoom, ref level);
+            FamilyInstance scheduleTag = null;
+            RrxUtil.createFamilyInstance(location.Point, family.FirstSymbol, level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural, ref scheduleTag);
+            return (scheduleTag);
+        }
+
+        /// <summary>
         /// IComparable interface implementation
         /// </summary>
         public virtual int CompareTo(object obj)
@@ -75,13 +170,12 @@ namespace Jalranix.RrxData
             {
                 return (1);
             }
-            else if (obj.GetType() == typeof(RrxAllRoomQntData_Group))
+            else if (obj.GetType() == typeof(RrxAllRoomQntData_Room))
             {
                 Room theOther = ((RrxAllRoomQntData_Room)obj).mRoom;
 
-                // Only reached when the runtime type is exactly RrxAllRoomQntData_Group, and the
-                // argument is then cast to RrxAllRoomQntData_Room; ordering is by the room's
-                // UniqueId under the current culture's string comparison.
+                // Ordering is by the room's UniqueId under the current culture's string
+                // comparison.
                 return (String.Compare(this.mRoom.UniqueId, theOther.UniqueId));
             }
             else
@@ -113,7 +207,7 @@ namespace Jalranix.RrxData
 
             // The status returned by each pass is ignored, so a pass that stops early leaves
             // partial totals and this method still returns SUCCEEDED.
-            bool calcWalls = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.wall);
+            bool calcWalls = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kWall);
 
             // Walls, floors, slabs and circumference are skipped entirely when the room data comes
             // from a linked model; only furnishing is counted for linked rooms.
@@ -129,21 +223,21 @@ namespace Jalranix.RrxData
                 calculateFloorSurfaces(roomData);
             }
 
-            bool calcSlabs = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.slab);
+            bool calcSlabs = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kCeiling);
 
             if (calcSlabs && (roomData.LinkInstance == null))
             {
                 calculateSlabSurfaces(roomData);
             }
 
-            bool calcRoomCircum = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.roomCircumference);
+            bool calcRoomCircum = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kRoomCircumference);
 
             if (calcRoomCircum && (roomData.LinkInstance == null))
             {
                 calculateRoomCircumf(roomData);
             }
 
-            bool calcFurnishing = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.furnishing);
+            bool calcFurnishing = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFurnitureObjects);
 
             if (calcFurnishing)
             {
@@ -188,8 +282,9 @@ namespace Jalranix.RrxData
 
 
             RrxElementIdArray matIdArray = new RrxElementIdArray();
-            foreach (object obj in roomData.WallSurfaces)
+            for (int iSet = 0, sSets = roomData.WallSurfaces.size(); iSet < sSets; iSet++)
             {
+                object obj = roomData.WallSurfaces.getAt(iSet);
                 if (obj == null)
                 {
                     continue;
@@ -201,8 +296,9 @@ namespace Jalranix.RrxData
                     continue;
                 }
 
-                foreach (object obj_ in setData.FaceArray)
+                for (int iFace = 0, sFaces = setData.FaceArray.size(); iFace < sFaces; iFace++)
                 {
+                    object obj_ = setData.FaceArray.getAt(iFace);
                     if (obj_ == null)
                     {
                         continue;
@@ -214,8 +310,9 @@ namespace Jalranix.RrxData
                         continue;
                     }
 
-                    foreach (object obj__ in faceData.Subareas)
+                    for (int iSub = 0, sSubs = faceData.Subareas.size(); iSub < sSubs; iSub++)
                     {
+                        object obj__ = faceData.Subareas.getAt(iSub);
                         if (obj__ == null)
                         {
                             continue;
@@ -236,8 +333,9 @@ namespace Jalranix.RrxData
 
                         if (surfaceData.ComponentData != null && surfaceData.ComponentData.Subareas != null)
                         {
-                            foreach (object obj___ in surfaceData.ComponentData.Subareas)
+                            for (int iComp = 0, sComps = surfaceData.ComponentData.Subareas.size(); iComp < sComps; iComp++)
                             {
+                                object obj___ = surfaceData.ComponentData.Subareas.getAt(iComp);
                                 if (obj___ == null)
                                 {
                                     continue;
@@ -459,8 +557,9 @@ namespace Jalranix.RrxData
             {
                 return (ResultStatus.kInvalidInput);
             }
-            foreach (object obj in roomData.FloorSurfaces)
+            for (int iSet = 0, sSets = roomData.FloorSurfaces.size(); iSet < sSets; iSet++)
             {
+                object obj = roomData.FloorSurfaces.getAt(iSet);
                 if (obj == null)
                 {
                     continue;
@@ -472,8 +571,9 @@ namespace Jalranix.RrxData
                 {
                     continue;
                 }
-                foreach (object objFace in setData.FaceArray)
+                for (int iFace = 0, sFaces = setData.FaceArray.size(); iFace < sFaces; iFace++)
                 {
+                    object objFace = setData.FaceArray.getAt(iFace);
                     if (objFace == null)
                     {
                         continue;
@@ -503,8 +603,9 @@ namespace Jalranix.RrxData
 
                         if (surfaceData.ComponentData != null && surfaceData.ComponentData.Subareas != null)
                         {
-                            foreach (object obj___ in surfaceData.ComponentData.Subareas)
+                            for (int iComp = 0, sComps = surfaceData.ComponentData.Subareas.size(); iComp < sComps; iComp++)
                             {
+                                object obj___ = surfaceData.ComponentData.Subareas.getAt(iComp);
                                 if (obj___ == null)
                                 {
                                     continue;
@@ -690,8 +791,9 @@ namespace Jalranix.RrxData
                 return (ResultStatus.kInvalidInput);
             }
 
-            foreach (object obj in roomData.SlabSurfaces)
+            for (int iSet = 0, sSets = roomData.SlabSurfaces.size(); iSet < sSets; iSet++)
             {
+                object obj = roomData.SlabSurfaces.getAt(iSet);
                 if (obj == null)
                 {
                     continue;
@@ -703,8 +805,9 @@ namespace Jalranix.RrxData
                 {
                     continue;
                 }
-                foreach (object objFace in setData.FaceArray)
+                for (int iFace = 0, sFaces = setData.FaceArray.size(); iFace < sFaces; iFace++)
                 {
+                    object objFace = setData.FaceArray.getAt(iFace);
                     if (objFace == null)
                     {
                         continue;
@@ -715,8 +818,9 @@ namespace Jalranix.RrxData
                     {
                         continue;
                     }
-                    foreach (object obj_ in faceData.Subareas)
+                    for (int iSub = 0, sSubs = faceData.Subareas.size(); iSub < sSubs; iSub++)
                     {
+                        object obj_ = faceData.Subareas.getAt(iSub);
                         if (obj_ == null)
                         {
                             continue;
@@ -730,8 +834,9 @@ namespace Jalranix.RrxData
 
                         if (surfaceData.ComponentData != null && surfaceData.ComponentData.Subareas != null)
                         {
-                            foreach (object obj___ in surfaceData.ComponentData.Subareas)
+                            for (int iComp = 0, sComps = surfaceData.ComponentData.Subareas.size(); iComp < sComps; iComp++)
                             {
+                                object obj___ = surfaceData.ComponentData.Subareas.getAt(iComp);
                                 if (obj___ == null)
                                 {
                                     continue;
@@ -1106,7 +1211,7 @@ namespace Jalranix.RrxData
             // Get resource manager
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
 
-            string naString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.NOT_AVAILABLE);
+            string naString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.kStrNotAvailable);
 
             // Get localized window string
             string resWindowString = resourceManager.getString("XLS_ALLQT_WINDOW_AREA");
@@ -1119,22 +1224,22 @@ namespace Jalranix.RrxData
             // then throw.
             switch (roomSurfType)
             {
-                case AllRoomQuantitiesScheduleQntType.surfaceWalls:
+                case AllRoomQuantitiesScheduleQntType.kWall:
                     surfaceNetData = finalTotalData.WallSurfaces;
                     break;
-                case AllRoomQuantitiesScheduleQntType.floorWalls:
+                case AllRoomQuantitiesScheduleQntType.kFloor:
                     surfaceNetData = finalTotalData.FloorSurf;
                     break;
-                case AllRoomQuantitiesScheduleQntType.slab:
+                case AllRoomQuantitiesScheduleQntType.kCeiling:
                     surfaceNetData = finalTotalData.SlabSurfaces;
                     break;
-                case AllRoomQuantitiesScheduleQntType.roomCircumf:
+                case AllRoomQuantitiesScheduleQntType.kRoomCircumference:
                     surfaceNetData = finalTotalData.RoomCircumf;
                     break;
-                case AllRoomQuantitiesScheduleQntType.furnishing:
+                case AllRoomQuantitiesScheduleQntType.kFurnitureObjects:
                     surfaceNetData = finalTotalData.Furnishing;
                     break;
-                case AllRoomQuantitiesScheduleQntType.doorThreshold:
+                case AllRoomQuantitiesScheduleQntType.kDoorThreshold:
                     surfaceNetData = finalTotalData.DoorThreshold;
                     break;
             }
@@ -1146,26 +1251,26 @@ namespace Jalranix.RrxData
             string value = String.Format(matString, shortName, this.mRoom.Number, tagId);
             if (value != null)
             {
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropMaterialId, value);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSubareaName, value);
             }
 
             // Pass "RoomId" information
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomId, this.mRoom.Id.IntegerValue);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomId, this.mRoom.Id.IntegerValue);
 
             // Set Surface name
             materialNameString = RrxUiConvertRmq.ARQScheduleQntTypeToString(roomSurfType);
             // The window row is recognized only by matching the localized window name, and only
             // for wall surfaces; a material named the same would get the same label.
-            if (resWindowString == materialName && roomSurfType == AllRoomQuantitiesScheduleQntType.surfaceWalls)
+            if (resWindowString == materialName && roomSurfType == AllRoomQuantitiesScheduleQntType.kWall)
             {
                 materialNameString = String.Format("{0}: {1}", materialNameString, resWindowString);
             }
 
             // Set Surface name
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceLongName, materialNameString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleHostElementSurfaceName, materialNameString);
 
             // Repeat material name as surface name
-            if (roomSurfType == AllRoomQuantitiesScheduleQntType.furnishing)
+            if (roomSurfType == AllRoomQuantitiesScheduleQntType.kFurnitureObjects)
             {
                 materialNameString = materialName;
             }
@@ -1174,13 +1279,13 @@ namespace Jalranix.RrxData
                 materialNameString = naString;
             }
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceUniformatNo, materialNameString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSubareaSurfaceName, materialNameString);
 
             // Set Room No category string
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceUniformatDescription, resourceManager.getString("Str_Rooms"));
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleMainCategory, resourceManager.getString("Str_Rooms"));
 
             // Set Row type
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceSourceInfo, resourceManager.getString("CalculationType_PropExportToScheduleAllRoomQuantities"));
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSubcategory, resourceManager.getString("CalculationType_PropExportToScheduleAllRoomQuantities"));
 
             // Set surface host and decomposition
             string sourceDocTitle = "";
@@ -1218,8 +1323,8 @@ namespace Jalranix.RrxData
                 }
             }
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropHSourceDocumentTitle, sourceDocTitle);
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropHSourceDocumentDecompositionTitle, dataLinkTitle);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleProject, sourceDocTitle);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleLink, dataLinkTitle);
 
             // Set Material name
             if (matId == null)
@@ -1233,23 +1338,23 @@ namespace Jalranix.RrxData
             }
             if (matId != null)
             {
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropMaterialName, matId);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleMaterialId, matId);
             }
 
-            if (roomSurfType == AllRoomQuantitiesScheduleQntType.furnishing)
+            if (roomSurfType == AllRoomQuantitiesScheduleQntType.kFurnitureObjects)
             {
                 RrxFurnishingObjectData fd = finalTotalData.SurfaceData as RrxFurnishingObjectData;
 
                 if (fd != null)
                 {
-                    scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameCommentsLabel, fd.Comments);
-                    scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameDescriptionLabel, fd.TypeDescription);
+                    scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleComments, fd.Comments);
+                    scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleDescription, fd.TypeDescription);
                 }
             }
             else
             {
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameCommentsLabel, naString);
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameDescriptionLabel, naString);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleComments, naString);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleDescription, naString);
             }
 
             // For furnishing this holds an item count and for circumference a length, though the
@@ -1259,28 +1364,29 @@ namespace Jalranix.RrxData
             // Write total surface area - note format setting
             switch (roomSurfType)
             {
-                case AllRoomQuantitiesScheduleQntType.surfaceWalls:
-                case AllRoomQuantitiesScheduleQntType.floorWalls:
-                case AllRoomQuantitiesScheduleQntType.slab:
-                case AllRoomQuantitiesScheduleQntType.doorThreshold:
-                    scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropQtyDatarToArea, dareaValue);
+                case AllRoomQuantitiesScheduleQntType.kWall:
+                case AllRoomQuantitiesScheduleQntType.kFloor:
+                case AllRoomQuantitiesScheduleQntType.kCeiling:
+                case AllRoomQuantitiesScheduleQntType.kDoorThreshold:
+                    scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSurfaceNet, dareaValue);
                     break;
-                case AllRoomQuantitiesScheduleQntType.roomCircumf:
-                    scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameNriValueToArea, dareaValue);
+                case AllRoomQuantitiesScheduleQntType.kRoomCircumference:
+                    scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleLengthWidth, dareaValue);
                     break;
-                case AllRoomQuantitiesScheduleQntType.furnishing:
-                    // The cast truncates, so a count of 2.9 is written as 2.
-                    scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameNriValueToInt, (int)dareaValue);
+                case AllRoomQuantitiesScheduleQntType.kFurnitureObjects:
+                    // Truncated, so a count of 2.9 is written as 2 (the schedule takes the count
+                    // as a double).
+                    scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleCount, Math.Truncate(dareaValue));
                     break;
             }
 
             // Write data order position
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameSourceOrder, mRoom.Number);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomNumber, mRoom.Number);
 
             // Write information about Room this tag was put on
             string roomName = null;
             RrxParametersManager.instance().getParameter(mRoom, "Name", ref roomName);
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomName, roomName);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomName, roomName);
 
             // Write data level name
             Level level = null;
@@ -1296,7 +1402,7 @@ namespace Jalranix.RrxData
                 lname = String.Empty;
             }
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropLevelName, lname);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomLevel, lname);
 
             // Write data room category and room group name category string (to make filtering possible and reports generation more comfortable)
             cacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(mRoom, false);
@@ -1317,7 +1423,7 @@ namespace Jalranix.RrxData
                 materialNameString = naString;
             }
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomGroup, materialNameString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomGroup, materialNameString);
 
             // Set Room No category string
             if (!String.IsNullOrEmpty(cacheData.RoomCategory))
@@ -1329,10 +1435,10 @@ namespace Jalranix.RrxData
                 materialNameString = naString;
             }
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceNumbering, materialNameString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomCategory, materialNameString);
 
             // Write data quantity id
-            return scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropQtyDataNumber, cacheData.RoomQuantityId);
+            return scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleQuantityId, cacheData.RoomQuantityId);
         }
 
         /// <summary>
@@ -1359,7 +1465,7 @@ namespace Jalranix.RrxData
             RrxRoomCacheData cacheData = null;
 
             // Get resource manager
-            string naString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.NOT_AVAILABLE);
+            string naString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.kStrNotAvailable);
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
 
             materialNameString = null;
@@ -1373,16 +1479,16 @@ namespace Jalranix.RrxData
             // Name and number are joined by a space; an unread name gives a leading space before
             // the number.
             value = String.Format("{0} {1}", roomName, mRoom.Number);
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropMaterialId, value);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSubareaName, value);
 
             // Pass "RoomId" information
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomId, this.mRoom.Id.IntegerValue);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomId, this.mRoom.Id.IntegerValue);
 
             // Write data order position
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameSourceOrder, mRoom.Number);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomNumber, mRoom.Number);
 
             // Write information about Room this tag was put on
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomName, roomName);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomName, roomName);
 
             // Write data level name
             RrxUtil.getLevel(this.mRoom, ref level);
@@ -1397,7 +1503,7 @@ namespace Jalranix.RrxData
                 lname = String.Empty;
             }
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropLevelName, lname);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomLevel, lname);
 
             cacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(mRoom, false);
 
@@ -1413,7 +1519,7 @@ namespace Jalranix.RrxData
                     materialNameString = naString;
                 }
 
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomGroup, materialNameString);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomGroup, materialNameString);
 
                 // Set Room No category string
                 if (!String.IsNullOrEmpty(cacheData.RoomCategory))
@@ -1425,27 +1531,27 @@ namespace Jalranix.RrxData
                     materialNameString = naString;
                 }
 
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceNumbering, materialNameString);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomCategory, materialNameString);
 
                 // Write data quantity id
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropQtyDataNumber, cacheData.RoomQuantityId);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleQuantityId, cacheData.RoomQuantityId);
             }
             else
             {
                 // Set Group category string
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropRoomGroup, naString);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomGroup, naString);
 
                 // Set Room No category string
-                RrxParametersManager.instance().getParameter(mRoom, Parameters.ColumnNamePropRoomNo, ref materialNameString);
+                RrxParametersManager.instance().getParameter(mRoom, Parameters.kParRoomCategory, ref materialNameString);
 
                 if (String.IsNullOrEmpty(materialNameString))
                 {
-                    materialNameString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.NOT_AVAILABLE);
+                    materialNameString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.kStrNotAvailable);
                 }
 
                 // naString is written here, so the room number fetched above does not reach the
                 // schedule.
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceNumbering, naString);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleRoomCategory, naString);
 
                 // Write data quantity id
                 RrxArray ids = new RrxArray();
@@ -1471,7 +1577,7 @@ namespace Jalranix.RrxData
                         }
                     }
 
-                    scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropQtyDataNumber, idId);
+                    scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleQuantityId, idId);
                 }
                 finally
                 {
@@ -1483,22 +1589,22 @@ namespace Jalranix.RrxData
 
             if (matElement != null)
             {
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropMaterialName, matElement.Id);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleMaterialId, matElement.Id);
             }
 
 
             // Repeat material name as surface name
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceUniformatNo, naString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSubareaSurfaceName, naString);
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameCommentsLabel, naString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleComments, naString);
 
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNameDescriptionLabel, naString);
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleDescription, naString);
 
             // Set Room No category string
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceUniformatDescription, resourceManager.getString("Str_Rooms"));
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleMainCategory, resourceManager.getString("Str_Rooms"));
 
             // Set Row type
-            scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropSurfaceSourceInfo, resourceManager.getString("CalculationType_PropExportToScheduleAllRoomQuantities"));
+            scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleSubcategory, resourceManager.getString("CalculationType_PropExportToScheduleAllRoomQuantities"));
 
             // Set surface host and decomposition
             string sourceDocTitle = "";
@@ -1512,7 +1618,7 @@ namespace Jalranix.RrxData
 
             // The room's own document title is written first, then overwritten below when the room
             // comes from a link.
-            ResultStatus result = scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropHSourceDocumentTitle, sourceDocTitle);
+            ResultStatus result = scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleProject, sourceDocTitle);
 
             dataLinkTitle = null;
             dataVisTitle = null;
@@ -1525,8 +1631,8 @@ namespace Jalranix.RrxData
                 // extractLinkInfo writes the visible title into dataVisTitle and the link title
                 // into dataLinkTitle, both reset to null just before.
                 RrxUtil.extractLinkInfo(linkInstance, ref dataVisTitle, ref dataLinkTitle);
-                scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropHSourceDocumentDecompositionTitle, dataLinkTitle);
-                result = scheduleParametersManager.setParameter(scheduleTag, Parameters.ColumnNamePropHSourceDocumentTitle, dataVisTitle);
+                scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleLink, dataLinkTitle);
+                result = scheduleParametersManager.setParameter(scheduleTag, Parameters.kRbiScheduleProject, dataVisTitle);
             }
 
             return result;

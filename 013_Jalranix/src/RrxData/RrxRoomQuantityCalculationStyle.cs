@@ -210,6 +210,13 @@ namespace Jalranix.RrxData
                 RrxRoomQuantityData roomQuantityData = mRoomQuantityDataArray.getAt(i) as RrxRoomQuantityData;
                 if (roomQuantityData != null)
                     status = roomQuantityData.setParameters(context);
+                // All room quantities: the room's totals by material and kind, rows of their own.
+                if (roomQuantityData != null && status == ResultStatus.kOk && mExportToScheduleType.isSetFlag((uint)RoomBookExportToScheduleType.kAllRoomQuantities))
+                    using (RrxAllRoomQntData_Room allRoomQuantities = new RrxAllRoomQntData_Room(roomQuantityData.Room, roomQuantityData.LinkInstance))
+                    {
+                        allRoomQuantities.calculateTotals(RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject, this, roomQuantityData);
+                        status = allRoomQuantities.setParameters(context);
+                    }
             }
             return status;
         }

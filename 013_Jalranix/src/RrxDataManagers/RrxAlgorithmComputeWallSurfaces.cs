@@ -16,11 +16,14 @@ namespace Jalranix.RrxDataManagers
     public partial class RrxAlgorithmComputeWallSurfaces : RrxAlgorithmStandard
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers and gives the step its id, as the floor and slab steps
+        /// (the German VOB algorithm attaches its wall child to it by that id). (Written from the
+        /// callers, which create it with no arguments: the decompiled class came without a
+        /// constructor.)
         /// </summary>
         public RrxAlgorithmComputeWallSurfaces()
         {
+            mnId = (int)RoomBookAlgorithm.kAlgorithmComputeWallSurfaces;
             mRoomToSegmentCountMap = new RrxMap();
             mRoomToWallCountMap = new RrxMap();
         }

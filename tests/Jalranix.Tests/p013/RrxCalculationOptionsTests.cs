@@ -39,7 +39,7 @@ namespace Jalranix.Tests.p013
         // Answers Options with answer, which presses its Change...: the standard chosen there is
         // German (DIN/VOB), the materials kept. Buttons that open further dialogs are pressed from
         // the dialog's message loop, so that the answers reach the dialogs they open.
-        static void answerChangingToGerman(Action<Form> answer)
+        internal static void answerChangingToGerman(Action<Form> answer)
         {
             Dialogs.Answer(
                 options => options.BeginInvoke((MethodInvoker)(() => answer(options))),

@@ -203,15 +203,17 @@ namespace Jalranix.RrxData.RrxDeu
 
         /// <summary>
         /// The subarea's VOB calculation (written from its caller: the decompiled class came
-        /// without it): unless the user overrode it, VOB applies to the subarea, as the records
-        /// the German manager creates start.
+        /// without it): unless the user overrode it, VOB applies to the subarea, but not to an
+        /// opening (a deducted subarea) of at most the options' minimum area where the options
+        /// ignore such openings.
         /// </summary>
-        public ResultStatus setCalculationVOB(RrxSurfaceSubareaData surfaceSubareaData)
+        public ResultStatus setCalculationVOB(RrxSurfaceSubareaData surfaceSubareaData, RrxOptionDeuVOBData optionsData)
         {
             if (surfaceSubareaData == null)
                 return ResultStatus.kInvalidInput;
             if (!mbIsOverride)
-                mCalculationVOB = YesNo.kYes;
+                mCalculationVOB = (optionsData != null && optionsData.IgnoreOpenings == YesNo.kYes && surfaceSubareaData.SignPositive != YesNo.kYes
+                    && surfaceSubareaData.compareArea(optionsData.MinArea) != CompareStatus.kBigger) ? YesNo.kNo : YesNo.kYes;
             return ResultStatus.kOk;
         }
 

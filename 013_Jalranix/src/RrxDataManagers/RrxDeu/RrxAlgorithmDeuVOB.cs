@@ -188,7 +188,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             }
             data.Type = this.mnType;
             data.ParentStandardData = surfaceSubareaData;
-            data.setCalculationVOB(surfaceSubareaData);
+            data.setCalculationVOB(surfaceSubareaData, getOptionsData() as RrxOptionDeuVOBData);
             surfaceSubareaData.CustomDataArray.add(data);
             return ResultStatus.kOk;
         }
