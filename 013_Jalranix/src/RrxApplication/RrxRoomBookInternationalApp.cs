@@ -556,7 +556,7 @@ namespace Jalranix.RrxApplication
                 0,
                 pgroupDef,
                 true,
-                Autodesk.Revit.DB.ParameterType.Material,
+                Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
                 ref psharedDef );
             if( psharedDef != null )
@@ -721,7 +721,7 @@ namespace Jalranix.RrxApplication
                 0,
                 pgroupDef,
                 true,
-                Autodesk.Revit.DB.ParameterType.Text,
+                Autodesk.Revit.DB.ParameterType.Material,
                 BuiltInCategory.OST_SpecialityEquipment,
                 ref psharedDef );
             if( psharedDef != null )

@@ -405,7 +405,8 @@ namespace Jalranix.RrxData
             if (this.Elements != null)
             {
                 RrxMaterialStyleData style = null;
-                style = RrxDataManagers.RrxMaterialsManager.instance().getMaterialStyleFromRoom(this.Elements.getElementAt(0));
+                // The style of the circumference's room (its elements are the walls along it).
+                style = getOwnerRoomQuantityData() == null ? null : getOwnerRoomQuantityData().MaterialStyle;
 
                 if (style == null)
                     return ResultStatus.kInvalidInput;

@@ -885,8 +885,9 @@ namespace Jalranix.RrxData
     }
 
     /// <summary>
-    /// The surface's material: materialId when given, else the face's own material; kept as the
-    /// original materials too unless the user overrode them (written from the callers).
+    /// The surface's material: materialId when given, else the face's own material, or for a face
+    /// whose group in its room's material style is custom the style's list; kept as the original
+    /// materials too unless the user overrode them (written from the callers).
     /// </summary>
     public ResultStatus setMaterials(Face face, ElementId materialId)
     {
@@ -894,7 +895,11 @@ namespace Jalranix.RrxData
       if ((id == null || id == ElementId.InvalidElementId) && face != null)
         id = face.MaterialElementId;
       mOriginalMaterials.Clear();
-      if (id != null && id != ElementId.InvalidElementId)
+      RrxFaceData faceData = this as RrxFaceData;
+      RrxMaterialsData style = faceData == null || getOwnerRoomQuantityData() == null ? null : getOwnerRoomQuantityData().MaterialStyle?[faceData.getMaterialType()];
+      if (style != null && style.Source == MaterialSource.kCustom)
+        mOriginalMaterials.add(style.Materials);
+      else if (id != null && id != ElementId.InvalidElementId)
         mOriginalMaterials.add(id.IntegerValue);
       if (mbHasMaterialsDataOverride)
         return ResultStatus.kOk;

@@ -171,7 +171,7 @@ namespace Jalranix.RrxData
 
 		public override MaterialType getMaterialType()
 		{
-			return MaterialType.kInvalid;
+			return MaterialType.kWall;
 		}
 		public override RoomSurfaceType getRoomSurfaceType()
 		{

@@ -76,13 +76,11 @@ namespace Jalranix.RrxDataManagers
 				RrxElementIdArray computedDoors = new RrxElementIdArray();
 				foreach (Element floor in roomCacheData.FloorElements)
 				{
-					RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
+					RrxArray faces = new RrxArray(false, false, -1);
 					Plane floorPlane = null;
 					RrxBody roomCutByFloor = null;
-					if (floor == null || detectFaces(floor, room, bodyTouchDataArray, ref floorPlane, ref roomCutByFloor) != ResultStatus.kOk)
+					if (floor == null || detectFaces(floor, room, faces, ref floorPlane, ref roomCutByFloor) != ResultStatus.kOk)
 						continue;
-					RrxArray faces = new RrxArray(false, false, -1);
-					RrxFaceBodyTouchData.createFaceBodyTouchDataArray(bodyTouchDataArray, faces);
 					double dThresholdArea = 0.0;
 					computeThresholdArea(floor, RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floor).Body, room, false, roomCutByFloor, computedDoors, ref dThresholdArea);
 					RrxFloorSurfaceData surfaceData = null;

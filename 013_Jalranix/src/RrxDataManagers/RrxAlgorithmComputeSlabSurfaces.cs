@@ -69,6 +69,15 @@ namespace Jalranix.RrxDataManagers
                         continue;
                     RrxData.RrxSlabFaceData faceData = null;
                     data.addSlabSurface(slab, null, Jalranix.RrxEnums.SurfaceType.kSurfaceAreaAutomatic, dArea, dWidth, dDepth, dDiameter, profile, bodyTouchDataArray, null, true, true, ref faceData);
+                    // Its material that of the ceiling's underside, the face the room sees (as the
+                    // slab surfaces added from touched faces take theirs), on its subareas too.
+                    foreach (Face face in RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(slab).BodyWithoutSubtractions.getSolidFaces())
+                        if (faceData != null && face.ComputeNormal(new UV()).Z < 0)
+                        {
+                            faceData.setMaterials(face);
+                            faceData.setMaterialsToSubAreas();
+                            break;
+                        }
                 }
             }
             return Jalranix.RrxEnums.ResultStatus.kOk;

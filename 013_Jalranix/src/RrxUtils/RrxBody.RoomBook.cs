@@ -175,13 +175,22 @@ namespace Jalranix.RrxUtils
         }
 
         /// <summary>
-        /// The touching profiles with the body; the host's faces are not split into regions, so
-        /// bSplitFaceRegions stays false.
+        /// The touching profiles with the body, per face of the body that touches: one
+        /// RrxFaceBodyTouchData with the face and its profiles (as the wall step gives its faces);
+        /// the host's faces are not split into regions, so bSplitFaceRegions stays false.
         /// </summary>
-        public ResultStatus getTouchingProfilesConsideringSplitFaceRegions(RrxBody body, BodyTouchComputeMode computeMode, RrxArray bodyTouchDataArray, ref bool bSplitFaceRegions)
+        public ResultStatus getTouchingProfilesConsideringSplitFaceRegions(RrxBody body, BodyTouchComputeMode computeMode, RrxArray faceBodyTouchDataArray, ref bool bSplitFaceRegions)
         {
             bSplitFaceRegions = false;
-            return getTouchingProfiles(body, bodyTouchDataArray, computeMode, false);
+            ResultStatus status = ResultStatus.kOk;
+            foreach (Face face in body.getSolidFaces())
+            {
+                RrxArray bodyTouchDataArray = new RrxArray(false, false, -1);
+                status = getTouchingProfiles(face, bodyTouchDataArray, computeMode, false);
+                if (bodyTouchDataArray.size() > 0)
+                    faceBodyTouchDataArray.add(new RrxFaceBodyTouchData { Face = face, BodyTouchDataArray = bodyTouchDataArray });
+            }
+            return status;
         }
     }
 }

@@ -67,6 +67,21 @@ namespace Autodesk.Revit.DB
         public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts)
             => mDoc.mElements.Values.Where(e => e is FamilyInstance fi && fi.Host == this || e is Opening o && o.Host == this).Select(e => e.Id).ToList();
         internal double BaseElevation => (mDoc.GetElement(LevelId) as Level)?.Elevation ?? 0;
+        /// <summary>
+        /// As Revit gives them, a face of the host that bounds its outer layer has that layer's material:
+        /// side is +1 for a face on the side of the type's first layer, -1 on its last layer's, else 0.
+        /// </summary>
+        internal GeometryElement Paint(GeometryElement g, Func<Face, int> side)
+        {
+            var layers = (mDoc.GetElement(mTypeId) as HostObjAttributes)?.GetCompoundStructure()?.GetLayers();
+            if (layers == null || layers.Count == 0) return g;
+            foreach (var f in g.OfType<Solid>().SelectMany(s => s.mFaces))
+            {
+                int at = side(f);
+                if (at != 0) f.MaterialElementId = (f.mWhole ?? f).MaterialElementId = layers[at > 0 ? 0 : layers.Count - 1].MaterialId;
+            }
+            return g;
+        }
     }
 
     public partial class Wall : HostObject
@@ -105,7 +120,14 @@ namespace Autodesk.Revit.DB
             if (solid == null) return new GeometryElement();
             foreach (var opening in FindInserts(true, false, false, false).Select(id => mDoc.GetElement(id) as FamilyInstance).Select(i => i?.OpeningBox()).Where(b => b != null))
                 solid = BooleanOperationsUtils.ExecuteBooleanOperation(solid, opening, BooleanOperationsType.Difference);
-            return new GeometryElement(solid);
+            // Its exterior side (right of its curve, as Orientation) the first layer's, its interior side the last layer's.
+            var c = (Location as LocationCurve).Curve;
+            return Paint(new GeometryElement(solid), f =>
+            {
+                XYZ d = c.ComputeDerivatives(c.Project(f.mLoops[0][0]).Parameter, false).BasisX.Normalize(), n = f.mNormal;
+                double right = n.X * d.Y - n.Y * d.X;
+                return right > 0.9 ? 1 : right < -0.9 ? -1 : 0;
+            });
         }
         /// <summary>The part of the box between the fractions a and b of its width, counted from the exterior face.</summary>
         internal GeometryElement Slab(double a, double b)
@@ -144,7 +166,8 @@ namespace Autodesk.Revit.DB
         internal double mThickness = 0.5;
         internal double mOffset;
         internal CurveArrArray Sketch => mSketch;
-        public override GeometryElement get_Geometry(Options options) => Slab(0, 1);
+        /// <summary>Its top the first layer's material, its underside the last layer's.</summary>
+        public override GeometryElement get_Geometry(Options options) => Paint(Slab(0, 1), f => f.mNormal.Z > 0.9 ? 1 : f.mNormal.Z < -0.9 ? -1 : 0);
         /// <summary>
         /// The part of the slab between the fractions a and b of its thickness, counted from the top:
         /// a floor's offset is its top, a ceiling's its underside.

@@ -240,9 +240,9 @@ namespace Autodesk.Revit.DB
         {
             var s = new Solid();
             List<List<Curve>> Moved(List<List<Curve>> curves) => curves?.Select(l => l.Select(c => c.CreateTransformed(t)).ToList()).ToList();
-            foreach (var f in mFaces) s.mFaces.Add(new PlanarFace(f.mLoops.Select(l => l.Select(t.OfPoint).ToList()).ToList()) { mCurves = Moved(f.mCurves) });
+            foreach (var f in mFaces) s.mFaces.Add(new PlanarFace(f.mLoops.Select(l => l.Select(t.OfPoint).ToList()).ToList()) { mCurves = Moved(f.mCurves), MaterialElementId = f.MaterialElementId });
             foreach (var f in mFaces.Where(f => f.mWhole?.mFacets[0] == f))
-                new CylindricalFace(Moved(f.mWhole.mCurves)[0], f.mWhole.mFacets.Select(x => s.mFaces[mFaces.IndexOf(x)]).ToList());
+                new CylindricalFace(Moved(f.mWhole.mCurves)[0], f.mWhole.mFacets.Select(x => s.mFaces[mFaces.IndexOf(x)]).ToList()) { MaterialElementId = f.mWhole.MaterialElementId };
             // A move keeps the boxes a solid is made of.
             if (mBoxes != null && t.BasisX.IsAlmostEqualTo(XYZ.BasisX) && t.BasisY.IsAlmostEqualTo(XYZ.BasisY) && t.BasisZ.IsAlmostEqualTo(XYZ.BasisZ))
                 s.mBoxes = mBoxes.Select(b => new[] { b[0] + t.Origin, b[1] + t.Origin }).ToList();
