@@ -327,7 +327,7 @@ namespace Jalranix.RrxData
 
     /// <summary>
     /// Fills the rows createProperties made (written from the derived surfaces' callers: the
-    /// decompiled class came without it): description, area, quantity ids, ignore and type.
+    /// decompiled class came without it): description, materials, area, quantity ids, ignore and type.
     /// </summary>
     public ResultStatus setDataToDialog(RrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] bool bAdd)
     {
@@ -337,6 +337,12 @@ namespace Jalranix.RrxData
       {
         parameters.setStringValue(msDescription, bAdd, getPropertyReadOnly(EProperty.kDescription, false, false), false);
         RrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kDescription), properties, parameters);
+        // A surface, whose materials are its faces', writes the row as not available (each row
+        // writes every column).
+        string materials = null;
+        getMaterialNames(ref materials);
+        parameters.setStringValue(materials, bAdd, getPropertyReadOnly(EProperty.kMaterials, false, false), !getPropertyEnabled(EProperty.kMaterials));
+        RrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kMaterials), properties, parameters);
         if (getPropertyEnabled(EProperty.kArea))
         {
           parameters.setFloatValue(mdArea, bAdd, getPropertyReadOnly(EProperty.kArea, false, false), false, null);

@@ -171,7 +171,7 @@ namespace Jalranix.Tests.p013
         public void ResultsListsBothRoomsQuantities()
         {
             string selection = null, subareas = null;
-            string[] rooms = null, walls = null, heights = null, figures = null;
+            string[] rooms = null, walls = null, heights = null, materials = null, figures = null;
             Host.Open(Model, uiapp =>
             {
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
@@ -196,6 +196,7 @@ namespace Jalranix.Tests.p013
                         int area = grid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == "Area").Index;
                         walls = grid.Rows.Cast<DataGridViewRow>().Where(row => row.Visible).Select(row => "" + row.Cells[area].FormattedValue).OrderBy(text => text).ToArray();
                         heights = grid.Rows.Cast<DataGridViewRow>().Select(row => "" + row.Cells[grid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == "Height").Index].FormattedValue).ToArray();
+                        materials = grid.Rows.Cast<DataGridViewRow>().Select(row => "" + row.Cells[grid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == "Materials").Index].FormattedValue).ToArray();
                         subareas = "" + grid.Rows[0].Cells[grid.Columns["Subareas"].Index].FormattedValue;
                         Dialogs.Press(results, "OK");
                     });
@@ -208,6 +209,8 @@ namespace Jalranix.Tests.p013
             // A wall's surface row has no height of its own (not available: blank), its face the
             // 10 ft of the wall in the room, 3.05 m.
             Assert.Equal(new[] { "", "3.05", "", "3.05", "", "3.05", "", "3.05" }, heights);
+            // Its faces' material that of the walls' plaster layers (the surfaces hold none).
+            Assert.Equal(new[] { "", "Plaster", "", "Plaster", "", "Plaster", "", "Plaster" }, materials);
             Assert.Equal("Edit...", subareas);
             // Office 667 / 300 / 300 sq ft and 70 ft round, Store 479 / 150 / 150 and 50.
             Assert.Equal(new[] { "667 300 300 70", "479 150 150 50" }, figures);
