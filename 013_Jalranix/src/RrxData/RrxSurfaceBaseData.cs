@@ -327,7 +327,7 @@ namespace Jalranix.RrxData
 
     /// <summary>
     /// Fills the rows createProperties made (written from the derived surfaces' callers: the
-    /// decompiled class came without it): description, area, quantity ids, ignore and type.
+    /// decompiled class came without it): description, materials, area, quantity ids, ignore and type.
     /// </summary>
     public ResultStatus setDataToDialog(RrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] bool bAdd)
     {
@@ -337,6 +337,12 @@ namespace Jalranix.RrxData
       {
         parameters.setStringValue(msDescription, bAdd, getPropertyReadOnly(EProperty.kDescription, false, false), false);
         RrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kDescription), properties, parameters);
+        // A surface, whose materials are its faces', writes the row as not available (each row
+        // writes every column).
+        string materials = null;
+        getMaterialNames(ref materials);
+        parameters.setStringValue(materials, bAdd, getPropertyReadOnly(EProperty.kMaterials, false, false), !getPropertyEnabled(EProperty.kMaterials));
+        RrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kMaterials), properties, parameters);
         if (getPropertyEnabled(EProperty.kArea))
         {
           parameters.setFloatValue(mdArea, bAdd, getPropertyReadOnly(EProperty.kArea, false, false), false, null);
@@ -885,8 +891,9 @@ namespace Jalranix.RrxData
     }
 
     /// <summary>
-    /// The surface's material: materialId when given, else the face's own material; kept as the
-    /// original materials too unless the user overrode them (written from the callers).
+    /// The surface's material: materialId when given, else the face's own material, or for a face
+    /// whose group in its room's material style is custom the style's list; kept as the original
+    /// materials too unless the user overrode them (written from the callers).
     /// </summary>
     public ResultStatus setMaterials(Face face, ElementId materialId)
     {
@@ -894,7 +901,11 @@ namespace Jalranix.RrxData
       if ((id == null || id == ElementId.InvalidElementId) && face != null)
         id = face.MaterialElementId;
       mOriginalMaterials.Clear();
-      if (id != null && id != ElementId.InvalidElementId)
+      RrxFaceData faceData = this as RrxFaceData;
+      RrxMaterialsData style = faceData == null || getOwnerRoomQuantityData() == null ? null : getOwnerRoomQuantityData().MaterialStyle?[faceData.getMaterialType()];
+      if (style != null && style.Source == MaterialSource.kCustom)
+        mOriginalMaterials.add(style.Materials);
+      else if (id != null && id != ElementId.InvalidElementId)
         mOriginalMaterials.add(id.IntegerValue);
       if (mbHasMaterialsDataOverride)
         return ResultStatus.kOk;
