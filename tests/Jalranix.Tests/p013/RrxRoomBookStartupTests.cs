@@ -64,14 +64,23 @@ namespace Jalranix.Tests.p013
         }
 
         // Quantity ids made while a dialog records are taken back when it is cancelled; a manual
-        // area keeps one id per element it counts.
+        // area keeps one id per element it counts. Run outside a command, the test clears the
+        // caches as a command's end does (the plan views it cached, none, would stand for the
+        // next test's model).
         [Fact]
         public void QuantityIdsFollowRecordingAndTheCountOfAManualArea()
         {
             Host.Open(Model, app =>
             {
                 using (new RrxContext(app.ActiveUIDocument.Document))
-                    checkQuantityIds(app.ActiveUIDocument.Document);
+                    try
+                    {
+                        checkQuantityIds(app.ActiveUIDocument.Document);
+                    }
+                    finally
+                    {
+                        RrxCacheManager.instance().reset();
+                    }
             });
         }
 
