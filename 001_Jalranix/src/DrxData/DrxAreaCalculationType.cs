@@ -244,12 +244,32 @@ namespace Jalranix.DrxData
         /// <summary>
         /// The type's export to schedule (kSchedule surface context, DrxAlgorithmExportToSchedule's
         /// counting and export passes): the rooms, then the room groups of its selection each put
-        /// their row out, with their data as the calculation left it. (Written from its caller:
-        /// the decompiled class came without it.)
+        /// their row out, with their data as the calculation left it. In a buffer (the types kept
+        /// in the project, DrxDictionaryData): the type's id, name and the settings copyFrom
+        /// copies, as getParameters reads them. (Written from its callers: the decompiled class
+        /// came without it.)
         /// </summary>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
             DrxSurfacePersistencyContext scheduleContext = context as DrxSurfacePersistencyContext;
+            DrxParameters.DrxParameterBufferData buffer = context?.BufferData;
+            if ((scheduleContext == null || context.Type != PersistencyType.kSchedule) && buffer != null)
+            {
+                getHandle().setParameters(context);
+                buffer.addParameter(msName ?? "");
+                buffer.addParameter((int)mOutputType);
+                buffer.addParameter((int)mOutputFormat);
+                buffer.addParameter(mOutputTemplate?.DisplayName ?? "");
+                buffer.addParameter(mOutputTemplate?.Path ?? "");
+                buffer.addParameter(mOutputTemplate?.Extension ?? "");
+                buffer.addParameter(mExportToSchedule.Bits);
+                foreach (bool flag in flags())
+                    buffer.addParameter(flag);
+                buffer.addParameter(mSelection.Rooms);
+                buffer.addParameter(mSelection.RoomGroups);
+                buffer.addParameter(mSelection.AddAllNewRoomsToSelection);
+                return buffer.addParameter(mSelection.AddAllNewRoomGroupsToSelection);
+            }
             if (scheduleContext == null || context.Type != PersistencyType.kSchedule)
                 return base.setParameters(context);
             ResultStatus status = ResultStatus.kOk;
@@ -272,6 +292,53 @@ namespace Jalranix.DrxData
                     status = ResultStatus.kFail;
             }
             return status;
+        }
+
+        /// <summary>
+        /// Reads from the context's buffer what setParameters writes there; a room or room group
+        /// deleted since is left out of the selection.
+        /// </summary>
+        public override ResultStatus getParameters(DrxPersistencyContext context)
+        {
+            DrxParameters.DrxParameterBufferData buffer = context?.BufferData;
+            if (buffer == null)
+                return base.getParameters(context);
+            int outputType = 0, outputFormat = 0;
+            string templateName = null, templatePath = null, templateExtension = null;
+            bool[] values = flags();
+            bool addRooms = false, addRoomGroups = false;
+            Autodesk.Revit.DB.ElementArray rooms = new Autodesk.Revit.DB.ElementArray(), roomGroups = new Autodesk.Revit.DB.ElementArray();
+            ResultStatus status = getHandle().getParameters(context);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref msName);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref outputType);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref outputFormat);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref templateName);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref templatePath);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref templateExtension);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(mExportToSchedule.Bits);
+            for (int i = 0; i < values.Length; i++)
+                if (status == ResultStatus.kOk) status = buffer.getParameter(ref values[i]);
+            // An element array whose element is gone reads kFail, the others read.
+            foreach (Autodesk.Revit.DB.ElementArray elements in new[] { rooms, roomGroups })
+            {
+                Autodesk.Revit.DB.ElementArray read = elements;
+                if (status == ResultStatus.kOk && (status = buffer.getParameter(ref read)) == ResultStatus.kFail) status = ResultStatus.kOk;
+            }
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref addRooms);
+            if (status == ResultStatus.kOk) status = buffer.getParameter(ref addRoomGroups);
+            if (status != ResultStatus.kOk)
+                return status;
+            mOutputType = (EOutputType)outputType;
+            mOutputFormat = (EOutputFormat)outputFormat;
+            mOutputTemplate = new DrxFileInfo(templateName, templatePath, templateExtension);
+            mbDetectUnderStair = values[0]; mbDetectUnderRoof = values[1]; mbDetectNiche = values[2];
+            mbStairContours = values[3]; mbRoofContours = values[4]; mbNicheContours = values[5];
+            mSelection.Rooms = rooms;
+            mSelection.RoomGroups = roomGroups;
+            mSelection.AddAllNewRoomsToSelection = addRooms;
+            mSelection.AddAllNewRoomGroupsToSelection = addRoomGroups;
+            mSelection.updateRoomSelection();
+            return ResultStatus.kOk;
         }
 
         public override string dictionaryName()

@@ -32,6 +32,7 @@ namespace Jalranix.DrxData
         {
             msDictionaryName = dictionaryName;
             mWorkWithData = workWithData;
+            mParameterDefinitionGroupArray = DrxParametersManager.instance().ParameterDefinitionGroupArray;
         }
 
         /// <summary>
@@ -55,12 +56,62 @@ namespace Jalranix.DrxData
         }
 
         /// <summary>
-        /// Reads the items stored with the project information. The items store nothing of their
-        /// own, so none are read and open makes the default item (as the Brx copy).
+        /// Reads the items stored with the project information (the context's element), in the
+        /// dictionary's parameter, as setParameters writes them (as the Brx copy). Nothing stored
+        /// leaves the list empty, and open makes the default item.
         /// </summary>
         public override ResultStatus getParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.kOk;
+            if (context == null || context.Element == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (checkParameterDefinition(false) != ResultStatus.kOk || mWorkWithData == null)
+            {
+                return ResultStatus.kOk;
+            }
+            using (DrxParameterBufferData buffer = new DrxParameterBufferData())
+            {
+                int version = 0;
+                if (buffer.beginGetParameters(context.Element, mParameterDefinition, ref version) != ResultStatus.kOk || buffer.Length == 0)
+                {
+                    return ResultStatus.kOk;
+                }
+                // Each item is made from the work-with data and reads itself.
+                mDictionaryItems.DefaultData = mWorkWithData;
+                ResultStatus resultStatus = buffer.getParameter(mDictionaryItems, context);
+                for (int i = 0, size = mDictionaryItems.size(); i < size; i++)
+                {
+                    if (mDictionaryItems.getAt(i) is DrxDictionaryItemData item)
+                    {
+                        item.OwnerDictionary = this;
+                    }
+                }
+                return resultStatus == ResultStatus.kOk ? buffer.endGetParameters() : resultStatus;
+            }
+        }
+
+        /// <summary>
+        /// Stores the items with the project information (the context's element), in the
+        /// dictionary's parameter: their number, then each item as it writes itself.
+        /// </summary>
+        public override ResultStatus setParameters(DrxPersistencyContext context)
+        {
+            if (context == null || context.Element == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            ResultStatus resultStatus = checkParameterDefinition(true);
+            if (resultStatus != ResultStatus.kOk)
+            {
+                return resultStatus;
+            }
+            using (DrxParameterBufferData buffer = new DrxParameterBufferData())
+            {
+                buffer.beginSetParameters(1);
+                resultStatus = buffer.addParameter(mDictionaryItems, context);
+                return resultStatus == ResultStatus.kOk ? buffer.endSetParameters(context.Element, mParameterDefinition) : resultStatus;
+            }
         }
 
         public override ResultStatus open()

@@ -81,12 +81,23 @@ namespace Jalranix.DrxData {
             return 1;
         }
         
+        /// <summary>
+        /// Reads the id from the context's buffer, the 16 bytes setParameters writes (as the Brx copy).
+        /// </summary>
         public virtual Jalranix.DrxEnums.ResultStatus getParameters(DrxPersistencyContext context) {
-            return Jalranix.DrxEnums.ResultStatus.kNotImplementedYet;
+            if (context == null || context.BufferData == null)
+                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+            byte[] bytes = new byte[16];
+            Jalranix.DrxEnums.ResultStatus status = context.BufferData.getParameter(bytes);
+            if (status == Jalranix.DrxEnums.ResultStatus.kOk)
+                this.mId = new System.Guid(bytes);
+            return status;
         }
         
         public virtual Jalranix.DrxEnums.ResultStatus setParameters(DrxPersistencyContext context) {
-            return Jalranix.DrxEnums.ResultStatus.kNotImplementedYet;
+            if (context == null || context.BufferData == null)
+                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+            return context.BufferData.addParameter(this.mId.ToByteArray());
         }
         
         public virtual object getDataId(int context) {

@@ -320,8 +320,9 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
-        // A calculation type made with Duplicate... in the calculation dialog is listed by the next
-        // Calculate of the same run.
+        // A calculation type made with Duplicate... in the calculation dialog is kept in the
+        // project information: a dictionary opened anew on the document (as the next session's)
+        // lists it beside the default type, and so does the next Calculate of the same run.
         [Fact]
         public void CalculateListsTheTypeDuplicatedBefore()
         {
@@ -335,6 +336,13 @@ namespace Jalranix.Tests.p001
                     Dialogs.Press(form, "OK");
                 })));
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationCmd()));
+                Assert.NotNull(uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("JALRANIX_DICTIONARY_AREA_CALCULATION_TYPE"));
+                using (new Jalranix.DrxUtils.DrxContext(uiapp.ActiveUIDocument.Document))
+                using (var fresh = new Jalranix.DrxData.DrxDictionaryAreaCalculationType())
+                {
+                    fresh.open();
+                    Assert.Equal(new[] { "Standard", "Upper floors" }, Enumerable.Range(0, fresh.getDictionaryItems().size()).Select(i => ((Jalranix.DrxData.DrxDictionaryItemData)fresh.getDictionaryItems().getAt(i)).Name).OrderBy(n => n));
+                }
                 Dialogs.Answer(form => { types = Dialogs.Find<ComboBox>(form, "mComboBoxType").Items.Cast<string>().ToArray(); Dialogs.Press(form, "Cancel"); });
                 run(uiapp, new DrxAreaCalculationCmd());
                 Assert.Contains("Upper floors", types);
