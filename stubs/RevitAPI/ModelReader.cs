@@ -16,6 +16,8 @@
 //       A named param of a placed instance is one its family defines: instances placed later get it, empty.)
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>   (of an annotation symbol type: an annotation symbol)
 //     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
+//     <modelLine id [level]> curve </modelLine>   <detailLine id view> curve </detailLine>   (a model or detail line, of
+//       an arc a model or detail arc, on a horizontal sketch plane; a detail line in its view)
 //     <binding name [guid] [type="double|int|string"] category="OST_..."/>   (a project or, with a guid, shared
 //       parameter bound to the elements of the category, an instance binding; not an element)
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
@@ -225,6 +227,17 @@ namespace Autodesk.Revit.DB
                     categories.Insert(doc.Settings.Categories.get_Item((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), x.GetAttribute("category"))));
                     doc.ParameterBindings.Insert(def, new InstanceBinding(categories));
                     return null;
+                }
+                case "modelLine":
+                case "detailLine":
+                {
+                    Curve c = FirstCurve(x);
+                    CurveElement l = x.Name == "modelLine" ? (c is Arc ? new ModelArc() : (CurveElement)new ModelLine()) : c is Arc ? new DetailArc() : new DetailLine();
+                    Add(doc, x, l, BuiltInCategory.OST_Lines).GeometryCurve = c;
+                    if (l is DetailCurve) l.OwnerViewId = Id(x, "view");
+                    // Its sketch plane (a detail line's is its plan's), not an element of the file.
+                    l.SketchPlane = new SketchPlane { mPlane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, c.GetEndPoint(0)) };
+                    return l;
                 }
                 case "view":
                 {

@@ -108,6 +108,27 @@ namespace Jalranix.DrxData
 
         public override ResultStatus getParameters(DrxPersistencyContext context)
         {
+            // From a buffer (a room's manual sub-areas, kept with the room): what setParameters
+            // writes there; the profile and areas come from the lines when the room is computed.
+            Jalranix.DrxParameters.DrxParameterBufferData buffer = context?.BufferData;
+            if (buffer != null)
+            {
+                int subRoomType = 0, signPositive = 0, ignore = 0;
+                ElementArray lines = new ElementArray();
+                ResultStatus status = buffer.getParameter(ref mName);
+                if (status == ResultStatus.kOk) status = buffer.getParameter(ref subRoomType);
+                if (status == ResultStatus.kOk) status = buffer.getParameter(ref signPositive);
+                if (status == ResultStatus.kOk) status = buffer.getParameter(ref mAccountability);
+                if (status == ResultStatus.kOk) status = buffer.getParameter(ref ignore);
+                if (status == ResultStatus.kOk) status = buffer.getParameter(ref lines);
+                mSubRoomType = (SubRoomType)subRoomType;
+                mSignPositive = (YesNo)signPositive;
+                mIgnore = (YesNo)ignore;
+                mElements.clear();
+                mElements.add(lines);
+                mRoom.setElement(context.Element);
+                return status;
+            }
             // Only snoop and identify contexts load anything. Every other type returns kSucceeded
             // without changes.
             ResultStatus result;
@@ -162,6 +183,32 @@ namespace Jalranix.DrxData
             }
 
             return result;
+        }
+
+        public override object createNew()
+        {
+            return new DrxSubRoomData();
+        }
+
+        /// <summary>
+        /// In a buffer (a room's manual sub-areas, kept with the room): name, type, sign, factor,
+        /// whether it is ignored and its lines, as getParameters reads them.
+        /// </summary>
+        public override ResultStatus setParameters(DrxPersistencyContext context)
+        {
+            Jalranix.DrxParameters.DrxParameterBufferData buffer = context?.BufferData;
+            if (buffer == null)
+                return base.setParameters(context);
+            using (ElementArray lines = new ElementArray())
+            {
+                mElements.convertToElementArray(lines);
+                buffer.addParameter(mName ?? string.Empty);
+                buffer.addParameter((int)mSubRoomType);
+                buffer.addParameter((int)mSignPositive);
+                buffer.addParameter(mAccountability);
+                buffer.addParameter((int)mIgnore);
+                return buffer.addParameter(lines);
+            }
         }
 
         /// <summary>

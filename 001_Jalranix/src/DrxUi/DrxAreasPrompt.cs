@@ -293,6 +293,13 @@ namespace Jalranix.DrxUi
         return status;
       if (ring == null)
         return ResultStatus.kFail;
+      // The sub-area keeps the lines of the whole chain (detection hands on the picked one only):
+      // its validation builds the contour from them again.
+      List<Element> chain = new List<Element>();
+      DrxContourDetectionManager.instance().getJoinedElements(new List<Type> { typeof(ModelLine), typeof(ModelArc), typeof(DetailLine), typeof(DetailArc) }, line, chain, DrxRoomManagerBase.instanceBase());
+      curves.Clear();
+      foreach (Element element in chain)
+        curves.Append(element);
       DrxSubRoomData subRoom = new DrxSubRoomData();
       string name = DrxUiConvertAreas.subareaTypeToString(SubRoomType.kManualArea) ?? string.Empty;
       roomData.SubRoomDatas.getIndexedName(ref name);

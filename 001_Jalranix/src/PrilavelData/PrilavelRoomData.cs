@@ -341,9 +341,50 @@ namespace Jalranix.PrilavelData
                 }
 
                 Accountability = nAccountability;
+                manualSubRooms(context, false);
             }
 
             return eResult;
+        }
+
+        /// <summary>
+        /// The room's manual sub-areas, kept in its extended data parameter
+        /// (kParACIRoomExtendedData), each written and read by itself in the buffer: read after
+        /// the main area, written with the room. (Written from the room edit's manual sub-areas,
+        /// which no parameter kept: they were gone with the command's cache.)
+        /// </summary>
+        private ResultStatus manualSubRooms(DrxPersistencyContext context, bool write)
+        {
+            DrxParameterDefinitionShared definition = null;
+            DrxParametersManager.instance().getParameterDefinition(Parameters.kParACIRoomExtendedData, ref definition);
+            using (DrxParameterBufferData buffer = new DrxParameterBufferData())
+            using (DrxPersistencyContext bufferContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                DrxSubRoomDataArray manual = new DrxSubRoomDataArray();
+                bufferContext.Element = context.Element;
+                int version = 0;
+                if (write)
+                {
+                for (int i = 0; i < mSubRoomDatas.size(); i++)
+                {
+                    if (mSubRoomDatas.getAt(i) is DrxSubRoomData subRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
+                        manual.add(subRoom);
+                }
+                    buffer.beginSetParameters(1);
+                    buffer.addParameter(manual, bufferContext);
+                    return buffer.endSetParameters(context.Element, definition);
+                }
+                if (buffer.beginGetParameters(context.Element, definition, ref version) != ResultStatus.kOk || buffer.Length == 0)
+                    return ResultStatus.kOk;
+                buffer.getParameter(manual, bufferContext);
+                for (int i = 0; i < manual.size(); i++)
+                {
+                    DrxSubRoomData subRoom = (DrxSubRoomData)manual.getAt(i);
+                    subRoom.setDataId(mSubRoomDatas.size());
+                    mSubRoomDatas.add(subRoom);
+                }
+                return buffer.endGetParameters();
+            }
         }
 
         /// <summary>
@@ -855,6 +896,7 @@ namespace Jalranix.PrilavelData
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomCircumference, mCircumference);
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomAccountability, Accountability);
             mCategoryData.setParameters(context);
+            manualSubRooms(context, true);
             return mReductionData.setParameters(context);
         }
 

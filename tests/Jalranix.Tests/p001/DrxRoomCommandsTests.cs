@@ -254,24 +254,38 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
-        // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
-        // row of the chain the line is joined into (300 ft2, 27.87 m2).
+        // A closed chain of four model lines, 4 x 2, inside the Office (600-603), as the model file holds them.
+        const string Chain = "<modelLine id=\"600\"><line from=\"2,2,0\" to=\"6,2,0\"/></modelLine><modelLine id=\"601\"><line from=\"6,2,0\" to=\"6,4,0\"/></modelLine>"
+            + "<modelLine id=\"602\"><line from=\"6,4,0\" to=\"2,4,0\"/></modelLine><modelLine id=\"603\"><line from=\"2,4,0\" to=\"2,2,0\"/></modelLine>";
+
+        // Edit Rooms' Add manual subareas on a line of the chain lists its contour as a sub-area
+        // of the Office; on OK the next Calculate deducts it (200 - 4 x 2 = 192 ft2).
+        [Fact]
+        public void EditRoomsAddsAManualSubareaThatTheNextCalculateDeducts()
+        {
+            Host.Open(Rooms.Replace("<view id=\"500\"", Chain + "<view id=\"500\""), uiapp =>
+            {
+                Dialogs.Answer(form => { Dialogs.Find<TabControl>(form).SelectedIndex = 1; Dialogs.Press(form, "btnAddSubAreas"); }, form =>
+                {
+                    Assert.Equal(2, Dialogs.Find<DataGridView>(form, "grdSubareas").Rows.Count);
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp));
+                Assert.Equal(192.0, uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200)).LookupParameter("Real Area").AsDouble(), 9);
+            }, new DrxAreaCalculationApp());
+        }
+
+        // Contours on one of four detail lines of the plan closing a 20 x 15 rectangle (as the
+        // model file holds them) adds a gross floor area row of the chain the line is joined into
+        // (300 ft2, 27.87 m2).
         [Fact]
         public void AddFloorAreaContoursFollowTheJoinedLines()
         {
-            Host.Open(Rooms, uiapp =>
+            string chain = "<detailLine id=\"610\" view=\"500\"><line from=\"40,0,0\" to=\"60,0,0\"/></detailLine><detailLine id=\"611\" view=\"500\"><line from=\"60,0,0\" to=\"60,15,0\"/></detailLine>"
+                + "<detailLine id=\"612\" view=\"500\"><line from=\"60,15,0\" to=\"40,15,0\"/></detailLine><detailLine id=\"613\" view=\"500\"><line from=\"40,15,0\" to=\"40,0,0\"/></detailLine>";
+            Host.Open(Rooms.Replace("</model>", chain + "</model>"), uiapp =>
             {
-                Document doc = uiapp.ActiveUIDocument.Document;
-                XYZ[] p = { new XYZ(0, 0, 0), new XYZ(30, 0, 0), new XYZ(30, 10, 0), new XYZ(0, 10, 0) };
-                ModelCurve[] lines = new ModelCurve[4];
-                using (Transaction t = new Transaction(doc, "lines"))
-                {
-                    t.Start();
-                    SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
-                    for (int i = 0; i < 4; i++)
-                        lines[i] = doc.Create.NewModelCurve(Line.CreateBound(p[i], p[(i + 1) % 4]), plane);
-                    t.Commit();
-                }
                 uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
                 Dialogs.Answer(form => Dialogs.Press(form, "butGFASelContours"), form =>
                 {
@@ -280,7 +294,7 @@ namespace Jalranix.Tests.p001
                     Assert.Equal(new[] { "27.87" }, gfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[area.Index].FormattedValue));
                     Dialogs.Press(form, "btnOk");
                 });
-                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), lines[0].Id.IntegerValue));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), 612));
             }, new DrxAreaCalculationApp());
         }
 
