@@ -219,9 +219,13 @@ namespace Jalranix.DrxData
             {
                 return base.setParameters(context);
             }
-            object[] values = { this.CurrentStandard, this.mdHeightLine1, this.mdHeightLine2, this.mbUseHeightLine2, this.mnUnderH1, this.mnBetweenH1andH2,
+            System.Collections.Generic.List<object> values = new System.Collections.Generic.List<object> { this.CurrentStandard, this.mdHeightLine1, this.mdHeightLine2, this.mbUseHeightLine2, this.mnUnderH1, this.mnBetweenH1andH2,
                 this.mnAboveH2, this.mbCopyDataOnLevelPlanViewChange, (int)this.mDIN277_2016Status, (int)this.mAreaCalculationFirstTimeExecuted, this.mRoomGroupLastUsedNumber ?? string.Empty };
-            string text = string.Join(";", Array.ConvertAll(values, v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)));
+            // The standard's own options (its custom data) follow, each adding its values.
+            context.AdditionalData = values;
+            for (int i = 0; i < CustomDataArray.size(); i++)
+                (CustomDataArray.getAt(i) as DrxCustomData)?.setParameters(context);
+            string text = string.Join(";", values.ConvertAll(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)));
             return DrxParametersManager.instance().setParameter(DrxContext.currentContext().document().ProjectInformation, this.Parameter, text);
         }
 

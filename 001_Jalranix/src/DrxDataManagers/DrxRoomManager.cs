@@ -419,6 +419,10 @@ namespace Jalranix.DrxDataManagers
          DIN277_2016Status = (EDIN277_2016Status)int.Parse(values[8], invariant);
          areaCalculationFirstTimeExecuted = (YesNo)int.Parse(values[9], invariant);
          roomGroupLastUsedNumber = values[10];
+         // The standard's own options (its custom data) read theirs from what follows.
+         context.AdditionalData = new Queue<string>(System.Linq.Enumerable.Skip(values, 11));
+         for (int i = 0; i < options.CustomDataArray.size(); i++)
+            (options.CustomDataArray.getAt(i) as DrxCustomData)?.getParameters(context);
          return ResultStatus.kOk;
       }
 

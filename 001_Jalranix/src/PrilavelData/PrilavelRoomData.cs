@@ -574,6 +574,11 @@ namespace Jalranix.PrilavelData
             mainSubRoom.computeReducedAreas(context);
 
             mLivingArea = mUnfinishedArea = mUnfinishedFixedReductionArea = mRealArea = 0.0;
+            // The standard's rules on sub-areas, asked per sub-area of the main-subroom
+            // algorithm's custom algorithms (under the German standards a sub-area at or below
+            // the minimum area is ignored when the option is on).
+            DrxAlgorithmStandard rules = null;
+            DrxAreaCalculationManager.instance().createAlgorithm(ref rules, (int)AlgorithmType.kMainSubRoom);
             for (int i = 0; i < mSubRoomDatas.size(); ++i)
             {
                 DrxSubRoomData subRoom = mSubRoomDatas.getAt(i) as DrxSubRoomData;
@@ -581,7 +586,9 @@ namespace Jalranix.PrilavelData
                     continue;
                 if (subRoom != mainSubRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
                     subRoom.validateData(context);
-                if (subRoom.Ignore == YesNo.kYes)
+                DrxAlgorithmContextData rule = new DrxAlgorithmContextData { md = subRoom.UnfinishedArea, mSubRoomType = subRoom == mainSubRoom ? SubRoomType.kMainArea : subRoom.SubRoomType };
+                rules?.process(ProcessType.kIgnoreSubRoomAreaMin, rule);
+                if (subRoom.Ignore == YesNo.kYes || rule.mb)
                     continue;
                 double sign = subRoom.SignPositive == YesNo.kNo ? -1.0 : 1.0;
                 mLivingArea += sign * subRoom.LivingArea;

@@ -276,6 +276,54 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // Options under DIN 277 (Germany), chosen with Change..., its minimum area typed (m2),
+        // then a manual sub-area (4 x 2 ft, 0.74 m2) in the Office: Calculate deducts it above a
+        // minimum of 0.5 m2 (192 ft2); at or below a minimum of 1 m2 (Ignore on, its default) the
+        // next ignores it, leaving the Office at 200 ft2.
+        [Fact]
+        public void CalculateIgnoresASubareaAtOrBelowTheGermanMinimumArea()
+        {
+            Host.Open(Rooms.Replace("<view id=\"500\"", Chain + "<view id=\"500\""), uiapp =>
+            {
+                // Change... confirmed; the next Calculate keeps DIN 277 (Germany) (not DIN 277-2016).
+                uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)(((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).Message.Contains("DIN277 2016")
+                    ? TaskDialogResult.CommandLink2 : TaskDialogResult.CommandLink1));
+                double[] office = new double[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    string minimum = i == 0 ? "0.5" : "1";
+                    Action<Form> change = form =>
+                    {
+                        Dialogs.Find<ComboBox>(form, "mComboBoxStandard").Text = "DIN 277 (Germany)";
+                        Dialogs.Press(form, "OK");
+                    };
+                    Dialogs.Answer(new Action<Form>[] { form => form.BeginInvoke(new Action(() =>
+                    {
+                        if (minimum == "0.5")
+                            Dialogs.Press(form, "btnChange");
+                        DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                        DrxPropertyArray byArea = null;
+                        grid.PropertyArrayArray.getPropertyArray(ref byArea, "Ignore by area");
+                        grid.CurrentCell = grid.getCell((DrxPropertyBase)byArea.get("Minimum area"));
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = minimum;
+                        grid.EndEdit();
+                        Dialogs.Press(form, "OK");
+                    })), change }.Take(2 - i).ToArray());
+                    Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationOptionsCmd()));
+                    if (i == 0)
+                    {
+                        Dialogs.Answer(form => { Dialogs.Find<TabControl>(form).SelectedIndex = 1; Dialogs.Press(form, "btnAddSubAreas"); }, form => Dialogs.Press(form, "btnOK"));
+                        Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+                    }
+                    Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp));
+                    office[i] = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200)).LookupParameter("Real Area").AsDouble();
+                }
+                Assert.Equal(192.0, office[0], 9);
+                Assert.Equal(200.0, office[1], 9);
+            }, new DrxAreaCalculationApp());
+        }
+
         // Contours on one of four detail lines of the plan closing a 20 x 15 rectangle (as the
         // model file holds them) adds a gross floor area row of the chain the line is joined into
         // (300 ft2, 27.87 m2).

@@ -127,6 +127,42 @@ namespace Jalranix.DrxData.DrxDeu
       }
 
       /// <summary>
+      /// Kept with the area calculation's options in the project (kElementParameters): the
+      /// options hand over the list of their values (the context's additional data), to which
+      /// the four flags and thresholds are added, as getParameters reads them back.
+      /// </summary>
+      public override Jalranix.DrxEnums.ResultStatus setParameters(DrxPersistencyContext context)
+      {
+         System.Collections.Generic.List<object> values = context?.AdditionalData as System.Collections.Generic.List<object>;
+         if (values == null)
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+         values.AddRange(new object[] { mbIgnoreSubRoomAreaMin, mdSubRoomAreaMin, mbIgnoreSubRoomHeightMin, mdSubRoomHeightMin,
+            mbIgnoreStairRiserNumber, mStairRiserNumber, mbIncludeNichesGreater, mdNichesHeightMin });
+         return Jalranix.DrxEnums.ResultStatus.kOk;
+      }
+
+      /// <summary>
+      /// Reads what setParameters adds from the queue of the stored values (the context's
+      /// additional data); kNotFound, the values unchanged, when they are not there.
+      /// </summary>
+      public override Jalranix.DrxEnums.ResultStatus getParameters(DrxPersistencyContext context)
+      {
+         System.Collections.Generic.Queue<string> values = context?.AdditionalData as System.Collections.Generic.Queue<string>;
+         if (values == null || values.Count < 8)
+            return Jalranix.DrxEnums.ResultStatus.kNotFound;
+         System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+         mbIgnoreSubRoomAreaMin = bool.Parse(values.Dequeue());
+         mdSubRoomAreaMin = double.Parse(values.Dequeue(), invariant);
+         mbIgnoreSubRoomHeightMin = bool.Parse(values.Dequeue());
+         mdSubRoomHeightMin = double.Parse(values.Dequeue(), invariant);
+         mbIgnoreStairRiserNumber = bool.Parse(values.Dequeue());
+         mStairRiserNumber = int.Parse(values.Dequeue(), invariant);
+         mbIncludeNichesGreater = bool.Parse(values.Dequeue());
+         mdNichesHeightMin = double.Parse(values.Dequeue(), invariant);
+         return Jalranix.DrxEnums.ResultStatus.kOk;
+      }
+
+      /// <summary>
       /// Builds four property groups, each holding an Ignore yes/no row followed by a threshold
       /// row. Group names and row captions come from the string resources, and the set and get
       /// methods look the groups up again by those same names.

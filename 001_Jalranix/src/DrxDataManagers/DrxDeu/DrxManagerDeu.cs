@@ -524,7 +524,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
                     return null;
                 }
             }
-            return standardData.CustomDataArray.get(0) as DrxDeuAreaCalculationOptionsData;
+            return standardData.CustomDataArray.getAt(0) as DrxDeuAreaCalculationOptionsData;
         }
 
         #region Protected methods
