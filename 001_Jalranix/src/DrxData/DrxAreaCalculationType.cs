@@ -244,7 +244,7 @@ namespace Jalranix.DrxData
         /// <summary>
         /// The type's export to schedule (kSchedule surface context, DrxAlgorithmExportToSchedule's
         /// counting and export passes): the rooms, then the room groups of its selection each put
-        /// their row out, with their data as the calculation left it. In a buffer (the types kept
+        /// their row out, then the rooms' sub-areas, with their data as the calculation left it. In a buffer (the types kept
         /// in the project, DrxDictionaryData): the type's id, name and the settings copyFrom
         /// copies, as getParameters reads them. (Written from its callers: the decompiled class
         /// came without it.)
@@ -290,6 +290,20 @@ namespace Jalranix.DrxData
                 scheduleContext.Element = roomGroup;
                 if (DrxRoomGroupManager.instance().getRoomGroupData(roomGroup, false, ref roomGroupData) != ResultStatus.kOk || roomGroupData.setParameters(scheduleContext) != ResultStatus.kOk)
                     status = ResultStatus.kFail;
+            }
+            // Then each room's sub-areas but its main area (the room's own row).
+            scheduleContext.TagType = AreaBookScheduleTagType.kSubArea;
+            scheduleContext.ExportToScheduleStep = AreaBookScheduleExportStep.kSubArea;
+            foreach (Autodesk.Revit.DB.Element room in mSelection.RoomSelection)
+            {
+                PrilavelData.PrilavelRoomData roomData = null;
+                scheduleContext.Element = room;
+                DrxRoomManager.instance().getRoomData(room, ref roomData);
+                for (int i = 0; roomData != null && i < roomData.SubRoomDatas.size(); i++)
+                {
+                    if (roomData.SubRoomDatas.getAt(i) is DrxSubRoomData subRoom && subRoom.SubRoomType != SubRoomType.kMainArea && subRoom.setParameters(scheduleContext) != ResultStatus.kOk)
+                        status = ResultStatus.kFail;
+                }
             }
             return status;
         }

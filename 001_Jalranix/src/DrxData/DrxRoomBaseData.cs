@@ -59,8 +59,8 @@ namespace Jalranix.DrxData
         /// The data's row of the area schedules, for the export to schedule of a calculation type
         /// (context kSchedule, DrxAlgorithmExportToSchedule) that generates project data of this
         /// kind: counted in the counting pass; in the export pass written to its schedule tag
-        /// (the one the data knows, else the project's tag holding the owner's id in idParameter,
-        /// else one placed by the owner), with the owner's id and level and the data's areas;
+        /// (the one the data knows, else the project's tag holding the owner's id in idParameter
+        /// that this export has not taken yet, else one placed by the owner), with the owner's id and level and the data's areas;
         /// the tag is kept from the export's purge. (Written from its callers, the room and room
         /// group rows, after the floor areas' export: the decompiled classes came without it.)
         /// </summary>
@@ -82,7 +82,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kOk;
 
             DrxDataManagers.DrxAreaTagManager tagManager = DrxDataManagers.DrxAreaTagManager.instance();
-            tag = mScheduleElementId.getElement() ?? tagManager.getScheduleTag(context.Element, idParameter);
+            tag = mScheduleElementId.getElement() ?? tagManager.getScheduleTag(context.Element, idParameter, context.ElementIdArray);
             if (tag == null)
                 tagManager.createScheduleTag(context.Element, tagType, ref tag);
             else

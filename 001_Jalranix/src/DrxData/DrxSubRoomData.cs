@@ -191,11 +191,22 @@ namespace Jalranix.DrxData
         }
 
         /// <summary>
-        /// In a buffer (a room's manual sub-areas, kept with the room): name, type, sign, factor,
-        /// whether it is ignored and its lines, as getParameters reads them.
+        /// The export to schedule (kSchedule, the calculation type's sub-area step): the
+        /// sub-area's row. In a buffer (a room's manual sub-areas, kept with the room): name,
+        /// type, sign, factor, whether it is ignored and its lines, as getParameters reads them.
         /// </summary>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
+            if (context != null && context.Type == PersistencyType.kSchedule)
+            {
+                // The sub-area's row of the area schedules (the Sub Room type of the area schedule
+                // tag), keyed by its room's id, with its name and areas.
+                Element tag = null;
+                ResultStatus status = exportToSchedule(context as DrxSurfacePersistencyContext, AreaBookExportToSchedule.kSubroomData,
+                    AreaBookScheduleTagType.kSubArea, Parameters.kABSubareaID, Parameters.kABRoomLevel, ref tag);
+                Jalranix.DrxParameters.DrxParametersManager.instance().setParameter(tag, Parameters.kABSubareaName, mName ?? string.Empty);
+                return status;
+            }
             Jalranix.DrxParameters.DrxParameterBufferData buffer = context?.BufferData;
             if (buffer == null)
                 return base.setParameters(context);

@@ -142,8 +142,9 @@ namespace Jalranix.DrxDataManagers
         /// export wrote the owner's row to), else null. (Written from its caller, the rows'
         /// export to schedule.)
         /// </summary>
-        public Element getScheduleTag(Element owningElement, Parameters idParameter)
+        public Element getScheduleTag(Element owningElement, Parameters idParameter, DrxElementIdArray taken = null)
         {
+            int index = 0;
             using (ElementArray tags = new ElementArray())
             {
                 if (null == owningElement || mFinishMaterialFamily.getAllElementsInProject(tags) != ResultStatus.kOk)
@@ -153,7 +154,8 @@ namespace Jalranix.DrxDataManagers
                 foreach (Element tag in tags)
                 {
                     int id = 0;
-                    if (DrxParameters.DrxParametersManager.instance().getParameter(tag, idParameter, ref id) == ResultStatus.kOk && id == owningElement.Id.IntegerValue)
+                    if (DrxParameters.DrxParametersManager.instance().getParameter(tag, idParameter, ref id) == ResultStatus.kOk && id == owningElement.Id.IntegerValue
+                        && (taken == null || !taken.find(tag, ref index)))
                     {
                         return tag;
                     }

@@ -276,6 +276,28 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // With the subrooms' project data, Calculate puts out the manual sub-area's row: a tag of
+        // the area schedule tag's Sub Room type (the shipped family's category, to which the
+        // schedule parameters are bound) holding its name and area (8 ft2, 0.74 m2); the next
+        // Calculate writes the same tag again.
+        [Fact]
+        public void CalculatePutsOutTheSubareaRow()
+        {
+            Host.Open(Rooms.Replace("category=\"OST_GenericAnnotation\"><symbol id=\"341\" name=\"Room\"/>", "category=\"OST_SpecialityEquipment\"><symbol id=\"341\" name=\"Room\"/><symbol id=\"342\" name=\"Sub Room\"/>").Replace("<view id=\"500\"", Chain + "<view id=\"500\""), uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                Dialogs.Answer(form => { Dialogs.Find<TabControl>(form).SelectedIndex = 1; Dialogs.Press(form, "btnAddSubAreas"); }, form => Dialogs.Press(form, "btnOK"));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+                Func<Element[]> rows = () => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.GetTypeId().IntegerValue == 342).ToArray();
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "subroom"));
+                Element row = rows().Single();
+                Assert.Equal("Manual 1", row.LookupParameter("AB Subarea Name").AsString());
+                Assert.Equal(8.0, row.LookupParameter("AB Real Area").AsDouble(), 9);
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "subroom"));
+                Assert.Equal(row.Id, rows().Single().Id);
+            }, new DrxAreaCalculationApp());
+        }
+
         // Options under DIN 277 (Germany), chosen with Change..., its minimum area typed (m2),
         // then a manual sub-area (4 x 2 ft, 0.74 m2) in the Office: Calculate deducts it above a
         // minimum of 0.5 m2 (192 ft2); at or below a minimum of 1 m2 (Ignore on, its default) the
