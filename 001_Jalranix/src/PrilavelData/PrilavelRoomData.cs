@@ -341,9 +341,50 @@ namespace Jalranix.PrilavelData
                 }
 
                 Accountability = nAccountability;
+                manualSubRooms(context, false);
             }
 
             return eResult;
+        }
+
+        /// <summary>
+        /// The room's manual sub-areas, kept in its extended data parameter
+        /// (kParACIRoomExtendedData), each written and read by itself in the buffer: read after
+        /// the main area, written with the room. (Written from the room edit's manual sub-areas,
+        /// which no parameter kept: they were gone with the command's cache.)
+        /// </summary>
+        private ResultStatus manualSubRooms(DrxPersistencyContext context, bool write)
+        {
+            DrxParameterDefinitionShared definition = null;
+            DrxParametersManager.instance().getParameterDefinition(Parameters.kParACIRoomExtendedData, ref definition);
+            using (DrxParameterBufferData buffer = new DrxParameterBufferData())
+            using (DrxPersistencyContext bufferContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                DrxSubRoomDataArray manual = new DrxSubRoomDataArray();
+                bufferContext.Element = context.Element;
+                int version = 0;
+                if (write)
+                {
+                for (int i = 0; i < mSubRoomDatas.size(); i++)
+                {
+                    if (mSubRoomDatas.getAt(i) is DrxSubRoomData subRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
+                        manual.add(subRoom);
+                }
+                    buffer.beginSetParameters(1);
+                    buffer.addParameter(manual, bufferContext);
+                    return buffer.endSetParameters(context.Element, definition);
+                }
+                if (buffer.beginGetParameters(context.Element, definition, ref version) != ResultStatus.kOk || buffer.Length == 0)
+                    return ResultStatus.kOk;
+                buffer.getParameter(manual, bufferContext);
+                for (int i = 0; i < manual.size(); i++)
+                {
+                    DrxSubRoomData subRoom = (DrxSubRoomData)manual.getAt(i);
+                    subRoom.setDataId(mSubRoomDatas.size());
+                    mSubRoomDatas.add(subRoom);
+                }
+                return buffer.endGetParameters();
+            }
         }
 
         /// <summary>
@@ -533,6 +574,11 @@ namespace Jalranix.PrilavelData
             mainSubRoom.computeReducedAreas(context);
 
             mLivingArea = mUnfinishedArea = mUnfinishedFixedReductionArea = mRealArea = 0.0;
+            // The standard's rules on sub-areas, asked per sub-area of the main-subroom
+            // algorithm's custom algorithms (under the German standards a sub-area at or below
+            // the minimum area is ignored when the option is on).
+            DrxAlgorithmStandard rules = null;
+            DrxAreaCalculationManager.instance().createAlgorithm(ref rules, (int)AlgorithmType.kMainSubRoom);
             for (int i = 0; i < mSubRoomDatas.size(); ++i)
             {
                 DrxSubRoomData subRoom = mSubRoomDatas.getAt(i) as DrxSubRoomData;
@@ -540,7 +586,9 @@ namespace Jalranix.PrilavelData
                     continue;
                 if (subRoom != mainSubRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
                     subRoom.validateData(context);
-                if (subRoom.Ignore == YesNo.kYes)
+                DrxAlgorithmContextData rule = new DrxAlgorithmContextData { md = subRoom.UnfinishedArea, mSubRoomType = subRoom == mainSubRoom ? SubRoomType.kMainArea : subRoom.SubRoomType };
+                rules?.process(ProcessType.kIgnoreSubRoomAreaMin, rule);
+                if (subRoom.Ignore == YesNo.kYes || rule.mb)
                     continue;
                 double sign = subRoom.SignPositive == YesNo.kNo ? -1.0 : 1.0;
                 mLivingArea += sign * subRoom.LivingArea;
@@ -855,6 +903,7 @@ namespace Jalranix.PrilavelData
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomCircumference, mCircumference);
             DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomAccountability, Accountability);
             mCategoryData.setParameters(context);
+            manualSubRooms(context, true);
             return mReductionData.setParameters(context);
         }
 

@@ -254,24 +254,108 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
-        // Contours on one of four model lines closing a 30 x 10 rectangle adds a gross floor area
-        // row of the chain the line is joined into (300 ft2, 27.87 m2).
+        // A closed chain of four model lines, 4 x 2, inside the Office (600-603), as the model file holds them.
+        const string Chain = "<modelLine id=\"600\"><line from=\"2,2,0\" to=\"6,2,0\"/></modelLine><modelLine id=\"601\"><line from=\"6,2,0\" to=\"6,4,0\"/></modelLine>"
+            + "<modelLine id=\"602\"><line from=\"6,4,0\" to=\"2,4,0\"/></modelLine><modelLine id=\"603\"><line from=\"2,4,0\" to=\"2,2,0\"/></modelLine>";
+
+        // Edit Rooms' Add manual subareas on a line of the chain lists its contour as a sub-area
+        // of the Office; on OK the next Calculate deducts it (200 - 4 x 2 = 192 ft2).
+        [Fact]
+        public void EditRoomsAddsAManualSubareaThatTheNextCalculateDeducts()
+        {
+            Host.Open(Rooms.Replace("<view id=\"500\"", Chain + "<view id=\"500\""), uiapp =>
+            {
+                Dialogs.Answer(form => { Dialogs.Find<TabControl>(form).SelectedIndex = 1; Dialogs.Press(form, "btnAddSubAreas"); }, form =>
+                {
+                    Assert.Equal(2, Dialogs.Find<DataGridView>(form, "grdSubareas").Rows.Count);
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp));
+                Assert.Equal(192.0, uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200)).LookupParameter("Real Area").AsDouble(), 9);
+            }, new DrxAreaCalculationApp());
+        }
+
+        // With the subrooms' project data, Calculate puts out the manual sub-area's row: a tag of
+        // the area schedule tag's Sub Room type (the shipped family's category, to which the
+        // schedule parameters are bound) holding its name and area (8 ft2, 0.74 m2); the next
+        // Calculate writes the same tag again.
+        [Fact]
+        public void CalculatePutsOutTheSubareaRow()
+        {
+            Host.Open(Rooms.Replace("category=\"OST_GenericAnnotation\"><symbol id=\"341\" name=\"Room\"/>", "category=\"OST_SpecialityEquipment\"><symbol id=\"341\" name=\"Room\"/><symbol id=\"342\" name=\"Sub Room\"/>").Replace("<view id=\"500\"", Chain + "<view id=\"500\""), uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                Dialogs.Answer(form => { Dialogs.Find<TabControl>(form).SelectedIndex = 1; Dialogs.Press(form, "btnAddSubAreas"); }, form => Dialogs.Press(form, "btnOK"));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+                Func<Element[]> rows = () => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Where(e => e.GetTypeId().IntegerValue == 342).ToArray();
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "subroom"));
+                Element row = rows().Single();
+                Assert.Equal("Manual 1", row.LookupParameter("AB Subarea Name").AsString());
+                Assert.Equal(8.0, row.LookupParameter("AB Real Area").AsDouble(), 9);
+                Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp, "subroom"));
+                Assert.Equal(row.Id, rows().Single().Id);
+            }, new DrxAreaCalculationApp());
+        }
+
+        // Options under DIN 277 (Germany), chosen with Change..., its minimum area typed (m2),
+        // then a manual sub-area (4 x 2 ft, 0.74 m2) in the Office: Calculate deducts it above a
+        // minimum of 0.5 m2 (192 ft2); at or below a minimum of 1 m2 (Ignore on, its default) the
+        // next ignores it, leaving the Office at 200 ft2.
+        [Fact]
+        public void CalculateIgnoresASubareaAtOrBelowTheGermanMinimumArea()
+        {
+            Host.Open(Rooms.Replace("<view id=\"500\"", Chain + "<view id=\"500\""), uiapp =>
+            {
+                // Change... confirmed; the next Calculate keeps DIN 277 (Germany) (not DIN 277-2016).
+                uiapp.DialogBoxShowing += (s, e) => ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)(((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).Message.Contains("DIN277 2016")
+                    ? TaskDialogResult.CommandLink2 : TaskDialogResult.CommandLink1));
+                double[] office = new double[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    string minimum = i == 0 ? "0.5" : "1";
+                    Action<Form> change = form =>
+                    {
+                        Dialogs.Find<ComboBox>(form, "mComboBoxStandard").Text = "DIN 277 (Germany)";
+                        Dialogs.Press(form, "OK");
+                    };
+                    Dialogs.Answer(new Action<Form>[] { form => form.BeginInvoke(new Action(() =>
+                    {
+                        if (minimum == "0.5")
+                            Dialogs.Press(form, "btnChange");
+                        DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                        DrxPropertyArray byArea = null;
+                        grid.PropertyArrayArray.getPropertyArray(ref byArea, "Ignore by area");
+                        grid.CurrentCell = grid.getCell((DrxPropertyBase)byArea.get("Minimum area"));
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = minimum;
+                        grid.EndEdit();
+                        Dialogs.Press(form, "OK");
+                    })), change }.Take(2 - i).ToArray());
+                    Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationOptionsCmd()));
+                    if (i == 0)
+                    {
+                        Dialogs.Answer(form => { Dialogs.Find<TabControl>(form).SelectedIndex = 1; Dialogs.Press(form, "btnAddSubAreas"); }, form => Dialogs.Press(form, "btnOK"));
+                        Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+                    }
+                    Assert.Equal(Result.Succeeded, DrxAreaCalculationAppTests.calculate(uiapp));
+                    office[i] = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(200)).LookupParameter("Real Area").AsDouble();
+                }
+                Assert.Equal(192.0, office[0], 9);
+                Assert.Equal(200.0, office[1], 9);
+            }, new DrxAreaCalculationApp());
+        }
+
+        // Contours on one of four detail lines of the plan closing a 20 x 15 rectangle (as the
+        // model file holds them) adds a gross floor area row of the chain the line is joined into
+        // (300 ft2, 27.87 m2).
         [Fact]
         public void AddFloorAreaContoursFollowTheJoinedLines()
         {
-            Host.Open(Rooms, uiapp =>
+            string chain = "<detailLine id=\"610\" view=\"500\"><line from=\"40,0,0\" to=\"60,0,0\"/></detailLine><detailLine id=\"611\" view=\"500\"><line from=\"60,0,0\" to=\"60,15,0\"/></detailLine>"
+                + "<detailLine id=\"612\" view=\"500\"><line from=\"60,15,0\" to=\"40,15,0\"/></detailLine><detailLine id=\"613\" view=\"500\"><line from=\"40,15,0\" to=\"40,0,0\"/></detailLine>";
+            Host.Open(Rooms.Replace("</model>", chain + "</model>"), uiapp =>
             {
-                Document doc = uiapp.ActiveUIDocument.Document;
-                XYZ[] p = { new XYZ(0, 0, 0), new XYZ(30, 0, 0), new XYZ(30, 10, 0), new XYZ(0, 10, 0) };
-                ModelCurve[] lines = new ModelCurve[4];
-                using (Transaction t = new Transaction(doc, "lines"))
-                {
-                    t.Start();
-                    SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
-                    for (int i = 0; i < 4; i++)
-                        lines[i] = doc.Create.NewModelCurve(Line.CreateBound(p[i], p[(i + 1) % 4]), plane);
-                    t.Commit();
-                }
                 uiapp.ActiveUIDocument.Selection.Points.Add(new XYZ(5, 5, 0));
                 Dialogs.Answer(form => Dialogs.Press(form, "butGFASelContours"), form =>
                 {
@@ -280,7 +364,7 @@ namespace Jalranix.Tests.p001
                     Assert.Equal(new[] { "27.87" }, gfa.Rows.Cast<DataGridViewRow>().Select(r => "" + r.Cells[area.Index].FormattedValue));
                     Dialogs.Press(form, "btnOk");
                 });
-                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), lines[0].Id.IntegerValue));
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxFloorAreaAddCmd(), 612));
             }, new DrxAreaCalculationApp());
         }
 
@@ -320,8 +404,9 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
-        // A calculation type made with Duplicate... in the calculation dialog is listed by the next
-        // Calculate of the same run.
+        // A calculation type made with Duplicate... in the calculation dialog is kept in the
+        // project information: a dictionary opened anew on the document (as the next session's)
+        // lists it beside the default type, and so does the next Calculate of the same run.
         [Fact]
         public void CalculateListsTheTypeDuplicatedBefore()
         {
@@ -335,6 +420,13 @@ namespace Jalranix.Tests.p001
                     Dialogs.Press(form, "OK");
                 })));
                 Assert.Equal(Result.Succeeded, run(uiapp, new DrxAreaCalculationCmd()));
+                Assert.NotNull(uiapp.ActiveUIDocument.Document.ProjectInformation.LookupParameter("JALRANIX_DICTIONARY_AREA_CALCULATION_TYPE"));
+                using (new Jalranix.DrxUtils.DrxContext(uiapp.ActiveUIDocument.Document))
+                using (var fresh = new Jalranix.DrxData.DrxDictionaryAreaCalculationType())
+                {
+                    fresh.open();
+                    Assert.Equal(new[] { "Standard", "Upper floors" }, Enumerable.Range(0, fresh.getDictionaryItems().size()).Select(i => ((Jalranix.DrxData.DrxDictionaryItemData)fresh.getDictionaryItems().getAt(i)).Name).OrderBy(n => n));
+                }
                 Dialogs.Answer(form => { types = Dialogs.Find<ComboBox>(form, "mComboBoxType").Items.Cast<string>().ToArray(); Dialogs.Press(form, "Cancel"); });
                 run(uiapp, new DrxAreaCalculationCmd());
                 Assert.Contains("Upper floors", types);
