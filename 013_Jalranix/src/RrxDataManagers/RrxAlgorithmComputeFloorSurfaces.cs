@@ -93,6 +93,8 @@ namespace Jalranix.RrxDataManagers
 							continue;
 						RrxFloorFaceData faceData = null;
 						data.addFloorFaceData(surfaceData, SurfaceType.kSurfaceAreaAutomatic, dArea, i == 0 ? dThresholdArea : 0.0, dWidth, dDepth, dDiameter, null, face, true, ref faceData);
+						// Its main subarea takes the face's material (the floor's top layer's).
+						faceData?.setMaterialsToSubAreas();
 					}
 					surfaceData.updateArea();
 					surfaceData.adjustQuantityParameters();

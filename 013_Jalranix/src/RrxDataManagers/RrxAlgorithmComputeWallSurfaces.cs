@@ -2611,6 +2611,8 @@ namespace Jalranix.RrxDataManagers
                         wallFaceData.groupSubareas();
                         wallFaceData.renameSubareas();
                     }
+                    // Its subareas (the main one and the openings) take the face's materials.
+                    wallFaceData.setMaterialsToSubAreas();
                     // The surface area is the sum of its face areas, read after any subarea update
                     // has been applied.
                     wallSurfaceData.Area = wallFaceData.Area + wallSurfaceData.Area;

@@ -18,7 +18,7 @@ namespace Jalranix.Tests.p013
         // Calculate, as a user runs it on RrxCalculationTests' two rooms: the ranges ticked
         // (furniture aside), Export to schedules and its "All room quantities" ticked, Compute, OK
         // (the project data generated); compute runs on the style when given. The rows it leaves:
-        // room, surface and net area or length, ordered.
+        // room, surface, net area or length and material, ordered.
         static string[] calculate(UIApplication uiapp, Action<RrxRoomQuantityCalculationStyle> compute = null)
         {
             Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
@@ -37,15 +37,16 @@ namespace Jalranix.Tests.p013
             return new FilteredElementCollector(uiapp.ActiveUIDocument.Document).OfClass(typeof(FamilyInstance))
                 .Where(e => e.LookupParameter("RB Subcategory")?.AsString() == "All room quantities")
                 .Select(e => e.LookupParameter("RB Room Name").AsString() + " " + e.LookupParameter("RB Host Element Surface Name").AsString() + " "
-                    + Math.Round(e.LookupParameter("RB Surface Net").AsDouble() + e.LookupParameter("RB Length Width").AsDouble(), 5))
+                    + Math.Round(e.LookupParameter("RB Surface Net").AsDouble() + e.LookupParameter("RB Length Width").AsDouble(), 5)
+                    + " " + e.Document.GetElement(e.LookupParameter("RB Material ID").AsElementId())?.Name)
                 .OrderBy(row => row).ToArray();
         }
 
-        // Each calculated room writes its row and one a total (the surfaces carry no materials here:
-        // each kind is one total, and the Office's window area a row of its own): Office walls 667
-        // sq ft (700 less the 3 x 4 ft window and the 3 x 7 ft door), window 12, floor and ceiling
-        // 300, 70 ft round; Store 479, 150, 150, 50 ft; the door thresholds none. A second Calculate
-        // replaces the rows.
+        // Each calculated room writes its row and one a total by material and kind, its material id
+        // the material's (the room's row, the circumference and the Office's window area no
+        // material): Office walls 667 sq ft of plaster (700 less the 3 x 4 ft window and the 3 x 7
+        // ft door), window 12, tiled floor and gypsum ceiling 300, 70 ft round; Store 479, 150,
+        // 150, 50 ft; the door thresholds none. A second Calculate replaces the rows.
         [Fact]
         public void AllRoomQuantitiesAreWrittenPerRoomAndReplacedByTheNextCalculate()
         {
@@ -55,15 +56,16 @@ namespace Jalranix.Tests.p013
                 runs.Add(calculate(uiapp));
                 runs.Add(calculate(uiapp));
             }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
-            string[] rows = { "Office  0", "Office Ceilings 300", "Office Door thresholds 0", "Office Floors 300", "Office Room circumference 70", "Office Walls 667", "Office Walls: Window area 12",
-                "Store  0", "Store Ceilings 150", "Store Door thresholds 0", "Store Floors 150", "Store Room circumference 50", "Store Walls 479" };
+            string[] rows = { "Office  0 <No material>", "Office Ceilings 300 Gypsum", "Office Door thresholds 0 Tiles", "Office Floors 300 Tiles", "Office Room circumference 70 <No material>",
+                "Office Walls 667 Plaster", "Office Walls: Window area 12 <No material>", "Store  0 <No material>", "Store Ceilings 150 Gypsum", "Store Door thresholds 0 Tiles", "Store Floors 150 Tiles",
+                "Store Room circumference 50 <No material>", "Store Walls 479 Plaster" };
             Assert.Equal(rows, runs[0]);
             Assert.Equal(rows, runs[1]);
         }
 
         // Options, Change... to German (DIN/VOB), the wall openings ignored up to 1.5 m2, OK; then
         // Calculate: the Office's window (12 sq ft, 1.11 m2) is no VOB quantity, its door (21 sq ft,
-        // 1.95 m2) is; its all-room wall row counts the window zero (667 + 12), its window row 12.
+        // 1.95 m2) is; its all-room plaster wall row counts the window zero (667 + 12), its window row 12.
         [Fact]
         public void SmallWallOpeningsIgnoredUnderVobCountZero()
         {
@@ -108,8 +110,8 @@ namespace Jalranix.Tests.p013
                 });
             }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
             Assert.Equal(new[] { "Doors kYes", "Windows kNo" }, vob.OrderBy(v => v));
-            Assert.Contains("Office Walls 679", rows);
-            Assert.Contains("Office Walls: Window area 12", rows);
+            Assert.Contains("Office Walls 679 Plaster", rows);
+            Assert.Contains("Office Walls: Window area 12 <No material>", rows);
         }
     }
 }
