@@ -24,10 +24,7 @@ namespace Jalranix.Tests.p013
             Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
             {
                 RrxCalculationTests.tickRanges(form, null);
-                foreach (string name in new[] { "Export to schedules", "All room quantities" })
-                    foreach (DataGridViewRow row in Dialogs.Find<DataGridView>(form, "mDataGridView").Rows)
-                        if (row.Cells[0].Value as string == name)
-                            row.Cells[1].Value = true;
+                RrxCalculationTests.tickExports(form, "All room quantities");
                 Dialogs.Press(form, "mButtonCompute");
                 compute?.Invoke(RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle);
                 Dialogs.Press(form, "OK");

@@ -69,6 +69,19 @@ namespace Jalranix.Tests.p013
             }
         }
 
+        // Export to schedules ticked (its row, not its group's), then the rows of what it exports
+        // (they open once it is set).
+        internal static void tickExports(Form form, params string[] exports)
+        {
+            DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
+            foreach (DataGridViewRow row in grid.Rows)
+                if (row.Cells[0].Value as string == "Export to schedules" && !row.Cells[1].ReadOnly)
+                    row.Cells[1].Value = true;
+            foreach (DataGridViewRow row in grid.Rows)
+                if (exports.Contains(row.Cells[0].Value as string))
+                    row.Cells[1].Value = true;
+        }
+
         // Calculate, as a user runs it: the default style's ranges ticked (furniture aside) and the
         // CSV output picked, Compute, then OK (the framework module started first, as the host does).
         // The Office is 20 x 15 ft and 10 ft high: its walls 700 sq ft less its window (3 x 4 ft,
@@ -85,14 +98,7 @@ namespace Jalranix.Tests.p013
                 Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
                 {
                     tickRanges(form, "CSV");
-                    DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
-                    // Export to schedules, then its surfaces (their rows open once it is set).
-                    foreach (DataGridViewRow row in grid.Rows)
-                        if (row.Cells[0].Value as string == "Export to schedules" && !row.Cells[1].ReadOnly)
-                            row.Cells[1].Value = true;
-                    foreach (DataGridViewRow row in grid.Rows)
-                        if (new[] { "Wall surfaces", "Floor surfaces", "Ceiling surfaces" }.Contains(row.Cells[0].Value as string))
-                            row.Cells[1].Value = true;
+                    tickExports(form, "Wall surfaces", "Floor surfaces", "Ceiling surfaces");
                     Dialogs.Press(form, "mButtonCompute");
                     RrxRoomQuantityCalculationStyle style = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
                     for (int i = 0; i < style.RoomQuantityDataArray.size(); i++)

@@ -139,13 +139,7 @@ namespace Jalranix.Tests.p013
             }, form => form.BeginInvoke(new Action(() =>
             {
                 RrxCalculationTests.tickRanges(form, "CSV");
-                DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
-                foreach (DataGridViewRow row in grid.Rows)
-                    if (row.Cells[0].Value as string == "Export to schedules" && !row.Cells[1].ReadOnly)
-                        row.Cells[1].Value = true;
-                foreach (DataGridViewRow row in grid.Rows)
-                    if (new[] { "Wall surfaces", "Floor surfaces", "Ceiling surfaces" }.Contains(row.Cells[0].Value as string))
-                        row.Cells[1].Value = true;
+                RrxCalculationTests.tickExports(form, "Wall surfaces", "Floor surfaces", "Ceiling surfaces");
                 Dialogs.Press(form, "mButtonCompute");
                 RrxArray rooms = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.RoomQuantityDataArray;
                 faces = Enumerable.Range(0, rooms.size()).Select(i => rooms.getAt(i) as RrxRoomQuantityData).SelectMany(room =>
