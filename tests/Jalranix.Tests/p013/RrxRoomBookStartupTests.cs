@@ -179,11 +179,14 @@ namespace Jalranix.Tests.p013
         {
             RrxRoomBookInternationalApp module = new RrxRoomBookInternationalApp();
             Culture before = Culture.kInvalid;
-            string config = RrxApplicationOptions.getXMLConfigurationFile(), saved = System.IO.File.ReadAllText(config), message = "", shown = null;
+            string config = null, saved = null, message = "", shown = null;
             try
             {
                 Host.Open(Model, app =>
                 {
+                    // The module's file is known once it has started (the Room Book is the current project).
+                    config = RrxApplicationOptions.getXMLConfigurationFile();
+                    saved = System.IO.File.ReadAllText(config);
                     before = RrxLocalisation.getUiCulture();
                     Dialogs.Answer(form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "German"; Dialogs.Press(form, "OK"); },
                         form => { Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem = "French"; Dialogs.Press(form, "Cancel"); });
@@ -204,7 +207,8 @@ namespace Jalranix.Tests.p013
             }
             finally
             {
-                System.IO.File.WriteAllText(config, saved);
+                if (saved != null)
+                    System.IO.File.WriteAllText(config, saved);
             }
         }
     }
