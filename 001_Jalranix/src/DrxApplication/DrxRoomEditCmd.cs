@@ -33,7 +33,6 @@ namespace Jalranix.DrxApplication
         /// <summary>
         /// Edits each selected room (or the one the user picks) in turn: its data in the room edit
         /// dialog, written back to the room on OK; a cancelled dialog cancels the command.
-        /// (Written from the command's dialog and data: the decompiled command came without it.)
         /// </summary>
         public override Result run()
         {

@@ -31,8 +31,7 @@ namespace Jalranix.DrxApplication
         /// <summary>
         /// The user picks a room group's tag, then the rooms and room groups to put into it or, when
         /// they are in it already, to take out of it; the group's areas are computed again and its
-        /// tag and those of the groups holding it are brought up to date. (Written from the
-        /// members it calls: the decompiled command came without it.)
+        /// tag and those of the groups holding it are brought up to date.
         /// </summary>
         public override Result run()
         {

@@ -20,7 +20,6 @@ namespace Jalranix.DrxData
 
         /// <summary>
         /// A context for one kind of area, for the area calculation, with no room or group yet.
-        /// (Written from the callers: the decompiled class came without its constructors.)
         /// </summary>
         public DrxAreaCalculationContext(AreaCalculationType areaCalculationType)
         {

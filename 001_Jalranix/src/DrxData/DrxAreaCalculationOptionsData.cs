@@ -206,8 +206,7 @@ namespace Jalranix.DrxData
         /// the factors under the roof, whether level plan view data is copied, the DIN 277 (2016)
         /// status, whether the area calculation ran and the last used room group number, in this
         /// order, in the options parameter of the project information, where the room manager
-        /// reads them (getAreaCalculationOptionsDataParameters). (Written from its callers, the
-        /// options dialog and the command end: the decompiled class came without it.)
+        /// reads them (getAreaCalculationOptionsDataParameters).
         /// </summary>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {

@@ -27,8 +27,7 @@ namespace Jalranix.DrxData
 		//
 		//--------------------------------------------------------------------------
 		//
-		// The decompiled class came without its constructor: it makes the empty arrays the
-		// readonly fields hold.
+		// Makes the empty arrays the readonly fields hold.
 		public DrxAreaCalculationSelectionData()
 		{
 			mRooms = new Autodesk.Revit.DB.ElementArray();

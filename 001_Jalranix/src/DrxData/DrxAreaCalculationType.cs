@@ -12,7 +12,7 @@ namespace Jalranix.DrxData
     /// <summary>
     /// An item of the area calculation type dictionary: what a calculation puts out (output type),
     /// in which form (output format and template), which rooms and room groups it takes
-    /// (selection) and what it exports to schedules. Written from its callers.
+    /// (selection) and what it exports to schedules.
     /// </summary>
     public class DrxAreaCalculationType : DrxDictionaryItemData, DrxIDataProperties
     {
@@ -85,9 +85,7 @@ namespace Jalranix.DrxData
         #region Properties of the area calculation dialog
 
         // The type's page of the area calculation dialog: the groups and rows its dialog looks up
-        // by name (selection, range, visual representation, project data, output). (Written from
-        // their caller, the area calculation dialog, after the Rrx calculation style: the
-        // decompiled class came without them.)
+        // by name (selection, range, visual representation, project data, output).
 
         private static readonly string[] sGenerateFlags = { "AreaCalculationType_PropGenerateProjectData", "AreaCalculationType_PropGenerateRoom",
             "AreaCalculationType_PropGenerateSubroom", "AreaCalculationType_PropGenerateRoomgroup", "AreaCalculationType_PropGenerateFloorArea" };
@@ -246,8 +244,7 @@ namespace Jalranix.DrxData
         /// counting and export passes): the rooms, then the room groups of its selection each put
         /// their row out, then the rooms' sub-areas, with their data as the calculation left it. In a buffer (the types kept
         /// in the project, DrxDictionaryData): the type's id, name and the settings copyFrom
-        /// copies, as getParameters reads them. (Written from its callers: the decompiled class
-        /// came without it.)
+        /// copies, as getParameters reads them.
         /// </summary>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {

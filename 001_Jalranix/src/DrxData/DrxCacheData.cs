@@ -103,8 +103,7 @@ namespace Jalranix.DrxData
         private double mdBaseElevation;
 
         /// <summary>
-        /// The cache entry of a room with its room data, not computed yet. (Written from the
-        /// callers: the decompiled class came without its constructor.)
+        /// The cache entry of a room with its room data, not computed yet.
         /// </summary>
         public DrxCacheRoomData(Room room, PrilavelRoomData roomData)
         {

@@ -19,8 +19,7 @@ namespace Jalranix.DrxData
         public readonly List<DrxCacheRoomData> mSubRooms;
 
         /// <summary>
-        /// An empty entry; the manager sets its group and data. (Written from the callers: the
-        /// decompiled class came without its constructor.)
+        /// An empty entry; the manager sets its group and data.
         /// </summary>
         public DrxCacheTreeRoomGroupData()
         {

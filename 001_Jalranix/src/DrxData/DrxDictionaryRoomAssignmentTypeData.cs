@@ -19,8 +19,7 @@ namespace Jalranix.DrxData
         private readonly DrxFamily mRoomAssignmentTypeACL = new DrxFamily();
         /// <summary>
         /// The room assignment dictionary, under the name its users look it up by, working on
-        /// room categories, whose families are the room assignment type group. (Written from its
-        /// callers: the decompiled class came without its constructor.)
+        /// room categories, whose families are the room assignment type group.
         /// </summary>
         public DrxDictionaryRoomAssignmentTypeData()
         {
@@ -108,8 +107,7 @@ namespace Jalranix.DrxData
 
         /// <summary>
         /// Reads the room categories of the previous version: one a type of the legacy room
-        /// assignment family, named as the type, when that family is loaded. (Written from its
-        /// caller, the area calculation's import.)
+        /// assignment family, named as the type, when that family is loaded.
         /// </summary>
         public ResultStatus readDataFromPreviousVersion(DrxArray arr)
         {

@@ -5,8 +5,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData
 {
   /// <summary>
-  /// Element to element associations (a room's old room tag types), kept in a sorted element map;
-  /// the members part 001 calls, after the Rrx family's RrxElementMap.
+  /// Element to element associations (a room's old room tag types), kept in a sorted element map.
   /// </summary>
   public class DrxElementMap : IDisposable
   {

@@ -8,8 +8,7 @@ namespace Jalranix.DrxData
    /// <summary>
    /// The floor area of the area calculation (one floor area tag): its gross, construction and net
    /// floor area totals, the entries picked for each (selection) and the entries the calculation
-   /// makes for each (formula). Written from its callers (the floor manager, the floor area
-   /// algorithms, the output managers and the floor area dialog).
+   /// makes for each (formula).
    /// </summary>
    public class DrxFloorData : DrxParametersData
    {

@@ -8,7 +8,7 @@ namespace Jalranix.DrxData
    /// One floor area total of the area calculation (gross, construction or net floor area): its
    /// area, share and whether it comes from the selection. The country data (DIN 277 ranges or
    /// enclosures) hangs in CustomDataArray and reads Area, Percent, UseSelection and GFAType from
-   /// here. Written from its callers.
+   /// here.
    /// </summary>
    public class DrxFloorDataBase : DrxStandardData
    {

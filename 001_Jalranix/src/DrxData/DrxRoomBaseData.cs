@@ -61,8 +61,7 @@ namespace Jalranix.DrxData
         /// kind: counted in the counting pass; in the export pass written to its schedule tag
         /// (the one the data knows, else the project's tag holding the owner's id in idParameter
         /// that this export has not taken yet, else one placed by the owner), with the owner's id and level and the data's areas;
-        /// the tag is kept from the export's purge. (Written from its callers, the room and room
-        /// group rows, after the floor areas' export: the decompiled classes came without it.)
+        /// the tag is kept from the export's purge.
         /// </summary>
         protected ResultStatus exportToSchedule(DrxSurfacePersistencyContext context, AreaBookExportToSchedule kind,
             AreaBookScheduleTagType tagType, Parameters idParameter, Parameters levelParameter, ref Autodesk.Revit.DB.Element tag)

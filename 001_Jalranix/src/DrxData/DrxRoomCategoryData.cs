@@ -407,9 +407,7 @@ namespace Jalranix.DrxData {
         /// category (the current parameters under kXML, the previous version's otherwise) and
         /// the name of its room group; a type of the room assignment type family holds the
         /// category under its type name, with its room type, calculation factor (1.0 is 100
-        /// percent) and comments. A value missing on the element stays as it was. (Written from
-        /// its callers, the room data and the room assignment dictionary: the decompiled class
-        /// came without it.)
+        /// percent) and comments. A value missing on the element stays as it was.
         /// </summary>
         public override ResultStatus getParameters(DrxPersistencyContext context){
             Autodesk.Revit.DB.Element elem = context != null ? context.Element : null;

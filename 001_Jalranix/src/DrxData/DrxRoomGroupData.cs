@@ -89,8 +89,7 @@ namespace Jalranix.DrxData
 		/// <summary>
 		/// Writes the group to its tag: the name and number into the tag's parameters and the ids
 		/// of its members (rooms and room groups) into the tag's extended data, where the manager
-		/// reads them back for getParameters. (Written from its caller, the room group manager's
-		/// setRoomGroupData: the decompiled class came without it.)
+		/// reads them back for getParameters.
 		/// </summary>
 		public override DrxEnums.ResultStatus setParameters(DrxPersistencyContext context)
 		{
@@ -122,8 +121,7 @@ namespace Jalranix.DrxData
 		/// <summary>
 		/// The group's areas summed from its members: each room adds itself to the group in the
 		/// context while it is computed (PrilavelRoomData.computeArea), each sub-group (computed
-		/// before, DrxCacheTreeRoomGroupData.computeArea) adds its areas. (Written from its
-		/// callers: the decompiled class came without it.)
+		/// before, DrxCacheTreeRoomGroupData.computeArea) adds its areas.
 		/// </summary>
 		public override DrxEnums.ResultStatus computeArea(DrxAreaCalculationContext context)
 		{

@@ -99,7 +99,7 @@ namespace Jalranix.DrxData
         /// </returns>
         /// <summary>
         /// Whether the subarea takes its outline from a profile group that is still in the
-        /// document. (Written from its callers: the decompiled class came without it.)
+        /// document.
         /// </summary>
         public bool isProfileGroupUsed()
         {
@@ -1290,8 +1290,7 @@ namespace Jalranix.DrxData
 
         #region Sub-area grid of the room edit dialog
 
-        // One row a sub-area, its columns in EProperty order. (Written from their callers, the
-        // room edit dialog and its sub-area grid: the decompiled class came without them.)
+        // One row a sub-area, its columns in EProperty order.
 
         /// <summary>
         /// The sub-area's height class as the grid shows it: under the lower height (k0_1mHeight)

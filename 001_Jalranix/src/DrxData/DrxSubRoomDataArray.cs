@@ -313,8 +313,7 @@ namespace Jalranix.DrxData
         /// </summary>
         /// <summary>
         /// Adds one subarea with the profile as its outline, the elements it comes from and the
-        /// given attributes; a height above zero makes it height-computable. (Written from its
-        /// caller: the decompiled class came without it.)
+        /// given attributes; a height above zero makes it height-computable.
         /// </summary>
         public ResultStatus addSubRoomFromProfile(DrxElementIdArray elems,
             DrxGeProfile profile,

@@ -41,8 +41,8 @@ namespace Jalranix.DrxData
         private Autodesk.Revit.DB.Element mExportScheduleElement;
 
         /// <summary>
-        /// Takes over the settings of the context it is made from (written from its callers);
-        /// surface ids count down from -1 and no export mode is set.
+        /// Takes over the settings of the context it is made from; surface ids count down from -1
+        /// and no export mode is set.
         /// </summary>
         public DrxSurfacePersistencyContext(DrxPersistencyContext context)
             : base(context.Type)

@@ -3,8 +3,7 @@ using System;
 namespace Jalranix.DrxData
 {
     /// <summary>
-    /// The views chosen in a views selection dialog, or only the current view. Written after the
-    /// Rrx family's RrxViewSelectionData, with only the members the Drx callers use.
+    /// The views chosen in a views selection dialog, or only the current view.
     /// </summary>
     public class DrxViewSelectionData : IDisposable
     {

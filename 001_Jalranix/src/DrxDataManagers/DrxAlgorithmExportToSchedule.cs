@@ -153,8 +153,7 @@ namespace Jalranix.DrxDataManagers
         /// <summary>
         /// Deletes the export's schedule tags that this export did not write (used) and whose room
         /// or room group (the id the export wrote to the tag) is gone from the project; the
-        /// project's other tags stay. (Written from its caller: the decompiled class came without
-        /// it.)
+        /// project's other tags stay.
         /// </summary>
         protected DrxEnums.ResultStatus purgeUnusedExportToScheduleElements(DrxElementIdArray used)
         {

@@ -7,7 +7,7 @@ namespace Jalranix.DrxDataManagers
 {
    /// <summary>
    /// Computes the areas of the room groups read in the command, each top group with its nested
-   /// groups first (one step a top group). Written from its caller, the room group manager.
+   /// groups first (one step a top group).
    /// </summary>
    public class DrxAlgorithmRoomGroupCompute : DrxAlgorithmStandard
    {

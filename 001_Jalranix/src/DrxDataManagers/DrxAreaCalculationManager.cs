@@ -410,8 +410,7 @@ namespace Jalranix.DrxDataManagers
         /// The culture the project's options parameter of the previous module version (the
         /// first release's area calculation, whose data the import takes over) was made in;
         /// kNotFound when the project has none. The module's own options, kept in the project
-        /// since, are no previous version. (Written from its caller, the previous-version
-        /// detection.)
+        /// since, are no previous version.
         /// </summary>
         public DrxEnums.ResultStatus getProjectCulture(DrxEnums.Modules module, ref DrxEnums.Culture culture)
         {

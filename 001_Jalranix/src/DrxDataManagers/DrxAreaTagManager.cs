@@ -16,7 +16,7 @@ namespace Jalranix.DrxDataManagers
         public DrxAreaTagManager()
         {
             // The schedule tags (the area book's IDs) are instances of the area schedule tag
-            // family. (The decompiled constructor came empty: its family and caches were lost.)
+            // family.
             mFinishMaterialFamily.init("FileFamilyAreaScheduleTag", "", DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIAreaTag);
         }
 
@@ -139,8 +139,7 @@ namespace Jalranix.DrxDataManagers
 
         /// <summary>
         /// The project's schedule tag whose idParameter holds the owner's id (the tag an earlier
-        /// export wrote the owner's row to), else null. (Written from its caller, the rows'
-        /// export to schedule.)
+        /// export wrote the owner's row to), else null.
         /// </summary>
         public Element getScheduleTag(Element owningElement, Parameters idParameter, DrxElementIdArray taken = null)
         {
@@ -364,8 +363,7 @@ namespace Jalranix.DrxDataManagers
 
         /// <summary>
         /// Shows or hides every schedule tag of the project in the active view and remembers the
-        /// state for the next toggle. (Written from its caller: the decompiled class came without
-        /// it.)
+        /// state for the next toggle.
         /// </summary>
         public ResultStatus setVisible(bool bVisible)
         {

@@ -45,8 +45,7 @@ namespace Jalranix.DrxDataManagers
     // Disposable class implementation - End
 
     /// <summary>
-    /// Every new instance replaces the static current one (as the Rrx family's copy: the
-    /// decompiled class came without its constructor).
+    /// Every new instance replaces the static current one.
     /// </summary>
     public DrxClonedElementsInstance()
     {

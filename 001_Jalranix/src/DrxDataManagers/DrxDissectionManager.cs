@@ -9,7 +9,6 @@ namespace Jalranix.DrxDataManagers
    /// <summary>
    /// Owns the dissection tag and dissection number families (and their legacy copies) and hands
    /// their pairs to cloning and legacy import, as the floor manager does for the floor area tag.
-   /// Written from its callers.
    /// </summary>
    public class DrxDissectionManager : DrxIClonedElements, DrxIImportData, IDisposable
    {

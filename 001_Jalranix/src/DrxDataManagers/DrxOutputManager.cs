@@ -7,7 +7,7 @@ namespace Jalranix.DrxDataManagers
 {
    /// <summary>
    /// The area calculation's output manager as its callers use it: the schedule text of a by-edges
-   /// reduction, and a reset after each command. Written from its callers.
+   /// reduction, and a reset after each command.
    /// </summary>
    public class DrxOutputManager
    {

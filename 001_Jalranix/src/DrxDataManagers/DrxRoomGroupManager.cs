@@ -1278,8 +1278,6 @@ namespace Jalranix.DrxDataManagers
 
       /// <summary>
       /// An annotation symbol of the room group tag family is a room group.
-      /// (This and the helpers below are written from their callers: the decompiled class came
-      /// without them.)
       /// </summary>
       public YesNo isRoomGroup(Element elem)
       {

@@ -15,7 +15,7 @@ namespace Jalranix.DrxDataManagers
    /// The area calculation's room manager (the room manager base of 012 with what the area
    /// calculation adds): the cache of the rooms read in the current command with their room data,
    /// the room tag families, the room categories, the readers of the stored room and subarea data,
-   /// and the area calculation over a set of rooms. Written from its callers.
+   /// and the area calculation over a set of rooms.
    /// </summary>
    public class DrxRoomManager : DrxRoomManagerBase, DrxIClonedElements, DrxIImportData, IDisposable
    {
@@ -526,8 +526,7 @@ namespace Jalranix.DrxDataManagers
    }
 
    /// <summary>
-   /// A door or window as the niche detection reads it: its facing and its host. Written from its
-   /// callers.
+   /// A door or window as the niche detection reads it: its facing and its host.
    /// </summary>
    public class DrxCacheInsertData
    {

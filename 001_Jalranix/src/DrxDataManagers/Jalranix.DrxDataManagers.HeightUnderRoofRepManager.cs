@@ -272,7 +272,7 @@ namespace Jalranix.DrxDataManagers
 		/// </summary>
 		/// <summary>
 		/// The families are found again in the next project (the default heights under roofs come
-		/// with them). Written from its caller, the area calculation's project change.
+		/// with them).
 		/// </summary>
 		public ResultStatus resetProjectResource()
 		{

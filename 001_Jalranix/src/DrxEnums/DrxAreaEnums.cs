@@ -2,7 +2,7 @@ namespace Jalranix.DrxEnums
 {
     /// <summary>
     /// What an area calculation type puts out: room, sub-room, room group or floor area lists, or
-    /// one of the floor area forms (2. BV, NFA, GFA, NRA). Written from its callers.
+    /// one of the floor area forms (2. BV, NFA, GFA, NRA).
     /// </summary>
     public enum EOutputType
     {
@@ -19,7 +19,7 @@ namespace Jalranix.DrxEnums
 
     /// <summary>
     /// The steps of an area calculation that the progress bar names; each has its text in
-    /// DrxUiConvertAreas.progressOperationString. Written from its callers.
+    /// DrxUiConvertAreas.progressOperationString.
     /// </summary>
     public enum EProgressOperations
     {

@@ -274,8 +274,7 @@ namespace Jalranix.DrxUi
     #region static methods
     /// <summary>
     /// Lets the user pick a model or detail line of a closed chain in the active view; the
-    /// chain's contour becomes a manual sub-area of the room. (Written from its caller, the room
-    /// edit dialog's selection: the decompiled class came without it.)
+    /// chain's contour becomes a manual sub-area of the room.
     /// </summary>
     public static ResultStatus selectManualSubRoom(PrilavelRoomData roomData)
     {
@@ -314,8 +313,6 @@ namespace Jalranix.DrxUi
     /// Lets the user pick the elements of gross floor areas (walls, curtain systems or lines for
     /// the automatic detection, kSelectElements; one line of a closed chain for a contour,
     /// kPickOneElement) and adds a gross floor area entry for each contour detected from them.
-    /// (Written from its callers, the floor area dialog's selection and GFA_AutomaticDetection,
-    /// which works on the picked references: the decompiled class came without it.)
     /// </summary>
     public static ResultStatus selectGFAContours(DrxFloorData floorData, PromptType promptType)
     {
@@ -347,8 +344,6 @@ namespace Jalranix.DrxUi
     /// area entry for each: a construction element (wall, column, curtain system;
     /// kConstructionElements) with its projected outer contour and the floor manager's
     /// construction area, or each closed contour that the picked lines form (kClosedContours).
-    /// (Written from its callers, the floor area dialog's selection and its filter type, and
-    /// DrxFloorManager.getElementConstructionArea: the decompiled class came without it.)
     /// </summary>
     public static unsafe ResultStatus selectCFAContours(DrxFloorData floorData, SelectCFAElementsFilterType filterType)
     {

@@ -8,14 +8,12 @@ using Jalranix.PrilavelData;
 namespace Jalranix.DrxUi
 {
     /// <summary>
-    /// The output of the current calculation type. (Written from its callers: the decompiled
-    /// dialog came without it.)
+    /// The output of the current calculation type.
     /// </summary>
     public partial class DrxUiAreaCalculation
     {
         /// <summary>
-        /// The dialog with the prompt its command passes. (Written from the caller: the
-        /// decompiled dialog came with the parameterless constructor only.)
+        /// The dialog with the prompt its command passes.
         /// </summary>
         public DrxUiAreaCalculation(DrxIFormatQuantityData prompt)
             : this()

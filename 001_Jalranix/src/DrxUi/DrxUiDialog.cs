@@ -11,7 +11,6 @@ namespace Jalranix.DrxUi
     /// <summary>
     /// Base class of the Drx dialogs: data transfer, window state, validation buttons, help and the
     /// highlight/selection prompt that closes the stack of open dialogs and reopens it afterwards.
-    /// Written after the Rrx family's RrxUiDialog, with only the members the Drx callers use.
     /// </summary>
     public class DrxUiDialog : Form
     {

@@ -8,8 +8,7 @@ namespace Jalranix.DrxUi
 {
     /// <summary>
     /// The grid rows of the room selection: every room and every room group of the project,
-    /// checked when the calculation type selects it. (Written from their callers: the decompiled
-    /// dialog came without them.)
+    /// checked when the calculation type selects it.
     /// </summary>
     public partial class DrxUiDialogRoomSelection
     {

@@ -11,8 +11,7 @@ namespace Jalranix.DrxUi
     /// Draws a subarea's outlines into a bitmap for the offset dialog's preview: fitted to every
     /// outline it was shown (checkScale), zoomed in steps around a point of the canvas and panned
     /// by the dialog's scroll bars (0 to 100, 50 in the middle). The edges of an outline are
-    /// counted across its rings; the selected ones are drawn highlighted. (Written from its
-    /// caller, PrilavelUiEditOffset: no copy stands anywhere.)
+    /// counted across its rings; the selected ones are drawn highlighted.
     /// </summary>
     public class DrxUiDrawPreview
     {

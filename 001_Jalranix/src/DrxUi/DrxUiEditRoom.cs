@@ -85,8 +85,7 @@ namespace Jalranix.DrxUi
 
     /// <summary>
     /// The dialog for the room's data and its sub-areas; manual sub-areas are picked in one of
-    /// the project's plan views. (Written from its caller, the room edit command: the decompiled
-    /// dialog came without a constructor.)
+    /// the project's plan views.
     /// </summary>
     public DrxUiEditRoom(PrilavelRoomData roomData, DrxIFormatQuantityData prompt)
       : base("EditRoom", prompt)

@@ -5,8 +5,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUi
 {
 	/// <summary>
-	/// Context menu item that carries a MenuItems id and the callback object that created it (the
-	/// members part 001 calls, after the Rrx family's RrxUiMenuItem).
+	/// Context menu item that carries a MenuItems id and the callback object that created it.
 	/// </summary>
 	public class DrxUiMenuItem : System.Windows.Forms.ToolStripMenuItem
 	{

@@ -8,8 +8,7 @@ namespace Jalranix.DrxUi
 {
     /// <summary>
     /// Loads and saves a dialog's bounds and the state of its registered controls (grid column
-    /// widths, splitter distance) under a registry path. Written after the Rrx family's
-    /// RrxWindowState, with only the members the Drx callers use.
+    /// widths, splitter distance) under a registry path.
     /// </summary>
     public class DrxWindowState
     {

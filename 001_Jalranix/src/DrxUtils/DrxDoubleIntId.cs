@@ -6,7 +6,7 @@ namespace Jalranix.DrxUtils
 {
     /// <summary>
     /// A key of an elevation and an index (the room bodies of the area calculation are kept by
-    /// it): keys order by Id1, then Id2, as the Brx family's int pair. Written from its callers.
+    /// it): keys order by Id1, then Id2.
     /// </summary>
     public class DrxDoubleIntId : IComparable, IDisposable
     {

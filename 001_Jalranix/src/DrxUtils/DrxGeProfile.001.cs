@@ -4,7 +4,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxGeometry
 {
     /// <summary>
-    /// The profile of loose curves the contour detection calls (after the Rrx family's copy).
+    /// The profile of loose curves the contour detection calls.
     /// </summary>
     public partial class DrxGeProfile
     {

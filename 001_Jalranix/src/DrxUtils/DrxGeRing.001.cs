@@ -6,9 +6,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxGeometry
 {
     /// <summary>
-    /// The ring operations the area calculation calls that the family's DrxGeRing lacked
-    /// (offsets of the subareas, a point inside, the contour detection's distance and overlap
-    /// tests), written from their callers after the Rrx family's ring.
+    /// The ring operations the area calculation calls: offsets of the subareas, a point inside,
+    /// the contour detection's distance and overlap tests.
     /// </summary>
     public unsafe partial class DrxGeRing
     {
@@ -131,8 +130,7 @@ namespace Jalranix.DrxGeometry
 
         /// <summary>
         /// Adds to indices the segments of offsetRing that lie parallel to segment index of ring,
-        /// at the distance |distance| from it (on either side) and beside it. (Written from its
-        /// caller, the offset dialog's table of which offset segment comes from which edge.)
+        /// at the distance |distance| from it (on either side) and beside it.
         /// </summary>
         public static void getIndexOfCorrespondingOffsetCurveFrom(long index, DrxGeRing ring, DrxGeRing offsetRing, List<long> indices, double distance)
         {
@@ -148,8 +146,7 @@ namespace Jalranix.DrxGeometry
 
         /// <summary>
         /// The first segment of toRing that segment index of fromRing lies parallel to, at the
-        /// distance |distance| and beside it; -1 where there is none. (Written from its caller, as
-        /// getIndexOfCorrespondingOffsetCurveFrom.)
+        /// distance |distance| and beside it; -1 where there is none.
         /// </summary>
         public static long getIndexOfCorrespondingOffsetCurve(int index, DrxGeRing fromRing, DrxGeRing toRing, double distance)
         {

@@ -107,7 +107,7 @@ namespace Jalranix.DrxUtils
         }
 
         //!	Set the parameter controling 3D view materials visibility to 1 or 0; types without it,
-        //!	or with it read-only, stay as they are. (Written from its caller, after the Rrx copy.)
+        //!	or with it read-only, stay as they are.
         //!	\param pType	type containing the parameter
         //!	\param bVisible	the value to set
         //!	\return			operation status

@@ -5,8 +5,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
   //
-  // Summary: An array of strings, kept sorted, with one info object per string
-  // (the members part 001 calls, after the Rrx family's RrxStringArray).
+  // Summary: An array of strings, kept sorted, with one info object per string.
   //
   public class DrxStringArray : List<string>, IDisposable
   {

@@ -9,8 +9,7 @@ using Jalranix.DrxParameters;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// The helpers the area calculation calls that the family's DrxUtil lacked (written after the
-    /// Rrx and Brx families' copies; the room-group check from its caller).
+    /// The helpers the area calculation calls.
     /// </summary>
     public partial class DrxUtil
     {

@@ -11,8 +11,7 @@ namespace Jalranix.DrxUtils
     public partial class DrxUtilDb
     {
         /// <summary>
-        /// Whether the host is the 2017 release. (Written from its caller, the area calculation
-        /// dialog.)
+        /// Whether the host is the 2017 release.
         /// </summary>
         public static bool isAR2017()
         {

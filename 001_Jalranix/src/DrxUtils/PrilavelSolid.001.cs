@@ -5,7 +5,7 @@ using Jalranix.DrxGeometry;
 namespace Jalranix.PrilavelGeometry
 {
     /// <summary>
-    /// The plane section the area calculation's room bodies call. Written from its callers.
+    /// The plane section the area calculation's room bodies call.
     /// </summary>
     public partial class PrilavelSolid
     {

@@ -52,8 +52,7 @@ namespace Jalranix.PrilavelData
         private readonly DrxElementId mScheduleElementId4FloorArea = new DrxElementId();
 
         /// <summary>
-        /// A room's data with the room category of the current standard. (Written from its
-        /// callers: the decompiled class came without its constructor and field initialisers.)
+        /// A room's data with the room category of the current standard.
         /// </summary>
         public PrilavelRoomData()
         {
@@ -350,8 +349,7 @@ namespace Jalranix.PrilavelData
         /// <summary>
         /// The room's manual sub-areas, kept in its extended data parameter
         /// (kParACIRoomExtendedData), each written and read by itself in the buffer: read after
-        /// the main area, written with the room. (Written from the room edit's manual sub-areas,
-        /// which no parameter kept: they were gone with the command's cache.)
+        /// the main area, written with the room.
         /// </summary>
         private ResultStatus manualSubRooms(DrxPersistencyContext context, bool write)
         {
@@ -365,11 +363,11 @@ namespace Jalranix.PrilavelData
                 int version = 0;
                 if (write)
                 {
-                for (int i = 0; i < mSubRoomDatas.size(); i++)
-                {
-                    if (mSubRoomDatas.getAt(i) is DrxSubRoomData subRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
-                        manual.add(subRoom);
-                }
+                    for (int i = 0; i < mSubRoomDatas.size(); i++)
+                    {
+                        if (mSubRoomDatas.getAt(i) is DrxSubRoomData subRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
+                            manual.add(subRoom);
+                    }
                     buffer.beginSetParameters(1);
                     buffer.addParameter(manual, bufferContext);
                     return buffer.endSetParameters(context.Element, definition);
@@ -546,8 +544,7 @@ namespace Jalranix.PrilavelData
         /// The room's areas summed from its subareas: the main area is the room's outline, its
         /// real and living areas under the room's reduction and accountability; each further
         /// subarea (not ignored) adds with its sign. A room group in the context adds the room's
-        /// areas. (Written from its callers, the area calculation and the room edit dialog: the
-        /// decompiled class came without it.)
+        /// areas.
         /// </summary>
         public override ResultStatus computeArea(DrxAreaCalculationContext context)
         {
@@ -871,8 +868,6 @@ namespace Jalranix.PrilavelData
         /// <summary>
         /// Writes the room's edited data back to the room as the schema context reads it (see
         /// getParameters): number, areas, circumference, accountability, category and reduction.
-        /// (Written from its caller, the room edit command: the decompiled class came without
-        /// it.)
         /// </summary>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
@@ -911,8 +906,7 @@ namespace Jalranix.PrilavelData
 
         // The room's page of the room edit dialog: the groups Room (type, factor, room group),
         // Reduction (type, proportional, fixed) and Comments, the category adding its comments
-        // and the standard's rows. The choices come from the dialog's context. (Written from their
-        // caller, the room edit dialog: the decompiled class came without them.)
+        // and the standard's rows. The choices come from the dialog's context.
 
         private static string uiString(DrxUi.DrxUiStringResources.EStrings key)
         {

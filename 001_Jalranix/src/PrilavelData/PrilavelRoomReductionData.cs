@@ -314,8 +314,7 @@ namespace Jalranix.PrilavelData
         /// </summary>
         /// <summary>
         /// The factor a subarea's area is multiplied by: less the proportional reduction (a
-        /// percentage) for a proportionally reduced room, 1 otherwise. (Written from its caller,
-        /// the subarea's area computation.)
+        /// percentage) for a proportionally reduced room, 1 otherwise.
         /// </summary>
         public double getReduction(Jalranix.DrxData.DrxSubRoomData subRoom)
         {

@@ -4,8 +4,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxDataManagers
 {
    /// <summary>
-   /// A working-element data manager that can fix up the data of an element that was cloned
-   /// (written after the Brx family's BrxIClonedElements).
+   /// A working-element data manager that can fix up the data of an element that was cloned.
    /// </summary>
    public interface DrxIClonedElements : DrxIWorkingElementData
    {

@@ -5,9 +5,9 @@ namespace Jalranix.DrxDataManagers
 {
     /// <summary>
     /// The area-calculation options reader getAreaCalculationParameters and the options data
-    /// forward to (written after the Rrx family's RrxRoomManagerBase.Readers). It reads the area
-    /// calculation's own stored data, so only a derived manager installed through setInstanceBase
-    /// can supply it; the base reports kNotImplementedYet and leaves every output as passed in.
+    /// forward to. It reads the area calculation's own stored data, so only a derived manager
+    /// installed through setInstanceBase can supply it; the base reports kNotImplementedYet and
+    /// leaves every output as passed in.
     /// </summary>
     public partial class DrxRoomManagerBase
     {

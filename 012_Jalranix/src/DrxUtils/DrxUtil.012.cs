@@ -7,8 +7,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// The DrxUtil members the room managers and quantity ids call (written after the Rrx and Brx
-    /// family's RrxUtil.getGroup, BrxUtil.perpendicular and BrxUtil.getRoomHeight).
+    /// The DrxUtil members the room managers and quantity ids call: getGroup, perpendicular and
+    /// getRoomHeight.
     /// </summary>
     public partial class DrxUtil
     {

@@ -6,8 +6,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
   /// <summary>
-  /// Yes/no string-list properties: the members part 001 calls, after the Rrx family's
-  /// RrxPropertyUtil.
+  /// Yes/no string-list properties.
   /// </summary>
   public class DrxPropertyUtil
   {
