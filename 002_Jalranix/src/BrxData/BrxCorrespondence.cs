@@ -1,5 +1,4 @@
-// No copy of these types stands in any family: written from their callers (BrxQuantityDataArray,
-// BrxQuantityData), which copy and match quantity data under these contexts.
+// BrxQuantityDataArray and BrxQuantityData copy and match quantity data under these contexts.
 namespace Jalranix.BrxData
 {
     /// <summary>The contexts copyFrom takes.</summary>

@@ -11,7 +11,7 @@ namespace Jalranix.BrxData
 	[System.Runtime.InteropServices.Guid("195C31A0-8A99-4dc3-AFE5-5247D05F2BF0")]
 	public class BrxDictionaryData : BrxDictionaryBaseData
 	{
-		/// <summary>The dictionary named dictionaryName, working on workWithData (written from its callers).</summary>
+		/// <summary>The dictionary named dictionaryName, working on workWithData.</summary>
 		public BrxDictionaryData(string dictionaryName, BrxDictionaryItemData workWithData)
 		{
 			msDictionaryName = dictionaryName;

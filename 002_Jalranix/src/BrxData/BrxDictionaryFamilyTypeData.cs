@@ -15,7 +15,7 @@ namespace Jalranix.BrxData
         /// </summary>
         protected readonly BrxFamily mFamily;
 
-        /// <summary>The dictionary of the family's types, named dictionaryName (after the Rrx copy).</summary>
+        /// <summary>The dictionary of the family's types, named dictionaryName.</summary>
         public BrxDictionaryFamilyTypeData(string dictionaryName, BrxDictionaryItemData workWithData, BrxFamily family)
         {
             msDictionaryName = dictionaryName;

@@ -27,8 +27,7 @@ namespace Jalranix.BrxData
 		#endregion
 
 		/// <summary>
-		/// Records whether the project resources were checked and whether they exist (written
-		/// from its callers, BrxModuleProjectResourceData).
+		/// Records whether the project resources were checked and whether they exist.
 		/// </summary>
 		public void setProjectResources(bool bChecked, bool bCreated)
 		{

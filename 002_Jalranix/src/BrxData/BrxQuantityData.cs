@@ -354,8 +354,8 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
           continue;
 
         // Data arrays written into the same grid (their items as sub-rows) are skipped here. They
-        // are written after the other fields and the backfill pass below, so that all this
-        // record's values stand in its own row before its sub-rows follow.
+        // are written once the other fields and the backfill pass below are done, so that all
+        // this record's values stand in its own row before its sub-rows follow.
         if (fieldDefinitionData.GetType() == typeof(BrxFieldDefinitionQuantityDataArray))
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;

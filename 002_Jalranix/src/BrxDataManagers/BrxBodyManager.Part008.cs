@@ -1,5 +1,3 @@
-// Members of BrxBodyManager that part 008 calls and the first commit does not hold, written from
-// the callers.
 using Jalranix.BrxData;
 using Jalranix.BrxGeometry;
 

@@ -1,5 +1,3 @@
-// getElementsTouchingProfile, which detectWallCountour calls and the first commit does not hold,
-// written from its caller.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxGeometry;

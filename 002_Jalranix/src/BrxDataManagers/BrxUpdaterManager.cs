@@ -295,9 +295,9 @@ namespace Jalranix.BrxDataManagers
     }
 
     /// <summary>
-    /// Brings the document's element data up to date with one change (after the Rrx copy): data
-    /// is created for the working elements among the added ones, the data of modified elements is
-    /// marked for the next update, and the data of deleted elements is dropped.
+    /// Brings the document's element data up to date with one change: data is created for the
+    /// working elements among the added ones, the data of modified elements is marked for the next
+    /// update, and the data of deleted elements is dropped.
     /// </summary>
     protected ResultStatus onElementsChanged(Document document, BrxDocumentMap map, ElementArray addedElements,
                                              ICollection<ElementId> modifiedElementIds, ICollection<ElementId> deletedElementIds)

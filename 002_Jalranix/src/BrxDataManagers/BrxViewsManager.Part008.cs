@@ -1,5 +1,3 @@
-// Members of BrxViewsManager that part 008's dialogs call and the first commit does not hold,
-// written from the callers.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;

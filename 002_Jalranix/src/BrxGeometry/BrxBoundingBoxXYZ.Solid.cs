@@ -1,5 +1,5 @@
-// The members of BrxBoundingBoxXYZ that reach the part's solids and drawing helpers (after the Rrx
-// copy's add(RrxSolid)); they stay out of the build with BrxSolid and BrxGeometryUtils.
+// The members of BrxBoundingBoxXYZ that reach the part's solids and drawing helpers; they stay
+// out of the build with BrxSolid and BrxGeometryUtils.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;

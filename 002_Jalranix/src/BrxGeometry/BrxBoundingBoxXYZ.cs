@@ -80,7 +80,7 @@ namespace Jalranix.BrxGeometry
             return ResultStatus.kOk;
         }
 
-        /// <summary>Widens the box by the solid's edge points (after the Rrx copy).</summary>
+        /// <summary>Widens the box by the solid's edge points.</summary>
         public ResultStatus add(Solid solid)
         {
             if (solid == null)

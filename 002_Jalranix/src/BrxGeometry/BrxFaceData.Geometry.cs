@@ -1,6 +1,5 @@
-// The members of BrxFaceData that its callers use and the first commit does not hold, written from
-// the callers: a face's loops, type, normal and base curve, the middle geometry between a
-// solid's two largest faces, and its hatch lines.
+// The members of BrxFaceData for a face's loops, type, normal and base curve, the middle
+// geometry between a solid's two largest faces, and its hatch lines.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

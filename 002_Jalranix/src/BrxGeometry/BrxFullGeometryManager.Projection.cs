@@ -1,5 +1,4 @@
-// The projections BrxFullGeometryManager's callers use and the first commit does not hold,
-// after the Rrx copy's getProjectedProfile (RrxFullGeometryManager).
+// The projections of BrxFullGeometryManager.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxDataManagers;

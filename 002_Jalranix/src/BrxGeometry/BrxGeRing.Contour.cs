@@ -1,6 +1,6 @@
 //============================================================================//
-// The contour operations of BrxGeRing that its callers use and no copy holds, written from the
-// callers over the ring's native contour (straight 2D segments in the ring's plane frame).
+// The contour operations of BrxGeRing, over the ring's native contour (straight 2D segments in
+// the ring's plane frame).
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

@@ -1,5 +1,3 @@
-// Members of BrxSolid that the part 008 data classes call; getFacesOnTopOfCurve follows the
-// Rrx family's copy (RrxSolid).
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
@@ -37,8 +35,8 @@ namespace Jalranix.BrxGeometry
         }
 
         /// <summary>
-        /// The same as the four-argument search of the Rrx copy; the Brx callers pass a second flag
-        /// (always false) that this search does not use.
+        /// The same as the four-argument search; the callers pass a second flag (always false)
+        /// that this search does not use.
         /// </summary>
         public ResultStatus getFacesOnTopOfCurve(Curve curve, XYZ normal, bool bIfCurveIsInvalidGetMaxAreaFace, bool bUnused, FaceArray faceArray)
         {

@@ -1,6 +1,3 @@
-//============================================================================//
-// Members of BrxSolid that its callers use and the first commit does not hold, written from the
-// callers over the host's solids.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,10 +6,6 @@ using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxGeometry
 {
-    /// <summary>
-    /// Members of BrxSolid that part 008 calls and the first commit does not hold: written from
-    /// the callers, face selection following the Rrx family's RrxSolid.
-    /// </summary>
     public partial class BrxSolid
     {
         /// <summary>The faces whose surface carries the curve: the faces on top of it, probing along normal.</summary>

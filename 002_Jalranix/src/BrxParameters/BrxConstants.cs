@@ -1,5 +1,4 @@
-// No copy of this class stands in any family: written from its callers (the parameter
-// definitions), which compare definitions under these contexts.
+// The parameter definitions compare definitions under these contexts.
 namespace Jalranix.BrxParameters
 {
     public static class BrxConstants

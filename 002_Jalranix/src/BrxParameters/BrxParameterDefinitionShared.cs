@@ -25,9 +25,9 @@ namespace Jalranix.BrxParameters
         protected ParameterType mType;
 
         /// <summary>
-        /// Finds the element's parameter of this definition (as the Rrx copy does). When the element
-        /// lacks it and bCreateIfNotExist is set, the shared parameter is created and bound first;
-        /// kNotFound when there is still none.
+        /// Finds the element's parameter of this definition. When the element lacks it and
+        /// bCreateIfNotExist is set, the shared parameter is created and bound first; kNotFound when
+        /// there is still none.
         /// </summary>
         public override ResultStatus getParameter(Element elem, [MarshalAs(UnmanagedType.U1)] bool bCreateIfNotExist, ref Parameter parameter)
         {

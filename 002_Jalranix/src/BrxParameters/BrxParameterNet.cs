@@ -16,8 +16,7 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Reads the parameters of each type of the family into one BrxParameterDataArray per type
-        /// (named after the type), added to typeDataArray (after the Drx copy; written from its
-        /// caller, BrxImportDataInstance).
+        /// (named after the type), added to typeDataArray.
         /// </summary>
         public static ResultStatus getParametersFromFamilyTypes(Family family, FamilyId familyId, BrxArray typeDataArray)
         {
@@ -43,8 +42,7 @@ namespace Jalranix.BrxParameters
         }
 
         /// <summary>
-        /// Writes the saved parameters back to the family type of the same name (after the Drx
-        /// copy; written from its caller, BrxImportDataInstance).
+        /// Writes the saved parameters back to the family type of the same name.
         /// </summary>
         public static ResultStatus setParametersFromFamilyTypes(BrxIElementHandler elementHandler, BrxParameterDataArray typeData)
         {

@@ -102,7 +102,7 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Creates the definition in the shared parameter file (when the file lacks it) and binds
-        /// it to the document (as the Rrx copy does); the definition then holds it.
+        /// it to the document; the definition then holds it.
         /// </summary>
         public ResultStatus createParameterDefinition(BrxParameterDefinitionShared definition)
         {

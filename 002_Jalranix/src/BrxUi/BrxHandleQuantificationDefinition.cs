@@ -1,5 +1,4 @@
-// No copy of this class stands in any family: written from its caller (BrxEnumColumnStyleData),
-// which reads a column's style as the host's slanted-or-vertical column type.
+// BrxEnumColumnStyleData reads a column's style as the host's slanted-or-vertical column type.
 namespace Jalranix.BrxUi
 {
     public class BrxHandleQuantificationDefinition

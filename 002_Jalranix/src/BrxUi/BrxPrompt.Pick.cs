@@ -1,5 +1,4 @@
-// The picking members of BrxPrompt that its callers use and the first commit does not hold,
-// after the Rrx copy (RrxUiPrompt.2.cs).
+// The picking members of BrxPrompt.
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -78,9 +77,9 @@ namespace Jalranix.BrxUi
         }
     
         /// <summary>
-        /// Shows and selects the elements in the current view (written from the overloads that
-        /// call it): an empty set is kError. With elementsToIsolate, the view's other elements are
-        /// hidden; the elements to set transparent are drawn halftone.
+        /// Shows and selects the elements in the current view: an empty set is kError. With
+        /// elementsToIsolate, the view's other elements are hidden; the elements to set transparent
+        /// are drawn halftone.
         /// </summary>
         public static ResultStatus highlight(BrxHighlightContext highlightContext, ElementArray elementSet, System.Collections.Generic.IList<ElementId> elementsToIsolate, System.Collections.Generic.IList<ElementId> elementsToSetTransparency)
         {

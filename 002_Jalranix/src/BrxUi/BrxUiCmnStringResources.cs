@@ -330,7 +330,7 @@ namespace Jalranix.BrxUi {
 
 		/// <summary>
 		/// Each string's key is its member name without the leading "k" (as the building book's
-		/// string resources key theirs); no string is resolved yet (written from its callers).
+		/// string resources key theirs); no string is resolved yet.
 		/// </summary>
 		public BrxUiCmnStringResources() {
 			mStringKeys = Array.CreateInstance(typeof(string), (int)EStrings.kSize);

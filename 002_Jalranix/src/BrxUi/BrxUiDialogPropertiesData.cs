@@ -40,8 +40,7 @@ namespace Jalranix.BrxUi
 
         /// <summary>
         /// dialog is the dialog whose Data (a dictionary or a persistent data) is edited, editor
-        /// the data properties editor that gets the dialog's property events. (Following the Rrx
-        /// copy: the decompiled class came without its constructor.)
+        /// the data properties editor that gets the dialog's property events.
         /// </summary>
         public BrxUiDialogPropertiesData(BrxUiDialog dialog, BrxIDataPropertiesEditor editor)
         {

@@ -8,8 +8,7 @@ using Jalranix.BrxUtils;
 namespace Jalranix.BrxUi
 {
 	/// <summary>
-	/// Asks for a new name of a type; the name must not be one of names. (Written after the Rrx
-	/// copy: the Brx family came without it.)
+	/// Asks for a new name of a type; the name must not be one of names.
 	/// </summary>
 	public class BrxUiDialogRename : BrxUiDialog
 	{

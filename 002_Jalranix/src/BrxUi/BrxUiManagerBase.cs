@@ -126,7 +126,7 @@ namespace Jalranix.BrxUi
 
 		// conversions
 		/// <summary>
-		/// The combo box items as a BrxArray, null items left out. (Following the Rrx copy.)
+		/// The combo box items as a BrxArray, null items left out.
 		/// </summary>
 		public virtual Jalranix.BrxUtils.BrxArray convertFromComboListToArray(ComboBox.ObjectCollection items)
 		{

@@ -1,5 +1,3 @@
-// initCurtainPanelsMap, which BrxCacheManager's curtain queries call and the first commit does not
-// hold, written from its callers.
 using Autodesk.Revit.DB;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;

@@ -444,7 +444,7 @@ namespace Jalranix.BrxUtils
     /// </summary>
     /// <summary>
     /// True when the family file is found as given or below one of the application's library
-    /// folders (after the Drx copy; written from its caller, BrxOptionsData).
+    /// folders.
     /// </summary>
     public bool familyFileExist()
     {

@@ -151,8 +151,7 @@ namespace Jalranix.BrxUtils
         /// 
         /// <returns>True if compatible; otherwise, false</returns>
         /// <summary>
-        /// True when a family of that name is loaded in the document and fits the group (after the
-        /// Drx copy; written from its caller, BrxOptionsData).
+        /// True when a family of that name is loaded in the document and fits the group.
         /// </summary>
         public bool isFamilyLoadedAndCompatibleWithTheGroup(string familyName)
         {
@@ -164,8 +163,8 @@ namespace Jalranix.BrxUtils
 
         /// <summary>
         /// Loads the family file into the document inside a sub-transaction and takes it into the
-        /// group when it fits (after the Rrx copy): kAlreadyInList when already loaded,
-        /// kNotCompatible (rolled back) when it does not fit.
+        /// group when it fits: kAlreadyInList when already loaded, kNotCompatible (rolled back) when
+        /// it does not fit.
         /// </summary>
         public virtual ResultStatus loadFamily(string familyPath, ref Autodesk.Revit.DB.Family family)
         {

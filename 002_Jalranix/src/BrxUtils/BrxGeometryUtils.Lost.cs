@@ -1,7 +1,3 @@
-//============================================================================//
-// The helpers BrxGeometryUtils calls that the first commit does not hold: joinCollinearLines,
-// geometrySolid and getOpeningBoundary's neighbours follow the Drx and Rrx copies
-// (DrxGeometryUtils.Helpers, RrxGeometryUtils.Curves); the others are written from their callers.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -276,7 +272,6 @@ namespace Jalranix.BrxUtils
             return found ? ResultStatus.kOk : ResultStatus.kNotFound;
         }
     
-        // After the Rrx copy (RrxGeometryUtils.getOpeningBoundary).
 		public static ResultStatus getOpeningBoundary(Element elem, ref CurveArray curves)
 		{
 			var rc = ResultStatus.kOk;
@@ -456,7 +451,7 @@ namespace Jalranix.BrxUtils
 
     /// <summary>
     /// The point cache joinCollinearCurves keeps: points (equal within the length tolerance)
-    /// sorted by X, Y, Z, each with a value (after the Drx copy's cache).
+    /// sorted by X, Y, Z, each with a value.
     /// </summary>
     class p : IDisposable
     {

@@ -1,5 +1,3 @@
-// BrxUtil.getFaces and BrxUtil.addCurvesToStream, which their callers use and the first commit does
-// not hold, after the Drx copy (DrxUtil.getFaces) and the Rrx copy (RrxUtil.addCurvesToStream).
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;
@@ -46,10 +44,9 @@ namespace Jalranix.BrxUtils
     public partial class BrxUtil
     {
         /// <summary>
-        /// After the Rrx copy (RrxUtil.addCurvesToStream): bound lines are collected into
-        /// highlightLines for the caller to draw; unbound lines, arcs and ellipses are drawn at once
-        /// and other curves as numSteps chords, the new elements' ids going into elemIdList. The
-        /// drawn curves here have one line weight, whatever wideLine asks.
+        /// Bound lines are collected into highlightLines for the caller to draw; unbound lines, arcs
+        /// and ellipses are drawn at once and other curves as numSteps chords, the new elements' ids
+        /// going into elemIdList. The drawn curves here have one line weight, whatever wideLine asks.
         /// </summary>
         public static ResultStatus addCurvesToStream(CurveArray curves, Colors color, View view, bool wideLine, int numSteps,
             List<ElementId> elemIdList, ref CurveArray highlightLines)

@@ -8,10 +8,6 @@ namespace Jalranix.BrxUtils
     using Jalranix.BrxData;
     using Jalranix.BrxEnums;
 
-    /// <summary>
-    /// The BrxUtil members the other parts of BrxUtil call and no part declares, written from
-    /// their callers.
-    /// </summary>
     public partial class BrxUtil
     {
         /// <summary>

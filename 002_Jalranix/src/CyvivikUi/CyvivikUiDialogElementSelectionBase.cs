@@ -9,8 +9,7 @@ namespace Jalranix.CyvivikUi
 	/// <summary>
 	/// Two-list picker: mDataFrom holds every candidate, mDataTo the picked strings; the left list
 	/// always shows mDataFrom minus what the right list already holds. OK writes the right list
-	/// back into mDataTo. (Written after the Rrx copy, RrxUiDialogElementSelectionBase, with the
-	/// members its Brx caller uses.)
+	/// back into mDataTo.
 	/// </summary>
 	public class CyvivikUiDialogElementSelectionBase : BrxUiDialog
 	{

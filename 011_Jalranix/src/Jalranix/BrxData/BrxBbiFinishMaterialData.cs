@@ -134,8 +134,8 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// As in the Rrx copy, a material tag record is not persisted on its own: the quantity id
-    /// data it belongs to writes it with its own parameters.
+    /// A material tag record is not persisted on its own: the quantity id data it belongs to
+    /// writes it with its own parameters.
     /// </summary>
     public virtual ResultStatus getParameters(BrxPersistencyContext context)
     {

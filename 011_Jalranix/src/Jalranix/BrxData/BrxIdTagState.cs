@@ -1,8 +1,8 @@
 namespace Jalranix.BrxData
 {
     /// <summary>
-    /// State of a quantity id tag in the manager's cache, following the Drx copy (DrxIdTagState);
-    /// kDelete marks a tag whose elements are to be deleted.
+    /// State of a quantity id tag in the manager's cache; kDelete marks a tag whose elements are to
+    /// be deleted.
     /// </summary>
     public enum BrxIdTagState
     {
