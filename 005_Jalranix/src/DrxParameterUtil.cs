@@ -20,8 +20,7 @@ namespace Jalranix
 
             /// <summary>
             /// Reads the parameters of each type of the family into one DrxParameterDataArray per
-            /// type (named after the type), added to typeDataArray. Written from its caller,
-            /// DrxImportDataInstance.getElementData.
+            /// type (named after the type), added to typeDataArray.
             /// </summary>
             public static EnumDefs.ResultStatus getParametersFromFamilyTypes(Autodesk.Revit.DB.Family family, EnumDefs.FamilyId familyId, Array typeDataArray)
             {
@@ -48,8 +47,7 @@ namespace Jalranix
             }
 
             /// <summary>
-            /// Writes the saved parameters back to the family type of the same name. Written from
-            /// its caller, DrxImportDataInstance.setElementData.
+            /// Writes the saved parameters back to the family type of the same name.
             /// </summary>
             public static EnumDefs.ResultStatus setParametersFromFamilyTypes(Jalranix.DrxUtils.DrxIElementHandler elementHandler, DrxParameterDataArray typeData)
             {

@@ -1,5 +1,5 @@
-// The Drx family's part of the decompiled C++/CLI helper class: its process-wide values and the
-// native geometry kernel's tolerance settings, kept here as plain values.
+// The Drx family's part of the helper class: its process-wide values and the native
+// geometry kernel's tolerance settings, kept here as plain values.
 internal partial class Module1
 {
 	/// <summary>

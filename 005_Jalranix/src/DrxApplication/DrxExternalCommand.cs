@@ -62,8 +62,7 @@ namespace Jalranix.DrxApplication
 		/// <summary>
 		/// Runs the command as the host calls it: sets up the context of the project, opens the
 		/// command's transaction, tells the applications that a command starts, runs run(),
-		/// commits and tells them that it ended (after the Brx family's command driver; the
-		/// decompiled part came without it).
+		/// commits and tells them that it ended.
 		/// </summary>
 		protected RUI.Result init(DrxE.Projects project, RUI.ExternalCommandData commandData, ref string message, RDB.ElementSet elements)
 		{

@@ -57,8 +57,8 @@ namespace Jalranix.DrxData
 
         /// <summary>
         /// Reads the items stored with the project information (the context's element), in the
-        /// dictionary's parameter, as setParameters writes them (as the Brx copy). Nothing stored
-        /// leaves the list empty, and open makes the default item.
+        /// dictionary's parameter, as setParameters writes them. Nothing stored leaves the list
+        /// empty, and open makes the default item.
         /// </summary>
         public override ResultStatus getParameters(DrxPersistencyContext context)
         {

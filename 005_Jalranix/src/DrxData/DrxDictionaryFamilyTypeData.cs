@@ -19,7 +19,7 @@ namespace Jalranix.DrxData
 
 		/// <summary>
 		/// The dictionary of one family's types, named after the family, with the prototype item
-		/// of its group dictionary. (Written from its caller, DrxDictionaryFamilyGroupData.)
+		/// of its group dictionary.
 		/// </summary>
 		public DrxDictionaryFamilyTypeData(string dictionaryName, DrxDictionaryItemData workWithData, DrxFamily family)
 		{

@@ -111,7 +111,7 @@ namespace Jalranix.DrxData
         }
 
         /// <summary>
-        /// An item holds no element references of its own to update (after the Brx family's copy).
+        /// An item holds no element references of its own to update.
         /// </summary>
         public virtual ResultStatus updateElementReferences(DrxElementIdClonedArray elementIdClonedArray)
         {

@@ -4,8 +4,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData
 {
   /// <summary>
-  /// The element handlers one import manager registered, with the data collected for each
-  /// (written from its callers: DrxImportDataInstance and the managers' getWorkingElementData).
+  /// The element handlers one import manager registered, with the data collected for each.
   /// </summary>
   public class DrxElementHandlerManagerData : IComparable, IDisposable
   {

@@ -309,8 +309,7 @@ namespace Jalranix.DrxData
 
 		/// <summary>
 		/// Adds the id in sorted order, as find and intersect need; an id already present is not
-		/// added again. (Written from the callers: the part of this partial class that held the
-		/// single-id members is not in the first commit.)
+		/// added again.
 		/// </summary>
 		public ResultStatus add(int item)
 		{

@@ -82,7 +82,7 @@ namespace Jalranix.DrxData {
         }
         
         /// <summary>
-        /// Reads the id from the context's buffer, the 16 bytes setParameters writes (as the Brx copy).
+        /// Reads the id from the context's buffer, the 16 bytes setParameters writes.
         /// </summary>
         public virtual Jalranix.DrxEnums.ResultStatus getParameters(DrxPersistencyContext context) {
             if (context == null || context.BufferData == null)

@@ -3,8 +3,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxData
 {
    /// <summary>
-   /// Data that reads and writes itself through a persistency context (written after the Rrx
-   /// family's RrxIPersistency).
+   /// Data that reads and writes itself through a persistency context.
    /// </summary>
    public interface DrxIPersistency
    {

@@ -3,8 +3,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxData
 {
    /// <summary>
-   /// Holds resources in the project that follow the project's culture (written after the Rrx
-   /// family's RrxIProjectResourceHandler).
+   /// Holds resources in the project that follow the project's culture.
    /// </summary>
    public interface DrxIProjectResourceHandler
    {

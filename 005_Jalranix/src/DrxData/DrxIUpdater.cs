@@ -3,8 +3,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxData
 {
    /// <summary>
-   /// Data that keeps an update status and passes a needed update on to its parent (written after
-   /// the Rrx family's RrxIUpdater).
+   /// Data that keeps an update status and passes a needed update on to its parent.
    /// </summary>
    public interface DrxIUpdater
    {

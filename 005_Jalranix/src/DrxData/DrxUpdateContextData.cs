@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 namespace Jalranix.DrxData
 {
 	/// <summary>
-	/// What an update is run for (written after the Brx family's BrxUpdateContextData).
+	/// What an update is run for.
 	/// </summary>
 	public class DrxUpdateContextData
 	{

@@ -4,8 +4,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData
 {
     /// <summary>
-    /// Data the updater keeps for one element, with its update status (written after the Rrx
-    /// family's RrxUpdaterElementData, with only the members the Drx callers use).
+    /// Data the updater keeps for one element, with its update status.
     /// </summary>
     public class DrxUpdaterElementData
     {

@@ -6,8 +6,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxDataManagers
 {
     /// <summary>
-    /// The body cache's worker and the geometry options (the part of the class the first commit
-    /// does not hold), written from the callers.
+    /// The body cache's worker and the geometry options.
     /// </summary>
     public partial class DrxBodyManager
     {

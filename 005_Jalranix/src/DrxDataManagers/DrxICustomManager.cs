@@ -5,8 +5,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxDataManagers
 {
    /// <summary>
-   /// The custom manager that adds its data to a standard's data (written after the Rrx family's
-   /// RrxICustomManager).
+   /// The custom manager that adds its data to a standard's data.
    /// </summary>
    public interface DrxICustomManager
    {

@@ -4,7 +4,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxDataManagers
 {
    /// <summary>
-   /// Receives the application's events (written after the Rrx family's RrxIEvents).
+   /// Receives the application's events.
    /// </summary>
    public interface DrxIEvents
    {

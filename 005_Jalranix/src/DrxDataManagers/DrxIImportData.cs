@@ -5,7 +5,7 @@ namespace Jalranix.DrxDataManagers
 {
    /// <summary>
    /// A manager whose element data is read before and written back after an import or a change
-   /// of standard (written after the Brx family's BrxIImportData).
+   /// of standard.
    /// </summary>
    public interface DrxIImportData : DrxIWorkingElementData
    {

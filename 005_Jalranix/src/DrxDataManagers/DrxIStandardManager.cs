@@ -6,8 +6,7 @@ namespace Jalranix.DrxDataManagers
 {
    /// <summary>
    /// The standard (country) manager of a module: creates its standard data and registers its
-   /// project resources and data managers (written after the Rrx and Brx families'
-   /// I*StandardManager).
+   /// project resources and data managers.
    /// </summary>
    public interface DrxIStandardManager
    {

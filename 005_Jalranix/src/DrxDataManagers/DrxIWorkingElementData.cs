@@ -6,7 +6,7 @@ namespace Jalranix.DrxDataManagers
 {
    /// <summary>
    /// A manager that names the element handlers whose elements it keeps data for, and reads one
-   /// element's data (written after the Brx family's BrxIWorkingElementData).
+   /// element's data.
    /// </summary>
    public interface DrxIWorkingElementData
    {

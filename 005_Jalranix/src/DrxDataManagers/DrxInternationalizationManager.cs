@@ -123,9 +123,9 @@ namespace Jalranix.DrxDataManagers
         #endregion
 
         /// <summary>
-        /// Sets up the options at the start of a command (written from its callers: the
-        /// application manager's commandStarted and the modules' overrides, which read
-        /// mOptionsData and mbImportDataInCurrentCommand afterwards). The first command
+        /// Sets up the options at the start of a command; the application manager's commandStarted
+        /// and the modules' overrides read mOptionsData and mbImportDataInCurrentCommand
+        /// afterwards. The first command
         /// initializes the manager; the standard comes from the configuration file unless the
         /// project keeps another, its managers and options are created, the options are read from
         /// the project, and a project of a previous module version is imported once.

@@ -1,8 +1,8 @@
 namespace Jalranix.DrxDataManagers
 {
 	/// <summary>
-	/// The data layer's factory as the UI side sets it up (written after the Rrx family's
-	/// RrxUiFactory; the Drx family overrides none of the cell makers).
+	/// The data layer's factory as the UI side sets it up; the Drx family overrides none of the
+	/// cell makers.
 	/// </summary>
 	public class DrxUiFactory : DrxDbFactory
 	{

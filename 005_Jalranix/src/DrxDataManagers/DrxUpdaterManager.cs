@@ -5,8 +5,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxDataManagers
 {
     /// <summary>
-    /// The updater's element data lookup (written after the Rrx family's RrxUpdaterManager, with
-    /// only the members the Drx callers use).
+    /// The updater's element data lookup.
     /// </summary>
     public class DrxUpdaterManager
     {
@@ -27,7 +26,7 @@ namespace Jalranix.DrxDataManagers
 
         /// <summary>
         /// Nothing in the Drx family records element data (its updater is never switched on), so
-        /// the lookup succeeds and leaves elementData unset, as the Rrx copy does while off.
+        /// the lookup succeeds and leaves elementData unset.
         /// </summary>
         public ResultStatus getElementData(Element elem, EDataType dataType, ref DrxUpdaterElementData elementData)
         {

@@ -36,8 +36,8 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
-        /// The non-template views of the current document, as the dialogs list them (written from
-        /// its caller, the floor area dialog): the name shown is the view's name.
+        /// The non-template views of the current document, as the dialogs list them: the name shown
+        /// is the view's name.
         /// </summary>
         public System.Collections.Generic.List<DrxViewData> Views
         {
@@ -61,8 +61,7 @@ namespace Jalranix.DrxDataManagers
 
         /// <summary>
         /// The area calculation modules work in plan views (floor, ceiling and area plans); other
-        /// modules and view types are not supported (written from its caller, the floor area
-        /// dialog).
+        /// modules and view types are not supported.
         /// </summary>
         public ResultStatus checkViewSupportByModule(ViewType viewType, Modules module)
         {

@@ -1,7 +1,6 @@
 namespace Jalranix.DrxEnums
 {
-   // Enums of the Drx family that part 005 uses and 006's DrxEnums.cs does not hold
-   // (written after the Rrx family's copies).
+   // Enums of the Drx family that part 005 uses and 006's DrxEnums.cs does not hold.
 
    public enum UpdateStatus
    {
@@ -41,8 +40,7 @@ namespace Jalranix.DrxEnums
 namespace Jalranix.DrxEnums
 {
    /// <summary>
-   /// Task dialog buttons; combinations are bitwise ORs, e.g. kYesNoCancel 14 = 2 | 4 | 8
-   /// (after the Rrx family's copy).
+   /// Task dialog buttons; combinations are bitwise ORs, e.g. kYesNoCancel 14 = 2 | 4 | 8.
    /// </summary>
    public enum TaskDialogButtons
    {
@@ -68,8 +66,7 @@ namespace Jalranix.DrxEnums
 namespace Jalranix.DrxEnums
 {
    /// <summary>
-   /// Statuses the XML parser keeps on its stack; File is the file level, 0 (written from the
-   /// callers: DrxXMLParser.init and the data readers' isStatus(0)).
+   /// Statuses the XML parser keeps on its stack; File is the file level, 0.
    /// </summary>
    public enum ParserStatus
    {
@@ -80,8 +77,7 @@ namespace Jalranix.DrxEnums
 namespace Jalranix.DrxEnums
 {
    /// <summary>
-   /// The kinds of body DrxBodyManager.BodyType selects; normal, 0, is the default (written from
-   /// the caller: DrxBody.getBodyFromUpdaterManager).
+   /// The kinds of body DrxBodyManager.BodyType selects; normal, 0, is the default.
    /// </summary>
    public enum BodyType
    {

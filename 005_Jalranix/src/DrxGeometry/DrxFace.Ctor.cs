@@ -3,7 +3,7 @@ using Jalranix.DrxUtils;
 
 namespace Jalranix.DrxGeometry
 {
-    /// <summary>The face's constructor from its outline (the part the first commit does not hold).</summary>
+    /// <summary>The face's constructor from its outline.</summary>
     public partial class DrxFace
     {
         /// <summary>Keeps a copy of the outline, its perimeter and the middle of its end points.</summary>

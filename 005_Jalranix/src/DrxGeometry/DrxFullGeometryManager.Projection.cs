@@ -6,8 +6,7 @@ using EDrx = Jalranix.DrxEnums;
 namespace Jalranix.DrxGeometry
 {
     /// <summary>
-    /// The projection worker of DrxFullGeometryManager (the part the first commit does not hold),
-    /// written from its callers over the class's own steps.
+    /// The projection worker of DrxFullGeometryManager, built on the class's own steps.
     /// </summary>
     public partial class DrxFullGeometryManager
     {

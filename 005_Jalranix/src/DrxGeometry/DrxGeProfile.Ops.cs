@@ -6,8 +6,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxGeometry
 {
     /// <summary>
-    /// The profile's boolean operations and the lookups the first commit calls but does not hold,
-    /// written from their callers: plain 2D polygon arithmetic over the rings' straight segments.
+    /// The profile's boolean operations and lookups: plain 2D polygon arithmetic over the rings'
+    /// straight segments.
     /// </summary>
     public partial class DrxGeProfile
     {

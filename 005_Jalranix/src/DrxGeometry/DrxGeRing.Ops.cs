@@ -8,9 +8,8 @@ using Jalranix.PrilavelGeometry;
 namespace Jalranix.DrxGeometry
 {
     /// <summary>
-    /// The ring's segment building and plain 2D operations (the part of the class the first commit
-    /// does not hold), written from its callers. Segments are straight: a curved segment is added
-    /// as its tessellation, and an arc is put back by untessellate (after the Rrx copy).
+    /// The ring's segment building and plain 2D operations. Segments are straight: a curved
+    /// segment is added as its tessellation, and an arc is put back by untessellate.
     /// </summary>
     public unsafe partial class DrxGeRing
     {
@@ -690,7 +689,7 @@ namespace Jalranix.DrxGeometry
             return list;
         }
 
-        /// <summary>The ring's outline as detail lines in the view, raised by height (after the Rrx copy).</summary>
+        /// <summary>The ring's outline as detail lines in the view, raised by height.</summary>
         public void displayRing(Colors ringColor, Colors voidColor, double height, View view, List<ElementId> elemIdList)
         {
             Document doc = DrxContext.currentContext().document();
@@ -704,8 +703,8 @@ namespace Jalranix.DrxGeometry
 
         /// <summary>
         /// The ring's outline as model lines in the plane through insertPoint with normal; matTrans
-        /// takes the ring's frame into the model (after the Rrx copy, where the hatch at the
-        /// density these callers use is the outline itself, so drawHatch and profile add nothing).
+        /// takes the ring's frame into the model. The hatch at the density these callers use is the
+        /// outline itself, so drawHatch and profile add nothing.
         /// </summary>
         public void createModelCurves(XYZ insertPoint, XYZ normal, Transform matTrans, bool drawHatch, DrxGeProfile profile, List<ElementId> elemIdList)
         {

@@ -8,11 +8,10 @@ namespace Jalranix.DrxParameters
 {
     /// <summary>
     /// The buffer a persistency context carries; the Drx family's data write into it and read
-    /// from it through DrxBufferData's members. (Written after the Rrx family's
-    /// RrxParameterBufferData, with only what the Drx callers use: the arrays of persistent data
-    /// and the blocks kept in an element's text parameter, in the Rrx copy's form: the Base64 of
-    /// the short 102 and of the Int32 length of the string part, the string part, the Base64 of
-    /// the buffer bytes and "0", the last part's mark.)
+    /// from it through DrxBufferData's members. It handles the arrays of persistent data and the
+    /// blocks kept in an element's text parameter, in this form: the Base64 of the short 102 and
+    /// of the Int32 length of the string part, the string part, the Base64 of the buffer bytes
+    /// and "0", the last part's mark.
     /// </summary>
     public partial class DrxParameterBufferData : DrxBufferData
     {

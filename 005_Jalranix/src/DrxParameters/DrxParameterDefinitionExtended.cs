@@ -21,7 +21,7 @@ namespace Jalranix.DrxParameters
 
         /// <summary>
         /// Whether the first parameter's name ends in "1" too, so the numbered ones go on from "2"
-        /// (after the Brx family's copy; the area calculation's text-note arguments use it).
+        /// (the area calculation's text-note arguments use it).
         /// </summary>
         private bool mbFirstParameterNameSuffixIs1;
 

@@ -35,7 +35,7 @@ namespace Jalranix.DrxParameters
     /// <summary>
     /// The element's parameter of this definition, found through the project's bindings; with
     /// bCreateIfNotExist_ a definition not bound yet is created and bound first. kNotFound when
-    /// the element has none. (After the Rrx family's copy: the decompiled class came without it.)
+    /// the element has none.
     /// </summary>
     public override ResultStatus getParameter(Element elem_, bool bCreateIfNotExist_, ref Parameter parameter_)
     {

@@ -1127,7 +1127,7 @@ namespace Jalranix.DrxParameters
 		/// Resolves the Revit definition of a shared definition from the document's parameter
 		/// bindings, by name. With bCreateIfNotExist a definition not bound yet is created in the
 		/// shared parameter file, in its group, and bound to its category as an instance
-		/// parameter. (Written from the callers; the document must be open for changes.)
+		/// parameter; the document must be open for changes.
 		/// </summary>
 		public DrxEnums.ResultStatus checkParameterDefinition(DrxParameterDefinitionShared definition, bool bCreateIfNotExist)
 		{

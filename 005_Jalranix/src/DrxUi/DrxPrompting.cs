@@ -158,8 +158,7 @@ namespace Jalranix.DrxUi
     }
 
     /// <summary>
-    /// Lets the user pick one element in the current view. (Written from its caller, selectLine;
-    /// the part of this partial class that held the picking members is not in the first commit.)
+    /// Lets the user pick one element in the current view.
     /// </summary>
     protected static ResultStatus selectModelLine(string statusPrompt, ref Element element)
     {
@@ -182,8 +181,8 @@ namespace Jalranix.DrxUi
 
     /// <summary>
     /// Lets the user pick the model lines of a chain; their curves are appended to curveArray and
-    /// level is the level of the first line. (Written from its caller; isInteriour, the side the
-    /// chain encloses, is not needed for the picking itself.)
+    /// level is the level of the first line. The side the chain encloses, isInteriour, is not
+    /// needed for the picking itself.
     /// </summary>
     public static ResultStatus selectModelLineChain(bool isInteriour, string statusPrompt, CurveArray curveArray, ref Level level)
     {
@@ -214,8 +213,7 @@ namespace Jalranix.DrxUi
     }
 
     /// <summary>
-    /// Selects the elements in the user interface, so they show highlighted. (Written from its
-    /// caller, highlight.)
+    /// Selects the elements in the user interface, so they show highlighted.
     /// </summary>
     protected static ResultStatus runCrossSelectionForHighlight(ElementArray elementArray)
     {

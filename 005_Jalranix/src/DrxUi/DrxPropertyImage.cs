@@ -6,7 +6,7 @@ namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
     /// Image property shown in an unsortable cell; a click is reported to the owning editor as a
-    /// modification (written after the Brx family's BrxPropertyImage).
+    /// modification.
     /// </summary>
     public class DrxPropertyImage : DrxPropertyBase
     {

@@ -9,10 +9,8 @@ using Jalranix.DrxDataManagers;
 namespace Jalranix.DrxUi
 {
     /// <summary>
-    /// Lets the user pick the UI language. (Written after the Rrx family's
-    /// RrxUiLanguageSelectionDialog, with only the members the Drx callers use: DrxPrompt opens
-    /// it, shows it and reads the chosen culture. The Drx family has no dialog base class, so it
-    /// is a plain form.)
+    /// Lets the user pick the UI language: DrxPrompt opens it, shows it and reads the chosen
+    /// culture. The Drx family has no dialog base class, so it is a plain form.
     /// </summary>
     public class DrxUiLanguageSelectionDialog : Form
     {

@@ -129,8 +129,8 @@ namespace Jalranix.DrxUi
         }
 
         /// <summary>
-        /// The entries of a combo box list as an array (after the Rrx family's copy; the area
-        /// calculation's type dialogs pass them to the duplicate and rename dialogs).
+        /// The entries of a combo box list as an array (the area calculation's type dialogs pass them
+        /// to the duplicate and rename dialogs).
         /// </summary>
         public virtual Jalranix.DrxUtils.DrxArray convertFromComboListToArray(ComboBox.ObjectCollection items)
         {
@@ -147,8 +147,8 @@ namespace Jalranix.DrxUi
         }
 
         /// <summary>
-        /// A dialog with a collapsible details section (after the Rrx family's copy; the area
-        /// calculation reports cloned elements so).
+        /// A dialog with a collapsible details section (the area calculation reports cloned elements
+        /// so).
         /// </summary>
         public virtual TaskDialogButtons showTaskDialog_InstructionContentDetails(Form parentWnd, string sTitle,
             string sMainInstruction, string sContentText, string sDetailsText, TaskDialogButtons dButtons)
@@ -165,9 +165,9 @@ namespace Jalranix.DrxUi
 
         /// <summary>
         /// A dialog of up to four command links (a link only where its caption is given; its
-        /// description line is optional), after the Rrx family's copy.
+        /// description line is optional).
         /// </summary>
-        /// <summary>A button with an image is drawn in the standard style (after the Rrx family's RrxUiManagerBase).</summary>
+        /// <summary>A button with an image is drawn in the standard style.</summary>
         public void fixButtonImage(Button btn)
         {
             if (btn != null && btn.Image != null)

@@ -11,8 +11,7 @@ namespace Jalranix.DrxUi
 {
     /// <summary>
     /// One row of the views selection grid: a check box, the view type icon and the view type and
-    /// name; rows order by the id of their view (written after the Rrx and Brx families'
-    /// RrxUiViewItemData and BrxUiViewItemData).
+    /// name; rows order by the id of their view.
     /// </summary>
     public class DrxUiViewItemData : DrxIDataProperties, IDisposable
     {

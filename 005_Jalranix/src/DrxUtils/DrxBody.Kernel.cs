@@ -9,8 +9,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// The half of DrxBody the first commit does not hold (its workers over the AModeler kernel),
-    /// written from the callers in DrxBody.cs and the classes that use bodies.
+    /// DrxBody's workers over the AModeler kernel.
     /// </summary>
     public partial class DrxBody
     {

@@ -6,8 +6,7 @@ using Jalranix.DrxGeometry;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// DrxBodyTouchData's face collection (the part of the class the first commit does not hold),
-    /// following the Rrx family's RrxBodyTouchData.addFace.
+    /// DrxBodyTouchData's face collection.
     /// </summary>
     public partial class DrxBodyTouchData
     {

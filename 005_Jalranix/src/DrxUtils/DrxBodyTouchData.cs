@@ -28,8 +28,8 @@ namespace Jalranix.DrxUtils
         private bool mbCurves1TakeFromCurveArray;
 
         /// <summary>
-        /// Orders by the plane point: X, then Y, then Z (after the Rrx family's copy). Data without
-        /// a plane point never compare equal.
+        /// Orders by the plane point: X, then Y, then Z. Data without a plane point never compare
+        /// equal.
         /// </summary>
         public virtual int CompareTo(object obj)
         {

@@ -325,8 +325,7 @@ namespace Jalranix.DrxUtils
         /// </summary>
         /// <summary>
         /// Reads an element written by addParameter(Element): the ElementId tag and the 20 bytes of
-        /// the compressed unique id, looked up in the current document. (Written from its callers;
-        /// the counterpart of addParameter(Element).)
+        /// the compressed unique id, looked up in the current document.
         /// </summary>
         public ResultStatus getParameter(ref Element value)
         {

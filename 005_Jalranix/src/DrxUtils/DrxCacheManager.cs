@@ -739,8 +739,6 @@ namespace Jalranix.DrxUtils
 
         /// <summary>
         /// Builds the stacked wall to member walls map and its inverse once; reset drops them.
-        /// (Written from the callers; the part of this partial class that held it is not in the
-        /// first commit.)
         /// </summary>
         private void initStackedWallToWallsMap()
         {
@@ -776,7 +774,7 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
-        /// The loaded family of that name, cached by name (after the Rrx family's copy).
+        /// The loaded family of that name, cached by name.
         /// </summary>
         public ResultStatus getFamilyByName(string familyName, ref Family family)
         {
@@ -825,7 +823,7 @@ namespace Jalranix.DrxUtils
 
         /// <summary>
         /// kOk with hostElem set when a wall of the document holds elem among its embedded inserts;
-        /// kNotFound otherwise (after the Rrx family's copy).
+        /// kNotFound otherwise.
         /// </summary>
         public ResultStatus isEmbeddedCurtainWall(Element elem, ref Element hostElem)
         {

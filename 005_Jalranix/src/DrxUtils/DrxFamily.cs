@@ -346,7 +346,7 @@ namespace Jalranix.DrxUtils
 
 		/// <summary>
 		/// True when the family file is found as given or below one of the application's
-		/// library folders. (Written from its caller, DrxOptionsData.)
+		/// library folders.
 		/// </summary>
 		public bool familyFileExist()
 		{

@@ -35,8 +35,6 @@ namespace Jalranix.DrxUtils
         /// <summary>
         /// A group whose default family is the family file named by familyName (a project
         /// resource, as DrxFamily.init takes it), matching families by the signature parameter.
-        /// Written from its caller, the room assignment type group (001), after RrxFamilyGroup's
-        /// constructor.
         /// </summary>
         public DrxFamilyGroup(string familyName, string path, DrxFamily.Type type, string signature, bool bSignatureIsStringResource, FamilyId familyId)
         {
@@ -156,7 +154,7 @@ namespace Jalranix.DrxUtils
         [return: MarshalAs(UnmanagedType.U1)]
         /// <summary>
         /// True when a family of that name (with or without its file extension) is loaded in the
-        /// document and fits the group. (Written from its caller, DrxOptionsData.)
+        /// document and fits the group.
         /// </summary>
         public bool isFamilyLoadedAndCompatibleWithTheGroup(string familyName)
         {

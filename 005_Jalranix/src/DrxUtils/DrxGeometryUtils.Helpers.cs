@@ -8,8 +8,7 @@ using DrxGeometry = Jalranix.DrxGeometry;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// The helpers DrxGeometryUtils calls that the first commit does not hold, written from their
-    /// callers.
+    /// The helpers DrxGeometryUtils calls.
     /// </summary>
     public partial class DrxGeometryUtils
     {

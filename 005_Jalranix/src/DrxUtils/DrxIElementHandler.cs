@@ -4,8 +4,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
    /// <summary>
-   /// Hands out the elements of one kind in the project (written after the Brx family's
-   /// BrxIElementHandler).
+   /// Hands out the elements of one kind in the project.
    /// </summary>
    public interface DrxIElementHandler
    {

@@ -1,7 +1,7 @@
 namespace Jalranix.DrxUtils
 {
    /// <summary>
-   /// Runs help for a given context identifier (written after the Rrx family's RrxIHelpExecutor).
+   /// Runs help for a given context identifier.
    /// </summary>
    public interface DrxIHelpExecutor
    {

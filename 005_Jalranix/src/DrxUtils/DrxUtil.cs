@@ -12,8 +12,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Static helpers of the Drx family (written after the Rrx family's RrxUtil, with only the
-    /// members the Drx callers use; partial, so another part can add the members its own callers use).
+    /// Static helpers of the Drx family; partial, so another part can add the members its own
+    /// callers use.
     /// </summary>
     public partial class DrxUtil
     {
@@ -988,8 +988,7 @@ namespace Jalranix.DrxUtils
         		}
 
         /// <summary>
-        /// Finds a loaded family by name, with or without its file extension. (Written from the
-        /// callers; no copy holds it.)
+        /// Finds a loaded family by name, with or without its file extension.
         /// </summary>
         public static ResultStatus isFamilyLoaded(string familyName, ref Family family)
         {
@@ -1010,7 +1009,7 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
-        /// Loads the family file into the current document. (Written from the callers.)
+        /// Loads the family file into the current document.
         /// </summary>
         public static ResultStatus loadFamily(string fileName, ref Family family)
         {
@@ -1026,7 +1025,7 @@ namespace Jalranix.DrxUtils
         /// <summary>
         /// The element's level; with bCheckHost an element without a level of its own takes its
         /// host's level, or a view's element (a group or floor area tag) the level of the plan it
-        /// stands in. (Written from the callers.)
+        /// stands in.
         /// </summary>
         public static ResultStatus getLevel(Element elem, bool bCheckHost, ref Level level)
         {

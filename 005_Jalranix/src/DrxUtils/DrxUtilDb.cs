@@ -1,7 +1,7 @@
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Part 005's members of the Drx family's DrxUtilDb (written after the Rrx family's RrxUtilDb).
+    /// Part 005's members of the Drx family's DrxUtilDb.
     /// </summary>
     public partial class DrxUtilDb
     {

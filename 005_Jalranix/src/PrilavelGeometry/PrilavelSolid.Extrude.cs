@@ -5,8 +5,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.PrilavelGeometry
 {
     /// <summary>
-    /// The solid's copy and extrusion workers (the part the first commit does not hold), written
-    /// from their callers over the host's solid creation.
+    /// The solid's copy and extrusion workers, built on the host's solid creation.
     /// </summary>
     public partial class PrilavelSolid
     {
