@@ -5,7 +5,7 @@ using Jalranix.BrxData;
 using Jalranix.BrxUtils;
 
 /// <summary>
-/// Module-level state and helpers Module1's callers use that the decompiled module does not hold.
+/// Module-level state and helpers that Module1's callers use.
 /// </summary>
 internal partial class Module1
 {

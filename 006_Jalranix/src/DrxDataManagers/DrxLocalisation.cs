@@ -5,8 +5,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxDataManagers
 {
     /// <summary>
-    /// Culture names and the UI culture of each project (written after the Rrx family's
-    /// RrxLocalisation).
+    /// Culture names and the UI culture of each project.
     /// </summary>
     public partial class DrxLocalisation
     {

@@ -1,8 +1,8 @@
 namespace Jalranix.DrxEnums
 {
    /// <summary>
-   /// Unit kinds the validators and the unit converter take (written after the Brx family's
-   /// Units). kInvalid is -10, apart from the unit values starting at 0.
+   /// Unit kinds the validators and the unit converter take. kInvalid is -10, apart from the unit
+   /// values starting at 0.
    /// </summary>
    public enum Units
    {

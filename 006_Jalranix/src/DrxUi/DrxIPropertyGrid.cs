@@ -7,8 +7,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUi
 {
     /// <summary>
-    /// Grid operations that property objects use to reach their cell, their row and the edit state
-    /// (written after the Rrx family's RrxIPropertyGrid).
+    /// Grid operations that property objects use to reach their cell, their row and the edit state.
     /// </summary>
     public interface DrxIPropertyGrid
     {

@@ -7,9 +7,9 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Array of comparable keys, sorted or in insertion order, with unique or repeated keys
-    /// (written after the Brx family's BrxArray). When mbIsSorted is set, find's binary search
-    /// relies on the list staying in compareTo order, so every insertion must go through add.
+    /// Array of comparable keys, sorted or in insertion order, with unique or repeated keys. When
+    /// mbIsSorted is set, find's binary search relies on the list staying in compareTo order, so
+    /// every insertion must go through add.
     /// </summary>
     public class DrxArray : DrxIData, IDisposable
     {

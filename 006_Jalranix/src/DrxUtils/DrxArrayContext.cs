@@ -6,9 +6,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// A sorted array that indexes the same items under up to three contexts (written after the
-    /// Rrx family's RrxArrayContext). This instance serves the first context, and each further
-    /// context has its own DrxArray in mArrays.
+    /// A sorted array that indexes the same items under up to three contexts. This instance
+    /// serves the first context, and each further context has its own DrxArray in mArrays.
     /// </summary>
     public class DrxArrayContext : DrxArray
     {

@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// A row of flags numbered from 0 up to a maximum bit (written after the Rrx family's
-    /// RrxBitFlag). Bits above the maximum read false and writes to them are ignored.
+    /// A row of flags numbered from 0 up to a maximum bit. Bits above the maximum read false and
+    /// writes to them are ignored.
     /// </summary>
     public class DrxBitFlag : IDisposable
     {

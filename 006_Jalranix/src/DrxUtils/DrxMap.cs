@@ -6,9 +6,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Sorted array of keys with one value per key (written after the Rrx family's RrxMap). The
-    /// value at index i belongs to key i: every add and remove changes both lists at the same
-    /// position.
+    /// Sorted array of keys with one value per key. The value at index i belongs to key i: every
+    /// add and remove changes both lists at the same position.
     /// </summary>
     public class DrxMap : DrxArray
     {

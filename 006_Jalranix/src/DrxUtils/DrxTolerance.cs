@@ -3,9 +3,9 @@ using System;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// The shared distance, point and vector tolerances (written after the Rrx family's
-    /// RrxTolerance). A new instance saves the shared values and sets new ones; disposing it
-    /// writes the saved values back, so a using block sets a tolerance for its scope.
+    /// The shared distance, point and vector tolerances. A new instance saves the shared values
+    /// and sets new ones; disposing it writes the saved values back, so a using block sets a
+    /// tolerance for its scope.
     /// </summary>
     public class DrxTolerance : IDisposable
     {

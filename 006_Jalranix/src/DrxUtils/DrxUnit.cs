@@ -1,4 +1,4 @@
-// The Drx family's unit converter, after the Rrx copy (RrxUnit): DrxUtilDb.unitConverter is one.
+// The Drx family's unit converter: DrxUtilDb.unitConverter is one.
 using Autodesk.Revit.DB;
 using Jalranix.DrxEnums;
 using Units = Jalranix.DrxEnums.Units;
@@ -94,8 +94,7 @@ namespace Jalranix.DrxUtils
     /// <summary>
     /// A text in user units (as toString writes it, with its unit symbol after the number) to
     /// internal units: the number it starts with, scaled back through fromDouble; kConversionFailed
-    /// when it starts with no number. (Written from its callers, the number properties and the
-    /// range checks of the dialogs: the decompiled class came without it.)
+    /// when it starts with no number.
     /// </summary>
     public override ResultStatus fromString(Units unitType, string str, ref double newVal)
     {

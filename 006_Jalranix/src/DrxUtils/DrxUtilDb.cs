@@ -4,8 +4,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Comparison helpers of the Drx family (written after the Rrx family's RrxUtilDb): each gives
-    /// kSmaller, kEquals or kBigger for x against y.
+    /// Comparison helpers of the Drx family: each gives kSmaller, kEquals or kBigger for x
+    /// against y.
     /// </summary>
     public partial class DrxUtilDb
     {

@@ -42,8 +42,7 @@ namespace Jalranix.BrxApplication
 		}
 
 		/// <summary>
-		/// Opens the select-by-quantity-id dialog (written from the dialog, as the other commands
-		/// open theirs); Cancel gives Cancelled.
+		/// Opens the select-by-quantity-id dialog; Cancel gives Cancelled.
 		/// </summary>
 		public override Result run()
 		{

@@ -9,9 +9,9 @@ using Jalranix.BrxUtils;
 namespace Jalranix.BrxData
 {
     /// <summary>
-    /// The build numbers a project was worked on with for one module (written from its caller,
-    /// following the Rrx build number data): kept in the module's build number parameter of the
-    /// project information as "version,versionText,build" entries separated by ';', oldest first.
+    /// The build numbers a project was worked on with for one module: kept in the module's build
+    /// number parameter of the project information as "version,versionText,build" entries
+    /// separated by ';', oldest first.
     /// </summary>
     public class BrxBuildNumberData : IDisposable
     {

@@ -50,8 +50,7 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// One quantity array per element category, the slots the category accessors index
-		/// (written from its users).
+		/// One quantity array per element category, the slots the category accessors index.
 		/// </summary>
 		public BrxBuildingData()
 		{

@@ -75,7 +75,7 @@ namespace Jalranix.BrxData
         }
 
         /// <summary>
-        /// A plain layer with the Membrane function (written from its callers, after isStructuralDeck).
+        /// A plain layer with the Membrane function.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool isMembraneLayer()

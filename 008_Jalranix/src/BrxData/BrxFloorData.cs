@@ -824,8 +824,7 @@ namespace Jalranix.BrxData
         }
 
         // The floor's totals of its layers and its ignore flag, at the slots EFields gives them and
-        // the configuration lists between the layers and the quantity ids (written from their
-        // users, as the wall's).
+        // the configuration lists between the layers and the quantity ids.
         Fields[] totals = { Fields.kBbiFloorSurface, Fields.kBbiFloorSideArea, Fields.kBbiFloorCircumference, Fields.kBbiFloorVolume };
         for (int i = 0; i < totals.Length; i++)
         {

@@ -24,7 +24,7 @@ namespace Jalranix.BrxData
 
         /// <summary>
         /// Clears the arrays and fills each with the types the model's elements of that category
-        /// use (written from its callers); the argument order is the callers' order.
+        /// use; the argument order is the callers' order.
         /// </summary>
         public static void readAvailableElementFamilyAndTypes(BrxElementIdArray walls, BrxElementIdArray curtainWalls, BrxElementIdArray stackedWalls, BrxElementIdArray curtainSystems, BrxElementIdArray curtainPanels, BrxElementIdArray curtainMullions, BrxElementIdArray windows, BrxElementIdArray doors, BrxElementIdArray openingGenericModels, BrxElementIdArray floors, BrxElementIdArray columns, BrxElementIdArray structuralColumns, BrxElementIdArray structuralFramings, BrxElementIdArray trusses, BrxElementIdArray beamSystems, BrxElementIdArray ceilingsBasic, BrxElementIdArray ceilingsCompound, BrxElementIdArray roofsBasic, BrxElementIdArray roofsGlazing, BrxElementIdArray roofsSoffit, BrxElementIdArray foundationSlabs, BrxElementIdArray isolatedFoundations, BrxElementIdArray stairs, BrxElementIdArray ramps, BrxElementIdArray railings)
         {

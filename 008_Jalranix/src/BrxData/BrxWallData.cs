@@ -908,7 +908,7 @@ namespace Jalranix.BrxData
 
 				// The wall's totals of its layers (area, volume, inner and outer reveals) and its
 				// ignore flag, at the slots process fills and the configuration lists between the
-				// layers and the quantity ids (written from their users).
+				// layers and the quantity ids.
 				Fields[] totals = { Fields.kBbiWallCode, Fields.kBbiWallClass, Fields.kBbiWallSubClass, Fields.kBbiWallSubGroupClass };
 				for (int i = 0; i < totals.Length; i++)
 				{

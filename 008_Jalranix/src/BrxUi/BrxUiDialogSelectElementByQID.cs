@@ -41,7 +41,7 @@ namespace Jalranix.BrxUi
 		private readonly new BrxHighlightContext mHighlightContext = new BrxHighlightContext();
 
 		/// <summary>
-		/// The dialog that selects the element of a typed quantity id (written from its command).
+		/// The dialog that selects the element of a typed quantity id.
 		/// </summary>
 		public BrxUiDialogSelectElementByQID(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
 			: base("DialogSelectElementByQID", prompt, helpExecutor)

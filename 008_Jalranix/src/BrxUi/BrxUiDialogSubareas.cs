@@ -7,9 +7,9 @@ using Jalranix.BrxUtils;
 namespace Jalranix.BrxUi
 {
 	/// <summary>
-	/// Lists the subareas behind one summarized quantity of the results dialog (written from its
-	/// caller, after the Rrx surface subareas dialog): one row per subarea of Data, read only.
-	/// The results dialog hands it its highlight settings and the prototype of the summarized data.
+	/// Lists the subareas behind one summarized quantity of the results dialog: one row per
+	/// subarea of Data, read only. The results dialog hands it its highlight settings and the
+	/// prototype of the summarized data.
 	/// </summary>
 	public class BrxUiDialogSubareas : BrxUiDialog
 	{

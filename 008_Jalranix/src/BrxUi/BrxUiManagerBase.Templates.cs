@@ -5,8 +5,7 @@ using Jalranix.BrxUtils;
 namespace Jalranix.BrxUi
 {
 	/// <summary>
-	/// The Excel output templates the building book offers (written from its callers, following the
-	/// Rrx UI manager's getExcelTemplates).
+	/// The Excel output templates the building book offers.
 	/// </summary>
 	public partial class BrxUiManagerBase
 	{

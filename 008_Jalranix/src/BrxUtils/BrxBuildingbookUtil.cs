@@ -220,8 +220,8 @@ namespace Jalranix.BrxUtils
         #region Helper Methods
 
         /// <summary>
-        /// Splits the ids into groups of one category and one type each (written from its callers),
-        /// appended to sorted in the order the groups are first met; ids of no element are skipped.
+        /// Splits the ids into groups of one category and one type each, appended to sorted in the
+        /// order the groups are first met; ids of no element are skipped.
         /// </summary>
         public static void sortElementsByCategoryAndType(BrxElementIdArray elementIds, List<BrxElementIdArray> sorted)
         {

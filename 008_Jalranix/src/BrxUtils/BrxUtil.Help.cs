@@ -1,8 +1,8 @@
 namespace Jalranix.BrxUtils
 {
     /// <summary>
-    /// The help executor the building book dialogs are given (written from its callers): the
-    /// offline help, whose topic keys are the building book dialogs' help ids.
+    /// The help executor the building book dialogs are given: the offline help, whose topic keys
+    /// are the building book dialogs' help ids.
     /// </summary>
     public partial class BrxUtil
     {

@@ -5,8 +5,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// The validators of one property, run in the order they were added (written after the Rrx
-    /// family's RrxDataValidationArray).
+    /// The validators of one property, run in the order they were added.
     /// </summary>
     public class DrxDataValidationArray : DrxIDataValidation, IDisposable
     {

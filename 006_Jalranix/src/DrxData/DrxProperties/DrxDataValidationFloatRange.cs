@@ -100,8 +100,7 @@ public class DrxDataValidationFloatRange : DrxDataValidation
     /// <summary>
     /// A number, or a text read as a number (in the unit, when the unit converter is used), is
     /// taken when it lies in the range and handed back as the interpreted value; one outside the
-    /// range gives kOutOfRange, whose message names the range. (Written from its callers, the
-    /// validation array and the error provider: the decompiled class came without it.)
+    /// range gives kOutOfRange, whose message names the range.
     /// </summary>
     public override Jalranix.DrxEnums.ResultStatus validate(object value, ref object interpretedValue)
     {

@@ -103,8 +103,7 @@ public class DrxDataValidationIntRange : DrxDataValidation
     /// <summary>
     /// A whole number, or its text, inside the range, each end closed, open or infinite as the
     /// range type says: kOk with the number as interpreted value, kOutOfRange outside, kNotInteger
-    /// for text that is no whole number. (Written from its callers, the integer properties: the
-    /// decompiled class came without it.)
+    /// for text that is no whole number.
     /// </summary>
     public override ResultStatus validate(object value, ref object interpretedValue)
     {

@@ -6,8 +6,8 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Named group of properties, kept by control name and by index (written after the Rrx
-    /// family's RrxPropertyArray). Adding a property sets its parent to this group.
+    /// Named group of properties, kept by control name and by index. Adding a property sets its
+    /// parent to this group.
     /// </summary>
     public class DrxPropertyArray : DrxArrayContext
     {

@@ -9,8 +9,8 @@ namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
     /// All property groups of one dialog or grid, kept by name and by index, together with one
-    /// row of data per edited object (written after the Rrx family's RrxPropertyArrayArray). Each
-    /// property holds one value per row; mnCurrentRow says which row the properties read and write.
+    /// row of data per edited object. Each property holds one value per row; mnCurrentRow says
+    /// which row the properties read and write.
     /// </summary>
     public class DrxPropertyArrayArray : DrxArrayContext
     {

@@ -9,8 +9,7 @@ namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
     /// Editable property linked to one form control or one grid cell, holding one value per row of
-    /// the parent DrxPropertyArrayArray; the value for the current row is read through Value
-    /// (written after the Rrx family's RrxPropertyBase).
+    /// the parent DrxPropertyArrayArray; the value for the current row is read through Value.
     /// </summary>
     public class DrxPropertyBase : DrxIData, IDisposable
     {

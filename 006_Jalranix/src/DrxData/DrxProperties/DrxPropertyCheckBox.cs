@@ -77,7 +77,7 @@ public class DrxPropertyCheckBox : DrxPropertyBase
 
     /// <summary>
     /// The grid shows the value in a check box cell: the property list view takes a checkbox's
-    /// value only from one. (Written from its caller: the decompiled class came without it.)
+    /// value only from one.
     /// </summary>
     public override DataGridViewCell createDataGridViewCell()
     {

@@ -4,8 +4,7 @@ using System.Windows.Forms;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Row data of a property grid, ordered by DataId (written after the Rrx family's
-    /// RrxPropertyDataInfo). Tree level 0 is the first level; -1 none.
+    /// Row data of a property grid, ordered by DataId. Tree level 0 is the first level; -1 none.
     /// </summary>
     public class DrxPropertyDataInfo : IComparable, IDisposable
     {

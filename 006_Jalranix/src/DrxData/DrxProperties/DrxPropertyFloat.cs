@@ -7,8 +7,8 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Number property shown as text in its unit through DrxUtilDb.unitConverter (written after
-    /// the Rrx family's RrxPropertyFloat). The value is kept as a double.
+    /// Number property shown as text in its unit through DrxUtilDb.unitConverter. The value is
+    /// kept as a double.
     /// </summary>
     public class DrxPropertyFloat : DrxPropertyBase
     {

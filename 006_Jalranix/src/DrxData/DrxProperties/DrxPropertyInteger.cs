@@ -7,8 +7,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Whole-number property (written after the Rrx family's RrxPropertyInteger). The value is kept
-    /// as an int and shown as its text.
+    /// Whole-number property. The value is kept as an int and shown as its text.
     /// </summary>
     public class DrxPropertyInteger : DrxPropertyBase
     {

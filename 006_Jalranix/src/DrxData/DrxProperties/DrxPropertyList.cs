@@ -7,8 +7,7 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Property whose value is one of the objects in DataSource (written after the Rrx family's
-    /// RrxPropertyList), shown in a combo box.
+    /// Property whose value is one of the objects in DataSource, shown in a combo box.
     /// </summary>
     public class DrxPropertyList : DrxPropertyBase
     {

@@ -7,9 +7,8 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// One value handed to a property with its state flags (written after the Rrx family's
-    /// RrxPropertyParameters): add or update, read-only, not available, and the text-box button
-    /// states. Each setter clears what was set before.
+    /// One value handed to a property with its state flags: add or update, read-only, not
+    /// available, and the text-box button states. Each setter clears what was set before.
     /// </summary>
     public class DrxPropertyParameters : IDisposable
     {

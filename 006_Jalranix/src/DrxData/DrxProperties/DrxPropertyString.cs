@@ -6,7 +6,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Text property (written after the Rrx family's RrxPropertyString).
+    /// Text property.
     /// </summary>
     public class DrxPropertyString : DrxPropertyBase
     {
@@ -116,8 +116,7 @@ namespace Jalranix.DrxData.DrxProperties
     }
 
     /// <summary>
-    /// Text property edited through a button beside the text (written after the Rrx family's
-    /// RrxPropertyStringButton).
+    /// Text property edited through a button beside the text.
     /// </summary>
     public class DrxPropertyStringButton : DrxPropertyString
     {

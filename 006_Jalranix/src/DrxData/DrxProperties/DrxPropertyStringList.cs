@@ -10,8 +10,8 @@ using Jalranix.DrxUtils;
 namespace Jalranix.DrxData.DrxProperties
 {
     /// <summary>
-    /// Text property chosen from a list of texts, shown in a combo box (written after the Rrx
-    /// family's RrxPropertyStringList). With AddNewStringEntry a typed text joins the list.
+    /// Text property chosen from a list of texts, shown in a combo box. With AddNewStringEntry a
+    /// typed text joins the list.
     /// </summary>
     public class DrxPropertyStringList : DrxPropertyString
     {

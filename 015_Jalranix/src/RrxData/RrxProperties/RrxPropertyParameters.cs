@@ -41,8 +41,7 @@ namespace Jalranix.RrxData.RrxProperties
         protected readonly Jalranix.RrxUtils.RrxBitFlag mStatus;
 
         /// <summary>
-        /// Creates the state flags (written from the Room Book's (013) callers, which create it
-        /// with no arguments: the decompiled class came without a constructor).
+        /// Creates the state flags.
         /// </summary>
         public RrxPropertyParameters()
         {
