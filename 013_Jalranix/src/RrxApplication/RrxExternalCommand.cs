@@ -6,8 +6,7 @@ using Jalranix.RrxUtils;
 namespace Jalranix.RrxApplication
 {
     /// <summary>
-    /// The command driver of the module commands (the rest of the class stands in 014). Written
-    /// from the callers, following the Brx command driver: the decompiled part came without it.
+    /// The command driver of the module commands (the rest of the class stands in 014).
     /// </summary>
     public partial class RrxExternalCommand
     {

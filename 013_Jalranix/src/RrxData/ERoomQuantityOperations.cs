@@ -1,8 +1,8 @@
 namespace Jalranix.RrxData
 {
     /// <summary>
-    /// The steps of a room quantity calculation, as the progress texts name them (written from
-    /// its callers: RrxUiConvertRmq.roomQuantityOperationString and the algorithms).
+    /// The steps of a room quantity calculation, as the progress texts name them
+    /// (RrxUiConvertRmq.roomQuantityOperationString).
     /// </summary>
     public enum ERoomQuantityOperations
     {

@@ -5,8 +5,7 @@ namespace Jalranix.RrxData
 {
     /// <summary>
     /// The all-room-quantities totals of one material (or object type): one RrxARQTotalsData per
-    /// total type, with the surface, face and material they were taken from. Written from the
-    /// callers in RrxAllRoomQntData_Room, after RrxARQTotalsData.
+    /// total type, with the surface, face and material they were taken from.
     /// </summary>
     public class RrxARQFinalTotalsData
     {

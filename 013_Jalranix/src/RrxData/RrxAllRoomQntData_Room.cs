@@ -66,9 +66,8 @@ namespace Jalranix.RrxData
 
         /// <summary>
         /// RrxIPersistency: exports the room's totals (calculateTotals first) to the schedule, in
-        /// the surface context the export step passes (written from the export and the tag
-        /// fillers: the decompiled class came without it). In the counting pass the room counts
-        /// its row and one per total; then each row is a finish symbol placed at the room, whose
+        /// the surface context the export step passes. In the counting pass the room counts its
+        /// row and one per total; then each row is a finish symbol placed at the room, whose
         /// subcategory deleteOldAllRoomQIDs looks for on the next export.
         /// </summary>
         public virtual ResultStatus setParameters(RrxPersistencyContext context)

@@ -12,8 +12,7 @@ namespace Jalranix.RrxData
     public class RrxCacheDoorData : RrxCacheElementData
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxCacheDoorData()
         {
@@ -151,9 +150,8 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
-        /// Takes from the host wall's opening bodies the one this door or window cuts (written from
-        /// its callers: the decompiled class came without it). The wall's openings are derived on
-        /// first use.
+        /// Takes from the host wall's opening bodies the one this door or window cuts. The wall's
+        /// openings are derived on first use.
         /// </summary>
         public ResultStatus computeOpeningBody(RrxCacheWallData wallCacheData)
         {

@@ -17,8 +17,7 @@ namespace Jalranix.RrxData
   public class RrxCacheElementData : RrxUpdaterElementBodyData
   {
     /// <summary>
-    /// Creates the member containers. (Written from the callers, which create it with no
-    /// arguments: the decompiled class came without a constructor.)
+    /// Creates the member containers.
     /// </summary>
     public RrxCacheElementData()
     {
@@ -97,8 +96,7 @@ namespace Jalranix.RrxData
   public class RrxCacheWallBaseData : RrxCacheElementData
   {
     /// <summary>
-    /// Creates the member containers. (Written from the callers, which create it with no
-    /// arguments: the decompiled class came without a constructor.)
+    /// Creates the member containers.
     /// </summary>
     public RrxCacheWallBaseData()
     {

@@ -15,8 +15,7 @@ namespace Jalranix.RrxData {
 	public partial class RrxCalculationRangeStyle : RrxDictionaryItemData, RrxIDataProperties
     {
 		/// <summary>
-		/// Creates the member containers. (Written from the callers, which create it with no
-		/// arguments: the decompiled class came without a constructor.)
+		/// Creates the member containers.
 		/// </summary>
 		public RrxCalculationRangeStyle()
 		{
@@ -95,8 +94,7 @@ namespace Jalranix.RrxData {
 
 		//===============================================================
 		/// <summary>
-		/// RrxIPersistency: the ranges as the calculation style stores them in its dictionary
-		/// (written from that caller, after copyFrom's members).
+		/// RrxIPersistency: the ranges as the calculation style stores them in its dictionary.
 		/// </summary>
 		public override ResultStatus getParameters(RrxPersistencyContext context) {
 			if (context == null || context.BufferData == null)
@@ -236,9 +234,8 @@ namespace Jalranix.RrxData {
 		}
 
 		/// <summary>
-		/// Fills the range group that createProperties builds (written from the callers, in the
-		/// order createProperties lists the properties: the decompiled class came without it).
-		/// The one group and its eleven properties advance the indices.
+		/// Fills the range group that createProperties builds, in the order createProperties lists
+		/// the properties. The one group and its eleven properties advance the indices.
 		/// </summary>
 		public virtual ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd, ref int groupIndex, ref int propertyIndex) {
 			if (properties == null)

@@ -18,8 +18,7 @@ namespace Jalranix.RrxData
     , RrxProperties.RrxIDataProperties
   {
     /// <summary>
-    /// Creates the member containers. (Written from the callers, which create it with no
-    /// arguments: the decompiled class came without a constructor.)
+    /// Creates the member containers.
     /// </summary>
     public RrxFaceData()
     {
@@ -66,9 +65,9 @@ namespace Jalranix.RrxData
     #region Public Persistency Methods
     /// <summary>
     /// RrxIPersistency: the export to the schedule, when the style exports this kind of surface
-    /// (written from the face array that hands it on: the decompiled class came without it). In
-    /// the counting pass the face counts one item; then its quantity, room and host are written
-    /// onto the finish symbol of its quantity id, a row of the room book's schedule.
+    /// (the face array hands it on). In the counting pass the face counts one item; then its
+    /// quantity, room and host are written onto the finish symbol of its quantity id, a row of
+    /// the room book's schedule.
     /// </summary>
     public override ResultStatus setParameters(RrxPersistencyContext context)
     {
@@ -436,9 +435,8 @@ namespace Jalranix.RrxData
       return setQuantityId(true);
     }
     /// <summary>
-    /// Sets the face's quantity ids from its element in the owning room (written from its
-    /// callers: the decompiled class came without it). The host's quantity-id settings are not
-    /// kept apart here, so bApplySettings changes nothing.
+    /// Sets the face's quantity ids from its element in the owning room. The host's quantity-id
+    /// settings are not kept apart here, so bApplySettings changes nothing.
     /// </summary>
     public ResultStatus setQuantityId(bool bApplySettings)
     {

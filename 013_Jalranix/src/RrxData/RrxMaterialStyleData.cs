@@ -18,8 +18,7 @@ namespace Jalranix.RrxData
 	public class RrxMaterialStyleData : RrxDictionaryItemData, RrxProperties.RrxIDataProperties
 	{
 		/// <summary>
-		/// Creates the member containers. (Written from the callers, which create it with no
-		/// arguments: the decompiled class came without a constructor.)
+		/// Creates the member containers.
 		/// </summary>
 		public RrxMaterialStyleData()
 		{
@@ -92,8 +91,7 @@ namespace Jalranix.RrxData
 		/// <summary>
 		/// Reads the style from its family type (the context's element): its name and, for each
 		/// material kind, the source parameter (non-zero: by element) and the material parameters
-		/// 1 to 10, under the names the material style family group checks. Written from the
-		/// family type dictionary that reads its items so: the decompiled class came without it.
+		/// 1 to 10, under the names the material style family group checks.
 		/// </summary>
 		public override ResultStatus getParameters(RrxPersistencyContext context)
 		{
@@ -353,8 +351,7 @@ namespace Jalranix.RrxData
 
 		/// <summary>
 		/// Fills the four groups createProperties builds: the source of each material set and its
-		/// material names in the "_Custom_" entry. Written from the callers, the reverse of
-		/// getDataFromDialog: the decompiled class came without it.
+		/// material names in the "_Custom_" entry; the reverse of getDataFromDialog.
 		/// </summary>
 		public virtual ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd)
 		{

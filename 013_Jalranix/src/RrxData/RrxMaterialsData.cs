@@ -13,8 +13,7 @@ namespace Jalranix.RrxData
     public class RrxMaterialsData : RrxIPersistency, IDisposable
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxMaterialsData()
         {
@@ -39,8 +38,6 @@ namespace Jalranix.RrxData
         #region RrxIPersistency interface implementation
         /// <summary>
         /// Reads the type, the source and the materials in the order setParameters writes them.
-        /// Written from the interface and the other persistent data (the element id array): the
-        /// decompiled class came without it.
         /// </summary>
         public virtual ResultStatus getParameters(RrxPersistencyContext context)
         {

@@ -77,7 +77,7 @@ namespace Jalranix.RrxData
         /// <summary>
         /// Splits the box's distinct solid at index by the first room separation line of this
         /// room that cuts it (a vertical plane through the line); the two pieces go to
-        /// subdividedBoxes (written from its caller: the decompiled class came without it).
+        /// subdividedBoxes.
         /// </summary>
         public void checkIntersectionWithRoomSeparationLines(RrxBoxData boxData, int index, List<RrxSolid> subdividedBoxes)
         {

@@ -20,8 +20,7 @@ namespace Jalranix.RrxData
   public partial class RrxRoomCacheData : RrxIData, System.IDisposable
   {
     /// <summary>
-    /// Creates the member containers. (Written from the callers, which create it with no
-    /// arguments: the decompiled class came without a constructor.)
+    /// Creates the member containers.
     /// </summary>
     public RrxRoomCacheData()
     {
@@ -322,7 +321,7 @@ namespace Jalranix.RrxData
     /// <summary>
     /// Takes the room's closed shell: the shells the calculation starts from (the closed shell,
     /// the initial, Revit and full ones, the extrusions for walls and floors) are each a copy of
-    /// it (written from their readers: the decompiled class came without their making).
+    /// it.
     /// </summary>
     public void setRoomClosedShell(RrxBody shell)
     {
@@ -585,9 +584,8 @@ namespace Jalranix.RrxData
     }
 
     /// <summary>
-    /// Reads what the area calculation stored on the room: its category and its quantity id
-    /// (written from the callers: the decompiled class came without it). The room's group is not
-    /// stored on the room, so the group name stays as set.
+    /// Reads what the area calculation stored on the room: its category and its quantity id. The
+    /// room's group is not stored on the room, so the group name stays as set.
     /// </summary>
     private void initRoomParametersFromAreaCalculation()
     {

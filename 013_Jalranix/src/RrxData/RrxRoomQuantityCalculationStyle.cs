@@ -19,8 +19,7 @@ namespace Jalranix.RrxData
     public class RrxRoomQuantityCalculationStyle : RrxDictionaryItemData, Jalranix.RrxData.RrxProperties.RrxIDataProperties
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxRoomQuantityCalculationStyle()
         {
@@ -156,9 +155,9 @@ namespace Jalranix.RrxData
             return "DACH_DICTIONARY_RBI_CALCULATION_STYLE";
         }
         /// <summary>
-        /// RrxIPersistency: the style's settings as its dictionary stores them in the project
-        /// (written from that caller, RrxDictionaryData, after copyFrom's members): the name, the
-        /// output, the export to the schedule, the selection and the calculation ranges.
+        /// RrxIPersistency: the style's settings as its dictionary (RrxDictionaryData) stores them
+        /// in the project: the name, the output, the export to the schedule, the selection and the
+        /// calculation ranges.
         /// </summary>
         public override ResultStatus getParameters(RrxPersistencyContext context)
         {
@@ -185,8 +184,7 @@ namespace Jalranix.RrxData
 
         /// <summary>
         /// RrxIPersistency: writes what getParameters reads; the export to the schedule hands each
-        /// room's quantities on, in the surface context the export step passes (written from that
-        /// caller: the decompiled class came without it).
+        /// room's quantities on, in the surface context the export step passes.
         /// </summary>
         public override ResultStatus setParameters(RrxPersistencyContext context)
         {

@@ -20,8 +20,7 @@ namespace Jalranix.RrxData
     public class RrxRoomQuantityData : RrxIPersistency, RrxIData, Jalranix.RrxData.RrxProperties.RrxIHighlight, IDisposable
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxRoomQuantityData()
         {
@@ -2588,8 +2587,7 @@ namespace Jalranix.RrxData
         /// <param name="stream"></param>
         /// <summary>
         /// RrxIPersistency: reads the surfaces of this room in a surface context, which is told
-        /// the room and then each surface in turn. (Written from the interface and the surfaces'
-        /// readers, which take the room from the context: the decompiled class came without it.)
+        /// the room and then each surface in turn; the surfaces' readers take the room from it.
         /// </summary>
         public virtual ResultStatus getParameters(RrxPersistencyContext context)
         {

@@ -14,8 +14,7 @@ namespace Jalranix.RrxData {
     public class RrxRoomQuantitySelectionData : RrxIPersistency, IDisposable
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxRoomQuantitySelectionData()
         {
@@ -225,8 +224,7 @@ namespace Jalranix.RrxData {
 
         /// <summary>
         /// Reads what setParameters writes: the flag for new rooms, the rooms, the room groups and
-        /// the selection. Written from the interface, in the order the class lists its members:
-        /// the decompiled class came without it.
+        /// the selection.
         /// </summary>
         public virtual ResultStatus getParameters(RrxPersistencyContext context)
         {

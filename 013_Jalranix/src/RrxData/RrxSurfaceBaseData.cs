@@ -23,8 +23,7 @@ namespace Jalranix.RrxData
   public abstract partial class RrxSurfaceBaseData : RrxStandardData, RrxIMembers
   {
     /// <summary>
-    /// Creates the member containers. (Written from the callers, which create it with no
-    /// arguments: the decompiled class came without a constructor.)
+    /// Creates the member containers.
     /// </summary>
     protected RrxSurfaceBaseData()
     {
@@ -49,7 +48,7 @@ namespace Jalranix.RrxData
       kSign,
       kCalculationVOB,
       kAttached,
-      // Written from the callers (the furnishing objects' dialog rows): the first commit lacks them.
+      // The furnishing objects' dialog rows.
       kShortDescription,
       kNumber,
       kComments,
@@ -104,9 +103,8 @@ namespace Jalranix.RrxData
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool getPropertyReadOnly(EProperty prop, [MarshalAs(UnmanagedType.U1)] bool bFromDialog, [MarshalAs(UnmanagedType.U1)] bool bIgnore)
     {
-      // Written from the callers (the decompiled class came without it): an ignored surface's
-      // properties are read-only, all but Ignore itself. The dialogs pass their Ignore check box,
-      // the data's own property lists use the surface's flag.
+      // An ignored surface's properties are read-only, all but Ignore itself. The dialogs pass
+      // their Ignore check box, the data's own property lists use the surface's flag.
       if (prop == EProperty.kIgnore)
         return false;
       return bFromDialog ? bIgnore : mbIgnore;
@@ -326,8 +324,8 @@ namespace Jalranix.RrxData
     }
 
     /// <summary>
-    /// Fills the rows createProperties made (written from the derived surfaces' callers: the
-    /// decompiled class came without it): description, materials, area, quantity ids, ignore and type.
+    /// Fills the rows createProperties made: description, materials, area, quantity ids, ignore
+    /// and type.
     /// </summary>
     public ResultStatus setDataToDialog(RrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] bool bAdd)
     {
@@ -502,8 +500,7 @@ namespace Jalranix.RrxData
     /// <summary>
     /// Names the surface after its category and its number among the entries of the same category
     /// in parentSurfaceArray and newDataArray ("Wall 3"); maxIndexCount of 0 or more gives the
-    /// number itself (written from the callers: the decompiled class came without it). The name
-    /// also goes into the dialog row propertyName when one is given.
+    /// number itself. The name also goes into the dialog row propertyName when one is given.
     /// </summary>
     public ResultStatus formatName(
       RrxArray parentSurfaceArray,
@@ -893,7 +890,7 @@ namespace Jalranix.RrxData
     /// <summary>
     /// The surface's material: materialId when given, else the face's own material, or for a face
     /// whose group in its room's material style is custom the style's list; kept as the original
-    /// materials too unless the user overrode them (written from the callers).
+    /// materials too unless the user overrode them.
     /// </summary>
     public ResultStatus setMaterials(Face face, ElementId materialId)
     {

@@ -19,8 +19,7 @@ namespace Jalranix.RrxData
     public class RrxSurfaceData : RrxSurfaceBaseData, RrxIDataProperties
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxSurfaceData()
         {
@@ -75,8 +74,7 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
-        /// RrxIPersistency: the export to the schedule goes on to the faces (written from the
-        /// room's surfaces, which hand the export on: the decompiled class came without it).
+        /// RrxIPersistency: the export to the schedule goes on to the faces.
         /// </summary>
         public override ResultStatus setParameters(RrxPersistencyContext context)
         {
@@ -439,10 +437,9 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
-        /// Finds in faceArray the face that faceData stands for (written from its callers: the
-        /// decompiled class came without it): a face of the same element, the one with the
-        /// nearest area when there are several. The transforms are those of the two surfaces; faces
-        /// are matched in their own coordinates, so they are not needed here.
+        /// Finds in faceArray the face that faceData stands for: a face of the same element, the
+        /// one with the nearest area when there are several. The transforms are those of the two
+        /// surfaces; faces are matched in their own coordinates, so they are not needed here.
         /// </summary>
         public ResultStatus findSurfaceDataToUpdate(RrxFaceData faceData, RrxArray faceArray, Transform ecs, Transform ecsInverse, ref RrxSurfaceBaseData found)
         {
@@ -468,8 +465,7 @@ namespace Jalranix.RrxData
 
         /// <summary>
         /// Merges the stored faces (arrayFrom) into the recalculated ones (arrayTo): each stored
-        /// face updates the face it stands for (written from its caller: the decompiled class
-        /// came without it). Only the status of the last face is returned.
+        /// face updates the face it stands for. Only the status of the last face is returned.
         /// </summary>
         public ResultStatus update(RrxArray arrayTo, RrxArray arrayFrom, Transform ecsInverse, Transform ecsInverseTo, bool bUpdateArea, RrxMap surfaceMap)
         {
@@ -583,8 +579,7 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
-        /// Validates each face of the surface; the status is the last face's. Written from the
-        /// callers, following the face's validation: the decompiled class came without it.
+        /// Validates each face of the surface; the status is the last face's.
         /// </summary>
         public override ResultStatus validateData()
         {

@@ -50,8 +50,7 @@ namespace Jalranix.RrxData
         private int mnExportToScheduleFaceIndex = -1;
 
         /// <summary>
-        /// A surface context of the same kind as context (written from its caller: the decompiled
-        /// class came without a constructor).
+        /// A surface context of the same kind as context.
         /// </summary>
         public RrxSurfacePersistencyContext(RrxPersistencyContext context)
             : base(context == null ? PersistencyType.kInvalid : context.Type)

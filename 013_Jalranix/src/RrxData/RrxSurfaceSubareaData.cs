@@ -589,8 +589,7 @@ namespace Jalranix.RrxData
 
         /// <summary>
         /// Takes over the fields the other subarea marks as modified (description, sign, ignore),
-        /// then its modified flags and its materials override. Written from the callers, following
-        /// the face and surface updates: the decompiled class came without it.
+        /// then its modified flags and its materials override.
         /// </summary>
         public virtual ResultStatus update(RrxSurfaceSubareaData surfaceSubareaData, RrxMap surfaceMap)
         {

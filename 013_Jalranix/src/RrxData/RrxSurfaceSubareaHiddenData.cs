@@ -10,8 +10,7 @@ namespace Jalranix.RrxData
   public class RrxSurfaceSubareaHiddenData : IComparable, IDisposable
   {
     /// <summary>
-    /// Creates the member containers. (Written from the callers, which create it with no
-    /// arguments: the decompiled class came without a constructor.)
+    /// Creates the member containers.
     /// </summary>
     public RrxSurfaceSubareaHiddenData()
     {

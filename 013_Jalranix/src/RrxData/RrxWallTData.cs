@@ -15,8 +15,7 @@ namespace Jalranix.RrxData
     public class RrxWallTData : IComparable, IDisposable
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxWallTData()
         {

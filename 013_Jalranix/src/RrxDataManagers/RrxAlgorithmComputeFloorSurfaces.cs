@@ -54,8 +54,7 @@ namespace Jalranix.RrxDataManagers
 		/// <summary>
 		/// The floor surfaces of each selected room: per floor under it, one surface with a face
 		/// per face of the floor the room stands on, measured, the thresholds of the room's doors
-		/// on its first face (written from the members it calls: the decompiled class came
-		/// without it).
+		/// on its first face.
 		/// </summary>
 		public override ResultStatus runAlgorithmStandard()
 		{

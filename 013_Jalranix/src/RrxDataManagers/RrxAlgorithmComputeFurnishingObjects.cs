@@ -230,8 +230,7 @@ namespace Jalranix.RrxDataManagers
 
         /// <summary>
         /// Adds to each room's quantity data the furnishing objects placed inside the room's box,
-        /// of the furniture types the calculation range selects (written from run: the decompiled
-        /// class came without it).
+        /// of the furniture types the calculation range selects.
         /// </summary>
         private ResultStatus runAlgorithm()
         {

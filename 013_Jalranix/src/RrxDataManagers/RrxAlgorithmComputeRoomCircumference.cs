@@ -17,7 +17,7 @@ namespace Jalranix.RrxDataManagers
 			kCreateRoomQuantityIds
 		}
 
-		// The phase field (its declaration was lost with the decompiled class).
+		// The phase field.
 		private EContext mContext;
 
 		public RrxAlgorithmComputeRoomCircumference()
@@ -45,9 +45,7 @@ namespace Jalranix.RrxDataManagers
 
 		/// <summary>
 		/// The circumference of each selected room, one entry per element bounding it, as long as
-		/// the boundary runs along it; the entries take their quantity ids as they are added
-		/// (written from the phases and the room quantity data's members: the decompiled class
-		/// came without it).
+		/// the boundary runs along it; the entries take their quantity ids as they are added.
 		/// </summary>
 		public override ResultStatus runAlgorithmStandard()
 		{

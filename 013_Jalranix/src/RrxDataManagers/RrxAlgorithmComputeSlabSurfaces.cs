@@ -42,7 +42,7 @@ namespace Jalranix.RrxDataManagers
         /*****************************************************************************************/
         /// <summary>
         /// The ceiling surfaces of each selected room: per ceiling over it, its area inside the
-        /// room (written from the members it calls: the decompiled class came without it).
+        /// room.
         /// </summary>
         public override Jalranix.RrxEnums.ResultStatus runAlgorithmStandard()
         {

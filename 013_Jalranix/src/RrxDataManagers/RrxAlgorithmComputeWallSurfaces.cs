@@ -17,9 +17,7 @@ namespace Jalranix.RrxDataManagers
     {
         /// <summary>
         /// Creates the member containers and gives the step its id, as the floor and slab steps
-        /// (the German VOB algorithm attaches its wall child to it by that id). (Written from the
-        /// callers, which create it with no arguments: the decompiled class came without a
-        /// constructor.)
+        /// (the German VOB algorithm attaches its wall child to it by that id).
         /// </summary>
         public RrxAlgorithmComputeWallSurfaces()
         {
@@ -2225,11 +2223,10 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// Adds the faces by which the wall touches the room to the room's wall surfaces (written
-        /// from its callers: the decompiled class came without it). The room body comes from
-        /// getRoomBody, its touching profiles on the wall's body without subtractions (the gross
-        /// faces, whose openings come off as subareas) are split at the T-walls and added as
-        /// faces. A wall that does not touch the room gives kIgnoreElement.
+        /// Adds the faces by which the wall touches the room to the room's wall surfaces. The room
+        /// body comes from getRoomBody, its touching profiles on the wall's body without
+        /// subtractions (the gross faces, whose openings come off as subareas) are split at the
+        /// T-walls and added as faces. A wall that does not touch the room gives kIgnoreElement.
         /// </summary>
         protected ResultStatus addWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxWallSurfaceData useThisWallSurfaceData, ref RrxWallFaceData wallFaceData)
         {
@@ -2277,8 +2274,7 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// Subareas where columns (or beams and braces) of the room touch its wall faces (written
-        /// from runAlgorithmStandard: the decompiled class came without it).
+        /// Subareas where columns (or beams and braces) of the room touch its wall faces.
         /// </summary>
         protected ResultStatus computeStructuralSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData, RrxElementIdArray elementIds)
         {
@@ -2316,8 +2312,8 @@ namespace Jalranix.RrxDataManagers
         /// <summary>
         /// Adds to each wall face of the room that belongs to one of wallIds (and is not yet in
         /// controlArray) a negative subarea where the element's body touches the wall's body on
-        /// that face (written from its callers: the decompiled class came without it). The faces
-        /// touched go to touchedFaces; nCount counts them and bFound tells whether there was one.
+        /// that face. The faces touched go to touchedFaces; nCount counts them and bFound tells
+        /// whether there was one.
         /// </summary>
         protected ResultStatus detectStructuralElementTouchingWallElements(Element elem, RrxBody body, RrxRoomQuantityData roomQuantityData, RrxArray touchedFaces,
             ref int nCount, ref bool bFound, bool bWorkingWithBeamBraces, bool bTWall, RrxElementIdArray wallIds, RrxCacheWallData wallCacheData,
@@ -2364,7 +2360,7 @@ namespace Jalranix.RrxDataManagers
 
         /// <summary>
         /// Shows each niche of the room's walls as a subarea of the face where it is largest, the
-        /// faces having hidden it meanwhile (written from runAlgorithmStandard).
+        /// faces having hidden it meanwhile.
         /// </summary>
         protected ResultStatus computeNicheSubareas(RrxRoomCacheData roomCacheData)
         {

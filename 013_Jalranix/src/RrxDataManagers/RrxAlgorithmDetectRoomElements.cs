@@ -72,10 +72,10 @@ public class RrxAlgorithmDetectRoomElements :
   //----------------------------------------------------------------------------
   //
   /// <summary>
-  /// Collects for each selected room what the later steps compute with (written from them: the
-  /// decompiled class came without it): the room's profile, its closed shell (its boundary
-  /// extruded over its height), the walls bounding it with the doors, windows and openings they
-  /// host, the floors under it and the ceilings over it, each cached with its body.
+  /// Collects for each selected room what the later steps compute with: the room's profile, its
+  /// closed shell (its boundary extruded over its height), the walls bounding it with the doors,
+  /// windows and openings they host, the floors under it and the ceilings over it, each cached
+  /// with its body.
   /// </summary>
   public override ResultStatus runAlgorithmStandard ()
   {

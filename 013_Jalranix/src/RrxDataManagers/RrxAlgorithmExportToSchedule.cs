@@ -187,8 +187,7 @@ namespace Jalranix.RrxDataManagers
     /// <returns>error code. please always check, never ignore the return value</returns>
     /// <summary>
     /// Brings the schedule entries of the style's rooms up to date with the style: when the style
-    /// exports, the export runs again for it, else the old entries are removed (written from its
-    /// caller, the calculation style dialog: the decompiled class came without it).
+    /// exports, the export runs again for it, else the old entries are removed.
     /// </summary>
     public static ResultStatus updateExportToScheduleData(RrxRoomQuantityCalculationStyle style)
     {

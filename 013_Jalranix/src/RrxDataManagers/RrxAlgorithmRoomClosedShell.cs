@@ -101,9 +101,8 @@ namespace Jalranix.RrxDataManagers
         /// Subtract the solids of the collected elements from the boxes they intersect
         /// </summary>
         /// <summary>
-        /// Fetches the geometry of the collected elements and spans the grid's range over it
-        /// (written from runAlgorithmStandard: the decompiled class came without it). Elements
-        /// without a solid leave the list.
+        /// Fetches the geometry of the collected elements and spans the grid's range over it.
+        /// Elements without a solid leave the list.
         /// </summary>
         protected void operationGetElementGeometryWithoutSubstractions(RrxElementIdArray elementIds)
         {
@@ -122,12 +121,11 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// Gives each room of the project its closed shell (written from runAlgorithmStandard: the
-        /// decompiled class came without it): the body of the grid box that holds a point of the
-        /// room's air (half its height above its point, which stands on its floor) starts it, and
-        /// the bodies of the boxes reached from there that touch it join it (computeRoomSpace).
-        /// A body goes to one room only; the boxes are visited anew for each room. The room boxes
-        /// are kept for drawing.
+        /// Gives each room of the project its closed shell: the body of the grid box that holds a
+        /// point of the room's air (half its height above its point, which stands on its floor)
+        /// starts it, and the bodies of the boxes reached from there that touch it join it
+        /// (computeRoomSpace). A body goes to one room only; the boxes are visited anew for each
+        /// room. The room boxes are kept for drawing.
         /// </summary>
         protected void operationUnionBoxesToRoomClosedShells()
         {
@@ -847,8 +845,7 @@ namespace Jalranix.RrxDataManagers
 
         /// <summary>
         /// The element's geometry without subtractions (a host's without the cuts its doors and
-        /// windows make, so that a room's air ends at its walls) as a constant solid (written from
-        /// its caller: the solid manager holds no such lookup).
+        /// windows make, so that a room's air ends at its walls) as a constant solid.
         /// </summary>
         private static RrxSolidConst getSolidConst(Element element)
         {

@@ -272,9 +272,8 @@ namespace Jalranix.RrxDataManagers
 		/// the output list is cleared first either way.
 		/// </summary>
 		/// <summary>
-		/// One row per room of the project with its material style, for the given dialog (written
-		/// from its callers: the decompiled class came without it). The rooms in selectedRooms start
-		/// selected; without a list no room does.
+		/// One row per room of the project with its material style, for the given dialog. The rooms
+		/// in selectedRooms start selected; without a list no room does.
 		/// </summary>
 		public ResultStatus getAllRoomMaterialStyleData(RrxRoomMaterialStyleDataArray arr, RrxRoomMaterialStyleData.EStatus status, ElementArray selectedRooms)
 		{
@@ -358,7 +357,7 @@ namespace Jalranix.RrxDataManagers
 		/// <summary>
 		/// Brings the material style families that still carry the standard dependent signature
 		/// into the standard independent family group: the group is read again, which takes the
-		/// compatible families in (written from its callers: the decompiled class came without it).
+		/// compatible families in.
 		/// </summary>
 		public ResultStatus convertStandardDependentFamilies()
 		{
@@ -447,7 +446,7 @@ namespace Jalranix.RrxDataManagers
 		/// <summary>
 		/// The reverse of convertMaterialElementArrayToNames: the names, joined by "; ", are looked
 		/// up among the materials of the document and the ones found make up the array, which is
-		/// cleared first. Written from the callers: the decompiled part came without it.
+		/// cleared first.
 		/// </summary>
 		public ResultStatus convertMaterialNamesToElementArray(string names, RrxElementIdArray materials)
 		{

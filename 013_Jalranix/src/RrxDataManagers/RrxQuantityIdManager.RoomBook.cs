@@ -10,8 +10,7 @@ namespace Jalranix.RrxDataManagers
 {
     /// <summary>
     /// The room book's share of the quantity id manager: showing and hiding the quantity ids and
-    /// the finish symbols (material tags) in the active view. Written from the toggle commands,
-    /// its only callers: the decompiled part came without it.
+    /// the finish symbols (material tags) in the active view, for the toggle commands.
     /// </summary>
     public partial class RrxQuantityIdManager
     {

@@ -28,8 +28,7 @@ namespace Jalranix.RrxDataManagers
         : RrxIEvents, RrxIStandardManager, RrxIProjectResourceHandler, IDisposable
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxRoomQuantityCalculationManager()
         {
@@ -724,8 +723,7 @@ namespace Jalranix.RrxDataManagers
 
         /// <summary>
         /// The room quantity data of the style to export, in the style's order; bIncludeIgnored
-        /// false leaves out the rooms whose surfaces are all ignored (written from its caller: the
-        /// decompiled class came without it).
+        /// false leaves out the rooms whose surfaces are all ignored.
         /// </summary>
         public ResultStatus getExcelExportData(RrxRoomQuantityCalculationStyle style, bool bIncludeIgnored, RrxArray arr)
         {
@@ -741,11 +739,10 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// The measures of an element as a room surface of the given type (written from its
-        /// callers: the decompiled class came without it): its area (twice: with and without
-        /// reductions), length, width (thickness), and height, from the element's own parameters.
-        /// The room-side touching faces are left to the algorithms that hold the room's body, so
-        /// touchedElements stays as given.
+        /// The measures of an element as a room surface of the given type: its area (twice: with
+        /// and without reductions), length, width (thickness), and height, from the element's own
+        /// parameters. The room-side touching faces are left to the algorithms that hold the
+        /// room's body, so touchedElements stays as given.
         /// </summary>
         public ResultStatus getElementSurfaceAreaByRoomSurfaceType(Element elem, RoomSurfaceType surfaceType, bool bConsiderOpenings, bool bConsiderMaterials,
             ref double dArea, ref double dAreaWoReduction, ref double dLength, ref double dWidth, ref double dPerimeter, ref double dHeight, RrxArray touchedElements)
@@ -763,8 +760,8 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// The room's closed shell extruded along z without the slabs (written from its caller):
-        /// the full closed shell, stretched up and down so no bottom wall face is missed.
+        /// The room's closed shell extruded along z without the slabs: the full closed shell,
+        /// stretched up and down so no bottom wall face is missed.
         /// </summary>
         public ResultStatus computeFullRoomClosedShellNet(Room room, RrxRoomCacheData roomCacheData)
         {
@@ -782,7 +779,7 @@ namespace Jalranix.RrxDataManagers
 
         /// <summary>
         /// The new standard of the project: the calculation options are made again for it and the
-        /// project resources follow (written from its caller, which passes the old standard first).
+        /// project resources follow.
         /// </summary>
         public ResultStatus resetRoomBookStandardByProject(RoomBookStandard oldStandard, RoomBookStandard newStandard)
         {

@@ -1,7 +1,5 @@
 //============================================================================//
-// Members of RrxPrompt that the room book's dialogs call and the first commit does not hold,
-// written from their callers after the Drx copy (DrxPrompting.highlight and
-// runCrossSelectionForHighlight).
+// Members of RrxPrompt that the room book's dialogs call.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

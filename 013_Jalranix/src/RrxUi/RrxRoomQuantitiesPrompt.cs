@@ -167,8 +167,7 @@ namespace Jalranix.RrxUi
     }
 
     /// <summary>
-    /// True when the family's file lies in the room book library (written from its caller: the
-    /// family holds no such check).
+    /// True when the family's file lies in the room book library.
     /// </summary>
     static bool familyFileExist(RrxFamily family)
     {

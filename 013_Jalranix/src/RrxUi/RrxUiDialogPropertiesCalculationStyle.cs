@@ -165,9 +165,7 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// The dialog edits the calculation style dictionary through its properties data editor; if setup
-        /// throws, the partly built form is disposed before the exception is rethrown. (Written
-        /// from the callers and the other families' properties dialogs: the decompiled class came
-        /// without a constructor.)
+        /// throws, the partly built form is disposed before the exception is rethrown.
         /// </summary>
         public RrxUiDialogPropertiesCalculationStyle(RrxIFormatQuantityData prompt)
             : base("PropertiesCalculationStyle", prompt)
@@ -1173,11 +1171,10 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// mButtonCompute_Click handler (written from the designer's wiring: the decompiled class
-        /// came without it): computes the quantities of the style shown, from scratch, once the
-        /// families it places are at hand (as the Brx copy checks them); its results and output
-        /// are then open. The updater's element data stays: the updater keeps it current, and
-        /// its reset would drop the element data registered at the start.
+        /// mButtonCompute_Click handler: computes the quantities of the style shown, from scratch,
+        /// once the families it places are at hand; its results and output are then open. The
+        /// updater's element data stays: the updater keeps it current, and its reset would drop
+        /// the element data registered at the start.
         /// </summary>
         protected virtual void mButtonCompute_Click(object sender, EventArgs e)
         {
@@ -1192,8 +1189,8 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// mButtonOutput_Click handler (written from the designer's wiring): writes the computed
-        /// quantities of the style shown to its output template.
+        /// mButtonOutput_Click handler: writes the computed quantities of the style shown to its
+        /// output template.
         /// </summary>
         protected virtual void mButtonOutput_Click(object sender, EventArgs e)
         {

@@ -18,9 +18,7 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// The dialog edits the material style dictionary through its properties data editor; if setup
-        /// throws, the partly built form is disposed before the exception is rethrown. (Written
-        /// from the callers and the other families' properties dialogs: the decompiled class came
-        /// without a constructor.)
+        /// throws, the partly built form is disposed before the exception is rethrown.
         /// </summary>
         public RrxUiDialogPropertiesMaterialStyle(RrxIFormatQuantityData prompt)
             : base("PropertiesMaterialStyle", prompt)

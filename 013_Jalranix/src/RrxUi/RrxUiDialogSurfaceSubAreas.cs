@@ -69,8 +69,7 @@ namespace Jalranix.RrxUi
         #endregion
 
         /// <summary>
-        /// Shows the subarea rows of one face, given as Data. (Written from the callers: the
-        /// decompiled class came without a constructor.)
+        /// Shows the subarea rows of one face, given as Data.
         /// </summary>
         public RrxUiDialogSurfaceSubAreas(RrxIFormatQuantityData prompt)
             : base("SurfaceSubAreas", prompt)

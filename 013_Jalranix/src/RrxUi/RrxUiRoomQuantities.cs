@@ -128,7 +128,7 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// skipCalculation shows the stored quantities of the style without calculating them
-        /// again. (Written from the callers: the decompiled class came without a constructor.)
+        /// again.
         /// </summary>
         public RrxUiRoomQuantities(RrxIFormatQuantityData prompt, bool skipCalculation)
             : base("RoomQuantities", prompt)
@@ -157,8 +157,8 @@ namespace Jalranix.RrxUi
         /// Fills the preview options: the highlight filter, mode and isolate method (the first of
         /// each until the saved one is loaded), the display styles, and the views the room book
         /// supports, mViews parallel to the "use view" items; the view used last (or the active
-        /// one, else the first) is selected. Written from the callers: the views are needed before
-        /// the dialog is shown (resetViewDisplay).
+        /// one, else the first) is selected. The views are needed before the dialog is shown
+        /// (resetViewDisplay).
         /// </summary>
         private void initOptions()
         {
@@ -414,7 +414,7 @@ namespace Jalranix.RrxUi
         /// <summary>
         /// The edit button of a face opens its subareas (a copy, so Cancel leaves the face as it
         /// was), the materials button the material selection; subdialogClosed takes the result
-        /// back. (Written from subdialogClosed: the decompiled class came without it.)
+        /// back.
         /// </summary>
         public virtual ResultStatus startSubdialog(object value)
         {
@@ -942,8 +942,7 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// Sets the highlight context up from the dialog's preview settings: the view shown, the
-        /// highlight mode, filter and isolate method, and the track bar's hatch density (written
-        /// from its callers: the decompiled class came without it).
+        /// highlight mode, filter and isolate method, and the track bar's hatch density.
         /// </summary>
         public void initHighlightContext(RrxHighlightContext context, [MarshalAs(UnmanagedType.U1)] bool bHighlightElements)
         {

@@ -9,8 +9,7 @@ namespace Jalranix.RrxUi
     public partial class RrxUiRoomSelection : RrxUiDialog, Jalranix.RrxData.RrxProperties.RrxIDataPropertiesEditor
     {
         /// <summary>
-        /// Rooms and room groups to select, each in its own property grid. (Written from
-        /// the callers: the decompiled class came without a constructor.)
+        /// Rooms and room groups to select, each in its own property grid.
         /// </summary>
         public RrxUiRoomSelection(RrxIFormatQuantityData prompt)
             : base("RoomSelection", prompt)

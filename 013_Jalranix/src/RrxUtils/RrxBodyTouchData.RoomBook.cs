@@ -1,6 +1,5 @@
 //============================================================================//
-// A member of RrxBodyTouchData that the room book's faces call and the first commit does not
-// hold, written from its caller.
+// A member of RrxBodyTouchData that the room book's faces call.
 using Jalranix.RrxEnums;
 
 namespace Jalranix.RrxUtils

@@ -1,6 +1,5 @@
 //============================================================================//
-// Members of RrxSolid that the room book's box data calls and the first commit does not hold,
-// written from those callers.
+// Members of RrxSolid that the room book's box data calls.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.RrxEnums;

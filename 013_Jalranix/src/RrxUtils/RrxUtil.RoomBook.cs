@@ -1,6 +1,5 @@
 //============================================================================//
-// A member of RrxUtil that the room book's wall algorithm calls and the first commit does not
-// hold, written from its caller.
+// A member of RrxUtil that the room book's wall algorithm calls.
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 

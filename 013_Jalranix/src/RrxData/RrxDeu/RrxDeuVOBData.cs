@@ -202,10 +202,9 @@ namespace Jalranix.RrxData.RrxDeu
         #region Properties
 
         /// <summary>
-        /// The subarea's VOB calculation (written from its caller: the decompiled class came
-        /// without it): unless the user overrode it, VOB applies to the subarea, but not to an
-        /// opening (a deducted subarea) of at most the options' minimum area where the options
-        /// ignore such openings.
+        /// The subarea's VOB calculation: unless the user overrode it, VOB applies to the subarea,
+        /// but not to an opening (a deducted subarea) of at most the options' minimum area where
+        /// the options ignore such openings.
         /// </summary>
         public ResultStatus setCalculationVOB(RrxSurfaceSubareaData surfaceSubareaData, RrxOptionDeuVOBData optionsData)
         {

@@ -20,8 +20,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
     public class RrxManagerDeu : RrxICustomManager, RrxIProjectResourceHandler, IDisposable
     {
         /// <summary>
-        /// Creates the member containers. (Written from the callers, which create it with no
-        /// arguments: the decompiled class came without a constructor.)
+        /// Creates the member containers.
         /// </summary>
         public RrxManagerDeu()
         {
