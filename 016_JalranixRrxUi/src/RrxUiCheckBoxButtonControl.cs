@@ -6,7 +6,7 @@ namespace Jalranix.RrxUi
 {
     /// <summary>
     /// A check box with a push button at its right edge, the control behind
-    /// RrxUiCheckBoxButtonEditingControl (written from its callers, after RrxUiTextBoxButtonControl).
+    /// RrxUiCheckBoxButtonEditingControl.
     /// </summary>
     public class RrxUiCheckBoxButtonControl : UserControl
     {

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace Jalranix.RrxUi
 {
     /// <summary>
-    /// updateDropDownListWidth, which the combo box calls and no copy declares, written from its
-    /// callers: the drop-down list is made wide enough for its items.
+    /// updateDropDownListWidth, which the combo box calls: the drop-down list is made wide enough
+    /// for its items.
     /// </summary>
     public partial class RrxUiComboBoxExtended
     {

@@ -98,7 +98,6 @@ public class RrxUiDialog : System.Windows.Forms.Form
 
 	/**
 	 Dialog whose window state is kept under registryName; prompt and helpExecutor may be null.
-	 (The constructors are written from the callers: the decompiled class came without them.)
 	*/
 	public RrxUiDialog(string registryName, RrxIFormatQuantityData prompt, RrxIHelpExecutor helpExecutor)
 	{

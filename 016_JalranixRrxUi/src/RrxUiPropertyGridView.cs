@@ -13,9 +13,7 @@ namespace Jalranix.RrxUi
     /// <summary>
     /// Grid of property data: one column per property of the first property array of
     /// PropertyArrayArray, one row per data entry of its DataInfoArray. The column and each cell
-    /// carry the property in their Tag; a cell shows the property's value for its row. Written from
-    /// its callers (RrxUiPropertyTreeGridView, RrxUiDialog and the Room Book dialogs), following
-    /// the family's property list view logic.
+    /// carry the property in their Tag; a cell shows the property's value for its row.
     /// </summary>
     public class RrxUiPropertyGridView : DataGridView, RrxIUiContextMenu, RrxIPropertyGrid
     {
@@ -53,7 +51,7 @@ namespace Jalranix.RrxUi
 
         /// <summary>
         /// Every row is a data item of its own, so the property values are kept per row
-        /// (kGridMultiEdit, as in the Brx copy).
+        /// (kGridMultiEdit).
         /// </summary>
         public RrxUiPropertyGridView()
         {

@@ -5,8 +5,7 @@ using Jalranix.RrxUtils;
 namespace Jalranix.RrxUi
 {
     /// <summary>
-    /// The constructor and filter, which the Room Book dialogs and reapplyFilter call and no copy
-    /// declares, written from their callers and the helpers beside them.
+    /// The constructor and filter, which the Room Book dialogs and reapplyFilter call.
     /// </summary>
     public partial class RrxUiTreeViewExtended
     {

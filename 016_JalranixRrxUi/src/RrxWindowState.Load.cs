@@ -7,8 +7,8 @@ using Microsoft.Win32;
 namespace Jalranix.RrxUi
 {
     /// <summary>
-    /// The loading counterparts that RrxWindowState calls and no copy declares, written from the
-    /// save methods beside them: they read back what those write.
+    /// The loading counterparts of the save methods beside them, which RrxWindowState calls: they
+    /// read back what those write.
     /// </summary>
     public partial class RrxWindowState
     {

@@ -381,9 +381,8 @@ namespace Jalranix.RrxApplication
 
         /// <summary>
         /// Hooks the idling forwarder to the application the events were initialised with, once
-        /// (as the Brx copy: unhooked first, so a handler kept from an earlier application does
-        /// not stand for it): the handlers get the next idle (written from its callers, the
-        /// updater manager, and the idle handler field).
+        /// (unhooked first, so a handler kept from an earlier application does not stand for it):
+        /// the handlers get the next idle.
         /// </summary>
         public ResultStatus registerIdlingEventHandler()
         {

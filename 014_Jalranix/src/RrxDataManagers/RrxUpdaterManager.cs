@@ -500,8 +500,7 @@ namespace Jalranix.RrxDataManagers
                 bool bIsNotUpdate = false;
                 View3D isActiveView = null;
 
-                // An updater's trigger comes without either: there is no view to look at (as in
-                // the Brx copy).
+                // An updater's trigger comes without either: there is no view to look at.
                 if ((viewChangedEvent == null) && (docChangedEvent == null))
                     return true;
 
@@ -560,10 +559,9 @@ namespace Jalranix.RrxDataManagers
                 else
                     return false;
 
-                // A perspective 3D view or a schedule gets no idle work (as in the Brx copy; the
-                // test stood the other way round, so that only a perspective view got it); the
-                // perspective view also unregisters the idle handler. With no active view and no
-                // view event, the method has already returned false without unregistering.
+                // A perspective 3D view or a schedule gets no idle work; the perspective view also
+                // unregisters the idle handler. With no active view and no view event, the method
+                // has already returned false without unregistering.
                 if (bIsNotUpdate || (isActiveView != null && isActiveView.IsPerspective))
                 {
                     if (bIsNotUpdate == false)

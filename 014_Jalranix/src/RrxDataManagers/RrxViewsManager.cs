@@ -36,8 +36,8 @@ namespace Jalranix.RrxDataManagers
         }
 
         /// <summary>
-        /// The non-template views of the current document, as the dialogs list them (written from
-        /// its caller, the room quantities dialog): the name shown is the view's name.
+        /// The non-template views of the current document, as the dialogs list them: the name
+        /// shown is the view's name.
         /// </summary>
         public System.Collections.Generic.List<RrxViewData> Views
         {
@@ -61,8 +61,7 @@ namespace Jalranix.RrxDataManagers
 
         /// <summary>
         /// The room book shows its surfaces in plans, sections, elevations and 3D views; other
-        /// modules and view types are not supported (written from its caller, the room quantities
-        /// dialog).
+        /// modules and view types are not supported.
         /// </summary>
         public ResultStatus checkViewSupportByModule(ViewType viewType, Modules module)
         {

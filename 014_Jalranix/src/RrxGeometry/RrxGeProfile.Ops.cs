@@ -1,7 +1,6 @@
 //============================================================================//
-// The profile operations of RrxGeProfile that its callers use and no copy holds, written from
-// the callers: boolean operations of the rings (solid rings counter-clockwise, void rings
-// clockwise), the outer contour, the middle curve and a point inside.
+// The profile operations of RrxGeProfile: boolean operations of the rings (solid rings
+// counter-clockwise, void rings clockwise), the outer contour, the middle curve and a point inside.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

@@ -1,6 +1,6 @@
 //============================================================================//
-// The contour operations of RrxGeRing that its callers use and no copy holds, written from the
-// callers over the ring's native contour (straight 2D segments in the ring's plane frame).
+// The contour operations of RrxGeRing, over the ring's native contour (straight 2D segments in
+// the ring's plane frame).
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

@@ -1,6 +1,5 @@
 //============================================================================//
-// Members of RrxSolid that its callers use and the first commit does not hold, written from the
-// callers over the host's solids.
+// Members of RrxSolid that work on the host's solids.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

@@ -99,8 +99,7 @@ namespace Jalranix.RrxUi
 		private static RrxUiCmnStringResources mInstance = null;
 
 		/// <summary>
-		/// Each string's key is its member name without the leading "k" (as the Brx copy keys
-		/// them); no string is resolved yet.
+		/// Each string's key is its member name without the leading "k"; no string is resolved yet.
 		/// </summary>
 		public RrxUiCmnStringResources()
 		{

@@ -25,9 +25,8 @@ namespace Jalranix.RrxUi
         private String mHelpPage;
 
         /// <summary>
-        /// A picker titled title, with the help page given (written from the Room Book's material
-        /// pickers (013), its callers). The list captions titleAll and titleSelection have no
-        /// place in the base dialog, whose labels are its own.
+        /// A picker titled title, with the help page given. The list captions titleAll and
+        /// titleSelection have no place in the base dialog, whose labels are its own.
         /// </summary>
         public RrxUiDialogElementSelection(RrxPrompt prompt, String title, String titleAll, String titleSelection, String helpFileName, String helpPage)
         {

@@ -1,7 +1,6 @@
 //============================================================================//
-// Members of RrxBody that its callers use and the first commit does not hold, written from the
-// callers. In solid mode they work on the host's solid; in modeler mode on the AModeler kernel
-// body.
+// Members of RrxBody: in solid mode they work on the host's solid; in modeler mode on the
+// AModeler kernel body.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
@@ -368,7 +367,7 @@ namespace Jalranix.RrxUtils
             RrxUtil.addCurvesToProject(curves, Plane.CreateByNormalAndOrigin(normal.Normalize(), pts[0]), color, elementIDs, null);
         }
 
-        /// <summary>The edge's points in the face's UV frame (as the Drx copy, Edge.TessellateOnFace: a projection misses the face's boundary).</summary>
+        /// <summary>The edge's points in the face's UV frame (through Edge.TessellateOnFace: a projection would miss the face's boundary).</summary>
         protected List<UV> tessellateEdge(Edge edge, Face face)
         {
             return new List<UV>(edge.TessellateOnFace(face));

@@ -1,7 +1,3 @@
-//============================================================================//
-// Members of RrxBodyTouchData that its callers use and the first commit does not hold:
-// getTouchingProfiles(CurveArrArray) follows the Drx copy (DrxBodyTouchData); the others are
-// written from their callers.
 using System;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;

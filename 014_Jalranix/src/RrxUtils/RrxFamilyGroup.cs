@@ -35,7 +35,6 @@ namespace Jalranix.RrxUtils
         /// <summary>
         /// A group whose default family is the family file named by familyName (a base-module
         /// resource, as RrxFamily takes it), matching families by the two signature parameters.
-        /// Written from the Room Book's material style group (013), its caller.
         /// </summary>
         public RrxFamilyGroup(string familyName, string path, RrxFamily.Type type, string signature, string signatureStandardIndependent)
         {

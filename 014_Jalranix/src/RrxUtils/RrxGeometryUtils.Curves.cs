@@ -1,7 +1,5 @@
 //============================================================================//
-// The curve helpers of RrxGeometryUtils that its callers use and the first commit does not
-// hold: transformCurves and the three-argument sortCurves follow the Brx copy
-// (BrxGeometryUtils); the others are written from their callers.
+// The curve helpers of RrxGeometryUtils.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

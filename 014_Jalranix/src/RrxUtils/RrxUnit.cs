@@ -125,8 +125,7 @@ namespace Jalranix.RrxUtils
     /// <summary>
     /// A text in user units (as toString writes it, with its unit symbol after the number) to
     /// internal units: the number it starts with, scaled back through fromDouble; kConversionFailed
-    /// when it starts with no number. (Written from its callers, the number properties and the
-    /// range checks of the dialogs, after the Drx copy: the decompiled class came without it.)
+    /// when it starts with no number.
     /// </summary>
     public override ResultStatus fromString(Units unitType, string str, ref double newVal)
     {

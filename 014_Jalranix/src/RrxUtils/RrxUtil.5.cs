@@ -252,7 +252,7 @@ namespace Jalranix.RrxUtils
                 return false;
             string mark = null;
             int tagNumber = 0;
-            // The first commit's enums hold no identity-data group nor Mark/TagNumber entries:
+            // The enums hold no identity-data group nor Mark/TagNumber entries:
             // kInvalid stands for them, so no group is found and the element counts as unmarked.
             RrxParameterDefinitionGroup paramGroup = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup( ParameterGroups.kInvalid );
             if ( null == paramGroup )

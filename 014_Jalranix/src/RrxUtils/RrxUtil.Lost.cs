@@ -1,6 +1,3 @@
-//============================================================================//
-// Members of RrxUtil that its callers use and the first commit does not hold: addSolidToProject
-// follows the Brx copy (BrxUtil.addSolidToProject); the others are written from their callers.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
