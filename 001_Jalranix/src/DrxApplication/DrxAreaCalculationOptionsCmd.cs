@@ -25,7 +25,7 @@ namespace Jalranix.DrxApplication
             return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
-        //!	Opens the options dialog on the options of the current standard (after RrxCalculationOptionsCmd.run);
+        //!	Opens the options dialog on the options of the current standard;
         //!	any result other than Cancel counts as success.
         public override Result run()
         {

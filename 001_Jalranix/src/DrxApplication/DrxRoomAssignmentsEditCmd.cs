@@ -28,8 +28,7 @@ namespace Jalranix.DrxApplication
         }
 
         /// <summary>
-        /// Opens the room assignment types dialog (after RrxMaterialStyleCmd.run); any result other
-        /// than Cancel counts as success.
+        /// Opens the room assignment types dialog; any result other than Cancel counts as success.
         /// </summary>
         public override Result run()
         {

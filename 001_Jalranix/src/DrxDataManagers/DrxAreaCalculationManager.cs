@@ -464,8 +464,7 @@ namespace Jalranix.DrxDataManagers
         }
 
         /// <summary>
-        /// The area calculation keeps no options of a previous module version to read (as the
-        /// Brx family's BrxBuildingBookManager does).
+        /// The area calculation keeps no options of a previous module version to read.
         /// </summary>
         public virtual ResultStatus readOptionsDataFromPreviousVersion(ref Modules previousModuleVersion)
         {

@@ -339,8 +339,7 @@ namespace Jalranix.DrxDataManagers
       #region readers of the stored room and subarea data
 
       /// <summary>
-      /// Reads the subarea tag's name, areas and circumference (after the Rrx family's room manager
-      /// base); the other values stay as passed in.
+      /// Reads the subarea tag's name, areas and circumference; the other values stay as passed in.
       /// </summary>
       public ResultStatus getSubRoomDataParameters(DrxPersistencyContext context, ref string sName, ref double dLivingArea,
          ref double dUnfinishedArea, ref double dRealArea, ref double dCircumference, ref YesNo signPositive,

@@ -36,7 +36,7 @@ namespace Jalranix.DrxUi
             mWindowState = (registryName != null) ? new DrxWindowState(this, registryName) : new DrxWindowState();
         }
 
-        /// <summary>As the two-argument dialog, with the help executor of its caller (after the Rrx family's dialog).</summary>
+        /// <summary>As the two-argument dialog, with the help executor of its caller.</summary>
         public DrxUiDialog(string registryName, DrxIFormatQuantityData prompt, DrxIHelpExecutor helpExecutor)
             : this(registryName, prompt)
         {
@@ -48,7 +48,7 @@ namespace Jalranix.DrxUi
         {
         }
 
-        /// <summary>The data the dialog edits (after the Rrx family's dialog).</summary>
+        /// <summary>The data the dialog edits.</summary>
         public object Data
         {
             get { return mData; }

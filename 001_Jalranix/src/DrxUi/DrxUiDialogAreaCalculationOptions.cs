@@ -396,7 +396,7 @@ namespace Jalranix.DrxUi
                 }
             }
         }
-        /// <summary>Constructor's rest: the OK / Cancel / Help buttons (after the Rrx/Brx option dialogs).</summary>
+        /// <summary>Constructor's rest: the OK / Cancel / Help buttons.</summary>
         private void continueConstruction()
         {
             initValidation(OK, Cancel, Help);
@@ -820,8 +820,8 @@ namespace Jalranix.DrxUi
         }
         #endregion
         /// <summary>
-        /// Switches the area calculation standard (after the Rrx/Brx option dialogs): the grid is
-        /// rebuilt from the options of the new standard; cancel or the same standard change nothing.
+        /// Switches the area calculation standard: the grid is rebuilt from the options of the new
+        /// standard; cancel or the same standard change nothing.
         /// </summary>
         private void btnChange_Click(object sender, EventArgs e)
         {

@@ -454,8 +454,7 @@ namespace Jalranix.DrxUi
 
         /// <summary>
         /// After a calculation the dialog's data goes back into the dictionary, the current item
-        /// is remembered as the last one calculated and the dictionary is saved (after the Brx
-        /// family's copy).
+        /// is remembered as the last one calculated and the dictionary is saved.
         /// </summary>
         public virtual void calculationFinished()
         {

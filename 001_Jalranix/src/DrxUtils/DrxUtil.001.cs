@@ -85,8 +85,7 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
-        /// The highest level at or below the height; null when every level is above it (as the Rrx
-        /// family's copy).
+        /// The highest level at or below the height; null when every level is above it.
         /// </summary>
         public static Level getLevelAtHeight(double height)
         {

@@ -6,7 +6,7 @@ namespace Jalranix.DrxUtils
 {
     /// <summary>
     /// Part 001's members of the Drx family's DrxUtilDb: numbered names and the help pages
-    /// (getMaxIndex and showHelpPage after the Rrx family's RrxUtilDb).
+    /// (getMaxIndex and showHelpPage).
     /// </summary>
     public partial class DrxUtilDb
     {

@@ -161,7 +161,7 @@ namespace Jalranix.BrxDataManagers
 
             mOptionsData.CurrentStandard = standard;
             readStandardsXMLFile(mOptionsData);
-            // The options the project holds from an earlier command, as the Drx family reads them.
+            // The options the project holds from an earlier command.
             using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 mOptionsData.getParameters(persistencyContext);

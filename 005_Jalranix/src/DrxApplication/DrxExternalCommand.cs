@@ -117,8 +117,8 @@ namespace Jalranix.DrxApplication
 		}
 
 		/// <summary>
-		/// Whether the commands' transactions drop warnings (after the Rrx family's
-		/// RrxExternalCommand; nothing in the Drx family turns it on).
+		/// Whether the commands' transactions drop warnings (nothing in the Drx family turns it
+		/// on).
 		/// </summary>
 		protected static bool mDisableWarnings = false;
 

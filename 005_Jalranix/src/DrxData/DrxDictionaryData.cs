@@ -25,8 +25,8 @@ namespace Jalranix.DrxData
         }
 
         /// <summary>
-        /// The dictionary named dictionaryName, working on workWithData (after the Brx family's
-        /// copy; the area calculation's dictionaries are made so).
+        /// The dictionary named dictionaryName, working on workWithData (the area calculation's
+        /// dictionaries are made so).
         /// </summary>
         public DrxDictionaryData(string dictionaryName, DrxDictionaryItemData workWithData)
         {

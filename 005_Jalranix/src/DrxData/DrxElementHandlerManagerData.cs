@@ -43,8 +43,8 @@ namespace Jalranix.DrxData
     }
 
     /// <summary>
-    /// The manager of the entry: its cloned-elements handler, else its import manager (after the
-    /// Brx family's copy; the area calculation checks its cloned elements so).
+    /// The manager of the entry: its cloned-elements handler, else its import manager (the area
+    /// calculation checks its cloned elements so).
     /// </summary>
     object Manager
     {

@@ -16,7 +16,7 @@ namespace Jalranix.DrxData
         }
     }
 
-    /// <summary>The body the updater keeps for an element (after RrxUpdaterElementBodyData).</summary>
+    /// <summary>The body the updater keeps for an element.</summary>
     public class DrxUpdaterElementBodyData : DrxUpdaterElementData
     {
         protected DrxBody mBody;

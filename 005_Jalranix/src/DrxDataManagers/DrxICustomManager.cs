@@ -13,8 +13,8 @@ namespace Jalranix.DrxDataManagers
       ResultStatus registerProjectResourceHandler(DrxArray projectResourceHandlerArray);
 
       /// <summary>
-      /// Attaches the standard's own algorithm to a standard algorithm (after the Brx family's
-      /// copy; the area calculation's managers call it).
+      /// Attaches the standard's own algorithm to a standard algorithm (the area calculation's
+      /// managers call it).
       /// </summary>
       ResultStatus createAlgorithm(DrxAlgorithmStandard standardAlgorithm, ref DrxAlgorithmCustom algorithm, int algorithmType);
    }

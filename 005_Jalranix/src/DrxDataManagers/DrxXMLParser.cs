@@ -70,8 +70,7 @@ namespace Jalranix.DrxDataManagers
 			return output;
 		}
 		/// <summary>
-		/// value is left unchanged when the attribute is missing or not an integer (after the Rrx
-		/// family's RrxXMLParser).
+		/// value is left unchanged when the attribute is missing or not an integer.
 		/// </summary>
 		/// <summary>
 		/// value is left unchanged when the attribute is missing or not a number (as the integer

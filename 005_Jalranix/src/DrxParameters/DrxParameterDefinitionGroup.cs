@@ -26,8 +26,8 @@ namespace Jalranix.DrxParameters
         }
 
         /// <summary>
-        /// Groups sort by name; null and other types sort before every group (after the Brx
-        /// family's copy: the area calculation keeps its group among its project resources).
+        /// Groups sort by name; null and other types sort before every group (the area
+        /// calculation keeps its group among its project resources).
         /// </summary>
         public virtual int CompareTo(object obj)
         {

@@ -5,9 +5,8 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUi
 {
     /// <summary>
-    /// Keeps the current dialog and progress dialog and shows the host's task dialogs (written
-    /// after the Rrx family's RrxUiManager and RrxUiManagerBase, with only the members the Drx
-    /// callers use; partial, so another part can add its callers' members).
+    /// Keeps the current dialog and progress dialog and shows the host's task dialogs (partial,
+    /// so another part can add its callers' members).
     /// </summary>
     public partial class DrxUiManager
     {

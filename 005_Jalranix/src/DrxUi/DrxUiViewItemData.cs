@@ -162,7 +162,7 @@ namespace Jalranix.DrxUi
         }
     }
 
-    /// <summary>The rows of the views selection grid (after RrxUiViewItemDataArray).</summary>
+    /// <summary>The rows of the views selection grid.</summary>
     public class DrxUiViewItemDataArray : DrxArray
     {
         public DrxUiViewItemDataArray()

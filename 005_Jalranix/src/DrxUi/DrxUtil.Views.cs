@@ -5,7 +5,7 @@ using Jalranix.DrxEnums;
 
 namespace Jalranix.DrxUtils
 {
-    /// <summary>DrxUtil's view type names (part 005's caller: DrxUiViewItemData), after RrxUtil.getViewTypeAsString.</summary>
+    /// <summary>DrxUtil's view type names.</summary>
     public partial class DrxUtil
     {
         public static string getViewTypeAsString(View view)

@@ -800,8 +800,7 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
-        /// Appends the placed elements whose type is a symbol of family (after the Rrx family's
-        /// copy).
+        /// Appends the placed elements whose type is a symbol of family.
         /// </summary>
         public ResultStatus getElementsOfFamily(Family family, ref ElementArray elements)
         {

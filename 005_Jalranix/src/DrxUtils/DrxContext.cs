@@ -407,7 +407,7 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		/// <summary>
 		/// Makes this context the current one; the context that was current before comes back
-		/// when this one is disposed (after the Rrx family's RrxContext).
+		/// when this one is disposed.
 		/// </summary>
 		void initializations()
 		{

@@ -1,8 +1,7 @@
 namespace Jalranix.DrxUtils
 {
    /// <summary>
-   /// What dialogs are handed to format quantities (after the Rrx family's RrxIFormatQuantityData;
-   /// the Drx callers call none of its members).
+   /// What dialogs are handed to format quantities (the Drx callers call none of its members).
    /// </summary>
    public interface DrxIFormatQuantityData
    {

@@ -28,7 +28,7 @@ namespace Jalranix.DrxUtils
 
 namespace Jalranix.DrxUtils
 {
-    /// <summary>DrxUtil's face lookup (part 005's caller: DrxFullGeometryManager), after the Rrx family's RrxUtil.getFaces.</summary>
+    /// <summary>DrxUtil's face lookup.</summary>
     public partial class DrxUtil
     {
         static void getSolids(GeometryObject pGeoObj, System.Collections.Generic.List<Solid> solids)

@@ -445,8 +445,8 @@ namespace Jalranix.DrxUtils
             }
     
     		/// <summary>
-    		/// Makes the button's image transparent in the colour of the given pixel (after the Brx
-    		/// family's BrxUtil.makeTransparentBitmapButton; the floor area dialog calls it).
+    		/// Makes the button's image transparent in the colour of the given pixel (the floor area
+    		/// dialog calls it).
     		/// </summary>
     		public static ResultStatus makeTransparentBitmapButton(System.Windows.Forms.Button button, int usePixelColorFromX, int usePixelColorFromY)
     		{
@@ -1177,8 +1177,7 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
-        /// A null id counts as invalid, the same as the host's invalid-id marker (after the Brx
-        /// family's copy).
+        /// A null id counts as invalid, the same as the host's invalid-id marker.
         /// </summary>
         public static bool isValidElementId(ElementId elemId)
         {

@@ -359,8 +359,7 @@ namespace Jalranix.BrxData
 			if ( propertyArrayArray == null )
 				return ResultStatus.kInvalidInput;
 
-			// The values are added to the properties the first time the type is shown (context.Add),
-			// as the other families' styles fill theirs.
+			// The values are added to the properties the first time the type is shown (context.Add).
 			bool bAdd = context.Add;
 			propertyArrayArray.beginSetingData( this, bAdd );
 			mSelectionFilter.setDataToDialog( propertyArrayArray, bAdd );

@@ -7,8 +7,8 @@ using Jalranix.BrxData;
 namespace Jalranix.BrxDataManagers
 {
     /// <summary>
-    /// The manager of the computation heights of the levels (as the family's other copy): the
-    /// building book only resets it after each command.
+    /// The manager of the computation heights of the levels: the building book only resets it
+    /// after each command.
     /// </summary>
     public class BrxComputationHeightManager
     {

@@ -5,8 +5,8 @@ namespace Jalranix.DrxData.DrxDeu
 {
   /// <summary>
   /// German floor area data before DIN 277 (2016): the floor area split by the ranges A, B and C
-  /// of DIN 277; the total Area lives on the parent standard data (DrxFloorDataBase). Written
-  /// from its callers, after DrxDeuFloorDataBaseDIN277_2016, which splits by enclosure instead.
+  /// of DIN 277; the total Area lives on the parent standard data (DrxFloorDataBase).
+  /// DrxDeuFloorDataBaseDIN277_2016 splits by enclosure instead.
   /// </summary>
   public class DrxDeuFloorDataBase : DrxCustomData
   {

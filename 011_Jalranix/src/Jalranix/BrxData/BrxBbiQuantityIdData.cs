@@ -705,9 +705,9 @@ namespace Jalranix.BrxData
 		}
 
 		/// <summary>
-		/// Writes the cached state to the model, following the Drx and Rrx copies: a new tag gets
-		/// its anchor and tag instances and its parameters, an existing one has its parameters
-		/// written back; data read from the model and not touched since (kOld) has nothing pending.
+		/// Writes the cached state to the model: a new tag gets its anchor and tag instances and
+		/// its parameters, an existing one has its parameters written back; data read from the
+		/// model and not touched since (kOld) has nothing pending.
 		/// Invalid data (no id or owner, or marked kDelete) has its elements deleted and returns
 		/// kRemoved, so the manager drops it.
 		/// </summary>
