@@ -40,7 +40,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Releases a native kernel object; the stand-in's objects are not natively allocated.
+	/// Releases a kernel object; the kernel keeps its objects for the session, so nothing is freed.
 	/// </summary>
 	internal static unsafe void delete(void* pointer, ulong size)
 	{

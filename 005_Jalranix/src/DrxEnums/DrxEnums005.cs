@@ -1,6 +1,6 @@
 namespace Jalranix.DrxEnums
 {
-   // Enums of the Drx family that part 005 uses and 006's DrxEnums.cs does not hold.
+   // Enums of the Drx family that part 005 uses.
 
    public enum UpdateStatus
    {

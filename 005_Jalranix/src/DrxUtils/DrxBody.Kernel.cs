@@ -222,7 +222,7 @@ namespace Jalranix.DrxUtils
             return ResultStatus.kOk;
         }
 
-        /// <summary>Joins the faces into the body (the stand-in's faces already share their corners).</summary>
+        /// <summary>Joins the faces into the body (its faces share their corners already): kInvalidData without a body.</summary>
         protected unsafe ResultStatus stitchFacesTolerant(object faces, Body* pBody)
         {
             if (pBody == null)

@@ -9,8 +9,7 @@ namespace Jalranix.RrxDataManagers
 {
     /// <summary>
     /// Keeps the quantity ids (QIDs) of the project, read from the quantity-id tag instances, and
-    /// the tag families they use. Holds only what its callers use so far; partial so the room book
-    /// can add its own share.
+    /// the tag families they use. The room book adds its own members (RrxQuantityIdManager.RoomBook.cs).
     /// </summary>
     public partial class RrxQuantityIdManager : IDisposable
     {

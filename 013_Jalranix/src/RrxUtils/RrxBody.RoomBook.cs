@@ -1,6 +1,6 @@
 //============================================================================//
 // Members of RrxBody that the room book's algorithms call. They work on the body's solid (solid
-// mode), as RrxBody.Lost.cs does.
+// mode), as RrxBody.Kernel.cs does.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

@@ -373,7 +373,7 @@ namespace Jalranix.RrxUtils
             return new List<UV>(edge.TessellateOnFace(face));
         }
 
-        /// <summary>Joins the faces into the body (the stand-in's faces already share their corners); marks the bridges.</summary>
+        /// <summary>Joins the faces into the body (its faces share their corners already); marks the bridges.</summary>
         protected unsafe ResultStatus stitchFacesTolerant(RrxArray faces, AModeler.Body* pBody)
         {
             return pBody == null ? ResultStatus.kInvalidData : setBodyBridges(pBody);

@@ -5,7 +5,7 @@ using Jalranix.BrxData;
 using Jalranix.BrxUtils;
 
 /// <summary>
-/// Module-level state and helpers that Module1's callers use.
+/// The schedule filter dialog's check flags and the width of a stair run.
 /// </summary>
 internal partial class Module1
 {
