@@ -124,9 +124,11 @@ namespace Jalranix.DrxApplication
                         // iterations, so a failed lookup can reuse the previous subgroup's data.
                         ResultStatus rs = DrxRoomGroupManager.instance().getRoomGroupData(room, ref roomGroupData2);
 
-                        // The status from a subgroup is overwritten by the later computeRoomDatas
+                        // A failing status from a subgroup is kept over the later computeRoomDatas
                         // result.
-                        returnStatus = _updateGroupTag(room, roomGroupData2);
+                        ResultStatus subStatus = _updateGroupTag(room, roomGroupData2);
+                        if (subStatus != ResultStatus.kOk)
+                            returnStatus = subStatus;
                     }
 
                 }
@@ -138,7 +140,9 @@ namespace Jalranix.DrxApplication
                     drxC.CalculationUsage = CalculationUsage.kForAreaCalculation;
                     drxC.UpdateHeightUnderRoof = YesNo.kYes;
 
-                    returnStatus = DrxRoomManager.instance().computeRoomDatas(drxC, roomsToCompute);
+                    ResultStatus computeStatus = DrxRoomManager.instance().computeRoomDatas(drxC, roomsToCompute);
+                    if (returnStatus == ResultStatus.kOk)
+                        returnStatus = computeStatus;
                 }
             }
 
