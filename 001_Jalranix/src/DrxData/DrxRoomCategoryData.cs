@@ -150,7 +150,8 @@ namespace Jalranix.DrxData {
                 msName = dataObj.msName;
                 mCategory = dataObj.mCategory;
                 mAccountability = dataObj.mAccountability;
-                // The type field is not copied, so a copy keeps its own room assignment type.
+                // The room assignment type is copied as well.
+                mType = dataObj.mType;
                 msRoomGroupName = dataObj.msRoomGroupName;
                 mComments = dataObj.mComments;
             }
