@@ -73,9 +73,9 @@ namespace Jalranix.DrxData
             {
                 return 1;
             }
-            // Exact type only: a subclass instance falls to the else branch and is passed whole to
-            // the wall id's own CompareTo.
-            if (obj.GetType() == typeof(DrxWallOpeningData))
+            // Any wall opening data, subclasses included, compares by wall id; other objects are
+            // passed whole to the wall id's own CompareTo.
+            if (obj is DrxWallOpeningData)
             {
                 return mWallId.CompareTo(((DrxWallOpeningData)obj).mWallId);
             }
