@@ -418,8 +418,8 @@ namespace Jalranix.DrxDataManagers
                 if (mContext.FloorAreaCalculationType ==
                                     FloorAreaCalculationType.kForEdit)
                 {
-                    // One entry per level, keyed by Level.UniqueId. The dictionary is shared by
-                    // the GFA, CFA and NFA sections below.
+                    // One entry per level, keyed by Level.UniqueId. The GFA, CFA and NFA sections
+                    // below fill it in turn; the CFA and NFA sections clear it first.
                     Dictionary<string, object> levelAreaDico = new Dictionary<string, object>();
 
                     DrxFloorAreaGFAData sampleGfaData = null;
@@ -569,6 +569,7 @@ namespace Jalranix.DrxDataManagers
 
                         //Reset the current formulae
                         floorData.CFAFormulaData.removeAll();
+                        levelAreaDico.Clear();
 
                         //Retain all the things we need about the GFA
                         for (int x = 0; x < floorData.GFASelectionData.size(); ++x)
@@ -695,6 +696,7 @@ namespace Jalranix.DrxDataManagers
 
                         //Reset the current formulae
                         floorData.NFAFormulaData.removeAll();
+                        levelAreaDico.Clear();
 
                         //Retain all the things we need about the GFA
                         for (int x = 0; x < floorData.GFASelectionData.size(); ++x)
