@@ -93,11 +93,10 @@ namespace Jalranix.DrxDataManagers
             }
             catch (Exception)
             {
-
+                return ResultStatus.kFail;
             }
 
-            // Reads detailCurve back through ref. A non-null value passed in by the caller also
-            // passes this check.
+            // Reads detailCurve back through ref; here it holds the curve just created.
             DetailCurve detCurve = detailCurve;
             if (detCurve == null)
                 return ResultStatus.kInvalidInput;
