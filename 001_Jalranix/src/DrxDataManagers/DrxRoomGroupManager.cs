@@ -1091,7 +1091,10 @@ namespace Jalranix.DrxDataManagers
             roomGroupData.LivingArea = srgData.LivingArea + roomGroupData.LivingArea;
             DrxUtil.getLevel(elem, true, ref level);
               
-            srgData.Level = level.Name;   //value for level in svd for room_group should be that is the level determined by the level data
+            if (level != null)
+            {
+               srgData.Level = level.Name;   //value for level in svd for room_group should be that is the level determined by the level data
+            }
                                           //element level is visible from all levels         
             srgData.Element = elem;
          }
