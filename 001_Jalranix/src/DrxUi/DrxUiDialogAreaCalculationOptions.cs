@@ -569,15 +569,15 @@ namespace Jalranix.DrxUi
                             um.showTaskDialog_Instruction(um.getCurrentDialog(),
                                                           rm.getString("TaskDialog_Title_Discard_Manual_Settings"),
                                                           rm.getString("TaskDialog_Warning_Discard_Manual_Settings"),
-                                                          TaskDialogButtons.kNo | TaskDialogButtons.kCancel);
+                                                          TaskDialogButtons.kYes | TaskDialogButtons.kNo | TaskDialogButtons.kCancel);
                         // The flag is set before the answer is evaluated, so the re-entrant
                         // CheckedChanged raised below resets it to false again.
                         mbWarningDialogShown = true;
                         // Answering No sets the check box back to checked; that raises
                         // CheckedChanged, which clears the flag and runs this check again, and the
-                        // check then returns at once because the box is checked. Cancel leaves the
-                        // box unchecked.
-                        if(TaskDialogButtons.kNo == result)
+                        // check then returns at once because the box is checked. Cancel does the
+                        // same; only Yes leaves the box unchecked.
+                        if(TaskDialogButtons.kNo == result || TaskDialogButtons.kCancel == result)
                         {
                             chkPreserve.Checked = true;
                             rs = ResultStatus.kNotModified;
