@@ -850,7 +850,7 @@ namespace Jalranix.DrxUi
                 grdGroups.PropertyArrayArray.setCurrentRowByIndex(row);
                 groupSelectionData = grdGroups.PropertyArrayArray.getCurrentData(mRoomGroupSelectionData) as DrxRoomGroupSelectionData;
                 if (groupSelectionData == null)
-                    return;
+                    continue;
                 toggleGroupRooms(groupSelectionData.RoomGroup, @checked);
             }
             // restore selected room grid row
