@@ -649,7 +649,7 @@ namespace Jalranix.DrxUi
       getDataFromDialog();
       {
         // Get the UseView from the drop down list
-        if (cbUseView.SelectedIndex < mViews.Count)
+        if (cbUseView.SelectedIndex >= 0 && cbUseView.SelectedIndex < mViews.Count)
         {
           UseView = mViews[cbUseView.SelectedIndex];
         }
