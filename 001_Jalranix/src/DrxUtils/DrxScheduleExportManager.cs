@@ -18,8 +18,8 @@ namespace Jalranix.DrxUtils
 
         public DrxScheduleExportManager()
 	    {
-		    // Ten slots, indexes 0 through 9. Flags are set and read by type position, so more
-		    // than ten material types would go past the end.
+		    // Ten slots, indexes 0 through 9. Flags are set and read by type position, and the
+		    // list grows when there are more than ten material types.
 		    for(uint iPos = 0 ; iPos <=  9 ; ++iPos)
 			    mChecked3DViewByType.Add (false);
         }
@@ -80,6 +80,8 @@ namespace Jalranix.DrxUtils
 		            if(pFamilyType != null)
 		            {
 			            bool lb3DViewActived = get3DViewParameterFromType(pFamilyType);
+			            while (mChecked3DViewByType.Count <= i)
+				            mChecked3DViewByType.Add(false);
 
 			            // On start, the earlier state is stored and 3D view is enabled only where
 			            // it was off. On end, only types that were off before are switched back,
