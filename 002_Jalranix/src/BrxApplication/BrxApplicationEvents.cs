@@ -105,6 +105,7 @@ namespace Jalranix.BrxApplication
             // be cached across events.
             FailuresAccessor fa = args.GetFailuresAccessor(); //may need to call this function repeatedly
             IList<FailureMessageAccessor> failures = fa.GetFailureMessages();
+            bool resolvedError = false;
 
             foreach (FailureMessageAccessor f in failures)
             {// See what we receive is a warning.
@@ -121,12 +122,14 @@ namespace Jalranix.BrxApplication
                     // failure that has no resolution can make this call throw.
                     fa.ResolveFailure(f);
                     args.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
+                    resolvedError = true;
                 }
             }
 
-            // This final call overwrites any ProceedWithCommit set inside the loop, so the handler
-            // always reports Continue once it has gone through the failures.
-            args.SetProcessingResult(FailureProcessingResult.Continue);
+            // Continue is reported only when no error was resolved, so a ProceedWithCommit set
+            // inside the loop is kept.
+            if (!resolvedError)
+                args.SetProcessingResult(FailureProcessingResult.Continue);
         }
 
         /// <summary>
