@@ -393,8 +393,8 @@ namespace Jalranix.BrxData
 
 		/// <summary>
 		/// Resolves the cached definition on first use. It finds the group named after the
-		/// dictionary, then finds or adds the definition of that name on the project information
-		/// category.
+		/// dictionary, then finds the definition of that name on the project information
+		/// category; the group and definition are added only when bCreateIfNotExist is true.
 		/// </summary>
 		public ResultStatus checkParameterDefinition(bool bCreateIfNotExist)
 		{
@@ -414,14 +414,14 @@ namespace Jalranix.BrxData
 
 				BrxParameterDefinitionGroup group = parameterDefinitionGroupArray.getGroupByName(
 					msDictionaryName,
-					true);
+					bCreateIfNotExist);
 				if (group == null)
 				{
 					return ResultStatus.kInvalidInput;
 				}
 
 				BrxParameterDefinition parameterDefinition = mParameterDefinitionGroupArray.ParameterDefinitionArray.getParameterDefinitionByName(msDictionaryName);
-				if (parameterDefinition == null)
+				if (parameterDefinition == null && bCreateIfNotExist)
 				{
 					resultStatus = mParameterDefinitionGroupArray.ParameterDefinitionArray.addParameterDefinitionExtended(
 						msDictionaryName,
