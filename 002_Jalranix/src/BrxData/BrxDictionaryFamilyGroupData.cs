@@ -128,8 +128,12 @@ namespace Jalranix.BrxData
             {
                 if (mFamilyDictionaries.getAt(i) is BrxDictionaryFamilyTypeData dictFamily)
                 {
-                    // Every family is saved, but only the last family's result is returned.
-                    result = dictFamily.save();
+                    // Every family is saved, and the first failure is returned.
+                    ResultStatus familyResult = dictFamily.save();
+                    if (result == ResultStatus.kOk)
+                    {
+                        result = familyResult;
+                    }
                 }
             }
 
@@ -327,8 +331,10 @@ namespace Jalranix.BrxData
                     typeName = getActiveFamilyDictionary().msDefaultItemName;
                     if (mDictionaryItems.get(typeName, -2) == null)
                     {
-                        // This fallback returns without restoring the previous active family.
-                        return mDictionaryItems.getAt(0) as BrxDictionaryItemData;
+                        // This fallback also restores the previous active family.
+                        BrxDictionaryItemData firstItem = mDictionaryItems.getAt(0) as BrxDictionaryItemData;
+                        changeActiveFamilyDictionary(oldFamDict);
+                        return firstItem;
                     }
                 }
 
