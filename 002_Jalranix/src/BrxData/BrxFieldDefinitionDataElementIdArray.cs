@@ -238,9 +238,13 @@ namespace Jalranix.BrxData
 									// above skips it, yet the not-set state and the read-only and
 									// availability checks still come from the quantity's own
 									// field.
-									brxQuantityData = (BrxQuantityData)context.ExtraData;
-									brxFieldDataElementIdArray = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataElementIdArray;
-									if (brxFieldDataElementIdArray == null)
+									brxQuantityData = context.ExtraData as BrxQuantityData;
+									brxFieldDataElementIdArray = null;
+									if (brxQuantityData != null && this.mnDataIndex < brxQuantityData.FieldArray.Count)
+									{
+										brxFieldDataElementIdArray = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataElementIdArray;
+									}
+									if (brxFieldDataElementIdArray == null && !(context.DefaultData || context.DataNotAvailable))
 									{
 										result = ResultStatus.kInvalidInput;
 										return result;
@@ -250,7 +254,7 @@ namespace Jalranix.BrxData
 									// placeholder instead of its formatted ids; the assignment
 									// inside the condition captures the placeholder for the branch
 									// below.
-									if (brxFieldDataElementIdArray.ValueNotSet && (defaultValue = this.mUiShowWhenValueNotSet) != null)
+									if (brxFieldDataElementIdArray != null && brxFieldDataElementIdArray.ValueNotSet && (defaultValue = this.mUiShowWhenValueNotSet) != null)
 									{
 										BrxStringResource brxStringResource = defaultValue as BrxStringResource;
 										if (brxStringResource != null)
@@ -268,7 +272,7 @@ namespace Jalranix.BrxData
 									}
 									else
 									{
-										bool isNull = context.DataNotAvailable || isUiNotAvailable(brxQuantityData);
+										bool isNull = context.DataNotAvailable || (brxQuantityData != null && isUiNotAvailable(brxQuantityData));
 										brxPropertyParameters.setStringValue(strData, context.Add, isUiReadOnly(brxQuantityData, context), isNull);
 									}
 									BrxPropertyBase.setPropertyValue(this.mName.StringValue, brxPropertyArray, brxPropertyParameters);
