@@ -64,7 +64,7 @@ namespace Jalranix.BrxData
                 this.mTypeName = type.Name;
             }
 
-            if (elem.OwnerViewId != null)
+            if (elem.OwnerViewId != null && elem.OwnerViewId != ElementId.InvalidElementId)
             {
                 view = BrxElementId.getElement(elem.OwnerViewId) as View;
             }
@@ -146,7 +146,7 @@ namespace Jalranix.BrxData
             }
 
             View view = null;
-            if (elem.OwnerViewId != null)
+            if (elem.OwnerViewId != null && elem.OwnerViewId != ElementId.InvalidElementId)
             {
                 view = BrxElementId.getElement(elem.OwnerViewId) as View;
             }
