@@ -263,13 +263,13 @@ namespace Jalranix.BrxData
         }
         /// <summary>
         /// Resets every working-family dictionary. Working-family entries are added only when fewer
-        /// are stored than the count, and then one for each slot that has a default family name.
-        /// Slot i is given Id i.
+        /// are stored than the count, and then one for each slot that has a default family name and
+        /// no entry yet. Slot i is given Id i.
         /// </summary>
         public ResultStatus checkWorkingFamilies()
         {
-            // This is decided once before the loop, so a partly filled list is topped up from the
-            // start and can gain duplicate slots.
+            // This is decided once before the loop; a partly filled list is topped up only with the
+            // slots it does not hold yet.
             bool bAddToWorkingFamilies = (mWorkingFamilies.size() < getWorkingFamiliesCount());
             
             BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project);
@@ -286,7 +286,7 @@ namespace Jalranix.BrxData
                 {
                     dictionaryFamilyGroupData.reset();
                 }
-                if (bAddToWorkingFamilies == true)
+                if (bAddToWorkingFamilies == true && hasWorkingFamily(i) == false)
                 {
                     BrxWorkingFamilyData workingFamilyData = new BrxWorkingFamilyData();
                     if (workingFamilyData != null && projectResourceManager != null)
@@ -537,6 +537,19 @@ namespace Jalranix.BrxData
             // Returns null before setting the flag when the slot has no working-family entry.
             workingFamilyData.IsLoaded = true;
             return dictionaryData;
+        }
+
+        private bool hasWorkingFamily(int workingFamilyId)
+        {
+            for (int j = 0; j < mWorkingFamilies.size(); j++)
+            {
+                BrxWorkingFamilyData data = mWorkingFamilies.getAt(j) as BrxWorkingFamilyData;
+                if (data != null && data.Id == workingFamilyId)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
         #endregion
 
