@@ -158,8 +158,8 @@ namespace Jalranix.BrxData
         public override object clone()
         {
             // The base clone uses createNew and copyFrom, so the copy may already hold custom
-            // data. Entries are then matched by type, and the first entry of a given type receives
-            // the values.
+            // data. Entries are then matched by type, and the n-th entry of a given type receives
+            // the values of the n-th source entry of that type.
             BrxStandardData iterator = base.clone() as BrxStandardData;
             if (null == iterator)
             {
@@ -173,7 +173,14 @@ namespace Jalranix.BrxData
                     int nType = customData.Type;
                     // If the clone has no custom data of that type, the source entry is skipped
                     // rather than added.
-                    BrxCustomData customDataNew = iterator.getCustomData(null, nType);
+                    int nOccurrence = 0;
+                    for (int j = 0; j < i; j++)
+                    {
+                        BrxCustomData customDataPrevious = mCustomDataArray.getAt(j) as BrxCustomData;
+                        if (null != customDataPrevious && customDataPrevious.Type == nType)
+                            nOccurrence++;
+                    }
+                    BrxCustomData customDataNew = getCustomDataOccurrence(iterator.mCustomDataArray, nType, nOccurrence);
                     if (null != customDataNew)
                     {
                         customDataNew.copyFrom(customData, -1);
@@ -182,6 +189,17 @@ namespace Jalranix.BrxData
                 }
             }
             return iterator;
+        }
+
+        private static BrxCustomData getCustomDataOccurrence(BrxArray array, int dataType, int occurrence)
+        {
+            for (int i = 0; i < array.size(); i++)
+            {
+                BrxCustomData customData = array.getAt(i) as BrxCustomData;
+                if (null != customData && customData.Type == dataType && occurrence-- == 0)
+                    return customData;
+            }
+            return null;
         }
 
         /// <summary>
