@@ -177,7 +177,11 @@ namespace Jalranix.BrxData
         /// <returns>Unique data id, if one exists</returns>
         public virtual Object getDataId(int context)
         {
-            // Throws if no element id has been set.
+            // Returns null if no element id has been set.
+            if (mElementId == null)
+            {
+                return null;
+            }
             return(mElementId.IntegerValue);
         }
 
