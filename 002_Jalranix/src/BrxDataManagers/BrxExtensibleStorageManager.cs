@@ -296,7 +296,7 @@ namespace Jalranix.BrxDataManagers
             // If the element has no entity for this schema, InvalidParameter is returned and bytes
             // is left unchanged.
             Entity entity = storageElem.GetEntity(schema);
-            if (entity == null)
+            if (entity == null || !entity.IsValid())
             {
                 return ResultStatus.kInvalidInput;
             }
