@@ -348,6 +348,7 @@ namespace Jalranix
                     if (result == ResultStatus.kOk)
                     {
                         this.mdValue = 0.0;
+                        this.mbValueNotSet = false;
                         int nModifiedIndex = 0;
                         bool bIsFieldOverride = quantityData.ModifiedFields.find((int)this.mParentFieldDefinitionData.DataField, 0, ref nModifiedIndex);
                         BrxQuantityData mainChildData = null;
@@ -403,8 +404,8 @@ namespace Jalranix
                         }
                         // The parent is left unwritten only when the total is below 1E-07 and some
                         // child had no data. A positive total is written even though a child was
-                        // missing. mbValueNotSet stays true after a skip, so later calls on this
-                        // object can carry it over.
+                        // missing. mbValueNotSet stays true after a skip until the next call on
+                        // this object clears it.
                         if (!(this.mdValue < 1E-07) || !this.mbValueNotSet)
                         {
                             result = this.setCalculatedValue(bIsFieldOverride, mainChildData, quantityData, context);
