@@ -88,7 +88,7 @@ namespace Jalranix.BrxGeometry
     }
 
     /// <summary>
-    /// A wrapper without a curve always sorts first, even against another empty wrapper. The
+    /// A wrapper without a curve sorts first and equals another empty wrapper. The
     /// argument may be a BrxCurve or a bare Revit curve.
     /// </summary>
     public virtual int  CompareTo(object obj)
@@ -98,7 +98,7 @@ namespace Jalranix.BrxGeometry
       BrxCurve curve = obj as BrxCurve;
 
       if (this.mCurve == null)
-        return -1;
+        return (curve != null && curve.mCurve == null) ? 0 : -1;
 
       if (curve != null)
         revitCurve = curve.mCurve;
