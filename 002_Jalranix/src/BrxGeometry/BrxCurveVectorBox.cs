@@ -64,12 +64,12 @@ namespace Jalranix.BrxGeometry
 		}
 
 		/// <summary>
-		/// Shares the curve and vector references with the source box rather than cloning them; the
-		/// cached geometry and points are cleared and not copied.
+		/// Clones the source box's curve and shares its vector reference; the cached geometry and
+		/// points are cleared and not copied.
 		/// </summary>
 		public void copyFrom(BrxCurveVectorBox box)
 		{
-			this.mCurve = box.mCurve;
+			this.mCurve = box.mCurve != null ? box.mCurve.Clone() : null;
 			this.mVector = box.mVector;
 			this.mbCollectGeometry = box.mbCollectGeometry;
 			object value;
