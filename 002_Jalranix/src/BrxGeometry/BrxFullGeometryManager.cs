@@ -284,7 +284,7 @@ namespace Jalranix.BrxGeometry
                     // Parameter of the line's crossing with the plane Z = zHeight. For a line from
                     // Z 0 to Z 10 and zHeight 4, dotProd is 10 and prmt is 0.4. Evaluate is called
                     // with true, so prmt is read as a normalized parameter.
-                    prmt = -(XYZ.BasisZ.DotProduct(planePt - endPt0) / dotProd);
+                    prmt = XYZ.BasisZ.DotProduct(planePt - endPt0) / dotProd;
                 }
 
                 // Lines that are nearly horizontal, or whose crossing falls on or beyond an end
@@ -341,7 +341,7 @@ namespace Jalranix.BrxGeometry
                     XYZ pt0 = new XYZ(endPt0.X, endPt0.Y, zHeight);
                     pt0 += (nProjXY * dist);
                     XYZ pt1 = new XYZ(endPt1.X, endPt1.Y, zHeight);
-                    pt1 += (nProjXY * dist);
+                    pt1 += (nProjXY * (Math.Tan(nArc.AngleTo(nProjXY)) * (endPt1.Z - zHeight)));
                     Line ln = Line.CreateUnbound(pt0, pt1);
 
                     irArray = null;
