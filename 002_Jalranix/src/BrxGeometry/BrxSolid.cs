@@ -1586,17 +1586,17 @@ namespace Jalranix.BrxGeometry
 
               if (null != oGeo)
               {
-                oGeo.GetEnumerator();
+                var oIt2 = oGeo.GetEnumerator();
 
-                if (oIt.MoveNext())
+                if (oIt2.MoveNext())
                 {
-                  while (bMatched)
+                  while (!bMatched)
                   {
                     bRes = true;
 
                     bMatched = true;
 
-                    if (!oIt.MoveNext())
+                    if (!oIt2.MoveNext())
                       break;
                   }
                 }
