@@ -111,11 +111,15 @@ namespace Jalranix.BrxGeometry
         }
 
         /// <summary>
-        /// Unlike the other members this does not check for a null solid.
+        /// Like the other members this checks for a null solid.
         /// </summary>
         public ResultStatus drawSolid(Jalranix.BrxUtils.Colors color)
         {
-            return mSolid.drawSolid(color);
+            BrxSolid solid = mSolid;
+            if (solid == null)
+                return ResultStatus.kFail;
+
+            return solid.drawSolid(color);
         }
 
         public BrxBoundingBoxXYZ BoundingBox
