@@ -357,9 +357,9 @@ namespace Jalranix.BrxParameters
             // In this case exit, no more calls are required.
             if (retVal == ResultStatus.kOk && mnBufferLength == 0)
             {
-                // An empty stored value counts as success. Blocks stay enabled, so a later
-                // endGetParameters will still look for a block end.
-                mbBlocksEnabled = true;
+                // An empty stored value counts as success. Blocks are disabled, so a later
+                // endGetParameters does not look for a block end.
+                mbBlocksEnabled = false;
                 return ResultStatus.kOk;
             }
 
