@@ -221,7 +221,7 @@ namespace Jalranix.BrxParameters
 				if ( nIndex < mParameterDefinitionArray.Count ) 
 				{
 					// Falls back to the shared definition, which creates the parameter in the
-					// document when the name lookup found nothing.
+					// document when the name lookup found nothing and creation is allowed.
 					if ( parameter == null ) 
 					{
 						// here is where the definition actually gets stored in the document, whenever we retrieve a new extended parameter
@@ -229,7 +229,7 @@ namespace Jalranix.BrxParameters
 						if ( parameterDefinitionShared == null )
 							return null;
 
-						parameterDefinitionShared.getParameter(mElement, true, ref parameter);
+						parameterDefinitionShared.getParameter(mElement, bCreateIfNotExist, ref parameter);
 					}
 				}
 			}
