@@ -349,7 +349,7 @@ namespace Jalranix.BrxParameters
                     {
                         continue;
                     }
-                    BrxParameterData pd = this.get(p.Definition.Name) as BrxParameterData;
+                    BrxParameterData pd = (p.Definition == null) ? null : this.get(p.Definition.Name) as BrxParameterData;
                     if (pd == null)
                     {
                         continue;
@@ -475,6 +475,10 @@ namespace Jalranix.BrxParameters
             }
             else
             {
+                if (mObj.mGuid != System.Guid.Empty)
+                {
+                    return 1;
+                }
                 if (this.mBuiltInParameter != BuiltInParameter.INVALID)
                 {
                     BuiltInParameter thisBuiltInParameter = this.mBuiltInParameter;
