@@ -365,9 +365,9 @@ namespace Jalranix.BrxUtils
             {
                 mUIDocument = application.ActiveUIDocument;
                 mUIApplication = application;
-                // Reads the active document through ActiveUIDocument, which throws if no document
+                // Reads the active document through ActiveUIDocument; it stays null if no document
                 // is open.
-                mDocument = application.ActiveUIDocument.Document;
+                mDocument = mUIDocument != null ? mUIDocument.Document : null;
                 Autodesk.Revit.ApplicationServices.Application app = application.Application;
                 if (app != null)
                     mApplication = app;
