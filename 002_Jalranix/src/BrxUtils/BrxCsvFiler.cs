@@ -165,9 +165,8 @@ namespace Jalranix.BrxUtils
         {
             get
             {
-                // Fewer than six rows counts as empty, so a filer holding five rows still reports
-                // true.
-                if (mContent.Count < 6)
+                // Only a filer holding no rows counts as empty.
+                if (mContent.Count == 0)
                 {
                     return true;
                 }
