@@ -433,8 +433,9 @@ namespace Jalranix.BrxUtils
     {
       this.mTypes.Clear();
       this.mFlags.setAllFlags(false);
-      // An internal family has no file to reload from, so its family reference survives a reset.
-      if (this.isInternalFamily)
+      // An internal family has no file to reload from, so its family reference survives a reset
+      // while the element is still valid.
+      if (this.isInternalFamily && this.mFamily != null && BrxUtil.isValidElement(this.mFamily))
         return;
       this.mFamily = (Autodesk.Revit.DB.Family) null;
     }
