@@ -39,7 +39,7 @@ namespace Jalranix.BrxUtils
             rt = elem.Document.GetElement(rtId) as RoofType;
 
             if (rt == null)
-                return true;
+                return false;
 
             return rt.GetCompoundStructure() != null;
         }
