@@ -78,6 +78,8 @@ namespace Jalranix.BrxUtils
                     else
                     {
                         var line = locCurve.Curve as Line;
+                        if (null == line)
+                            return ResultStatus.kNotFound;
                         // For a straight wall, Q is the wall-plane normal (diagonal crossed with
                         // the wall direction) and N is the in-plane direction square to the wall
                         // line. With the wall along X and the diagonal (2,0,3), Q is (0,3,0) and N
