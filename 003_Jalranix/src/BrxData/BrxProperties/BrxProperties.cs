@@ -327,9 +327,9 @@ namespace Jalranix.BrxData.BrxProperties
                     }
                     // In list multi-edit, a record whose value differs from the shown one turns
                     // the shared value into the "multiple" marker, both current and initial. This
-                    // is done only once, while it is not yet the marker and the value is not
-                    // already stored.
-                    if ((!BrxPropertyValue.isValueMultiple(newPropertyValue.ValueCurrent)) && (!this.mValues.contains(newPropertyValue)))
+                    // is done only once, while it is not yet the marker and the new value differs
+                    // from the shown one.
+                    if ((!BrxPropertyValue.isValueMultiple(newPropertyValue.ValueCurrent)) && (newPropertyValue.CompareTo(propertyParams.Value) != 0))
                     {
                         newPropertyValue.ValueCurrent = BrxPropertyValue.getValueMultiple();
                         newPropertyValue.ValueInitial = BrxPropertyValue.getValueMultiple();
@@ -485,8 +485,7 @@ namespace Jalranix.BrxData.BrxProperties
                 return ResultStatus.kNullReference;
             }
             // Grid event notifications are suspended so that writing the cell does not re-enter
-            // validation. Some early returns below skip the restore, which leaves notifications
-            // suspended.
+            // validation. They are restored before returning once suspended.
             BrxIPropertyGrid gridControl = this.mParent.Parent.DataGridView as BrxIPropertyGrid;
             if (gridControl != null)
             {
@@ -546,6 +545,10 @@ namespace Jalranix.BrxData.BrxProperties
             {
                 if (this.mControl == null)
                 {
+                    if (gridControl != null)
+                    {
+                        gridControl.restoreEventNotifications();
+                    }
                     return ResultStatus.kNullReference;
                 }
                 // Outside a grid, only string values reach the control's Text. Other types are
@@ -760,6 +763,7 @@ namespace Jalranix.BrxData.BrxProperties
                             }
                             // properties is null when the sender was not a BrxIPropertyGrid.
                             properties.setCurrentRowByIndex(rowIndex);
+                            propertyValue = this.Value;
                         }
                         if (cellEventArgs != null)
                         {
