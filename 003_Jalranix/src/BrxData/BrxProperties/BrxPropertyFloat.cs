@@ -46,7 +46,9 @@ namespace Jalranix.BrxData.BrxProperties
             ret = validateAndConvert(value, context, ref  converted);
             // Both the range check and a numeric result are required. If either fails, the control
             // is reset to the stored value so the rejected edit does not stay visible.
-            if (ret != ResultStatus.kOk || convertObjectToFloat(converted, ref  f2) != ResultStatus.kOk)
+            if (ret == ResultStatus.kOk)
+                ret = convertObjectToFloat(converted, ref  f2);
+            if (ret != ResultStatus.kOk)
             {
                 //restore the current value on the control
                 setValueToControl(instVal.ValueCurrent, context);
