@@ -183,6 +183,10 @@ namespace Jalranix.BrxData.BrxProperties
       //
       // Set value current in control.
       //
+      if ( valueEntry.ValueCurrent == null )
+      {
+        return ResultStatus.kNullReference;
+      }
       if ( valueEntry.ValueCurrent.GetType() != typeof(BrxComparableObject) )
       {
         // We don't have a comparable object, create one.
@@ -687,7 +691,7 @@ namespace Jalranix.BrxData.BrxProperties
               ++i;
             }
           }
-          else if ( BrxPropertyValue.isValueMultiple( DataSource.getAt( 0 ) ) )
+          else if ( isFirstEntryValueMultiple( ) )
           {
             // Selection has changed, remove multiple value entry from data source and dropdown.
             DataSource.removeAt( 0 );
@@ -708,7 +712,7 @@ namespace Jalranix.BrxData.BrxProperties
           {
             getDataSource( bAddValueMultiple );
           }
-          else if ( DataSource.size( ) > 0 && BrxPropertyValue.isValueMultiple( DataSource.getAt( 0 ) ) )
+          else if ( isFirstEntryValueMultiple( ) )
           {
             // Selection has changed, remove multiple value entry from data source and dropdown.
             DataSource.removeAt( 0 );
@@ -731,15 +735,37 @@ namespace Jalranix.BrxData.BrxProperties
       valueEntry = Value;
       if ( valueEntry != null )
       {
-        // The multiple-value marker is appended to DataSource only when requested and the current
-        // value is the multiple-value marker.
-        if ( bAddValueMultiple && BrxPropertyValue.isValueMultiple( valueEntry.ValueCurrent ) )
+        // The multiple-value marker is placed first in DataSource only when requested, the current
+        // value is the multiple-value marker and the marker is not already there.
+        if ( bAddValueMultiple && BrxPropertyValue.isValueMultiple( valueEntry.ValueCurrent ) &&
+             !isFirstEntryValueMultiple( ) )
         {
           compareValue = new BrxComparableObject( mValidationArray, BrxPropertyValue.getValueMultiple( ));
+          int count = DataSource.size( );
+          IComparable[] existing = new IComparable[count];
+          for ( int k = 0; k < count; ++k )
+          {
+            existing[k] = DataSource.getAt( k );
+          }
+          DataSource.removeAll( );
           DataSource.add( compareValue );
+          for ( int k = 0; k < count; ++k )
+          {
+            DataSource.add( existing[k] );
+          }
         }
         GC.KeepAlive( this );
       }
+    }
+
+    //
+    // Whether the first entry of DataSource is the multiple-value marker. Entries are comparable
+    // objects, so the marker is looked for in the wrapped value.
+    //
+    protected bool isFirstEntryValueMultiple( )
+    {
+      BrxComparableObject firstEntry = DataSource.getAt( 0 ) as BrxComparableObject;
+      return firstEntry != null && BrxPropertyValue.isValueMultiple( firstEntry.Value );
     }
     #endregion
 
