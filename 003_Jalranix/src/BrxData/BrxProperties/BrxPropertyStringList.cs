@@ -427,7 +427,7 @@ namespace Jalranix.BrxData.BrxProperties
 							}
 						}
 					}
-					else if (BrxPropertyValue.isValueMultiple(mDataSource[0]))
+					else if (mDataSource.Count > 0 && BrxPropertyValue.isValueMultiple(mDataSource[0]))
 					{
 						mDataSource.RemoveAt(0);
 						comboBox.Items.RemoveAt(0);
@@ -469,12 +469,12 @@ namespace Jalranix.BrxData.BrxProperties
 		}
 
 		/// <summary>
-		/// Builds the choices once, only while no source exists and a value is present: an optional
+		/// Builds the choices only while the source is missing or empty and a value is present: an optional
 		/// multiple-values marker first, then the non-null string entries in order.
 		/// </summary>
 		protected void getDataSource(bool bAddValueMultiple)
 		{
-			if (mDataSource == null && Value is BrxPropertyValue brxPropertyValue && (mDataSource = new ArrayList()) != null)
+			if ((mDataSource == null || mDataSource.Count == 0) && Value is BrxPropertyValue brxPropertyValue && (mDataSource = mDataSource ?? new ArrayList()) != null)
 			{
 				if (bAddValueMultiple && BrxPropertyValue.isValueMultiple(brxPropertyValue.ValueCurrent))
 				{
