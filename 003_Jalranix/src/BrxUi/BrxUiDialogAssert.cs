@@ -301,6 +301,7 @@ namespace Jalranix.BrxUi
 
 		private void mButtonAbort_Click(object sender, System.EventArgs e)
 		{
+			mResult = EResult.kAbort;
 			Close();
 			Application.Exit();
 			GC.KeepAlive(this);
