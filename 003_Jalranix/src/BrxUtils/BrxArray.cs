@@ -613,7 +613,8 @@ namespace Jalranix.BrxUtils
                 int rhsNumKeys = arr.size();
 
                 // Context is taken from arr but mbIsSorted and mbUniqueNames are not; keys are
-                // copied in arr's order without re-sorting, and null entries are dropped.
+                // copied in arr's order, except that in a sorted array a key that sorts before the
+                // last one held goes to its sorted place; null entries are dropped.
                 mnContext = arr.mnContext;
 
                 mKeys.Clear();
@@ -624,7 +625,12 @@ namespace Jalranix.BrxUtils
                     {
                         IComparable tmp = arr.getAt(i);
                         if (null != tmp)
-                            mKeys.Add(tmp);
+                        {
+                            int pos = mKeys.Count;
+                            if (true == mbIsSorted && 0 < pos && 0 < compareTo(pos - 1, tmp))
+                                find(tmp, ref pos);
+                            mKeys.Insert(pos, tmp);
+                        }
                     }
                     // mbKeyIsDouble can only be raised here, never cleared.
                     if (rhsNumKeys > 0 && mKeys[0].GetType() == typeof(double))
@@ -635,13 +641,13 @@ namespace Jalranix.BrxUtils
             public void op_AdditionAssignment(BrxArray arr)
             {
                 // Keys go through add, so this array's sorting and uniqueness apply and duplicates
-                // under uniqueness are skipped; arr's context replaces this one without
-                // re-ordering keys already held.
+                // under uniqueness are skipped; arr's context replaces this one and keys already
+                // held are re-ordered under it.
                 if (null != arr)
                 {
                     int i;
                     int rhsNumKeys = arr.size();
-                    mnContext = arr.mnContext;
+                    Context = arr.mnContext;
                     if (0 < rhsNumKeys)
                     {
                         for (i = 0; i < rhsNumKeys; i++)
