@@ -169,16 +169,15 @@ namespace Jalranix.BrxUtils
         int i = 0;
         int num = arr.size( );
 
-        // The copy adds keys with base.add and appends values in the source's order, which keeps
-        // the pairs aligned because the source is already in key order.
+        // The copy adds each key together with its value through add, which stores the value at
+        // the index where the key was placed.
         removeAll( );
         while ( i < num )
         {
           arr.getAt( i, ref key, ref value );
           if ( key != null )
           {
-            base.add( key );
-            mValues.Add( value );
+            add( key, value );
           }
           ++i;
         }
