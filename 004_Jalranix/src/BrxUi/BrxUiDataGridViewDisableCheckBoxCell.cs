@@ -18,12 +18,14 @@ namespace Jalranix.BrxUi
         }
 
         /// <summary>
-        /// Relies on the base clone to copy state, so NotAvailable must also be copied by the base
-        /// for clones to keep it.
+        /// Relies on the base clone to copy base state, and copies NotAvailable here
+        /// so clones keep it.
         /// </summary>
         public override Object Clone()
         {
-            return (BrxUiDataGridViewDisableCheckBoxCell)base.Clone();
+            BrxUiDataGridViewDisableCheckBoxCell oCell = (BrxUiDataGridViewDisableCheckBoxCell)base.Clone();
+            oCell.mbNotAvailable = mbNotAvailable;
+            return oCell;
         }
 
         public Boolean NotAvailable
