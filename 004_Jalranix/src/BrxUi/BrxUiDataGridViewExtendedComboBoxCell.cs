@@ -107,9 +107,9 @@ namespace Jalranix.BrxUi
                                                 cellBounds.Width, cellBounds.Height);
 
             String valueString = "";
-            // Draws Value, not formattedValue; a null value shows as empty text.
-            if(Value != null)
-                valueString = Value.ToString();
+            // Draws value, not formattedValue; a null value shows as empty text.
+            if(value != null)
+                valueString = value.ToString();
  
             if (Application.RenderWithVisualStyles)
             {
