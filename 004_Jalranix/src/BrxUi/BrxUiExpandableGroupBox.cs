@@ -55,7 +55,7 @@ namespace Jalranix.BrxUi
             {
               int row = parentTableLayoutPanel.GetRow( this );
               // Rows outside this range return here without changing the flag or the button text.
-              if ( row >= 0 && row <= parentTableLayoutPanel.RowCount )
+              if ( row >= 0 && row < parentTableLayoutPanel.RowCount )
               {
                 RowStyle rowStyle = parentTableLayoutPanel.RowStyles[row];
                 if ( value == true )
@@ -135,11 +135,17 @@ namespace Jalranix.BrxUi
 
         mbInitialized = true;
         mbFirstResize = false;
+        if ( mbCollapsed )
+        {
+          mbCollapsed = false;
+          Collapsed = true;
+        }
       }
     }
 
     protected override void OnTextChanged( EventArgs e )
     {
+      base.OnTextChanged( e );
       const String SPACES = "       ";
       // Setting Text below raises this handler again; the flag stops that nested call from padding
       // twice.
