@@ -714,7 +714,7 @@ namespace Jalranix.BrxUi
                     BrxUiTreeNodeExtended nodeA;
                     BrxUiTreeNodeExtended nodeB;
 
-					nodeA = mFirstNode ;
+					nodeA = mFirstNode ?? (e.Node as BrxUiTreeNodeExtended) ;
 					nodeB = e.Node as BrxUiTreeNodeExtended ;
 					bool bWalkUpToParent = true ;
 					// The range has three cases. If one node is an ancestor of the other, the path
