@@ -185,6 +185,7 @@ namespace Jalranix.CyvivikUi
             // Once the list has opened, autocomplete stays off for this box.
             base.AutoCompleteMode = AutoCompleteMode.None;
             base.AutoCompleteSource = AutoCompleteSource.None;
+            base.OnDropDown(e);
         }
 
         protected override void OnDrawItem(DrawItemEventArgs ea)
