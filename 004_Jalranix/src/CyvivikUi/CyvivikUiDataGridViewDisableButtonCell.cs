@@ -103,9 +103,9 @@ namespace Jalranix.CyvivikUi
                 }
                 ButtonRenderer.DrawButton(graphics, rectangle, pushButtonState);
                 // Only a string formatted value is drawn as caption text.
-                if (base.FormattedValue.GetType() == typeof(string))
+                if (formattedValue is string)
                 {
-                    TextRenderer.DrawText(graphics, (string)base.FormattedValue, cellStyle.Font, rectangle, foreColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping);
+                    TextRenderer.DrawText(graphics, (string)formattedValue, cellStyle.Font, rectangle, foreColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping);
                 }
             }
         }
