@@ -197,7 +197,7 @@ namespace Jalranix.DrxApplication {
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bDestructor) {
       if (bDestructor) {
         // Releasing managed resources
-        instance().mApplications.Clear();
+        mApplications.Clear();
       }
     }
     public void Dispose() {
