@@ -27,6 +27,9 @@ namespace Jalranix.DrxDataManagers
 		#endregion
 		
 		private void cleanup() {
+			if (mXMLReader != null) {
+				mXMLReader.Close();
+			}
 		}
  		public virtual ResultStatus getData()  {
 			if (mXMLReader == null) {
@@ -126,8 +129,11 @@ namespace Jalranix.DrxDataManagers
 			return attributeValue != null ? ResultStatus.kOk : ResultStatus.kError;
 		}
 		/// <summary>
-		/// Stores the element depth with the status so popStatus can unwind to it; on a text node
-		/// the reader's depth is one deeper than its element, so one is subtracted.
+		/// Stores the reader's depth with the status so popStatus can unwind to it. A data reader
+		/// pushes from getParameters on an element with attributes, where the reader still stands
+		/// on the last attribute, one deeper than the element, so the status is popped at that
+		/// element's end tag; on a text node the reader's depth is one deeper than its element, so
+		/// one is subtracted.
 		/// </summary>
 		public void pushStatus(int value) {
 			int depth;
