@@ -42,11 +42,22 @@ namespace Jalranix
                 int nResult;
 
                 // A key with no document, no project information or no path sorts before
-                // everything, including another such key.
-                if (mDocument == null || mDocument.ProjectInformation == null)
-                    return -1;
-                if (mDocument.PathName == null)
-                    return -1;
+                // every complete key; two such keys compare by path name, a missing document first.
+                if (mDocument == null || mDocument.ProjectInformation == null || mDocument.PathName == null)
+                {
+                    Document otherDoc = null;
+                    if (obj.GetType() == typeof(DrxDocumentId))
+                        otherDoc = ((DrxDocumentId)obj).mDocument;
+                    else if (obj.GetType() == typeof(Document))
+                        otherDoc = (Document)obj;
+                    else
+                        return -1;
+                    if (otherDoc != null && otherDoc.ProjectInformation != null && otherDoc.PathName != null)
+                        return -1;
+                    if (mDocument == null || otherDoc == null)
+                        return (mDocument == null ? 0 : 1) - (otherDoc == null ? 0 : 1);
+                    return string.CompareOrdinal(mDocument.PathName, otherDoc.PathName);
+                }
 
                 // The type test is exact, so subclasses of DrxDocumentId fall through and compare
                 // as greater.
