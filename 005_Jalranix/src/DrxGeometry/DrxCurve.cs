@@ -54,10 +54,10 @@ namespace Jalranix.DrxGeometry
         {
             DrxCurve curve = obj as DrxCurve;
             Curve c = null;
-            // A wrapper without a curve always sorts first, whatever it is compared with.
+            // A wrapper without a curve sorts first, and equal to another wrapper without a curve.
             if (mCurve == null)
             {
-                return -1;
+                return (curve != null && curve.mCurve == null) ? 0 : -1;
             }
 
             if (curve != null)
