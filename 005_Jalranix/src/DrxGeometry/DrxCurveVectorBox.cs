@@ -65,9 +65,9 @@ namespace Jalranix.DrxGeometry
 
         public void copyFrom(DrxCurveVectorBox box)
         {
-            // Curve and vector are shared with the source box by reference, so both boxes see the
-            // same geometry objects afterwards.
-            mCurve = box.mCurve;
+            // The curve is cloned so each box owns its own; the vector is shared with the source
+            // box by reference.
+            mCurve = box.mCurve != null ? box.mCurve.Clone() : null;
             mVector = box.mVector;
             mbCollectGeometry = box.mbCollectGeometry;
             object curveArrArray = mCurveArrArray;
