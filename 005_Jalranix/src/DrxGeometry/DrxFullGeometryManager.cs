@@ -182,7 +182,8 @@ namespace Jalranix.DrxGeometry
 
                     // No intersection with the arc means the whole arc is on one side, and it is
                     // classed by its center.
-                    if (line.Intersect(arc, out results) == SetComparisonResult.RightEmpty)
+                    SetComparisonResult comparison = line.Intersect(arc, out results);
+                    if (comparison == SetComparisonResult.RightEmpty || comparison == SetComparisonResult.Disjoint)
                     {
                         if (center.Z > zHeight)
                         {
