@@ -66,10 +66,10 @@ namespace Jalranix.DrxGeometry
 
             if (origin != null && normal != null)
             {
-                // Projecting the origin onto a bound line from zero to the normal gives the
+                // Projecting the origin onto an unbound line through zero along the normal gives the
                 // distance of the plane from the world origin; this needs a normal that is not
                 // zero length.
-                Line line0 = Autodesk.Revit.DB.Line.CreateBound(XYZ.Zero, normal);
+                Line line0 = Autodesk.Revit.DB.Line.CreateUnbound(XYZ.Zero, normal);
                 if (line0 != null)
                 {
                     IntersectionResult result = line0.Project(mOrigin);
