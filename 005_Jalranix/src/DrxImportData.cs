@@ -64,7 +64,7 @@ namespace Jalranix
                 DBView view = null;
                 // View-specific elements use their owner view; others get a view from
                 // DrxUtil.getView. Without a view nothing is captured and the call fails.
-                if (element.OwnerViewId != null)
+                if (element.OwnerViewId != null && element.OwnerViewId != Autodesk.Revit.DB.ElementId.InvalidElementId)
                     view = Context.currentContext().document().GetElement(element.OwnerViewId) as DBView;
                 else
                     DrxUtil.getView(element, EnumDefs.Modules.kNone, ref view);
@@ -114,7 +114,7 @@ namespace Jalranix
                 }
 
                 DBView view = null;
-                if (element.OwnerViewId != null)
+                if (element.OwnerViewId != null && element.OwnerViewId != Autodesk.Revit.DB.ElementId.InvalidElementId)
                     view = Context.currentContext().document().GetElement(element.OwnerViewId) as DBView;
                 else
                     DrxUtil.getView(element, EnumDefs.Modules.kNone, ref view);
