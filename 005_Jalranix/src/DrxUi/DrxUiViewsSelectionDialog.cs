@@ -93,12 +93,12 @@ namespace Jalranix.DrxUi
 
         private void btnCheckAll_Click(object sender, EventArgs e)
         {
-            // The form's own Click event is wired here and the btnCheckAll field is declared but
-            // never created or added to Controls, so a click on the dialog background checks every
-            // view; the property is fetched but not tested for null, unlike the other handlers.
             getCheckProperty();
-            mPropertyViewsSelected.setAllValues(true);
-            updateData(true);
+            if (null != mPropertyViewsSelected)
+            {
+                mPropertyViewsSelected.setAllValues(true);
+                updateData(true);
+            }
         }
 
         private void btnCheckNone_Click(object sender, EventArgs e)
@@ -256,8 +256,7 @@ namespace Jalranix.DrxUi
                         }
                     }
                     bool bEnable = !mbCurrentViewOnly;
-                    // btnCheckAll is never instantiated in InitializeComponent, so this assignment
-                    // and the Enabled assignment in updateData act on a null field.
+                    // The check buttons are shown only when the user picks the views.
                     btnCheckNone.Visible = bEnable;
 
                     bEnable = !mbCurrentViewOnly;
@@ -553,6 +552,7 @@ namespace Jalranix.DrxUi
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DrxUiViewsSelectionDialog));
+            this.btnCheckAll = new System.Windows.Forms.Button();
             this.btnInvert = new System.Windows.Forms.Button();
             this.btnCheckNone = new System.Windows.Forms.Button();
             this.btnExport = new System.Windows.Forms.Button();
@@ -563,6 +563,13 @@ namespace Jalranix.DrxUi
             this.lblViewTypes = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.grdViews)).BeginInit();
             this.SuspendLayout();
+            // 
+            // btnCheckAll
+            // 
+            resources.ApplyResources(this.btnCheckAll, "btnCheckAll");
+            this.btnCheckAll.Name = "btnCheckAll";
+            this.btnCheckAll.UseVisualStyleBackColor = true;
+            this.btnCheckAll.Click += new System.EventHandler(this.btnCheckAll_Click);
             // 
             // btnInvert
             // 
@@ -640,13 +647,13 @@ namespace Jalranix.DrxUi
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnExport);
             this.Controls.Add(this.btnCheckNone);
+            this.Controls.Add(this.btnCheckAll);
             this.Controls.Add(this.btnInvert);
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "DrxUiViewsSelectionDialog";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
-            this.Click += new System.EventHandler(this.btnCheckAll_Click);
             ((System.ComponentModel.ISupportInitialize)(this.grdViews)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
