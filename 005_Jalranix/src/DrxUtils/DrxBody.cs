@@ -1191,7 +1191,7 @@ namespace Jalranix.DrxUtils
                   eaArr0.get_Item(0).EvaluateOnFace(0, face));
                 double smallArea = largeArea - pointsArea(arrLocalPoints[0], arrLocalPoints[1], arrLocalPoints[2]);
                 smallArea -= pointsArea(arrLocalPoints[2], arrLocalPoints[3], arrLocalPoints[0]);
-                if (smallArea < 0.000001)
+                if (System.Math.Abs(smallArea) < 0.000001)
                 {
                     bRectangularFace = true;
                 }
@@ -2041,8 +2041,8 @@ namespace Jalranix.DrxUtils
                             pEdge = (AModeler.Edge*)pEdge->getNext();
                         }
                     } while (pEdge != null && pEdge != pFace->getEdges());
-                    pFace = (AModeler.Face*)pFace->getNext();
                 }
+                pFace = (AModeler.Face*)pFace->getNext();
             } while (pFace != null && pFace != body->getFaces());
             return ResultStatus.kOk;
         }
@@ -2206,17 +2206,17 @@ namespace Jalranix.DrxUtils
             {
                 return true;
             }
-            if (pElem.GetType() == typeof(FamilyInstance) || pElem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns)
+            if (pElem.GetType() == typeof(FamilyInstance) || (pElem.Category != null && pElem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns))
             {
                 retVal = true;
             }
 
             // For these categories the earlier answer is replaced. The transform applies only if
             // some geometry instance has non-empty symbol geometry.
-            if (pElem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns
+            if (pElem.Category != null && (pElem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns
                 || pElem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming
                 || pElem.Category.Id.IntegerValue == -2001327
-                )
+                ))
             {
                 geoElem = geometry as GeometryElement;
                 retVal = false;
