@@ -514,7 +514,7 @@ namespace Jalranix.DrxUtils
                                         && pData.mCurves1[0].Size > 0
                                         && pData.mCurves1[0][0] != null)
                                     {
-                                        pData.mdProjectedElevation = pData.mCurves1[0][0].GetEndPoint(0).Z;
+                                        pData.mdProjectedElevation = pData.mTransform.OfPoint(pData.mCurves1[0][0].GetEndPoint(0)).Z;
                                     }
 
                                     // This overload returns NotImplemented unless
@@ -537,6 +537,8 @@ namespace Jalranix.DrxUtils
                                     }
 
                                     // set the values for the curve array
+                                    if (pData.mProfile == null)
+                                        continue;
                                     status = pData.get3DCurves(curveArrArray1);
                                     foreach (CurveArray curveArray in curveArrArray1)
                                     {
