@@ -80,9 +80,8 @@ namespace Jalranix.DrxUtils
 		{
 			get
 			{
-				// Up to five rows are still reported as empty, so only six or more rows count as
-				// content.
-				if(mContent.Count > 5) return false; else  return true;
+				// Any row counts as content.
+				if(mContent.Count > 0) return false; else  return true;
 			}
 		}
 		//////////////////////////////////////////////////////
