@@ -91,9 +91,9 @@ namespace Jalranix.DrxUtils
                     var elem = doc.GetElement(segment.ElementId);
                     if (elem == null) continue;
                     var foundIt = true;
-                    // The type must be a strict subclass; an element whose type equals
-                    // referenceType itself is not added. A null referenceType accepts all.
-                    if (referenceType != null && !elem.GetType().IsSubclassOf(referenceType)) foundIt = false;
+                    // The element must be of referenceType or a subclass of it. A null
+                    // referenceType accepts all.
+                    if (referenceType != null && !referenceType.IsInstanceOfType(elem)) foundIt = false;
                     else {
                         var lstatus = references.add(elem);
                     }
@@ -123,7 +123,7 @@ namespace Jalranix.DrxUtils
                     var elem = doc.GetElement(face.Reference.ElementId);
                     if (elem != null) {
                         var foundIt = true;
-                        if (referenceType != null && !elem.GetType().IsSubclassOf(referenceType)) foundIt = false;
+                        if (referenceType != null && !referenceType.IsInstanceOfType(elem)) foundIt = false;
                         else {
                             var lstatus = references.add(elem);
                         }
@@ -464,9 +464,8 @@ namespace Jalranix.DrxUtils
                 if (DrxUtilDb.isEqual(length, 0.0)) continue;  // don't count 0 length curves
                 crvs.Add(crv);
             }
-            // The count is taken from the input array, while crvs skips null and zero-length
-            // curves, so the two sizes can differ.
-            var cnt = curves.Size;
+            // The count is taken from crvs, which skips null and zero-length curves.
+            var cnt = crvs.Count;
             int i;
             // Each curve is compared with its successor, and the last with the first, treating the
             // list as a closed loop.
@@ -584,9 +583,9 @@ namespace Jalranix.DrxUtils
                 if (cCurr == null) continue;            // don't count Null enabled curves
                 
                 if (cCurr.GetType() != typeof(Line)) return DrxEnums.ResultStatus.kNotImplementable; // not coded yet
-                // When the gap to the previous end exceeds tol, the current line is rebuilt to
+                // When the gap to the previous end is within tol, the current line is rebuilt to
                 // start at the previous end point, keeping its own end.
-                if (Math.Abs(cPrev.GetEndPoint(1).DistanceTo(cCurr.GetEndPoint(0))) > tol) {
+                if (Math.Abs(cPrev.GetEndPoint(1).DistanceTo(cCurr.GetEndPoint(0))) <= tol) {
                     createNewLine(cPrev.GetEndPoint(1), cCurr.GetEndPoint(1), ref newLine);
                     crvs.Add(newLine);
                 }
