@@ -117,9 +117,9 @@ namespace Jalranix.PrilavelGeometry
             {
                 return ResultStatus.kInvalidInput;
             }
-            // Only this UV overload applies the transform; the XYZ, BoundingBoxXYZ and box
-            // overloads all pass through here, so they are transformed too. The U and V overloads
-            // are not.
+            // This UV overload applies the transform (the curve overload transforms an arc itself);
+            // the XYZ, BoundingBoxXYZ and box overloads all pass through here, so they are
+            // transformed too. The U and V overloads are not.
             if (mTransform != null)
             {
                 XYZ xYZ = new XYZ(point.U, point.V, 0.0);
@@ -177,6 +177,10 @@ namespace Jalranix.PrilavelGeometry
                     return ResultStatus.kOk;
                 }
                 Arc arc = (Arc)curve;
+                if (mTransform != null)
+                {
+                    arc = arc.CreateTransformed(mTransform) as Arc;
+                }
                 if (arc == null)
                 {
                     return ResultStatus.kInvalidInput;
@@ -189,7 +193,7 @@ namespace Jalranix.PrilavelGeometry
                 if (intersectionResult != null)
                 {
                     // Each extreme feeds only its own axis; its other coordinate may lie inside
-                    // the range and would not widen the box. Points added here skip the transform.
+                    // the range and would not widen the box. The arc is already transformed here.
                     addU(intersectionResult.XYZPoint.X);
                 }
                 XYZ xYZ2 = arc.Center - XYZ.BasisX * arc.Radius;
