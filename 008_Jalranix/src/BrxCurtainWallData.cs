@@ -97,9 +97,11 @@ namespace Jalranix
         {
           return -1;
         }
-        // The result of this size comparison is discarded, so two entries whose components differ
-        // only in count still compare as equal here.
-        BrxUtilDb.compare ( arrComponentsSelf.size(), arrComponentsOther.size() );
+        // Two entries whose components differ in count compare as different here.
+        if (BrxUtilDb.compare ( arrComponentsSelf.size(), arrComponentsOther.size() ) != CompareStatus.kEquals)
+        {
+          return arrComponentsSelf.size() < arrComponentsOther.size() ? -1 : 1;
+        }
         return 0;
       }
       /// <summary>
