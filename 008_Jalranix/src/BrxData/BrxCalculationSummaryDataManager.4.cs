@@ -663,9 +663,10 @@ namespace Jalranix.BrxData
             instanceNode.TouchingFace += touchingFace;
             instanceNode.FrontFaces += frontFaces;
 
-            // structuralFramingsNode.Count is raised here. Unlike the floors and beam-systems
-            // paths, parentNode.Count is not raised.
+            // structuralFramingsNode.Count is raised here. As in the floors and beam-systems
+            // paths, parentNode.Count is raised too.
             structuralFramingsNode.Count += 1;
+            parentNode.Count += 1;
             framingTypeNode.Count += 1;
             instanceNode.Count += 1;
 
