@@ -412,8 +412,9 @@ namespace Jalranix.BrxData
     /// <returns>0 if both are equal, otherwise a value not equal to 0</returns>
     public override int CompareTo(object obj, int context)
     {
-      // The base result is what is returned whenever a ceiling-specific value differs. For any
-      // context other than kCompletely, only the base comparison counts.
+      // The base result, or 1 when the base finds no difference, is returned whenever a
+      // ceiling-specific value differs. For any context other than kCompletely, only the base
+      // comparison counts.
       int nResult = base.CompareTo(obj, context);
 
       if (context != (int)QuantityDataContextTypes.kFull)
@@ -435,6 +436,8 @@ namespace Jalranix.BrxData
       // If obj is not a BrxCeilingData, only the base result is returned.
       if (rhs == null)
         return nResult;
+      if (nResult == 0)
+        nResult = 1;
 
       BrxQuantityDataArray thisArray = null;
       BrxQuantityDataArray rhsArray = null;
