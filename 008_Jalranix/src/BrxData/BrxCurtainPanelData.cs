@@ -265,11 +265,11 @@ namespace Jalranix.BrxData
                     BrxQuantityData objSubarea = objSubareas.getAt(i) as BrxQuantityData;
                     if (objSubarea != (BrxQuantityData)null)
                     {
-                        if (thisSubarea.CompareTo(objSubarea, kCompareContextCacheFirstFind) != 0)
+                        int subareaResult = thisSubarea.CompareTo(objSubarea, kCompareContextCacheFirstFind);
+                        if (subareaResult != 0)
                         {
-                            // A difference between subareas only ends the loop, and the method
-                            // still returns 0 below. The subarea results never reach the caller.
-                            break;
+                            // The first difference between subareas decides the comparison.
+                            return subareaResult;
                         }
                     }
                 }
