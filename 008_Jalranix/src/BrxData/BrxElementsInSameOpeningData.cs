@@ -16,7 +16,7 @@ namespace Jalranix.BrxData
         /// <summary>
         /// Orders by host id first; within a host, entries whose shared solids match in centroid,
         /// volume and area within 1e-7 compare equal, otherwise the smaller volume, then the
-        /// smaller area, sorts first.
+        /// smaller area, then the smaller centroid (X, Y, Z), sorts first.
         /// </summary>
         public virtual int CompareTo(object obj)
         {
@@ -41,8 +41,6 @@ namespace Jalranix.BrxData
             {
                 return 0;
             }
-            // Never returns 0 past the tolerance check, so two solids with equal volume and area
-            // but different centroids always compare as 1 in both directions.
             if (volumeDifference < 0.0)
             {
                 return -1;
@@ -55,7 +53,23 @@ namespace Jalranix.BrxData
             {
                 return -1;
             }
-            return 1;
+            if (areaDifference > 0.0)
+            {
+                return 1;
+            }
+            // Equal volume and area: the centroids, which differ here, decide the order, so each
+            // of two such entries sorts on its own side of the other.
+            var centroid = this.mSharedSolid.Centroid;
+            var otherCentroid = brxElementsInSameOpeningData.mSharedSolid.Centroid;
+            if (centroid.X != otherCentroid.X)
+            {
+                return centroid.X.CompareTo(otherCentroid.X);
+            }
+            if (centroid.Y != otherCentroid.Y)
+            {
+                return centroid.Y.CompareTo(otherCentroid.Y);
+            }
+            return centroid.Z.CompareTo(otherCentroid.Z);
         }
         /// <summary>
         /// Stores a host body at a slot indexed like SharingElements; the array is sized lazily
