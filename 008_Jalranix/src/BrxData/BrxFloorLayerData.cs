@@ -588,7 +588,10 @@ namespace Jalranix.BrxData
                                                         // lands in sameFaces.
                                                         if (bIsLine && subFace.Curve != null)
                                                         {
-                                                            brxPlane1.set((subFace.Curve as Line).Direction.CrossProduct(subFace.Normal), subFace.Curve.GetEndPoint(0));
+                                                            Line subLine = subFace.Curve as Line;
+                                                            if (subLine == null)
+                                                                continue;
+                                                            brxPlane1.set(subLine.Direction.CrossProduct(subFace.Normal), subFace.Curve.GetEndPoint(0));
                                                             if (!brxPlane2.IsEqualTo(brxPlane1))
                                                                 continue;
                                                         }
