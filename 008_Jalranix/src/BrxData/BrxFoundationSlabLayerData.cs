@@ -645,13 +645,15 @@ namespace Jalranix.BrxData
                             {
                               bool sameFace = true;
 
-                              if (isLine && df0.Curve != null)
+                              if (df0.Curve != null && ((isLine && df0.Curve is not Line) || (isArc && df0.Curve is not Arc))) sameFace = false;
+
+                              if (isLine && df0.Curve is Line)
                               {
                                 plane.set((df0.Curve as Line).Direction.CrossProduct(df0.Normal), df0.Curve.GetEndPoint(0));
                                 if (planeMain.IsEqualTo(plane) == false) sameFace = false;
                               }
 
-                              if (sameFace && isArc && df0.Curve != null)
+                              if (sameFace && isArc && df0.Curve is Arc)
                               {
                                 var arc1 = df0.Curve as Arc;
                                 if (BrxUtilDb.compare(arc0.Radius, arc1.Radius) != CompareStatus.kEquals ||
