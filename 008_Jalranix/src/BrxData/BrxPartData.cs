@@ -67,7 +67,8 @@ namespace Jalranix.BrxData
         {
             if (this.mPartId == null)
             {
-                return -1;
+                BrxPartData other = obj as BrxPartData;
+                return (other != null && other.mPartId == null) ? 0 : -1;
             }
             if (obj == null)
             {
