@@ -137,16 +137,16 @@ namespace Jalranix.BrxData
 			base.getFieldValue((int)EFields.kLayers, ref brxQuantityDataArray);
 			BrxRoofSoffitData.getFieldValue((int)EFields.kLayers, ref brxQuantityDataArray2);
 
-			// A missing layer array on either side returns -1, so two items that both lack layers
-			// each sort before the other.
+			// An item without a layer array sorts before one that has layers, and two items that
+			// both lack layers are equal.
 			if (brxQuantityDataArray == null)
 			{
-				return -1;
+				return brxQuantityDataArray2 == null ? 0 : -1;
 			}
 
 			if (brxQuantityDataArray2 == null)
 			{
-				return -1;
+				return 1;
 			}
 
 			// Layer lists of different lengths fall back to the base result instead of comparing
