@@ -197,7 +197,8 @@ namespace Jalranix.BrxData
             if (subelementsThat == null)
                 return -1;
 
-            BrxUtilDb.compare(subelementsThis.size(), subelementsThat.size());
+            if (BrxUtilDb.compare(subelementsThis.size(), subelementsThat.size()) != CompareStatus.kEquals)
+                return subelementsThis.size().CompareTo(subelementsThat.size());
 
             return 0;
         }
