@@ -163,6 +163,7 @@ namespace Jalranix.BrxData
                         if ((ret == Jalranix.BrxEnums.ResultStatus.kOk && val > 0) || ret == Jalranix.BrxEnums.ResultStatus.kNotFound)
                             mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleWidth, val);
 
+                        val = 0;
                         ret = getFieldValueExt((int)BrxWDOBaseData.EFields.kMeasuredHeight, ref val);
                         // Same rule as the width: a non-positive stored height is not written,
                         // while a missing one is.
@@ -312,10 +313,9 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kMaterials, ref inst1);
             w.getFieldValue((int)EFields.kMaterials, ref inst2);
 
-            // Returns 0 only when both material strings are equal; otherwise it falls back to the
-            // base comparison result, which is already 0 at this point because a non-zero r
-            // returned earlier. A null material on this instance throws here.
-            return inst1.CompareTo(inst2) == 0 ? 0 : ret;
+            // Returns 0 only when both material strings are equal; otherwise the order of the
+            // material strings decides. A null material sorts before any other value.
+            return string.Compare(inst1, inst2);
         }
 
         public override object createNew(Jalranix.BrxEnums.NewDataType newDataType)
