@@ -121,6 +121,7 @@ namespace Jalranix.BrxData
 			{
 				mElementIds.clear();
 				mElementIds.add(brxSubcomponentWithMaterialData.mElementIds);
+				mMaterialId = brxSubcomponentWithMaterialData.mMaterialId;
 				base.copyFrom(obj, context);
 			}
 		}
