@@ -247,13 +247,13 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// A request for the general list opening width is answered with the value from the volume
-    /// field.
+    /// A request for the general list opening width is answered with the value from the measured
+    /// width field.
     /// </summary>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
         if (nIndex == (int)GeneralFields.kOpeningWidth)
-            return getFieldValueExt((int)EFields.kVolume, ref dValue);
+            return getFieldValueExt((int)BrxWDOBaseData.EFields.kMeasuredWidth, ref dValue);
 
         return base.getGeneralFieldValueExt(nIndex, ref dValue);
     }
