@@ -468,9 +468,9 @@ namespace Jalranix.BrxDataManagers
 				{
 					XYZ source = touchingFace.ComputeNormal(new UV(0.5, 0.5));
 					// A face whose normal at its parameter midpoint points along the opening
-					// normal is skipped. Faces with no normal are kept. If openingNormal is null,
-					// DotProduct would throw here for any face that has a normal.
-					if (source == null || source.DotProduct(openingNormal) <= 0.0)
+					// normal is skipped. Faces with no normal are kept, and all faces are kept
+					// when openingNormal is null.
+					if (source == null || openingNormal == null || source.DotProduct(openingNormal) <= 0.0)
 					{
 						using (curveArrArray = new Autodesk.Revit.DB.CurveArrArray())
 						{
