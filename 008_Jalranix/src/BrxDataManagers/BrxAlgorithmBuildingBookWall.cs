@@ -930,10 +930,14 @@ namespace Jalranix.BrxDataManagers
 											highlightContext.ElementToSetTransparencyIds.add(element.Id);
 										}
 									}
+									if (element == null)
+									{
+										continue;
+									}
 									using (BrxElementIdArray brxElementIdArray = new BrxElementIdArray())
 									{
-										// element can be null here when a quantity id does not
-										// resolve, yet element.Id is read regardless.
+										// element is not null here; quantity ids that do not
+										// resolve are skipped above.
 										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, brxElementIdArray);
 										bool flag9 = bForIsolate;
 										if (flag9)
