@@ -532,9 +532,9 @@ namespace Jalranix.BrxDataManagers
                                                             partData2.Area = element.GetMaterialArea(layerMaterial.Id, false) + partData2.Area;
                                                             partData2.Volume = element.GetMaterialVolume(layerMaterial.Id) + partData2.Volume;
                                                         }
-                                                        else
+                                                        else if (tmpSolidTemp != null)
                                                         {
-                                                            // A null solid from getSolid will throw here.
+                                                            // A part without a solid adds nothing.
                                                             newVolume = partData2.Area + tmpSolidTemp.SurfaceArea;
                                                             partData2.Area = newVolume;
                                                             newVolume2 = partData2.Volume + tmpSolidTemp.Volume;
