@@ -295,7 +295,7 @@ namespace Jalranix.BrxDataManagers
                     else
                     {
                         ResultStatus rs = pFloor.findLayerByMaterial(partMaterial.Id, ref indexOfMaterial);
-                        if (rs != ResultStatus.kNotFound)
+                        if (rs == ResultStatus.kNotFound || indexOfMaterial < 0)
                         {
                             continue;
                         }
@@ -386,7 +386,7 @@ namespace Jalranix.BrxDataManagers
                                 partDataCache.Area = pBrxFloorParts.GetMaterialArea(partMaterial.Id, false) + partDataCache.Area;
                                 partDataCache.Volume = pBrxFloorParts.GetMaterialVolume(partMaterial.Id) + partDataCache.Volume;
                             }
-                            else
+                            else if (solid != null)
                             {
                                 partDataCache.Area += solid.SurfaceArea;
                                 partDataCache.Volume += solid.Volume;
