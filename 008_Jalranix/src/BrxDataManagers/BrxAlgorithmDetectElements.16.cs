@@ -284,11 +284,11 @@ namespace Jalranix.BrxDataManagers
                                 }
                             }
 
-                            // Area and volume are read on the floor element for the layer
-                            // material. Parts that share a material each add the floor's full
-                            // total for that material.
-                            pCachePartData.Area += pElement.GetMaterialArea(layerMaterial.Id, false);
-                            pCachePartData.Volume += pElement.GetMaterialVolume(layerMaterial.Id);
+                            // Area and volume are read on the part element for the layer
+                            // material. Parts that share a material each add only their own
+                            // amount for that material.
+                            pCachePartData.Area += partElement.GetMaterialArea(layerMaterial.Id, false);
+                            pCachePartData.Volume += partElement.GetMaterialVolume(layerMaterial.Id);
                         }
                         else
                         {
