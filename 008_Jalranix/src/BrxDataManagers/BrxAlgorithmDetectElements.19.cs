@@ -214,7 +214,7 @@ namespace Jalranix.BrxDataManagers
                             // its volume.
                             if (!BrxSolid.isValid(unitedBody))
                             {
-                                unitedBody = body;
+                                unitedBody = new BrxSolid(BrxSolid.copySolid(body));
                             }
                             else
                             {
@@ -386,13 +386,13 @@ namespace Jalranix.BrxDataManagers
                                                 modElementSolid = cachedFloorData.SolidWithoutSubtractions;
                                             }
 
-                                            newSolidBody = modElementSolid;
-
                                             if (!BrxSolid.isValid(modElementSolid))
                                             {
                                                 cachedFloorData.removeInsertCacheData(eId1);
                                                 continue;
                                             }
+
+                                            newSolidBody = new BrxSolid(BrxSolid.copySolid(modElementSolid));
 
                                             // Only passes before the current index have recorded a
                                             // host body, so the loop stops at index. It stops
