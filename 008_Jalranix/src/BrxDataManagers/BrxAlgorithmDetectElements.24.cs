@@ -436,7 +436,7 @@ namespace Jalranix.BrxDataManagers
                     partData.Area = ele.GetMaterialArea(elementMaterial.Id, false) + partData.Area;
                     partData.Volume = ele.GetMaterialVolume(elementMaterial.Id) + partData.Volume;
                   }
-                  else
+                  else if (solid != null)
                   {
                     partData.Area = partData.Area + solid.SurfaceArea;
                     partData.Volume = partData.Volume + solid.Volume;
