@@ -564,7 +564,7 @@ namespace Jalranix.BrxDataManagers
 
                                         incompletePart.Volume = element.GetMaterialVolume(material.Id) + incompletePart.Volume;
                                     }
-                                    else
+                                    else if (solid != null)
                                     {
                                         incompletePart.Area = incompletePart.Area + solid.SurfaceArea;
                                         incompletePart.Volume = incompletePart.Volume + solid.Volume;
