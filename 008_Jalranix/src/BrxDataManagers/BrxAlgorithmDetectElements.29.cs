@@ -238,13 +238,12 @@ namespace Jalranix.BrxDataManagers
 								}
 							}
 
-							// The area and volume come from the host soffit for this material, not
-							// from the part itself. Parts that share a material each receive the
-							// host's total for it.
+							// The area and volume come from the part itself for this material, so
+							// parts that share a material each receive only their own share.
 							partCachedData.Area +=
-								floorElement.GetMaterialArea(material.Id, false);
+								partElement.GetMaterialArea(material.Id, false);
 							partCachedData.Volume +=
-								floorElement.GetMaterialVolume(material.Id);
+								partElement.GetMaterialVolume(material.Id);
 						}
 						else
 						{
