@@ -587,7 +587,7 @@ namespace Jalranix.BrxDataManagers
                     {
                         BrxCacheCuttingWallData brxCacheCuttingWallData = new BrxCacheCuttingWallData();
                         brxCacheCuttingWallData.CuttingWallId = new BrxElementId(pEnt.Id);
-                        brxCacheCuttingWallData.Solid = mSolid;
+                        brxCacheCuttingWallData.Solid = brxSolidConst2.boolOper(brxSolidConst, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                         pWallCacheData2.IntersectingWalls.Add(brxCacheCuttingWallData);
                     }
                 }
