@@ -216,7 +216,7 @@ namespace Jalranix.BrxDataManagers
 
                                             if (BrxSolid.isValid(brxSolidOfAllSubareaParts) == false)
                                             {
-                                                brxSolidOfAllSubareaParts = solidOfComponent;
+                                                brxSolidOfAllSubareaParts = new BrxSolid(BrxSolid.copySolid(solidOfComponent));
                                             }
                                             else
                                             {
@@ -395,7 +395,7 @@ namespace Jalranix.BrxDataManagers
                                             BrxSolid brxSolidFloorOrigCloneWithoutSubareas = null;
 
                                             if (BrxSolid.isValid(brxCachingFloorData.SolidWithoutSubtractions))
-                                                brxSolidFloorOrigCloneWithoutSubareas = brxCachingFloorData.SolidWithoutSubtractions;
+                                                brxSolidFloorOrigCloneWithoutSubareas = new BrxSolid(BrxSolid.copySolid(brxCachingFloorData.SolidWithoutSubtractions));
                                             else
                                                 brxSolidFloorOrigCloneWithoutSubareas = brxCachingFloorData.SolidWithoutSubtractions;
 
