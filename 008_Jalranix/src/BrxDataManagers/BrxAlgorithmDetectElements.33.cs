@@ -177,10 +177,10 @@ namespace Jalranix.BrxDataManagers
                         partDataCache.MaterialByLayer = new BrxElementId(roofLayerMaterial.Id);
                         partDataCache.IsExcluded = partElement.Excluded;
 
-                        // Excluded parts are switched back in for now, so that the regenerate
-                        // below gives them real geometry. The flag then triggers the pass that
-                        // excludes them again.
-                        if (partElement.Excluded)
+                        // Excluded parts of roofs with OriginalWithParts set are switched back in
+                        // for now, so that the regenerate below gives them real geometry. The flag
+                        // then triggers the pass that excludes them again.
+                        if (partElement.Excluded && elementCache.OriginalWithParts)
                         {
                             partElement.Excluded = false;
                             partsExcluded = true;
