@@ -711,7 +711,7 @@ namespace Jalranix.BrxDataManagers
 
                 // The graphical selection counts as good as long as at least one of the listed
                 // groups is non-empty.
-                if (tmpWallIds.Size <= 0 && tmpStackedWallIds.Size <= 0 && tmpCurtainWallIds.Size <= 0 && tmpCurtainSystemIds.Size <= 0 && tmpCurtainMullionIds.Size <= 0 && tmpCurtainPanelIds.Size <= 0 && tmpMultiElementPartIds.Size <= 0 && tmpWindowIds.Size <= 0 && tmpDoorIds.Size <= 0 && tmpOpeningIds.Size <= 0 && tmpFloorIds.Size <= 0 && tmpFoundationSlabIds.Size <= 0 && tmpColumnIds.Size <= 0 && tmpStructuralColumnIds.Size <= 0 && tmpStructuralFramingIds.Size <= 0 && tmpTrussIds.Size <= 0 && tmpRoofIds.Size <= 0 && tmpCompoundCeilingIds.Size <= 0 && tmpBasicRoofIds.Size <= 0 && tmpGlazingIds.Size <= 0 && tmpRoofSoffitIds.Size <= 0 && tmpStairs.Size <= 0 && tmpRamps.Size <= 0 && tmpRailings.Size <= 0)
+                if (tmpWallIds.Size <= 0 && tmpStackedWallIds.Size <= 0 && tmpCurtainWallIds.Size <= 0 && tmpCurtainSystemIds.Size <= 0 && tmpCurtainMullionIds.Size <= 0 && tmpCurtainPanelIds.Size <= 0 && tmpMultiElementPartIds.Size <= 0 && tmpWindowIds.Size <= 0 && tmpDoorIds.Size <= 0 && tmpOpeningIds.Size <= 0 && tmpFloorIds.Size <= 0 && tmpFoundationSlabIds.Size <= 0 && tmpIsolatedFoundationIds.Size <= 0 && tmpBeamSystemIds.Size <= 0 && tmpColumnIds.Size <= 0 && tmpStructuralColumnIds.Size <= 0 && tmpStructuralFramingIds.Size <= 0 && tmpTrussIds.Size <= 0 && tmpRoofIds.Size <= 0 && tmpCompoundCeilingIds.Size <= 0 && tmpBasicRoofIds.Size <= 0 && tmpGlazingIds.Size <= 0 && tmpRoofSoffitIds.Size <= 0 && tmpStairs.Size <= 0 && tmpRamps.Size <= 0 && tmpRailings.Size <= 0)
                 {
                     tmpIntRet = 0;
                 }
