@@ -182,7 +182,7 @@ namespace Jalranix.BrxDataManagers
                                     //
                                     // at the end, for each part, if we didn't find any part of the splitted layer geometries which matched, fake it with the initial part solid (cf case WGD4_019 "DO2.1.2 Wall With intersecting Element - All the elements are excluded")
                                     if (!BrxSolid.isValid(lPartCachedData.SolidWithoutSubstraction))
-                                        lPartCachedData.SolidWithoutSubstraction = lPartCachedData.Solid;
+                                        lPartCachedData.SolidWithoutSubstraction = lPartCachedData.Solid != null ? lPartCachedData.Solid.clone() : null;
 
                                     //
                                     // pre - process : use the kludge (Part.ExcludedElementsInPart)
