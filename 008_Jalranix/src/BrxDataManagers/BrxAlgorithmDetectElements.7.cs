@@ -333,7 +333,7 @@ namespace Jalranix.BrxDataManagers
           getWrapGeometry(element, brxCacheInsertWrapDatum.mInsertId.ElementId, ref brxCacheWallWrapDatum, brxCacheWallWrapData);
 
           // Niches are only wrapped on straight walls. On a curved wall the niche is skipped.
-          if (brxCacheWallWrapDatum.IsNiche && geometryCurve.GetType() != typeof(Line))
+          if (brxCacheWallWrapDatum == null || (brxCacheWallWrapDatum.IsNiche && geometryCurve.GetType() != typeof(Line)))
           {
             continue;
           }
