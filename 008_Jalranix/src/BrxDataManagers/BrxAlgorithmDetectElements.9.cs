@@ -335,12 +335,13 @@ namespace Jalranix.BrxDataManagers
                     if (layer != null)
                     {
                         curve = refCurve;
-                        // When the layer's lower face lies above the midpoint of refCurve, the cut
-                        // is made along a horizontal line at layerOffset instead.
-                        if (layerOffset > refCurve.Evaluate(0.5, true).Y)
+                        // When the layer's upper face lies above the midpoint of refCurve, the cut
+                        // is made along a horizontal line at that face instead.
+                        top = layerOffset + layer.mWidth;
+                        if (top > refCurve.Evaluate(0.5, true).Y)
                         {
-                            axisStart = new Autodesk.Revit.DB.XYZ(0, layerOffset, 0);
-                            axisEnd = new Autodesk.Revit.DB.XYZ(dSampleLength, layerOffset, 0);
+                            axisStart = new Autodesk.Revit.DB.XYZ(0, top, 0);
+                            axisEnd = new Autodesk.Revit.DB.XYZ(dSampleLength, top, 0);
                             Jalranix.BrxUtils.BrxGeometryUtils.createNewLine(axisStart, axisEnd, ref curve);
                         }
                         secondPart = null;
