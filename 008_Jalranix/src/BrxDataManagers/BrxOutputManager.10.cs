@@ -198,18 +198,10 @@ namespace Jalranix.BrxDataManagers
 					{
 						extraData.HostIDs.addRange(hostIds, true);
 					}
-					else
-					{
-						extraData.HostIDs.Clear();
-					}
 
 					if (ids != null)
 					{
 						extraData.IDs.addRange(ids, true);
-					}
-					else
-					{
-						extraData.IDs.Clear();
 					}
 				}
 
