@@ -188,6 +188,7 @@ namespace Jalranix.BrxDataManagers
                     }
                     else
                     {
+                        celtd = null;
                         typename_text = mgr.getString("FieldValue_DeletedElement");
                     }
 
@@ -679,6 +680,7 @@ namespace Jalranix.BrxDataManagers
                     }
                     else
                     {
+                        celtd = null;
                         typename_text = mgr.getString("FieldValue_DeletedElement");
                     }
 
