@@ -658,10 +658,10 @@ namespace Jalranix.BrxDataManagers
                                     extraData.Count = ids.Count + extraData.Count;
                                     extraData.IDs.addRange(ids, true);
                                 }
-                                else
+                                else if (isNewItem)
                                 {
-                                    // A part without ids sets the total back to zero and drops the
-                                    // ids gathered so far. It does not just add nothing.
+                                    // A part without ids on the first system of a group starts at
+                                    // zero. Later systems add nothing for such a part.
                                     extraData.Count = 0;
                                     extraData.IDs.Clear();
                                 }
