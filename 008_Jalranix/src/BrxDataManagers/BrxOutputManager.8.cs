@@ -314,11 +314,11 @@ namespace Jalranix.BrxDataManagers
                                             if (capQArr != null && capQArr.size() > idx2)
                                             {
                                                 capAvg = capQArr.getAt(idx2) as BrxCeilingLayerSubareaData;
-                                                // capAvg is not reset between iterations, so a
-                                                // subarea past the end of capQArr reuses the cap
-                                                // subarea from the previous index.
+                                                // A subarea past the end of capQArr has no cap
+                                                // subarea and uses its own extra data.
                                                 if (capAvg == null) { continue; }
                                             }
+                                            else { capAvg = null; }
 
                                             // For a new record each subarea gets its own extra
                                             // data, whose Count is the number of linked host ids.
@@ -660,11 +660,11 @@ namespace Jalranix.BrxDataManagers
                                             if (capQArr != null && capQArr.size() > idx2)
                                             {
                                                 capAvg = capQArr.getAt(idx2) as BrxRoofLayerSubareaData;
-                                                // capAvg keeps its value from earlier iterations
-                                                // when capQArr is shorter, so the earlier cap
-                                                // subarea receives the merge.
+                                                // A subarea past the end of capQArr has no cap
+                                                // subarea and uses its own extra data.
                                                 if (capAvg == null) { continue; }
                                             }
+                                            else { capAvg = null; }
 
                                             // New roof records give each subarea fresh extra data
                                             // counted from its linked ids; merged records add to
