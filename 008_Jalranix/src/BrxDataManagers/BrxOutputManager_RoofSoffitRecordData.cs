@@ -366,9 +366,9 @@ namespace Jalranix.BrxDataManagers
 
 												if (lExtraSoffitLayerSubareaData != null)
 												{
-													// lStoredSoffitLayerSubareaData is not cleared
-													// between subareas, so past the stored count it
-													// still points to the last matched stored subarea.
+													// lStoredSoffitLayerSubareaData is cleared past
+													// the stored count, so extra subareas use their
+													// own data.
 													if (lStoredValues2 != null && lStoredValues2.size() > lIx3)
 													{
 														lStoredSoffitLayerSubareaData = lStoredValues2.getAt(lIx3) as BrxData.BrxRoofSoffitLayerSubareaData;
@@ -376,6 +376,8 @@ namespace Jalranix.BrxDataManagers
 														if (lStoredSoffitLayerSubareaData == null)
 															continue;
 													}
+													else
+														lStoredSoffitLayerSubareaData = null;
 
 													// Here lStoredExtraData is replaced by a subarea's
 													// own record and no longer refers to the soffit's
@@ -419,10 +421,8 @@ namespace Jalranix.BrxDataManagers
 														}
 														else
 														{
-															// A subarea without ids clears the count and ids
+															// A subarea without ids keeps the count and ids
 															// gathered from earlier soffits.
-															lStoredExtraData.Count = 0;
-															lStoredExtraData.IDs.Clear();
 														}
 													}
 
