@@ -101,10 +101,9 @@ namespace Jalranix.BrxUi
 
             updateTreeItems(true, CheckType.kNone);
             setButtonsEnableFlag();
-            // AfterCheck is already wired in InitializeComponent. This adds the handler a second
-            // time unless the base class unwires it, so each user check would reach
-            // mTreeView_AfterCheck twice. The mAfterCheckOccuring2 flag limits that to one pass
-            // per event.
+            // AfterCheck is already wired in InitializeComponent. It is unwired first so that the
+            // handler stays subscribed exactly once, whether or not the base class unwired it.
+            toggleAfterCheck(false);
             toggleAfterCheck(true);
 
             // The backup is taken after the tree is built so that it holds the data as it was on
