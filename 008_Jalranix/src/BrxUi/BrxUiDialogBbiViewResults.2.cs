@@ -159,6 +159,7 @@ namespace Jalranix.BrxUi
                                     {
                                         if ( !dataArr.find( quantityData, ref index ) )
                                         {
+                                            propertyArrayArray.setCurrentRowById( quantityData.getDataId( -1 ) );
                                             bool dataOverriden = quantityData.isOverriden( true );
                                             BrxBuildingbookUtil.boolParameterSetDataToDialog( propertiesContext, dataOverriden, "FieldHaveOverride", null, false, false );
                                         }
