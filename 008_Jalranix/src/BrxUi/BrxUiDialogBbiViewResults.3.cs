@@ -31,12 +31,12 @@ namespace Jalranix.BrxUi
 			if (mCmbTreeFilter.SelectedIndex == 0 || mCmbTreeFilter.SelectedIndex == 1)
 			{
 				bUseLevel = true;
-				// The first root node is selected when nothing is, because SelectedNode is read
-				// further down without a null check.
-				if (mTreeCategory.SelectedNode == null && mTreeCategory.Nodes.Count > 0)
-				{
-					mTreeCategory.SelectedNode = mTreeCategory.Nodes[0];
-				}
+			}
+			// The first root node is selected when nothing is, because SelectedNode is read
+			// further down without a null check.
+			if (mTreeCategory.SelectedNode == null && mTreeCategory.Nodes.Count > 0)
+			{
+				mTreeCategory.SelectedNode = mTreeCategory.Nodes[0];
 			}
 			TreeNode treeCategorySelectedNode = getTreeCategorySelectedNode(true);
 			string levelNameFromTree = getLevelNameFromTree(treeCategorySelectedNode);
@@ -506,7 +506,7 @@ namespace Jalranix.BrxUi
 				return;
 			}
 			// The depth counter goes up once per level, so selected nodes get 1 and their children
-			// 2 or more. It decides below whether a node replaces the highlight list or narrows
+			// 2 or more, except a group's first child, which takes the group's depth. It decides below whether a node replaces the highlight list or narrows
 			// it.
 			idx++;
 			if (highlightTypes == null)
@@ -538,7 +538,7 @@ namespace Jalranix.BrxUi
 					while (num < count)
 					{
 						TreeNode childNode = node.Nodes[num];
-						_updateDialogAfterTreeSelection(childNode, idx, ref highlightTypes);
+						_updateDialogAfterTreeSelection(childNode, (num == 0) ? (idx - 1) : idx, ref highlightTypes);
 						num++;
 					}
 				}
