@@ -561,7 +561,8 @@ namespace Jalranix.BrxUi
          tabLayoutTree.Controls.Add(grpHighlight, 0, 1);
          tabLayoutTree.Controls.Add(grpTotals, 0, 2);
          tabLayoutTree.Name = "tabLayoutTree";
-         tabLayoutTree.Scale(this.CurrentAutoScaleDimensions);
+         if (this.AutoScaleDimensions.Width > 0 && this.AutoScaleDimensions.Height > 0)
+            tabLayoutTree.Scale(new System.Drawing.SizeF(this.CurrentAutoScaleDimensions.Width / this.AutoScaleDimensions.Width, this.CurrentAutoScaleDimensions.Height / this.AutoScaleDimensions.Height));
          // 
          // grpCategory
          // 
