@@ -547,9 +547,9 @@ internal partial class Module1
 
 		BoundingBoxXYZ bounds = solids[0].GetBoundingBox();
 		XYZ projectedMin = BrxGeometryUtils.ProjectPointOnPlane(bounds.Min, XYZ.BasisZ, XYZ.Zero);
-		// Length is the XY distance between the bounding-box corners of the first solid, projected
-		// onto the X axis. It is therefore measured along X only and is not the true path length.
-		double length = BrxGeometryUtils.ProjectVectorOnUnitLengthVector(BrxGeometryUtils.ProjectPointOnPlane(bounds.Max, XYZ.BasisZ, XYZ.Zero) - projectedMin, XYZ.BasisX).GetLength() * railingdata.ElementCount;
+		// Length is the XY distance between the bounding-box corners of the first solid. It is
+		// therefore not the true path length.
+		double length = (BrxGeometryUtils.ProjectPointOnPlane(bounds.Max, XYZ.BasisZ, XYZ.Zero) - projectedMin).GetLength() * railingdata.ElementCount;
 		if (!BrxUtil.isZero(length))
 			railingdata.setFieldValue(3, length);
 
@@ -710,10 +710,10 @@ internal partial class Module1
 		foreach (Face face in faces)
 		{
 			BoundingBoxUV bounds = face.GetBoundingBox();
-			// Face UV bounds are compared against world X and Y, and the first face outside them
-			// ends the whole loop, so later faces are never tested.
+			// Face UV bounds are compared against world X and Y, and a face outside them is
+			// skipped.
 			if (pathMiddle.X < bounds.Min.U || pathMiddle.X > bounds.Max.U || pathMiddle.Y < bounds.Min.V || pathMiddle.Y > bounds.Max.V)
-				break;
+				continue;
 
 			IntersectionResultArray results = null;
 			if (face.Intersect(verticalRay, out results) == SetComparisonResult.Overlap && results.Size != 0)
@@ -784,13 +784,13 @@ internal partial class Module1
 		for (int index = 0; index < rampSolids.Count; index++)
 		{
 			BrxGeProfile profile = getRampTopProfile(rampSolids[index]);
-			if (profile != null)
-				profiles.Add(profile);
+			profiles.Add(profile);
 		}
 
 		double area = 0d;
 		for (int index = 0; index < profiles.Count; index++)
-			area = profiles[index].Area + area;
+			if (profiles[index] != null)
+				area = profiles[index].Area + area;
 		// The footprint area is the sum of the top-face profile areas of all ramp solids.
 		rampOutputData.setFieldValue(0, area);
 
@@ -798,8 +798,9 @@ internal partial class Module1
 		for (int index = 0; index < rampSolids.Count; index++)
 		{
 			CurveArrArray loops = new CurveArrArray();
-			// profiles is indexed by solid index, so a solid with no top profile makes it shorter
-			// than rampSolids and misaligns or overruns it.
+			// profiles is indexed by solid index, and a solid with no top profile is skipped.
+			if (profiles[index] == null)
+				continue;
 			profiles[index].getCurves(loops);
 			CurveArrArray placedLoops = loops;
 			if (index < instanceTransforms.Count)
