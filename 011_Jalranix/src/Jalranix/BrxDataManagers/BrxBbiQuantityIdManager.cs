@@ -233,11 +233,12 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             }
             // The data is reset before it is renumbered, so nothing from the source tag other than
             // the position carries over.
+            ResultStatus deleteResult = deleteQidElements(quantityIdData, true);
             quantityIdData.reset();
             getNextAvailableQuantityId(quantityIdData);
             persistencyContext.Element = newInstance;
             quantityIdData.setParameters(persistencyContext);
-            return deleteQidElements(quantityIdData, true);
+            return deleteResult;
         }
     }
 
