@@ -49,7 +49,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public void setTagParameters(XYZ tagPosition, XYZ leaderPosition, AnnotationSymbolType tagType, View planView)
         {
-            XYZ direction = null;
+            XYZ direction = XYZ.BasisX;
 
             if (leaderPosition == null)
             {
@@ -162,6 +162,7 @@ namespace Jalranix.DrxData
                                 context.Element = tag;
                                 setParameters(context);
                                 Element = tag;
+                                TagElement = tag;
 
                                 // After this the next flush takes the move path instead of
                                 // creating a second tag.
