@@ -89,6 +89,8 @@ namespace Jalranix.RrxData {
 				mConsideredHeightWidth = data.mConsideredHeightWidth;
 				mConsiderMaterials = data.mConsiderMaterials;
 				mCalculateFurnitureTypes.op_Assign(data.mCalculateFurnitureTypes);
+				mIncludeLink = data.mIncludeLink;
+				mStructuralElementsOverrideMaterialsType = data.mStructuralElementsOverrideMaterialsType;
 			}
 		}
 
