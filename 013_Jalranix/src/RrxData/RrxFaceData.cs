@@ -1205,6 +1205,7 @@ namespace Jalranix.RrxData
               element = null;
               if (subareaData.Element == null)
               {
+                positiveSubareas.add(subareaData);
                 continue;
               }
               if (subareaData.Element.GetTypeId() != null)
@@ -1215,9 +1216,9 @@ namespace Jalranix.RrxData
               {
                 typeName = element.Name;
               }
-              // An entry already absorbed into another one, or one with a user-set name, is
-              // neither grouped nor kept. It is disposed below unless it is already in the kept
-              // list.
+              // An entry already absorbed into another one is neither grouped nor kept. It is
+              // disposed below unless it is already in the kept list. An entry with a user-set
+              // name is kept without being grouped.
               if (foundSubareas.find(surfaceRow) == false &&
                   subareaData[RoomSurfaceModifiedFields.kFirst] == false)
               {
@@ -1319,6 +1320,10 @@ namespace Jalranix.RrxData
                   }
                 }
 
+                positiveSubareas.add(subareaData);
+              }
+              else if (subareaData[RoomSurfaceModifiedFields.kFirst] == true)
+              {
                 positiveSubareas.add(subareaData);
               }
             }
