@@ -65,6 +65,8 @@ namespace Jalranix.RrxData
 
 				// Get the parameters for the RrxSlabFaceData.
 				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
+				if (Result != ResultStatus.kOk)
+					return Result;
 
 				// Set the Surface properties upon RrxSlabFaceData read
 				msDescription = RoomData.Description;
