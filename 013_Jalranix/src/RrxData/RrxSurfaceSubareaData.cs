@@ -214,11 +214,19 @@ namespace Jalranix.RrxData
             {
                 this.mnNumber = source.mnNumber;
                 this.mSignPositive = source.mSignPositive;
-                // The parent and the component face are shared by reference, not cloned. Both
-                // objects then point at the same component data, and disposing either one disposes
-                // it.
+                // The parent is shared by reference. The component face is cloned, so each object
+                // owns and disposes its own component data.
                 this.mParentData = source.mParentData;
-                this.mComponentData = source.mComponentData;
+                RrxFaceData sourceComponentData = source.mComponentData;
+                if (sourceComponentData != null)
+                {
+                    RrxFaceData componentCopy = sourceComponentData.createNew() as RrxFaceData;
+                    if (componentCopy != null)
+                        componentCopy.copyFrom(sourceComponentData, -1);
+                    this.mComponentData = componentCopy;
+                }
+                else
+                    this.mComponentData = (RrxFaceData)null;
                 this.mMakesHoleInHost = source.mMakesHoleInHost;
                 Transform ecsTransform = source.mEcsTransform;
                 // The transform is copied with the Transform copy constructor, so changing the
