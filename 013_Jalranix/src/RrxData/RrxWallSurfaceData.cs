@@ -65,6 +65,8 @@ namespace Jalranix.RrxData
 
 				// Get the parameters for the RrxWallFaceData.
 				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
+				if (Result != ResultStatus.kOk)
+					return Result;
 
 				// Set the Surface properties upon RrxWallFaceData read
 				msDescription = RoomData.Description;
