@@ -110,7 +110,6 @@ namespace Jalranix.RrxDataManagers
 		public override ResultStatus end()
 		{
 			base.end();
-			base.end();
 			// Finishing the calculation in the manager comes after the step teardown.
 			RrxRoomQuantityCalculationManager.instance().completeRoomQuantityCalculation();
 			return ResultStatus.kOk;
