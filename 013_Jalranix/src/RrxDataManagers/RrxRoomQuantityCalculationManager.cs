@@ -1206,7 +1206,7 @@ namespace Jalranix.RrxDataManagers
                     if (faceBody == null)
                         return ResultStatus.kInvalidInput;
 
-                    perpendicular = perpendicular * (dWidth * -2);
+                    perpendicular = perpendicular * -2;
                     faceBody.extrude(curvesArray, perpendicular, 0.0);
 
                     // The index is taken before add, so it equals the new entry's position; reset
