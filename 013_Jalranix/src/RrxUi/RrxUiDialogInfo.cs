@@ -25,6 +25,7 @@ namespace Jalranix.RrxUi
 
         private static RrxUiDialogInfo mDialog = null;
         private static Thread mThread = null;
+        private static readonly object mLock = new object();
 
         private System.Windows.Forms.ListBox listBox1;
         private System.Windows.Forms.Label label1;
@@ -65,28 +66,36 @@ namespace Jalranix.RrxUi
         {
             if (str == null) return;
 
-            if (mDialog == null)
+            RrxUiDialogInfo dialog;
+            lock (mLock)
             {
-                mThread = new Thread(createDialog);
-                mThread.Start();
-                // createDialog assigns mDialog before ShowDialog, so after the wait mDialog can
-                // already be set while its window handle is not yet created.
-                Thread.Sleep(100);
+                if (mDialog == null)
+                {
+                    mThread = new Thread(createDialog);
+                    mThread.Start();
+                    // createDialog assigns mDialog before ShowDialog, so after the wait mDialog can
+                    // already be set while its window handle is not yet created.
+                    Thread.Sleep(100);
+                }
+                dialog = mDialog;
             }
-            if (mDialog != null)
+            if (dialog != null)
             {
                 // The message is queued from the caller's thread. The list is then moved into the
                 // list box on the dialog's UI thread through Invoke.
-                mDialog.mMessageStack.Add(str);
-                if (mDialog.InvokeRequired)
+                lock (dialog.mMessageStack)
+                {
+                    dialog.mMessageStack.Add(str);
+                }
+                if (dialog.InvokeRequired)
                 {
                     // Invoke blocks the caller until the dialog thread has added the queued
                     // messages.
-                    mDialog.Invoke(new delegateAddMessage(mDialog.addMessage));
+                    dialog.Invoke(new delegateAddMessage(dialog.addMessage));
                 }
                 else
                 {
-                    mDialog.addMessage();
+                    dialog.addMessage();
                 }
             }
         }
@@ -97,25 +106,37 @@ namespace Jalranix.RrxUi
         /// </summary>
         private void addMessage()
         {
-            int counter = 0;
-            int stackSize = mMessageStack.Count;
-
-            while (counter < stackSize)
+            lock (mMessageStack)
             {
-                listBox1.Items.Add(mMessageStack[counter]);
-                counter++;
-            }
+                int counter = 0;
+                int stackSize = mMessageStack.Count;
 
-            mMessageStack.Clear();
+                while (counter < stackSize)
+                {
+                    listBox1.Items.Add(mMessageStack[counter]);
+                    counter++;
+                }
+
+                mMessageStack.Clear();
+            }
         }
 
 
         public static void createDialog()
         {
-            mDialog = new RrxUiDialogInfo();
-            // ShowDialog runs this thread's message loop until the window closes. mDialog is not
-            // reset on close, so later messages still go to the closed instance.
-            mDialog.ShowDialog();
+            RrxUiDialogInfo dialog = new RrxUiDialogInfo();
+            mDialog = dialog;
+            // ShowDialog runs this thread's message loop until the window closes. mDialog is
+            // reset on close, so a later message opens a new dialog.
+            dialog.ShowDialog();
+            lock (mLock)
+            {
+                if (mDialog == dialog)
+                {
+                    mDialog = null;
+                }
+            }
+            dialog.Dispose();
         }
 
         #region Windows Form Designer generated code
