@@ -104,9 +104,10 @@ namespace Jalranix.RrxData
                 RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as RrxDictionaryFamilyTypeData;
                 if (familyTypeDict != null)
                 {
-                    // Every dictionary is saved, but only the status of the last one is returned,
-                    // so an earlier failure can be masked.
-                    status = familyTypeDict.save();
+                    // Every dictionary is saved, and the first failed status is returned.
+                    RrxEnums.ResultStatus dictStatus = familyTypeDict.save();
+                    if (status == RrxEnums.ResultStatus.kOk)
+                        status = dictStatus;
                 }
             }
             return status;
