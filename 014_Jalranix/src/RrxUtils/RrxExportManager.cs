@@ -23,8 +23,8 @@ namespace Jalranix.RrxUtils
         private static RrxExportManager mpManager = null;
 
         /// <summary>
-        /// One slot per position in the sorted type array, preallocated to 10 slots; a family with
-        /// more than 10 types would make the indexing in set3DViewParameterInMaterialFamily throw.
+        /// One slot per position in the sorted type array, preallocated to 10 slots; the list grows
+        /// when the family has more than 10 types.
         /// </summary>
         private readonly List<bool> mChecked3DViewByType = new List<bool>();
 
@@ -93,6 +93,8 @@ namespace Jalranix.RrxUtils
                     if (elType != null)
                     {
                         Boolean fountThreeDViewFlag = get3DViewParameterFromType(elType);
+                        while (mChecked3DViewByType.Count <= i)
+                            mChecked3DViewByType.Add(false);
 
                         if (set)
                         {
