@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.DrxApplication;
@@ -58,6 +59,26 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(new[] { 1, 1 }, during);
                 Assert.Equal(0, anchor(document, 31));
                 Assert.Equal(1, anchor(document, 32));
+            }, new DrxAreaCalculationApp());
+        }
+
+        // A family of eleven tag types, all with their 3D anchors off: during the export all
+        // eleven show them, afterwards all are off again.
+        [Fact]
+        public void FileExportShowsTheAnchorsOfMoreThanTenTagTypes()
+        {
+            typeof(DrxApplicationEvents).GetField("mInstance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            string symbols = "";
+            for (int id = 101; id <= 111; id++)
+                symbols += "<symbol id=\"" + id + "\" name=\"Type " + id + "\"><param name=\"Visibility 3D Finish Anchor\" type=\"int\" value=\"0\"/></symbol>";
+            string model = Tags.Substring(0, Tags.IndexOf("<symbol ")) + symbols + Tags.Substring(Tags.IndexOf("</family>")).Replace("symbol=\"31\"", "symbol=\"101\"");
+            Host.Open(model, uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                int[] during = null;
+                Assert.True(uiapp.Application.ExportFile(document, document.PathName + ".txt", () => during = Enumerable.Range(101, 11).Select(id => anchor(document, id)).ToArray()));
+                Assert.Equal(Enumerable.Repeat(1, 11), during);
+                Assert.Equal(Enumerable.Repeat(0, 11), Enumerable.Range(101, 11).Select(id => anchor(document, id)));
             }, new DrxAreaCalculationApp());
         }
     }
