@@ -375,6 +375,9 @@ namespace Jalranix.BrxDataManagers
             {
                 try
                 {
+                    // The reader is closed here too, for a parse that threw before getData closed it.
+                    if (mXMLReader != null)
+                        mXMLReader.Close();
                 }
                 finally
                 {
