@@ -783,8 +783,8 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
-		/// Walks a closed loop of lines. When a line's start is more than tol away from the
-		/// previous line's end, the line is rebuilt to start there, which closes the gap. Any
+		/// Walks a closed loop of lines. When a line's start lies within tol of the previous
+		/// line's end, the line is rebuilt to start there, so the two ends coincide. Any
 		/// non-line curve aborts with FAIL_INVALID_DATA and leaves the array unchanged.
 		/// </summary>
 		public static Jalranix.RrxEnums.ResultStatus setConsecutiveLinesPointsEqual(CurveArray curves, double tol)
@@ -825,7 +825,7 @@ namespace Jalranix.RrxUtils
 				Line currLine = crv as Line;
 				Line prevLine = prevCurve as Line;
 
-				if (Math.Abs(prevLine.GetEndPoint(1).DistanceTo(currLine.GetEndPoint(0))) > tol)
+				if (Math.Abs(prevLine.GetEndPoint(1).DistanceTo(currLine.GetEndPoint(0))) <= tol)
 				{
 					createNewLine(prevLine.GetEndPoint(1), currLine.GetEndPoint(1), ref newLine);
 					newLines.Add(newLine);
