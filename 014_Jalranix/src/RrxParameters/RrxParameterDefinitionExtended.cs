@@ -115,7 +115,7 @@ namespace Jalranix.RrxParameters
                 if (mParameterDefinitionArray.Count > num)
                 {
                     // The name search found nothing, so the slot's own definition is asked to
-                    // resolve the parameter.
+                    // resolve the parameter, creating it only when creation is allowed.
                     if (parameter1 == null)
                     {
                         parameterDefinitionShared = mParameterDefinitionArray[num] as RrxParameterDefinitionShared;
@@ -123,7 +123,7 @@ namespace Jalranix.RrxParameters
                         {
                             return null;
                         }
-                        var resultStatus1 = parameterDefinitionShared.getParameter(mElement, ref parameter1);
+                        var resultStatus1 = parameterDefinitionShared.getParameter(mElement, bCreateIfNotExist, ref parameter1);
                     }
                 }
                 if (parameter1 != null)
