@@ -634,7 +634,11 @@ namespace Jalranix.RrxUtils
         {
              Line tLocCurveAsLine = locCurve as Line;
              // A non-arc location curve is cast to Line. Any other curve type leaves
-             // tLocCurveAsLine null and throws here.
+             // tLocCurveAsLine null and fails.
+             if (tLocCurveAsLine == null)
+             {
+                 return ResultStatus.kFail;
+             }
              opening_direction = (boundryRect[1] - boundryRect[0]).CrossProduct(tLocCurveAsLine.GetEndPoint(1) - tLocCurveAsLine.GetEndPoint(0));
              locCurveNormal = (tLocCurveAsLine.GetEndPoint(1) - tLocCurveAsLine.GetEndPoint(0)).CrossProduct(opening_direction);
 
