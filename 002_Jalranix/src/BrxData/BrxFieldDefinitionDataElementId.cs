@@ -202,17 +202,22 @@ namespace Jalranix.BrxData
                 }
 
                 // Reads ExtraData again so the not-set check below works on the default path too,
-                // where the earlier branch did not set uiQuantity.
-                uiQuantity = (BrxQuantityData)context.ExtraData;
-                field = uiQuantity.FieldArray[mnDataIndex] as BrxFieldDataElementId;
-                if (field == null)
+                // where the earlier branch did not set uiQuantity; there a quantity without this
+                // field keeps the default element.
+                uiQuantity = context.ExtraData as BrxQuantityData;
+                field = null;
+                if (uiQuantity != null && mnDataIndex < uiQuantity.FieldArray.Count)
+                {
+                    field = uiQuantity.FieldArray[mnDataIndex] as BrxFieldDataElementId;
+                }
+                if (field == null && !(context.DefaultData || context.DataNotAvailable))
                 {
                     return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 // A field never assigned shows the configured placeholder and is flagged
                 // overridden instead of showing an element name.
-                if (field.ValueNotSet && (mUiShowWhenValueNotSet != null))
+                if (field != null && field.ValueNotSet && (mUiShowWhenValueNotSet != null))
                 {
                     object pVal = mUiShowWhenValueNotSet;
                     // A string resource placeholder is shown as its text; any other object is
