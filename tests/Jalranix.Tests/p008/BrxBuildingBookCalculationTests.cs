@@ -358,6 +358,26 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
+        // A project whose calculation types' parameter is bound to its project information but
+        // still empty (nothing stored yet): Calculate offers the default type as on a new project.
+        [Fact]
+        public void AnEmptyStoredTypeListStillOffersTheDefaultType()
+        {
+            string model = Model.Replace("<wall id=", "<binding name=\"JALRANIX_DICTIONARY_BUILDINGBOOK_CALCULATION_TYPE\" type=\"string\" category=\"OST_ProjectInformation\"/><wall id=");
+            Host.Open(model, uiapp =>
+            {
+                string[] types = null;
+                Dialogs.Answer(style =>
+                {
+                    types = Dialogs.Find<Jalranix.CyvivikUi.CyvivikUiComboBoxExtended>(style, "mComboBoxType").Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                    style.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                });
+                string message = "";
+                new BrxBuildingBookCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+                Assert.Equal(new[] { "Standard" }, types);
+            }, new BrxBuildingBookApp());
+        }
+
         // A gable roof's body (10 ft wide, 5 ft high, 4 ft deep) cut at half its height gives
         // the 5 x 4 ft it spans there, not its 10 x 4 ft plan; above it there is none.
         [Fact]
