@@ -403,7 +403,7 @@ namespace Jalranix.RrxUi
                 this.showSelection();
             }
             else if (keyDown2) {
-                RrxUiTreeNodeExtended firstNode = this.mFirstNode;
+                RrxUiTreeNodeExtended firstNode = this.mFirstNode ?? node;
                 RrxUiTreeNodeExtended mLastNode = e.Node as RrxUiTreeNodeExtended;
                 // If the anchor is an ancestor of the clicked node, or the reverse, the chain from
                 // the lower node up to the upper node is selected. For siblings, the run between
