@@ -201,7 +201,7 @@ namespace Jalranix.BrxDataManagers
 														}
 														if(!BrxSolid.isValid(brxSolid6))
 														{
-															brxSolid6 = brxSolid2;
+															brxSolid6 = new BrxSolid(BrxSolid.copySolid(brxSolid2));
 														}
 														else
 														{
