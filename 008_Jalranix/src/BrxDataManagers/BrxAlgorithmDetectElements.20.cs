@@ -209,7 +209,7 @@ namespace Jalranix.BrxDataManagers
 
                                 if (!BrxSolid.isValid(solid))
                                 {
-                                    solid = bodySolid;
+                                    solid = new BrxSolid(BrxSolid.copySolid(bodySolid));
                                 }
                                 else
                                 {
@@ -386,7 +386,7 @@ namespace Jalranix.BrxDataManagers
                                             // uncut floor solid whenever the subtraction above
                                             // gave no valid body.
                                             BrxSolid tempBrxSolid = BrxSolid.isValid(floorData.SolidWithoutSubtractions) ? floorData.SolidWithoutSubtractions : floorData.SolidWithoutSubtractions;
-                                            final = tempBrxSolid;
+                                            final = new BrxSolid(BrxSolid.copySolid(tempBrxSolid));
                                             if (!BrxSolid.isValid(tempBrxSolid))
                                             {
                                                 floorData.removeInsertCacheData(elementId);
