@@ -380,7 +380,7 @@ namespace Jalranix.BrxDataManagers
                                                     // Insert the original solid host
                                                     if (BrxSolid.isValid(sharedSolid) == false)
                                                     {
-                                                        sharedSolid = auxSolid;
+                                                        sharedSolid = new BrxSolid(BrxSolid.copySolid(auxSolid));
                                                     }
                                                     else
                                                     {
@@ -564,7 +564,7 @@ namespace Jalranix.BrxDataManagers
                                                 else
                                                     ceilingOriginalWithoutSub = elemHostCeilingData.SolidWithoutSubtractions;
 
-                                                result = ceilingOriginalWithoutSub;
+                                                result = new BrxSolid(BrxSolid.copySolid(ceilingOriginalWithoutSub));
 
                                                 if (BrxSolid.isValid(ceilingOriginalWithoutSub) == false)
                                                 {
@@ -580,9 +580,9 @@ namespace Jalranix.BrxDataManagers
                                                     if (BrxSolid.isValid(elementsInSameOpening.HostBodiesWithoutAnElement[k]) == false)
                                                         continue;
 
-                                                    // result refers to the cached
-                                                    // SolidWithoutSubtractions here, and boolOper2
-                                                    // changes it in place.
+                                                    // result is a copy of the cached
+                                                    // SolidWithoutSubtractions here, so boolOper2
+                                                    // leaves the cache as it is.
                                                     result.boolOper2(elementsInSameOpening.HostBodiesWithoutAnElement[k], 
                                                                      BrxBoolOperType.kBoolOperIntersect);
 
