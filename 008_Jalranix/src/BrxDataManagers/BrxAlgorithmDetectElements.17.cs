@@ -308,10 +308,10 @@ namespace Jalranix.BrxDataManagers
 
                             // Area and volume are added to any earlier value, so repeated parts
                             // for one entry add up. For example, 2.0 and then 3.5 give 5.5. The
-                            // values come from the host floor per material, not from the part
-                            // itself.
-                            eachPartCacheData.Area = element.GetMaterialArea(eachPartMaterialByLayer.Id, false) + eachPartCacheData.Area;
-                            eachPartCacheData.Volume = element.GetMaterialVolume(eachPartMaterialByLayer.Id) + eachPartCacheData.Volume;
+                            // values come from the part itself for its material, not from the
+                            // host floor.
+                            eachPartCacheData.Area = partElement.GetMaterialArea(eachPartMaterialByLayer.Id, false) + eachPartCacheData.Area;
+                            eachPartCacheData.Volume = partElement.GetMaterialVolume(eachPartMaterialByLayer.Id) + eachPartCacheData.Volume;
                         }
                     }
 
