@@ -313,11 +313,11 @@ namespace Jalranix.BrxDataManagers
                                 }
                             }
 
-                            // Area and volume come from the host ceiling for the layer material
+                            // Area and volume come from the part itself for the layer material
                             // and are added to the running totals. Two parts with the same
-                            // material both add the ceiling's full value for that material.
-                            pCachePart.Area = pPartContainerElement.GetMaterialArea(materialByLayerId.Id, false) + pCachePart.Area;
-                            pCachePart.Volume = pPartContainerElement.GetMaterialVolume(materialByLayerId.Id) + pCachePart.Volume;
+                            // material each add only their own share.
+                            pCachePart.Area = pFloorPart.GetMaterialArea(materialByLayerId.Id, false) + pCachePart.Area;
+                            pCachePart.Volume = pFloorPart.GetMaterialVolume(materialByLayerId.Id) + pCachePart.Volume;
                         }
                         else
                         {
