@@ -444,7 +444,7 @@ namespace Jalranix.BrxDataManagers
                                         material.Id,
                                         ref layerIndex_Nuevo);
 
-                                if (result != ResultStatus.kOk)
+                                if (result != ResultStatus.kFound)
                                 {
                                     partsIndex++;
                                     continue;
