@@ -262,7 +262,7 @@ namespace Jalranix.BrxDataManagers
                                 // Non-in-place floors pick the layer by the part's material. Parts
                                 // whose material matches no layer are skipped.
                                 commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, ref indexLayer);
-                                if (commonStatus != ResultStatus.kOk)
+                                if (commonStatus != ResultStatus.kFound)
                                 {
                                     continue;
                                 }
@@ -510,7 +510,7 @@ namespace Jalranix.BrxDataManagers
                             else
                             {
                                 commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, ref indexLayer);
-                                if (commonStatus != ResultStatus.kOk)
+                                if (commonStatus != ResultStatus.kFound)
                                 {
                                     continue;
                                 }
