@@ -414,7 +414,7 @@ namespace Jalranix.BrxDataManagers
                             resultOfGetCeilingLayerMaterial = currentCacheFloorData.findLayerByMaterial(desiredMatPart.Id, ref indexOfLayerDataWithDesiredMaterial);
                         }
 
-                        if (resultOfGetCeilingLayerMaterial != ResultStatus.kOk)
+                        if (resultOfGetCeilingLayerMaterial != ResultStatus.kOk && resultOfGetCeilingLayerMaterial != ResultStatus.kFound)
                             continue;
 
                         BrxCacheLayerData currentCacheLayer = currentCacheFloorData.Layers[indexOfLayerDataWithDesiredMaterial];
