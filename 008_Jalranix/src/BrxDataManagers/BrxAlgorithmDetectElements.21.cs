@@ -158,11 +158,11 @@ namespace Jalranix.BrxDataManagers
 
                         }
 
-                        // Fallback: a part that received no valid body keeps its cut solid. After
+                        // Fallback: a part that received no valid body takes a copy of its cut solid. After
                         // this step SolidWithoutSubstraction is valid whenever Solid is.
                         if (!BrxSolid.isValid(cPart.SolidWithoutSubstraction))
                         {
-                          cPart.SolidWithoutSubstraction = cPart.Solid;
+                          cPart.SolidWithoutSubstraction = cPart.Solid != null ? cPart.Solid.clone() : null;
                         }
 
                         // Takes the volume of the part's excluded pieces out of the rebuilt solid,
@@ -467,9 +467,9 @@ namespace Jalranix.BrxDataManagers
 
                         if (!BrxSolid.isValid(cPart.SolidWithoutSubstraction))
                         {
-                          // Falls back to the cut solid, so SolidWithoutSubstraction is valid
+                          // Falls back to a copy of the cut solid, so SolidWithoutSubstraction is valid
                           // whenever Solid is.
-                          cPart.SolidWithoutSubstraction = cPart.Solid;
+                          cPart.SolidWithoutSubstraction = cPart.Solid != null ? cPart.Solid.clone() : null;
                         }
 
                         if (BrxSolid.isValid(cPart.SolidOfExcludedPart) && BrxSolid.isValid(cPart.SolidWithoutSubstraction))
