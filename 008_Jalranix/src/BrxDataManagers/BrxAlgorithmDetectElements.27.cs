@@ -148,10 +148,10 @@ namespace Jalranix.BrxDataManagers
                                     }
                                 }
                             }
-                            // If no part yielded a valid solid, the part's regular Solid stands
-                            // in. This means an excluded-part subtraction can still apply to it.
+                            // If no part yielded a valid solid, a copy of the part's regular Solid
+                            // stands in, so the excluded-part subtraction leaves Solid as it is.
                             if (!BrxSolid.isValid(currentPartData.SolidWithoutSubstraction))
-                                currentPartData.SolidWithoutSubstraction = currentPartData.Solid;
+                                currentPartData.SolidWithoutSubstraction = currentPartData.Solid != null ? currentPartData.Solid.clone() : null;
                             if (BrxSolid.isValid(currentPartData.SolidOfExcludedPart) && BrxSolid.isValid(currentPartData.SolidWithoutSubstraction))
                             {
                                 // Geometry that belongs to an excluded part is cut away so it does
