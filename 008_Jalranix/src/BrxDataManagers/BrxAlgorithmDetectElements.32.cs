@@ -144,9 +144,9 @@ namespace Jalranix.BrxDataManagers {
 
               // fallback: should not happen
               if (!BrxSolid.isValid(partCacheData.SolidWithoutSubstraction)) {
-                // Without a valid uncut solid the part cache falls back to its cut solid, so later
-                // steps always have a body to work with when Solid is set.
-                partCacheData.SolidWithoutSubstraction = partCacheData.Solid;
+                // Without a valid uncut solid the part cache falls back to a copy of its cut solid,
+                // so later steps always have a body to work with when Solid is set.
+                partCacheData.SolidWithoutSubstraction = partCacheData.Solid != null ? partCacheData.Solid.clone() : null;
               }
               // The volume of an excluded part is removed again, so excluded material is not
               // counted in the uncut layer volume.
