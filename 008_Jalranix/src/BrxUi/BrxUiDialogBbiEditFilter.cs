@@ -164,8 +164,9 @@ namespace Jalranix.BrxUi
                 updateTreeItems(true, true, CheckType.kNone);
 
                 setButtonsEnableFlag( );
-                // The handler is attached again even though it is already wired in
-                // InitializeComponent, so it may run more than once per check change.
+                // AfterCheck is already wired in InitializeComponent. It is unwired first so that the
+                // handler stays subscribed exactly once.
+                toggleAfterCheck(false);
                 toggleAfterCheck(true);
 
                 // save the current selection filter, because cancel option need to restore previous one
