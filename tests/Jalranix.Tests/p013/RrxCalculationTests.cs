@@ -256,6 +256,29 @@ namespace Jalranix.Tests.p013
             Assert.Equal(true, walls);
         }
 
+        // Calculate, the style's structural elements materials set "By host", Duplicate... (the
+        // name offered): the duplicate shown takes that setting with it.
+        [Fact]
+        public void DuplicatedStyleKeepsItsStructuralElementsMaterials()
+        {
+            object materials = null;
+            Host.Open(Model, uiapp =>
+            {
+                Dialogs.Answer(form => form.BeginInvoke(new Action(() =>
+                    {
+                        DataGridView grid = Dialogs.Find<DataGridView>(form, "mDataGridView");
+                        grid.Rows.Cast<DataGridViewRow>().First(row => row.Cells[0].Value as string == "Structural elements materials").Cells[1].Value = "By host";
+                        Dialogs.Press(form, "mButtonDuplicate");
+                        materials = grid.Rows.Cast<DataGridViewRow>().First(row => row.Cells[0].Value as string == "Structural elements materials").Cells[1].Value;
+                        form.DialogResult = DialogResult.Cancel;
+                    })),
+                    duplicate => Dialogs.Press(duplicate, "OK"));
+                string message = "";
+                Assert.Equal(Result.Cancelled, new RrxCalculationStyleCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
+            Assert.Equal("By host", materials);
+        }
+
         // Calculate, the wall between the rooms moved 2 ft east in a transaction of its own (as the
         // host's Move), Idling, Calculate again: the style read back from the project keeps its
         // rooms, and the grown Office 22 x 15 ft (walls 740 less the window and the door, floor and
