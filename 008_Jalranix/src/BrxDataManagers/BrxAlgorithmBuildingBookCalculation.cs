@@ -255,7 +255,6 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus end()
         {
             base.end();
-            base.end();
             return ResultStatus.kOk;
         }
         #endregion
