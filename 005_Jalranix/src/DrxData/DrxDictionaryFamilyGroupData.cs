@@ -94,9 +94,10 @@ namespace Jalranix.DrxData
                 DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as DrxDictionaryFamilyTypeData;
                 if (familyTypeDict != null)
                 {
-                    // Every dictionary is saved, but only the status of the last one is returned,
-                    // so an earlier failure can be masked.
-                    status = familyTypeDict.save();
+                    // Every dictionary is saved, and the first failed status is returned.
+                    DrxEnums.ResultStatus dictStatus = familyTypeDict.save();
+                    if (status == DrxEnums.ResultStatus.kOk)
+                        status = dictStatus;
                 }
             }
             return status;
