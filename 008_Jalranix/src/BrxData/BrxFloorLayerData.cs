@@ -599,6 +599,8 @@ namespace Jalranix.BrxData
                                                         if (bIsArc && subFace.Curve != null)
                                                         {
                                                             Arc curveArc = subFace.Curve as Arc;
+                                                            if (curveArc == null)
+                                                                continue;
                                                             if (BrxUtilDb.compare(arc.Radius, curveArc.Radius) != 0
                                                                 || BrxUtil.compare(arc.Normal, curveArc.Normal) != 0 &&
                                                                    BrxUtil.compare(arc.Normal, -curveArc.Normal) != 0
