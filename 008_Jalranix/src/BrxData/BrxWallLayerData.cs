@@ -305,15 +305,18 @@ namespace Jalranix.BrxData {
                                                             for (int k = 0; k < n; k++) {
                                                                 Jalranix.BrxGeometry.BrxFaceData cand = Faces[k];
                                                                 if (cand.Info == 1) {
-                                                                    // A face whose curve is neither a line nor an arc,
-                                                                    // or a candidate without a curve, passes both tests
-                                                                    // and is treated as a match.
+                                                                    // A subarea face whose curve is neither a line nor an
+                                                                    // arc, or a candidate without a curve, passes both
+                                                                    // tests and is treated as a match; a candidate whose
+                                                                    // curve is not of the subarea edge's kind is not.
                                                                     if (isLine && cand.Curve != null) {
+                                                                        if (cand.Curve is not Autodesk.Revit.DB.Line) continue;
                                                                         cp.set((cand.Curve as Autodesk.Revit.DB.Line).Direction.CrossProduct(cand.Normal), cand.Curve.GetEndPoint(0));
                                                                         if (!curvePlane.IsEqualTo(cp)) continue;
                                                                     }
                                                                     if (isArc && cand.Curve != null) {
                                                                         Autodesk.Revit.DB.Arc cur2 = cand.Curve as Autodesk.Revit.DB.Arc;
+                                                                        if (cur2 == null) continue;
                                                                         if (Jalranix.BrxUtils.BrxUtilDb.compare(cur1.Radius, cur2.Radius) != Jalranix.BrxEnums.CompareStatus.kEquals ||
                                                                             (Jalranix.BrxUtils.BrxUtil.compare(cur1.Normal, cur2.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals) &&
                                                                             (Jalranix.BrxUtils.BrxUtil.compare(cur1.Normal, -cur2.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals) ||
