@@ -552,6 +552,10 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
                                     if (isLine && face.Curve != null)
                                     {
+                                        if (face.Curve is not Line)
+                                        {
+                                            continue;
+                                        }
                                         facePlane.set(
                                             (face.Curve as Line).Direction.CrossProduct(face.Normal),
                                             face.Curve.GetEndPoint(0));
@@ -564,6 +568,10 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                                     if (isArc && face.Curve != null)
                                     {
                                         Arc faceArc = face.Curve as Arc;
+                                        if (faceArc == null)
+                                        {
+                                            continue;
+                                        }
                                         // Arc faces match when the radii are equal, the normals
                                         // are parallel in either direction, and the centre offset
                                         // lies along the axis. In other words, both arcs lie on
@@ -711,6 +719,10 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
                                     if (isLine && face.Curve != null)
                                     {
+                                        if (face.Curve is not Line)
+                                        {
+                                            continue;
+                                        }
                                         facePlane.set(
                                             (face.Curve as Line).Direction.CrossProduct(face.Normal),
                                             face.Curve.GetEndPoint(0));
@@ -723,6 +735,10 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                                     if (isArc && face.Curve != null)
                                     {
                                         Arc faceArc = face.Curve as Arc;
+                                        if (faceArc == null)
+                                        {
+                                            continue;
+                                        }
                                         if (
                                             BrxUtilDb.compare(itemArc.Radius, faceArc.Radius) != CompareStatus.kEquals ||
                                             (BrxUtil.compare(itemArc.Normal, faceArc.Normal) != CompareStatus.kEquals &&
