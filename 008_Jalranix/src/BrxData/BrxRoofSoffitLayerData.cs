@@ -617,6 +617,10 @@ namespace Jalranix.BrxData
 																	{
 																		if (flag5 && item1.Curve != null)
 																		{
+																			if (item1.Curve is not Line)
+																			{
+																				continue;
+																			}
 																			brxPlane2.set(((item1.Curve as Line).Direction.CrossProduct(item1.Normal)), item1.Curve.GetEndPoint(0));
 																			if (!brxPlane1.IsEqualTo(brxPlane2))
 																			{
@@ -626,6 +630,10 @@ namespace Jalranix.BrxData
 																		if (flag6 && item1.Curve != null)
 																		{
 																			Arc curve = item1.Curve as Arc;
+																			if (curve == null)
+																			{
+																				continue;
+																			}
 																			if (BrxUtilDb.compare(info.Radius, curve.Radius) != CompareStatus.kEquals || BrxUtil.compare(info.Normal, curve.Normal) != CompareStatus.kEquals && BrxUtil.compare(info.Normal, -curve.Normal) != CompareStatus.kEquals || BrxUtil.compare((info.Center - curve.Center).Normalize(), info.Normal) != CompareStatus.kEquals && BrxUtil.compare((info.Center - curve.Center).Normalize(), -info.Normal) != CompareStatus.kEquals)
 																			{
 																				continue;
