@@ -84,9 +84,9 @@ namespace Jalranix.RrxUi
             // A null value paints as empty text rather than failing on ToString.
             string fv = "";
 
-            if (this.Value != null)
+            if (value != null)
             {
-                fv = this.Value.ToString();
+                fv = value.ToString();
             }
 
             if (Application.RenderWithVisualStyles)
