@@ -185,6 +185,7 @@ namespace Jalranix.RrxUi
             // Auto-complete is switched off whenever the list opens.
             this.AutoCompleteMode = AutoCompleteMode.None;
             this.AutoCompleteSource = AutoCompleteSource.None;
+            base.OnDropDown(e);
         }
 
         protected override void OnDrawItem(DrawItemEventArgs ea)
