@@ -66,7 +66,7 @@ namespace Jalranix.RrxUi
 
                             // A row outside the panel returns early, leaving the collapsed flag
                             // and button text unchanged.
-                            if (row >= 0 && row <= pnl.RowCount)
+                            if (row >= 0 && row < pnl.RowCount)
                             {
                                 RowStyle style = pnl.RowStyles[row];
 
@@ -159,11 +159,17 @@ namespace Jalranix.RrxUi
                 this.mOriginalSize = this.Size;
                 this.mbInitialized = true;
                 this.mbFirstResize = false;
+                if (this.mbCollapsed)
+                {
+                    this.mbCollapsed = false;
+                    this.Collapsed = true;
+                }
             }
         }
 
         protected override void OnTextChanged(EventArgs e)
         {
+            base.OnTextChanged(e);
             // Setting Text here raises OnTextChanged again; the flag stops that from recursing.
             if (this.mbUpdating == false)
             {
