@@ -206,15 +206,15 @@ namespace Jalranix.RrxData.RrxProperties
 
             if (propertyParams[PropertyParametersStatus.kAdd]) {
                 // In multi-edit list mode, later items reuse the current value. If it is not
-                // already the multiple marker and is not stored in mValues, it becomes the marker
-                // so the control shows "multiple values" and not the first item's value.
+                // already the multiple marker and differs from the new item's value, it becomes
+                // the marker so the control shows "multiple values" and not the first item's value.
                 if (editMode == EditMode.kListMultiEdit && mValues.size() > 0) {
                     v = Value;
                     if (v == null) {
                         return ResultStatus.kNullReference;
                     }
 
-                    if (!RrxPropertyValue.isValueMultiple(v.ValueCurrent) && !mValues.contains(v)) {
+                    if (!RrxPropertyValue.isValueMultiple(v.ValueCurrent) && v.CompareTo(propertyParams.Value) != 0) {
                         v.ValueCurrent = RrxPropertyValue.getValueMultiple();
                         v.ValueInitial = RrxPropertyValue.getValueMultiple();
                     }
@@ -363,13 +363,12 @@ namespace Jalranix.RrxData.RrxProperties
                 if (!Value[PropertyStatus.kNotAvailable]) {
                     if (pg == null) {
                         GC.KeepAlive(this);
-                        // This return and the cell-null return below skip
-                        // restoreEventNotifications.
                         return ResultStatus.kNullReference;
                     }
 
                     System.Windows.Forms.DataGridViewCell cell = pg.getCell(this);
                     if (cell == null) {
+                        pg.restoreEventNotifications();
                         return ResultStatus.kNullReference;
                     }
 
@@ -393,6 +392,9 @@ namespace Jalranix.RrxData.RrxProperties
                 }
             } else {
                 if (mControl == null) {
+                    if (pg != null) {
+                        pg.restoreEventNotifications();
+                    }
                     return ResultStatus.kNullReference;
                 }
                 // For a plain control only string values are written to Text; other types leave
