@@ -43,7 +43,11 @@ namespace Jalranix.RrxData.RrxProperties
             }
             // The edit goes through the validation array first, then is converted to a double.
             status = this.validateAndConvert(value, ref converted);
-            if ((status == ResultStatus.kOk) && (this.convertObjectToFloat(converted, ref num) == ResultStatus.kOk))
+            if (status == ResultStatus.kOk)
+            {
+                status = this.convertObjectToFloat(converted, ref num);
+            }
+            if (status == ResultStatus.kOk)
             {
                 status = this.convertObjectToFloat(propertyValue.ValueCurrent, ref currentValue);
                 if (status != ResultStatus.kOk)
