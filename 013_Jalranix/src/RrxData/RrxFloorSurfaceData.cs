@@ -68,6 +68,8 @@ namespace Jalranix.RrxData
 
 				// Get the parameters for the RrxFloorFaceData.
 				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
+				if (Result != ResultStatus.kOk)
+					return Result;
 
 				// Set the Surface properties upon RrxFloorFaceData read
 				msDescription = RoomData.Description;
