@@ -54,10 +54,10 @@ namespace Jalranix.RrxUi
 
                 // Draw the text
 
-                if (this.FormattedValue.GetType() == typeof(string))
+                if (formattedValue is string)
                 {
                     Color c = SystemColors.GrayText;
-                    TextRenderer.DrawText(graphics, (string)this.FormattedValue,
+                    TextRenderer.DrawText(graphics, (string)formattedValue,
                         this.DataGridView.Font, addRectangle, c);
                 }
             }
