@@ -276,6 +276,27 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // Edit Rooms in a model with no plan view (only a 3D view, the use-view list empty): Add
+        // manual subareas on a line of the chain still lists its contour as a sub-area of the Office.
+        [Fact]
+        public void EditRoomsAddsAManualSubareaWithNoPlanViewToUse()
+        {
+            Host.Open(Rooms.Replace("<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\"", Chain + "<view id=\"500\" name=\"{3D}\" viewType=\"ThreeD\""), uiapp =>
+            {
+                Dialogs.Answer(form =>
+                {
+                    Assert.Empty(Dialogs.Find<ComboBox>(form, "cbUseView").Items);
+                    Dialogs.Find<TabControl>(form).SelectedIndex = 1;
+                    Dialogs.Press(form, "btnAddSubAreas");
+                }, form =>
+                {
+                    Assert.Equal(2, Dialogs.Find<DataGridView>(form, "grdSubareas").Rows.Count);
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.Equal(Result.Succeeded, run(uiapp, new DrxRoomEditCmd(), 200, 601));
+            }, new DrxAreaCalculationApp());
+        }
+
         // With the subrooms' project data, Calculate puts out the manual sub-area's row: a tag of
         // the area schedule tag's Sub Room type (the shipped family's category, to which the
         // schedule parameters are bound) holding its name and area (8 ft2, 0.74 m2); the next
