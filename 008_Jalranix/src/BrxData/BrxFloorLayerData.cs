@@ -588,7 +588,10 @@ namespace Jalranix.BrxData
                                                         // lands in sameFaces.
                                                         if (bIsLine && subFace.Curve != null)
                                                         {
-                                                            brxPlane1.set((subFace.Curve as Line).Direction.CrossProduct(subFace.Normal), subFace.Curve.GetEndPoint(0));
+                                                            Line subLine = subFace.Curve as Line;
+                                                            if (subLine == null)
+                                                                continue;
+                                                            brxPlane1.set(subLine.Direction.CrossProduct(subFace.Normal), subFace.Curve.GetEndPoint(0));
                                                             if (!brxPlane2.IsEqualTo(brxPlane1))
                                                                 continue;
                                                         }
@@ -596,6 +599,8 @@ namespace Jalranix.BrxData
                                                         if (bIsArc && subFace.Curve != null)
                                                         {
                                                             Arc curveArc = subFace.Curve as Arc;
+                                                            if (curveArc == null)
+                                                                continue;
                                                             if (BrxUtilDb.compare(arc.Radius, curveArc.Radius) != 0
                                                                 || BrxUtil.compare(arc.Normal, curveArc.Normal) != 0 &&
                                                                    BrxUtil.compare(arc.Normal, -curveArc.Normal) != 0
