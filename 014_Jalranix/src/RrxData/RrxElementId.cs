@@ -115,7 +115,7 @@ namespace Jalranix.RrxData
             if (obj.GetType() == typeof(ElementId))
             {
                 Element pElem = RrxContext.currentContext().document().GetElement((ElementId)obj);
-                if ((ElementId)obj == null)
+                if (pElem == null)
                     return 1;
                 else
                     return mElementId.IntegerValue.CompareTo(pElem.Id.IntegerValue);
@@ -127,6 +127,8 @@ namespace Jalranix.RrxData
                 // The int is resolved in the current document, not in mDocument, before comparing.
                 ElementId newElemId = new ElementId((int)obj);
                 Element pElem = RrxContext.currentContext().document().GetElement(newElemId);
+                if (pElem == null)
+                    return 1;
                 return mElementId.IntegerValue.CompareTo(pElem.Id.IntegerValue);
             }
 
