@@ -127,6 +127,7 @@ namespace Jalranix.RrxData
 		    cat.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns ||
 		    cat.Id.IntegerValue == (int)BuiltInCategory.OST_Windows ||
 		    cat.Id.IntegerValue == (int)BuiltInCategory.OST_Doors ||
+		    cat.Id.IntegerValue == (int)BuiltInCategory.OST_Rooms ||
 		    cat.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming ||
 		    cat.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFramingSystem ||
 		    cat.Id.IntegerValue == -2000181 ||
