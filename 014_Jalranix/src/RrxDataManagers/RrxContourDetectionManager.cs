@@ -98,6 +98,8 @@ namespace Jalranix.RrxDataManagers
             }
 
             detectedContour = null;
+            // Only a contour found below succeeds (the level lookup's kOk stood until the end).
+            status = ResultStatus.kInvalidData;
 
             RrxGeProfile outerProfile = RrxFullGeometryManager.instance().getProjectedProfile(initialWall, true);
 
@@ -125,8 +127,8 @@ namespace Jalranix.RrxDataManagers
             UV pointInProfile = outerProfile.pointInsideProfile();
 
             ElementClassFilter wallFilter = new ElementClassFilter(typeof(Autodesk.Revit.DB.Wall));
-            ElementClassFilter nonMechanicalEquipment = new ElementClassFilter(typeof(FamilyInstance), true);
-            ElementClassFilter nonCurtainSystem = new ElementClassFilter(typeof(CurtainSystem), true);
+            ElementClassFilter nonMechanicalEquipment = new ElementClassFilter(typeof(FamilyInstance));
+            ElementClassFilter nonCurtainSystem = new ElementClassFilter(typeof(CurtainSystem));
 
             ElementCategoryFilter columnCategory = new ElementCategoryFilter(BuiltInCategory.OST_Columns);
             ElementCategoryFilter structuralColumnCategory = new ElementCategoryFilter(BuiltInCategory.OST_StructuralColumns);
