@@ -60,7 +60,7 @@ namespace Jalranix.RrxDataManagers {
         }
         
         public RrxDictionaryBaseData getDictionary(string dictionaryName, int contextType) {
-            return this.getDictionary(dictionaryName, -1, true);
+            return this.getDictionary(dictionaryName, contextType, true);
         }
         
         public RrxDictionaryBaseData getDictionary(string dictionaryName) {
