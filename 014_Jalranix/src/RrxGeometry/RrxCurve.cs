@@ -60,9 +60,14 @@ namespace Jalranix.RrxGeometry
             RrxCurve cobj = obj as RrxCurve;
             Curve curve = null;
 
-            // A curve with no geometry always sorts first, even against null.
+            // A curve with no geometry sorts first, even against null; two such curves are equal.
             if (mCurve == null)
             {
+                if (cobj != null && cobj.mCurve == null)
+                {
+                    return 0;
+                }
+
                 return -1;
             }
 
