@@ -46,7 +46,7 @@ namespace Jalranix.RrxGeometry
 
         public void copyFrom(RrxCurveVectorBox box)
         {
-            mCurve = box.mCurve;
+            mCurve = box.mCurve != null ? box.mCurve.Clone() : null;
             mVector = box.mVector;
             mbCollectGeometry = box.mbCollectGeometry;
             object obj = mCurveArrArray;
