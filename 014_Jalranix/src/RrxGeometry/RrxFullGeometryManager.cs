@@ -175,7 +175,7 @@ namespace Jalranix.RrxGeometry
                 if (Math.Abs(dirLineZ) >= tolerence) // otherwise the line is parallel to the plane
                 {
                     XYZ axis = new XYZ(0, 0, zHeight);
-                    param = -(XYZ.BasisZ.DotProduct(axis - ptStart) / dirLineZ);
+                    param = XYZ.BasisZ.DotProduct(axis - ptStart) / dirLineZ;
                 }
                 // if line intersects plane somewhere in the middle (i.e. not an endpoint)
                 if ((Math.Abs(dirLineZ) >= tolerence) && param < 1.0 && param > 0.0)
@@ -228,7 +228,7 @@ namespace Jalranix.RrxGeometry
                     XYZ lineBeginPt = new XYZ(ptStart.X, ptStart.Y, zHeight);
                     lineBeginPt = lineBeginPt + projToXYplane * factor;
                     XYZ lineEndPt = new XYZ(ptEnd.X, ptEnd.Y, zHeight);
-                    lineEndPt = lineEndPt + projToXYplane * factor;
+                    lineEndPt = lineEndPt + projToXYplane * (Math.Tan(arcNormal.AngleTo(projToXYplane)) * (ptEnd.Z - zHeight));
                     // Unbound, so intersections with the arc are not limited to the span between
                     // the two shifted points.
                     Autodesk.Revit.DB.Line hackLine = Autodesk.Revit.DB.Line.CreateUnbound(lineBeginPt, lineEndPt);
@@ -236,7 +236,7 @@ namespace Jalranix.RrxGeometry
                     SetComparisonResult result3 = hackLine.Intersect(arc, out intResultArr);
                     // This result is handled as the arc lying wholly on one side. The side is
                     // taken from the centre height, not from the arc's own points.
-                    if (result3 == SetComparisonResult.RightEmpty)
+                    if (result3 == SetComparisonResult.Disjoint)
                     {
                         if (arcCenter.Z > zHeight)
                         {
