@@ -851,7 +851,9 @@ namespace Jalranix.RrxGeometry
                     // setSolid() will reset mSolid
                     if (temp.IsElementGeometry)
                     {
+                        Object info = mInfo;
                         setSolid((this == null) ? null : copySolid(mSolid, this.BoundingBox));
+                        mInfo = info;
                     }
 
                     // The cast relies on RrxBoolOperType values matching BooleanOperationsType
