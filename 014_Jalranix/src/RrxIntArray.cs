@@ -52,7 +52,7 @@ namespace Jalranix
             ///
             ///  Returns the former index of the value passed 
             /// </summary>
-            public int remove(int value)
+            public virtual int remove(int value)
             {
                 bool found = true;
                 int index = 0;
@@ -341,6 +341,23 @@ namespace Jalranix
                     if (index < mInfos.Count)
                         mInfos.RemoveAt(index);
                 }
+            }
+
+            /// <summary>
+            ///  Remove the int and its info if it exists.
+            ///
+            ///  Returns the former index of the value passed 
+            /// </summary>
+            public override int remove(int value)
+            {
+                int index = 0;
+
+                if (find(value, ref index))
+                {
+                    removeAt(index);
+                }
+
+                return index;
             }
 
             /// <summary>
