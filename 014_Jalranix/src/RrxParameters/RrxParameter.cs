@@ -93,6 +93,7 @@ namespace Jalranix.RrxParameters
                         Autodesk.Revit.DB.Category category1 = Jalranix.RrxUtils.RrxContext.currentContext().document().Settings.Categories[this.mBuiltInCategory];
                         if (category1 == null)
                         {
+                            this.mCategorySet = null;
                             Autodesk.Revit.DB.CategorySet categorySets3 = null;
                             return categorySets3;
                         }
