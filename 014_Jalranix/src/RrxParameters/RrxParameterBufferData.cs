@@ -448,6 +448,8 @@ namespace Jalranix.RrxParameters
                 if (buffer != null)
                 {
                     status = RrxParametersManager.instance().setParameter(elem, nStart, buffer);
+                    if (status != ResultStatus.kOk)
+                        return status;
                 }
                 nStart = nStart + 1;
             }
@@ -470,10 +472,12 @@ namespace Jalranix.RrxParameters
                 if (subStr != null)
                 {
                     status = RrxParametersManager.instance().setParameter(elem, j, subStr);
+                    if (status != ResultStatus.kOk)
+                        return status;
                 }
             }
-            // Only the status of the last setParameter call is returned, so an earlier write
-            // failure is hidden.
+            // The first failing setParameter status is returned as soon as it occurs; otherwise
+            // the status of the last call is returned.
             return status;
         }
     }
