@@ -96,9 +96,13 @@ namespace Jalranix.RrxParameters
                 newParameterDefinitionShared.Type = paramType;
                 newParameterDefinitionShared.BuiltInCategory = builtInCategory;
                 
-                // The array's status is not returned, and the caller gets the group's status
-                // instead.
-                addParameterDefinition(newParameterDefinitionShared);
+                // If the array rejects the definition its status is returned and the group is left
+                // untouched; otherwise the caller gets the group's status.
+                Jalranix.RrxEnums.ResultStatus arrayStatus = addParameterDefinition(newParameterDefinitionShared);
+                if (arrayStatus != Jalranix.RrxEnums.ResultStatus.kOk)
+                {
+                    return arrayStatus;
+                }
                 
                 return parameterGroup.addParameterDefinition(newParameterDefinitionShared);
             }
