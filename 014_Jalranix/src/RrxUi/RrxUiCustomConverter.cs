@@ -319,7 +319,7 @@ namespace Jalranix.RrxUi
 				}
 				else
 				{
-					return base.ConvertFrom(context, culture, value);
+					return value;
 				}
 			}
 			return value;
