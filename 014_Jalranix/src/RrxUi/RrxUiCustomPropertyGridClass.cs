@@ -157,19 +157,19 @@ namespace Jalranix.RrxUi
         /// <returns></returns>
         public virtual PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            // There is one slot per list entry in list order, so the rows follow the order in
+            // There is one row per non-null list entry in list order, so the rows follow the order in
             // which items were added or set. The attribute filter is handed to each descriptor
             // rather than applied here.
-            PropertyDescriptor[] props = new PropertyDescriptor[this.Count];
+            List<PropertyDescriptor> props = new List<PropertyDescriptor>(this.Count);
             for (int i = 0; i < this.Count; i++)
             {
                 RrxUiCustomProperty item = (RrxUiCustomProperty)this.InnerList[i];
 
                 if (item != null)
-                    props[i] = new RrxUiCustomPropertyDescriptor(item,attributes);
+                    props.Add(new RrxUiCustomPropertyDescriptor(item,attributes));
             }
 
-            return new PropertyDescriptorCollection(props);
+            return new PropertyDescriptorCollection(props.ToArray());
         }
 
 
