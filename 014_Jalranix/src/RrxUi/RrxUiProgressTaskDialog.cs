@@ -512,6 +512,8 @@ namespace Jalranix.RrxUi
          this.lblTotalMain.Text = this.lblTotalMain.Text;
          this.lblTotalMain.Refresh();
 
+         try
+         {
 			if (this.mAlgorithm != null)
 			{
 				RrxAlgorithm.run( mAlgorithm );
@@ -531,10 +533,13 @@ namespace Jalranix.RrxUi
         
          // The pause keeps the full bar on screen briefly before the dialog closes.
          System.Threading.Thread.Sleep(500);
-
+         }
+         finally
+         {
          this.Capture = false;
          
          this.closeDialog();
+         }
       }
 
       private void RrxUiProgressTaskDialog_FormClosed(object sender, FormClosedEventArgs e)
