@@ -191,6 +191,7 @@ namespace Jalranix.RrxUi
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(RrxUiViewsSelectionDialog));
+            this.btnCheckAll = new System.Windows.Forms.Button();
             this.btnInvert = new System.Windows.Forms.Button();
             this.btnCheckNone = new System.Windows.Forms.Button();
             this.btnExport = new System.Windows.Forms.Button();
@@ -201,6 +202,12 @@ namespace Jalranix.RrxUi
             this.lblViewTypes = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.grdViews)).BeginInit();
             this.SuspendLayout();
+            // 
+            // btnCheckAll
+            // 
+            resources.ApplyResources(this.btnCheckAll, "btnCheckAll");
+            this.btnCheckAll.Name = "btnCheckAll";
+            this.btnCheckAll.UseVisualStyleBackColor = true;
             // 
             // btnInvert
             // 
@@ -279,12 +286,13 @@ namespace Jalranix.RrxUi
             this.Controls.Add(this.btnExport);
             this.Controls.Add(this.btnCheckNone);
             this.Controls.Add(this.btnInvert);
+            this.Controls.Add(this.btnCheckAll);
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "RrxUiViewsSelectionDialog";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
-            this.Click += new System.EventHandler(this.btnCheckAll_Click);
+            this.btnCheckAll.Click += new System.EventHandler(this.btnCheckAll_Click);
             ((System.ComponentModel.ISupportInitialize)(this.grdViews)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -293,8 +301,7 @@ namespace Jalranix.RrxUi
         #endregion
 
         /// <summary>
-        /// This handler is attached to the form's Click event in the designer code, and btnCheckAll
-        /// itself is never created there.
+        /// This handler is attached to the btnCheckAll Click event in the designer code.
         /// </summary>
         private void btnCheckAll_Click(object sender, System.EventArgs e)
         {
