@@ -2353,6 +2353,7 @@ namespace Jalranix.RrxUtils
                 }
                 setSolid(solidTemp);
             }
+            mElementId.setElement(elemId);
 
             foreach (ElementId id in idset)
             {
@@ -2601,9 +2602,8 @@ namespace Jalranix.RrxUtils
                         }
                     }
                     while (pEdge != null && pEdge != global::Module1.cpk(pFace));
-
-                    pFace = global::Module1.cpl(pFace);
                 }
+                pFace = global::Module1.cpl(pFace);
             }
             while (pFace != null && pFace != global::Module1.cox(body));
 
