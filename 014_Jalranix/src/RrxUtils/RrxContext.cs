@@ -280,7 +280,7 @@ namespace Jalranix.RrxUtils
             {
 				mUIDocument = application.ActiveUIDocument;
 				mUIApplication = application;
-				mDocument = application.ActiveUIDocument.Document;
+				mDocument = (null != mUIDocument) ? mUIDocument.Document : null;
 				Autodesk.Revit.ApplicationServices.Application app = application.Application;
 				if (null != app)
 					mApplication = app;
