@@ -2178,7 +2178,7 @@ namespace Jalranix.RrxUtils
 							continue;
 						}
 						// Next Line Tests Whether Collinear
-						if (RrxUtil.compare(normalPrev, normalNext) != 0 && RrxUtil.compare(normalPrev, -normalNext) != 0)
+						if (RrxUtil.compare(normalPrev.Normalize(), normalNext.Normalize()) != 0 && RrxUtil.compare(normalPrev.Normalize(), -normalNext.Normalize()) != 0)
 						{
 							normal = normalPrev.CrossProduct(normalNext).Normalize();
 							Plane genPlane = Plane.CreateByNormalAndOrigin(normal, pointCurr);
