@@ -10,8 +10,8 @@ namespace Jalranix.RrxUtils
 
     public virtual void runHelp(string contextId)
     {
-      // With ChmFile, Revit reads contextId as the path of a compiled help file.
-      ContextualHelp ha = new ContextualHelp(ContextualHelpType.ChmFile, contextId);
+      // With ContextId, Revit reads contextId as an online help topic identifier.
+      ContextualHelp ha = new ContextualHelp(ContextualHelpType.ContextId, contextId);
       ha.Launch();
 
     }
