@@ -147,6 +147,7 @@ namespace Jalranix.RrxUtils
         {
             if (disposing)
             {
+                close();
                 releaseResources();
                 return;
             }
