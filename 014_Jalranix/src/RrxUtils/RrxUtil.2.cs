@@ -43,6 +43,7 @@ namespace Jalranix.RrxUtils
             for (int index = 0; index < count; index++)
             {
                 Curve curve = curves[index];
+                elem = null;
 
                 if (curve == null)
                     continue;
@@ -86,8 +87,8 @@ namespace Jalranix.RrxUtils
                     addHermiteSplineToProject(rrxSpline, color, ref elem);
                 }
 
-                // elem is declared outside the loop and never reset, so a bound line or an
-                // unhandled curve type adds the id of the element made for an earlier curve again.
+                // elem is reset for each curve, so only an element made for this curve has its
+                // id added.
                 if (elem != null)
                     elemIdList.Add(elem.Id);
             }
@@ -446,7 +447,7 @@ namespace Jalranix.RrxUtils
             else
             {
                 bool isZUp = compare(cross.Z, 0.0) == CompareStatus.kBigger;	
-                *isClockWise = isZUp;
+                *isClockWise = !isZUp;
             }	
 
             return ResultStatus.kOk;
