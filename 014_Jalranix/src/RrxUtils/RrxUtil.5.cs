@@ -664,7 +664,7 @@ namespace Jalranix.RrxUtils
             XYZ normal = plane.Normal.Normalize();
             double d = ( ( point - plane.Origin ).DotProduct( normal ) );
 
-            return ( point + d * normal );
+            return ( point - d * normal );
         }
 
         /// <summary>
