@@ -705,9 +705,13 @@ namespace Jalranix.RrxUtils
             pCurves.Append(newLine);
         }
 
-        // The normal comes from the corners 0, 2 and 1 in untransformed coordinates, so it is not
+        // The normal comes from the corners 0, 2 and 1 in untransformed coordinates, and is then
         // put through pTransform like the curves are.
         pNormal = (boundryRect[0] - boundryRect[2]).CrossProduct(boundryRect[1] - boundryRect[2]).Normalize();
+        if (pTransform != null)
+        {
+            pNormal = pTransform.OfVector(pNormal).Normalize();
+        }
 
           return ResultStatus.kOk;
       }
