@@ -606,8 +606,11 @@ namespace Jalranix.RrxUtils {
     public static FamilyInstance createFaceBasedFamily(Face face,
                                                         XYZ location,
                                                         FamilySymbol famSym) {
-      // A zero direction vector is passed when the caller gives none.
+      // When the caller gives no direction, the face's U tangent at the projected location is used.
       XYZ direction = new XYZ(0, 0, 0);
+      IntersectionResult projection = (face != null && location != null) ? face.Project(location) : null;
+      if (projection != null)
+        direction = face.ComputeDerivatives(projection.UVPoint).BasisX;
       return createFaceBasedFamily(face, location, direction, famSym);
     }
 
