@@ -52,6 +52,10 @@ namespace Jalranix.RrxData.RrxProperties
             {
                 return -10;
             }
+            if (val is RrxComparableObject)
+            {
+                val = ((RrxComparableObject) val).Value;
+            }
             CompareStatus status = this.mValidationArray.compare(this.mValue, val);
             return (int) status;
         }
