@@ -334,8 +334,7 @@ namespace Jalranix.RrxData.RrxProperties
                     RrxIPropertyGrid.suspendEventNotifications();
                 }
 
-                // The early returns here and below skip restoring the notification status and the
-                // current row.
+                // The early return here skips restoring the notification status.
                 if ((dataArray == null)) 
                 {
                     System.GC.KeepAlive(this);
@@ -356,6 +355,12 @@ namespace Jalranix.RrxData.RrxProperties
                     dataId = RrxIDataProperties.getDataId(-1);
                     if ((dataId == null)) 
                     {
+                        this.setCurrentRowByIndex(nChangedInfo);
+                        if ((RrxIPropertyGrid != null)) 
+                        {
+                            RrxIPropertyGrid.setEventNotificationsStatus(bNotificationsStatus);
+                        }
+
                         return Jalranix.RrxEnums.ResultStatus.kNullReference;
                     }
 
@@ -385,6 +390,12 @@ namespace Jalranix.RrxData.RrxProperties
 
                 if ((this.mWorkWithData == null)) 
                 {
+                    this.setCurrentRowByIndex(nChangedInfo);
+                    if ((RrxIPropertyGrid != null)) 
+                    {
+                        RrxIPropertyGrid.setEventNotificationsStatus(bNotificationsStatus);
+                    }
+
                     return Jalranix.RrxEnums.ResultStatus.kNullReference;
                 }
 
