@@ -82,15 +82,24 @@ namespace Jalranix.RrxData.RrxProperties
             
             ResultStatus status = base.validate (value);
 
-            // A new typed entry is added only when new entries are allowed and the value differs;
-            // it goes to the front of both the data source and the cell items so the two lists
-            // keep the same order.
-            if (mbAddNewStringEntry && 0 != diffValue)
+            // A new typed entry is added only when new entries are allowed, the value differs and
+            // it is not yet listed; it goes to the front of both the data source and the cell or
+            // combo items so the two lists keep the same order.
+            if (mbAddNewStringEntry && 0 != diffValue &&
+                (null == mDataSource || 0 > mDataSource.IndexOf (value)))
             {
                 RrxIPropertyGrid lpGrid = mControl as RrxIPropertyGrid;
                 if (null == lpGrid)
-                    return ResultStatus.kNullReference;
-
+                {
+                    ComboBox lpCombo = mControl as ComboBox;
+                    if (null != lpCombo)
+                    {
+                        mDataSource.Insert (0, value);
+                        lpCombo.Items.Insert (0, value);
+                    }
+                }
+                else
+                {
                 DataGridViewComboBoxCell lpCell =
                                          lpGrid.getCell(this) as
                                          DataGridViewComboBoxCell;
@@ -106,6 +115,7 @@ namespace Jalranix.RrxData.RrxProperties
                 if (true == lpGrid.isCurrentCellDirty ())
                 {
                     lpGrid.commitEdit (DataGridViewDataErrorContexts.Commit);
+                }
                 }
 
                 status = setValueToControl (value);
