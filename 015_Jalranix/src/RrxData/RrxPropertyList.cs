@@ -30,6 +30,7 @@ namespace RrxProperties
       protected bool mbAddNewEntry = false;
       public RrxPropertyList()
       {
+          DataSource = new RrxArray(false, true, -1);
       }
       /// <summary>
       /// Validates a typed or selected value against the last valid value, and in add-new mode
@@ -408,7 +409,7 @@ namespace RrxProperties
                   // multi values are only possible when the transformation (and the object pivots) are different
                   // The actual Value represents the valid value and is synchronized with the callback, whereas
                   // the data source is a collection of all objects
-                  if (mParent.Parent.EditMode == EditMode.kListMultiEdit && RrxPropertyValue.isValueMultiple(cell.Items[0]))
+                  if (mParent.Parent.EditMode == EditMode.kListMultiEdit && RrxPropertyValue.isValueMultiple((DataSource.getAt(0) as RrxComparableObject)?.Value))
                   {
                       // DataSource and cell items are removed together so that both lists keep the
                       // same entries.
@@ -440,7 +441,7 @@ namespace RrxProperties
                               comboBox.Items.Add(item);
                       }
                   }
-                  else if (RrxPropertyValue.isValueMultiple(DataSource.getAt(0)))
+                  else if (RrxPropertyValue.isValueMultiple((DataSource.getAt(0) as RrxComparableObject)?.Value))
                   {
                       DataSource.removeAt(0) ;
                       comboBox.Items.RemoveAt(0) ;
@@ -461,7 +462,7 @@ namespace RrxProperties
                   }
                   else if ( DataSource.size() > 0)
                   {
-                      if (RrxPropertyValue.isValueMultiple(DataSource.getAt(0)))
+                      if (RrxPropertyValue.isValueMultiple((DataSource.getAt(0) as RrxComparableObject)?.Value))
                           DataSource.removeAt(0) ;
                   }
               }
@@ -470,7 +471,7 @@ namespace RrxProperties
           return ResultStatus.kOk ;
       }
       /// <summary>
-      /// Appends the "multiple values" entry to DataSource when it is requested and the current
+      /// Puts the "multiple values" entry first in DataSource when it is requested and the current
       /// value is multiple. It does nothing else; the real entries are already in DataSource.
       /// </summary>
       protected void getDataSource([MarshalAs (UnmanagedType.U1)]bool bAddValueMultiple)
@@ -481,7 +482,15 @@ namespace RrxProperties
               if ( bAddValueMultiple == true && RrxPropertyValue.isValueMultiple(value.ValueCurrent))
               {
                   RrxComparableObject item = new RrxComparableObject(mValidationArray, RrxPropertyValue.getValueMultiple()) ;
+                  int count = DataSource.size() ;
                   DataSource.add(item) ;
+                  // move the existing entries behind the "multiple values" entry so it comes first
+                  for (int i = 0; i < count; ++i)
+                  {
+                      RrxComparableObject entry = DataSource.getAt(0) as RrxComparableObject ;
+                      DataSource.removeAt(0) ;
+                      DataSource.add(entry) ;
+                  }
               }
               GC.KeepAlive(this);
           }
