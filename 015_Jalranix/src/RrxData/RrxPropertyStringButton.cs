@@ -45,7 +45,7 @@ namespace Jalranix.RrxData
               ResultStatus status = base.validate(value);
               // As in RrxPropertyList, the first real change of a value that started as "multiple
               // values" sends the current value back to the control.
-              if ( wasModified == false && RrxPropertyValue.isValueMultiple( p.ValueInitial))
+              if ( status == ResultStatus.kOk && wasModified == false && RrxPropertyValue.isValueMultiple( p.ValueInitial))
               {
                   status = setValueToControl( p.ValueCurrent ) ;
               }
