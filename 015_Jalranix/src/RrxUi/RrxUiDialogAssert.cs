@@ -305,7 +305,8 @@ namespace Jalranix.RrxUi {
       /// User hit Abort
       /// </summary>
       private void mButtonAbort_Click(object sender, EventArgs e) {
-         // Close runs before Application.Exit. This handler never changes mResult.
+         // Close runs before Application.Exit. This handler sets mResult to kAbort first.
+         mResult = EResult.kAbort;
          Close();
          Application.Exit();
       }
