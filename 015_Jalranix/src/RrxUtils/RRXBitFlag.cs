@@ -96,7 +96,7 @@ namespace Jalranix.RrxUtils
             uint num2 = mMaxBit;
             if (num2 == 0)
             {
-                mMaxBit = num;
+                init(num, null);
             }
             else
             {
@@ -240,7 +240,7 @@ namespace Jalranix.RrxUtils
                 bit += 8u;
             }
 
-            for (; bit < mMaxBit; bit++)
+            for (; mpBits != null && bit <= mMaxBit; bit++)
             {
                 if (isSetFlag(bit) != value)
                 {
