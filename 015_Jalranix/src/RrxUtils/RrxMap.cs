@@ -309,8 +309,8 @@ namespace Jalranix.RrxUtils {
         public void op_Assign(RrxMap arr)
         {
             // A null source leaves this map unchanged. Otherwise the map is cleared and refilled,
-            // with entries that have null keys skipped. Each key is added through base.add, so in
-            // a sorted map the key may land at a different position than the appended value.
+            // with entries that have null keys skipped. Each entry is added through add, so its
+            // value is stored at the same position as its key, or not at all if the key is rejected.
             if ((arr != null)) 
             {
                 int nIndex, nSize;
@@ -325,8 +325,7 @@ namespace Jalranix.RrxUtils {
                     arr.getAt(nIndex, ref key, ref value);
                     if ((key != null)) 
                     {
-                        base.add(key);
-                        this.Values.Add(value);
+                        this.add(key, value);
                     }
                 }
 
