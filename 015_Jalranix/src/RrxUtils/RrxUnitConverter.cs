@@ -58,9 +58,9 @@ namespace Jalranix.RrxUtils
                 addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Kilometer", "km^2", 10763910.4);
 
                 addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Meter", "m^2", 10.7639104);
-                addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Decimeter", "dm^2", 1.07639104);
-                addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Centimeter", "cm^2", 0.107639104);
-                addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Milimeter", "mm^2", 0.0107639104);
+                addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Decimeter", "dm^2", 0.107639104);
+                addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Centimeter", "cm^2", 0.00107639104);
+                addNewUnit(Jalranix.RrxEnums.Units.kArea, "Square Milimeter", "mm^2", 0.0000107639104);
 
                 // Unitatile de masura pentru volum
                 addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Feet", "ft^3", 1.0);
@@ -73,9 +73,9 @@ namespace Jalranix.RrxUtils
                 addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Kilometer", "km^3", 35314666882.52347);
 
                 addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Meter", "m^3", 35.3146668);
-                addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Decimeter", "dm^3", 3.53146668);
-                addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Centimeter", "cm^3", 0.353146668);
-                addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Milimeter", "mm^3", 0.0353146668);
+                addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Decimeter", "dm^3", 0.0353146668);
+                addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Centimeter", "cm^3", 0.0000353146668);
+                addNewUnit(Jalranix.RrxEnums.Units.kVolume, "Cubic Milimeter", "mm^3", 0.0000000353146668);
 
 
             }
