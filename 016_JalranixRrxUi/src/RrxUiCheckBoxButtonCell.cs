@@ -141,7 +141,7 @@ namespace Jalranix.RrxUi
                     }
                     // An unchecked value overrides both ReadOnly and hover: the button is always
                     // disabled while the checkbox is off.
-                    buttonState = (bool)Value ? buttonState : PushButtonState.Disabled;
+                    buttonState = (Value is bool && (bool)Value) ? buttonState : PushButtonState.Disabled;
 
                     SolidBrush sb;
                     if (bSelected)
