@@ -208,10 +208,11 @@ namespace Jalranix.RrxUi
 
 				// assign the resized image to the original variable
 				image = (Image)resizedImage;
+				source = resizedImage;
 			}
 
-			// not resized
-			Size sz = new Size(source.Width, source.Height);
+			// final size
+			Size sz = new Size(image.Width, image.Height);
 			imgList.ImageSize = sz;
 
 			// add the image; the image list copies it to its internal data
@@ -229,6 +230,7 @@ namespace Jalranix.RrxUi
 					destinationBitmap.SetPixel(w, h, c);
 				}
 			}
+			imgList.Images[idx] = destinationBitmap;
 
 			return imgList;
 		}
