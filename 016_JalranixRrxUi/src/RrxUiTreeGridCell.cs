@@ -411,10 +411,11 @@ namespace Jalranix.RrxUi
 			var oTreeRect = getTreeDrawingRect();
 
 			var nWidth = oCellRect.Width - oTreeRect.Width;
-			var nX = oTreeRect.X + oCellRect.X;
+			// Content bounds are relative to the cell, so the cell's own X and Y are taken out.
+			var nX = oTreeRect.X - oCellRect.X;
 
 			// We're reserving room to draw our tree glyph, so let's make sure the textbox area is correctly adjusted.
-			var rRetVal = new Rectangle(nX, oCellRect.Y, nWidth, oCellRect.Height);
+			var rRetVal = new Rectangle(nX, 0, nWidth, oCellRect.Height);
 
 			GC.KeepAlive(this);
 
