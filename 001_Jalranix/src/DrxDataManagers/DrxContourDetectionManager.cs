@@ -127,8 +127,8 @@ namespace Jalranix.DrxDataManagers
             UV pointInProfile = outerProfile.pointInsideProfile();
 
             ElementClassFilter wallFilter = new ElementClassFilter(typeof(Autodesk.Revit.DB.Wall));
-            ElementClassFilter nonMechanicalEquipment = new ElementClassFilter(typeof(FamilyInstance), true);
-            ElementClassFilter nonCurtainSystem = new ElementClassFilter(typeof(CurtainSystem), true);
+            ElementClassFilter nonMechanicalEquipment = new ElementClassFilter(typeof(FamilyInstance));
+            ElementClassFilter nonCurtainSystem = new ElementClassFilter(typeof(CurtainSystem));
 
             ElementCategoryFilter columnCategory = new ElementCategoryFilter(BuiltInCategory.OST_Columns);
             ElementCategoryFilter structuralColumnCategory = new ElementCategoryFilter(BuiltInCategory.OST_StructuralColumns);
