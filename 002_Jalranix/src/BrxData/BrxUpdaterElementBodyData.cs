@@ -142,7 +142,7 @@ namespace Jalranix.BrxData
 
                 Category nodeCategory = node.Category;
                 if (nodeCategory == null) { continue; }
-                // Rooms are not in this list, unlike the document-wide overload below.
+                // The same categories as the document-wide overload below.
                 if (nodeCategory.Id.IntegerValue == 
                     (int)BuiltInCategory.OST_Walls ||
                     nodeCategory.Id.IntegerValue == 
@@ -161,6 +161,8 @@ namespace Jalranix.BrxData
                     (int)BuiltInCategory.OST_Windows ||
                     nodeCategory.Id.IntegerValue == 
                     (int)BuiltInCategory.OST_Doors ||
+                    nodeCategory.Id.IntegerValue == 
+                    (int)BuiltInCategory.OST_Rooms ||
                     nodeCategory.Id.IntegerValue == 
                     (int)BuiltInCategory.OST_StructuralFraming ||
                     nodeCategory.Id.IntegerValue == 
