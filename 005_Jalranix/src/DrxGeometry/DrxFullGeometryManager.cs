@@ -172,11 +172,11 @@ namespace Jalranix.DrxGeometry
 
                     // getting the line that goes at the same height as the upper line and through an endpoint of previous line
                     XYZ newPt1 = new XYZ(pt1.X, pt1.Y, zHeight);
-                    // Both endpoints are dropped to zHeight and moved by the same offset, so the
-                    // unbound line keeps the chord's direction.
+                    // Both endpoints are dropped to zHeight and each is moved by its own height's
+                    // offset, so both lie on the arc plane's line at the cut height.
                     newPt1 = newPt1 + (fake * angle);
                     XYZ newPt2 = new XYZ(pt2.X, pt2.Y, zHeight);
-                    newPt2 = newPt2 + (fake * angle);
+                    newPt2 = newPt2 + (fake * (Math.Tan(normal.AngleTo(fake)) * (pt2.Z - zHeight)));
                     Line line = Line.CreateUnbound(newPt1, newPt2);
                     IntersectionResultArray results = null;
 
