@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
 using Jalranix.RrxUtils;
 using Xunit;
@@ -55,6 +56,18 @@ namespace Jalranix.Tests.p014
                 Assert.False(range.intersect(5.0, 6.0));
                 Assert.True(range.intersect(4.0, 6.0));
             }
+        }
+
+        [Fact]
+        public void SectionAtZCutsASlopedLineAtTheHeight()
+        {
+            // A line rising from 0 to 10 crosses the height 4 at 0.4 of its length: the lower piece
+            // runs from its start to (4, 0, 4).
+            CurveArray result = null;
+            Line line = Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 10));
+            Assert.Equal(PlaneSectionType.kIntersect, RrxFullGeometryManager.instance().sectionCurveAtZ(line, 4, false, ref result));
+            Assert.Equal(1, result.Size);
+            Assert.True(result.get_Item(0).GetEndPoint(1).IsAlmostEqualTo(new XYZ(4, 0, 4)));
         }
     }
 }
