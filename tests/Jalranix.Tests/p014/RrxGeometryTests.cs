@@ -1,3 +1,4 @@
+using System;
 using Autodesk.Revit.DB;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
@@ -68,6 +69,19 @@ namespace Jalranix.Tests.p014
             Assert.Equal(PlaneSectionType.kIntersect, RrxFullGeometryManager.instance().sectionCurveAtZ(line, 4, false, ref result));
             Assert.Equal(1, result.Size);
             Assert.True(result.get_Item(0).GetEndPoint(1).IsAlmostEqualTo(new XYZ(4, 0, 4)));
+        }
+
+        [Fact]
+        public void BoundingBoxOfAnArcReachesItsExtremesBetweenItsEnds()
+        {
+            // A half circle of radius 1 from 45 to 225 degrees passes x = -1 and y = 1.
+            Arc arc = Arc.Create(XYZ.Zero, 1, Math.PI / 4, Math.PI * 5 / 4, XYZ.BasisX, XYZ.BasisY);
+            using (RrxBoundingBoxXYZ box = new RrxBoundingBoxXYZ())
+            {
+                box.add(arc);
+                Assert.Equal(-1.0, box.Min.X, 6);
+                Assert.Equal(1.0, box.Max.Y, 6);
+            }
         }
     }
 }
