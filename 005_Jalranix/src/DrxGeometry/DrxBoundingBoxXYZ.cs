@@ -415,6 +415,7 @@ namespace Jalranix.DrxGeometry
                     {
                         add(projMinY.XYZPoint);
                     }
+                    addArcAxisExtremes(arc);
                 }
                 else
                 {
@@ -434,9 +435,37 @@ namespace Jalranix.DrxGeometry
                     add(arc.Center - (arc.XDirection * arc.Radius));
                     add(arc.Center + (arc.YDirection * arc.Radius));
                     add(arc.Center - (arc.YDirection * arc.Radius));
+                    addArcAxisExtremes(arc);
                 }
             }
             return ResultStatus.kOk;
+        }
+
+        private void addArcAxisExtremes(Arc arc)
+        {
+            XYZ[] axes = { XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ };
+            foreach (XYZ axis in axes)
+            {
+                XYZ dir = (arc.XDirection * arc.XDirection.DotProduct(axis)) + (arc.YDirection * arc.YDirection.DotProduct(axis));
+                if (dir.IsZeroLength())
+                {
+                    continue;
+                }
+                dir = dir.Normalize();
+                foreach (XYZ point in new[] { arc.Center + (dir * arc.Radius), arc.Center - (dir * arc.Radius) })
+                {
+                    if (!arc.IsBound)
+                    {
+                        add(point);
+                        continue;
+                    }
+                    IntersectionResult result = arc.Project(point);
+                    if (result != null)
+                    {
+                        add(result.XYZPoint);
+                    }
+                }
+            }
         }
 
         // analysis
