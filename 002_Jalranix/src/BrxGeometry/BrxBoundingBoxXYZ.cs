@@ -234,6 +234,7 @@ namespace Jalranix.BrxGeometry
                     {
                         add(intersectionResult4.XYZPoint);
                     }
+                    addArcAxisExtremes(arc, radius);
                 }
                 else
                 {
@@ -251,9 +252,37 @@ namespace Jalranix.BrxGeometry
                     add(arc.Center - (arc.XDirection * radius));
                     add(arc.Center + (arc.YDirection * radius));
                     add(arc.Center - (arc.YDirection * radius));
+                    addArcAxisExtremes(arc, radius);
                 }
             }
             return ResultStatus.kOk;
+        }
+
+        private void addArcAxisExtremes(Arc arc, double radius)
+        {
+            XYZ[] axes = { XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ };
+            foreach (var axis in axes)
+            {
+                var dir = (arc.XDirection * arc.XDirection.DotProduct(axis)) + (arc.YDirection * arc.YDirection.DotProduct(axis));
+                if (dir.IsZeroLength())
+                {
+                    continue;
+                }
+                dir = dir.Normalize();
+                foreach (var point in new[] { arc.Center + (dir * radius), arc.Center - (dir * radius) })
+                {
+                    if (!arc.IsBound)
+                    {
+                        add(point);
+                        continue;
+                    }
+                    var result = arc.Project(point);
+                    if (result != null)
+                    {
+                        add(result.XYZPoint);
+                    }
+                }
+            }
         }
 
         public void addX(double x)
