@@ -510,7 +510,7 @@ namespace Jalranix.BrxParameters
 
         /// <summary>
         /// Built lazily with the single category from mBuiltInCategory. When the category lookup
-        /// fails it returns null but keeps the empty set, so later calls return that empty set.
+        /// fails it returns null and drops the empty set, so the next call tries again.
         /// </summary>
         public Autodesk.Revit.DB.CategorySet Categoryset
         {
@@ -533,6 +533,7 @@ namespace Jalranix.BrxParameters
                     BrxCacheManager.instance().getCategory(mBuiltInCategory, ref cat);
                     if (cat == null)
                     {
+                        mCategorySet = null;
                         return (null);
                     }
 
