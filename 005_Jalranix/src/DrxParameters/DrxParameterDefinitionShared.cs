@@ -149,6 +149,7 @@ namespace Jalranix.DrxParameters
           DrxCacheManager.instance().getCategory(mBuiltInCategory, ref category);
           if(category == null)
           {
+            mCategorySet = null;
             return null;
           }
           mCategorySet.Insert(category);
