@@ -134,9 +134,13 @@ namespace Jalranix.DrxParameters
             newParameterDefinitionShared.Visible = visible;
             newParameterDefinitionShared.Type = paramType;
             newParameterDefinitionShared.BuiltInCategory = builtInCategory;
-            // The result of adding to this array is ignored. The returned status comes only from
-            // adding to the group.
-            addParameterDefinition(newParameterDefinitionShared);
+            // If this array rejects the definition its status is returned and the group is left
+            // untouched; otherwise the returned status comes from adding to the group.
+            ResultStatus arrayStatus = addParameterDefinition(newParameterDefinitionShared);
+            if (arrayStatus != ResultStatus.kOk)
+            {
+                return (arrayStatus);
+            }
 
             return (parameterGroup.addParameterDefinition(newParameterDefinitionShared));
         }
