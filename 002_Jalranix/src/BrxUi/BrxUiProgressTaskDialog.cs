@@ -500,26 +500,31 @@ namespace Jalranix.BrxUi
 
             lblMessage.Text = lblMessage.Text;
 
-            // Exactly one work source runs: the algorithm given at construction or, when there is
-            // none, the StartCalculation handler.
-            if (mAlgorithm != null)
+            try
             {
-                runAlgorithm();
+                // Exactly one work source runs: the algorithm given at construction or, when there
+                // is none, the StartCalculation handler.
+                if (mAlgorithm != null)
+                {
+                    runAlgorithm();
+                }
+                else
+                {
+                    mStartCalculation(sender, e);
+                }
+
+                // After the work finishes, the primary bar is shown full whatever position the task
+                // left it at.
+                completeProgressBar(true);
+                prgBar.Refresh();
+
+                //wait a moment to ensure the operation completes, before hiding the bar
+                System.Threading.Thread.Sleep(500);
             }
-            else
+            finally
             {
-                mStartCalculation(sender, e);
+                closeDialog();
             }
-
-            // After the work finishes, the primary bar is shown full whatever position the task
-            // left it at.
-            completeProgressBar(true);
-            prgBar.Refresh();
-
-            //wait a moment to ensure the operation completes, before hiding the bar
-            System.Threading.Thread.Sleep(500);
-
-            closeDialog();
         }
 
         private void BrxUiProgressTaskDialog_FormClosed(object sender, FormClosedEventArgs e)
