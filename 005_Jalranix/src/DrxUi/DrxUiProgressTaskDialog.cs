@@ -589,15 +589,21 @@ namespace Jalranix.DrxUi
             // starts.
             System.Threading.Thread.Sleep(100);
             lblMessage.Text = lblMessage.Text + "";//trigger redraw;
-            if (mAlgorithm != null)
-                runAlgorithm();
-            else mStartCalculation(sender, e);
-            // After the work the main bar is filled and kept visible for half a second, then the
-            // dialog closes itself.
-            completeProgressBar(true);
-            this.prgBar.Refresh();
-            System.Threading.Thread.Sleep(500);
-            closeDialog();
+            try
+            {
+                if (mAlgorithm != null)
+                    runAlgorithm();
+                else mStartCalculation(sender, e);
+                // After the work the main bar is filled and kept visible for half a second, then
+                // the dialog closes itself.
+                completeProgressBar(true);
+                this.prgBar.Refresh();
+                System.Threading.Thread.Sleep(500);
+            }
+            finally
+            {
+                closeDialog();
+            }
         }
 
         /// <summary>
