@@ -33,7 +33,7 @@ namespace Jalranix.RrxUtils
             return num;
         }
 
-        public int remove(long value)
+        public virtual int remove(long value)
         {
             int index = 0;
             if (find(value, ref index))
