@@ -69,7 +69,7 @@ namespace Jalranix.BrxUtils
         /// Returns the matched index when a value is removed, otherwise its insertion point. The
         /// return value alone does not show whether anything was removed.
         /// </summary>
-        public int remove(int value)
+        public virtual int remove(int value)
         {
             int index;
             bool num2;
