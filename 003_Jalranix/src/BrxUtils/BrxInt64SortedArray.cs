@@ -69,7 +69,7 @@ namespace Jalranix.BrxUtils
         /// Returns the removed index, or the insertion point when the value is absent. Both cases
         /// look alike to the caller.
         /// </summary>
-        public int remove(long value)
+        public virtual int remove(long value)
         {
             int index;
             bool num2;
