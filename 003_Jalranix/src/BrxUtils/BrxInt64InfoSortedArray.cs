@@ -249,6 +249,21 @@ namespace Jalranix.BrxUtils
             return info;
         }
 
+        /// <summary>
+        /// Removes the value and its info at the same index; returns the former index of the
+        /// value (its insert position on a miss).
+        /// </summary>
+        public override int remove(long value)
+        {
+            int index = 0;
+            if (find(value, 0, ref index))
+            {
+                RemoveAt(index);
+                mInfos.RemoveAt(index);
+            }
+            return index;
+        }
+
         public virtual void reset()
         {
             Clear();
