@@ -78,7 +78,7 @@ namespace Jalranix.DrxUtils
 		#endregion
 
 		#region Remove
-		public int remove(int value)
+		public virtual int remove(int value)
 		{
 			bool found = true;
 			int nIndex = 0;
