@@ -135,6 +135,21 @@ namespace Jalranix.DrxUtils
 		#endregion
 		
 		/// <summary>
+		/// Removes the value and its info at the same index; returns the former index of the
+		/// value (its insert position on a miss).
+		/// </summary>
+		public override int remove(int value)
+		{
+			int index = 0;
+			if (find(value, 0, ref index))
+			{
+				RemoveAt(index);
+				mInfos.RemoveAt(index);
+			}
+			return index;
+		}
+
+		/// <summary>
 		/// Clears both lists together to keep keys and infos aligned.
 		/// </summary>
 		public virtual void reset()
