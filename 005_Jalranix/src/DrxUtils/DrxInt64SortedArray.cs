@@ -60,7 +60,7 @@ public class DrxInt64SortedArray : List<long>, IDisposable
     /// <summary>
     /// Returns the found position, or the insertion point when value is absent.
     /// </summary>
-    public int remove(long value)
+    public virtual int remove(long value)
     {
         var index = 0;
 
