@@ -123,6 +123,21 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
+        /// Removes the value and its info at the same index; returns the former index of the
+        /// value (its insert position on a miss).
+        /// </summary>
+        public override int remove(long value)
+        {
+            int index = 0;
+            if (find(value, 0, ref index))
+            {
+                RemoveAt(index);
+                mInfos.RemoveAt(index);
+            }
+            return index;
+        }
+
+        /// <summary>
         /// resets the state of this array.  Previously added items are forgotten.
         /// </summary>
         public virtual void reset()
