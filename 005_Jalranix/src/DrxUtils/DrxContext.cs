@@ -326,10 +326,10 @@ namespace Jalranix.DrxUtils
 			if(application != null)
 			{
 				// ActiveUIDocument is read before the document; with no open document it is null
-				// and the next dereference throws.
+				// and the document stays null.
 				mUIDocument = application.ActiveUIDocument;
 				mUIApplication = application;
-				mDocument = application.ActiveUIDocument.Document;
+				mDocument = (mUIDocument != null) ? mUIDocument.Document : null;
 				Autodesk.Revit.ApplicationServices.Application appHelper = application.Application;
 				if(appHelper != null)
 				{
