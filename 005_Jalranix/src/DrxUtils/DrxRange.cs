@@ -28,7 +28,7 @@ namespace Jalranix.DrxUtils
             bool bIntersect = true;
             // The tests treat touching ends as overlap, so [0,2] and [2,5] intersect, and
             // contains() counts a value equal to either end.
-            if (DrxUtilDb.isBigger(mdMin, max) || DrxUtilDb.isSmaller(mdMax, min))
+            if (!mbInit || DrxUtilDb.isBigger(mdMin, max) || DrxUtilDb.isSmaller(mdMax, min))
                 bIntersect = false;
             return bIntersect;
         }
@@ -50,6 +50,7 @@ namespace Jalranix.DrxUtils
             intersectionRange.mdMin = min;
             double max = System.Math.Min(mdMax, value.mdMax);
             intersectionRange.mdMax = max;
+            intersectionRange.mbInit = true;
 
             return true;
         }
@@ -91,6 +92,8 @@ namespace Jalranix.DrxUtils
             if (value == null)
                 return ResultStatus.kAlreadyInList;
 
+            if (!value.mbInit)
+                return ResultStatus.kOk;
             Include(value.mdMin);
             Include(value.mdMax);
             return ResultStatus.kOk;
