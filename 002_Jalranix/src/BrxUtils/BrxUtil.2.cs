@@ -574,7 +574,7 @@ namespace Jalranix.BrxUtils
 			if (compare(crossVec, XYZ.Zero) == CompareStatus.kEquals)
 				*isClockWise = false;
 			else
-				*isClockWise = (compare(crossVec.Z, 0) == CompareStatus.kBigger) ? true : false;
+				*isClockWise = (compare(crossVec.Z, 0) == CompareStatus.kBigger) ? false : true;
 			return ResultStatus.kOk;
 		}
 
