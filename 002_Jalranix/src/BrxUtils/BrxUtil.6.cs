@@ -783,9 +783,9 @@ namespace Jalranix.BrxUtils
             // point (1,2,5), the distance term is 5 - 3 = 2.
             double distPointToPlane = point.DotProduct(normal) - plane.Origin.DistanceTo(origin);
 
-            // The point is moved along the unit normal by distPointToPlane; the plane origin only
-            // enters through its distance from the world origin, not its direction.
-            return point + (distPointToPlane * normal);
+            // The point is moved back along the unit normal by distPointToPlane; the plane origin
+            // only enters through its distance from the world origin, not its direction.
+            return point - (distPointToPlane * normal);
         }
 
         /// <summary>
