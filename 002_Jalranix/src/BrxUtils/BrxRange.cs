@@ -59,6 +59,10 @@ namespace Jalranix.BrxUtils
         /// <returns>bool</returns>
         public bool intersect(double min, double max)
         {
+            if (!mbInit)
+            {
+                return false;
+            }
             // include max point of other range being near min of this range
             if (BrxUtilDb.isBigger(mdMin, max))
             {
@@ -69,8 +73,7 @@ namespace Jalranix.BrxUtils
             {
                 return false;
             }
-            // The emptiness of either range is not checked, so an empty range acts as the point
-            // [0, 0].
+            // An empty range intersects nothing; the other range is given by its two ends only.
             return true;
         }
 
@@ -103,6 +106,7 @@ namespace Jalranix.BrxUtils
             intersectionRange.mdMin = dMin;
             double dMax = Math.Min(mdMax, value.mdMax);
             intersectionRange.mdMax = dMax;
+            intersectionRange.mbInit = true;
             return true;
         }
 
@@ -168,7 +172,11 @@ namespace Jalranix.BrxUtils
             {
                 return ResultStatus.kInvalidInput;
             }
-            // Only the two ends are merged, even when the other range was never initialised.
+            // An empty range adds nothing; otherwise only its two ends are merged.
+            if (!value.mbInit)
+            {
+                return ResultStatus.kOk;
+            }
             add(value.mdMin);
             add(value.mdMax);
             return (ResultStatus.kOk);
