@@ -379,7 +379,7 @@ namespace Jalranix.RrxData.RrxProperties
 
                         // Strings are compared by content; other types are compared by reference
                         // identity through ==, so equal boxed values count as different.
-                        if (value.GetType() == typeof(string) && Value.ValueInitial.GetType( ) == typeof(string)  ) {
+                        if (value is string && Value.ValueInitial is string) {
                             // Despite its name, modified is true when the shown value equals the
                             // initial one; kForceValueModified overrides it.
                             modified = (String.Compare((string) value, (string)Value.ValueInitial ) == 0 ? true : false);
