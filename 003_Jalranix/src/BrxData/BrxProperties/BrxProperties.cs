@@ -519,7 +519,7 @@ namespace Jalranix.BrxData.BrxProperties
                         {
                             // Strings are compared by content. Other types are compared by
                             // reference, so boxed equal values count as different.
-                            if (value.GetType() == typeof(string) && this.Value.ValueInitial.GetType() == typeof(string))
+                            if (value is string && this.Value.ValueInitial is string)
                             {
                                 strObject = (string)this.Value.ValueInitial;
                                 valuesEqual = ((string)value).CompareTo(strObject) == 0;
