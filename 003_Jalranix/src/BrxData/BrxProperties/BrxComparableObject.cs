@@ -55,6 +55,10 @@ namespace Jalranix.BrxData.BrxProperties
         public virtual int CompareTo(Object val)
         {
             BrxPropertiesContext context = null;
+            if (val is BrxComparableObject)
+            {
+                val = ((BrxComparableObject)val).Value;
+            }
             if (mValidationArray != null)
             {
                 using (context = new BrxPropertiesContext())
