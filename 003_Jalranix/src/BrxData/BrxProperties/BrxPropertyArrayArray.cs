@@ -306,8 +306,7 @@ namespace Jalranix.BrxData.BrxProperties
                     BrxIPropertyGrid.suspendEventNotifications();
                 }
 
-                // The early returns here and below skip restoring the notification status and the
-                // current row.
+                // The early return here skips restoring the notification status.
                 if ((dataArray == null)) 
                 {
                     System.GC.KeepAlive(this);
@@ -328,6 +327,12 @@ namespace Jalranix.BrxData.BrxProperties
                     dataId = BrxIDataProperties.getDataId(-1);
                     if ((dataId == null)) 
                     {
+                        this.setCurrentRowByIndex(nChangedInfo);
+                        if ((BrxIPropertyGrid != null)) 
+                        {
+                            BrxIPropertyGrid.setEventNotificationsStatus(bNotificationsStatus);
+                        }
+
                         return Jalranix.BrxEnums.ResultStatus.kNullReference;
                     }
 
@@ -357,6 +362,12 @@ namespace Jalranix.BrxData.BrxProperties
 
                 if ((this.mWorkWithData == null)) 
                 {
+                    this.setCurrentRowByIndex(nChangedInfo);
+                    if ((BrxIPropertyGrid != null)) 
+                    {
+                        BrxIPropertyGrid.setEventNotificationsStatus(bNotificationsStatus);
+                    }
+
                     return Jalranix.BrxEnums.ResultStatus.kNullReference;
                 }
 
