@@ -57,10 +57,9 @@ namespace Jalranix
                     // refreshed.
                     bool flag = value2[PropertyStatus.kModified];
                     ResultStatus resultStatus = base.validate(value, context);
-                    // For a value that started as multiple and was not edited before, the control
-                    // is reset to the current value and that status replaces the validation
-                    // result.
-                    if (!flag && BrxPropertyValue.isValueMultiple(value2.ValueInitial))
+                    // For a value that started as multiple and was not edited before, a valid
+                    // value resets the control to the current value and that status is returned.
+                    if (resultStatus == ResultStatus.kOk && !flag && BrxPropertyValue.isValueMultiple(value2.ValueInitial))
                     {
                         resultStatus = setValueToControl(value2.ValueCurrent, context);
                     }
