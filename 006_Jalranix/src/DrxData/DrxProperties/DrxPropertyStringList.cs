@@ -34,18 +34,18 @@ namespace Jalranix.DrxData.DrxProperties
             bool modified = lpValue[PropertyStatus.kModified];
             ResultStatus status = base.validate(value);
 
-            if (mbAddNewStringEntry && differs)
+            getDataSource(false);
+            if (mbAddNewStringEntry && differs && 0 > mDataSource.IndexOf(value))
             {
                 DrxIPropertyGrid lpGrid = mControl as DrxIPropertyGrid;
-                DataGridViewComboBoxCell lpCell = lpGrid?.getCell(this) as DataGridViewComboBoxCell;
-                if (lpCell == null)
+                IList items = lpGrid != null ? (lpGrid.getCell(this) as DataGridViewComboBoxCell)?.Items : (mControl as ComboBox)?.Items;
+                if (items == null)
                 {
                     return ResultStatus.kNullReference;
                 }
-                getDataSource(false);
                 mDataSource.Insert(0, value);
-                lpCell.Items.Insert(0, value);
-                if (lpGrid.isCurrentCellDirty())
+                items.Insert(0, value);
+                if (lpGrid != null && lpGrid.isCurrentCellDirty())
                 {
                     lpGrid.commitEdit(DataGridViewDataErrorContexts.Commit);
                 }
