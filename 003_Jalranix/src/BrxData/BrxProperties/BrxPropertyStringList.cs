@@ -74,23 +74,21 @@ namespace Jalranix.BrxData.BrxProperties
 			// Modified state is read before base validation, which may change it.
 			bool flag = value2[PropertyStatus.kModified];
 			ResultStatus resultStatus = base.validate(value, context);
-			if (mbAddNewStringEntry && (byte)num != 0)
+			if (mbAddNewStringEntry && (byte)num != 0 && mDataSource.IndexOf(value) < 0)
 			{
-				if (!(mControl is BrxIPropertyGrid brxIPropertyGrid))
+				BrxIPropertyGrid brxIPropertyGrid = mControl as BrxIPropertyGrid;
+				IList items = brxIPropertyGrid != null ? (brxIPropertyGrid.getCell(this) as DataGridViewComboBoxCell)?.Items : (mControl as ComboBox)?.Items;
+				if (items == null)
 				{
 					return ResultStatus.kNullReference;
 				}
-				if (!(brxIPropertyGrid.getCell(this) is DataGridViewComboBoxCell dataGridViewComboBoxCell))
-				{
-					return ResultStatus.kNullReference;
-				}
-				// The new text goes first in both the data source and the cell items so their
-				// indexes stay aligned.
+				// The new text goes first in both the data source and the cell or combo items so
+				// their indexes stay aligned.
 				mDataSource.Insert(0, value);
-				dataGridViewComboBoxCell.Items.Insert(0, value);
+				items.Insert(0, value);
 				// A pending edit is committed before the value is pushed, otherwise the cell could
 				// keep the uncommitted text.
-				if (brxIPropertyGrid.isCurrentCellDirty())
+				if (brxIPropertyGrid != null && brxIPropertyGrid.isCurrentCellDirty())
 				{
 					brxIPropertyGrid.commitEdit(DataGridViewDataErrorContexts.Commit);
 				}
