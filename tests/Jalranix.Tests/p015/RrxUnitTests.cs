@@ -36,5 +36,15 @@ namespace Jalranix.Tests.p015
             Assert.Equal(ResultStatus.kConvertWrongUnitType, parse("3", "m", "m^2", Units.kLength, ref value));
             Assert.Equal(ResultStatus.kConversionFailed, parse("three", "m", "cm", Units.kLength, ref value));
         }
+
+        [Fact]
+        public void MetricAreaAndVolumeStepByTheSquareAndCube()
+        {
+            double value = 0;
+            Assert.Equal(ResultStatus.kOk, parse("1", "m^2", "cm^2", Units.kArea, ref value));
+            Assert.Equal(10000.0, value, 6);
+            Assert.Equal(ResultStatus.kOk, parse("1", "dm^3", "cm^3", Units.kVolume, ref value));
+            Assert.Equal(1000.0, value, 6);
+        }
     }
 }
