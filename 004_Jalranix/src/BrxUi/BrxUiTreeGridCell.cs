@@ -421,9 +421,10 @@ namespace Jalranix.BrxUi
 
       // Text area is the cell minus the 20-pixel tree region.
       int width = cellBound.Width - treeRegion.Width;
-      int x = treeRegion.X + cellBound.X;
+      // Content bounds are relative to the cell, so the cell's own X and Y are taken out.
+      int x = treeRegion.X - cellBound.X;
 
-      rec = new Rectangle( x, cellBound.Y, width, cellBound.Height );
+      rec = new Rectangle( x, 0, width, cellBound.Height );
       return rec;
     }
 
