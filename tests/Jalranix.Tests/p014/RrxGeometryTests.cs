@@ -1,4 +1,6 @@
+using System;
 using Autodesk.Revit.DB;
+using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
 using Jalranix.RrxUtils;
 using Xunit;
@@ -54,6 +56,31 @@ namespace Jalranix.Tests.p014
                 }
                 Assert.False(range.intersect(5.0, 6.0));
                 Assert.True(range.intersect(4.0, 6.0));
+            }
+        }
+
+        [Fact]
+        public void SectionAtZCutsASlopedLineAtTheHeight()
+        {
+            // A line rising from 0 to 10 crosses the height 4 at 0.4 of its length: the lower piece
+            // runs from its start to (4, 0, 4).
+            CurveArray result = null;
+            Line line = Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 10));
+            Assert.Equal(PlaneSectionType.kIntersect, RrxFullGeometryManager.instance().sectionCurveAtZ(line, 4, false, ref result));
+            Assert.Equal(1, result.Size);
+            Assert.True(result.get_Item(0).GetEndPoint(1).IsAlmostEqualTo(new XYZ(4, 0, 4)));
+        }
+
+        [Fact]
+        public void BoundingBoxOfAnArcReachesItsExtremesBetweenItsEnds()
+        {
+            // A half circle of radius 1 from 45 to 225 degrees passes x = -1 and y = 1.
+            Arc arc = Arc.Create(XYZ.Zero, 1, Math.PI / 4, Math.PI * 5 / 4, XYZ.BasisX, XYZ.BasisY);
+            using (RrxBoundingBoxXYZ box = new RrxBoundingBoxXYZ())
+            {
+                box.add(arc);
+                Assert.Equal(-1.0, box.Min.X, 6);
+                Assert.Equal(1.0, box.Max.Y, 6);
             }
         }
     }
