@@ -176,8 +176,7 @@ namespace Jalranix.RrxUtils
             int index = 0;
             if (find(value, ref index))
             {
-                RemoveAt(index);
-                mInfos.RemoveAt(index);
+                removeAt(index);
             }
             return index;
         }
