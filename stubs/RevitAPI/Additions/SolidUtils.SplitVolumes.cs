@@ -1,4 +1,4 @@
-// Revit API stand-in: members part 002 calls.
+// Revit API stand-in: SolidUtils.Clone and SolidUtils.SplitVolumes.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -49,13 +49,5 @@ namespace Autodesk.Revit.DB
             }
             return result;
         }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
-    public partial class OverrideGraphicSettings
-    {
-        public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
     }
 }

@@ -1,16 +1,7 @@
-// Revit API stand-in: members part 008 calls
+// Revit API stand-in: GeometryCreationUtilities.CreateSweptGeometry.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-
-namespace Autodesk.Revit.DB.Architecture
-{
-    public partial class StairsRun
-    {
-        /// <summary>The run's width (the model file sets it).</summary>
-        public double ActualRunWidth { get; set; }
-    }
-}
 
 namespace Autodesk.Revit.DB
 {
@@ -53,48 +44,5 @@ namespace Autodesk.Revit.DB
             }
             return result ?? new Solid();
         }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
-    public enum EndCapCondition { NoEndCap, EndCapExterior, EndCapInterior }
-    public enum OpeningWrappingCondition { None, Exterior, Interior, ExteriorAndInterior }
-
-    public partial class CompoundStructure
-    {
-        /// <summary>The last core layer: the last structure layer (the first core layer when there is none).</summary>
-        public int GetLastCoreLayerIndex()
-        {
-            int last = mLayers.FindLastIndex(l => l.Function == MaterialFunctionAssignment.Structure);
-            return last < 0 ? GetFirstCoreLayerIndex() : last;
-        }
-        /// <summary>Whether the layer wraps at ends and inserts: every layer outside the core.</summary>
-        public bool ParticipatesInWrapping(int layerIdx)
-            => layerIdx >= 0 && layerIdx < mLayers.Count && (layerIdx < GetFirstCoreLayerIndex() || layerIdx > GetLastCoreLayerIndex());
-        public EndCapCondition EndCap { get; set; } = EndCapCondition.NoEndCap;
-        public OpeningWrappingCondition OpeningWrapping { get; set; } = OpeningWrappingCondition.None;
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
-    public partial class ReferenceArray : ObjectArray<Reference> { }
-
-    public partial class Dimension
-    {
-        /// <summary>The references the dimension measures between (the model file sets them).</summary>
-        public ReferenceArray References { get; internal set; } = new ReferenceArray();
-        /// <summary>The family parameter that labels the dimension; null when none does.</summary>
-        public FamilyParameter FamilyLabel { get; set; }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
-    public partial class Family
-    {
-        /// <summary>The category of the family's instances (the model file's family category).</summary>
-        public Category FamilyCategory => mFamilyCategory;
     }
 }

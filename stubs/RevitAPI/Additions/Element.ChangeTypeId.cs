@@ -1,4 +1,4 @@
-// Revit API stand-in: members part 011 calls
+// Revit API stand-in: Element.ChangeTypeId for several elements.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB

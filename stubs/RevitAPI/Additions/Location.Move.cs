@@ -1,4 +1,4 @@
-// Revit API stand-in: members part 010 calls
+// Revit API stand-in: moving an element's location, the room boundaries following a moved wall.
 using System.Collections.Generic;
 using System.Linq;
 
