@@ -1,5 +1,5 @@
-// Stand-in for the native AModeler solid kernel that the Drx and Rrx families' bodies point into
-// (parts 005, 013, 014 call it). Only the entities and members the callers use, plain: the
+// Stand-in for the native AModeler solid kernel that the Drx and Rrx families' bodies point into.
+// Only the entities and members the callers use, plain: the
 // booleans, sections and merges are in AModelerDrx.cs (Kernel).
 namespace AModeler
 {

@@ -1,5 +1,5 @@
 // Stand-in for the native AModeler kernel's body building and body-to-body operations that the
-// Drx family's DrxBody and the Rrx family's RrxBody call (parts 005, 014), over the structs in
+// Drx family's DrxBody and the Rrx family's RrxBody call, over the structs in
 // AModeler.cs. Plain: a body is a chain of lumps, each a list of planar faces with one edge loop
 // (holes joined by bridge edges). Bodies of extruded planar profiles (every face horizontal or
 // vertical) are united, subtracted, intersected, sectioned and merged as stacks of plan regions

@@ -1,5 +1,5 @@
 // Stand-in for the native AModeler kernel's entry points that the Rrx family calls through
-// Module1 (parts 013 and 014): plain, over the structs in AModeler.cs and the Kernel's merge.
+// Module1: plain, over the structs in AModeler.cs and the Kernel's merge.
 // Chains end with null, and the measures of nothing are 0.
 internal unsafe partial class Module1
 {

@@ -1,5 +1,5 @@
-// Stand-in for the native 2D contour kernel (contour2d) behind the three families' rings
-// (parts 002, 005, 014 call it): a contour is a list of 2D segments kept by its address, a segment
+// Stand-in for the native 2D contour kernel (contour2d) behind the three families' rings:
+// a contour is a list of 2D segments kept by its address, a segment
 // an arc where it carries a bulge; only the members the callers use.
 using System;
 using System.Collections.Generic;
