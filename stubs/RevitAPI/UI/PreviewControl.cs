@@ -27,8 +27,8 @@ namespace Autodesk.Revit.UI
             var pts = lines.SelectMany(l => l).ToList();
             if (pts.Count == 0) return;
             double minX = pts.Min(p => p.X), minY = pts.Min(p => p.Y), w = Math.Max(pts.Max(p => p.X) - minX, 1e-6), h = Math.Max(pts.Max(p => p.Y) - minY, 1e-6);
-            double s2 = Math.Min((Width - 20) / w, (Height - 20) / h);
-            PointF P(XYZ p) => new PointF((float)(10 + (p.X - minX) * s2), (float)(Height - 10 - (p.Y - minY) * s2));
+            double scale = Math.Min((Width - 20) / w, (Height - 20) / h);
+            PointF P(XYZ p) => new PointF((float)(10 + (p.X - minX) * scale), (float)(Height - 10 - (p.Y - minY) * scale));
             foreach (var l in lines) if (l.Count > 1) e.Graphics.DrawLines(Pens.Black, l.Select(P).ToArray());
         }
     }

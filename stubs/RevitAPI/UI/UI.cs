@@ -36,7 +36,7 @@ namespace Autodesk.Revit.UI
         {
             if (tab != AddInsTab && !Tabs.Contains(tab)) throw new Exceptions.ArgumentException("No tab named \"" + tab + "\".");
             if (Panels.Any(p => p.Tab == tab && p.Name == name)) throw new Exceptions.ArgumentException("The panel \"" + name + "\" already exists.");
-            var p2 = new RibbonPanel(tab, name); Panels.Add(p2); return p2;
+            var panel = new RibbonPanel(tab, name); Panels.Add(panel); return panel;
         }
         internal List<RibbonPanel> GetRibbonPanels(string tab)
         {
