@@ -62,11 +62,11 @@ namespace RevitHost
                 if (type == null) { Console.WriteLine($"application {addIn.ClassName}: not in the add-in assembly"); continue; }
                 var instance = (IExternalApplication)Activator.CreateInstance(type);
                 uicapp.ActiveAddInId = new AddInId(new Guid(addIn.Id));
-                Result started_ = Result.Failed;
-                try { started_ = instance.OnStartup(uicapp); }
+                Result startup = Result.Failed;
+                try { startup = instance.OnStartup(uicapp); }
                 catch (Exception ex) { Console.WriteLine($"application {addIn.ClassName}: OnStartup threw {ex}"); }
-                Console.WriteLine($"application {addIn.ClassName}: OnStartup {started_}");
-                if (started_ == Result.Succeeded) started.Add(Tuple.Create(addIn, instance));
+                Console.WriteLine($"application {addIn.ClassName}: OnStartup {startup}");
+                if (startup == Result.Succeeded) started.Add(Tuple.Create(addIn, instance));
             }
             foreach (RibbonPanel panel in uicapp.Panels)
             {
