@@ -325,10 +325,10 @@ internal unsafe partial class Module1
 
         // Each vertex is 24 bytes, so the limit of 768614336404564650 keeps the product within 64
         // bits, e.g. 1000 vertices give 24000 bytes.
-        ulong num = _Count * 24ul;
+        ulong byteCount = _Count * 24ul;
         // A zero count returns null without allocating; requests of 4096 bytes or more go through
         // ft, smaller ones through plain new.
-        return (VertexFormatPN*)((num == 0L) ? null : ((num >= 4096) ? ft(num) : @new(num)));
+        return (VertexFormatPN*)((byteCount == 0L) ? null : ((byteCount >= 4096) ? ft(byteCount) : @new(byteCount)));
     }
 
     internal static unsafe std.s* AllocateRenderItems(std.v* allocator, ulong _Count)
@@ -340,9 +340,9 @@ internal unsafe partial class Module1
 
         // Each render item is 144 bytes, so the limit of 128102389400760775 keeps the product
         // within 64 bits, e.g. 10 items give 1440 bytes.
-        ulong num = _Count * 144ul;
+        ulong byteCount = _Count * 144ul;
         // Same split as for vertices: null for zero, ft from 4096 bytes upward, new below that.
-        return (std.s*)((num == 0L) ? null : ((num >= 4096) ? ft(num) : @new(num)));
+        return (std.s*)((byteCount == 0L) ? null : ((byteCount >= 4096) ? ft(byteCount) : @new(byteCount)));
     }
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
@@ -368,10 +368,9 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool __scrt_is_safe_for_managed_code()
     {
-        uint obj = __scrt_native_dllmain_reason;
-        uint num = obj;
+        uint reason = __scrt_native_dllmain_reason;
         // Reasons 0 and 1 mean managed code must not run at that point.
-        if (num == 0 || num == 1u)
+        if (reason == 0 || reason == 1u)
         {
             return false;
         }
@@ -481,7 +480,7 @@ internal unsafe partial class Module1
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success), SecurityCritical]
     [PrePrepareMethod]
-    internal static void DomainUnload(object A_0, EventArgs A_1)
+    internal static void DomainUnload(object source, EventArgs arguments)
     {
         // The exchange lets only the first unload call do the teardown, and only after
         // initialization has happened.
@@ -489,9 +488,9 @@ internal unsafe partial class Module1
         {
             // The shared count is decremented before uninitialization, and gw runs only when this
             // was the last holder.
-            bool flag = Interlocked.Decrement(ref cy) == 0;
+            bool lastDomain = Interlocked.Decrement(ref cy) == 0;
             UninitializeAppDomain();
-            if (flag)
+            if (lastDomain)
             {
                 gw();
             }
@@ -507,9 +506,9 @@ internal unsafe partial class Module1
         {
             // This follows the same order as DomainUnload, so a failed load gives back the count
             // taken in InitializeLanguageSupport.
-            bool flag = Interlocked.Decrement(ref cy) == 0;
+            bool lastDomain = Interlocked.Decrement(ref cy) == 0;
             UninitializeAppDomain();
-            if (flag)
+            if (lastDomain)
             {
                 gw();
             }
@@ -543,25 +542,25 @@ internal unsafe partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success), SecurityCritical]
     internal static unsafe void InitializeLanguageSupport(b.LanguageSupport* languageSupport)
     {
-        bool flag = false;
+        bool cleanupOwed = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
             SetHandleTarget((ao*)languageSupport, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
-            // The increment sits in a finally block so it cannot be cut off partway; flag then
+            // The increment sits in a finally block so it cannot be cut off partway; cleanupOwed then
             // tells the handlers whether cleanup is owed.
             try { }
             finally
             {
                 Interlocked.Increment(ref cy);
-                flag = true;
+                cleanupOwed = true;
             }
             gt(languageSupport);
         }
         catch (Exception innerException)
         {
-            if (flag)
+            if (cleanupOwed)
             {
                 Cleanup(languageSupport, innerException);
             }
@@ -571,7 +570,7 @@ internal unsafe partial class Module1
         }
         catch
         {
-            if (flag)
+            if (cleanupOwed)
             {
                 Cleanup(languageSupport, null);
             }
@@ -620,8 +619,7 @@ internal unsafe partial class Module1
         // Null is returned when no lock handle has been set up yet.
         if (lockHandle != null)
         {
-            IntPtr intPtr = new IntPtr(lockHandle);
-            return (ValueType)GCHandle.FromIntPtr(intPtr);
+            return GCHandle.FromIntPtr(new IntPtr(lockHandle));
         }
 
         return null;
@@ -690,9 +688,8 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_m()
     {
-        bool flag = true;
         int result = 0;
-        if (InitializeLock() == flag)
+        if (InitializeLock())
         {
             // 256 bytes holds 32 eight-byte function pointers, which is the list size recorded
             // below.
@@ -712,8 +709,7 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool flag = true;
-        if (InitializeLock() == flag)
+        if (InitializeLock())
         {
             IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
             __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
