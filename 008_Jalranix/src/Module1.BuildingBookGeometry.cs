@@ -53,7 +53,7 @@ internal partial class Module1
 		(BuiltInParameter)(-1152163)
 	};
 
-	internal static void computeBeamSystemDimensions(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysInfo)
+	internal static void computeBeamSystemDimensions(BrxBuildingBookCalculationContextData calcContext, ref BrxBeamSystemUtils.beamSystemCreationData_t beamSysInfo)
 	{
 		BrxGeometryUtils.getPlaneFromCurves(beamSysInfo.BeamSys.Profile, ref beamSysInfo.ProfilePlane);
 		if (beamSysInfo.ProfilePlane == null)
@@ -138,7 +138,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static void addBeamSystemSubcomponents(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysCreateData, BrxElementIdArray beamSystemsIds, BrxQuantityDataArray quantityArray, BrxBeamSystemData newBeamSysData)
+	internal static void addBeamSystemSubcomponents(BrxBuildingBookCalculationContextData calcContext, ref BrxBeamSystemUtils.beamSystemCreationData_t beamSysCreateData, BrxElementIdArray beamSystemsIds, BrxQuantityDataArray quantityArray, BrxBeamSystemData newBeamSysData)
 	{
 		using (BrxElementIdArray componentIds = new BrxElementIdArray())
 		{
@@ -1527,7 +1527,7 @@ internal partial class Module1
 		return groups;
 	}
 
-	internal static void computeTrussGeometry(Truss trussElement, Curve baseCurve, k.trussGeometryData_t trussGeomData)
+	internal static void computeTrussGeometry(Truss trussElement, Curve baseCurve, BrxTrussGeometryUtils.trussGeometryData_t trussGeomData)
 	{
 		BrxGeProfile trussProfile = BrxGeometryUtils.MakeProfileFromCurves(trussElement.Curves);
 		// Geometry from the truss curves is used only when a profile with non-zero area and

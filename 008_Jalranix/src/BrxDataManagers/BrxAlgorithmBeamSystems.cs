@@ -70,7 +70,7 @@ namespace Jalranix.BrxDataManagers {
 			int i;
 			for (i = 0; i < beamSystemIds.Size; i += 1) {
 				makeStep2();
-				d.beamSystemCreationData_t beamSystemData = new d.beamSystemCreationData_t();
+				BrxBeamSystemUtils.beamSystemCreationData_t beamSystemData = new BrxBeamSystemUtils.beamSystemCreationData_t();
 				Autodesk.Revit.DB.BeamSystem beamSystem = beamSystemIds.getElementAt(i) as Autodesk.Revit.DB.BeamSystem;
 				beamSystemData.BeamSys = beamSystem;
 				// Ids that do not resolve to a BeamSystem are skipped, but they still advance the

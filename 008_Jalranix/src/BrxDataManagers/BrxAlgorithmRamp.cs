@@ -155,7 +155,7 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>The beam system's data from the dimensions computeBeamSystemDimensions collected; its beams become subcomponents.</summary>
-        internal static BrxQuantityElementBaseData createBeamSystemData(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysData, BrxElementIdArray beamSystemIds)
+        internal static BrxQuantityElementBaseData createBeamSystemData(BrxBuildingBookCalculationContextData calcContext, ref BrxBeamSystemUtils.beamSystemCreationData_t beamSysData, BrxElementIdArray beamSystemIds)
         {
             BrxBeamSystemData data = BrxBeamSystemData.createInstance();
             if (!initQuantityData(data, beamSysData.Index - 1, beamSysData.BeamSys, calcContext.CurrentCalculationType, (int)BrxBeamSystemData.EFields.kName))

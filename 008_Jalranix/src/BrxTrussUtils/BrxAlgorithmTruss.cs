@@ -114,7 +114,7 @@ namespace Jalranix.BrxDataManagers
 			Truss truss;
 			Element element;
 			BrxBuildingBookCalculationTypeData brxBuildingBookCalculationTypeData;
-			k.trussGeometryData_t trussGeometryData;
+			BrxTrussGeometryUtils.trussGeometryData_t trussGeometryData;
 			Curve curve;
 			int size;
 			BrxQuantityDataArray brxOldTrussDataArray = null;
@@ -235,7 +235,7 @@ namespace Jalranix.BrxDataManagers
 													// InvalidCastException.
 													curve = ((LocationCurve)truss.Location).Curve;
 												}
-												trussGeometryData = new k.trussGeometryData_t();
+												trussGeometryData = new BrxTrussGeometryUtils.trussGeometryData_t();
 												Module1.computeTrussGeometry(truss, curve, trussGeometryData);
 												brxNewTrussData.setFieldValue(3, trussGeometryData.Perimeter);
 												brxNewTrussData.setFieldValue(2, trussGeometryData.Area);

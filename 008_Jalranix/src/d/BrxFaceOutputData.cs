@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Jalranix.BrxGeometry;
 
-namespace d {
+namespace BrxBeamSystemUtils {
     /// <summary>
     /// Keeps a face with its normal and the UV point where it was evaluated.
     /// </summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
-namespace d
+namespace BrxBeamSystemUtils
 {
     /// <summary>
     /// Copying this struct copies the numbers but shares the BeamSys, BeamSysElementType,

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace f
+namespace BrxBodyReconstructionUtils
 {
     /// <summary>
     /// Copying this struct shares the Face and XYZ objects rather than duplicating them.

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Jalranix.BrxGeometry;
 
-namespace g {
+namespace BrxExportStairs {
 
     internal struct BrxMaterialDeleter {
 

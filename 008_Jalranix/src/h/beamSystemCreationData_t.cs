@@ -7,7 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxGeometry;
 
-namespace h {
+namespace BrxBeamSystemCreation {
     /// <summary>
     /// Measurements and references for one beam system; as a struct it is copied on assignment,
     /// though the beam collection inside stays shared.

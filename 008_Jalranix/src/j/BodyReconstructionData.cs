@@ -6,7 +6,7 @@ using Autodesk.Revit.UI;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUi;
 
-namespace j {
+namespace BrxFaceHitUtils {
     /// <summary>
     /// Data for rebuilding a wall body from one ray hit on a face, in world and face coordinates.
     /// </summary>

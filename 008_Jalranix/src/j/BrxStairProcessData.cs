@@ -3,7 +3,7 @@ using Jalranix.BrxGeometry;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
-namespace j
+namespace BrxFaceHitUtils
 {
 	class BrxStairProcessData
 	{

@@ -7,7 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxGeometry;
 
-namespace j {
+namespace BrxFaceHitUtils {
     /// <summary>
     /// Orders face hits nearest first from the reference point; hits at equal distance compare as
     /// 0, so their order after sorting is not fixed.

@@ -11,7 +11,7 @@ using Jalranix.BrxGeometry;
 using Type = System.Type;
 
 
-namespace k {
+namespace BrxTrussGeometryUtils {
     /// <summary>
     /// Plain holder for truss measurements; every field starts at zero.
     /// </summary>
