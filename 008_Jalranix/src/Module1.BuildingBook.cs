@@ -16,7 +16,7 @@ internal partial class Module1
 	internal static bool mAfterCheckOccuring2;
 
 	/// <summary>The width of a stair run; null when the id is not a run.</summary>
-	internal static double? beh(ElementId runId)
+	internal static double? getStairRunWidth(ElementId runId)
 	{
 		StairsRun run = BrxElementId.getElement(runId) as StairsRun;
 		if (run == null)

@@ -532,7 +532,7 @@ internal partial class Module1
 		// 0.5 and length 10 give 35 per element.
 		double area = (typeHeight.Value + heightAdjustment) * length;
 		railingData.setFieldValue(1, railingData.ElementCount * area);
-		bcu(railing, railingData, typeHeight.Value);
+		setRailingAttributes(railing, railingData, typeHeight.Value);
 		return true;
 	}
 
@@ -978,7 +978,7 @@ internal partial class Module1
 		// The first enumerated id is passed on without checking it. An empty run collection would
 		// already have made runs null.
 		runEnumerator.MoveNext();
-		double? runValue = beh(runEnumerator.Current);
+		double? runValue = getStairRunWidth(runEnumerator.Current);
 		if (runValue.HasValue)
 			stairData.setFieldValue(11, runValue.Value);
 
@@ -1077,7 +1077,7 @@ internal partial class Module1
 	/// The railing's attributes, as setStairAttributes sets a stair's: the function its type
 	/// states. typeHeight (the type's height) is not needed for it.
 	/// </summary>
-	internal static void bcu(Element railing, BrxRailingData railingData, double typeHeight)
+	internal static void setRailingAttributes(Element railing, BrxRailingData railingData, double typeHeight)
 	{
 		Element railingType = BrxElementId.getElement(railing.GetTypeId());
 		if (railingType == null)
@@ -1104,7 +1104,7 @@ internal partial class Module1
 	/// The length of a sketched stair: its longest sketch line (a run boundary), else the larger
 	/// horizontal side of its bounding box.
 	/// </summary>
-	internal static double bet(Element stairElement, ICollection<ElementId> references)
+	internal static double getSketchedStairLength(Element stairElement, ICollection<ElementId> references)
 	{
 		Curve longest = getLongestSketchCurve(references);
 		if (longest != null)
@@ -1119,7 +1119,7 @@ internal partial class Module1
 	/// The width of a sketched stair: the greatest distance between its longest sketch line and
 	/// the sketch lines parallel to it (the other boundary); null when no line runs parallel.
 	/// </summary>
-	internal static double? beu(Element stairElement, ICollection<ElementId> references)
+	internal static double? getSketchedStairWidth(Element stairElement, ICollection<ElementId> references)
 	{
 		Curve longest = getLongestSketchCurve(references);
 		if (longest == null)
@@ -1242,14 +1242,14 @@ internal partial class Module1
 		}
 
 		computeStairFootprint(spd, stairData);
-		double? runValue = beu(spd.StairElement, references);
+		double? runValue = getSketchedStairWidth(spd.StairElement, references);
 		if (runValue.HasValue)
 			stairData.setFieldValue(11, runValue.Value);
 
-		double stairLength = bet(spd.StairElement, references);
+		double stairLength = getSketchedStairLength(spd.StairElement, references);
 		stairData.setFieldValue(5, stairLength);
 		setStairAttributes(spd.StairElement, stairData);
-		bes(spd, stairData, calcContext, runsPostProcessData);
+		computeStairSubcomponents(spd, stairData, calcContext, runsPostProcessData);
 		stairData.setFieldValue(4, spd.Height);
 		return stairData;
 	}
@@ -1275,7 +1275,7 @@ internal partial class Module1
 		setStairAttributes(spd.Stair, stairData);
 		BrxQuantityDataArray subcomponents = null;
 		stairData.getFieldValueExt(3, ref subcomponents);
-		bes(spd, stairData, calcContext, runsPostProcessData);
+		computeStairSubcomponents(spd, stairData, calcContext, runsPostProcessData);
 		return stairData;
 	}
 
@@ -1330,7 +1330,7 @@ internal partial class Module1
 	/// references and the stair itself become slab-like component quantities (counted once per
 	/// flight); runs whose type leaves some materials unset are queued for post-processing.
 	/// </summary>
-	internal static void bes(BrxProcessUtils.BrxStairProcessData spd, BrxStairData stairData, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
+	internal static void computeStairSubcomponents(BrxProcessUtils.BrxStairProcessData spd, BrxStairData stairData, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
 	{
 		ICollection<ElementId> references = BrxUtil.getAllElementReferences(spd.StairElement);
 		List<ElementId> componentIds = references != null ? new List<ElementId>(references) : new List<ElementId>();

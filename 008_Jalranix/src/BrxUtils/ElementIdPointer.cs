@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 
 namespace Jalranix.BrxUtils
 {
-    partial class bi : IDisposable
+    partial class ElementIdPointer : IDisposable
     {
         public ElementId @get()
         {
