@@ -36,9 +36,9 @@ public class BrxCacheCuttingWallData : IDisposable
     /// The solid is disposed only when disposing. The field is set to null so a second Dispose does
     /// not release it twice.
     /// </summary>
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (A_0)
+        if (disposing)
         {
             var solid = mSolid;
             if (solid != null)

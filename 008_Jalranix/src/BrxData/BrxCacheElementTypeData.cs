@@ -29,9 +29,9 @@ namespace Jalranix.BrxData
         /// Type layers are disposed after base disposal, even if cleanup or the base throws.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
@@ -41,7 +41,7 @@ namespace Jalranix.BrxData
                 {
                     try
                     {
-                        base.Dispose(A_0);
+                        base.Dispose(disposing);
                     }
                     finally
                     {

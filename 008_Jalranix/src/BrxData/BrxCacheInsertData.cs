@@ -61,9 +61,9 @@ public class BrxCacheInsertData : BrxCacheElementData
     /// The reveal solids are not released here. Only cleanup and base disposal run.
     /// </summary>
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (A_0)
+        if (disposing)
             try
             {
                 cleanup();
@@ -73,6 +73,6 @@ public class BrxCacheInsertData : BrxCacheElementData
                 base.Dispose(true);
             }
         else
-            base.Dispose(A_0);
+            base.Dispose(disposing);
     }
 }

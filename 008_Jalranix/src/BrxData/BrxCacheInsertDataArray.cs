@@ -20,9 +20,9 @@ public class BrxCacheInsertDataArray : List<BrxCacheInsertData>, IDisposable
 	{
 	}
 
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			cleanup();
 		}

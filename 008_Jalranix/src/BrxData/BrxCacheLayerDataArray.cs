@@ -25,12 +25,12 @@ public class BrxCacheLayerDataArray : List<BrxCacheLayerData>, IDisposable
 	}
 
 	/// <summary>
-	/// A_0 is true when called from Dispose() and false from a finalizer path, where only cleanup
+	/// disposing is true when called from Dispose() and false from a finalizer path, where only cleanup
 	/// is skipped.
 	/// </summary>
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			cleanup();
 		}

@@ -79,9 +79,9 @@ public class BrxCacheLayerWrapData : IDisposable
 		};
 	}
 
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			cleanup();
 		}

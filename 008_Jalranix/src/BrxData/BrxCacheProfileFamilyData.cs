@@ -24,9 +24,9 @@ namespace Jalranix.BrxData
         /// <summary>
         /// The profile curves are disposed in finally so they are released even if denit throws.
         /// </summary>
-        protected virtual void Dispose(bool_t A_0)
+        protected virtual void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

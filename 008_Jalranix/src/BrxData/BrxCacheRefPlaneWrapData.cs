@@ -113,9 +113,9 @@ public class BrxCacheRefPlaneWrapData : IDisposable
 		return num;
 	}
 
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			cleanup();
 		}

@@ -476,11 +476,11 @@ namespace Jalranix.BrxData
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Each release step sits in a finally, so a throw in one step still lets the later
             // steps run. Contents are cleared before the arrays themselves are disposed.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -35,9 +35,9 @@ public class BrxCacheRoofLayerData : BrxCacheLayerData
     public FaceArray InteriorFacesWS => mInteriorFacesWS;
 
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (A_0)
+        if (disposing)
         {
             // Each nested finally ensures that later releases still run if an earlier step throws.
             try
@@ -67,7 +67,7 @@ public class BrxCacheRoofLayerData : BrxCacheLayerData
         }
         else
         {
-            base.Dispose(A_0);
+            base.Dispose(disposing);
         }
     }
 }

@@ -26,9 +26,9 @@ public class BrxCacheRoofLayerDataArray : List<BrxCacheRoofLayerData>, IDisposab
 	/// <summary>
 	/// Only cleanup runs on the disposing path, and the items stay as they are.
 	/// </summary>
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (A_0)
+		if (disposing)
 		{
 			cleanup();
 		}

@@ -48,9 +48,9 @@ namespace Jalranix.BrxData
             return ResultStatus.kNotFound;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 cleanup();
             }

@@ -20,9 +20,9 @@ namespace Jalranix.BrxData
         /// Adds no own state; Dispose(false) is forwarded unchanged so the base finalizer path
         /// still runs.
         /// </summary>
-        protected override void Dispose(bool_t A_0)
+        protected override void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -92,9 +92,9 @@ namespace Jalranix.BrxData
         /// Opening bodies are cleared in denit before the base and the owned arrays are disposed;
         /// each step sits in its own finally so later releases still happen on failure.
         /// </summary>
-        protected override void Dispose(bool_t A_0)
+        protected override void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -31,9 +31,9 @@ namespace Jalranix.BrxData
 
         public Jalranix.BrxGeometry.BrxGeProfile OpeningProfile { get { return mOpeningProfile; } set { mOpeningProfile = value; } }
 
-        protected override void Dispose(bool_t A_0)
+        protected override void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -78,9 +78,9 @@ namespace Jalranix.BrxData
         /// <summary>
         /// The host id is disposed last, after the base, so base cleanup can still read it.
         /// </summary>
-        protected override void Dispose(bool_t A_0)
+        protected override void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -81,9 +81,9 @@ namespace Jalranix.BrxData
         /// Each id is disposed in its own finally so a failure in one still lets the rest be
         /// released; order is niche, filling type, then wall type.
         /// </summary>
-        protected virtual void Dispose(bool_t A_0)
+        protected virtual void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -62,9 +62,9 @@ namespace Jalranix.BrxData
         /// block, so it is released even if the step before it throws.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
@@ -408,7 +408,7 @@ namespace Jalranix.BrxData
 
 
         [IndexerName("FilledColumns")]
-        public bool this[EColumns A_0]
+        public bool this[EColumns column]
         {
             [return: MarshalAs(UnmanagedType.U1)]
             get
@@ -418,7 +418,7 @@ namespace Jalranix.BrxData
                 // anything else, including kNone (-1, which becomes 4294967295 as uint) and kSize
                 // (23), reads as not filled. The unsigned cast folds the negative check into one
                 // comparison.
-                if ((uint)A_0 > 22u)
+                if ((uint)column > 22u)
                 {
                     result = false;
                 }
@@ -426,7 +426,7 @@ namespace Jalranix.BrxData
                 {
                     // The getter reads isModified while setDataToDialog tests isSetFlag on the
                     // same bits; both take the column index as the flag position.
-                    result =  mFilledColumns.isModified((uint)A_0);
+                    result =  mFilledColumns.isModified((uint)column);
                 }
                 return result;
             }
@@ -435,9 +435,9 @@ namespace Jalranix.BrxData
             {
                 // Writes outside 0..22 are dropped silently, so setting kNone or kSize never
                 // touches the flag set.
-                if ((uint)A_0 <= 22u)
+                if ((uint)column <= 22u)
                 {
-                    mFilledColumns.setModified((uint)A_0, value);
+                    mFilledColumns.setModified((uint)column, value);
                 }
             }
         }

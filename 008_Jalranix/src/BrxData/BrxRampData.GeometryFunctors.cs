@@ -123,7 +123,7 @@ namespace Jalranix.BrxData
 
 	internal struct NullGeometryInstanceCallback
 	{
-		public void op_FunctionCall(Autodesk.Revit.DB.GeometryInstance A_0)
+		public void op_FunctionCall(Autodesk.Revit.DB.GeometryInstance geomInstance)
 		{
 		}
 	}

@@ -46,11 +46,11 @@ namespace Jalranix.BrxData
 		/// Destructor.
 		/// </summary>
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
 		{
 			// Managed cleanup runs in a fixed order: this object, then the base, then mElementIds.
 			// The nested finally blocks make each later step run even when an earlier one throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -60,7 +60,7 @@ namespace Jalranix.BrxData
 				{
 					try
 					{
-						base.Dispose(A_0);
+						base.Dispose(disposing);
 					}
 					finally
 					{

@@ -154,9 +154,9 @@ namespace Jalranix.BrxData
         /// Parameter names are released before the definition id array; each in its own finally so
         /// both are attempted.
         /// </summary>
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -78,9 +78,9 @@ namespace Jalranix.BrxData
         /// <summary>
         /// Disposes nothing owned; the arrays and solids held here are left to their owners.
         /// </summary>
-        protected virtual void Dispose(bool_t A_0)
+        protected virtual void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 denit();
             }

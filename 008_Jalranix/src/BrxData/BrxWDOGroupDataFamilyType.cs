@@ -77,9 +77,9 @@ namespace Jalranix.BrxData
 
         #region OVERRIDE
 
-        protected virtual void Dispose(bool_t A_0)
+        protected virtual void Dispose(bool_t disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 denit();
             }

@@ -109,12 +109,12 @@ namespace Jalranix.BrxDataManagers {
 
 		/**
 		 * Dispose.
-		 * @param A_0 If true, all resources are released.
+		 * @param disposing If true, all resources are released.
 		 */
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 
-			if (A_0) {
+			if (disposing) {
 				try {
 					destroy();
 				}

@@ -99,10 +99,10 @@ namespace Jalranix.BrxDataManagers
 		//*****************************************************
 		// Dispose. 
 		//*****************************************************
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
 			// The try/finally makes sure the base disposes even if the local release throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

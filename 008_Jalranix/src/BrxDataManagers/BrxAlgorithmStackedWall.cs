@@ -85,11 +85,11 @@ namespace Jalranix.BrxDataManagers
 		//*****************************************************
 		// Dispose. 
 		//*****************************************************
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
 			// Both branches end in base.Dispose, and the try/finally makes sure the base still
 			// runs if the local release throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

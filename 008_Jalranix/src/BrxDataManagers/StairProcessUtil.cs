@@ -216,9 +216,9 @@ internal class BrxParamMaterialMap : Dictionary<BuiltInParameter, ElementId>, ID
     //*****************************************************
     // Dispose
     //*****************************************************
-    protected virtual void Dispose(bool A_0)
+    protected virtual void Dispose(bool disposing)
     {
-        if (A_0)
+        if (disposing)
         {
             releaseManagedResources();
         }

@@ -324,9 +324,9 @@ namespace Jalranix.BrxDataManagers
 		//*****************************************************
 		// Dispose. 
 		//*****************************************************
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -86,8 +86,8 @@ namespace Jalranix.BrxUi {
             this.mSubelements.IsSorted = false;
         }
         
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
-            if ((A_0 == true)) {
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+            if ((disposing == true)) {
                 this.callDestructor();
             }
         }

@@ -24,8 +24,8 @@ namespace Jalranix.BrxUi {
         }
         
         [HandleProcessCorruptedStateExceptionsAttribute()]
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
-            if ((A_0 == true)) {
+        protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+            if ((disposing == true)) {
                 // The base is disposed in finally, so it still runs if the local cleanup throws.
                 try {
                     this.callDestructor();

@@ -234,10 +234,10 @@ namespace Jalranix.BrxUi
 
         // disposes of Form
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
             // On explicit disposal the base is disposed even if initData throws.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

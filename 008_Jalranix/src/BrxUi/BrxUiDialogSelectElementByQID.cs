@@ -274,11 +274,11 @@ namespace Jalranix.BrxUi
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Nested finally blocks make sure the highlight context is disposed even if the base
 			// disposal throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -140,11 +140,11 @@ namespace Jalranix.BrxUtils {
 
 		/**
 		 * Dispose.
-		 * @param A_0 If true, all resources are released.
+		 * @param disposing If true, all resources are released.
 		 */
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-			if (A_0) {
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+			if (disposing) {
 				// The empty try with a finally runs the Dispose even if the thread is aborted at
 				// that point.
 				try {
