@@ -7,7 +7,7 @@ using Jalranix.CyvivikApplication;
 namespace Jalranix.BrxApplication
 {
     /// <summary>
-    /// The command driver of the module commands (the rest of the class stands in 002).
+    /// The command driver of the module commands (the rest of the class stands in BrxExternalCommand.cs).
     /// </summary>
     public partial class BrxExternalCommand
     {

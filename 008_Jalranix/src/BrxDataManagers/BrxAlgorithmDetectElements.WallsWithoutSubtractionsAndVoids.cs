@@ -205,9 +205,7 @@ namespace Jalranix.BrxDataManagers
                         // post - process : particular treatments that require 1st-pass processed data
                         if (lwallData.OriginalWithParts)
                         {
-                            //BUG 8049
-                            //
-                            //subtract openings from every layer, as they may not be cut by them (cf issue WGD4_027 "DO2.1.1b Wall With Hosted Elements - General Case - Void Wall With (Hosted) Elements")
+                            //subtract openings from every layer, as they may not be cut by them
                             // (this subtracted only windows cut with the wall - this may happend rarely as windows typically have a sill thickness).
                             for (int lLayerID = 0; lLayerID < lwallData.Layers.Count; lLayerID++)
                             {
