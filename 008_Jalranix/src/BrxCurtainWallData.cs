@@ -556,91 +556,91 @@ namespace Jalranix
           fieldDefinitionGroupData.Index = 0;
           fieldDefinitionGroupData.TreeLevels = 0;
           status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kBbiCurtainWall, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
-          BrxFieldDefinitionDataString data1 = new BrxFieldDefinitionDataString ();
-          if (data1 != null)
+          BrxFieldDefinitionDataString fieldElement = new BrxFieldDefinitionDataString ();
+          if (fieldElement != null)
           {
-            data1.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data1.UiGroupData = fieldDefinitionGroupData;
+            fieldElement.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldElement.UiGroupData = fieldDefinitionGroupData;
             // UiIndex controls the column position in the dialog and DataIndex the storage slot.
             // For example, components show first (UiIndex 1) while the name shows second (UiIndex
             // 2).
-            data1.UiIndex = 2;
-            data1.DataIndex = 0;
-            data1.UiEditable = true;
-            data1.UiProcessReadOnly = true;
-            data1.UiProcessModified = false;
-            data1.UiReadOnly = false;
-            data1.UiMultiEdit = true;
-            data1.UIColumnCanBeHidden = false;
-            data1.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kElement; 
+            fieldElement.UiIndex = 2;
+            fieldElement.DataIndex = 0;
+            fieldElement.UiEditable = true;
+            fieldElement.UiProcessReadOnly = true;
+            fieldElement.UiProcessModified = false;
+            fieldElement.UiReadOnly = false;
+            fieldElement.UiMultiEdit = true;
+            fieldElement.UIColumnCanBeHidden = false;
+            fieldElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kElement; 
             // The name field, at DataIndex 0, is registered under the component-count field id,
             // matching the first addField call in registerData.
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data1 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, fieldElement );
           }
-          BrxFieldDefinitionQuantityDataArray data2 = new BrxFieldDefinitionQuantityDataArray ();
-          if (data2 != null)
+          BrxFieldDefinitionQuantityDataArray fieldComponents = new BrxFieldDefinitionQuantityDataArray ();
+          if (fieldComponents != null)
           {
-            data2.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data2.UiGroupData = fieldDefinitionGroupData;
-            data2.UiIndex = 1;
-            data2.DataIndex = 1;
-            data2.UiEditable = true;
-            data2.DefaultDataType = DataType.kBbiCurtainWallData;
-            data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
-            data2.UIColumnCanBeHidden = false;
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data2 );
+            fieldComponents.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldComponents.UiGroupData = fieldDefinitionGroupData;
+            fieldComponents.UiIndex = 1;
+            fieldComponents.DataIndex = 1;
+            fieldComponents.UiEditable = true;
+            fieldComponents.DefaultDataType = DataType.kBbiCurtainWallData;
+            fieldComponents.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
+            fieldComponents.UIColumnCanBeHidden = false;
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, fieldComponents );
           }
-          BrxFieldDefinitionDataDouble data3 = new BrxFieldDefinitionDataDouble ();
-          if (data3 != null)
+          BrxFieldDefinitionDataDouble fieldArea = new BrxFieldDefinitionDataDouble ();
+          if (fieldArea != null)
           {
-            data3.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data3.UiGroupData = fieldDefinitionGroupData;
-            data3.UiIndex = 4;
-            data3.DataIndex = 2;
-            data3.UiEditable = true;
-            data3.UiProcessReadOnly = true;
-            data3.UiUnits = Jalranix.BrxEnums.Units.kArea;
-            data3.UiProcessNotAvailable = true;
-            data3.UiProcessModified = true;
-            data3.UiCanBeOverriden = true;
-            data3.UiReadOnly = true;
-            data3.UiValidationArray.add ( fieldsManager.ValidatorArea );
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallArea, data3 );
+            fieldArea.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldArea.UiGroupData = fieldDefinitionGroupData;
+            fieldArea.UiIndex = 4;
+            fieldArea.DataIndex = 2;
+            fieldArea.UiEditable = true;
+            fieldArea.UiProcessReadOnly = true;
+            fieldArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
+            fieldArea.UiProcessNotAvailable = true;
+            fieldArea.UiProcessModified = true;
+            fieldArea.UiCanBeOverriden = true;
+            fieldArea.UiReadOnly = true;
+            fieldArea.UiValidationArray.add ( fieldsManager.ValidatorArea );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallArea, fieldArea );
           }
-          BrxFieldDefinitionDataBoolean data4 = new BrxFieldDefinitionDataBoolean ();
-          if (data4 != null)
+          BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean ();
+          if (fieldIgnore != null)
           {
-            data4.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data4.UiGroupData = fieldDefinitionGroupData;
-            data4.UiIndex = 11;
-            data4.DataIndex = 6;
-            data4.UiEditable = true;
-            data4.UiReadOnly = false;
-            data4.UiProcessReadOnly = true;
-            data4.UiProcessModified = true;
-            data4.UiMultiEdit = true;
-            data4.UiValidationArray.add ( fieldsManager.ValidatorBool );
-            data4.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo; 
-            data4.UIColumnCanBeHidden = false;
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallIgnore, data4 );
+            fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldIgnore.UiGroupData = fieldDefinitionGroupData;
+            fieldIgnore.UiIndex = 11;
+            fieldIgnore.DataIndex = 6;
+            fieldIgnore.UiEditable = true;
+            fieldIgnore.UiReadOnly = false;
+            fieldIgnore.UiProcessReadOnly = true;
+            fieldIgnore.UiProcessModified = true;
+            fieldIgnore.UiMultiEdit = true;
+            fieldIgnore.UiValidationArray.add ( fieldsManager.ValidatorBool );
+            fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo; 
+            fieldIgnore.UIColumnCanBeHidden = false;
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallIgnore, fieldIgnore );
             // The group uses this definition to recognise the ignore column of its entries.
-            fieldDefinitionGroupData.IgnoreFieldDefinitionData = data4;
+            fieldDefinitionGroupData.IgnoreFieldDefinitionData = fieldIgnore;
           }
-          BrxFieldDefinitionDataDouble data5 = new BrxFieldDefinitionDataDouble ();
-          if (data5 != null)
+          BrxFieldDefinitionDataDouble fieldLength = new BrxFieldDefinitionDataDouble ();
+          if (fieldLength != null)
           {
-            data5.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data5.UiGroupData = fieldDefinitionGroupData;
-            data5.UiIndex = 6;
-            data5.DataIndex = 4;
-            data5.UiEditable = true;
-            data5.UiUnits = Jalranix.BrxEnums.Units.kLength;
-            data5.UiProcessNotAvailable = true;
-            data5.UiProcessModified = true;
-            data5.UiCanBeOverriden = true;
-            data5.UiReadOnly = true;
-            data5.UiProcessReadOnly = true;
-            data5.UiValidationArray.add ( fieldsManager.ValidatorLength );
+            fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldLength.UiGroupData = fieldDefinitionGroupData;
+            fieldLength.UiIndex = 6;
+            fieldLength.DataIndex = 4;
+            fieldLength.UiEditable = true;
+            fieldLength.UiUnits = Jalranix.BrxEnums.Units.kLength;
+            fieldLength.UiProcessNotAvailable = true;
+            fieldLength.UiProcessModified = true;
+            fieldLength.UiCanBeOverriden = true;
+            fieldLength.UiReadOnly = true;
+            fieldLength.UiProcessReadOnly = true;
+            fieldLength.UiValidationArray.add ( fieldsManager.ValidatorLength );
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
@@ -649,85 +649,85 @@ namespace Jalranix
             strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             // When no length has been computed, the "StrValueNotAvailable" resource is shown
             // instead of a number.
-            data5.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallLength, data5 );
+            fieldLength.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallLength, fieldLength );
           }
-          BrxFieldDefinitionDataDouble data6 = new BrxFieldDefinitionDataDouble ();
-          if (data6 != null)
+          BrxFieldDefinitionDataDouble fieldHeight = new BrxFieldDefinitionDataDouble ();
+          if (fieldHeight != null)
           {
-            data6.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data6.UiGroupData = fieldDefinitionGroupData;
-            data6.UiIndex = 7;
-            data6.DataIndex = 5;
-            data6.UiEditable = true;
-            data6.UiUnits = Jalranix.BrxEnums.Units.kLength;
-            data6.UiProcessNotAvailable = true;
-            data6.UiProcessModified = true;
-            data6.UiCanBeOverriden = true;
-            data6.UiReadOnly = true;
-            data6.UiProcessReadOnly = true;
-            data6.UiValidationArray.add ( fieldsManager.ValidatorLength );
+            fieldHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldHeight.UiGroupData = fieldDefinitionGroupData;
+            fieldHeight.UiIndex = 7;
+            fieldHeight.DataIndex = 5;
+            fieldHeight.UiEditable = true;
+            fieldHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
+            fieldHeight.UiProcessNotAvailable = true;
+            fieldHeight.UiProcessModified = true;
+            fieldHeight.UiCanBeOverriden = true;
+            fieldHeight.UiReadOnly = true;
+            fieldHeight.UiProcessReadOnly = true;
+            fieldHeight.UiValidationArray.add ( fieldsManager.ValidatorLength );
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
               return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data6.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHeight, data6 );
+            fieldHeight.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHeight, fieldHeight );
           }
-          BrxFieldDefinitionDataDouble data7 = new BrxFieldDefinitionDataDouble ();
-          if (data7 != null)
+          BrxFieldDefinitionDataDouble fieldCircumference = new BrxFieldDefinitionDataDouble ();
+          if (fieldCircumference != null)
           {
-            data7.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data7.UiGroupData = fieldDefinitionGroupData;
-            data7.UiIndex = 5;
-            data7.DataIndex = 3;
-            data7.UiEditable = true;
-            data7.UiProcessModified = true;
-            data7.UiCanBeOverriden = true;
-            data7.UiReadOnly = true;
-            data7.UiProcessReadOnly = true;
-            data7.UiUnits = Jalranix.BrxEnums.Units.kLength;
-            data7.UiProcessNotAvailable = true;
-            data7.UiValidationArray.add ( fieldsManager.ValidatorLength );
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallCircumference, data7 );
+            fieldCircumference.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldCircumference.UiGroupData = fieldDefinitionGroupData;
+            fieldCircumference.UiIndex = 5;
+            fieldCircumference.DataIndex = 3;
+            fieldCircumference.UiEditable = true;
+            fieldCircumference.UiProcessModified = true;
+            fieldCircumference.UiCanBeOverriden = true;
+            fieldCircumference.UiReadOnly = true;
+            fieldCircumference.UiProcessReadOnly = true;
+            fieldCircumference.UiUnits = Jalranix.BrxEnums.Units.kLength;
+            fieldCircumference.UiProcessNotAvailable = true;
+            fieldCircumference.UiValidationArray.add ( fieldsManager.ValidatorLength );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallCircumference, fieldCircumference );
           }
-          BrxFieldDefinitionDataIntegerArray data8 = new BrxFieldDefinitionDataIntegerArray ();
-          if (data8 != null)
+          BrxFieldDefinitionDataIntegerArray fieldQuantityId = new BrxFieldDefinitionDataIntegerArray ();
+          if (fieldQuantityId != null)
           {
-            data8.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data8.UiGroupData = fieldDefinitionGroupData;
-            data8.UiIndex = 9;
-            data8.DataIndex = 7;
-            data8.UiEditable = true;
+            fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldQuantityId.UiGroupData = fieldDefinitionGroupData;
+            fieldQuantityId.UiIndex = 9;
+            fieldQuantityId.DataIndex = 7;
+            fieldQuantityId.UiEditable = true;
             // The quantity id list is kept sorted; the host id list below is not.
-            data8.Sorted = true;
+            fieldQuantityId.Sorted = true;
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
               return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data8.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallQuantityId, data8 );
+            fieldQuantityId.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallQuantityId, fieldQuantityId );
           }
-          BrxFieldDefinitionDataIntegerArray data9 = new BrxFieldDefinitionDataIntegerArray ();
-          if (data9 != null)
+          BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray ();
+          if (fieldHostQuantityId != null)
           {
-            data9.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data9.UiGroupData = fieldDefinitionGroupData;
-            data9.UiIndex = 12;
-            data9.DataIndex = 8;
-            data9.UiEditable = true;
+            fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldHostQuantityId.UiGroupData = fieldDefinitionGroupData;
+            fieldHostQuantityId.UiIndex = 12;
+            fieldHostQuantityId.DataIndex = 8;
+            fieldHostQuantityId.UiEditable = true;
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
               return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            data9.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHostQuantityId, data9 );
+            fieldHostQuantityId.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHostQuantityId, fieldHostQuantityId );
           }
         }
         return status;

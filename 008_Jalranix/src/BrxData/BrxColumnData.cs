@@ -953,43 +953,43 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble.UiValidationArray.add(brxFieldsManager.ValidatorLength);
 					result = brxFieldsManager.addFieldDefinition((Fields)240, brxFieldDefinitionDataDouble);
 				}
-				BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
-				if (brxFieldDefinitionDataDouble2 != null)
+				BrxFieldDefinitionDataDouble fieldGirthedArea = new BrxFieldDefinitionDataDouble();
+				if (fieldGirthedArea != null)
 				{
-					brxFieldDefinitionDataDouble2.Name.set("FieldGirthedArea", true, (Modules)2, (Culture)0);
-					brxFieldDefinitionDataDouble2.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataDouble2.UiIndex = 5;
-					brxFieldDefinitionDataDouble2.DataIndex = 5;
-					brxFieldDefinitionDataDouble2.UiEditable = true;
-					brxFieldDefinitionDataDouble2.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble2.UiProcessModified = true;
-					brxFieldDefinitionDataDouble2.UiCanBeOverriden = true;
-					brxFieldDefinitionDataDouble2.UiProcessCanBeOverriden = true;
-					brxFieldDefinitionDataDouble2.UiReadOnly = true;
-					brxFieldDefinitionDataDouble2.UiUnits = (Jalranix.BrxEnums.Units)8;
-					brxFieldDefinitionDataDouble2.UiProcessNotAvailable = true;
-					brxFieldDefinitionDataDouble2.UiShowWhenValueNotSet = brxStringResource;
-					brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-					result = brxFieldsManager.addFieldDefinition((Fields)241, brxFieldDefinitionDataDouble2);
+					fieldGirthedArea.Name.set("FieldGirthedArea", true, (Modules)2, (Culture)0);
+					fieldGirthedArea.UiGroupData = brxFieldDefinitionGroupData;
+					fieldGirthedArea.UiIndex = 5;
+					fieldGirthedArea.DataIndex = 5;
+					fieldGirthedArea.UiEditable = true;
+					fieldGirthedArea.UiProcessReadOnly = true;
+					fieldGirthedArea.UiProcessModified = true;
+					fieldGirthedArea.UiCanBeOverriden = true;
+					fieldGirthedArea.UiProcessCanBeOverriden = true;
+					fieldGirthedArea.UiReadOnly = true;
+					fieldGirthedArea.UiUnits = (Jalranix.BrxEnums.Units)8;
+					fieldGirthedArea.UiProcessNotAvailable = true;
+					fieldGirthedArea.UiShowWhenValueNotSet = brxStringResource;
+					fieldGirthedArea.UiValidationArray.add(brxFieldsManager.ValidatorArea);
+					result = brxFieldsManager.addFieldDefinition((Fields)241, fieldGirthedArea);
 				}
-				BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
-				if (brxFieldDefinitionDataDouble3 != null)
+				BrxFieldDefinitionDataDouble fieldFootingArea = new BrxFieldDefinitionDataDouble();
+				if (fieldFootingArea != null)
 				{
-					brxFieldDefinitionDataDouble3.Name.set("FieldFootingArea", true, (Modules)2, (Culture)0);
-					brxFieldDefinitionDataDouble3.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataDouble3.UiIndex = 6;
-					brxFieldDefinitionDataDouble3.DataIndex = 6;
-					brxFieldDefinitionDataDouble3.UiEditable = true;
-					brxFieldDefinitionDataDouble3.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble3.UiProcessModified = true;
-					brxFieldDefinitionDataDouble3.UiCanBeOverriden = true;
-					brxFieldDefinitionDataDouble3.UiProcessCanBeOverriden = true;
-					brxFieldDefinitionDataDouble3.UiReadOnly = true;
-					brxFieldDefinitionDataDouble3.UiUnits = (Jalranix.BrxEnums.Units)8;
-					brxFieldDefinitionDataDouble3.UiProcessNotAvailable = true;
-					brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
-					brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-					result = brxFieldsManager.addFieldDefinition((Fields)242, brxFieldDefinitionDataDouble3);
+					fieldFootingArea.Name.set("FieldFootingArea", true, (Modules)2, (Culture)0);
+					fieldFootingArea.UiGroupData = brxFieldDefinitionGroupData;
+					fieldFootingArea.UiIndex = 6;
+					fieldFootingArea.DataIndex = 6;
+					fieldFootingArea.UiEditable = true;
+					fieldFootingArea.UiProcessReadOnly = true;
+					fieldFootingArea.UiProcessModified = true;
+					fieldFootingArea.UiCanBeOverriden = true;
+					fieldFootingArea.UiProcessCanBeOverriden = true;
+					fieldFootingArea.UiReadOnly = true;
+					fieldFootingArea.UiUnits = (Jalranix.BrxEnums.Units)8;
+					fieldFootingArea.UiProcessNotAvailable = true;
+					fieldFootingArea.UiShowWhenValueNotSet = brxStringResource;
+					fieldFootingArea.UiValidationArray.add(brxFieldsManager.ValidatorArea);
+					result = brxFieldsManager.addFieldDefinition((Fields)242, fieldFootingArea);
 				}
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray();
 				if (brxFieldDefinitionDataIntegerArray != null)
@@ -1005,70 +1005,70 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
 					result = brxFieldsManager.addFieldDefinition((Fields)243, brxFieldDefinitionDataIntegerArray);
 				}
-				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
-				if (brxFieldDefinitionDataIntegerArray2 != null)
+				BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
+				if (fieldHostQuantityId != null)
 				{
-					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, (Modules)2, (Culture)0);
-					brxFieldDefinitionDataIntegerArray2.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataIntegerArray2.UiIndex = 18;
-					brxFieldDefinitionDataIntegerArray2.DataIndex = 8;
-					brxFieldDefinitionDataIntegerArray2.UiEditable = true;
-					brxFieldDefinitionDataIntegerArray2.UiShowWhenValueNotSet = brxStringResource;
-					result = brxFieldsManager.addFieldDefinition((Fields)244, brxFieldDefinitionDataIntegerArray2);
+					fieldHostQuantityId.Name.set("FieldHostQuantityId", true, (Modules)2, (Culture)0);
+					fieldHostQuantityId.UiGroupData = brxFieldDefinitionGroupData;
+					fieldHostQuantityId.UiIndex = 18;
+					fieldHostQuantityId.DataIndex = 8;
+					fieldHostQuantityId.UiEditable = true;
+					fieldHostQuantityId.UiShowWhenValueNotSet = brxStringResource;
+					result = brxFieldsManager.addFieldDefinition((Fields)244, fieldHostQuantityId);
 				}
-				BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble4 = new BrxFieldDefinitionDataDouble();
-				if (brxFieldDefinitionDataDouble4 != null)
+				BrxFieldDefinitionDataDouble fieldHeight = new BrxFieldDefinitionDataDouble();
+				if (fieldHeight != null)
 				{
-					brxFieldDefinitionDataDouble4.Name.set("FieldHeight", true, (Modules)2, (Culture)0);
-					brxFieldDefinitionDataDouble4.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataDouble4.UiIndex = 7;
-					brxFieldDefinitionDataDouble4.DataIndex = 9;
-					brxFieldDefinitionDataDouble4.UiEditable = true;
-					brxFieldDefinitionDataDouble4.UiCanBeOverriden = true;
-					brxFieldDefinitionDataDouble4.UiProcessCanBeOverriden = true;
-					brxFieldDefinitionDataDouble4.UiReadOnly = true;
-					brxFieldDefinitionDataDouble4.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble4.UiUnits = (Jalranix.BrxEnums.Units)7;
-					brxFieldDefinitionDataDouble4.UiProcessModified = true;
-					brxFieldDefinitionDataDouble4.UiShowWhenValueNotSet = brxStringResource;
-					brxFieldDefinitionDataDouble4.UiValidationArray.add(brxFieldsManager.ValidatorLength);
-					result = brxFieldsManager.addFieldDefinition((Fields)248, brxFieldDefinitionDataDouble4);
+					fieldHeight.Name.set("FieldHeight", true, (Modules)2, (Culture)0);
+					fieldHeight.UiGroupData = brxFieldDefinitionGroupData;
+					fieldHeight.UiIndex = 7;
+					fieldHeight.DataIndex = 9;
+					fieldHeight.UiEditable = true;
+					fieldHeight.UiCanBeOverriden = true;
+					fieldHeight.UiProcessCanBeOverriden = true;
+					fieldHeight.UiReadOnly = true;
+					fieldHeight.UiProcessReadOnly = true;
+					fieldHeight.UiUnits = (Jalranix.BrxEnums.Units)7;
+					fieldHeight.UiProcessModified = true;
+					fieldHeight.UiShowWhenValueNotSet = brxStringResource;
+					fieldHeight.UiValidationArray.add(brxFieldsManager.ValidatorLength);
+					result = brxFieldsManager.addFieldDefinition((Fields)248, fieldHeight);
 				}
-				BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble5 = new BrxFieldDefinitionDataDouble();
-				if (brxFieldDefinitionDataDouble5 != null)
+				BrxFieldDefinitionDataDouble fieldWidth = new BrxFieldDefinitionDataDouble();
+				if (fieldWidth != null)
 				{
-					brxFieldDefinitionDataDouble5.Name.set("FieldWidth", true, (Modules)2, (Culture)0);
-					brxFieldDefinitionDataDouble5.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataDouble5.UiIndex = 8;
-					brxFieldDefinitionDataDouble5.DataIndex = 10;
-					brxFieldDefinitionDataDouble5.UiEditable = true;
-					brxFieldDefinitionDataDouble5.UiCanBeOverriden = true;
-					brxFieldDefinitionDataDouble5.UiProcessCanBeOverriden = true;
-					brxFieldDefinitionDataDouble5.UiReadOnly = true;
-					brxFieldDefinitionDataDouble5.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble5.UiUnits = (Jalranix.BrxEnums.Units)7;
-					brxFieldDefinitionDataDouble5.UiProcessModified = true;
-					brxFieldDefinitionDataDouble5.UiShowWhenValueNotSet = brxStringResource;
-					brxFieldDefinitionDataDouble5.UiValidationArray.add(brxFieldsManager.ValidatorLength);
-					result = brxFieldsManager.addFieldDefinition((Fields)249, brxFieldDefinitionDataDouble5);
+					fieldWidth.Name.set("FieldWidth", true, (Modules)2, (Culture)0);
+					fieldWidth.UiGroupData = brxFieldDefinitionGroupData;
+					fieldWidth.UiIndex = 8;
+					fieldWidth.DataIndex = 10;
+					fieldWidth.UiEditable = true;
+					fieldWidth.UiCanBeOverriden = true;
+					fieldWidth.UiProcessCanBeOverriden = true;
+					fieldWidth.UiReadOnly = true;
+					fieldWidth.UiProcessReadOnly = true;
+					fieldWidth.UiUnits = (Jalranix.BrxEnums.Units)7;
+					fieldWidth.UiProcessModified = true;
+					fieldWidth.UiShowWhenValueNotSet = brxStringResource;
+					fieldWidth.UiValidationArray.add(brxFieldsManager.ValidatorLength);
+					result = brxFieldsManager.addFieldDefinition((Fields)249, fieldWidth);
 				}
-				BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble6 = new BrxFieldDefinitionDataDouble();
-				if (brxFieldDefinitionDataDouble6 != null)
+				BrxFieldDefinitionDataDouble fieldDepth = new BrxFieldDefinitionDataDouble();
+				if (fieldDepth != null)
 				{
-					brxFieldDefinitionDataDouble6.Name.set("FieldDepth", true, (Modules)2, (Culture)0);
-					brxFieldDefinitionDataDouble6.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataDouble6.UiIndex = 9;
-					brxFieldDefinitionDataDouble6.DataIndex = 11;
-					brxFieldDefinitionDataDouble6.UiEditable = true;
-					brxFieldDefinitionDataDouble6.UiCanBeOverriden = true;
-					brxFieldDefinitionDataDouble6.UiProcessCanBeOverriden = true;
-					brxFieldDefinitionDataDouble6.UiReadOnly = true;
-					brxFieldDefinitionDataDouble6.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble6.UiUnits = (Jalranix.BrxEnums.Units)7;
-					brxFieldDefinitionDataDouble6.UiProcessModified = true;
-					brxFieldDefinitionDataDouble6.UiShowWhenValueNotSet = brxStringResource;
-					brxFieldDefinitionDataDouble6.UiValidationArray.add(brxFieldsManager.ValidatorLength);
-					result = brxFieldsManager.addFieldDefinition((Fields)250, brxFieldDefinitionDataDouble6);
+					fieldDepth.Name.set("FieldDepth", true, (Modules)2, (Culture)0);
+					fieldDepth.UiGroupData = brxFieldDefinitionGroupData;
+					fieldDepth.UiIndex = 9;
+					fieldDepth.DataIndex = 11;
+					fieldDepth.UiEditable = true;
+					fieldDepth.UiCanBeOverriden = true;
+					fieldDepth.UiProcessCanBeOverriden = true;
+					fieldDepth.UiReadOnly = true;
+					fieldDepth.UiProcessReadOnly = true;
+					fieldDepth.UiUnits = (Jalranix.BrxEnums.Units)7;
+					fieldDepth.UiProcessModified = true;
+					fieldDepth.UiShowWhenValueNotSet = brxStringResource;
+					fieldDepth.UiValidationArray.add(brxFieldsManager.ValidatorLength);
+					result = brxFieldsManager.addFieldDefinition((Fields)250, fieldDepth);
 				}
 			}
 			// Only the status of the last definition that was added is returned, so an earlier

@@ -582,54 +582,54 @@ namespace Jalranix.BrxData
                     return ResultStatus.kNullReference;
                 }
                 resource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                BrxFieldDefinitionData definition2 = new BrxFieldDefinitionDataString();
-                if (definition2 != null)
+                BrxFieldDefinitionData fieldElement = new BrxFieldDefinitionDataString();
+                if (fieldElement != null)
                 {
-                    definition2.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    definition2.UiGroupData = definition;
-                    definition2.UiIndex = 0;
-                    definition2.DataIndex = 0;
-                    definition2.UiEditable = true;
-                    definition2.UiProcessModified = false;
-                    definition2.UiReadOnly = false;
-                    definition2.UiProcessReadOnly = true;
-                    definition2.UiMultiEdit = true;
-                    ((BrxFieldDefinitionDataString) definition2).UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    definition2.UIColumnCanBeHidden = false;
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionName, definition2);
+                    fieldElement.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldElement.UiGroupData = definition;
+                    fieldElement.UiIndex = 0;
+                    fieldElement.DataIndex = 0;
+                    fieldElement.UiEditable = true;
+                    fieldElement.UiProcessModified = false;
+                    fieldElement.UiReadOnly = false;
+                    fieldElement.UiProcessReadOnly = true;
+                    fieldElement.UiMultiEdit = true;
+                    ((BrxFieldDefinitionDataString) fieldElement).UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
+                    fieldElement.UIColumnCanBeHidden = false;
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionName, fieldElement);
                 }
                 
-                BrxFieldDefinitionData data2 = new BrxFieldDefinitionDataElementId();
-                if (data2 != null)
+                BrxFieldDefinitionData fieldMaterial = new BrxFieldDefinitionDataElementId();
+                if (fieldMaterial != null)
                 {
-                    data2.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data2.UiGroupData = definition;
-                    data2.UiIndex = 1;
-                    data2.DataIndex = 1;
-                    data2.UiEditable = true;
-                    ((BrxFieldDefinitionDataElementId) data2).UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kCategory;
-                    data2.UiShowWhenValueNotSet = resource;
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionMaterial, data2);
+                    fieldMaterial.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldMaterial.UiGroupData = definition;
+                    fieldMaterial.UiIndex = 1;
+                    fieldMaterial.DataIndex = 1;
+                    fieldMaterial.UiEditable = true;
+                    ((BrxFieldDefinitionDataElementId) fieldMaterial).UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kCategory;
+                    fieldMaterial.UiShowWhenValueNotSet = resource;
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionMaterial, fieldMaterial);
                 }
                 
-                BrxFieldDefinitionData data3 = new BrxFieldDefinitionQuantityDataArray();
-                if (data3 != null)
+                BrxFieldDefinitionData fieldSubareas = new BrxFieldDefinitionQuantityDataArray();
+                if (fieldSubareas != null)
                 {
-                    data3.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data3.UiGroupData = definition;
-                    data3.UiIndex = 2;
-                    data3.DataIndex = 2;
-                    data3.UiEditable = true;
-                    ((BrxFieldDefinitionQuantityDataArray) data3).DefaultDataType = DataType.kBbiCurtainMullionSubareaData;
-                    ((BrxFieldDefinitionQuantityDataArray) data3).FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kButton;
-                    data3.UiReadOnly = false;
-                    data3.UiProcessReadOnly = true;
-                    data3.UIColumnCanBeHidden = false;
-                    ((BrxFieldDefinitionQuantityDataArray) data3).UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareas, data3);
+                    fieldSubareas.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldSubareas.UiGroupData = definition;
+                    fieldSubareas.UiIndex = 2;
+                    fieldSubareas.DataIndex = 2;
+                    fieldSubareas.UiEditable = true;
+                    ((BrxFieldDefinitionQuantityDataArray) fieldSubareas).DefaultDataType = DataType.kBbiCurtainMullionSubareaData;
+                    ((BrxFieldDefinitionQuantityDataArray) fieldSubareas).FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kButton;
+                    fieldSubareas.UiReadOnly = false;
+                    fieldSubareas.UiProcessReadOnly = true;
+                    fieldSubareas.UIColumnCanBeHidden = false;
+                    ((BrxFieldDefinitionQuantityDataArray) fieldSubareas).UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareas, fieldSubareas);
                     // The subarea array is the child data array of the group, so subarea records
                     // are edited through this field.
-                    definition.ChildDataArrayFieldDefinitionData = data3;
+                    definition.ChildDataArrayFieldDefinitionData = fieldSubareas;
                 }
                 
                 BrxFieldDefinitionData data4 = new BrxFieldDefinitionDataDouble();
@@ -708,41 +708,41 @@ namespace Jalranix.BrxData
                     definition.IgnoreFieldDefinitionData = pFieldDefinition;
                 }
                 
-                BrxFieldDefinitionData data9 = new BrxFieldDefinitionDataIntegerArray();
-                if (data9 != null)
+                BrxFieldDefinitionData fieldQuantityId = new BrxFieldDefinitionDataIntegerArray();
+                if (fieldQuantityId != null)
                 {
-                    data9.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data9.UiGroupData = definition;
-                    data9.UiIndex = 5;
-                    data9.DataIndex = 5;
-                    data9.UiEditable = true;
-                    ((BrxFieldDefinitionDataIntegerArray) data9).Sorted = true;
+                    fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldQuantityId.UiGroupData = definition;
+                    fieldQuantityId.UiIndex = 5;
+                    fieldQuantityId.DataIndex = 5;
+                    fieldQuantityId.UiEditable = true;
+                    ((BrxFieldDefinitionDataIntegerArray) fieldQuantityId).Sorted = true;
                     BrxStringResource resource2 = new BrxStringResource();
                     if (resource2 == null)
                     {
                         return ResultStatus.kNullReference;
                     }
                     resource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data9.UiShowWhenValueNotSet = resource2;
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionQuantityId, data9);
+                    fieldQuantityId.UiShowWhenValueNotSet = resource2;
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionQuantityId, fieldQuantityId);
                 }
                 
-                BrxFieldDefinitionData data10 = new BrxFieldDefinitionDataIntegerArray();
-                if (data10 != null)
+                BrxFieldDefinitionData fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
+                if (fieldHostQuantityId != null)
                 {
-                    data10.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data10.UiGroupData = definition;
-                    data10.UiIndex = 8;
-                    data10.DataIndex = 7;
-                    data10.UiEditable = true;
+                    fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldHostQuantityId.UiGroupData = definition;
+                    fieldHostQuantityId.UiIndex = 8;
+                    fieldHostQuantityId.DataIndex = 7;
+                    fieldHostQuantityId.UiEditable = true;
                     BrxStringResource resource3 = new BrxStringResource();
                     if (resource3 == null)
                     {
                         return ResultStatus.kNullReference;
                     }
                     resource3.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data10.UiShowWhenValueNotSet = resource3;
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionHostQuantityId, data10);
+                    fieldHostQuantityId.UiShowWhenValueNotSet = resource3;
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionHostQuantityId, fieldHostQuantityId);
                 }
             }
             // Only the status of the last registration is returned. Earlier failures are
@@ -764,11 +764,11 @@ namespace Jalranix.BrxData
             BrxBbiQuantityIdData outQuantityIdData = null;
             BrxQuantityDataArray pArray = null;
             BrxQuantityDataArray oldArray = null;
-            BrxCurtainMullionData data3 = oldData as BrxCurtainMullionData;
+            BrxCurtainMullionData fieldSubareas = oldData as BrxCurtainMullionData;
             string source = null;
             int position = 0;
             base.update(oldData, context);
-            if (data3 == null)
+            if (fieldSubareas == null)
             {
                 return ResultStatus.kNullReference;
             }
@@ -777,7 +777,7 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kNullReference;
             }
-            ResultStatus status = data3.getFieldValue(2, ref oldArray);
+            ResultStatus status = fieldSubareas.getFieldValue(2, ref oldArray);
             if (oldArray == null)
             {
                 return ResultStatus.kNullReference;

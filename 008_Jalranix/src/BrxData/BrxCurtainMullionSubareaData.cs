@@ -527,19 +527,19 @@ namespace Jalranix.BrxData
         result = manager.addFieldDefinitionGroup(FieldGroups.kBbiCurtainMullionSubarea, DataType.kBbiCurtainMullionSubareaData, fieldsGroup);
 
         // count
-        BrxFieldDefinitionDataInteger fieldCount1 = new BrxFieldDefinitionDataInteger();
-        if (fieldCount1 != null)
+        BrxFieldDefinitionDataInteger fieldCount = new BrxFieldDefinitionDataInteger();
+        if (fieldCount != null)
         {
-          fieldCount1.Name.set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-          fieldCount1.UiGroupData = fieldsGroup;
+          fieldCount.Name.set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+          fieldCount.UiGroupData = fieldsGroup;
           // UiIndex sets the column order, which differs from DataIndex: length is column 4,
           // volume 5 and the ids column 6.
-          fieldCount1.UiIndex = 1;
-          fieldCount1.DataIndex = (int)EFields.kCount;
-          fieldCount1.UiEditable = true;
-          fieldCount1.UIColumnCanBeHidden = false;
+          fieldCount.UiIndex = 1;
+          fieldCount.DataIndex = (int)EFields.kCount;
+          fieldCount.UiEditable = true;
+          fieldCount.UIColumnCanBeHidden = false;
 
-          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaCount, fieldCount1);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaCount, fieldCount);
         }
 
         // element
@@ -651,7 +651,7 @@ namespace Jalranix.BrxData
         {
           fieldLengthCalculationData.ChildFieldDefinitionData = fieldlength;
           fieldLengthCalculationData.ChildSignFieldDefinitionData = fieldSign;
-          fieldLengthCalculationData.ChildCountFieldDefinitionData = fieldCount1;
+          fieldLengthCalculationData.ChildCountFieldDefinitionData = fieldCount;
         }
         if (fieldlength != null)
         {
@@ -683,7 +683,7 @@ namespace Jalranix.BrxData
         {
           fieldVolumeCalculationData.ChildFieldDefinitionData = fieldVolume;
           fieldVolumeCalculationData.ChildSignFieldDefinitionData = fieldSign;
-          fieldVolumeCalculationData.ChildCountFieldDefinitionData = fieldCount1;
+          fieldVolumeCalculationData.ChildCountFieldDefinitionData = fieldCount;
         }
         if (fieldVolume != null)
         {

@@ -1369,26 +1369,26 @@ namespace Jalranix.BrxData
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerCircumference, layerPerimeter);
                 }
 
-                BrxFieldDefinitionDataBoolean boolean1 = new BrxFieldDefinitionDataBoolean();
-                if (boolean1 != null)
+                BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
+                if (fieldIgnore != null)
                 {
-                    boolean1.Name.set("FieldIgnore", true, Modules.kBrxBase, Culture.kInvalid);
-                    boolean1.UiGroupData = groupData;
-                    boolean1.UiIndex = 12;
-                    boolean1.DataIndex = 6;
-                    boolean1.UiEditable = true;
-                    boolean1.UiReadOnly = false;
-                    boolean1.UiProcessReadOnly = true;
-                    boolean1.UiProcessModified = true;
-                    boolean1.UiMultiEdit = true;
-                    boolean1.UiValidationArray.add(rxFieldsManager.ValidatorBool);
-                    boolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
-                    boolean1.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
-                    boolean1.UIColumnCanBeHidden = false;
-                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerIgnore, boolean1);
+                    fieldIgnore.Name.set("FieldIgnore", true, Modules.kBrxBase, Culture.kInvalid);
+                    fieldIgnore.UiGroupData = groupData;
+                    fieldIgnore.UiIndex = 12;
+                    fieldIgnore.DataIndex = 6;
+                    fieldIgnore.UiEditable = true;
+                    fieldIgnore.UiReadOnly = false;
+                    fieldIgnore.UiProcessReadOnly = true;
+                    fieldIgnore.UiProcessModified = true;
+                    fieldIgnore.UiMultiEdit = true;
+                    fieldIgnore.UiValidationArray.add(rxFieldsManager.ValidatorBool);
+                    fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
+                    fieldIgnore.UiApplyToSubDataField = Fields.kBbiFloorLayerSubareas;
+                    fieldIgnore.UIColumnCanBeHidden = false;
+                    result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerIgnore, fieldIgnore);
                     // This field serves as the group's ignore flag, and the grid uses it to
                     // exclude a layer.
-                    groupData.IgnoreFieldDefinitionData = boolean1;
+                    groupData.IgnoreFieldDefinitionData = fieldIgnore;
                 }
 
                 BrxFieldDefinitionDataInteger fieldDefinitionDataInteger = new BrxFieldDefinitionDataInteger();

@@ -828,16 +828,16 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
 					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationQuantityId, brxFieldDefinitionDataIntegerArray);
 				}
-				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
-				if (brxFieldDefinitionDataIntegerArray2 != null)
+				BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
+				if (fieldHostQuantityId != null)
 				{
-					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-					brxFieldDefinitionDataIntegerArray2.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataIntegerArray2.UiIndex = 11;
-					brxFieldDefinitionDataIntegerArray2.DataIndex = 10;
-					brxFieldDefinitionDataIntegerArray2.UiEditable = true;
-					brxFieldDefinitionDataIntegerArray2.UiShowWhenValueNotSet = brxStringResource;
-					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationHostQuantityId, brxFieldDefinitionDataIntegerArray2);
+					fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+					fieldHostQuantityId.UiGroupData = brxFieldDefinitionGroupData;
+					fieldHostQuantityId.UiIndex = 11;
+					fieldHostQuantityId.DataIndex = 10;
+					fieldHostQuantityId.UiEditable = true;
+					fieldHostQuantityId.UiShowWhenValueNotSet = brxStringResource;
+					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationHostQuantityId, fieldHostQuantityId);
 				}
 			}
 			return result;

@@ -794,89 +794,89 @@ namespace Jalranix.BrxData
 
             pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Area, pFieldArea);
 
-            BrxFieldDefinitionDataDouble pField5 = new BrxFieldDefinitionDataDouble();
-            pField5.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            pField5.UiGroupData = pGroupSession;
-            pField5.UiIndex = 5;
-            pField5.DataIndex = (int)EFields.kThickness;
-            pField5.UiEditable = true;
-            pField5.UiProcessNotAvailable = true;
-            pField5.UiUnits = Units.kLength;
-            pField5.UiFilterValue = true;
-            pField5.UiProcessModified = true;
-            pField5.UiCanBeOverriden = true;
-            pField5.UiReadOnly = true;
-            pField5.UiProcessReadOnly = true;
+            BrxFieldDefinitionDataDouble fieldThickness = new BrxFieldDefinitionDataDouble();
+            fieldThickness.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldThickness.UiGroupData = pGroupSession;
+            fieldThickness.UiIndex = 5;
+            fieldThickness.DataIndex = (int)EFields.kThickness;
+            fieldThickness.UiEditable = true;
+            fieldThickness.UiProcessNotAvailable = true;
+            fieldThickness.UiUnits = Units.kLength;
+            fieldThickness.UiFilterValue = true;
+            fieldThickness.UiProcessModified = true;
+            fieldThickness.UiCanBeOverriden = true;
+            fieldThickness.UiReadOnly = true;
+            fieldThickness.UiProcessReadOnly = true;
             // Thickness is the only field with a filter, and it uses the mask -2.0.
-            pField5.UIFilterMask = -2.0;
-            pField5.UiShowWhenValueNotSet = pStrValueNotAvailable;
-            pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
+            fieldThickness.UIFilterMask = -2.0;
+            fieldThickness.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            fieldThickness.UiValidationArray.add(pFieldsManager.ValidatorLength);
 
-            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Thickness, pField5);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Thickness, fieldThickness);
 
-            BrxFieldDefinitionDataDouble pField2 = new BrxFieldDefinitionDataDouble();
+            BrxFieldDefinitionDataDouble fieldWidth = new BrxFieldDefinitionDataDouble();
 
-            pField2.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            pField2.UiGroupData = pGroupSession;
-            pField2.UiIndex = 6;
-            pField2.DataIndex = (int)EFields.kWidth;
-            pField2.UiEditable = true;
-            pField2.UiUnits = Units.kLength;
-            pField2.UiProcessModified = true;
-            pField2.UiCanBeOverriden = true;
-            pField2.UiReadOnly = true;
-            pField2.UiProcessReadOnly = true;
-            pField2.UiProcessNotAvailable = true;
-            pField2.UiValidationArray.add(pFieldsManager.ValidatorLength);
-            pField2.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            fieldWidth.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldWidth.UiGroupData = pGroupSession;
+            fieldWidth.UiIndex = 6;
+            fieldWidth.DataIndex = (int)EFields.kWidth;
+            fieldWidth.UiEditable = true;
+            fieldWidth.UiUnits = Units.kLength;
+            fieldWidth.UiProcessModified = true;
+            fieldWidth.UiCanBeOverriden = true;
+            fieldWidth.UiReadOnly = true;
+            fieldWidth.UiProcessReadOnly = true;
+            fieldWidth.UiProcessNotAvailable = true;
+            fieldWidth.UiValidationArray.add(pFieldsManager.ValidatorLength);
+            fieldWidth.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Width, pField2);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Width, fieldWidth);
 
-            BrxFieldDefinitionDataDouble pField3 = new BrxFieldDefinitionDataDouble();
+            BrxFieldDefinitionDataDouble fieldLength = new BrxFieldDefinitionDataDouble();
 
-            pField3.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            pField3.UiGroupData = pGroupSession;
-            pField3.UiIndex = 7;
-            pField3.DataIndex = (int)EFields.kLength;
-            pField3.UiEditable = true;
-            pField3.UiUnits = Units.kLength;
-            pField3.UiProcessModified = true;
-            pField3.UiCanBeOverriden = true;
-            pField3.UiReadOnly = true;
-            pField3.UiProcessReadOnly = true;
-            pField3.UiProcessNotAvailable = true;
-            pField3.UiValidationArray.add(pFieldsManager.ValidatorLength);
-            pField3.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldLength.UiGroupData = pGroupSession;
+            fieldLength.UiIndex = 7;
+            fieldLength.DataIndex = (int)EFields.kLength;
+            fieldLength.UiEditable = true;
+            fieldLength.UiUnits = Units.kLength;
+            fieldLength.UiProcessModified = true;
+            fieldLength.UiCanBeOverriden = true;
+            fieldLength.UiReadOnly = true;
+            fieldLength.UiProcessReadOnly = true;
+            fieldLength.UiProcessNotAvailable = true;
+            fieldLength.UiValidationArray.add(pFieldsManager.ValidatorLength);
+            fieldLength.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Length, pField3);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Length, fieldLength);
 
-            BrxFieldDefinitionDataBoolean pField4 = new BrxFieldDefinitionDataBoolean();
+            BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
 
-            pField4.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            pField4.UiGroupData = pGroupSession;
-            pField4.UiIndex = 10;
-            pField4.DataIndex = (int)EFields.kIgnore;
-            pField4.UiEditable = true;
-            pField4.UiProcessModified = true;
+            fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldIgnore.UiGroupData = pGroupSession;
+            fieldIgnore.UiIndex = 10;
+            fieldIgnore.DataIndex = (int)EFields.kIgnore;
+            fieldIgnore.UiEditable = true;
+            fieldIgnore.UiProcessModified = true;
             // Ignore is the only field that is not read-only. Multi-edit is allowed, and its
             // change is applied through the foundation's components field,
             // kBbiIsolatedFoundationComponents.
-            pField4.UiReadOnly = false;
-            pField4.UiProcessReadOnly = true;
-            pField4.UiProcessModified = true;
-            pField4.UiMultiEdit = true;
-            pField4.UiValidationArray.add(pFieldsManager.ValidatorBool);
-            pField4.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
-            pField4.UiApplyToSubDataField = Fields.kBbiIsolatedFoundationComponents;
-            pField4.UIColumnCanBeHidden = false;
+            fieldIgnore.UiReadOnly = false;
+            fieldIgnore.UiProcessReadOnly = true;
+            fieldIgnore.UiProcessModified = true;
+            fieldIgnore.UiMultiEdit = true;
+            fieldIgnore.UiValidationArray.add(pFieldsManager.ValidatorBool);
+            fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
+            fieldIgnore.UiApplyToSubDataField = Fields.kBbiIsolatedFoundationComponents;
+            fieldIgnore.UIColumnCanBeHidden = false;
 
             // The ignore field is registered last, so its add result becomes the result of the
             // whole method. Failures of the earlier adds are not reported.
-            var retVal = pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Ignore, pField4);
+            var retVal = pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Ignore, fieldIgnore);
 
             // Set after registration so the group points at the same ignore definition the manager
             // now holds.
-            pGroupSession.IgnoreFieldDefinitionData = pField4;
+            pGroupSession.IgnoreFieldDefinitionData = fieldIgnore;
 
             return retVal;
         }

@@ -1021,19 +1021,19 @@ namespace Jalranix.BrxData
                     resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitQuantityId, brxFieldDefinitionDataIntegerArray);
                 }
 
-				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
+				BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
 
-				if (brxFieldDefinitionDataIntegerArray2 != null)
+				if (fieldHostQuantityId != null)
 				{
-					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-					brxFieldDefinitionDataIntegerArray2.UiGroupData = brxFieldDefinitionGroupData;
-					brxFieldDefinitionDataIntegerArray2.UiIndex = 14;
+					fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+					fieldHostQuantityId.UiGroupData = brxFieldDefinitionGroupData;
+					fieldHostQuantityId.UiIndex = 14;
 					// DataIndex 8 is EFields.kHostQuantityId.
-					brxFieldDefinitionDataIntegerArray2.DataIndex = 8;
-					brxFieldDefinitionDataIntegerArray2.UiEditable = true;
-					brxFieldDefinitionDataIntegerArray2.UiShowWhenValueNotSet = brxStringResource;
+					fieldHostQuantityId.DataIndex = 8;
+					fieldHostQuantityId.UiEditable = true;
+					fieldHostQuantityId.UiShowWhenValueNotSet = brxStringResource;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitHostQuantityId, brxFieldDefinitionDataIntegerArray2);
+                    resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitHostQuantityId, fieldHostQuantityId);
 				}
 			}
 

@@ -1198,17 +1198,17 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionGroupDatum.Index = 1;
 					brxFieldDefinitionGroupDatum.TreeLevels = 1;
 					resultStatu = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiRoofSoffitLayer, DataType.kBbiRoofSoffitLayerData, brxFieldDefinitionGroupDatum);
-					BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId1 = new BrxFieldDefinitionDataElementId();
-					if (brxFieldDefinitionDataElementId1 != null)
+					BrxFieldDefinitionDataElementId fieldMaterial = new BrxFieldDefinitionDataElementId();
+					if (fieldMaterial != null)
 					{
-						brxFieldDefinitionDataElementId1.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-						brxFieldDefinitionDataElementId1.UiGroupData = brxFieldDefinitionGroupDatum;
-						brxFieldDefinitionDataElementId1.UiIndex = 4;
-						brxFieldDefinitionDataElementId1.DataIndex = 0;
-						brxFieldDefinitionDataElementId1.UiEditable = true;
-						brxFieldDefinitionDataElementId1.UiReadOnly = true;
-						brxFieldDefinitionDataElementId1.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerMaterial, brxFieldDefinitionDataElementId1);
+						fieldMaterial.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+						fieldMaterial.UiGroupData = brxFieldDefinitionGroupDatum;
+						fieldMaterial.UiIndex = 4;
+						fieldMaterial.DataIndex = 0;
+						fieldMaterial.UiEditable = true;
+						fieldMaterial.UiReadOnly = true;
+						fieldMaterial.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerMaterial, fieldMaterial);
 					}
 					BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 					if (brxFieldDefinitionQuantityDataArray != null)
@@ -1331,26 +1331,26 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble3.FieldCalculationData = brxFieldCalculationDatum3;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerCircumference, brxFieldDefinitionDataDouble3);
 					}
-					BrxFieldDefinitionDataBoolean brxFieldDefinitionDataBoolean1 = new BrxFieldDefinitionDataBoolean();
-					if (brxFieldDefinitionDataBoolean1 != null)
+					BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
+					if (fieldIgnore != null)
 					{
-						brxFieldDefinitionDataBoolean1.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-						brxFieldDefinitionDataBoolean1.UiGroupData = brxFieldDefinitionGroupDatum;
-						brxFieldDefinitionDataBoolean1.UiIndex = 12;
-						brxFieldDefinitionDataBoolean1.DataIndex = 6;
-						brxFieldDefinitionDataBoolean1.UiEditable = true;
-						brxFieldDefinitionDataBoolean1.UiReadOnly = false;
-						brxFieldDefinitionDataBoolean1.UiProcessReadOnly = true;
-						brxFieldDefinitionDataBoolean1.UiProcessModified = true;
-						brxFieldDefinitionDataBoolean1.UiMultiEdit = true;
-						brxFieldDefinitionDataBoolean1.UiValidationArray.add(brxFieldsManager.ValidatorBool);
-						brxFieldDefinitionDataBoolean1.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kOk;
-						brxFieldDefinitionDataBoolean1.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
-						brxFieldDefinitionDataBoolean1.UIColumnCanBeHidden = false;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerIgnore, brxFieldDefinitionDataBoolean1);
+						fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+						fieldIgnore.UiGroupData = brxFieldDefinitionGroupDatum;
+						fieldIgnore.UiIndex = 12;
+						fieldIgnore.DataIndex = 6;
+						fieldIgnore.UiEditable = true;
+						fieldIgnore.UiReadOnly = false;
+						fieldIgnore.UiProcessReadOnly = true;
+						fieldIgnore.UiProcessModified = true;
+						fieldIgnore.UiMultiEdit = true;
+						fieldIgnore.UiValidationArray.add(brxFieldsManager.ValidatorBool);
+						fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kOk;
+						fieldIgnore.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
+						fieldIgnore.UIColumnCanBeHidden = false;
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerIgnore, fieldIgnore);
 						// This boolean is the group's ignore flag, the one the layer compare reads
 						// as field 6.
-						brxFieldDefinitionGroupDatum.IgnoreFieldDefinitionData = brxFieldDefinitionDataBoolean1;
+						brxFieldDefinitionGroupDatum.IgnoreFieldDefinitionData = fieldIgnore;
 					}
 					BrxFieldDefinitionDataInteger brxFieldDefinitionDataInteger = new BrxFieldDefinitionDataInteger();
 					if (brxFieldDefinitionDataInteger != null)
