@@ -632,31 +632,31 @@ namespace Jalranix.BrxData
                     definition.ChildDataArrayFieldDefinitionData = fieldSubareas;
                 }
                 
-                BrxFieldDefinitionData data4 = new BrxFieldDefinitionDataDouble();
+                BrxFieldDefinitionData fieldLength = new BrxFieldDefinitionDataDouble();
                 BrxFieldCalculationData fieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionLength, BrxFieldCalculationData.EType.kCalcFields);
                 if (fieldCalculationData != null)
                 {
                     // The calculation is linked back to its definition before the definition is
                     // set up. Length is shown read-only but can be overridden, and is calculated
                     // otherwise.
-                    fieldCalculationData.ParentFieldDefinitionData = data4;
+                    fieldCalculationData.ParentFieldDefinitionData = fieldLength;
                 }
-                if (data4 != null)
+                if (fieldLength != null)
                 {
-                    data4.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    data4.UiGroupData = definition;
-                    data4.UiIndex = 3;
-                    data4.DataIndex = 3;
-                    data4.UiEditable = true;
-                    data4.UiProcessModified = true;
-                    data4.UiCanBeOverriden = true;
-                    data4.UiReadOnly = true;
-                    data4.UiProcessReadOnly = true;
-                    ((BrxFieldDefinitionDataDouble) data4).UiUnits = Jalranix.BrxEnums.Units.kLength;
-                    data4.UiProcessNotAvailable = true;
-                    data4.UiValidationArray.add(manager.ValidatorLength);
-                    data4.FieldCalculationData = fieldCalculationData;
-                    double2 = (BrxFieldDefinitionDataDouble) data4;
+                    fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldLength.UiGroupData = definition;
+                    fieldLength.UiIndex = 3;
+                    fieldLength.DataIndex = 3;
+                    fieldLength.UiEditable = true;
+                    fieldLength.UiProcessModified = true;
+                    fieldLength.UiCanBeOverriden = true;
+                    fieldLength.UiReadOnly = true;
+                    fieldLength.UiProcessReadOnly = true;
+                    ((BrxFieldDefinitionDataDouble) fieldLength).UiUnits = Jalranix.BrxEnums.Units.kLength;
+                    fieldLength.UiProcessNotAvailable = true;
+                    fieldLength.UiValidationArray.add(manager.ValidatorLength);
+                    fieldLength.FieldCalculationData = fieldCalculationData;
+                    double2 = (BrxFieldDefinitionDataDouble) fieldLength;
                     kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionLength, double2);
                 }
                 BrxFieldDefinitionData pFieldDefinitionData = new BrxFieldDefinitionDataDouble();

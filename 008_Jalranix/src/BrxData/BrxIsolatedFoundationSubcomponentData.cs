@@ -731,7 +731,7 @@ namespace Jalranix.BrxData
 
             pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_ElementCount, pField);
 
-            BrxFieldDefinitionDataDouble pField1 = new BrxFieldDefinitionDataDouble();
+            BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
 
             // Volume is computed by a multiply calculation. Its parent definition is linked back
             // to this field before the field is registered.
@@ -740,29 +740,29 @@ namespace Jalranix.BrxData
             
             if (pCalcDataNew != null)
             {
-                pCalcDataNew.ParentFieldDefinitionData = pField1;
+                pCalcDataNew.ParentFieldDefinitionData = fieldVolume;
             }
 
-            pField1.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
-            pField1.UiGroupData = pGroupSession;
-            pField1.UiIndex = 4;
-            pField1.DataIndex = (int)EFields.kVolume;
-            pField1.UiEditable = true;
-            pField1.UiProcessModified = true;
-            pField1.UiCanBeOverriden = true;
-            pField1.UiProcessCanBeOverriden = true;
-            pField1.UiReadOnly = true;
-            pField1.UiProcessReadOnly = true;
-            pField1.UiUnits = Units.kVolume;
-            pField1.FieldCalculationData = pCalcDataNew;
+            fieldVolume.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
+            fieldVolume.UiGroupData = pGroupSession;
+            fieldVolume.UiIndex = 4;
+            fieldVolume.DataIndex = (int)EFields.kVolume;
+            fieldVolume.UiEditable = true;
+            fieldVolume.UiProcessModified = true;
+            fieldVolume.UiCanBeOverriden = true;
+            fieldVolume.UiProcessCanBeOverriden = true;
+            fieldVolume.UiReadOnly = true;
+            fieldVolume.UiProcessReadOnly = true;
+            fieldVolume.UiUnits = Units.kVolume;
+            fieldVolume.FieldCalculationData = pCalcDataNew;
             
             // ComponentCountIndex 1 ties the volume to the count field registered above, which
             // also has UiIndex 1.
-            pField1.ComponentCountIndex = 1;
-            pField1.UiShowWhenValueNotSet = pStrValueNotAvailable;
-            pField1.UiValidationArray.add(pFieldsManager.ValidatorVolume);
+            fieldVolume.ComponentCountIndex = 1;
+            fieldVolume.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            fieldVolume.UiValidationArray.add(pFieldsManager.ValidatorVolume);
 
-            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Volume, pField1);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Volume, fieldVolume);
 
             BrxFieldDefinitionDataElementId pFieldType = new BrxFieldDefinitionDataElementId();
             pFieldType.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);

@@ -1255,81 +1255,81 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble.FieldCalculationData = brxFieldCalculationDatum;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSurface, brxFieldDefinitionDataDouble);
 					}
-					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble1 = new BrxFieldDefinitionDataDouble();
+					BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
 					BrxFieldCalculationData brxFieldCalculationDatum1 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaVolume, BrxFieldCalculationData.EType.kArea);
 					if (brxFieldCalculationDatum1 != null)
 					{
-						brxFieldCalculationDatum1.ParentFieldDefinitionData = brxFieldDefinitionDataDouble1;
+						brxFieldCalculationDatum1.ParentFieldDefinitionData = fieldVolume;
 					}
-					if (brxFieldDefinitionDataDouble1 != null)
+					if (fieldVolume != null)
 					{
-						brxFieldDefinitionDataDouble1.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-						brxFieldDefinitionDataDouble1.UiGroupData = brxFieldDefinitionGroupDatum;
-						brxFieldDefinitionDataDouble1.UiIndex = 7;
-						brxFieldDefinitionDataDouble1.DataIndex = 3;
-						brxFieldDefinitionDataDouble1.UiEditable = true;
-						brxFieldDefinitionDataDouble1.UiProcessModified = true;
-						brxFieldDefinitionDataDouble1.UiCanBeOverriden = true;
-						brxFieldDefinitionDataDouble1.UiProcessCanBeOverriden = true;
-						brxFieldDefinitionDataDouble1.UiReadOnly = true;
-						brxFieldDefinitionDataDouble1.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble1.UiUnits = Jalranix.BrxEnums.Units.kVolume;
-						brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
-						brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
-						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
-						brxFieldDefinitionDataDouble1.FieldCalculationData = brxFieldCalculationDatum1;
-						brxFieldDefinitionDataDouble1.UiShowWhenValueNotSet = brxStringResource;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerVolume, brxFieldDefinitionDataDouble1);
+						fieldVolume.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+						fieldVolume.UiGroupData = brxFieldDefinitionGroupDatum;
+						fieldVolume.UiIndex = 7;
+						fieldVolume.DataIndex = 3;
+						fieldVolume.UiEditable = true;
+						fieldVolume.UiProcessModified = true;
+						fieldVolume.UiCanBeOverriden = true;
+						fieldVolume.UiProcessCanBeOverriden = true;
+						fieldVolume.UiReadOnly = true;
+						fieldVolume.UiProcessReadOnly = true;
+						fieldVolume.UiUnits = Jalranix.BrxEnums.Units.kVolume;
+						fieldVolume.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
+						fieldVolume.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
+						fieldVolume.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
+						fieldVolume.FieldCalculationData = brxFieldCalculationDatum1;
+						fieldVolume.UiShowWhenValueNotSet = brxStringResource;
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerVolume, fieldVolume);
 					}
-					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
+					BrxFieldDefinitionDataDouble fieldSideArea = new BrxFieldDefinitionDataDouble();
 					BrxFieldCalculationData brxFieldCalculationDatum2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSideArea, BrxFieldCalculationData.EType.kSideArea);
 					if (brxFieldCalculationDatum2 != null)
 					{
-						brxFieldCalculationDatum2.ParentFieldDefinitionData = brxFieldDefinitionDataDouble2;
+						brxFieldCalculationDatum2.ParentFieldDefinitionData = fieldSideArea;
 					}
-					if (brxFieldDefinitionDataDouble2 != null)
+					if (fieldSideArea != null)
 					{
-						brxFieldDefinitionDataDouble2.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-						brxFieldDefinitionDataDouble2.UiGroupData = brxFieldDefinitionGroupDatum;
-						brxFieldDefinitionDataDouble2.UiIndex = 8;
-						brxFieldDefinitionDataDouble2.DataIndex = 4;
-						brxFieldDefinitionDataDouble2.UiEditable = true;
-						brxFieldDefinitionDataDouble2.UiProcessModified = true;
-						brxFieldDefinitionDataDouble2.UiCanBeOverriden = true;
-						brxFieldDefinitionDataDouble2.UiProcessCanBeOverriden = true;
-						brxFieldDefinitionDataDouble2.UiReadOnly = true;
-						brxFieldDefinitionDataDouble2.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble2.UiUnits = Jalranix.BrxEnums.Units.kArea;
-						brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-						brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
-						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
-						brxFieldDefinitionDataDouble2.FieldCalculationData = brxFieldCalculationDatum2;
-						brxFieldDefinitionDataDouble2.UiShowWhenValueNotSet = brxStringResource;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSideArea, brxFieldDefinitionDataDouble2);
+						fieldSideArea.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+						fieldSideArea.UiGroupData = brxFieldDefinitionGroupDatum;
+						fieldSideArea.UiIndex = 8;
+						fieldSideArea.DataIndex = 4;
+						fieldSideArea.UiEditable = true;
+						fieldSideArea.UiProcessModified = true;
+						fieldSideArea.UiCanBeOverriden = true;
+						fieldSideArea.UiProcessCanBeOverriden = true;
+						fieldSideArea.UiReadOnly = true;
+						fieldSideArea.UiProcessReadOnly = true;
+						fieldSideArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
+						fieldSideArea.UiValidationArray.add(brxFieldsManager.ValidatorArea);
+						fieldSideArea.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
+						fieldSideArea.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
+						fieldSideArea.FieldCalculationData = brxFieldCalculationDatum2;
+						fieldSideArea.UiShowWhenValueNotSet = brxStringResource;
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSideArea, fieldSideArea);
 					}
-					BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
+					BrxFieldDefinitionDataDouble fieldCircumference = new BrxFieldDefinitionDataDouble();
 					BrxFieldCalculationData brxFieldCalculationDatum3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaCircumference, BrxFieldCalculationData.EType.kSideArea);
 					if (brxFieldCalculationDatum3 != null)
 					{
-						brxFieldCalculationDatum3.ParentFieldDefinitionData = brxFieldDefinitionDataDouble3;
+						brxFieldCalculationDatum3.ParentFieldDefinitionData = fieldCircumference;
 					}
-					if (brxFieldDefinitionDataDouble3 != null)
+					if (fieldCircumference != null)
 					{
-						brxFieldDefinitionDataDouble3.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-						brxFieldDefinitionDataDouble3.UiGroupData = brxFieldDefinitionGroupDatum;
-						brxFieldDefinitionDataDouble3.UiIndex = 9;
-						brxFieldDefinitionDataDouble3.DataIndex = 5;
-						brxFieldDefinitionDataDouble3.UiEditable = true;
-						brxFieldDefinitionDataDouble3.UiProcessModified = true;
-						brxFieldDefinitionDataDouble3.UiCanBeOverriden = true;
-						brxFieldDefinitionDataDouble3.UiReadOnly = true;
-						brxFieldDefinitionDataDouble3.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble3.UiUnits = Jalranix.BrxEnums.Units.kLength;
-						brxFieldDefinitionDataDouble3.UiProcessNotAvailable = true;
-						brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
-						brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorLength);
-						brxFieldDefinitionDataDouble3.FieldCalculationData = brxFieldCalculationDatum3;
-						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerCircumference, brxFieldDefinitionDataDouble3);
+						fieldCircumference.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+						fieldCircumference.UiGroupData = brxFieldDefinitionGroupDatum;
+						fieldCircumference.UiIndex = 9;
+						fieldCircumference.DataIndex = 5;
+						fieldCircumference.UiEditable = true;
+						fieldCircumference.UiProcessModified = true;
+						fieldCircumference.UiCanBeOverriden = true;
+						fieldCircumference.UiReadOnly = true;
+						fieldCircumference.UiProcessReadOnly = true;
+						fieldCircumference.UiUnits = Jalranix.BrxEnums.Units.kLength;
+						fieldCircumference.UiProcessNotAvailable = true;
+						fieldCircumference.UiShowWhenValueNotSet = brxStringResource;
+						fieldCircumference.UiValidationArray.add(brxFieldsManager.ValidatorLength);
+						fieldCircumference.FieldCalculationData = brxFieldCalculationDatum3;
+						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerCircumference, fieldCircumference);
 					}
 					BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
 					if (fieldIgnore != null)
