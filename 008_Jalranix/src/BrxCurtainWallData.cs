@@ -533,8 +533,7 @@ namespace Jalranix
         {
           return null;
         }
-        BrxCurtainWallData n = e.createNew ( NewDataType.kNewCompleteData ) as BrxCurtainWallData;
-        return n;
+        return e.createNew ( NewDataType.kNewCompleteData ) as BrxCurtainWallData;
       }
 
       /// <summary>

@@ -51,9 +51,7 @@ namespace Jalranix.BrxApplication
       ElementSet elements
       )
     {
-      Autodesk.Revit.UI.Result result = init(Projects.kBuildingBook, commandData, ref message, elements);
-
-      return result;
+      return init(Projects.kBuildingBook, commandData, ref message, elements);
     }
     /// <summary>
     /// Runs BuildingBook plug-in.
@@ -62,9 +60,7 @@ namespace Jalranix.BrxApplication
     public override Autodesk.Revit.UI.Result run()
     {
       bool askForCanceling = true;
-      Autodesk.Revit.UI.Result result = runCommand(ref msMessage, askForCanceling);
-      
-      return result;
+      return runCommand(ref msMessage, askForCanceling);
     }
 
     public override string name()

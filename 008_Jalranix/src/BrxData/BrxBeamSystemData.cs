@@ -393,8 +393,7 @@ namespace Jalranix.BrxData
       BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBbiBeamSystemData) as BrxBeamSystemData;
       if (data == null)
         return null;
-      BrxBeamSystemData newData = data.createNew(NewDataType.kNewCompleteData) as BrxBeamSystemData;
-      return newData;
+      return data.createNew(NewDataType.kNewCompleteData) as BrxBeamSystemData;
     }
     /// <summary>
     /// This adds the same group and definitions on every non-registration call to registerData;

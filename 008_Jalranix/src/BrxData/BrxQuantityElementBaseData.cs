@@ -913,8 +913,7 @@ namespace Jalranix.BrxData
                     BrxUtil.convertEdgeArrayArrayToCurveArrayArray(curFace.EdgeLoops, curFace, false, ref curveArrArrayAlias);
                 }
 
-                ResultStatus nRet = addFaces(curveArrArray, curve, normal, faceType, true);
-                return nRet;
+                return addFaces(curveArrArray, curve, normal, faceType, true);
             }
         }
 

@@ -208,8 +208,7 @@ namespace Jalranix.BrxData
 
       // Hidden fields for quant elements.
       BrxInvisibleColumnsData pInvisibleCols = new BrxInvisibleColumnsData();
-      BrxEnums.ResultStatus retVal2 = createInvisiblePropertiesToDialog("FieldGroupBbiWallLayerSubarea", context, pInvisibleCols);
-      return retVal2;
+      return createInvisiblePropertiesToDialog("FieldGroupBbiWallLayerSubarea", context, pInvisibleCols);
     }
 
     /// <summary>
@@ -280,8 +279,7 @@ namespace Jalranix.BrxData
 
       // Hidden fields for quant elements.
       BrxInvisibleColumnsData pInvisibleCols = new BrxInvisibleColumnsData();
-      BrxEnums.ResultStatus retVal2 = addInvisiblePropertiesToDialog("FieldGroupBbiWallLayerSubarea", context, pInvisibleCols);
-      return retVal2;
+      return addInvisiblePropertiesToDialog("FieldGroupBbiWallLayerSubarea", context, pInvisibleCols);
     }
 
     /// <summary>

@@ -49,8 +49,7 @@ namespace Jalranix.BrxDataManagers
 
 		public override object createNew(NewDataType newDataType)
 		{
-			BrxAlgorithmBuildingBookWDOOpening brxAlgorithmBuildingBookWDOOpening = new BrxAlgorithmBuildingBookWDOOpening();
-			return brxAlgorithmBuildingBookWDOOpening;
+			return new BrxAlgorithmBuildingBookWDOOpening();
 		}
 
 		public override void registerData(BrxRegisterContextData registerContextData)

@@ -314,8 +314,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            ResultStatus res = columnData.setFieldValue(5, areaCount);
-            return res;
+            return columnData.setFieldValue(5, areaCount);
         }
 
         #endregion BrxAlgorithm

@@ -10,8 +10,7 @@ namespace Jalranix.BrxUtils
         {
             // Checked only in debug builds; release builds can return null.
             Debug.Assert(pointer_ != null);
-            ElementId pointer = pointer_;
-            return pointer;
+            return pointer_;
         }
     }
 }
