@@ -31,7 +31,7 @@ namespace Jalranix.BrxApplication
             // One wall category is enough. Any mix without walls makes the command unavailable.
             foreach (Category category in selectedCategories)
             {
-                if ((Autodesk.Revit.DB.BuiltInCategory)category.BuiltInCategory == BuiltInCategory.OST_Walls)
+                if (category.BuiltInCategory == BuiltInCategory.OST_Walls)
                 {
                     return true;
                 }

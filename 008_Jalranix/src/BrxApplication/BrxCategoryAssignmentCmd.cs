@@ -123,7 +123,7 @@ namespace Jalranix.BrxApplication
       // selected too.
       foreach (Category cat in selectedCategories)
       {
-        if ((BuiltInCategory)cat.BuiltInCategory == BuiltInCategory.OST_Walls)
+        if (cat.BuiltInCategory == BuiltInCategory.OST_Walls)
           return true;
       }
 

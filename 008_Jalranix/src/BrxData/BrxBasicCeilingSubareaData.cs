@@ -43,7 +43,7 @@ namespace Jalranix.BrxData
          /// index and its own kSize moves one further; a field added to EFields after kSize would
          /// collide with kSurfaceVOB.
          /// </summary>
-         kSurfaceVOB = (int)BrxBasicCeilingSubareaData.EFields.kSize,    // continues at kSize
+         kSurfaceVOB = EFields.kSize,    // continues at kSize
          kSize,
       }
 

@@ -192,7 +192,7 @@ namespace Jalranix.BrxData
 
 			// Indexing with the category value throws when the list is shorter than that slot.
 			// Only a null slot gives INVALID_INPUT.
-			BrxQuantityDataArray quantityDataArray = (BrxQuantityDataArray)mQuantityDataArrayArray[(int)elementCategory];
+			BrxQuantityDataArray quantityDataArray = mQuantityDataArrayArray[(int)elementCategory];
 			if (quantityDataArray == null)
 			{
 				return ResultStatus.kInvalidInput;

@@ -38,7 +38,7 @@ namespace Jalranix.BrxData
       }
       else if (obj.GetType() == typeof (Autodesk.Revit.DB.ElementId))
       {
-        if ((Autodesk.Revit.DB.ElementId) obj == (Autodesk.Revit.DB.ElementId) null)
+        if ((Autodesk.Revit.DB.ElementId) obj == null)
           return 1;
 
         i = ((Autodesk.Revit.DB.ElementId) obj).IntegerValue;
@@ -82,7 +82,7 @@ namespace Jalranix.BrxData
       if (bBodyInitialized && mSolid != null)
       {
         mSolid.Dispose();
-        mSolid = (BrxSolid) null;
+        mSolid = null;
       }
 
       mSolid = pSolid;

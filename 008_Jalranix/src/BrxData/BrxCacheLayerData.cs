@@ -544,7 +544,7 @@ namespace Jalranix.BrxData
                 }
 
                 // for grid lines, add all faces
-                BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
                 for (int i = 0; i < arrFaceGridCurveArrArray.Count; ++i)
                 {
                     if (arrFaceGridCurveArrArray[i] == null)
@@ -557,7 +557,7 @@ namespace Jalranix.BrxData
                         faceData.GridLines = oCurveArray;
                         faceData.Info = 0x1;
 
-                        ((List<BrxFaceData>)faceDataArray).Add(faceData);
+                        faceDataArray.Add(faceData);
                     }
                     dArea += arrFaceGridArea[i];
 
@@ -670,7 +670,7 @@ namespace Jalranix.BrxData
                         quantityElementBaseData.Faces = new BrxFaceDataArray();
                     }
 
-                    BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                    BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                     Autodesk.Revit.DB.FaceArray faceArray = cacheFloorData.SolidWithoutSubtractions.getFaceArray();
                     if (faceArray == null)
@@ -733,7 +733,7 @@ namespace Jalranix.BrxData
                     quantityElementBaseData.Faces = new BrxFaceDataArray();
                 }
 
-                BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                 Autodesk.Revit.DB.FaceArray faceArray = cacheFloorData.SolidWithoutSubtractions.getFaceArray();
                 if (faceArray == null)
@@ -923,7 +923,7 @@ namespace Jalranix.BrxData
                         quantityElementBaseData.Faces = new BrxFaceDataArray();
                     }
 
-                    BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                    BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                     Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                     if (faceArray == null)
@@ -992,7 +992,7 @@ namespace Jalranix.BrxData
                     quantityElementBaseData.Faces = new BrxFaceDataArray();
                 }
 
-                BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                 Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                 if (faceArray == null)
@@ -1177,7 +1177,7 @@ namespace Jalranix.BrxData
                         quantityElementBaseData.Faces = new BrxFaceDataArray();
                     }
 
-                    BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                    BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                     Autodesk.Revit.DB.FaceArray faceArray = cacheCeilingData.SolidWithoutSubtractions.getFaceArray();
                     if (faceArray == null)
@@ -1234,7 +1234,7 @@ namespace Jalranix.BrxData
                     quantityElementBaseData.Faces = new BrxFaceDataArray();
                 }
 
-                BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                 Autodesk.Revit.DB.FaceArray faceArray = cacheCeilingData.SolidWithoutSubtractions.getFaceArray();
                 if (faceArray == null)
@@ -1418,7 +1418,7 @@ namespace Jalranix.BrxData
                         quantityElementBaseData.Faces = new BrxFaceDataArray();
                     }
 
-                    BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                    BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                     Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                     if (faceArray == null)
@@ -1484,7 +1484,7 @@ namespace Jalranix.BrxData
                     quantityElementBaseData.Faces = new BrxFaceDataArray();
                 }
 
-                BrxFaceDataArray faceDataArray = (BrxFaceDataArray)quantityElementBaseData.Faces;
+                BrxFaceDataArray faceDataArray = quantityElementBaseData.Faces;
 
                 Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                 if (faceArray == null)

@@ -52,15 +52,15 @@ namespace Jalranix.BrxData
     /// </summary>
     public ResultStatus computeGeometryForMembraneLayer(BrxCacheWallData cacheWallData, Curve wallLocationCurve, CompoundStructure structure, int nLayerIndex)
     {
-      BrxSolid solidLayer0 = (BrxSolid) null;
-      BrxSolid solidLayer1 = (BrxSolid) null;
+      BrxSolid solidLayer0 = null;
+      BrxSolid solidLayer1 = null;
       BrxSolid solidWrapLayerToKeep;
       BrxSolid solidLayerSliced0;
 
       Location locationToKeep;
 
-      BrxSolid solidWithoutSubstractionSliced2 = (BrxSolid) null;
-      BrxSolid internalSolid = (BrxSolid) null;
+      BrxSolid solidWithoutSubstractionSliced2 = null;
+      BrxSolid internalSolid = null;
 
       // One millimetre in internal feet, about 0.00328 ft; layers this thin or thinner are skipped
       // as neighbours.
@@ -75,7 +75,7 @@ namespace Jalranix.BrxData
 
       mbIsMembraneLayer = true;
 
-      solidWrapLayerToKeep = (BrxSolid) null;
+      solidWrapLayerToKeep = null;
       locationToKeep = Location.kFull;
 
       BrxCacheLayerData upperLayerData = null;
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
           solidLayer1 = lowerLayerData.Solid;
         }
       }
-      if (solidLayer0 == (BrxSolid) null)
+      if (solidLayer0 == null)
       {
         return ResultStatus.kFail; 
       }
@@ -163,7 +163,7 @@ namespace Jalranix.BrxData
         // neighbour layer's solid.
         Jalranix.BrxUtils.BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, solidWrapLayerToKeep != null ? solidWrapLayerToKeep : solidLayer0, locationToKeep, dTolerance, true, ref mSliceCurve);
 
-        if (mSliceCurve == (Curve) null) 
+        if (mSliceCurve == null) 
         {
           return ResultStatus.kFail; 
         }
@@ -187,7 +187,7 @@ namespace Jalranix.BrxData
         if (!BrxSolid.isValid(mSolidWithoutSubstractionSliced))
           mSolidWithoutSubstractionSliced = solidLayer0;
 
-        if (mSolidWithoutSubstractionSliced == (BrxSolid) null)
+        if (mSolidWithoutSubstractionSliced == null)
         {
           return ResultStatus.kFail; 
         }
@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
         // pick faces.
         BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, solidWrapLayerToKeep != null ? solidWrapLayerToKeep : solidLayer0, locationToKeep, 0.0, true, ref mSliceCurve);
 
-        if (mSliceCurve == (Curve) null) 
+        if (mSliceCurve == null) 
         {
           return ResultStatus.kFail; 
         }
@@ -208,7 +208,7 @@ namespace Jalranix.BrxData
         if (intersectionResult != null)
           BrxGeometryUtils.getCurveOffset(wallLocationCurve, vec - intersectionResult.XYZPoint, wallLocationCurve.Evaluate(0.5, true), ref mSliceCurve);
 
-        if (mSliceCurve == (Curve) null) 
+        if (mSliceCurve == null) 
         {
           return ResultStatus.kFail; 
         }

@@ -24,10 +24,10 @@ namespace Jalranix.BrxData
       for (int count = this.Count; index < count; ++index)
       {
         BrxCachePartData cachePartData = this[index];
-        if (cachePartData != null && cachePartData.Material != (BrxElementId) null && cachePartData.Material.CompareTo((object) materialId) == 0)
+        if (cachePartData != null && cachePartData.Material != null && cachePartData.Material.CompareTo(materialId) == 0)
           return cachePartData;
       }
-      return (BrxCachePartData) null;
+      return null;
     }
 
     /// <summary>
@@ -45,7 +45,7 @@ namespace Jalranix.BrxData
       for (; index1 < count1; ++index1)
       {
         BrxCachePartData brxCachePartData1 = this[index1];
-        if (brxCachePartData1 != null && brxCachePartData1.Material != (BrxElementId) null)
+        if (brxCachePartData1 != null && brxCachePartData1.Material != null)
         {
           BrxCachePartDataArray cachePartDataArray = null;
           int index2 = 0;
@@ -58,7 +58,7 @@ namespace Jalranix.BrxData
               BrxCachePartData brxCachePartData2 = cachePartDataArray[0];
               // Groups are matched by their first entry only, so every entry in a group must share
               // that material.
-              if (brxCachePartData2 != null && brxCachePartData1.Material.CompareTo((object) brxCachePartData2.Material) == 0)
+              if (brxCachePartData2 != null && brxCachePartData1.Material.CompareTo(brxCachePartData2.Material) == 0)
                 break;
             }
             ++index2;

@@ -29,7 +29,7 @@ namespace Jalranix.BrxData
 
             // An empty ceiling list returns kNoResult before any node is created, so there is
             // nothing to remove.
-            if (((BrxArray)typeData.BuildingData.CeilingsCompound).size() <= 0)
+            if (typeData.BuildingData.CeilingsCompound.size() <= 0)
                 return ResultStatus.kNotFound;
 
             // The string resources are initialised before any getString call in this method.
@@ -58,9 +58,9 @@ namespace Jalranix.BrxData
             allCeilingCompoundsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
 
             // fill tree with context  data
-            for (int index = 0; index < ((BrxArray)typeData.BuildingData.CeilingsCompound).size(); index++)
+            for (int index = 0; index < typeData.BuildingData.CeilingsCompound.size(); index++)
             {
-                object pCeilingData = ((BrxArray)typeData.BuildingData.CeilingsCompound).getAt(index);
+                object pCeilingData = typeData.BuildingData.CeilingsCompound.getAt(index);
                 BrxCeilingData data = pCeilingData as BrxCeilingData;
                 if (data != null)
                 {
@@ -180,7 +180,7 @@ namespace Jalranix.BrxData
 
             // The roof summary is skipped only when both the basic and the glazed roof lists are
             // empty.
-            if (((BrxArray)typeData.BuildingData.RoofsBasic).size() <= 0 && ((BrxArray)typeData.BuildingData.RoofsGlazing).size() <= 0)
+            if (typeData.BuildingData.RoofsBasic.size() <= 0 && typeData.BuildingData.RoofsGlazing.size() <= 0)
                 return ResultStatus.kNotFound;
 
             Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
@@ -300,10 +300,10 @@ namespace Jalranix.BrxData
             double interiorSurface = 0;
             double exteriorSurface = 0;
 
-            for (int index2 = 0; index2 < ((BrxArray)entryListArray).size(); index2++)
+            for (int index2 = 0; index2 < entryListArray.size(); index2++)
             {
 
-                object pLayerData = ((BrxArray)entryListArray).getAt(index2);
+                object pLayerData = entryListArray.getAt(index2);
                 BrxRoofLayerData roofLayerData = pLayerData as BrxRoofLayerData;
                 if (roofLayerData != null)
                 {
@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
             if (typeData == null)
                 return ResultStatus.kInvalidInput;
 
-            if (((BrxArray)typeData.BuildingData.RoofsBasic).size() <= 0)
+            if (typeData.BuildingData.RoofsBasic.size() <= 0)
                 return ResultStatus.kNotFound;
 
             BrxUi.BrxUiCmnStringResources.instance();
@@ -431,9 +431,9 @@ namespace Jalranix.BrxData
             allRoofsBasicNode[BrxCalculationSummarySubData.EColumns.kValleyLength] = true;
 
             // fill tree with context  data
-            for (int index = 0; index < ((BrxArray)typeData.BuildingData.RoofsBasic).size(); index++)
+            for (int index = 0; index < typeData.BuildingData.RoofsBasic.size(); index++)
             {
-                object pRoofData = ((BrxArray)typeData.BuildingData.RoofsBasic).getAt(index);
+                object pRoofData = typeData.BuildingData.RoofsBasic.getAt(index);
                 BrxRoofData data = pRoofData as BrxRoofData;
                 if (data != null)
                 {
@@ -547,7 +547,7 @@ namespace Jalranix.BrxData
             if (typeData == null)
                 return ResultStatus.kInvalidInput;
 
-            if (((BrxArray)typeData.BuildingData.RoofsGlazing).size() <= 0)
+            if (typeData.BuildingData.RoofsGlazing.size() <= 0)
                 return ResultStatus.kNotFound;
 
             Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
@@ -572,9 +572,9 @@ namespace Jalranix.BrxData
             roofGlazingsNode.FilterCategory = EFilterCategory.kRoofs_Glazing;
 
             // fill tree with context  data
-            for (int index = 0; index < ((BrxArray)typeData.BuildingData.RoofsGlazing).size(); index++)
+            for (int index = 0; index < typeData.BuildingData.RoofsGlazing.size(); index++)
             {
-                object pRoofData = ((BrxArray)typeData.BuildingData.RoofsGlazing).getAt(index);
+                object pRoofData = typeData.BuildingData.RoofsGlazing.getAt(index);
                 BrxGlazingRoofData data = pRoofData as BrxGlazingRoofData;
                 if (data != null)
                 {

@@ -60,7 +60,7 @@ namespace Jalranix.BrxData
                 // Entries that are not BrxCurtainSystemData are skipped without counting.
                 if ((typeData.BuildingData.CurtainSystems.getAt(i) as BrxCurtainSystemData) is BrxCurtainSystemData brxCurtainSystemData)
                 {
-                    ((BrxQuantityData)brxCurtainSystemData).getFieldValue(6, ref val);
+                    brxCurtainSystemData.getFieldValue(6, ref val);
                     // Items flagged by field 6, or with an Id of 3000000 or more, are never
                     // counted at project or level level.
                     if (val || brxCurtainSystemData.Id >= 3000000)
@@ -181,8 +181,8 @@ namespace Jalranix.BrxData
             {
                 brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            ((BrxQuantityData)curtainSystemData).getFieldValue(2, ref val);
-            ResultStatus result = ((BrxQuantityData)curtainSystemData).getFieldValue(3, ref val2);
+            curtainSystemData.getFieldValue(2, ref val);
+            ResultStatus result = curtainSystemData.getFieldValue(3, ref val2);
             // The category count is raised here and nowhere else, which is what the empty check in
             // the caller relies on.
             curtainSystemsNode.Count++;
@@ -242,7 +242,7 @@ namespace Jalranix.BrxData
             {
                 if ((typeData.BuildingData.CurtainPanels.getAt(i) as BrxCurtainPanelData) is BrxCurtainPanelData brxCurtainPanelData)
                 {
-                    ((BrxQuantityData)brxCurtainPanelData).getFieldValue(10, ref val);
+                    brxCurtainPanelData.getFieldValue(10, ref val);
                     if (val || brxCurtainPanelData.Id >= 3000000)
                     {
                         continue;
@@ -357,7 +357,7 @@ namespace Jalranix.BrxData
             // Field 2 holds the panel material id; knoMaterial gives its own node label, and an
             // unresolved or null id falls back to the "not available" label, so every panel gets a
             // material node.
-            ResultStatus eResultStatus = ((BrxQuantityData)curtainPanelData).getFieldValueExt(2, ref objId);
+            ResultStatus eResultStatus = curtainPanelData.getFieldValueExt(2, ref objId);
             string value;
             if (eResultStatus == ResultStatus.kNotFound)
             {
@@ -401,9 +401,9 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            ((BrxQuantityData)curtainPanelData).getFieldValue(7, ref val3);
-            ((BrxQuantityData)curtainPanelData).getFieldValue(8, ref val4);
-            ResultStatus result = ((BrxQuantityData)curtainPanelData).getFieldValue(9, ref val2);
+            curtainPanelData.getFieldValue(7, ref val3);
+            curtainPanelData.getFieldValue(8, ref val4);
+            ResultStatus result = curtainPanelData.getFieldValue(9, ref val2);
             // Sums go to material, type and family nodes alike, so each parent equals the sum of
             // its children; the category node only counts.
             curtainPanelsNode.Count++;
@@ -467,7 +467,7 @@ namespace Jalranix.BrxData
             {
                 if ((typeData.BuildingData.CurtainMullions.getAt(i) as BrxCurtainMullionData) is BrxCurtainMullionData brxCurtainMullionData)
                 {
-                    ((BrxQuantityData)brxCurtainMullionData).getFieldValue(6, ref val);
+                    brxCurtainMullionData.getFieldValue(6, ref val);
                     if (val || brxCurtainMullionData.Id >= 3000000)
                     {
                         continue;
@@ -576,7 +576,7 @@ namespace Jalranix.BrxData
                 brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
             ElementId objId = null;
-            ((BrxQuantityData)curtainMullionData).getFieldValue(1, ref objId);
+            curtainMullionData.getFieldValue(1, ref objId);
             // A missing or unresolved material id falls back to the "not available" label instead
             // of failing.
             Element element = new BrxElementId(objId).getElement();
@@ -606,8 +606,8 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            ((BrxQuantityData)curtainMullionData).getFieldValue(4, ref val3);
-            ResultStatus result = ((BrxQuantityData)curtainMullionData).getFieldValue(3, ref val2);
+            curtainMullionData.getFieldValue(4, ref val3);
+            ResultStatus result = curtainMullionData.getFieldValue(3, ref val2);
             curtainMullionsNode.Count++;
             brxCalculationSummarySubData3.Count++;
             brxCalculationSummarySubData3.Volume += val3;
@@ -680,7 +680,7 @@ namespace Jalranix.BrxData
             {
                 if ((typeData.BuildingData.MultiElementParts.getAt(i) as BrxMultiElementPartData) is BrxMultiElementPartData brxMultiElementPartData)
                 {
-                    ((BrxQuantityData)brxMultiElementPartData).getFieldValue(8, ref val);
+                    brxMultiElementPartData.getFieldValue(8, ref val);
                     // Skipped items never reach _addMultiElemData, so the category count stays
                     // zero if all are skipped and the node is dropped below.
                     if (val || brxMultiElementPartData.Id >= 3000000)
@@ -802,7 +802,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kInvalidInput;
             }
             ElementId objId = null;
-            ((BrxQuantityData)multiElementPartData).getFieldValue(1, ref objId);
+            multiElementPartData.getFieldValue(1, ref objId);
             Element element = new BrxElementId(objId).getElement();
             string value;
             if (element != null)
@@ -829,8 +829,8 @@ namespace Jalranix.BrxData
             {
                 brxCalculationSummarySubData = typeNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            ((BrxQuantityData)multiElementPartData).getFieldValue(2, ref val3);
-            ResultStatus result = ((BrxQuantityData)multiElementPartData).getFieldValue(3, ref val2);
+            multiElementPartData.getFieldValue(2, ref val3);
+            ResultStatus result = multiElementPartData.getFieldValue(3, ref val2);
             multiElementPartsNode.Count++;
             brxCalculationSummarySubData.Count++;
             brxCalculationSummarySubData.Area += val3;

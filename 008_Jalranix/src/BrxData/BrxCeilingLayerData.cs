@@ -1571,7 +1571,7 @@ namespace Jalranix.BrxData
 			/// <summary>
 			/// German-standard extra fields are numbered right after the common fields.
 			/// </summary>
-			kFirst = (int)EFields.kSize,
+			kFirst = EFields.kSize,
 			kSize,
 		}
 

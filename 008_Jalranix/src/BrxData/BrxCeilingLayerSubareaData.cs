@@ -37,7 +37,7 @@ namespace Jalranix.BrxData
             kQuantityType = 10, // int
             kHostQuantityId = 11, // int array
             kSize = 12,
-            kFormat = (int)EFieldsDEU.kSize,
+            kFormat = EFieldsDEU.kSize,
             kGrossSurface,
             kWeight,
             kLength,

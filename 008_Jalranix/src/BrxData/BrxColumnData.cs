@@ -145,43 +145,43 @@ namespace Jalranix.BrxData
 			that.getFieldValue(1, ref that3);
 			// BrxUtilDb.compare is used here rather than ==, so equality of these doubles follows
 			// that helper's rule instead of exact bit equality.
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
 			base.getFieldValue(9, ref that2);
 			that.getFieldValue(9, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
 			base.getFieldValue(10, ref that2);
 			that.getFieldValue(10, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
 			base.getFieldValue(11, ref that2);
 			that.getFieldValue(11, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
 			base.getFieldValue(4, ref that2);
 			that.getFieldValue(4, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
 			base.getFieldValue(6, ref that2);
 			that.getFieldValue(6, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
 			base.getFieldValue(5, ref that2);
 			that.getFieldValue(5, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != (CompareStatus)0)
+			if (BrxUtilDb.compare(that2, that3) != 0)
 			{
 				return num;
 			}
@@ -204,7 +204,7 @@ namespace Jalranix.BrxData
 			}
 			// The layer arrays must have the same count before the layers are compared pairwise by
 			// position. Layers are matched by index, not by content.
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != (CompareStatus)0)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != 0)
 			{
 				return num;
 			}
@@ -236,7 +236,7 @@ namespace Jalranix.BrxData
 		{
 			// NewDataType 0 builds a plain instance directly. Any other value goes through the
 			// standard manager, so the concrete class can come from the active standard.
-			if (newDataType == (NewDataType)0)
+			if (newDataType == 0)
 			{
 				return new BrxColumnData();
 			}
@@ -320,12 +320,12 @@ namespace Jalranix.BrxData
 			// The context menu is built before the base properties. A nonzero status from either
 			// step stops the sequence before the level parameter is added.
 			ResultStatus resultStatus = this.createContextMenu(context, false, false, true, true, true, true, true);
-			if (resultStatus != (ResultStatus)0)
+			if (resultStatus != 0)
 			{
 				return resultStatus;
 			}
 			resultStatus = base.createProperties(context);
-			if (resultStatus != (ResultStatus)0)
+			if (resultStatus != 0)
 			{
 				return resultStatus;
 			}
@@ -341,7 +341,7 @@ namespace Jalranix.BrxData
 			// The base handler runs first, and its failure is returned unchanged. The checks below
 			// only confirm that the modified property sits in a grid with a current value.
 			ResultStatus resultStatus = base.onPropertyModified(propertyModified, context);
-			if (resultStatus != (ResultStatus)0)
+			if (resultStatus != 0)
 			{
 				return resultStatus;
 			}
@@ -371,7 +371,7 @@ namespace Jalranix.BrxData
 				return (ResultStatus)3;
 			}
 			_ = parent.CurrentData;
-			return (ResultStatus)0;
+			return 0;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -399,13 +399,13 @@ namespace Jalranix.BrxData
 						int totalCountOfFacesForHighlight = brxHighlightContext.TotalCountOfFacesForHighlight + 1;
 						brxHighlightContext.TotalCountOfFacesForHighlight = totalCountOfFacesForHighlight;
 					}
-					return (ResultStatus)0;
+					return 0;
 				}
 				if (brxHighlightContext.HighlightElements)
 				{
 					// Methods 0 and 4 highlight the layers. Methods 9, 10, 15 and 5 each select
 					// one face set, the circumference lines or the layers.
-					if (brxHighlightContext.HighlightMethod != (HighlightMethod)0 && brxHighlightContext.HighlightMethod != (HighlightMethod)4)
+					if (brxHighlightContext.HighlightMethod != 0 && brxHighlightContext.HighlightMethod != (HighlightMethod)4)
 					{
 						if (brxHighlightContext.HighlightMethod == (HighlightMethod)9)
 						{
@@ -489,7 +489,7 @@ namespace Jalranix.BrxData
 						BrxBbiQuantityIdData brxBbiQuantityIdData = null;
 						// The quantity-id element and its tag are isolated together with the
 						// column, but only when the lookup succeeds and yields data.
-						if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(this.mElementId.ElementId, ref brxBbiQuantityIdData) == (ResultStatus)0 && brxBbiQuantityIdData != null)
+						if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(this.mElementId.ElementId, ref brxBbiQuantityIdData) == 0 && brxBbiQuantityIdData != null)
 						{
 							if (brxBbiQuantityIdData.ElementId != null)
 							{
@@ -516,12 +516,12 @@ namespace Jalranix.BrxData
 							((IDisposable)brxElementIdArray2).Dispose();
 						}
 					}
-					return (ResultStatus)0;
+					return 0;
 				}
 				// The base highlight runs after this class has added its own curves and ids,
 				// unless isolation has already returned.
 				base.highlight(obj);
-				return (ResultStatus)0;
+				return 0;
 			}
 		}
 
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
 		{
 			// A type-0 context only has its priority raised. Fields are configured and registered
 			// only for the other types or for a null context.
-			if (registerContextData != null && registerContextData.Type == (BrxRegisterContextData.EType)0)
+			if (registerContextData != null && registerContextData.Type == 0)
 			{
 				registerContextData.Priority = (BrxRegisterContextData.EPriority)2;
 			}
@@ -656,7 +656,7 @@ namespace Jalranix.BrxData
 			{
 				return base.process(processType, context);
 			}
-			return (ResultStatus)0;
+			return 0;
 		}
 
 		public override DataType getDataType()
@@ -708,7 +708,7 @@ namespace Jalranix.BrxData
 			{
 				// Index 476 is a constant 1.0 and is not read from any field.
 				dValue = 1.0;
-				return (ResultStatus)0;
+				return 0;
 			}
 			if (nIndex == 497)
 			{
@@ -745,14 +745,14 @@ namespace Jalranix.BrxData
 			// returned without recalculating.
 			if (this.mElementTypeId.CompareTo(brxColumnData.mElementTypeId) != 0)
 			{
-				return (ResultStatus)0;
+				return 0;
 			}
 			base.update(oldData, context);
 			// The volume is recalculated after the base merge so that it reflects the updated
 			// layers. A null context is accepted for process type 6 because that branch never
 			// reads the context.
 			this.process((ProcessType)6, null);
-			return (ResultStatus)0;
+			return 0;
 		}
 
 		public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
@@ -807,7 +807,7 @@ namespace Jalranix.BrxData
 			brxFaceData.Normal = normal;
 			// Footing faces always get Info set to 0.
 			brxFaceData.Info = 0;
-			return (ResultStatus)0;
+			return 0;
 		}
 
 		public virtual ResultStatus addFacesGirthedArea(Autodesk.Revit.DB.CurveArrArray curveArrArray)
@@ -867,7 +867,7 @@ namespace Jalranix.BrxData
 					disposable.Dispose();
 				}
 			}
-			return (ResultStatus)0;
+			return 0;
 		}
 
 		public virtual ResultStatus addFacesGirthedArea(Autodesk.Revit.DB.Face face)
@@ -883,12 +883,12 @@ namespace Jalranix.BrxData
 			}
 			// The face is added to the list only when its geometry is set successfully.
 			ResultStatus result = brxFaceData.setGeometry(face);
-			if (result != (ResultStatus)0)
+			if (result != 0)
 			{
 				return result;
 			}
 			this.mFacesGirthedArea.Add(brxFaceData);
-			return (ResultStatus)0;
+			return 0;
 		}
 
 		public static BrxColumnData createInstance()
@@ -917,7 +917,7 @@ namespace Jalranix.BrxData
 			}
 			// This single string resource is shared by every field below as the text shown when no
 			// value is set.
-			brxStringResource.set("StrValueNotAvailable", true, (Modules)2, (Culture)0);
+			brxStringResource.set("StrValueNotAvailable", true, (Modules)2, 0);
 			BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
 			ResultStatus result = 0;
 			if (brxFieldDefinitionGroupData != null)
@@ -935,7 +935,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble brxFieldDefinitionDataDouble = new BrxFieldDefinitionDataDouble();
 				if (brxFieldDefinitionDataDouble != null)
 				{
-					brxFieldDefinitionDataDouble.Name.set("FieldCircumference", true, (Modules)2, (Culture)0);
+					brxFieldDefinitionDataDouble.Name.set("FieldCircumference", true, (Modules)2, 0);
 					brxFieldDefinitionDataDouble.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataDouble.UiIndex = 10;
 					brxFieldDefinitionDataDouble.DataIndex = 4;
@@ -956,7 +956,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble fieldGirthedArea = new BrxFieldDefinitionDataDouble();
 				if (fieldGirthedArea != null)
 				{
-					fieldGirthedArea.Name.set("FieldGirthedArea", true, (Modules)2, (Culture)0);
+					fieldGirthedArea.Name.set("FieldGirthedArea", true, (Modules)2, 0);
 					fieldGirthedArea.UiGroupData = brxFieldDefinitionGroupData;
 					fieldGirthedArea.UiIndex = 5;
 					fieldGirthedArea.DataIndex = 5;
@@ -975,7 +975,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble fieldFootingArea = new BrxFieldDefinitionDataDouble();
 				if (fieldFootingArea != null)
 				{
-					fieldFootingArea.Name.set("FieldFootingArea", true, (Modules)2, (Culture)0);
+					fieldFootingArea.Name.set("FieldFootingArea", true, (Modules)2, 0);
 					fieldFootingArea.UiGroupData = brxFieldDefinitionGroupData;
 					fieldFootingArea.UiIndex = 6;
 					fieldFootingArea.DataIndex = 6;
@@ -994,7 +994,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray();
 				if (brxFieldDefinitionDataIntegerArray != null)
 				{
-					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, (Modules)2, (Culture)0);
+					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, (Modules)2, 0);
 					brxFieldDefinitionDataIntegerArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray.UiIndex = 14;
 					brxFieldDefinitionDataIntegerArray.DataIndex = 7;
@@ -1008,7 +1008,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (fieldHostQuantityId != null)
 				{
-					fieldHostQuantityId.Name.set("FieldHostQuantityId", true, (Modules)2, (Culture)0);
+					fieldHostQuantityId.Name.set("FieldHostQuantityId", true, (Modules)2, 0);
 					fieldHostQuantityId.UiGroupData = brxFieldDefinitionGroupData;
 					fieldHostQuantityId.UiIndex = 18;
 					fieldHostQuantityId.DataIndex = 8;
@@ -1019,7 +1019,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble fieldHeight = new BrxFieldDefinitionDataDouble();
 				if (fieldHeight != null)
 				{
-					fieldHeight.Name.set("FieldHeight", true, (Modules)2, (Culture)0);
+					fieldHeight.Name.set("FieldHeight", true, (Modules)2, 0);
 					fieldHeight.UiGroupData = brxFieldDefinitionGroupData;
 					fieldHeight.UiIndex = 7;
 					fieldHeight.DataIndex = 9;
@@ -1037,7 +1037,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble fieldWidth = new BrxFieldDefinitionDataDouble();
 				if (fieldWidth != null)
 				{
-					fieldWidth.Name.set("FieldWidth", true, (Modules)2, (Culture)0);
+					fieldWidth.Name.set("FieldWidth", true, (Modules)2, 0);
 					fieldWidth.UiGroupData = brxFieldDefinitionGroupData;
 					fieldWidth.UiIndex = 8;
 					fieldWidth.DataIndex = 10;
@@ -1055,7 +1055,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble fieldDepth = new BrxFieldDefinitionDataDouble();
 				if (fieldDepth != null)
 				{
-					fieldDepth.Name.set("FieldDepth", true, (Modules)2, (Culture)0);
+					fieldDepth.Name.set("FieldDepth", true, (Modules)2, 0);
 					fieldDepth.UiGroupData = brxFieldDefinitionGroupData;
 					fieldDepth.UiIndex = 9;
 					fieldDepth.DataIndex = 11;

@@ -70,7 +70,7 @@ namespace Jalranix.BrxData
             fieldType = 6;
             base.getFieldValue(fieldType, ref flag);
             data.getFieldValue(fieldType, ref flag2);
-            if (BrxUtilDb.compare(flag ? ((int) 1) : ((int) 0), flag2 ? ((int) 1) : ((int) 0)) != CompareStatus.kEquals)
+            if (BrxUtilDb.compare(flag ? 1 : 0, flag2 ? 1 : 0) != CompareStatus.kEquals)
             {
                 return compareValue;
             }

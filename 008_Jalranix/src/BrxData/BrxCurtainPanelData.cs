@@ -193,7 +193,7 @@ namespace Jalranix.BrxData
             BrxCurtainPanelData _obj = obj as BrxCurtainPanelData;
             // A non-panel object falls back to the base result, so it can still compare as equal
             // to this panel.
-            if (_obj == (BrxCurtainPanelData)null)
+            if (_obj == null)
             {
                 return result;
             }
@@ -234,11 +234,11 @@ namespace Jalranix.BrxData
 
             // A missing subarea array on either side gives -1. If both panels lack the array, each
             // one reports itself as less than the other, so this ordering is not symmetric.
-            if (thisSubareas == (BrxQuantityDataArray)null)
+            if (thisSubareas == null)
             {
                 return -1;
             }
-            if (objSubareas == (BrxQuantityDataArray)null)
+            if (objSubareas == null)
             {
                 return -1;
             }
@@ -260,10 +260,10 @@ namespace Jalranix.BrxData
             for (int j = thisSubareas.size(); i < j; i++)
             {
                 BrxQuantityData thisSubarea = thisSubareas.getAt(i) as BrxQuantityData;
-                if (thisSubarea != (BrxQuantityData)null)
+                if (thisSubarea != null)
                 {
                     BrxQuantityData objSubarea = objSubareas.getAt(i) as BrxQuantityData;
-                    if (objSubarea != (BrxQuantityData)null)
+                    if (objSubarea != null)
                     {
                         int subareaResult = thisSubarea.CompareTo(objSubarea, kCompareContextCacheFirstFind);
                         if (subareaResult != 0)
@@ -320,7 +320,7 @@ namespace Jalranix.BrxData
                 standardManager.createData(ref data, Jalranix.BrxEnums.DataType.kBbiCurtainPanelData);
 
                 BrxCurtainPanelData result = data as BrxCurtainPanelData;
-                if (result == (BrxCurtainPanelData)null)
+                if (result == null)
                 {
                     Jalranix.BrxUtils.BrxUtil.dbgMessage(string.Format(
                         "{0}::{1}; failed!",
@@ -350,14 +350,14 @@ namespace Jalranix.BrxData
                 // make sure, data parent is set properly
                 //
                 base.getFieldValue((int)EFields.kSubareas, ref subareas);
-                if (subareas != (BrxQuantityDataArray)null)
+                if (subareas != null)
                 {
                     int numSubareas = subareas.size();
                     int i = 0;
                     while (i < numSubareas)
                     {
                         BrxQuantityData subarea = subareas.getAt(i) as BrxQuantityData;
-                        if (subarea != (BrxQuantityData)null)
+                        if (subarea != null)
                         {
                             // After copying, each subarea's parent is pointed back to this panel.
                             // Without this step, subareas taken from the source would still report
@@ -412,7 +412,7 @@ namespace Jalranix.BrxData
 
             BrxResourceManager resourceManager =
                 Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxBase, Jalranix.BrxEnums.Culture.kNeutral);
-            if (resourceManager == (BrxResourceManager)null)
+            if (resourceManager == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -458,12 +458,12 @@ namespace Jalranix.BrxData
             }
 
             // base class didn't handle the event. Handling in derived class
-            if (propertyModified == (Jalranix.BrxData.BrxProperties.BrxPropertyBase)null)
+            if (propertyModified == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
-            if (propertyModified.Parent == (Jalranix.BrxData.BrxProperties.BrxPropertyArray)null)
+            if (propertyModified.Parent == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -480,7 +480,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
-            if (propertyModified.Value == (Jalranix.BrxData.BrxPropertyValue)null)
+            if (propertyModified.Value == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -508,7 +508,7 @@ namespace Jalranix.BrxData
             {
                 // The null check sits inside the using block, so the CurveArray is created and
                 // disposed even when the method returns eInvalidInput.
-                if (highlightContext == (BrxHighlightContext)null)
+                if (highlightContext == null)
                 {
                     return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
@@ -575,7 +575,7 @@ namespace Jalranix.BrxData
         /// <param name="registerContextData">Registration context data.</param>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData != (BrxRegisterContextData)null &&
+            if (registerContextData != null &&
                 registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 // A priority request only reports eHigh. Fields and configuration are registered
@@ -585,7 +585,7 @@ namespace Jalranix.BrxData
             else
             {
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
-                if (configurationData != (Jalranix.CyvivikData.CyvivikQuantityConfigurationData)null)
+                if (configurationData != null)
                 {
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelName);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelSubareas);
@@ -619,7 +619,7 @@ namespace Jalranix.BrxData
             {
                 // eUpdateElement falls through to eOk without doing anything. Only the types not
                 // handled here are passed on to base.process.
-                base.calculateAllFieldValues((BrxQuantityDataArray)null, (BrxPropertiesContext)null);
+                base.calculateAllFieldValues(null, null);
             }
             else if (processType != Jalranix.BrxEnums.ProcessType.kUpdateElement)
             {
@@ -639,12 +639,12 @@ namespace Jalranix.BrxData
                 }
                 else if (processType == Jalranix.BrxEnums.ProcessType.kCollectElementIds)
                 {
-                    if (context == (BrxProcessContextData)null)
+                    if (context == null)
                     {
                         return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
                     BrxElementIdArray elementIds = context.ExtraData as BrxElementIdArray;
-                    if (elementIds == (BrxElementIdArray)null)
+                    if (elementIds == null)
                     {
                         return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
@@ -653,14 +653,14 @@ namespace Jalranix.BrxData
                     //
                     BrxQuantityDataArray subareas = null;
                     base.getFieldValue((int)EFields.kSubareas, ref subareas);
-                    if (subareas != (BrxQuantityDataArray)null)
+                    if (subareas != null)
                     {
                         int numSubareas = subareas.size();
                         int i = 0;
                         while (i < numSubareas)
                         {
                             BrxCurtainPanelSubareaData subarea = subareas.getAt(i) as BrxCurtainPanelSubareaData;
-                            if (subarea != (BrxCurtainPanelSubareaData)null && subarea.ElementIds != null)
+                            if (subarea != null && subarea.ElementIds != null)
                             {
                                 // Element IDs are collected only from entries that are
                                 // BrxCurtainPanelSubareaData. Subareas of any other quantity type
@@ -779,7 +779,7 @@ namespace Jalranix.BrxData
                     arr = null;
                     getFieldValue((int)EFields.kSubareas, ref arr);
 
-                    if (arr == (BrxQuantityDataArray)null)
+                    if (arr == null)
                     {
                         return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
@@ -816,7 +816,7 @@ namespace Jalranix.BrxData
             // and the method then returns eInvalidInput.
             base.update(oldData, context);
 
-            if (_oldData == (BrxCurtainPanelData)null)
+            if (_oldData == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -825,7 +825,7 @@ namespace Jalranix.BrxData
             //
             BrxQuantityDataArray currentSubareas = null;
             base.getFieldValue((int)EFields.kSubareas, ref currentSubareas);
-            if (currentSubareas == (BrxQuantityDataArray)null)
+            if (currentSubareas == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -834,7 +834,7 @@ namespace Jalranix.BrxData
             //
             BrxQuantityDataArray otherSubareas = null;
             _oldData.getFieldValue((int)EFields.kSubareas, ref otherSubareas);
-            if (otherSubareas == (BrxQuantityDataArray)null)
+            if (otherSubareas == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -846,7 +846,7 @@ namespace Jalranix.BrxData
             while (arrayIndex < arraySize)
             {
                 subareaData = otherSubareas.getAt(arrayIndex) as BrxCurtainPanelSubareaData;
-                if (subareaData != (BrxCurtainPanelSubareaData)null)
+                if (subareaData != null)
                 {
                     //
                     // set parent id again, for we come from another data item
@@ -876,13 +876,13 @@ namespace Jalranix.BrxData
                             (int)BrxCurtainPanelSubareaData.EFields.kQuantityId,
                             ref quantityIds);
 
-                        if (quantityIds != (BrxIntArray)null)
+                        if (quantityIds != null)
                         {
                             if (quantityIds.Count > 0)
                             {
                                 BrxBbiQuantityIdData quantityIdData = null;
                                 Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdDataFromId(quantityIds[0], ref quantityIdData);
-                                if (quantityIdData != (BrxBbiQuantityIdData)null)
+                                if (quantityIdData != null)
                                 {
                                     // Marking the first quantity ID as existing keeps it from
                                     // being handed out as a new quantity ID. Only quantityIds[0]
@@ -957,7 +957,7 @@ namespace Jalranix.BrxData
             // get object from cache
             //
             BrxCurtainPanelData _obj = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kBbiCurtainPanelData) as BrxCurtainPanelData;
-            if (_obj == (BrxCurtainPanelData)null)
+            if (_obj == null)
                 return null;
             // The cached instance serves only as a prototype. The caller receives a new object
             // from createNew, and null if the cache holds no curtain panel.
@@ -1018,7 +1018,7 @@ namespace Jalranix.BrxData
                 Jalranix.BrxData.BrxFieldDefinitionDataString fieldDefinitionName =
                     new BrxFieldDefinitionDataString();
 
-                if (fieldDefinitionName != (Jalranix.BrxData.BrxFieldDefinitionDataString)null)
+                if (fieldDefinitionName != null)
                 {
                     fieldDefinitionName.Name.set(
                         "FieldElement",
@@ -1050,7 +1050,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray fieldSubareas =
                     new BrxFieldDefinitionQuantityDataArray();
 
-                if (fieldSubareas != (BrxFieldDefinitionQuantityDataArray)null)
+                if (fieldSubareas != null)
                 {
                     fieldSubareas.Name.set(
                         "FieldSubareas",
@@ -1084,7 +1084,7 @@ namespace Jalranix.BrxData
                 //
                 BrxFieldDefinitionDataElementId fieldMaterial =
                     new BrxFieldDefinitionDataElementId();
-                if (fieldMaterial != (BrxFieldDefinitionDataElementId)null)
+                if (fieldMaterial != null)
                 {
                     fieldMaterial.Name.set(
                         "FieldMaterial",
@@ -1106,7 +1106,7 @@ namespace Jalranix.BrxData
                 //
                 BrxFieldDefinitionDataIntegerArray fieldDefinitionQuantityId =
                     new BrxFieldDefinitionDataIntegerArray();
-                if (fieldDefinitionQuantityId != (BrxFieldDefinitionDataIntegerArray)null)
+                if (fieldDefinitionQuantityId != null)
                 {
                     fieldDefinitionQuantityId.Name.set(
                         "FieldQuantityId",
@@ -1131,7 +1131,7 @@ namespace Jalranix.BrxData
                 //
                 BrxFieldDefinitionData fieldWidth =
                     new BrxFieldDefinitionDataDouble();
-                if (fieldWidth != (BrxFieldDefinitionData)null)
+                if (fieldWidth != null)
                 {
                     fieldWidth.Name.set(
                         "FieldWidth",
@@ -1159,7 +1159,7 @@ namespace Jalranix.BrxData
                 //
                 BrxFieldDefinitionData fieldHeight =
                     new BrxFieldDefinitionDataDouble();
-                if (fieldHeight != (BrxFieldDefinitionData)null)
+                if (fieldHeight != null)
                 {
                     fieldHeight.Name.set(
                         "FieldHeight",
@@ -1185,7 +1185,7 @@ namespace Jalranix.BrxData
                 //
                 BrxFieldDefinitionData fieldThickness =
                     new BrxFieldDefinitionDataDouble();
-                if (fieldThickness != (BrxFieldDefinitionData)null)
+                if (fieldThickness != null)
                 {
                     fieldThickness.Name.set(
                         "FieldThickness",
@@ -1219,12 +1219,12 @@ namespace Jalranix.BrxData
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.kBbiCurtainPanelArea,
                     Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
-                if (fieldAreaCalculationData != (BrxFieldCalculationData)null)
+                if (fieldAreaCalculationData != null)
                 {
                     fieldAreaCalculationData.ParentFieldDefinitionData = fieldArea;
                 }
 
-                if (fieldArea != (BrxFieldDefinitionData)null)
+                if (fieldArea != null)
                 {
                     fieldArea.Name.set(
                         "FieldArea",
@@ -1259,12 +1259,12 @@ namespace Jalranix.BrxData
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.kBbiCurtainPanelVolume,
                     Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
-                if (fieldVolumeCalculationData != (BrxFieldCalculationData)null)
+                if (fieldVolumeCalculationData != null)
                 {
                     fieldVolumeCalculationData.ParentFieldDefinitionData = fieldVolume;
                 }
 
-                if (fieldVolume != (BrxFieldDefinitionData)null)
+                if (fieldVolume != null)
                 {
                     fieldVolume.Name.set(
                         "FieldVolume",
@@ -1299,12 +1299,12 @@ namespace Jalranix.BrxData
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.kBbiCurtainPanelCircumference,
                     Jalranix.BrxData.BrxFieldCalculationData.EType.kCircumference);
-                if (fieldCircumferenceCalculationData != (BrxFieldCalculationData)null)
+                if (fieldCircumferenceCalculationData != null)
                 {
                     fieldCircumferenceCalculationData.ParentFieldDefinitionData = fieldCircumference;
                 }
 
-                if (fieldCircumference != (BrxFieldDefinitionData)null)
+                if (fieldCircumference != null)
                 {
                     fieldCircumference.Name.set(
                         "FieldCircumference",
@@ -1336,7 +1336,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean fieldIgnore =
                     new BrxFieldDefinitionDataBoolean();
 
-                if (fieldIgnore != (BrxFieldDefinitionDataBoolean)null)
+                if (fieldIgnore != null)
                 {
                     fieldIgnore.Name.set(
                         "FieldIgnore",
@@ -1369,7 +1369,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataIntegerArray fieldDefinitionHostQuantityId =
                   new BrxFieldDefinitionDataIntegerArray();
-                if (fieldDefinitionHostQuantityId != (BrxFieldDefinitionDataIntegerArray)null)
+                if (fieldDefinitionHostQuantityId != null)
                 {
                     fieldDefinitionHostQuantityId.Name.set(
                         "FieldHostQuantityId",
@@ -1419,7 +1419,7 @@ namespace Jalranix.BrxData
             quantityIdData = null;
 
             resultStatus = getFieldValue((int)BrxCurtainPanelData.EFields.kSubareas, ref subareas);
-            if (subareas == (BrxQuantityDataArray)null)
+            if (subareas == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -1429,7 +1429,7 @@ namespace Jalranix.BrxData
             //
             BrxCurtainPanelSubareaData result = BrxCurtainPanelSubareaData.createInstance();
             curtainPanelSubareaData = result;
-            if (result == (BrxCurtainPanelSubareaData)null)
+            if (result == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -1437,7 +1437,7 @@ namespace Jalranix.BrxData
             // get building data for unique id setting
             //
             BrxBuildingData buildingData = base.ParentData as BrxBuildingData;
-            if (buildingData == (BrxBuildingData)null)
+            if (buildingData == null)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
@@ -1457,7 +1457,7 @@ namespace Jalranix.BrxData
             int quantityId = -1;
 
             Autodesk.Revit.DB.Element element = ElementId.getElement();
-            if (element != (Autodesk.Revit.DB.Element)null)
+            if (element != null)
             {
                 level = null;
                 BrxUtil.getLevel(element, ref level);
@@ -1474,7 +1474,7 @@ namespace Jalranix.BrxData
             if (resultStatus == Jalranix.BrxEnums.ResultStatus.kOk)
             {
                 BrxBbiQuantityIdData quantityIdDataInstance = quantityIdData;
-                if (quantityIdDataInstance != (BrxBbiQuantityIdData)null)
+                if (quantityIdDataInstance != null)
                 {
                     quantityId = quantityIdDataInstance.Id;
                 }
@@ -1527,7 +1527,7 @@ namespace Jalranix.BrxData
                 for (int index = 0; index < quantityDataArraySize; index++)
                 {
                     BrxCurtainPanelSubareaData subareaData = quantityDataArray.getAt(index) as BrxCurtainPanelSubareaData;
-                    if (subareaData != (BrxCurtainPanelSubareaData)null)
+                    if (subareaData != null)
                     {
                         string userName = null;
                         subareaData.getFieldValue((int)BrxCurtainPanelSubareaData.EFields.kName, ref userName);

@@ -615,7 +615,7 @@ namespace Jalranix.BrxData
 
                     fieldIgnore.DataIndex = (int)EFields.kIgnore;
 
-                    fieldIgnore.UiValidationArray.add((BrxDataValidation)fieldsManager.ValidatorBool);
+                    fieldIgnore.UiValidationArray.add(fieldsManager.ValidatorBool);
 
                     fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     // Locking this column keeps the ignore check box visible, because the group

@@ -214,7 +214,7 @@ namespace Jalranix.BrxData
             if (BrxUtilDb.compare(name, nameOther) != CompareStatus.kEquals)
                 return retVal;
 
-            if (BrxUtilDb.compare((int)mLayerFunction, (int)other.mLayerFunction) != CompareStatus.kEquals)
+            if (BrxUtilDb.compare(mLayerFunction, other.mLayerFunction) != CompareStatus.kEquals)
                 return retVal;
 
             // Materials are matched by element name and not by id. A missing element counts as an
@@ -346,7 +346,7 @@ namespace Jalranix.BrxData
                             BrxFloorLayerSubareaData floorLayerSubareaData =
                                 quantityDataArray.getAt(i) as BrxFloorLayerSubareaData;
                             if (floorLayerSubareaData != null)
-                                ((BrxQuantityData)floorLayerSubareaData).ParentData = this;
+                                floorLayerSubareaData.ParentData = this;
 
                             ++i;
                         }
@@ -933,7 +933,7 @@ namespace Jalranix.BrxData
         {
             if (processType == ProcessType.kRecalculateFieldValues)
             {
-                this.calculateAllFieldValues((BrxQuantityDataArray)null, (BrxPropertiesContext)null);
+                this.calculateAllFieldValues(null, null);
                 return ResultStatus.kOk;
             }
             else if (processType == ProcessType.kFindData)
@@ -1129,7 +1129,7 @@ namespace Jalranix.BrxData
             if (floorLayerSubareaData == null)
                 return ResultStatus.kError;
 
-            ((BrxQuantityData)floorLayerSubareaData).ParentData = this;
+            floorLayerSubareaData.ParentData = this;
 
             if (wallLayerSubareaData == null)
                 return ResultStatus.kError;
@@ -1166,18 +1166,18 @@ namespace Jalranix.BrxData
 
             brxArray.Add(nQuantityId);
 
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(0, 1);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(1, strUserArea);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(2, false);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(3, 0.0);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(4, 0.0);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(5, 0.0);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(6, 0.0);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(7, 0.0);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(8, brxArray);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(9, false);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(10, 5);
-            ((BrxQuantityData)floorLayerSubareaData).setFieldValue(11, quantityIdArray);
+            floorLayerSubareaData.setFieldValue(0, 1);
+            floorLayerSubareaData.setFieldValue(1, strUserArea);
+            floorLayerSubareaData.setFieldValue(2, false);
+            floorLayerSubareaData.setFieldValue(3, 0.0);
+            floorLayerSubareaData.setFieldValue(4, 0.0);
+            floorLayerSubareaData.setFieldValue(5, 0.0);
+            floorLayerSubareaData.setFieldValue(6, 0.0);
+            floorLayerSubareaData.setFieldValue(7, 0.0);
+            floorLayerSubareaData.setFieldValue(8, brxArray);
+            floorLayerSubareaData.setFieldValue(9, false);
+            floorLayerSubareaData.setFieldValue(10, 5);
+            floorLayerSubareaData.setFieldValue(11, quantityIdArray);
 
             // Fields 12 and 13 are the "in result" flags that are read only under the 2017
             // standard. They default to true here so the new area counts in both the outline and
@@ -1185,13 +1185,13 @@ namespace Jalranix.BrxData
             if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard
                 == (byte)BuildingBookStandard.kInternational)
             {
-                ((BrxQuantityData)floorLayerSubareaData).setFieldValue(12, true);
-                ((BrxQuantityData)floorLayerSubareaData).setFieldValue(13, true);
+                floorLayerSubareaData.setFieldValue(12, true);
+                floorLayerSubareaData.setFieldValue(13, true);
             }
 
             // The subarea is added last, only after every field is set, so a failed id lookup
             // never leaves a half-filled entry in the array.
-            quantityDataArray.add((IComparable)wallLayerSubareaData);
+            quantityDataArray.add(wallLayerSubareaData);
             return ResultStatus.kOk;
         }
 
@@ -1681,7 +1681,7 @@ namespace Jalranix.BrxData
             kIgnore = 6,
             kQuantityType = 7,
             kSize = 8,
-            kStructure = (int)EFieldsDEU.kSize,
+            kStructure = EFieldsDEU.kSize,
             kAreaPercentage
         }
 

@@ -36,7 +36,7 @@ namespace Jalranix.BrxData
 			kQuantityType,
 			kHostQuantityId,
 			kSize,
-			kRentalOat = (int)EFieldsDEU.kSize,
+			kRentalOat = EFieldsDEU.kSize,
 			kUsableOat
 		}
 
@@ -46,7 +46,7 @@ namespace Jalranix.BrxData
 			/// Starts where EFields ends, so standard-specific fields never overlap the common
 			/// indices.
 			/// </summary>
-			kSurfaceVOB = (int)EFields.kSize,
+			kSurfaceVOB = EFields.kSize,
 			kVolumeVOB,
 
 			kSize

@@ -212,7 +212,7 @@ namespace Jalranix.BrxData
                 {
                     BrxFoundationSlabLayerData data = info.getAt(i) as BrxFoundationSlabLayerData;
                     if (null != data)
-                        data.ParentData = this as BrxQuantityData;
+                        data.ParentData = this;
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace Jalranix.BrxData
             kQuantityType = 10,
             kHostQuantityId = 11,
             kSize = 12,
-            kInclude = (int)EFieldsDEU.kSize,
+            kInclude = EFieldsDEU.kSize,
             kIncludeBase,
             kCategory,
             kRentalOat,
@@ -672,11 +672,11 @@ namespace Jalranix.BrxData
                         case Fields.kBbiSlabLayerSubareaSideArea:
                         case Fields.kBbiSlabLayerSubareaCircumference:
                             {
-                                context.IntValue = (int)1;
+                                context.IntValue = 1;
                             } break;
                         default:
                             {
-                                context.IntValue = (int)0;
+                                context.IntValue = 0;
                             } break;
                     }
                 }
@@ -703,16 +703,16 @@ namespace Jalranix.BrxData
                 if (nFieldIgnore == (int)QuantityType.kVolume) //kVolume
                 {
                     if (field == Fields.kBbiSlabLayerSubareaThickness) //FIELD_THICKNESS - 353
-                        context.IntValue = (int)1;
+                        context.IntValue = 1;
                     else
-                        context.IntValue = (int)0;
+                        context.IntValue = 0;
                 }
                 else if (nFieldIgnore == (int)QuantityType.kVolumeFilter) //kVolumeFilter
                 {
                     if (field == Fields.kBbiSlabLayerSubareaIgnore) //FIELD_IGNORE - 359
-                        context.IntValue = (int)1;
+                        context.IntValue = 1;
                     else
-                        context.IntValue = (int)0;
+                        context.IntValue = 0;
                 }
 
                 double dNominalSize = -1;
@@ -726,7 +726,7 @@ namespace Jalranix.BrxData
                 {
                     if (BrxUtilDb.compare(dNominalSize, -9999) == CompareStatus.kEquals) //-9999 missing max
                     {
-                        context.IntValue = (int)1;
+                        context.IntValue = 1;
                     }
                 }
             }
@@ -1080,7 +1080,7 @@ namespace Jalranix.BrxData
                     {
                         fieldCount.Name.set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldCount.UiGroupData = groupData;
-                        fieldCount.UiIndex = (int)1;
+                        fieldCount.UiIndex = 1;
                         fieldCount.DataIndex = (int)EFields.kCount;
                         fieldCount.UiEditable = true;
                         fieldCount.UIColumnCanBeHidden = false;
@@ -1092,7 +1092,7 @@ namespace Jalranix.BrxData
                     {
                         fieldName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldName.UiGroupData = groupData;
-                        fieldName.UiIndex = (int)2;
+                        fieldName.UiIndex = 2;
                         fieldName.DataIndex = (int)EFields.kName;
                         fieldName.UiEditable = true;
                         fieldName.UiProcessModified = false;
@@ -1108,7 +1108,7 @@ namespace Jalranix.BrxData
                     {
                         fieldSign.Name.set("FieldSign", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldSign.UiGroupData = groupData;
-                        fieldSign.UiIndex = (int)3;
+                        fieldSign.UiIndex = 3;
                         fieldSign.DataIndex = (int)EFields.kSign;
                         fieldSign.UiEditable = true;
                         fieldSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
@@ -1123,7 +1123,7 @@ namespace Jalranix.BrxData
                     {
                         fieldThickness.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldThickness.UiGroupData = groupData;
-                        fieldThickness.UiIndex = (int)6;
+                        fieldThickness.UiIndex = 6;
                         fieldThickness.DataIndex = (int)EFields.kThickness;
                         fieldThickness.UiEditable = true;
                         fieldThickness.UiProcessNotAvailable = true;
@@ -1151,7 +1151,7 @@ namespace Jalranix.BrxData
                     {
                         fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldQuantityId.UiGroupData = groupData;
-                        fieldQuantityId.UiIndex = (int)14;
+                        fieldQuantityId.UiIndex = 14;
                         fieldQuantityId.DataIndex = (int)EFields.kQuantityId;
                         fieldQuantityId.UiEditable = true;
                         fieldQuantityId.Sorted = true;
@@ -1164,7 +1164,7 @@ namespace Jalranix.BrxData
                     {
                         fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldIgnore.UiGroupData = groupData;
-                        fieldIgnore.UiIndex = (int)15;
+                        fieldIgnore.UiIndex = 15;
                         fieldIgnore.DataIndex = (int)EFields.kIgnore;
                         fieldIgnore.UiEditable = true;
                         fieldIgnore.UiReadOnly = false;
@@ -1187,7 +1187,7 @@ namespace Jalranix.BrxData
                     {
                         fieldQuantityType.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldQuantityType.UiGroupData = groupData;
-                        fieldQuantityType.UiIndex = (int)16;
+                        fieldQuantityType.UiIndex = 16;
                         fieldQuantityType.DataIndex = (int)EFields.kQuantityType;
                         fieldQuantityType.UiEditable = true;
                         fieldQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
@@ -1205,7 +1205,7 @@ namespace Jalranix.BrxData
                     {
                         fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldHostQuantityId.UiGroupData = groupData;
-                        fieldHostQuantityId.UiIndex = (int)17;
+                        fieldHostQuantityId.UiIndex = 17;
                         fieldHostQuantityId.DataIndex = (int)EFields.kHostQuantityId;
                         fieldHostQuantityId.UiEditable = false;
                         fieldHostQuantityId.UiShowWhenValueNotSet = strNotAvailableResource;

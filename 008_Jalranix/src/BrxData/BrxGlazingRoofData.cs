@@ -787,7 +787,7 @@ namespace Jalranix.BrxData
                     ignoreField.UiProcessReadOnly = true;
                     ignoreField.UiProcessModified = true;
                     ignoreField.UiMultiEdit = true;
-                    ignoreField.UiValidationArray.add((BrxProperties.BrxDataValidation)fieldsManager.ValidatorBool);
+                    ignoreField.UiValidationArray.add(fieldsManager.ValidatorBool);
                     ignoreField.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kResource;
                     ignoreField.UIColumnCanBeHidden = false;
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofIgnore, ignoreField);
@@ -1008,7 +1008,7 @@ namespace Jalranix.BrxData
                     slopeField.UiCanBeOverriden = true;
                     slopeField.UiProcessModified = true;
                     slopeField.UiProcessReadOnly = true;
-                    slopeField.UiValidationArray.add((BrxProperties.BrxDataValidation)fieldsManager.ValidatorForArraySlope);
+                    slopeField.UiValidationArray.add(fieldsManager.ValidatorForArraySlope);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofSlope, slopeField);
                 }
 
@@ -1027,7 +1027,7 @@ namespace Jalranix.BrxData
                     overhangField.UiCanBeOverriden = true;
                     overhangField.UiProcessModified = true;
                     overhangField.UiProcessReadOnly = true;
-                    overhangField.UiValidationArray.add((BrxProperties.BrxDataValidation)fieldsManager.ValidatorForArrayLength);
+                    overhangField.UiValidationArray.add(fieldsManager.ValidatorForArrayLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofExtension, overhangField);
                 }
 
@@ -1046,7 +1046,7 @@ namespace Jalranix.BrxData
                     gableOverhangField.UiCanBeOverriden = true;
                     gableOverhangField.UiProcessModified = true;
                     gableOverhangField.UiProcessReadOnly = true;
-                    gableOverhangField.UiValidationArray.add((BrxProperties.BrxDataValidation)fieldsManager.ValidatorForArrayLength);
+                    gableOverhangField.UiValidationArray.add(fieldsManager.ValidatorForArrayLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofGableExtension, gableOverhangField);
                 }
             }

@@ -241,9 +241,9 @@ namespace Jalranix.BrxData
             if (context == 2)
             {
                 // Boxed int. Callers must unbox it as int, not as the type mnId returns.
-                return mnSubcomponentIndex as object;
+                return mnSubcomponentIndex;
             }
-            return mnId as object;
+            return mnId;
         }
 
         /// <summary>
@@ -285,7 +285,7 @@ namespace Jalranix.BrxData
                 if (context.Type == PropertiesContextType.kCommon ||
                     context.Type == PropertiesContextType.kEditHost)
                 {
-                    if ((Fields)propertyModified.DataField == Fields.kBbiIsolatedFoundationSubcomponent_Volume)
+                    if (propertyModified.DataField == Fields.kBbiIsolatedFoundationSubcomponent_Volume)
                     {
                         BrxIsolatedFoundationData pParentData = ParentData as BrxIsolatedFoundationData;
                         if (pParentData != null)

@@ -101,7 +101,7 @@ namespace Jalranix.BrxData
 
 				if (standardManager == null)
 				{
-					BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", (System.Object)("BrxRailingData")));
+					BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxRailingData"));
 					return null;
 				}
 
@@ -110,7 +110,7 @@ namespace Jalranix.BrxData
 				BrxRailingData railingData = data as BrxRailingData;
 				if (railingData == null)
 				{
-					BrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", (System.Object)("BrxRailingData")));
+					BrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", "BrxRailingData"));
 					return null;
 				}
 

@@ -209,7 +209,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return compareTo;
         }
 
-        if (BrxUtilDb.compare((int)mLayerFunction, (int)other.mLayerFunction) != 0)
+        if (BrxUtilDb.compare(mLayerFunction, other.mLayerFunction) != 0)
         {
             return compareTo;
         }

@@ -185,7 +185,7 @@ namespace Jalranix.BrxData
 			// used.
 			if (newDataType == BrxEnums.NewDataType.kNewInstance)
 			{
-				return (object)new BrxRoofSoffitData();
+				return new BrxRoofSoffitData();
 			}
 
             BrxIData brxIData = null;
@@ -227,9 +227,9 @@ namespace Jalranix.BrxData
 				{
 					int i = 0;
 
-					for (int num = ((BrxArray)brxQuantity).size(); i < num; i++)
+					for (int num = brxQuantity.size(); i < num; i++)
 					{
-                        BrxRoofSoffitLayerData brxQuantity2 = ((BrxArray)brxQuantity).getAt(i) as BrxRoofSoffitLayerData;
+                        BrxRoofSoffitLayerData brxQuantity2 = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
 
 						if (brxQuantity2 != null)
 						{
@@ -405,7 +405,7 @@ namespace Jalranix.BrxData
 
                             // The level field is set to an empty string once for each layer,
                             // counting down from the layer count; with no layers nothing is set.
-                            for (int num = ((BrxArray)brxQuantity).size(); num > 0; num--)
+                            for (int num = brxQuantity.size(); num > 0; num--)
                             {
                                 resultStatus = BrxPropertyBase.setPropertyValue(brxResourceManager.getString("FieldLevel"), properties, brxPropertyParameters);
                             }
@@ -460,7 +460,7 @@ namespace Jalranix.BrxData
 
                     // Isolation falls back to the soffit element itself when it has no layers, so
                     // the view still has something to isolate.
-                    if (brxQuantity == null || ((BrxArray)brxQuantity).size() == 0)
+                    if (brxQuantity == null || brxQuantity.size() == 0)
                     {
                         brxHighlightContext.ElementIds.add(ElementId.ElementId);
                     }
@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
                 bool bValue = true;
 
                 int i = 0;
-				for (int num = ((BrxArray)brxQuantity).size(); i < num; i++)
+				for (int num = brxQuantity.size(); i < num; i++)
 				{
 					BrxRoofSoffitLayerData brxRoofSoffitLayerData = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
 
@@ -635,12 +635,12 @@ namespace Jalranix.BrxData
 				// When there are no layers, surface is written as 0.0 only for ids below 3000000;
 				// ids at or above that keep their stored surface. Volume, side area and
 				// circumference are kept whenever there are no layers.
-				if (!flag || ((BrxArray)brxQuantity).size() > 0)
+				if (!flag || brxQuantity.size() > 0)
 				{
 					base.setFieldValue((int)EFields.kSurface, value);
 				}
 
-				if (((BrxArray)brxQuantity).size() > 0)
+				if (brxQuantity.size() > 0)
 				{
 					base.setFieldValue((int)EFields.kVolume, value3);
 					base.setFieldValue((int)EFields.kSideArea, value4);
@@ -715,7 +715,7 @@ namespace Jalranix.BrxData
 				{
 					int i = 0;
 
-					for (int num = ((BrxArray)brxQuantity).size(); i < num; i++)
+					for (int num = brxQuantity.size(); i < num; i++)
 					{
 						BrxRoofSoffitLayerData brxRoofSoffitLayerData = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
 
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
 						{
 							int j = 0;
 
-							for (int num2 = ((BrxArray)brxQuantityDataArray).size(); j < num2; j++)
+							for (int num2 = brxQuantityDataArray.size(); j < num2; j++)
 							{
 								BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData = brxQuantityDataArray.getAt(j) as BrxRoofSoffitLayerSubareaData;
 
@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
 
 				int i = 0;
 
-				for (int num = ((BrxArray)brxQuantityDataArray).size(); i < num; i++)
+				for (int num = brxQuantityDataArray.size(); i < num; i++)
 				{
 					BrxRoofSoffitLayerData brxRoofSoffitLayerData = brxQuantityDataArray.getAt(i) as BrxRoofSoffitLayerData;
 

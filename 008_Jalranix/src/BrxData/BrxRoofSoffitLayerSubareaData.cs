@@ -45,7 +45,7 @@ namespace Jalranix.BrxData
 			kQuantityType = 10,
 			kHostQuantityId = 11,
 			kSize = 12,
-			kAllElementIds = (int)EFieldsDEU.kSize,
+			kAllElementIds = EFieldsDEU.kSize,
 			kBottomFaceFinish
 		}
 

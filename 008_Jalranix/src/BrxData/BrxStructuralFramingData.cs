@@ -226,7 +226,7 @@ namespace Jalranix.BrxData
           BrxStructuralFramingLayerData iItem2 = arr2.getAt(i) as BrxStructuralFramingLayerData;
           if (iItem2 != null)
           {
-            if (iItem1.CompareTo((object)iItem2, 5) != 0)
+            if (iItem1.CompareTo(iItem2, 5) != 0)
             {
               return nCompare;
             }

@@ -239,7 +239,7 @@ namespace Jalranix.BrxData
                         return lnValue;
                     }
 
-                    if (BrxUtilDb.compare((int)this.mLayerFunction, (int)lpDataCompare.mLayerFunction) != CompareStatus.kEquals)
+                    if (BrxUtilDb.compare(mLayerFunction, lpDataCompare.mLayerFunction) != CompareStatus.kEquals)
                     {
                         return lnValue;
                     }
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
                         // Editing a layer volume in multi-edit override mode recalculates the
                         // parent and refreshes its row. The context type is left at ePostProcess
                         // afterwards.
-                        if ((Fields)propertyModified.DataField == Fields.kBbiStructuralFramingLayerVolume)
+                        if (propertyModified.DataField == Fields.kBbiStructuralFramingLayerVolume)
                         {
                             BrxQuantityElementBaseData lpData = ParentData as BrxQuantityElementBaseData;
                             if (lpData != null)

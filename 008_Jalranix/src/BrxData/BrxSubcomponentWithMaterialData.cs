@@ -186,7 +186,7 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			if ((object)context.Properties == null)
+			if (context.Properties == null)
 			{
 				return ResultStatus.kInvalidInput;
 			}

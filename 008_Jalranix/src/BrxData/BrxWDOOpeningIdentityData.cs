@@ -220,7 +220,7 @@ namespace Jalranix.BrxData
         BrxBbiFinishMaterialData pMat = null;
         // The material tag has to exist before the clear flag is checked, because clearing deletes
         // this tag together with its data.
-        BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag((BrxQuantityIntIdData)this, idQID,
+        BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag(this, idQID,
         BuildingBookExportToSchedule.kExportToAll, BrxBbiFinishMaterialData.EOwnerType.kQuantityLine, ref pMat, false);
         if (pMat == null)
           return ResultStatus.kInvalidInput;
@@ -522,7 +522,7 @@ namespace Jalranix.BrxData
           pFieldElementId.UiMultiEdit = true;
 
           eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorHost,
-          (BrxFieldDefinitionData)pFieldElementId);
+          pFieldElementId);
         }
 
         BrxFieldDefinitionDataString pField = new BrxFieldDefinitionDataString();
@@ -538,7 +538,7 @@ namespace Jalranix.BrxData
 
           pField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorMaterials, (BrxFieldDefinitionData)pField);
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorMaterials, pField);
         }
 
         BrxFieldDefinitionDataString prtDesc = new BrxFieldDefinitionDataString();
@@ -555,7 +555,7 @@ namespace Jalranix.BrxData
 
           prtDesc.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorComments, (BrxFieldDefinitionData)prtDesc);
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorComments, prtDesc);
         }
 
         BrxFieldDefinitionDataInteger prtCateg = new BrxFieldDefinitionDataInteger();
@@ -572,7 +572,7 @@ namespace Jalranix.BrxData
           // uses to turn the stored value into text.
           prtCateg.EnumHandleData = pEnum;
 
-          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorDIN, (BrxFieldDefinitionData)prtCateg);
+          eRetVal = pMgr.addFieldDefinition(Fields.kBbiDoorDIN, prtCateg);
         }
       }
       // eRetVal holds the status of the last registration that ran, so an earlier failed

@@ -27,11 +27,11 @@ namespace Jalranix.BrxData {
             if (context.Properties.DataGridView == null) return (Jalranix.BrxEnums.ResultStatus)3;
 
             Jalranix.BrxEnums.ResultStatus rs = base.createProperties(context);
-            if (rs != (Jalranix.BrxEnums.ResultStatus)0) return rs;
+            if (rs != 0) return rs;
 
             BrxInvisibleColumnsData columns = new BrxInvisibleColumnsData(true, true, true, true, true);
             createInvisiblePropertiesToDialog("FieldGroupBbiWall", context, columns);
-            return (Jalranix.BrxEnums.ResultStatus)0;
+            return 0;
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Jalranix.BrxData {
                 string n1 = getLayerName(null, false);
                 string n2 = e.getLayerName(null, false);
                 if (Jalranix.BrxUtils.BrxUtilDb.compare(n1, n2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
-                if (Jalranix.BrxUtils.BrxUtilDb.compare((int)mLayerFunction, (int)e.mLayerFunction) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(mLayerFunction, e.mLayerFunction) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 // Materials are compared by element name, not by id, so two layers whose materials
                 // are distinct elements with equal names count as equal. A missing element
                 // compares as an empty name.
@@ -115,7 +115,7 @@ namespace Jalranix.BrxData {
         /// is set or the manager does not produce a wall layer.
         /// </summary>
         public override object createNew(Jalranix.BrxEnums.NewDataType newDataType) {
-            if (newDataType == (Jalranix.BrxEnums.NewDataType)0) {
+            if (newDataType == 0) {
                 return new BrxWallLayerData();
             }
             Jalranix.BrxDataManagers.BrxIStandardManager manager = Jalranix.BrxDataManagers.BrxBuildingBookInternationalizationManager.instance().StandardManager;
@@ -159,7 +159,7 @@ namespace Jalranix.BrxData {
                     for (int j = 0; j < size; j++) {
                         BrxWallLayerSubareaData sub = arr.getAt(j) as BrxWallLayerSubareaData;
                         if (sub != null) {
-                            ((BrxQuantityData)sub).ParentData = this;
+                            sub.ParentData = this;
                         }
                     }
                 }
@@ -218,7 +218,7 @@ namespace Jalranix.BrxData {
                         }
                     }
                     base.highlight(obj);
-                    return (Jalranix.BrxEnums.ResultStatus)0;
+                    return 0;
                 }
 
                 if (c.HighlightElements) {
@@ -238,7 +238,7 @@ namespace Jalranix.BrxData {
                             if (parent != null) c.ElementIds.add(parent.ElementId.ElementId);
                         }
                     } else {
-                        if (c.HighlightMethod == (Jalranix.BrxEnums.HighlightMethod)0) {
+                        if (c.HighlightMethod == 0) {
                             BrxQuantityDataArray arr4 = null;
                             base.getFieldValue(1, ref arr4);
                             // Faces are rebuilt only while they are empty or the first face's Info
@@ -261,8 +261,8 @@ namespace Jalranix.BrxData {
                                         BrxWallLayerSubareaData w = arr4.getAt(i) as BrxWallLayerSubareaData;
                                         if (w != null) {
                                             bool om = false, boo2 = true;
-                                            ((BrxQuantityData)w).getFieldValue(11, ref om);
-                                            if (lowWallIndex) ((BrxQuantityData)w).getFieldValue(14, ref boo2);
+                                            w.getFieldValue(11, ref om);
+                                            if (lowWallIndex) w.getFieldValue(14, ref boo2);
                                             // A subarea contributes only when field 11 is false
                                             // and, under standard 202, field 14 is true. Otherwise
                                             // field 14 stays at its default of true.
@@ -377,8 +377,8 @@ namespace Jalranix.BrxData {
                                             if (w != null) {
                                                 bool os = false;
                                                 bool art = true;
-                                                ((BrxQuantityData)w).getFieldValue(11, ref os);
-                                                if (lowWallIndex) ((BrxQuantityData)w).getFieldValue(15, ref art);
+                                                w.getFieldValue(11, ref os);
+                                                if (lowWallIndex) w.getFieldValue(15, ref art);
                                                 if (!os && art) {
                                                     foreach (Jalranix.BrxGeometry.BrxSolid otherSolid in w.SolidSolids) {
                                                         solids.boolOper2(otherSolid, (Jalranix.BrxEnums.BrxBoolOperType)1);
@@ -402,14 +402,14 @@ namespace Jalranix.BrxData {
                                     BrxWallLayerSubareaData w = arr.getAt(jj) as BrxWallLayerSubareaData;
                                     if (w != null) {
                                         bool isInside = false, okVal = true;
-                                        ((BrxQuantityData)w).getFieldValue(11, ref isInside);
-                                        if (lowWallIndex) ((BrxQuantityData)w).getFieldValue(15, ref okVal);
+                                        w.getFieldValue(11, ref isInside);
+                                        if (lowWallIndex) w.getFieldValue(15, ref okVal);
                                         if (!isInside && okVal) {
                                             foreach (Jalranix.BrxGeometry.BrxFaceData rv in w.FacesInnerReveals) {
                                                 // cur is reused for every reveal face. Each face's
                                                 // hash lines are written into it and handed to the
                                                 // context straight away.
-                                                rv.generateHashLines((object)c, cur);
+                                                rv.generateHashLines(c, cur);
                                                 c.addCurves(cur, 1);
                                             }
                                         }
@@ -425,11 +425,11 @@ namespace Jalranix.BrxData {
                                     BrxWallLayerSubareaData w = arr.getAt(jj) as BrxWallLayerSubareaData;
                                     if (w != null) {
                                         bool isInside = false, okVal = true;
-                                        ((BrxQuantityData)w).getFieldValue(11, ref isInside);
-                                        if (lowWallIndex) ((BrxQuantityData)w).getFieldValue(15, ref okVal);
+                                        w.getFieldValue(11, ref isInside);
+                                        if (lowWallIndex) w.getFieldValue(15, ref okVal);
                                         if (!isInside && okVal) {
                                             foreach (Jalranix.BrxGeometry.BrxFaceData rv in w.FacesOuterReveals) {
-                                                rv.generateHashLines((object)c, cur);
+                                                rv.generateHashLines(c, cur);
                                                 c.addCurves(cur, 1);
                                             }
                                         }
@@ -486,9 +486,9 @@ namespace Jalranix.BrxData {
 
                 // When the original part or wall element was highlighted directly, the base
                 // highlight is skipped.
-                if (!initialFromOriginalPart) return (Jalranix.BrxEnums.ResultStatus)0;
+                if (!initialFromOriginalPart) return 0;
                 base.highlight(obj);
-                return (Jalranix.BrxEnums.ResultStatus)0;
+                return 0;
             }
         }
 
@@ -499,7 +499,7 @@ namespace Jalranix.BrxData {
         /// </summary>
         public override Jalranix.BrxEnums.ResultStatus onPropertyModified(Jalranix.BrxData.BrxProperties.BrxPropertyBase propertyModified, BrxPropertiesContext context) {
             Jalranix.BrxEnums.ResultStatus r = base.onPropertyModified(propertyModified, context);
-            if (r != (Jalranix.BrxEnums.ResultStatus)0) return r;
+            if (r != 0) return r;
             if (context != null && propertyModified != null) {
                 if (context.Type == (Jalranix.BrxEnums.PropertiesContextType)2 || context.Type == (Jalranix.BrxEnums.PropertiesContextType)12) {
                     Jalranix.BrxEnums.Fields f = propertyModified.DataField;
@@ -526,7 +526,7 @@ namespace Jalranix.BrxData {
                     }
                 }
             }
-            return (Jalranix.BrxEnums.ResultStatus)0;
+            return 0;
         }
 
         /// <summary>
@@ -534,7 +534,7 @@ namespace Jalranix.BrxData {
         /// registers the field configuration for standard 201 and the field definitions.
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData) {
-            if (registerContextData != null && registerContextData.Type == (BrxRegisterContextData.EType)0) {
+            if (registerContextData != null && registerContextData.Type == 0) {
                 registerContextData.Priority = (BrxRegisterContextData.EPriority)1;
             } else {
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
@@ -558,7 +558,7 @@ namespace Jalranix.BrxData {
         /// and return status 0.
         /// </summary>
         public override Jalranix.BrxEnums.ResultStatus process(Jalranix.BrxEnums.ProcessType processType, BrxProcessContextData context) {
-            Jalranix.BrxEnums.ResultStatus c = (Jalranix.BrxEnums.ResultStatus)0;
+            Jalranix.BrxEnums.ResultStatus c = 0;
             if (processType == Jalranix.BrxEnums.ProcessType.kCalculateFieldValues) {
                 c = base.calculateAllFieldValues(null, null);
             } else if (processType == Jalranix.BrxEnums.ProcessType.kRebuildElement) {
@@ -569,7 +569,7 @@ namespace Jalranix.BrxData {
             } else if (processType == (Jalranix.BrxEnums.ProcessType)14) {
                 // Query 14 answers 1 through the context.
                 context.IntValue = 1;
-                return (Jalranix.BrxEnums.ResultStatus)0;
+                return 0;
             } else if (processType == Jalranix.BrxEnums.ProcessType.kMoveOut) {
                 // With IntValue 5, move-out only checks that the parent wall's element still
                 // exists and returns 79 when it does not. Otherwise move-out needs a valid parent
@@ -657,7 +657,7 @@ namespace Jalranix.BrxData {
                 if (a == null) return (Jalranix.BrxEnums.ResultStatus)3;
                 bool v = a.size() > 1;
                 bValue = v;
-                return (Jalranix.BrxEnums.ResultStatus)0;
+                return 0;
             }
             return (Jalranix.BrxEnums.ResultStatus)5;
         }
@@ -686,16 +686,16 @@ namespace Jalranix.BrxData {
             BrxWallData parentWallData = mParentData as BrxWallData;
             if (parentWallData == null) return (Jalranix.BrxEnums.ResultStatus)3;
             Jalranix.BrxUtils.BrxIntArray ids = null;
-            ((BrxQuantityData)parentWallData).getFieldValue(7, ref ids);
+            parentWallData.getFieldValue(7, ref ids);
             if (ids == null) return (Jalranix.BrxEnums.ResultStatus)3;
-            BrxBuildingData buildingData = ((BrxQuantityData)parentWallData).ParentData as BrxBuildingData;
+            BrxBuildingData buildingData = parentWallData.ParentData as BrxBuildingData;
             if (buildingData == null) return (Jalranix.BrxEnums.ResultStatus)3;
             BrxQuantityDataArray subareaArray = null;
             Jalranix.BrxEnums.ResultStatus r = base.getFieldValue(1, ref subareaArray);
             if (subareaArray == null) return (Jalranix.BrxEnums.ResultStatus)3;
             BrxWallLayerSubareaData newSubarea = BrxWallLayerSubareaData.createInstance();
             if (newSubarea == null) return (Jalranix.BrxEnums.ResultStatus)3;
-            ((BrxQuantityData)newSubarea).ParentData = this;
+            newSubarea.ParentData = this;
             wallLayerSubareaData = newSubarea;
             // The id is taken from the building, so ids stay unique across all walls of the
             // building and not only within this layer.
@@ -713,7 +713,7 @@ namespace Jalranix.BrxData {
             }
             // r still holds the status of reading the subarea field when the element lookup fails.
             // In that case the -1 id is kept.
-            if (r == (Jalranix.BrxEnums.ResultStatus)0) {
+            if (r == 0) {
                 BrxBbiQuantityIdData qid = quantityIdData;
                 if (qid != null) id = qid.Id;
             }
@@ -743,7 +743,7 @@ namespace Jalranix.BrxData {
             // The subarea is added last, after every field is set, so no partly built subarea ever
             // sits in the array.
             subareaArray.add(wallLayerSubareaData);
-            return (Jalranix.BrxEnums.ResultStatus)0;
+            return 0;
         }
 
         /// <summary>
@@ -753,7 +753,7 @@ namespace Jalranix.BrxData {
         /// earlier failures are not reported.
         /// </summary>
         public static Jalranix.BrxEnums.ResultStatus registerFields() {
-            Jalranix.BrxEnums.ResultStatus result = (Jalranix.BrxEnums.ResultStatus)0;
+            Jalranix.BrxEnums.ResultStatus result = 0;
             Jalranix.BrxDataManagers.BrxFieldsManager fieldsManager = Jalranix.BrxDataManagers.BrxFieldsManager.instance();
             Jalranix.BrxUtils.BrxStringResource stringResource = new Jalranix.BrxUtils.BrxStringResource();
             if (stringResource == null) return (Jalranix.BrxEnums.ResultStatus)3;
@@ -797,7 +797,7 @@ namespace Jalranix.BrxData {
             BrxFieldDefinitionDataDouble areaData = new BrxFieldDefinitionDataDouble();
             // Area, volume and both reveals are calculated from their source fields. They can be
             // overridden, and changes to them are applied to sub-data field 5 with process type 6.
-            BrxFieldCalculationData calcArea = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)20, (BrxFieldCalculationData.EType)0);
+            BrxFieldCalculationData calcArea = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)20, 0);
             if (calcArea != null) calcArea.ParentFieldDefinitionData = areaData;
             if (areaData != null) {
                 areaData.Name.set("FieldArea", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
@@ -821,7 +821,7 @@ namespace Jalranix.BrxData {
 
             // Volume
             BrxFieldDefinitionDataDouble volData = new BrxFieldDefinitionDataDouble();
-            BrxFieldCalculationData calcVol = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)21, (BrxFieldCalculationData.EType)0);
+            BrxFieldCalculationData calcVol = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)21, 0);
             if (calcVol != null) calcVol.ParentFieldDefinitionData = volData;
             if (volData != null) {
                 volData.Name.set("FieldVolume", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
@@ -962,7 +962,7 @@ namespace Jalranix.BrxData {
             for (int j = 0; j < size; j++) {
                 BrxWallLayerSubareaData subarea = oldSubareas.getAt(j) as BrxWallLayerSubareaData;
                 if (subarea == null) continue;
-                result = ((BrxQuantityData)subarea).getFieldValue(12, ref quantityType);
+                result = subarea.getFieldValue(12, ref quantityType);
                 // Only subareas whose quantity type is 5 are carried over from the old layer. 5 is
                 // the type addSubareaNumerical gives new user subareas, so these are the
                 // user-added ones. All other old subareas are dropped in favour of the rebuilt
@@ -974,7 +974,7 @@ namespace Jalranix.BrxData {
                     subarea.Id = subarea.Id + 100000;
                     subareas.add(subarea);
                     Jalranix.BrxUtils.BrxIntArray ids = null;
-                    ((BrxQuantityData)subarea).getFieldValue(10, ref ids);
+                    subarea.getFieldValue(10, ref ids);
                     if (ids != null && ids.Count > 0) {
                         BrxBbiQuantityIdData quantityIdData = null;
                         // Only the first quantity id of the subarea is looked up and marked as
@@ -987,17 +987,17 @@ namespace Jalranix.BrxData {
                     // The name is renumbered only when field 15 is not in the subarea's modified
                     // fields. The digits are kept and the prefix is replaced with the current
                     // user-area string, so "<old prefix> 3" becomes "<current prefix> 3".
-                    if (!((BrxQuantityData)subarea).ModifiedFields.find(15, 0, ref position)) {
-                        ((BrxQuantityData)subarea).getFieldValue(1, ref userAreaName);
+                    if (!subarea.ModifiedFields.find(15, 0, ref position)) {
+                        subarea.getFieldValue(1, ref userAreaName);
                         // Only the first run of digits in the old name is used. A name with no
                         // digits is left unchanged.
                         System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(userAreaName, "(\\d+)");
                         if (match.Success) {
                             userAreaName = Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
-                            ((BrxQuantityData)subarea).setFieldValue(1, userAreaName);
+                            subarea.setFieldValue(1, userAreaName);
                         }
                     }
-                    ((BrxQuantityData)subarea).ParentData = this;
+                    subarea.ParentData = this;
                 }
             }
             // Process type 6 runs after every retained subarea has been appended, so it sees the
@@ -1070,7 +1070,7 @@ namespace Jalranix.BrxData {
                     BrxWallLayerSubareaData subarea = quantityDataArray.getAt(j) as BrxWallLayerSubareaData;
                     if (subarea != null) {
                         string existingName = null;
-                        ((BrxQuantityData)subarea).getFieldValue(1, ref existingName);
+                        subarea.getFieldValue(1, ref existingName);
                         // The comparison is ordinal-culture-aware and case-sensitive, so a name
                         // that differs only in case counts as free.
                         if (string.Compare(name, existingName) == 0) {

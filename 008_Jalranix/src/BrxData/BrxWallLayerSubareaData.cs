@@ -45,7 +45,7 @@ namespace Jalranix.BrxData
       kQuantityType,
       kHostQuantityId,
       kSize,
-      kCircumference = (int)EFieldsDEU.kSize,
+      kCircumference = EFieldsDEU.kSize,
       kSideArea
     }
 
@@ -55,7 +55,7 @@ namespace Jalranix.BrxData
       /// These indices continue after EFields.kSize, so the German fields never collide with the
       /// standard ones. kAreaVOB is 14, kVolumeVOB is 15 and EFieldsDEU.kSize is 16.
       /// </summary>
-      kAreaVOB = (int)EFields.kSize,
+      kAreaVOB = EFields.kSize,
       kVolumeVOB,
 
       kSize

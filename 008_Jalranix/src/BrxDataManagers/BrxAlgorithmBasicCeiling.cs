@@ -190,7 +190,7 @@ namespace Jalranix.BrxDataManagers
 						// added to the building data so it appears in the results.
 						invalidData.setFieldValue(4, -2.0);
 						BrxUtil.getLevel(invalidElement, ref level);
-						invalidData.setSharedStringLevelType(invalidElement, level, (ElementType)null, calculationType.BuildingData);
+						invalidData.setSharedStringLevelType(invalidElement, level, null, calculationType.BuildingData);
 						invalidData.ParentData = calculationType.BuildingData;
 						cacheData.Computed = true;
 						calculationType.BuildingData.addQuantityData(EElementCategory.kCeilingsBasic, invalidData);
@@ -222,7 +222,7 @@ namespace Jalranix.BrxDataManagers
 					}
 					ceilingData.setFieldValue(0, name);
 					BrxUtil.getLevel(ceilingElement, ref level);
-					ceilingData.setSharedStringLevelTypeFamily(ceilingElement, level, (ElementType)null, calculationType.BuildingData);
+					ceilingData.setSharedStringLevelTypeFamily(ceilingElement, level, null, calculationType.BuildingData);
 					ceilingData.setQuantityId(ceilingElement, true);
 					ceilingData.getFieldValue(3, ref quantityIds);
 					Material material = null;

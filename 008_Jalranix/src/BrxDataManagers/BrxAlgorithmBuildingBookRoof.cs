@@ -242,16 +242,16 @@ namespace Jalranix.BrxDataManagers
                             }
                         }
 
-                        ((BrxQuantityData)pNewRoofData).setFieldValue(0, strRoofName);
-                        
-                        ((BrxQuantityData)pNewRoofData).setFieldValue(2, -2.0);
-                        ((BrxQuantityData)pNewRoofData).setFieldValue(3, -2.0);
+                        pNewRoofData.setFieldValue(0, strRoofName);
+
+                        pNewRoofData.setFieldValue(2, -2.0);
+                        pNewRoofData.setFieldValue(3, -2.0);
                         
                         // Fields 2 and 3 were set to -2.0 just above as the marker values for an
                         // invalid roof.
                         pNewRoofData.setSharedStringLevelType(pRoofType, pRoofLevel, null, pCalculationTypeData.BuildingData);
-                        
-                        ((BrxQuantityData)pNewRoofData).ParentData = pCalculationTypeData.BuildingData;
+
+                        pNewRoofData.ParentData = pCalculationTypeData.BuildingData;
 
                         // Marking the cache entry computed keeps later steps from treating this
                         // roof as still pending.
@@ -293,7 +293,7 @@ namespace Jalranix.BrxDataManagers
                             strRoofName = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(pRoofType, EElementCategory.kRoofsBasic, false, nRoofIndex);
                         }
 
-                        ((BrxQuantityData)pNewRoofData).setFieldValue(0, strRoofName);
+                        pNewRoofData.setFieldValue(0, strRoofName);
 
                         // This overload also returns the roof's CompoundStructure in pStructure,
                         // which computeRoofLayer receives for every layer.
@@ -302,7 +302,7 @@ namespace Jalranix.BrxDataManagers
 
                     pNewRoofData.setQuantityId(pRoofType, true);
 
-                    ((BrxQuantityData)pNewRoofData).getFieldValue(6, ref pRoofIndexIds);
+                    pNewRoofData.getFieldValue(6, ref pRoofIndexIds);
 
                     // computeRoof must run before the layer loop; the flag read below is taken
                     // before it is set, so each layer call sees the state from before this roof.
@@ -318,7 +318,7 @@ namespace Jalranix.BrxDataManagers
                     for (j = 0; j < nLayers; j++)
                         computeRoofLayer(pRoofType, pNewRoofData, pCacheRoofData, pRoofIndexIds, pStructure, bMembraneLayerSet, j, pCalculationTypeData);
 
-                    ((BrxQuantityData)pNewRoofData).ParentData = pCalculationTypeData.BuildingData;
+                    pNewRoofData.ParentData = pCalculationTypeData.BuildingData;
 
                     // Calculation runs after all layers are attached, because the roof totals
                     // depend on its child layer data.
@@ -421,28 +421,28 @@ namespace Jalranix.BrxDataManagers
 
                 dValue = 0.0;
                 dComputedValue = 0.0;
-                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(3, ref dValue);
-                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(3, ref dComputedValue);
+                roofLayerSubareaData.getFieldValue(3, ref dValue);
+                pComputedRootLayerSubareaData.getFieldValue(3, ref dComputedValue);
 
                 // Fields 3 to 5 must agree within 1e-5; field 6 is compared with the looser
                 // tolerance of 1e-4.
                 if (Math.Abs(dValue - dComputedValue) > 1.0e-5)
                     continue;
 
-                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(4, ref dValue);
-                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(4, ref dComputedValue);
+                roofLayerSubareaData.getFieldValue(4, ref dValue);
+                pComputedRootLayerSubareaData.getFieldValue(4, ref dComputedValue);
 
                 if (Math.Abs(dValue - dComputedValue) > 1.0e-5)
                     continue;
 
-                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(5, ref dValue);
-                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(5, ref dComputedValue);
+                roofLayerSubareaData.getFieldValue(5, ref dValue);
+                pComputedRootLayerSubareaData.getFieldValue(5, ref dComputedValue);
 
                 if (Math.Abs(dValue - dComputedValue) > 1.0e-5)
                     continue;
 
-                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(6, ref dValue);
-                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(6, ref dComputedValue);
+                roofLayerSubareaData.getFieldValue(6, ref dValue);
+                pComputedRootLayerSubareaData.getFieldValue(6, ref dComputedValue);
 
                 if (Math.Abs(dValue - dComputedValue) <= 1.0e-4)
                     break;
@@ -455,8 +455,8 @@ namespace Jalranix.BrxDataManagers
                 pComputedRootLayerSubareaData.ElementIds.add(pRoofElement.Id);
 
                 progressArray = null; pElementIdsArrayInQuantityArray = null;
-                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(7, ref progressArray);
-                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(7, ref pElementIdsArrayInQuantityArray);
+                roofLayerSubareaData.getFieldValue(7, ref progressArray);
+                pComputedRootLayerSubareaData.getFieldValue(7, ref pElementIdsArrayInQuantityArray);
                 if (progressArray != null && pElementIdsArrayInQuantityArray != null)
                 {
                     // If the target array keeps sorted order, the ids are inserted in order;
@@ -529,10 +529,10 @@ namespace Jalranix.BrxDataManagers
                 // Field 0 of a merged subarea counts how many subareas it holds; each merge adds
                 // one.
                 nIndex = 0;
-                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(0, ref nIndex);
+                pComputedRootLayerSubareaData.getFieldValue(0, ref nIndex);
 
                 nIndex = nIndex+1;
-                ((BrxQuantityData)pComputedRootLayerSubareaData).setFieldValue(0, nIndex);
+                pComputedRootLayerSubareaData.setFieldValue(0, nIndex);
 
                 return ResultStatus.kAreaMerged;
             }
@@ -549,7 +549,7 @@ namespace Jalranix.BrxDataManagers
                 pSubareaTotal.Count = nIndex;
                 BrxBuildingBookManager.instance().formatElementName(pRoofElement, nIndex, ref strElementName);
 
-                ((BrxQuantityData)roofLayerSubareaData).setFieldValue(1, strElementName);
+                roofLayerSubareaData.setFieldValue(1, strElementName);
             }
 
             // The result of addSubarea is not checked, and kAreaIncreased is returned in every
@@ -660,7 +660,7 @@ namespace Jalranix.BrxDataManagers
                         }
 
 
-                        ((BrxQuantityData)roofData).getFieldValue(1, ref quantityDataArray);
+                        roofData.getFieldValue(1, ref quantityDataArray);
 
                         if (quantityDataArray == null)
                             continue;
@@ -684,11 +684,11 @@ namespace Jalranix.BrxDataManagers
                             if (cacheRoofData.OriginalWithParts)
                             {
                                 if (cachePartData.Material != null)
-                                    ((BrxQuantityData)pNewRoofLayerData).setFieldValue(0, cachePartData.Material.ElementId);
+                                    pNewRoofLayerData.setFieldValue(0, cachePartData.Material.ElementId);
                             }
                             else if (cacheRoofData.IsInPlace && cachePartData.Material != null)
                             {
-                                ((BrxQuantityData)pNewRoofLayerData).setFieldValue(0, cachePartData.Material.ElementId);
+                                pNewRoofLayerData.setFieldValue(0, cachePartData.Material.ElementId);
                             }
                             else
                             {
@@ -697,11 +697,11 @@ namespace Jalranix.BrxDataManagers
                                 else
                                     materialId = pCacheRoofLayerData.TypeLayerData.MaterialId.ElementId;
 
-                                ((BrxQuantityData)pNewRoofLayerData).setFieldValue(0, materialId);
+                                pNewRoofLayerData.setFieldValue(0, materialId);
                             }
-                            
-                            ((BrxQuantityData)pNewRoofLayerData).setFieldValue(5, false);
-                            ((BrxQuantityData)pNewRoofLayerData).setFieldValue(6, 2);
+
+                            pNewRoofLayerData.setFieldValue(5, false);
+                            pNewRoofLayerData.setFieldValue(6, 2);
 
                             if (cacheRoofData.OriginalWithParts && cachePartData.PartIds != null && cachePartData.PartIds.Size > 0)
                                 pNewRoofLayerData.OriginalPartElement.setElement( cachePartData.PartIds.getElementIdAt(0));
@@ -713,7 +713,7 @@ namespace Jalranix.BrxDataManagers
 
                             quantityDataArray.add(pNewRoofLayerData);
 
-                            ((BrxQuantityData)pNewRoofLayerData).getFieldValue(1, ref quantityDataArray);
+                            pNewRoofLayerData.getFieldValue(1, ref quantityDataArray);
 
                             if (quantityDataArray == null)
                                 continue;
@@ -730,7 +730,7 @@ namespace Jalranix.BrxDataManagers
                                 computeSubareas(cacheRoofData, pNewRoofLayerData, cachePartData, quantityDataArray, pCacheRoofLayerData, pRoofLevel, roofQIds);
                             }
 
-                            ((BrxQuantityData)pNewRoofLayerData).calculateAllFieldValues(null, null);
+                            pNewRoofLayerData.calculateAllFieldValues(null, null);
                         }
                     }
 

@@ -111,7 +111,7 @@ namespace Jalranix.BrxDataManagers
 				return ResultStatus.kInvalidInput;
 			if (!BrxSolid.isValid(pBody))
 				return ComputeOpeningDimensionsNoBody(cacheData, Centroid, ref dHeight, ref dWidth, ref dDepth);
-			Curve curve = (Curve)null;
+			Curve curve = null;
 			// A generic-model opening takes its sizes from the oriented box, but the host checks
 			// below may still overwrite them.
 			if (BrxUtil.isGenericModelOpening(element1))
@@ -145,10 +145,10 @@ namespace Jalranix.BrxDataManagers
 				if (location == null)
 					return ResultStatus.kInvalidInput;
 				Autodesk.Revit.DB.Curve curve1 = location.Curve;
-				if (curve1 == (Autodesk.Revit.DB.GeometryObject)null)
+				if (curve1 == null)
 					return ResultStatus.kInvalidInput;
 				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
-				if (curve == (Autodesk.Revit.DB.GeometryObject)null)
+				if (curve == null)
 					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
 				using (BrxCurveVectorBox curveVectorBox = new BrxCurveVectorBox())
@@ -205,29 +205,29 @@ namespace Jalranix.BrxDataManagers
 						return ResultStatus.kInvalidInput;
 					Autodesk.Revit.DB.CurveArray openingCurves = null;
 					XYZ openingNormal = null;
-					ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element1, element2, (Transform)null, ref openingCurves, ref openingNormal);
+					ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element1, element2, null, ref openingCurves, ref openingNormal);
 					if (openingBoundaryCurves != 0)
 						return openingBoundaryCurves;
 					// A point-located host such as a column has no axis, so a 20-unit horizontal
 					// line is built across the opening normal through the host point. It serves as
 					// the width direction for the box.
 					XYZ xyz2 = openingNormal.CrossProduct(basisZ).Normalize();
-					Autodesk.Revit.DB.Line line = (Autodesk.Revit.DB.Line)null;
+					Autodesk.Revit.DB.Line line = null;
 					BrxGeometryUtils.createNewLine(point - xyz2 * 10.0, point + xyz2 * 10.0, ref line);
-					if (line == (Autodesk.Revit.DB.GeometryObject)null)
+					if (line == null)
 						return ResultStatus.kInvalidInput;
-					curve = (Autodesk.Revit.DB.Curve)line;
+					curve = line;
 				}
 				else
 				{
 					LocationCurve location2 = element2.Location as LocationCurve;
 					if (location2 == null)
 						return ResultStatus.kInvalidInput;
-					if (location2.Curve == (Autodesk.Revit.DB.GeometryObject)null)
+					if (location2.Curve == null)
 						return ResultStatus.kInvalidInput;
 					curve = location2.Curve;
 				}
-				if (curve == (Autodesk.Revit.DB.GeometryObject)null)
+				if (curve == null)
 					return ResultStatus.kInvalidInput;
 				using (BrxCurveVectorBox curveVectorBox = new BrxCurveVectorBox())
 				{
@@ -275,7 +275,7 @@ namespace Jalranix.BrxDataManagers
 				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.CurveArray openingCurves = null;
 			XYZ openingNormal = null;
-			ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element, host, (Transform)null, ref openingCurves, ref openingNormal);
+			ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element, host, null, ref openingCurves, ref openingNormal);
 			if (openingBoundaryCurves != 0)
 				return openingBoundaryCurves;
 			if (BrxUtil.isRoofOpening(element) || BrxUtil.isRoof(host))
@@ -333,7 +333,7 @@ namespace Jalranix.BrxDataManagers
 			int num = 0;
 			XYZ xyz = new XYZ(0.0, 0.0, 0.0);
 			int index = 0;
-			double size = (double)opening.BoundaryCurves.Size;
+			double size = opening.BoundaryCurves.Size;
 			if (0.0 < size)
 			{
 				do
@@ -354,12 +354,12 @@ namespace Jalranix.BrxDataManagers
 					}
 					++index;
 				}
-				while ((double)index < size);
+				while (index < size);
 				// If no bound curve was found there is nothing to average, so this reports
 				// eRequiredDataNotFound rather than dividing by zero.
 				if (num != 0)
 				{
-					xyz /= (double)num;
+					xyz /= num;
 					Centroid = xyz;
 					return ResultStatus.kOk;
 				}
@@ -451,10 +451,10 @@ namespace Jalranix.BrxDataManagers
 				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.CurveArray openingCurves = null;
 			XYZ openingNormal = null;
-			BrxUtil.getOpeningBoundaryCurves(element, host, (Transform)null, ref openingCurves, ref openingNormal);
+			BrxUtil.getOpeningBoundaryCurves(element, host, null, ref openingCurves, ref openingNormal);
 			double num = 0.0;
-			((BrxQuantityData)openingElemData).getFieldValue(12, ref num);
-			Transform translation = (Transform)null;
+            openingElemData.getFieldValue(12, ref num);
+			Transform translation = null;
 			if (num > 1E-07 && openingNormal != null)
 			{
 				if (openingNormal.DotProduct(pOpeningBody.Centroid) < 0.0)
@@ -463,7 +463,7 @@ namespace Jalranix.BrxDataManagers
 			}
 			foreach (Autodesk.Revit.DB.Face touchingFace in pTouchingFaces)
 			{
-				if (touchingFace != (Autodesk.Revit.DB.GeometryObject)null)
+				if (touchingFace != null)
 				{
 					XYZ source = touchingFace.ComputeNormal(new UV(0.5, 0.5));
 					// A face whose normal at its parameter midpoint points along the opening
@@ -495,11 +495,11 @@ namespace Jalranix.BrxDataManagers
 									{
 										try
 										{
-											plane = (Autodesk.Revit.DB.Plane)null;
+											plane = null;
 											BrxGeometryUtils.getPlaneFromCurves(curves, ref plane);
 											if (plane != null)
 											{
-												brxFaceData.Curve = (Autodesk.Revit.DB.Curve)Autodesk.Revit.DB.Line.CreateBound(plane.Origin, plane.Origin + plane.XVec);
+												brxFaceData.Curve = Autodesk.Revit.DB.Line.CreateBound(plane.Origin, plane.Origin + plane.XVec);
 												brxFaceData.Normal = plane.YVec;
 											}
 										}

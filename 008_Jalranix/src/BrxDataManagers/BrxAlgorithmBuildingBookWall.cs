@@ -254,7 +254,7 @@ namespace Jalranix.BrxDataManagers
 												this.computeWallLayer(wallElement, wallData, brxCacheWallData, wallLocationCurve, brxIntArray, structure, membraneLayerSet, j, currentCalculationType);
 											}
 											wallData.ParentData = currentCalculationType.BuildingData;
-											wallData.process(ProcessType.kProcessQuantity, (BrxProcessContextData)null);
+											wallData.process(ProcessType.kProcessQuantity, null);
 											brxCacheWallData.Computed = true;
 											currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, wallData);
 										}
@@ -1640,7 +1640,7 @@ namespace Jalranix.BrxDataManagers
 				layerData.calculateAllFieldValues(null, null);
 			}
 			wallData.ParentData = buildingData;
-			wallData.process(ProcessType.kProcessQuantity, (BrxProcessContextData)null);
+			wallData.process(ProcessType.kProcessQuantity, null);
 			cacheWallData.Computed = true;
 			return buildingData.addQuantityData(EElementCategory.kFirst, wallData);
 		}

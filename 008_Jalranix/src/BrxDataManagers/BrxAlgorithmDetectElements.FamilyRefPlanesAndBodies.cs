@@ -198,7 +198,7 @@ namespace Jalranix.BrxDataManagers
         Autodesk.Revit.DB.Wall wall = e as Autodesk.Revit.DB.Wall;
         if (wall == null) continue;
 
-        Autodesk.Revit.DB.LocationCurve locWallCurve = (wall as Autodesk.Revit.DB.Element).Location as Autodesk.Revit.DB.LocationCurve;
+        Autodesk.Revit.DB.LocationCurve locWallCurve = wall.Location as Autodesk.Revit.DB.LocationCurve;
         if (locWallCurve == null) continue;
 
         // The distance is written straight into mDistFrom, so a wall that fails partway can still
@@ -264,8 +264,8 @@ namespace Jalranix.BrxDataManagers
           refPlaneData.mWallSide = 0;
           Autodesk.Revit.DB.Wall wall = elNext as Autodesk.Revit.DB.Wall;
           if (wall == null) continue;
-          if ((wall as Autodesk.Revit.DB.Element).Location == null) continue;
-          Autodesk.Revit.DB.LocationCurve loc = (wall as Autodesk.Revit.DB.Element).Location as Autodesk.Revit.DB.LocationCurve;
+          if (wall.Location == null) continue;
+          Autodesk.Revit.DB.LocationCurve loc = wall.Location as Autodesk.Revit.DB.LocationCurve;
           if (loc == null) continue;
           Autodesk.Revit.DB.Curve curve = loc.Curve;
           if (curve == null) continue;

@@ -424,7 +424,7 @@ namespace Jalranix.BrxDataManagers
                                             continue;
                                         }
 
-                                        BrxCacheInsertData insertElementData = (cachedFloorData as BrxCacheFloorData).getInsertCacheData(eId1);
+                                        BrxCacheInsertData insertElementData = cachedFloorData.getInsertCacheData(eId1);
                                         if (insertElementData == null)
                                             continue;
 

@@ -289,7 +289,7 @@ namespace Jalranix.BrxDataManagers
 				filters.Add (new ElementCategoryFilter (BuiltInCategory.OST_StructConnections));
 				filters.Add (new ElementCategoryFilter (BuiltInCategory.OST_CurtainWallPanels));
 				filters.Add (new ElementCategoryFilter (BuiltInCategory.OST_Walls));
-				LogicalOrFilter qCategoryFilter = new LogicalOrFilter ((IList<ElementFilter>)filters);
+				LogicalOrFilter qCategoryFilter = new LogicalOrFilter (filters);
 
 				openingHostsCollector.WherePasses (qCategoryFilter);
 
@@ -369,7 +369,7 @@ namespace Jalranix.BrxDataManagers
 								// box overlaps, host keeps whatever getElementHost returned, which
 								// may be null, and that value is still passed to the cache.
 								using (openingBoundingBox) {
-									openingBoundingBox.add((opening as Revit.DB.Element).get_BoundingBox (mView));
+									openingBoundingBox.add(opening.get_BoundingBox (mView));
 									int j = 0;
 									int tColHostObjectIdSize = openingHostsCache.mHostObjectIds.Size;
 

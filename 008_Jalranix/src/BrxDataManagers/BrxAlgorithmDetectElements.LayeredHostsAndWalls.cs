@@ -740,7 +740,7 @@ namespace Jalranix.BrxDataManagers
 
                                     // Null ids are skipped, and so are ids that do not resolve to
                                     // a WallSweep, such as deleted elements.
-                                    if( revealId != ( ElementId )null )
+                                    if( revealId != null)
                                     {
                                         wallSweep = wallIdArray.getElementAt( jx ) as WallSweep;
 

@@ -466,7 +466,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 for (int lIx = 0; lIx < layer.Parts.Count; lIx++)
                                 {
-                                    incompletePart = layer.Parts[lIx] as BrxCachePartData;
+                                    incompletePart = layer.Parts[lIx];
                                     if (incompletePart != null)
                                     {
                                         if (incompletePart.Material.ElementId.IntegerValue == partMaterial.Id.IntegerValue)

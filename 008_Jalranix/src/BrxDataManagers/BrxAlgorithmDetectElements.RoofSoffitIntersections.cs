@@ -299,13 +299,13 @@ namespace Jalranix.BrxDataManagers
                     {
                         // Regenerate the document to avoid certain BIM 360 Docs sync errors ("the elements have been changed by another user") that appear after 
                         // the program runs.
-                        BrxUtil.documentRegenerate((Autodesk.Revit.DB.Document)null);
+                        BrxUtil.documentRegenerate(null);
                     }
 
                     // This regeneration always runs once any intersecting element was found,
                     // whether or not an in-place soffit was nudged. The rebuilt solids below
                     // depend on the document reflecting the unjoins and removed cuts.
-                    BrxUtil.documentRegenerate((Autodesk.Revit.DB.Document)null);
+                    BrxUtil.documentRegenerate(null);
 
                     // create host solid with IntersectingElements
                     foreach (var itmRoofSoffit in roofSoffitList)

@@ -236,8 +236,8 @@ namespace Jalranix.BrxDataManagers
 
                         eachPartCacheData.PartIds.add(partElement);
 
-                        eachPartCacheData.Material = new BrxElementId((eachPartMaterial as Autodesk.Revit.DB.Element).Id);
-                        eachPartCacheData.MaterialByLayer = new BrxElementId((eachPartMaterialByLayer as Autodesk.Revit.DB.Element).Id);
+                        eachPartCacheData.Material = new BrxElementId(eachPartMaterial.Id);
+                        eachPartCacheData.MaterialByLayer = new BrxElementId(eachPartMaterialByLayer.Id);
                         eachPartCacheData.IsExcluded = partElement.Excluded;
 
                         if (partElement.Excluded)
@@ -255,12 +255,12 @@ namespace Jalranix.BrxDataManagers
                                 // The original material is recorded only for floors that had parts
                                 // before the run, and only when the part takes its material from
                                 // the original (flag value 0).
-                                eachPartCacheData.MaterialFromOriginalPart = new BrxElementId((eachPartMaterial as Autodesk.Revit.DB.Element).Id);
+                                eachPartCacheData.MaterialFromOriginalPart = new BrxElementId(eachPartMaterial.Id);
                             }
                         }
 
                         // Get construction parameter info of part
-                        Autodesk.Revit.DB.Parameter constructionParameter = (partElement as Autodesk.Revit.DB.Element).get_Parameter(BuiltInParameter.INSTANCE_STRUCT_USAGE_PARAM);
+                        Autodesk.Revit.DB.Parameter constructionParameter = partElement.get_Parameter(BuiltInParameter.INSTANCE_STRUCT_USAGE_PARAM);
                         if (constructionParameter != null)
                         {
                             eachPartCacheData.Construction = constructionParameter.AsString();
@@ -269,7 +269,7 @@ namespace Jalranix.BrxDataManagers
 
                         // set part solid geometry
                         // get geometry
-                        BrxSolid solidPart = BrxBodyManager.instance().getSolid(partElement as Autodesk.Revit.DB.Element);
+                        BrxSolid solidPart = BrxBodyManager.instance().getSolid(partElement);
 
                         if (eachPartData.PartExcluded)
                         {
@@ -373,7 +373,7 @@ namespace Jalranix.BrxDataManagers
                                         continue;
                                     }
 
-                                    solidPart.getSolid(partElem as Autodesk.Revit.DB.Element);
+                                    solidPart.getSolid(partElem);
                                     if (eachPartData.SolidOfExcludedPart == null)
                                     {
                                         eachPartData.SolidOfExcludedPart = solidPart;
@@ -522,7 +522,7 @@ namespace Jalranix.BrxDataManagers
 
                         foreach (var temp in floorCuttingElementIds)
                         {
-                            if (temp == neid || (fi != null && fi.Symbol != null && temp == (fi.Symbol as Autodesk.Revit.DB.Element).Id))
+                            if (temp == neid || (fi != null && fi.Symbol != null && temp == fi.Symbol.Id))
                             {
                                 alreadyCuttingFloor = true;
                                 break;

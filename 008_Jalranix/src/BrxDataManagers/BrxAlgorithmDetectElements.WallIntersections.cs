@@ -43,7 +43,7 @@ namespace Jalranix.BrxDataManagers
             filterList.Add(new ElementCategoryFilter((BuiltInCategory)(-2001390)));
             LogicalOrFilter filter = new LogicalOrFilter(filterList);
             FilteredElementCollector Collector = new FilteredElementCollector(doc);
-            Collector.WhereElementIsNotElementType().WherePasses((ElementFilter)filter);
+            Collector.WhereElementIsNotElementType().WherePasses(filter);
             ICollection<ElementId> al = Collector.ToElementIds();
             // When no candidate exists, the method returns kOK without touching the progress bar.
             if (al != null && al.Count != 0)

@@ -230,7 +230,7 @@ namespace Jalranix.BrxDataManagers
                                 if (BrxSolid.isValid(bodyI)) {
                                     using (BrxCurveVectorBox box = new BrxCurveVectorBox())
                                     {
-                                        BrxBoundingBoxXYZ bb2 = box as BrxBoundingBoxXYZ;
+                                        BrxBoundingBoxXYZ bb2 = box;
                                         box.init(wallcurve, XYZ.BasisZ);
                                         bb2.add(bodyI);
                                         // T-section, only cuttings elements within wall, because level 0 is still in a different building                        

@@ -480,7 +480,7 @@ namespace Jalranix.BrxDataManagers
                 curveArray = null;
                 // Without boundary curves and an origin point, no panel search is possible, so the
                 // given host is used as the result.
-                if (BrxUtils.BrxUtil.getOpeningBoundaryCurves(pElem, pHost, (Transform)null, ref curveArray, ref xYZ) != BrxEnums.ResultStatus.kOk || curveArray == null || xYZ == null)
+                if (BrxUtils.BrxUtil.getOpeningBoundaryCurves(pElem, pHost, null, ref curveArray, ref xYZ) != BrxEnums.ResultStatus.kOk || curveArray == null || xYZ == null)
                 {
                     pHosts.add(pHost);
                     resultStatus = BrxEnums.ResultStatus.kOk;
@@ -530,7 +530,7 @@ namespace Jalranix.BrxDataManagers
                                             // Exact type comparison, so subclasses do not match. A
                                             // Wall is accepted only when it is the sole element
                                             // found; any number of Panel elements are accepted.
-                                            if (((object)current).GetType() == typeof(Autodesk.Revit.DB.Panel) || ((object)current).GetType() == typeof(Autodesk.Revit.DB.Wall) && elements.Count == 1)
+                                            if (current.GetType() == typeof(Autodesk.Revit.DB.Panel) || current.GetType() == typeof(Autodesk.Revit.DB.Wall) && elements.Count == 1)
                                             {
                                                 pHosts.add(current);
                                             }

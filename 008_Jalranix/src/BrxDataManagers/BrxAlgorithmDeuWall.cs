@@ -79,14 +79,14 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 wallLayerData = data as Jalranix.BrxData.BrxWallLayerSubareaData;
-                if ((object)wallLayerData == null)
+                if (wallLayerData == null)
                 {
                     return ResultStatus.kInvalidInput;
                 }
 
                 // Field 12 of the layer is read before anything is written. A failed read returns
                 // early, and field 14 is then left unchanged.
-                resultStatus = ((BrxQuantityData)wallLayerData).getFieldValue(12, ref fieldValue);
+                resultStatus = wallLayerData.getFieldValue(12, ref fieldValue);
                 if ((resultStatus) != ResultStatus.kOk)
                 {
                     return resultStatus;
@@ -103,7 +103,7 @@ namespace Jalranix.BrxDataManagers
                     {
                         wallLayerElement = wallLayerData.ElementIds.getElementAt(0);
                     }
-                    if (canCalculateVOBForElement(wallLayerElement) && (((BrxQuantityData)wallLayerData).getFieldValue(6, ref calcVOB)) == ResultStatus.kOk)
+                    if (canCalculateVOBForElement(wallLayerElement) && (wallLayerData.getFieldValue(6, ref calcVOB)) == ResultStatus.kOk)
                     {
                         // The comparison must be strictly greater, so a value equal to the
                         // threshold makes the layer inactive. For example, with a threshold of
@@ -112,7 +112,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
                 // The result of this write is the method's return value.
-                resultStatus = ((BrxQuantityData)wallLayerData).setFieldValue(14, isActive);
+                resultStatus = wallLayerData.setFieldValue(14, isActive);
             }
             else if ((processType) == ProcessType.kFillGDBookWallLayerSubareaData)
             {
@@ -125,12 +125,12 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 wallLayerData = data as Jalranix.BrxData.BrxWallLayerSubareaData;
-                if ((object)wallLayerData == null)
+                if (wallLayerData == null)
                 {
                     return ResultStatus.kInvalidInput;
                 }
 
-                resultStatus = ((BrxQuantityData)wallLayerData).getFieldValue(12, ref fieldValue);
+                resultStatus = wallLayerData.getFieldValue(12, ref fieldValue);
                 if ((resultStatus) != ResultStatus.kOk)
                 {
                     return resultStatus;
@@ -143,12 +143,12 @@ namespace Jalranix.BrxDataManagers
                     {
                         wallLayerElement = wallLayerData.ElementIds.getElementAt(0);
                     }
-                    if (canCalculateVOBForElement(wallLayerElement) && (((BrxQuantityData)wallLayerData).getFieldValue(7, ref calcVOB)) == ResultStatus.kOk)
+                    if (canCalculateVOBForElement(wallLayerElement) && (wallLayerData.getFieldValue(7, ref calcVOB)) == ResultStatus.kOk)
                     {
                         isActive = BrxUtilDb.compare(calcVOB, quantityValue) == CompareStatus.kBigger;
                     }
                 }
-                resultStatus = ((BrxQuantityData)wallLayerData).setFieldValue(15, isActive);
+                resultStatus = wallLayerData.setFieldValue(15, isActive);
             }
             return resultStatus;
         }
@@ -162,7 +162,7 @@ namespace Jalranix.BrxDataManagers
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool canCalculateVOBForElement(Element elem)
         {
-            if ((object)elem == null)
+            if (elem == null)
             {
                 return false;
             }
@@ -179,7 +179,7 @@ namespace Jalranix.BrxDataManagers
                 if (BrxUtil.isWall(elem) && elem.GetType() == typeof(FamilyInstance))
                 {
                     BrxSolid elementBody = BrxBodyManager.instance().getSolid(elem);
-                    if ((object)elementBody == null)
+                    if (elementBody == null)
                     {
                         return true;
                     }
@@ -200,16 +200,16 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if ((object)registerContextData != null && (registerContextData.Type) == BrxRegisterContextData.EType.kGetRegistrationPriority)
+            if (registerContextData != null && (registerContextData.Type) == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
             else
             {
                 BrxCacheAlgorithmData cacheData = BrxCacheManager.instance().getCacheAlgorithmData();
-                if ((object)cacheData != null)
+                if (cacheData != null)
                 {
-                    cacheData.registerAlgorithm(AlgorithmType.kBbiDeuWall, (BrxAlgorithm)(new BrxAlgorithmDeuWall()));
+                    cacheData.registerAlgorithm(AlgorithmType.kBbiDeuWall, new BrxAlgorithmDeuWall());
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
 				{
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRailings, (BrxAlgorithm)new BrxAlgorithmRailing());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRailings, new BrxAlgorithmRailing());
 				}
 			}
 			else
@@ -83,7 +83,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					brxRailingData.ElementCount = elementGeometryInstanceCountFirstDepthLevel;
 				}
-				((BrxQuantityData)brxRailingData).setFieldValue(7, brxRailingData.ElementCount);
+                brxRailingData.setFieldValue(7, brxRailingData.ElementCount);
 				// Family instances and other railing elements are filled by separate helpers;
 				// computeRailingProperties gets null for elements that are not Railing.
 				if (element is FamilyInstance familyInstance)
@@ -95,7 +95,7 @@ namespace Jalranix.BrxDataManagers
 					Module1.computeRailingQuantities(element, brxRailingData);
 				}
 				Module1.registerFloorHostedRailing(railingIds, calculationContextData, currentCalculationType, element as Autodesk.Revit.DB.Architecture.Railing, brxRailingData);
-				currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRailings, (BrxQuantityElementBaseData)brxRailingData);
+				currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRailings, brxRailingData);
 			}
 			using BrxPropertiesContext brxPropertiesContext = new BrxPropertiesContext();
 			brxPropertiesContext.ExtraData = calculationContextData.PropertyValueBackupArray;

@@ -23,7 +23,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
 				{
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRamp, (BrxAlgorithm)new BrxAlgorithmRamp());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRamp, new BrxAlgorithmRamp());
 				}
 			}
 			else
@@ -75,7 +75,7 @@ namespace Jalranix.BrxDataManagers
 				if (brxRampData != null && Module1.computeRampQuantities(elementAt, dictionary2, geometryOptions, brxRampData))
 				{
 					Module1.computeRampSubcomponents(elementAt, dictionary3, calculationContextData, rampIds, brxRampData);
-					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRamps, (BrxQuantityElementBaseData)brxRampData);
+					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRamps, brxRampData);
 				}
 			}
 			using BrxPropertiesContext brxPropertiesContext = new BrxPropertiesContext();

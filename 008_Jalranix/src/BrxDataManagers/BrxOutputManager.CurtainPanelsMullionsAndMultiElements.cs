@@ -28,7 +28,7 @@ namespace Jalranix.BrxDataManagers
             curtainPanelDataArr.removeAll();
             ResultStatus resultStatus = ResultStatus.kOk;
             int pos1 = 0;
-            string stringValue1 = (string)null;
+            string stringValue1 = null;
             // Neither resource manager is used further down, but both must be available or the
             // method stops as invalid. This happens after the output has already been cleared.
             BrxResourceManager resourceManager1 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
@@ -58,7 +58,7 @@ namespace Jalranix.BrxDataManagers
                         // pos1 is shared by every find and add in this method. It is only valid
                         // right after the call that set it, so reads must follow their own find
                         // directly.
-                        if (curtainPanelDataArr.find((IComparable)level, ref pos1))
+                        if (curtainPanelDataArr.find(level, ref pos1))
                         {
                             brxOutputLevelData1 = curtainPanelDataArr.getAt(pos1) as BrxOutputLevelData;
                         }
@@ -72,7 +72,7 @@ namespace Jalranix.BrxDataManagers
                         if (brxOutputLevelData1 != null && brxOutputLevelData1.Items != null)
                         {
                             BrxOutputItemData brxOutputItemData2;
-                            if (brxOutputLevelData1.Items.find((IComparable)family, ref pos1))
+                            if (brxOutputLevelData1.Items.find(family, ref pos1))
                             {
                                 brxOutputItemData2 = brxOutputLevelData1.Items.getAt(pos1) as BrxOutputItemData;
                             }
@@ -87,7 +87,7 @@ namespace Jalranix.BrxDataManagers
                             if (brxOutputItemData2 != null && brxOutputItemData2.QuantityDataArray != null)
                             {
                                 BrxOutputItemData brxOutputItemData3;
-                                if (brxOutputItemData2.QuantityDataArray.find((IComparable)type, ref pos1))
+                                if (brxOutputItemData2.QuantityDataArray.find(type, ref pos1))
                                 {
                                     brxOutputItemData3 = brxOutputItemData2.QuantityDataArray.getAt(pos1) as BrxOutputItemData;
                                 }
@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
                                 // not return ok, the code takes the element already at pos1 as an
                                 // equal panel that was added earlier, and folds this panel's data
                                 // into that one.
-                                resultStatus = brxOutputItemData3.QuantityDataArray.add((IComparable)curtainPanelData, ref pos1);
+                                resultStatus = brxOutputItemData3.QuantityDataArray.add(curtainPanelData, ref pos1);
                                 BrxCurtainPanelData curtainPanelData1;
                                 bool flag2;
                                 BrxOutputExtraData brxOutputExtraData;
@@ -120,7 +120,7 @@ namespace Jalranix.BrxDataManagers
                                 }
                                 else
                                 {
-                                    curtainPanelData1 = (BrxCurtainPanelData)null;
+                                    curtainPanelData1 = null;
                                     flag2 = true;
                                     brxOutputExtraData = curtainPanelData.ExtraData as BrxOutputExtraData;
                                 }
@@ -130,9 +130,9 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     brxOutputExtraData = new BrxOutputExtraData();
                                     if (flag2)
-                                        curtainPanelData.ExtraData = (object)brxOutputExtraData;
+                                        curtainPanelData.ExtraData = brxOutputExtraData;
                                     else
-                                        curtainPanelData1.ExtraData = (object)brxOutputExtraData;
+                                        curtainPanelData1.ExtraData = brxOutputExtraData;
                                 }
                                 // A reset is needed because a new entry may still hold ExtraData
                                 // left over from an earlier computation on the same data objects.
@@ -141,9 +141,9 @@ namespace Jalranix.BrxDataManagers
                                 // Each panel counts one. Three equal panels in one type give Count
                                 // 3 on the first one's ExtraData.
                                 brxOutputExtraData.Count = brxOutputExtraData.Count + 1;
-                                BrxIntArray rampValue2 = (BrxIntArray)null;
+                                BrxIntArray rampValue2 = null;
                                 curtainPanelData.getFieldValue(11, ref rampValue2);
-                                BrxIntArray rampValue3 = (BrxIntArray)null;
+                                BrxIntArray rampValue3 = null;
                                 curtainPanelData.getFieldValue(3, ref rampValue3);
                                 // A missing list clears everything collected so far for the group,
                                 // not just this panel's share. A group's IDs can therefore end up
@@ -160,18 +160,18 @@ namespace Jalranix.BrxDataManagers
                                 // quantity Id when the manager can resolve one, and with null
                                 // otherwise.
                                 curtainPanelData.getFieldValue(0, ref stringValue1);
-                                BrxBbiQuantityIdData quantityIdData = (BrxBbiQuantityIdData)null;
+                                BrxBbiQuantityIdData quantityIdData = null;
                                 if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(curtainPanelData.ElementId.ElementId, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
-                                    brxOutputExtraData.Strings.insertSorted(stringValue1, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
+                                    brxOutputExtraData.Strings.insertSorted(stringValue1, quantityIdData.Id, BrxStringArray.getStringComparer());
                                 else
-                                    brxOutputExtraData.Strings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
+                                    brxOutputExtraData.Strings.insertSorted(stringValue1, null, BrxStringArray.getStringComparer());
                                 // Field 1 holds the panel's subareas. With no subareas, only the
                                 // panel-level totals are kept.
-                                BrxQuantityDataArray rampValue4 = (BrxQuantityDataArray)null;
+                                BrxQuantityDataArray rampValue4 = null;
                                 resultStatus = curtainPanelData.getFieldValue(1, ref rampValue4);
                                 if (rampValue4 != null)
                                 {
-                                    BrxQuantityDataArray rampValue5 = (BrxQuantityDataArray)null;
+                                    BrxQuantityDataArray rampValue5 = null;
                                     // For a duplicate, its subareas are matched by index against
                                     // the first panel's subareas. If the first panel has none, the
                                     // whole iteration ends here, after the panel totals above were
@@ -183,7 +183,7 @@ namespace Jalranix.BrxDataManagers
                                             continue;
                                     }
                                     else
-                                        rampValue5 = (BrxQuantityDataArray)null;
+                                        rampValue5 = null;
                                     int size1 = rampValue4.size();
                                     for (int index2 = 0; index2 < size1; ++index2)
                                     {
@@ -201,7 +201,7 @@ namespace Jalranix.BrxDataManagers
                                                     continue;
                                             }
                                             else
-                                                panelSubareaData = (BrxCurtainPanelSubareaData)null;
+                                                panelSubareaData = null;
                                             // Subarea totals live on the first panel's matching
                                             // subarea when there is one, so equal panels sum per
                                             // subarea position.
@@ -210,9 +210,9 @@ namespace Jalranix.BrxDataManagers
                                             {
                                                 brxOutputExtraData1 = new BrxOutputExtraData();
                                                 if (panelSubareaData != null)
-                                                    panelSubareaData.ExtraData = (object)brxOutputExtraData1;
+                                                    panelSubareaData.ExtraData = brxOutputExtraData1;
                                                 else
-                                                    curtainPanelSubareaData.ExtraData = (object)brxOutputExtraData1;
+                                                    curtainPanelSubareaData.ExtraData = brxOutputExtraData1;
                                             }
                                             // The reset follows flag2, that is, whether the panel
                                             // itself was new, not whether this subarea's ExtraData
@@ -223,7 +223,7 @@ namespace Jalranix.BrxDataManagers
                                             // (field 2). The panel-level IDs were already copied
                                             // above.
                                             curtainPanelSubareaData.getFieldValue(1, ref stringValue1);
-                                            brxOutputExtraData1.Strings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
+                                            brxOutputExtraData1.Strings.insertSorted(stringValue1, null, BrxStringArray.getStringComparer());
                                             resultStatus = curtainPanelSubareaData.getFieldValue(2, ref rampValue3);
                                             if (rampValue3 != null)
                                             {
@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
                                                         else
                                                             stringValue1 = " ";
                                                         if (resultStatus == ResultStatus.kOk && quantityIdData != null && !string.IsNullOrEmpty(stringValue1))
-                                                            brxOutputExtraData1.ExtraStrings.insertSorted(stringValue1, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
+                                                            brxOutputExtraData1.ExtraStrings.insertSorted(stringValue1, quantityIdData.Id, BrxStringArray.getStringComparer());
                                                     }
                                                 }
                                             }
@@ -293,7 +293,7 @@ namespace Jalranix.BrxDataManagers
             // The output is rebuilt from scratch on each call.
             curtainMullionDataArr.removeAll();
             ResultStatus resultStatus = ResultStatus.kOk;
-            string stringValue1 = (string)null;
+            string stringValue1 = null;
             int pos1 = 0;
             int intValue1 = -1;
             // The resource manager is only checked for availability, and that check comes after
@@ -317,7 +317,7 @@ namespace Jalranix.BrxDataManagers
                         string type = curtainMullionData.getType();
                         string family = curtainMullionData.getFamily();
                         BrxOutputItemData brxOutputItemData1;
-                        if (curtainMullionDataArr.find((IComparable)level, ref pos1))
+                        if (curtainMullionDataArr.find(level, ref pos1))
                         {
                             brxOutputItemData1 = curtainMullionDataArr.getAt(pos1) as BrxOutputItemData;
                         }
@@ -331,7 +331,7 @@ namespace Jalranix.BrxDataManagers
                         if (brxOutputItemData1 != null)
                         {
                             BrxOutputItemData brxOutputItemData2;
-                            if (brxOutputItemData1.QuantityDataArray.find((IComparable)family, ref pos1))
+                            if (brxOutputItemData1.QuantityDataArray.find(family, ref pos1))
                             {
                                 brxOutputItemData2 = brxOutputItemData1.QuantityDataArray.getAt(pos1) as BrxOutputItemData;
                             }
@@ -343,7 +343,7 @@ namespace Jalranix.BrxDataManagers
                             if (brxOutputItemData2 != null)
                             {
                                 BrxOutputItemData brxOutputItemData3;
-                                if (brxOutputItemData2.QuantityDataArray.find((IComparable)type, ref pos1))
+                                if (brxOutputItemData2.QuantityDataArray.find(type, ref pos1))
                                 {
                                     brxOutputItemData3 = brxOutputItemData2.QuantityDataArray.getAt(pos1) as BrxOutputItemData;
                                 }
@@ -357,7 +357,7 @@ namespace Jalranix.BrxDataManagers
                                     // When add does not return ok, the element at pos1 is taken as
                                     // an equal mullion that is already stored, and totals
                                     // accumulate on that one.
-                                    resultStatus = brxOutputItemData3.QuantityDataArray.add((IComparable)curtainMullionData, ref pos1);
+                                    resultStatus = brxOutputItemData3.QuantityDataArray.add(curtainMullionData, ref pos1);
                                     BrxCurtainMullionData curtainMullionData1;
                                     bool flag2;
                                     BrxOutputExtraData brxOutputExtraData;
@@ -371,7 +371,7 @@ namespace Jalranix.BrxDataManagers
                                     }
                                     else
                                     {
-                                        curtainMullionData1 = (BrxCurtainMullionData)null;
+                                        curtainMullionData1 = null;
                                         flag2 = true;
                                         brxOutputExtraData = curtainMullionData.ExtraData as BrxOutputExtraData;
                                     }
@@ -379,20 +379,20 @@ namespace Jalranix.BrxDataManagers
                                     {
                                         brxOutputExtraData = new BrxOutputExtraData();
                                         if (flag2)
-                                            curtainMullionData.ExtraData = (object)brxOutputExtraData;
+                                            curtainMullionData.ExtraData = brxOutputExtraData;
                                         else
-                                            curtainMullionData1.ExtraData = (object)brxOutputExtraData;
+                                            curtainMullionData1.ExtraData = brxOutputExtraData;
                                     }
                                     // A new entry starts from zero, so stale ExtraData from an
                                     // earlier run is discarded.
                                     if (flag2)
                                         brxOutputExtraData.reset();
                                     brxOutputExtraData.Count = brxOutputExtraData.Count + 1;
-                                    BrxIntArray rampValue2 = (BrxIntArray)null;
+                                    BrxIntArray rampValue2 = null;
                                     // Field 5 holds the element IDs and field 7 the host IDs. Note
                                     // the reversed field numbers compared with panels.
                                     curtainMullionData.getFieldValue(5, ref rampValue2);
-                                    BrxIntArray rampValue3 = (BrxIntArray)null;
+                                    BrxIntArray rampValue3 = null;
                                     curtainMullionData.getFieldValue(7, ref rampValue3);
                                     // A new entry replaces its lists and clears Strings outright.
                                     // A duplicate appends to the lists of the first mullion.
@@ -430,17 +430,17 @@ namespace Jalranix.BrxDataManagers
                                     // The name from field 0 is paired with the quantity Id when it
                                     // resolves, and with null otherwise.
                                     curtainMullionData.getFieldValue(0, ref stringValue1);
-                                    BrxBbiQuantityIdData quantityIdData1 = (BrxBbiQuantityIdData)null;
+                                    BrxBbiQuantityIdData quantityIdData1 = null;
                                     if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(curtainMullionData.ElementId.ElementId, ref quantityIdData1) == ResultStatus.kOk && quantityIdData1 != null)
-                                        brxOutputExtraData.Strings.insertSorted(stringValue1, (object)quantityIdData1.Id, BrxStringArray.getStringComparer());
+                                        brxOutputExtraData.Strings.insertSorted(stringValue1, quantityIdData1.Id, BrxStringArray.getStringComparer());
                                     else
-                                        brxOutputExtraData.Strings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
-                                    BrxQuantityDataArray rampValue4 = (BrxQuantityDataArray)null;
+                                        brxOutputExtraData.Strings.insertSorted(stringValue1, null, BrxStringArray.getStringComparer());
+                                    BrxQuantityDataArray rampValue4 = null;
                                     // Field 2 holds the mullion's subareas.
                                     resultStatus = curtainMullionData.getFieldValue(2, ref rampValue4);
                                     if (rampValue4 != null)
                                     {
-                                        BrxQuantityDataArray rampValue5 = (BrxQuantityDataArray)null;
+                                        BrxQuantityDataArray rampValue5 = null;
                                         // For a duplicate whose first entry has no subareas, the
                                         // iteration ends after the mullion totals were already
                                         // updated.
@@ -451,7 +451,7 @@ namespace Jalranix.BrxDataManagers
                                                 continue;
                                         }
                                         else
-                                            rampValue5 = (BrxQuantityDataArray)null;
+                                            rampValue5 = null;
                                         int size1 = rampValue4.size();
                                         for (int index2 = 0; index2 < size1; ++index2)
                                         {
@@ -468,7 +468,7 @@ namespace Jalranix.BrxDataManagers
                                                         continue;
                                                 }
                                                 else
-                                                    mullionSubareaData1 = (BrxCurtainMullionSubareaData)null;
+                                                    mullionSubareaData1 = null;
                                                 // A new mullion always gets fresh ExtraData on each
                                                 // subarea, which overwrites any earlier object. This
                                                 // also reassigns brxOutputExtraData, so from here on
@@ -490,7 +490,7 @@ namespace Jalranix.BrxDataManagers
                                                         brxOutputExtraData.Count = 0;
                                                         brxOutputExtraData.IDs.Clear();
                                                     }
-                                                    mullionSubareaData.ExtraData = (object)brxOutputExtraData;
+                                                    mullionSubareaData.ExtraData = brxOutputExtraData;
                                                 }
                                                 else
                                                 {
@@ -536,16 +536,16 @@ namespace Jalranix.BrxDataManagers
                                                         // null otherwise.
                                                         resultStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elementAt.Id, ref quantityIdData1);
                                                         if (resultStatus == ResultStatus.kOk && quantityIdData1 != null)
-                                                            brxOutputExtraData.ExtraStrings.insertSorted(stringValue1, (object)quantityIdData1.Id, BrxStringArray.getStringComparer());
+                                                            brxOutputExtraData.ExtraStrings.insertSorted(stringValue1, quantityIdData1.Id, BrxStringArray.getStringComparer());
                                                         else
-                                                            brxOutputExtraData.ExtraStrings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
+                                                            brxOutputExtraData.ExtraStrings.insertSorted(stringValue1, null, BrxStringArray.getStringComparer());
                                                     }
                                                 }
                                                 // stringValue1 is overwritten here with the subarea
                                                 // name from field 1. The comment values above are
                                                 // already stored.
                                                 mullionSubareaData.getFieldValue(1, ref stringValue1);
-                                                brxOutputExtraData.Strings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
+                                                brxOutputExtraData.Strings.insertSorted(stringValue1, null, BrxStringArray.getStringComparer());
                                             }
                                         }
                                     }
@@ -576,10 +576,10 @@ namespace Jalranix.BrxDataManagers
             multielemDataArr.removeAll();
             ResultStatus resultStatus = ResultStatus.kOk;
             int pos1 = 0;
-            string stringValue1 = (string)null;
-            string stringValue2 = (string)null;
-            string stringValue3 = (string)null;
-            string arrayString = (string)null;
+            string stringValue1 = null;
+            string stringValue2 = null;
+            string stringValue3 = null;
+            string arrayString = null;
             // Parts are grouped four levels deep by fields 12, 9, 10 and 11, in that order.
             int size = typeData.BuildingData.MultiElementParts.size();
             for (int index1 = 0; index1 < size; ++index1)
@@ -595,7 +595,7 @@ namespace Jalranix.BrxDataManagers
                         // without assigning a value, the previous part's key would be used.
                         resultStatus = multiElementPartData.getFieldValue(12, ref stringValue1);
                         BrxOutputLevelData brxOutputLevelData1;
-                        if (multielemDataArr.find((IComparable)stringValue1, ref pos1))
+                        if (multielemDataArr.find(stringValue1, ref pos1))
                         {
                             brxOutputLevelData1 = multielemDataArr.getAt(pos1) as BrxOutputLevelData;
                         }
@@ -608,7 +608,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             resultStatus = multiElementPartData.getFieldValue(9, ref stringValue2);
                             BrxOutputItemData brxOutputItemData1;
-                            if (brxOutputLevelData1.Items.find((IComparable)stringValue2, ref pos1))
+                            if (brxOutputLevelData1.Items.find(stringValue2, ref pos1))
                             {
                                 brxOutputItemData1 = brxOutputLevelData1.Items.getAt(pos1) as BrxOutputItemData;
                             }
@@ -621,7 +621,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 resultStatus = multiElementPartData.getFieldValue(10, ref arrayString);
                                 BrxOutputItemData brxOutputItemData2;
-                                if (brxOutputItemData1.QuantityDataArray.find((IComparable)arrayString, ref pos1))
+                                if (brxOutputItemData1.QuantityDataArray.find(arrayString, ref pos1))
                                 {
                                     brxOutputItemData2 = brxOutputItemData1.QuantityDataArray.getAt(pos1) as BrxOutputItemData;
                                 }
@@ -634,7 +634,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     resultStatus = multiElementPartData.getFieldValue(11, ref stringValue3);
                                     BrxOutputItemData brxOutputItemData3;
-                                    if (brxOutputItemData2.QuantityDataArray.find((IComparable)stringValue3, ref pos1))
+                                    if (brxOutputItemData2.QuantityDataArray.find(stringValue3, ref pos1))
                                     {
                                         brxOutputItemData3 = brxOutputItemData2.QuantityDataArray.getAt(pos1) as BrxOutputItemData;
                                     }
@@ -648,7 +648,7 @@ namespace Jalranix.BrxDataManagers
                                         // When add does not return ok, the entry at pos1 is taken
                                         // as an equal part that is already stored, and totals
                                         // accumulate on it.
-                                        resultStatus = brxOutputItemData3.QuantityDataArray.add((IComparable)multiElementPartData, ref pos1);
+                                        resultStatus = brxOutputItemData3.QuantityDataArray.add(multiElementPartData, ref pos1);
                                         BrxMultiElementPartData elementPartData;
                                         bool flag2;
                                         BrxOutputExtraData brxOutputExtraData;
@@ -662,7 +662,7 @@ namespace Jalranix.BrxDataManagers
                                         }
                                         else
                                         {
-                                            elementPartData = (BrxMultiElementPartData)null;
+                                            elementPartData = null;
                                             flag2 = true;
                                             brxOutputExtraData = multiElementPartData.ExtraData as BrxOutputExtraData;
                                         }
@@ -670,16 +670,16 @@ namespace Jalranix.BrxDataManagers
                                         {
                                             brxOutputExtraData = new BrxOutputExtraData();
                                             if (flag2)
-                                                multiElementPartData.ExtraData = (object)brxOutputExtraData;
+                                                multiElementPartData.ExtraData = brxOutputExtraData;
                                             else
-                                                elementPartData.ExtraData = (object)brxOutputExtraData;
+                                                elementPartData.ExtraData = brxOutputExtraData;
                                         }
                                         // A new entry resets its totals, so data from earlier runs
                                         // does not carry over.
                                         if (flag2)
                                             brxOutputExtraData.reset();
                                         brxOutputExtraData.Count = brxOutputExtraData.Count + 1;
-                                        BrxIntArray rampValue2 = (BrxIntArray)null;
+                                        BrxIntArray rampValue2 = null;
                                         // Field 7 holds the host IDs. The element ID list is not
                                         // filled for parts.
                                         multiElementPartData.getFieldValue(7, ref rampValue2);
@@ -710,14 +710,14 @@ namespace Jalranix.BrxDataManagers
                                             BrxUtil.getMultiPartRevitIDsForExport(rampValue3, ref text);
                                         else
                                             text = "";
-                                        BrxBbiQuantityIdData quantityIdData = (BrxBbiQuantityIdData)null;
+                                        BrxBbiQuantityIdData quantityIdData = null;
                                         // This status is also used to pair the comment below, so
                                         // both strings get the same quantity Id or both get null.
                                         resultStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(multiElementPartData.ElementId.ElementId, ref quantityIdData);
                                         if (resultStatus == ResultStatus.kOk && quantityIdData != null)
-                                            brxOutputExtraData.Strings.insertSorted(text, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
+                                            brxOutputExtraData.Strings.insertSorted(text, quantityIdData.Id, BrxStringArray.getStringComparer());
                                         else
-                                            brxOutputExtraData.Strings.insertSorted(text, (object)null, BrxStringArray.getStringComparer());
+                                            brxOutputExtraData.Strings.insertSorted(text, null, BrxStringArray.getStringComparer());
                                         // The comment defaults to a single space when the element
                                         // or the parameter is missing.
                                         text = " ";
@@ -728,9 +728,9 @@ namespace Jalranix.BrxDataManagers
                                                 text = parameter.AsString();
                                         }
                                         if (resultStatus == ResultStatus.kOk && quantityIdData != null)
-                                            brxOutputExtraData.ExtraStrings.insertSorted(text, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
+                                            brxOutputExtraData.ExtraStrings.insertSorted(text, quantityIdData.Id, BrxStringArray.getStringComparer());
                                         else
-                                            brxOutputExtraData.ExtraStrings.insertSorted(text, (object)null, BrxStringArray.getStringComparer());
+                                            brxOutputExtraData.ExtraStrings.insertSorted(text, null, BrxStringArray.getStringComparer());
                                     }
                                 }
                             }

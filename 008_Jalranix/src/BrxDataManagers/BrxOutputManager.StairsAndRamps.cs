@@ -305,7 +305,7 @@ namespace Jalranix.BrxDataManagers
                             //
                             // ---------------
                             //
-                            levelElems = (stairData.ElementId.getElement() as Autodesk.Revit.DB.Element);
+                            levelElems = stairData.ElementId.getElement();
                             if (levelElems != null)
                             {
                                 retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, ref idData);
@@ -679,7 +679,7 @@ namespace Jalranix.BrxDataManagers
                             //
                             // ---------------
                             //
-                            levelElems = (rampData.ElementId.getElement() as Autodesk.Revit.DB.Element);
+                            levelElems = rampData.ElementId.getElement();
                             if (levelElems != null)
                             {
                                 retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, ref idData);

@@ -66,19 +66,19 @@ namespace Jalranix.BrxUi
 
             // A part never reaches the category checks, because the part branch above always
             // returns.
-            if (((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Walls
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Floors
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Ceilings
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Roofs
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Stairs
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Ramps
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_BeamSystem
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Truss)
+            if (element.Category.BuiltInCategory == BuiltInCategory.OST_Walls
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Floors
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Ceilings
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Roofs
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Stairs
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Ramps
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_BeamSystem
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Truss)
                 return true;
             // An in-place family is always accepted. A loaded family instance is accepted only
             // when it has a host, and an element that is not a family instance is rejected.
-            if (((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_GenericModel
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Cornices)
+            if (element.Category.BuiltInCategory == BuiltInCategory.OST_GenericModel
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Cornices)
             {
                 Autodesk.Revit.DB.FamilyInstance ins = element as Autodesk.Revit.DB.FamilyInstance;
                 if (ins == null)
@@ -92,7 +92,7 @@ namespace Jalranix.BrxUi
             // This is reached only for mullion-category elements that isCurtainWallMullion did not
             // accept at the top. They need an in-place family or a host of one of the listed
             // kinds.
-            if (((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_CurtainWallMullions)
+            if (element.Category.BuiltInCategory == BuiltInCategory.OST_CurtainWallMullions)
             {
                 Autodesk.Revit.DB.FamilyInstance famIns = element as Autodesk.Revit.DB.FamilyInstance;
                 if (famIns == null)
@@ -114,33 +114,33 @@ namespace Jalranix.BrxUi
             if (BrxUtil.isWallFoundation(element))
                 return false;
 
-            if (((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Stairs
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_StairsRailing
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_StairsRailBaluster
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_StairsLandings
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_StairsRuns
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Ramps
+            if (element.Category.BuiltInCategory == BuiltInCategory.OST_Stairs
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_StairsRailing
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_StairsRailBaluster
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_StairsLandings
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_StairsRuns
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Ramps
                 )
                 return true;
 
             // Uses the same rule as the generic model block: an in-place family, or an instance
             // with a host.
-            if (((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Doors
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Windows
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_CurtainWallMullions
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_CurtainWallPanels
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_EntourageTags
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Casework
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_FurnitureSystems
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Furniture
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_SpecialityEquipment
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_MedicalEquipment
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_GenericModel
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_FoodServiceEquipment
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_Cornices
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_ElectricalFixtures
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_ElectricalFixtureTags
-                || ((BuiltInCategory)element.Category.BuiltInCategory) == BuiltInCategory.OST_EntourageTags
+            if (element.Category.BuiltInCategory == BuiltInCategory.OST_Doors
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Windows
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_CurtainWallMullions
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_CurtainWallPanels
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_EntourageTags
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Casework
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_FurnitureSystems
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Furniture
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_SpecialityEquipment
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_MedicalEquipment
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_GenericModel
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_FoodServiceEquipment
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_Cornices
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_ElectricalFixtures
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_ElectricalFixtureTags
+                || element.Category.BuiltInCategory == BuiltInCategory.OST_EntourageTags
                 )
             {
                 Autodesk.Revit.DB.FamilyInstance ins = element as Autodesk.Revit.DB.FamilyInstance;

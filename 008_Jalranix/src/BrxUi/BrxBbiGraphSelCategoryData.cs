@@ -184,7 +184,7 @@ namespace Jalranix.BrxUi {
                     // The checkbox value is set before the read-only status is set on prop, so the
                     // checkbox stays editable. The name and count set after it are marked
                     // read-only.
-                    prop.setValue(((object)(this.mbSelected)), context.Add, false, false, null);
+                    prop.setValue(this.mbSelected, context.Add, false, false, null);
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Selected), pArray, prop);
                     prop.setStringValue(this.msSelectionCategory, context.Add, true, false);
                     prop[Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly] = true;

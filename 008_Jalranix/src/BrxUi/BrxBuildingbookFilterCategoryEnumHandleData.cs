@@ -28,7 +28,7 @@ namespace Jalranix.BrxUi
             // Only indexes 0 through kIsolated_Foundations are looked up; any other value,
             // negative included, returns null instead of indexing past the name list.
             if (item >= 0 && item <= (int)EFilterCategory.kIsolated_Foundations)
-                return BrxUiCmnStringResources.getString(mCategoryNames[(int)item]);
+                return BrxUiCmnStringResources.getString(mCategoryNames[item]);
 
             return null;
         }

@@ -758,7 +758,7 @@ namespace Jalranix.BrxUi
                 string newName = String.Empty;
                 if (famSymbol.Family != null)
                     newName = famSymbol.Family.Name + " : ";
-                newName += ((Element)famSymbol).Name;
+                newName += famSymbol.Name;
 
                 int pos = 0;
                 while (pos < famSymbolTypes.Count)
@@ -766,7 +766,7 @@ namespace Jalranix.BrxUi
                     string existingName = String.Empty;
                     if (famSymbolTypes[pos].Family != null)
                         existingName = famSymbolTypes[pos].Family.Name + " : ";
-                    existingName += ((Element)famSymbolTypes[pos]).Name;
+                    existingName += famSymbolTypes[pos].Name;
 
                     if (existingName.CompareTo(newName) > 0)
                         break;
@@ -898,7 +898,7 @@ namespace Jalranix.BrxUi
                     familyCheckedCount = 0;
                 }
 
-                BrxUiTreeNodeExtended typeNode = new BrxUiTreeNodeExtended(((Element)famSymbol).Name);
+                BrxUiTreeNodeExtended typeNode = new BrxUiTreeNodeExtended(famSymbol.Name);
                 typeNode.Tag = famSymbol.Id.IntegerValue;
 
                 bool bChecked = selectedNodes.find(famSymbol, ref foundIndex) || checkType == CheckType.kCheckAll;

@@ -392,10 +392,10 @@ namespace Jalranix.BrxUi
             // Root categories are looked up by position, so this only holds while setDataToDialog
             // adds the root list in enum order starting at value 0; a root list in any other order
             // returns the wrong row here.
-            if ((int)itemID >= 0 && (int)itemID < (int)21) { /* root items */
+            if ((int)itemID >= 0 && (int)itemID < 21) { /* root items */
                 foundData = mHideShowDataArray.getAt((int)itemID) as BrxBbiHideShowByCategoryData;
             }
-            else if ((int)itemID >= (int)21 && (int)itemID < (int)24) { /* 3 in-place subelements */
+            else if ((int)itemID >= 21 && (int)itemID < 24) { /* 3 in-place subelements */
                 // Subelement lookups recurse once to find their parent root row; the parent id
                 // must fall in the 0 to 20 range or the recursion would not end in the root
                 // branch.
@@ -417,7 +417,7 @@ namespace Jalranix.BrxUi
                 else
                     foundData = null;
             }
-            else if ((int)itemID >= (int)24 && (int)itemID < (int)31) { /* 7 in-place part subelements */
+            else if ((int)itemID >= 24 && (int)itemID < 31) { /* 7 in-place part subelements */
                 BrxBbiHideShowByCategoryData dataInplacePart = getDataById(EFilterCategory.kOpenings);
                 if (null == dataInplacePart)
                     return null;
@@ -432,7 +432,7 @@ namespace Jalranix.BrxUi
                 else
                     foundData = null;
             }
-            else if ((int)itemID >= (int)31 && (int)itemID < (int)33)
+            else if ((int)itemID >= 31 && (int)itemID < 33)
             { /* 2 in-place subassembly subelements */
                 BrxBbiHideShowByCategoryData dataInplaceSub = getDataById(EFilterCategory.kCeilings_Result);
                 if (null == dataInplaceSub)
@@ -448,7 +448,7 @@ namespace Jalranix.BrxUi
                 else
                     foundData = null;
             }
-            else if ((int)itemID >= (int)33 && (int)itemID < (int)35)
+            else if ((int)itemID >= 33 && (int)itemID < 35)
             { /* 2 in-place part subassembly subelements */
                 BrxBbiHideShowByCategoryData dataInplacePartSub = getDataById(EFilterCategory.kRoofs_Result);
                 if (null == dataInplacePartSub)
@@ -464,7 +464,7 @@ namespace Jalranix.BrxUi
                 else
                     foundData = null;
             }
-            else if ((int)itemID >= (int)35 && (int)itemID < (int)37)
+            else if ((int)itemID >= 35 && (int)itemID < 37)
             { /* 2 wayfinding subelements */
                 BrxBbiHideShowByCategoryData dataWayFind = getDataById(EFilterCategory.kStructural_Result);
                 if (null == dataWayFind)

@@ -97,7 +97,7 @@ namespace Jalranix.BrxUi
                     getFilterSetFromDlg(ref pFilterSet);
                 }
 
-                var resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxBase) as BrxResourceManager;
+                var resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxBase);
                 if (resMgr != null)
                 {
                     var calcContext = BrxBuildingBookManager.instance().CalculationContextData;
@@ -567,7 +567,7 @@ namespace Jalranix.BrxUi
             if (mbTreeStateSaved)
                 mTreeCategory.restoreState();
 
-            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) as BrxResourceManager;
+            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
             if (resMgr != null)
             {
@@ -640,7 +640,7 @@ namespace Jalranix.BrxUi
 
         private void mBtnExpandCollapse_Click(object sender, EventArgs e)
         {
-            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) as BrxResourceManager;
+            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
             if (resMgr != null)
             {

@@ -89,7 +89,7 @@ namespace Jalranix.BrxUi
                                 // subcomponent rows add their parent to dataArr before the parent
                                 // row is reached. The find check in the else branch depends on
                                 // that order, so it can skip parents that were already handled.
-                                for ( int i = (int)dataFromTree.size() - 1; i >= 0; --i )
+                                for ( int i = dataFromTree.size() - 1; i >= 0; --i )
                                 {
                                     BrxQuantityData quantityData = dataFromTree.getAt( i ) as BrxQuantityData;
                                     if ( quantityData == null )

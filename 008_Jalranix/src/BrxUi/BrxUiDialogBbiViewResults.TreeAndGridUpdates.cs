@@ -147,7 +147,7 @@ namespace Jalranix.BrxUi
 			}
 			// The context wraps the grid's current property arrays and is disposed when the count
 			// is done.
-			using (BrxPropertiesContext context = new BrxPropertiesContext(((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray()))
+			using (BrxPropertiesContext context = new BrxPropertiesContext(mGridBbi.getPropertyArrayArray()))
 			{
 				bool bIncludePartInfo = true;
 				EFilterCategory currentFilterCategory = mCurrentFilterCategory;
@@ -179,8 +179,8 @@ namespace Jalranix.BrxUi
 			mBtnGoToElement.Enabled = enabled;
 			mBtnGoToHost.Enabled = goToHostEnabled;
 			updateContextMenuItems();
-			((BrxUiPropertyGridView)mGridBbi).setTopLeftHeaderCellButtonEnabled(hasData);
-			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
+            mGridBbi.setTopLeftHeaderCellButtonEnabled(hasData);
+			BrxPropertyArrayArray propertyArrayArray = mGridBbi.getPropertyArrayArray();
 			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (resourceManager != null)
 			{
@@ -267,17 +267,17 @@ namespace Jalranix.BrxUi
 			}
 			bool isSubLevel = mGridBbi.Level >= 1;
 			bool canCreateVariable = hasData && mCurrentFilterCategory != EFilterCategory.kFoundationSlabLayers;
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kCalculateQuantity, isSubLevel);
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kRecalculateQuantity, isSubLevel);
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kResetAllOverrides, hasData);
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kSetConstantValue, isSubLevel);
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kCreateVariable, canCreateVariable);
-			((BrxUiPropertyGridView)mGridBbi).enableMenuItem(MenuItems.kInvalid, hasData);
+            mGridBbi.enableMenuItem(MenuItems.kCalculateQuantity, isSubLevel);
+            mGridBbi.enableMenuItem(MenuItems.kRecalculateQuantity, isSubLevel);
+            mGridBbi.enableMenuItem(MenuItems.kResetAllOverrides, hasData);
+            mGridBbi.enableMenuItem(MenuItems.kSetConstantValue, isSubLevel);
+            mGridBbi.enableMenuItem(MenuItems.kCreateVariable, canCreateVariable);
+            mGridBbi.enableMenuItem(MenuItems.kInvalid, hasData);
 		}
 
 		protected ResultStatus saveBackupQntData()
 		{
-			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
+			BrxPropertyArrayArray propertyArrayArray = mGridBbi.getPropertyArrayArray();
 			if (propertyArrayArray == null)
 			{
 				return ResultStatus.kInvalidInput;
@@ -290,7 +290,7 @@ namespace Jalranix.BrxUi
 			// reference.
 			mQntCurrentEditedData = null;
 			BrxQuantityData brxQuantityData = null;
-			Type type = ((object)propertyArrayArray.CurrentData).GetType();
+			Type type = propertyArrayArray.CurrentData.GetType();
 			// For layer-like data the edited item is a copy of the layer, and the backup holds its
 			// parent element.
 			if (type == typeof(BrxWallLayerData) || type == typeof(BrxFloorLayerData) || type == typeof(BrxCeilingLayerData) || type == typeof(BrxRoofLayerData) || type == typeof(BrxRoofSoffitLayerData) || type == typeof(BrxFoundationSlabLayerData) || type == typeof(BrxIsolatedFoundationSubcomponentData))
@@ -347,7 +347,7 @@ namespace Jalranix.BrxUi
 
 		protected ResultStatus restoreBackupQntData()
 		{
-			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
+			BrxPropertyArrayArray propertyArrayArray = mGridBbi.getPropertyArrayArray();
 			if (propertyArrayArray == null)
 			{
 				return ResultStatus.kInvalidInput;
@@ -362,10 +362,10 @@ namespace Jalranix.BrxUi
 			}
 			// The backup type decides the restore path. A parent backup is copied back onto the
 			// edited layer's parent, and a direct backup onto the edited item.
-			Type type = ((object)mQntDataBackup).GetType();
+			Type type = mQntDataBackup.GetType();
 			// mQntCurrentEditedData must be set here, because GetType on a null field throws
 			// before the null checks below.
-			Type type2 = ((object)mQntCurrentEditedData).GetType();
+			Type type2 = mQntCurrentEditedData.GetType();
 			if (type == typeof(BrxWallData) || type == typeof(BrxFloorData) || type == typeof(BrxCeilingData) || type == typeof(BrxRoofData) || type == typeof(BrxRoofSoffitData) || type == typeof(BrxFoundationSlabData) || type == typeof(BrxIsolatedFoundationData))
 			{
 				if (type2 == typeof(BrxWallLayerData) || type2 == typeof(BrxFloorLayerData) || type2 == typeof(BrxCeilingLayerData) || type2 == typeof(BrxRoofLayerData) || type2 == typeof(BrxRoofSoffitLayerData) || type2 == typeof(BrxFoundationSlabLayerData) || type2 == typeof(BrxIsolatedFoundationSubcomponentData))
@@ -715,9 +715,9 @@ namespace Jalranix.BrxUi
 				return;
 			}
 			BrxDataGridViewState state = getGrdState(mCurrentFilterCategory);
-			// The rows' edits go to the data of their kind, as the subareas dialog's go to its
-			// kind's prototype: here the first row's data, which also makes the columns.
-			((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray().WorkWithData = dataArray.getAt(0) as BrxIDataProperties;
+            // The rows' edits go to the data of their kind, as the subareas dialog's go to its
+            // kind's prototype: here the first row's data, which also makes the columns.
+            mGridBbi.getPropertyArrayArray().WorkWithData = dataArray.getAt(0) as BrxIDataProperties;
 			mGridBbi.DefaultColWidths = BrxBuildingbookFilterCategoryEnumHandleData.getGridDefaultSize(mCurrentFilterCategory);
 			mGridBbi.init(state.mColWidths.Count > 0 ? state : null);
 			mGridBbi.init(dataArray);

@@ -31,7 +31,7 @@ namespace Jalranix.BrxUi
             }
             System.Type firstDataType = null;
             int index = 0;
-            int count = (int)this.mTreeCategory.SelectedNodes.size();
+            int count = this.mTreeCategory.SelectedNodes.size();
             while (index < count)
             {
                 object item = this.mTreeCategory.SelectedNodes.getAt(index);

@@ -221,7 +221,7 @@ namespace Jalranix.BrxUi
 			{
 				// Everything below needs the grid's property array; without it the dialog stays
 				// uninitialized and no controls are filled.
-				BrxPropertyArrayArray parentByClass = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
+				BrxPropertyArrayArray parentByClass = mGridBbi.getPropertyArrayArray();
 				if (parentByClass != null)
 				{
 					parentByClass.DataPropertyEditor = this;
@@ -326,7 +326,7 @@ namespace Jalranix.BrxUi
 			brxDataGridViewState = getGrdState(mCurrentFilterCategory);
 			if (brxDataGridViewState != null)
 			{
-				((BrxUiPropertyGridView)mGridBbi).getDataGridViewState(ref brxDataGridViewState);
+                mGridBbi.getDataGridViewState(ref brxDataGridViewState);
 			}
 			BrxPropertyFilterSet brxPropertyFilterSet = null;
 			EFilterCategory eFilterCategory = mCurrentFilterCategory;
@@ -500,7 +500,7 @@ namespace Jalranix.BrxUi
 				}
 				// Only quantity summary buttons open the subareas dialog; any other button click
 				// is accepted without action.
-				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.kAreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kSlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kVolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kDimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.kNrLayersQTO)
+				if (brxPropertyButton.DataField != Fields.kAreaQTO && brxPropertyButton.DataField != Fields.kSlopedLengthQTO && brxPropertyButton.DataField != Fields.kVolumeQTO && brxPropertyButton.DataField != Fields.kNrElemsQTO && brxPropertyButton.DataField != Fields.kNrInvalidPartsQTO && brxPropertyButton.DataField != Fields.kDimensionsQTO && brxPropertyButton.DataField != Fields.kNrHaveOverridesQTO && brxPropertyButton.DataField != Fields.kNrComputedQTO && brxPropertyButton.DataField != Fields.kNrLayersQTO)
 				{
 					return ResultStatus.kOk;
 				}
@@ -515,7 +515,7 @@ namespace Jalranix.BrxUi
 				}
 				mDialogSubareas.DialogParent = this;
 				mDialogSubareas.ShowGridOverrideDifferentColor = chkShowGridOverrideDifferentColor.Checked;
-				BrxArray quantityArray = ((BrxPropertyBase)brxPropertyButton).Value.ValueCurrent as BrxArray;
+				BrxArray quantityArray = brxPropertyButton.Value.ValueCurrent as BrxArray;
 				mDialogSubareas.HighlightIsolateMethod = BrxUiConvertBuildingBook.stringToHighlightIsolateMethod(cmbHighlightIsolateType.Text);
 				mDialogSubareas.HighlightMethod = BrxUiConvertBuildingBook.stringToHighlightMethod(cmbHighlightType.Text);
 				mDialogSubareas.UseView = cmbUseView.Text;
@@ -534,42 +534,42 @@ namespace Jalranix.BrxUi
 				mDialogSubareas.Data = quantityArray;
 				// Maps the clicked summary field to the summarized data type the subdialog works
 				// with; an unmatched field leaves kNONE, which skips recalculation below.
-				if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kAreaQTO)
+				if (brxPropertyButton.DataField == Fields.kAreaQTO)
 				{
 					dataType = DataType.kBdFloatSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kSlopedLengthQTO)
+				else if (brxPropertyButton.DataField == Fields.kSlopedLengthQTO)
 				{
 					dataType = DataType.kBdLengthSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kVolumeQTO)
+				else if (brxPropertyButton.DataField == Fields.kVolumeQTO)
 				{
 					dataType = DataType.kBdVolumeSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrElemsQTO)
+				else if (brxPropertyButton.DataField == Fields.kNrElemsQTO)
 				{
 					dataType = DataType.kBdNrElemsSummarize;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrInvalidPartsQTO)
+				else if (brxPropertyButton.DataField == Fields.kNrInvalidPartsQTO)
 				{
 					dataType = DataType.kBdNrInvalidPartsSummary;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kDimensionsQTO)
+				else if (brxPropertyButton.DataField == Fields.kDimensionsQTO)
 				{
 					dataType = DataType.kBdDimensionsSummarize;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrHaveOverridesQTO)
+				else if (brxPropertyButton.DataField == Fields.kNrHaveOverridesQTO)
 				{
 					dataType = DataType.kBdNrHaveOverridesSummarized;
 				}
-				else if (((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrLayersQTO)
+				else if (brxPropertyButton.DataField == Fields.kNrLayersQTO)
 				{
 					dataType = DataType.kBdNrLayersSummarized;
 				}
 				else
 				{
 					DataType dataType2 = dataType;
-					DataType dataType3 = ((BrxPropertyBase)brxPropertyButton).DataField == Fields.kNrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
+					DataType dataType3 = brxPropertyButton.DataField == Fields.kNrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
 					dataType = dataType3;
 				}
 				BrxCacheManager.instance();
@@ -588,7 +588,7 @@ namespace Jalranix.BrxUi
 						{
 							return ResultStatus.kInvalidInput;
 						}
-						brxQuantityData.calculateAllFieldValues((BrxQuantityDataArray)null, context);
+						brxQuantityData.calculateAllFieldValues(null, context);
 					}
 				}
 				mBackupBackup = new BrxIntInfoSortedArray();

@@ -95,7 +95,7 @@ namespace ModuleSupport {
    Type type=typeof(Exception);
    nested=NestedException;
    // Stored under the declared type Exception so a null nested exception still round-trips.
-   info.AddValue("NestedException", (object)nested, type);
+   info.AddValue("NestedException", nested, type);
   }
  } // class ModuleLoadExceptionHandlerException
 }
@@ -134,8 +134,8 @@ namespace ModuleSupport
     System.Threading.Monitor.Enter(@lock, ref flag);
     // Preparing the delegate now keeps the handler from needing to be compiled during shutdown,
     // when that may no longer be possible.
-    System.Runtime.CompilerServices.RuntimeHelpers.PrepareDelegate((System.Delegate)(handler));
-    Push((object)(handler));
+    System.Runtime.CompilerServices.RuntimeHelpers.PrepareDelegate(handler);
+    Push(handler);
    }
    finally
    {

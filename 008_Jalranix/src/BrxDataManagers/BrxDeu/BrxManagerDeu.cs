@@ -42,7 +42,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             if ((dataType) == DataType.kBbiOptionsData)
             {
                 BrxBuildingBookOptionsData buildingBookOptionsData = (object)data as BrxBuildingBookOptionsData;
-                if ((object)buildingBookOptionsData == null)
+                if (buildingBookOptionsData == null)
                 {
                     return ResultStatus.kInvalidInput;
                 }
@@ -60,7 +60,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
                     (dataType) == DataType.kBbiCurtainWallData || (dataType) == DataType.kBbiCurtainWallData)
                 {
                     BrxQuantityData quantityData = (object)data as BrxQuantityData;
-                    if ((object)quantityData == null)
+                    if (quantityData == null)
                     {
                         return ResultStatus.kInvalidInput;
                     }
@@ -76,7 +76,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
         public virtual ResultStatus createAlgorithm(BrxAlgorithmStandard standardAlgorithm, ref BrxAlgorithmCustom algorithm, int algorithmType)
         {
             BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
-            if ((object)cacheAlgorithmData == null)
+            if (cacheAlgorithmData == null)
             {
                 return ResultStatus.kInvalidInput;
             }
@@ -101,17 +101,17 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             // From here, algorithm is cleared first, so every failure below leaves it null.
             algorithm = null;
             BrxAlgorithm algoDeu = cacheAlgorithmData.getAlgorithm(innerAlgorithmType);
-            if ((object)algoDeu != null)
+            if (algoDeu != null)
             {
                 algorithm = algoDeu.createNew(NewDataType.kNewInstance) as BrxAlgorithmCustom;
             }
             // The null check on standardAlgorithm comes after the clone is made. Success therefore
             // needs both a registered prototype and a standard algorithm.
-            if ((object)standardAlgorithm == null)
+            if (standardAlgorithm == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            if ((object)algorithm == null)
+            if (algorithm == null)
             {
                 return ResultStatus.kInvalidInput;
             }
@@ -119,7 +119,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             // The link goes both ways. The custom algorithm points at its standard, and the
             // standard lists the custom algorithm in its array.
             algorithm.AlgorithmStandard = standardAlgorithm;
-            standardAlgorithm.AlgorithmCustomArray.addAlgorithm((BrxAlgorithm)algorithm);
+            standardAlgorithm.AlgorithmCustomArray.addAlgorithm(algorithm);
             return ResultStatus.kOk;
         }
 
@@ -144,7 +144,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             if ((type >= DeuComponents.unknown) && (type <= DeuComponents.buildingBook))
             {
                 BrxCustomData customData = (object)mOptionsDataArray.getAt((int)type) as BrxCustomData;
-                if ((object)customData == null)
+                if (customData == null)
                 {
                     return null;
                 }
@@ -164,7 +164,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public ResultStatus getCustomDataParameter(BrxStandardData standardData, DeuParameters param, ref object value)
         {
-            return (object)standardData != null ? ResultStatus.kOk : ResultStatus.kInvalidInput;
+            return standardData != null ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
         public void Dispose()
         {
             this.Dispose(true);
-            System.GC.SuppressFinalize((Object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }
