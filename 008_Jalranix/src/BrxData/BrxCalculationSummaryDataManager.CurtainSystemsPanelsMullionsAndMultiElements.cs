@@ -67,21 +67,21 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    string text2 = brxCurtainSystemData.getLevel();
+                    string levelName = brxCurtainSystemData.getLevel();
                     // Items with no level are gathered under a shared "not associated" level name,
                     // so they still count at project level only if that level node exists.
-                    if (string.IsNullOrEmpty(text2))
+                    if (string.IsNullOrEmpty(levelName))
                     {
-                        text2 = resourceManager2.getString("Str_Non_Associated_Level");
+                        levelName = resourceManager2.getString("Str_Non_Associated_Level");
                     }
-                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(levelName);
                     // An item whose level has no summary node is skipped entirely, including the
                     // project totals, so project and level totals stay equal.
                     if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
                     {
                         continue;
                     }
-                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(levelName);
                     if (summaryDataPtForLevel == null)
                     {
                         continue;
@@ -143,10 +143,10 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            double val = 0.0;
-            double val2 = 0.0;
+            double area = 0.0;
+            double circumference = 0.0;
             int ind = 0;
-            BrxCalculationSummarySubData brxCalculationSummarySubData2;
+            BrxCalculationSummarySubData familyNode;
             string family = curtainSystemData.getFamily();
             string type = curtainSystemData.getType();
             // Family and type nodes are matched by name, so two items of the same family and type
@@ -154,44 +154,44 @@ namespace Jalranix.BrxData
             // and Area 25.
             if (!curtainSystemsNode.Components.find(family, ref ind))
             {
-                brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(family, 2);
-                curtainSystemsNode.Components.add(brxCalculationSummarySubData2);
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+                familyNode = new BrxCalculationSummarySubData(family, 2);
+                curtainSystemsNode.Components.add(familyNode);
+                familyNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
             }
             else
             {
-                brxCalculationSummarySubData2 = curtainSystemsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+                familyNode = curtainSystemsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            if (brxCalculationSummarySubData2 == null)
+            if (familyNode == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData;
-            if (!brxCalculationSummarySubData2.Components.find(type, ref ind))
+            BrxCalculationSummarySubData typeNode;
+            if (!familyNode.Components.find(type, ref ind))
             {
-                brxCalculationSummarySubData = new BrxCalculationSummarySubData(type, 3);
-                brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData);
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+                typeNode = new BrxCalculationSummarySubData(type, 3);
+                familyNode.Components.add(typeNode);
+                typeNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
             }
             else
             {
-                brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
+                typeNode = familyNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            curtainSystemData.getFieldValue(2, ref val);
-            ResultStatus result = curtainSystemData.getFieldValue(3, ref val2);
+            curtainSystemData.getFieldValue(2, ref area);
+            ResultStatus result = curtainSystemData.getFieldValue(3, ref circumference);
             // The category count is raised here and nowhere else, which is what the empty check in
             // the caller relies on.
             curtainSystemsNode.Count++;
-            brxCalculationSummarySubData.Count++;
-            brxCalculationSummarySubData.Area += val;
-            brxCalculationSummarySubData.Circumference += val2;
-            brxCalculationSummarySubData2.Count++;
-            brxCalculationSummarySubData2.Area += val;
-            brxCalculationSummarySubData2.Circumference += val2;
+            typeNode.Count++;
+            typeNode.Area += area;
+            typeNode.Circumference += circumference;
+            familyNode.Count++;
+            familyNode.Area += area;
+            familyNode.Circumference += circumference;
             return result;
         }
 
@@ -247,17 +247,17 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    string text2 = brxCurtainPanelData.getLevel();
-                    if (string.IsNullOrEmpty(text2))
+                    string levelName = brxCurtainPanelData.getLevel();
+                    if (string.IsNullOrEmpty(levelName))
                     {
-                        text2 = resourceManager2.getString("Str_Non_Associated_Level");
+                        levelName = resourceManager2.getString("Str_Non_Associated_Level");
                     }
-                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(levelName);
                     if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
                     {
                         continue;
                     }
-                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(levelName);
                     if (summaryDataPtForLevel == null)
                     {
                         continue;
@@ -310,9 +310,9 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            double val2 = 0.0;
-            double val3 = 0.0;
-            double val4 = 0.0;
+            double circumference = 0.0;
+            double area = 0.0;
+            double volume = 0.0;
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
@@ -321,104 +321,104 @@ namespace Jalranix.BrxData
             string family = curtainPanelData.getFamily();
             string type = curtainPanelData.getType();
             int ind = 0;
-            BrxCalculationSummarySubData brxCalculationSummarySubData2;
+            BrxCalculationSummarySubData familyNode;
             if (!curtainPanelsNode.Components.find(family, ref ind))
             {
-                brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(family, 2);
-                curtainPanelsNode.Components.add(brxCalculationSummarySubData2);
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+                familyNode = new BrxCalculationSummarySubData(family, 2);
+                curtainPanelsNode.Components.add(familyNode);
+                familyNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
             }
             else
             {
-                brxCalculationSummarySubData2 = curtainPanelsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+                familyNode = curtainPanelsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            if (brxCalculationSummarySubData2 == null)
+            if (familyNode == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData;
-            if (!brxCalculationSummarySubData2.Components.find(type, ref ind))
+            BrxCalculationSummarySubData typeNode;
+            if (!familyNode.Components.find(type, ref ind))
             {
-                brxCalculationSummarySubData = new BrxCalculationSummarySubData(type, 3);
-                brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData);
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+                typeNode = new BrxCalculationSummarySubData(type, 3);
+                familyNode.Components.add(typeNode);
+                typeNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
             }
             else
             {
-                brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
+                typeNode = familyNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
             ElementId objId = null;
             // Field 2 holds the panel material id; knoMaterial gives its own node label, and an
             // unresolved or null id falls back to the "not available" label, so every panel gets a
             // material node.
             ResultStatus eResultStatus = curtainPanelData.getFieldValueExt(2, ref objId);
-            string value;
+            string materialName;
             if (eResultStatus == ResultStatus.kNotFound)
             {
                 BrxUiCmnStringResources.instance();
                 string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrUnitsMm);
-                value = text;
+                materialName = text;
             }
             else if (objId != null)
             {
                 Element element = new BrxElementId(objId).getElement();
                 if (element != null)
                 {
-                    value = element.Name;
+                    materialName = element.Name;
                 }
                 else
                 {
-                    value = resourceManager.getString("Str_Material_NotAvailable");
+                    materialName = resourceManager.getString("Str_Material_NotAvailable");
                 }
             }
             else
             {
-                value = resourceManager.getString("Str_Material_NotAvailable");
+                materialName = resourceManager.getString("Str_Material_NotAvailable");
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData4;
+            BrxCalculationSummarySubData materialNode;
             // Material nodes are matched by their label, so panels with different materials
             // sharing one name fall into one node.
-            if (!brxCalculationSummarySubData.Components.find(value, ref ind))
+            if (!typeNode.Components.find(materialName, ref ind))
             {
-                brxCalculationSummarySubData4 = new BrxCalculationSummarySubData(value, 4);
-                brxCalculationSummarySubData.Components.add(brxCalculationSummarySubData4);
-                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+                materialNode = new BrxCalculationSummarySubData(materialName, 4);
+                typeNode.Components.add(materialNode);
+                materialNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
             }
             else
             {
-                brxCalculationSummarySubData4 = brxCalculationSummarySubData.Components.getAt(ind) as BrxCalculationSummarySubData;
+                materialNode = typeNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            if (brxCalculationSummarySubData4 == null)
+            if (materialNode == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            curtainPanelData.getFieldValue(7, ref val3);
-            curtainPanelData.getFieldValue(8, ref val4);
-            ResultStatus result = curtainPanelData.getFieldValue(9, ref val2);
+            curtainPanelData.getFieldValue(7, ref area);
+            curtainPanelData.getFieldValue(8, ref volume);
+            ResultStatus result = curtainPanelData.getFieldValue(9, ref circumference);
             // Sums go to material, type and family nodes alike, so each parent equals the sum of
             // its children; the category node only counts.
             curtainPanelsNode.Count++;
-            brxCalculationSummarySubData4.Count++;
-            brxCalculationSummarySubData4.Area += val3;
-            brxCalculationSummarySubData4.Volume += val4;
-            brxCalculationSummarySubData4.Circumference += val2;
-            brxCalculationSummarySubData.Count++;
-            brxCalculationSummarySubData.Area += val3;
-            brxCalculationSummarySubData.Volume += val4;
-            brxCalculationSummarySubData.Circumference += val2;
-            brxCalculationSummarySubData2.Count++;
-            brxCalculationSummarySubData2.Area += val3;
-            brxCalculationSummarySubData2.Volume += val4;
-            brxCalculationSummarySubData2.Circumference += val2;
+            materialNode.Count++;
+            materialNode.Area += area;
+            materialNode.Volume += volume;
+            materialNode.Circumference += circumference;
+            typeNode.Count++;
+            typeNode.Area += area;
+            typeNode.Volume += volume;
+            typeNode.Circumference += circumference;
+            familyNode.Count++;
+            familyNode.Area += area;
+            familyNode.Volume += volume;
+            familyNode.Circumference += circumference;
             return result;
         }
 
@@ -472,17 +472,17 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    string text2 = brxCurtainMullionData.getLevel();
-                    if (string.IsNullOrEmpty(text2))
+                    string levelName = brxCurtainMullionData.getLevel();
+                    if (string.IsNullOrEmpty(levelName))
                     {
-                        text2 = resourceManager2.getString("Str_Non_Associated_Level");
+                        levelName = resourceManager2.getString("Str_Non_Associated_Level");
                     }
-                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(levelName);
                     if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
                     {
                         continue;
                     }
-                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(levelName);
                     if (summaryDataPtForLevel == null)
                     {
                         continue;
@@ -535,89 +535,89 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            double val2 = 0.0;
-            double val3 = 0.0;
+            double length = 0.0;
+            double volume = 0.0;
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
             }
             int ind = 0;
-            BrxCalculationSummarySubData brxCalculationSummarySubData2;
+            BrxCalculationSummarySubData familyNode;
             string family = curtainMullionData.getFamily();
             string type = curtainMullionData.getType();
             if (!curtainMullionsNode.Components.find(family, ref ind))
             {
-                brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(family, 2);
-                curtainMullionsNode.Components.add(brxCalculationSummarySubData2);
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kLength] = true;
+                familyNode = new BrxCalculationSummarySubData(family, 2);
+                curtainMullionsNode.Components.add(familyNode);
+                familyNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                familyNode[BrxCalculationSummarySubData.EColumns.kLength] = true;
             }
             else
             {
-                brxCalculationSummarySubData2 = curtainMullionsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+                familyNode = curtainMullionsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            if (brxCalculationSummarySubData2 == null)
+            if (familyNode == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData;
-            if (!brxCalculationSummarySubData2.Components.find(type, ref ind))
+            BrxCalculationSummarySubData typeNode;
+            if (!familyNode.Components.find(type, ref ind))
             {
-                brxCalculationSummarySubData = new BrxCalculationSummarySubData(type, 3);
-                brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData);
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kLength] = true;
+                typeNode = new BrxCalculationSummarySubData(type, 3);
+                familyNode.Components.add(typeNode);
+                typeNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                typeNode[BrxCalculationSummarySubData.EColumns.kLength] = true;
             }
             else
             {
-                brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
+                typeNode = familyNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
             ElementId objId = null;
             curtainMullionData.getFieldValue(1, ref objId);
             // A missing or unresolved material id falls back to the "not available" label instead
             // of failing.
             Element element = new BrxElementId(objId).getElement();
-            string value;
+            string materialName;
             if (element != null)
             {
-                value = element.Name;
+                materialName = element.Name;
             }
             else
             {
-                value = resourceManager.getString("Str_Material_NotAvailable");
+                materialName = resourceManager.getString("Str_Material_NotAvailable");
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData3;
-            if (!brxCalculationSummarySubData.Components.find(value, ref ind))
+            BrxCalculationSummarySubData materialNode;
+            if (!typeNode.Components.find(materialName, ref ind))
             {
-                brxCalculationSummarySubData3 = new BrxCalculationSummarySubData(value, 4);
-                brxCalculationSummarySubData.Components.add(brxCalculationSummarySubData3);
-                brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kLength] = true;
+                materialNode = new BrxCalculationSummarySubData(materialName, 4);
+                typeNode.Components.add(materialNode);
+                materialNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kLength] = true;
             }
             else
             {
-                brxCalculationSummarySubData3 = brxCalculationSummarySubData.Components.getAt(ind) as BrxCalculationSummarySubData;
+                materialNode = typeNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            if (brxCalculationSummarySubData3 == null)
+            if (materialNode == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            curtainMullionData.getFieldValue(4, ref val3);
-            ResultStatus result = curtainMullionData.getFieldValue(3, ref val2);
+            curtainMullionData.getFieldValue(4, ref volume);
+            ResultStatus result = curtainMullionData.getFieldValue(3, ref length);
             curtainMullionsNode.Count++;
-            brxCalculationSummarySubData3.Count++;
-            brxCalculationSummarySubData3.Volume += val3;
-            brxCalculationSummarySubData3.Length += val2;
-            brxCalculationSummarySubData.Count++;
-            brxCalculationSummarySubData.Volume += val3;
-            brxCalculationSummarySubData.Length += val2;
-            brxCalculationSummarySubData2.Count++;
-            brxCalculationSummarySubData2.Volume += val3;
-            brxCalculationSummarySubData2.Length += val2;
+            materialNode.Count++;
+            materialNode.Volume += volume;
+            materialNode.Length += length;
+            typeNode.Count++;
+            typeNode.Volume += volume;
+            typeNode.Length += length;
+            familyNode.Count++;
+            familyNode.Volume += volume;
+            familyNode.Length += length;
             return result;
         }
 
@@ -687,17 +687,17 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    string text2 = brxMultiElementPartData.getLevel();
-                    if (string.IsNullOrEmpty(text2))
+                    string levelName = brxMultiElementPartData.getLevel();
+                    if (string.IsNullOrEmpty(levelName))
                     {
-                        text2 = resourceManager.getString("Str_Non_Associated_Level");
+                        levelName = resourceManager.getString("Str_Non_Associated_Level");
                     }
-                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(levelName);
                     if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
                     {
                         continue;
                     }
-                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(levelName);
                     if (summaryDataPtForLevel == null)
                     {
                         continue;
@@ -794,8 +794,8 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            double val2 = 0.0;
-            double val3 = 0.0;
+            double volume = 0.0;
+            double area = 0.0;
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
@@ -804,43 +804,43 @@ namespace Jalranix.BrxData
             ElementId objId = null;
             multiElementPartData.getFieldValue(1, ref objId);
             Element element = new BrxElementId(objId).getElement();
-            string value;
+            string materialName;
             if (element != null)
             {
-                value = element.Name;
+                materialName = element.Name;
             }
             else
             {
-                value = resourceManager.getString("Str_Material_NotAvailable");
+                materialName = resourceManager.getString("Str_Material_NotAvailable");
             }
             int ind = 0;
-            BrxCalculationSummarySubData brxCalculationSummarySubData;
+            BrxCalculationSummarySubData materialNode;
             // Unlike the other adders, a null material node here is not checked before its totals
             // are raised.
-            if (!typeNode.Components.find(value, ref ind))
+            if (!typeNode.Components.find(materialName, ref ind))
             {
-                brxCalculationSummarySubData = new BrxCalculationSummarySubData(value, 4);
-                typeNode.Components.add(brxCalculationSummarySubData);
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                materialNode = new BrxCalculationSummarySubData(materialName, 4);
+                typeNode.Components.add(materialNode);
+                materialNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                materialNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
             }
             else
             {
-                brxCalculationSummarySubData = typeNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+                materialNode = typeNode.Components.getAt(ind) as BrxCalculationSummarySubData;
             }
-            multiElementPartData.getFieldValue(2, ref val3);
-            ResultStatus result = multiElementPartData.getFieldValue(3, ref val2);
+            multiElementPartData.getFieldValue(2, ref area);
+            ResultStatus result = multiElementPartData.getFieldValue(3, ref volume);
             multiElementPartsNode.Count++;
-            brxCalculationSummarySubData.Count++;
-            brxCalculationSummarySubData.Area += val3;
-            brxCalculationSummarySubData.Volume += val2;
+            materialNode.Count++;
+            materialNode.Area += area;
+            materialNode.Volume += volume;
             typeNode.Count++;
-            typeNode.Area += val3;
-            typeNode.Volume += val2;
+            typeNode.Area += area;
+            typeNode.Volume += volume;
             famNode.Count++;
-            famNode.Area += val3;
-            famNode.Volume += val2;
+            famNode.Area += area;
+            famNode.Volume += volume;
             return result;
         }
     }
