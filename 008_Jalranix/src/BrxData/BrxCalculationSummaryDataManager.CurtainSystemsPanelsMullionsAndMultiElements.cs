@@ -34,7 +34,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainSystems);
+            string categoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainSystems);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
@@ -45,25 +45,25 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
-            parentNode.Components.add(brxCalculationSummarySubData);
-            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            BrxCalculationSummarySubData projectCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+            parentNode.Components.add(projectCategoryNode);
+            projectCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             // The project-level category node is also stored in slot 14 of the project pointer
             // list; the same slot is set for each level at line 86 and cleared at line 98 when the
             // category ends up empty.
-            summaryData.SummaryDataByProjectPt[14] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kCurtain_Systems;
+            summaryData.SummaryDataByProjectPt[14] = projectCategoryNode;
+            projectCategoryNode.FilterCategory = EFilterCategory.kCurtain_Systems;
             int ind = 0;
-            bool val = false;
+            bool ignored = false;
             for (int i = 0; i < typeData.BuildingData.CurtainSystems.size(); i++)
             {
                 // Entries that are not BrxCurtainSystemData are skipped without counting.
                 if ((typeData.BuildingData.CurtainSystems.getAt(i) as BrxCurtainSystemData) is BrxCurtainSystemData brxCurtainSystemData)
                 {
-                    brxCurtainSystemData.getFieldValue(6, ref val);
+                    brxCurtainSystemData.getFieldValue(6, ref ignored);
                     // Items flagged by field 6, or with an Id of 3000000 or more, are never
                     // counted at project or level level.
-                    if (val || brxCurtainSystemData.Id >= 3000000)
+                    if (ignored || brxCurtainSystemData.Id >= 3000000)
                     {
                         continue;
                     }
@@ -86,27 +86,27 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    BrxCalculationSummarySubData brxCalculationSummarySubData2;
+                    BrxCalculationSummarySubData levelCategoryNode;
                     // The level category node is looked up by its display text, so each level
                     // holds one curtain system node however many items land on it.
-                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    if (summaryDataForLevel.Components.find(categoryName, ref ind))
                     {
-                        brxCalculationSummarySubData2 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                        levelCategoryNode = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
                     }
                     else
                     {
-                        brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(text, 1);
-                        summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
-                        brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                        summaryDataPtForLevel[14] = brxCalculationSummarySubData2;
-                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.kCurtain_Systems;
+                        levelCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+                        summaryDataForLevel.Components.add(levelCategoryNode);
+                        levelCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[14] = levelCategoryNode;
+                        levelCategoryNode.FilterCategory = EFilterCategory.kCurtain_Systems;
                     }
-                    if (brxCalculationSummarySubData2 != null)
+                    if (levelCategoryNode != null)
                     {
                         // Each item is added twice: once under its level and once under the
                         // project, so both trees hold the same counts and sums.
-                        _addCurtainSystemData(brxCalculationSummarySubData2, summaryDataForLevel, brxCurtainSystemData);
-                        _addCurtainSystemData(brxCalculationSummarySubData, parentNode, brxCurtainSystemData);
+                        _addCurtainSystemData(levelCategoryNode, summaryDataForLevel, brxCurtainSystemData);
+                        _addCurtainSystemData(projectCategoryNode, parentNode, brxCurtainSystemData);
                     }
                 }
             }
@@ -114,10 +114,10 @@ namespace Jalranix.BrxData
             // every item was skipped; the node and its pointer slot are then removed so empty
             // categories do not show. Level nodes created in the loop are only created after an
             // item passed the filters, so they are never left empty.
-            if(brxCalculationSummarySubData.Count <= 0)
+            if(projectCategoryNode.Count <= 0)
             {
                 summaryData.SummaryDataByProjectPt[14] = null;
-                parentNode.Components.remove(brxCalculationSummarySubData);
+                parentNode.Components.remove(projectCategoryNode);
                 return ResultStatus.kEmptyArray;
             }
             return ResultStatus.kOk;
@@ -218,7 +218,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainPanels);
+            string categoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainPanels);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
@@ -229,21 +229,21 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
-            parentNode.Components.add(brxCalculationSummarySubData);
-            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            BrxCalculationSummarySubData projectCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+            parentNode.Components.add(projectCategoryNode);
+            projectCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             // Slot 15 holds the project curtain panel node and is cleared at line 249 if nothing
             // is counted.
-            summaryData.SummaryDataByProjectPt[15] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kPanels;
+            summaryData.SummaryDataByProjectPt[15] = projectCategoryNode;
+            projectCategoryNode.FilterCategory = EFilterCategory.kPanels;
             int ind = 0;
-            bool val = false;
+            bool ignored = false;
             for (int i = 0; i < typeData.BuildingData.CurtainPanels.size(); i++)
             {
                 if ((typeData.BuildingData.CurtainPanels.getAt(i) as BrxCurtainPanelData) is BrxCurtainPanelData brxCurtainPanelData)
                 {
-                    brxCurtainPanelData.getFieldValue(10, ref val);
-                    if (val || brxCurtainPanelData.Id >= 3000000)
+                    brxCurtainPanelData.getFieldValue(10, ref ignored);
+                    if (ignored || brxCurtainPanelData.Id >= 3000000)
                     {
                         continue;
                     }
@@ -262,30 +262,30 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    BrxCalculationSummarySubData brxCalculationSummarySubData2;
-                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    BrxCalculationSummarySubData levelCategoryNode;
+                    if (summaryDataForLevel.Components.find(categoryName, ref ind))
                     {
-                        brxCalculationSummarySubData2 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                        levelCategoryNode = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
                     }
                     else
                     {
-                        brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(text, 1);
-                        summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
-                        brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                        summaryDataPtForLevel[15] = brxCalculationSummarySubData2;
-                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.kPanels;
+                        levelCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+                        summaryDataForLevel.Components.add(levelCategoryNode);
+                        levelCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[15] = levelCategoryNode;
+                        levelCategoryNode.FilterCategory = EFilterCategory.kPanels;
                     }
-                    if (brxCalculationSummarySubData2 != null)
+                    if (levelCategoryNode != null)
                     {
-                        _addCurtainPanelData(brxCalculationSummarySubData2, summaryDataForLevel, brxCurtainPanelData);
-                        _addCurtainPanelData(brxCalculationSummarySubData, parentNode, brxCurtainPanelData);
+                        _addCurtainPanelData(levelCategoryNode, summaryDataForLevel, brxCurtainPanelData);
+                        _addCurtainPanelData(projectCategoryNode, parentNode, brxCurtainPanelData);
                     }
                 }
             }
-            if(brxCalculationSummarySubData.Count <= 0)
+            if(projectCategoryNode.Count <= 0)
             {
                 summaryData.SummaryDataByProjectPt[15] = null;
-                parentNode.Components.remove(brxCalculationSummarySubData);
+                parentNode.Components.remove(projectCategoryNode);
                 return ResultStatus.kEmptyArray;
             }
             return ResultStatus.kOk;
@@ -445,7 +445,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainMullions);
+            string categoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainMullions);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
@@ -456,19 +456,19 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
-            parentNode.Components.add(brxCalculationSummarySubData);
-            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[16] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kMullions;
+            BrxCalculationSummarySubData projectCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+            parentNode.Components.add(projectCategoryNode);
+            projectCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[16] = projectCategoryNode;
+            projectCategoryNode.FilterCategory = EFilterCategory.kMullions;
             int ind = 0;
-            bool val = false;
+            bool ignored = false;
             for (int i = 0; i < typeData.BuildingData.CurtainMullions.size(); i++)
             {
                 if ((typeData.BuildingData.CurtainMullions.getAt(i) as BrxCurtainMullionData) is BrxCurtainMullionData brxCurtainMullionData)
                 {
-                    brxCurtainMullionData.getFieldValue(6, ref val);
-                    if (val || brxCurtainMullionData.Id >= 3000000)
+                    brxCurtainMullionData.getFieldValue(6, ref ignored);
+                    if (ignored || brxCurtainMullionData.Id >= 3000000)
                     {
                         continue;
                     }
@@ -487,30 +487,30 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    BrxCalculationSummarySubData brxCalculationSummarySubData2;
-                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    BrxCalculationSummarySubData levelCategoryNode;
+                    if (summaryDataForLevel.Components.find(categoryName, ref ind))
                     {
-                        brxCalculationSummarySubData2 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                        levelCategoryNode = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
                     }
                     else
                     {
-                        brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(text, 1);
-                        summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
-                        brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                        summaryDataPtForLevel[16] = brxCalculationSummarySubData2;
-                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.kMullions;
+                        levelCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+                        summaryDataForLevel.Components.add(levelCategoryNode);
+                        levelCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[16] = levelCategoryNode;
+                        levelCategoryNode.FilterCategory = EFilterCategory.kMullions;
                     }
-                    if (brxCalculationSummarySubData2 != null)
+                    if (levelCategoryNode != null)
                     {
-                        _addCurtainMullionData(brxCalculationSummarySubData2, summaryDataForLevel, brxCurtainMullionData);
-                        _addCurtainMullionData(brxCalculationSummarySubData, parentNode, brxCurtainMullionData);
+                        _addCurtainMullionData(levelCategoryNode, summaryDataForLevel, brxCurtainMullionData);
+                        _addCurtainMullionData(projectCategoryNode, parentNode, brxCurtainMullionData);
                     }
                 }
             }
-            if(brxCalculationSummarySubData.Count <= 0)
+            if(projectCategoryNode.Count <= 0)
             {
                 summaryData.SummaryDataByProjectPt[16] = null;
-                parentNode.Components.remove(brxCalculationSummarySubData);
+                parentNode.Components.remove(projectCategoryNode);
                 return ResultStatus.kEmptyArray;
             }
             return ResultStatus.kOk;
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryMultiElementParts);
+            string categoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryMultiElementParts);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
@@ -657,33 +657,33 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
-            parentNode.Components.add(brxCalculationSummarySubData);
-            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[20] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kMultiElments;
+            BrxCalculationSummarySubData projectCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+            parentNode.Components.add(projectCategoryNode);
+            projectCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[20] = projectCategoryNode;
+            projectCategoryNode.FilterCategory = EFilterCategory.kMultiElments;
             // Family and type nodes carry the same label, so their lookups at lines 650 and 666
             // find the right node only because each search runs in a different parent.
-            BrxCalculationSummarySubData brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
-            brxCalculationSummarySubData.Components.add(brxCalculationSummarySubData2);
-            brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kArea] = true;
-            brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-            BrxCalculationSummarySubData brxCalculationSummarySubData3 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 3);
-            brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData3);
-            brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kArea] = true;
-            brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+            BrxCalculationSummarySubData projectFamilyNode = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
+            projectCategoryNode.Components.add(projectFamilyNode);
+            projectFamilyNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            projectFamilyNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+            projectFamilyNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+            BrxCalculationSummarySubData projectTypeNode = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 3);
+            projectFamilyNode.Components.add(projectTypeNode);
+            projectTypeNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            projectTypeNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+            projectTypeNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
             int ind = 0;
-            bool val = false;
+            bool ignored = false;
             for (int i = 0; i < typeData.BuildingData.MultiElementParts.size(); i++)
             {
                 if ((typeData.BuildingData.MultiElementParts.getAt(i) as BrxMultiElementPartData) is BrxMultiElementPartData brxMultiElementPartData)
                 {
-                    brxMultiElementPartData.getFieldValue(8, ref val);
+                    brxMultiElementPartData.getFieldValue(8, ref ignored);
                     // Skipped items never reach _addMultiElemData, so the category count stays
                     // zero if all are skipped and the node is dropped below.
-                    if (val || brxMultiElementPartData.Id >= 3000000)
+                    if (ignored || brxMultiElementPartData.Id >= 3000000)
                     {
                         continue;
                     }
@@ -702,66 +702,66 @@ namespace Jalranix.BrxData
                     {
                         continue;
                     }
-                    BrxCalculationSummarySubData brxCalculationSummarySubData5;
-                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    BrxCalculationSummarySubData levelCategoryNode;
+                    if (summaryDataForLevel.Components.find(categoryName, ref ind))
                     {
-                        brxCalculationSummarySubData5 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                        levelCategoryNode = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
                     }
                     else
                     {
-                        brxCalculationSummarySubData5 = new BrxCalculationSummarySubData(text, 1);
-                        summaryDataForLevel.Components.add(brxCalculationSummarySubData5);
-                        brxCalculationSummarySubData5[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                        summaryDataPtForLevel[20] = brxCalculationSummarySubData5;
-                        brxCalculationSummarySubData5.FilterCategory = EFilterCategory.kMultiElments;
+                        levelCategoryNode = new BrxCalculationSummarySubData(categoryName, 1);
+                        summaryDataForLevel.Components.add(levelCategoryNode);
+                        levelCategoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[20] = levelCategoryNode;
+                        levelCategoryNode.FilterCategory = EFilterCategory.kMultiElments;
                     }
-                    if (brxCalculationSummarySubData5 != null)
+                    if (levelCategoryNode != null)
                     {
-                        BrxCalculationSummarySubData brxCalculationSummarySubData4;
-                        if (brxCalculationSummarySubData5.Components.find(resourceManager2.getString("ElementMultiElementPart"), ref ind))
+                        BrxCalculationSummarySubData levelFamilyNode;
+                        if (levelCategoryNode.Components.find(resourceManager2.getString("ElementMultiElementPart"), ref ind))
                         {
-                            brxCalculationSummarySubData4 = brxCalculationSummarySubData5.Components.getAt(ind) as BrxCalculationSummarySubData;
+                            levelFamilyNode = levelCategoryNode.Components.getAt(ind) as BrxCalculationSummarySubData;
                         }
                         else
                         {
-                            brxCalculationSummarySubData4 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
-                            brxCalculationSummarySubData5.Components.add(brxCalculationSummarySubData4);
-                            brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                            brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                            brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                            brxCalculationSummarySubData4.FilterCategory = EFilterCategory.kMultiElments;
+                            levelFamilyNode = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
+                            levelCategoryNode.Components.add(levelFamilyNode);
+                            levelFamilyNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                            levelFamilyNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                            levelFamilyNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                            levelFamilyNode.FilterCategory = EFilterCategory.kMultiElments;
                         }
-                        if (brxCalculationSummarySubData4 != null)
+                        if (levelFamilyNode != null)
                         {
-                            BrxCalculationSummarySubData brxCalculationSummarySubData6;
-                            if (brxCalculationSummarySubData4.Components.find(resourceManager2.getString("ElementMultiElementPart"), ref ind))
+                            BrxCalculationSummarySubData levelTypeNode;
+                            if (levelFamilyNode.Components.find(resourceManager2.getString("ElementMultiElementPart"), ref ind))
                             {
-                                brxCalculationSummarySubData6 = brxCalculationSummarySubData4.Components.getAt(ind) as BrxCalculationSummarySubData;
+                                levelTypeNode = levelFamilyNode.Components.getAt(ind) as BrxCalculationSummarySubData;
                             }
                             else
                             {
-                                brxCalculationSummarySubData6 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 3);
-                                brxCalculationSummarySubData4.Components.add(brxCalculationSummarySubData6);
-                                brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kArea] = true;
-                                brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                                brxCalculationSummarySubData6.FilterCategory = EFilterCategory.kMultiElments;
+                                levelTypeNode = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 3);
+                                levelFamilyNode.Components.add(levelTypeNode);
+                                levelTypeNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                                levelTypeNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                                levelTypeNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                                levelTypeNode.FilterCategory = EFilterCategory.kMultiElments;
                             }
-                            if (brxCalculationSummarySubData6 != null)
+                            if (levelTypeNode != null)
                             {
                                 // Both calls take the nodes explicitly, since the family and type
                                 // nodes are not found by item family or type here.
-                                _addMultiElemData(brxCalculationSummarySubData5, brxCalculationSummarySubData4, brxCalculationSummarySubData6, summaryDataForLevel, brxMultiElementPartData);
-                                _addMultiElemData(brxCalculationSummarySubData, brxCalculationSummarySubData2, brxCalculationSummarySubData3, parentNode, brxMultiElementPartData);
+                                _addMultiElemData(levelCategoryNode, levelFamilyNode, levelTypeNode, summaryDataForLevel, brxMultiElementPartData);
+                                _addMultiElemData(projectCategoryNode, projectFamilyNode, projectTypeNode, parentNode, brxMultiElementPartData);
                             }
                         }
                     }
                 }
             }
-            if (brxCalculationSummarySubData.Count <= 0)
+            if (projectCategoryNode.Count <= 0)
             {
                 summaryData.SummaryDataByProjectPt[20] = null;
-                parentNode.Components.remove(brxCalculationSummarySubData);
+                parentNode.Components.remove(projectCategoryNode);
                 return ResultStatus.kEmptyArray;
             }
             return ResultStatus.kOk;

@@ -243,14 +243,14 @@ namespace Jalranix.BrxDataManagers
                         }
 
                         pNewRoofData.setFieldValue(0, strRoofName);
-
+                        
                         pNewRoofData.setFieldValue(2, -2.0);
                         pNewRoofData.setFieldValue(3, -2.0);
                         
                         // Fields 2 and 3 were set to -2.0 just above as the marker values for an
                         // invalid roof.
                         pNewRoofData.setSharedStringLevelType(pRoofType, pRoofLevel, null, pCalculationTypeData.BuildingData);
-
+                        
                         pNewRoofData.ParentData = pCalculationTypeData.BuildingData;
 
                         // Marking the cache entry computed keeps later steps from treating this
@@ -699,7 +699,7 @@ namespace Jalranix.BrxDataManagers
 
                                 pNewRoofLayerData.setFieldValue(0, materialId);
                             }
-
+                            
                             pNewRoofLayerData.setFieldValue(5, false);
                             pNewRoofLayerData.setFieldValue(6, 2);
 

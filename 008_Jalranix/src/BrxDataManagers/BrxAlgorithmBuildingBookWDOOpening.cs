@@ -453,7 +453,7 @@ namespace Jalranix.BrxDataManagers
 			XYZ openingNormal = null;
 			BrxUtil.getOpeningBoundaryCurves(element, host, null, ref openingCurves, ref openingNormal);
 			double num = 0.0;
-            openingElemData.getFieldValue(12, ref num);
+			openingElemData.getFieldValue(12, ref num);
 			Transform translation = null;
 			if (num > 1E-07 && openingNormal != null)
 			{

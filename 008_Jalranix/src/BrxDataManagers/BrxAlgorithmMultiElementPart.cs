@@ -156,7 +156,7 @@ namespace Jalranix.BrxDataManagers
 						// The label is one-based: the third entry is the resource string followed
 						// by 3.
 						string text = string.Format("{0}{1}", resourceManager.getString("ElementMultiElementPart"), i + 1);
-                        multiElementPartData.setFieldValue(0, text);
+						multiElementPartData.setFieldValue(0, text);
 						Material material = null;
 						BrxUtil.getElementMaterial(part, false, false, ref material);
 						Parameter parameter = part.get_Parameter(PartAreaParameter);
@@ -192,38 +192,38 @@ namespace Jalranix.BrxDataManagers
 						}
 						multiElementPartData.setGeometry(solid, false);
 						multiElementPartData.setGeometry(solid, true);
-                        multiElementPartData.setFieldValue(2, num3);
-                        multiElementPartData.setFieldValue(3, num4);
+						multiElementPartData.setFieldValue(2, num3);
+						multiElementPartData.setFieldValue(3, num4);
 						BrxQuantityElementBaseData.getElementMaterial(part, false, ref material);
 						if (material != null)
 						{
-                            multiElementPartData.setFieldValue(1, material.Id);
+							multiElementPartData.setFieldValue(1, material.Id);
 						}
 						if (flag)
 						{
-                            multiElementPartData.setFieldValue(4, num2);
+							multiElementPartData.setFieldValue(4, num2);
 						}
 						if (flag2)
 						{
-                            multiElementPartData.setFieldValue(5, num);
+							multiElementPartData.setFieldValue(5, num);
 						}
 						Parameter parameter3 = part.get_Parameter(PartPerimeterParameter);
 						if (parameter3 != null && parameter3.HasValue)
 						{
-                            multiElementPartData.setFieldValue(6, parameter3.AsDouble());
+							multiElementPartData.setFieldValue(6, parameter3.AsDouble());
 						}
 						multiElementPartData.setQuantityId(part, true);
 						BrxUtil.getMultiPartStrings(part, ref structureText, ref functionText, ref designCodeText, ref commentText);
-                        multiElementPartData.setFieldValue(9, structureText);
-                        multiElementPartData.setFieldValue(10, functionText);
-                        multiElementPartData.setFieldValue(11, designCodeText);
+						multiElementPartData.setFieldValue(9, structureText);
+						multiElementPartData.setFieldValue(10, functionText);
+						multiElementPartData.setFieldValue(11, designCodeText);
 						// An empty or null comment becomes the shared "no comment" string.
 						if (commentText == null || commentText == "")
 						{
 							BrxUiCmnStringResources.instance();
 							commentText = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kNoComment);
 						}
-                        multiElementPartData.setFieldValue(13, commentText);
+						multiElementPartData.setFieldValue(13, commentText);
 						Level level = null;
 						BrxUtil.getLevel(part, ref level);
 						multiElementPartData.setSharedStringLevel(part, level, currentCalculationType.BuildingData);
@@ -238,8 +238,8 @@ namespace Jalranix.BrxDataManagers
 							// in field 12.
 							value = resourceManager2.getString("Str_Non_Associated_Level");
 						}
-                        multiElementPartData.setFieldValue(12, value);
-                        multiElementPartData.ParentData = currentCalculationType.BuildingData;
+						multiElementPartData.setFieldValue(12, value);
+						multiElementPartData.ParentData = currentCalculationType.BuildingData;
 						currentCalculationType.BuildingData.addQuantityData(EElementCategory.kMultiElementParts, multiElementPartData);
 					}
 				}

@@ -83,7 +83,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					brxRailingData.ElementCount = elementGeometryInstanceCountFirstDepthLevel;
 				}
-                brxRailingData.setFieldValue(7, brxRailingData.ElementCount);
+				brxRailingData.setFieldValue(7, brxRailingData.ElementCount);
 				// Family instances and other railing elements are filled by separate helpers;
 				// computeRailingProperties gets null for elements that are not Railing.
 				if (element is FamilyInstance familyInstance)

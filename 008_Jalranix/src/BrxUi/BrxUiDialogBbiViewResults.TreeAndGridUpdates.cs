@@ -179,7 +179,7 @@ namespace Jalranix.BrxUi
 			mBtnGoToElement.Enabled = enabled;
 			mBtnGoToHost.Enabled = goToHostEnabled;
 			updateContextMenuItems();
-            mGridBbi.setTopLeftHeaderCellButtonEnabled(hasData);
+			mGridBbi.setTopLeftHeaderCellButtonEnabled(hasData);
 			BrxPropertyArrayArray propertyArrayArray = mGridBbi.getPropertyArrayArray();
 			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (resourceManager != null)
@@ -267,12 +267,12 @@ namespace Jalranix.BrxUi
 			}
 			bool isSubLevel = mGridBbi.Level >= 1;
 			bool canCreateVariable = hasData && mCurrentFilterCategory != EFilterCategory.kFoundationSlabLayers;
-            mGridBbi.enableMenuItem(MenuItems.kCalculateQuantity, isSubLevel);
-            mGridBbi.enableMenuItem(MenuItems.kRecalculateQuantity, isSubLevel);
-            mGridBbi.enableMenuItem(MenuItems.kResetAllOverrides, hasData);
-            mGridBbi.enableMenuItem(MenuItems.kSetConstantValue, isSubLevel);
-            mGridBbi.enableMenuItem(MenuItems.kCreateVariable, canCreateVariable);
-            mGridBbi.enableMenuItem(MenuItems.kInvalid, hasData);
+			mGridBbi.enableMenuItem(MenuItems.kCalculateQuantity, isSubLevel);
+			mGridBbi.enableMenuItem(MenuItems.kRecalculateQuantity, isSubLevel);
+			mGridBbi.enableMenuItem(MenuItems.kResetAllOverrides, hasData);
+			mGridBbi.enableMenuItem(MenuItems.kSetConstantValue, isSubLevel);
+			mGridBbi.enableMenuItem(MenuItems.kCreateVariable, canCreateVariable);
+			mGridBbi.enableMenuItem(MenuItems.kInvalid, hasData);
 		}
 
 		protected ResultStatus saveBackupQntData()
@@ -715,9 +715,9 @@ namespace Jalranix.BrxUi
 				return;
 			}
 			BrxDataGridViewState state = getGrdState(mCurrentFilterCategory);
-            // The rows' edits go to the data of their kind, as the subareas dialog's go to its
-            // kind's prototype: here the first row's data, which also makes the columns.
-            mGridBbi.getPropertyArrayArray().WorkWithData = dataArray.getAt(0) as BrxIDataProperties;
+			// The rows' edits go to the data of their kind, as the subareas dialog's go to its
+			// kind's prototype: here the first row's data, which also makes the columns.
+			mGridBbi.getPropertyArrayArray().WorkWithData = dataArray.getAt(0) as BrxIDataProperties;
 			mGridBbi.DefaultColWidths = BrxBuildingbookFilterCategoryEnumHandleData.getGridDefaultSize(mCurrentFilterCategory);
 			mGridBbi.init(state.mColWidths.Count > 0 ? state : null);
 			mGridBbi.init(dataArray);

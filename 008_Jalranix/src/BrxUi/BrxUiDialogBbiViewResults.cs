@@ -326,7 +326,7 @@ namespace Jalranix.BrxUi
 			brxDataGridViewState = getGrdState(mCurrentFilterCategory);
 			if (brxDataGridViewState != null)
 			{
-                mGridBbi.getDataGridViewState(ref brxDataGridViewState);
+				mGridBbi.getDataGridViewState(ref brxDataGridViewState);
 			}
 			BrxPropertyFilterSet brxPropertyFilterSet = null;
 			EFilterCategory eFilterCategory = mCurrentFilterCategory;
