@@ -68,7 +68,7 @@ namespace Jalranix.BrxData
                     data.getFieldValue((int)BrxCeilingData.EFields.kIsAComponent, ref isComponent);
 
                     //fields tagged as "isAComponent" should be ignored (walls and floors created automatically through Interior Fields)
-                    if (!isComponent && data.Id < 3000000)
+                    if (!isComponent && data.Id < (int)ReservedId.kFirstViewportFormsId)
                     {
                         string strLevel = data.getLevel();
                         if (string.IsNullOrEmpty(strLevel))
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
                     data.getFieldValue((int)BrxRoofData.EFields.kIsAComponent, ref isComponent);
 
                     //fields tagged as "isAComponent" should be ignored (walls and floors created automatically through Interior Fields)
-                    if (!isComponent && data.Id < 3000000)
+                    if (!isComponent && data.Id < (int)ReservedId.kFirstViewportFormsId)
                     {
                         string strLevel = data.getLevel();
                         if (string.IsNullOrEmpty(strLevel))
@@ -582,7 +582,7 @@ namespace Jalranix.BrxData
                     // value into it.
                     data.getFieldValue((int)BrxGlazingRoofData.EFields.kIsAComponent, ref isComponent);
                     //fields tagged as "isAComponent" should be ignored (walls and floors created automatically through Interior Fields)
-                    if (!isComponent && data.Id < 3000000)
+                    if (!isComponent && data.Id < (int)ReservedId.kFirstViewportFormsId)
                     {
                         string strLevel = data.getLevel();
                         if (string.IsNullOrEmpty(strLevel))

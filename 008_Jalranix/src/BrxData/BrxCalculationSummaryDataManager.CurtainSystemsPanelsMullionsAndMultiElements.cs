@@ -63,7 +63,7 @@ namespace Jalranix.BrxData
                     brxCurtainSystemData.getFieldValue(6, ref ignored);
                     // Items flagged by field 6, or with an Id of 3000000 or more, are never
                     // counted at project or level level.
-                    if (ignored || brxCurtainSystemData.Id >= 3000000)
+                    if (ignored || brxCurtainSystemData.Id >= (int)ReservedId.kFirstViewportFormsId)
                     {
                         continue;
                     }
@@ -243,7 +243,7 @@ namespace Jalranix.BrxData
                 if ((typeData.BuildingData.CurtainPanels.getAt(i) as BrxCurtainPanelData) is BrxCurtainPanelData brxCurtainPanelData)
                 {
                     brxCurtainPanelData.getFieldValue(10, ref ignored);
-                    if (ignored || brxCurtainPanelData.Id >= 3000000)
+                    if (ignored || brxCurtainPanelData.Id >= (int)ReservedId.kFirstViewportFormsId)
                     {
                         continue;
                     }
@@ -468,7 +468,7 @@ namespace Jalranix.BrxData
                 if ((typeData.BuildingData.CurtainMullions.getAt(i) as BrxCurtainMullionData) is BrxCurtainMullionData brxCurtainMullionData)
                 {
                     brxCurtainMullionData.getFieldValue(6, ref ignored);
-                    if (ignored || brxCurtainMullionData.Id >= 3000000)
+                    if (ignored || brxCurtainMullionData.Id >= (int)ReservedId.kFirstViewportFormsId)
                     {
                         continue;
                     }
@@ -683,7 +683,7 @@ namespace Jalranix.BrxData
                     brxMultiElementPartData.getFieldValue(8, ref ignored);
                     // Skipped items never reach _addMultiElemData, so the category count stays
                     // zero if all are skipped and the node is dropped below.
-                    if (ignored || brxMultiElementPartData.Id >= 3000000)
+                    if (ignored || brxMultiElementPartData.Id >= (int)ReservedId.kFirstViewportFormsId)
                     {
                         continue;
                     }

@@ -70,7 +70,7 @@ namespace Jalranix.BrxData
                 // Items flagged as removed, and items whose Id is 3000000 or higher, are left out
                 // of every count and total. The same threshold is used for curtain walls, windows,
                 // doors and openings.
-                if (isRemoved || data.Id >= 3000000)
+                if (isRemoved || data.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -241,7 +241,7 @@ namespace Jalranix.BrxData
                 }
                 bool isRemoved = false;
                 windowData.getFieldValue(9, ref isRemoved);
-                if (isRemoved || windowData.Id >= 3000000)
+                if (isRemoved || windowData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
                 }
                 bool isRemoved = false;
                 doorData.getFieldValue(9, ref isRemoved);
-                if (isRemoved || doorData.Id >= 3000000)
+                if (isRemoved || doorData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -687,7 +687,7 @@ namespace Jalranix.BrxData
                 }
                 bool isRemoved = false;
                 openingData.getFieldValue(9, ref isRemoved);
-                if (isRemoved || openingData.Id >= 3000000)
+                if (isRemoved || openingData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }

@@ -122,7 +122,7 @@ namespace Jalranix.BrxData
                 }
 
                 // Floors with an Id of 3000000 or more are skipped as well.
-                if (floorData.Id >= 3000000) {
+                if (floorData.Id >= (int)ReservedId.kFirstViewportFormsId) {
                     continue;
                 }
 
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                if (structuralFramingData.Id >= 3000000) {
+                if (structuralFramingData.Id >= (int)ReservedId.kFirstViewportFormsId) {
                     continue;
                 }
 
@@ -998,7 +998,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                if (beamSystemData.Id >= 3000000) {
+                if (beamSystemData.Id >= (int)ReservedId.kFirstViewportFormsId) {
                     continue;
                 }
 

@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
                     continue;
 
                 // Slabs whose Id is at or above this value are left out of both trees.
-                if (slabData.Id >= 3000000)
+                if (slabData.Id >= (int)ReservedId.kFirstViewportFormsId)
                     continue;
                 
                 string strFoundaitonLevelgLevel = slabData.getLevel();
@@ -508,7 +508,7 @@ namespace Jalranix.BrxData
                     continue;
 
                 // Items whose Id is at or above this value are left out, the same as for slabs.
-                if (isolatedFoundationData.Id >= 3000000)
+                if (isolatedFoundationData.Id >= (int)ReservedId.kFirstViewportFormsId)
                     continue;
 
                 

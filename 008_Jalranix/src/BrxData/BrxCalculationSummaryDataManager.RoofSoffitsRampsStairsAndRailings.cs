@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
 
                 // Elements whose Id is 3000000 or above are left out of every total, both per
                 // level and per project. The same cut-off is used for ramps, stairs and railings.
-                if (rooffSoffitData.Id >= 3000000)
+                if (rooffSoffitData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -428,7 +428,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                if (rampData.Id >= 3000000)
+                if (rampData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -721,7 +721,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                if (stairData.Id >= 3000000)
+                if (stairData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -999,7 +999,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                if (railingData.Id >= 3000000)
+                if (railingData.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }

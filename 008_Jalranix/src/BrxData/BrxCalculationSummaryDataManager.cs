@@ -350,7 +350,7 @@ namespace Jalranix.BrxData
 
                 // Elements with an Id of 3000000 or more are skipped; the same cutoff is used for
                 // stacked walls.
-                if (wallElement.Id >= 3000000)
+                if (wallElement.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                if (wallElement.Id >= 3000000)
+                if (wallElement.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     continue;
                 }

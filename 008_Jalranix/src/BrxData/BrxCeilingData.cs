@@ -801,7 +801,7 @@ namespace Jalranix.BrxData
         bool bSum = false;
         // Ids of 3000000 or more make bSum true, so these records are summed even when they have
         // no layers.
-        if (Id >= 3000000) // not a BIM element? => sum it as good as possible
+        if (Id >= (int)ReservedId.kFirstViewportFormsId) // not a BIM element? => sum it as good as possible
           bSum = true;
         for (i = 0; i < nSize; i++)
         {

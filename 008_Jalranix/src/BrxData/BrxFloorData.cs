@@ -456,7 +456,7 @@ namespace Jalranix.BrxData
 
         // When Id is 3000000 or above and the floor has no layers, the stored surface is left as
         // it is instead of being reset to zero.
-        if (Id >= 3000000)
+        if (Id >= (int)ReservedId.kFirstViewportFormsId)
           bHasAreaChange = true;
 
         // Gross area is the largest surface among the non-ignored layers, not their sum, because

@@ -482,7 +482,7 @@ namespace Jalranix.BrxData
 
                     // Slabs whose Id is 3000000 or above are handled as unstructured slabs, so
                     // their surface is not overwritten when they have no layers.
-                    if (this.Id >= 3000000)
+                    if (this.Id >= (int)ReservedId.kFirstViewportFormsId)
                         isUnstruckedSlab = true;
 
                     // Layers flagged as ignored add nothing. Surface takes the largest layer

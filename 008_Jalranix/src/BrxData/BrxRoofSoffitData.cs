@@ -579,7 +579,7 @@ namespace Jalranix.BrxData
 
                 // Ids of 3000000 and above mark data whose surface must not be reset to zero when
                 // the layer list is empty, as checked below.
-                if (base.Id >= 3000000)
+                if (base.Id >= (int)ReservedId.kFirstViewportFormsId)
                 {
                     flag = true;
                 }

@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
 
 						// Ids at or above 3000000 count as hosted. A hosted wall with no layers
 						// keeps the area it already holds instead of being reset to zero.
-						bool bHosted = (Id >= 3000000);
+						bool bHosted = (Id >= (int)ReservedId.kFirstViewportFormsId);
 
 						// Starts as true and is only overwritten when the layer reports its ignore
 						// flag, so the flag a layer yields decides whether it is summed.

@@ -169,7 +169,7 @@ namespace Jalranix.BrxDataManagers
 						// Invalid entries get an id offset of 3000000 added to the next data id,
 						// so they fall in a range apart from valid entries. An id of 42 becomes
 						// 3000042.
-						invalidData.Id = invalidData.Id + 3000000;
+						invalidData.Id = invalidData.Id + (int)ReservedId.kFirstViewportFormsId;
 						Element invalidElement = invalidData.ElementId.getElement();
 						// In-place and type-based ceilings keep separate running indexes, so each
 						// naming scheme numbers its own elements from 1 upward across the whole

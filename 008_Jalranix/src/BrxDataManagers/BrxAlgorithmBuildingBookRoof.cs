@@ -219,7 +219,7 @@ namespace Jalranix.BrxDataManagers
                             // Placeholder ids are offset by 3000000 from NextDataID, e.g.
                             // NextDataID 42 gives 3000042, keeping them apart from the ids of
                             // computed roofs.
-                            pNewRoofData.Id += 3000000;
+                            pNewRoofData.Id += (int)ReservedId.kFirstViewportFormsId;
                         }
 
                         {

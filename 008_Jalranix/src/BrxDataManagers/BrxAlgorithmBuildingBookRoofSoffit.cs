@@ -181,7 +181,7 @@ namespace Jalranix.BrxDataManagers
 						brxRoofSoffitData.ElementTypeId.setElement(element.GetTypeId());
 						// The id is NextDataID plus 3000000. For example, 42 becomes 3000042,
 						// which keeps these records apart from the ids used for measured records.
-						brxRoofSoffitData.Id = currentCalculationType.BuildingData.NextDataID + 3000000;
+						brxRoofSoffitData.Id = currentCalculationType.BuildingData.NextDataID + (int)ReservedId.kFirstViewportFormsId;
 						Element invalidElement = brxRoofSoffitData.ElementId.getElement();
 						if (brxCacheFloorData.IsInPlace)
 						{

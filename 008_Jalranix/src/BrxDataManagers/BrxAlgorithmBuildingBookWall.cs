@@ -156,7 +156,7 @@ namespace Jalranix.BrxDataManagers
 												brxWallData.ElementId.setElement(elementId);
 												brxWallData.ElementTypeId.setElement(element.GetTypeId());
 												brxWallData.Id = currentCalculationType.BuildingData.NextDataID;
-												brxWallData.Id += 3000000;
+												brxWallData.Id += (int)ReservedId.kFirstViewportFormsId;
 												Element element2 = brxWallData.ElementId.getElement();
 												ElementType elementType = BrxUtil.getElementType(element2);
 												bool isInPlace = brxCacheWallData.IsInPlace;

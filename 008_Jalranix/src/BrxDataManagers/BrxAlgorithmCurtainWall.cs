@@ -220,7 +220,7 @@ namespace Jalranix.BrxDataManagers {
 										// apart from regular data Ids. Its four measures are
 										// zeroed, and it is counted in InvalidElements[1]. It is
 										// still added to the building data.
-										curtainWallData.Id = curtainWallData.Id + 3000000;
+										curtainWallData.Id = curtainWallData.Id + (int)ReservedId.kFirstViewportFormsId;
 										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kLength, 0.0);
 										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 0.0);
 										curtainWallData.setFieldValue((int)BrxCurtainWallData.EFields.kWidth, 0.0);

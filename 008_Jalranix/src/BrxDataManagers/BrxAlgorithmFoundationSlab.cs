@@ -178,7 +178,7 @@ namespace Jalranix.BrxDataManagers
 							// Placeholder records for invalid slabs without material data are
 							// offset by 3000000 from the next data id, keeping them apart from ids
 							// of normally computed records.
-							brxFoundationSlabData.Id += 3000000;
+							brxFoundationSlabData.Id += (int)ReservedId.kFirstViewportFormsId;
 							Element element2 = brxFoundationSlabData.ElementId.getElement();
 							if (brxCacheFloorData.IsInPlace)
 							{

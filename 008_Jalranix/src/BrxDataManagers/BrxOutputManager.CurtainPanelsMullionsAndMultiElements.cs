@@ -42,7 +42,7 @@ namespace Jalranix.BrxDataManagers
             {
                 // Only panels whose Id is below 3000000 are counted. Entries of other kinds, and
                 // panels at or above that Id, are skipped silently.
-                if (typeData.BuildingData.CurtainPanels.getAt(index1) is BrxCurtainPanelData curtainPanelData && curtainPanelData.Id < 3000000)
+                if (typeData.BuildingData.CurtainPanels.getAt(index1) is BrxCurtainPanelData curtainPanelData && curtainPanelData.Id < (int)ReservedId.kFirstViewportFormsId)
                 {
                     bool rampValue1 = false;
                     // Field 10 is read as a flag. A true value excludes the panel from every
@@ -311,7 +311,7 @@ namespace Jalranix.BrxDataManagers
                     // Field 6 is an exclusion flag. Excluded mullions, and mullions with an Id of
                     // 3000000 or more, contribute nothing.
                     resultStatus = curtainMullionData.getFieldValue(6, ref rampValue1);
-                    if (!rampValue1 && curtainMullionData.Id < 3000000)
+                    if (!rampValue1 && curtainMullionData.Id < (int)ReservedId.kFirstViewportFormsId)
                     {
                         string level = curtainMullionData.getLevel();
                         string type = curtainMullionData.getType();

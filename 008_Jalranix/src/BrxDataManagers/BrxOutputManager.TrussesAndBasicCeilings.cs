@@ -470,7 +470,7 @@ namespace Jalranix.BrxDataManagers
             {
                 elemData = typeData.BuildingData.CeilingsBasic.getAt(i) as BrxBasicCeilingData;
                 // Only ceilings with an Id below 3000000 and with field 6 not set are grouped.
-                if (elemData != null && elemData.Id < 3000000)
+                if (elemData != null && elemData.Id < (int)ReservedId.kFirstViewportFormsId)
                 {
                     status = elemData.getFieldValue(6, ref isFound);
                     if (!isFound)
