@@ -67,8 +67,8 @@ namespace Jalranix.BrxDataManagers
 			brxIntArray = null;
 			text = null;
 			cs = null;
-			int num = 0;
-			int num2 = 0;
+			int nameIndex = 0;
+			int inPlaceNameIndex = 0;
 			if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
 			{
 				return ResultStatus.kInvalidData;
@@ -110,10 +110,10 @@ namespace Jalranix.BrxDataManagers
 				{
 					continue;
 				}
-				string text2 = "compute floor=";
-				text2 += " ElementId = ";
-				text2 += elementIdAt.ToString();
-				using (BrxLogWriter brxLogWriter = new BrxLogWriter(text2))
+				string logMessage = "compute floor=";
+				logMessage += " ElementId = ";
+				logMessage += elementIdAt.ToString();
+				using (BrxLogWriter brxLogWriter = new BrxLogWriter(logMessage))
 				{
 					Element element = foundationSlabIds.getElementAt(i);
 					if (element == null)
@@ -134,8 +134,8 @@ namespace Jalranix.BrxDataManagers
 					}
 					if (brxCacheFloorData.IsValid && !brxCacheFloorData.IsVoidInPlace && BrxSolid.isValid(brxCacheFloorData.Solid) && floor != null && floor.FloorType != null && floor.FloorType.GetCompoundStructure() != null && floor.FloorType.GetCompoundStructure().LayerCount == 1)
 					{
-						double num3 = 0.0;
-						double num4 = 0.0;
+						double topFacesArea = 0.0;
+						double hostArea = 0.0;
 						using (FaceArray faceArray = new FaceArray())
 						{
 							brxCacheFloorData.Solid.getFacesOnTopOfCurve(null, null, true, false, faceArray);
@@ -143,30 +143,30 @@ namespace Jalranix.BrxDataManagers
 							{
 								if (face != null)
 								{
-									num3 = face.Area + num3;
+									topFacesArea = face.Area + topFacesArea;
 								}
 							}
 							Parameter parameter = floor.get_Parameter(BuiltInParameter.HOST_AREA_COMPUTED);
 							if (parameter != null)
 							{
-								num4 = parameter.AsDouble();
+								hostArea = parameter.AsDouble();
 							}
 							// A single-layer slab whose top faces cover less than 90% of the
 							// computed host area is treated as invalid, for example 8.5 of 10.0
 							// square feet; both areas must exceed 1E-05 so a missing face or
 							// parameter never triggers this.
-							if (num3 > 1E-05 && num4 > 1E-05 && num3 < num4 * 0.9)
+							if (topFacesArea > 1E-05 && hostArea > 1E-05 && topFacesArea < hostArea * 0.9)
 							{
 								brxCacheFloorData.IsValid = false;
 							}
 						}
 					}
-					bool flag = brxCacheFloorData.isAllPartsExcluded();
+					bool allPartsExcluded = brxCacheFloorData.isAllPartsExcluded();
 					if (!brxCacheFloorData.IsValid && !brxCacheFloorData.IsVoidInPlace)
 					{
 						if (hasMaterialData(brxCacheFloorData))
 						{
-							computeInvalidSlab(brxCacheFloorData, currentCalculationType.BuildingData, ref num);
+							computeInvalidSlab(brxCacheFloorData, currentCalculationType.BuildingData, ref nameIndex);
 							continue;
 						}
 						BrxFoundationSlabData brxFoundationSlabData = BrxFoundationSlabData.createInstance();
@@ -179,23 +179,23 @@ namespace Jalranix.BrxDataManagers
 							// offset by 3000000 from the next data id, keeping them apart from ids
 							// of normally computed records.
 							brxFoundationSlabData.Id += (int)ReservedId.kFirstViewportFormsId;
-							Element element2 = brxFoundationSlabData.ElementId.getElement();
+							Element invalidSlabElement = brxFoundationSlabData.ElementId.getElement();
 							if (brxCacheFloorData.IsInPlace)
 							{
-								num2++;
+								inPlaceNameIndex++;
 								text = string.Empty;
-								BrxBuildingBookManager.instance().formatElementName(element2, num2, ref text);
+								BrxBuildingBookManager.instance().formatElementName(invalidSlabElement, inPlaceNameIndex, ref text);
 							}
 							else
 							{
-								num++;
-								text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element2, EElementCategory.kFloors, true, num);
+								nameIndex++;
+								text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(invalidSlabElement, EElementCategory.kFloors, true, nameIndex);
 							}
 							brxFoundationSlabData.setFieldValue(0, text);
 							// Field 2 is set to -2.0 on placeholder records, which have no layers
 							// or subareas.
 							brxFoundationSlabData.setFieldValue(2, -2.0);
-							brxFoundationSlabData.setSharedStringLevelType(element2, levelP, null, currentCalculationType.BuildingData);
+							brxFoundationSlabData.setSharedStringLevelType(invalidSlabElement, levelP, null, currentCalculationType.BuildingData);
 							brxFoundationSlabData.ParentData = currentCalculationType.BuildingData;
 							brxCacheFloorData.Computed = true;
 							currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFoundationSlabs, brxFoundationSlabData);
@@ -207,53 +207,53 @@ namespace Jalranix.BrxDataManagers
 					}
 					// A slab split into parts whose parts are all excluded produces no record at
 					// all, unless it is an in-place void.
-					if (brxCacheFloorData.OriginalWithParts && flag && !brxCacheFloorData.IsVoidInPlace)
+					if (brxCacheFloorData.OriginalWithParts && allPartsExcluded && !brxCacheFloorData.IsVoidInPlace)
 					{
 						continue;
 					}
-					BrxFoundationSlabData brxFoundationSlabData2 = BrxFoundationSlabData.createInstance();
-					if (brxFoundationSlabData2 == null)
+					BrxFoundationSlabData foundationSlabData = BrxFoundationSlabData.createInstance();
+					if (foundationSlabData == null)
 					{
 						continue;
 					}
-					brxFoundationSlabData2.ElementId.setElement(elementIdAt);
-					brxFoundationSlabData2.ElementTypeId.setElement(element.GetTypeId());
-					brxFoundationSlabData2.Id = currentCalculationType.BuildingData.NextDataID;
-					Element element3 = brxFoundationSlabData2.ElementId.getElement();
+					foundationSlabData.ElementId.setElement(elementIdAt);
+					foundationSlabData.ElementTypeId.setElement(element.GetTypeId());
+					foundationSlabData.Id = currentCalculationType.BuildingData.NextDataID;
+					Element slabElement = foundationSlabData.ElementId.getElement();
 					if (brxCacheFloorData.IsInPlace)
 					{
-						num2++;
+						inPlaceNameIndex++;
 						text = string.Empty;
-						BrxBuildingBookManager.instance().formatElementName(element3, num2, ref text);
+						BrxBuildingBookManager.instance().formatElementName(slabElement, inPlaceNameIndex, ref text);
 					}
 					else
 					{
-						num++;
-						text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element3, EElementCategory.kFoundationSlabs, false, num);
+						nameIndex++;
+						text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(slabElement, EElementCategory.kFoundationSlabs, false, nameIndex);
 					}
-					brxFoundationSlabData2.setFieldValue(0, text);
+					foundationSlabData.setFieldValue(0, text);
 					levelP = null;
-					BrxUtil.getLevel(element3, ref levelP);
-					brxFoundationSlabData2.setSharedStringLevelType(element3, levelP, null, currentCalculationType.BuildingData, ref cs);
-					brxFoundationSlabData2.setQuantityId(element3, true);
-					brxFoundationSlabData2.getFieldValue(7, ref brxIntArray);
+					BrxUtil.getLevel(slabElement, ref levelP);
+					foundationSlabData.setSharedStringLevelType(slabElement, levelP, null, currentCalculationType.BuildingData, ref cs);
+					foundationSlabData.setQuantityId(slabElement, true);
+					foundationSlabData.getFieldValue(7, ref brxIntArray);
 					// The flag is read before it is set, so the layer loop sees whether membrane
 					// parts were already added on an earlier pass; the first pass sees false and
 					// adds them, later passes see true and skip them.
-					bool flag2 = brxCacheFloorData.MembraneLayerSet;
-					if (!flag2)
+					bool membraneLayerAlreadySet = brxCacheFloorData.MembraneLayerSet;
+					if (!membraneLayerAlreadySet)
 					{
 						brxCacheFloorData.MembraneLayerSet = true;
 					}
 					int j = 0;
-					for (int num5 = brxCacheFloorData.Layers.Count; j < num5; j++)
+					for (int layerCount = brxCacheFloorData.Layers.Count; j < layerCount; j++)
 					{
-						computeSlabLayer(element3, brxFoundationSlabData2, brxCacheFloorData, brxIntArray, cs, flag2, j, currentCalculationType);
+						computeSlabLayer(slabElement, foundationSlabData, brxCacheFloorData, brxIntArray, cs, membraneLayerAlreadySet, j, currentCalculationType);
 					}
-					brxFoundationSlabData2.ParentData = currentCalculationType.BuildingData;
-					brxFoundationSlabData2.process(ProcessType.kAll, null);
+					foundationSlabData.ParentData = currentCalculationType.BuildingData;
+					foundationSlabData.process(ProcessType.kAll, null);
 					brxCacheFloorData.Computed = true;
-					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFoundationSlabs, brxFoundationSlabData2);
+					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFoundationSlabs, foundationSlabData);
 				}
 			}
 			ResultStatus result;
@@ -309,11 +309,11 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus groupSubarea(BrxFoundationSlabLayerSubareaData slabLayerSubareaData, BrxQuantityDataArray quantityDataArray)
 		{
-			string text = null;
-			string arg = null;
-			BrxIntArray brxIntArray = null;
-			BrxIntArray brxIntArray2 = null;
-			string text2 = null;
+			string familyName = null;
+			string otherFamilyName = null;
+			BrxIntArray ids = null;
+			BrxIntArray otherIds = null;
+			string subareaName = null;
 			// Only the first element id of each subarea is compared; the element must exist or
 			// nothing is grouped or added.
 			Element element = slabLayerSubareaData.ElementIds.getElementAt(0);
@@ -321,59 +321,59 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kInvalidData;
 			}
-			text = null;
-			BrxUiUtil.getElementFamilyName(element, ref text);
+			familyName = null;
+			BrxUiUtil.getElementFamilyName(element, ref familyName);
 			int i = 0;
 			for (int size = quantityDataArray.size(); i < size; i++)
 			{
 				BrxFoundationSlabLayerSubareaData brxFoundationSlabLayerSubareaData = quantityDataArray.getAt(i) as BrxFoundationSlabLayerSubareaData;
 				if (brxFoundationSlabLayerSubareaData != null)
 				{
-					Element element2 = brxFoundationSlabLayerSubareaData.ElementIds.getElementAt(0);
-					if (element2 != null && element.Category.Id.IntegerValue == element2.Category.Id.IntegerValue)
+					Element otherElement = brxFoundationSlabLayerSubareaData.ElementIds.getElementAt(0);
+					if (otherElement != null && element.Category.Id.IntegerValue == otherElement.Category.Id.IntegerValue)
 					{
-						arg = null;
-						BrxUiUtil.getElementFamilyName(element2, ref arg);
-						if (string.Compare(text, arg) == 0 && string.Compare(element.Name, element2.Name) == 0)
+						otherFamilyName = null;
+						BrxUiUtil.getElementFamilyName(otherElement, ref otherFamilyName);
+						if (string.Compare(familyName, otherFamilyName) == 0 && string.Compare(element.Name, otherElement.Name) == 0)
 						{
-							double value = 0.0;
-							double value2 = 0.0;
-							slabLayerSubareaData.getFieldValue(3, ref value);
-							brxFoundationSlabLayerSubareaData.getFieldValue(3, ref value2);
-							if (Math.Abs(value - value2) <= 1E-05)
+							double fieldValue = 0.0;
+							double otherFieldValue = 0.0;
+							slabLayerSubareaData.getFieldValue(3, ref fieldValue);
+							brxFoundationSlabLayerSubareaData.getFieldValue(3, ref otherFieldValue);
+							if (Math.Abs(fieldValue - otherFieldValue) <= 1E-05)
 							{
-								slabLayerSubareaData.getFieldValue(4, ref value);
-								brxFoundationSlabLayerSubareaData.getFieldValue(4, ref value2);
-								if (Math.Abs(value - value2) <= 1E-05)
+								slabLayerSubareaData.getFieldValue(4, ref fieldValue);
+								brxFoundationSlabLayerSubareaData.getFieldValue(4, ref otherFieldValue);
+								if (Math.Abs(fieldValue - otherFieldValue) <= 1E-05)
 								{
-									slabLayerSubareaData.getFieldValue(5, ref value);
-									brxFoundationSlabLayerSubareaData.getFieldValue(5, ref value2);
-									if (Math.Abs(value - value2) <= 0.0001)
+									slabLayerSubareaData.getFieldValue(5, ref fieldValue);
+									brxFoundationSlabLayerSubareaData.getFieldValue(5, ref otherFieldValue);
+									if (Math.Abs(fieldValue - otherFieldValue) <= 0.0001)
 									{
-										slabLayerSubareaData.getFieldValue(6, ref value);
-										brxFoundationSlabLayerSubareaData.getFieldValue(6, ref value2);
-										if (Math.Abs(value - value2) <= 1E-05)
+										slabLayerSubareaData.getFieldValue(6, ref fieldValue);
+										brxFoundationSlabLayerSubareaData.getFieldValue(6, ref otherFieldValue);
+										if (Math.Abs(fieldValue - otherFieldValue) <= 1E-05)
 										{
-											slabLayerSubareaData.getFieldValue(7, ref value);
-											brxFoundationSlabLayerSubareaData.getFieldValue(7, ref value2);
-											if (Math.Abs(value - value2) <= 1E-05)
+											slabLayerSubareaData.getFieldValue(7, ref fieldValue);
+											brxFoundationSlabLayerSubareaData.getFieldValue(7, ref otherFieldValue);
+											if (Math.Abs(fieldValue - otherFieldValue) <= 1E-05)
 											{
 												brxFoundationSlabLayerSubareaData.ElementIds.add(element.Id);
-												brxIntArray = null;
-												brxIntArray2 = null;
-												slabLayerSubareaData.getFieldValue(8, ref brxIntArray);
-												brxFoundationSlabLayerSubareaData.getFieldValue(8, ref brxIntArray2);
-												if (brxIntArray != null && brxIntArray2 != null)
+												ids = null;
+												otherIds = null;
+												slabLayerSubareaData.getFieldValue(8, ref ids);
+												brxFoundationSlabLayerSubareaData.getFieldValue(8, ref otherIds);
+												if (ids != null && otherIds != null)
 												{
 													// A sorted target array keeps its order through
 													// addSorted; any other array is simply appended to.
-													if (brxIntArray2 is BrxIntSortedArray brxIntSortedArray)
+													if (otherIds is BrxIntSortedArray brxIntSortedArray)
 													{
-														brxIntSortedArray.addSorted(brxIntArray);
+														brxIntSortedArray.addSorted(ids);
 													}
 													else
 													{
-														brxIntArray2.AddRange(brxIntArray);
+														otherIds.AddRange(ids);
 													}
 												}
 												// Faces and solids are copied only when the source
@@ -420,10 +420,10 @@ namespace Jalranix.BrxDataManagers
 												// Field 0 counts how many subareas were merged into
 												// this entry, for example 1 becomes 2 after the
 												// first merge.
-												int value3 = 0;
-												brxFoundationSlabLayerSubareaData.getFieldValue(0, ref value3);
-												value3++;
-												brxFoundationSlabLayerSubareaData.setFieldValue(0, value3);
+												int mergedCount = 0;
+												brxFoundationSlabLayerSubareaData.getFieldValue(0, ref mergedCount);
+												mergedCount++;
+												brxFoundationSlabLayerSubareaData.setFieldValue(0, mergedCount);
 												return ResultStatus.kDataGrouped;
 											}
 										}
@@ -439,10 +439,10 @@ namespace Jalranix.BrxDataManagers
 			BrxOutputTotalsData totalFromMap = BrxOutputTotalsData.getTotalFromMap(BrxUiCmnStringResources.instance().getElementNameByCategory(element), mSubareaNames);
 			if (totalFromMap != null)
 			{
-				text2 = null;
+				subareaName = null;
 				int num = ++totalFromMap.Count;
-				BrxBuildingBookManager.instance().formatElementName(element, num, ref text2);
-				slabLayerSubareaData.setFieldValue(1, text2);
+				BrxBuildingBookManager.instance().formatElementName(element, num, ref subareaName);
+				slabLayerSubareaData.setFieldValue(1, subareaName);
 			}
 			addSubarea(slabLayerSubareaData, quantityDataArray);
 			return ResultStatus.kDataNotGrouped;
