@@ -147,9 +147,9 @@ namespace Jalranix.BrxDataManagers
                     var brxElementIdsArray = new Autodesk.Revit.DB.ElementId[subareascount];
 
                     // go through Insert list and determine to which sub are need to be inserted
-                    foreach (Autodesk.Revit.DB.ElementId ElementId2 in elementIds)
+                    foreach (Autodesk.Revit.DB.ElementId insertId in elementIds)
                     {
-                        Autodesk.Revit.DB.Element InsertElement = BrxElementId.getElement(ElementId2, doc);
+                        Autodesk.Revit.DB.Element InsertElement = BrxElementId.getElement(insertId, doc);
                         if (InsertElement != null)
                         {
                             // Shaft openings are skipped here and get no insert cache data from
@@ -178,38 +178,38 @@ namespace Jalranix.BrxDataManagers
                                             {
                                                 if (brxElementIdsArray.GetValue(index) == null)
                                                 {
-                                                    brxElementIdsArray.SetValue(ElementId2, index);
+                                                    brxElementIdsArray.SetValue(insertId, index);
                                                 }
                                                 else
                                                 {
-                                                    BrxElementsInSameOpeningData item1 = new BrxElementsInSameOpeningData();
-                                                    item1.HostElementId.setElement(element);
-                                                    item1.SharedSolid.setSolid(BrxSolid.copySolid(solidOfComponent));
+                                                    BrxElementsInSameOpeningData sameOpeningData = new BrxElementsInSameOpeningData();
+                                                    sameOpeningData.HostElementId.setElement(element);
+                                                    sameOpeningData.SharedSolid.setSolid(BrxSolid.copySolid(solidOfComponent));
 
-                                                    int position1 = -1;
+                                                    int position = -1;
                                                     // When the matching record already exists the new
                                                     // item is disposed and only the insert id is added,
                                                     // so the array holds one record per host and body.
-                                                    if (brxDeleteSubareasArray.find(item1, ref position1))
+                                                    if (brxDeleteSubareasArray.find(sameOpeningData, ref position))
                                                     {
-                                                        if (item1 != null)
-                                                            item1.Dispose();
+                                                        if (sameOpeningData != null)
+                                                            sameOpeningData.Dispose();
 
-                                                        BrxElementsInSameOpeningData item1find = brxDeleteSubareasArray.getAt(position1) as BrxElementsInSameOpeningData;
-                                                        if (item1find != null)
-                                                            item1find.SharingElements.Add(ElementId2);
+                                                        BrxElementsInSameOpeningData foundSameOpeningData = brxDeleteSubareasArray.getAt(position) as BrxElementsInSameOpeningData;
+                                                        if (foundSameOpeningData != null)
+                                                            foundSameOpeningData.SharingElements.Add(insertId);
 
-                                                        item1 = null;
+                                                        sameOpeningData = null;
                                                     }
                                                     else
                                                     {
-                                                        Autodesk.Revit.DB.ElementId firstElementId2 = brxElementIdsArray.GetValue(index) as Autodesk.Revit.DB.ElementId;
-                                                        if (firstElementId2 != null)
-                                                            item1.SharingElements.Add(firstElementId2);
+                                                        Autodesk.Revit.DB.ElementId firstClaimantId = brxElementIdsArray.GetValue(index) as Autodesk.Revit.DB.ElementId;
+                                                        if (firstClaimantId != null)
+                                                            sameOpeningData.SharingElements.Add(firstClaimantId);
 
-                                                        item1.SharingElements.Add(ElementId2);
+                                                        sameOpeningData.SharingElements.Add(insertId);
 
-                                                        brxDeleteSubareasArray.add(item1);
+                                                        brxDeleteSubareasArray.add(sameOpeningData);
                                                     }
                                                 }
                                             }
@@ -223,10 +223,10 @@ namespace Jalranix.BrxDataManagers
                                                 // The union of all bodies the insert touches becomes
                                                 // that insert's body. If a union fails, the bodies
                                                 // gathered so far are kept.
-                                                BrxSolid tempsolid2 = brxSolidOfAllSubareaParts.boolOper(solidOfComponent, BrxBoolOperType.kBoolOperUnite);
-                                                if (BrxSolid.isValid(tempsolid2))
+                                                BrxSolid unitedSolid = brxSolidOfAllSubareaParts.boolOper(solidOfComponent, BrxBoolOperType.kBoolOperUnite);
+                                                if (BrxSolid.isValid(unitedSolid))
                                                 {
-                                                    brxSolidOfAllSubareaParts.setSolid(tempsolid2.getSolid());
+                                                    brxSolidOfAllSubareaParts.setSolid(unitedSolid.getSolid());
                                                 }
                                             }
                                         }
@@ -237,9 +237,9 @@ namespace Jalranix.BrxDataManagers
                                     if (brxSolidOfAllSubareaParts != null)
                                     {
                                         // clip intersecting solids
-                                        foreach (Autodesk.Revit.DB.Element element2 in brxCacheFloorData.IntersectingElements)
+                                        foreach (Autodesk.Revit.DB.Element intersectingElement in brxCacheFloorData.IntersectingElements)
                                         {
-                                            BrxSolidConst brxSolidConstIntersectElement = BrxBodyManager.instance().getSolidConst(element2, false);
+                                            BrxSolidConst brxSolidConstIntersectElement = BrxBodyManager.instance().getSolidConst(intersectingElement, false);
                                             if (!BrxSolidConst.isValid(brxSolidConstIntersectElement))
                                                 continue;
 
@@ -250,7 +250,7 @@ namespace Jalranix.BrxDataManagers
                                         }
 
                                         BrxCacheInsertData brxCacheInsertData = new BrxCacheInsertData();
-                                        brxCacheInsertData.ElementId.setElement(ElementId2);
+                                        brxCacheInsertData.ElementId.setElement(insertId);
                                         brxCacheInsertData.setSolid(brxSolidOfAllSubareaParts);
 
                                         brxCacheFloorData.addInsertCacheData(brxCacheInsertData);
@@ -279,11 +279,11 @@ namespace Jalranix.BrxDataManagers
                     int maximum = 0;
                     for (int i = 0; i < brxDeleteSubareasArray.size(); i++)
                     {
-                        BrxElementsInSameOpeningData item1 = brxDeleteSubareasArray.getAt(i) as BrxElementsInSameOpeningData;
-                        if (item1 == null)
+                        BrxElementsInSameOpeningData sameOpeningData = brxDeleteSubareasArray.getAt(i) as BrxElementsInSameOpeningData;
+                        if (sameOpeningData == null)
                             continue;
 
-                        maximum = Math.Max(maximum, item1.SharingElements.Count);
+                        maximum = Math.Max(maximum, sameOpeningData.SharingElements.Count);
                     }
 
                     if (maximum != 0)
@@ -306,14 +306,14 @@ namespace Jalranix.BrxDataManagers
 
                                     for (int i = 0; i < brxDeleteSubareasArray.size(); i++)
                                     {
-                                        BrxElementsInSameOpeningData item1 = brxDeleteSubareasArray.getAt(i) as BrxElementsInSameOpeningData;
-                                        if (item1 == null)
+                                        BrxElementsInSameOpeningData sameOpeningData = brxDeleteSubareasArray.getAt(i) as BrxElementsInSameOpeningData;
+                                        if (sameOpeningData == null)
                                             continue;
 
-                                        if (j >= item1.SharingElements.Count)
+                                        if (j >= sameOpeningData.SharingElements.Count)
                                             continue;
 
-                                        Autodesk.Revit.DB.ElementId insertElementId = item1.SharingElements[j];
+                                        Autodesk.Revit.DB.ElementId insertElementId = sameOpeningData.SharingElements[j];
                                         if (insertElementId == null)
                                             continue;
 
@@ -330,18 +330,18 @@ namespace Jalranix.BrxDataManagers
 
                                     for (int i = 0; i < brxDeleteSubareasArray.size(); i++)
                                     {
-                                        BrxElementsInSameOpeningData item1 = brxDeleteSubareasArray.getAt(i) as BrxElementsInSameOpeningData;
-                                        if (item1 == null)
+                                        BrxElementsInSameOpeningData sameOpeningData = brxDeleteSubareasArray.getAt(i) as BrxElementsInSameOpeningData;
+                                        if (sameOpeningData == null)
                                             continue;
 
-                                        if (j >= item1.SharingElements.Count)
+                                        if (j >= sameOpeningData.SharingElements.Count)
                                             continue;
 
-                                        Autodesk.Revit.DB.ElementId firstElementId = item1.SharingElements[j];
+                                        Autodesk.Revit.DB.ElementId firstElementId = sameOpeningData.SharingElements[j];
                                         if (firstElementId == null)
                                             continue;
 
-                                        Autodesk.Revit.DB.Element hostElement = item1.HostElementId.getElement();
+                                        Autodesk.Revit.DB.Element hostElement = sameOpeningData.HostElementId.getElement();
                                         if (hostElement == null)
                                             continue;
 
@@ -354,12 +354,12 @@ namespace Jalranix.BrxDataManagers
                                             continue;
 
                                         // special case - solid cutting should be different
-                                        if (item1.SpecialCase == true)
+                                        if (sameOpeningData.SpecialCase == true)
                                         {
                                             // Stores this round's host body at position j so later
                                             // rounds can subtract the bodies of earlier inserts
                                             // (HostBodiesWithoutAnElement[0..j-1]).
-                                            result = item1.AddHostetBodyAt(solidHost, j);
+                                            result = sameOpeningData.AddHostetBodyAt(solidHost, j);
                                         }
 
                                         BrxCacheFloorData brxCachingFloorData = brxBuildingBookCalculationContextData.getElementCacheData(hostElement.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheFloorData;
@@ -384,13 +384,13 @@ namespace Jalranix.BrxDataManagers
                                         // Without a valid difference a non-special group has
                                         // nothing to assign, so the insert's cached body is
                                         // dropped rather than left with the first-pass solid.
-                                        if (!BrxSolid.isValid(tempsolid) && item1.SpecialCase == false)
+                                        if (!BrxSolid.isValid(tempsolid) && sameOpeningData.SpecialCase == false)
                                         {
                                             brxCachingFloorData.removeInsertCacheData(firstElementId);
                                             continue;
                                         }
 
-                                        else if (!BrxSolid.isValid(tempsolid) && item1.SpecialCase == true)
+                                        else if (!BrxSolid.isValid(tempsolid) && sameOpeningData.SpecialCase == true)
                                         {
                                             BrxSolid brxSolidFloorOrigCloneWithoutSubareas = null;
 
@@ -414,12 +414,12 @@ namespace Jalranix.BrxDataManagers
                                                 // stops early once a cut leaves no valid solid.
                                                 while (k < j)
                                                 {
-                                                    if (!BrxSolid.isValid(item1.HostBodiesWithoutAnElement[k]))
+                                                    if (!BrxSolid.isValid(sameOpeningData.HostBodiesWithoutAnElement[k]))
                                                     {
                                                         k++;
                                                         continue;
                                                     }
-                                                    tempsolid.boolOper2(item1.HostBodiesWithoutAnElement[k], BrxBoolOperType.kBoolOperSubtract);
+                                                    tempsolid.boolOper2(sameOpeningData.HostBodiesWithoutAnElement[k], BrxBoolOperType.kBoolOperSubtract);
                                                     if (!BrxSolid.isValid(tempsolid))
                                                         break;
 
@@ -437,7 +437,7 @@ namespace Jalranix.BrxDataManagers
                                         // Restricting to the shared sub-area body keeps the result
                                         // inside the opening region recorded when the group was
                                         // formed.
-                                        result = tempsolid.boolOper2(item1.SharedSolid, BrxBoolOperType.kBoolOperIntersect);
+                                        result = tempsolid.boolOper2(sameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperIntersect);
                                         if (!BrxSolid.isValid(tempsolid))
                                         {
                                             brxCachingFloorData.removeInsertCacheData(firstElementId);
@@ -486,10 +486,10 @@ namespace Jalranix.BrxDataManagers
                         continue;
 
                     // again test - just to ensure that we only calculate for elements that are not calculated
-                    BrxCacheFloorData brxCacheFloorData1 = brxBuildingBookCalculationContextData.getElementCacheData(ElementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheFloorData;
-                    if (brxCacheFloorData1 == null)
+                    BrxCacheFloorData roofSoffitCacheData = brxBuildingBookCalculationContextData.getElementCacheData(ElementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheFloorData;
+                    if (roofSoffitCacheData == null)
                         continue;
-                    if (brxCacheFloorData1.Computed == true)
+                    if (roofSoffitCacheData.Computed == true)
                         continue;
 
                     // find elements that roof/soffit intersects with - it is filtered Solid elements
@@ -499,13 +499,13 @@ namespace Jalranix.BrxDataManagers
                         continue;
 
                     // go through Insert list and determine to which sub are need to be inserted
-                    foreach (Autodesk.Revit.DB.ElementId ElementId2 in elementIds)
+                    foreach (Autodesk.Revit.DB.ElementId insertId in elementIds)
                     {
-                        BrxCacheInsertData brxCacheInsertData1 = brxCacheFloorData1.getInsertCacheData(ElementId2);
-                        if (brxCacheInsertData1 == null)
+                        BrxCacheInsertData insertCacheData = roofSoffitCacheData.getInsertCacheData(insertId);
+                        if (insertCacheData == null)
                             continue;
 
-                        int id = ElementId2.IntegerValue;
+                        int id = insertId.IntegerValue;
 
                         // Built anew for every insert, so the check below only sees ids gathered
                         // while scanning groups for this same insert.
@@ -552,7 +552,7 @@ namespace Jalranix.BrxDataManagers
                             // Example: a shared body S and inserts A and B give A = (A ∪ S) − B,
                             // so the common region goes to the insert being processed and is taken
                             // away from its partners.
-                            BrxSolid tempsolid = brxCacheInsertData1.Solid.boolOper(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperUnite);
+                            BrxSolid tempsolid = insertCacheData.Solid.boolOper(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperUnite);
 
                             foreach (Autodesk.Revit.DB.ElementId otherElementId in brxElementsInSameOpeningData.SharingElements)
                             {
@@ -561,16 +561,16 @@ namespace Jalranix.BrxDataManagers
 
                                 calculatedInsertElementId.Add(otherElementId);
 
-                                BrxCacheInsertData brxCacheInsertData2 = brxCacheFloorData1.getInsertCacheData(otherElementId);
-                                if (brxCacheInsertData2 == null)
+                                BrxCacheInsertData otherInsertCacheData = roofSoffitCacheData.getInsertCacheData(otherElementId);
+                                if (otherInsertCacheData == null)
                                     continue;
 
-                                result = tempsolid.boolOper2(brxCacheInsertData2.Solid, BrxBoolOperType.kBoolOperSubtract);
+                                result = tempsolid.boolOper2(otherInsertCacheData.Solid, BrxBoolOperType.kBoolOperSubtract);
                             }
 
                             if (tempsolid != null)
                             {
-                                brxCacheInsertData1.setSolid(tempsolid);
+                                insertCacheData.setSolid(tempsolid);
                             }
 
                             // Only the first group that lists this insert is applied; any further
