@@ -103,18 +103,18 @@ namespace Jalranix.BrxDataManagers
 		{
 			if (cacheData == null)
 				return ResultStatus.kInvalidInput;
-			Autodesk.Revit.DB.Element element1 = cacheData.Element;
-			if (element1 == null)
+			Autodesk.Revit.DB.Element openingElement = cacheData.Element;
+			if (openingElement == null)
 				return ResultStatus.kInvalidInput;
-			Autodesk.Revit.DB.Element element2 = cacheData.Host.getElement();
-			if (element2 == null)
+			Autodesk.Revit.DB.Element hostElement = cacheData.Host.getElement();
+			if (hostElement == null)
 				return ResultStatus.kInvalidInput;
 			if (!BrxSolid.isValid(pBody))
 				return ComputeOpeningDimensionsNoBody(cacheData, Centroid, ref dHeight, ref dWidth, ref dDepth);
 			Curve curve = null;
 			// A generic-model opening takes its sizes from the oriented box, but the host checks
 			// below may still overwrite them.
-			if (BrxUtil.isGenericModelOpening(element1))
+			if (BrxUtil.isGenericModelOpening(openingElement))
 			{
 				BrxCurveVectorBox obb = pBody.OrientedBoundingBox;
 				if (obb == null)
@@ -126,7 +126,7 @@ namespace Jalranix.BrxDataManagers
 			// A Panel host returns right after its own box is read, so none of the wall, column or
 			// floor rules below ever run for it. If the box is null, the values set earlier are
 			// returned unchanged with success.
-			if (element2.GetType() == typeof(Panel))
+			if (hostElement.GetType() == typeof(Panel))
 			{
 				BrxCurveVectorBox obb = pBody.OrientedBoundingBox;
 				if (obb != null)
@@ -137,11 +137,11 @@ namespace Jalranix.BrxDataManagers
 				}
 				return ResultStatus.kOk;
 			}
-			if (BrxUtil.isWallOpening(element1) || BrxUtil.isWall(element2))
+			if (BrxUtil.isWallOpening(openingElement) || BrxUtil.isWall(hostElement))
 			{
-				if (element2.Location == null)
+				if (hostElement.Location == null)
 					return ResultStatus.kInvalidInput;
-				LocationCurve location = element2.Location as LocationCurve;
+				LocationCurve location = hostElement.Location as LocationCurve;
 				if (location == null)
 					return ResultStatus.kInvalidInput;
 				Autodesk.Revit.DB.Curve curve1 = location.Curve;
@@ -159,11 +159,11 @@ namespace Jalranix.BrxDataManagers
 					dWidth = curveVectorBox1.Width;
 					dHeight = curveVectorBox1.Height;
 					dDepth = curveVectorBox1.Depth;
-					Autodesk.Revit.DB.Opening opening = element1 as Autodesk.Revit.DB.Opening;
+					Autodesk.Revit.DB.Opening opening = openingElement as Autodesk.Revit.DB.Opening;
 					// This replaces the box width with the arc length only for a rectangular
 					// Opening of the checked built-in category whose host wall's location curve is
 					// an Arc. For every other wall, the box width from above stays.
-					if (opening != null && opening.BoundaryRect != null && opening.BoundaryRect.Count > 0 && (int)element1.Category.BuiltInCategory == -2000999)
+					if (opening != null && opening.BoundaryRect != null && opening.BoundaryRect.Count > 0 && (int)openingElement.Category.BuiltInCategory == -2000999)
 					{
 						IList<XYZ> boundaryRect = opening.BoundaryRect;
 						// Only the plan (X, Y) positions of the first two rectangle corners are
@@ -193,19 +193,19 @@ namespace Jalranix.BrxDataManagers
 			// This test runs even when the wall branch above has already matched, so a later
 			// matching branch overwrites the earlier sizes. The floor, ceiling and roof branch at
 			// the end has the final say.
-			if (BrxUtil.isColumnOpening(element1) || BrxUtil.isColumnOrStructuralColumn(element2) || (BrxUtil.isStructuralFramingOpening(element1) || BrxUtil.isStructuralFraming(element2)))
+			if (BrxUtil.isColumnOpening(openingElement) || BrxUtil.isColumnOrStructuralColumn(hostElement) || (BrxUtil.isStructuralFramingOpening(openingElement) || BrxUtil.isStructuralFraming(hostElement)))
 			{
-				if (element2.Location == null)
+				if (hostElement.Location == null)
 					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
-				if (element2.Location is LocationPoint location1)
+				if (hostElement.Location is LocationPoint location1)
 				{
 					XYZ point = location1.Point;
 					if (point == null)
 						return ResultStatus.kInvalidInput;
 					Autodesk.Revit.DB.CurveArray openingCurves = null;
 					XYZ openingNormal = null;
-					ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element1, element2, null, ref openingCurves, ref openingNormal);
+					ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(openingElement, hostElement, null, ref openingCurves, ref openingNormal);
 					if (openingBoundaryCurves != 0)
 						return openingBoundaryCurves;
 					// A point-located host such as a column has no axis, so a 20-unit horizontal
@@ -220,7 +220,7 @@ namespace Jalranix.BrxDataManagers
 				}
 				else
 				{
-					LocationCurve location2 = element2.Location as LocationCurve;
+					LocationCurve location2 = hostElement.Location as LocationCurve;
 					if (location2 == null)
 						return ResultStatus.kInvalidInput;
 					if (location2.Curve == null)
@@ -240,9 +240,9 @@ namespace Jalranix.BrxDataManagers
 				}
 			}
 			// Hosts that are not floor, foundation, ceiling or roof keep the sizes computed above.
-			if (!BrxUtil.isFloorOpening(element1) && !BrxUtil.isFloor(element2) && (!BrxUtil.isStructuralFoundation(element2) && !BrxUtil.isCeilingOpening(element1)) && (!BrxUtil.isCeiling(element2) && !BrxUtil.isRoofOpening(element1) && !BrxUtil.isRoof(element2)))
+			if (!BrxUtil.isFloorOpening(openingElement) && !BrxUtil.isFloor(hostElement) && (!BrxUtil.isStructuralFoundation(hostElement) && !BrxUtil.isCeilingOpening(openingElement)) && (!BrxUtil.isCeiling(hostElement) && !BrxUtil.isRoofOpening(openingElement) && !BrxUtil.isRoof(hostElement)))
 				return ResultStatus.kOk;
-			BrxCurveVectorBox curveVectorBox2 = Module1.getFloorOpeningBox(element1 as Autodesk.Revit.DB.Opening, pBody);
+			BrxCurveVectorBox curveVectorBox2 = Module1.getFloorOpeningBox(openingElement as Autodesk.Revit.DB.Opening, pBody);
 			// If the floor-type box cannot be built, this returns eIncomplete even though earlier
 			// branches may already have written sizes.
 			if (curveVectorBox2 == null)
@@ -392,24 +392,24 @@ namespace Jalranix.BrxDataManagers
 				}
 				else
 				{
-					Autodesk.Revit.DB.Element element1 = cacheData.Host.getElement();
-					if (element1 != null)
+					Autodesk.Revit.DB.Element hostElement = cacheData.Host.getElement();
+					if (hostElement != null)
 					{
-						bool flag = BrxUtil.isFloor(element1) || BrxUtil.isStructuralFoundation(element1) || (BrxUtil.isCeiling(element1) || BrxUtil.isRoof(element1));
+						bool flag = BrxUtil.isFloor(hostElement) || BrxUtil.isStructuralFoundation(hostElement) || (BrxUtil.isCeiling(hostElement) || BrxUtil.isRoof(hostElement));
 						if (flag)
 						{
 							middleSectionAngles.Add(0.0);
 							middleSectionNormals.Add(XYZ.BasisZ);
 						}
-						Parameter parameter = element1.get_Parameter((BuiltInParameter)(-1006016));
+						Parameter parameter = hostElement.get_Parameter((BuiltInParameter)(-1006016));
 						if (parameter != null)
 						{
 							middleSectionAngles.Add(parameter.AsDouble());
 							middleSectionNormals.Add(XYZ.BasisZ);
 						}
-						if (cacheData.Element is Autodesk.Revit.DB.Opening element2)
+						if (cacheData.Element is Autodesk.Revit.DB.Opening openingElement)
 						{
-							CurveArray boundaryCurves = element2.BoundaryCurves;
+							CurveArray boundaryCurves = openingElement.BoundaryCurves;
 							if (boundaryCurves != null)
 							{
 								foreach (Autodesk.Revit.DB.Curve curve in boundaryCurves)
