@@ -12,7 +12,7 @@ using Jalranix.PrilavelData;
 namespace Jalranix.DrxDataManagers
 {
    /// <summary>
-   /// The area calculation's room manager (the room manager base of 012 with what the area
+   /// The area calculation's room manager (DrxRoomManagerBase with what the area
    /// calculation adds): the cache of the rooms read in the current command with their room data,
    /// the room tag families, the room categories, the readers of the stored room and subarea data,
    /// and the area calculation over a set of rooms.

@@ -5,7 +5,7 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Part 001's members of the Drx family's DrxUtilDb: numbered names and the help pages
+    /// The Drx family's DrxUtilDb: numbered names and the help pages
     /// (getMaxIndex and showHelpPage).
     /// </summary>
     public partial class DrxUtilDb

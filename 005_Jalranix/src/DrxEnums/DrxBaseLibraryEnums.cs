@@ -1,6 +1,6 @@
 namespace Jalranix.DrxEnums
 {
-   // Enums of the Drx family that part 005 uses.
+   // Enums of the Drx family's base library.
 
    public enum UpdateStatus
    {

@@ -3,7 +3,7 @@ using Jalranix.DrxEnums;
 
 namespace Jalranix.DrxUtils
 {
-    /// <summary>DrxUtil's copy of curve loops (part 005's callers: DrxCurveVectorBox).</summary>
+    /// <summary>DrxUtil's copy of curve loops (its caller: DrxCurveVectorBox).</summary>
     public partial class DrxUtil
     {
         /// <summary>Appends a copy of each loop of arrFrom to arrTo (made when null).</summary>

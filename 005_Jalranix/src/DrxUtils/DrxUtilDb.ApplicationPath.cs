@@ -1,7 +1,7 @@
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// Part 005's members of the Drx family's DrxUtilDb.
+    /// The Drx family's DrxUtilDb: where the add-in's files lie.
     /// </summary>
     public partial class DrxUtilDb
     {

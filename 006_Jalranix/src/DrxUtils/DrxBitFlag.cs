@@ -24,7 +24,7 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
-        /// The flags as stored, one bit a flag (part 001's subareas read them with their data).
+        /// The flags as stored, one bit a flag (the area calculation's subareas read them with their data).
         /// </summary>
         public byte[] Bits
         {
