@@ -184,9 +184,9 @@ namespace Jalranix.DrxData
         /// The family handle is disposed last, inside nested finally blocks, so it is released even
         /// if the base disposal throws.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (!A_0)
+            if (!disposing)
             {
                 base.Dispose(false);
                 return;

@@ -12,11 +12,11 @@ namespace Jalranix.DrxData
 
       /// <summary> Dispose instance. </summary>
       [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
       {
          // Each nested finally makes the next release run even when an earlier one throws, so one
          // failure cannot leak the rest.
-         if ( A_0 )
+         if ( disposing )
          {
             try
             {

@@ -17,11 +17,11 @@ namespace Jalranix.DrxData
 
       /// <summary> Dispose instance. </summary>
       [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
       {
          // The three selection arrays are released NFA, CFA, GFA; nested finally blocks keep a
          // throwing Dispose from skipping the rest.
-         if ( A_0 )
+         if ( disposing )
          {
             try
             {

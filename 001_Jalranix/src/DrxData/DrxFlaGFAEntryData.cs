@@ -31,11 +31,11 @@ namespace Jalranix.DrxData
 
       /// <summary> Dispose instance. </summary>
       [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
       {
          // The empty try makes the finally run once, so mRoom is released whenever Dispose(true)
          // is called.
-         if ( A_0 )
+         if ( disposing )
          {
             try
             {

@@ -14,11 +14,11 @@ namespace Jalranix.DrxData
 
       /// <summary> Dispose instance. </summary>
       [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
       {
          // Releases run in a fixed order: by comments, by division, by type, then rooms; each
          // nested finally still runs if a previous Dispose throws.
-         if ( A_0 )
+         if ( disposing )
          {
             try
             {

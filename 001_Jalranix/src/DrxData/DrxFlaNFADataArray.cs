@@ -27,11 +27,11 @@ namespace Jalranix.DrxData
 
       /// <summary> Dispose instance. </summary>
       [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
       {
          // Releases only the three keyed total arrays; the DrxFlaNFAData items held in the list
          // are not disposed here.
-         if ( A_0 )
+         if ( disposing )
          {
             try
             {

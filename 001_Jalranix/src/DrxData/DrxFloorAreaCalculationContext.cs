@@ -68,9 +68,9 @@ namespace Jalranix.DrxData
         }
 
         // Dispose method when requested.
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 releaseManagedResources();
             }

@@ -381,11 +381,11 @@ namespace Jalranix.DrxData
         // Override the Dispose method to
         // explictly free managed resource
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!A_0)
+            if (!disposing)
             {
-                base.Dispose(A_0);
+                base.Dispose(disposing);
                 return;
             }
             // dispose of managed resources

@@ -36,9 +36,9 @@ namespace Jalranix.DrxData
         private void Dispose()
         {
         }
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (!A_0)
+            if (!disposing)
             {
                 base.Dispose(false);
                 return;

@@ -24,9 +24,9 @@ namespace Jalranix.DrxDataManagers
         /// <summary>
         /// The base Dispose always runs, even if destroy throws.
         /// </summary>
-        protected override void Dispose(Boolean A_0)
+        protected override void Dispose(Boolean disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

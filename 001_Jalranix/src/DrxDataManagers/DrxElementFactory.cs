@@ -194,9 +194,9 @@ namespace Jalranix.DrxDataManagers
 
         #region protected methods 
 
-        protected virtual void Dispose(Boolean A_0)
+        protected virtual void Dispose(Boolean disposing)
         {
-            if (A_0)
+            if (disposing)
                 destroy();
         }
 

@@ -112,7 +112,7 @@ namespace Jalranix.DrxUtils
 			return mKeys.Count;
 		}
 		#endregion
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
         }
 

@@ -121,46 +121,46 @@ namespace Jalranix.DrxUtils
 
         // operator+
         //
-        public static DrxBody operator+ (DrxBody A_0, DrxBody A_1)
+        public static DrxBody operator+ (DrxBody body, DrxBody other)
         {
             // Combining a body with itself returns it unchanged rather than running the boolean
             // operation.
-            if (A_0 == A_1)
+            if (body == other)
             {
-                return A_0;
+                return body;
             }
-            return A_0.boolOper(A_1, DrxBoolOperType.kBoolOperUnite);
+            return body.boolOper(other, DrxBoolOperType.kBoolOperUnite);
         }
 
         // operator-
         //
-        public static DrxBody operator- (DrxBody A_0, DrxBody A_1)
+        public static DrxBody operator- (DrxBody body, DrxBody other)
         {
-            if (A_0 == A_1)
+            if (body == other)
             {
-                return A_0;
+                return body;
             }
-            return A_0.boolOper(A_1, DrxBoolOperType.kBoolOperSubtract);
+            return body.boolOper(other, DrxBoolOperType.kBoolOperSubtract);
         }
 
         // operator-
         //
-        public static DrxBody operator- (DrxBody A_0, Autodesk.Revit.DB.Plane A_1)
+        public static DrxBody operator- (DrxBody body, Autodesk.Revit.DB.Plane plane)
         {
-            // Sectioning changes A_0 in place and returns the same instance.
-            A_0.section(A_1);
-            return A_0;
+            // Sectioning changes body in place and returns the same instance.
+            body.section(plane);
+            return body;
         }
 
         // operator*
         //
-        public static DrxBody operator* (DrxBody A_0, DrxBody A_1)
+        public static DrxBody operator* (DrxBody body, DrxBody other)
         {
-            if (A_0 == A_1)
+            if (body == other)
             {
-                return A_0;
+                return body;
             }
-            return A_0.boolOper(A_1, DrxBoolOperType.kBoolOperIntersect);
+            return body.boolOper(other, DrxBoolOperType.kBoolOperIntersect);
         }
 
         public ResultStatus extrude(DrxGeRing ring, XYZ extrusionVector, double elevation)

@@ -29,9 +29,9 @@ namespace Jalranix.DrxData.DrxDeu
         private void Dispose()
         {
         }
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (!A_0)
+            if (!disposing)
             {
                 base.Dispose(false);
                 return;

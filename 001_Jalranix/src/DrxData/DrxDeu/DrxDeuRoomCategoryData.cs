@@ -65,9 +65,9 @@ namespace Jalranix.DrxData.DrxDeu
     /// cleanUp throws; the early return skips the base.Dispose(false) below.
     /// </summary>
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-      if (A_0)
+      if (disposing)
       {
         try
         {
