@@ -49,8 +49,8 @@ namespace Jalranix.DrxData
             using (DrxParameterBufferData data = new DrxParameterBufferData())
             {
                 int num = 0;
-                int num2 = 0;
-                double num3 = 0.0;
+                int intValue = 0;
+                double doubleValue = 0.0;
                 bool flag = true;
                 string pStandard = null;
                 ResultStatus status = ResultStatus.kOk;
@@ -133,9 +133,9 @@ namespace Jalranix.DrxData
                             {
                                 // The file gives lengths in meters, but the fields hold feet. For
                                 // example, 2.5 in the file is stored as about 8.2.
-                                if (context.XMLParser.getAttributeValue("Value", ref num3) == ResultStatus.kOk)
+                                if (context.XMLParser.getAttributeValue("Value", ref doubleValue) == ResultStatus.kOk)
                                 {
-                                    this.mdHeightLine1 = DrxContext.currentContext().units().convertMeterToFeetLength(num3);
+                                    this.mdHeightLine1 = DrxContext.currentContext().units().convertMeterToFeetLength(doubleValue);
                                 }
                             }
                             else if (num == 0x7d1)
@@ -147,9 +147,9 @@ namespace Jalranix.DrxData
                                     this.mbUseHeightLine2 = flag;
                                 }
                             }
-                            else if ((num == 0xbbe) && (context.XMLParser.getAttributeValue("Value", ref num3) == ResultStatus.kOk))
+                            else if ((num == 0xbbe) && (context.XMLParser.getAttributeValue("Value", ref doubleValue) == ResultStatus.kOk))
                             {
-                                this.mdHeightLine2 = DrxContext.currentContext().units().convertMeterToFeetLength(num3);
+                                this.mdHeightLine2 = DrxContext.currentContext().units().convertMeterToFeetLength(doubleValue);
                             }
                         }
                     }
@@ -161,21 +161,21 @@ namespace Jalranix.DrxData
                             {
                                 // Percentages are taken as read, with no range check here. The 0
                                 // to 100 limit is enforced only in the dialog.
-                                if (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.kOk)
+                                if (context.XMLParser.getAttributeValue("Value", ref intValue) == ResultStatus.kOk)
                                 {
-                                    this.mnUnderH1 = num2;
+                                    this.mnUnderH1 = intValue;
                                 }
                             }
                             else if (num == 0xbc0)
                             {
-                                if (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.kOk)
+                                if (context.XMLParser.getAttributeValue("Value", ref intValue) == ResultStatus.kOk)
                                 {
-                                    this.mnBetweenH1andH2 = num2;
+                                    this.mnBetweenH1andH2 = intValue;
                                 }
                             }
-                            else if ((num == 0xbc1) && (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.kOk))
+                            else if ((num == 0xbc1) && (context.XMLParser.getAttributeValue("Value", ref intValue) == ResultStatus.kOk))
                             {
-                                this.mnAboveH2 = num2;
+                                this.mnAboveH2 = intValue;
                             }
                         }
                     }
@@ -277,22 +277,22 @@ namespace Jalranix.DrxData
             {
                 // Height line 1 is shown in meters. The validator checks 0 to 1,000,000 in feet,
                 // which is the unit the field is stored in.
-                DrxProperties.DrxPropertyBase base2 = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), pPropArray, 0, Units.kLength, false);
-                DrxProperties.DrxDataValidationFloatRange range1 = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
+                DrxProperties.DrxPropertyBase heightLine1Property = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), pPropArray, 0, Units.kLength, false);
+                DrxProperties.DrxDataValidationFloatRange heightLine1Range = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
                 DrxProperties.DrxErrorProvider provider = new DrxProperties.DrxErrorProvider();
-                range1.ErrorProvider = provider;
-                provider.Validator = range1;
-                base2.ValidationArray.add(range1, base2);
+                heightLine1Range.ErrorProvider = provider;
+                provider.Validator = heightLine1Range;
+                heightLine1Property.ValidationArray.add(heightLine1Range, heightLine1Property);
                 DrxProperties.DrxPropertyUtil.createPropertyStringListYesNo(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), pPropArray, 1, false);
                 // pos is the first row index for the factor group. It is 3 when the height-line
                 // group exists and 0 when it does not.
                 pos = 3;
-                DrxProperties.DrxPropertyBase base3 = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), pPropArray, 2, Units.kLength, false);
-                DrxProperties.DrxDataValidationFloatRange range2 = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
-                DrxProperties.DrxErrorProvider provider2 = new DrxProperties.DrxErrorProvider();
-                range2.ErrorProvider = provider2;
-                provider2.Validator = range2;
-                base3.ValidationArray.add(range2, base3);
+                DrxProperties.DrxPropertyBase heightLine2Property = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), pPropArray, 2, Units.kLength, false);
+                DrxProperties.DrxDataValidationFloatRange heightLine2Range = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
+                DrxProperties.DrxErrorProvider heightLine2Provider = new DrxProperties.DrxErrorProvider();
+                heightLine2Range.ErrorProvider = heightLine2Provider;
+                heightLine2Provider.Validator = heightLine2Range;
+                heightLine2Property.ValidationArray.add(heightLine2Range, heightLine2Property);
             }
             // The factor group is only created for DIN277_87_05. For other standards,
             // setDataToDialog and getDataFromDialog find no array and skip the factors.
@@ -303,27 +303,27 @@ namespace Jalranix.DrxData
                 {
                     // This uses the row indices pos, pos+1 and pos+2. For example, with pos equal
                     // to 3, the rows are 3, 4 and 5.
-                    int num2 = pos;
+                    int underH1Row = pos;
                     pos++;
-                    DrxProperties.DrxPropertyBase base4 = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), pPropArray, num2, false);
+                    DrxProperties.DrxPropertyBase underH1Property = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), pPropArray, underH1Row, false);
                     // All three factors are limited to 0 to 100 percent in the dialog.
-                    DrxProperties.DrxDataValidationIntRange range3 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
-                    DrxProperties.DrxErrorProvider provider3 = new DrxProperties.DrxErrorProvider();
-                    range3.ErrorProvider = provider3;
-                    provider3.Validator = range3;
-                    base4.ValidationArray.add(range3, base4);
-                    DrxProperties.DrxPropertyBase base5 = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), pPropArray, pos, false);
-                    DrxProperties.DrxDataValidationIntRange range4 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
-                    DrxProperties.DrxErrorProvider provider4 = new DrxProperties.DrxErrorProvider();
-                    range4.ErrorProvider = provider4;
-                    provider4.Validator = range4;
-                    base5.ValidationArray.add(range4, base5);
-                    DrxProperties.DrxPropertyBase base6 = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), pPropArray, pos + 1, false);
-                    DrxProperties.DrxDataValidationIntRange range5 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
-                    DrxProperties.DrxErrorProvider provider5 = new DrxProperties.DrxErrorProvider();
-                    range5.ErrorProvider = provider5;
-                    provider5.Validator = range5;
-                    base6.ValidationArray.add(range5, base6);
+                    DrxProperties.DrxDataValidationIntRange underH1Range = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
+                    DrxProperties.DrxErrorProvider underH1Provider = new DrxProperties.DrxErrorProvider();
+                    underH1Range.ErrorProvider = underH1Provider;
+                    underH1Provider.Validator = underH1Range;
+                    underH1Property.ValidationArray.add(underH1Range, underH1Property);
+                    DrxProperties.DrxPropertyBase betweenH1andH2Property = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), pPropArray, pos, false);
+                    DrxProperties.DrxDataValidationIntRange betweenH1andH2Range = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
+                    DrxProperties.DrxErrorProvider betweenH1andH2Provider = new DrxProperties.DrxErrorProvider();
+                    betweenH1andH2Range.ErrorProvider = betweenH1andH2Provider;
+                    betweenH1andH2Provider.Validator = betweenH1andH2Range;
+                    betweenH1andH2Property.ValidationArray.add(betweenH1andH2Range, betweenH1andH2Property);
+                    DrxProperties.DrxPropertyBase aboveH2Property = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), pPropArray, pos + 1, false);
+                    DrxProperties.DrxDataValidationIntRange aboveH2Range = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
+                    DrxProperties.DrxErrorProvider aboveH2Provider = new DrxProperties.DrxErrorProvider();
+                    aboveH2Range.ErrorProvider = aboveH2Provider;
+                    aboveH2Provider.Validator = aboveH2Range;
+                    aboveH2Property.ValidationArray.add(aboveH2Range, aboveH2Property);
                 }
             }
             return ResultStatus.kOk;
@@ -331,9 +331,9 @@ namespace Jalranix.DrxData
 
         public override ResultStatus setDataToDialog(DrxPropertiesContext context)
         {
-            using (DrxProperties.DrxPropertyParameters parameter1 = new DrxProperties.DrxPropertyParameters())
+            using (DrxProperties.DrxPropertyParameters parameters = new DrxProperties.DrxPropertyParameters())
             {
-                DrxProperties.DrxPropertyArray array2 = null;
+                DrxProperties.DrxPropertyArray propertyGroup = null;
                 if (context == null)
                 {
                     return ResultStatus.kInvalidInput;
@@ -348,30 +348,30 @@ namespace Jalranix.DrxData
                 // so that both writes go through the same session.
                 properties.beginSetingData(this, context.Add);
                 base.setDataToDialog(context);
-                properties.getPropertyArray(ref array2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupHeightLines));
-                if (array2 != null)
+                properties.getPropertyArray(ref propertyGroup, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupHeightLines));
+                if (propertyGroup != null)
                 {
-                    parameter1.setFloatValue(this.mdHeightLine1, add, false, false, null);
-                    DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), array2, parameter1);
-                    DrxProperties.DrxPropertyUtil.setPropertyValueStringListYesNo(this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), array2, add);
+                    parameters.setFloatValue(this.mdHeightLine1, add, false, false, null);
+                    DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), propertyGroup, parameters);
+                    DrxProperties.DrxPropertyUtil.setPropertyValueStringListYesNo(this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), propertyGroup, add);
                     // The extra flag is the inverse of "use height line 2", so height line 2 is
                     // set differently when it is switched off.
-                    parameter1.setFloatValue(this.mdHeightLine2, add, !this.mbUseHeightLine2, false, null);
-                    DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), array2, parameter1);
+                    parameters.setFloatValue(this.mdHeightLine2, add, !this.mbUseHeightLine2, false, null);
+                    DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), propertyGroup, parameters);
                 }
                 // This only reads the factor group if it exists. The null check below covers
                 // standards for which createProperties did not build it.
                 if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu)
                 {
-                    properties.getPropertyArray(ref array2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
-                    if (array2 != null)
+                    properties.getPropertyArray(ref propertyGroup, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
+                    if (propertyGroup != null)
                     {
-                        parameter1.setIntValue(this.mnUnderH1, add, false, false, null);
-                        DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), array2, parameter1);
-                        parameter1.setIntValue(this.mnBetweenH1andH2, add, false, false, null);
-                        DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), array2, parameter1);
-                        parameter1.setIntValue(this.mnAboveH2, add, false, false, null);
-                        DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), array2, parameter1);
+                        parameters.setIntValue(this.mnUnderH1, add, false, false, null);
+                        DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), propertyGroup, parameters);
+                        parameters.setIntValue(this.mnBetweenH1andH2, add, false, false, null);
+                        DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), propertyGroup, parameters);
+                        parameters.setIntValue(this.mnAboveH2, add, false, false, null);
+                        DrxProperties.DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), propertyGroup, parameters);
                     }
                 }
             }
@@ -381,7 +381,7 @@ namespace Jalranix.DrxData
         public override ResultStatus getDataFromDialog(DrxPropertiesContext context)
         {
             ResultStatus status = 0;
-            DrxProperties.DrxPropertyArray array3 = null;
+            DrxProperties.DrxPropertyArray propertyGroup = null;
             if (context == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -402,22 +402,22 @@ namespace Jalranix.DrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            properties.getPropertyArray(ref array3, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupHeightLines));
-            if (array3 != null)
+            properties.getPropertyArray(ref propertyGroup, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupHeightLines));
+            if (propertyGroup != null)
             {
                 // Each value is written straight into its field. If a later read fails, the
                 // earlier fields keep their new values, so a partial failure is not rolled back.
-                status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), array3, true);
+                status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), propertyGroup, true);
                 if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                 {
                     return status;
                 }
-                status = DrxProperties.DrxPropertyUtil.getPropertyValueStringListYesNo(ref this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), array3);
+                status = DrxProperties.DrxPropertyUtil.getPropertyValueStringListYesNo(ref this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), propertyGroup);
                 if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                 {
                     return status;
                 }
-                status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), array3, true);
+                status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), propertyGroup, true);
                 if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                 {
                     return status;
@@ -425,20 +425,20 @@ namespace Jalranix.DrxData
             }
             if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu)
             {
-                properties.getPropertyArray(ref array3, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
-                if (array3 != null)
+                properties.getPropertyArray(ref propertyGroup, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
+                if (propertyGroup != null)
                 {
-                    status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnUnderH1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), array3, true);
+                    status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnUnderH1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), propertyGroup, true);
                     if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                     {
                         return status;
                     }
-                    status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnBetweenH1andH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), array3, true);
+                    status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnBetweenH1andH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), propertyGroup, true);
                     if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                     {
                         return status;
                     }
-                    status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnAboveH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), array3, true);
+                    status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnAboveH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), propertyGroup, true);
                     if ((status != ResultStatus.kOk) && (status != ResultStatus.kNotModified))
                     {
                         return status;
