@@ -302,19 +302,19 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kError;
             }
-            int num1 = 0;
-            int num2 = 0;
-            ResultStatus parameter = getParameter(ref num2);
+            int item = 0;
+            int count = 0;
+            ResultStatus parameter = getParameter(ref count);
             if (parameter != ResultStatus.kOk)
             {
                 return parameter;
             }
             value.Clear();
-            for (int i = 0; i < num2; i++)
+            for (int i = 0; i < count; i++)
             {
-                parameter = getParameter(ref num1);
+                parameter = getParameter(ref item);
 
-                value.Add(num1);
+                value.Add(item);
             }
             return parameter;
         }
@@ -363,14 +363,14 @@ namespace Jalranix.DrxUtils
             }
             ResultStatus result = ResultStatus.kOk;
             Element item = null;
-            int num1 = 0;
-            ResultStatus parameter = getParameter(ref num1);
+            int count = 0;
+            ResultStatus parameter = getParameter(ref count);
             if (parameter != ResultStatus.kOk)
             {
                 return parameter;
             }
             value.Clear();
-            for (int i = 0; i < num1; i++)
+            for (int i = 0; i < count; i++)
             {
                 getParameter(ref item);
                 if (item != null)
@@ -558,24 +558,24 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kInvalidData;
             }
-            int num1 = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
+            int stringEnd = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
             if (msBufferString == null)
             {
                 return ResultStatus.kError;
             }
-            if (msBufferString.Length < num1)
+            if (msBufferString.Length < stringEnd)
             {
                 return ResultStatus.kInvalidData;
             }
             num = mnBufferStringIndex;
-            text = msBufferString.Substring(num, num1 - num);
+            text = msBufferString.Substring(num, stringEnd - num);
             value = text;
             if (text == null)
             {
                 return ResultStatus.kError;
             }
             mnDataIndex = mnDataIndex + 5;
-            mnBufferStringIndex = num1;
+            mnBufferStringIndex = stringEnd;
             return ResultStatus.kOk;
         }
 
@@ -751,8 +751,7 @@ namespace Jalranix.DrxUtils
                 else if (mBuffer[ptr] == mStorageTypeString)
                 {
                     byteArray = mBuffer;
-                    int num1 = ptr;
-                    if (num1 + 3 > byteArray.Length)
+                    if (ptr + 3 > byteArray.Length)
                     {
                         result = ResultStatus.kOutOfRange;
                         break;
@@ -764,8 +763,8 @@ namespace Jalranix.DrxUtils
                         // uses the 5-byte offset form.
                         if (mnStringCodingVersion == 101)
                         {
-                            short num2 = BitConverter.ToInt16(byteArray, num1 + 1);
-                            num = mnDataIndex + num2 * 2 + 3;
+                            short charCount = BitConverter.ToInt16(byteArray, ptr + 1);
+                            num = mnDataIndex + charCount * 2 + 3;
                             if (num > mBuffer.Length)
                             {
                                 result = ResultStatus.kOutOfRange;
@@ -778,7 +777,7 @@ namespace Jalranix.DrxUtils
                         }
                         else
                         {
-                            mnDataIndex = num1 + 5;
+                            mnDataIndex = ptr + 5;
                         }
                     }
                 }
@@ -800,8 +799,8 @@ namespace Jalranix.DrxUtils
                         }
                         else
                         {
-                            int num3 = mBuffer.Length;
-                            if (mnDataIndex + num3 > num3)
+                            int bufferLength = mBuffer.Length;
+                            if (mnDataIndex + bufferLength > bufferLength)
                             {
                                 result = ResultStatus.kOutOfRange;
                                 break;
@@ -812,16 +811,15 @@ namespace Jalranix.DrxUtils
                 else
                 {
                     byteArray = mBuffer;
-                    int num4 = ptr;
-                    if (num4 + 5 > byteArray.Length)
+                    if (ptr + 5 > byteArray.Length)
                     {
                         result = ResultStatus.kOutOfRange;
                         break;
                     }
                     else
                     {
-                        int num5 = BitConverter.ToInt32(byteArray, num4 + 1);
-                        num = mnDataIndex + num5 + 5;
+                        int byteCount = BitConverter.ToInt32(byteArray, ptr + 1);
+                        num = mnDataIndex + byteCount + 5;
                         if (num > mBuffer.Length)
                         {
                             result = ResultStatus.kOutOfRange;
