@@ -1255,7 +1255,7 @@ namespace Jalranix.DrxUtils
                 return;//not supposed to happen - shapes should only be triangles and rectangles...
             }
             List<uint> aUintRestBeginEnd;
-            int num3, cp;
+            int pointIndex, cp;
             UV ptOld = null;
             bool bCorrect, bInside;
             List<XYZ> tri;
@@ -1282,20 +1282,20 @@ namespace Jalranix.DrxUtils
                     bInside = false;
                     foreach (List<UV> el in facePoints)
                     {
-                        int count1 = el.Count;
-                        num3 = 0;
+                        int loopCount = el.Count;
+                        pointIndex = 0;
                         // While bCorrect is set (inside a crossing run) the loop keeps walking
-                        // boundary vertices past the end of the list. num3 is wrapped, and is
+                        // boundary vertices past the end of the list. pointIndex is wrapped, and is
                         // walked backwards when the run started inside the cell.
-                        while (bCorrect || (num3 < count1))
+                        while (bCorrect || (pointIndex < loopCount))
                         {
                             int begin = cp;
                             bool correct = false;
-                            p1 = el[num3];
+                            p1 = el[pointIndex];
                             p2 = el[0];
-                            if (num3 < count1 - 1)
+                            if (pointIndex < loopCount - 1)
                             {
-                                p2 = el[num3 + 1];
+                                p2 = el[pointIndex + 1];
                             }
                             do
                             {
@@ -1424,20 +1424,20 @@ namespace Jalranix.DrxUtils
                                     facePointsCorrect.Add(p2);
                                 }
                             }
-                            num3++;
+                            pointIndex++;
                             if (bCorrect)
                             {
                                 if (bInside)
                                 {
-                                    num3 -= 2;
-                                    if (num3 < 0)
+                                    pointIndex -= 2;
+                                    if (pointIndex < 0)
                                     {
-                                        num3 = count1 - 1;
+                                        pointIndex = loopCount - 1;
                                     }
                                 }
-                                if (num3 == count1)
+                                if (pointIndex == loopCount)
                                 {
-                                    num3 = 0;
+                                    pointIndex = 0;
                                 }
                             }
                         }
@@ -1461,16 +1461,16 @@ namespace Jalranix.DrxUtils
                     List<UV> fPoints = new List<UV>();
                     UV csPoint;
 
-                    for (num3 = 0; num3 < points.Count; num3++)
+                    for (pointIndex = 0; pointIndex < points.Count; pointIndex++)
                     {
-                        csPoint = points[num3];
+                        csPoint = points[pointIndex];
                         fPoints.Add(csPoint);
-                        if (num3 == aUintRestBeginEnd[0])
+                        if (pointIndex == aUintRestBeginEnd[0])
                         {
                             // When entry and exit are on the same cell edge, the run is inserted
                             // in the direction whose first point is nearer to the cell vertex, so
                             // the polygon does not self-cross.
-                            if (aUintRestBeginEnd[0] == aUintRestBeginEnd[1] && (points[num3].DistanceTo(facePointsCorrect[0])) > (points[num3].DistanceTo(facePointsCorrect[facePointsCorrect.Count - 1])))
+                            if (aUintRestBeginEnd[0] == aUintRestBeginEnd[1] && (points[pointIndex].DistanceTo(facePointsCorrect[0])) > (points[pointIndex].DistanceTo(facePointsCorrect[facePointsCorrect.Count - 1])))
                             {
                                 for (int i1 = facePointsCorrect.Count - 1; i1 >= 0; i1--)
                                 {
@@ -1484,7 +1484,7 @@ namespace Jalranix.DrxUtils
                                     fPoints.Add(fPoint);
                                 }
                             }
-                            num3 = (Int32)aUintRestBeginEnd[1];
+                            pointIndex = (Int32)aUintRestBeginEnd[1];
                         }
                     }
                     removeDuplicatePoints(ref fPoints, face);
