@@ -208,19 +208,19 @@ namespace Jalranix.DrxData.DrxDeu
         ParametersType type = (ParametersType)context.Type;
         if (type == ParametersType.kDlgRoomEdit)
         {
-          DrxArray obj = null;
-          DrxArray obj2 = null;
-          DrxArray obj3 = null;
-          DrxArray obj4 = null;
+          DrxArray sectors = null;
+          DrxArray areaTypesDIN277_1 = null;
+          DrxArray useTypesDIN277_2 = null;
+          DrxArray nfaDivisionsDIN277_2 = null;
           // For contexts other than the room-edit kind, all four choice lists stay null and the
           // rows are created without choices.
           DrxPropertiesContextDeuRoomEdit drxPropertiesContextDeuRoomEdit = context as DrxPropertiesContextDeuRoomEdit;
           if (drxPropertiesContextDeuRoomEdit != null)
           {
-            obj = drxPropertiesContextDeuRoomEdit.Sector;
-            obj2 = drxPropertiesContextDeuRoomEdit.AreaTypeDIN277_1;
-            obj3 = drxPropertiesContextDeuRoomEdit.UseTypeDIN277_2;
-            obj4 = drxPropertiesContextDeuRoomEdit.NFADivisionDIN277_2;
+            sectors = drxPropertiesContextDeuRoomEdit.Sector;
+            areaTypesDIN277_1 = drxPropertiesContextDeuRoomEdit.AreaTypeDIN277_1;
+            useTypesDIN277_2 = drxPropertiesContextDeuRoomEdit.UseTypeDIN277_2;
+            nfaDivisionsDIN277_2 = drxPropertiesContextDeuRoomEdit.NFADivisionDIN277_2;
           }
           drxPropertyArray = null;
           drxPropertyArrayArray2 = context.Properties;
@@ -239,7 +239,7 @@ namespace Jalranix.DrxData.DrxDeu
           if (drxPropertyArray != null)
           {
             int count3 = drxPropertyArray.size();
-            DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray, count3, obj, false);
+            DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray, count3, sectors, false);
           }
           // Groups at index 2 or higher move up by two to free indices 2 and 3 for the two groups
           // created next; e.g. a group at 2 moves to 4.
@@ -258,7 +258,7 @@ namespace Jalranix.DrxData.DrxDeu
           if (drxPropertyArray != null)
           {
             int count5 = drxPropertyArray.size();
-            DrxPropertyStringList drxPropertyStringList = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_1_Usage), drxPropertyArray, count5, obj2, false) as DrxPropertyStringList;
+            DrxPropertyStringList drxPropertyStringList = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_1_Usage), drxPropertyArray, count5, areaTypesDIN277_1, false) as DrxPropertyStringList;
             if (drxPropertyStringList != null)
             {
               // The usage rows accept new strings, so values outside the supplied lists can be
@@ -271,18 +271,18 @@ namespace Jalranix.DrxData.DrxDeu
           {
             // Both rows are appended in order: usage at the current size, NFA division right after
             // it.
-            int num2 = drxPropertyArray.size();
-            int index = num2;
-            num2++;
-            DrxPropertyStringList drxPropertyStringList2 = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_Usage), drxPropertyArray, index, obj3, false) as DrxPropertyStringList;
-            if (drxPropertyStringList2 != null)
+            int nfaDivisionRow = drxPropertyArray.size();
+            int index = nfaDivisionRow;
+            nfaDivisionRow++;
+            DrxPropertyStringList usageList = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_Usage), drxPropertyArray, index, useTypesDIN277_2, false) as DrxPropertyStringList;
+            if (usageList != null)
             {
-              drxPropertyStringList2.AddNewStringEntry = true;
+              usageList.AddNewStringEntry = true;
             }
-            DrxPropertyStringList drxPropertyStringList3 = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray, num2, obj4, false) as DrxPropertyStringList;
-            if (drxPropertyStringList3 != null)
+            DrxPropertyStringList nfaDivisionList = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray, nfaDivisionRow, nfaDivisionsDIN277_2, false) as DrxPropertyStringList;
+            if (nfaDivisionList != null)
             {
-              drxPropertyStringList3.AddNewStringEntry = true;
+              nfaDivisionList.AddNewStringEntry = true;
             }
           }
         }
@@ -295,16 +295,16 @@ namespace Jalranix.DrxData.DrxDeu
           {
             // Rows at index 4 or higher move up by five, so indices 4 to 7 take the four new rows;
             // e.g. a row at 4 becomes 9, leaving index 8 unused.
-            int num3 = 0;
-            int count7 = drxPropertyArray2.size();
-            while (num3 < count7)
+            int rowIndex = 0;
+            int rowCount = drxPropertyArray2.size();
+            while (rowIndex < rowCount)
             {
-              DrxPropertyBase drxPropertyBase = drxPropertyArray2.getAt(num3) as DrxPropertyBase;
+              DrxPropertyBase drxPropertyBase = drxPropertyArray2.getAt(rowIndex) as DrxPropertyBase;
               if (drxPropertyBase != null && drxPropertyBase.Index >= 4)
               {
                 drxPropertyBase.Index += 5;
               }
-              num3++;
+              rowIndex++;
             }
             DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray2, 4, drxArray, false);
             DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_1_Usage), drxPropertyArray2, 5, false);
@@ -319,16 +319,16 @@ namespace Jalranix.DrxData.DrxDeu
           {
             // Rows at index 2 or higher move up by four to make room for the rows at indices 2 to
             // 5; e.g. a row at 3 becomes 7.
-            int num4 = 0;
-            int count8 = drxPropertyArray2.size();
-            while (num4 < count8)
+            int rowIndex = 0;
+            int rowCount = drxPropertyArray2.size();
+            while (rowIndex < rowCount)
             {
-              DrxPropertyBase drxPropertyBase2 = drxPropertyArray2.getAt(num4) as DrxPropertyBase;
-              if (drxPropertyBase2 != null && drxPropertyBase2.Index >= 2)
+              DrxPropertyBase drxPropertyBase = drxPropertyArray2.getAt(rowIndex) as DrxPropertyBase;
+              if (drxPropertyBase != null && drxPropertyBase.Index >= 2)
               {
-                drxPropertyBase2.Index += 4;
+                drxPropertyBase.Index += 4;
               }
-              num4++;
+              rowIndex++;
             }
             DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), drxPropertyArray2, 2, drxArray, false);
             DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), drxPropertyArray2, 3, false);
