@@ -577,24 +577,24 @@ namespace Jalranix.DrxUi
 				if (ctrl.Name == gridCFA.Name)
 				{
 					gridCFA.PropertyArrayArray?.getDataFromDialog(mFloorData.CFASelectionData);
-					ResultStatus result3 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
+					ResultStatus status = mFloorData.computeAreas(drxFloorAreaCalculationContext);
 					applyDataGrid(FloorAreaType.kCFA, YesNo.kNo);
-					return result3;
+					return status;
 				}
 			}
 			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && flag)
 			{
 				gridNFA.PropertyArrayArray?.getDataFromDialog(mFloorData.NFASelectionData);
-				ResultStatus result4 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
+				ResultStatus status = mFloorData.computeAreas(drxFloorAreaCalculationContext);
 				applyDataGrid(FloorAreaType.kNFA, YesNo.kNo);
-				return result4;
+				return status;
 			}
 			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && flag2)
 			{
 				gridNFA.PropertyArrayArray?.getDataFromDialog(mFloorData.NFASelectionData);
-				ResultStatus result5 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
+				ResultStatus status = mFloorData.computeAreas(drxFloorAreaCalculationContext);
 				applyDataGrid(FloorAreaType.kNFA, YesNo.kNo);
-				return result5;
+				return status;
 			}
 			return ResultStatus.kOk;
 		}
@@ -1378,8 +1378,8 @@ namespace Jalranix.DrxUi
 					}
 					// A room whose id is listed among the selected Tags is dropped; all others are
 					// re-added in their original order.
-					int num2 = (int)drxRoomData.getDataId(-1);
-					if (list.IndexOf(num2) < 0)
+					int roomId = (int)drxRoomData.getDataId(-1);
+					if (list.IndexOf(roomId) < 0)
 					{
 						mFloorData.NFASelectionData.add(drxRoomData);
 					}
