@@ -562,21 +562,21 @@ namespace Jalranix.DrxDataManagers
 
                 if (cFACustomDataBase.UseSelection == YesNo.kNo)
                 {
-                    bool flag2 = false;
+                    bool hasCFATemplate = false;
                     if (floorAreaData.CFASelectionData.size() > 0)
                     {
                         // The first construction selection item serves as the template for
                         // generated per-level construction entries.
                         drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
-                        flag2 = true;
+                        hasCFATemplate = true;
                     }
 
                     floorAreaData.CFAFormulaData.removeAll();
-                    for (int num2 = 0; num2 < floorAreaData.GFASelectionData.size(); num2++)
+                    for (int i = 0; i < floorAreaData.GFASelectionData.size(); i++)
                     {
                         makeStep();
                         makeStep2();
-                        gFAFormulaItem = floorAreaData.GFASelectionData.getAt(num2) as DrxFloorAreaGFAData;
+                        gFAFormulaItem = floorAreaData.GFASelectionData.getAt(i) as DrxFloorAreaGFAData;
                         if (gFAFormulaItem == null || gFAFormulaItem.Level == null)
                         {
                             continue;
@@ -624,11 +624,11 @@ namespace Jalranix.DrxDataManagers
                         }
                     }
 
-                    for (int num3 = 0; num3 < floorAreaData.NFASelectionData.size(); num3++)
+                    for (int i = 0; i < floorAreaData.NFASelectionData.size(); i++)
                     {
                         makeStep();
                         makeStep2();
-                        PrilavelRoomData drxRoomData5 = floorAreaData.NFASelectionData.getAt(num3) as PrilavelRoomData;
+                        PrilavelRoomData drxRoomData5 = floorAreaData.NFASelectionData.getAt(i) as PrilavelRoomData;
                         if (drxRoomData5 == null || drxRoomData5.Element == null)
                         {
                             continue;
@@ -678,7 +678,7 @@ namespace Jalranix.DrxDataManagers
 
                     // A single empty construction entry copied from the template is added when no
                     // per-level entry was produced.
-                    if (floorAreaData.CFAFormulaData.size() == 0 && flag2)
+                    if (floorAreaData.CFAFormulaData.size() == 0 && hasCFATemplate)
                     {
                         cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
                         dictionary.Add(drxFloorAreaCFAData2.Level.UniqueId, cFAFormulaItem);
@@ -706,9 +706,9 @@ namespace Jalranix.DrxDataManagers
                 }
                 else
                 {
-                    for (int num4 = 0; num4 < floorAreaData.CFASelectionData.size(); num4++)
+                    for (int i = 0; i < floorAreaData.CFASelectionData.size(); i++)
                     {
-                        drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(num4) as DrxFloorAreaCFAData;
+                        drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(i) as DrxFloorAreaCFAData;
                         if (drxFloorAreaCFAData2 != null)
                         {
                             floorAreaData.CFAFormulaData.add(drxFloorAreaCFAData2);
@@ -727,11 +727,11 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     floorAreaData.NFAFormulaData.removeAll();
-                    for (int num5 = 0; num5 < floorAreaData.GFASelectionData.size(); num5++)
+                    for (int i = 0; i < floorAreaData.GFASelectionData.size(); i++)
                     {
                         makeStep();
                         makeStep2();
-                        DrxFloorAreaGFAData drxFloorAreaGFAData6 = floorAreaData.GFASelectionData.getAt(num5) as DrxFloorAreaGFAData;
+                        DrxFloorAreaGFAData drxFloorAreaGFAData6 = floorAreaData.GFASelectionData.getAt(i) as DrxFloorAreaGFAData;
                         if (drxFloorAreaGFAData6 == null || drxFloorAreaGFAData6.Level == null)
                         {
                             continue;
@@ -777,11 +777,11 @@ namespace Jalranix.DrxDataManagers
 
                     // The construction areas are subtracted per level, walking the selection
                     // backwards. For example, gross 1000 minus construction 120 gives 880.
-                    for (int num6 = floorAreaData.CFASelectionData.size() - 1; num6 >= 0; num6--)
+                    for (int i = floorAreaData.CFASelectionData.size() - 1; i >= 0; i--)
                     {
                         makeStep();
                         makeStep2();
-                        DrxFloorAreaCFAData drxFloorAreaCFAData6 = floorAreaData.CFASelectionData.getAt(num6) as DrxFloorAreaCFAData;
+                        DrxFloorAreaCFAData drxFloorAreaCFAData6 = floorAreaData.CFASelectionData.getAt(i) as DrxFloorAreaCFAData;
                         if (drxFloorAreaCFAData6 == null || drxFloorAreaCFAData6.Level == null)
                         {
                             continue;
@@ -833,9 +833,9 @@ namespace Jalranix.DrxDataManagers
                 else
                 {
                     // When net is selected, its rooms become the formula entries unchanged.
-                    for (int num7 = 0; num7 < floorAreaData.NFASelectionData.size(); num7++)
+                    for (int i = 0; i < floorAreaData.NFASelectionData.size(); i++)
                     {
-                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(num7) as PrilavelRoomData;
+                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(i) as PrilavelRoomData;
                         if (drxRoomData2 != null)
                         {
                             floorAreaData.NFAFormulaData.add(drxRoomData2);
