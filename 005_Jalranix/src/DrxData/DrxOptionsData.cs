@@ -120,9 +120,9 @@ namespace Jalranix.DrxData
 							if (familyNames != null)
                             {
 								DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
-                                int num2 = num;
+                                int row = num;
 								num++;
-								DrxPropertyStringList.createProperty(getWorkingFamiliesFamilyEditName(i), ppPropertyArray, num2, familyNames, false, false);
+								DrxPropertyStringList.createProperty(getWorkingFamiliesFamilyEditName(i), ppPropertyArray, row, familyNames, false, false);
 							}
 						}
 					}
@@ -159,8 +159,8 @@ namespace Jalranix.DrxData
 					return ResultStatus.kOk;
 				}
 				int num = 0;
-				int num2 = getWorkingFamiliesCount();
-				if (0 < num2)
+				int familyCount = getWorkingFamiliesCount();
+				if (0 < familyCount)
 				{
 					do
 					{
@@ -173,7 +173,7 @@ namespace Jalranix.DrxData
 						}
 						num++;
 					}
-					while (num < num2);
+					while (num < familyCount);
 					return ResultStatus.kOk;
 				}
 				return ResultStatus.kOk;
@@ -212,8 +212,8 @@ namespace Jalranix.DrxData
 							{
 								ppszValue = null;
 								int num = 0;
-								int num2 = getWorkingFamiliesCount();
-								if (0 < num2)
+								int familyCount = getWorkingFamiliesCount();
+								if (0 < familyCount)
 								{
 									do
 									{
@@ -225,7 +225,7 @@ namespace Jalranix.DrxData
 										}
 										num++;
 									}
-									while (num < num2);
+									while (num < familyCount);
 								}
 							}
 						}
@@ -418,12 +418,12 @@ namespace Jalranix.DrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			bool flag2 = isWorkingFamiliesWarningEnabled(command);
+			bool bWarningsEnabled = isWorkingFamiliesWarningEnabled(command);
 			int i = 0;
 			int num = getWorkingFamiliesCount();
 			if (0 < num)
 			{
-				bool flag3 = false;
+				bool bMissingFamily = false;
                 do
                 {
                     string workingFamiliesDictionaryName = getWorkingFamiliesDictionaryName(i);
@@ -435,9 +435,9 @@ namespace Jalranix.DrxData
                         {
                             // Only families that were shown to the user and have warnings enabled
                             // for the active command trigger the missing-family dialog.
-                            if (flag2 && drxWorkingFamilyData.IsLoaded)
+                            if (bWarningsEnabled && drxWorkingFamilyData.IsLoaded)
                             {
-                                flag3 = true;
+                                bMissingFamily = true;
                             }
                             // A fresh options object is filled with defaults and then with the
                             // standards file to get the standard family name for this slot.
@@ -470,7 +470,7 @@ namespace Jalranix.DrxData
                             string text = drxWorkingFamilyData.FamilyName + ".rfa";
                             drxDictionaryFamilyGroupData2.FamilyGroup.DefaultFamily.FamilyName.set(text, false, (Jalranix.DrxEnums.Modules)(-1), default(Jalranix.DrxEnums.Culture));
                         }
-                        if (flag2)
+                        if (bWarningsEnabled)
                         {
                             // Ors across all slots, so one missing default file is enough to run
                             // the family-file check once after the loop.
@@ -479,7 +479,7 @@ namespace Jalranix.DrxData
                     }
                 }
                 while (++i < num);
-				if (bRevitProjectHasWorkedWithJALRANIXModuleBefore && flag3)
+				if (bRevitProjectHasWorkedWithJALRANIXModuleBefore && bMissingFamily)
 				{
 					DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
 					if (resourceManager == null)
