@@ -1052,7 +1052,7 @@ namespace Jalranix.DrxUtils
                     return null;
                 }
                 int index = 0;
-                int num2 = 0;
+                int byteIndex = 0;
                 while (index < 0x2d)
                 {
                     // On a dash the index steps back 1 so that the += 2 below lands on the next digit.
@@ -1063,12 +1063,11 @@ namespace Jalranix.DrxUtils
                     }
                     else
                     {
-                        byte num3 = Convert.ToByte(id[index].ToString(), 0x10);
-                        byte num5 = Convert.ToByte(id[index + 1].ToString(), 0x10);
+                        byte highNibble = Convert.ToByte(id[index].ToString(), 0x10);
+                        byte lowNibble = Convert.ToByte(id[index + 1].ToString(), 0x10);
                         // High nibble first, so "a5" becomes 0xA5.
-                        byte num6 = (byte) ((num3 * 0x10) + num5);
-                        buffer[num2] = num6;
-                        num2++;
+                        buffer[byteIndex] = (byte) ((highNibble * 0x10) + lowNibble);
+                        byteIndex++;
                     }
                     index += 2;
                 }
@@ -1077,36 +1076,35 @@ namespace Jalranix.DrxUtils
     
             public static string decompressUniqueIdFromBytes(byte[] id)
             {
-                string empty = string.Empty;
+                string uniqueId = string.Empty;
                 if (id == null)
                 {
-                    return empty;
+                    return uniqueId;
                 }
                 if (id.Length != 0x14)
                 {
-                    return empty;
+                    return uniqueId;
                 }
                 int index = 0;
                 do
                 {
-                    int num2 = index;
                     // A dash goes before bytes 4, 6, 8, 10 and 16, the same positions the byte packer
                     // skipped.
-                    if (((((4 == num2) || (6 == num2)) || (8 == num2)) || (10 == num2)) || (0x10 == num2))
+                    if (((((4 == index) || (6 == index)) || (8 == index)) || (10 == index)) || (0x10 == index))
                     {
-                        empty = empty + "-";
+                        uniqueId = uniqueId + "-";
                     }
-                    byte num3 = id[index];
-                    byte num = (byte) (num3 >> 4);
+                    byte value = id[index];
+                    byte highNibble = (byte) (value >> 4);
                     // The left shift truncates to a byte, which drops the high nibble. The following
                     // right shift then leaves only the low nibble.
-                    num3 = (byte) (num3 << 4);
-                    byte num4 = (byte) (num3 >> 4);
-                    empty = empty + Convert.ToString(num, 0x10) + Convert.ToString(num4, 0x10);
+                    value = (byte) (value << 4);
+                    byte lowNibble = (byte) (value >> 4);
+                    uniqueId = uniqueId + Convert.ToString(highNibble, 0x10) + Convert.ToString(lowNibble, 0x10);
                     index++;
                 }
                 while (index < 20);
-                return empty;
+                return uniqueId;
             }
 
         public static bool isElementEmbededCurtainWall( Element elem )
