@@ -514,10 +514,10 @@ namespace Jalranix.DrxDataManagers
                 return ResultStatus.kInvalidData;
             }
 
-            string str5 = rmgr.getString("XLS_CFA_PREFIX");
-            string str4 = rmgr.getString("XLS_GFA_PREFIX");
+            string cfaPrefix = rmgr.getString("XLS_CFA_PREFIX");
+            string gfaPrefix = rmgr.getString("XLS_GFA_PREFIX");
 
-            string str3 = null;
+            string levelName = null;
             Level pLevel = null;
             // Net entries are sorted first so that the per-level lists receive them in sorted
             // order.
@@ -534,19 +534,19 @@ namespace Jalranix.DrxDataManagers
                 Level level = roomData.Element as Level;
                 if ((object)level != null)
                 {
-                    str3 = level.Name;
+                    levelName = level.Name;
                 }
                 else
                 {
                     ret = DrxUtil.getLevel(roomData.Element, ref pLevel);
                     if ((ret == ResultStatus.kOk) && (pLevel != null))
                     {
-                        str3 = pLevel.Name;
+                        levelName = pLevel.Name;
                     }
                     else
                     {
                         // Rooms whose level cannot be resolved are collected under this fixed key.
-                        str3 = "UnKnOnWn";
+                        levelName = "UnKnOnWn";
                     }
                 }
 
@@ -556,12 +556,12 @@ namespace Jalranix.DrxDataManagers
                 {
                     if (YesNo.kYes != floorData.NFAData.UseSelection || !bFormulas)
                     {
-                        GFAData = datasGFA.mData.getAt(str3) as DrxFlaGFAData;
+                        GFAData = datasGFA.mData.getAt(levelName) as DrxFlaGFAData;
 
                         if (null == GFAData)
                         {
                             GFAData = new DrxFlaGFAData();
-                            datasGFA.mData.insertSorted(str3, GFAData, DrxStringArray.getStringComparer());
+                            datasGFA.mData.insertSorted(levelName, GFAData, DrxStringArray.getStringComparer());
                         }
                         DrxFlaGFAEntryData excelEntryData = new DrxFlaGFAEntryData();                        
 
@@ -633,7 +633,7 @@ namespace Jalranix.DrxDataManagers
                         }
                         else
                         {
-                            excelEntryData.mName = str5 + floorCFAData.Name;
+                            excelEntryData.mName = cfaPrefix + floorCFAData.Name;
                         }
 
                         excelEntryData.mDescription = floorCFAData.Comment;
@@ -680,7 +680,7 @@ namespace Jalranix.DrxDataManagers
                         }
                         else
                         {
-                            excelEntryData.mName = str4 + floorGFAData.Name;
+                            excelEntryData.mName = gfaPrefix + floorGFAData.Name;
                         }
 
                         excelEntryData.mDescription = floorGFAData.Comment;

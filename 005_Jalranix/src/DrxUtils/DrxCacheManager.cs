@@ -109,8 +109,8 @@ namespace Jalranix.DrxUtils
             Autodesk.Revit.DB.Element element = this.mElementIdToElementMap.getValue(id) as Autodesk.Revit.DB.Element;
             if (element == null)
             {
-                Autodesk.Revit.DB.ElementId id2 = new Autodesk.Revit.DB.ElementId(id);
-                element = DrxContext.currentContext().document().GetElement(id2);
+                Autodesk.Revit.DB.ElementId elementId = new Autodesk.Revit.DB.ElementId(id);
+                element = DrxContext.currentContext().document().GetElement(elementId);
                 if (element == null)
                 {
                     return null;
@@ -373,16 +373,16 @@ namespace Jalranix.DrxUtils
                 return ResultStatus.kInvalidInput;
             }
 
-            System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list2 = collector.WhereElementIsElementType().ToElements();
-            if (list2 == null)
+            System.Collections.Generic.IList<Autodesk.Revit.DB.Element> elementTypes = collector.WhereElementIsElementType().ToElements();
+            if (elementTypes == null)
             {
                 return ResultStatus.kInvalidInput;
             }
             // Element types are appended after instances, so both feed the level map in a single
             // pass.
-            for (int i = 0; i < list2.Count; i++)
+            for (int i = 0; i < elementTypes.Count; i++)
             {
-                list.Add(list2[i]);
+                list.Add(elementTypes[i]);
             }
             this.mLevelElementsMap = new DrxElementIdToElementIdArrayMap();
             if (this.mLevelElementsMap == null)
@@ -624,21 +624,21 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus getTypeOfObject(byte[] bytes, ref Guid guid)
         {
-            Guid guid2 = new Guid();
-            System.IComparable obj2 = null;
-            object obj3 = null;
+            Guid typeGuid = new Guid();
+            System.IComparable key = null;
+            object info = null;
             if (bytes == null)
             {
                 return ResultStatus.kInvalidInput;
             }
             for (int i = 0; i < this.mObjectTypes.size(); i++)
             {
-                this.mObjectTypes.getAt(i, ref obj2, ref obj3);
-                guid2 = (Guid)obj2;
-                byte[] buffer = guid2.ToByteArray();
+                this.mObjectTypes.getAt(i, ref key, ref info);
+                typeGuid = (Guid)key;
+                byte[] buffer = typeGuid.ToByteArray();
                 if ((buffer != null) && System.Linq.Enumerable.SequenceEqual(bytes, buffer))
                 {
-                    guid = guid2;
+                    guid = typeGuid;
                     return ResultStatus.kOk;
                 }
             }
