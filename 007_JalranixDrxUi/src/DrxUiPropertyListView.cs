@@ -647,17 +647,17 @@ namespace Jalranix.DrxUi
 					}
 					else
 					{
-						DataGridViewCell val2 = base.SelectedCells[0];
-						if (val2 == null)
+						DataGridViewCell selectedCell = base.SelectedCells[0];
+						if (selectedCell == null)
 						{
 							return;
 						}
-						if (val2.Tag != null)
+						if (selectedCell.Tag != null)
 						{
-							bool beginEdit = val2.Tag!.GetType() != typeof(DrxPropertyStringButton);
-							if (val2.Tag!.GetType() == typeof(DrxPropertyMultiple))
+							bool beginEdit = selectedCell.Tag!.GetType() != typeof(DrxPropertyStringButton);
+							if (selectedCell.Tag!.GetType() == typeof(DrxPropertyMultiple))
 							{
-								DrxPropertyMultiple drxPropertyMultiple = val2.Tag as DrxPropertyMultiple;
+								DrxPropertyMultiple drxPropertyMultiple = selectedCell.Tag as DrxPropertyMultiple;
 								if (drxPropertyMultiple != null && drxPropertyMultiple.CurrentProperty != null && drxPropertyMultiple.CurrentProperty!.GetType() == typeof(DrxPropertyStringButton))
 								{
 									beginEdit = false;

@@ -323,11 +323,11 @@ namespace Jalranix.DrxData
                 int n = data.size();
                 for (int i = 0; i < n; i++)
                 {
-                    DrxFloorAreaGFAData data1 = data.getAt(i) as DrxFloorAreaGFAData;
+                    DrxFloorAreaGFAData gfaData = data.getAt(i) as DrxFloorAreaGFAData;
 
-                    if (data1 != null)
+                    if (gfaData != null)
                     {
-                        add(data1);
+                        add(gfaData);
                     }
                 }
             }
@@ -347,11 +347,11 @@ namespace Jalranix.DrxData
                 int n = size();
                 for (int i = 0; i < n; i++)
                 {
-                    DrxFloorAreaGFAData data1 = getAt(i) as DrxFloorAreaGFAData;
+                    DrxFloorAreaGFAData gfaData = getAt(i) as DrxFloorAreaGFAData;
 
-                    if (data1 != null)
+                    if (gfaData != null)
                     {
-                        data.Add(data1);
+                        data.Add(gfaData);
                     }
                 }
             }

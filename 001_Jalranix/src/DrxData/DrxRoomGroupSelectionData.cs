@@ -128,14 +128,14 @@ namespace Jalranix.DrxData
         // Setting must be opened on the grid before any value is written, passing this entry and
         // the add flag from the context.
         properties.beginSetingData(this, context.Add);
-        string str1 = null;
-        string str2 = null;
-        // The manager fills str1 with the description and str2 with the number, so the order of
+        string description = null;
+        string number = null;
+        // The manager fills the description first and the number second, so the order of
         // the two ref arguments matters for the grid rows below.
-        ResultStatus resultStatus = DrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(this.mRoomGroup, ref str1, ref str2);
+        ResultStatus resultStatus = DrxRoomGroupManagerBase.instanceBase().getRoomGroupDataParameters(this.mRoomGroup, ref description, ref number);
         // Missing strings count as failure even when the manager reports success, so this check
         // comes before the status check.
-        if (str1 == null || str2 == null)
+        if (description == null || number == null)
           return ResultStatus.kFail;
         if (resultStatus != ResultStatus.kOk)
           return resultStatus;
@@ -155,9 +155,9 @@ namespace Jalranix.DrxData
         // true, matching the read-only rows created in createProperties.
         parameters.setValue((object) this.mbSelected, add, false, false, (object) null);
         DrxPropertyBase.setPropertyValue(resourceManager.getString("RoomGroupSelectionData_PropSelected"), propertyArray, parameters);
-        parameters.setStringValue(str2, add, true, false);
+        parameters.setStringValue(number, add, true, false);
         DrxPropertyBase.setPropertyValue(resourceManager.getString("RoomGroupSelectionData_PropNumber"), propertyArray, parameters);
-        parameters.setStringValue(str1, add, true, false);
+        parameters.setStringValue(description, add, true, false);
         DrxPropertyBase.setPropertyValue(resourceManager.getString("RoomGroupSelectionData_PropDescription"), propertyArray, parameters);
         parameters.setStringValue(level.Name, add, true, false);
         DrxPropertyBase.setPropertyValue(resourceManager.getString("RoomGroupSelectionData_PropLevel"), propertyArray, parameters);

@@ -322,7 +322,7 @@ namespace Jalranix.PrilavelUi
             DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             Size size = this.MinimumSize;           
-            Size size1 = this.Size;
+            Size dialogSize = this.Size;
 
             if (prilavelUiInvisibleSplitContainer1.Panel1Collapsed)
             {
@@ -331,8 +331,8 @@ namespace Jalranix.PrilavelUi
                 size.Width = size.Width + 412;
                 this.MinimumSize = size;
 
-                size1.Width = size1.Width + 412;
-                this.Size = size1;
+                dialogSize.Width = dialogSize.Width + 412;
+                this.Size = dialogSize;
 
                 this.Left = this.Left - 206;
 
@@ -344,8 +344,8 @@ namespace Jalranix.PrilavelUi
                 size.Width = size.Width - 412;
                 this.MinimumSize = size;
 
-                size1.Width = size1.Width - 412;
-                this.Size = size1;
+                dialogSize.Width = dialogSize.Width - 412;
+                this.Size = dialogSize;
 
                 this.Left = this.Left + 206;
 

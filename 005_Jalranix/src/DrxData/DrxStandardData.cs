@@ -42,23 +42,23 @@ namespace Jalranix.DrxData
 
                 for (int i = 0; i < structureOther.mCustomDataArray.size(); ++i)
                 {
-                    DrxCustomData data1 = structureOther.mCustomDataArray.getAt(i) as DrxCustomData;
+                    DrxCustomData child = structureOther.mCustomDataArray.getAt(i) as DrxCustomData;
 
-                    if (data1 != null)
+                    if (child != null)
                     {
                         // Each child is cloned and then copied again, so this object owns
                         // independent copies rather than sharing the other's children. A child
                         // whose clone is not DrxCustomData is silently left out.
-                        DrxCustomData data2 = data1.clone() as DrxCustomData;
+                        DrxCustomData childCopy = child.clone() as DrxCustomData;
 
-                        if (data2 != null)
+                        if (childCopy != null)
                         {
-                            data2.copyFrom(data1, -1);
+                            childCopy.copyFrom(child, -1);
                             // Children must point back to this container and not to the source, or
                             // later parent lookups would reach the other object.
-                            data2.ParentStandardData = this;
+                            childCopy.ParentStandardData = this;
 
-                            mCustomDataArray.add(data2);
+                            mCustomDataArray.add(childCopy);
                         }
                     }
                 }

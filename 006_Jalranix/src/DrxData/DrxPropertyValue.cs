@@ -100,25 +100,25 @@ public class DrxPropertyValue : DrxIData, IDisposable
         {
             int currentInt = (int)mValueCurrent;
             int otherInt = (int)otherValue;
-            CompareStatus result2 = DrxUtilDb.compare(currentInt, otherInt);
+            CompareStatus comparison = DrxUtilDb.compare(currentInt, otherInt);
             GC.KeepAlive(this);
-            return (int)result2;
+            return (int)comparison;
         }
         if (mValueCurrent.GetType() == typeof(double) && otherValue.GetType() == typeof(double))
         {
             double currentDouble = (double)mValueCurrent;
             double otherDouble = (double)otherValue;
-            CompareStatus result3 = DrxUtilDb.compare(currentDouble, otherDouble);
+            CompareStatus comparison = DrxUtilDb.compare(currentDouble, otherDouble);
             GC.KeepAlive(this);
-            return (int)result3;
+            return (int)comparison;
         }
         if (mValueCurrent.GetType() == typeof(bool) && otherValue.GetType() == typeof(bool))
         {
             bool currentFlag = (bool)mValueCurrent;
             bool otherFlag = (bool)otherValue;
-            int result4 = currentFlag.CompareTo(otherFlag);
+            int comparison = currentFlag.CompareTo(otherFlag);
             GC.KeepAlive(this);
-            return result4;
+            return comparison;
         }
         GC.KeepAlive(this);
         return -10;
