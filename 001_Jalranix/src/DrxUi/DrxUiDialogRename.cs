@@ -28,7 +28,7 @@ namespace Jalranix.DrxUi
 		private string msHelpPage;
 		
 		#region Construction/Destruction
-		void dy() {
+		void releaseResources() {
 			if (components != null) {
 				components.Dispose();
 			}
@@ -225,7 +225,7 @@ namespace Jalranix.DrxUi
 		protected override void Dispose( bool disposing ) {
 			try {
 				if( disposing ) {
-					this.dy();
+					this.releaseResources();
 				}
 			} finally {
 				base.Dispose(disposing);

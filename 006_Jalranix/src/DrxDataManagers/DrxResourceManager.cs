@@ -33,7 +33,7 @@ public class DrxResourceManager : IDisposable
         GC.KeepAlive(this);
     }
 
-    private void eq()
+    private void releaseResources()
     {
         var disposableResMgr = mResMgr as IDisposable;
         if (disposableResMgr != null)
@@ -180,7 +180,7 @@ public class DrxResourceManager : IDisposable
     {
         if (disposing)
         {
-            eq();
+            releaseResources();
         }
     }
 

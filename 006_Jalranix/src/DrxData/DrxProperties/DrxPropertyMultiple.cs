@@ -18,7 +18,7 @@ public class DrxPropertyMultiple : DrxPropertyBase
     protected DrxPropertyBase mCurrentProperty = null;
     protected readonly DrxMap mPropertyCells = new DrxMap();
 
-    private void er()
+    private void releaseResources()
     {
     }
 
@@ -224,7 +224,7 @@ public class DrxPropertyMultiple : DrxPropertyBase
         {
             try
             {
-                er();
+                releaseResources();
             }
             finally
             {
