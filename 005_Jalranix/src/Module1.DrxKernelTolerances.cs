@@ -6,7 +6,7 @@ internal partial class Module1
 	/// Set once the UI language was read from the configuration file; it is read once per
 	/// process.
 	/// </summary>
-	internal static bool it;
+	internal static bool uiLanguageRead;
 
 	static double mdTolLen = 1e-08;
 	static double mdTolAng = 1e-08;

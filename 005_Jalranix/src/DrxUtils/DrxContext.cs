@@ -358,11 +358,11 @@ namespace Jalranix.DrxUtils
 			DrxApplicationOptions options  = null;
 			if(bInitFromConfigFile)
 			{
-				// Module1.it is a process-wide flag, so the config file is read at most once;
+				// Module1.uiLanguageRead is a process-wide flag, so the config file is read at most once;
 				// later calls only log and fall through to reuse the stored culture.
-				if(!Module1.it)
+				if(!Module1.uiLanguageRead)
 				{
-					Module1.it = true;
+					Module1.uiLanguageRead = true;
 
 					using(options = new DrxApplicationOptions())
 					{

@@ -76,7 +76,7 @@ namespace Jalranix.Tests.p001
                 // and the file is read once more.
                 DrxLocalisation.setUiCulture(Culture.kInvalid);
                 DrxResourceManagerProvider.setCurrentProject(Projects.kNone);
-                typeof(DrxContext).Assembly.GetType("Module1").GetField("it", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+                typeof(DrxContext).Assembly.GetType("Module1").GetField("uiLanguageRead", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
                 Host.Open(onLevel1(Office), uiapp =>
                 {
                     Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
