@@ -150,7 +150,7 @@ namespace Jalranix.DrxUtils
     /// The point cache joinCollinearCurves keeps: points (equal within the length tolerance)
     /// sorted by X, Y, Z, each with a value.
     /// </summary>
-    class bc : IDisposable
+    class DrxSortedPointMap : IDisposable
     {
         readonly List<XYZ> mPoints = new List<XYZ>();
         readonly List<object> mValues = new List<object>();

@@ -263,7 +263,7 @@ namespace Jalranix.DrxUtils
             XYZ tmpPt = null;
             object tmp = null;
             int cnt = curves.Size;
-            using (var sortedPts = new bc()) 
+            using (var sortedPts = new DrxSortedPointMap()) 
             using (var newCurves = new CurveArray()) 
             using ( var otherCurves = new CurveArray())
             {
@@ -1269,7 +1269,7 @@ namespace Jalranix.DrxUtils
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         static DrxEnums.ResultStatus addLineToPointCache(Line line, int endPoint, object objSortedCurves, ref List<int> curveIndexes) {
             List<int> tmp;
-            bc sortedCurves = objSortedCurves as bc;
+            DrxSortedPointMap sortedCurves = objSortedCurves as DrxSortedPointMap;
             if (sortedCurves == null) return DrxEnums.ResultStatus.kInvalidInput;
             if (line == null) return DrxEnums.ResultStatus.kInvalidInput;
             XYZ prt = line.GetEndPoint(endPoint);
