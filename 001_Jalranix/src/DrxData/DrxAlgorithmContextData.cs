@@ -3,18 +3,18 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxData
 {
     /// <summary>
-    /// md and mb start at 0.0 and false; the sub-room type starts as kInvalid.
+    /// mdValue and mbIgnore start at 0.0 and false; the sub-room type starts as kInvalid.
     /// </summary>
     public class DrxAlgorithmContextData
     {
-        public double md;
-        public bool mb;
+        public double mdValue;
+        public bool mbIgnore;
         public SubRoomType mSubRoomType = SubRoomType.kNone;
 
         public DrxAlgorithmContextData()
         {
-            md = 0.0;
-            mb = false;
+            mdValue = 0.0;
+            mbIgnore = false;
         }
     }
 }

@@ -798,7 +798,7 @@ namespace Jalranix.DrxData
             {
                 DrxAlgorithmContextData context = new DrxAlgorithmContextData();
                 this.process(Jalranix.DrxEnums.ProcessType.kRuledComputationHeightValue, context);
-                return context.md;
+                return context.mdValue;
             }
         }
 

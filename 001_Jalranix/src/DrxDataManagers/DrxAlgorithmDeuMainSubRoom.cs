@@ -80,10 +80,10 @@ namespace Jalranix.DrxDataManagers
                 {
                     // Balconies are never judged by the minimum area.
                     if (algorithmContextData.mSubRoomType == SubRoomType.kMainArea)
-                        algorithmContextData.mb = false;
+                        algorithmContextData.mbIgnore = false;
                     else
-                        algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kEquals ||
-                                                DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kSmaller ?
+                        algorithmContextData.mbIgnore = DrxUtilDb.compare(algorithmContextData.mdValue, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kEquals ||
+                                                DrxUtilDb.compare(algorithmContextData.mdValue, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kSmaller ?
                                                 deuAreaCalculationOptionsData.IgnoreSubRoomAreaMin : false;
 
                     returnStatus = ResultStatus.kOk;
@@ -96,13 +96,13 @@ namespace Jalranix.DrxDataManagers
                 {
                     // The configured minimum height is used only when IgnoreSubRoomHeightMin is
                     // set; otherwise a fixed 1.5 m converted to feet applies.
-                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomHeightMin);
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.mdValue, deuAreaCalculationOptionsData.SubRoomHeightMin);
 
                     if (!deuAreaCalculationOptionsData.IgnoreSubRoomHeightMin)
-                        cpr = DrxUtilDb.compare(algorithmContextData.md, DrxContext.currentContext().units().convertMeterToFeetLength(1.5));
+                        cpr = DrxUtilDb.compare(algorithmContextData.mdValue, DrxContext.currentContext().units().convertMeterToFeetLength(1.5));
 
                     // True when md is at or below the chosen height.
-                    algorithmContextData.mb = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ? true : false;
+                    algorithmContextData.mbIgnore = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ? true : false;
 
                     returnStatus = ResultStatus.kOk;
                 }
@@ -114,9 +114,9 @@ namespace Jalranix.DrxDataManagers
                 {
                     // md is compared with the riser count as a plain number. At or below it gives
                     // IgnoreStairRiserNumber.
-                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.mdValue, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
 
-                    algorithmContextData.mb = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ?
+                    algorithmContextData.mbIgnore = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ?
                         deuAreaCalculationOptionsData.IgnoreStairRiserNumber : false;
 
                     returnStatus = ResultStatus.kOk;
@@ -127,10 +127,10 @@ namespace Jalranix.DrxDataManagers
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
                 {
-                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.mdValue, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
 
                     // Under a roof the comparison is strict: equal to the riser count gives false.
-                    algorithmContextData.mb = cpr == CompareStatus.kSmaller && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
+                    algorithmContextData.mbIgnore = cpr == CompareStatus.kSmaller && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
                         true : false;
 
                     returnStatus = ResultStatus.kOk;
@@ -141,11 +141,11 @@ namespace Jalranix.DrxDataManagers
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
                 {
-                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.NichesHeightMin);
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.mdValue, deuAreaCalculationOptionsData.NichesHeightMin);
 
                     // True only when the niche is at or below NichesHeightMin and
                     // IncludeNichesGreater is set.
-                    algorithmContextData.mb = (cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
+                    algorithmContextData.mbIgnore = (cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
                         true : false;
 
                     returnStatus = ResultStatus.kOk;

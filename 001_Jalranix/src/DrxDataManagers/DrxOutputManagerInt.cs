@@ -478,8 +478,8 @@ namespace Jalranix.DrxDataManagers
                         case ResultStatus.kInvalidData:
                         case ResultStatus.kNotFound:
                         case ResultStatus.kOk:
-                            DrxElementIdArray mb = roomGroupData.Elements;
-                            _update2BVFormGroup(callLevel + 1, ref mb, ref outputGroupData);
+                            DrxElementIdArray groupElements = roomGroupData.Elements;
+                            _update2BVFormGroup(callLevel + 1, ref groupElements, ref outputGroupData);
                             break;
                         default:
                             return ret;

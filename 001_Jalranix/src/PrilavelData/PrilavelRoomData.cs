@@ -583,9 +583,9 @@ namespace Jalranix.PrilavelData
                     continue;
                 if (subRoom != mainSubRoom && subRoom.SubRoomType == SubRoomType.kManualArea)
                     subRoom.validateData(context);
-                DrxAlgorithmContextData rule = new DrxAlgorithmContextData { md = subRoom.UnfinishedArea, mSubRoomType = subRoom == mainSubRoom ? SubRoomType.kMainArea : subRoom.SubRoomType };
+                DrxAlgorithmContextData rule = new DrxAlgorithmContextData { mdValue = subRoom.UnfinishedArea, mSubRoomType = subRoom == mainSubRoom ? SubRoomType.kMainArea : subRoom.SubRoomType };
                 rules?.process(ProcessType.kIgnoreSubRoomAreaMin, rule);
-                if (subRoom.Ignore == YesNo.kYes || rule.mb)
+                if (subRoom.Ignore == YesNo.kYes || rule.mbIgnore)
                     continue;
                 double sign = subRoom.SignPositive == YesNo.kNo ? -1.0 : 1.0;
                 mLivingArea += sign * subRoom.LivingArea;

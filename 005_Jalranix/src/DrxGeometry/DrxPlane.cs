@@ -19,13 +19,13 @@ namespace Jalranix.DrxGeometry
         {
             mNormal = null;
             mOrigin = null;
-            md = 0;
+            mdDistance = 0;
         }
 
         public override string ToString()
         {
             String result = "DrxPlane: ";
-            result += String.Format(", d: {0}", md);
+            result += String.Format(", d: {0}", mdDistance);
             return result;
         }
 
@@ -46,9 +46,9 @@ namespace Jalranix.DrxGeometry
             {
                 return 1;
             }
-            // md is unsigned, so planes on opposite sides of the origin at equal distance tie here
+            // mdDistance is unsigned, so planes on opposite sides of the origin at equal distance tie here
             // and are told apart by the normal.
-            int result = (int)DrxUtilDb.compare(md, b.md);
+            int result = (int)DrxUtilDb.compare(mdDistance, b.mdDistance);
             if (result != 0)
             {
                 return result;
@@ -62,7 +62,7 @@ namespace Jalranix.DrxGeometry
         {
             mNormal = normal;
             mOrigin = origin;
-            md = 0;
+            mdDistance = 0;
 
             if (origin != null && normal != null)
             {
@@ -75,7 +75,7 @@ namespace Jalranix.DrxGeometry
                     IntersectionResult result = line0.Project(mOrigin);
                     if (result != null)
                     {
-                        md = XYZ.Zero.DistanceTo(result.XYZPoint);
+                        mdDistance = XYZ.Zero.DistanceTo(result.XYZPoint);
                     }
                 }
             }
@@ -101,7 +101,7 @@ namespace Jalranix.DrxGeometry
 
         private XYZ mNormal;
         private XYZ mOrigin;
-        private double md;
+        private double mdDistance;
 
         protected virtual void Dispose(bool disposing)
         {

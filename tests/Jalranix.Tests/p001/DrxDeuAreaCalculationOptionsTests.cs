@@ -21,11 +21,11 @@ namespace Jalranix.Tests.p001
 
                 var context = new DrxAlgorithmContextData();
                 Assert.Equal(ResultStatus.kOk, options.process(ProcessType.kIgnoreSubRoomHeightMin, context));
-                Assert.Equal(options.SubRoomHeightMin, context.md, 9);
+                Assert.Equal(options.SubRoomHeightMin, context.mdValue, 9);
 
                 options.IgnoreSubRoomHeightMin = false;
                 options.process(ProcessType.kIgnoreSubRoomHeightMin, context);
-                Assert.Equal(0.0, context.md);
+                Assert.Equal(0.0, context.mdValue);
 
                 Assert.Equal(ResultStatus.kInvalidInput, options.process(ProcessType.kIgnoreSubRoomHeightMin, null));
             }

@@ -110,11 +110,11 @@ namespace Jalranix.DrxData.DrxDeu
             // here.
             if (mbIgnoreSubRoomHeightMin == false)
             {
-               vCtxData.md = 0.0;
+               vCtxData.mdValue = 0.0;
             }
             else
             {
-               vCtxData.md = mdSubRoomHeightMin;
+               vCtxData.mdValue = mdSubRoomHeightMin;
             }
 
          }
