@@ -57,7 +57,7 @@ namespace Jalranix.DrxUtils
         /// <summary>
         /// Destructor for a DrxBodyTouchData object.
         /// </summary>
-        private unsafe void afx()
+        private unsafe void releaseResources()
         {
             // The native plane is freed before any managed member is released, and the field is
             // set to null so a second call does nothing.
@@ -1051,7 +1051,7 @@ namespace Jalranix.DrxUtils
             {
                 try
                 {
-                    afx();
+                    releaseResources();
                 }
                 finally
                 {
