@@ -473,10 +473,10 @@ namespace Jalranix.DrxData
                 {
                     return 1;
                 }
-                int num2 = (int)DrxUtilDb.compare(this.mdElevation, drxDoubleIntId.Id1);
-                if (num2 != 0)
+                int elevationComparison = (int)DrxUtilDb.compare(this.mdElevation, drxDoubleIntId.Id1);
+                if (elevationComparison != 0)
                 {
-                    return num2;
+                    return elevationComparison;
                 }
                 return (int)DrxUtilDb.compare(this.mnIndex, drxDoubleIntId.Id2);
             }

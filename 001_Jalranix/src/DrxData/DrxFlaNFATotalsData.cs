@@ -102,14 +102,14 @@ namespace Jalranix.DrxData
         [return: MarshalAs(UnmanagedType.U1)]
         static public bool hasAreaByHeightComputable(YesNo heightComputable, DrxStringArray arr)
         {
-            int iii;
+            int i;
             string str = null;
             object info = null;
             // Returns true on the first entry whose totals hold an area for that height; entries
             // with a null key or with info that is not a totals object are skipped.
-            for (iii = 0; iii < arr.Count; ++iii)            
+            for (i = 0; i < arr.Count; ++i)            
             {
-                arr.getAt(iii, ref str, ref info);
+                arr.getAt(i, ref str, ref info);
                 if (str != null)
                 {
                     DrxFlaNFATotalsData data = info as DrxFlaNFATotalsData;

@@ -522,9 +522,9 @@ namespace Jalranix.DrxDataManagers
             // Net entries are sorted first so that the per-level lists receive them in sorted
             // order.
             floorData.NFAFormulaData.sort();
-            for (int jjj = 0; jjj < floorData.NFAFormulaData.size(); ++jjj)
+            for (int i = 0; i < floorData.NFAFormulaData.size(); ++i)
             {
-                PrilavelRoomData roomData = floorData.NFAFormulaData.getAt(jjj) as PrilavelRoomData;
+                PrilavelRoomData roomData = floorData.NFAFormulaData.getAt(i) as PrilavelRoomData;
 
                 if ((object)null == roomData || (object)null == roomData.Element)
                 {
@@ -602,9 +602,9 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            for (int jjj = 0; jjj < floorData.CFAFormulaData.size(); ++jjj)
+            for (int i = 0; i < floorData.CFAFormulaData.size(); ++i)
             {
-                DrxFloorAreaCFAData floorCFAData = floorData.CFAFormulaData.getAt(jjj) as DrxFloorAreaCFAData;
+                DrxFloorAreaCFAData floorCFAData = floorData.CFAFormulaData.getAt(i) as DrxFloorAreaCFAData;
 
                 if ((object)null == floorCFAData)
                 {
@@ -646,9 +646,9 @@ namespace Jalranix.DrxDataManagers
                 }
             }
             
-            for (int jjj = 0; jjj < floorData.GFAFormulaData.size(); ++jjj)
+            for (int i = 0; i < floorData.GFAFormulaData.size(); ++i)
             {
-                DrxFloorAreaGFAData floorGFAData = floorData.GFAFormulaData.getAt(jjj) as DrxFloorAreaGFAData;
+                DrxFloorAreaGFAData floorGFAData = floorData.GFAFormulaData.getAt(i) as DrxFloorAreaGFAData;
                 if ((object)null == floorGFAData)
                 {
                     continue;

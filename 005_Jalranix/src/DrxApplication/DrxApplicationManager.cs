@@ -181,11 +181,11 @@ namespace Jalranix.DrxApplication {
               // change already made in memory stays in place.
               DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
               if (null != pResMan) {
-                string str1 = pResMan.getString("Task_Dialog_Error_XML");
-                string str2 = string.Format(pResMan.getString("Task_Dialog_Error_XML"), pResMan.getString("ModuleNameBase"));
-                string str3 = pPath + " " + pResMan.getString("Task_Dialog_Error_XML_Desc");
+                string title = pResMan.getString("Task_Dialog_Error_XML");
+                string mainInstruction = string.Format(pResMan.getString("Task_Dialog_Error_XML"), pResMan.getString("ModuleNameBase"));
+                string contentText = pPath + " " + pResMan.getString("Task_Dialog_Error_XML_Desc");
                 Jalranix.DrxUi.DrxUiManager.instance().showTaskDialog_Error(
-                  Jalranix.DrxUi.DrxUiManager.instance().getCurrentDialog(), str1, str2, str3);
+                  Jalranix.DrxUi.DrxUiManager.instance().getCurrentDialog(), title, mainInstruction, contentText);
               }
             }
           }
