@@ -86,7 +86,7 @@ namespace Jalranix.DrxData
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize((object) this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Jalranix.DrxData
       return this.mRoomGroup == null ? (object) -10 : (object) this.mRoomGroup.Id.IntegerValue;
     }
 
-    public virtual object createNew() => (object) null;
+    public virtual object createNew() => null;
 
     public virtual void copyFrom(object obj, int context)
     {
@@ -96,7 +96,7 @@ namespace Jalranix.DrxData
       // The context menu is attached before the rows are built, so the highlight item exists even
       // if creating the property array fails.
       this.createContextMenu(properties);
-      DrxPropertyArray propertyArray = (DrxPropertyArray) null;
+      DrxPropertyArray propertyArray = null;
       // The status of creating the group is returned as is, even when no array came back and no
       // rows were added.
       ResultStatus propertyArray1 = properties.createPropertyArray(ref propertyArray, drxResourceManager.getString("RoomGroupSelectionData_PropGroup"), 0);
@@ -145,7 +145,7 @@ namespace Jalranix.DrxData
           return resultStatus;
         if (level == null)
           return ResultStatus.kFail;
-        DrxPropertyArray propertyArray = (DrxPropertyArray) null;
+        DrxPropertyArray propertyArray = null;
         properties.getPropertyArray(ref propertyArray, resourceManager.getString("RoomGroupSelectionData_PropGroup"));
         // A grid without this entry's group is not an error; nothing is written and Success is
         // returned.
@@ -176,7 +176,7 @@ namespace Jalranix.DrxData
       if (resourceManager == null)
         return ResultStatus.kFail;
       properties.beginGettingData(this);
-      DrxPropertyArray propertyArray = (DrxPropertyArray) null;
+      DrxPropertyArray propertyArray = null;
       properties.getPropertyArray(ref propertyArray, resourceManager.getString("RoomGroupSelectionData_PropGroup"));
       // Only the selection flag is read back; the other rows are never copied into this entry.
       if (propertyArray != null)
@@ -197,7 +197,7 @@ namespace Jalranix.DrxData
       DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (resourceManager == null || propertyArrayArray.size() == 0L)
         return (DrxPropertyCheckBox) null;
-      DrxPropertyArray propertyArray = (DrxPropertyArray) null;
+      DrxPropertyArray propertyArray = null;
       propertyArrayArray.getPropertyArray(ref propertyArray, resourceManager.getString("RoomGroupSelectionData_PropGroup"));
       // The lookup uses the same resource keys as createProperties, so both must keep using
       // identical strings or the tick box is not found.
@@ -235,7 +235,7 @@ namespace Jalranix.DrxData
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
   }
 }

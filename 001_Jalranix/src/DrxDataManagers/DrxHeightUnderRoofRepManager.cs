@@ -65,7 +65,7 @@ namespace Jalranix.DrxDataManagers
 			{
 				// The type checks use exact types, so subclasses of AnnotationSymbol, DetailLine
 				// or DetailArc count as not applicable.
-				if (((object)elem).GetType() == typeof(AnnotationSymbol))
+				if (elem.GetType() == typeof(AnnotationSymbol))
 				{
 					metData_ = null;
 					// Elements inside a group are reported as Excluded and are never read into the
@@ -85,7 +85,7 @@ namespace Jalranix.DrxDataManagers
 						data = metData_;
 					}
 				}
-				else if (((object)elem).GetType() != typeof(DetailLine) && ((object)elem).GetType() != typeof(DetailArc))
+				else if (elem.GetType() != typeof(DetailLine) && elem.GetType() != typeof(DetailArc))
 				{
 					result = ResultStatus.kNotExecutable;
 					data = null;
@@ -125,9 +125,9 @@ namespace Jalranix.DrxDataManagers
 					drxPersistencyContext = metContext_;
 					// In the import context only detail lines and arcs produce import data.
 					// Annotation symbols fall through, keeping OK with data unchanged.
-					if (((object)elem).GetType() != typeof(AnnotationSymbol))
+					if (elem.GetType() != typeof(AnnotationSymbol))
 					{
-						if (((object)elem).GetType() != typeof(DetailLine) && ((object)elem).GetType() != typeof(DetailArc))
+						if (elem.GetType() != typeof(DetailLine) && elem.GetType() != typeof(DetailArc))
 						{
 							result = ResultStatus.kNotExecutable;
 							data = null;
@@ -197,7 +197,7 @@ namespace Jalranix.DrxDataManagers
 			}
 			// Both this check and the one below use exact types. A cloned symbol is deleted only
 			// when it has lost its room. A cloned line is always deleted.
-			if (((object)data).GetType() == typeof(DrxHeightUnderRoofRepData))
+			if (data.GetType() == typeof(DrxHeightUnderRoofRepData))
 			{
 				DrxHeightUnderRoofRepData drxHeightUnderRoofRepData = data as DrxHeightUnderRoofRepData;
 				if (drxHeightUnderRoofRepData == null)
@@ -209,7 +209,7 @@ namespace Jalranix.DrxDataManagers
 					result = DrxUtil.deleteElement(drxHeightUnderRoofRepData.Element, true);
 				}
 			}
-			else if (((object)data).GetType() == typeof(DrxHeightUnderRoofLineData))
+			else if (data.GetType() == typeof(DrxHeightUnderRoofLineData))
 			{
 				result = DrxUtil.deleteElement(data.Element, true);
 			}
