@@ -133,8 +133,7 @@ namespace Jalranix.DrxData
                     {
                         continue;
                     }
-                    bool flag = true;
-                    return flag;
+                    return true;
                 }
                 return false;
             }
@@ -179,8 +178,7 @@ namespace Jalranix.DrxData
                 Room elementRoom = this.mRoom.getElementRoom();
                 if (elementRoom == null)
                 {
-                    RoomState roomState = this.mRoomState;
-                    return roomState;
+                    return this.mRoomState;
                 }
                 this.mRoomState = DrxRoomManager.instance().getRoomState(elementRoom);
             }
@@ -375,13 +373,11 @@ namespace Jalranix.DrxData
             DrxCacheLevelRoomData drxCacheLevelRoomData = null;
             if (room == null)
             {
-                DrxCacheLevelRoomData result = null;
-                return result;
+                return null;
             }
             if (room.GetType() != typeof(Autodesk.Revit.DB.Architecture.Room))
             {
-                DrxCacheLevelRoomData result = null;
-                return result;
+                return null;
             }
             object obj = this.mRoomDataArray.getAt(room);
             DrxCacheLevelRoomData drxCacheLevelRoomData2;
@@ -457,8 +453,7 @@ namespace Jalranix.DrxData
                 int num = (int)DrxUtilDb.compare(this.mdElevation, drxBodyRoomData.mdElevation);
                 if (num != 0)
                 {
-                    int result = num;
-                    return result;
+                    return num;
                 }
                 return (int)DrxUtilDb.compare(this.mnIndex, drxBodyRoomData.mnIndex);
             }

@@ -133,8 +133,7 @@ namespace Jalranix.DrxData
         [return: MarshalAs(UnmanagedType.U1)]
         public bool hasAreaByHeightComputable(YesNo heightComputable)
         {
-            bool retVal = heightComputable == YesNo.kYes ? mHigh.hasArea() : mLow.hasArea();
-            return retVal;
+            return heightComputable == YesNo.kYes ? mHigh.hasArea() : mLow.hasArea();
         }
 
         /// <summary>

@@ -67,8 +67,7 @@ namespace Jalranix.DrxDataManagers
 		{
 			base.end();
 
-			ResultStatus result = ResultStatus.kOk;
-			return result;
+			return ResultStatus.kOk;
 		}
 		public void set(DrxElementIdArray rooms)
 		{

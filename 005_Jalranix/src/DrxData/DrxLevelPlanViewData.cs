@@ -98,8 +98,7 @@ namespace Jalranix.DrxData
 
             ViewPlan viewPlan = mLevels.getAt(level) as ViewPlan;
 			view = viewPlan;
-			ResultStatus result = ((viewPlan != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
-			return result;
+			return ((viewPlan != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
 		}
 
 		/// <summary>

@@ -254,8 +254,7 @@ namespace Jalranix.DrxData
 			}
 			// Only checks that the modified property sits in a grid-backed array; no option data
 			// is changed here.
-			ResultStatus result = ((propertyModified.Parent.Parent.DataGridView != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
-			return result;
+			return ((propertyModified.Parent.Parent.DataGridView != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
 		}
 
 		public DrxParameterDefinitionShared getParameterDefinition()

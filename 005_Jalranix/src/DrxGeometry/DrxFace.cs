@@ -9,8 +9,7 @@ namespace Jalranix.DrxGeometry
     {
         public override string ToString()
         {
-            String result = "DrxFace: ";
-            return result;
+            return "DrxFace: ";
         }
 
         public virtual int CompareTo(object obj)

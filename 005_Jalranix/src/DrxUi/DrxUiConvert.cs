@@ -44,8 +44,7 @@ namespace Jalranix.DrxUi {
     public static bool stringToSign(string value) {
       if (value == null)
         return false;
-      bool ret = (value == "+") ? true : false;
-      return ret;
+      return (value == "+") ? true : false;
     }
     public static string signYesNoToString(YesNo value) {
       return (YesNo.kYes == value) ? "+" : "-";
@@ -53,8 +52,7 @@ namespace Jalranix.DrxUi {
     public static YesNo stringToSignYesNo(string value) {
       if (value == null)
         return YesNo.kNo;
-      YesNo ret = (value == "+") ? YesNo.kYes : YesNo.kNo;
-      return ret;
+      return (value == "+") ? YesNo.kYes : YesNo.kNo;
     }
 
     public static string yesNoToString(YesNo value) {
@@ -73,8 +71,7 @@ namespace Jalranix.DrxUi {
         return YesNo.kNo;
       if (pResMan == null)
         return YesNo.kNo;
-      YesNo ret = (value == pResMan.getString("TaskDialog_Yes")) ? YesNo.kYes : YesNo.kNo;
-      return ret;
+      return (value == pResMan.getString("TaskDialog_Yes")) ? YesNo.kYes : YesNo.kNo;
     }
 
     protected virtual void Dispose(bool bDestructor) {

@@ -320,8 +320,7 @@ namespace Jalranix.DrxUtils
                         }
                     }
                     elems.Clear();
-                    ResultStatus status = copy(elems, arrFrom);
-                    return status;
+                    return copy(elems, arrFrom);
                 }
             }
     
