@@ -316,9 +316,9 @@ namespace Jalranix.DrxDataManagers
                 floorAreaData.NFASelectionData.updateFormulaData(nFACustomDataBase.Area);
             }
 
-            DrxFloorAreaGFAData drxFloorAreaGFAData2 = null;
-            DrxFloorAreaCFAData drxFloorAreaCFAData2 = null;
-            PrilavelRoomData drxRoomData2 = null;
+            DrxFloorAreaGFAData gfaSelectionItem = null;
+            DrxFloorAreaCFAData cfaSelectionItem = null;
+            PrilavelRoomData nfaSelectionItem = null;
             Level level = null;
             // For a derived figure, the enclosure area is recomputed for the unknown bucket and
             // for the enclosure of the first selection item only. The first item stands for the
@@ -333,10 +333,10 @@ namespace Jalranix.DrxDataManagers
                     return ResultStatus.kOk;
                 }
 
-                DrxFloorAreaCFAData drxFloorAreaCFAData3 = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
-                if (drxFloorAreaCFAData3.CustomDataArray.size() > 0)
+                DrxFloorAreaCFAData firstCFA = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
+                if (firstCFA.CustomDataArray.size() > 0)
                 {
-                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_2 = drxFloorAreaCFAData3.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_2 = firstCFA.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                     if (drxDeuFloorAreaCFADataDIN277_2 != null)
                     {
                         cFACustomDataBase.updateEnclosureArea(drxDeuFloorAreaCFADataDIN277_2.Enclosure);
@@ -352,10 +352,10 @@ namespace Jalranix.DrxDataManagers
                     return ResultStatus.kOk;
                 }
 
-                DrxFloorAreaGFAData drxFloorAreaGFAData3 = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
-                if (drxFloorAreaGFAData3.CustomDataArray.size() > 0)
+                DrxFloorAreaGFAData firstGFA = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
+                if (firstGFA.CustomDataArray.size() > 0)
                 {
-                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_3 = drxFloorAreaGFAData3.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_3 = firstGFA.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                     if (drxDeuFloorAreaCFADataDIN277_3 != null)
                     {
                         gFACustomDataBase.updateEnclosureArea(drxDeuFloorAreaCFADataDIN277_3.Enclosure);
@@ -371,19 +371,19 @@ namespace Jalranix.DrxDataManagers
                     return ResultStatus.kOk;
                 }
 
-                PrilavelRoomData drxRoomData3 = floorAreaData.NFASelectionData.getAt(0) as PrilavelRoomData;
-                if (drxRoomData3 != null)
+                PrilavelRoomData firstRoom = floorAreaData.NFASelectionData.getAt(0) as PrilavelRoomData;
+                if (firstRoom != null)
                 {
                     // The net figure is handled differently from the other two. The first room's
                     // real area is added again to the totals here, instead of refreshing its
                     // enclosure area.
-                    nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.kReal], RoomEnclosure.kNoEnclosure);
-                    if (drxRoomData3.CategoryData.CustomDataArray.size() > 0)
+                    nFACustomDataBase.addAreaByEnclosure(firstRoom[AreaCalculationType.kReal], RoomEnclosure.kNoEnclosure);
+                    if (firstRoom.CategoryData.CustomDataArray.size() > 0)
                     {
-                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_2 = drxRoomData3.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_2 = firstRoom.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                         if (drxDeuRoomCategoryDataDIN277_2 != null)
                         {
-                            nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.kReal], drxDeuRoomCategoryDataDIN277_2.RoomEnclosure);
+                            nFACustomDataBase.addAreaByEnclosure(firstRoom[AreaCalculationType.kReal], drxDeuRoomCategoryDataDIN277_2.RoomEnclosure);
                         }
                     }
                 }
@@ -398,9 +398,9 @@ namespace Jalranix.DrxDataManagers
                 DrxFloorAreaGFAData gFAFormulaItem = null;
                 DrxFloorAreaCFAData cFAFormulaItem = null;
                 PrilavelRoomData nFAFormulaItem = null;
-                drxFloorAreaGFAData2 = null;
-                drxFloorAreaCFAData2 = null;
-                drxRoomData2 = null;
+                gfaSelectionItem = null;
+                cfaSelectionItem = null;
+                nfaSelectionItem = null;
                 level = null;
                 if (gFACustomDataBase.UseSelection == YesNo.kNo)
                 {
@@ -409,7 +409,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         // The first gross selection item serves as the template for name, comment
                         // and enclosure of every generated per-level gross entry.
-                        drxFloorAreaGFAData2 = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
+                        gfaSelectionItem = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
                         flag = true;
                     }
 
@@ -420,31 +420,31 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        DrxFloorAreaCFAData drxFloorAreaCFAData5 = floorAreaData.CFASelectionData.getAt(l) as DrxFloorAreaCFAData;
-                        if (drxFloorAreaCFAData5 == null || drxFloorAreaCFAData5.Level == null)
+                        DrxFloorAreaCFAData cfaItem = floorAreaData.CFASelectionData.getAt(l) as DrxFloorAreaCFAData;
+                        if (cfaItem == null || cfaItem.Level == null)
                         {
                             continue;
                         }
 
-                        if (dictionary.ContainsKey(drxFloorAreaCFAData5.Level.UniqueId))
+                        if (dictionary.ContainsKey(cfaItem.Level.UniqueId))
                         {
-                            gFAFormulaItem = dictionary[drxFloorAreaCFAData5.Level.UniqueId] as DrxFloorAreaGFAData;
+                            gFAFormulaItem = dictionary[cfaItem.Level.UniqueId] as DrxFloorAreaGFAData;
                         }
                         else
                         {
                             gFAFormulaItem = DrxFloorAreaGFAData.createInstance();
-                            dictionary.Add(drxFloorAreaCFAData5.Level.UniqueId, gFAFormulaItem);
-                            gFAFormulaItem.Level = drxFloorAreaCFAData5.Level;
-                            if (drxFloorAreaGFAData2 != null)
+                            dictionary.Add(cfaItem.Level.UniqueId, gFAFormulaItem);
+                            gFAFormulaItem.Level = cfaItem.Level;
+                            if (gfaSelectionItem != null)
                             {
-                                gFAFormulaItem.Comment = drxFloorAreaGFAData2.Comment;
-                                gFAFormulaItem.Name = drxFloorAreaGFAData2.Name;
-                                if (gFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaGFAData2.CustomDataArray.size() > 0)
+                                gFAFormulaItem.Comment = gfaSelectionItem.Comment;
+                                gFAFormulaItem.Name = gfaSelectionItem.Name;
+                                if (gFAFormulaItem.CustomDataArray.size() > 0 && gfaSelectionItem.CustomDataArray.size() > 0)
                                 {
                                     DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_4 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                     if (drxDeuFloorAreaCFADataDIN277_4 != null)
                                     {
-                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_5 = drxFloorAreaGFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_5 = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                         if (drxDeuFloorAreaCFADataDIN277_5 != null)
                                         {
                                             drxDeuFloorAreaCFADataDIN277_4.Enclosure = drxDeuFloorAreaCFADataDIN277_5.Enclosure;
@@ -461,7 +461,7 @@ namespace Jalranix.DrxDataManagers
                             // A derived gross entry per level is construction plus net. For
                             // example, 120 m² of construction and 880 m² of rooms on one level
                             // give 1000 m².
-                            gFAFormulaItem.Area = drxFloorAreaCFAData5.Area + gFAFormulaItem.Area;
+                            gFAFormulaItem.Area = cfaItem.Area + gFAFormulaItem.Area;
                         }
                     }
 
@@ -469,15 +469,15 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        PrilavelRoomData drxRoomData4 = floorAreaData.NFASelectionData.getAt(m) as PrilavelRoomData;
-                        if (drxRoomData4 == null || drxRoomData4.Element == null)
+                        PrilavelRoomData room = floorAreaData.NFASelectionData.getAt(m) as PrilavelRoomData;
+                        if (room == null || room.Element == null)
                         {
                             continue;
                         }
 
                         // Rooms are grouped by the level found for their Revit element. Rooms
                         // whose level cannot be found are skipped.
-                        status = DrxUtil.getLevel(drxRoomData4.Element, ref level);
+                        status = DrxUtil.getLevel(room.Element, ref level);
                         if (level != null)
                         {
                             if (dictionary.ContainsKey(level.UniqueId))
@@ -489,16 +489,16 @@ namespace Jalranix.DrxDataManagers
                                 gFAFormulaItem = DrxFloorAreaGFAData.createInstance();
                                 dictionary.Add(level.UniqueId, gFAFormulaItem);
                                 gFAFormulaItem.Level = level;
-                                if (drxFloorAreaGFAData2 != null)
+                                if (gfaSelectionItem != null)
                                 {
-                                    gFAFormulaItem.Comment = drxFloorAreaGFAData2.Comment;
-                                    gFAFormulaItem.Name = drxFloorAreaGFAData2.Name;
-                                    if (gFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaGFAData2.CustomDataArray.size() > 0)
+                                    gFAFormulaItem.Comment = gfaSelectionItem.Comment;
+                                    gFAFormulaItem.Name = gfaSelectionItem.Name;
+                                    if (gFAFormulaItem.CustomDataArray.size() > 0 && gfaSelectionItem.CustomDataArray.size() > 0)
                                     {
                                         DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_6 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                         if (drxDeuFloorAreaCFADataDIN277_6 != null)
                                         {
-                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_7 = drxFloorAreaGFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_7 = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                             if (drxDeuFloorAreaCFADataDIN277_7 != null)
                                             {
                                                 drxDeuFloorAreaCFADataDIN277_6.Enclosure = drxDeuFloorAreaCFADataDIN277_7.Enclosure;
@@ -512,7 +512,7 @@ namespace Jalranix.DrxDataManagers
 
                             if (gFAFormulaItem != null)
                             {
-                                gFAFormulaItem.Area = drxRoomData4.RealArea + gFAFormulaItem.Area;
+                                gFAFormulaItem.Area = room.RealArea + gFAFormulaItem.Area;
                             }
                         }
                     }
@@ -523,18 +523,18 @@ namespace Jalranix.DrxDataManagers
                     if (floorAreaData.GFASelectionData.size() == 0 && flag)
                     {
                         gFAFormulaItem = DrxFloorAreaGFAData.createInstance();
-                        dictionary.Add(drxFloorAreaGFAData2.Level.UniqueId, gFAFormulaItem);
-                        gFAFormulaItem.Level = drxFloorAreaGFAData2.Level;
-                        gFAFormulaItem.Comment = drxFloorAreaGFAData2.Comment;
-                        if (drxFloorAreaGFAData2 != null)
+                        dictionary.Add(gfaSelectionItem.Level.UniqueId, gFAFormulaItem);
+                        gFAFormulaItem.Level = gfaSelectionItem.Level;
+                        gFAFormulaItem.Comment = gfaSelectionItem.Comment;
+                        if (gfaSelectionItem != null)
                         {
-                            gFAFormulaItem.Name = drxFloorAreaGFAData2.Name;
-                            if (gFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaGFAData2.CustomDataArray.size() > 0)
+                            gFAFormulaItem.Name = gfaSelectionItem.Name;
+                            if (gFAFormulaItem.CustomDataArray.size() > 0 && gfaSelectionItem.CustomDataArray.size() > 0)
                             {
                                 DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_8 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                 if (drxDeuFloorAreaCFADataDIN277_8 != null)
                                 {
-                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_9 = drxFloorAreaGFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_9 = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                     if (drxDeuFloorAreaCFADataDIN277_9 != null)
                                     {
                                         drxDeuFloorAreaCFADataDIN277_8.Enclosure = drxDeuFloorAreaCFADataDIN277_9.Enclosure;
@@ -552,10 +552,10 @@ namespace Jalranix.DrxDataManagers
                     // as they are. No per-level grouping is done.
                     for (int n = 0; n < floorAreaData.GFASelectionData.size(); n++)
                     {
-                        drxFloorAreaGFAData2 = floorAreaData.GFASelectionData.getAt(n) as DrxFloorAreaGFAData;
-                        if (drxFloorAreaGFAData2 != null)
+                        gfaSelectionItem = floorAreaData.GFASelectionData.getAt(n) as DrxFloorAreaGFAData;
+                        if (gfaSelectionItem != null)
                         {
-                            floorAreaData.GFAFormulaData.add(drxFloorAreaGFAData2);
+                            floorAreaData.GFAFormulaData.add(gfaSelectionItem);
                         }
                     }
                 }
@@ -567,7 +567,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         // The first construction selection item serves as the template for
                         // generated per-level construction entries.
-                        drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
+                        cfaSelectionItem = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
                         hasCFATemplate = true;
                     }
 
@@ -591,16 +591,16 @@ namespace Jalranix.DrxDataManagers
                             cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
                             dictionary.Add(gFAFormulaItem.Level.UniqueId, cFAFormulaItem);
                             cFAFormulaItem.Level = gFAFormulaItem.Level;
-                            if (drxFloorAreaCFAData2 != null)
+                            if (cfaSelectionItem != null)
                             {
-                                cFAFormulaItem.Comment = drxFloorAreaCFAData2.Comment;
-                                cFAFormulaItem.Name = drxFloorAreaCFAData2.Name;
-                                if (cFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaCFAData2.CustomDataArray.size() > 0)
+                                cFAFormulaItem.Comment = cfaSelectionItem.Comment;
+                                cFAFormulaItem.Name = cfaSelectionItem.Name;
+                                if (cFAFormulaItem.CustomDataArray.size() > 0 && cfaSelectionItem.CustomDataArray.size() > 0)
                                 {
                                     DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_10 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                     if (drxDeuFloorAreaCFADataDIN277_10 != null)
                                     {
-                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_11 = drxFloorAreaCFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_11 = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                         if (drxDeuFloorAreaCFADataDIN277_11 != null)
                                         {
                                             drxDeuFloorAreaCFADataDIN277_10.Enclosure = drxDeuFloorAreaCFADataDIN277_11.Enclosure;
@@ -628,13 +628,13 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        PrilavelRoomData drxRoomData5 = floorAreaData.NFASelectionData.getAt(i) as PrilavelRoomData;
-                        if (drxRoomData5 == null || drxRoomData5.Element == null)
+                        PrilavelRoomData room = floorAreaData.NFASelectionData.getAt(i) as PrilavelRoomData;
+                        if (room == null || room.Element == null)
                         {
                             continue;
                         }
 
-                        status = DrxUtil.getLevel(drxRoomData5.Element, ref level);
+                        status = DrxUtil.getLevel(room.Element, ref level);
                         if (level != null)
                         {
                             if (dictionary.ContainsKey(level.UniqueId))
@@ -646,16 +646,16 @@ namespace Jalranix.DrxDataManagers
                                 cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
                                 dictionary.Add(level.UniqueId, cFAFormulaItem);
                                 cFAFormulaItem.Level = level;
-                                if (drxFloorAreaCFAData2 != null)
+                                if (cfaSelectionItem != null)
                                 {
-                                    cFAFormulaItem.Comment = drxFloorAreaCFAData2.Comment;
-                                    cFAFormulaItem.Name = drxFloorAreaCFAData2.Name;
-                                    if (cFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaCFAData2.CustomDataArray.size() > 0)
+                                    cFAFormulaItem.Comment = cfaSelectionItem.Comment;
+                                    cFAFormulaItem.Name = cfaSelectionItem.Name;
+                                    if (cFAFormulaItem.CustomDataArray.size() > 0 && cfaSelectionItem.CustomDataArray.size() > 0)
                                     {
                                         DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_12 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                         if (drxDeuFloorAreaCFADataDIN277_12 != null)
                                         {
-                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_13 = drxFloorAreaCFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_13 = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                             if (drxDeuFloorAreaCFADataDIN277_13 != null)
                                             {
                                                 drxDeuFloorAreaCFADataDIN277_12.Enclosure = drxDeuFloorAreaCFADataDIN277_13.Enclosure;
@@ -671,7 +671,7 @@ namespace Jalranix.DrxDataManagers
                             {
                                 // Room real areas are taken away from the level's construction
                                 // entry.
-                                cFAFormulaItem.Area = cFAFormulaItem.Area - drxRoomData5.RealArea;
+                                cFAFormulaItem.Area = cFAFormulaItem.Area - room.RealArea;
                             }
                         }
                     }
@@ -681,18 +681,18 @@ namespace Jalranix.DrxDataManagers
                     if (floorAreaData.CFAFormulaData.size() == 0 && hasCFATemplate)
                     {
                         cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
-                        dictionary.Add(drxFloorAreaCFAData2.Level.UniqueId, cFAFormulaItem);
-                        cFAFormulaItem.Level = drxFloorAreaCFAData2.Level;
-                        cFAFormulaItem.Comment = drxFloorAreaCFAData2.Comment;
-                        if (drxFloorAreaCFAData2 != null)
+                        dictionary.Add(cfaSelectionItem.Level.UniqueId, cFAFormulaItem);
+                        cFAFormulaItem.Level = cfaSelectionItem.Level;
+                        cFAFormulaItem.Comment = cfaSelectionItem.Comment;
+                        if (cfaSelectionItem != null)
                         {
-                            cFAFormulaItem.Name = drxFloorAreaCFAData2.Name;
-                            if (cFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaCFAData2.CustomDataArray.size() > 0)
+                            cFAFormulaItem.Name = cfaSelectionItem.Name;
+                            if (cFAFormulaItem.CustomDataArray.size() > 0 && cfaSelectionItem.CustomDataArray.size() > 0)
                             {
                                 DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_14 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                 if (drxDeuFloorAreaCFADataDIN277_14 != null)
                                 {
-                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_15 = drxFloorAreaCFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_15 = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                                     if (drxDeuFloorAreaCFADataDIN277_15 != null)
                                     {
                                         drxDeuFloorAreaCFADataDIN277_14.Enclosure = drxDeuFloorAreaCFADataDIN277_15.Enclosure;
@@ -708,10 +708,10 @@ namespace Jalranix.DrxDataManagers
                 {
                     for (int i = 0; i < floorAreaData.CFASelectionData.size(); i++)
                     {
-                        drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(i) as DrxFloorAreaCFAData;
-                        if (drxFloorAreaCFAData2 != null)
+                        cfaSelectionItem = floorAreaData.CFASelectionData.getAt(i) as DrxFloorAreaCFAData;
+                        if (cfaSelectionItem != null)
                         {
-                            floorAreaData.CFAFormulaData.add(drxFloorAreaCFAData2);
+                            floorAreaData.CFAFormulaData.add(cfaSelectionItem);
                         }
                     }
                 }
@@ -723,7 +723,7 @@ namespace Jalranix.DrxDataManagers
                         // The first net selection room serves as the template for category name,
                         // comments and enclosure. A generated net entry uses the Level itself as
                         // its Element.
-                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(0) as PrilavelRoomData;
+                        nfaSelectionItem = floorAreaData.NFASelectionData.getAt(0) as PrilavelRoomData;
                     }
 
                     floorAreaData.NFAFormulaData.removeAll();
@@ -731,31 +731,31 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        DrxFloorAreaGFAData drxFloorAreaGFAData6 = floorAreaData.GFASelectionData.getAt(i) as DrxFloorAreaGFAData;
-                        if (drxFloorAreaGFAData6 == null || drxFloorAreaGFAData6.Level == null)
+                        DrxFloorAreaGFAData gfaItem = floorAreaData.GFASelectionData.getAt(i) as DrxFloorAreaGFAData;
+                        if (gfaItem == null || gfaItem.Level == null)
                         {
                             continue;
                         }
 
-                        if (dictionary.ContainsKey(drxFloorAreaGFAData6.Level.UniqueId))
+                        if (dictionary.ContainsKey(gfaItem.Level.UniqueId))
                         {
-                            nFAFormulaItem = dictionary[drxFloorAreaGFAData6.Level.UniqueId] as PrilavelRoomData;
+                            nFAFormulaItem = dictionary[gfaItem.Level.UniqueId] as PrilavelRoomData;
                         }
                         else
                         {
                             nFAFormulaItem = new PrilavelRoomData();
-                            dictionary.Add(drxFloorAreaGFAData6.Level.UniqueId, nFAFormulaItem);
-                            nFAFormulaItem.Element = drxFloorAreaGFAData6.Level;
-                            if (drxRoomData2 != null)
+                            dictionary.Add(gfaItem.Level.UniqueId, nFAFormulaItem);
+                            nFAFormulaItem.Element = gfaItem.Level;
+                            if (nfaSelectionItem != null)
                             {
-                                nFAFormulaItem.CategoryData.Name = drxRoomData2.CategoryData.Name;
-                                nFAFormulaItem.CategoryData.Comments = drxRoomData2.CategoryData.Comments;
-                                if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && drxRoomData2.CategoryData.CustomDataArray.size() > 0)
+                                nFAFormulaItem.CategoryData.Name = nfaSelectionItem.CategoryData.Name;
+                                nFAFormulaItem.CategoryData.Comments = nfaSelectionItem.CategoryData.Comments;
+                                if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && nfaSelectionItem.CategoryData.CustomDataArray.size() > 0)
                                 {
                                     DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_3 = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                                     if (drxDeuRoomCategoryDataDIN277_3 != null)
                                     {
-                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_4 = drxRoomData2.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_4 = nfaSelectionItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                                         if (drxDeuRoomCategoryDataDIN277_4 != null)
                                         {
                                             drxDeuRoomCategoryDataDIN277_3.RoomEnclosure = drxDeuRoomCategoryDataDIN277_4.RoomEnclosure;
@@ -771,7 +771,7 @@ namespace Jalranix.DrxDataManagers
                         {
                             // A derived net entry per level starts from the gross area. The gross
                             // Sign is not applied here.
-                            nFAFormulaItem.RealArea = nFAFormulaItem.RealArea + drxFloorAreaGFAData6.Area;
+                            nFAFormulaItem.RealArea = nFAFormulaItem.RealArea + gfaItem.Area;
                         }
                     }
 
@@ -781,31 +781,31 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        DrxFloorAreaCFAData drxFloorAreaCFAData6 = floorAreaData.CFASelectionData.getAt(i) as DrxFloorAreaCFAData;
-                        if (drxFloorAreaCFAData6 == null || drxFloorAreaCFAData6.Level == null)
+                        DrxFloorAreaCFAData cfaItem = floorAreaData.CFASelectionData.getAt(i) as DrxFloorAreaCFAData;
+                        if (cfaItem == null || cfaItem.Level == null)
                         {
                             continue;
                         }
 
-                        if (dictionary.ContainsKey(drxFloorAreaCFAData6.Level.UniqueId))
+                        if (dictionary.ContainsKey(cfaItem.Level.UniqueId))
                         {
-                            nFAFormulaItem = dictionary[drxFloorAreaCFAData6.Level.UniqueId] as PrilavelRoomData;
+                            nFAFormulaItem = dictionary[cfaItem.Level.UniqueId] as PrilavelRoomData;
                         }
                         else
                         {
                             nFAFormulaItem = new PrilavelRoomData();
-                            dictionary.Add(drxFloorAreaCFAData6.Level.UniqueId, nFAFormulaItem);
-                            nFAFormulaItem.Element = drxFloorAreaCFAData6.Level;
-                            if (drxRoomData2 != null)
+                            dictionary.Add(cfaItem.Level.UniqueId, nFAFormulaItem);
+                            nFAFormulaItem.Element = cfaItem.Level;
+                            if (nfaSelectionItem != null)
                             {
-                                nFAFormulaItem.CategoryData.Name = drxRoomData2.CategoryData.Name;
-                                nFAFormulaItem.CategoryData.Comments = drxRoomData2.CategoryData.Comments;
-                                if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && drxRoomData2.CategoryData.CustomDataArray.size() > 0)
+                                nFAFormulaItem.CategoryData.Name = nfaSelectionItem.CategoryData.Name;
+                                nFAFormulaItem.CategoryData.Comments = nfaSelectionItem.CategoryData.Comments;
+                                if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && nfaSelectionItem.CategoryData.CustomDataArray.size() > 0)
                                 {
                                     DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_5 = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                                     if (drxDeuRoomCategoryDataDIN277_5 != null)
                                     {
-                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_6 = drxRoomData2.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_6 = nfaSelectionItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                                         if (drxDeuRoomCategoryDataDIN277_6 != null)
                                         {
                                             drxDeuRoomCategoryDataDIN277_5.RoomEnclosure = drxDeuRoomCategoryDataDIN277_6.RoomEnclosure;
@@ -819,7 +819,7 @@ namespace Jalranix.DrxDataManagers
 
                         if (nFAFormulaItem != null)
                         {
-                            nFAFormulaItem.RealArea = nFAFormulaItem.RealArea - drxFloorAreaCFAData6.Area;
+                            nFAFormulaItem.RealArea = nFAFormulaItem.RealArea - cfaItem.Area;
                         }
                     }
 
@@ -827,7 +827,7 @@ namespace Jalranix.DrxDataManagers
                     // entry. It may be null when the net selection is empty.
                     if (floorAreaData.NFAFormulaData.size() <= 0)
                     {
-                        floorAreaData.NFAFormulaData.add(drxRoomData2);
+                        floorAreaData.NFAFormulaData.add(nfaSelectionItem);
                     }
                 }
                 else
@@ -835,10 +835,10 @@ namespace Jalranix.DrxDataManagers
                     // When net is selected, its rooms become the formula entries unchanged.
                     for (int i = 0; i < floorAreaData.NFASelectionData.size(); i++)
                     {
-                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(i) as PrilavelRoomData;
-                        if (drxRoomData2 != null)
+                        nfaSelectionItem = floorAreaData.NFASelectionData.getAt(i) as PrilavelRoomData;
+                        if (nfaSelectionItem != null)
                         {
-                            floorAreaData.NFAFormulaData.add(drxRoomData2);
+                            floorAreaData.NFAFormulaData.add(nfaSelectionItem);
                         }
                     }
                 }
