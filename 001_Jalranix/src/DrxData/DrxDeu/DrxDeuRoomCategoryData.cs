@@ -192,16 +192,16 @@ namespace Jalranix.DrxData.DrxDeu
       }
       DrxPropertyArray drxPropertyArray = null;
       DrxArray drxArray = null;
-      DrxPropertyArrayArray drxPropertyArrayArray2 = null;
-      DrxPropertyArray drxPropertyArray2 = null;
+      DrxPropertyArrayArray roomEditProperties = null;
+      DrxPropertyArray propertyGroup = null;
       int count = drxPropertyArrayArray.size();
-      drxPropertyArrayArray2 = null;
+      roomEditProperties = null;
       // Choice list a, b, c for the sector rows; it is disposed in the finally block on every
       // exit, including the early return.
-      DrxArray drxArray2 = new DrxArray();
+      DrxArray sectorChoices = new DrxArray();
       try
       {
-        drxArray = drxArray2;
+        drxArray = sectorChoices;
         drxArray.add("a");
         drxArray.add("b");
         drxArray.add("c");
@@ -223,18 +223,18 @@ namespace Jalranix.DrxData.DrxDeu
             nfaDivisionsDIN277_2 = drxPropertiesContextDeuRoomEdit.NFADivisionDIN277_2;
           }
           drxPropertyArray = null;
-          drxPropertyArrayArray2 = context.Properties;
-          if (drxPropertyArrayArray2 == null)
+          roomEditProperties = context.Properties;
+          if (roomEditProperties == null)
           {
             return ResultStatus.kInvalidInput;
           }
-          int count2 = drxPropertyArrayArray2.size();
+          int count2 = roomEditProperties.size();
           // The sector row goes at the end of the room group; the group is created at the end of
           // the set if it does not exist yet.
-          drxPropertyArrayArray2.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
+          roomEditProperties.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
           if (drxPropertyArray == null)
           {
-            drxPropertyArrayArray2.createPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom), count2);
+            roomEditProperties.createPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom), count2);
           }
           if (drxPropertyArray != null)
           {
@@ -244,17 +244,17 @@ namespace Jalranix.DrxData.DrxDeu
           // Groups at index 2 or higher move up by two to free indices 2 and 3 for the two groups
           // created next; e.g. a group at 2 moves to 4.
           int num = 0;
-          int count4 = drxPropertyArrayArray2.size();
+          int count4 = roomEditProperties.size();
           while (num < count4)
           {
-            drxPropertyArray = (drxPropertyArrayArray2.getAt(num) as DrxPropertyArray);
+            drxPropertyArray = (roomEditProperties.getAt(num) as DrxPropertyArray);
             if (drxPropertyArray != null && drxPropertyArray.Index >= 2)
             {
               drxPropertyArray.Index += 2;
             }
             num++;
           }
-          drxPropertyArrayArray2.createPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_1), 2);
+          roomEditProperties.createPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_1), 2);
           if (drxPropertyArray != null)
           {
             int count5 = drxPropertyArray.size();
@@ -266,7 +266,7 @@ namespace Jalranix.DrxData.DrxDeu
               drxPropertyStringList.AddNewStringEntry = true;
             }
           }
-          drxPropertyArrayArray2.createPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_2), 3);
+          roomEditProperties.createPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_2), 3);
           if (drxPropertyArray != null)
           {
             // Both rows are appended in order: usage at the current size, NFA division right after
@@ -288,60 +288,60 @@ namespace Jalranix.DrxData.DrxDeu
         }
         else if (type == ParametersType.kDlgNFA)
         {
-          drxPropertyArray2 = null;
+          propertyGroup = null;
           int count6 = drxPropertyArrayArray.size();
-          drxPropertyArrayArray.createPropertyArray(ref drxPropertyArray2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup), count6);
-          if (drxPropertyArray2 != null)
+          drxPropertyArrayArray.createPropertyArray(ref propertyGroup, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup), count6);
+          if (propertyGroup != null)
           {
             // Rows at index 4 or higher move up by five, so indices 4 to 7 take the four new rows;
             // e.g. a row at 4 becomes 9, leaving index 8 unused.
             int rowIndex = 0;
-            int rowCount = drxPropertyArray2.size();
+            int rowCount = propertyGroup.size();
             while (rowIndex < rowCount)
             {
-              DrxPropertyBase drxPropertyBase = drxPropertyArray2.getAt(rowIndex) as DrxPropertyBase;
+              DrxPropertyBase drxPropertyBase = propertyGroup.getAt(rowIndex) as DrxPropertyBase;
               if (drxPropertyBase != null && drxPropertyBase.Index >= 4)
               {
                 drxPropertyBase.Index += 5;
               }
               rowIndex++;
             }
-            DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray2, 4, drxArray, false);
-            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_1_Usage), drxPropertyArray2, 5, false);
-            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_2_UsageGroup), drxPropertyArray2, 6, false);
-            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_2_NFADiv), drxPropertyArray2, 7, false);
+            DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), propertyGroup, 4, drxArray, false);
+            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_1_Usage), propertyGroup, 5, false);
+            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_2_UsageGroup), propertyGroup, 6, false);
+            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_2_NFADiv), propertyGroup, 7, false);
           }
         }
         else
         {
-          drxPropertyArrayArray.createPropertyArray(ref drxPropertyArray2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup), count);
-          if (drxPropertyArray2 != null)
+          drxPropertyArrayArray.createPropertyArray(ref propertyGroup, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup), count);
+          if (propertyGroup != null)
           {
             // Rows at index 2 or higher move up by four to make room for the rows at indices 2 to
             // 5; e.g. a row at 3 becomes 7.
             int rowIndex = 0;
-            int rowCount = drxPropertyArray2.size();
+            int rowCount = propertyGroup.size();
             while (rowIndex < rowCount)
             {
-              DrxPropertyBase drxPropertyBase = drxPropertyArray2.getAt(rowIndex) as DrxPropertyBase;
+              DrxPropertyBase drxPropertyBase = propertyGroup.getAt(rowIndex) as DrxPropertyBase;
               if (drxPropertyBase != null && drxPropertyBase.Index >= 2)
               {
                 drxPropertyBase.Index += 4;
               }
               rowIndex++;
             }
-            DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), drxPropertyArray2, 2, drxArray, false);
-            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), drxPropertyArray2, 3, false);
-            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentUseTypeDIN277_2), drxPropertyArray2, 4, false);
-            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNFADivisionDIN277_2), drxPropertyArray2, 5, false);
+            DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), propertyGroup, 2, drxArray, false);
+            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), propertyGroup, 3, false);
+            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentUseTypeDIN277_2), propertyGroup, 4, false);
+            DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNFADivisionDIN277_2), propertyGroup, 5, false);
           }
         }
       }
       finally
       {
-        if (drxArray2 != null)
+        if (sectorChoices != null)
         {
-          drxArray2.Dispose();
+          sectorChoices.Dispose();
         }
       }
       return ResultStatus.kOk;
