@@ -380,7 +380,7 @@ namespace Jalranix.DrxData
                 return null;
             }
             object obj = this.mRoomDataArray.getAt(room);
-            DrxCacheLevelRoomData drxCacheLevelRoomData2;
+            DrxCacheLevelRoomData existing;
             if (obj == null)
             {
                 if (bCreateIfNotExist)
@@ -397,12 +397,12 @@ namespace Jalranix.DrxData
             }
             else
             {
-                drxCacheLevelRoomData2 = (obj as DrxCacheLevelRoomData);
-                if (drxCacheLevelRoomData2 == null)
+                existing = (obj as DrxCacheLevelRoomData);
+                if (existing == null)
                 {
                     return null;
                 }
-                drxCacheLevelRoomData = drxCacheLevelRoomData2;
+                drxCacheLevelRoomData = existing;
             }
             return drxCacheLevelRoomData;
         }
@@ -530,8 +530,7 @@ namespace Jalranix.DrxData
                 // normal, so the slice is a horizontal section at that height. The resulting
                 // profile and box are written straight into the new entry.
                 Plane plane = Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, xYZ);
-                DrxBodyRoomData drxBodyRoomData2 = bodyRoomData;
-                drxBodyRoomData2.mSolid.slice(plane, ref drxBodyRoomData2.mProfile, drxBodyRoomData2.mBox);
+                bodyRoomData.mSolid.slice(plane, ref bodyRoomData.mProfile, bodyRoomData.mBox);
                 // A slice taken exactly at the lowest Z of the body's bounding box is compared
                 // with a second slice 0.1 m higher, converted to model length units. The higher
                 // one replaces it only when its area is strictly larger. If the first slice gave

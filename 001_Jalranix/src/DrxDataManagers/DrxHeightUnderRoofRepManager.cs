@@ -318,13 +318,13 @@ namespace Jalranix.DrxDataManagers
 				{
 					drxPersistencyContext = drxPersistencyContext2;
 					drxPersistencyContext.Element = element;
-					DrxHeightUnderRoofRepData drxHeightUnderRoofRepData2 = new DrxHeightUnderRoofRepData();
-					cacheData = drxHeightUnderRoofRepData2;
-					if (drxHeightUnderRoofRepData2 == null)
+					DrxHeightUnderRoofRepData repData = new DrxHeightUnderRoofRepData();
+					cacheData = repData;
+					if (repData == null)
 					{
 						return ResultStatus.kFail;
 					}
-					resultStatus = drxHeightUnderRoofRepData2.getParameters(drxPersistencyContext);
+					resultStatus = repData.getParameters(drxPersistencyContext);
 					// Outdated results are still cached, so the caller gets the data along with
 					// the outdated status. ElementNotFound nulls cacheData and stores nothing. Any
 					// other status leaves cacheData set but uncached, so the next call reads the

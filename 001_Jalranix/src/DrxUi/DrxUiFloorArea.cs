@@ -1793,34 +1793,34 @@ namespace Jalranix.DrxUi
 				{
 					// All three areas must carry the 2005 custom data in slot 0, otherwise the
 					// breakdown labels are left untouched.
-					if (!(mFloorData.GFAData.CustomDataArray.getAt(0) is DrxDeuFloorDataBase drxDeuFloorDataBase) || !(mFloorData.CFAData.CustomDataArray.getAt(0) is DrxDeuFloorDataBase drxDeuFloorDataBase2) || !(mFloorData.NFAData.CustomDataArray.getAt(0) is DrxDeuFloorDataBase drxDeuFloorDataBase3))
+					if (!(mFloorData.GFAData.CustomDataArray.getAt(0) is DrxDeuFloorDataBase gfaDeuData) || !(mFloorData.CFAData.CustomDataArray.getAt(0) is DrxDeuFloorDataBase cfaDeuData) || !(mFloorData.NFAData.CustomDataArray.getAt(0) is DrxDeuFloorDataBase nfaDeuData))
 					{
 						return;
 					}
 					switch (modifiedFloorAreaType)
 					{
 					case FloorAreaType.kGFA:
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase.AreaRangeA, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, gfaDeuData.AreaRangeA, ref text);
 						labelGFA_Total_A.Text = "a: " + text;
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase.AreaRangeB, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, gfaDeuData.AreaRangeB, ref text);
 						labelGFA_Total_B.Text = "b: " + text;
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase.AreaRangeC, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, gfaDeuData.AreaRangeC, ref text);
 						labelGFA_Total_C.Text = "c: " + text;
 						break;
 					case FloorAreaType.kCFA:
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase2.AreaRangeA, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, cfaDeuData.AreaRangeA, ref text);
 						labelCFA_Total_A.Text = "a: " + text;
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase2.AreaRangeB, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, cfaDeuData.AreaRangeB, ref text);
 						labelCFA_Total_B.Text = "b: " + text;
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase2.AreaRangeC, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, cfaDeuData.AreaRangeC, ref text);
 						labelCFA_Total_C.Text = "c: " + text;
 						break;
 					case FloorAreaType.kNFA:
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase3.AreaRangeA, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, nfaDeuData.AreaRangeA, ref text);
 						labelNFA_Total_A.Text = "a: " + text;
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase3.AreaRangeB, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, nfaDeuData.AreaRangeB, ref text);
 						labelNFA_Total_B.Text = "b: " + text;
-						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase3.AreaRangeC, ref text);
+						DrxUtilDb.unitConverter.toString(Units.kArea, nfaDeuData.AreaRangeC, ref text);
 						labelNFA_Total_C.Text = "c: " + text;
 						break;
 					}

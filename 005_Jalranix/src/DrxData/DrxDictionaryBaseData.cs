@@ -269,15 +269,15 @@ namespace Jalranix.DrxData
                 return ResultStatus.kAlreadyInList;
             }
 
-            DrxDictionaryItemData drxDictionaryItemData2 = this.createNewItem();
-            if (drxDictionaryItemData2 == null)
+            DrxDictionaryItemData newItem = this.createNewItem();
+            if (newItem == null)
             {
                 return ResultStatus.kFail;
             }
 
-            drxDictionaryItemData2.copyFrom(drxDictionaryItemData, -1);
-            drxDictionaryItemData2.Name = dictionaryItemNewName;
-            return this.mDictionaryItems.add(drxDictionaryItemData2);
+            newItem.copyFrom(drxDictionaryItemData, -1);
+            newItem.Name = dictionaryItemNewName;
+            return this.mDictionaryItems.add(newItem);
         }
 
         /// <summary>

@@ -428,9 +428,9 @@ namespace Jalranix.DrxData
                     string workingFamiliesDictionaryName = getWorkingFamiliesDictionaryName(i);
                     // Slots without a dictionary name, dictionary or stored entry are skipped
                     // entirely, including the file-existence check.
-                    if (!(workingFamiliesDictionaryName == null) && DrxDictionaryManager.instance().getDictionary(workingFamiliesDictionaryName, false) is DrxDictionaryFamilyGroupData drxDictionaryFamilyGroupData2 && mWorkingFamilies.getAt(i) is DrxWorkingFamilyData drxWorkingFamilyData)
+                    if (!(workingFamiliesDictionaryName == null) && DrxDictionaryManager.instance().getDictionary(workingFamiliesDictionaryName, false) is DrxDictionaryFamilyGroupData familyGroupDictionary && mWorkingFamilies.getAt(i) is DrxWorkingFamilyData drxWorkingFamilyData)
                     {
-                        if (bRevitProjectHasWorkedWithJALRANIXModuleBefore && !drxDictionaryFamilyGroupData2.FamilyGroup.isFamilyLoadedAndCompatibleWithTheGroup(drxWorkingFamilyData.FamilyName))
+                        if (bRevitProjectHasWorkedWithJALRANIXModuleBefore && !familyGroupDictionary.FamilyGroup.isFamilyLoadedAndCompatibleWithTheGroup(drxWorkingFamilyData.FamilyName))
                         {
                             // Only families that were shown to the user and have warnings enabled
                             // for the active command trigger the missing-family dialog.
@@ -449,31 +449,31 @@ namespace Jalranix.DrxData
                             drxOptionsData.checkWorkingFamilies();
                             internationalizationManager.readStandardsXMLFile(drxOptionsData);
                             // get is used here, not getAt.
-                            if (!(drxOptionsData.mWorkingFamilies.get(i) is DrxWorkingFamilyData drxWorkingFamilyData2) || drxWorkingFamilyData2.FamilyName == null)
+                            if (!(drxOptionsData.mWorkingFamilies.get(i) is DrxWorkingFamilyData standardWorkingFamily) || standardWorkingFamily.FamilyName == null)
                             {
                                 continue;
                             }
-                            drxWorkingFamilyData.FamilyName = drxWorkingFamilyData2.FamilyName;
+                            drxWorkingFamilyData.FamilyName = standardWorkingFamily.FamilyName;
                             // The data-file persistency context is opened around setParameters and
                             // the dictionary update, so both happen within that context.
                             using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
                             {
                                 setParameters(drxPersistencyContext);
                                 string text = drxWorkingFamilyData.FamilyName + ".rfa";
-                                drxDictionaryFamilyGroupData2.FamilyGroup.DefaultFamily.FamilyName.set(text, false, (Jalranix.DrxEnums.Modules)(-1), default(Jalranix.DrxEnums.Culture));
-                                drxDictionaryFamilyGroupData2.reset();
+                                familyGroupDictionary.FamilyGroup.DefaultFamily.FamilyName.set(text, false, (Jalranix.DrxEnums.Modules)(-1), default(Jalranix.DrxEnums.Culture));
+                                familyGroupDictionary.reset();
                             }
                         }
                         else
                         {
                             string text = drxWorkingFamilyData.FamilyName + ".rfa";
-                            drxDictionaryFamilyGroupData2.FamilyGroup.DefaultFamily.FamilyName.set(text, false, (Jalranix.DrxEnums.Modules)(-1), default(Jalranix.DrxEnums.Culture));
+                            familyGroupDictionary.FamilyGroup.DefaultFamily.FamilyName.set(text, false, (Jalranix.DrxEnums.Modules)(-1), default(Jalranix.DrxEnums.Culture));
                         }
                         if (bWarningsEnabled)
                         {
                             // Ors across all slots, so one missing default file is enough to run
                             // the family-file check once after the loop.
-                            flag = (!drxDictionaryFamilyGroupData2.FamilyGroup.DefaultFamily.familyFileExist()) | flag;
+                            flag = (!familyGroupDictionary.FamilyGroup.DefaultFamily.familyFileExist()) | flag;
                         }
                     }
                 }
