@@ -551,8 +551,8 @@ namespace Jalranix.DrxUi
 			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 			// Which properties trigger a recompute depends on the active standard: sectors under
 			// 2005, enclosures under 2016.
-			bool flag = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu;
-			bool flag2 = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeuDIN277_2016;
+			bool isDeu = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu;
+			bool isDeuDIN277_2016 = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeuDIN277_2016;
 			// Only the first property event kind, value 0, leads to recalculation; all others are
 			// accepted without action.
 			if (propEvent != 0)
@@ -563,16 +563,16 @@ namespace Jalranix.DrxUi
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			if (DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSign) == drxPropertyBase.Name || (flag && DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector) == drxPropertyBase.Name) || (flag2 && DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure) == drxPropertyBase.Name))
+			if (DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSign) == drxPropertyBase.Name || (isDeu && DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector) == drxPropertyBase.Name) || (isDeuDIN277_2016 && DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure) == drxPropertyBase.Name))
 			{
 				if (ctrl.Name == gridGFA.Name)
 				{
 					// The edited grid is read back first so computeAreas sees the new value; kNo
 					// then refreshes totals without rebuilding the edited grid.
 					gridGFA.PropertyArrayArray?.getDataFromDialog(mFloorData.GFASelectionData);
-					ResultStatus result2 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
+					ResultStatus status = mFloorData.computeAreas(drxFloorAreaCalculationContext);
 					applyDataGrid(FloorAreaType.kGFA, YesNo.kNo);
-					return result2;
+					return status;
 				}
 				if (ctrl.Name == gridCFA.Name)
 				{
@@ -582,14 +582,14 @@ namespace Jalranix.DrxUi
 					return status;
 				}
 			}
-			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && flag)
+			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && isDeu)
 			{
 				gridNFA.PropertyArrayArray?.getDataFromDialog(mFloorData.NFASelectionData);
 				ResultStatus status = mFloorData.computeAreas(drxFloorAreaCalculationContext);
 				applyDataGrid(FloorAreaType.kNFA, YesNo.kNo);
 				return status;
 			}
-			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && flag2)
+			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && isDeuDIN277_2016)
 			{
 				gridNFA.PropertyArrayArray?.getDataFromDialog(mFloorData.NFASelectionData);
 				ResultStatus status = mFloorData.computeAreas(drxFloorAreaCalculationContext);

@@ -151,9 +151,9 @@ namespace Jalranix.PrilavelGeometry
         /// </summary>
         public ResultStatus boolOper(PrilavelSolid solid, DrxBoolOperType boolOper)
         {
-            Autodesk.Revit.DB.Solid solid2;
+            Autodesk.Revit.DB.Solid result;
             ResultStatus resultStatus = ResultStatus.kOk;
-            solid2 = null;
+            result = null;
             if (solid == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -170,15 +170,15 @@ namespace Jalranix.PrilavelGeometry
             {
                 // The enum value is cast directly, so DrxBoolOperType must keep the same
                 // numbering as BooleanOperationsType.
-                solid2 = BooleanOperationsUtils.ExecuteBooleanOperation(mSolid, solid.mSolid, (BooleanOperationsType)boolOper);
+                result = BooleanOperationsUtils.ExecuteBooleanOperation(mSolid, solid.mSolid, (BooleanOperationsType)boolOper);
             }
             catch (Exception)
             {
                 resultStatus = ResultStatus.kFail;
             }
-            if (solid2 != null)
+            if (result != null)
             {
-                setSolid(solid2);
+                setSolid(result);
             }
             return resultStatus;
         }
@@ -531,10 +531,10 @@ namespace Jalranix.PrilavelGeometry
             }
             // A wrapper holding no solid is treated as volume 0, so it is invalid.
             double num;
-            Autodesk.Revit.DB.Solid solid2 = solid.mSolid;
-            if (solid2 != null)
+            Autodesk.Revit.DB.Solid revitSolid = solid.mSolid;
+            if (revitSolid != null)
             {
-                num = solid2.Volume;
+                num = revitSolid.Volume;
             }
             else
             {

@@ -205,10 +205,10 @@ namespace Jalranix.DrxData.DrxDeu
 						{
 							return ResultStatus.kOk;
 						}
-						DrxPropertyArray result2 = null;
-						properties.getPropertyArray(ref result2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						DrxPropertyArray propertyGroup = null;
+						properties.getPropertyArray(ref propertyGroup, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 						string myStr2 = null;
-						if (result2 != null && DrxPropertyStringList.getPropertyValue(ref myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result2) == ResultStatus.kOk)
+						if (propertyGroup != null && DrxPropertyStringList.getPropertyValue(ref myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), propertyGroup) == ResultStatus.kOk)
 						{
 							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr2, ref mEnclosure);
 						}
