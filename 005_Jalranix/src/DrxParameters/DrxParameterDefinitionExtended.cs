@@ -79,7 +79,7 @@ namespace Jalranix.DrxParameters
         {
             int num;
             DrxParameterDefinitionShared parameterDefinitionShared = null;
-            Parameter parameter1 = null;
+            Parameter parameter = null;
             if (mElement == null)
             {
                 return null;
@@ -96,10 +96,10 @@ namespace Jalranix.DrxParameters
                 {
                     string stringValue = mName.StringValue;
                     stringValue = String.Concat(stringValue, Convert.ToString(mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1)));
-                    DrxUtil.getParameterByName(mElement, stringValue, ref parameter1);
+                    DrxUtil.getParameterByName(mElement, stringValue, ref parameter);
                     // A definition is added when the parameter already exists or creation was
                     // requested; its result status is not checked.
-                    if (parameter1 != null || bCreateIfNotExist)
+                    if (parameter != null || bCreateIfNotExist)
                     {
                         var resultStatus = mParameterDefinitionArray.addParameterDefinitionShared(stringValue, false,
                             (Parameters) mId.Id1, mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1), mParameterGroup, false,
@@ -115,10 +115,10 @@ namespace Jalranix.DrxParameters
                     {
                         string str = mName.StringValue;
                         str = String.Concat(str, Convert.ToString(mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1)));
-                        DrxUtil.getParameterByName(mElement, str, ref parameter1);
-                        if (parameter1 != null)
+                        DrxUtil.getParameterByName(mElement, str, ref parameter);
+                        if (parameter != null)
                         {
-                            var definition = parameter1.Definition;
+                            var definition = parameter.Definition;
                             mParameterDefinitionArray[mnParameterDefinitionIndex].Definition = definition;
                         }
                     }
@@ -128,17 +128,17 @@ namespace Jalranix.DrxParameters
                 {
                     // The name search found nothing, so the slot's own definition is asked to
                     // resolve the parameter.
-                    if (parameter1 == null)
+                    if (parameter == null)
                     {
                         parameterDefinitionShared = mParameterDefinitionArray[num] as DrxParameterDefinitionShared;
                         if (parameterDefinitionShared == null)
                         {
                             return null;
                         }
-                        var resultStatus1 = parameterDefinitionShared.getParameter(mElement, false, ref parameter1);
+                        var resultStatus1 = parameterDefinitionShared.getParameter(mElement, false, ref parameter);
                     }
                 }
-                if (parameter1 != null)
+                if (parameter != null)
                 {
                     mnParameterDefinitionIndex = mnParameterDefinitionIndex + 1;
                 }
@@ -146,7 +146,7 @@ namespace Jalranix.DrxParameters
             catch (Exception)
             {
             }
-            return parameter1;
+            return parameter;
         }
 
         public DrxParameterDefinitionArray ParameterDefinitionArray
