@@ -264,13 +264,13 @@ namespace Jalranix.DrxData
             }
 
             ResultStatus result = ResultStatus.kOk;
-            int num = this.mDictionaryItems.size();
-            int num2 = 0;
-            if (0 < num)
+            int itemCount = this.mDictionaryItems.size();
+            int itemIndex = 0;
+            if (0 < itemCount)
             {
                 do
                 {
-                    if (this.mDictionaryItems.getAt(num2) is DrxDictionaryItemData drxDictionaryItemData)
+                    if (this.mDictionaryItems.getAt(itemIndex) is DrxDictionaryItemData drxDictionaryItemData)
                     {
                         ResultStatus resultStatus;
                         if (drxDictionaryItemData.updateElementReferences(elementIdClonedArray) != ResultStatus.kFail)
@@ -284,8 +284,8 @@ namespace Jalranix.DrxData
                         result = resultStatus;
                     }
 
-                    num2++;
-                } while (num2 < num);
+                    itemIndex++;
+                } while (itemIndex < itemCount);
             }
 
             return result;

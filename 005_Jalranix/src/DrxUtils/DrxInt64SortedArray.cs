@@ -146,7 +146,7 @@ public class DrxInt64SortedArray : List<long>, IDisposable
         }
 
         result.Clear();
-        var num2 = Count;
+        var count = Count;
         do
         {
             if (find(intArray[k], nStartIndex, ref i))
@@ -160,7 +160,7 @@ public class DrxInt64SortedArray : List<long>, IDisposable
             }
 
             k++;
-        } while (nStartIndex < num2 && k < num);
+        } while (nStartIndex < count && k < num);
 
         return ResultStatus.kOk;
     }
