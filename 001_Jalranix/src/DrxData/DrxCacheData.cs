@@ -494,7 +494,7 @@ namespace Jalranix.DrxData
         public static ResultStatus getBodyRoomData(DrxArray arr, PrilavelSolid originalBody, double dRoomElevation, double dComputeElevation, int nIndex, bool bCheckWindowBottomTrim, ref DrxBodyRoomData bodyRoomData)
         {
             DrxGeProfile drxGeProfile = null;
-            XYZ xYZ = null;
+            XYZ planeOrigin = null;
             using (DrxDoubleIntId drxDoubleIntId = new DrxDoubleIntId(dRoomElevation, nIndex))
             {
                 if (arr == null)
@@ -521,15 +521,15 @@ namespace Jalranix.DrxData
                 // The body is copied into this entry's own solid, so the slices below act on that
                 // copy.
                 bodyRoomData.mSolid.op_Assign(originalBody);
-                xYZ = new XYZ(0.0, 0.0, dComputeElevation);
-                if (xYZ == null)
+                planeOrigin = new XYZ(0.0, 0.0, dComputeElevation);
+                if (planeOrigin == null)
                 {
                     return ResultStatus.kInvalidInput;
                 }
                 // The cutting plane passes through (0, 0, dComputeElevation) with a downward
                 // normal, so the slice is a horizontal section at that height. The resulting
                 // profile and box are written straight into the new entry.
-                Plane plane = Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, xYZ);
+                Plane plane = Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, planeOrigin);
                 bodyRoomData.mSolid.slice(plane, ref bodyRoomData.mProfile, bodyRoomData.mBox);
                 // A slice taken exactly at the lowest Z of the body's bounding box is compared
                 // with a second slice 0.1 m higher, converted to model length units. The higher
@@ -540,10 +540,10 @@ namespace Jalranix.DrxData
                     DrxBoundingBoxXYZ boundingBox = originalBody.BoundingBox;
                     if (boundingBox != null && DrxUtilDb.isEqual(dComputeElevation, boundingBox.RangeZ.Min))
                     {
-                        xYZ = new XYZ(0.0, 0.0, DrxContext.currentContext().units().convertMeterToFeetLength(0.1) + dComputeElevation);
-                        if (xYZ != null)
+                        planeOrigin = new XYZ(0.0, 0.0, DrxContext.currentContext().units().convertMeterToFeetLength(0.1) + dComputeElevation);
+                        if (planeOrigin != null)
                         {
-                            plane = Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, xYZ);
+                            plane = Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, planeOrigin);
                             drxGeProfile = null;
                             using (DrxBoundingBoxXYZ drxBoundingBoxXYZ = new DrxBoundingBoxXYZ())
                             {
@@ -638,18 +638,18 @@ namespace Jalranix.DrxData
                 {
                     continue;
                 }
-                XYZ xYZ = transform.Origin + facingOrientation * num;
-                if (xYZ == null)
+                XYZ testPoint = transform.Origin + facingOrientation * num;
+                if (testPoint == null)
                 {
                     continue;
                 }
-                if (profileRoom.isPointInsideContour(DrxUtil.XYZtoUV(xYZ)))
+                if (profileRoom.isPointInsideContour(DrxUtil.XYZtoUV(testPoint)))
                 {
                     bIsAttached = true;
                     break;
                 }
-                xYZ = transform.Origin - facingOrientation * num;
-                if (xYZ != null && profileRoom.isPointInsideContour(DrxUtil.XYZtoUV(xYZ)))
+                testPoint = transform.Origin - facingOrientation * num;
+                if (testPoint != null && profileRoom.isPointInsideContour(DrxUtil.XYZtoUV(testPoint)))
                 {
                     bIsAttached = true;
                     break;

@@ -283,9 +283,9 @@ namespace Jalranix.DrxUtils
 
             getParameter(ref d);
             ResultStatus parameter = getParameter(ref d1);
-            UV uV = new UV(d, d1);
-            value = uV;
-            if (uV == null)
+            UV point = new UV(d, d1);
+            value = point;
+            if (point == null)
             {
                 return ResultStatus.kError;
             }

@@ -122,13 +122,13 @@ namespace Jalranix.PrilavelGeometry
             // transformed too. The U and V overloads are not.
             if (mTransform != null)
             {
-                XYZ xYZ = new XYZ(point.U, point.V, 0.0);
-                if (xYZ != null)
+                XYZ xyzPoint = new XYZ(point.U, point.V, 0.0);
+                if (xyzPoint != null)
                 {
-                    xYZ = mTransform.OfPoint(xYZ);
-                    if (xYZ != null)
+                    xyzPoint = mTransform.OfPoint(xyzPoint);
+                    if (xyzPoint != null)
                     {
-                        add(xYZ.X, xYZ.Y);
+                        add(xyzPoint.X, xyzPoint.Y);
                         return ResultStatus.kOk;
                     }
                 }
@@ -188,8 +188,8 @@ namespace Jalranix.PrilavelGeometry
                 // Projecting the rightmost point of the full circle onto the arc gives the arc's
                 // rightmost point: the extreme itself when the arc passes through it, otherwise
                 // the nearest point, such as an end. Example: centre (0,0), radius 2, gives (2,0).
-                XYZ xYZ = arc.Center + XYZ.BasisX * arc.Radius;
-                IntersectionResult intersectionResult = arc.Project(xYZ);
+                XYZ pointOnArc = arc.Center + XYZ.BasisX * arc.Radius;
+                IntersectionResult intersectionResult = arc.Project(pointOnArc);
                 if (intersectionResult != null)
                 {
                     // Each extreme feeds only its own axis; its other coordinate may lie inside
@@ -274,23 +274,23 @@ namespace Jalranix.PrilavelGeometry
 
         public UV middle()
         {
-            XYZ xYZ;
+            XYZ centerXYZ;
             // The centre is taken in the transformed space where the bounds are kept, then mapped
             // back by the inverse so the caller gets it in the input space.
-            UV uV = (Min + Max) * 0.5;
+            UV center = (Min + Max) * 0.5;
             if (mTransform != null)
             {
-                xYZ = new XYZ(uV.U, uV.V, 0.0);
-                if (xYZ != null)
+                centerXYZ = new XYZ(center.U, center.V, 0.0);
+                if (centerXYZ != null)
                 {
-                    xYZ = mTransform.Inverse.OfPoint(xYZ);
-                    if (xYZ != null)
+                    centerXYZ = mTransform.Inverse.OfPoint(centerXYZ);
+                    if (centerXYZ != null)
                     {
-                        uV = new UV(xYZ.X, xYZ.Y);
+                        center = new UV(centerXYZ.X, centerXYZ.Y);
                     }
                 }
             }
-            return uV;
+            return center;
         }
         /// <summary>
         /// Zero for a single point. The value is only meaningful once addU has run.

@@ -274,20 +274,20 @@ namespace Jalranix.PrilavelGeometry
                     {
                         continue;
                     }
-                    XYZ xYZ = intersectionResult.XYZPoint;
+                    XYZ intersection = intersectionResult.XYZPoint;
                     if (point1 == null)
                     {
-                        point1 = xYZ;
+                        point1 = intersection;
                     }
                     else if (point2 == null)
                     {
-                        point2 = xYZ;
-                        distance = point1.DistanceTo(xYZ);
+                        point2 = intersection;
+                        distance = point1.DistanceTo(intersection);
                     }
                     else
                     {
-                        double distance1 = point1.DistanceTo(xYZ);
-                        double distance2 = point2.DistanceTo(xYZ);
+                        double distance1 = point1.DistanceTo(intersection);
+                        double distance2 = point2.DistanceTo(intersection);
                         // A new hit is taken only when its summed distance to both points exceeds
                         // the current span; it then replaces the nearer end, so the pair moves
                         // toward the two farthest hits. Example: points at 0 and 4 with a hit at 6
@@ -297,12 +297,12 @@ namespace Jalranix.PrilavelGeometry
                             if (DrxUtilDb.isBigger(distance1, distance2))
                             {
                                 distance = distance1;
-                                point2 = xYZ;
+                                point2 = intersection;
                             }
                             else
                             {
                                 distance = distance2;
-                                point1 = xYZ;
+                                point1 = intersection;
                             }
                         }
                     }
@@ -418,11 +418,11 @@ namespace Jalranix.PrilavelGeometry
                     {
                         continue;
                     }
-                    XYZ xYZ = new XYZ(point.X, point.Y, point.Z + zOffset);
+                    XYZ shiftedPoint = new XYZ(point.X, point.Y, point.Z + zOffset);
                     // Points shared by neighbouring curves appear twice in tessellation; points
                     // closer than 1e-6 to one already kept are dropped so the outline has no
                     // zero-length edges.
-                    DrxUtil.appendUnique(xYZ, xyzArray, 1E-06);
+                    DrxUtil.appendUnique(shiftedPoint, xyzArray, 1E-06);
                 }
                 object oTo = list;
                 DrxUtil.clearObject(ref oTo);
