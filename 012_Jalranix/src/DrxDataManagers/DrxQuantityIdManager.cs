@@ -377,7 +377,7 @@ namespace Jalranix.DrxDataManagers
             // Entries are removed from the caches and deleted only when bDeleteFromProject is
             // true; otherwise the scope is just closed and its tags stay in the project and in the
             // main cache.
-            for (int i = 0, num2 = cache.Count; i < num2; i++)
+            for (int i = 0, count = cache.Count; i < count; i++)
             {
                 qid = cache[i];
                 if (qid != null && bDeleteFromProject == true)
@@ -571,11 +571,11 @@ namespace Jalranix.DrxDataManagers
                 // qidNumbers has same capacity size of elements selected.
                 // for each QID entry that already exists, set its tag state to existing, else
                 // add it to the array of qids that need to be added
-                for (int num = 0, num2 = qidNumbers.Count; num < num2; num++)
+                for (int num = 0, count = qidNumbers.Count; num < count; num++)
                 {
                     int qidnumber = qidNumbers[num];
                     int i = 0;
-                    for (int num4 = mIdsCache.Count; i < num4; i++)
+                    for (int cacheCount = mIdsCache.Count; i < cacheCount; i++)
                     {
                         qidData = mIdsCache[i];
                         if (qidData != null && qidData.IsValid && qidData.Id == qidnumber)
@@ -611,23 +611,23 @@ namespace Jalranix.DrxDataManagers
 
                 // create new qid tags
                 int baseindex = 0;
-                int num5 = qidsToAdd.Count;
+                int addCount = qidsToAdd.Count;
                 // Fewer existing tags than elements means new tags are created for every missing
                 // slot. Each new id is written back at its original position in qidNumbers.
                 if (numField < elementCount)
                 {
-                    if (num5 <= 0)
+                    if (addCount <= 0)
                     {
                         return status;
                     }
 
                     int j = baseindex;
-                    while (j < num5)
+                    while (j < addCount)
                     {
-                        int num7 = qidsToAdd[j];
+                        int position = qidsToAdd[j];
                         qidData = null;
                         status = createQuantityId(element, room, null, ref qidData);
-                        qidNumbers[num7] = qidData.Id;
+                        qidNumbers[position] = qidData.Id;
                         j++;
                     }
                     return status;
@@ -636,9 +636,9 @@ namespace Jalranix.DrxDataManagers
                 // a QID for the room already exists, so we probably want 
                 // to dupe it for the extra rooms instead of making new ones.
                 // remove the extra tags
-                for (int num8 = num5 - 1; num8 >= 0; num8--)
+                for (int k = addCount - 1; k >= 0; k--)
                 {
-                    int qidDataToRemove = (int)qidsToAdd[num8];
+                    int qidDataToRemove = (int)qidsToAdd[k];
                     qidNumbers.RemoveAt(qidDataToRemove);
                 }
                 return status;
