@@ -106,10 +106,10 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
                 return ResultStatus.kError;
-            double d = value.X;
-            addParameter(StorageType.kDouble, BitConverter.GetBytes(d), null);
-            double d1 = value.Y;
-            addParameter(StorageType.kDouble, BitConverter.GetBytes(d1), null);
+            double x = value.X;
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(x), null);
+            double y = value.Y;
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(y), null);
             double z = value.Z;
             addParameter(StorageType.kDouble, BitConverter.GetBytes(z), null);
             return ResultStatus.kOk;
@@ -124,10 +124,10 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kError;
             }
-            double d = value.U;
-            addParameter(StorageType.kDouble, BitConverter.GetBytes(d), null);
-            double d1 = value.V;
-            addParameter(StorageType.kDouble, BitConverter.GetBytes(d1), null);
+            double u = value.U;
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(u), null);
+            double v = value.V;
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(v), null);
             return ResultStatus.kOk;
         }
         /// <summary>
@@ -261,35 +261,35 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus getParameter(ref XYZ value)
         {
-            double d = 0;
-            double d1 = 0;
-            double d2 = 0;
-            getParameter(ref d);
-            getParameter(ref d1);
+            double x = 0;
+            double y = 0;
+            double z = 0;
+            getParameter(ref x);
+            getParameter(ref y);
 
-            ResultStatus parameter = getParameter(ref d2);
-            XYZ xYZs = new XYZ(d, d1, d2);
-            value = xYZs;
-            if (xYZs == null)
-            {
-                return ResultStatus.kError;
-            }
-            return parameter;
-        }
-        public ResultStatus getParameter(ref UV value)
-        {
-            double d = 0;
-            double d1 = 0;
-
-            getParameter(ref d);
-            ResultStatus parameter = getParameter(ref d1);
-            UV point = new UV(d, d1);
+            ResultStatus status = getParameter(ref z);
+            XYZ point = new XYZ(x, y, z);
             value = point;
             if (point == null)
             {
                 return ResultStatus.kError;
             }
-            return parameter;
+            return status;
+        }
+        public ResultStatus getParameter(ref UV value)
+        {
+            double u = 0;
+            double v = 0;
+
+            getParameter(ref u);
+            ResultStatus status = getParameter(ref v);
+            UV point = new UV(u, v);
+            value = point;
+            if (point == null)
+            {
+                return ResultStatus.kError;
+            }
+            return status;
         }
         /// <summary>
         /// The list is cleared only after the count is read successfully. Inside the loop, every
@@ -304,19 +304,19 @@ namespace Jalranix.DrxUtils
             }
             int item = 0;
             int count = 0;
-            ResultStatus parameter = getParameter(ref count);
-            if (parameter != ResultStatus.kOk)
+            ResultStatus status = getParameter(ref count);
+            if (status != ResultStatus.kOk)
             {
-                return parameter;
+                return status;
             }
             value.Clear();
             for (int i = 0; i < count; i++)
             {
-                parameter = getParameter(ref item);
+                status = getParameter(ref item);
 
                 value.Add(item);
             }
-            return parameter;
+            return status;
         }
         /// <summary>
         /// Null items are skipped rather than appended, so the array can end up shorter than the
@@ -364,10 +364,10 @@ namespace Jalranix.DrxUtils
             ResultStatus result = ResultStatus.kOk;
             Element item = null;
             int count = 0;
-            ResultStatus parameter = getParameter(ref count);
-            if (parameter != ResultStatus.kOk)
+            ResultStatus status = getParameter(ref count);
+            if (status != ResultStatus.kOk)
             {
-                return parameter;
+                return status;
             }
             value.Clear();
             for (int i = 0; i < count; i++)
