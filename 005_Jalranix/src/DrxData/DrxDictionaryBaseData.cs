@@ -185,22 +185,22 @@ namespace Jalranix.DrxData
             using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
-                ResultStatus parameters = getParameters(drxPersistencyContext);
-                if (parameters != ResultStatus.kOk)
+                ResultStatus status = getParameters(drxPersistencyContext);
+                if (status != ResultStatus.kOk)
                 {
-                    return parameters;
+                    return status;
                 }
 
                 // Only an empty dictionary gets the default item, so reopening never adds a second
                 // one.
                 if (this.mbHasDefaultDictionaryItem && this.mDictionaryItems.size() == 0)
                 {
-                    parameters = this.createDefaultItem();
+                    status = this.createDefaultItem();
                 }
 
                 this.mbOpened = true;
 
-                return parameters;
+                return status;
             }
         }
 
@@ -213,10 +213,10 @@ namespace Jalranix.DrxData
             using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
-                ResultStatus parameters = setParameters(drxPersistencyContext);
-                if (parameters != ResultStatus.kOk)
+                ResultStatus status = setParameters(drxPersistencyContext);
+                if (status != ResultStatus.kOk)
                 {
-                    return parameters;
+                    return status;
                 }
             }
 

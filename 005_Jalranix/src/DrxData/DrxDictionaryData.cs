@@ -119,19 +119,19 @@ namespace Jalranix.DrxData
             using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
-                ResultStatus parameters = getParameters(drxPersistencyContext);
-                if (parameters != ResultStatus.kOk)
+                ResultStatus status = getParameters(drxPersistencyContext);
+                if (status != ResultStatus.kOk)
                 {
-                    return parameters;
+                    return status;
                 }
 
                 if (this.mbHasDefaultDictionaryItem && this.mDictionaryItems.size() == 0)
                 {
-                    parameters = this.createDefaultItem();
+                    status = this.createDefaultItem();
                 }
 
                 this.mbOpened = true;
-                return parameters;
+                return status;
             }
         }
 

@@ -190,8 +190,8 @@ namespace Jalranix.DrxData
             }
             // Working-family values are only read back when the base read succeeded; any other
             // status is returned unchanged.
-            ResultStatus dataFromDialog = base.getDataFromDialog(context);
-			switch (dataFromDialog)
+            ResultStatus status = base.getDataFromDialog(context);
+			switch (status)
 			{
 				case ResultStatus.kOk:
 				case ResultStatus.kParameterValueAltered:
@@ -234,7 +234,7 @@ namespace Jalranix.DrxData
 						return ResultStatus.kOk;
 					}
 				default:
-					return dataFromDialog;
+					return status;
 			}
 		}
 
