@@ -99,7 +99,7 @@ namespace Jalranix.DrxData
       DrxPropertyArray propertyArray = null;
       // The status of creating the group is returned as is, even when no array came back and no
       // rows were added.
-      ResultStatus propertyArray1 = properties.createPropertyArray(ref propertyArray, drxResourceManager.getString("RoomGroupSelectionData_PropGroup"), 0);
+      ResultStatus status = properties.createPropertyArray(ref propertyArray, drxResourceManager.getString("RoomGroupSelectionData_PropGroup"), 0);
       if (propertyArray != null)
       {
         // Only the tick box (index 0) is created editable; number, description and level are
@@ -109,7 +109,7 @@ namespace Jalranix.DrxData
         DrxPropertyString.createProperty(drxResourceManager.getString("RoomGroupSelectionData_PropDescription"), propertyArray, 2, false);
         DrxPropertyString.createProperty(drxResourceManager.getString("RoomGroupSelectionData_PropLevel"), propertyArray, 3, false);
       }
-      return propertyArray1;
+      return status;
     }
 
     public virtual ResultStatus setDataToDialog(DrxPropertiesContext context)

@@ -170,7 +170,7 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kInvalidInput;
             }
-            ResultStatus success = ResultStatus.kOk;
+            ResultStatus status = ResultStatus.kOk;
             if (bIncludeElements)
             {
                 FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
@@ -185,7 +185,7 @@ namespace Jalranix.DrxUtils
                 {
                     return ResultStatus.kInvalidInput;
                 }
-                success = elements.add(eids);
+                status = elements.add(eids);
                 // Rooms without a level or a location are filtered out, the same rule
                 // initElementCache uses. The loop runs backwards so that removeAt does not shift
                 // entries still to be visited.
@@ -224,9 +224,9 @@ namespace Jalranix.DrxUtils
                 {
                     return ResultStatus.kInvalidInput;
                 }
-                success = elements.add(eids);
+                status = elements.add(eids);
             }
-            return success;
+            return status;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kInvalidInput;
             }
-            ResultStatus success = ResultStatus.kOk;
+            ResultStatus status = ResultStatus.kOk;
             if (bIncludeElements)
             {
                 FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
@@ -293,13 +293,13 @@ namespace Jalranix.DrxUtils
                         }
                         if (element.GetType() == type)
                         {
-                            success = elements.add(elementId);
+                            status = elements.add(elementId);
                         }
                     }
                 }
                 else
                 {
-                    success = elements.add(eids);
+                    status = elements.add(eids);
                 }
             }
             if (bIncludeTypes)
@@ -316,9 +316,9 @@ namespace Jalranix.DrxUtils
                 {
                     return ResultStatus.kInvalidInput;
                 }
-                success = elements.add(eids);
+                status = elements.add(eids);
             }
-            return success;
+            return status;
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kInvalidInput;
             }
-            ResultStatus eStatus_Success = ResultStatus.kOk;
+            ResultStatus status = ResultStatus.kOk;
             for (int j = 0; j < list.Count; j++)
             {
                 Autodesk.Revit.DB.Element element = list[j];
@@ -404,7 +404,7 @@ namespace Jalranix.DrxUtils
                     element = DrxContext.currentContext().document().GetElement(element.Id);
                 }
                 level = null;
-                eStatus_Success = DrxUtil.getLevel(element, ref level);
+                status = DrxUtil.getLevel(element, ref level);
                 // Rooms that have no level or no location are kept out of the level map, matching
                 // getElementsByCategory.
                 if ((element.GetType() == typeof(Room)) && ((level == null) || (element.Location == null)))
@@ -413,10 +413,10 @@ namespace Jalranix.DrxUtils
                 }
                 if (level != null)
                 {
-                    eStatus_Success = this.mLevelElementsMap.add(level, element);
+                    status = this.mLevelElementsMap.add(level, element);
                 }
             }
-            return eStatus_Success;
+            return status;
         }
 
         /// <summary>
@@ -564,7 +564,7 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus insertElementCategoryToElementArray(BuiltInCategory category)
         {
-            ResultStatus eStatus_Success = ResultStatus.kOk;
+            ResultStatus status = ResultStatus.kOk;
             ElementId categoryId = new ElementId(category);
             Autodesk.Revit.DB.Level level = null;
             FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
@@ -587,10 +587,10 @@ namespace Jalranix.DrxUtils
                 }
 
                 DrxUtil.getLevel(element, true, ref level);
-                eStatus_Success = insertElementToElementArray(element, level);
+                status = insertElementToElementArray(element, level);
             }
 
-            return eStatus_Success;
+            return status;
         }
 
         /// <summary>
@@ -610,12 +610,12 @@ namespace Jalranix.DrxUtils
         {
             object value = this.mObjectTypes.getValue(guid);
             @object = value;
-            ResultStatus eStatus_Success = ResultStatus.kOk;
+            ResultStatus status = ResultStatus.kOk;
             if (value == null)
             {
-                eStatus_Success = ResultStatus.kInvalidInput;
+                status = ResultStatus.kInvalidInput;
             }
-            return eStatus_Success;
+            return status;
         }
 
         /// <summary>
@@ -651,7 +651,7 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus setElementReferences(Autodesk.Revit.DB.Element elem, System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> refs)
         {
-            ResultStatus eStatus_Success = ResultStatus.kOk;
+            ResultStatus status = ResultStatus.kOk;
             int index = 0;
             if (elem == null)
             {
@@ -664,10 +664,10 @@ namespace Jalranix.DrxUtils
             if (this.mElementReferencesMap.find(elem.Id.IntegerValue, ref index))
             {
                 this.mElementReferencesMap.Values[index] = refs;
-                return eStatus_Success;
+                return status;
             }
-            eStatus_Success = this.mElementReferencesMap.add(elem.Id.IntegerValue, refs);
-            return eStatus_Success;
+            status = this.mElementReferencesMap.add(elem.Id.IntegerValue, refs);
+            return status;
         }
 
         public ResultStatus getElementReferences(Autodesk.Revit.DB.Element elem, ref System.Collections.Generic.List<Autodesk.Revit.DB.ElementId> refs)
