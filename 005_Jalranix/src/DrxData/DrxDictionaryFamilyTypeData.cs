@@ -377,13 +377,13 @@ namespace Jalranix.DrxData
         /// object from the Revit database.
         /// 
         /// </summary>
-        /// <param name="Param1">If true, perform final cleanup; if false,
+        /// <param name="disposing">If true, perform final cleanup; if false,
         /// return because this could be called from the garbage collector
         /// finalizer.</param>
         [HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool Param1)
+		protected override void Dispose(bool disposing)
 		{
-			if (Param1)
+			if (disposing)
 			{
 				try
 				{
