@@ -421,7 +421,7 @@ namespace Jalranix.DrxUtils
             return ResultStatus.kOk;
         }
         /// <summary>
-        /// Versions above 101 use the length-index format through getParameterString2. Otherwise
+        /// Versions above 101 use the length-index format through getParameterStringByEndOffset. Otherwise
         /// the entry is read as an Int16 character count followed by UTF-16 bytes. For example, 3
         /// chars take 1+2+6=9 bytes.
         /// </summary>
@@ -429,7 +429,7 @@ namespace Jalranix.DrxUtils
         {
             if (mnStringCodingVersion > 101)
             {
-                return getParameterString2(ref value);
+                return getParameterStringByEndOffset(ref value);
             }
             Byte[] byteArray = mBuffer;
             if (byteArray == null)
@@ -540,7 +540,7 @@ namespace Jalranix.DrxUtils
         /// stored offsets 2 and 5, reads return "ab" and then "cde". Strings must therefore be read
         /// in the order they were written.
         /// </summary>
-        private ResultStatus getParameterString2(ref String value)
+        private ResultStatus getParameterStringByEndOffset(ref String value)
         {
             int num;
             Byte[] byteArray = mBuffer;
