@@ -18,19 +18,19 @@ namespace Jalranix.DrxData
         public DrxRoomSelectionDataArray()
           : base()
         {
-            bool flag = false;
+            bool constructed = false;
 
             try
             {
                 // Set the default element
                 mDefaultData = DrxRoomSelectionData.mDefaultData;
-                flag         = true;
+                constructed         = true;
             }
             finally
             {
                 // If assigning the default throws, the base is disposed before the exception
                 // leaves the constructor.
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose( true );
                 }

@@ -406,7 +406,7 @@ namespace Jalranix.DrxData
 			{
 				return ResultStatus.kOk;
 			}
-			bool flag = false;
+			bool bFamilyFileMissing = false;
 			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase_Project);
 			Commands command = (Commands)(-1);
 			if (DrxExternalCommand.getActiveCommand() is DrxExternalCommand drxExternalCommand)
@@ -473,7 +473,7 @@ namespace Jalranix.DrxData
                         {
                             // Ors across all slots, so one missing default file is enough to run
                             // the family-file check once after the loop.
-                            flag = (!familyGroupDictionary.FamilyGroup.DefaultFamily.familyFileExist()) | flag;
+                            bFamilyFileMissing = (!familyGroupDictionary.FamilyGroup.DefaultFamily.familyFileExist()) | bFamilyFileMissing;
                         }
                     }
                 }
@@ -489,7 +489,7 @@ namespace Jalranix.DrxData
                     // missing.
                     DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_WorkingFamilyMissing"), resourceManager.getString("TaskDialog_WorkingFamilyMissing"), TaskDialogButtons.kOk);
 				}
-				if (flag)
+				if (bFamilyFileMissing)
 				{
 					DrxExternalApplication drxExternalApplication = DrxApplicationManager.instance()[mModule];
 					if (drxExternalApplication == null)

@@ -36,15 +36,15 @@ namespace Jalranix.PrilavelGeometry
         {
             // Stays false if reset throws, so the finally block releases the base object of a
             // half-built box.
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 reset();
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -372,7 +372,7 @@ namespace Jalranix.PrilavelGeometry
         public ResultStatus extrude(CurveArray arr, Autodesk.Revit.DB.XYZ extrusionVector, double zOffset, [MarshalAs(UnmanagedType.U1)] bool bTransformVerticalGeometry, [MarshalAs(UnmanagedType.U1)] bool bDoNotTesselate)
         {
             List<XYZ> xyzArray = new List<XYZ>();
-            bool flag = false;
+            bool bReversed = false;
             if (arr == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -383,7 +383,7 @@ namespace Jalranix.PrilavelGeometry
             {
                 Autodesk.Revit.DB.Curve first = arr[0];
                 Autodesk.Revit.DB.Curve second = arr[1];
-                flag = (DrxUtil.compare(first.GetEndPoint(0), second.GetEndPoint(1)) == CompareStatus.kEquals);
+                bReversed = (DrxUtil.compare(first.GetEndPoint(0), second.GetEndPoint(1)) == CompareStatus.kEquals);
             }
             foreach (Autodesk.Revit.DB.Curve curve in arr)
             {
@@ -396,7 +396,7 @@ namespace Jalranix.PrilavelGeometry
                 {
                     continue;
                 }
-                if (flag)
+                if (bReversed)
                 {
                     int last = list.Count - 1;
                     for (int num = last; num >= 0; num--)

@@ -408,13 +408,13 @@ namespace Jalranix.DrxData.DrxDeu
             // In the NFA panel the sector's third flag comes from ExtraData, which must then be a
             // bool or the cast throws; without ExtraData it is true. The three text rows always
             // pass true.
-            bool flag = true;
+            bool bSectorReadOnly = true;
             if (context.ExtraData != null)
             {
-              flag = (bool)context.ExtraData;
+              bSectorReadOnly = (bool)context.ExtraData;
             }
             DrxDeuRoomCategoryData.convertRangeToString(this.Range, ref defaultValue);
-            drxPropertyParameters.setStringValue(defaultValue, add, flag, false);
+            drxPropertyParameters.setStringValue(defaultValue, add, bSectorReadOnly, false);
             DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray, drxPropertyParameters);
             drxPropertyParameters.setStringValue(this.mAreaTypeDIN277_1, add, true, false);
             DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFADin277_1_Usage), drxPropertyArray, drxPropertyParameters);
