@@ -1025,8 +1025,8 @@ namespace Jalranix.DrxUi
 			{
 				do
 				{
-					int num = e.RowIndex + i;
-					DataGridViewRow? val = base.Rows[num];
+					int rowIndex = e.RowIndex + i;
+					DataGridViewRow? val = base.Rows[rowIndex];
 					if (val != null)
 					{
 						val.Height = (int)(SystemFonts.IconTitleFont.Height * 1.3);

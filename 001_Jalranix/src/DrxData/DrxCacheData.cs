@@ -450,10 +450,10 @@ namespace Jalranix.DrxData
             DrxBodyRoomData drxBodyRoomData = obj as DrxBodyRoomData;
             if (drxBodyRoomData != null)
             {
-                int num = (int)DrxUtilDb.compare(this.mdElevation, drxBodyRoomData.mdElevation);
-                if (num != 0)
+                int elevationComparison = (int)DrxUtilDb.compare(this.mdElevation, drxBodyRoomData.mdElevation);
+                if (elevationComparison != 0)
                 {
-                    return num;
+                    return elevationComparison;
                 }
                 return (int)DrxUtilDb.compare(this.mnIndex, drxBodyRoomData.mnIndex);
             }
@@ -587,7 +587,7 @@ namespace Jalranix.DrxData
             // The step is 0.003 for straight walls and 0.009 for curved ones, in model length
             // units. Straight segments are probed at their midpoint (normalized parameter 0.5) and
             // curved ones at their start (0.0).
-            double num = (!bIsWallElementCurved) ? 0.003 : 0.009000000000000001;
+            double step = (!bIsWallElementCurved) ? 0.003 : 0.009000000000000001;
             double dParameter = (!bIsWallElementCurved) ? 0.5 : 0.0;
             bIsAttached = false;
             if (niche == null)
@@ -612,7 +612,7 @@ namespace Jalranix.DrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            // Normalizing makes the step length equal to num whatever the stored vector's length.
+            // Normalizing makes the step length equal to step whatever the stored vector's length.
             facingOrientation = facingOrientation.Normalize();
             if (profileRoom == null)
             {
@@ -638,7 +638,7 @@ namespace Jalranix.DrxData
                 {
                     continue;
                 }
-                XYZ testPoint = transform.Origin + facingOrientation * num;
+                XYZ testPoint = transform.Origin + facingOrientation * step;
                 if (testPoint == null)
                 {
                     continue;
@@ -648,7 +648,7 @@ namespace Jalranix.DrxData
                     bIsAttached = true;
                     break;
                 }
-                testPoint = transform.Origin - facingOrientation * num;
+                testPoint = transform.Origin - facingOrientation * step;
                 if (testPoint != null && profileRoom.isPointInsideContour(DrxUtil.XYZtoUV(testPoint)))
                 {
                     bIsAttached = true;

@@ -196,12 +196,12 @@ namespace Jalranix.DrxDataManagers
 
                     // A Sign of eNo marks an area to subtract. For example, a 40 m² item with Sign
                     // eNo adds -40 to both the total and its enclosure bucket.
-                    double num = ((drxFloorAreaGFAData.Sign == YesNo.kYes) ? 1.0 : (-1.0));
+                    double sign = ((drxFloorAreaGFAData.Sign == YesNo.kYes) ? 1.0 : (-1.0));
                     // Every selected item is added twice: once under the unknown enclosure, which
                     // serves as the running total, and once more under its own enclosure type when
                     // it carries DIN 277 data. An item without custom data therefore counts only
                     // toward the total.
-                    gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * num, RoomEnclosure.kNoEnclosure);
+                    gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * sign, RoomEnclosure.kNoEnclosure);
                     if (drxFloorAreaGFAData.CustomDataArray.size() <= 0)
                     {
                         continue;
@@ -210,7 +210,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_ = drxFloorAreaGFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
                     if (drxDeuFloorAreaCFADataDIN277_ != null)
                     {
-                        gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * num, drxDeuFloorAreaCFADataDIN277_.Enclosure);
+                        gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * sign, drxDeuFloorAreaCFADataDIN277_.Enclosure);
                     }
                 }
             }

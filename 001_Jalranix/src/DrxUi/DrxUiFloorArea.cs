@@ -1250,10 +1250,10 @@ namespace Jalranix.DrxUi
 				// is matched against positions in the copied array below.
 				foreach (DataGridViewRow selectedRow in gridGFA.SelectedRows)
 				{
-					int num = (int)selectedRow.Tag;
-					if (num <= mFloorData.GFASelectionData.size())
+					int rowTag = (int)selectedRow.Tag;
+					if (rowTag <= mFloorData.GFASelectionData.size())
 					{
-						list.Add(num);
+						list.Add(rowTag);
 					}
 				}
 				// Entries are copied aside, the array is emptied, then the survivors are re-added
@@ -1309,10 +1309,10 @@ namespace Jalranix.DrxUi
 				// CFASelectionData.
 				foreach (DataGridViewRow selectedRow in gridCFA.SelectedRows)
 				{
-					int num = (int)selectedRow.Tag;
-					if (num <= mFloorData.CFASelectionData.size())
+					int rowTag = (int)selectedRow.Tag;
+					if (rowTag <= mFloorData.CFASelectionData.size())
 					{
-						list.Add(num);
+						list.Add(rowTag);
 					}
 				}
 				// Rebuilding renumbers the remaining entries from zero so the ids stay aligned
@@ -1363,8 +1363,8 @@ namespace Jalranix.DrxUi
 				// each room's own data id, not with its position.
 				foreach (DataGridViewRow selectedRow in gridNFA.SelectedRows)
 				{
-					int num = (int)selectedRow.Tag;
-					list.Add(num);
+					int rowTag = (int)selectedRow.Tag;
+					list.Add(rowTag);
 				}
 				// Room entries are re-added without renumbering, so their data ids keep whatever
 				// values they had.

@@ -406,18 +406,18 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kInvalidData;
             }
-            int num = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
-            if (mnDataIndex + num + 5 > mBuffer.Length)
+            int byteCount = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
+            if (mnDataIndex + byteCount + 5 > mBuffer.Length)
             {
                 return ResultStatus.kOutOfRange;
             }
-            Array.Resize<Byte>(ref value, num);
+            Array.Resize<Byte>(ref value, byteCount);
             if (value == null)
             {
                 return ResultStatus.kError;
             }
-            Array.Copy(mBuffer, mnDataIndex + 5, value, 0, num);
-            mnDataIndex = mnDataIndex + num + 5;
+            Array.Copy(mBuffer, mnDataIndex + 5, value, 0, byteCount);
+            mnDataIndex = mnDataIndex + byteCount + 5;
             return ResultStatus.kOk;
         }
         /// <summary>
@@ -446,10 +446,10 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kInvalidData;
             }
-            short num = BitConverter.ToInt16(mBuffer, mnDataIndex + 1);
+            short charCount = BitConverter.ToInt16(mBuffer, mnDataIndex + 1);
             byteArray = mBuffer;
             // UTF-16 uses two bytes per char, so this is the payload byte count.
-            mnBufferLength = num * 2;
+            mnBufferLength = charCount * 2;
             ptr = mnDataIndex;
             if (mnBufferLength + ptr + 3 > byteArray.Length)
             {

@@ -471,13 +471,13 @@ namespace Jalranix.DrxUtils
     				return null;
     			}
     
-    			int num = fileName.LastIndexOf('.');
-    			if (num < 0)
+    			int dotIndex = fileName.LastIndexOf('.');
+    			if (dotIndex < 0)
     			{
     				return fileName;
     			}
     
-    			return fileName.Substring(0, num);
+    			return fileName.Substring(0, dotIndex);
     		}
     
     		public static ElementType getElementType(Element elem)

@@ -530,17 +530,17 @@ namespace Jalranix.PrilavelGeometry
                 return false;
             }
             // A wrapper holding no solid is treated as volume 0, so it is invalid.
-            double num;
+            double volume;
             Autodesk.Revit.DB.Solid revitSolid = solid.mSolid;
             if (revitSolid != null)
             {
-                num = revitSolid.Volume;
+                volume = revitSolid.Volume;
             }
             else
             {
-                num = 0.0;
+                volume = 0.0;
             }
-            return DrxUtilDb.isBigger(num, 1E-06);
+            return DrxUtilDb.isBigger(volume, 1E-06);
         }
     }
 }
