@@ -67,8 +67,7 @@ namespace Jalranix.DrxData
         return -10;
       // Ordering is by the numeric element id only, so two entries wrapping the same element
       // compare as equal.
-      int num = mRoomGroup.Id.IntegerValue;
-      return num.CompareTo(roomGroup.Id.IntegerValue);
+      return mRoomGroup.Id.IntegerValue.CompareTo(roomGroup.Id.IntegerValue);
     }
 
     public virtual object getDataId(int context)

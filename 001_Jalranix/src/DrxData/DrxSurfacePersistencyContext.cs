@@ -78,9 +78,9 @@ namespace Jalranix.DrxData
         {
             get
             {
-                int num = mnNextSurfaceID;
+                int surfaceId = mnNextSurfaceID;
                 mnNextSurfaceID--;
-                return num;
+                return surfaceId;
             }
         }
 

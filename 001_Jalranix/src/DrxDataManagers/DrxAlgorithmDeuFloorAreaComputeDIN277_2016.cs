@@ -98,18 +98,15 @@ namespace Jalranix.DrxDataManagers
             {
                 if (gFACustomDataBase.UseSelection == YesNo.kNo)
                 {
-                    int num = floorAreaData.CFASelectionData.size() + floorAreaData.NFASelectionData.size();
-                    mStepNumber += num;
+                    mStepNumber += floorAreaData.CFASelectionData.size() + floorAreaData.NFASelectionData.size();
                 }
                 if (cFACustomDataBase.UseSelection == YesNo.kNo)
                 {
-                    int num = floorAreaData.GFASelectionData.size() + floorAreaData.NFASelectionData.size();
-                    mStepNumber += num;
+                    mStepNumber += floorAreaData.GFASelectionData.size() + floorAreaData.NFASelectionData.size();
                 }
                 if (nFACustomDataBase.UseSelection == YesNo.kNo)
                 {
-                    int num = floorAreaData.GFASelectionData.size() + floorAreaData.CFASelectionData.size();
-                    mStepNumber += num;
+                    mStepNumber += floorAreaData.GFASelectionData.size() + floorAreaData.CFASelectionData.size();
                 }
             }
             return ResultStatus.kOk;

@@ -100,7 +100,7 @@ namespace Jalranix.DrxData
 				return ResultStatus.kInvalidInput;
 			}
 			DrxPropertyArray ppPropertyArray = null;
-			int num = 0;
+			int nextRow = 0;
 			// Base properties are created first, so the working-family array is added after them
 			// in the grid.
 			base.createProperties(context);
@@ -120,8 +120,8 @@ namespace Jalranix.DrxData
 							if (familyNames != null)
                             {
 								DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
-                                int row = num;
-								num++;
+                                int row = nextRow;
+								nextRow++;
 								DrxPropertyStringList.createProperty(getWorkingFamiliesFamilyEditName(i), ppPropertyArray, row, familyNames, false, false);
 							}
 						}
