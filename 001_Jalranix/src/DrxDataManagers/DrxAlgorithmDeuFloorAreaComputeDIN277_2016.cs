@@ -204,10 +204,10 @@ namespace Jalranix.DrxDataManagers
                         continue;
                     }
 
-                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_ = drxFloorAreaGFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                    if (drxDeuFloorAreaCFADataDIN277_ != null)
+                    DrxDeuFloorAreaCFADataDIN277_2016 deuData = drxFloorAreaGFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (deuData != null)
                     {
-                        gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * sign, drxDeuFloorAreaCFADataDIN277_.Enclosure);
+                        gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * sign, deuData.Enclosure);
                     }
                 }
             }
@@ -230,10 +230,10 @@ namespace Jalranix.DrxDataManagers
                         continue;
                     }
 
-                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_ = drxFloorAreaCFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                    if (drxDeuFloorAreaCFADataDIN277_ != null)
+                    DrxDeuFloorAreaCFADataDIN277_2016 deuData = drxFloorAreaCFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (deuData != null)
                     {
-                        cFACustomDataBase.addAreaByEnclosure(drxFloorAreaCFAData.Area, drxDeuFloorAreaCFADataDIN277_.Enclosure);
+                        cFACustomDataBase.addAreaByEnclosure(drxFloorAreaCFAData.Area, deuData.Enclosure);
                     }
                 }
             }
@@ -258,10 +258,10 @@ namespace Jalranix.DrxDataManagers
                         continue;
                     }
 
-                    DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_ = drxRoomData.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
-                    if (drxDeuRoomCategoryDataDIN277_ != null)
+                    DrxDeuRoomCategoryDataDIN277_2016 deuData = drxRoomData.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                    if (deuData != null)
                     {
-                        nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.kReal], drxDeuRoomCategoryDataDIN277_.RoomEnclosure);
+                        nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.kReal], deuData.RoomEnclosure);
                     }
                 }
             }
@@ -333,10 +333,10 @@ namespace Jalranix.DrxDataManagers
                 DrxFloorAreaCFAData firstCFA = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
                 if (firstCFA.CustomDataArray.size() > 0)
                 {
-                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_2 = firstCFA.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                    if (drxDeuFloorAreaCFADataDIN277_2 != null)
+                    DrxDeuFloorAreaCFADataDIN277_2016 deuData = firstCFA.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (deuData != null)
                     {
-                        cFACustomDataBase.updateEnclosureArea(drxDeuFloorAreaCFADataDIN277_2.Enclosure);
+                        cFACustomDataBase.updateEnclosureArea(deuData.Enclosure);
                     }
                 }
             }
@@ -352,10 +352,10 @@ namespace Jalranix.DrxDataManagers
                 DrxFloorAreaGFAData firstGFA = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
                 if (firstGFA.CustomDataArray.size() > 0)
                 {
-                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_3 = firstGFA.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                    if (drxDeuFloorAreaCFADataDIN277_3 != null)
+                    DrxDeuFloorAreaCFADataDIN277_2016 deuData = firstGFA.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (deuData != null)
                     {
-                        gFACustomDataBase.updateEnclosureArea(drxDeuFloorAreaCFADataDIN277_3.Enclosure);
+                        gFACustomDataBase.updateEnclosureArea(deuData.Enclosure);
                     }
                 }
             }
@@ -377,10 +377,10 @@ namespace Jalranix.DrxDataManagers
                     nFACustomDataBase.addAreaByEnclosure(firstRoom[AreaCalculationType.kReal], RoomEnclosure.kNoEnclosure);
                     if (firstRoom.CategoryData.CustomDataArray.size() > 0)
                     {
-                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_2 = firstRoom.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
-                        if (drxDeuRoomCategoryDataDIN277_2 != null)
+                        DrxDeuRoomCategoryDataDIN277_2016 deuData = firstRoom.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                        if (deuData != null)
                         {
-                            nFACustomDataBase.addAreaByEnclosure(firstRoom[AreaCalculationType.kReal], drxDeuRoomCategoryDataDIN277_2.RoomEnclosure);
+                            nFACustomDataBase.addAreaByEnclosure(firstRoom[AreaCalculationType.kReal], deuData.RoomEnclosure);
                         }
                     }
                 }
@@ -438,13 +438,13 @@ namespace Jalranix.DrxDataManagers
                                 gFAFormulaItem.Name = gfaSelectionItem.Name;
                                 if (gFAFormulaItem.CustomDataArray.size() > 0 && gfaSelectionItem.CustomDataArray.size() > 0)
                                 {
-                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_4 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                    if (drxDeuFloorAreaCFADataDIN277_4 != null)
+                                    DrxDeuFloorAreaCFADataDIN277_2016 formulaDeuData = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (formulaDeuData != null)
                                     {
-                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_5 = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                        if (drxDeuFloorAreaCFADataDIN277_5 != null)
+                                        DrxDeuFloorAreaCFADataDIN277_2016 templateDeuData = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (templateDeuData != null)
                                         {
-                                            drxDeuFloorAreaCFADataDIN277_4.Enclosure = drxDeuFloorAreaCFADataDIN277_5.Enclosure;
+                                            formulaDeuData.Enclosure = templateDeuData.Enclosure;
                                         }
                                     }
                                 }
@@ -492,13 +492,13 @@ namespace Jalranix.DrxDataManagers
                                     gFAFormulaItem.Name = gfaSelectionItem.Name;
                                     if (gFAFormulaItem.CustomDataArray.size() > 0 && gfaSelectionItem.CustomDataArray.size() > 0)
                                     {
-                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_6 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                        if (drxDeuFloorAreaCFADataDIN277_6 != null)
+                                        DrxDeuFloorAreaCFADataDIN277_2016 formulaDeuData = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (formulaDeuData != null)
                                         {
-                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_7 = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                            if (drxDeuFloorAreaCFADataDIN277_7 != null)
+                                            DrxDeuFloorAreaCFADataDIN277_2016 templateDeuData = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                            if (templateDeuData != null)
                                             {
-                                                drxDeuFloorAreaCFADataDIN277_6.Enclosure = drxDeuFloorAreaCFADataDIN277_7.Enclosure;
+                                                formulaDeuData.Enclosure = templateDeuData.Enclosure;
                                             }
                                         }
                                     }
@@ -528,13 +528,13 @@ namespace Jalranix.DrxDataManagers
                             gFAFormulaItem.Name = gfaSelectionItem.Name;
                             if (gFAFormulaItem.CustomDataArray.size() > 0 && gfaSelectionItem.CustomDataArray.size() > 0)
                             {
-                                DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_8 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                if (drxDeuFloorAreaCFADataDIN277_8 != null)
+                                DrxDeuFloorAreaCFADataDIN277_2016 formulaDeuData = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                if (formulaDeuData != null)
                                 {
-                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_9 = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                    if (drxDeuFloorAreaCFADataDIN277_9 != null)
+                                    DrxDeuFloorAreaCFADataDIN277_2016 templateDeuData = gfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (templateDeuData != null)
                                     {
-                                        drxDeuFloorAreaCFADataDIN277_8.Enclosure = drxDeuFloorAreaCFADataDIN277_9.Enclosure;
+                                        formulaDeuData.Enclosure = templateDeuData.Enclosure;
                                     }
                                 }
                             }
@@ -594,13 +594,13 @@ namespace Jalranix.DrxDataManagers
                                 cFAFormulaItem.Name = cfaSelectionItem.Name;
                                 if (cFAFormulaItem.CustomDataArray.size() > 0 && cfaSelectionItem.CustomDataArray.size() > 0)
                                 {
-                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_10 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                    if (drxDeuFloorAreaCFADataDIN277_10 != null)
+                                    DrxDeuFloorAreaCFADataDIN277_2016 formulaDeuData = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (formulaDeuData != null)
                                     {
-                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_11 = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                        if (drxDeuFloorAreaCFADataDIN277_11 != null)
+                                        DrxDeuFloorAreaCFADataDIN277_2016 templateDeuData = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (templateDeuData != null)
                                         {
-                                            drxDeuFloorAreaCFADataDIN277_10.Enclosure = drxDeuFloorAreaCFADataDIN277_11.Enclosure;
+                                            formulaDeuData.Enclosure = templateDeuData.Enclosure;
                                         }
                                     }
                                 }
@@ -649,13 +649,13 @@ namespace Jalranix.DrxDataManagers
                                     cFAFormulaItem.Name = cfaSelectionItem.Name;
                                     if (cFAFormulaItem.CustomDataArray.size() > 0 && cfaSelectionItem.CustomDataArray.size() > 0)
                                     {
-                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_12 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                        if (drxDeuFloorAreaCFADataDIN277_12 != null)
+                                        DrxDeuFloorAreaCFADataDIN277_2016 formulaDeuData = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (formulaDeuData != null)
                                         {
-                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_13 = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                            if (drxDeuFloorAreaCFADataDIN277_13 != null)
+                                            DrxDeuFloorAreaCFADataDIN277_2016 templateDeuData = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                            if (templateDeuData != null)
                                             {
-                                                drxDeuFloorAreaCFADataDIN277_12.Enclosure = drxDeuFloorAreaCFADataDIN277_13.Enclosure;
+                                                formulaDeuData.Enclosure = templateDeuData.Enclosure;
                                             }
                                         }
                                     }
@@ -686,13 +686,13 @@ namespace Jalranix.DrxDataManagers
                             cFAFormulaItem.Name = cfaSelectionItem.Name;
                             if (cFAFormulaItem.CustomDataArray.size() > 0 && cfaSelectionItem.CustomDataArray.size() > 0)
                             {
-                                DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_14 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                if (drxDeuFloorAreaCFADataDIN277_14 != null)
+                                DrxDeuFloorAreaCFADataDIN277_2016 formulaDeuData = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                if (formulaDeuData != null)
                                 {
-                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_15 = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
-                                    if (drxDeuFloorAreaCFADataDIN277_15 != null)
+                                    DrxDeuFloorAreaCFADataDIN277_2016 templateDeuData = cfaSelectionItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (templateDeuData != null)
                                     {
-                                        drxDeuFloorAreaCFADataDIN277_14.Enclosure = drxDeuFloorAreaCFADataDIN277_15.Enclosure;
+                                        formulaDeuData.Enclosure = templateDeuData.Enclosure;
                                     }
                                 }
                             }
@@ -749,13 +749,13 @@ namespace Jalranix.DrxDataManagers
                                 nFAFormulaItem.CategoryData.Comments = nfaSelectionItem.CategoryData.Comments;
                                 if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && nfaSelectionItem.CategoryData.CustomDataArray.size() > 0)
                                 {
-                                    DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_3 = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
-                                    if (drxDeuRoomCategoryDataDIN277_3 != null)
+                                    DrxDeuRoomCategoryDataDIN277_2016 formulaDeuData = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                    if (formulaDeuData != null)
                                     {
-                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_4 = nfaSelectionItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
-                                        if (drxDeuRoomCategoryDataDIN277_4 != null)
+                                        DrxDeuRoomCategoryDataDIN277_2016 templateDeuData = nfaSelectionItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                        if (templateDeuData != null)
                                         {
-                                            drxDeuRoomCategoryDataDIN277_3.RoomEnclosure = drxDeuRoomCategoryDataDIN277_4.RoomEnclosure;
+                                            formulaDeuData.RoomEnclosure = templateDeuData.RoomEnclosure;
                                         }
                                     }
                                 }
@@ -799,13 +799,13 @@ namespace Jalranix.DrxDataManagers
                                 nFAFormulaItem.CategoryData.Comments = nfaSelectionItem.CategoryData.Comments;
                                 if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && nfaSelectionItem.CategoryData.CustomDataArray.size() > 0)
                                 {
-                                    DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_5 = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
-                                    if (drxDeuRoomCategoryDataDIN277_5 != null)
+                                    DrxDeuRoomCategoryDataDIN277_2016 formulaDeuData = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                    if (formulaDeuData != null)
                                     {
-                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_6 = nfaSelectionItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
-                                        if (drxDeuRoomCategoryDataDIN277_6 != null)
+                                        DrxDeuRoomCategoryDataDIN277_2016 templateDeuData = nfaSelectionItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                        if (templateDeuData != null)
                                         {
-                                            drxDeuRoomCategoryDataDIN277_5.RoomEnclosure = drxDeuRoomCategoryDataDIN277_6.RoomEnclosure;
+                                            formulaDeuData.RoomEnclosure = templateDeuData.RoomEnclosure;
                                         }
                                     }
                                 }
