@@ -71,19 +71,19 @@ namespace Jalranix.DrxUtils
 		/// <summary>
 		/// Returns null both when the key is missing and when it was stored with a null value.
 		/// </summary>
-		public object getAt(double str)
+		public object getAt(double key)
 		{
 			int index = 0;
-			if (this.find(str, ref index) == false)
+			if (this.find(key, ref index) == false)
 				return null;
 
 			return mInfos[index];
 		}
 
-		public ResultStatus getAt(int index, ref double str, ref object info)
+		public ResultStatus getAt(int index, ref double key, ref object info)
 		{
 			if (index >= 0 && index < mKeys.Count) {
-				str = mKeys[index];
+				key = mKeys[index];
 				info = mInfos[index];
 				return ResultStatus.kOk;
 			}

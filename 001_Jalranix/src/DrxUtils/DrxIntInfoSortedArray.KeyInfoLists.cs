@@ -75,11 +75,11 @@ namespace Jalranix.DrxUtils
     /// <summary>
     /// Returns null both for a missing key and for a key stored with null info.
     /// </summary>
-    public object getAt(int str)
+    public object getAt(int key)
     {
         int index = 0;
 
-        bool found = find(str, ref index);
+        bool found = find(key, ref index);
 
         return found ? mInfos[index] : null;
     }

@@ -86,15 +86,15 @@ namespace Jalranix.DrxUtils
         /// <summary>
         /// returns the information associated with a particular key.
         /// </summary>
-        /// <param name="str">integer key to look for.</param>
+        /// <param name="key">integer key to look for.</param>
         /// <param name="index">Actual index in the array of that key; index is valid
         ///  only if the key was found.</param>
         /// <returns>mInfos[i] - The information associated with that key, or null.</returns>
-        public object getAt(long str, ref int index)
+        public object getAt(long key, ref int index)
         {
             // Starting at 0 means an empty array reports index 0, the only valid insert position.
             index = 0;
-            if (!find(str, 0, ref index))
+            if (!find(key, 0, ref index))
                 return null;
             object obj = mInfos[index];
             GC.KeepAlive(this);
@@ -106,16 +106,16 @@ namespace Jalranix.DrxUtils
         /// requested index.
         /// </summary>
         /// <param name="index">Index to look at.</param>
-        /// <param name="str">The key is returned in this variable.</param>
+        /// <param name="key">The key is returned in this variable.</param>
         /// <param name="info">The information associated with this key is
         /// returned in this variable.</param>
         /// <returns>Ret - eSucceeded if the operation was a success, eoutOfRange if index was illegal.</returns>
-        public ResultStatus getAt(int index, ref long str, ref object info)
+        public ResultStatus getAt(int index, ref long key, ref object info)
         {
-            // Indexes outside 0..Count-1 return eoutOfRange and leave str and info unchanged.
+            // Indexes outside 0..Count-1 return eoutOfRange and leave key and info unchanged.
             if (index >= 0 && index < Count)
             {
-                str = this[index];
+                key = this[index];
                 info = mInfos[index];
                 return ResultStatus.kOk;
             }

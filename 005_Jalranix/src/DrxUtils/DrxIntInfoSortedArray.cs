@@ -112,21 +112,21 @@ namespace Jalranix.DrxUtils
 		/// <summary>
 		/// Looks up by key and returns null when absent; a stored null info also returns null.
 		/// </summary>
-		public object getAt(int str, ref int index)
+		public object getAt(int key, ref int index)
 		{
 			index = 0;
 
-			if (!find(str, 0, ref index))
+			if (!find(key, 0, ref index))
 				return null;
 			
 			return mInfos[index];
 		}
 		
-		public ResultStatus getAt(int index, ref int str, ref object info)
+		public ResultStatus getAt(int index, ref int key, ref object info)
 		{
 		   	if (index >= 0 && index < Count) 
 			{
-				str = this[index];
+				key = this[index];
 				info = mInfos[index];
 				return ResultStatus.kOk;
 			}
