@@ -1,5 +1,5 @@
 /// <summary>
-/// Part 010's share of the module-wide statics.
+/// The room quantities module's share of the module-wide statics.
 /// </summary>
 internal partial class Module1
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Part 013's share of the module-wide statics (the C++/CLI globals the Room Book dialogs read).
+/// The Room Book's share of the module-wide statics (the C++/CLI globals the Room Book dialogs read).
 /// </summary>
 internal partial class Module1
 {

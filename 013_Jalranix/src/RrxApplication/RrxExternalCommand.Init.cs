@@ -6,7 +6,7 @@ using Jalranix.RrxUtils;
 namespace Jalranix.RrxApplication
 {
     /// <summary>
-    /// The command driver of the module commands (the rest of the class stands in 014).
+    /// The command driver of the module commands.
     /// </summary>
     public partial class RrxExternalCommand
     {

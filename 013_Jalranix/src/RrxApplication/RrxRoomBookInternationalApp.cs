@@ -143,8 +143,8 @@ namespace Jalranix.RrxApplication
 
                     // Trigger the design update mechanism for the new document, so that all
                     // existing rooms are sure to have a dependency on it.
-                    // The condition mbCurrentDocumentHasWorkToRoomQuantitiesModule is false may related to the problem described in issue
-                    // TFS#24938 - 562 - Second time error "PrgG0041 - updaterManager equals null"
+                    // The condition mbCurrentDocumentHasWorkToRoomQuantitiesModule is false may related to the second time
+                    // error "PrgG0041 - updaterManager equals null"
                     // and not issues with the same building components that arise later.
                     if( bCurrentDocumentHasWorkToRoomQuantitiesModuleNow &&
                         !mbCurrentDocumentHasWorkToRoomQuantitiesModule )
@@ -236,7 +236,7 @@ namespace Jalranix.RrxApplication
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName( "RoomBookInternational", true );
             if( pgroupDef == null ) return ResultStatus.kError;
 
-            // Addresses issue TFS#48825 - 2633 - label and group name for "measurements" parameter, resource language is not changing
+            // The label and group name of the "measurements" parameter did not follow the resource language.
             // Hereby: switch from getting resource string for parameter name (i.e., the label of the parameter) to use no-culture-
             // sensetive resource string -> always uses English name (which is the Revit parameter name).
 

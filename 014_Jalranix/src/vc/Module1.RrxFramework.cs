@@ -1,5 +1,5 @@
 /// <summary>
-/// Part 014's share of the module-wide statics.
+/// The framework's share of the module-wide statics.
 /// </summary>
 internal partial class Module1
 {
