@@ -910,9 +910,9 @@ namespace Jalranix.RrxUi
         /// Disposes the base control first, then the expanded-node and selected-node lists, each in
         /// its own finally so a failure in one still runs the next.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0) {
+            if (disposing) {
                 try {
                     eh();
                     return;

@@ -366,9 +366,9 @@ namespace Jalranix.RrxData
     /// Resources are released before base disposal, and the try/finally makes sure base disposal
     /// still runs if releasing throws.
     /// </summary>
-    protected override void Dispose(bool A_0)
+    protected override void Dispose(bool disposing)
     {
-      if (A_0)
+      if (disposing)
       {
         try
         {
@@ -381,7 +381,7 @@ namespace Jalranix.RrxData
       }
       else
       {
-        base.Dispose(A_0);
+        base.Dispose(disposing);
       }
     }
 

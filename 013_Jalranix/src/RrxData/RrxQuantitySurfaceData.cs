@@ -361,9 +361,9 @@ namespace Jalranix.RrxData
             return false;
         }
 
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
@@ -754,9 +754,9 @@ namespace Jalranix.RrxData
           /// <summary>
           /// The element array is not disposed here; only the base object is released.
           /// </summary>
-          protected override void Dispose(bool A_0)
+          protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -1070,19 +1070,19 @@ namespace Jalranix.RrxData
     /// ignored.
     /// </summary>
     [IndexerName("ModifiedMembers")]
-    public bool this[RoomSurfaceModifiedFields A_0]
+    public bool this[RoomSurfaceModifiedFields field]
     {
       [MethodImpl(MethodImplOptions.Synchronized)][return: MarshalAs(UnmanagedType.U1)] get
       {
-        if ((uint) A_0 <= 2U)
-          return mModifiedMembers.isModified((uint) A_0);
+        if ((uint) field <= 2U)
+          return mModifiedMembers.isModified((uint) field);
         return false;
       }
       [param: MarshalAs(UnmanagedType.U1)][MethodImpl(MethodImplOptions.Synchronized)] set
       {
-        if ((uint) A_0 > 2U)
+        if ((uint) field > 2U)
           return;
-        mModifiedMembers.setModified((uint) A_0, value);
+        mModifiedMembers.setModified((uint) field, value);
       }
     }
 

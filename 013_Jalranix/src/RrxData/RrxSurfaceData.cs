@@ -1019,13 +1019,13 @@ namespace Jalranix.RrxData
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Disposing from the finalizer only runs the base class cleanup and does not touch the
             // face array.
-            if (!A_0)
+            if (!disposing)
             {
-                base.Dispose(A_0);
+                base.Dispose(disposing);
             }
             else
             {

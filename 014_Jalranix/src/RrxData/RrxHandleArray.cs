@@ -20,9 +20,9 @@ namespace Jalranix.RrxData
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([In][MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([In][MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 // The finally block makes sure the base disposal still runs even when the local
                 // release throws.

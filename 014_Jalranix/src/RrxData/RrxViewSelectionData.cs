@@ -92,9 +92,9 @@ namespace Jalranix.RrxData
         /// <summary>
         /// The view array is released only on an explicit dispose; the false path does nothing.
         /// </summary>
-        protected virtual void Dispose(bool A_0) //[In] bool 
+        protected virtual void Dispose(bool disposing) //[In] bool 
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -129,9 +129,9 @@ namespace Jalranix.RrxDataManagers
         /// base.Dispose(true) in the finally block still runs.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

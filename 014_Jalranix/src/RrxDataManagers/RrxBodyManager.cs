@@ -188,9 +188,9 @@ namespace Jalranix.RrxDataManagers
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				// The finally block makes sure the body cache is disposed even if disposing the
 				// element array throws.

@@ -501,9 +501,9 @@ namespace Jalranix.RrxGeometry
         /// throws; they run in the order Z, Y, X.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

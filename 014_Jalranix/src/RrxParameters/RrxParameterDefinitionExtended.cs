@@ -163,11 +163,11 @@ namespace Jalranix.RrxParameters
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The disposing path disposes the numbered array even if the base dispose throws; the
             // finalizer path leaves it alone.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -42,11 +42,11 @@ namespace Jalranix.RrxParameters
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The name resource is disposed after the base array, even when the base dispose
             // throws.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -113,11 +113,11 @@ namespace Jalranix.RrxUi
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([In][MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([In][MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // The finally block makes sure the base form disposal runs even if disposing the
             // component container fails.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -60,11 +60,11 @@ namespace Jalranix.RrxUi
 		/// Clean up any resources being used.
 		/// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
 		{
          // The container is disposed only on an explicit Dispose call; the finally block makes
          // sure the base form is disposed even if that throws.
-         if (A_0)
+         if (disposing)
          {
             try
             {
@@ -75,12 +75,12 @@ namespace Jalranix.RrxUi
             }
             finally
             {
-               base.Dispose(A_0);
+               base.Dispose(disposing);
             }
          }
          else
          {
-            base.Dispose(A_0);
+            base.Dispose(disposing);
          }
 		}
 

@@ -26,9 +26,9 @@ namespace Jalranix.RrxUi
             }
         }
 
-        protected override void Dispose(bool A_0) //[In] bool 
+        protected override void Dispose(bool disposing) //[In] bool 
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

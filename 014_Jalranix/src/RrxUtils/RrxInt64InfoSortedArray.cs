@@ -187,9 +187,9 @@ namespace Jalranix.RrxUtils
             mInfos.Clear();
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 // The base dispose still runs if cleanUp throws.
                 try

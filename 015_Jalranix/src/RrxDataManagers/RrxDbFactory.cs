@@ -45,12 +45,12 @@ return null;
 /// factory is created and cached.
 /// </summary>
 protected static RrxDbFactory mInstanceDb = null;
-protected virtual void Dispose(bool A_0)
+protected virtual void Dispose(bool disposing)
 {
 }
 public void Dispose()
 {
-// Do not change this code.  Put dispose logic in Dispose(Boolean A_0) above.
+// Do not change this code.  Put dispose logic in Dispose(Boolean disposing) above.
 Dispose(true);
 System.GC.SuppressFinalize(this);
 }

@@ -41,16 +41,16 @@ return Jalranix.RrxEnums.ResultStatus.kNotImplementable;
 /// instead of creating a base one.
 /// </summary>
 protected static RrxUiUtilBase mInstance = null;
-protected virtual void Dispose(bool A_0)
+protected virtual void Dispose(bool disposing)
 {
-if (A_0)
+if (disposing)
 {
 Class_Terminate();
 }
 }
 public void Dispose()
 {
-// Do not change this code.  Put dispose logic in Dispose(Boolean A_0) above.
+// Do not change this code.  Put dispose logic in Dispose(Boolean disposing) above.
 Dispose(true);
 System.GC.SuppressFinalize(this);
 }

@@ -12,11 +12,11 @@ namespace Jalranix.RrxUtils {
         /// <summary>
         /// Dispose - must be overridden.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
             // The early return inside the try means base Dispose(false) is reached only on the
             // finalizer path; the finally block still runs base Dispose(true) when disposing.
-            if (A_0) {
+            if (disposing) {
                 try {
                     disposeManaged();
                     return;

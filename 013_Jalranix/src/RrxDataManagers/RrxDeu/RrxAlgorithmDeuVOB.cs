@@ -17,9 +17,9 @@ namespace Jalranix.RrxDataManagers.RrxDeu
     public class RrxAlgorithmDeuVOB : RrxAlgorithmCustom
     {
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

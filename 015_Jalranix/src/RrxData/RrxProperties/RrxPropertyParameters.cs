@@ -9,11 +9,11 @@ namespace Jalranix.RrxData.RrxProperties
         /// <summary>
         /// Dispose method.
         /// </summary>
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // When disposing, the early return inside the try skips nothing else, because the
             // finally block always disposes mStatus afterwards.
-            if (A_0) {
+            if (disposing) {
                 try {
                     disposeManaged();
                     return;
@@ -216,7 +216,7 @@ namespace Jalranix.RrxData.RrxProperties
         ///  Indexer for the state. Returns the state of the specified index.
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("Status")]
-        public bool this[Jalranix.RrxEnums.PropertyParametersStatus A_0]
+        public bool this[Jalranix.RrxEnums.PropertyParametersStatus status]
         {
             [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
             get
@@ -224,11 +224,11 @@ namespace Jalranix.RrxData.RrxProperties
                 // Status indexes above 10 are ignored: the getter returns false and the setter
                 // does nothing. The uint cast also maps negative values above 10, so they are
                 // ignored too.
-                if (((uint)(A_0) <= 10u)) 
+                if (((uint)(status) <= 10u)) 
                 {
                     // This reads through isModified/setModified on mStatus, not through setFlag as
                     // the value setters do.
-                    bool b = (this.mStatus.isModified(((uint)(A_0))));
+                    bool b = (this.mStatus.isModified(((uint)(status))));
                     System.GC.KeepAlive(this);
                     return b;
                 }
@@ -238,9 +238,9 @@ namespace Jalranix.RrxData.RrxProperties
             [param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
             set
             {
-                if (((uint)(A_0) <= 10u)) 
+                if (((uint)(status) <= 10u)) 
                 {
-                    this.mStatus.setModified(((uint)(A_0)), value);
+                    this.mStatus.setModified(((uint)(status)), value);
                     System.GC.KeepAlive(this);
                 }
             }
