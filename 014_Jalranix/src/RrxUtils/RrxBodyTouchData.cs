@@ -723,42 +723,42 @@ namespace Jalranix.RrxUtils {
 					}
 				}
 				XYZ intersectionPoint = null;
-				int num2 = bodyTouchDataArray.size() - 1;
-				while (num2 >= 0) {
-					RrxBodyTouchData rrxBodyTouchData2 = bodyTouchDataArray.getAt(num2) as RrxBodyTouchData;
-					rrxBodyTouchData2.mTransform = Transform.Identity;
-					double angle = XYZ.BasisZ.AngleTo(rrxBodyTouchData2.mPlane.Normal);
-					if (RrxUtilDb.isEqual(rrxBodyTouchData2.mPlane.Normal.Z, 0)) {
+				int index = bodyTouchDataArray.size() - 1;
+				while (index >= 0) {
+					RrxBodyTouchData touchData = bodyTouchDataArray.getAt(index) as RrxBodyTouchData;
+					touchData.mTransform = Transform.Identity;
+					double angle = XYZ.BasisZ.AngleTo(touchData.mPlane.Normal);
+					if (RrxUtilDb.isEqual(touchData.mPlane.Normal.Z, 0)) {
 						Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
 						if (plane == null) {
 							return ResultStatus.kInvalidInput;
 						}
-						rrxBodyTouchData2.mPlaneDirection = RrxBody.getPlanesIntersectionVector(rrxBodyTouchData2.mPlane, plane, ref intersectionPoint);
-					} else if (RrxUtilDb.isEqual(Math.Abs(rrxBodyTouchData2.mPlane.Normal.Z), 1)) {
-						rrxBodyTouchData2.mPlaneDirection = XYZ.BasisX;
+						touchData.mPlaneDirection = RrxBody.getPlanesIntersectionVector(touchData.mPlane, plane, ref intersectionPoint);
+					} else if (RrxUtilDb.isEqual(Math.Abs(touchData.mPlane.Normal.Z), 1)) {
+						touchData.mPlaneDirection = XYZ.BasisX;
 					} else {
-						XYZ xYZ = new XYZ(rrxBodyTouchData2.mPlane.Normal.X, rrxBodyTouchData2.mPlane.Normal.Y, 0d);
-						rrxBodyTouchData2.mPlaneDirection = xYZ;
-						rrxBodyTouchData2.mPlaneDirection = xYZ.Normalize();
-						rrxBodyTouchData2.mPlaneDirection = rrxBodyTouchData2.mPlaneDirection.CrossProduct(XYZ.BasisZ);
+						XYZ xYZ = new XYZ(touchData.mPlane.Normal.X, touchData.mPlane.Normal.Y, 0d);
+						touchData.mPlaneDirection = xYZ;
+						touchData.mPlaneDirection = xYZ.Normalize();
+						touchData.mPlaneDirection = touchData.mPlaneDirection.CrossProduct(XYZ.BasisZ);
 					}
-					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(rrxBodyTouchData2.mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
-						rrxBodyTouchData2.mTransform = Transform.CreateRotationAtPoint(rrxBodyTouchData2.mPlaneDirection, angle, XYZ.Zero);
+					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(touchData.mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
+						touchData.mTransform = Transform.CreateRotationAtPoint(touchData.mPlaneDirection, angle, XYZ.Zero);
 					}
-					RrxGeometryUtils.getProfileElevation(rrxBodyTouchData2.mCurves, ref rrxBodyTouchData2.mPlanePoint);
-					if (rrxBodyTouchData2.mPlanePoint == null) {
+					RrxGeometryUtils.getProfileElevation(touchData.mCurves, ref touchData.mPlanePoint);
+					if (touchData.mPlanePoint == null) {
 						return ResultStatus.kInvalidInput;
 					}
-					RrxGeometryUtils.getCurveLoops(rrxBodyTouchData2.mCurves, true);
-					RrxGeometryUtils.transformCurves(rrxBodyTouchData2.mCurves, rrxBodyTouchData2.mTransform);
-					RrxGeometryUtils.cutOverlapingSegmentsFromCurves(rrxBodyTouchData2.mCurves);
-					RrxGeProfile rrxGeProfile = RrxGeProfile.createFromCurves(rrxBodyTouchData2.mCurves);
-					rrxBodyTouchData2.mProfile = rrxGeProfile;
+					RrxGeometryUtils.getCurveLoops(touchData.mCurves, true);
+					RrxGeometryUtils.transformCurves(touchData.mCurves, touchData.mTransform);
+					RrxGeometryUtils.cutOverlapingSegmentsFromCurves(touchData.mCurves);
+					RrxGeProfile rrxGeProfile = RrxGeProfile.createFromCurves(touchData.mCurves);
+					touchData.mProfile = rrxGeProfile;
 					if (rrxGeProfile == null) {
 						return ResultStatus.kInvalidInput;
 					}
 					rrxGeProfile.makeAllExteriorRingsNonVoid();
-					num2--;
+					index--;
 				}
 				return ResultStatus.kOk;
 			}
@@ -961,13 +961,13 @@ namespace Jalranix.RrxUtils {
 				}
 				using (new RrxBodyTouchDistanceTolerance(num)) {
 					for (int j = arr2.size() - 1; j >= 0; j--) {
-						RrxBodyTouchData rrxBodyTouchData2 = arr2.getAt(j) as RrxBodyTouchData;
-						if (rrxBodyTouchData2 != null) {
+						RrxBodyTouchData secondData = arr2.getAt(j) as RrxBodyTouchData;
+						if (secondData != null) {
 							curveArrArray.Clear();
-							mRetVal = rrxBodyTouchData2.get3DCurves(curveArrArray);
-							foreach (CurveArray current2 in curveArrArray) {
-								if (!(current2 == null)) {
-									mRetVal = addFace(current2, arrResult, false, false);
+							mRetVal = secondData.get3DCurves(curveArrArray);
+							foreach (CurveArray curves in curveArrArray) {
+								if (!(curves == null)) {
+									mRetVal = addFace(curves, arrResult, false, false);
 								}
 							}
 						}
@@ -1006,27 +1006,27 @@ namespace Jalranix.RrxUtils {
 					while (num >= 0);
 				}
 				arr.removeAll();
-				for (int num2 = rrxArray.size() - 1; num2 >= 0; num2--) {
-					RrxBodyTouchData rrxBodyTouchData = rrxArray.getAt(num2) as RrxBodyTouchData;
+				for (int index = rrxArray.size() - 1; index >= 0; index--) {
+					RrxBodyTouchData rrxBodyTouchData = rrxArray.getAt(index) as RrxBodyTouchData;
 					if (rrxBodyTouchData != null) {
 						RrxGeProfile mProfile = rrxBodyTouchData.mProfile;
 						if (mProfile != null) {
-							int num3 = mProfile.RingCount;
-							if (num3 == 1) {
+							int nRing = mProfile.RingCount;
+							if (nRing == 1) {
 								arr.add(rrxBodyTouchData);
 							} else {
-								for (num3--; num3 >= 0; num3--) {
-									RrxBodyTouchData rrxBodyTouchData2 = new RrxBodyTouchData();
+								for (nRing--; nRing >= 0; nRing--) {
+									RrxBodyTouchData ringData = new RrxBodyTouchData();
 									RrxGeRing rrxGeRing = new RrxGeRing();
-									if (rrxBodyTouchData2 != null && rrxGeRing != null) {
-										rrxBodyTouchData2.copyFrom(rrxBodyTouchData, -1);
+									if (ringData != null && rrxGeRing != null) {
+										ringData.copyFrom(rrxBodyTouchData, -1);
 										// copyFrom copies the whole profile, so the copy's rings
 										// are cleared before its single ring is added.
-										rrxBodyTouchData2.mProfile.removeAllRings();
-										RrxGeRing sourceRing = rrxBodyTouchData.mProfile[num3];
+										ringData.mProfile.removeAllRings();
+										RrxGeRing sourceRing = rrxBodyTouchData.mProfile[nRing];
 										rrxGeRing.addSegmentsFrom(ref sourceRing);
-										rrxBodyTouchData2.mProfile.addRing(rrxGeRing);
-										arr.add(rrxBodyTouchData2);
+										ringData.mProfile.addRing(rrxGeRing);
+										arr.add(ringData);
 									}
 								}
 								rrxBodyTouchData.Dispose();
@@ -1396,17 +1396,17 @@ namespace Jalranix.RrxUtils {
 		}
 
 		public ResultStatus processFace(BodyTouchComputeMode computeMode) {
-			RrxGeProfile obj = null;
-			RrxGeProfile obj2 = null;
+			RrxGeProfile prof1 = null;
+			RrxGeProfile prof = null;
 			// The temporary profiles are owned here, and any left after the call are disposed. On
 			// the bit-8 return, prof has already been handed to mProfile and cleared.
-			ResultStatus result = processFace(computeMode, ref obj, ref obj2);
-			if (obj2 != null) {
-				obj2.Dispose();
-				obj2 = null;
+			ResultStatus result = processFace(computeMode, ref prof1, ref prof);
+			if (prof != null) {
+				prof.Dispose();
+				prof = null;
 			}
-			if (obj != null) {
-				obj.Dispose();
+			if (prof1 != null) {
+				prof1.Dispose();
 			}
 			return result;
 		}
@@ -1425,11 +1425,10 @@ namespace Jalranix.RrxUtils {
 					if (!(current == null)) {
 						ResultStatus projectedGeometry = getProjectedGeometry(current, transform, ref dProjectedElevation, ref rrxGeProfile);
 						if (projectedGeometry == ResultStatus.kOk && rrxGeProfile != null) {
-							RrxGeProfile rrxGeProfile2 = profile;
-							if (rrxGeProfile2 == null) {
+							if (profile == null) {
 								profile = rrxGeProfile;
 							} else {
-								projectedGeometry = rrxGeProfile2.transferRingsFrom(ref rrxGeProfile);
+								projectedGeometry = profile.transferRingsFrom(ref rrxGeProfile);
 								if (rrxGeProfile != null) {
 									rrxGeProfile.Dispose();
 									rrxGeProfile = null;
@@ -1438,11 +1437,10 @@ namespace Jalranix.RrxUtils {
 						}
 					}
 				}
-				RrxGeProfile rrxGeProfile3 = profile;
-				if (rrxGeProfile3 == null) {
+				if (profile == null) {
 					return ResultStatus.kInvalidInput;
 				}
-				rrxGeProfile3.uniteAllRings(true);
+				profile.uniteAllRings(true);
 			}
 			return ResultStatus.kOk;
 		}
@@ -1513,11 +1511,10 @@ namespace Jalranix.RrxUtils {
 						}
 						ResultStatus projectedGeometry = getProjectedGeometry(rrxFace.CurveArray, mTransform, ref dProjectedElevation, ref rrxGeProfile);
 						if (projectedGeometry == ResultStatus.kOk && rrxGeProfile != null) {
-							RrxGeProfile rrxGeProfile2 = profile;
-							if (rrxGeProfile2 == null) {
+							if (profile == null) {
 								profile = rrxGeProfile;
 							} else {
-								rrxGeProfile2.transferRingsFrom(ref rrxGeProfile);
+								profile.transferRingsFrom(ref rrxGeProfile);
 								if (rrxGeProfile != null) {
 									rrxGeProfile.Dispose();
 									rrxGeProfile = null;
@@ -1527,11 +1524,10 @@ namespace Jalranix.RrxUtils {
 					}
 					i++;
 				}
-				RrxGeProfile rrxGeProfile3 = profile;
-				if (rrxGeProfile3 == null) {
+				if (profile == null) {
 					return ResultStatus.kInvalidInput;
 				}
-				rrxGeProfile3.uniteAllRings(true);
+				profile.uniteAllRings(true);
 			}
 			return ResultStatus.kOk;
 		}
@@ -1554,11 +1550,10 @@ namespace Jalranix.RrxUtils {
 					if (!(current == null)) {
 						ResultStatus projectedGeometry = getProjectedGeometry(current, transform, ref dProjectedElevation, ref rrxGeProfile);
 						if (projectedGeometry == ResultStatus.kOk && rrxGeProfile != null) {
-							RrxGeProfile rrxGeProfile2 = profile;
-							if (rrxGeProfile2 == null) {
+							if (profile == null) {
 								profile = rrxGeProfile;
 							} else {
-								projectedGeometry = rrxGeProfile2.transferRingsFrom(ref rrxGeProfile);
+								projectedGeometry = profile.transferRingsFrom(ref rrxGeProfile);
 								if (rrxGeProfile != null) {
 									rrxGeProfile.Dispose();
 									rrxGeProfile = null;
@@ -1567,11 +1562,10 @@ namespace Jalranix.RrxUtils {
 						}
 					}
 				}
-				RrxGeProfile rrxGeProfile3 = profile;
-				if (rrxGeProfile3 == null) {
+				if (profile == null) {
 					return ResultStatus.kInvalidInput;
 				}
-				rrxGeProfile3.removeInteriorRings();
+				profile.removeInteriorRings();
 			}
 			return ResultStatus.kOk;
 		}
