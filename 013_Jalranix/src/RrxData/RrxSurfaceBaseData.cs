@@ -128,15 +128,13 @@ namespace Jalranix.RrxData
         poProfile.Dispose();
         mProfile = null;
       }
-      RrxArray rrxArray1 = mTouchingProfile;
       // Elements are removed before the array is disposed. This clears its contents first,
       // whatever Dispose itself does with them.
-      if (rrxArray1 != null)
-        rrxArray1.removeAll();
-      RrxArray rrxArray2 = mTouchingProfile;
-      if (rrxArray2 == null)
+      if (mTouchingProfile != null)
+        mTouchingProfile.removeAll();
+      if (mTouchingProfile == null)
         return;
-      rrxArray2.Dispose();
+      mTouchingProfile.Dispose();
       mTouchingProfile = null;
     }
 

@@ -36,10 +36,10 @@ namespace Jalranix.RrxGeometry
                 return null;
             if (null == solidConst)
                 return null;
-            RrxSolid solid2 = solidConst.mSolid;
-            if (null == solid2)
+            RrxSolid operand = solidConst.mSolid;
+            if (null == operand)
                 return null;
-            return solid.boolOper(solid2, boolOper);
+            return solid.boolOper(operand, boolOper);
         }
 
         public RrxSolid boolOper(RrxSolidConst solidConst, RrxBoolOperType boolOper)
@@ -49,10 +49,10 @@ namespace Jalranix.RrxGeometry
                 return null;
             if (null == solidConst)
                 return null;
-            RrxSolid solid2 = solidConst.mSolid;
-            if (null == solid2)
+            RrxSolid operand = solidConst.mSolid;
+            if (null == operand)
                 return null;
-            return solid.boolOper(solid2, boolOper);
+            return solid.boolOper(operand, boolOper);
         }
 
         /// <summary>
@@ -61,12 +61,11 @@ namespace Jalranix.RrxGeometry
         /// </summary>
         public RrxSolid boolOper(RrxSolid solid, RrxBoolOperType boolOper)
         {
-            RrxSolid solid2 = mSolid;
-            if (null == solid2)
+            if (null == mSolid)
                 return null;
             if (null == solid)
                 return null;
-            return solid2.boolOper(solid, boolOper);
+            return mSolid.boolOper(solid, boolOper);
         }
 
         public bool isValid()
