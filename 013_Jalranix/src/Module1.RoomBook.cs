@@ -4,8 +4,8 @@
 internal partial class Module1
 {
     /// <summary>Set while the quantities dialog writes a grid cell itself, so its own text-change events are skipped.</summary>
-    internal static bool lz = false;
+    internal static bool bWritingQuantitiesCell = false;
 
     /// <summary>The subarea dialog handles its grid's events while this is set (nothing turns it off).</summary>
-    internal static bool ly = true;
+    internal static bool bHandleSubareaGridEvents = true;
 }

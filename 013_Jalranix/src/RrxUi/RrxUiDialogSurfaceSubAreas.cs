@@ -555,7 +555,7 @@ namespace Jalranix.RrxUi
             System.Windows.Forms.Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
             // While this flag is false, every grid event is ignored.
-            if (Module1.ly == false)
+            if (Module1.bHandleSubareaGridEvents == false)
                 return ResultStatus.kOk;
 
             if ( propEvent == PropertyEvent.kMenuItemStart )

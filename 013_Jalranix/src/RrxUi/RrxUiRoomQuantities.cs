@@ -648,7 +648,7 @@ namespace Jalranix.RrxUi
             }
             else if (propEvent == PropertyEvent.kPropertyModified)
             {
-                if (Module1.lz)
+                if (Module1.bWritingQuantitiesCell)
                 {
                     return ResultStatus.kOk;
                 }
@@ -688,10 +688,10 @@ namespace Jalranix.RrxUi
                     bool bIgnore = (bool)prop.Value.ValueCurrent;
                     if (surface != null && surface.FaceArray.size() > 0)
                     {
-                        // Module1.lz suppresses the nested kTextChanged events that
+                        // Module1.bWritingQuantitiesCell suppresses the nested kTextChanged events that
                         // setValueCurrent raises on each sub-row; it must be reset afterwards, or
                         // later edits would be ignored.
-                        Module1.lz = true;
+                        Module1.bWritingQuantitiesCell = true;
                         surface.Ignore = bIgnore;
                         RrxFaceData faceData;
                         for (int lvi = 0; lvi < surface.FaceArray.size(); lvi++)
@@ -713,7 +713,7 @@ namespace Jalranix.RrxUi
                             // counted from it.
                             mGrdQuatities.PropertyArrayArray.setCurrentRowByIndex(currRow);
                         }
-                        Module1.lz = false;
+                        Module1.bWritingQuantitiesCell = false;
                     }
                     else if (face != null)
                     {
