@@ -64,12 +64,12 @@ namespace Jalranix.RrxUtils
             byte[] array = mpBits;
             if (array != null)
             {
-                byte[] array2 = data.mpBits;
-                if (array2 != null)
+                byte[] otherBits = data.mpBits;
+                if (otherBits != null)
                 {
                     for (int num = (int)mBitSize - 1; num >= 0; num--)
                     {
-                        if (array[num] != array2[num])
+                        if (array[num] != otherBits[num])
                         {
                             return false;
                         }
@@ -92,37 +92,36 @@ namespace Jalranix.RrxUtils
             }
 
             // This is the bit width of data. For 5, log2 is 2.32, which floors to 2, so 3 bits.
-            uint num = (uint)(int)Math.Floor(Math.Log(data, 2.0)) + 1u;
-            uint num2 = mMaxBit;
-            if (num2 == 0)
+            uint width = (uint)(int)Math.Floor(Math.Log(data, 2.0)) + 1u;
+            uint maxBit = mMaxBit;
+            if (maxBit == 0)
             {
-                init(num, null);
+                init(width, null);
             }
             else
             {
-                uint num4;
+                uint larger;
                 // The larger of the data width and the current size is written, so flags above the
                 // data's highest set bit are cleared.
-                if (num >= num2)
+                if (width >= maxBit)
                 {
-                    num4 = num;
+                    larger = width;
                 }
                 else
                 {
-                    uint num3 = num2;
-                    num4 = num3;
+                    larger = maxBit;
                 }
 
-                num = num4;
+                width = larger;
             }
 
-            uint num5 = 0u;
-            if (0u < num)
+            uint nBit = 0u;
+            if (0u < width)
             {
                 do
                 {
                     byte b;
-                    if (((1 << (int)num5) & data) != 0)
+                    if (((1 << (int)nBit) & data) != 0)
                     {
                         b = 1;
                     }
@@ -131,10 +130,9 @@ namespace Jalranix.RrxUtils
                         b = 0;
                     }
 
-                    byte b2 = b;
-                    setFlag(num5, ((uint)b2 != 0u) ? true : false);
-                    num5++;
-                } while (num5 < num);
+                    setFlag(nBit, b != 0);
+                    nBit++;
+                } while (nBit < width);
             }
         }
 
@@ -160,17 +158,17 @@ namespace Jalranix.RrxUtils
                 if (array != null)
                 {
                     // For bit 10 this gives byte 1 and mask 0x04.
-                    uint num = bit >> 3;
-                    uint num2 = 1u << ((int)bit & 7);
+                    uint byteIndex = bit >> 3;
+                    uint mask = 1u << ((int)bit & 7);
 
                     if (value)
                     {
-                        array[num] = (byte)(array[num] | (byte)num2);
+                        array[byteIndex] = (byte)(array[byteIndex] | (byte)mask);
 
                         return;
                     }
 
-                    array[num] = (byte)(array[num] & ~num2);
+                    array[byteIndex] = (byte)(array[byteIndex] & ~mask);
                 }
             }
         }
@@ -183,18 +181,17 @@ namespace Jalranix.RrxUtils
         {
             for (int i = (int)mBitSize - 1; i >= 0; i--)
             {
-                int num;
+                int byteValue;
                 if (!value)
                 {
-                    num = 0;
+                    byteValue = 0;
                 }
                 else
                 {
-                    num = 255;
+                    byteValue = 255;
                 }
 
-                int num2 = num;
-                mpBits[i] = (byte)num2;
+                mpBits[i] = (byte)byteValue;
             }
         }
 
@@ -286,20 +283,20 @@ namespace Jalranix.RrxUtils
 
         public int toInt()
         {
-            int num = 0;
+            int result = 0;
             // Only the lowest 32 flags count, and flag 31 makes the result negative. With flags 0
             // and 2 set, the result is 5.
-            int num2 = Math.Min(32, (int)mMaxBit);
+            int nFlags = Math.Min(32, (int)mMaxBit);
             int bit;
-            for (bit = 0; bit < num2; bit++)
+            for (bit = 0; bit < nFlags; bit++)
             {
                 if (isSetFlag((uint)bit))
                 {
-                    num += 1 << bit;
+                    result += 1 << bit;
                 }
             }
 
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -366,31 +363,30 @@ namespace Jalranix.RrxUtils
                 mMaxBit = source.mMaxBit;
             }
 
-            uint num = mMaxBit;
-            if (num > 0u)
+            if (mMaxBit > 0u)
             {
                 // This allocates one more byte than maxBit >> 3. For maxBit 8 that is 2 bytes, so
                 // bit 8 has room.
-                uint num2 = (num >> 3) + 1u;
-                mBitSize = num2;
-                byte[] array = new byte[num2];
+                uint nBytes = (mMaxBit >> 3) + 1u;
+                mBitSize = nBytes;
+                byte[] array = new byte[nBytes];
                 mpBits = array;
                 if (array != null)
                 {
                     if (source != null)
                     {
-                        byte[] array2 = source.mpBits;
-                        if (array2 != null)
+                        byte[] sourceBits = source.mpBits;
+                        if (sourceBits != null)
                         {
-                            Array.Copy(array2, array, (int)num2);
+                            Array.Copy(sourceBits, array, (int)nBytes);
 
                             return;
                         }
                     }
 
-                    for (int num3 = (int)num2 - 1; num3 >= 0; num3--)
+                    for (int i = (int)nBytes - 1; i >= 0; i--)
                     {
-                        mpBits[num3] = 0;
+                        mpBits[i] = 0;
                     }
 
                     return;
