@@ -137,68 +137,68 @@ namespace Jalranix.RrxData
         {
             Schema schema = RrxQuantityIdData.getPersistencySchema();
             entity = new Entity(schema);
-            Field field = schema.GetField("Version");
-            Field field2 = schema.GetField("OwningElement");
-            Field field3 = schema.GetField("OwningRoom");
-            Field field4 = schema.GetField("OwningSegmentType");
-            Field field5 = schema.GetField("StartPt");
-            Field field6 = schema.GetField("EndPt");
-            Field field7 = schema.GetField("MidPt");
-            Field field8 = schema.GetField("BackupID");
-            Field field9 = schema.GetField("TagElement");
-            Field field10 = schema.GetField("TagPosition");
+            Field fieldVersion = schema.GetField("Version");
+            Field fieldOwningElement = schema.GetField("OwningElement");
+            Field fieldOwningRoom = schema.GetField("OwningRoom");
+            Field fieldOwningSegmentType = schema.GetField("OwningSegmentType");
+            Field fieldStartPt = schema.GetField("StartPt");
+            Field fieldEndPt = schema.GetField("EndPt");
+            Field fieldMidPt = schema.GetField("MidPt");
+            Field fieldBackupId = schema.GetField("BackupID");
+            Field fieldTagElement = schema.GetField("TagElement");
+            Field fieldTagPosition = schema.GetField("TagPosition");
             schema.GetField("MaterialTags");
-            Field field11 = schema.GetField("FinishMaterial");
-            Field field12 = schema.GetField("OwningUniqueId");
+            Field fieldFinishMaterial = schema.GetField("FinishMaterial");
+            Field fieldOwningUniqueId = schema.GetField("OwningUniqueId");
             // The stored version is 108. fillInSchema reads it but does not branch on it.
-            entity.Set<int>(field, 108);
-            Entity entity2 = null;
-            this.mOwningElement.fillOutSchema(ref entity2);
-            if (entity2 != null)
+            entity.Set<int>(fieldVersion, 108);
+            Entity subEntity = null;
+            this.mOwningElement.fillOutSchema(ref subEntity);
+            if (subEntity != null)
             {
-                entity.Set<Entity>(field2, entity2);
+                entity.Set<Entity>(fieldOwningElement, subEntity);
             }
-            entity2 = null;
-            this.mOwningRoom.fillOutSchema(ref entity2);
-            if (entity2 != null)
+            subEntity = null;
+            this.mOwningRoom.fillOutSchema(ref subEntity);
+            if (subEntity != null)
             {
-                entity.Set<Entity>(field3, entity2);
+                entity.Set<Entity>(fieldOwningRoom, subEntity);
             }
             // With no owning segment, the type is kUndefined and all three points are zero. This
             // lets the reader tell that there is no segment without the point fields being left
             // empty.
             RrxCurveType rrxCurveType = RrxCurveType.kUndefined;
-            XYZ xyz = XYZ.Zero;
-            XYZ xyz2 = XYZ.Zero;
-            XYZ xyz3 = XYZ.Zero;
+            XYZ startPt = XYZ.Zero;
+            XYZ endPt = XYZ.Zero;
+            XYZ midPt = XYZ.Zero;
             if (this.OwningSegment != null)
             {
                 rrxCurveType = this.OwningSegment.type;
-                xyz = this.OwningSegment.startPoint;
-                xyz2 = this.OwningSegment.endPoint;
-                xyz3 = this.OwningSegment.midPoint;
+                startPt = this.OwningSegment.startPoint;
+                endPt = this.OwningSegment.endPoint;
+                midPt = this.OwningSegment.midPoint;
             }
-            entity.Set<int>(field4, (int)rrxCurveType);
+            entity.Set<int>(fieldOwningSegmentType, (int)rrxCurveType);
             // XYZ fields are declared with the Length spec, so a unit must be given on Set and
             // Get. Meters are used on both sides, so the values round-trip in internal feet.
-            entity.Set<XYZ>(field5, xyz, UnitTypeId.Meters);
-            entity.Set<XYZ>(field6, xyz2, UnitTypeId.Meters);
-            entity.Set<XYZ>(field7, xyz3, UnitTypeId.Meters);
-            entity.Set<int>(field8, this.mId);
-            entity2 = null;
-            this.mTagElement.fillOutSchema(ref entity2);
-            if (entity2 != null)
+            entity.Set<XYZ>(fieldStartPt, startPt, UnitTypeId.Meters);
+            entity.Set<XYZ>(fieldEndPt, endPt, UnitTypeId.Meters);
+            entity.Set<XYZ>(fieldMidPt, midPt, UnitTypeId.Meters);
+            entity.Set<int>(fieldBackupId, this.mId);
+            subEntity = null;
+            this.mTagElement.fillOutSchema(ref subEntity);
+            if (subEntity != null)
             {
-                entity.Set<Entity>(field9, entity2);
+                entity.Set<Entity>(fieldTagElement, subEntity);
             }
-            entity.Set<XYZ>(field10, this.mTagPosition, UnitTypeId.Meters);
-            entity2 = null;
-            this.mFinishMaterialSymbolType.fillOutSchema(ref entity2);
-            if (entity2 != null)
+            entity.Set<XYZ>(fieldTagPosition, this.mTagPosition, UnitTypeId.Meters);
+            subEntity = null;
+            this.mFinishMaterialSymbolType.fillOutSchema(ref subEntity);
+            if (subEntity != null)
             {
-                entity.Set<Entity>(field11, entity2);
+                entity.Set<Entity>(fieldFinishMaterial, subEntity);
             }
-            entity.Set<int>(field12, this.mnOwningUniqueId);
+            entity.Set<int>(fieldOwningUniqueId, this.mnOwningUniqueId);
         }
 
         /// <summary>
@@ -208,55 +208,55 @@ namespace Jalranix.RrxData
         public virtual void fillInSchema(Entity entity)
         {
             Schema schema = RrxQuantityIdData.getPersistencySchema();
-            Field field = schema.GetField("Version");
-            Field field2 = schema.GetField("OwningElement");
-            Field field3 = schema.GetField("OwningRoom");
-            Field field4 = schema.GetField("OwningSegmentType");
-            Field field5 = schema.GetField("StartPt");
-            Field field6 = schema.GetField("EndPt");
-            Field field7 = schema.GetField("MidPt");
-            Field field8 = schema.GetField("BackupID");
-            Field field9 = schema.GetField("TagElement");
-            Field field10 = schema.GetField("TagPosition");
-            Field field11 = schema.GetField("MaterialTags");
-            Field field12 = schema.GetField("FinishMaterial");
-            Field field13 = schema.GetField("OwningUniqueId");
-            entity.Get<int>(field);
-            Entity entity2 = entity.Get<Entity>(field2);
-            this.mOwningElement.fillInSchema(entity2);
-            Entity entity3 = entity.Get<Entity>(field3);
-            this.mOwningRoom.fillInSchema(entity3);
-            int num = entity.Get<int>(field4);
-            XYZ xyz = entity.Get<XYZ>(field5, UnitTypeId.Meters);
-            XYZ xyz2 = entity.Get<XYZ>(field6, UnitTypeId.Meters);
-            XYZ xyz3 = entity.Get<XYZ>(field7, UnitTypeId.Meters);
+            Field fieldVersion = schema.GetField("Version");
+            Field fieldOwningElement = schema.GetField("OwningElement");
+            Field fieldOwningRoom = schema.GetField("OwningRoom");
+            Field fieldOwningSegmentType = schema.GetField("OwningSegmentType");
+            Field fieldStartPt = schema.GetField("StartPt");
+            Field fieldEndPt = schema.GetField("EndPt");
+            Field fieldMidPt = schema.GetField("MidPt");
+            Field fieldBackupId = schema.GetField("BackupID");
+            Field fieldTagElement = schema.GetField("TagElement");
+            Field fieldTagPosition = schema.GetField("TagPosition");
+            Field fieldMaterialTags = schema.GetField("MaterialTags");
+            Field fieldFinishMaterial = schema.GetField("FinishMaterial");
+            Field fieldOwningUniqueId = schema.GetField("OwningUniqueId");
+            entity.Get<int>(fieldVersion);
+            Entity owningElementEntity = entity.Get<Entity>(fieldOwningElement);
+            this.mOwningElement.fillInSchema(owningElementEntity);
+            Entity owningRoomEntity = entity.Get<Entity>(fieldOwningRoom);
+            this.mOwningRoom.fillInSchema(owningRoomEntity);
+            int segmentType = entity.Get<int>(fieldOwningSegmentType);
+            XYZ startPt = entity.Get<XYZ>(fieldStartPt, UnitTypeId.Meters);
+            XYZ endPt = entity.Get<XYZ>(fieldEndPt, UnitTypeId.Meters);
+            XYZ midPt = entity.Get<XYZ>(fieldMidPt, UnitTypeId.Meters);
             // Segment type 6 is read back as "no segment" and leaves mOwningSegment null. Any
             // other type value rebuilds the curve from the start, end and middle points.
-            if (num != 6)
+            if (segmentType != 6)
             {
-                this.mOwningSegment = new RrxCurveCore(xyz, xyz2, xyz3, (RrxCurveType)num);
+                this.mOwningSegment = new RrxCurveCore(startPt, endPt, midPt, (RrxCurveType)segmentType);
             }
             else
             {
                 this.mOwningSegment = null;
             }
-            this.mId = entity.Get<int>(field8);
-            Entity entity4 = entity.Get<Entity>(field9);
-            this.mTagElement.fillInSchema(entity4);
-            this.mTagPosition = entity.Get<XYZ>(field10, UnitTypeId.Meters);
+            this.mId = entity.Get<int>(fieldBackupId);
+            Entity tagElementEntity = entity.Get<Entity>(fieldTagElement);
+            this.mTagElement.fillInSchema(tagElementEntity);
+            this.mTagPosition = entity.Get<XYZ>(fieldTagPosition, UnitTypeId.Meters);
             // The material tags read here are appended to whatever mMaterialTags already holds, so
             // reading into an object that is not empty adds duplicates.
-            IList<Entity> list = entity.Get<IList<Entity>>(field11);
+            IList<Entity> list = entity.Get<IList<Entity>>(fieldMaterialTags);
             if (list != null)
             {
-                foreach (Entity entity5 in list)
+                foreach (Entity materialTagEntity in list)
                 {
-                    if (entity5 != null)
+                    if (materialTagEntity != null)
                     {
                         RrxFinishMaterialData rrxFinishMaterialData = new RrxFinishMaterialData();
                         if (rrxFinishMaterialData != null)
                         {
-                            rrxFinishMaterialData.fillInSchema(entity5);
+                            rrxFinishMaterialData.fillInSchema(materialTagEntity);
                             // Entries whose first data id decodes to the invalid owner type are
                             // dropped instead of being kept as empty tags.
                             if (RrxFinishMaterialData.EOwnerType.kInvalid != (RrxFinishMaterialData.EOwnerType)rrxFinishMaterialData.getDataId(0))
@@ -267,9 +267,9 @@ namespace Jalranix.RrxData
                     }
                 }
             }
-            Entity entity6 = entity.Get<Entity>(field12);
-            this.mFinishMaterialSymbolType.fillInSchema(entity6);
-            this.mnOwningUniqueId = entity.Get<int>(field13);
+            Entity finishMaterialEntity = entity.Get<Entity>(fieldFinishMaterial);
+            this.mFinishMaterialSymbolType.fillInSchema(finishMaterialEntity);
+            this.mnOwningUniqueId = entity.Get<int>(fieldOwningUniqueId);
         }
 
         /// <summary>
