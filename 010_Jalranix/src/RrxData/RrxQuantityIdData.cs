@@ -631,139 +631,137 @@ namespace Jalranix.RrxData
             {
                 return null;
             }
-            XYZ xyz = this.mTagPosition;
+            XYZ position = this.mTagPosition;
             // Horizontal shifts by digit count of the id, 0.075 m per extra digit: 3 digits 0.075
             // m, 4 digits 0.2 m, 5 digits 0.275 m, 6 digits 0.35 m, 7 digits 0.425 m. Other
             // lengths get no shift.
-            double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.075);
-            double num2 = RrxContext.currentContext().units().convertMeterToFeetLength(0.2);
-            double num3 = RrxContext.currentContext().units().convertMeterToFeetLength(0.275);
-            double num4 = RrxContext.currentContext().units().convertMeterToFeetLength(0.35);
-            double num5 = RrxContext.currentContext().units().convertMeterToFeetLength(0.425);
+            double shift3Digits = RrxContext.currentContext().units().convertMeterToFeetLength(0.075);
+            double shift4Digits = RrxContext.currentContext().units().convertMeterToFeetLength(0.2);
+            double shift5Digits = RrxContext.currentContext().units().convertMeterToFeetLength(0.275);
+            double shift6Digits = RrxContext.currentContext().units().convertMeterToFeetLength(0.35);
+            double shift7Digits = RrxContext.currentContext().units().convertMeterToFeetLength(0.425);
             Face face = null;
             View planView;
             if ((planView = this.mPlanView.getElementView()) == null)
             {
                 return null;
             }
-            bool flag2 = false;
+            bool bTrueNorth = false;
             this.mFinishMaterialSymbolType.setElement(finishMaterialSymbolType);
             // A non-zero PLAN_VIEW_NORTH value is treated as true north. This flips the vertical
             // offsets below and rotates the label by angleBetweenProjectNorthAndTrueNorth.
             Parameter parameter = planView.get_Parameter(BuiltInParameter.PLAN_VIEW_NORTH);
             if (parameter != null)
             {
-                int num6;
+                int northValue;
                 if (parameter.AsInteger() == 0)
                 {
-                    num6 = 0;
+                    northValue = 0;
                 }
                 else
                 {
-                    num6 = 1;
+                    northValue = 1;
                 }
-                flag2 = num6 != 0;
+                bTrueNorth = northValue != 0;
             }
             // Default distance from the tag to the label along the dominant axis: 0.375 m. When
             // the tag sits mostly above or below the leader, 0.22405 m is used instead.
-            double num7 = RrxContext.currentContext().units().convertMeterToFeetLength(0.375);
-            XYZ xyz2 = (this.mTagPosition - this.mLeaderPosition).Normalize();
+            double distance = RrxContext.currentContext().units().convertMeterToFeetLength(0.375);
+            XYZ direction = (this.mTagPosition - this.mLeaderPosition).Normalize();
             // If the tag lies mostly sideways of the leader, the label is shifted past the id
             // text. For example, id 12345 pointing left moves it -0.275 m in X, and 0.075 m down,
             // or up under true north. Then only the X part of the direction is kept.
-            if (Math.Abs(xyz2.X) > Math.Abs(xyz2.Y))
+            if (Math.Abs(direction.X) > Math.Abs(direction.Y))
             {
-                int num8 = this.mId;
-                int length = num8.ToString().Length;
-                double num9 = 0.0;
+                int length = this.mId.ToString().Length;
+                double shiftX = 0.0;
                 if (length == 3)
                 {
-                    num9 = num;
+                    shiftX = shift3Digits;
                 }
                 else if (length == 4)
                 {
-                    num9 = num2;
+                    shiftX = shift4Digits;
                 }
                 else if (length == 5)
                 {
-                    num9 = num3;
+                    shiftX = shift5Digits;
                 }
                 else if (length == 6)
                 {
-                    num9 = num4;
+                    shiftX = shift6Digits;
                 }
                 else if (length == 7)
                 {
-                    num9 = num5;
+                    shiftX = shift7Digits;
                 }
-                if (xyz2.X < 0.0)
+                if (direction.X < 0.0)
                 {
-                    num9 = num9 * -1.0;
+                    shiftX = shiftX * -1.0;
                 }
-                int num10 = -1;
-                if (!flag2)
+                int ySign = -1;
+                if (!bTrueNorth)
                 {
-                    num10 = -num10;
+                    ySign = -ySign;
                 }
-                int num11 = num10;
-                XYZ xyz3 = new XYZ(num9, RrxContext.currentContext().units().convertMeterToFeetLength(0.075) * (double)num11, 0.0);
-                xyz = xyz.Add(xyz3);
-                xyz2 = new XYZ(xyz2.X, 0.0, 0.0);
+                XYZ idShift = new XYZ(shiftX, RrxContext.currentContext().units().convertMeterToFeetLength(0.075) * (double)ySign, 0.0);
+                position = position.Add(idShift);
+                direction = new XYZ(direction.X, 0.0, 0.0);
             }
             else
             {
-                xyz2 = new XYZ(0.0, xyz2.Y, 0.0);
-                num7 = RrxContext.currentContext().units().convertMeterToFeetLength(0.22405);
+                direction = new XYZ(0.0, direction.Y, 0.0);
+                distance = RrxContext.currentContext().units().convertMeterToFeetLength(0.22405);
             }
-            xyz2 = xyz2.Normalize();
+            direction = direction.Normalize();
             // For filling elements, when the probe point one unit along the direction falls
             // outside the material's room, the tag is mirrored through the leader. For example,
             // leader (0,0) and tag (1,0) give (-1,0). The direction is reversed with it.
-            if (RrxQuantityIdManager.instance().isFilling(this.OwningElement) && materialTagData.RoomId != null && materialTagData.RoomId.getElementRoom() != null && !this.isPointInRoom(materialTagData.RoomId.getElementRoom(), xyz + xyz2))
+            if (RrxQuantityIdManager.instance().isFilling(this.OwningElement) && materialTagData.RoomId != null && materialTagData.RoomId.getElementRoom() != null && !this.isPointInRoom(materialTagData.RoomId.getElementRoom(), position + direction))
             {
-                xyz = 2.0 * this.mLeaderPosition - this.mTagPosition;
-                xyz2 = -xyz2;
+                position = 2.0 * this.mLeaderPosition - this.mTagPosition;
+                direction = -direction;
             }
-            xyz = xyz + xyz2 * num7;
+            position = position + direction * distance;
             if (nrOfMaterial > 0)
             {
-                num7 = RrxContext.currentContext().units().convertMeterToFeetLength(0.1481);
+                distance = RrxContext.currentContext().units().convertMeterToFeetLength(0.1481);
                 // Stacking always runs along Y. +Y is chosen only when the direction already
                 // points up, within 0.001 rad, and true north inverts it. For example, index 2
                 // moves 0.2962 m.
-                if (xyz2.AngleTo(XYZ.BasisY) < 0.001)
+                if (direction.AngleTo(XYZ.BasisY) < 0.001)
                 {
-                    xyz2 = XYZ.BasisY;
+                    direction = XYZ.BasisY;
                 }
                 else
                 {
-                    xyz2 = -XYZ.BasisY;
+                    direction = -XYZ.BasisY;
                 }
-                if (flag2)
+                if (bTrueNorth)
                 {
-                    xyz2 = -xyz2;
+                    direction = -direction;
                 }
-                xyz = xyz + xyz2 * num7 * (double)nrOfMaterial;
+                position = position + direction * distance * (double)nrOfMaterial;
             }
             FamilyInstance familyInstance = null;
             if (face != null)
             {
-                familyInstance = RrxUtil.createFaceBasedFamily(face, xyz, finishMaterialSymbolType);
+                familyInstance = RrxUtil.createFaceBasedFamily(face, position, finishMaterialSymbolType);
             }
             else
             {
                 // The label is placed at the plan view's level elevation, whatever height the
                 // computed point had.
-                xyz = new XYZ(xyz.X, xyz.Y, planView.GenLevel.Elevation);
-                RrxUtil.createFamilyInstance(xyz, finishMaterialSymbolType, planView.GenLevel, StructuralType.NonStructural, ref familyInstance);
+                position = new XYZ(position.X, position.Y, planView.GenLevel.Elevation);
+                RrxUtil.createFamilyInstance(position, finishMaterialSymbolType, planView.GenLevel, StructuralType.NonStructural, ref familyInstance);
             }
             if (familyInstance == null)
             {
                 return null;
             }
-            if (flag2)
+            if (bTrueNorth)
             {
-                Line line = Line.CreateBound(xyz, xyz + XYZ.BasisZ);
+                Line line = Line.CreateBound(position, position + XYZ.BasisZ);
                 // Rotates about a vertical axis through the insertion point, so the label keeps
                 // its position.
                 ElementTransformUtils.RotateElement(RrxContext.currentContext().document(), familyInstance.Id, line, RrxQuantityIdData.angleBetweenProjectNorthAndTrueNorth);
