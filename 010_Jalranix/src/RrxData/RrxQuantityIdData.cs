@@ -488,26 +488,26 @@ namespace Jalranix.RrxData
             Level level = null;
             Element owningElement = this.OwningElement;
             level = null;
-            XYZ xyz = null;
-            XYZ xyz2 = null;
+            XYZ segmentMidPoint = null;
+            XYZ segmentNormal = null;
             RrxCurveCore rrxCurveCore = this.mOwningSegment;
             if (rrxCurveCore != null)
             {
-                xyz = rrxCurveCore.midPoint;
-                xyz2 = rrxCurveCore.endPoint - rrxCurveCore.startPoint;
-                // A segment of zero length yields no usable normal. xyz2 then stays the raw zero
+                segmentMidPoint = rrxCurveCore.midPoint;
+                segmentNormal = rrxCurveCore.endPoint - rrxCurveCore.startPoint;
+                // A segment of zero length yields no usable normal. segmentNormal then stays the raw zero
                 // vector, so the checks below still see it as non-null and use it as the
                 // direction.
-                if (xyz2 != null && xyz2.GetLength() > 0.0)
+                if (segmentNormal != null && segmentNormal.GetLength() > 0.0)
                 {
-                    xyz2 = RrxUtil.perpendicular(xyz2);
+                    segmentNormal = RrxUtil.perpendicular(segmentNormal);
                     // Z is flattened so the direction lies in the plan. For example, a wall from
                     // (0,0,0) to (10,0,0) gives a normal along ±Y.
-                    xyz2 = new XYZ(xyz2.X, xyz2.Y, 0.0);
-                    xyz2 = xyz2.Normalize();
+                    segmentNormal = new XYZ(segmentNormal.X, segmentNormal.Y, 0.0);
+                    segmentNormal = segmentNormal.Normalize();
                 }
             }
-            double num = 0.0;
+            double levelElevation = 0.0;
             Element owningRoom = this.OwningRoom;
             if (owningRoom != null)
             {
@@ -516,24 +516,24 @@ namespace Jalranix.RrxData
                 {
                     // The room's level elevation becomes the target height. Without a room or
                     // level it stays 0.
-                    num = level.ProjectElevation;
+                    levelElevation = level.ProjectElevation;
                 }
             }
             if (owningElement != null)
             {
-                bool flag = RrxUtil.isElementInPlace(owningElement);
+                bool bInPlace = RrxUtil.isElementInPlace(owningElement);
                 direction = XYZ.BasisX;
                 if (owningElement.Location != null)
                 {
                     LocationPoint locationPoint = owningElement.Location as LocationPoint;
-                    if (locationPoint != null && !flag)
+                    if (locationPoint != null && !bInPlace)
                     {
                         XYZ point = locationPoint.Point;
                         location = point;
                         // Moves the point vertically onto the room level. For example, an element
                         // at Z = 12 with the level at 10 is shifted by -2.
-                        XYZ xyz3 = new XYZ(0.0, 0.0, num - point.Z);
-                        location = location.Add(xyz3);
+                        XYZ levelOffset = new XYZ(0.0, 0.0, levelElevation - point.Z);
+                        location = location.Add(levelOffset);
                         if (owningElement.GetType() == typeof(FamilyInstance))
                         {
                             FamilyInstance familyInstance = owningElement as FamilyInstance;
@@ -544,10 +544,10 @@ namespace Jalranix.RrxData
                         }
                         // When a segment is known, its midpoint and normal override the element's
                         // own point and facing, but keep the level height.
-                        if (xyz != null && xyz2 != null)
+                        if (segmentMidPoint != null && segmentNormal != null)
                         {
-                            location = new XYZ(xyz.X, xyz.Y, location.Z);
-                            direction = xyz2;
+                            location = new XYZ(segmentMidPoint.X, segmentMidPoint.Y, location.Z);
+                            direction = segmentNormal;
                         }
                         // The manager receives the direction along the wall, the perpendicular of
                         // the normal, to resolve clashes with other tags.
@@ -555,16 +555,15 @@ namespace Jalranix.RrxData
                         return ResultStatus.kOk;
                     }
                     LocationCurve locationCurve = owningElement.Location as LocationCurve;
-                    if (locationCurve != null && !flag)
+                    if (locationCurve != null && !bInPlace)
                     {
                         this.getTagLocation(locationCurve.Curve, ref location, ref direction);
-                        XYZ xyz4 = new XYZ(0.0, 0.0, num - location.Z);
-                        XYZ xyz5 = location.Add(xyz4);
-                        location = xyz5;
-                        if (xyz != null && xyz2 != null)
+                        XYZ heightOffset = new XYZ(0.0, 0.0, levelElevation - location.Z);
+                        location = location.Add(heightOffset);
+                        if (segmentMidPoint != null && segmentNormal != null)
                         {
-                            location = new XYZ(xyz.X, xyz.Y, xyz5.Z);
-                            direction = xyz2;
+                            location = new XYZ(segmentMidPoint.X, segmentMidPoint.Y, location.Z);
+                            direction = segmentNormal;
                         }
                         // The direction is flipped when one unit step along it leaves the owning
                         // room, so the tag ends up inside the room.
@@ -586,27 +585,27 @@ namespace Jalranix.RrxData
                 if (boundingBoxXYZ != null)
                 {
                     // The bounding box centre is projected onto the level height.
-                    XYZ xyz6 = (boundingBoxXYZ.Min + boundingBoxXYZ.Max) / 2.0;
-                    location = new XYZ(xyz6.X, xyz6.Y, num);
+                    XYZ boxCentre = (boundingBoxXYZ.Min + boundingBoxXYZ.Max) / 2.0;
+                    location = new XYZ(boxCentre.X, boxCentre.Y, levelElevation);
                     // For an opening, only the direction is taken from the host's curve. The
-                    // location computed into xyz7 is discarded, so the box centre is kept.
+                    // location computed into hostLocation is discarded, so the box centre is kept.
                     if (owningElement.GetType() == typeof(Opening))
                     {
                         Opening opening = owningElement as Opening;
                         if (opening != null && opening.Host != null)
                         {
-                            LocationCurve locationCurve2 = opening.Host.Location as LocationCurve;
-                            if (locationCurve2 != null)
+                            LocationCurve hostLocationCurve = opening.Host.Location as LocationCurve;
+                            if (hostLocationCurve != null)
                             {
-                                XYZ xyz7 = new XYZ();
-                                this.getTagLocation(locationCurve2.Curve, ref xyz7, ref direction);
+                                XYZ hostLocation = new XYZ();
+                                this.getTagLocation(hostLocationCurve.Curve, ref hostLocation, ref direction);
                             }
                         }
                     }
-                    if (xyz != null && xyz2 != null)
+                    if (segmentMidPoint != null && segmentNormal != null)
                     {
-                        location = new XYZ(xyz.X, xyz.Y, location.Z);
-                        direction = xyz2;
+                        location = new XYZ(segmentMidPoint.X, segmentMidPoint.Y, location.Z);
+                        direction = segmentNormal;
                     }
                     RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
                     return ResultStatus.kOk;
