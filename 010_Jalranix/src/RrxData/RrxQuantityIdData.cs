@@ -367,12 +367,12 @@ namespace Jalranix.RrxData
         /// </summary>
         public void setTagParameters(XYZ tagPosition, XYZ leaderPosition, FamilySymbol tagType, FamilySymbol finishSurfaceSymbolType, View planView)
         {
-            XYZ xyz = null;
+            XYZ direction = null;
             if (leaderPosition == null)
             {
-                // xyz gets its direction only on this path. If a leader position is given but no
-                // tag position, xyz is still null when it is used below.
-                this.getTagLocation(ref leaderPosition, ref xyz);
+                // direction is set only on this path. If a leader position is given but no
+                // tag position, direction is still null when it is used below.
+                this.getTagLocation(ref leaderPosition, ref direction);
             }
             this.mLeaderPosition = leaderPosition;
             if (tagPosition != null)
@@ -381,11 +381,11 @@ namespace Jalranix.RrxData
             }
             else
             {
-                double num = 0.4;
-                double num2 = RrxContext.currentContext().units().convertMeterToFeetLength(num);
-                this.mTagPosition = leaderPosition + xyz * num2;
-                XYZ xyz2 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
-                this.mTagPosition = this.mTagPosition.Add(xyz2);
+                double tagDistanceMeters = 0.4;
+                double tagDistance = RrxContext.currentContext().units().convertMeterToFeetLength(tagDistanceMeters);
+                this.mTagPosition = leaderPosition + direction * tagDistance;
+                XYZ yOffset = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(yOffset);
             }
             // The tag type is overwritten only with a valid element, so a bad argument keeps the
             // previous type.
@@ -922,36 +922,36 @@ namespace Jalranix.RrxData
         /// </summary>
         private ResultStatus processExistingState(ref ElementId createdInst, ref ElementId inView)
         {
-            XYZ xyz = null;
+            XYZ direction = null;
             Level level = null;
             ResultStatus resultStatus = ResultStatus.kOk;
-            xyz = XYZ.BasisX;
-            double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
+            direction = XYZ.BasisX;
+            double tagDistance = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
             Element element = this.Element;
             if (this.OwningSegment != null)
             {
                 this.mLeaderPosition = this.OwningSegment.midPoint;
-                xyz = this.OwningSegment.endPoint - this.OwningSegment.startPoint;
-                xyz = RrxUtil.perpendicular(xyz).Normalize();
-                if (this.mOwningRoom.getElementRoom() != null && !this.isPointInRoom(this.mOwningRoom.getElementRoom(), this.mLeaderPosition + xyz))
+                direction = this.OwningSegment.endPoint - this.OwningSegment.startPoint;
+                direction = RrxUtil.perpendicular(direction).Normalize();
+                if (this.mOwningRoom.getElementRoom() != null && !this.isPointInRoom(this.mOwningRoom.getElementRoom(), this.mLeaderPosition + direction))
                 {
-                    xyz = -xyz;
+                    direction = -direction;
                 }
-                this.mTagPosition = this.mLeaderPosition + xyz * num;
-                XYZ xyz2 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
-                this.mTagPosition = this.mTagPosition.Add(xyz2);
+                this.mTagPosition = this.mLeaderPosition + direction * tagDistance;
+                XYZ yOffset = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(yOffset);
             }
             else if (this.OwningElement != null)
             {
-                this.getTagLocation(ref this.mLeaderPosition, ref xyz);
+                this.getTagLocation(ref this.mLeaderPosition, ref direction);
                 Transform trans = this.mTrans;
                 if (trans != null)
                 {
                     this.mLeaderPosition = trans.OfPoint(this.mLeaderPosition);
                 }
-                this.mTagPosition = this.mLeaderPosition + xyz * num;
-                XYZ xyz3 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
-                this.mTagPosition = this.mTagPosition.Add(xyz3);
+                this.mTagPosition = this.mLeaderPosition + direction * tagDistance;
+                XYZ yOffset = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(yOffset);
             }
             Element owningRoom = this.OwningRoom;
             if (owningRoom != null)
@@ -962,15 +962,15 @@ namespace Jalranix.RrxData
                 {
                     // Both points are moved to the room level's elevation, keeping their X and Y,
                     // so leader and tag are coplanar with the plan.
-                    XYZ xyz4 = new XYZ(0.0, 0.0, level.ProjectElevation - this.mLeaderPosition.Z);
-                    this.mLeaderPosition = this.mLeaderPosition.Add(xyz4);
-                    XYZ xyz5 = new XYZ(0.0, 0.0, level.ProjectElevation - this.mTagPosition.Z);
-                    this.mTagPosition = this.mTagPosition.Add(xyz5);
+                    XYZ leaderDrop = new XYZ(0.0, 0.0, level.ProjectElevation - this.mLeaderPosition.Z);
+                    this.mLeaderPosition = this.mLeaderPosition.Add(leaderDrop);
+                    XYZ tagDrop = new XYZ(0.0, 0.0, level.ProjectElevation - this.mTagPosition.Z);
+                    this.mTagPosition = this.mTagPosition.Add(tagDrop);
                 }
             }
-            xyz = (this.mTagPosition - this.mLeaderPosition).Normalize();
+            direction = (this.mTagPosition - this.mLeaderPosition).Normalize();
             // Only the leader is adjusted for clashes. The tag position computed above is kept.
-            RrxQuantityIdManager.instance().resolveTagLocation(ref this.mLeaderPosition, RrxUtil.perpendicular(xyz), this);
+            RrxQuantityIdManager.instance().resolveTagLocation(ref this.mLeaderPosition, RrxUtil.perpendicular(direction), this);
             View elementView = this.mPlanView.getElement() as View;
             RrxQuantityIdManager.instance().setQuantityIdPosition(element, elementView, this.mTagPosition, this.mLeaderPosition);
             // The element and view ids are reported back only when no tag exists yet and a
@@ -990,28 +990,28 @@ namespace Jalranix.RrxData
         /// </summary>
         private ResultStatus processUpdateState()
         {
-            XYZ xyz = null;
-            xyz = XYZ.BasisX;
-            double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
+            XYZ direction = null;
+            direction = XYZ.BasisX;
+            double tagDistance = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
             Element element = this.Element;
             if (this.OwningSegment != null)
             {
                 this.mLeaderPosition = this.OwningSegment.midPoint;
-                xyz = this.OwningSegment.endPoint - this.OwningSegment.startPoint;
-                xyz = RrxUtil.perpendicular(xyz).Normalize();
-                this.mTagPosition = this.mLeaderPosition + xyz * num;
-                XYZ xyz2 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
-                this.mTagPosition = this.mTagPosition.Add(xyz2);
+                direction = this.OwningSegment.endPoint - this.OwningSegment.startPoint;
+                direction = RrxUtil.perpendicular(direction).Normalize();
+                this.mTagPosition = this.mLeaderPosition + direction * tagDistance;
+                XYZ yOffset = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(yOffset);
             }
             else if (this.OwningElement != null)
             {
-                this.getTagLocation(ref this.mLeaderPosition, ref xyz);
-                this.mTagPosition = this.mLeaderPosition + xyz * num;
-                XYZ xyz3 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
-                this.mTagPosition = this.mTagPosition.Add(xyz3);
+                this.getTagLocation(ref this.mLeaderPosition, ref direction);
+                this.mTagPosition = this.mLeaderPosition + direction * tagDistance;
+                XYZ yOffset = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(yOffset);
             }
-            xyz = (this.mTagPosition - this.mLeaderPosition).Normalize();
-            RrxQuantityIdManager.instance().resolveTagLocation(ref this.mLeaderPosition, RrxUtil.perpendicular(xyz), this);
+            direction = (this.mTagPosition - this.mLeaderPosition).Normalize();
+            RrxQuantityIdManager.instance().resolveTagLocation(ref this.mLeaderPosition, RrxUtil.perpendicular(direction), this);
             View elementView = this.mPlanView.getElement() as View;
             RrxQuantityIdManager.instance().setQuantityIdPosition(element, elementView, this.mTagPosition, this.mLeaderPosition);
             this.setParameters(this.Element);
