@@ -1101,7 +1101,7 @@ namespace Jalranix.RrxUi
             if (resourceManager != null)
             {
                 string szTotal = null;
-                string str3 = resourceManager.getString("Dialog_RoomQuantities_Total");
+                string totalFormat = resourceManager.getString("Dialog_RoomQuantities_Total");
                 RrxArray currentQuantitiesArray = null;
                 mTxtWallHeightReduction.Enabled = false;
 
@@ -1162,28 +1162,28 @@ namespace Jalranix.RrxUi
                                 if (mCurrentData.SurfaceType == RoomSurfaceType.kWall)
                                 {
                                     RrxUtilDb.unitConverter.toString( Units.kArea, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal ); 
-                                    str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
+                                    totalFormat = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
                                 }
                                 else if (mCurrentData.SurfaceType == RoomSurfaceType.kFloor)
                                 {
                                     RrxUtilDb.unitConverter.toString( Units.kArea, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal ); 
-                                    str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
+                                    totalFormat = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
                                 }
                                 else if (mCurrentData.SurfaceType == RoomSurfaceType.kCeiling)
                                 {
                                     RrxUtilDb.unitConverter.toString(Units.kArea, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal); 
-                                    str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
+                                    totalFormat = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
                                 }
                                 else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurnitureObjects)
                                 {
                                     int nCount = RrxRoomQuantityCalculationManager.instance().getTotalNumber(currentQuantitiesArray);
                                     szTotal = nCount.ToString();
-                                    str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Count");
+                                    totalFormat = resourceManager.getString("Dialog_RoomQuantities_Total_Count");
                                 }
                                 else if (mCurrentData.SurfaceType == RoomSurfaceType.kRoomCircumference)
                                 {
                                     RrxUtilDb.unitConverter.toString( Units.kLength, RrxRoomQuantityCalculationManager.instance().getTotalLength(currentQuantitiesArray), ref szTotal ); 
-                                    str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Length");
+                                    totalFormat = resourceManager.getString("Dialog_RoomQuantities_Total_Length");
                                 }
                                 // The height reduction text still belongs to the previously shown
                                 // wall data, so it is stored there before the text box is refilled
@@ -1206,7 +1206,7 @@ namespace Jalranix.RrxUi
                                 // writes back into this data.
                                 mLastData.op_Assign(mCurrentData);
                             }
-                            mLblTotalValue.Text = string.Format(str3, szTotal);
+                            mLblTotalValue.Text = string.Format(totalFormat, szTotal);
                         }
                         else
                         {
@@ -1684,7 +1684,7 @@ namespace Jalranix.RrxUi
         {
             string name = null;
             RrxMap rmMap = null;
-            RrxUiVirtualTreeNode node, node2;
+            RrxUiVirtualTreeNode node, roomNode;
             int index = 0;
             RrxRoomQuantityData data;
             RrxEnums.RoomSurfaceType surfaceType;
@@ -1842,18 +1842,18 @@ namespace Jalranix.RrxUi
                             szLinkInstance = RrxUtil.getFormatedLinkInstanceName(data.LinkInstance);
                             szRoomNameNumber += (" : " + szLinkInstance);
                         }
-                        node2 = new RrxUiVirtualTreeNode(0, szRoomNameNumber);
-                        node2.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kRoom, data, RoomSurfaceType.kInvalid);
-                        if (node.Nodes.find(node2, ref index))
+                        roomNode = new RrxUiVirtualTreeNode(0, szRoomNameNumber);
+                        roomNode.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kRoom, data, RoomSurfaceType.kInvalid);
+                        if (node.Nodes.find(roomNode, ref index))
                         {
-                            using (node2 as IDisposable)
+                            using (roomNode as IDisposable)
                             {
                             }
-                            node2 = node.Nodes.getAt(index) as RrxUiVirtualTreeNode;
+                            roomNode = node.Nodes.getAt(index) as RrxUiVirtualTreeNode;
                         }
                         else
                         {
-                            node.Nodes.add(node2);
+                            node.Nodes.add(roomNode);
                         }
                         // Iterates the surface types from kWall up to, but not including, enum
                         // value 5, so the loop relies on the RoomSurfaceType ordering; a new type
@@ -1863,7 +1863,7 @@ namespace Jalranix.RrxUi
                         {
                             if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(surfaceType))
                             {
-                                addSurfaceTypeNode(node2, data, surfaceType);
+                                addSurfaceTypeNode(roomNode, data, surfaceType);
                             }
                             surfaceType++;
                         }
@@ -1939,12 +1939,12 @@ namespace Jalranix.RrxUi
         /// </summary>
         private RrxUiVirtualTreeNode addSurfaceTypeNode(RrxUiVirtualTreeNode node, RrxRoomQuantityData roomQuantityData, RrxEnums.RoomSurfaceType surfaceType)
         {
-            RrxUiVirtualTreeNode node2;
+            RrxUiVirtualTreeNode surfaceTypeNode;
             if (roomQuantityData == null)
             {
                 return null;
             }
-            RrxUiVirtualTreeNode node4, node3;
+            RrxUiVirtualTreeNode elementNode, faceNode;
             int index = 0;
             RrxSurfaceDataArray array;
             string name;
@@ -1993,18 +1993,18 @@ namespace Jalranix.RrxUi
             }
             RrxFaceDataArray faceArray;
             string surfaceTypStr = RrxUiConvertRmq.roomSurfaceTypeToString(surfaceType); 
-            node2 = new RrxUiVirtualTreeNode(0, surfaceTypStr, surfaceStr);
-            node2.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kSurfaceType, roomQuantityData, surfaceType);
-            if (node.Nodes.find(node2, ref index))
+            surfaceTypeNode = new RrxUiVirtualTreeNode(0, surfaceTypStr, surfaceStr);
+            surfaceTypeNode.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kSurfaceType, roomQuantityData, surfaceType);
+            if (node.Nodes.find(surfaceTypeNode, ref index))
             {
-                using (node2 as IDisposable) { };
-                node2 = node.Nodes.getAt(index) as RrxUiVirtualTreeNode;
+                using (surfaceTypeNode as IDisposable) { };
+                surfaceTypeNode = node.Nodes.getAt(index) as RrxUiVirtualTreeNode;
             }
             else
             {
-                node.Nodes.add(node2);
+                node.Nodes.add(surfaceTypeNode);
             }
-            if (node2 == null)
+            if (surfaceTypeNode == null)
             {
                 return null;
             }
@@ -2018,20 +2018,20 @@ namespace Jalranix.RrxUi
                     continue;
                 }
                 name = surfaceData.Description;
-                node4 = new RrxUiVirtualTreeNode(0, name);
-                node4.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kElement, roomQuantityData, surfaceData, surfaceType);
-                if (node2.Nodes.find(node4, ref index))
+                elementNode = new RrxUiVirtualTreeNode(0, name);
+                elementNode.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kElement, roomQuantityData, surfaceData, surfaceType);
+                if (surfaceTypeNode.Nodes.find(elementNode, ref index))
                 {
-                    using (node4 as IDisposable)
+                    using (elementNode as IDisposable)
                     {
                     }
-                    node4 = node2.Nodes.getAt(index) as RrxUiVirtualTreeNode;
+                    elementNode = surfaceTypeNode.Nodes.getAt(index) as RrxUiVirtualTreeNode;
                 }
                 else
                 {
-                    node2.Nodes.add(node4);
+                    surfaceTypeNode.Nodes.add(elementNode);
                 }
-                if (node4 == null)
+                if (elementNode == null)
                 {
                     continue;
                 }
@@ -2039,13 +2039,13 @@ namespace Jalranix.RrxUi
                 // hide them.
                 if (surfaceData.Ignore)
                 {
-                    node4.NodeType = 1;
-                    node4.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kIgnored;
+                    elementNode.NodeType = 1;
+                    elementNode.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kIgnored;
                 }
                 else
                 {
-                    node4.NodeType = 0;
-                    node4.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kNormal;
+                    elementNode.NodeType = 0;
+                    elementNode.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kNormal;
                 }
                 if (bHasSubs)
                 {
@@ -2060,30 +2060,30 @@ namespace Jalranix.RrxUi
                             if (faceData != null)
                             {
                                 name = faceData.Description;
-                                node3 = new RrxUiVirtualTreeNode(0, name);
-                                node3.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kFace, roomQuantityData, surfaceData, faceData, surfaceType);
-                                if (node4.Nodes.find(node3, ref index))
+                                faceNode = new RrxUiVirtualTreeNode(0, name);
+                                faceNode.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kFace, roomQuantityData, surfaceData, faceData, surfaceType);
+                                if (elementNode.Nodes.find(faceNode, ref index))
                                 {
-                                    using (node3 as IDisposable)
+                                    using (faceNode as IDisposable)
                                     {
                                     }
-                                    node3 = node4.Nodes.getAt(index) as RrxUiVirtualTreeNode;
+                                    faceNode = elementNode.Nodes.getAt(index) as RrxUiVirtualTreeNode;
                                 }
                                 else
                                 {
-                                    node4.Nodes.add(node3);
+                                    elementNode.Nodes.add(faceNode);
                                 }
-                                if (node3 != null)
+                                if (faceNode != null)
                                 {
                                     if (faceData.Ignore)
                                     {
-                                        node3.NodeType = 1;
-                                        node3.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kIgnored;
+                                        faceNode.NodeType = 1;
+                                        faceNode.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kIgnored;
                                     }
                                     else
                                     {
-                                        node3.NodeType = 0;
-                                        node3.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kNormal;
+                                        faceNode.NodeType = 0;
+                                        faceNode.DisplayType = RrxUiVirtualTreeNode.NodeDisplayType.kNormal;
                                     }
                                 }
                             }
@@ -2091,7 +2091,7 @@ namespace Jalranix.RrxUi
                     }
                 }
             }
-            return node2;
+            return surfaceTypeNode;
         }
 
         private void updateFilterButtonImage(int imageIndex)
