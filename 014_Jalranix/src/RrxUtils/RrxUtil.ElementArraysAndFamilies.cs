@@ -16,7 +16,7 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public static ResultStatus getFirstFloorPlanViewByHeight(double height, ref View view)
         {
-            bool flag = false;
+            bool bExactFound = false;
             RrxArray viewElevationArray = RrxCacheManager.instance().getViewElevationArray();
             if (viewElevationArray == null)
             {
@@ -27,12 +27,12 @@ namespace Jalranix.RrxUtils
                 return ResultStatus.kIgnoreElement;
             }
             double mdId = 0.0;
-            bool flag2 = false;
+            bool bSiteSuspect = false;
             int index = -1;
-            int num4 = viewElevationArray.size();
-            for (int num3 = 0; num3 < num4; num3++)
+            int count = viewElevationArray.size();
+            for (int i = 0; i < count; i++)
             {
-                RrxIntDoubleId id = viewElevationArray.getAt(num3) as RrxIntDoubleId;
+                RrxIntDoubleId id = viewElevationArray.getAt(i) as RrxIntDoubleId;
                 if (id == null)
                 {
                     continue;
@@ -40,20 +40,20 @@ namespace Jalranix.RrxUtils
                 // Takes an exact match when nothing is chosen yet, or when the current choice is
                 // not itself exact or is site-suspect. It also takes one whose id is lower than a
                 // positive current id.
-                if ((RrxUtilDb.compare(id.mdId, height) == CompareStatus.kEquals) && ((index < 0) || ((index > 0) && (id.mnId < index)) || !RrxUtilDb.isEqual(mdId, height) || flag2))
+                if ((RrxUtilDb.compare(id.mdId, height) == CompareStatus.kEquals) && ((index < 0) || ((index > 0) && (id.mnId < index)) || !RrxUtilDb.isEqual(mdId, height) || bSiteSuspect))
                 {
                     index = id.mnId;
                     mdId = id.mdId;
-                    flag2 = viewIsSiteSuspect(RrxElementId.getElement(index) as View);
-                    // Once any exact match is found, flag stops the nearest-height branch below
+                    bSiteSuspect = viewIsSiteSuspect(RrxElementId.getElement(index) as View);
+                    // Once any exact match is found, bExactFound stops the nearest-height branch below
                     // from replacing it.
-                    flag = true;
+                    bExactFound = true;
                 }
-                else if (!flag && ((index < 0) || ((RrxUtilDb.compare(mdId, height) == CompareStatus.kBigger) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus.kSmaller)) || ((RrxUtilDb.compare(mdId, height) == CompareStatus.kSmaller) && (RrxUtilDb.compare(id.mdId, height) == CompareStatus.kSmaller) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus.kBigger)) || (RrxUtilDb.isEqual(mdId, id.mdId) && (flag2 || (id.mnId < index)))))
+                else if (!bExactFound && ((index < 0) || ((RrxUtilDb.compare(mdId, height) == CompareStatus.kBigger) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus.kSmaller)) || ((RrxUtilDb.compare(mdId, height) == CompareStatus.kSmaller) && (RrxUtilDb.compare(id.mdId, height) == CompareStatus.kSmaller) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus.kBigger)) || (RrxUtilDb.isEqual(mdId, id.mdId) && (bSiteSuspect || (id.mnId < index)))))
                 {
                     index = id.mnId;
                     mdId = id.mdId;
-                    flag2 = viewIsSiteSuspect(RrxElementId.getElement(index) as View);
+                    bSiteSuspect = viewIsSiteSuspect(RrxElementId.getElement(index) as View);
                 }
             }
             // If no entry was usable, index stays -1 and the lookup decides what view ends up as.
@@ -240,10 +240,10 @@ namespace Jalranix.RrxUtils
                 }
                 else
                 {
-                    Solid solid2 = enumerator.Current as Solid;
-                    if (RrxGeometryUtils.isValidSolid(solid2))
+                    Solid solid = enumerator.Current as Solid;
+                    if (RrxGeometryUtils.isValidSolid(solid))
                     {
-                        solids.Add(solid2);
+                        solids.Add(solid);
                     }
                 }
             }
@@ -619,32 +619,32 @@ namespace Jalranix.RrxUtils
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isParallel(Curve firstLine, Curve seccondLine)
         {
-            XYZ xyz = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
-            XYZ xyz2 = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
-            xyz = xyz.Normalize();
-            xyz2 = xyz2.Normalize();
+            XYZ firstDirection = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
+            XYZ secondDirection = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
+            firstDirection = firstDirection.Normalize();
+            secondDirection = secondDirection.Normalize();
             // AngleTo lies in [0, π], so parallel means an angle within 1e-6 of 0 or of π.
             // Opposite directions count as parallel.
-            return ((Math.Abs((double) (xyz.AngleTo(xyz2) - 3.1415926535897931)) < 1E-06) || (xyz.AngleTo(xyz2) < 1E-06));
+            return ((Math.Abs(firstDirection.AngleTo(secondDirection) - Math.PI) < 1E-06) || (firstDirection.AngleTo(secondDirection) < 1E-06));
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isPerpendicular(XYZ v1, XYZ v2)
         {
-            double num = Math.Abs((double) (v1.AngleTo(v2) - 1.5707963267948966));
+            double offQuarterTurn = Math.Abs(v1.AngleTo(v2) - 1.5707963267948966);
             // AngleTo never exceeds π, so only the π/2 test can pass here.
-            double num2 = Math.Abs((double) (v1.AngleTo(v2) - 4.7123889803846897));
-            return ((num < 1E-06) || (num2 < 1E-06));
+            double offThreeQuarterTurn = Math.Abs(v1.AngleTo(v2) - 4.7123889803846897);
+            return ((offQuarterTurn < 1E-06) || (offThreeQuarterTurn < 1E-06));
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isPerpendicular(Curve firstLine, Curve seccondLine)
         {
-            XYZ xyz = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
-            XYZ xyz2 = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
-            xyz = xyz.Normalize();
-            xyz2 = xyz2.Normalize();
-            return isPerpendicular(xyz, xyz2);
+            XYZ firstDirection = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
+            XYZ secondDirection = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
+            firstDirection = firstDirection.Normalize();
+            secondDirection = secondDirection.Normalize();
+            return isPerpendicular(firstDirection, secondDirection);
         }
 
         public static void dbgMessage(string str)
