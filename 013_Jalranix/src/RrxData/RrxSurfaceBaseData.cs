@@ -210,14 +210,14 @@ namespace Jalranix.RrxData
         // createNew, so both surfaces never share touch data.
         for (int index = rrxSurfaceBaseData.mTouchingProfile.size() - 1; index >= 0; --index)
         {
-          RrxBodyTouchData rrxBodyTouchData1 = rrxSurfaceBaseData.mTouchingProfile.getAt(index) as RrxBodyTouchData;
-          if (rrxBodyTouchData1 != null)
+          RrxBodyTouchData sourceData = rrxSurfaceBaseData.mTouchingProfile.getAt(index) as RrxBodyTouchData;
+          if (sourceData != null)
           {
-            RrxBodyTouchData rrxBodyTouchData2 = rrxBodyTouchData1.createNew() as RrxBodyTouchData;
-            if (rrxBodyTouchData2 != null)
+            RrxBodyTouchData copy = sourceData.createNew() as RrxBodyTouchData;
+            if (copy != null)
             {
-              rrxBodyTouchData2.copyFrom(rrxBodyTouchData1, -1);
-              mTouchingProfile.add((IComparable) rrxBodyTouchData2);
+              copy.copyFrom(sourceData, -1);
+              mTouchingProfile.add((IComparable) copy);
             }
           }
         }
@@ -761,27 +761,27 @@ namespace Jalranix.RrxData
     /// </summary>
     public static ResultStatus adjustQuantityParameters(ref double value, Units units)
     {
-      int num;
-      int num1;
-      int num2;
+      int areaSteps;
+      int lengthSteps;
+      int areaStepsUp;
       if (units == Units.kLength)
       {
         // The int casts overflow for values beyond int.MaxValue steps, about 7 million feet of
         // length.
-        num1 = (int) Math.Floor(value / 0.0032808398950131233);
-        int num3 = (int) Math.Ceiling(value / 0.0032808398950131233);
+        lengthSteps = (int) Math.Floor(value / 0.0032808398950131233);
+        int lengthStepsUp = (int) Math.Ceiling(value / 0.0032808398950131233);
         // Ceiling equals floor when value is already on a step, so the value then stays unchanged.
-        if (value > (double) (num3 + num1) * 0.0032808398950131233 * 0.5)
-          num1 = num3;
-        value = (double) num1 * 0.0032808398950131233;
+        if (value > (double) (lengthStepsUp + lengthSteps) * 0.0032808398950131233 * 0.5)
+          lengthSteps = lengthStepsUp;
+        value = (double) lengthSteps * 0.0032808398950131233;
       }
       else if (units == Units.kArea)
       {
-        num = (int) Math.Floor(value / 1.076391041671E-05);
-        num2 = (int) Math.Ceiling(value / 1.076391041671E-05);
-        if (value > (double) (num2 + num) * 1.076391041671E-05 * 0.5)
-          num = num2;
-        value = (double) num * 1.076391041671E-05;
+        areaSteps = (int) Math.Floor(value / 1.076391041671E-05);
+        areaStepsUp = (int) Math.Ceiling(value / 1.076391041671E-05);
+        if (value > (double) (areaStepsUp + areaSteps) * 1.076391041671E-05 * 0.5)
+          areaSteps = areaStepsUp;
+        value = (double) areaSteps * 1.076391041671E-05;
       }
       return ResultStatus.kOk;
     }
@@ -828,12 +828,11 @@ namespace Jalranix.RrxData
       int count = arr.Count;
       if (0 < count)
       {
-        int num1 = count - 1;
+        int lastIndex = count - 1;
         do
         {
-          int num2 = arr[index];
-          str = str + num2.ToString();
-          if (index < num1)
+          str = str + arr[index].ToString();
+          if (index < lastIndex)
             str += ", ";
           ++index;
         }
