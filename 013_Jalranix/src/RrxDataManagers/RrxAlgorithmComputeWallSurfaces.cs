@@ -593,7 +593,7 @@ namespace Jalranix.RrxDataManagers
                     list.Add(rrxWallTData);
                 }
             }
-            int size2 = roomCacheData.HWallElements.size();
+            int hWallCount = roomCacheData.HWallElements.size();
             locationCurve = null;
             RrxGeometryUtils.getWallLocationCurve(elem, ref locationCurve);
             // A wall whose location curve is not a straight line is returned unchanged, after the
@@ -602,13 +602,13 @@ namespace Jalranix.RrxDataManagers
             {
                 return ResultStatus.kOk;
             }
-            for (int j = 0; j < size2; j++)
+            for (int j = 0; j < hWallCount; j++)
             {
-                RrxWallTData rrxWallTData2 = roomCacheData.HWallElements.getAt(j) as RrxWallTData;
-                if (rrxWallTData2 != null && rrxWallTData2.WallOwnerTId != null && !(rrxWallTData2.WallOwnerTId.ElementId == null) && rrxWallTData2.WallOwnerTId.ElementId.IntegerValue == elem.Id.IntegerValue)
+                RrxWallTData hWallData = roomCacheData.HWallElements.getAt(j) as RrxWallTData;
+                if (hWallData != null && hWallData.WallOwnerTId != null && !(hWallData.WallOwnerTId.ElementId == null) && hWallData.WallOwnerTId.ElementId.IntegerValue == elem.Id.IntegerValue)
                 {
                     result = true;
-                    list.Add(rrxWallTData2);
+                    list.Add(hWallData);
                 }
             }
 
@@ -616,12 +616,12 @@ namespace Jalranix.RrxDataManagers
             // the room has columns.
             if (result || roomCacheData.ColumnElements.Size > 0)
             {
-                int size3 = touchingProfileList.size();
+                int faceCount = touchingProfileList.size();
                 using (ElementSet elementSet = new ElementSet())
                 {
                     List<RrxGeProfile> subtractedProfiles = new List<RrxGeProfile>();
                     RrxArray rrxArray = new RrxArray(false, false, 0);
-                    for (int k = 0; k < size3; k++)
+                    for (int k = 0; k < faceCount; k++)
                     {
                         RrxFaceBodyTouchData rrxFaceBodyTouchData = touchingProfileList.getAt(k) as RrxFaceBodyTouchData;
                         if (rrxFaceBodyTouchData != null && rrxFaceBodyTouchData.BodyTouchDataArray != null)
@@ -635,9 +635,9 @@ namespace Jalranix.RrxDataManagers
                             else
                             {
                                 RrxGeProfile rrxGeProfile = new RrxGeProfile();
-                                RrxGeProfile rrxGeProfile2 = new RrxGeProfile();
-                                int size4 = bodyTouchDataArray.size();
-                                for (int l = 0; l < size4; l++)
+                                RrxGeProfile voidRings = new RrxGeProfile();
+                                int touchCount = bodyTouchDataArray.size();
+                                for (int l = 0; l < touchCount; l++)
                                 {
                                     RrxBodyTouchData rrxBodyTouchData = bodyTouchDataArray.getAt(l) as RrxBodyTouchData;
                                     if (rrxBodyTouchData != null && rrxBodyTouchData.Profile != null)
@@ -647,51 +647,51 @@ namespace Jalranix.RrxDataManagers
                                         // each touch-data entry, and are later merged back into
                                         // pieces they touch.
                                         subtractedProfiles.Clear();
-                                        foreach (RrxWallTData rrxWallTData3 in list)
+                                        foreach (RrxWallTData tWall in list)
                                         {
-                                            if (rrxWallTData3.Body == null)
+                                            if (tWall.Body == null)
                                             {
                                                 continue;
                                             }
-                                            using (RrxBody rrxBody = new RrxBody(rrxWallTData3.Body))
+                                            using (RrxBody rrxBody = new RrxBody(tWall.Body))
                                             {
                                                 // A T-wall body reaching below the full room shell
                                                 // is first clipped to the shell, so only the part
                                                 // inside the room is subtracted.
                                                 if (RrxUtilDb.isSmaller(rrxBody.BoundingBox.Min.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z))
                                                 {
-                                                    using (RrxBody rrxBody5 = new RrxBody(roomCacheData.FullRoomClosedShell))
+                                                    using (RrxBody roomShell = new RrxBody(roomCacheData.FullRoomClosedShell))
                                                     {
-                                                        RrxBody rrxBody4 = rrxBody.boolOper(rrxBody5, RrxBoolOperType.kBoolOperIntersect);
-                                                        if (rrxBody4 != null)
+                                                        RrxBody clippedBody = rrxBody.boolOper(roomShell, RrxBoolOperType.kBoolOperIntersect);
+                                                        if (clippedBody != null)
                                                         {
-                                                            rrxBody.op_Assign(rrxBody4);
+                                                            rrxBody.op_Assign(clippedBody);
                                                         }
                                                     }
                                                 }
-                                                RrxArray rrxArray2 = new RrxArray(false, false, 0);
-                                                rrxBody.getTouchingProfiles(rrxCacheWallData.Body, rrxArray2, true);
-                                                for (int m = 0; m < rrxArray2.size(); m++)
+                                                RrxArray wallTouches = new RrxArray(false, false, 0);
+                                                rrxBody.getTouchingProfiles(rrxCacheWallData.Body, wallTouches, true);
+                                                for (int m = 0; m < wallTouches.size(); m++)
                                                 {
-                                                    RrxBodyTouchData rrxBodyTouchData2 = rrxArray2.getAt(m) as RrxBodyTouchData;
+                                                    RrxBodyTouchData wallTouch = wallTouches.getAt(m) as RrxBodyTouchData;
                                                     // A touching profile is subtracted only when it lies
                                                     // in the same plane as the face, with an equal
                                                     // origin and normal.
-                                                    if (rrxBodyTouchData2 != null && rrxBodyTouchData2.Profile != null && RrxUtil.compare(rrxBodyTouchData2.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(rrxBodyTouchData2.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
+                                                    if (wallTouch != null && wallTouch.Profile != null && RrxUtil.compare(wallTouch.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(wallTouch.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
                                                     {
-                                                        resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData2.Profile);
-                                                        subtractedProfiles.Add(rrxBodyTouchData2.Profile);
+                                                        resultStatus = rrxGeProfile.subtractProfile2(wallTouch.Profile);
+                                                        subtractedProfiles.Add(wallTouch.Profile);
                                                     }
                                                 }
                                             }
                                         }
-                                        foreach (Element element2 in roomCacheData.ColumnElements)
+                                        foreach (Element column in roomCacheData.ColumnElements)
                                         {
-                                            if (element2 == null)
+                                            if (column == null)
                                             {
                                                 continue;
                                             }
-                                            RrxCacheElementData elementCacheData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(element2);
+                                            RrxCacheElementData elementCacheData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(column);
                                             if (elementCacheData == null)
                                             {
                                                 continue;
@@ -700,39 +700,39 @@ namespace Jalranix.RrxDataManagers
                                             {
                                                 continue;
                                             }
-                                            using (RrxBody rrxBody6 = new RrxBody(elementCacheData.Body))
+                                            using (RrxBody columnBody = new RrxBody(elementCacheData.Body))
                                             {
                                                 // The wall body is first removed from the column
                                                 // body, so that only the column's contact on the
                                                 // wall face is left.
-                                                rrxBody6.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.kBoolOperSubtract);
+                                                columnBody.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.kBoolOperSubtract);
                                                 // Columns reaching below or above the room shell are
                                                 // clipped to it before their touching profiles are
                                                 // taken.
-                                                if (RrxUtilDb.isSmaller(rrxBody6.BoundingBox.Min.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z) || RrxUtilDb.isBigger(rrxBody6.BoundingBox.Max.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Max.Z))
+                                                if (RrxUtilDb.isSmaller(columnBody.BoundingBox.Min.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z) || RrxUtilDb.isBigger(columnBody.BoundingBox.Max.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Max.Z))
                                                 {
-                                                    using (RrxBody rrxBody10 = new RrxBody(roomCacheData.FullRoomClosedShell))
+                                                    using (RrxBody roomShell = new RrxBody(roomCacheData.FullRoomClosedShell))
                                                     {
-                                                        RrxBody rrxBody9 = rrxBody6.boolOper(rrxBody10, RrxBoolOperType.kBoolOperIntersect);
-                                                        if (rrxBody9 != null)
+                                                        RrxBody clippedBody = columnBody.boolOper(roomShell, RrxBoolOperType.kBoolOperIntersect);
+                                                        if (clippedBody != null)
                                                         {
-                                                            rrxBody6.op_Assign(rrxBody9);
+                                                            columnBody.op_Assign(clippedBody);
                                                         }
                                                     }
                                                 }
-                                                RrxArray rrxArray3 = new RrxArray(false, false, -1);
-                                                rrxBody6.getTouchingProfiles(rrxCacheWallData.Body, rrxArray3, true);
-                                                for (int num = 0; num < rrxArray3.size(); num++)
+                                                RrxArray columnTouches = new RrxArray(false, false, -1);
+                                                columnBody.getTouchingProfiles(rrxCacheWallData.Body, columnTouches, true);
+                                                for (int num = 0; num < columnTouches.size(); num++)
                                                 {
-                                                    RrxBodyTouchData rrxBodyTouchData3 = rrxArray3.getAt(num) as RrxBodyTouchData;
-                                                    if (rrxBodyTouchData3 == null || rrxBodyTouchData3.Profile == null)
+                                                    RrxBodyTouchData columnTouch = columnTouches.getAt(num) as RrxBodyTouchData;
+                                                    if (columnTouch == null || columnTouch.Profile == null)
                                                     {
                                                         continue;
                                                     }
-                                                    if (RrxUtil.compare(rrxBodyTouchData3.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(rrxBodyTouchData3.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
+                                                    if (RrxUtil.compare(columnTouch.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(columnTouch.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
                                                     {
-                                                        resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData3.Profile);
-                                                        subtractedProfiles.Add(rrxBodyTouchData3.Profile);
+                                                        resultStatus = rrxGeProfile.subtractProfile2(columnTouch.Profile);
+                                                        subtractedProfiles.Add(columnTouch.Profile);
                                                     }
                                                 }
                                             }
@@ -743,13 +743,13 @@ namespace Jalranix.RrxDataManagers
                                             // iterating backwards so that removal keeps the
                                             // indices valid. Each void is later assigned to the
                                             // outer ring that contains it.
-                                            for (int num2 = rrxGeProfile.ringCount() - 1; num2 >= 0; num2--)
+                                            for (int i = rrxGeProfile.ringCount() - 1; i >= 0; i--)
                                             {
-                                                RrxGeRing rrxGeRing2 = rrxGeProfile[num2];
-                                                if (rrxGeRing2 != null && rrxGeRing2.IsVoid)
+                                                RrxGeRing ring = rrxGeProfile[i];
+                                                if (ring != null && ring.IsVoid)
                                                 {
-                                                    rrxGeProfile.removeRingAt(num2);
-                                                    rrxGeProfile2.addRing(rrxGeRing2);
+                                                    rrxGeProfile.removeRingAt(i);
+                                                    voidRings.addRing(ring);
                                                 }
                                             }
                                             RrxGeProfile outerContour = rrxGeProfile.getOuterContour();
@@ -763,59 +763,59 @@ namespace Jalranix.RrxDataManagers
                                             }
                                             if (rrxGeProfile != null)
                                             {
-                                                int num3 = rrxGeProfile.ringCount();
+                                                int ringCount = rrxGeProfile.ringCount();
                                                 // Each outer ring becomes its own face entry,
                                                 // carrying the plane, transform and elevation of the
                                                 // source touch data.
-                                                for (int num4 = 0; num4 < num3; num4++)
+                                                for (int j = 0; j < ringCount; j++)
                                                 {
-                                                    RrxGeRing rrxGeRing = rrxGeProfile[num4];
+                                                    RrxGeRing rrxGeRing = rrxGeProfile[j];
                                                     if (rrxGeRing == null)
                                                     {
                                                         continue;
                                                     }
-                                                    RrxGeProfile rrxGeProfile3 = new RrxGeProfile();
-                                                    rrxGeProfile3.addRing(rrxGeRing);
-                                                    for (int num5 = rrxGeProfile2.ringCount() - 1; num5 >= 0; num5--)
+                                                    RrxGeProfile piece = new RrxGeProfile();
+                                                    piece.addRing(rrxGeRing);
+                                                    for (int voidIndex = voidRings.ringCount() - 1; voidIndex >= 0; voidIndex--)
                                                     {
-                                                        RrxGeRing rrxGeRing3 = rrxGeProfile2[num5];
+                                                        RrxGeRing voidRing = voidRings[voidIndex];
                                                         // Only voids lying inside this ring are moved to
                                                         // this face. Each void is used once.
-                                                        if (rrxGeRing3 != null && rrxGeRing3.isInsideOf(rrxGeRing))
+                                                        if (voidRing != null && voidRing.isInsideOf(rrxGeRing))
                                                         {
-                                                            rrxGeProfile2.removeRingAt(num5);
-                                                            rrxGeProfile3.addRing(rrxGeRing3);
+                                                            voidRings.removeRingAt(voidIndex);
+                                                            piece.addRing(voidRing);
                                                         }
                                                     }
-                                                    for (int num6 = 0; num6 < subtractedProfiles.Count; num6++)
+                                                    for (int n = 0; n < subtractedProfiles.Count; n++)
                                                     {
-                                                        RrxGeProfile rrxGeProfile4 = rrxGeProfile3.unionWith(subtractedProfiles[num6]);
+                                                        RrxGeProfile merged = piece.unionWith(subtractedProfiles[n]);
                                                         // A subtracted profile is merged back only when the
                                                         // union leaves the ring count unchanged, meaning it
                                                         // joins the piece without creating a new island. It
                                                         // is then emptied so no other piece takes it.
-                                                        if (rrxGeProfile4 != null && rrxGeProfile4.RingCount == rrxGeProfile3.RingCount)
+                                                        if (merged != null && merged.RingCount == piece.RingCount)
                                                         {
-                                                            rrxGeProfile3 = rrxGeProfile4;
-                                                            subtractedProfiles[num6].removeAllRings();
+                                                            piece = merged;
+                                                            subtractedProfiles[n].removeAllRings();
                                                         }
                                                     }
-                                                    RrxArray rrxArray5 = new RrxArray();
-                                                    RrxBodyTouchData rrxBodyTouchData5 = new RrxBodyTouchData();
-                                                    rrxBodyTouchData5.setPlane(rrxBodyTouchData.Plane.Normal, rrxBodyTouchData.Plane.Origin);
-                                                    rrxBodyTouchData5.Profile = rrxGeProfile3;
-                                                    rrxBodyTouchData5.PlanePoint = rrxBodyTouchData.PlanePoint;
-                                                    rrxBodyTouchData5.Transform = rrxBodyTouchData.Transform;
-                                                    rrxBodyTouchData5.PlaneDirection = rrxBodyTouchData.PlaneDirection;
-                                                    rrxBodyTouchData5.ProjectedElevation = rrxBodyTouchData.ProjectedElevation;
-                                                    rrxArray5.add(rrxBodyTouchData5);
-                                                    RrxFaceBodyTouchData rrxFaceBodyTouchData2 = new RrxFaceBodyTouchData();
-                                                    rrxFaceBodyTouchData2.Face = rrxFaceBodyTouchData.Face;
+                                                    RrxArray pieceTouches = new RrxArray();
+                                                    RrxBodyTouchData pieceTouch = new RrxBodyTouchData();
+                                                    pieceTouch.setPlane(rrxBodyTouchData.Plane.Normal, rrxBodyTouchData.Plane.Origin);
+                                                    pieceTouch.Profile = piece;
+                                                    pieceTouch.PlanePoint = rrxBodyTouchData.PlanePoint;
+                                                    pieceTouch.Transform = rrxBodyTouchData.Transform;
+                                                    pieceTouch.PlaneDirection = rrxBodyTouchData.PlaneDirection;
+                                                    pieceTouch.ProjectedElevation = rrxBodyTouchData.ProjectedElevation;
+                                                    pieceTouches.add(pieceTouch);
+                                                    RrxFaceBodyTouchData pieceFace = new RrxFaceBodyTouchData();
+                                                    pieceFace.Face = rrxFaceBodyTouchData.Face;
                                                     // The split entries keep the original face, and
                                                     // SplitFace is left null.
-                                                    rrxFaceBodyTouchData2.SplitFace = null;
-                                                    rrxFaceBodyTouchData2.BodyTouchDataArray = rrxArray5;
-                                                    rrxArray.add(rrxFaceBodyTouchData2);
+                                                    pieceFace.SplitFace = null;
+                                                    pieceFace.BodyTouchDataArray = pieceTouches;
+                                                    rrxArray.add(pieceFace);
                                                 }
                                             }
                                         }
