@@ -1738,8 +1738,8 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus getStructuralElementAndRoomBodies(Element elem, RrxRoomCacheData roomCacheData, RrxArray bodiesToDelete, bool bWorkingWithBeamBraces, ref RrxBody bodyElemInRoom, ref RrxBody bodyRoom, ref RrxCacheWallBaseData cacheColumnData)
         {
-            RrxBody rrxBody2;
-            RrxBody rrxBody3;
+            RrxBody boolResult;
+            RrxBody elemBody;
 
             if (elem == null)
             {
@@ -1751,8 +1751,8 @@ namespace Jalranix.RrxDataManagers
             }
 
             // The cache entry is also returned to the caller through the ref argument.
-            RrxCacheWallBaseData rrxCacheWallBaseData = (cacheColumnData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(elem));
-            if (rrxCacheWallBaseData == null)
+            RrxCacheWallBaseData cacheData = (cacheColumnData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(elem));
+            if (cacheData == null)
             {
                 return ResultStatus.kNullReference;
             }
@@ -1762,26 +1762,26 @@ namespace Jalranix.RrxDataManagers
             bodiesToDelete.deleteAll();
             if (cacheColumnData.Body == null)
             {
-                rrxBody3 = RrxBodyManager.instance().getBody(elem);
-                if (rrxBody3 == null)
+                elemBody = RrxBodyManager.instance().getBody(elem);
+                if (elemBody == null)
                 {
                     return ResultStatus.kNullReference;
                 }
-                cacheColumnData.Body = rrxBody3;
+                cacheColumnData.Body = elemBody;
             }
             else
             {
-                rrxBody3 = new RrxBody(cacheColumnData.Body);
-                bodiesToDelete.add(rrxBody3);
+                elemBody = new RrxBody(cacheColumnData.Body);
+                bodiesToDelete.add(elemBody);
             }
 
             // The element body is clipped to the full room shell. If that leaves no valid solid,
             // the unclipped body is used, or for beams and braces, a shell stretched upward by
             // 1.1.
-            rrxBody2 = rrxBody3.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
-            bodyElemInRoom = rrxBody2;
+            boolResult = elemBody.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
+            bodyElemInRoom = boolResult;
 
-            if (!RrxGeometryUtils.isValidSolid(rrxBody2))
+            if (!RrxGeometryUtils.isValidSolid(boolResult))
             {
                 if (bodyElemInRoom != null)
                 {
@@ -1790,15 +1790,15 @@ namespace Jalranix.RrxDataManagers
                 }
                 if (bWorkingWithBeamBraces)
                 {
-                    using (RrxBody rrxBody9 = new RrxBody(roomCacheData.FullRoomClosedShell))
+                    using (RrxBody stretchedShell = new RrxBody(roomCacheData.FullRoomClosedShell))
                     {
-                        rrxBody9.stretch(XYZ.BasisZ, 1.1);
-                        bodyElemInRoom = rrxBody3.boolOper(rrxBody9, RrxBoolOperType.kBoolOperIntersect);
+                        stretchedShell.stretch(XYZ.BasisZ, 1.1);
+                        bodyElemInRoom = elemBody.boolOper(stretchedShell, RrxBoolOperType.kBoolOperIntersect);
                     }
                 }
                 if (bodyElemInRoom == null)
                 {
-                    bodyElemInRoom = rrxBody3;
+                    bodyElemInRoom = elemBody;
                 }
             }
             else
@@ -1808,12 +1808,12 @@ namespace Jalranix.RrxDataManagers
 
             if (RrxUtil.isColumn(elem))
             {
-                bool flag = false;
-                rrxBody3.checkIsCylindrical();
+                bool bRoomBodyFound = false;
+                elemBody.checkIsCylindrical();
                 // A cylindrical column is rebuilt through getBody with the extra arguments, and
                 // the manager's BodyType is restored afterwards. The room body is then the shell
                 // minus the column, with a fix-up retry if that fails.
-                if (rrxBody3.IsCylindrical)
+                if (elemBody.IsCylindrical)
                 {
                     int bodyType = RrxBodyManager.instance().BodyType;
                     bodyElemInRoom = RrxBodyManager.instance().getBody(elem, 64, 5);
@@ -1821,30 +1821,30 @@ namespace Jalranix.RrxDataManagers
                     if (bodyElemInRoom != null)
                     {
                         bodiesToDelete.add(bodyElemInRoom);
-                        if (rrxBody3.isValid(0))
+                        if (elemBody.isValid(0))
                         {
                             bodyRoom = roomCacheData.FullRoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             if (bodyRoom == null)
                             {
                                 bodyRoom = roomCacheData.FullRoomClosedShell.boolOperWithFix(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             }
-                            RrxBody rrxBody8 = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
-                            bodyElemInRoom = rrxBody8;
+                            RrxBody clippedColumn = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
+                            bodyElemInRoom = clippedColumn;
                             // If the intersection fails, the full rebuilt column body is used.
-                            if (rrxBody8 == null)
+                            if (clippedColumn == null)
                             {
                                 bodyElemInRoom = RrxBodyManager.instance().getBody(elem, 64, 5);
                             }
-                            flag = true;
+                            bRoomBodyFound = true;
                         }
                     }
                 }
-                else if (rrxBody3.HasCylindricalFaces)
+                else if (elemBody.HasCylindricalFaces)
                 {
                     // For columns with only some cylindrical faces, a bounding box block around
                     // the column is clipped to the full shell and united with the room shell
                     // before the column is subtracted.
-                    using (RrxBody rrxBody10 = new RrxBody())
+                    using (RrxBody block = new RrxBody())
                     {
                         RrxBoundingBoxXYZ boundingBox = bodyElemInRoom.BoundingBox;
                         List<XYZ> points = new List<XYZ>();
@@ -1861,52 +1861,52 @@ namespace Jalranix.RrxDataManagers
                             point = point - XYZ.BasisX * boundingBox.RangeX.Distance;
                             points.Add(point);
                             XYZ extrusion = new XYZ(0.0, 0.0, boundingBox.RangeZ.Distance);
-                            rrxBody10.extrude(points, extrusion);
+                            block.extrude(points, extrusion);
                         }
                         else
                         {
-                            rrxBody10.op_Assign(bodyElemInRoom);
+                            block.op_Assign(bodyElemInRoom);
                             // Without a bounding box, a copy of the body scaled by 1.1 stands in
                             // for the block.
-                            rrxBody10.scale(1.1);
+                            block.scale(1.1);
                         }
-                        rrxBody10.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
-                        rrxBody10.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.kBoolOperUnite);
-                        if (rrxBody10.isValid(0))
+                        block.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
+                        block.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.kBoolOperUnite);
+                        if (block.isValid(0))
                         {
-                            RrxBody rrxBody5 = rrxBody10.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
-                            bodyRoom = rrxBody5;
-                            if (rrxBody5 != null)
+                            RrxBody blockMinusColumn = block.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
+                            bodyRoom = blockMinusColumn;
+                            if (blockMinusColumn != null)
                             {
-                                flag = true;
+                                bRoomBodyFound = true;
                             }
                         }
                     }
                 }
                 // If neither special case produced a room body, the plain room shell is used.
-                if (!flag)
+                if (!bRoomBodyFound)
                 {
                     bodyRoom = roomCacheData.RoomClosedShell;
                 }
             }
             else
             {
-                RrxBody rrxBody11;
+                RrxBody shell;
                 // For elements that are not columns, the net shell is used when it is valid, and
                 // the full shell otherwise.
                 if (RrxGeometryUtils.isValidSolid(roomCacheData.FullRoomClosedShellNet))
                 {
-                    rrxBody11 = roomCacheData.FullRoomClosedShellNet;
+                    shell = roomCacheData.FullRoomClosedShellNet;
                 }
                 else
                 {
-                    rrxBody11 = roomCacheData.FullRoomClosedShell;
+                    shell = roomCacheData.FullRoomClosedShell;
                 }
-                rrxBody2 = rrxBody11.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
-                bodyRoom = rrxBody2;
-                if (rrxBody2 != null)
+                boolResult = shell.boolOper(elemBody, RrxBoolOperType.kBoolOperSubtract);
+                bodyRoom = boolResult;
+                if (boolResult != null)
                 {
-                    bodiesToDelete.add(rrxBody2);
+                    bodiesToDelete.add(boolResult);
                 }
             }
 
@@ -1914,20 +1914,20 @@ namespace Jalranix.RrxDataManagers
             // element. Any failure in this step returns E_NullPointer.
             if (bodyRoom == null)
             {
-                RrxBody rrxBody12 = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperUnite);
-                bodyRoom = rrxBody12;
-                if (rrxBody12 == null)
+                RrxBody united = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperUnite);
+                bodyRoom = united;
+                if (united == null)
                 {
                     return ResultStatus.kNullReference;
                 }
-                bodiesToDelete.add(rrxBody12);
-                RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
-                bodyRoom = rrxBody13;
-                if (rrxBody13 == null)
+                bodiesToDelete.add(united);
+                RrxBody unitedMinusElem = bodyRoom.boolOper(elemBody, RrxBoolOperType.kBoolOperSubtract);
+                bodyRoom = unitedMinusElem;
+                if (unitedMinusElem == null)
                 {
                     return ResultStatus.kNullReference;
                 }
-                bodiesToDelete.add(rrxBody13);
+                bodiesToDelete.add(unitedMinusElem);
             }
             bodyRoom.deleteEmptyFaces();
             return ResultStatus.kOk;
