@@ -420,8 +420,8 @@ namespace Jalranix.RrxDataManagers
             ResultStatus resultStatus;
             using (RrxMap rrxMap = new RrxMap())
             {
-                List<RrxBody> list = new List<RrxBody>();
-                List<List<Element>> list2 = new List<List<Element>>();
+                List<RrxBody> groupBodies = new List<RrxBody>();
+                List<List<Element>> groupMembers = new List<List<Element>>();
 
                 if (cacheWallData == null)
                 {
@@ -440,123 +440,123 @@ namespace Jalranix.RrxDataManagers
                     // The order here is Openings, Windows, Embedded Curtain Walls, then Doors. In
                     // overlapping groups, the members handled first keep more of the shared
                     // volume.
-                    List<Element> list3 = new List<Element>();
-                    foreach (Element element4 in cacheWallData.Openings)
+                    List<Element> orderedElements = new List<Element>();
+                    foreach (Element opening in cacheWallData.Openings)
                     {
-                        if (element4 == null)
+                        if (opening == null)
                         {
                             continue;
                         }
-                        list3.Add(element4);
+                        orderedElements.Add(opening);
                     }
-                    foreach (Element element2 in cacheWallData.Windows)
+                    foreach (Element window in cacheWallData.Windows)
                     {
-                        if (element2 == null)
+                        if (window == null)
                         {
                             continue;
                         }
-                        list3.Add(element2);
+                        orderedElements.Add(window);
                     }
-                    foreach (Element element3 in cacheWallData.EmbededCurtainWalls)
+                    foreach (Element curtainWall in cacheWallData.EmbededCurtainWalls)
                     {
-                        if (element3 == null)
+                        if (curtainWall == null)
                         {
                             continue;
                         }
-                        list3.Add(element3);
+                        orderedElements.Add(curtainWall);
                     }
-                    foreach (Element element in cacheWallData.Doors)
+                    foreach (Element door in cacheWallData.Doors)
                     {
-                        if (element == null)
+                        if (door == null)
                         {
                             continue;
                         }
-                        list3.Add(element);
+                        orderedElements.Add(door);
                     }
-                    foreach (Element element5 in list3)
+                    foreach (Element element in orderedElements)
                     {
-                        RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element5);
+                        RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element);
                         if (doorCacheData == null)
                         {
                             continue;
                         }
                         int num = 0;
-                        int count = list.Count;
+                        int count = groupBodies.Count;
                         // Each element joins the first group whose representative body intersects
                         // its opening body, or else starts a new group. The representative is the
                         // opening body of the first member.
-                        while (num < count && list[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.kBodiesInterfere)
+                        while (num < count && groupBodies[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.kBodiesInterfere)
                         {
                             num++;
                         }
-                        int num2;
+                        int groupIndex;
                         if (num == count)
                         {
-                            list.Add(doorCacheData.OpeningBody);
-                            list2.Add(new List<Element>());
-                            num2 = list.Count - 1;
+                            groupBodies.Add(doorCacheData.OpeningBody);
+                            groupMembers.Add(new List<Element>());
+                            groupIndex = groupBodies.Count - 1;
                         }
                         else
                         {
-                            num2 = num;
+                            groupIndex = num;
                         }
-                        list2[num2].Add(element5);
+                        groupMembers[groupIndex].Add(element);
                     }
 
-                    if (0 < list.Count)
+                    if (0 < groupBodies.Count)
                     {
                         int num = 0;
-                        int count = list.Count;
+                        int count = groupBodies.Count;
                         do
                         {
                             // A copy of the representative is taken so the running remainder can
                             // be reduced without touching the group's first body.
-                            RrxBody rrxBody = new RrxBody(list[num]);
-                            List<Element> list4 = list2[num];
+                            RrxBody remainder = new RrxBody(groupBodies[num]);
+                            List<Element> members = groupMembers[num];
                             // Single-member groups keep their opening body unchanged.
-                            if (list4.Count > 1)
+                            if (members.Count > 1)
                             {
-                                foreach (Element element6 in list4)
+                                foreach (Element member in members)
                                 {
-                                    RrxCacheDoorData doorCacheData2 = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element6);
-                                    if (doorCacheData2 == null)
+                                    RrxCacheDoorData memberCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(member);
+                                    if (memberCacheData == null)
                                     {
                                         continue;
                                     }
                                     // The opening body is recomputed against this wall before it
                                     // is clipped.
-                                    resultStatus = doorCacheData2.computeOpeningBody(cacheWallData);
-                                    if (doorCacheData2.OpeningBody != null)
+                                    resultStatus = memberCacheData.computeOpeningBody(cacheWallData);
+                                    if (memberCacheData.OpeningBody != null)
                                     {
                                         // Each member's body is clipped to the volume still left
                                         // in the group, and then its share is removed from that
                                         // remainder. This stops two overlapping openings from
                                         // claiming the same volume.
-                                        RrxBody rrxBody2 = doorCacheData2.OpeningBody.boolOper(rrxBody, RrxBoolOperType.kBoolOperIntersect);
-                                        if (rrxBody2 != null)
+                                        RrxBody clipped = memberCacheData.OpeningBody.boolOper(remainder, RrxBoolOperType.kBoolOperIntersect);
+                                        if (clipped != null)
                                         {
-                                            doorCacheData2.setOpeningBody(rrxBody2, cacheWallData.ElementId);
+                                            memberCacheData.setOpeningBody(clipped, cacheWallData.ElementId);
                                             // setOpeningBody is followed by disposing the
                                             // intersection, so the door data is expected to keep
                                             // its own copy.
-                                            rrxBody2.Dispose();
+                                            clipped.Dispose();
 
-                                            RrxBody rrxBody3 = rrxBody.boolOper(doorCacheData2.OpeningBody, RrxBoolOperType.kBoolOperSubtract);
-                                            if (rrxBody3 != null)
+                                            RrxBody reduced = remainder.boolOper(memberCacheData.OpeningBody, RrxBoolOperType.kBoolOperSubtract);
+                                            if (reduced != null)
                                             {
-                                                if (rrxBody != null)
+                                                if (remainder != null)
                                                 {
-                                                    rrxBody.Dispose();
+                                                    remainder.Dispose();
                                                 }
-                                                rrxBody = rrxBody3;
+                                                remainder = reduced;
                                             }
                                         }
                                     }
                                 }
                             }
-                            if (rrxBody != null)
+                            if (remainder != null)
                             {
-                                rrxBody.Dispose();
+                                remainder.Dispose();
                             }
                         }
                         while (++num < count);
