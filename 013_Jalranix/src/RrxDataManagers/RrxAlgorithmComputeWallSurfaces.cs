@@ -882,14 +882,14 @@ namespace Jalranix.RrxDataManagers
             ResultStatus resultStatus;
             RrxCurveVectorBox rrxCurveVectorBox = null;
             RrxWallFaceData rrxWallFaceData = null;
-            RrxArray rrxArray = null;
-            RrxArray rrxArray2 = null;
-            RrxBody rrxBody2 = null;
+            RrxArray elemTouches = null;
+            RrxArray faceTouches = null;
+            RrxBody slabInRoom = null;
             RrxSurfaceData rrxWallSurfaceData = null;
             RrxSurfaceSubareaData rrxSurfaceSubareaData = null;
             RrxBodyInterferenceType rrxBodyInterferenceType;
-            double num = 0.0;
-            bool result = false;
+            double area = 0.0;
+            bool bTouchedWall = false;
 
             resultStatus = ResultStatus.kOk;
             RrxRoomQuantityCalculationStyle rrxRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
@@ -940,25 +940,25 @@ namespace Jalranix.RrxDataManagers
                     // Only the part of the slab inside the full room shell is considered. An
                     // invalid intersection is dropped and its result stays false, so the slab can
                     // still become its own surface.
-                    rrxBody2 = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.kBoolOperIntersect);
-                    if (!RrxGeometryUtils.isValidSolid(rrxBody2))
+                    slabInRoom = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.kBoolOperIntersect);
+                    if (!RrxGeometryUtils.isValidSolid(slabInRoom))
                     {
-                        if (rrxBody2 != null)
+                        if (slabInRoom != null)
                         {
-                            rrxBody2.Dispose();
-                            rrxBody2 = null;
+                            slabInRoom.Dispose();
+                            slabInRoom = null;
                         }
                     }
                     else
                     {
-                        result = false;
-                        foreach (Element element2 in roomCacheData.WallElements)
+                        bTouchedWall = false;
+                        foreach (Element wall in roomCacheData.WallElements)
                         {
-                            if (element2 == null)
+                            if (wall == null)
                             {
                                 continue;
                             }
-                            RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element2);
+                            RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(wall);
                             if (wallCacheData == null)
                             {
                                 continue;
@@ -967,86 +967,86 @@ namespace Jalranix.RrxDataManagers
                             {
                                 continue;
                             }
-                            rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2);
+                            rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(slabInRoom);
                             if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                             {
                                 // When there is no contact at default tolerance, a looser check
                                 // with 0.01 is tried before the wall is skipped.
-                                rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2, 0.01);
+                                rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(slabInRoom, 0.01);
                                 if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                                 {
                                     continue;
                                 }
                             }
-                            rrxArray = null;
-                            num = 0.0;
+                            elemTouches = null;
+                            area = 0.0;
                             using (rrxCurveVectorBox = new RrxCurveVectorBox())
                             {
-                                resultStatus = rrxCurveVectorBox.init(element2);
+                                resultStatus = rrxCurveVectorBox.init(wall);
                                 bool bIntersectCurve = false;
-                                resultStatus = RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody2, BodyTouchComputeMode.kDefault, ref num, rrxCurveVectorBox, ref rrxArray, element2, ref bIntersectCurve);
-                                if (rrxArray == null)
+                                resultStatus = RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, slabInRoom, BodyTouchComputeMode.kDefault, ref area, rrxCurveVectorBox, ref elemTouches, wall, ref bIntersectCurve);
+                                if (elemTouches == null)
                                 {
                                     continue;
                                 }
-                                if (rrxArray.size() == 0)
+                                if (elemTouches.size() == 0)
                                 {
                                     continue;
                                 }
-                                if (RrxUtilDb.isEqual(num, 0.0))
+                                if (RrxUtilDb.isEqual(area, 0.0))
                                 {
                                     continue;
                                 }
-                                resultStatus = roomQuantityData.WallSurfaces.getSurfaceDataByElement(element2, ref rrxWallSurfaceData);
+                                resultStatus = roomQuantityData.WallSurfaces.getSurfaceDataByElement(wall, ref rrxWallSurfaceData);
                                 if (rrxWallSurfaceData == null)
                                 {
                                     continue;
                                 }
                                 // Faces are walked backwards because faces can be removed during
                                 // the loop.
-                                for (int num2 = rrxWallSurfaceData.FaceArray.size() - 1; num2 >= 0; num2--)
+                                for (int faceIndex = rrxWallSurfaceData.FaceArray.size() - 1; faceIndex >= 0; faceIndex--)
                                 {
-                                    rrxWallFaceData = rrxWallSurfaceData.FaceArray.getAt(num2) as RrxWallFaceData;
+                                    rrxWallFaceData = rrxWallSurfaceData.FaceArray.getAt(faceIndex) as RrxWallFaceData;
                                     if (rrxWallFaceData == null)
                                     {
                                         continue;
                                     }
-                                    rrxArray2 = new RrxArray(false, false, -1);
-                                    resultStatus = RrxBodyTouchData.getTouchingProfiles(rrxWallFaceData.TouchingProfile, rrxArray, rrxArray2);
-                                    if (rrxArray2 == null || rrxArray2.size() == 0)
+                                    faceTouches = new RrxArray(false, false, -1);
+                                    resultStatus = RrxBodyTouchData.getTouchingProfiles(rrxWallFaceData.TouchingProfile, elemTouches, faceTouches);
+                                    if (faceTouches == null || faceTouches.size() == 0)
                                     {
                                         continue;
                                     }
                                     bool bSurfaceAreaIntersectElemCurve = false;
-                                    num = 0.0;
-                                    rrxCurveVectorBox.init(element2);
-                                    resultStatus = getElementSurfaceArea(ref num, rrxCurveVectorBox, ref rrxArray2, null, ref bSurfaceAreaIntersectElemCurve);
+                                    area = 0.0;
+                                    rrxCurveVectorBox.init(wall);
+                                    resultStatus = getElementSurfaceArea(ref area, rrxCurveVectorBox, ref faceTouches, null, ref bSurfaceAreaIntersectElemCurve);
                                     rrxSurfaceSubareaData = rrxWallFaceData.getSubAreaAutomaticMain();
                                     // The slab's touching area is hidden from the face's automatic
                                     // main subarea.
-                                    resultStatus = rrxWallFaceData.subtractHiddenSubarea(rrxArray2, rrxSurfaceSubareaData);
-                                    rrxArray2.deleteAll();
+                                    resultStatus = rrxWallFaceData.subtractHiddenSubarea(faceTouches, rrxSurfaceSubareaData);
+                                    faceTouches.deleteAll();
                                     // A face is removed when its main subarea falls below this
                                     // area threshold, the same threshold addFacesToWallSurface
                                     // uses when it drops faces.
                                     if (rrxSurfaceSubareaData != null && rrxSurfaceSubareaData.Area < 0.0538195520835486)
                                     {
-                                        rrxWallSurfaceData.FaceArray.removeAt(num2);
+                                        rrxWallSurfaceData.FaceArray.removeAt(faceIndex);
                                         rrxWallFaceData.Dispose();
                                         rrxWallFaceData = null;
                                     }
                                     // The result is set once any wall face touched the slab, even
                                     // if that face was removed afterwards.
-                                    result = true;
+                                    bTouchedWall = true;
                                 }
-                                rrxArray.deleteAll();
+                                elemTouches.deleteAll();
                             }
                         }
                     }
                     // A slab that touches no wall face becomes a surface of its own. This is only
                     // possible while the algorithm is running, because the reference is set only
                     // during runAlgorithmStandard.
-                    if (!result && mActiveAlgorithm != null)
+                    if (!bTouchedWall && mActiveAlgorithm != null)
                     {
                         resultStatus = mActiveAlgorithm.addWallSurface(element, roomQuantityData, roomCacheData, false, null, ref rrxWallFaceData);
                     }
@@ -1056,15 +1056,15 @@ namespace Jalranix.RrxDataManagers
                     string message = ex.Message;
                 }
             }
-            foreach (Element element3 in roomCacheData.FloorElements)
+            foreach (Element floor in roomCacheData.FloorElements)
             {
                 try
                 {
-                    if (element3 == null)
+                    if (floor == null)
                     {
                         continue;
                     }
-                    RrxCacheFloorCeilingData floorCeilingCacheData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(element3);
+                    RrxCacheFloorCeilingData floorCeilingCacheData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floor);
                     if (floorCeilingCacheData == null)
                     {
                         continue;
@@ -1074,18 +1074,18 @@ namespace Jalranix.RrxDataManagers
                         continue;
                     }
                     double max = floorCeilingCacheData.Body.BoundingBox.Max.Z;
-                    double min2 = roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z;
+                    double roomBottom = roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z;
                     // Floor elements whose top lies above the bottom of the room shell are added
                     // as wall surfaces. The active-algorithm reference is used here without the
                     // null check applied to slabs.
-                    if (max > min2)
+                    if (max > roomBottom)
                     {
-                        resultStatus = mActiveAlgorithm.addWallSurface(element3, roomQuantityData, roomCacheData, false, null, ref rrxWallFaceData);
+                        resultStatus = mActiveAlgorithm.addWallSurface(floor, roomQuantityData, roomCacheData, false, null, ref rrxWallFaceData);
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    string message2 = ex2.Message;
+                    string message = ex.Message;
                 }
             }
             return ResultStatus.kOk;
