@@ -1498,16 +1498,16 @@ namespace Jalranix.RrxDataManagers
         protected ResultStatus addSubarea(Element elem, RrxRoomCacheData roomCacheData, RrxWallFaceData wallSurfaceData)
         {
             RrxStandardData standardData = null;
-            RrxBody rrxBody = null;
-            RrxBody rrxBody4 = null;
-            RrxArray rrxArray = null;
+            RrxBody revealBody = null;
+            RrxBody faceBody = null;
+            RrxArray revealTouches = null;
             XYZ facing = null;
             bool bIsNiche = false;
-            bool Boolean_ = false;
-            RrxArray rrxArray2 = new RrxArray(false, false, -1);
+            bool bRelatedToRoom = false;
+            RrxArray openingTouches = new RrxArray(false, false, -1);
             FamilyInstance familyInstance = elem as FamilyInstance;
-            Room room = null;
-            Room room2 = null;
+            Room fromRoom = null;
+            Room toRoom = null;
 
             if (wallSurfaceData == null)
             {
@@ -1525,9 +1525,9 @@ namespace Jalranix.RrxDataManagers
             RrxCacheDoorData rrxCacheDoorData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(elem);
             if (familyInstance != null)
             {
-                room = familyInstance.FromRoom;
-                room2 = familyInstance.ToRoom;
-                Boolean_ = RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, true)
+                fromRoom = familyInstance.FromRoom;
+                toRoom = familyInstance.ToRoom;
+                bRelatedToRoom = RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, true)
                     || RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, false);
             }
             RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(wallSurfaceData.Element);
@@ -1540,11 +1540,11 @@ namespace Jalranix.RrxDataManagers
             // Without room information from the instance, an opening counts for this room if its
             // body touches the room shell, or if it does so after being stretched by 2 toward the
             // room.
-            if (room == null && room2 == null && rrxCacheDoorData != null && rrxCacheDoorData.OpeningBody != null)
+            if (fromRoom == null && toRoom == null && rrxCacheDoorData != null && rrxCacheDoorData.OpeningBody != null)
             {
                 if (roomCacheData.RoomClosedShell.bodyInterfere(rrxCacheDoorData.OpeningBody) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                 {
-                    Boolean_ = true;
+                    bRelatedToRoom = true;
                 }
                 else
                 {
@@ -1559,10 +1559,10 @@ namespace Jalranix.RrxDataManagers
                         {
                             CurveArray curveArray2 = curveArray;
                             RrxUtil.getOpeningBoundaryCurves(elem, wallCacheData.Element, null, ref curveArray2, ref facing);
-                            XYZ xyz = roomCacheData.RoomClosedShell.Centroid - rrxCacheDoorData.OpeningBody.Centroid;
+                            XYZ toRoomCentre = roomCacheData.RoomClosedShell.Centroid - rrxCacheDoorData.OpeningBody.Centroid;
                             // The facing of a plain opening is flipped to point from the opening
                             // toward the room centroid.
-                            if (xyz != null && facing.DotProduct(xyz) < 0.0)
+                            if (toRoomCentre != null && facing.DotProduct(toRoomCentre) < 0.0)
                             {
                                 facing = facing.Negate();
                             }
@@ -1570,25 +1570,25 @@ namespace Jalranix.RrxDataManagers
                     }
                     if (facing != null)
                     {
-                        using (RrxBody rrxBody2 = new RrxBody(rrxCacheDoorData.OpeningBody))
+                        using (RrxBody stretchedOpening = new RrxBody(rrxCacheDoorData.OpeningBody))
                         {
-                            if (rrxBody2.UseSolid)
+                            if (stretchedOpening.UseSolid)
                             {
                                 // The body is converted to the modeler representation before
                                 // stretching.
-                                rrxBody2.switchToAModelerBody();
+                                stretchedOpening.switchToAModelerBody();
                             }
-                            rrxBody2.stretch(facing, 2.0);
-                            if (roomCacheData.RoomClosedShell.bodyInterfere(rrxBody2) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
+                            stretchedOpening.stretch(facing, 2.0);
+                            if (roomCacheData.RoomClosedShell.bodyInterfere(stretchedOpening) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                             {
-                                Boolean_ = true;
+                                bRelatedToRoom = true;
                             }
                         }
                     }
                 }
             }
             // Elements not related to this room produce no subarea and still report success.
-            if (!Boolean_)
+            if (!bRelatedToRoom)
             {
                 return ResultStatus.kOk;
             }
@@ -1607,32 +1607,32 @@ namespace Jalranix.RrxDataManagers
             wallSurfaceSubareaData.formatName(wallSurfaceData.Subareas, -1);
             if (rrxCacheDoorData != null)
             {
-                rrxBody = rrxCacheDoorData.getInnerRevealBody(roomCacheData.Room, ref rrxArray, wallCacheData, true);
-                if (RrxGeometryUtils.isValidSolid(rrxBody) && !RrxUtil.isElementCurvedWall(wallSurfaceData.Element))
+                revealBody = rrxCacheDoorData.getInnerRevealBody(roomCacheData.Room, ref revealTouches, wallCacheData, true);
+                if (RrxGeometryUtils.isValidSolid(revealBody) && !RrxUtil.isElementCurvedWall(wallSurfaceData.Element))
                 {
                     // The reveal body is clipped to a slab around the face. The slab is 1.5 times
                     // the wall width, or 10 for hosts that are not walls. Curved walls are left
                     // unclipped.
-                    double num = 10.0;
+                    double slabWidth = 10.0;
                     Wall wall = wallSurfaceData.Element as Wall;
                     if (wall != null)
                     {
-                        num = wall.Width * 1.5;
+                        slabWidth = wall.Width * 1.5;
                     }
-                    using (RrxBody rrxBody3 = new RrxBody(rrxBody))
+                    using (RrxBody unclippedReveal = new RrxBody(revealBody))
                     {
-                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.kOk && RrxGeometryUtils.isValidSolid(rrxBody4))
+                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, slabWidth, ref faceBody) == ResultStatus.kOk && RrxGeometryUtils.isValidSolid(faceBody))
                         {
-                            rrxBody.boolOper2(rrxBody4, RrxBoolOperType.kBoolOperIntersect);
+                            revealBody.boolOper2(faceBody, RrxBoolOperType.kBoolOperIntersect);
                         }
                         // If clipping leaves no valid solid, the unclipped copy is restored.
-                        if (!RrxGeometryUtils.isValidSolid(rrxBody))
+                        if (!RrxGeometryUtils.isValidSolid(revealBody))
                         {
-                            if (rrxBody != null)
+                            if (revealBody != null)
                             {
-                                rrxBody.Dispose();
+                                revealBody.Dispose();
                             }
-                            rrxBody = new RrxBody(rrxBody3);
+                            revealBody = new RrxBody(unclippedReveal);
                         }
                     }
                 }
@@ -1642,42 +1642,42 @@ namespace Jalranix.RrxDataManagers
             // instead of with the stored touching profiles.
             if (RrxUtil.isElementCurvedWall(wallSurfaceData.Element))
             {
-                rrxCacheDoorData.OpeningBody.getTouchingProfiles(wallSurfaceData.GeoFace, rrxArray2, BodyTouchComputeMode.kDefault, true);
+                rrxCacheDoorData.OpeningBody.getTouchingProfiles(wallSurfaceData.GeoFace, openingTouches, BodyTouchComputeMode.kDefault, true);
             }
             else
             {
                 using (RrxTolerance tolerance = new RrxTolerance(0.01))
                 {
-                    RrxBodyTouchData.getTouchingProfiles(wallSurfaceData.TouchingProfile, rrxArray, rrxArray2);
+                    RrxBodyTouchData.getTouchingProfiles(wallSurfaceData.TouchingProfile, revealTouches, openingTouches);
                     // If no profile matched at the looser tolerance, the reveal body is rebuilt in
                     // its other mode and matched again at a much tighter tolerance.
-                    if (rrxArray2 == null || rrxArray2.size() == 0)
+                    if (openingTouches == null || openingTouches.size() == 0)
                     {
-                        if (rrxArray != null && rrxArray.size() > 0)
+                        if (revealTouches != null && revealTouches.size() > 0)
                         {
-                            rrxArray.deleteAll();
-                            using (RrxTolerance tolerance2 = new RrxTolerance(1e-06))
+                            revealTouches.deleteAll();
+                            using (RrxTolerance tightTolerance = new RrxTolerance(1e-06))
                             {
-                                rrxCacheDoorData.getInnerRevealBody(roomCacheData.Room, ref rrxArray, wallCacheData, false);
-                                RrxBodyTouchData.getTouchingProfiles(wallSurfaceData.TouchingProfile, rrxArray, rrxArray2);
+                                rrxCacheDoorData.getInnerRevealBody(roomCacheData.Room, ref revealTouches, wallCacheData, false);
+                                RrxBodyTouchData.getTouchingProfiles(wallSurfaceData.TouchingProfile, revealTouches, openingTouches);
                             }
                         }
                     }
-                    if (rrxArray != null)
+                    if (revealTouches != null)
                     {
-                        rrxArray.deleteAll();
+                        revealTouches.deleteAll();
                     }
                 }
             }
-            if (rrxArray2 != null && rrxArray2.size() != 0)
+            if (openingTouches != null && openingTouches.size() != 0)
             {
                 bool bContinue = false;
-                double num2 = 0.0;
+                double area = 0.0;
                 using (RrxCurveVectorBox rrxCurveVectorBox = new RrxCurveVectorBox())
                 {
                     rrxCurveVectorBox.init(wallSurfaceData.Element);
-                    RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref num2, rrxCurveVectorBox, ref rrxArray2, null, ref bContinue);
-                    wallSurfaceSubareaData.Area = num2;
+                    RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref area, rrxCurveVectorBox, ref openingTouches, null, ref bContinue);
+                    wallSurfaceSubareaData.Area = area;
                     wallSurfaceSubareaData.AreaWoReduction = wallSurfaceSubareaData.Area;
                     wallSurfaceSubareaData.Height = RrxRoomQuantityCalculationManager.instance().getHeight(elem);
                     wallSurfaceSubareaData.HeightWoReduction = wallSurfaceSubareaData.Height;
@@ -1690,18 +1690,18 @@ namespace Jalranix.RrxDataManagers
                     }
                     // Inner reveals are measured only for real openings that have a valid reveal
                     // body. Niches are excluded.
-                    if (RrxGeometryUtils.isValidSolid(rrxBody) && !bIsNiche)
+                    if (RrxGeometryUtils.isValidSolid(revealBody) && !bIsNiche)
                     {
-                        double num3 = 0.0;
+                        double innerReveals = 0.0;
                         if (wallCacheData != null)
                         {
-                            RrxArray rrxArray3 = null;
+                            RrxArray revealProfiles = null;
                             bool bIntersectCurve = false;
-                            RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody, BodyTouchComputeMode.kIgnoreHorizontal, ref num3, null, ref rrxArray3, null, ref bIntersectCurve);
-                            wallSurfaceSubareaData.InnerReveals = num3;
+                            RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, revealBody, BodyTouchComputeMode.kIgnoreHorizontal, ref innerReveals, null, ref revealProfiles, null, ref bIntersectCurve);
+                            wallSurfaceSubareaData.InnerReveals = innerReveals;
                         }
                     }
-                    wallSurfaceSubareaData.TouchingProfile = rrxArray2;
+                    wallSurfaceSubareaData.TouchingProfile = openingTouches;
                     wallSurfaceSubareaData.ID = ownerRoomQuantityData.NextSurfaceID;
                     if (!bIsNiche)
                     {
@@ -1723,7 +1723,7 @@ namespace Jalranix.RrxDataManagers
                         }
                         wallCacheData.Niches.add(elem);
                         wallSurfaceData.subtractHiddenSubarea(wallSurfaceSubareaData.TouchingProfile, subAreaAutomaticMain);
-                        return rrxCacheDoorData.NicheData.addHiddenSubarea(num2, wallSurfaceData);
+                        return rrxCacheDoorData.NicheData.addHiddenSubarea(area, wallSurfaceData);
                     }
                     else
                     {
