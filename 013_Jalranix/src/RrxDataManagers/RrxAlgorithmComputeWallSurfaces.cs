@@ -143,9 +143,9 @@ namespace Jalranix.RrxDataManagers
             // each room.
             mRoomToWallCountMap.removeAll();
             int nWalls = 0;
-            foreach (Element element2 in calculationStyle.Selection.RoomSelection)
+            foreach (Element element in calculationStyle.Selection.RoomSelection)
             {
-                Room room = element2 as Room;
+                Room room = element as Room;
                 if (room == null)
                 {
                     continue;
@@ -168,81 +168,81 @@ namespace Jalranix.RrxDataManagers
             // The static reference lets the static computeSlabInsideRoomSubareas reach
             // addWallSurface. It is cleared again after the room loop.
             RrxAlgorithmComputeWallSurfaces.mActiveAlgorithm = this;
-            foreach (Element element3 in calculationStyle.Selection.RoomSelection)
+            foreach (Element element in calculationStyle.Selection.RoomSelection)
             {
                 // This step is taken before the null and type checks, so every selected room
                 // consumes one step.
                 this.makeStep2();
-                Room room2 = element3 as Room;
-                if (room2 == null)
+                Room room = element as Room;
+                if (room == null)
                 {
                     continue;
                 }
-                using (RrxLogWriter rrxLogWriter = new RrxLogWriter("RBI Compute walls for room" + " ElementId = " + room2.Id.IntegerValue.ToString()))
+                using (RrxLogWriter rrxLogWriter = new RrxLogWriter("RBI Compute walls for room" + " ElementId = " + room.Id.IntegerValue.ToString()))
                 {
-                    RrxRoomCacheData roomCacheData2 = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room2, false);
-                    if (roomCacheData2 != null)
+                    RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+                    if (roomCacheData != null)
                     {
-                        if (RrxMaterialsManager.instance().getMaterialStyleFromRoom(room2) != null)
+                        if (RrxMaterialsManager.instance().getMaterialStyleFromRoom(room) != null)
                         {
-                            RrxRoomQuantityData roomQuantityData = calculationStyle.getRoomQuantityData(room2, true);
+                            RrxRoomQuantityData roomQuantityData = calculationStyle.getRoomQuantityData(room, true);
                             if (roomQuantityData != null)
                             {
                                 // Wall surfaces from an earlier run are cleared before
                                 // recomputation, and even when the room is not ON.
                                 roomQuantityData.WallSurfaces.removeAll();
-                                if (RrxRoomManagerBase.instanceBase().getRoomState(room2) == RoomState.kValid)
+                                if (RrxRoomManagerBase.instanceBase().getRoomState(room) == RoomState.kValid)
                                 {
-                                    this.makeStep(room2.Id.IntegerValue);
-                                    int structuralElementsNumber = roomCacheData2.WallElements.Size;
+                                    this.makeStep(room.Id.IntegerValue);
+                                    int structuralElementsNumber = roomCacheData.WallElements.Size;
                                     if (this.mbComputeDataForFloorSurface)
                                     {
                                         for (int l = 0; l < structuralElementsNumber; l++)
                                         {
-                                            Element element4 = roomCacheData2.WallElements.getElementAt(l);
-                                            this.makeStep2ForRoom(room2.Id.IntegerValue);
-                                            if (element4 == null)
+                                            Element wall = roomCacheData.WallElements.getElementAt(l);
+                                            this.makeStep2ForRoom(room.Id.IntegerValue);
+                                            if (wall == null)
                                             {
                                                 continue;
                                             }
-                                            RrxCacheWallData roomCacheData3 = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element4);
-                                            if (roomCacheData3 != null)
+                                            RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(wall);
+                                            if (wallCacheData != null)
                                             {
-                                                resultStatus = this.findOpeningsForElements(roomCacheData3);
+                                                resultStatus = this.findOpeningsForElements(wallCacheData);
                                             }
                                         }
-                                        this.makeStep(room2.Id.IntegerValue);
+                                        this.makeStep(room.Id.IntegerValue);
                                     }
                                     if (this.mbComputeWallSurfaces)
                                     {
                                         // The net shell must be computed before interior volumes
                                         // are removed from it, and both must happen before the
                                         // surfaces that depend on them are added.
-                                        resultStatus = RrxRoomQuantityCalculationManager.instance().computeFullRoomClosedShellNet(room2, roomCacheData2);
-                                        resultStatus = this.detectAndEliminateInteriorRoomVolumes(room2, roomCacheData2);
-                                        resultStatus = this.addWallSurfaces(room2, roomQuantityData, roomCacheData2, roomCacheData2.WallElements);
+                                        resultStatus = RrxRoomQuantityCalculationManager.instance().computeFullRoomClosedShellNet(room, roomCacheData);
+                                        resultStatus = this.detectAndEliminateInteriorRoomVolumes(room, roomCacheData);
+                                        resultStatus = this.addWallSurfaces(room, roomQuantityData, roomCacheData, roomCacheData.WallElements);
                                         // Wall elements are handled before FWall elements, so
                                         // surfaces from the first list are already in
                                         // WallSurfaces.
-                                        resultStatus = this.addWallSurfaces(room2, roomQuantityData, roomCacheData2, roomCacheData2.FWallElements);
+                                        resultStatus = this.addWallSurfaces(room, roomQuantityData, roomCacheData, roomCacheData.FWallElements);
                                         this.makeStep2();
-                                        resultStatus = this.computeStructuralSubareas(roomCacheData2, roomQuantityData, roomCacheData2.ColumnElements);
-                                        this.makeStep(room2.Id.IntegerValue);
+                                        resultStatus = this.computeStructuralSubareas(roomCacheData, roomQuantityData, roomCacheData.ColumnElements);
+                                        this.makeStep(room.Id.IntegerValue);
                                         // Beam and brace subareas are only computed when ceiling
                                         // data is requested.
                                         if (this.mbComputeDataForCeilingSurface)
                                         {
                                             this.makeStep2();
-                                            resultStatus = this.computeStructuralSubareas(roomCacheData2, roomQuantityData, roomCacheData2.BeamBraceElements);
-                                            this.makeStep(room2.Id.IntegerValue);
+                                            resultStatus = this.computeStructuralSubareas(roomCacheData, roomQuantityData, roomCacheData.BeamBraceElements);
+                                            this.makeStep(room.Id.IntegerValue);
                                         }
                                         this.makeStep2();
-                                        resultStatus = this.computeTWallSubareas(roomCacheData2, roomQuantityData);
-                                        this.makeStep(room2.Id.IntegerValue);
+                                        resultStatus = this.computeTWallSubareas(roomCacheData, roomQuantityData);
+                                        this.makeStep(room.Id.IntegerValue);
                                         this.makeStep2();
-                                        resultStatus = RrxAlgorithmComputeWallSurfaces.computeSlabInsideRoomSubareas(room2);
+                                        resultStatus = RrxAlgorithmComputeWallSurfaces.computeSlabInsideRoomSubareas(room);
                                         this.makeStep2();
-                                        resultStatus = this.computeNicheSubareas(roomCacheData2);
+                                        resultStatus = this.computeNicheSubareas(roomCacheData);
                                         this.makeStep2();
                                         // Areas are updated only after all subareas (structural,
                                         // T-wall, slab, niche) have been attached.
