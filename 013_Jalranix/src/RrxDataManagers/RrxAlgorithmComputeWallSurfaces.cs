@@ -1166,8 +1166,8 @@ namespace Jalranix.RrxDataManagers
 
         public static ResultStatus findIntersectingBodies(RrxBody elemBody, RrxArray openingBodies, ref RrxBody openingBody)
         {
-            int num = -1;
-            double num2 = 0.0;
+            int bestIndex = -1;
+            double bestVolume = 0.0;
             if (elemBody == null)
             {
                 return ResultStatus.kNullReference;
@@ -1176,42 +1176,42 @@ namespace Jalranix.RrxDataManagers
             {
                 return ResultStatus.kNullReference;
             }
-            int num3 = openingBodies.size();
+            int count = openingBodies.size();
             // Every opening body is tested. The one whose intersection with the element has the
             // largest volume wins.
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < count; i++)
             {
-                RrxBody rrxBody = openingBodies.getAt(i) as RrxBody;
+                RrxBody candidate = openingBodies.getAt(i) as RrxBody;
                 // The ref argument is overwritten on every pass. On S_False it holds whatever
                 // entry was examined last, so callers rely on it only after S_True.
-                openingBody = rrxBody;
-                if (rrxBody == null)
+                openingBody = candidate;
+                if (candidate == null)
                 {
                     continue;
                 }
-                RrxBodyInterferenceType rrxBodyInterferenceType = elemBody.bodyInterfere(rrxBody);
+                RrxBodyInterferenceType rrxBodyInterferenceType = elemBody.bodyInterfere(candidate);
                 if (rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesInterfere || rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesTouch)
                 {
                     // The first interfering index is recorded even if the boolean intersection
                     // fails. So any interference yields S_True, even when no volume could be
                     // measured.
-                    num = ((num >= 0) ? num : i);
-                    RrxBody rrxBody2 = openingBody.boolOper(elemBody, RrxBoolOperType.kBoolOperIntersect);
-                    if (rrxBody2 != null)
+                    bestIndex = ((bestIndex >= 0) ? bestIndex : i);
+                    RrxBody intersection = openingBody.boolOper(elemBody, RrxBoolOperType.kBoolOperIntersect);
+                    if (intersection != null)
                     {
-                        if (RrxUtilDb.isBigger(rrxBody2.Volume, num2))
+                        if (RrxUtilDb.isBigger(intersection.Volume, bestVolume))
                         {
-                            num = i;
-                            num2 = rrxBody2.Volume;
+                            bestIndex = i;
+                            bestVolume = intersection.Volume;
                         }
-                        rrxBody2.Dispose();
+                        intersection.Dispose();
                     }
                 }
             }
 
-            if (num >= 0)
+            if (bestIndex >= 0)
             {
-                openingBody = openingBodies.getAt(num) as RrxBody;
+                openingBody = openingBodies.getAt(bestIndex) as RrxBody;
                 return ResultStatus.kFound;
             }
             return ResultStatus.kNotFound;
@@ -1219,14 +1219,14 @@ namespace Jalranix.RrxDataManagers
 
         public static bool isFamilyInstanceRelatedToRoom(FamilyInstance familyInstance, Room room, bool asFromRoom)
         {
-            XYZ xyz = null;
-            XYZ xyz2 = null;
+            XYZ probe = null;
+            XYZ placement = null;
             LocationPoint locationPoint = null;
             RrxRoomCacheData roomCacheData = null;
             BoundingBoxXYZ boundingBoxXYZ = null;
             Line line = null;
-            Line line2 = null;
-            Line line3 = null;
+            Line backLine = null;
+            Line frontLine = null;
             Element elementHost = null;
 
             if (familyInstance == null)
@@ -1260,42 +1260,42 @@ namespace Jalranix.RrxDataManagers
                     // The probe point lies 4 units from the placement point along the facing
                     // direction. It goes against facing when the test is from the room side, and
                     // with it otherwise.
-                    xyz = locationPoint.Point - familyInstance.FacingOrientation * 4.0;
+                    probe = locationPoint.Point - familyInstance.FacingOrientation * 4.0;
                 }
                 else
                 {
-                    xyz = locationPoint.Point + familyInstance.FacingOrientation * 4.0;
+                    probe = locationPoint.Point + familyInstance.FacingOrientation * 4.0;
                 }
-                xyz2 = locationPoint.Point;
+                placement = locationPoint.Point;
             }
             else
             {
                 boundingBoxXYZ = familyInstance.get_BoundingBox(null);
                 if (boundingBoxXYZ != null)
                 {
-                    XYZ xyz3 = (boundingBoxXYZ.Max + boundingBoxXYZ.Min) / 2.0;
-                    xyz = new XYZ(xyz3.X, xyz3.Y, boundingBoxXYZ.Min.Z);
-                    xyz2 = xyz;
+                    XYZ boxCentre = (boundingBoxXYZ.Max + boundingBoxXYZ.Min) / 2.0;
+                    probe = new XYZ(boxCentre.X, boxCentre.Y, boundingBoxXYZ.Min.Z);
+                    placement = probe;
                     if (asFromRoom)
                     {
-                        xyz = xyz - familyInstance.FacingOrientation * 4.0;
+                        probe = probe - familyInstance.FacingOrientation * 4.0;
                     }
                     else
                     {
-                        xyz = xyz + familyInstance.FacingOrientation * 4.0;
+                        probe = probe + familyInstance.FacingOrientation * 4.0;
                     }
                 }
             }
-            if (xyz != null)
+            if (probe != null)
             {
-                if (roomCacheData.RoomExtrusion.contains(xyz))
+                if (roomCacheData.RoomExtrusion.contains(probe))
                 {
                     return true;
                 }
-                if (xyz2 != null)
+                if (placement != null)
                 {
                     line = null;
-                    RrxGeometryUtils.createNewLine(xyz, xyz2, ref line);
+                    RrxGeometryUtils.createNewLine(probe, placement, ref line);
                     // If the probe point is outside the room, the segment back to the placement
                     // point may still cross it.
                     if (roomCacheData.RoomExtrusion.segmentIntersectsBody(line))
@@ -1308,25 +1308,25 @@ namespace Jalranix.RrxDataManagers
             // side of the host by twice the wall width.
             if (locationPoint != null && RrxUtil.isWindow(familyInstance))
             {
-                double num2 = RrxRoomQuantityCalculationManager.instance().getLength(familyInstance);
+                double windowLength = RrxRoomQuantityCalculationManager.instance().getLength(familyInstance);
                 RrxCacheManager.instance().getElementHost(familyInstance, ref elementHost);
-                double num = 0.0;
+                double wallWidth = 0.0;
                 Wall wall = elementHost as Wall;
                 if (wall != null)
                 {
-                    num = wall.Width;
+                    wallWidth = wall.Width;
                 }
                 // For a length of 1.2 and a wall width of 0.3, the lines run 0.6 each way along
                 // hand and lie 0.6 off the centre on either side.
-                double num3 = num2 * 0.5;
-                XYZ xyz6 = locationPoint.Point + num3 * familyInstance.HandOrientation;
-                XYZ xyz8 = locationPoint.Point - num3 * familyInstance.HandOrientation;
-                XYZ xyz10 = num * 2.0 * familyInstance.FacingOrientation;
-                line2 = null;
-                line3 = null;
-                RrxGeometryUtils.createNewLine(xyz6 - xyz10, xyz8 - xyz10, ref line2);
-                RrxGeometryUtils.createNewLine(xyz6 + xyz10, xyz8 + xyz10, ref line3);
-                if (roomCacheData.RoomExtrusion.segmentIntersectsBody(line2) || roomCacheData.RoomExtrusion.segmentIntersectsBody(line3))
+                double halfLength = windowLength * 0.5;
+                XYZ plusHand = locationPoint.Point + halfLength * familyInstance.HandOrientation;
+                XYZ minusHand = locationPoint.Point - halfLength * familyInstance.HandOrientation;
+                XYZ sideOffset = wallWidth * 2.0 * familyInstance.FacingOrientation;
+                backLine = null;
+                frontLine = null;
+                RrxGeometryUtils.createNewLine(plusHand - sideOffset, minusHand - sideOffset, ref backLine);
+                RrxGeometryUtils.createNewLine(plusHand + sideOffset, minusHand + sideOffset, ref frontLine);
+                if (roomCacheData.RoomExtrusion.segmentIntersectsBody(backLine) || roomCacheData.RoomExtrusion.segmentIntersectsBody(frontLine))
                 {
                     return true;
                 }
