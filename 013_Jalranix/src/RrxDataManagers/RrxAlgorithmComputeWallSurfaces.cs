@@ -2384,12 +2384,12 @@ namespace Jalranix.RrxDataManagers
         {
             ResultStatus resultStatus = ResultStatus.kOk;
             RrxBodyTouchData rrxBodyTouchData = null;
-            XYZ xyz = null;
+            XYZ boxAxis = null;
 
             using (RrxCurveVectorBox rrxCurveVectorBox = new RrxCurveVectorBox())
             {
                 bool bSurfaceAreaIntersectElemCurve = false;
-                double num3 = 0.0;
+                double area = 0.0;
                 RrxRoomQuantityCalculationStyle rrxRoomQuantityCalculationStyle = null;
 
                 if (elem == null)
@@ -2417,23 +2417,23 @@ namespace Jalranix.RrxDataManagers
                 // length is taken per room from the cache, or from the curve itself.
                 if (RrxUtil.isRoomBoundary(elem))
                 {
-                    double num2 = 0.0;
+                    double length = 0.0;
                     RrxCacheWallBaseData rrxCacheWallBaseData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(elem) as RrxCacheWallBaseData;
                     if (rrxCacheWallBaseData != null)
                     {
-                        num2 = rrxCacheWallBaseData[roomCacheData.Room];
+                        length = rrxCacheWallBaseData[roomCacheData.Room];
                     }
                     else
                     {
                         ModelCurve modelCurve = elem as ModelCurve;
                         if (modelCurve != null)
                         {
-                            num2 = modelCurve.GeometryCurve.Length;
+                            length = modelCurve.GeometryCurve.Length;
                         }
                     }
                     RrxWallFaceData result = null;
                     roomQuantityData.WallSurfaces.add(wallSurfaceData);
-                    resultStatus = roomQuantityData.addWallSurface(elem, null, SurfaceType.kSurfaceAreaAutomaticRoomSeparation, 0.0, num2, 0.0, null, null, true, true, ref result);
+                    resultStatus = roomQuantityData.addWallSurface(elem, null, SurfaceType.kSurfaceAreaAutomaticRoomSeparation, 0.0, length, 0.0, null, null, true, true, ref result);
                     // The parent's quantity ids also receive the first id of the new entry,
                     // without duplicates.
                     if (result != null && result.QuantityIds.Count > 0 && result.ParentData != null && !result.ParentData.QuantityIds.Contains(result.QuantityIds[0]))
@@ -2453,7 +2453,7 @@ namespace Jalranix.RrxDataManagers
                     {
                         continue;
                     }
-                    bool flag = false;
+                    bool bBoxSet = false;
                     if (familyInstance != null)
                     {
                         if ((rrxBodyTouchData = (rrxFaceBodyTouchData.BodyTouchDataArray.getAt(0) as RrxBodyTouchData)) == null)
@@ -2469,17 +2469,17 @@ namespace Jalranix.RrxDataManagers
                                 // its cross product with the face normal. If that product is zero,
                                 // the plane normal is used instead, and if that is also zero, the
                                 // vertical.
-                                xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(planarFace.FaceNormal);
-                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.kEquals && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
+                                boxAxis = rrxBodyTouchData.PlaneDirection.CrossProduct(planarFace.FaceNormal);
+                                if (RrxUtil.compare(boxAxis, XYZ.Zero) == CompareStatus.kEquals && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
                                 {
-                                    xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(rrxBodyTouchData.Plane.Normal);
+                                    boxAxis = rrxBodyTouchData.PlaneDirection.CrossProduct(rrxBodyTouchData.Plane.Normal);
                                 }
-                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.kEquals)
+                                if (RrxUtil.compare(boxAxis, XYZ.Zero) == CompareStatus.kEquals)
                                 {
-                                    xyz = XYZ.BasisZ;
+                                    boxAxis = XYZ.BasisZ;
                                 }
-                                rrxCurveVectorBox.init(rrxBodyTouchData.PlanePoint, rrxBodyTouchData.PlaneDirection, xyz);
-                                flag = true;
+                                rrxCurveVectorBox.init(rrxBodyTouchData.PlanePoint, rrxBodyTouchData.PlaneDirection, boxAxis);
+                                bBoxSet = true;
                             }
                             catch (Exception)
                             {
@@ -2487,7 +2487,7 @@ namespace Jalranix.RrxDataManagers
                         }
                     }
 
-                    if (!flag && (RrxUtil.isFloor(elem) || RrxUtil.isCeiling(elem) || RrxUtil.isRoof(elem)))
+                    if (!bBoxSet && (RrxUtil.isFloor(elem) || RrxUtil.isCeiling(elem) || RrxUtil.isRoof(elem)))
                     {
                         if (rrxBodyTouchData == null)
                         {
@@ -2499,12 +2499,12 @@ namespace Jalranix.RrxDataManagers
                         if (rrxBodyTouchData != null)
                         {
                             rrxCurveVectorBox.init(rrxBodyTouchData.PlanePoint, rrxBodyTouchData.PlaneDirection, XYZ.BasisZ);
-                            flag = true;
+                            bBoxSet = true;
                         }
                     }
                     // Straight walls measure along the location line. Anything not covered by the
                     // cases above falls back to the element's own box.
-                    if (!flag && RrxUtil.isWall(elem))
+                    if (!bBoxSet && RrxUtil.isWall(elem))
                     {
                         LocationCurve locationCurve = elem.Location as LocationCurve;
                         Curve curve = null;
@@ -2515,20 +2515,20 @@ namespace Jalranix.RrxDataManagers
                         if (curve != null && curve.GetType() == typeof(Line))
                         {
                             rrxCurveVectorBox.init(curve.GetEndPoint(0), curve.GetEndPoint(1) - curve.GetEndPoint(0), XYZ.BasisZ);
-                            flag = true;
+                            bBoxSet = true;
                         }
                     }
-                    if (!flag)
+                    if (!bBoxSet)
                     {
                         rrxCurveVectorBox.init(elem);
                     }
 
                     RrxArray bodyTouchDataArray = rrxFaceBodyTouchData.BodyTouchDataArray;
-                    resultStatus = RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref num3, rrxCurveVectorBox, ref bodyTouchDataArray, null, ref bSurfaceAreaIntersectElemCurve);
+                    resultStatus = RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref area, rrxCurveVectorBox, ref bodyTouchDataArray, null, ref bSurfaceAreaIntersectElemCurve);
                     // Faces below the area threshold are dropped and disposed, except on room
                     // boundaries. Decrementing i and count keeps the loop on the entry that shifts
                     // into this slot.
-                    if (num3 < 0.0538195520835486 && !RrxUtil.isRoomBoundary(elem))
+                    if (area < 0.0538195520835486 && !RrxUtil.isRoomBoundary(elem))
                     {
                         touchingProfileList.removeAt(i);
                         rrxFaceBodyTouchData.Dispose();
@@ -2540,23 +2540,23 @@ namespace Jalranix.RrxDataManagers
                     wallFaceData = new RrxWallFaceData();
                     wallFaceData.Elements.add(elem);
                     wallFaceData.Type = SurfaceType.kSurfaceAreaAutomatic;
-                    wallFaceData.Area = num3;
-                    wallFaceData.AreaWoReduction = num3;
+                    wallFaceData.Area = area;
+                    wallFaceData.AreaWoReduction = area;
                     // The face height is the vertical extent of the measuring box.
                     wallFaceData.Height = rrxCurveVectorBox.RangeZ.Distance;
                     wallFaceData.HeightWoReduction = wallFaceData.Height;
                     wallFaceData.ID = roomQuantityData.NextSurfaceID;
                     wallFaceData.ParentData = wallSurfaceData;
-                    Face result2;
+                    Face geoFace;
                     if (rrxFaceBodyTouchData.SplitFace != null)
                     {
-                        result2 = rrxFaceBodyTouchData.SplitFace;
+                        geoFace = rrxFaceBodyTouchData.SplitFace;
                     }
                     else
                     {
-                        result2 = rrxFaceBodyTouchData.Face;
+                        geoFace = rrxFaceBodyTouchData.Face;
                     }
-                    wallFaceData.GeoFace = result2;
+                    wallFaceData.GeoFace = geoFace;
                     bool materialsAdapted = false;
                     // When a hidden-subarea context is active and the style requests adapted
                     // materials, the materials are copied from that face instead of read from the
@@ -2575,30 +2575,30 @@ namespace Jalranix.RrxDataManagers
                     }
                     if (!materialsAdapted)
                     {
-                        Face result3;
+                        Face materialFace;
                         if (rrxFaceBodyTouchData.SplitFace != null)
                         {
-                            result3 = rrxFaceBodyTouchData.SplitFace;
+                            materialFace = rrxFaceBodyTouchData.SplitFace;
                         }
                         else
                         {
-                            result3 = rrxFaceBodyTouchData.Face;
+                            materialFace = rrxFaceBodyTouchData.Face;
                         }
-                        wallFaceData.setMaterials(result3, rrxFaceBodyTouchData.OwnerElementId);
+                        wallFaceData.setMaterials(materialFace, rrxFaceBodyTouchData.OwnerElementId);
                     }
                     // Faces are numbered from one in the order they are added to the surface.
                     wallFaceData.Description = string.Format("{0} {1}{2}", RrxUiCmnStringResources.instance().getElementNameByCategory(elem), RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_Face), wallSurfaceData.FaceArray.size() + 1);
-                    RrxArray bodyTouchDataArray2 = rrxFaceBodyTouchData.BodyTouchDataArray;
-                    wallFaceData.TouchingProfile = bodyTouchDataArray2;
+                    RrxArray faceTouchData = rrxFaceBodyTouchData.BodyTouchDataArray;
+                    wallFaceData.TouchingProfile = faceTouchData;
                     // The main subarea is always created. Opening subareas are created only when
                     // bHasSubAreas is set.
                     this.computeSubareas(roomCacheData, wallFaceData, !bHasSubAreas, rrxCurveVectorBox);
-                    if (bodyTouchDataArray2 != null)
+                    if (faceTouchData != null)
                     {
                         RrxWallSurfaceSubareaData rrxWallSurfaceSubareaData = wallFaceData.getSubAreaAutomaticMain() as RrxWallSurfaceSubareaData;
                         if (rrxWallSurfaceSubareaData != null)
                         {
-                            rrxWallSurfaceSubareaData.TouchingProfile = bodyTouchDataArray2;
+                            rrxWallSurfaceSubareaData.TouchingProfile = faceTouchData;
                         }
                     }
                     if (bHasSubAreas)
