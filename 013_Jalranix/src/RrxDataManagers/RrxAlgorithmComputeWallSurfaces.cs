@@ -2627,9 +2627,9 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus getRoomBody(Element elem, RrxCacheWallData cacheWallData, RrxGeRoomProfile roomProfile, RrxRoomCacheData roomCacheData, RrxObjectInstance objectInstance, WallKind wallKind, ref bool bIsWallOnOuterContour, ref BodyTouchComputeMode bodyTouchComputeMode, ref RrxBody roomBody)
         {
-            RrxBody rrxBody = null;
-            int num = 0;
-            RrxBody rrxBody2;
+            RrxBody shellMinusWall = null;
+            int index = 0;
+            RrxBody shell;
 
             if (elem == null)
             {
@@ -2647,29 +2647,29 @@ namespace Jalranix.RrxDataManagers
             {
                 return ResultStatus.kNullReference;
             }
-            if (roomCacheData.WallOnOuterContourIds.find(elem, ref num))
+            if (roomCacheData.WallOnOuterContourIds.find(elem, ref index))
             {
                 bIsWallOnOuterContour = true;
             }
             // Walls listed for the net shell skip every other choice.
-            if (roomCacheData.WallIdsToComputeWithFullRoomClosedShellNet.find(elem, ref num))
+            if (roomCacheData.WallIdsToComputeWithFullRoomClosedShellNet.find(elem, ref index))
             {
                 roomBody = roomCacheData.FullRoomClosedShellNet;
                 return ResultStatus.kOk;
             }
             if (roomCacheData.SpatialGeometry.UseRoomClosedShell)
             {
-                rrxBody2 = (roomBody = roomCacheData.SpatialGeometry.RoomClosedShell);
-                if (rrxBody2 != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
+                shell = (roomBody = roomCacheData.SpatialGeometry.RoomClosedShell);
+                if (shell != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                 {
-                    rrxBody = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.kBoolOperSubtract);
+                    shellMinusWall = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.kBoolOperSubtract);
                     // The room shell minus the wall is used only when it is a valid solid with
                     // positive volume. It is then handed to objectInstance, which presumably owns
                     // its disposal.
-                    if (RrxGeometryUtils.isValidSolid(rrxBody) && rrxBody.Volume > 0.0)
+                    if (RrxGeometryUtils.isValidSolid(shellMinusWall) && shellMinusWall.Volume > 0.0)
                     {
-                        roomBody = rrxBody;
-                        objectInstance.Instance = rrxBody;
+                        roomBody = shellMinusWall;
+                        objectInstance.Instance = shellMinusWall;
                         // A wall reaching higher than the reduced room body switches the touch
                         // computation to fixed mode.
                         if (cacheWallData.BodyWithoutSubtractions.BoundingBox.RangeZ.Max > roomBody.BoundingBox.RangeZ.Max)
@@ -2679,9 +2679,9 @@ namespace Jalranix.RrxDataManagers
                     }
                     else
                     {
-                        if (rrxBody != null)
+                        if (shellMinusWall != null)
                         {
-                            rrxBody.Dispose();
+                            shellMinusWall.Dispose();
                         }
                     }
                 }
@@ -2693,18 +2693,18 @@ namespace Jalranix.RrxDataManagers
                 {
                     if (roomCacheData.FullRoomClosedShell.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                     {
-                        using (RrxBody rrxBody3 = new RrxBody(cacheWallData.BodyWithoutSubtractions))
+                        using (RrxBody stretchedWall = new RrxBody(cacheWallData.BodyWithoutSubtractions))
                         {
                             // For basic walls, the wall is stretched by 1.1 both up and down
                             // before it is subtracted, so the cut goes through the full height of
                             // the shell.
-                            rrxBody3.stretch(XYZ.BasisZ, 1.1);
-                            rrxBody3.stretch(-XYZ.BasisZ, 1.1);
-                            rrxBody = roomCacheData.FullRoomClosedShell.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
-                            roomBody = rrxBody;
+                            stretchedWall.stretch(XYZ.BasisZ, 1.1);
+                            stretchedWall.stretch(-XYZ.BasisZ, 1.1);
+                            shellMinusWall = roomCacheData.FullRoomClosedShell.boolOper(stretchedWall, RrxBoolOperType.kBoolOperSubtract);
+                            roomBody = shellMinusWall;
                             // The subtraction is kept only when it did not grow the shell.
                             // Otherwise the full shell is used.
-                            if (rrxBody != null && roomCacheData.FullRoomClosedShell.Volume >= roomBody.Volume)
+                            if (shellMinusWall != null && roomCacheData.FullRoomClosedShell.Volume >= roomBody.Volume)
                             {
                                 objectInstance.Instance = roomBody;
                             }
@@ -2723,7 +2723,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     // Walls that are not basic use the full shell only when they are listed as S
                     // walls, and the room shell otherwise.
-                    if (roomCacheData.SWallElements.find(elem, ref num))
+                    if (roomCacheData.SWallElements.find(elem, ref index))
                     {
                         roomBody = roomCacheData.FullRoomClosedShell;
                     }
@@ -2759,7 +2759,7 @@ namespace Jalranix.RrxDataManagers
             {
                 for (int num = interiorProfile.RingCount - 1; num >= 0; num--)
                 {
-                    using (RrxBody rrxBody = new RrxBody())
+                    using (RrxBody interiorVolume = new RrxBody())
                     {
                         RrxGeRing ringAt = interiorProfile[num];
                         if (ringAt == null)
@@ -2769,24 +2769,24 @@ namespace Jalranix.RrxDataManagers
                         // Each uncovered ring is extruded over the room height from the level
                         // elevation and then subtracted. The result replaces the net shell only
                         // when it stays valid.
-                        rrxBody.extrude(ringAt, XYZ.BasisZ * roomCacheData.RoomHeight, room.Level.Elevation);
-                        RrxBody rrxBody2 = roomCacheData.FullRoomClosedShellNet.boolOper(rrxBody, RrxBoolOperType.kBoolOperSubtract);
-                        if (rrxBody2 == null)
+                        interiorVolume.extrude(ringAt, XYZ.BasisZ * roomCacheData.RoomHeight, room.Level.Elevation);
+                        RrxBody reducedShell = roomCacheData.FullRoomClosedShellNet.boolOper(interiorVolume, RrxBoolOperType.kBoolOperSubtract);
+                        if (reducedShell == null)
                         {
                             continue;
                         }
-                        if (rrxBody2.isValid(1))
+                        if (reducedShell.isValid(1))
                         {
                             if (roomCacheData.FullRoomClosedShellNet != null)
                             {
                                 roomCacheData.FullRoomClosedShellNet.Dispose();
                                 roomCacheData.FullRoomClosedShellNet = null;
                             }
-                            roomCacheData.FullRoomClosedShellNet = rrxBody2;
+                            roomCacheData.FullRoomClosedShellNet = reducedShell;
                         }
                         else
                         {
-                            rrxBody2.Dispose();
+                            reducedShell.Dispose();
                         }
                     }
                 }
@@ -2806,19 +2806,19 @@ namespace Jalranix.RrxDataManagers
                 {
                     for (int i = 0; i < array.size(); i++)
                     {
-                        RrxBody rrxBody3 = array.getAt(i) as RrxBody;
-                        if (rrxBody3 == null)
+                        RrxBody piece = array.getAt(i) as RrxBody;
+                        if (piece == null)
                         {
                             continue;
                         }
-                        RrxBody body2_ = roomCacheData.RoomClosedShellRevit.boolOper(rrxBody3, RrxBoolOperType.kBoolOperIntersect);
-                        if (body2_ == null || !body2_.isValid(1))
+                        RrxBody overlap = roomCacheData.RoomClosedShellRevit.boolOper(piece, RrxBoolOperType.kBoolOperIntersect);
+                        if (overlap == null || !overlap.isValid(1))
                         {
-                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
+                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(piece, RrxBoolOperType.kBoolOperSubtract);
                         }
-                        if (body2_ != null)
+                        if (overlap != null)
                         {
-                            body2_.Dispose();
+                            overlap.Dispose();
                         }
                     }
                 }
