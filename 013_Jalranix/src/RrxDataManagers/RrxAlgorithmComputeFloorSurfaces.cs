@@ -117,7 +117,7 @@ namespace Jalranix.RrxDataManagers
 		{
 			XYZ xYZ = null;
 			XYZ origin = null;
-			XYZ xYZ2 = null;
+			XYZ topNormal = null;
 			RrxGeProfile rrxGeProfile = null;
 			bool flag = false;
 			if (floorElem == null)
@@ -178,20 +178,19 @@ namespace Jalranix.RrxDataManagers
 				}
 				if (origin != null)
 				{
-					xYZ2 = floor.GetNormalAtVerticalProjectionPoint(origin, FloorFace.Top);
+					topNormal = floor.GetNormalAtVerticalProjectionPoint(origin, FloorFace.Top);
 				}
-				if (xYZ2 != null)
+				if (topNormal != null)
 				{
 					// The normal is negated so the section keeps the part of the room extrusion
 					// that lies above the floor's top face.
-					floorPlane = Plane.CreateByNormalAndOrigin(-xYZ2, origin);
+					floorPlane = Plane.CreateByNormalAndOrigin(-topNormal, origin);
 				}
 			}
 			if (floorPlane != null)
 			{
-				RrxBody rrxBody2 = new RrxBody(roomCacheData.RoomExtrusionForFloor);
-				roomCutByFloor = rrxBody2;
-				rrxBody2.section(floorPlane);
+				roomCutByFloor = new RrxBody(roomCacheData.RoomExtrusionForFloor);
+				roomCutByFloor.section(floorPlane);
 			}
 			else
 			{
@@ -272,13 +271,13 @@ namespace Jalranix.RrxDataManagers
 				{
 					continue;
 				}
-				foreach (Element current2 in wallCacheData.Doors)
+				foreach (Element door in wallCacheData.Doors)
 				{
-					if (current2 == null)
+					if (door == null)
 					{
 						continue;
 					}
-					FamilyInstance familyInstance = current2 as FamilyInstance;
+					FamilyInstance familyInstance = door as FamilyInstance;
 					if (familyInstance == null)
 					{
 						continue;
@@ -293,7 +292,7 @@ namespace Jalranix.RrxDataManagers
 						continue;
 					}
 					bool flag = false;
-					RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(current2);
+					RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(door);
 					if (doorCacheData == null)
 					{
 						continue;
@@ -324,13 +323,13 @@ namespace Jalranix.RrxDataManagers
 							// 1.0 exceeds the 0.2 cutoff, so on straight walls a door that misses
 							// the lifted floor is always skipped; only doors in arc walls get a
 							// measured distance.
-							double num2 = 1.0;
+							double doorDistance = 1.0;
 							LocationCurve locationCurve = wallCacheData.Element.Location as LocationCurve;
 							if (locationCurve != null && locationCurve.Curve is Arc)
 							{
-								liftedFloorBody.getMinimumDistance(doorCacheData.OpeningBody, ref num2);
+								liftedFloorBody.getMinimumDistance(doorCacheData.OpeningBody, ref doorDistance);
 							}
-							if (num2 > 0.2)
+							if (doorDistance > 0.2)
 							{
 								continue;
 							}
@@ -347,31 +346,31 @@ namespace Jalranix.RrxDataManagers
 					// The top-face plane is rebuilt for each door because the lift depends on that
 					// door's flag.
 					UV uV = rrxGeProfile.pointInsideProfile();
-					XYZ xYZ = null;
+					XYZ probe = null;
 					XYZ origin = null;
-					XYZ xYZ2 = null;
+					XYZ topNormal = null;
 					Plane floorPlane = null;
 					Plane plane = null;
 					if (uV != null)
 					{
-						xYZ = new XYZ(uV.U, uV.V, 0.0);
+						probe = new XYZ(uV.U, uV.V, 0.0);
 					}
-					if (xYZ != null)
+					if (probe != null)
 					{
-						origin = floor.GetVerticalProjectionPoint(xYZ, FloorFace.Top);
+						origin = floor.GetVerticalProjectionPoint(probe, FloorFace.Top);
 					}
 					if (origin != null)
 					{
-						xYZ2 = floor.GetNormalAtVerticalProjectionPoint(origin, FloorFace.Top);
+						topNormal = floor.GetNormalAtVerticalProjectionPoint(origin, FloorFace.Top);
 					}
-					if (xYZ2 != null)
+					if (topNormal != null)
 					{
 						if (flag)
 						{
 							origin = new XYZ(origin.X, origin.Y, origin.Z + 0.656167979);
 						}
-						floorPlane = Plane.CreateByNormalAndOrigin(xYZ2, origin);
-						plane = Plane.CreateByNormalAndOrigin(-xYZ2, origin);
+						floorPlane = Plane.CreateByNormalAndOrigin(topNormal, origin);
+						plane = Plane.CreateByNormalAndOrigin(-topNormal, origin);
 					}
 					if (floorPlane == null)
 					{
@@ -381,26 +380,26 @@ namespace Jalranix.RrxDataManagers
 					{
 						continue;
 					}
-					RrxBody rrxBody2 = new RrxBody(doorCacheData.OpeningBody);
-					RrxBody rrxBody3 = new RrxBody(doorCacheData.OpeningBody);
-					ResultStatus resultStatus = rrxBody2.section(floorPlane);
-					ResultStatus resultStatus2 = rrxBody3.section(plane);
+					RrxBody upperHalf = new RrxBody(doorCacheData.OpeningBody);
+					RrxBody lowerHalf = new RrxBody(doorCacheData.OpeningBody);
+					ResultStatus upperStatus = upperHalf.section(floorPlane);
+					ResultStatus lowerStatus = lowerHalf.section(plane);
 					bool bSectionsValid = true;
 					// If the upward section fails but the downward one keeps the whole opening
 					// volume, the opening lies wholly on one side, and an empty body stands in for
 					// the upper half.
-					if (resultStatus != ResultStatus.kOk)
+					if (upperStatus != ResultStatus.kOk)
 					{
-						if (resultStatus2 != ResultStatus.kOk || RrxUtilDb.compare(rrxBody3.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.kEquals)
+						if (lowerStatus != ResultStatus.kOk || RrxUtilDb.compare(lowerHalf.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.kEquals)
 						{
 							bSectionsValid = false;
 						}
 						else
 						{
-							rrxBody2 = new RrxBody();
+							upperHalf = new RrxBody();
 						}
 					}
-					else if (resultStatus2 != ResultStatus.kOk)
+					else if (lowerStatus != ResultStatus.kOk)
 					{
 						bSectionsValid = false;
 					}
@@ -409,16 +408,16 @@ namespace Jalranix.RrxDataManagers
 						// When the halves do not touch, the opening is mirrored across the floor
 						// plane so the touching profile becomes the opening's footprint on that
 						// plane.
-						if (rrxBody2.bodyInterfere(rrxBody3, 0.001, 0.0, false, false) == RrxBodyInterferenceType.kBodiesDoNotInterfere)
+						if (upperHalf.bodyInterfere(lowerHalf, 0.001, 0.0, false, false) == RrxBodyInterferenceType.kBodiesDoNotInterfere)
 						{
-							rrxBody2.Dispose();
-							rrxBody3.Dispose();
-							rrxBody2 = new RrxBody(doorCacheData.OpeningBody);
-							rrxBody3 = new RrxBody(doorCacheData.OpeningBody);
-							rrxBody3.mirror(floorPlane);
+							upperHalf.Dispose();
+							lowerHalf.Dispose();
+							upperHalf = new RrxBody(doorCacheData.OpeningBody);
+							lowerHalf = new RrxBody(doorCacheData.OpeningBody);
+							lowerHalf.mirror(floorPlane);
 						}
 						RrxArray rrxArray = new RrxArray(false, false, -1);
-						result = rrxBody2.getTouchingProfiles(rrxBody3, rrxArray, BodyTouchComputeMode.kDefault, false);
+						result = upperHalf.getTouchingProfiles(lowerHalf, rrxArray, BodyTouchComputeMode.kDefault, false);
 						if (rrxArray.size() > 0)
 						{
 							computedDoors.add(familyInstance.Id);
@@ -435,8 +434,8 @@ namespace Jalranix.RrxDataManagers
 							rrxArray.deleteAll();
 						}
 					}
-					rrxBody2.Dispose();
-					rrxBody3.Dispose();
+					upperHalf.Dispose();
+					lowerHalf.Dispose();
 				}
 			}
 			if (liftedFloorBody != null)
