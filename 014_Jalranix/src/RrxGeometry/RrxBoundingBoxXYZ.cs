@@ -252,29 +252,29 @@ namespace Jalranix.RrxGeometry
                         // projected back onto the arc so each lands on the curve.
                         return ResultStatus.kNullReference;
                     }
-                    var center = arc.Center + (transform.BasisX * radius);
-                    var intersectionResult = arc.Project(center);
-                    if (intersectionResult != null)
+                    var plusX = arc.Center + (transform.BasisX * radius);
+                    var projectedPlusX = arc.Project(plusX);
+                    if (projectedPlusX != null)
                     {
-                        add(intersectionResult.XYZPoint);
+                        add(projectedPlusX.XYZPoint);
                     }
-                    var point5 = arc.Center - (transform.BasisX * radius);
-                    var intersectionResult2 = arc.Project(point5);
-                    if (intersectionResult2 != null)
+                    var minusX = arc.Center - (transform.BasisX * radius);
+                    var projectedMinusX = arc.Project(minusX);
+                    if (projectedMinusX != null)
                     {
-                        add(intersectionResult2.XYZPoint);
+                        add(projectedMinusX.XYZPoint);
                     }
-                    var point4 = arc.Center + (transform.BasisY * radius);
-                    var intersectionResult3 = arc.Project(point4);
-                    if (intersectionResult3 != null)
+                    var plusY = arc.Center + (transform.BasisY * radius);
+                    var projectedPlusY = arc.Project(plusY);
+                    if (projectedPlusY != null)
                     {
-                        add(intersectionResult3.XYZPoint);
+                        add(projectedPlusY.XYZPoint);
                     }
-                    var point3 = arc.Center - (transform.BasisY * radius);
-                    var intersectionResult4 = arc.Project(point3);
-                    if (intersectionResult4 != null)
+                    var minusY = arc.Center - (transform.BasisY * radius);
+                    var projectedMinusY = arc.Project(minusY);
+                    if (projectedMinusY != null)
                     {
-                        add(intersectionResult4.XYZPoint);
+                        add(projectedMinusY.XYZPoint);
                     }
                     addArcAxisExtremes(arc, radius);
                 }
@@ -357,38 +357,38 @@ namespace Jalranix.RrxGeometry
         /// </summary>
         public double distanceTo(XYZ point)
         {
-            double num = 0.0;
-            var num2 = 0.0;
-            var num3 = 0.0;
+            double dx = 0.0;
+            var dy = 0.0;
+            var dz = 0.0;
             if (point == null)
             {
                 return -1.0;
             }
             if (RrxUtilDb.isSmaller(point.X, mRangeX.Min))
             {
-                num = mRangeX.Min - point.X;
+                dx = mRangeX.Min - point.X;
             }
             else if (RrxUtilDb.isBigger(point.X, mRangeX.Max))
             {
-                num = point.X - mRangeX.Max;
+                dx = point.X - mRangeX.Max;
             }
             if (RrxUtilDb.isSmaller(point.Y, mRangeY.Min))
             {
-                num2 = mRangeY.Min - point.Y;
+                dy = mRangeY.Min - point.Y;
             }
             else if (RrxUtilDb.isBigger(point.Y, mRangeY.Max))
             {
-                num2 = point.Y - mRangeY.Max;
+                dy = point.Y - mRangeY.Max;
             }
             if (RrxUtilDb.isSmaller(point.Z, mRangeZ.Min))
             {
-                num3 = mRangeZ.Min - point.Z;
+                dz = mRangeZ.Min - point.Z;
             }
             else if (RrxUtilDb.isBigger(point.Z, mRangeZ.Max))
             {
-                num3 = point.Z - mRangeZ.Max;
+                dz = point.Z - mRangeZ.Max;
             }
-            return Math.Sqrt((num2 * num2) + (num * num) + (num3 * num3));
+            return Math.Sqrt((dy * dy) + (dx * dx) + (dz * dz));
         }
 
         /// <summary>
@@ -400,11 +400,11 @@ namespace Jalranix.RrxGeometry
             get
             {
                 XYZ xyz;
-                var xyz2 = new XYZ(mRangeX.Min, mRangeY.Min, mRangeZ.Min);
-                mMin = xyz2;
-                if (xyz2 != null)
+                var point = new XYZ(mRangeX.Min, mRangeY.Min, mRangeZ.Min);
+                mMin = point;
+                if (point != null)
                 {
-                    xyz = xyz2;
+                    xyz = point;
                 }
                 else
                 {
@@ -433,11 +433,11 @@ namespace Jalranix.RrxGeometry
             get
             {
                 XYZ xyz;
-                var xyz2 = new XYZ(mRangeX.Max, mRangeY.Max, mRangeZ.Max);
-                mMax = xyz2;
-                if (xyz2 != null)
+                var point = new XYZ(mRangeX.Max, mRangeY.Max, mRangeZ.Max);
+                mMax = point;
+                if (point != null)
                 {
-                    xyz = xyz2;
+                    xyz = point;
                 }
                 else
                 {
