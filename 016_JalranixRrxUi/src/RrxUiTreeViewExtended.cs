@@ -385,15 +385,15 @@ namespace Jalranix.RrxUi
             }
 
             Keys modifierKeys = Control.ModifierKeys;
-            bool keyDown1 = ((int)modifierKeys == (int)Keys.Control);
-            bool keyDown2 = ((int)modifierKeys == (int)Keys.Shift);
+            bool bControlDown = ((int)modifierKeys == (int)Keys.Control);
+            bool bShiftDown = ((int)modifierKeys == (int)Keys.Shift);
             RrxUiTreeNodeExtended node = e.Node as RrxUiTreeNodeExtended;
             if (null == node) {
                 GC.KeepAlive(this);
                 return;
             }
 
-            if (keyDown1) {
+            if (bControlDown) {
                 if (!this.mSelectedNodes.find(node))
                     this.mSelectedNodes.add(node);
                 else {
@@ -402,64 +402,64 @@ namespace Jalranix.RrxUi
                 }
                 this.showSelection();
             }
-            else if (keyDown2) {
+            else if (bShiftDown) {
                 RrxUiTreeNodeExtended firstNode = this.mFirstNode ?? node;
-                RrxUiTreeNodeExtended mLastNode = e.Node as RrxUiTreeNodeExtended;
+                RrxUiTreeNodeExtended lastNode = e.Node as RrxUiTreeNodeExtended;
                 // If the anchor is an ancestor of the clicked node, or the reverse, the chain from
                 // the lower node up to the upper node is selected. For siblings, the run between
                 // them is selected. Otherwise only the two end nodes are added.
-                bool flag2 = this.checkIfParent(firstNode, mLastNode);
-                bool flag3 = false;
-                if (!flag2) {
-                    flag3 = this.checkIfParent(mLastNode, firstNode);
-                    if (flag3) {
-                        RrxUiTreeNodeExtended mFirstNode = firstNode;
-                        firstNode = mLastNode;
-                        mLastNode = mFirstNode;
+                bool bFirstIsAncestor = this.checkIfParent(firstNode, lastNode);
+                bool bLastIsAncestor = false;
+                if (!bFirstIsAncestor) {
+                    bLastIsAncestor = this.checkIfParent(lastNode, firstNode);
+                    if (bLastIsAncestor) {
+                        RrxUiTreeNodeExtended previousFirst = firstNode;
+                        firstNode = lastNode;
+                        lastNode = previousFirst;
                     }
-                    else if ((firstNode.Parent == null && mLastNode.Parent == null) || firstNode.Parent != null && firstNode.Parent.Nodes.Contains(mLastNode)) {
-                        int index1 = firstNode.Index;
-                        int index2 = mLastNode.Index;
+                    else if ((firstNode.Parent == null && lastNode.Parent == null) || firstNode.Parent != null && firstNode.Parent.Nodes.Contains(lastNode)) {
+                        int firstIndex = firstNode.Index;
+                        int lastIndex = lastNode.Index;
                         // Orders the pair so the walk runs forward by Index, e.g. anchor 5 and
                         // click 2 walk from 2 to 5.
-                        if (index2 < index1) {
-                            RrxUiTreeNodeExtended mFirstNode = firstNode;
-                            firstNode = mLastNode;
-                            index1 = mLastNode.Index;
-                            index2 = mFirstNode.Index;
+                        if (lastIndex < firstIndex) {
+                            RrxUiTreeNodeExtended previousFirst = firstNode;
+                            firstNode = lastNode;
+                            firstIndex = lastNode.Index;
+                            lastIndex = previousFirst.Index;
                         }
 
-                        RrxUiTreeNodeExtended mLastNode1 = firstNode;
+                        RrxUiTreeNodeExtended current = firstNode;
                         this.mSelectedNodes.removeAll();
                         if (null != firstNode) {
                             // Each sibling before the last is added together with all its visible
                             // descendants. The walk stops early if NextNode runs out.
-                            while (index1 < index2) {
-                                if (mLastNode1.IsVisible && !this.mSelectedNodes.find(mLastNode1)) {
-                                    this.mSelectedNodes.add(mLastNode1);
-                                    this._selectAllNodes(mLastNode1.Nodes);
+                            while (firstIndex < lastIndex) {
+                                if (current.IsVisible && !this.mSelectedNodes.find(current)) {
+                                    this.mSelectedNodes.add(current);
+                                    this._selectAllNodes(current.Nodes);
                                 }
-                                mLastNode1 = mLastNode1.NextNode as RrxUiTreeNodeExtended;
-                                checked { ++index1; }
-                                if (null == mLastNode1)
+                                current = current.NextNode as RrxUiTreeNodeExtended;
+                                checked { ++firstIndex; }
+                                if (null == current)
                                     break;
                             }
                         }
 
                         // The last sibling in the range is added alone, without its children.
-                        if (mLastNode1.IsVisible)
-                            this.mSelectedNodes.add(mLastNode1);
+                        if (current.IsVisible)
+                            this.mSelectedNodes.add(current);
                     }
                     else {
                         if (!this.mSelectedNodes.find(firstNode))
                             this.mSelectedNodes.add(firstNode);
-                        if (!this.mSelectedNodes.find(mLastNode))
-                            this.mSelectedNodes.add(mLastNode);
+                        if (!this.mSelectedNodes.find(lastNode))
+                            this.mSelectedNodes.add(lastNode);
                     }
                 }
-                if (flag2 || flag3) {
-                    RrxUiTreeNodeExtended visibleNode = mLastNode;
-                    if (null != mLastNode) {
+                if (bFirstIsAncestor || bLastIsAncestor) {
+                    RrxUiTreeNodeExtended visibleNode = lastNode;
+                    if (null != lastNode) {
                         // Walks up from the lower node and stops at the upper node's parent, so
                         // both ends of the chain are included.
                         while (visibleNode != firstNode.Parent) {
@@ -479,8 +479,8 @@ namespace Jalranix.RrxUi
                     this.mSelectedNodes.removeAll();
                 }
 
-                RrxUiTreeNodeExtended mLastNode2 = e.Node as RrxUiTreeNodeExtended;
-                this.mSelectedNodes.add(mLastNode2);
+                RrxUiTreeNodeExtended clicked = e.Node as RrxUiTreeNodeExtended;
+                this.mSelectedNodes.add(clicked);
             }
 
             base.OnAfterSelect(e);
@@ -555,12 +555,12 @@ namespace Jalranix.RrxUi
                     RrxUiVirtualTreeNode virtualNode = virtualNodes.getAt(i) as RrxUiVirtualTreeNode;
                     if (virtualNode == null)
                         continue;
-                    bool flag1 = false;
+                    bool bMatches = false;
                     if (!bForceShow) {
-                        flag1 = virtualNode.contains(sFilterText);
-                        if (!flag1) {
-                            bool flag2 = virtualNode.nodesContain(sFilterText);
-                            if (!flag2) {
+                        bMatches = virtualNode.contains(sFilterText);
+                        if (!bMatches) {
+                            bool bDescendantMatches = virtualNode.nodesContain(sFilterText);
+                            if (!bDescendantMatches) {
                                 // Neither the node nor anything below it matches, so it is marked
                                 // as filtered and left out with its subtree.
                                 virtualNode.IsInTree = false;
@@ -595,12 +595,12 @@ namespace Jalranix.RrxUi
                                 // restoreState searches by this name.
                                 extended.Name = extended.FullPathExt;
                                 if (null != virtualNode.Nodes && virtualNode.Nodes.size() > 0) {
-                                    byte num2;
-                                    if (flag1 || bForceShow)
-                                        num2 = 1;
+                                    byte nShowAll;
+                                    if (bMatches || bForceShow)
+                                        nShowAll = 1;
                                     else
-                                        num2 = 0;
-                                    this._addVirtualNodesToTree(nFilterNodeType, sFilterText, filterLevel - 1, num2 > 0, virtualNode.Nodes, extended);
+                                        nShowAll = 0;
+                                    this._addVirtualNodesToTree(nFilterNodeType, sFilterText, filterLevel - 1, nShowAll > 0, virtualNode.Nodes, extended);
                                 }
                                 // Remembers the new node matching the saved top-node path so it
                                 // can become TopNode after the rebuild.
