@@ -104,13 +104,13 @@ namespace Jalranix.RrxUtils
 
 						// The projection plane passes through the origin, so each outline lies in
 						// instance coordinates perpendicular to the facing direction.
-						Plane plane2 = Plane.CreateByNormalAndOrigin(instance.FacingOrientation, XYZ.Zero);
+						Plane facingPlane = Plane.CreateByNormalAndOrigin(instance.FacingOrientation, XYZ.Zero);
 
 						// The profile is reset before each projection, so a projection that yields
 						// nothing is not mistaken for the previous extrusion's profile.
 						profile = null;
 
-						body.projectOnPlane(plane2, ref profile);
+						body.projectOnPlane(facingPlane, ref profile);
 
 						if (profile != null)
 						{
@@ -592,20 +592,20 @@ namespace Jalranix.RrxUtils
 				return null;
 			}
 
-			int value = Math.Max(fileName.LastIndexOf('/'), fileName.LastIndexOf('\\'));
+			int separatorIndex = Math.Max(fileName.LastIndexOf('/'), fileName.LastIndexOf('\\'));
 
-			if (value < 0)
+			if (separatorIndex < 0)
 			{
 				return string.Empty;
 			}
 
-			int value2 = value + 1;
-			if (value2 == fileName.Length)
+			int nameStart = separatorIndex + 1;
+			if (nameStart == fileName.Length)
 			{
 				return fileName;
 			}
 
-			return fileName.Substring(0, value2);
+			return fileName.Substring(0, nameStart);
 		}
 
 		/// <summary>
@@ -615,21 +615,21 @@ namespace Jalranix.RrxUtils
 		/// </summary>
 		public static double RoundNumber(double number, double roundingFactor, [MarshalAs(UnmanagedType.U1)] bool bRoundToCeiling)
 		{
-			double value = 1.0 / roundingFactor;
+			double scale = 1.0 / roundingFactor;
 
-			double num2;
+			double multiples;
 			if (bRoundToCeiling == true)
 			{
-				num2 = Math.Ceiling(value * number);
+				multiples = Math.Ceiling(scale * number);
 			}
 			else
 			{
 				// Math.Round uses banker's rounding, so an exact half rounds to the even multiple.
 				// For example, 0.25 with a factor of 0.5 gives 0.0.
-				num2 = Math.Round(value * number);
+				multiples = Math.Round(scale * number);
 			}
 
-			return num2 / value;
+			return multiples / scale;
 		}
 		
 		public unsafe static string getLengthFormat(bool* isSpecialFormat)
@@ -947,7 +947,7 @@ namespace Jalranix.RrxUtils
 
 		public static ResultStatus getRoomSegments(Autodesk.Revit.DB.Element element, Autodesk.Revit.DB.Element room, ref IList<Autodesk.Revit.DB.BoundarySegment> boundaryArray)
 		{
-			Autodesk.Revit.DB.Architecture.Room room2 = room as Autodesk.Revit.DB.Architecture.Room;
+			Autodesk.Revit.DB.Architecture.Room revitRoom = room as Autodesk.Revit.DB.Architecture.Room;
 
 			if (room == null)
 				return ResultStatus.kFail;
@@ -974,29 +974,29 @@ namespace Jalranix.RrxUtils
 			if (options == null)
 				return ResultStatus.kFail;
 
-			// If room is not a Room, room2 is null and this call throws.
-			foreach (IList<BoundarySegment> current in room2.GetBoundarySegments(options))
+			// If room is not a Room, revitRoom is null and this call throws.
+			foreach (IList<BoundarySegment> loop in revitRoom.GetBoundarySegments(options))
 			{
-				if (current == null)
+				if (loop == null)
 				{
 					return ResultStatus.kFail;
 				}
 
-				foreach (BoundarySegment current2 in current)
+				foreach (BoundarySegment segment in loop)
 				{
 
-					if (current2 == null)
+					if (segment == null)
 						continue;
 					resultStatus = ResultStatus.kOk;
 
-					elem = document.GetElement(current2.ElementId);
+					elem = document.GetElement(segment.ElementId);
 
 					if (elem == null)
 					{
 						// When the segment's id resolves to nothing, a helper is asked for the
 						// element from the segment and its loop. If that also fails, the segment
 						// is skipped.
-						resultStatus = getBoundarySegmentElement(current2, current, ref elem);
+						resultStatus = getBoundarySegmentElement(segment, loop, ref elem);
 	
 						if ((resultStatus != ResultStatus.kOk || elem == null))
 							continue;
@@ -1006,7 +1006,7 @@ namespace Jalranix.RrxUtils
 					// element are collected.
 					if (elem.UniqueId.Equals(element.UniqueId))
 					{
-						boundaryArray.Add(current2);
+						boundaryArray.Add(segment);
 					}
 				}
 
