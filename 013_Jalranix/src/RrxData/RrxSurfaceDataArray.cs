@@ -63,13 +63,13 @@ namespace Jalranix.RrxData
                 }
                 for (int i = 0; i < array.size(); i++)
                 {
-                    RrxSurfaceData data2 = array.getAt(i) as RrxSurfaceData;
-                    if (data2 != null)
+                    RrxSurfaceData source = array.getAt(i) as RrxSurfaceData;
+                    if (source != null)
                     {
-                        data = data2.clone() as RrxSurfaceData;
+                        data = source.clone() as RrxSurfaceData;
                         if (data != null)
                         {
-                            data.copyFrom(data2, context);
+                            data.copyFrom(source, context);
                             data.ParentData = this.mParentData;
                             this.add(data);
                         }
@@ -95,12 +95,12 @@ namespace Jalranix.RrxData
                 {
                     if (surfaceData.GetType() == typeof(RrxFurnishingObjectData))
                     {
-                        RrxFurnishingObjectData data2 = surfaceData as RrxFurnishingObjectData;
-                        if (data2 != null)
+                        RrxFurnishingObjectData furnishingData = surfaceData as RrxFurnishingObjectData;
+                        if (furnishingData != null)
                         {
-                            for (position = 0; position < data2.Elements.size(); position++)
+                            for (position = 0; position < furnishingData.Elements.size(); position++)
                             {
-                                RrxElementId id = (RrxElementId) data2.Elements.getAt(position);
+                                RrxElementId id = (RrxElementId) furnishingData.Elements.getAt(position);
                                 if ((id != null) && (id.ElementId.IntegerValue == elemIntegerId))
                                 {
                                     return ResultStatus.kOk;
@@ -159,8 +159,8 @@ namespace Jalranix.RrxData
                 {
                     for (int position = 0; position < data.FaceArray.size(); position++)
                     {
-                        RrxFaceData data2 = data.FaceArray.getAt(position) as RrxFaceData;
-                        if ((data2 != null) && (data2.getSubareaDataByElement(elemIntegerId, ref subareaData) == ResultStatus.kOk))
+                        RrxFaceData faceData = data.FaceArray.getAt(position) as RrxFaceData;
+                        if ((faceData != null) && (faceData.getSubareaDataByElement(elemIntegerId, ref subareaData) == ResultStatus.kOk))
                         {
                             return ResultStatus.kOk;
                         }
@@ -227,16 +227,16 @@ namespace Jalranix.RrxData
             }
             for (int i = 0; i < base.size(); i++)
             {
-                RrxSurfaceData data2 = base.getAt(i) as RrxSurfaceData;
-                if (data2 != null)
+                RrxSurfaceData surfaceData = base.getAt(i) as RrxSurfaceData;
+                if (surfaceData != null)
                 {
                     if (processType == ProcessType.kComputeSurfaceMap)
                     {
-                        map.add(data2, this);
+                        map.add(surfaceData, this);
                     }
                     // Only the last surface's status is returned, so an earlier failure is lost if
                     // a later item succeeds.
-                    status = data2.process(processType, data);
+                    status = surfaceData.process(processType, data);
                 }
             }
             return status;

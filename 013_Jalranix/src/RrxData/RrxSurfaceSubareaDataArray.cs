@@ -79,8 +79,8 @@ namespace Jalranix.RrxData
             int subareaIndex;
             if (context == 4)
             {
-                RrxSurfaceSubareaData obj1 = obj as RrxSurfaceSubareaData;
-                if (obj1 != null)
+                RrxSurfaceSubareaData subarea = obj as RrxSurfaceSubareaData;
+                if (subarea != null)
                 {
                     // Context 4 never replaces entries: every subarea already in this list is
                     // overwritten from the single template, and an empty list or a non-subarea
@@ -89,7 +89,7 @@ namespace Jalranix.RrxData
                     {
                         RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;
                         if (at != null)
-                            at.copyFrom((object)obj1, 4);
+                            at.copyFrom((object)subarea, 4);
                     }
                 }
             }
@@ -110,26 +110,26 @@ namespace Jalranix.RrxData
                         RrxSurfaceSubareaData at = rrxArray.getAt(num) as RrxSurfaceSubareaData;
                         if (at != null)
                         {
-                            RrxSurfaceSubareaData rrxSurfaceSubareaData2 = at.clone() as RrxSurfaceSubareaData;
-                            if (rrxSurfaceSubareaData2 != null)
+                            RrxSurfaceSubareaData copy = at.clone() as RrxSurfaceSubareaData;
+                            if (copy != null)
                             {
                                 // The clone is filled from its source with the caller's context,
                                 // then re-pointed at this list's parent face instead of the
                                 // source's.
-                                rrxSurfaceSubareaData2.copyFrom((object)at, context);
-                                rrxSurfaceSubareaData2.ParentData = this.mParentData;
-                                if (rrxSurfaceSubareaData2.ComponentData != null)
+                                copy.copyFrom((object)at, context);
+                                copy.ParentData = this.mParentData;
+                                if (copy.ComponentData != null)
                                 {
                                     // Subareas nested under the copy's component get the same
                                     // parent, so the whole copied tree reports to this face.
-                                    for (subareaIndex = 0; subareaIndex <= rrxSurfaceSubareaData2.ComponentData.Subareas.size() - 1; ++subareaIndex)
+                                    for (subareaIndex = 0; subareaIndex <= copy.ComponentData.Subareas.size() - 1; ++subareaIndex)
                                     {
-                                        RrxSurfaceSubareaData at2 = rrxSurfaceSubareaData2.ComponentData.Subareas.getAt(subareaIndex) as RrxSurfaceSubareaData;
-                                        if (at2 != null)
-                                            at2.ParentData = this.mParentData;
+                                        RrxSurfaceSubareaData componentSubarea = copy.ComponentData.Subareas.getAt(subareaIndex) as RrxSurfaceSubareaData;
+                                        if (componentSubarea != null)
+                                            componentSubarea.ParentData = this.mParentData;
                                     }
                                 }
-                                this.add(rrxSurfaceSubareaData2);
+                                this.add(copy);
                             }
                         }
                     }

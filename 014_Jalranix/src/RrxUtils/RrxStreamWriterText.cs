@@ -67,12 +67,12 @@ namespace Jalranix.RrxUtils
                 writeLine(text);
             }
         }
-        public void writeLine(string text, string text1)
+        public void writeLine(string text, string value)
         {
             // A null value drops the whole line, label included.
-            if (text != null && text1 != null)
+            if (text != null && value != null)
             {
-                text += text1;
+                text += value;
                 writeLine(text);
             }
         }
@@ -91,12 +91,12 @@ namespace Jalranix.RrxUtils
         }
         public void writeLength(string text, double value)
         {
-            string text1 = null;
+            string lengthText = null;
             if (text != null)
             {
-                text1 = null;
-                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kLength, value, ref text1);
-                text += (string.Format("{0}(m)", text1));
+                lengthText = null;
+                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kLength, value, ref lengthText);
+                text += (string.Format("{0}(m)", lengthText));
                 writeLine(text);
             }
         }
@@ -104,13 +104,13 @@ namespace Jalranix.RrxUtils
         {
             const double c_dConvert = 0.001;
 
-            string text1 = null;
+            string areaText = null;
             if (text != null)
             {
                 value = RrxUtil.RoundNumber(value, c_dConvert, false);
-                text1 = null;
-                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, value, ref text1);
-                text += (string.Format("{0}(m2)", text1));
+                areaText = null;
+                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, value, ref areaText);
+                text += (string.Format("{0}(m2)", areaText));
                 writeLine(text);
             }
         }
