@@ -297,13 +297,13 @@ namespace Jalranix.RrxData
 
                 for (int iFace = 0, sFaces = setData.FaceArray.size(); iFace < sFaces; iFace++)
                 {
-                    object obj_ = setData.FaceArray.getAt(iFace);
-                    if (obj_ == null)
+                    object faceObject = setData.FaceArray.getAt(iFace);
+                    if (faceObject == null)
                     {
                         continue;
                     }
 
-                    RrxWallFaceData faceData = (RrxWallFaceData)obj_;
+                    RrxWallFaceData faceData = (RrxWallFaceData)faceObject;
                     if ((faceData == null) || faceData.Ignore)
                     {
                         continue;
@@ -311,12 +311,12 @@ namespace Jalranix.RrxData
 
                     for (int iSub = 0, sSubs = faceData.Subareas.size(); iSub < sSubs; iSub++)
                     {
-                        object obj__ = faceData.Subareas.getAt(iSub);
-                        if (obj__ == null)
+                        object subareaObject = faceData.Subareas.getAt(iSub);
+                        if (subareaObject == null)
                         {
                             continue;
                         }
-                        RrxWallSurfaceSubareaData surfaceData = (RrxWallSurfaceSubareaData)obj__;
+                        RrxWallSurfaceSubareaData surfaceData = (RrxWallSurfaceSubareaData)subareaObject;
 
                         if ((surfaceData == null) || surfaceData.Ignore)
                         {
@@ -334,12 +334,12 @@ namespace Jalranix.RrxData
                         {
                             for (int iComp = 0, sComps = surfaceData.ComponentData.Subareas.size(); iComp < sComps; iComp++)
                             {
-                                object obj___ = surfaceData.ComponentData.Subareas.getAt(iComp);
-                                if (obj___ == null)
+                                object componentObject = surfaceData.ComponentData.Subareas.getAt(iComp);
+                                if (componentObject == null)
                                 {
                                     continue;
                                 }
-                                RrxWallSurfaceSubareaData compSurface = (RrxWallSurfaceSubareaData)obj___;
+                                RrxWallSurfaceSubareaData compSurface = (RrxWallSurfaceSubareaData)componentObject;
                                 if ((compSurface == null) || compSurface.Ignore)
                                 {
                                     continue;
@@ -588,13 +588,13 @@ namespace Jalranix.RrxData
                     // which carries the threshold.
                     for (int j = 0, s = faceData.Subareas.size(); j < s; j++)
                     {
-                        object obj_ = faceData.Subareas.getAt(j);
-                        if (obj_ == null)
+                        object subareaObject = faceData.Subareas.getAt(j);
+                        if (subareaObject == null)
                         {
                             continue;
                         }
 
-                        RrxFloorSlabSurfaceSubareaData surfaceData = (RrxFloorSlabSurfaceSubareaData)obj_;
+                        RrxFloorSlabSurfaceSubareaData surfaceData = (RrxFloorSlabSurfaceSubareaData)subareaObject;
                         if ((surfaceData == null) || surfaceData.Ignore)
                         {
                             continue;
@@ -604,12 +604,12 @@ namespace Jalranix.RrxData
                         {
                             for (int iComp = 0, sComps = surfaceData.ComponentData.Subareas.size(); iComp < sComps; iComp++)
                             {
-                                object obj___ = surfaceData.ComponentData.Subareas.getAt(iComp);
-                                if (obj___ == null)
+                                object componentObject = surfaceData.ComponentData.Subareas.getAt(iComp);
+                                if (componentObject == null)
                                 {
                                     continue;
                                 }
-                                RrxSurfaceSubareaData compSurfaceData = (RrxSurfaceSubareaData)obj___;
+                                RrxSurfaceSubareaData compSurfaceData = (RrxSurfaceSubareaData)componentObject;
                                 if ((compSurfaceData == null) || compSurfaceData.Ignore)
                                 {
                                     continue;
@@ -819,13 +819,13 @@ namespace Jalranix.RrxData
                     }
                     for (int iSub = 0, sSubs = faceData.Subareas.size(); iSub < sSubs; iSub++)
                     {
-                        object obj_ = faceData.Subareas.getAt(iSub);
-                        if (obj_ == null)
+                        object subareaObject = faceData.Subareas.getAt(iSub);
+                        if (subareaObject == null)
                         {
                             continue;
                         }
 
-                        RrxFloorSlabSurfaceSubareaData surfaceData = (RrxFloorSlabSurfaceSubareaData)obj_;
+                        RrxFloorSlabSurfaceSubareaData surfaceData = (RrxFloorSlabSurfaceSubareaData)subareaObject;
                         if ((surfaceData == null) || surfaceData.Ignore)
                         {
                             continue;
@@ -835,14 +835,14 @@ namespace Jalranix.RrxData
                         {
                             for (int iComp = 0, sComps = surfaceData.ComponentData.Subareas.size(); iComp < sComps; iComp++)
                             {
-                                object obj___ = surfaceData.ComponentData.Subareas.getAt(iComp);
-                                if (obj___ == null)
+                                object componentObject = surfaceData.ComponentData.Subareas.getAt(iComp);
+                                if (componentObject == null)
                                 {
                                     continue;
                                 }
                                 // Uses 'as' here, so a subarea of another type is skipped instead
                                 // of throwing as the floor pass would.
-                                RrxSurfaceSubareaData compSurfaceData = obj___ as RrxSurfaceSubareaData;
+                                RrxSurfaceSubareaData compSurfaceData = componentObject as RrxSurfaceSubareaData;
                                 if ((compSurfaceData == null) || compSurfaceData.Ignore)
                                 {
                                     continue;
