@@ -177,8 +177,8 @@ namespace Jalranix.RrxUi
         {
             for (int nCol = 0; nCol < ColumnCount; nCol++)
             {
-                RrxPropertyBase property_ = Columns[nCol].Tag as RrxPropertyBase;
-                if (property_ == null || property_.Name != propertyName)
+                RrxPropertyBase property = Columns[nCol].Tag as RrxPropertyBase;
+                if (property == null || property.Name != propertyName)
                 {
                     continue;
                 }
@@ -195,17 +195,17 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// The cell of property_ in the current row of PropertyArrayArray: the column is the one
+        /// The cell of property in the current row of PropertyArrayArray: the column is the one
         /// whose Tag is the property's grid column (the RrxPropertyMultiple it belongs to) or the
         /// property itself.
         /// </summary>
-        public virtual DataGridViewCell getCell(RrxPropertyBase property_)
+        public virtual DataGridViewCell getCell(RrxPropertyBase property)
         {
-            if (property_ == null)
+            if (property == null)
             {
                 return null;
             }
-            object columnProperty = property_.GridPropertyColumn ?? property_;
+            object columnProperty = property.GridPropertyColumn ?? property;
             int nRow = mPropertyArrayArray.CurrentRow;
             if (nRow < 0 || nRow >= RowCount)
             {
@@ -241,20 +241,20 @@ namespace Jalranix.RrxUi
             {
                 return;
             }
-            RrxPropertyBase property_ = Rows[cell.RowIndex].Cells[cell.ColumnIndex].Tag as RrxPropertyBase;
-            if (property_ != null && mPropertyArrayArray.DataPropertyEditor != null)
+            RrxPropertyBase property = Rows[cell.RowIndex].Cells[cell.ColumnIndex].Tag as RrxPropertyBase;
+            if (property != null && mPropertyArrayArray.DataPropertyEditor != null)
             {
                 mPropertyArrayArray.setCurrentRowByIndex(cell.RowIndex);
-                mPropertyArrayArray.DataPropertyEditor.startSubdialog(property_);
+                mPropertyArrayArray.DataPropertyEditor.startSubdialog(property);
             }
         }
 
         /// <summary>
-        /// Builds the cells of the row of property_ (the current row) again from the properties.
+        /// Builds the cells of the row of property (the current row) again from the properties.
         /// </summary>
-        public virtual ResultStatus recreateRow(RrxPropertyBase property_)
+        public virtual ResultStatus recreateRow(RrxPropertyBase property)
         {
-            DataGridViewCell cell = getCell(property_);
+            DataGridViewCell cell = getCell(property);
             if (cell == null)
             {
                 return ResultStatus.kNullReference;
@@ -286,9 +286,9 @@ namespace Jalranix.RrxUi
         /// <summary>
         /// Shows a value that differs from its initial value in bold when ShowChangedCells is on.
         /// </summary>
-        public virtual void cellValueChanged(RrxPropertyBase property_, object value, bool initialValue)
+        public virtual void cellValueChanged(RrxPropertyBase property, object value, bool initialValue)
         {
-            DataGridViewCell cell = getCell(property_);
+            DataGridViewCell cell = getCell(property);
             if (cell != null)
             {
                 FontStyle style = (mbShowChangedCells && !initialValue) ? FontStyle.Bold : FontStyle.Regular;
@@ -346,19 +346,19 @@ namespace Jalranix.RrxUi
                 string[] widths = (msDefaultColWidths ?? "").Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
                 for (int nProp = 0; nProp < columnArray.size(); nProp++)
                 {
-                    RrxPropertyBase property_ = columnArray.getAt(nProp) as RrxPropertyBase;
-                    if (property_ == null)
+                    RrxPropertyBase property = columnArray.getAt(nProp) as RrxPropertyBase;
+                    if (property == null)
                     {
                         continue;
                     }
-                    DataGridViewColumn column = new DataGridViewColumn(property_.createDataGridViewCell() ?? new DataGridViewTextBoxCell());
-                    column.Name = property_.Name;
-                    column.HeaderText = property_.Name;
-                    column.Tag = property_;
-                    column.SortMode = property_.Sortable ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
-                    if (property_.GridCellAlignment != DataGridViewContentAlignment.NotSet)
+                    DataGridViewColumn column = new DataGridViewColumn(property.createDataGridViewCell() ?? new DataGridViewTextBoxCell());
+                    column.Name = property.Name;
+                    column.HeaderText = property.Name;
+                    column.Tag = property;
+                    column.SortMode = property.Sortable ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
+                    if (property.GridCellAlignment != DataGridViewContentAlignment.NotSet)
                     {
-                        column.DefaultCellStyle.Alignment = property_.GridCellAlignment;
+                        column.DefaultCellStyle.Alignment = property.GridCellAlignment;
                     }
                     int width;
                     if (Columns.Count < widths.Length && int.TryParse(widths[Columns.Count], out width) && width > 0)
@@ -537,23 +537,23 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// Sets a status of property_ (current row); read-only and visibility also go to its cell.
+        /// Sets a status of property (current row); read-only and visibility also go to its cell.
         /// </summary>
-        public void setStatus(RrxPropertyBase property_, PropertyStatus status, bool flag)
+        public void setStatus(RrxPropertyBase property, PropertyStatus status, bool flag)
         {
-            if (property_ == null || property_.Value == null)
+            if (property == null || property.Value == null)
             {
                 return;
             }
-            property_.Value[status] = flag;
-            DataGridViewCell cell = getCell(property_);
+            property.Value[status] = flag;
+            DataGridViewCell cell = getCell(property);
             if (cell == null)
             {
                 return;
             }
             if (status == PropertyStatus.kUiReadOnly || status == PropertyStatus.kNotAvailable)
             {
-                cell.ReadOnly = property_.Value[PropertyStatus.kUiReadOnly] || property_.Value[PropertyStatus.kNotAvailable];
+                cell.ReadOnly = property.Value[PropertyStatus.kUiReadOnly] || property.Value[PropertyStatus.kNotAvailable];
                 cell.Style.ForeColor = cell.ReadOnly ? SystemColors.GrayText : SystemColors.ControlText;
             }
             InvalidateCell(cell);
@@ -617,20 +617,20 @@ namespace Jalranix.RrxUi
             DataGridViewRow row = Rows[nRowIndex];
             for (int nCol = 0; nCol < ColumnCount && nCol < row.Cells.Count; nCol++)
             {
-                RrxPropertyBase property_ = Columns[nCol].Tag as RrxPropertyBase;
-                if (property_ == null)
+                RrxPropertyBase property = Columns[nCol].Tag as RrxPropertyBase;
+                if (property == null)
                 {
                     continue;
                 }
-                row.Cells[nCol].Tag = property_;
-                RrxPropertyValue value = property_.Value;
+                row.Cells[nCol].Tag = property;
+                RrxPropertyValue value = property.Value;
                 if (value != null)
                 {
-                    property_.connectToControl(this);
+                    property.connectToControl(this);
                     // A button shows its caption (its value is the data it edits); a value not
                     // available for the row's data (a wall surface's height) shows none, as
                     // RrxPropertyBase.setValue leaves its cell unwritten.
-                    row.Cells[nCol].Value = property_ is RrxPropertyButton button ? button.Text : value[PropertyStatus.kNotAvailable] ? null : value[PropertyStatus.kUiCustomValue] ? value.ValueCustom : value.ValueCurrent;
+                    row.Cells[nCol].Value = property is RrxPropertyButton button ? button.Text : value[PropertyStatus.kNotAvailable] ? null : value[PropertyStatus.kUiCustomValue] ? value.ValueCustom : value.ValueCurrent;
                 }
             }
             mPropertyArrayArray.setCurrentRowByIndex(nCurrentRow);
@@ -712,15 +712,15 @@ namespace Jalranix.RrxUi
             {
                 return;
             }
-            RrxPropertyBase property_ = Rows[e.RowIndex].Cells[e.ColumnIndex].Tag as RrxPropertyBase;
-            if (property_ == null)
+            RrxPropertyBase property = Rows[e.RowIndex].Cells[e.ColumnIndex].Tag as RrxPropertyBase;
+            if (property == null)
             {
                 return;
             }
             mPropertyArrayArray.setCurrentRowByIndex(e.RowIndex);
-            property_.ShowErrors = true;
-            property_.eventValidating(this, e);
-            property_.ShowErrors = false;
+            property.ShowErrors = true;
+            property.eventValidating(this, e);
+            property.ShowErrors = false;
             if (!e.Cancel)
             {
                 notifyDialog(e.RowIndex, e.ColumnIndex, ControlEvent.kPropertyGridViewCellValidating);
@@ -730,10 +730,10 @@ namespace Jalranix.RrxUi
         protected override void OnEditingControlShowing(DataGridViewEditingControlShowingEventArgs e)
         {
             base.OnEditingControlShowing(e);
-            RrxPropertyBase property_ = mCellEdited?.Tag as RrxPropertyBase;
-            if (property_ != null)
+            RrxPropertyBase property = mCellEdited?.Tag as RrxPropertyBase;
+            if (property != null)
             {
-                property_.eventBeginEdit(mCellEdited, e);
+                property.eventBeginEdit(mCellEdited, e);
             }
         }
 
@@ -760,14 +760,14 @@ namespace Jalranix.RrxUi
                 return;
             }
             DataGridViewCell cell = Rows[e.RowIndex].Cells[e.ColumnIndex];
-            RrxPropertyBase property_ = cell.Tag as RrxPropertyBase;
-            if (property_ == null || cell.Value == null)
+            RrxPropertyBase property = cell.Tag as RrxPropertyBase;
+            if (property == null || cell.Value == null)
             {
                 return;
             }
             int nCurrentRow = mPropertyArrayArray.CurrentRow;
             mPropertyArrayArray.setCurrentRowByIndex(e.RowIndex);
-            property_.setValueCurrent(cell.Value);
+            property.setValueCurrent(cell.Value);
             mPropertyArrayArray.setCurrentRowByIndex(nCurrentRow);
             InvalidateCell(cell);
         }
