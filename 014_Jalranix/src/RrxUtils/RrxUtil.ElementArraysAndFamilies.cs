@@ -679,29 +679,29 @@ namespace Jalranix.RrxUtils
                 return "";
             }
             string str = "";
-            int num = 0;
+            int index = 0;
             do
             {
                 // On a dash the index steps back 3 so that the += 4 below lands on the first digit
                 // after it. This keeps every group aligned on four hex digits.
-                if (0 == id[num].CompareTo('-'))
+                if (0 == id[index].CompareTo('-'))
                 {
-                    num -= 3;
+                    index -= 3;
                 }
                 else
                 {
-                    byte num3 = Convert.ToByte(id[num].ToString(), 0x10);
-                    byte num2 = Convert.ToByte(id[num + 1].ToString(), 0x10);
-                    byte num4 = Convert.ToByte(id[num + 2].ToString(), 0x10);
+                    byte digit0 = Convert.ToByte(id[index].ToString(), 0x10);
+                    byte digit1 = Convert.ToByte(id[index + 1].ToString(), 0x10);
+                    byte digit2 = Convert.ToByte(id[index + 2].ToString(), 0x10);
                     // The value is built as ((d0*16 + d1)*16 + d2)*16 + d3, which puts the first
                     // digit in the highest nibble. decompressUniqueId reads the nibbles back in
                     // the same order.
-                    ushort num5 = (ushort)(Convert.ToByte(id[num + 3].ToString(), 0x10) + ((((num3 * 0x10) + num2) * 0x10) + num4) * 0x10);
-                    str = str + ((char) num5);
+                    ushort packed = (ushort)(Convert.ToByte(id[index + 3].ToString(), 0x10) + ((((digit0 * 0x10) + digit1) * 0x10) + digit2) * 0x10);
+                    str = str + ((char) packed);
                 }
-                num += 4;
+                index += 4;
             }
-            while (num < 0x2d);
+            while (index < 0x2d);
             return str;
         }
 
@@ -721,23 +721,22 @@ namespace Jalranix.RrxUtils
                 return null;
             }
             int index = 0;
-            int num2 = 0;
+            int byteIndex = 0;
             while (index < 0x2d)
             {
                 // On a dash the index steps back 1 so that the += 2 below lands on the next digit.
                 // That makes every byte come from two adjacent digits.
-                if (0 == ((char) id[index]).CompareTo('-'))
+                if (0 == id[index].CompareTo('-'))
                 {
                     index--;
                 }
                 else
                 {
-                    byte num3 = Convert.ToByte(id[index].ToString(), 0x10);
-                    byte num5 = Convert.ToByte(id[index + 1].ToString(), 0x10);
+                    byte high = Convert.ToByte(id[index].ToString(), 0x10);
+                    byte low = Convert.ToByte(id[index + 1].ToString(), 0x10);
                     // High nibble first, so "a5" becomes 0xA5.
-                    byte num6 = (byte) ((num3 * 0x10) + num5);
-                    buffer[num2] = num6;
-                    num2++;
+                    buffer[byteIndex] = (byte) ((high * 0x10) + low);
+                    byteIndex++;
                 }
                 index += 2;
             }
@@ -764,11 +763,11 @@ namespace Jalranix.RrxUtils
                 {
                     str = str + "-";
                 }
-                ushort num3 = id[index];
+                ushort value = id[index];
                 // Each shift pair isolates one nibble from high to low. For example, 0x1A2B gives
                 // "1", "a", "2", "b". Convert.ToString with base 16 drops leading zeros, and a
                 // nibble is a single digit, so each nibble yields exactly one character.
-                str = str + Convert.ToString((byte) (num3 >> 12), 0x10) + Convert.ToString((byte) ((ushort)(num3 << 4) >> 12), 0x10) + Convert.ToString((byte) ((ushort)(num3 << 8) >> 12), 0x10) + Convert.ToString((byte) ((ushort)(num3 << 12) >> 12), 0x10);
+                str = str + Convert.ToString((byte) (value >> 12), 0x10) + Convert.ToString((byte) ((ushort)(value << 4) >> 12), 0x10) + Convert.ToString((byte) ((ushort)(value << 8) >> 12), 0x10) + Convert.ToString((byte) ((ushort)(value << 12) >> 12), 0x10);
                 index++;
             }
             while (index < 10);
@@ -793,20 +792,19 @@ namespace Jalranix.RrxUtils
             int index = 0;
             do
             {
-                int num2 = index;
                 // A dash goes before bytes 4, 6, 8, 10 and 16, the same positions the byte packer
                 // skipped.
-                if (((((4 == num2) || (6 == num2)) || (8 == num2)) || (10 == num2)) || (0x10 == num2))
+                if (((((4 == index) || (6 == index)) || (8 == index)) || (10 == index)) || (0x10 == index))
                 {
                     empty = empty + "-";
                 }
-                byte num3 = id[index];
-                byte num = (byte) (num3 >> 4);
+                byte value = id[index];
+                byte high = (byte) (value >> 4);
                 // The left shift truncates to a byte, which drops the high nibble. The following
                 // right shift then leaves only the low nibble.
-                num3 = (byte) (num3 << 4);
-                byte num4 = (byte) (num3 >> 4);
-                empty = empty + Convert.ToString(num, 0x10) + Convert.ToString(num4, 0x10);
+                value = (byte) (value << 4);
+                byte low = (byte) (value >> 4);
+                empty = empty + Convert.ToString(high, 0x10) + Convert.ToString(low, 0x10);
                 index++;
             }
             while (index < 20);
