@@ -348,8 +348,8 @@ namespace Jalranix.RrxUi
 			{
 				nNumberUnfiltered = mNodes.size();
 				num = 0;
-                int num2 = mNodes.size();
-                if (0 < num2)
+                int count = mNodes.size();
+                if (0 < count)
                 {
                     do
                     {
@@ -361,7 +361,7 @@ namespace Jalranix.RrxUi
                         }
                         num = num + 1;
                     }
-                    while (num < num2);
+                    while (num < count);
                 }
 				nNumberFiltered = i;
 			}
@@ -546,8 +546,8 @@ namespace Jalranix.RrxUi
 					if ((mNodes != null) && (mNodes.size() > 0))
 					{
 					    int num = 0;
-                        int num2 = mNodes.size();
-                        if (0 < num2)
+                        int count = mNodes.size();
+                        if (0 < count)
                         {
                             do
                             {
@@ -559,7 +559,7 @@ namespace Jalranix.RrxUi
                                 }
                                 num = num + 1;
                             }
-                            while (num < num2);
+                            while (num < count);
                         }
 					}
 				}

@@ -118,22 +118,22 @@ namespace Jalranix.RrxDataManagers
         {
             // mdActualStep gathers fractional progress. The main bar only moves by whole units, so
             // a step of 0.25 moves it once per four calls.
-            double num = this.mdStep + this.mdActualStep;
-            this.mdActualStep = num;
+            double actualStep = this.mdStep + this.mdActualStep;
+            this.mdActualStep = actualStep;
             // The 0.01 allowance keeps floating-point drift from holding back a whole step. Four
             // steps of 0.1 can sum to 0.39999 and must still count as 0.4, and ten must count as
             // 1.
-            int num2 = (int)Math.Floor(num + 0.01);
-            int num3 = this.mnActualStepNumber;
-            if (num2 > num3)
+            int wholeSteps = (int)Math.Floor(actualStep + 0.01);
+            int stepsShown = this.mnActualStepNumber;
+            if (wholeSteps > stepsShown)
             {
                 // Catches the main bar up by every whole unit crossed since the last call, so a
                 // step above 1 moves it several times.
-                for (int i = num3; i < num2; i++)
+                for (int i = stepsShown; i < wholeSteps; i++)
                 {
                     RrxUi.RrxUiManager.instance().ProgressDialogPerfomStep(false);
                 }
-                this.mnActualStepNumber = num2;
+                this.mnActualStepNumber = wholeSteps;
             }
         }
 
@@ -141,23 +141,23 @@ namespace Jalranix.RrxDataManagers
         {
             // stepNumber is scaled by mdStep2. If resetProgressBar2 squeezed 1000 steps onto a
             // 500-unit bar, mdStep2 is 0.5 and each call adds half a unit.
-            double num = (double)stepNumber * this.mdStep2 + this.mdActualStep2;
-            this.mdActualStep2 = num;
-            int num2 = (int)Math.Floor(num + 0.01);
-            if (num2 > this.mnActualStepNumber2)
+            double actualStep = (double)stepNumber * this.mdStep2 + this.mdActualStep2;
+            this.mdActualStep2 = actualStep;
+            int wholeSteps = (int)Math.Floor(actualStep + 0.01);
+            if (wholeSteps > this.mnActualStepNumber2)
             {
                 RrxUi.RrxUiProgressTaskDialog rrxUiProgressTaskDialog = RrxUi.RrxUiManager.instance().getCurrentProgressDialog() as RrxUi.RrxUiProgressTaskDialog;
                 if (rrxUiProgressTaskDialog != null)
                 {
                     rrxUiProgressTaskDialog.setDebugText(string.Format("step {0} din {1}; dialog step {2} ", this.mnActualStepNumber2, this.mStepNumber2, rrxUiProgressTaskDialog.getSecondaryPosition()));
-                    for (int i = this.mnActualStepNumber2; i < num2; i++)
+                    for (int i = this.mnActualStepNumber2; i < wholeSteps; i++)
                     {
                         rrxUiProgressTaskDialog.performSecondaryStep();
                     }
                 }
                 // This is updated even when no task dialog is open, so a dialog that appears later
                 // does not replay earlier steps.
-                this.mnActualStepNumber2 = num2;
+                this.mnActualStepNumber2 = wholeSteps;
             }
         }
 
