@@ -20,8 +20,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public override object Clone()
         {
-            RrxUiDataGridViewExtendedComboBoxCell ec = (RrxUiDataGridViewExtendedComboBoxCell)base.Clone();
-            return ec;
+            return (RrxUiDataGridViewExtendedComboBoxCell)base.Clone();
         }
 
         public override Type EditType

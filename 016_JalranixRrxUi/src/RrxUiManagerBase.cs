@@ -387,8 +387,7 @@ namespace Jalranix.RrxUi
 		public virtual string getCommonString(string strName)
 		{
 			// empty string
-			string ret = "";
-			return ret;
+			return "";
 		}
 
 		protected virtual void Dispose(bool disposing)

@@ -368,8 +368,7 @@ namespace Jalranix.RrxDataManagers
       if (sName == null)
         return ResultStatus.kError;
 
-      ResultStatus res = RrxParametersManager.instance().setParameter(elem, resMgr.getString("ParamSubRoomTagName"), sName);
-      return res;
+      return RrxParametersManager.instance().setParameter(elem, resMgr.getString("ParamSubRoomTagName"), sName);
     }
 
     /**

@@ -142,8 +142,7 @@ namespace Jalranix.RrxData {
 		//===============================================================
 		public override object createNew() {
 			// Returns a style with default settings; no values are taken from this instance.
-			RrxCalculationRangeStyle data = new RrxCalculationRangeStyle();
-			return data;
+			return new RrxCalculationRangeStyle();
 		}
 		//===============================================================
 

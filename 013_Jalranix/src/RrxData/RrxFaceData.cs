@@ -1548,8 +1548,7 @@ namespace Jalranix.RrxData
       switch (prop)
       {
         case EProperty.kQuantityIds:
-          var value = RrxSurfaceBaseData.quantityIdsToString(mQuantityIds);
-          return value;
+          return RrxSurfaceBaseData.quantityIdsToString(mQuantityIds);
       }
       return null;
     }

@@ -218,8 +218,7 @@ namespace Jalranix.RrxData
                 string matNames = null;
                 RrxMaterialsManager.instance().convertMaterialElementArrayToNames(mMaterials, ref matNames);
                 propValue.setTextButtonValue(matNames, bAdd, bReadOnly, false, true, true);
-                ResultStatus rs = RrxPropertyBase.setPropertyValue(propName, properties, propValue);
-                return rs;
+                return RrxPropertyBase.setPropertyValue(propName, properties, propValue);
             }//using RrxPropertyParameters
         }
 

@@ -184,8 +184,7 @@ namespace Jalranix.RrxData
         return null;
       }
       // The lookup by element depends on RrxArray's own keying, which is not part of this class.
-      var data = base.get(elem) as RrxUpdaterElementData;
-      return data;
+      return base.get(elem) as RrxUpdaterElementData;
     }
 
     // CRrxUpdaterElementDataArray::setElementData

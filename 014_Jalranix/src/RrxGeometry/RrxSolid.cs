@@ -114,8 +114,7 @@ namespace Jalranix.RrxGeometry
             // This works only as an equality test. It gives 0 when both wrap solids that Equals
             // reports equal, 1 in every other case including null solids, and never a negative
             // value.
-            int nCompare = (mSolid.Equals(solid.mSolid)) ? 0 : 1;
-            return nCompare;
+            return (mSolid.Equals(solid.mSolid)) ? 0 : 1;
         }
 
         public ResultStatus op_Assign(RrxSolid solid)

@@ -444,8 +444,7 @@ namespace Jalranix.RrxUtils
                     }
                 }
                 elems.Clear();
-                ResultStatus status = copy(elems, arrFrom);
-                return status;
+                return copy(elems, arrFrom);
             }
         }
 

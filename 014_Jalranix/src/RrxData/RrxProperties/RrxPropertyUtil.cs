@@ -63,8 +63,7 @@ namespace Jalranix.RrxData.RrxProperties
       RrxPropertyParameters parameters = new RrxPropertyParameters();
       parameters.setStringValue( RrxUiConvert.boolToYesNo( value ), bAdd, bReadOnly, bNotAvailable );
 
-      ResultStatus stat = RrxPropertyBase.setPropertyValue( name, properties, parameters );
-      return stat;
+      return RrxPropertyBase.setPropertyValue( name, properties, parameters );
     }
 
     /// <summary>
@@ -101,8 +100,7 @@ namespace Jalranix.RrxData.RrxProperties
       RrxPropertyParameters parameters = new RrxPropertyParameters();
       parameters.setStringValue(RrxUiConvert.signToString(value), bAdd, bReadOnly, bNotAvailable);
 
-      ResultStatus stat = RrxPropertyBase.setPropertyValue( name, properties, parameters );
-      return stat;
+      return RrxPropertyBase.setPropertyValue( name, properties, parameters );
     }
 
     //

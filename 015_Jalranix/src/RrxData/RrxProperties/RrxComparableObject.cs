@@ -36,8 +36,7 @@ namespace Jalranix.RrxData.RrxProperties
             // Without a validation array the text is always empty.
             if (this.mValidationArray != null)
             {
-                string content = this.mValidationArray.toString(this.mValue);
-                return content;
+                return this.mValidationArray.toString(this.mValue);
             }
             return string.Empty;
         }
