@@ -685,7 +685,7 @@ namespace Jalranix
                 }
 
                 // Check for ASCII characters.
-                int uniCode = (int)firstChar;
+                int uniCode = firstChar;
                 // The table holds exactly 128 entries, so codes 0 to 127 get a name. For example
                 // "A" gives code 65 and returns "\"A\" (Latin Capital letter A)", while a code of
                 // 128 or above returns only the quoted character.

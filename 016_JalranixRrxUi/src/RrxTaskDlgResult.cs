@@ -14,7 +14,7 @@ namespace Jalranix.RrxUi
 	{
 		public void toString(RrxEnums.ResultStatus status, Object minVal, Object maxVal, RrxEnums.ValidationRangeType rangeType)
 		{
-			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// These defaults remain for any status not handled by the switch, including kSuccess.
 			this.msTitle = resMgr.getString("TaskDialog_Error_Title");
@@ -106,7 +106,7 @@ namespace Jalranix.RrxUi
 		protected string getStringForRange(Object minVal, Object maxVal, RrxEnums.ValidationRangeType rangeType)
 		{
 			string sTemp;
-			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 			if (RrxEnums.ValidationRangeType.kLeftClosedRightClosed == rangeType)
 			{
 				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
@@ -134,7 +134,7 @@ namespace Jalranix.RrxUi
 		protected string getStringFromUnitType(RrxEnums.Units type)
 		{
 			string strUnit;
-			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// Any unit other than length, area or volume yields an empty string.
 			strUnit = "";

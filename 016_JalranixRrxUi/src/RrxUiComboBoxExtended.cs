@@ -73,7 +73,7 @@ namespace Jalranix.RrxUi
 
             // The key is the item as a string. OnDrawItem looks items up by their text, so only
             // string items get an image.
-            this.mImgIndex.add((IComparable)(item as string), idx);
+            this.mImgIndex.add((item as string), idx);
             GC.KeepAlive(this);
         }
 

@@ -144,7 +144,7 @@ namespace Jalranix.RrxUi
       try {
         // Each cell of this column uses the extended cell template; its editor is expected to be
         // the control above.
-        this.CellTemplate = (DataGridViewCell) new RrxUiDataGridViewExtendedComboBoxCell();
+        this.CellTemplate = new RrxUiDataGridViewExtendedComboBoxCell();
       }
       catch (Exception) {
         base.Dispose(true);

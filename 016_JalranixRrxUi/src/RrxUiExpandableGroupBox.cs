@@ -86,7 +86,7 @@ namespace Jalranix.RrxUi
                                 }
                                 else
                                 {
-                                    style.Height = (float)this.mOriginalSize.Height ;
+                                    style.Height = this.mOriginalSize.Height ;
                                 }
                             }
                             else

@@ -186,7 +186,7 @@ namespace Jalranix.RrxUi
 			{
 				// compute destination size
 				double theRatioA = (double)((double)(maxWidth / (double)source.Width));
-				double theRatioB = (double)((double)maxHeight / (double)source.Height);
+				double theRatioB = (double)maxHeight / source.Height;
 
 				if (theRatioA < theRatioB)
 				{
@@ -207,7 +207,7 @@ namespace Jalranix.RrxUi
 				g.DrawImage(source, 0, 0, width, height);
 
 				// assign the resized image to the original variable
-				image = (Image)resizedImage;
+				image = resizedImage;
 				source = resizedImage;
 			}
 

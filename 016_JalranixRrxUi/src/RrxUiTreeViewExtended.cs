@@ -796,7 +796,7 @@ namespace Jalranix.RrxUi
                 do {
                     treeNode = this.mSelectedNodes.getAt(num) as TreeNode;
                     if (treeNode != null) {
-                        foreColor = this.getColorForNode((TreeNode)treeNode, false);
+                        foreColor = this.getColorForNode(treeNode, false);
                         treeNode.BackColor = backColor;
                         treeNode.ForeColor = foreColor;
                     }

@@ -522,7 +522,7 @@ namespace Jalranix.RrxUi
                         key.SetValue("Top", m_normalTop);
                         key.SetValue("Width", m_normalWidth);
                         key.SetValue("Height", m_normalHeight);
-                        RrxUiDialog parent = m_parent as RrxUiDialog;
+                        RrxUiDialog parent = m_parent;
                         if (parent != null && parent.Collapsible)
                         {
                             key.SetValue("Expanded", m_parent.Expanded ? 1 : 0);
@@ -587,7 +587,7 @@ namespace Jalranix.RrxUi
                         int top = (int)key.GetValue("Top", m_parent.Top);
                         int width = (int)key.GetValue("Width", m_parent.Width);
                         int height = (int)key.GetValue("Height", m_parent.Height);
-                        RrxUiDialog parent = m_parent as RrxUiDialog;
+                        RrxUiDialog parent = m_parent;
                         if (parent != null && parent.Collapsible)
                         {
                             m_parent.ExpandedWidth = (int)key.GetValue("ExpandedWidth", m_parent.ExpandedWidth);

@@ -703,7 +703,7 @@ namespace Jalranix.RrxData
                 {
                     ySign = -ySign;
                 }
-                XYZ idShift = new XYZ(shiftX, RrxContext.currentContext().units().convertMeterToFeetLength(0.075) * (double)ySign, 0.0);
+                XYZ idShift = new XYZ(shiftX, RrxContext.currentContext().units().convertMeterToFeetLength(0.075) * ySign, 0.0);
                 position = position.Add(idShift);
                 direction = new XYZ(direction.X, 0.0, 0.0);
             }
@@ -740,7 +740,7 @@ namespace Jalranix.RrxData
                 {
                     direction = -direction;
                 }
-                position = position + direction * distance * (double)nrOfMaterial;
+                position = position + direction * distance * nrOfMaterial;
             }
             FamilyInstance familyInstance = null;
             if (face != null)

@@ -52,7 +52,7 @@ namespace Jalranix.RrxApplication
 
                 // The RBI calculation style dictionary is reset whatever the dialog result, so
                 // edits are not kept in memory as dialog state.
-                RrxDictionaryBaseData rrxDictionaryData = (RrxDictionaryBaseData)RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RBI_CALCULATION_STYLE");
+                RrxDictionaryBaseData rrxDictionaryData = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RBI_CALCULATION_STYLE");
                 if (null != rrxDictionaryData)
                 {
                     rrxDictionaryData.reset();

@@ -183,7 +183,7 @@ namespace Jalranix.RrxData
 					// group gets 4 to 7, the ceiling 8 to 11 and the perimeter 12 to 15.
 					nTag = 2;
 					//Create element id array
-					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, 1) as RrxPropertyMultiple;
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, 1);
 					if (multiProperty != null)
 					{
 						RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, 2, "...", false);
@@ -204,7 +204,7 @@ namespace Jalranix.RrxData
 					RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, nTag++, matSources, false);
 					int nTagAuto = nTag++;
 					//Create element id array
-					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nTagAuto) as RrxPropertyMultiple;
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nTagAuto);
 					if (multiProperty != null)
 					{
 						int nTagMenu = nTag++;
@@ -224,7 +224,7 @@ namespace Jalranix.RrxData
 					RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, nTagSource, matSources, false);
 					//Create element id array
 					int nMaterialsTag = nTag++;
-					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nMaterialsTag) as RrxPropertyMultiple;
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nMaterialsTag);
 
 					if (multiProperty != null)
 					{
@@ -245,7 +245,7 @@ namespace Jalranix.RrxData
 					//Create element id array
 					int nMaterialsTag = nTag++;
 
-					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nMaterialsTag) as RrxPropertyMultiple;
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nMaterialsTag);
 					// The perimeter group is created last, so returning early here skips only its
 					// buttons.
 					if (multiProperty == null)
@@ -455,22 +455,22 @@ namespace Jalranix.RrxData
 				}
 				finally
 				{
-					IDisposable disposableFields = mCircumferenceMaterials as IDisposable;
+					IDisposable disposableFields = mCircumferenceMaterials;
 					if (disposableFields != null)
 					{
 						disposableFields.Dispose();
 					}
-					disposableFields = mSlabMaterials as IDisposable;
+					disposableFields = mSlabMaterials;
 					if (disposableFields != null)
 					{
 						disposableFields.Dispose();
 					}
-					disposableFields = mFloorMaterials as IDisposable;
+					disposableFields = mFloorMaterials;
 					if (disposableFields != null)
 					{
 						disposableFields.Dispose();
 					}
-					disposableFields = mWallMaterials as IDisposable;
+					disposableFields = mWallMaterials;
 					if (disposableFields != null)
 					{
 						disposableFields.Dispose();

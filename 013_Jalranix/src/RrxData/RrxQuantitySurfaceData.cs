@@ -155,7 +155,7 @@ namespace Jalranix.RrxData
                                     // Without a location point the hatch plane stays at elevation
                                     // 0.
                                     double elevation = 0;
-                                    LocationPoint locPt = (pRoom as SpatialElement).Location as LocationPoint;
+                                    LocationPoint locPt = pRoom.Location as LocationPoint;
                                     if (locPt != null) {
                                         elevation = locPt.Point.Z;  
                                     }
@@ -301,11 +301,11 @@ namespace Jalranix.RrxData
                 // a bad circumference.
                 if (pElem.GetType().IsSubclassOf(typeof(Autodesk.Revit.DB.ModelCurve)))
                 {
-                    pCurve = ((pElem as ModelCurve) as CurveElement).GeometryCurve;
+                    pCurve = (pElem as ModelCurve).GeometryCurve;
                 }
                 else if (pElem.GetType().IsSubclassOf(typeof(Autodesk.Revit.DB.DetailCurve)))
                 {
-                    pCurve = ((pElem as DetailCurve) as CurveElement).GeometryCurve;
+                    pCurve = (pElem as DetailCurve).GeometryCurve;
                 }
                 
                 if (pCurve == null)

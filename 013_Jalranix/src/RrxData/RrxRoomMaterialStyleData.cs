@@ -163,7 +163,7 @@ namespace Jalranix.RrxData
                 
             // The data id is the room's element id as a boxed int, which keeps it unique per room
             // within one document.
-            return (object)mRoomId.ElementId.IntegerValue;
+            return mRoomId.ElementId.IntegerValue;
         }
 
         /// <summary>

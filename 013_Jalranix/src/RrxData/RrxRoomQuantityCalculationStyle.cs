@@ -298,7 +298,7 @@ namespace Jalranix.RrxData
                     }
 
                     RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutput),
-                                                                      array, index++) as RrxPropertyMultiple;
+                                                                      array, index++);
 
                     // Type sub property
                     if (multiProperty != null)
@@ -672,8 +672,8 @@ namespace Jalranix.RrxData
                 // room id. For example, link 12 with room 345 gives key 1200345. Two links whose
                 // ranges overlap, or a room id of 100000 or more, can produce the same key. The
                 // int product can overflow once a link id exceeds about 21474.
-                int iOffsetRoomID = ((int)linkInstance.Id.IntegerValue * (int)100000);
-                int iRoomID = (int)room.Id.IntegerValue + iOffsetRoomID;
+                int iOffsetRoomID = (linkInstance.Id.IntegerValue * 100000);
+                int iRoomID = room.Id.IntegerValue + iOffsetRoomID;
 
                 data = mRoomQuantityDataArray.get(iRoomID) as RrxRoomQuantityData;
             }

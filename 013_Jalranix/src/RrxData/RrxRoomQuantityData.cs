@@ -1286,7 +1286,7 @@ namespace Jalranix.RrxData
             wallFaceData.TouchingProfile = touchingProfileArray;
             if (SurfaceType.kSurfaceAreaAutomaticRoomSeparation == eSurfaceType)
             {
-                wallFaceData.setMaterials((Face)null);
+                wallFaceData.setMaterials(null);
             }
             if (SurfaceType.kSurfaceAreaAutomatic == eSurfaceType &&
                 !RrxUtil.isRoomBoundary(pElem))

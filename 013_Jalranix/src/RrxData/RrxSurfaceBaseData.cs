@@ -217,7 +217,7 @@ namespace Jalranix.RrxData
             if (copy != null)
             {
               copy.copyFrom(sourceData, -1);
-              mTouchingProfile.add((IComparable) copy);
+              mTouchingProfile.add(copy);
             }
           }
         }
@@ -485,14 +485,14 @@ namespace Jalranix.RrxData
       int maxIndexCount,
       RrxPropertyString propertyName)
     {
-      return formatName(parentSurfaceArray, maxIndexCount, propertyName, (RrxArray) null);
+      return formatName(parentSurfaceArray, maxIndexCount, propertyName, null);
     }
 
     public ResultStatus formatName(
       RrxArray parentSurfaceArray,
       int maxIndexCount)
     {
-      return formatName(parentSurfaceArray, maxIndexCount, (RrxPropertyString) null, (RrxArray) null);
+      return formatName(parentSurfaceArray, maxIndexCount, null, null);
     }
 
     /// <summary>
@@ -621,7 +621,7 @@ namespace Jalranix.RrxData
         {
           ResultStatus quantityId = RrxQuantityIdManager.instance().createQuantityId(mnID, elem, room, ref poQuantityId);
           if (quantityId == ResultStatus.kOk && poQuantityId != null)
-            rrxArray.add((IComparable) poQuantityId);
+            rrxArray.add(poQuantityId);
         }
         else
         {
@@ -633,7 +633,7 @@ namespace Jalranix.RrxData
             // Succeeded.
             if (quantityId == ResultStatus.kNotModified && poQuantityId != null)
             {
-              rrxArray.add((IComparable) poQuantityId);
+              rrxArray.add(poQuantityId);
               flag = true;
             }
           }
@@ -662,7 +662,7 @@ namespace Jalranix.RrxData
                 ResultStatus quantityId = RrxQuantityIdManager.instance().getQuantityId(poCurve1, -1, elem, parent, ref poQuantityId);
                 if (quantityId == ResultStatus.kNotModified && poQuantityId != null)
                 {
-                  rrxArray.add((IComparable) poQuantityId);
+                  rrxArray.add(poQuantityId);
                   flag = true;
                 }
                 poCurve1?.Dispose();
@@ -681,7 +681,7 @@ namespace Jalranix.RrxData
                 ResultStatus quantityId = RrxQuantityIdManager.instance().createQuantityId(rrxSurfaceSubareaData.TouchingProfile, elem, parent, surface, ref poQuantityId);
                 if (quantityId == ResultStatus.kOk && poQuantityId != null)
                 {
-                  rrxArray.add((IComparable) poQuantityId);
+                  rrxArray.add(poQuantityId);
                   flag = true;
                 }
               }
@@ -707,7 +707,7 @@ namespace Jalranix.RrxData
                     ResultStatus quantityId = RrxQuantityIdManager.instance().createQuantityId(poCurve1, -1, elem, parent, ref poQuantityId);
                     if (quantityId == ResultStatus.kOk && poQuantityId != null)
                     {
-                      rrxArray.add((IComparable) poQuantityId);
+                      rrxArray.add(poQuantityId);
                       flag = true;
                     }
                     poCurve1?.Dispose();
@@ -771,17 +771,17 @@ namespace Jalranix.RrxData
         lengthSteps = (int) Math.Floor(value / 0.0032808398950131233);
         int lengthStepsUp = (int) Math.Ceiling(value / 0.0032808398950131233);
         // Ceiling equals floor when value is already on a step, so the value then stays unchanged.
-        if (value > (double) (lengthStepsUp + lengthSteps) * 0.0032808398950131233 * 0.5)
+        if (value > (lengthStepsUp + lengthSteps) * 0.0032808398950131233 * 0.5)
           lengthSteps = lengthStepsUp;
-        value = (double) lengthSteps * 0.0032808398950131233;
+        value = lengthSteps * 0.0032808398950131233;
       }
       else if (units == Units.kArea)
       {
         areaSteps = (int) Math.Floor(value / 1.076391041671E-05);
         areaStepsUp = (int) Math.Ceiling(value / 1.076391041671E-05);
-        if (value > (double) (areaStepsUp + areaSteps) * 1.076391041671E-05 * 0.5)
+        if (value > (areaStepsUp + areaSteps) * 1.076391041671E-05 * 0.5)
           areaSteps = areaStepsUp;
-        value = (double) areaSteps * 1.076391041671E-05;
+        value = areaSteps * 1.076391041671E-05;
       }
       return ResultStatus.kOk;
     }
@@ -881,7 +881,7 @@ namespace Jalranix.RrxData
 
     public ResultStatus setMaterials(Face face)
     {
-      return setMaterials(face, (ElementId) null);
+      return setMaterials(face, null);
     }
 
     /// <summary>

@@ -135,12 +135,12 @@ namespace Jalranix.RrxData
             {
                 this.mnNumber = 1;
                 this.mSignPositive = YesNo.kNone;
-                this.mParentData = (RrxFaceData)null;
-                this.mComponentData = (RrxFaceData)null;
+                this.mParentData = null;
+                this.mComponentData = null;
                 this.mMakesHoleInHost = YesNo.kNone;
                 // The touching profile may hold the same body touch entry more than once.
                 this.mTouchingProfile.UniqueItems = false;
-                this.mEcsTransform = (Transform)null;
+                this.mEcsTransform = null;
                 flag = true;
             }
             finally
@@ -160,7 +160,7 @@ namespace Jalranix.RrxData
             if (rrxFaceData != null)
             {
                 rrxFaceData.Dispose();
-                this.mComponentData = (RrxFaceData)null;
+                this.mComponentData = null;
             }
         }
 
@@ -226,7 +226,7 @@ namespace Jalranix.RrxData
                     this.mComponentData = componentCopy;
                 }
                 else
-                    this.mComponentData = (RrxFaceData)null;
+                    this.mComponentData = null;
                 this.mMakesHoleInHost = source.mMakesHoleInHost;
                 Transform ecsTransform = source.mEcsTransform;
                 // The transform is copied with the Transform copy constructor, so changing the
@@ -234,7 +234,7 @@ namespace Jalranix.RrxData
                 if (ecsTransform != null)
                     this.mEcsTransform = new Transform(ecsTransform);
                 else
-                    this.mEcsTransform = (Transform)null;
+                    this.mEcsTransform = null;
             }
         }
 
@@ -276,14 +276,14 @@ namespace Jalranix.RrxData
         /// </summary>
         public ResultStatus setDataToDialog(RrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] bool bAdd)
         {
-            RrxPropertyParameters parameters = (RrxPropertyParameters)null;
+            RrxPropertyParameters parameters = null;
             if (properties == null)
                 return ResultStatus.kInvalidInput;
             base.setDataToDialog(properties, bAdd);
             try
             {
                 parameters = new RrxPropertyParameters();
-                parameters.setIntValue(this.mnNumber, bAdd, true, false, (object)null);
+                parameters.setIntValue(this.mnNumber, bAdd, true, false, null);
                 RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber), properties, parameters);
                 RrxPropertyUtil.setPropertyValueStringListSign(this.mSignPositive == YesNo.kYes, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign), properties, bAdd, this.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, false, false), false);
             }
@@ -319,7 +319,7 @@ namespace Jalranix.RrxData
         public override ResultStatus highlight(object obj)
         {
             CurveArray newCurveArr = new CurveArray();
-            RrxSelectionData curveArraySelector = (RrxSelectionData)null;
+            RrxSelectionData curveArraySelector = null;
             RrxHighlightContext highlightContext;
             try
             {
@@ -374,7 +374,7 @@ namespace Jalranix.RrxData
                                             }
                                             else
                                             {
-                                                Plane plane = (Plane)null;
+                                                Plane plane = null;
                                                 if (curveElement.SketchPlane != null)
                                                     plane = curveElement.SketchPlane.GetPlane();
                                                 if (plane != null)
@@ -488,7 +488,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public static ResultStatus getTagLocation(Curve curve, ref XYZ location, ref XYZ direction)
         {
-            if (curve == (Curve)null)
+            if (curve == null)
                 return ResultStatus.kInvalidInput;
             if (location == null)
                 return ResultStatus.kInvalidInput;
@@ -523,7 +523,7 @@ namespace Jalranix.RrxData
             Element element = this.Element;
             if (element != null && element.Location != null)
             {
-                Level ownerLevel = (Level)null;
+                Level ownerLevel = null;
                 RrxUtil.getLevel(element, ref ownerLevel);
                 LocationPoint locationPoint = element.Location as LocationPoint;
                 if (locationPoint != null)
@@ -559,7 +559,7 @@ namespace Jalranix.RrxData
                 }
                 // The bounding-box path sets the location but still returns SubFunctionNoResult,
                 // and it leaves the direction unchanged.
-                Autodesk.Revit.DB.View view3D = (Autodesk.Revit.DB.View)null;
+                Autodesk.Revit.DB.View view3D = null;
                 RrxViewsManager.instance().getTemporary3DView(ref view3D);
                 if (view3D == null)
                     return ResultStatus.kInvalidInput;
@@ -589,7 +589,7 @@ namespace Jalranix.RrxData
             for (int index = arr.size() - 1; index >= 0; --index)
             {
                 ownerSubareaData = arr.getAt(index) as RrxSurfaceSubareaData;
-                if (ownerSubareaData != null && ownerSubareaData.ComponentData != null && ownerSubareaData.ComponentData.Subareas.get((object)this.mnID) != null)
+                if (ownerSubareaData != null && ownerSubareaData.ComponentData != null && ownerSubareaData.ComponentData.Subareas.get(this.mnID) != null)
                     return ResultStatus.kFound;
             }
             return ResultStatus.kNotFound;
@@ -648,13 +648,13 @@ namespace Jalranix.RrxData
 
         public override RrxRoomQuantityData getOwnerRoomQuantityData()
         {
-            RrxSurfaceData rrxSurfaceData = this.mParentData != null ? this.mParentData.ParentData : (RrxSurfaceData)null;
-            return rrxSurfaceData != null ? rrxSurfaceData.ParentData : (RrxRoomQuantityData)null;
+            RrxSurfaceData rrxSurfaceData = this.mParentData != null ? this.mParentData.ParentData : null;
+            return rrxSurfaceData != null ? rrxSurfaceData.ParentData : null;
         }
 
         public override RrxSurfaceData getOwnerSurfaceData()
         {
-            return this.mParentData != null ? this.mParentData.ParentData : (RrxSurfaceData)null;
+            return this.mParentData != null ? this.mParentData.ParentData : null;
         }
 
         /// <summary>
@@ -666,15 +666,15 @@ namespace Jalranix.RrxData
         public ResultStatus addFacesAsComponentAreas(Element element, RrxArray bodyTouchDataArray, SurfaceType surfaceType, RrxFaceData defaultFaceData, [MarshalAs(UnmanagedType.U1)] bool bSetQuantityIds, ref int itemCount)
         {
             ResultStatus status = ResultStatus.kOk;
-            RrxWallSurfaceSubareaData wallSubareaData = (RrxWallSurfaceSubareaData)null;
-            RrxFloorSlabSurfaceSubareaData slabSubareaData = (RrxFloorSlabSurfaceSubareaData)null;
+            RrxWallSurfaceSubareaData wallSubareaData = null;
+            RrxFloorSlabSurfaceSubareaData slabSubareaData = null;
             RrxCurveVectorBox curveVectorBox = new RrxCurveVectorBox();
             try
             {
                 double depth = 0.0;
                 double width = 0.0;
                 double perimeter = 0.0;
-                Room room = (Room)null;
+                Room room = null;
                 if (element == null || bodyTouchDataArray == null || defaultFaceData == null)
                     return ResultStatus.kInvalidInput;
                 RoomSurfaceType roomSurfaceType = defaultFaceData.getRoomSurfaceType();
@@ -726,7 +726,7 @@ namespace Jalranix.RrxData
                                 // 2.5 gives 2.4. Heights of 1e-6 or less give a length of 0 to
                                 // avoid dividing by zero.
                                 double length = height > 1e-06 ? area / height : 0.0;
-                                status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, length, height, YesNo.kYes, (RrxArray)null, false, ref wallSubareaData);
+                                status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, null, surfaceType, area, length, height, YesNo.kYes, null, false, ref wallSubareaData);
                             }
                             finally
                             {
@@ -747,7 +747,7 @@ namespace Jalranix.RrxData
                                 if (touchData != null && touchData.Profile != null)
                                     area += touchData.Profile.Area;
                             }
-                            if (faceBodyTouchData.Face != (Face)null)
+                            if (faceBodyTouchData.Face != null)
                             {
                                 // Only the first edge loop is summed, so the perimeters of inner
                                 // loops are excluded.
@@ -756,8 +756,8 @@ namespace Jalranix.RrxData
                             }
                             // The output is reset before each call, so a failed add cannot leave
                             // the previous subarea in place.
-                            slabSubareaData = (RrxFloorSlabSurfaceSubareaData)null;
-                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, width, depth, perimeter, YesNo.kYes, (RrxPropertyString)null, (RrxArray)null, (RrxArray)null, false, ref slabSubareaData);
+                            slabSubareaData = null;
+                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, null, surfaceType, area, width, depth, perimeter, YesNo.kYes, null, null, null, false, ref slabSubareaData);
                             if (status != ResultStatus.kOk || slabSubareaData == null)
                                 continue;
                             faceSubareaData = slabSubareaData;
@@ -777,7 +777,7 @@ namespace Jalranix.RrxData
                         {
                             // The split face is used when there is one, so the materials come from
                             // the touched part of the face.
-                            Face face = faceBodyTouchData.SplitFace != (Face)null ? faceBodyTouchData.SplitFace : faceBodyTouchData.Face;
+                            Face face = faceBodyTouchData.SplitFace != null ? faceBodyTouchData.SplitFace : faceBodyTouchData.Face;
                             faceSubareaData.setMaterials(face);
                         }
                         faceSubareaData.TouchingProfile = faceBodyTouchData.BodyTouchDataArray;
@@ -801,7 +801,7 @@ namespace Jalranix.RrxData
                         {
                             double length = curveVectorBox.RangeX.Distance;
                             double height = curveVectorBox.RangeZ.Distance;
-                            status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, length, height, YesNo.kYes, (RrxArray)null, false, ref wallSubareaData);
+                            status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, null, surfaceType, area, length, height, YesNo.kYes, null, false, ref wallSubareaData);
                             if (status != ResultStatus.kOk || wallSubareaData == null)
                                 continue;
                             bodySubareaData = wallSubareaData;
@@ -813,8 +813,8 @@ namespace Jalranix.RrxData
                             // orientation. Other elements use the profile's own orientation.
                             XYZ orientation = familyInstance != null ? familyInstance.HandOrientation : bodyTouchData.Profile.getOrientation();
                             bodyTouchData.Profile.getDepthWidthDiameter(orientation, ref depth, ref width, ref perimeter);
-                            slabSubareaData = (RrxFloorSlabSurfaceSubareaData)null;
-                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, width, depth, perimeter, YesNo.kYes, (RrxPropertyString)null, (RrxArray)null, (RrxArray)null, false, ref slabSubareaData);
+                            slabSubareaData = null;
+                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, null, surfaceType, area, width, depth, perimeter, YesNo.kYes, null, null, null, false, ref slabSubareaData);
                             if (status != ResultStatus.kOk || slabSubareaData == null)
                                 continue;
                             bodySubareaData = slabSubareaData;
@@ -856,10 +856,10 @@ namespace Jalranix.RrxData
         {
             string categoryName = this.getCategoryName();
             if (categoryName == null || this.Element == null || this.Element.Category == null)
-                return (string)null;
+                return null;
             RrxFaceData parentData = this.mParentData;
             if (parentData == null)
-                return (string)null;
+                return null;
             int index1 = 0;
             int num = 0;
             for (int size = parentData.Subareas.size(); index1 < size; ++index1)
@@ -874,7 +874,7 @@ namespace Jalranix.RrxData
                         ++num;
                 }
             }
-            return string.Format("{0}{1}", (object)categoryName, (object)(num + 1));
+            return string.Format("{0}{1}", categoryName, (num + 1));
         }
 
         /// <summary>
@@ -915,7 +915,7 @@ namespace Jalranix.RrxData
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropDescription);
             if (prop == RrxSurfaceBaseData.EProperty.kArea)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropArea);
-            return (string)null;
+            return null;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -927,8 +927,8 @@ namespace Jalranix.RrxData
         protected override object getPropertyValue(RrxSurfaceBaseData.EProperty prop)
         {
             if (prop == RrxSurfaceBaseData.EProperty.kQuantityIds)
-                return (object)RrxSurfaceBaseData.quantityIdsToString(this.mQuantityIds);
-            return (object)null;
+                return RrxSurfaceBaseData.quantityIdsToString(this.mQuantityIds);
+            return null;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Jalranix.RrxData
             bool flag = false;
             try
             {
-                this.mParentData = (RrxFaceData)null;
+                this.mParentData = null;
                 flag = true;
             }
             finally
@@ -36,7 +36,7 @@ namespace Jalranix.RrxData
             bool flag = false;
             try
             {
-                this.mParentData = (RrxFaceData)null;
+                this.mParentData = null;
                 flag = true;
             }
             finally
@@ -89,7 +89,7 @@ namespace Jalranix.RrxData
                     {
                         RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;
                         if (at != null)
-                            at.copyFrom((object)subarea, 4);
+                            at.copyFrom(subarea, 4);
                     }
                 }
             }
@@ -116,7 +116,7 @@ namespace Jalranix.RrxData
                                 // The clone is filled from its source with the caller's context,
                                 // then re-pointed at this list's parent face instead of the
                                 // source's.
-                                copy.copyFrom((object)at, context);
+                                copy.copyFrom(at, context);
                                 copy.ParentData = this.mParentData;
                                 if (copy.ComponentData != null)
                                 {
@@ -142,7 +142,7 @@ namespace Jalranix.RrxData
             // The result is that of the last subarea processed; an empty list yields
             // kPartiallyUndone.
             ResultStatus resultStatus = ResultStatus.kFail;
-            RrxMap rrxMap = (RrxMap)null;
+            RrxMap rrxMap = null;
             // Area collection requires the data argument to be an RrxMap; anything else fails
             // before any subarea is visited.
             if (processType == ProcessType.kComputeSurfaceMap)
@@ -159,7 +159,7 @@ namespace Jalranix.RrxData
                 if (at != null)
                 {
                     if (processType == ProcessType.kComputeSurfaceMap)
-                        rrxMap.add(at, (object)this);
+                        rrxMap.add(at, this);
                     resultStatus = at.process(processType, data);
                 }
             }

@@ -149,7 +149,7 @@ namespace Jalranix.RrxDataManagers
             }
 
             // compute intersect with room profile
-            pSlabProfile = (RrxGeometry.RrxGeProfile )pGeProfile.intersectWith(RoomData.RoomProfile);
+            pSlabProfile = pGeProfile.intersectWith(RoomData.RoomProfile);
             if (pSlabProfile != null)
             {
                 // The clipped profile is handed to the caller, which then owns it; it is not

@@ -2060,14 +2060,14 @@ namespace Jalranix.RrxDataManagers
                     {
                         centroid = centroid + touchData.Profile[k].Centroid;
                     }
-                    centroid = centroid / (double)ringCount;
+                    centroid = centroid / ringCount;
                     XYZ point = RrxUtil.UVtoXYZ(centroid);
                     point = Transform.CreateTranslation(new XYZ(0.0, 0.0, touchData.ProjectedElevation)).OfPoint(point);
                     point = touchData.Transform.Inverse.OfPoint(point);
                     center = center + point;
                 }
                 // Profiles with no rings still count in the divisor.
-                center = center / (double)profileCount;
+                center = center / profileCount;
 
                 double minDistance = double.MaxValue;
                 int closestId = -1;

@@ -115,7 +115,7 @@ namespace Jalranix.RrxDataManagers
         // Progress increment for each exported item. For example, 3 steps over 60 items gives
         // 0.05. With an item count of zero the floating-point division gives infinity or NaN, not
         // an exception.
-        mdStep = (double)mStepNumber / ((double)surfaceContext.ExportToScheduleItemNumber);
+        mdStep = (double)mStepNumber / surfaceContext.ExportToScheduleItemNumber;
         completeProgressBar2();
 
         // The early return comes after the counting pass, so the progress bar is still reset and

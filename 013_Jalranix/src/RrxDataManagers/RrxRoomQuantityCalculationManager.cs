@@ -74,7 +74,7 @@ namespace Jalranix.RrxDataManagers
                 if (closingArgs == null)
                     return ResultStatus.kInvalidInput;
 
-                Document document = closingArgs.Document as Document;
+                Document document = closingArgs.Document;
                 if (document == null)
                     return ResultStatus.kInvalidInput;
 
@@ -160,7 +160,7 @@ namespace Jalranix.RrxDataManagers
                 default:
                     return ResultStatus.kInvalidInput;
             }
-            RrxStandardData standardData = data as RrxStandardData;
+            RrxStandardData standardData = data;
             if (standardData == null)
                 return ResultStatus.kInvalidInput;
 
@@ -197,7 +197,7 @@ namespace Jalranix.RrxDataManagers
                 default:
                     return ResultStatus.kInvalidInput;
             }
-            RrxStandardData data = standardData as RrxStandardData;
+            RrxStandardData data = standardData;
             if (data == null)
                 return ResultStatus.kInvalidInput;
 
@@ -1531,7 +1531,7 @@ namespace Jalranix.RrxDataManagers
             {
                 RrxArray sortedRooms = new RrxArray(true, false, -4);
                 for (int n = 0; n < roomGroupQuantityData.RoomDataArray.size(); n++)
-                    sortedRooms.add(roomGroupQuantityData.RoomDataArray.getAt(n) as IComparable);
+                    sortedRooms.add(roomGroupQuantityData.RoomDataArray.getAt(n));
                 roomGroupQuantityData.RoomDataArray = sortedRooms;
             }
 

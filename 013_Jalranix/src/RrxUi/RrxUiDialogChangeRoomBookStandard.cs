@@ -319,7 +319,7 @@ namespace Jalranix.RrxUi
             if (msStandardName != mComboBoxStandard.Text)
             {
                 // logic to ask if continue
-                localResult = RrxUiManager.instance().showTaskDialog_OptionsCommandLinks((System.Windows.Forms.Form)RrxUiManager.instance().getCurrentDialog(),
+                localResult = RrxUiManager.instance().showTaskDialog_OptionsCommandLinks(RrxUiManager.instance().getCurrentDialog(),
                  theResourceManager.getString("TaskDialog_Title_ChangeProjectStandard"), // dialog title
                  theResourceManager.getString("WARNING_ChangeProjectStandard"),          // dialog text
                  null,                                                                   // string   ContentText
@@ -388,7 +388,7 @@ namespace Jalranix.RrxUi
                             RrxResourceManager theResourceManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                             if (theResourceManager1 != null)
                             {
-                                RrxUiManager.instance().showTaskDialog_Error((System.Windows.Forms.Form)RrxUiManager.instance().getCurrentDialog(),
+                                RrxUiManager.instance().showTaskDialog_Error(RrxUiManager.instance().getCurrentDialog(),
                                     theResourceManager1.getString("Task_Dialog_Error_XML"),
                                     String.Format(theResourceManager1.getString("Task_Dialog_Error_XML"), theResourceManager1.getString("ModuleNameBase")),
                                     strXMLFullName + " " + theResourceManager1.getString("Task_Dialog_Error_XML_Desc"));

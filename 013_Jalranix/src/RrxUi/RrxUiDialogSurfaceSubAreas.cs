@@ -913,7 +913,7 @@ namespace Jalranix.RrxUi
             if (propertyArray == null)
                 return ResultStatus.kInvalidInput;
 
-            if ((GeometryObject) face == null)
+            if (face == null)
                 return ResultStatus.kInvalidInput;
 
             RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle =

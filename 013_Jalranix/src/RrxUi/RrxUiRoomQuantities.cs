@@ -484,7 +484,7 @@ namespace Jalranix.RrxUi
                         // Row 0 of the property array is the property set for the current row;
                         // changing the current row changes which values these properties read and
                         // write.
-                        RrxPropertyArray currentRow = (((Jalranix.RrxUtils.RrxArray)(mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray);
+                        RrxPropertyArray currentRow = (mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray);
                         if (currentRow != null)
                         {
                             RrxPropertyBase mainAreaProperty = currentRow.get(RrxUiStringResources.getString(Jalranix.RrxUi.RrxUiStringResources.EStrings.kSurface_PropArea)) as RrxPropertyBase;
@@ -676,7 +676,7 @@ namespace Jalranix.RrxUi
                     int currRow = this.mGrdQuatities.PropertyArrayArray.CurrentRow;
                     surface = this.mGrdQuatities.PropertyArrayArray.getCurrentData(null) as RrxSurfaceData;
                     face = this.mGrdQuatities.PropertyArrayArray.getCurrentData(null) as RrxFaceData;
-                    row = ((Jalranix.RrxUtils.RrxArray)(this.mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray;
+                    row = this.mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray;
                     RrxPropertyBase prop;
                     prop = obj as RrxPropertyBase;
                     if (prop == null)
@@ -701,7 +701,7 @@ namespace Jalranix.RrxUi
                             // Face rows follow the surface row directly, so the face at index lvi
                             // is at currRow + 1 + lvi.
                             mGrdQuatities.PropertyArrayArray.setCurrentRowByIndex(currRow + 1 + lvi);
-                            row = ((Jalranix.RrxUtils.RrxArray)(this.mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray;
+                            row = this.mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray;
                             RrxPropertyCheckBox subPropIgnore = row.get(Jalranix.RrxUi.RrxUiStringResources.getString(Jalranix.RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropIgnore)) as RrxPropertyCheckBox;
                             if (subPropIgnore != null)
                             {
@@ -1135,7 +1135,7 @@ namespace Jalranix.RrxUi
                             {
                                 // Clearing mLastData here means the next change of selection does
                                 // not write dialog values back into data that is no longer shown.
-                                mLastData.op_Assign((RrxUiRoomQuantitiesTreeData)null);
+                                mLastData.op_Assign(null);
                                 string s = null;
                                 RrxUtilDb.unitConverter.toString( Units.kLength, 0.0, ref s );
                                 mLblTotalValue.Text = string.Format(resourceManager.getString("Dialog_RoomQuantities_Total"), s);
@@ -1307,7 +1307,7 @@ namespace Jalranix.RrxUi
             // automatic main subarea whenever they differ, which marks the face as overridden.
             if (RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated   && dataArray != null)
             {
-                RrxPropertyArray currentRow = (((Jalranix.RrxUtils.RrxArray)(this.mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray);
+                RrxPropertyArray currentRow = (this.mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray);
                 if (currentRow != null)
                 {
                     RrxPropertyBase mainAreaProperty = currentRow.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropArea)) as RrxPropertyBase;
@@ -1422,32 +1422,32 @@ namespace Jalranix.RrxUi
                 {
                     RrxSurfaceBaseData surfaceOrFase;
                     surfaceOrFase = mGrdQuatities.PropertyArrayArray.getCurrentData(null) as RrxSurfaceBaseData;
-                    RrxPropertyStringButton prop33 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropMaterials)) as RrxPropertyStringButton;
+                    RrxPropertyStringButton prop33 = data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropMaterials)) as RrxPropertyStringButton;
                     if (prop33 != null)
                     {
                         mGrdQuatities.setStatus(prop33, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kMaterials, true, bSub));
                     }
-                    RrxPropertyButton prop2 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit)) as RrxPropertyButton;
+                    RrxPropertyButton prop2 = data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit)) as RrxPropertyButton;
                     if (prop2 != null)
                     {
                         mGrdQuatities.setStatus(prop2, PropertyStatus.kUiReadOnly, bSub);
                     }
-                    RrxPropertyStringList prop3 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign)) as RrxPropertyStringList;
+                    RrxPropertyStringList prop3 = data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign)) as RrxPropertyStringList;
                     if (prop3 != null)
                     {
                         mGrdQuatities.setStatus(prop3, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, true, bSub));
                     }
-                    RrxPropertyFloat prop4 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropArea)) as RrxPropertyFloat;
+                    RrxPropertyFloat prop4 = data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropArea)) as RrxPropertyFloat;
                     if (prop4 != null)
                     {
                         mGrdQuatities.setStatus(prop4, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kArea, true, bSub));
                     }
-                    RrxPropertyStringList prop5 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropCalculationVOB)) as RrxPropertyStringList;
+                    RrxPropertyStringList prop5 = data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropCalculationVOB)) as RrxPropertyStringList;
                     if (prop5 != null)
                     {
                         mGrdQuatities.setStatus(prop5, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kCalculationVOB, true, bSub));
                     }
-                    RrxPropertyString prop6 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropDescription)) as RrxPropertyString;
+                    RrxPropertyString prop6 = data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropDescription)) as RrxPropertyString;
                     if (prop6 != null)
                     {
                         mGrdQuatities.setStatus(prop6, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kDescription, true, bSub));
@@ -1631,7 +1631,7 @@ namespace Jalranix.RrxUi
         private ResultStatus refreshSurfaceArea(RrxSurfaceData surfaceData)
         {
             int j = 0;
-            RrxPropertyArray data = ((Jalranix.RrxUtils.RrxArray)(this.mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray;
+            RrxPropertyArray data = this.mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray;
             // Sums the areas of faces that are not ignored and, when a calculation column exists,
             // only those marked yes; the text result goes into the surface row's area cell.
             RrxPropertyBase NullOrProperty = (data.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropCalculationVOB)) as RrxPropertyBase);
@@ -1718,7 +1718,7 @@ namespace Jalranix.RrxUi
                     // Rooms are grouped by level name; the first room seen for a level decides
                     // where the group is inserted, and rooms without a level share one group named
                     // by the resource string.
-                    room = roomData.Room as Autodesk.Revit.DB.Architecture.Room;
+                    room = roomData.Room;
                     if (room == null)
                     {
                         continue;
@@ -1824,7 +1824,7 @@ namespace Jalranix.RrxUi
                         {
                             continue;
                         }
-                        room = data.Room as Autodesk.Revit.DB.Architecture.Room;
+                        room = data.Room;
                         if (room == null)
                         {
                             continue;
@@ -2210,7 +2210,7 @@ namespace Jalranix.RrxUi
             }
             if (dataArray.DefaultData == null)
             {
-                dataArray.DefaultData = (RrxIData)defaultData;
+                dataArray.DefaultData = defaultData;
             }
             return dataArray;
         }
@@ -3369,7 +3369,7 @@ namespace Jalranix.RrxUi
             // the removed faces' ids.
             if (bHasFaces)
             {
-                RrxPropertyArray array = ((Jalranix.RrxUtils.RrxArray)(this.mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray;
+                RrxPropertyArray array = this.mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray;
                 int row = this.mGrdQuatities.PropertyArrayArray.CurrentRow;
                 for (int i = dataArray.size() - 1; i >= 0; i--)
                 {
@@ -3449,7 +3449,7 @@ namespace Jalranix.RrxUi
             using (dataArray = new RrxArray())
             {
                 int index = 0;
-                RrxPropertyArray array = ((Jalranix.RrxUtils.RrxArray)(this.mGrdQuatities.PropertyArrayArray)).getAt(0) as RrxPropertyArray;
+                RrxPropertyArray array = this.mGrdQuatities.PropertyArrayArray.getAt(0) as RrxPropertyArray;
                 RrxPropertyBase property = null;
                 this.mGrdQuatities.getSelectedData(this.getCurrentDataForGrid(false), dataArray);
                 if (array != null)

@@ -52,7 +52,7 @@ namespace Jalranix.RrxData
 				{
 					RrxBodyPlanar rrxBodyPlanar = new RrxBodyPlanar();
 					result = rrxBodyPlanar;
-					((RrxBody)rrxBodyPlanar).copyFrom(this.mBody);
+					rrxBodyPlanar.copyFrom(this.mBody);
 				}
 				else
 				{

@@ -70,7 +70,7 @@ namespace Jalranix.RrxData
                 {
                     ResultStatus status = this.removeAt(shiftIndex);
 
-                    if (status != (ResultStatus)ResultStatus.kOk)
+                    if (status != ResultStatus.kOk)
                         return status;
                 }
 
@@ -99,7 +99,7 @@ namespace Jalranix.RrxData
                 if (doc == null)
                     return Jalranix.RrxEnums.ResultStatus.kFail;
 
-                RrxIData defaultData = (RrxIData)mDefaultData;
+                RrxIData defaultData = mDefaultData;
                 if (defaultData != null)
                 {
                     object data = defaultData.createNew();

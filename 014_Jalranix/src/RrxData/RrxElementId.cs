@@ -178,7 +178,7 @@ namespace Jalranix.RrxData
             // add a single parameter
             Element elem = this.getElement();
             // An unset instance passes null here, because getElement returns null.
-            return ((RrxBufferData)pBuffer).addParameter(elem);
+            return pBuffer.addParameter(elem);
         }
 
         /// <summary>

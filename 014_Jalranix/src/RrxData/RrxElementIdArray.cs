@@ -200,7 +200,7 @@ namespace Jalranix.RrxData
 				// Only ids that still resolve to an element are written, so ids of deleted
 				// elements are lost from the buffer.
 				convertToElementArray(array);
-				return ((RrxBufferData)(parameters)).addParameter(array);
+				return parameters.addParameter(array);
 			}
 		}
 

@@ -51,7 +51,7 @@ namespace Jalranix.RrxData
             {
                 while (idEtor.MoveNext())
                 {
-                    RRx.ElementId elemIdValue = (RRx.ElementId)idEtor.Current;
+                    RRx.ElementId elemIdValue = idEtor.Current;
                     if (null == elemIdValue) continue;
 
                     // Only the result of the last add is returned; earlier failures are
@@ -74,7 +74,7 @@ namespace Jalranix.RrxData
 
             for (int nInner = 0, nInnerCnt = elemIdValues.Size; nInner < nInnerCnt; ++nInner)
             {
-                RRx.ElementId elemIdValue = (RRx.ElementId)elemIdValues.getElementIdAt(nInner);
+                RRx.ElementId elemIdValue = elemIdValues.getElementIdAt(nInner);
                 if (null == elemIdValue) continue;
 
                 rCode = this.add(elemIdKey, elemIdValue);

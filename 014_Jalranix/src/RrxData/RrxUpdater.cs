@@ -87,7 +87,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public virtual String GetUpdaterName()
         {
-            return ((object)this).GetType().Name;
+            return this.GetType().Name;
         }
 
         /// <summary>

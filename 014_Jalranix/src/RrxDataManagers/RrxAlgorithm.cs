@@ -141,7 +141,7 @@ namespace Jalranix.RrxDataManagers
         {
             // stepNumber is scaled by mdStep2. If resetProgressBar2 squeezed 1000 steps onto a
             // 500-unit bar, mdStep2 is 0.5 and each call adds half a unit.
-            double actualStep = (double)stepNumber * this.mdStep2 + this.mdActualStep2;
+            double actualStep = stepNumber * this.mdStep2 + this.mdActualStep2;
             this.mdActualStep2 = actualStep;
             int wholeSteps = (int)Math.Floor(actualStep + 0.01);
             if (wholeSteps > this.mnActualStepNumber2)
@@ -186,7 +186,7 @@ namespace Jalranix.RrxDataManagers
                 // the bar one unit.
                 if (stepNumber > secondaryProgressBarLength)
                 {
-                    this.mdStep2 = (double)secondaryProgressBarLength / (double)stepNumber;
+                    this.mdStep2 = (double)secondaryProgressBarLength / stepNumber;
                     stepNumber = secondaryProgressBarLength;
                 }
                 else

@@ -55,7 +55,7 @@ namespace Jalranix.RrxGeometry
         if (r == null)
           return (null);
         if ((segmentIndex >= 0) && (segmentIndex < r.SegmentCount))
-          return (RrxElementId.getElement((int)r[segmentIndex]));
+          return (RrxElementId.getElement(r[segmentIndex]));
       }
       return (reference);
     }
@@ -75,7 +75,7 @@ namespace Jalranix.RrxGeometry
       {
         // Segment values are cast to int and compared with the integer element id, so the match is
         // by id, never by reference.
-        if ((int)outerLoop[i] == element.Id.IntegerValue)
+        if (outerLoop[i] == element.Id.IntegerValue)
           return true;
       }
       return false;
@@ -93,7 +93,7 @@ namespace Jalranix.RrxGeometry
           continue;
         for (int jj = 0; jj < r.SegmentCount; ++jj)
         {
-          if ((int)r[jj] == elementId.IntegerValue)
+          if (r[jj] == elementId.IntegerValue)
             return (true);
         }
       }

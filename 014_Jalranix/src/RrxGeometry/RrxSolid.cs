@@ -1392,7 +1392,7 @@ namespace Jalranix.RrxGeometry
                             using (RrxCurveVectorBox box = new RrxCurveVectorBox())
                             {
                                 box.init(curve, vector);
-                                ((RrxBoundingBoxXYZ)box).add(mSolid);
+                                box.add(mSolid);
                                 double boxVolume = box.Depth * (box.Height * box.Width);
                                 if (boxVolume < minVolume)
                                 {
@@ -1486,7 +1486,7 @@ namespace Jalranix.RrxGeometry
                     using (RrxCurveVectorBox box = new RrxCurveVectorBox())
                     {
                         box.init(curve, vector);
-                        ((RrxBoundingBoxXYZ)box).add(mSolid);
+                        box.add(mSolid);
                         double boxVolume = box.Depth * (box.Height * box.Width);
                         if (boxVolume < minVolume)
                         {
@@ -1512,7 +1512,7 @@ namespace Jalranix.RrxGeometry
             // reset or Dispose releases it.
             RrxCurveVectorBox orientedBox = new RrxCurveVectorBox();
             orientedBox.init(bestCurve, bestVector);
-            ((RrxBoundingBoxXYZ)orientedBox).add(mSolid);
+            orientedBox.add(mSolid);
             return orientedBox;
         }
 

@@ -75,7 +75,7 @@ namespace Jalranix.RrxParameters
         public virtual object getDataId(int context)
         {
             // The name string is the data id whatever the context.
-            return (object)mName.StringValue;
+            return mName.StringValue;
         }
 
         public virtual object createNew()

@@ -157,7 +157,7 @@ namespace Jalranix.RrxUi
 				}
 
 				// Put in cache to be fetched later
-				mStringResources.SetValue((object)szString, (int)key);
+				mStringResources.SetValue(szString, (int)key);
 			}
 
 			return szString;
@@ -179,53 +179,53 @@ namespace Jalranix.RrxUi
 			// create map from the build-in category id map to UI string resource keys.
 			if (mCategoryToElementNameMap.size() == 0)
 			{
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Walls, EStrings.kElementWall);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_StackedWalls, EStrings.kElementStackedWall);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Curtain_Systems, EStrings.kElementCurtainSystem);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Columns, EStrings.kElementColumn);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_StructuralColumns, EStrings.kElementStructuralColumn);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Doors, EStrings.kElementDoor);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Windows, EStrings.kElementWindow);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_SWallRectOpening, EStrings.kElementOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_ArcWallRectOpening, EStrings.kElementOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_FloorOpening, EStrings.kElementOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_RoofOpening, EStrings.kElementOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_CeilingOpening, EStrings.kElementOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_StructuralFramingOpening, EStrings.kElementStructuralOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_ColumnOpening, EStrings.kElementStructuralOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_ShaftOpening, EStrings.kElementShaftOpening);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Floors, EStrings.kElementFloor);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Roofs, EStrings.kElementRoof);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_RoomSeparationLines, EStrings.kElementRoomSeparation);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Furniture, EStrings.kElementFurniture);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Lines, EStrings.kElementPolyLine);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Ceilings, EStrings.kElementCeiling);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_PlumbingFixtures, EStrings.kElementPlumbingFixtures);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_SpecialityEquipment, EStrings.kElementSpecialtyEquipment);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Reveals, EStrings.kElementReveal);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Cornices, EStrings.kElementSweep);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Casework, EStrings.kElementCasework);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_ElectricalEquipment, EStrings.kElementElectricalEquipment);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_ElectricalFixtures, EStrings.kElementElectricalFixtures);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Entourage, EStrings.kElementEntourage);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_FurnitureSystems, EStrings.kElementFurnitureSystems);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_GenericModel, EStrings.kElementGenericModel);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_LightingFixtures, EStrings.kElementLightingFixtures);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Mass, EStrings.kElementMass);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_MechanicalEquipment, EStrings.kElementMechanicalEquipment);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Parking, EStrings.kElementParking);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Planting, EStrings.kElementPlanting);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Site, EStrings.kElementSite);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_StructuralFoundation, EStrings.kElementStructuralFoundation);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_StructuralFraming, EStrings.kElementStructuralFraming);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Topography, EStrings.kElementTopography);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_CurtainWallPanels, EStrings.kElementCurtainWallPanel);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_CurtainWallMullions, EStrings.kElementCurtainWallMullion);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_StairsRailing, EStrings.kElementStairsRailing);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Railings, EStrings.kElementRailings);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_TopRail, EStrings.kElementTopRailings);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Stairs, EStrings.kElementStairs);
-				mCategoryToElementNameMap.add((IComparable)(int)BuiltInCategory.OST_Ramps, EStrings.kElementRamps);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Walls, EStrings.kElementWall);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_StackedWalls, EStrings.kElementStackedWall);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Curtain_Systems, EStrings.kElementCurtainSystem);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Columns, EStrings.kElementColumn);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_StructuralColumns, EStrings.kElementStructuralColumn);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Doors, EStrings.kElementDoor);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Windows, EStrings.kElementWindow);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_SWallRectOpening, EStrings.kElementOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_ArcWallRectOpening, EStrings.kElementOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_FloorOpening, EStrings.kElementOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_RoofOpening, EStrings.kElementOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_CeilingOpening, EStrings.kElementOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_StructuralFramingOpening, EStrings.kElementStructuralOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_ColumnOpening, EStrings.kElementStructuralOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_ShaftOpening, EStrings.kElementShaftOpening);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Floors, EStrings.kElementFloor);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Roofs, EStrings.kElementRoof);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_RoomSeparationLines, EStrings.kElementRoomSeparation);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Furniture, EStrings.kElementFurniture);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Lines, EStrings.kElementPolyLine);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Ceilings, EStrings.kElementCeiling);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_PlumbingFixtures, EStrings.kElementPlumbingFixtures);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_SpecialityEquipment, EStrings.kElementSpecialtyEquipment);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Reveals, EStrings.kElementReveal);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Cornices, EStrings.kElementSweep);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Casework, EStrings.kElementCasework);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_ElectricalEquipment, EStrings.kElementElectricalEquipment);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_ElectricalFixtures, EStrings.kElementElectricalFixtures);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Entourage, EStrings.kElementEntourage);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_FurnitureSystems, EStrings.kElementFurnitureSystems);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_GenericModel, EStrings.kElementGenericModel);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_LightingFixtures, EStrings.kElementLightingFixtures);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Mass, EStrings.kElementMass);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_MechanicalEquipment, EStrings.kElementMechanicalEquipment);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Parking, EStrings.kElementParking);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Planting, EStrings.kElementPlanting);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Site, EStrings.kElementSite);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_StructuralFoundation, EStrings.kElementStructuralFoundation);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_StructuralFraming, EStrings.kElementStructuralFraming);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Topography, EStrings.kElementTopography);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_CurtainWallPanels, EStrings.kElementCurtainWallPanel);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_CurtainWallMullions, EStrings.kElementCurtainWallMullion);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_StairsRailing, EStrings.kElementStairsRailing);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Railings, EStrings.kElementRailings);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_TopRail, EStrings.kElementTopRailings);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Stairs, EStrings.kElementStairs);
+				mCategoryToElementNameMap.add((int)BuiltInCategory.OST_Ramps, EStrings.kElementRamps);
 			}
 
 			EStrings eCategoryStringKey;
@@ -251,7 +251,7 @@ namespace Jalranix.RrxUi
 			{
 				// The map keys were added as boxed int, so the lookup must also pass an int. A
 				// category that is not in the map gives null.
-				object o = mCategoryToElementNameMap.getValue((object)category.Id.IntegerValue);
+				object o = mCategoryToElementNameMap.getValue(category.Id.IntegerValue);
 				if (o == null)
 				{
 					return null;

@@ -668,13 +668,13 @@ namespace Jalranix.RrxUi
             {
                 if (grdViews.PropertyArrayArray != null)
                 {
-                    if (((RrxArray)grdViews.PropertyArrayArray).size() > 0)
+                    if (grdViews.PropertyArrayArray.size() > 0)
                     {
                         RrxPropertyArray properties = null;
                         grdViews.PropertyArrayArray.getPropertyArray(ref properties, "ViewProperty_Group");
                         if (properties != null)
                         {
-                            mPropertyViewsSelected = ((RrxArray)properties).get(rm.getString("ViewSelection_Select")) as RrxPropertyCheckBox;
+                            mPropertyViewsSelected = properties.get(rm.getString("ViewSelection_Select")) as RrxPropertyCheckBox;
                         }
                     }
                 }

@@ -361,7 +361,7 @@ namespace Jalranix.RrxUtils
             // to size the array, the other fills it. Column 0 holds the index and column 1 the
             // value formatted in kSqm units. An empty chain gives a 0 by 2 array.
             AModeler.Face* pFace = null;
-            pFace = global::Module1.cox((AModeler.Body*)this.m_Body);
+            pFace = global::Module1.cox(this.m_Body);
             int j = 0;
 
             if (pFace != null)
@@ -376,7 +376,7 @@ namespace Jalranix.RrxUtils
 
             string[,] faceInfo2 = new string[j, (2)];
 
-            pFace = global::Module1.cox((AModeler.Body*)this.m_Body);
+            pFace = global::Module1.cox(this.m_Body);
             int i = 0;
             if (pFace != null)
             {
@@ -385,7 +385,7 @@ namespace Jalranix.RrxUtils
                     string valueString = null;
                     RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, ((double)global::Module1.cqq(pFace)), ref valueString);
 
-                    faceInfo2[i, (0)] = (((int)i)).ToString();
+                    faceInfo2[i, (0)] = i.ToString();
                     faceInfo2[i, (1)] = valueString;
 
                     pFace = global::Module1.cpl((AModeler.Entity*)pFace);
@@ -1206,7 +1206,7 @@ namespace Jalranix.RrxUtils
         {
             if (mThreadBody != null)
             {
-                global::Module1.cqb((AModeler.Entity*)(mThreadBody), (bool)false, (bool)false, (Module1.voidF*)0);
+                global::Module1.cqb((AModeler.Entity*)(mThreadBody), false, false, (Module1.voidF*)0);
                 setBodyBridges(mThreadBody);
             }
 
@@ -1575,7 +1575,7 @@ namespace Jalranix.RrxUtils
                 }
 
                 // Both directions use the same count, so the grid has approx by approx cells.
-                double flotapprox = (double)approx;
+                double flotapprox = approx;
                 deltaU = deltaU / flotapprox;
                 deltaV = deltaV / flotapprox;
             }
@@ -2257,7 +2257,7 @@ namespace Jalranix.RrxUtils
         {
             List<ElementId> elementIDs = new List<ElementId>();
 
-            AModeler.Face* tmpFace = global::Module1.cox((AModeler.Body*)pBody);
+            AModeler.Face* tmpFace = global::Module1.cox(pBody);
             if (tmpFace != null)
                 do
                 {

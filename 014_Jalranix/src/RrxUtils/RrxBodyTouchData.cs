@@ -427,7 +427,7 @@ namespace Jalranix.RrxUtils {
 			if (curves.Size == 0) {
 				return ResultStatus.kNotFound;
 			}
-			Transform transform = Transform.CreateTranslation(new XYZ(0d, 0d, (double)mdProjectedElevation));
+			Transform transform = Transform.CreateTranslation(new XYZ(0d, 0d, mdProjectedElevation));
 			RrxGeometryUtils.transformCurves(curves, transform);
 			return RrxGeometryUtils.transformCurves(curves, mTransform.Inverse);
 		}

@@ -677,8 +677,8 @@ namespace Jalranix.RrxUtils
                 if (bufstackdata == null) continue;
 
                 int newsize = 1;
-                if (bufstackdata.mByteArray1 != null) newsize += (int)bufstackdata.mByteArray1.Length;
-                if (bufstackdata.mByteArray2 != null) newsize += (int)bufstackdata.mByteArray2.Length;
+                if (bufstackdata.mByteArray1 != null) newsize += bufstackdata.mByteArray1.Length;
+                if (bufstackdata.mByteArray2 != null) newsize += bufstackdata.mByteArray2.Length;
 
                 Array.Resize<Byte>(ref bytearr, newsize);
                 if (bytearr == null) break;

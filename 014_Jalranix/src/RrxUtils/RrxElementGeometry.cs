@@ -49,7 +49,7 @@ namespace Jalranix.RrxUtils
                     while (i >= 0);
                 }
             }
-            RrxBody body = mBodyReference as RrxBody;
+            RrxBody body = mBodyReference;
             if (body != null)
             {
                  body.Dispose();
@@ -66,7 +66,7 @@ namespace Jalranix.RrxUtils
         {
             if (body != null)
             {
-                RrxBody Body = mBodyReference as RrxBody;
+                RrxBody Body = mBodyReference;
                 if (Body != null)
                 {
                     Body.Dispose();
@@ -81,7 +81,7 @@ namespace Jalranix.RrxUtils
                     mBodyReference = new RrxBody(body);
                 }
 
-                RrxBody body1 = mBodyReference as RrxBody;
+                RrxBody body1 = mBodyReference;
                 if (body1 != null)
                 {
                     body1.switchToAModelerBody();

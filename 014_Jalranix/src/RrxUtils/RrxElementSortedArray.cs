@@ -79,7 +79,7 @@ namespace Jalranix.RrxUtils
       {
         while (enm.MoveNext())
         {
-          Element element = (Element)enm.Current;
+          Element element = enm.Current;
           addSorted(element);
         }
       }

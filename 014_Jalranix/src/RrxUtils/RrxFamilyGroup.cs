@@ -219,7 +219,7 @@ namespace Jalranix.RrxUtils
                     fam.getFamilyTypes();
                 }
             }
-            return (RrxEnums.ResultStatus)RrxEnums.ResultStatus.kOk;
+            return RrxEnums.ResultStatus.kOk;
         }
 
         // 将看到兼容族的组和 

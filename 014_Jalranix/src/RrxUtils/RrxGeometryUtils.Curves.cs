@@ -187,9 +187,9 @@ namespace Jalranix.RrxUtils
 					}
 				}
 				curves.Clear();
-				while (((RrxArray)curveMap).size() > 0)
+				while (curveMap.size() > 0)
 				{
-					RrxPoint start = ((RrxArray)curveMap).getAt(0) as RrxPoint;
+					RrxPoint start = curveMap.getAt(0) as RrxPoint;
 					CurveArray loop = new CurveArray();
 					if (getLoop(start, curveMap, loop, bConsiderBridges) != ResultStatus.kOk)
 						curveMap.removeAt(0);

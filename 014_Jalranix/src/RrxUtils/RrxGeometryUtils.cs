@@ -116,7 +116,7 @@ namespace Jalranix.RrxUtils
 		public static Jalranix.RrxEnums.ResultStatus getReferences(GeometryObject pGeoObj, System.Type referenceType, RrxElementIdArray references)
 		{
 			Solid solid = geometrySolid(pGeoObj);
-			if (solid == (GeometryObject)null)
+			if (solid == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -126,13 +126,13 @@ namespace Jalranix.RrxUtils
 			}
 			foreach (Face face in solid.Faces)
 			{
-				if (face == (GeometryObject)null)
+				if (face == null)
 				{
 					continue;
 				}
 				if (face.Reference != null)
 				{
-					Element elem = (Element)RrxContext.currentContext().document().GetElement(face.Reference.ElementId);
+					Element elem = RrxContext.currentContext().document().GetElement(face.Reference.ElementId);
 					if (elem != null)
 					{
 						Jalranix.RrxEnums.ResultStatus rc;
@@ -174,7 +174,7 @@ namespace Jalranix.RrxUtils
 					return ResultStatus.kFail;
 				}
 				Curve crv = seg.GetCurve();
-				if (crv == (GeometryObject)null)
+				if (crv == null)
 				{
 					return ResultStatus.kFail;
 				}
@@ -293,7 +293,7 @@ namespace Jalranix.RrxUtils
 						continue;
 					}
 					Line line = Line.CreateBound(ptCurr, ptNext);
-					if (line == (GeometryObject)null)
+					if (line == null)
 					{
 						continue;
 					}
@@ -320,7 +320,7 @@ namespace Jalranix.RrxUtils
 					{
 						var line = Line.CreateBound(endv, start);
 						rc = ResultStatus.kOk;
-						if (line != (GeometryObject)null)
+						if (line != null)
 						{
 							curves.Append(line);
 						}
@@ -332,7 +332,7 @@ namespace Jalranix.RrxUtils
 			{
 				foreach (Curve c in opn.BoundaryCurves)
 				{
-					if (c == (GeometryObject)null)
+					if (c == null)
 					{
 						continue;
 					}
@@ -429,7 +429,7 @@ namespace Jalranix.RrxUtils
 						for (i = 0; i < cnt; i += 1)
 						{
 							Curve crv = curves[i];
-							if (crv == (GeometryObject)null)
+							if (crv == null)
 							{
 								continue;
 							}
@@ -446,7 +446,7 @@ namespace Jalranix.RrxUtils
 							nextIdxMap.Add(null);
 							List<int> list = null;
 							Line line = arrLines[i] as Line;
-							if (line == (GeometryObject)null)
+							if (line == null)
 							{
 								continue;
 							}
@@ -483,7 +483,7 @@ namespace Jalranix.RrxUtils
 										continue;
 									}
 									Line line1 = arrLines[pairIdx[j]] as Line;
-									if (line1 == (GeometryObject)null)
+									if (line1 == null)
 									{
 										continue;
 									}
@@ -494,14 +494,14 @@ namespace Jalranix.RrxUtils
 											continue;
 										}
 										Line line2 = arrLines[pairIdx[k]] as Line;
-										if (line2 == (GeometryObject)null)
+										if (line2 == null)
 										{
 											continue;
 										}
 										// joinCollinearLines gives a non-null result only when the
 										// two lines can be joined.
 										rc = joinCollinearLines(line1, line2, ref prevLine);
-										if (prevLine != (GeometryObject)null)
+										if (prevLine != null)
 										{
 											// The merged pair is nulled in arrLines and marked -1
 											// in the point list, so neither line is used again or
@@ -539,7 +539,7 @@ namespace Jalranix.RrxUtils
 						}
 						for (i = 0, cnt = arrLines.Size; i < cnt; i += 1)
 						{
-							if (arrLines[i] != (GeometryObject)null)
+							if (arrLines[i] != null)
 							{
 								otherCurves.Append(arrLines[i]);
 							}
@@ -549,7 +549,7 @@ namespace Jalranix.RrxUtils
 						for (i = 0, cnt = otherCurves.Size; i < cnt; i += 1)
 						{
 							Curve crv = otherCurves[i];
-							if (crv == (GeometryObject)null)
+							if (crv == null)
 							{
 								continue;
 							}
@@ -565,17 +565,17 @@ namespace Jalranix.RrxUtils
 		public static Jalranix.RrxEnums.ResultStatus isCurvesCollinear(Curve curve1, Curve curve2, ref Boolean isCollinear)
 		{
 			isCollinear = false;
-			if (curve1 == (GeometryObject)null)
+			if (curve1 == null)
 			{
 				return ResultStatus.kFail;
 			}
-			if (curve2 == (GeometryObject)null)
+			if (curve2 == null)
 			{
 				return ResultStatus.kFail;
 			}
 			Line line1 = curve1 as Line;
 			Line line2 = curve2 as Line;
-			if (line1 != (GeometryObject)null && line2 != null)
+			if (line1 != null && line2 != null)
 			{
 				Transform T1 = line1.ComputeDerivatives(0, false);
 				if (T1 == null)
@@ -606,7 +606,7 @@ namespace Jalranix.RrxUtils
 			{
 				Arc ac1 = curve1 as Arc;
 				Arc ac2 = curve2 as Arc;
-				if (ac1 != (GeometryObject)null && ac2 != (GeometryObject)null && RrxUtil.compare(ac1.Center, ac2.Center) == CompareStatus.kEquals && RrxUtilDb.isEqual(ac1.Radius, ac2.Radius))
+				if (ac1 != null && ac2 != null && RrxUtil.compare(ac1.Center, ac2.Center) == CompareStatus.kEquals && RrxUtilDb.isEqual(ac1.Radius, ac2.Radius))
 				{
 					isCollinear = true;
 				}
@@ -656,7 +656,7 @@ namespace Jalranix.RrxUtils
 			}
 			foreach (Curve cIter in curves)
 			{
-				if (cIter == (GeometryObject)null)
+				if (cIter == null)
 				{
 					continue;
 				}
@@ -683,11 +683,11 @@ namespace Jalranix.RrxUtils
 
 				}
 				Curve cNext = curveStore[nextIdx];
-				if (cNext == (GeometryObject)null) continue;
+				if (cNext == null) continue;
 				if (cNext.GetType() != typeof(Line)) continue;
 				Curve cCurr = curveStore[i];
 
-				if (cCurr == (GeometryObject)null) continue;
+				if (cCurr == null) continue;
 				if (cCurr.GetType() != typeof(Line)) continue;
 
 				double lengthCurr = cCurr.Length;
@@ -756,7 +756,7 @@ namespace Jalranix.RrxUtils
 			curves.Clear();
 			for (i = 0, cnt = curveStore.Count; i < cnt; i += 1)
 			{
-				if (curveStore[i] != (GeometryObject)null)
+				if (curveStore[i] != null)
 				{
 					curves.Append(curveStore[i]);
 				}
@@ -803,7 +803,7 @@ namespace Jalranix.RrxUtils
 			}
 			// The first line's previous neighbour is the last one, which closes the loop.
 			Curve prevCurve = curves[curves.Size - 1];
-			if (prevCurve == (GeometryObject)null)
+			if (prevCurve == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -813,7 +813,7 @@ namespace Jalranix.RrxUtils
 			}
 			foreach (Curve crv in curves)
 			{
-				if (crv == (GeometryObject)null)
+				if (crv == null)
 				{
 					continue;
 				}
@@ -839,7 +839,7 @@ namespace Jalranix.RrxUtils
 			curves.Clear();
 			for (i = 0, cnt = newLines.Count; i < cnt; i += 1)
 			{
-				if (newLines[i] != (GeometryObject)null)
+				if (newLines[i] != null)
 				{
 					curves.Append(newLines[i]);
 				}
@@ -970,7 +970,7 @@ namespace Jalranix.RrxUtils
 			points.Clear();
 			foreach (Curve curve in curves)
 			{
-				if (curve == (GeometryObject)null)
+				if (curve == null)
 				{
 					return ResultStatus.kFail;
 				}
@@ -1007,7 +1007,7 @@ namespace Jalranix.RrxUtils
 			XYZ normalStore = null;
 			foreach (Curve crv in curves)
 			{
-				if (crv == (GeometryObject)null)
+				if (crv == null)
 				{
 					return ResultStatus.kFail;
 				}
@@ -1021,7 +1021,7 @@ namespace Jalranix.RrxUtils
 					{
 						Arc arc = crv as Arc;
 
-						if (arc != (GeometryObject)null)
+						if (arc != null)
 						{
 							normal = arc.Normal;
 							ctr = arc.Center;
@@ -1029,7 +1029,7 @@ namespace Jalranix.RrxUtils
 						else
 						{
 							Ellipse ell = crv as Ellipse;
-							if (ell != (GeometryObject)null)
+							if (ell != null)
 							{
 								normal = ell.Normal;
 								ctr = ell.Center;
@@ -1130,7 +1130,7 @@ namespace Jalranix.RrxUtils
 			point = null;
 			foreach (Curve crv in curves)
 			{
-				if (crv == (GeometryObject)null)
+				if (crv == null)
 				{
 					return ResultStatus.kFail;
 				}
@@ -1154,7 +1154,7 @@ namespace Jalranix.RrxUtils
 				pointCnt++;
 				if (crv.GetType() != typeof(Line)) //Add two points for the same arc otherwise start and end would get same weight points
 				{
-					tempPoint = crv.Evaluate(0.5, true) as XYZ;
+					tempPoint = crv.Evaluate(0.5, true);
 					if (tempPoint == null)
 					{
 						continue;
@@ -1194,7 +1194,7 @@ namespace Jalranix.RrxUtils
 			{
 				return ResultStatus.kNotFound;
 			}
-			RrxArray valueCrvAryPnts = ((List<object>)curveMap.Values)[index] as RrxArray;
+			RrxArray valueCrvAryPnts = curveMap.Values[index] as RrxArray;
 			if (valueCrvAryPnts == null)
 			{
 				return ResultStatus.kFail;
@@ -1202,7 +1202,7 @@ namespace Jalranix.RrxUtils
 			for (int i = 0, cnt = valueCrvAryPnts.size(); i < cnt; i += 1)
 			{
 				RrxCurve crv = valueCrvAryPnts.getAt(i) as RrxCurve;
-				if (crv == null || crv.Curve == (GeometryObject)null)
+				if (crv == null || crv.Curve == null)
 				{
 					continue;
 				}
@@ -1211,7 +1211,7 @@ namespace Jalranix.RrxUtils
 				{
 					using (RrxPoint searchPoint = new RrxPoint(crv.getOtherEndPoint(point.Point)))
 					{
-						RrxPoint tempPoint = ((RrxArray)curveMap).get(searchPoint) as RrxPoint;
+						RrxPoint tempPoint = curveMap.get(searchPoint) as RrxPoint;
 						if (tempPoint == null)
 						{
 							continue;
@@ -1224,7 +1224,7 @@ namespace Jalranix.RrxUtils
 							Line line = null;
 							// Lines are rebuilt between the map's stored points so consecutive
 							// entries share exact end points. Other curves are added as they are.
-							if (((object)crv.Curve).GetType() == typeof(Line))
+							if (crv.Curve.GetType() == typeof(Line))
 							{
 								XYZ goToPoint = tempPoint.Point;
 								XYZ firstPt = point.Point;
@@ -1234,7 +1234,7 @@ namespace Jalranix.RrxUtils
 									if (distanceVar >= Module1.bdz) line = Line.CreateBound(firstPt, goToPoint);
 								}
 							}
-							if (line != (GeometryObject)null)
+							if (line != null)
 							{
 								ca.Append(line);
 							}
@@ -1312,11 +1312,11 @@ namespace Jalranix.RrxUtils
 		/// </summary>
 		public static bool isGeometryInstanceValid(GeometryInstance geometryInstance)
 		{
-			if (geometryInstance == (GeometryObject)null)
+			if (geometryInstance == null)
 			{
 				return false;
 			}
-			if (geometryInstance.SymbolGeometry == (GeometryObject)null)
+			if (geometryInstance.SymbolGeometry == null)
 			{
 				return false;
 			}
@@ -1500,14 +1500,14 @@ namespace Jalranix.RrxUtils
 			}
 			foreach (Curve crv1 in curves1)
 			{
-				if (crv1 == (GeometryObject)null)
+				if (crv1 == null)
 				{
 					return CompareStatus.kSmaller;
 				}
 				bool found = false;
 				foreach (Curve crv2 in curves2)
 				{
-					if (crv2 == (GeometryObject)null)
+					if (crv2 == null)
 					{
 						return CompareStatus.kBigger;
 					}
@@ -1535,7 +1535,7 @@ namespace Jalranix.RrxUtils
 			}
 			foreach (Curve crv in curves)
 			{
-				if (crv == (GeometryObject)null)
+				if (crv == null)
 				{
 					continue;
 				}
@@ -1575,11 +1575,11 @@ namespace Jalranix.RrxUtils
 		public static bool isCurvesParallel(Curve curve1, Curve curve2)
 		{
 			bool rc = false;
-			if (curve1 == (GeometryObject)null)
+			if (curve1 == null)
 			{
 				return false;
 			}
-			if (curve2 == (GeometryObject)null)
+			if (curve2 == null)
 			{
 				return false;
 			}
@@ -1594,11 +1594,11 @@ namespace Jalranix.RrxUtils
 			{
 				Arc arc1 = curve1 as Arc;
 				Arc arc2 = curve2 as Arc;
-				if (arc1 == (GeometryObject)null)
+				if (arc1 == null)
 				{
 					return false;
 				}
-				if (arc2 == (GeometryObject)null)
+				if (arc2 == null)
 				{
 					return false;
 				}
@@ -1641,7 +1641,7 @@ namespace Jalranix.RrxUtils
 		public static Jalranix.RrxEnums.ResultStatus reverseCurve(ref Curve curve)
 		{
 			var rc = ResultStatus.kOk;
-			if (curve == (GeometryObject)null)
+			if (curve == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -1714,7 +1714,7 @@ namespace Jalranix.RrxUtils
 			{
 				return ResultStatus.kFail;
 			}
-			if (face == (GeometryObject)null)
+			if (face == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -1724,7 +1724,7 @@ namespace Jalranix.RrxUtils
 			for (int cnt = loop.Size; i < cnt; i += 1)
 			{
 				Edge edge = loop[i];
-				if (edge == (GeometryObject)null)
+				if (edge == null)
 				{
 					continue;
 				}
@@ -1763,7 +1763,7 @@ namespace Jalranix.RrxUtils
 		public static XYZ centroid(Face face)
 		{
 			double u = 0, v = 0;
-			if (face == (GeometryObject)null)
+			if (face == null)
 			{
 				return null;
 			}
@@ -1839,7 +1839,7 @@ namespace Jalranix.RrxUtils
 				if (numberOfPoints == 1 && array2.Size == 1 && array2[0].Size == 1 && array2[0][0].GetType() == typeof(Arc))
 				{
 					Arc arc = array2[0][0] as Arc;
-					if (arc != (GeometryObject)null)
+					if (arc != null)
 					{
 						// A single closed arc yields only one start point. Mirroring it through
 						// the center, as 2*C - P, adds the opposite point so the mean falls on the
@@ -1981,7 +1981,7 @@ namespace Jalranix.RrxUtils
 			// point onto it gives the foot of the point's height above the plane. Adding (origin -
 			// foot) removes that height component.
 			Line line = Line.CreateUnbound(plane.Origin, plane.Normal);
-			if (line == (GeometryObject)null)
+			if (line == null)
 			{
 				return null;
 			}
@@ -2005,11 +2005,11 @@ namespace Jalranix.RrxUtils
 		/// </summary>
 		public static bool isFaceInsideFace(Face destFace, Face inFace)
 		{
-			if (destFace == (GeometryObject)null)
+			if (destFace == null)
 			{
 				return false;
 			}
-			if (inFace == (GeometryObject)null)
+			if (inFace == null)
 			{
 				return false;
 			}
@@ -2031,24 +2031,24 @@ namespace Jalranix.RrxUtils
 					match = true;
 					foreach (Edge inFaceEdge in inFaceLoop)
 					{
-						if (inFaceEdge == (GeometryObject)null)
+						if (inFaceEdge == null)
 						{
 							continue;
 						}
 						Curve inFaceCurve = inFaceEdge.AsCurve();
-						if (inFaceCurve == (GeometryObject)null)
+						if (inFaceCurve == null)
 						{
 							continue;
 						}
 						match = false;
 						foreach (Edge destFaceEdge in destFaceLoop)
 						{
-							if (destFaceEdge == (GeometryObject)null)
+							if (destFaceEdge == null)
 							{
 								continue;
 							}
 							Curve destFaceCurve = destFaceEdge.AsCurve();
-							if (destFaceCurve == (GeometryObject)null)
+							if (destFaceCurve == null)
 							{
 								continue;
 							}
@@ -2236,7 +2236,7 @@ namespace Jalranix.RrxUtils
 
 		public static bool isValidSolid(Solid pSolid)
 		{
-			if (pSolid == (GeometryObject)null)
+			if (pSolid == null)
 			{
 				return false;
 			}
@@ -2281,14 +2281,14 @@ namespace Jalranix.RrxUtils
 			for (i = 0, cnt = faces1.Count; i < cnt; i += 1)
 			{
 				PlanarFace planarFace1 = faces1[i];
-				if (planarFace1 == (GeometryObject)null)
+				if (planarFace1 == null)
 				{
 					continue;
 				}
 				for (j = 0, cnt2 = faces2.Count; j < cnt2; j += 1)
 				{
 					PlanarFace planarFace2 = faces2[j];
-					if (planarFace2 == (GeometryObject)null)
+					if (planarFace2 == null)
 					{
 						continue;
 					}
@@ -2321,11 +2321,11 @@ namespace Jalranix.RrxUtils
 			profile2 = null;
 			profile1 = null;
 			dTouchingArea = 0;
-			if (planarFace1 == (GeometryObject)null)
+			if (planarFace1 == null)
 			{
 				return ResultStatus.kFail;
 			}
-			if (planarFace2 == (GeometryObject)null)
+			if (planarFace2 == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -2445,7 +2445,7 @@ namespace Jalranix.RrxUtils
 		{
 			bool first = true;
 			IntersectionResultArray iraResults = null;
-			if (curve == (GeometryObject)null)
+			if (curve == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -2463,7 +2463,7 @@ namespace Jalranix.RrxUtils
 				}
 				foreach (Curve cCurv in cLoop)
 				{
-					if (cCurv == (GeometryObject)null)
+					if (cCurv == null)
 					{
 						continue;
 					}
@@ -2508,18 +2508,18 @@ namespace Jalranix.RrxUtils
 				ResultStatus rc = ResultStatus.kOk;
 				List<ElementId> elemIds = new List<ElementId>();
 				RrxMap plnMap = null;
-				if (solid == (GeometryObject)null || curves == null)
+				if (solid == null || curves == null)
 				{
 					return;
 				}
 				foreach (Edge edge in solid.Edges)
 				{
-					if (edge == (GeometryObject)null)
+					if (edge == null)
 					{
 						continue;
 					}
 					Curve c = edge.AsCurve();
-					if (c == (GeometryObject)null)
+					if (c == null)
 					{
 						continue;
 					}
@@ -2535,14 +2535,14 @@ namespace Jalranix.RrxUtils
 					{
 						Curve c = curves[i];
 						Line line = c as Line;
-						if (line != (GeometryObject)null)
+						if (line != null)
 						{
 							rc = addLineToPlaneToCurveArrayMap(line, plnMap);
 						}
 						else
 						{
 							Arc arc = c as Arc;
-							if (arc != (GeometryObject)null)
+							if (arc != null)
 							{
 								rc = RrxUtil.addArcToProject(arc, color, false, ref elem);
 							}
@@ -2560,7 +2560,7 @@ namespace Jalranix.RrxUtils
 					IComparable key = null;
 					object value = null;
 
-					cnt = ((RrxArray)plnMap).size();
+					cnt = plnMap.size();
 					for (i = 0; i < cnt; i += 1)
 					{
 						plnMap.getAt(i, ref key, ref value);
@@ -2716,7 +2716,7 @@ namespace Jalranix.RrxUtils
 				return ResultStatus.kFail;
 			}
 			LocationCurve locWallCurve = elemWall.Location as LocationCurve;
-			if (locWallCurve != null && locWallCurve.Curve != (GeometryObject)null)
+			if (locWallCurve != null && locWallCurve.Curve != null)
 			{
 				pLocationCurve = locWallCurve.Curve.Clone();
 			}
@@ -2741,7 +2741,7 @@ namespace Jalranix.RrxUtils
 				}
 				pLocationCurve = profile.getMiddleCurve();
 			}
-			if (pLocationCurve == (GeometryObject)null)
+			if (pLocationCurve == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -2768,7 +2768,7 @@ namespace Jalranix.RrxUtils
 			}
 			temp = pLocationCurve.CreateTransformed(translate);
 			pLocationCurve = temp;
-			if (temp == (GeometryObject)null)
+			if (temp == null)
 			{
 				return ResultStatus.kFail;
 			}
@@ -2829,7 +2829,7 @@ namespace Jalranix.RrxUtils
 			GeometryObject geoObj;
 			Solid solid;
 			ResultStatus rc = ResultStatus.kOk;
-			if (pGeoObj != (GeometryObject)null)
+			if (pGeoObj != null)
 			{
 
 				if (pGeoObj.GetType() == typeof(Solid))
@@ -2853,10 +2853,10 @@ namespace Jalranix.RrxUtils
 								{
 									geoObj = iter.Current;
 
-									if (geoObj != (GeometryObject)null)
+									if (geoObj != null)
 									{
 										solid = geoObj as Solid;
-										if (solid != (GeometryObject)null)
+										if (solid != null)
 										{
 											rc = getSolidsOrdered(geoObj, keepZeroVolumeSolids, dZeroVolumeTolerance, trans, solids);
 										}
@@ -2870,10 +2870,10 @@ namespace Jalranix.RrxUtils
 								do
 								{
 									geoObj = iter.Current;
-									if (geoObj != (GeometryObject)null)
+									if (geoObj != null)
 									{
 										solid = geoObj as Solid;
-										if (solid == (GeometryObject)null)
+										if (solid == null)
 										{
 											rc = getSolidsOrdered(geoObj, keepZeroVolumeSolids, dZeroVolumeTolerance, trans, solids);
 										}
@@ -2913,7 +2913,7 @@ namespace Jalranix.RrxUtils
 			{
 				return ResultStatus.kFail;
 			}
-			if (line == (GeometryObject)null)
+			if (line == null)
 			{
 				return ResultStatus.kFail;
 			}

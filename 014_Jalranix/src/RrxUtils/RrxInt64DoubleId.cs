@@ -12,8 +12,8 @@ namespace Jalranix.RrxUtils
 
         public RrxInt64DoubleId()
         {
-            mnId = (long)0;
-            mdId = (double)0.0;
+            mnId = 0;
+            mdId = 0.0;
         }
 
         public virtual int CompareTo(object obj)

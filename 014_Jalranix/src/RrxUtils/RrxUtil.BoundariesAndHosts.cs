@@ -115,7 +115,7 @@ namespace Jalranix.RrxUtils
                             // The plane normal flips with the walk direction, so the angle is
                             // always measured toward the side being searched. The neighbour
                             // qualifies only when the angle is strictly below PI.
-                            double angle = segmentDir.AngleOnPlaneTo( curDir, ( double ) ( -dir ) * ( XYZ.BasisZ ) );
+                            double angle = segmentDir.AngleOnPlaneTo( curDir, ( -dir ) * ( XYZ.BasisZ ) );
                             if ( -1 == ( int ) compare( angle, Math.PI ) )
                             {
                                 // The backward pass picks the closer qualifying wall. A forward

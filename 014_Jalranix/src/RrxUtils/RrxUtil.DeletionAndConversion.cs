@@ -45,7 +45,7 @@ namespace Jalranix.RrxUtils
 
 			// EditFamily returns a separate family document; it is closed without saving at the
 			// end, so nothing done to it reaches the project.
-			Document document = ((Element)family).Document.EditFamily(family) as Document;
+			Document document = family.Document.EditFamily(family);
 
 			ResultStatus resultStatus = ResultStatus.kOk;
 

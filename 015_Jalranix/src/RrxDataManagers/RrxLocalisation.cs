@@ -210,7 +210,7 @@ namespace Jalranix.RrxDataManagers
             
             if (UiCultures == null)
 				return;
-			UiCultures.setValue((System.IComparable)RrxResourceManagerProvider.getCurrentProject(), culture);
+			UiCultures.setValue(RrxResourceManagerProvider.getCurrentProject(), culture);
 		}
 	};
 }
@@ -479,7 +479,7 @@ namespace Jalranix.RrxDataManagers
             if (cultureManagers == null)
             {
                 cultureManagers = new RrxMap();
-                ResourceManagers.add((System.IComparable)culture, cultureManagers);
+                ResourceManagers.add(culture, cultureManagers);
             }
 
             // A cached manager keeps the assembly it was built with. A later call passing a
@@ -488,7 +488,7 @@ namespace Jalranix.RrxDataManagers
             if (resMgr == null)
             {
                 resMgr = new RrxResourceManager(nameSpace, assembly, culture);
-                cultureManagers.add((System.IComparable)module, resMgr);
+                cultureManagers.add(module, resMgr);
             }
 
             return resMgr;
@@ -632,7 +632,7 @@ namespace Jalranix.RrxDataManagers
                     ProjectCultures = new RrxMap();
 
                 if (ProjectCultures != null)
-                    ProjectCultures.setValue((System.IComparable)project, culture);
+                    ProjectCultures.setValue(project, culture);
             }
         }
 
@@ -662,7 +662,7 @@ namespace Jalranix.RrxDataManagers
                 && ResourceAssemblies.getValue(module) as System.Reflection.Assembly == null
                 && assembly != null)
             {
-                ResourceAssemblies.add((System.IComparable)module, assembly);
+                ResourceAssemblies.add(module, assembly);
             }
 		}
 

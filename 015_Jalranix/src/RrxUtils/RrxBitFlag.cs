@@ -46,12 +46,12 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public bool op_Equality(RrxBitFlag data)
         {
-            if (ReferenceEquals((object)this, (object)data))
+            if (ReferenceEquals(this, data))
             {
                 return true;
             }
 
-            if ((object)data == null)
+            if (data == null)
             {
                 return false;
             }

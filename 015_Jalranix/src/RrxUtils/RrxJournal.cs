@@ -109,7 +109,7 @@ namespace Jalranix.RrxUtils
             if (mOn && mbEnabled)
             {
                 bool b;
-                double dt = (double)Module1.clock();
+                double dt = Module1.clock();
                 // Module1.clock values are divided by 1000 to compare against progressTime in
                 // seconds; with progressTime 1.0, a check 1500 ticks after the last true result
                 // returns true and resets the mark.
@@ -142,7 +142,7 @@ namespace Jalranix.RrxUtils
                     str += new string(' ', mnLevel * 2);
                     // Elapsed ticks are treated as milliseconds, e.g. 65250 gives 00:01:05.250;
                     // hours above 23 wrap because only ts.Hours is shown.
-                    dt = (double)(Module1.clock() - mClock);
+                    dt = (Module1.clock() - mClock);
                     ts = TimeSpan.FromSeconds(dt / 1000.0);
                     switch (mFormat)
                     {

@@ -196,7 +196,7 @@ namespace Jalranix.RrxData.RrxProperties
                 RrxPropertyDataInfo.DataId = iComparable;
                 RrxPropertyDataInfo.TreeLevel = treeLevel;
                 RrxPropertyDataInfo.Data = data;
-                ResultStatus = this.mDataInfoArray.@add((System.IComparable)RrxPropertyDataInfo);
+                ResultStatus = this.mDataInfoArray.@add(RrxPropertyDataInfo);
             }
             else 
             {
@@ -424,7 +424,7 @@ namespace Jalranix.RrxData.RrxProperties
                         }
 
                         RrxIDataProperties.getDataFromDialog(this);
-                        ResultStatus = dataArray.@add((System.IComparable)RrxIDataProperties);
+                        ResultStatus = dataArray.@add(RrxIDataProperties);
                     }
                 }
 
@@ -515,7 +515,7 @@ namespace Jalranix.RrxData.RrxProperties
                 if (((RrxPropertyDataInfo != null) 
                             && (RrxPropertyDataInfo.Data != null))) 
                 {
-                    arr.@add((System.IComparable)RrxPropertyDataInfo.Data);
+                    arr.@add(RrxPropertyDataInfo.Data);
                 }
             }
 
@@ -560,7 +560,7 @@ namespace Jalranix.RrxData.RrxProperties
 
                 properties.Name = name;
                 properties.Index = index;
-                this.@add((System.IComparable)properties);
+                this.@add(properties);
 
                 properties.Collapsed = isCollapsed;
             }

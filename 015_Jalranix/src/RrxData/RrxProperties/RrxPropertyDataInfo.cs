@@ -62,8 +62,8 @@ namespace Jalranix.RrxData.RrxProperties
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object) this);
-            GC.KeepAlive((object) this);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Jalranix.RrxData.RrxProperties
                 // flagged modified when the same number is typed again.
                 if (!RrxUtilDb.isEqual(currentValue, num))
                 {
-                    status = base.validate((object) num);
+                    status = base.validate(num);
                     if (status != ResultStatus.kOk)
                     {
                         return status;
