@@ -557,7 +557,7 @@ namespace Jalranix.RrxUtils
         }
 
         public static double transformToRadian(double angle) => 
-            ((angle * 3.1415926535897931) / 180.0);
+            ((angle * Math.PI) / 180.0);
 
         /// <summary>
         /// Only the sizes and one-way membership by id are checked. Repeated ids can make unequal
