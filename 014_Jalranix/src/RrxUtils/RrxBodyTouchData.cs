@@ -483,21 +483,21 @@ namespace Jalranix.RrxUtils {
 				mRetData.Dispose();
 				mRetData = mTouchData;
 			}
-			CurveArray curveArray2 = null;
-			convertCurveArrayToGeometryFace(curveArray, mRetData.mAPlane, ref curveArray2);
-			if (curveArray2 == null) {
+			CurveArray faceCurves = null;
+			convertCurveArrayToGeometryFace(curveArray, mRetData.mAPlane, ref faceCurves);
+			if (faceCurves == null) {
 				return ResultStatus.kInvalidInput;
 			}
 			// First-body loops go to mCurves. Second-body loops also become RrxFace objects. A
 			// loop whose face mFaceGeometry1 rejects does not reach mCurves1, and the flag makes
 			// processFace project the stored faces instead.
 			if (bFirstBody == true) {
-				mRetData.mCurves.Append(curveArray2);
+				mRetData.mCurves.Append(faceCurves);
 			} else {
-				RrxFace rrxFace = new RrxFace(curveArray2);
+				RrxFace rrxFace = new RrxFace(faceCurves);
 				if (rrxFace != null) {
 					if (mRetData.mFaceGeometry1.add(rrxFace) == ResultStatus.kOk) {
-						mRetData.mCurves1.Append(curveArray2);
+						mRetData.mCurves1.Append(faceCurves);
 					} else {
 						rrxFace.Dispose();
 					}
@@ -905,9 +905,9 @@ namespace Jalranix.RrxUtils {
 					if (rrxBodyTouchData != null) {
 						if (RrxUtilDb.isEqual(rrxBodyTouchData.mPlane.Normal.Z, 0)) {
 							Plane plane = rrxBodyTouchData.mPlane;
-							XYZ xYZ2 = XYZ.BasisZ.CrossProduct(plane.Normal);
-							double value2 = xYZ.AngleTo(xYZ2);
-							if (rrxRange.contains(value2)) {
+							XYZ planeHorizontal = XYZ.BasisZ.CrossProduct(plane.Normal);
+							double angle = xYZ.AngleTo(planeHorizontal);
+							if (rrxRange.contains(angle)) {
 								break;
 							}
 						}
@@ -1213,13 +1213,13 @@ namespace Jalranix.RrxUtils {
 				// still differs from the origin's by more than 0.001, the plane was tilted further
 				// instead, and the opposite angle is used.
 				if (!RrxUtilDb.isEqual(angle, 0) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
-					XYZ xYZ2 = mPlaneDirection.CrossProduct(mPlane.Normal);
-					Transform value = Transform.CreateRotationAtPoint(mPlaneDirection, angle, XYZ.Zero);
-					mTransform = value;
-					if (xYZ2 != null && value != null) {
-						XYZ xYZ3 = mTransform.OfPoint(mPlane.Origin);
-						XYZ xYZ4 = mTransform.OfPoint(mPlane.Origin + xYZ2 * 10d);
-						if (xYZ3 != null && xYZ4 != null && Math.Abs(xYZ3.Z - xYZ4.Z) > 0.001) {
+					XYZ inPlaneAxis = mPlaneDirection.CrossProduct(mPlane.Normal);
+					Transform rotation = Transform.CreateRotationAtPoint(mPlaneDirection, angle, XYZ.Zero);
+					mTransform = rotation;
+					if (inPlaneAxis != null && rotation != null) {
+						XYZ rotatedOrigin = mTransform.OfPoint(mPlane.Origin);
+						XYZ rotatedProbe = mTransform.OfPoint(mPlane.Origin + inPlaneAxis * 10d);
+						if (rotatedOrigin != null && rotatedProbe != null && Math.Abs(rotatedOrigin.Z - rotatedProbe.Z) > 0.001) {
 							mTransform = Transform.CreateRotationAtPoint(mPlaneDirection, -angle, XYZ.Zero);
 						}
 					}
@@ -1249,10 +1249,10 @@ namespace Jalranix.RrxUtils {
 					return ResultStatus.kInvalidInput;
 				}
 				if (bFirstProfileOnly) {
-					int num2 = prof.RingCount;
-					for (int num = 0; num < num2; num++) {
-						if (prof[num].IsVoid == true) {
-							prof[num].IsVoid = false;
+					int ringCount = prof.RingCount;
+					for (int ringIndex = 0; ringIndex < ringCount; ringIndex++) {
+						if (prof[ringIndex].IsVoid == true) {
+							prof[ringIndex].IsVoid = false;
 						}
 					}
 					if (prof.RingCount > 1) {
@@ -1270,14 +1270,14 @@ namespace Jalranix.RrxUtils {
 					prof = null;
 					return ResultStatus.kOk;
 				}
-				XYZ xYZ5 = null;
-				RrxGeometryUtils.getProfileElevation(mCurves1, ref xYZ5);
-				if (xYZ5 == null) {
+				XYZ secondElevationPoint = null;
+				RrxGeometryUtils.getProfileElevation(mCurves1, ref secondElevationPoint);
+				if (secondElevationPoint == null) {
 					return ResultStatus.kInvalidInput;
 				}
 				// The plane point ends up at the lower of the two faces' elevations.
-				if (RrxUtilDb.isSmaller(xYZ5.Z, mPlanePoint.Z)) {
-					mPlanePoint = xYZ5;
+				if (RrxUtilDb.isSmaller(secondElevationPoint.Z, mPlanePoint.Z)) {
+					mPlanePoint = secondElevationPoint;
 				}
 				// Second-body faces that came in through addFace are projected face by face with
 				// mTransform instead of being read from mCurves1 loops. The elevation passed in is
