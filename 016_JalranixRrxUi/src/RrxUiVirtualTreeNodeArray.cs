@@ -98,8 +98,8 @@ namespace Jalranix.RrxUi
             }
             // mKeys is read directly, so this search does not clear deletion marks the way getAt
             // does.
-            int num2 = mKeys.Count;
-            for (i = 0; i < num2; i++)
+            int count = mKeys.Count;
+            for (i = 0; i < count; i++)
             {
                 if (mKeys[i] is RrxUiVirtualTreeNode node)
                 {

@@ -73,28 +73,28 @@ namespace Jalranix.RrxData
 				body.Dispose();
 				this.mBodyWithoutSubtractions = null;
 			}
-			RrxBody body2 = this.mFullbody;
-			if (body2 != null)
+			RrxBody fullBody = this.mFullbody;
+			if (fullBody != null)
 			{
-				body2.Dispose();
+				fullBody.Dispose();
 				this.mFullbody = null;
 			}
-			int num = 0;
-			int num2 = this.mOpeningBodies.size();
-			if (num < num2)
+			int i = 0;
+			int count = this.mOpeningBodies.size();
+			if (i < count)
 			{
 				do
 				{
 					// Non-RrxBody entries are skipped. The array is disposed after this loop, so
 					// the bodies are released first.
-					RrxBody body3 = this.mOpeningBodies.getAt(num) as RrxBody;
-					if (body3 != null)
+					RrxBody openingBody = this.mOpeningBodies.getAt(i) as RrxBody;
+					if (openingBody != null)
 					{
-						body3.Dispose();
+						openingBody.Dispose();
 					}
-					num++;
+					i++;
 				}
-				while (num < num2);
+				while (i < count);
 			}
 		}
 

@@ -103,17 +103,17 @@ namespace Jalranix.RrxData
 			{
 				return 1;
 			}
-			int num = this.mnElementId;
-			int num2 = rrxCacheBodyData.mnElementId;
+			int thisValue = this.mnElementId;
+			int otherElementId = rrxCacheBodyData.mnElementId;
 			int result;
-			if (num == num2)
+			if (thisValue == otherElementId)
 			{
-				num = this.mnType;
-				result = num.CompareTo(rrxCacheBodyData.mnType);
+				thisValue = this.mnType;
+				result = thisValue.CompareTo(rrxCacheBodyData.mnType);
 			}
 			else
 			{
-				result = num.CompareTo(num2);
+				result = thisValue.CompareTo(otherElementId);
 			}
 			return result;
 		}

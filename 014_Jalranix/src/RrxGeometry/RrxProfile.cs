@@ -1086,19 +1086,19 @@ namespace Jalranix.RrxGeometry
           if (mCurves.Size == profileCurveArr.Size)
           {
             int size = mCurves.Size;
-            bool flag = true;
+            bool bSameOrderMatch = true;
             int i = 0;
             if (0 < size)
             {
               do
               {
-                Curve crv = mCurves[i];
-                Curve crv2 = referenceProfile.mCurves[i];
-                if (crv.GetEndPoint(0).DistanceTo(crv2.GetEndPoint(0)) >= 1E-06 || crv.GetEndPoint(1).DistanceTo(crv2.GetEndPoint(1)) >= 1E-06)
+                Curve curve = mCurves[i];
+                Curve reference = referenceProfile.mCurves[i];
+                if (curve.GetEndPoint(0).DistanceTo(reference.GetEndPoint(0)) >= 1E-06 || curve.GetEndPoint(1).DistanceTo(reference.GetEndPoint(1)) >= 1E-06)
                 {
-                  if (crv.GetEndPoint(0).DistanceTo(crv2.GetEndPoint(1)) >= 1E-06 || crv.GetEndPoint(1).DistanceTo(crv2.GetEndPoint(0)) >= 1E-06)
+                  if (curve.GetEndPoint(0).DistanceTo(reference.GetEndPoint(1)) >= 1E-06 || curve.GetEndPoint(1).DistanceTo(reference.GetEndPoint(0)) >= 1E-06)
                   {
-                    flag = false;
+                    bSameOrderMatch = false;
                     break;
                   }
                 }
@@ -1108,7 +1108,7 @@ namespace Jalranix.RrxGeometry
               while (i < size);
             }
 
-            bool flag2 = true;
+            bool bReversedMatch = true;
             int j = 0;
             if (0 < size)
             {
@@ -1117,13 +1117,13 @@ namespace Jalranix.RrxGeometry
               int ii = size - 1;
               do
               {
-                Curve crv3 = mCurves[j];
-                Curve crv4 = referenceProfile.mCurves[ii];
-                if (crv3.GetEndPoint(0).DistanceTo(crv4.GetEndPoint(0)) >= 1E-06 || crv3.GetEndPoint(1).DistanceTo(crv4.GetEndPoint(1)) >= 1E-06)
+                Curve curve = mCurves[j];
+                Curve reversedReference = referenceProfile.mCurves[ii];
+                if (curve.GetEndPoint(0).DistanceTo(reversedReference.GetEndPoint(0)) >= 1E-06 || curve.GetEndPoint(1).DistanceTo(reversedReference.GetEndPoint(1)) >= 1E-06)
                 {
-                  if (crv3.GetEndPoint(0).DistanceTo(crv4.GetEndPoint(1)) >= 1E-06 || crv3.GetEndPoint(1).DistanceTo(crv4.GetEndPoint(0)) >= 1E-06)
+                  if (curve.GetEndPoint(0).DistanceTo(reversedReference.GetEndPoint(1)) >= 1E-06 || curve.GetEndPoint(1).DistanceTo(reversedReference.GetEndPoint(0)) >= 1E-06)
                   {
-                    flag2 = false;
+                    bReversedMatch = false;
                     break;
                   }
                 }
@@ -1134,7 +1134,7 @@ namespace Jalranix.RrxGeometry
               while (j < size);
             }
 
-            if (!flag && !flag2)
+            if (!bSameOrderMatch && !bReversedMatch)
               return false;
             else
               return true;
