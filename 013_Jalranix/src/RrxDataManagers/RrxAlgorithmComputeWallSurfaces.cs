@@ -1480,17 +1480,17 @@ namespace Jalranix.RrxDataManagers
             {
                 resultStatus = this.addSubarea(elem, roomCacheData, wallSurfaceData);
             }
-            foreach (Element elem2 in rrxCacheWallData.Windows)
+            foreach (Element window in rrxCacheWallData.Windows)
             {
-                resultStatus = this.addSubarea(elem2, roomCacheData, wallSurfaceData);
+                resultStatus = this.addSubarea(window, roomCacheData, wallSurfaceData);
             }
-            foreach (Element elem3 in rrxCacheWallData.Openings)
+            foreach (Element opening in rrxCacheWallData.Openings)
             {
-                resultStatus = this.addSubarea(elem3, roomCacheData, wallSurfaceData);
+                resultStatus = this.addSubarea(opening, roomCacheData, wallSurfaceData);
             }
-            foreach (Element elem4 in rrxCacheWallData.EmbededCurtainWalls)
+            foreach (Element curtainWall in rrxCacheWallData.EmbededCurtainWalls)
             {
-                resultStatus = this.addSubarea(elem4, roomCacheData, wallSurfaceData);
+                resultStatus = this.addSubarea(curtainWall, roomCacheData, wallSurfaceData);
             }
             return ResultStatus.kOk;
         }
@@ -1965,8 +1965,8 @@ namespace Jalranix.RrxDataManagers
         {
             ResultStatus resultStatus = ResultStatus.kOk;
             RrxArray array;
-            Element element;
-            Element element2;
+            Element tWall;
+            Element ownerWall;
             RrxCacheWallData rrxCacheWallData;
 
             if (roomCacheData == null)
@@ -1995,23 +1995,23 @@ namespace Jalranix.RrxDataManagers
             {
                 RrxWallTData rrxWallTData = array.getAt(i) as RrxWallTData;
 
-                if (rrxWallTData != null && rrxWallTData.Body != null && (element = rrxWallTData.WallTId.getElement()) != null && (element2 = rrxWallTData.WallOwnerTId.getElement()) != null && (rrxCacheWallData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element2)) != null && rrxCacheWallData.BodyWithoutSubtractions != null)
+                if (rrxWallTData != null && rrxWallTData.Body != null && (tWall = rrxWallTData.WallTId.getElement()) != null && (ownerWall = rrxWallTData.WallOwnerTId.getElement()) != null && (rrxCacheWallData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(ownerWall)) != null && rrxCacheWallData.BodyWithoutSubtractions != null)
                 {
-                    RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element);
+                    RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(tWall);
                     if (wallCacheData != null && wallCacheData.Body != null)
                     {
-                        using (RrxArray array2 = new RrxArray())
+                        using (RrxArray touchedFaces = new RrxArray())
                         {
-                            int val = 0;
-                            bool val2 = false;
+                            int nCount = 0;
+                            bool bFound = false;
                             using (RrxElementIdArray rrxElementIdArray = new RrxElementIdArray())
                             {
                                 using (RrxArray controlArray = new RrxArray())
                                 {
                                     // The owner wall is passed as the only element to check
                                     // against.
-                                    rrxElementIdArray.add(element2);
-                                    resultStatus = this.detectStructuralElementTouchingWallElements(element, rrxWallTData.Body, roomQuantityData, array2, ref val, ref val2, false, true, rrxElementIdArray, wallCacheData, controlArray, 0);
+                                    rrxElementIdArray.add(ownerWall);
+                                    resultStatus = this.detectStructuralElementTouchingWallElements(tWall, rrxWallTData.Body, roomQuantityData, touchedFaces, ref nCount, ref bFound, false, true, rrxElementIdArray, wallCacheData, controlArray, 0);
                                 }
                             }
                         }
@@ -2172,20 +2172,20 @@ namespace Jalranix.RrxDataManagers
                 return ResultStatus.kNullReference;
             }
 
-            foreach (Element element2 in roomCacheData.ColumnElements)
+            foreach (Element column in roomCacheData.ColumnElements)
             {
-                if (element2 == null)
+                if (column == null)
                 {
                     continue;
                 }
-                RrxCacheWallBaseData rrxCacheWallBaseData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(element2);
+                RrxCacheWallBaseData rrxCacheWallBaseData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(column);
                 if (rrxCacheWallBaseData == null)
                 {
                     continue;
                 }
                 if (rrxCacheWallBaseData.Body == null)
                 {
-                    rrxCacheWallBaseData.Body = RrxBodyManager.instance().getBody(element2);
+                    rrxCacheWallBaseData.Body = RrxBodyManager.instance().getBody(column);
                 }
                 if (rrxCacheWallBaseData.Body == null)
                 {
