@@ -465,11 +465,11 @@ namespace Jalranix.RrxUi
             RrxPropertyArray parrArray =
                 mPropertyGrid.PropertyArrayArray.getAt(0) as RrxPropertyArray;
 
-            RrxPropertyBase value2 = parrArray.get(
+            RrxPropertyBase signProperty = parrArray.get(
                     RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign))
                     as RrxPropertyBase;
 
-            string textOfMySubMiddleProp = value2.Value.ValueCurrent as string;
+            string textOfMySubMiddleProp = signProperty.Value.ValueCurrent as string;
 
             bool mainSurfaceCanTouchCeiling =
                     RrxUiConvert.stringToSign( textOfMySubMiddleProp );
@@ -1505,15 +1505,15 @@ namespace Jalranix.RrxUi
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kArea, true, isManualSubarea) );
 
-                RrxPropertyStringList rrxPropertyStringList2 =
+                RrxPropertyStringList vobProperty =
                     parArr.
                     get(
                         RrxUiStringResources.
                             getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropCalculationVOB))
                         as RrxPropertyStringList;
-                if (rrxPropertyStringList2 != null)
+                if (vobProperty != null)
                     mPropertyGrid.setStatus(
-                        rrxPropertyStringList2,
+                        vobProperty,
                         PropertyStatus.kUiReadOnly,
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kCalculationVOB, true,

@@ -42,23 +42,23 @@ namespace Jalranix.RrxData
 
                 for (int i = 0; i < structureOther.mCustomDataArray.size(); ++i)
                 {
-                    RrxCustomData data1 = structureOther.mCustomDataArray.getAt(i) as RrxCustomData;
+                    RrxCustomData source = structureOther.mCustomDataArray.getAt(i) as RrxCustomData;
 
-                    if (data1 != null)
+                    if (source != null)
                     {
                         // Each child is cloned and then copied again, so this object owns
                         // independent copies rather than sharing the other's children. A child
                         // whose clone is not RrxCustomData is silently left out.
-                        RrxCustomData data2 = data1.clone() as RrxCustomData;
+                        RrxCustomData copy = source.clone() as RrxCustomData;
 
-                        if (data2 != null)
+                        if (copy != null)
                         {
-                            data2.copyFrom(data1, -1);
+                            copy.copyFrom(source, -1);
                             // Children must point back to this container and not to the source, or
                             // later parent lookups would reach the other object.
-                            data2.mParentStandardData = this;
+                            copy.mParentStandardData = this;
 
-                            mCustomDataArray.add(data2);
+                            mCustomDataArray.add(copy);
                         }
                     }
                 }
