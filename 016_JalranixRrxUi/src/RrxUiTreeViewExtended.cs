@@ -197,7 +197,6 @@ namespace Jalranix.RrxUi
             if (null == data)
                 return ResultStatus.kInvalidInput;
             if (startingNode == null) {
-                RrxUiVirtualTreeNodeArray mVirtualNodes = this.mVirtualNodes;
                 if (null == mVirtualNodes) {
                     GC.KeepAlive(this);
                     return ResultStatus.kNotFound;
@@ -260,7 +259,6 @@ namespace Jalranix.RrxUi
                 // multi-selected node is drawn highlighted.
                 if ((null != nodeE) && this.mSelectedNodes.find(nodeE)) {
                     Color color = this.getColorForNode(e.Node, true);
-                    SolidBrush mSelectedTreeBrush = this.mSelectedTreeBrush;
                     e.Graphics.FillRectangle(mSelectedTreeBrush, bounds);
                     TextRenderer.DrawText(e.Graphics, e.Node.Text, font, bounds, color, TextFormatFlags.Default);
                 }

@@ -401,7 +401,6 @@ namespace Jalranix.RrxData
                             curveArraySelector.ElementIds.add(this.Element);
                         curveArraySelector.ElementIds.add(this.Elements);
                     }
-                    RrxFaceData mComponentData = this.mComponentData;
                     RrxSurfaceSubareaData surfaceSubareaData;
                     // Each component subarea is highlighted with the same selection object and
                     // context, so its curves or ids join this subarea's.
@@ -624,7 +623,6 @@ namespace Jalranix.RrxData
         public override ResultStatus adjustQuantityParameters()
         {
             base.adjustQuantityParameters();
-            RrxFaceData mComponentData = this.mComponentData;
             if (mComponentData != null)
                 mComponentData.adjustQuantityParameters();
             return ResultStatus.kOk;

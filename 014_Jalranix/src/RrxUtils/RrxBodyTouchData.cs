@@ -218,14 +218,13 @@ namespace Jalranix.RrxUtils {
 				if (transform == null) {
 					return ResultStatus.kInvalidInput;
 				}
-				RrxGeProfile mProfile2 = mProfile;
-				if (mProfile2 == null) {
+				if (mProfile == null) {
 					return ResultStatus.kInvalidInput;
 				}
 				if (mTransform == null) {
 					return ResultStatus.kInvalidInput;
 				}
-				int ringCount = mProfile2.RingCount;
+				int ringCount = mProfile.RingCount;
 				for (int i = 0; i < ringCount; i++) {
 					RrxGeRing rrxGeRing = mProfile[i];
 					if (rrxGeRing != null) {
@@ -261,9 +260,8 @@ namespace Jalranix.RrxUtils {
 		}
 
 		public void displayProfile(bool drawHatch, ref List<ElementId> elemIdList) {
-			RrxGeProfile mProfile2 = mProfile;
-			if (mProfile2 != null) {
-				int num = mProfile2.RingCount;
+			if (mProfile != null) {
+				int num = mProfile.RingCount;
 				for (int i = 0; i < num; i++) {
 					RrxGeRing rrxGeRing = mProfile[i];
 					// Void rings are holes and get no curves of their own.
@@ -273,11 +271,10 @@ namespace Jalranix.RrxUtils {
 						// and restored afterwards.
 						RrxGeRing.setUseGlobalLengthTolerance(false);
 						Transform transform = Transform.Identity;
-						Transform mTransform2 = mTransform;
 						// Without a stored transform, the profile is treated as already being in
 						// model space.
-						if (mTransform2 != null) {
-							transform = mTransform2.Inverse;
+						if (mTransform != null) {
+							transform = mTransform.Inverse;
 						}
 						rrxGeRing.createModelCurves(mPlanePoint, mPlane.Normal, transform, drawHatch, mProfile, elemIdList);
 						RrxGeRing.setUseGlobalLengthTolerance(useGlobalLengthTolerance);
@@ -299,20 +296,18 @@ namespace Jalranix.RrxUtils {
 			if (bClearArray) {
 				curveArrArray.Clear();
 			}
-			RrxGeProfile mProfile2 = mProfile;
-			if (mProfile2 == null) {
+			if (mProfile == null) {
 				return ResultStatus.kInvalidInput;
 			}
-			int num = mProfile2.RingCount;
+			int num = mProfile.RingCount;
 			for (int i = 0; i < num; i++) {
 				RrxGeRing rrxGeRing = mProfile[i];
 				if (rrxGeRing != null && !rrxGeRing.IsVoid) {
 					bool useGlobalLengthTolerance = RrxGeRing.getUseGlobalLengthTolerance();
 					RrxGeRing.setUseGlobalLengthTolerance(false);
 					Transform transform = Transform.Identity;
-					Transform mTransform2 = mTransform;
-					if (mTransform2 != null) {
-						transform = mTransform2.Inverse;
+					if (mTransform != null) {
+						transform = mTransform.Inverse;
 					}
 					CurveArray curveArray = new CurveArray();
 					rrxGeRing.generateHashLines(mPlanePoint, mPlane.Normal, transform, hatchDetails, mProfile, curveArray);
@@ -377,20 +372,18 @@ namespace Jalranix.RrxUtils {
 			if (curveArrArray == null) {
 				return ResultStatus.kInvalidInput;
 			}
-			RrxGeProfile mProfile2 = mProfile;
-			if (mProfile2 == null) {
+			if (mProfile == null) {
 				return ResultStatus.kInvalidInput;
 			}
-			int num = mProfile2.RingCount;
+			int num = mProfile.RingCount;
 			for (int i = 0; i < num; i++) {
 				RrxGeRing rrxGeRing = mProfile[i];
 				if (rrxGeRing != null) {
 					bool useGlobalLengthTolerance = RrxGeRing.getUseGlobalLengthTolerance();
 					RrxGeRing.setUseGlobalLengthTolerance(false);
 					Transform transform = Transform.Identity;
-					Transform mTransform2 = mTransform;
-					if (mTransform2 != null) {
-						transform = mTransform2.Inverse;
+					if (mTransform != null) {
+						transform = mTransform.Inverse;
 					}
 					CurveArray curveArray = new CurveArray();
 					rrxGeRing.generateHashLines(mPlanePoint, mPlane.Normal, transform, HatchDetailLevel.kHatchDensity0, null, curveArray);
@@ -419,11 +412,10 @@ namespace Jalranix.RrxUtils {
 			if (curves == null) {
 				return ResultStatus.kInvalidInput;
 			}
-			RrxGeProfile mProfile2 = this.mProfile;
-			if (mProfile2 == null) {
+			if (mProfile == null) {
 				return ResultStatus.kInvalidInput;
 			}
-			mProfile2.getCurves(curves);
+			mProfile.getCurves(curves);
 			if (curves.Size == 0) {
 				return ResultStatus.kNotFound;
 			}
@@ -1384,9 +1376,8 @@ namespace Jalranix.RrxUtils {
 					if (outerContour2 == null) {
 						return ResultStatus.kFail;
 					}
-					RrxGeProfile mProfile4 = this.mProfile;
-					if (mProfile4 != null) {
-						mProfile4.Dispose();
+					if (mProfile != null) {
+						mProfile.Dispose();
 						this.mProfile = null;
 					}
 					this.mProfile = outerContour2;
