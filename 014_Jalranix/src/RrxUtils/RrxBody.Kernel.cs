@@ -57,7 +57,7 @@ namespace Jalranix.RrxUtils
             {
                 if (mbUseSolid)
                     return m_Solid == null ? 0 : m_Solid.Volume;
-                return m_Body == null ? 0 : global::Module1.cqt((AModeler.Entity*)m_Body);
+                return m_Body == null ? 0 : global::Module1.getBodyVolume((AModeler.Entity*)m_Body);
             }
         }
 
@@ -69,8 +69,8 @@ namespace Jalranix.RrxUtils
                     return m_Solid == null ? 0 : m_Solid.SurfaceArea;
                 double area = 0;
                 if (m_Body != null)
-                    for (AModeler.Face* pFace = global::Module1.cox(m_Body); pFace != null; pFace = global::Module1.cpl(pFace))
-                        area += global::Module1.cqq(pFace);
+                    for (AModeler.Face* pFace = global::Module1.getBodyFaces(m_Body); pFace != null; pFace = global::Module1.getNextFace(pFace))
+                        area += global::Module1.getFaceArea(pFace);
                 return area;
             }
         }
@@ -105,7 +105,7 @@ namespace Jalranix.RrxUtils
                 return;
             }
             if (m_Body != null)
-                for (AModeler.Face* pFace = global::Module1.cox(m_Body); pFace != null; pFace = global::Module1.cpl(pFace))
+                for (AModeler.Face* pFace = global::Module1.getBodyFaces(m_Body); pFace != null; pFace = global::Module1.getNextFace(pFace))
                     list.AddRange(facePoints(pFace));
         }
 
@@ -113,12 +113,12 @@ namespace Jalranix.RrxUtils
         internal static unsafe List<XYZ> facePoints(AModeler.Face* pFace)
         {
             List<XYZ> pts = new List<XYZ>();
-            for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
+            for (AModeler.Edge* pEdge = global::Module1.getFaceEdges(pFace); pEdge != null; pEdge = global::Module1.getNextEdge(pEdge))
             {
-                AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
+                AModeler.Vertex* pVertex = global::Module1.getEdgeVertex(pEdge);
                 if (pVertex == null)
                     continue;
-                AModeler.Point3d* p = global::Module1.cpo(pVertex);
+                AModeler.Point3d* p = global::Module1.getVertexPoint(pVertex);
                 pts.Add(new XYZ(p->x, p->y, p->z));
             }
             return pts;
@@ -239,7 +239,7 @@ namespace Jalranix.RrxUtils
         {
             if (pBody == null)
                 return false;
-            return global::Module1.cqp((AModeler.Entity*)pBody, 1) && RrxUtilDb.isBigger(global::Module1.cqt((AModeler.Entity*)pBody), 0);
+            return global::Module1.isBodyValid((AModeler.Entity*)pBody, 1) && RrxUtilDb.isBigger(global::Module1.getBodyVolume((AModeler.Entity*)pBody), 0);
         }
 
         /// <summary>Combines body into this one: solids in solid mode, kernel bodies in modeler mode.</summary>
@@ -388,7 +388,7 @@ namespace Jalranix.RrxUtils
             List<AModeler.Point3d> loop = new List<AModeler.Point3d>();
             AModeler.Point3d point = new AModeler.Point3d();
             foreach (XYZ p in points)
-                loop.Add(*global::Module1.cok(&point, p.X, p.Y, p.Z));
+                loop.Add(*global::Module1.setPoint(&point, p.X, p.Y, p.Z));
             *pFace = AModeler.Kernel.newFace(loop);
             return ResultStatus.kOk;
         }

@@ -357,11 +357,11 @@ namespace Jalranix.RrxUtils
         */
         public unsafe void getFaceInfo(ref string[,] faceInfo)
         {
-            // Two passes over the face chain, started by cox and followed by cpl: one counts faces
+            // Two passes over the face chain, started by getBodyFaces and followed by getNextFace: one counts faces
             // to size the array, the other fills it. Column 0 holds the index and column 1 the
             // value formatted in kSqm units. An empty chain gives a 0 by 2 array.
             AModeler.Face* pFace = null;
-            pFace = global::Module1.cox(this.m_Body);
+            pFace = global::Module1.getBodyFaces(this.m_Body);
             int j = 0;
 
             if (pFace != null)
@@ -369,26 +369,26 @@ namespace Jalranix.RrxUtils
                 do
                 {
                     j = j + 1;
-                    pFace = global::Module1.cpl((AModeler.Entity*)pFace);
+                    pFace = global::Module1.getNextFace((AModeler.Entity*)pFace);
                 }
                 while (pFace != null);
             }
 
             string[,] faceInfo2 = new string[j, (2)];
 
-            pFace = global::Module1.cox(this.m_Body);
+            pFace = global::Module1.getBodyFaces(this.m_Body);
             int i = 0;
             if (pFace != null)
             {
                 do
                 {
                     string valueString = null;
-                    RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, ((double)global::Module1.cqq(pFace)), ref valueString);
+                    RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, ((double)global::Module1.getFaceArea(pFace)), ref valueString);
 
                     faceInfo2[i, (0)] = i.ToString();
                     faceInfo2[i, (1)] = valueString;
 
-                    pFace = global::Module1.cpl((AModeler.Entity*)pFace);
+                    pFace = global::Module1.getNextFace((AModeler.Entity*)pFace);
                     i = i + 1;
                 }
                 while (pFace != null);
@@ -683,8 +683,8 @@ namespace Jalranix.RrxUtils
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool isValid(int validityCheckingLevel)
         {
-            // In solid mode the level is ignored. In modeler mode, level 0 skips the cqp check,
-            // and the body is valid only if cqt is greater than 0 within tolerance.
+            // In solid mode the level is ignored. In modeler mode, level 0 skips the isBodyValid check,
+            // and the body is valid only if getBodyVolume is greater than 0 within tolerance.
             if (mbUseSolid)
             {
                 return RrxGeometryUtils.isValidSolid(m_Solid);
@@ -695,11 +695,11 @@ namespace Jalranix.RrxUtils
 
                 if (validityCheckingLevel != 0)
                 {
-                    if (!global::Module1.cqp((AModeler.Entity*)this.m_Body, validityCheckingLevel))
+                    if (!global::Module1.isBodyValid((AModeler.Entity*)this.m_Body, validityCheckingLevel))
                         return false;
                 }
 
-                return RrxUtilDb.isBigger(global::Module1.cqt((AModeler.Entity*)this.m_Body), 0);
+                return RrxUtilDb.isBigger(global::Module1.getBodyVolume((AModeler.Entity*)this.m_Body), 0);
             }
         }
         /*!
@@ -768,23 +768,23 @@ namespace Jalranix.RrxUtils
                 {
                     do
                     {
-                        // Both this body and, below, obj's body are changed in place (cqc and the
+                        // Both this body and, below, obj's body are changed in place (initiateBodyFaces and the
                         // coplanar merge) before their faces are read. The chain of bodies is
-                        // followed through cov.
-                        global::Module1.cqc(pBody);
+                        // followed through getNextBody.
+                        global::Module1.initiateBodyFaces(pBody);
                         doThreadSafeMergeCoplanarEntities(pBody);
 
-                        AModeler.Face* pFace = global::Module1.cox(pBody);
+                        AModeler.Face* pFace = global::Module1.getBodyFaces(pBody);
                         if (pFace != null)
                             do
                         {
                             retStatus = RrxBodyTouchData.addFace(pFace, profiles, true, bHandleBodyTouchDataAsLoop);
 
-                            pFace = global::Module1.cpl(pFace);
+                            pFace = global::Module1.getNextFace(pFace);
                         }
                         while (pFace != null);
 
-                        pBody = global::Module1.cov(pBody);
+                        pBody = global::Module1.getNextBody(pBody);
                     }
                     while (pBody != null);
                 }
@@ -837,20 +837,20 @@ namespace Jalranix.RrxUtils
                         {
                             do
                             {
-                                global::Module1.cqc(pBody);
+                                global::Module1.initiateBodyFaces(pBody);
                                 doThreadSafeMergeCoplanarEntities(pBody);
 
-                                AModeler.Face* pFace = global::Module1.cox(pBody);
+                                AModeler.Face* pFace = global::Module1.getBodyFaces(pBody);
                                 if (pFace != null)
                                     do
                                     {
                                         retStatus = RrxBodyTouchData.addFace(pFace, profiles, false, bHandleBodyTouchDataAsLoop);
 
-                                        pFace = global::Module1.cpl(pFace);
+                                        pFace = global::Module1.getNextFace(pFace);
                                     }
                                     while (pFace != null);
 
-                                pBody = global::Module1.cov(pBody);
+                                pBody = global::Module1.getNextBody(pBody);
                             }
                             while (pBody != null);
                         }
@@ -1162,7 +1162,7 @@ namespace Jalranix.RrxUtils
                 AModeler.Body* pBody = m_Body;
                 if (pBody != null)
                 {
-                    iResult = global::Module1.cpw((AModeler.Entity*)(pBody));
+                    iResult = global::Module1.getBodyEdgeCount((AModeler.Entity*)(pBody));
                 }
             }
             return iResult;
@@ -1186,12 +1186,12 @@ namespace Jalranix.RrxUtils
         public unsafe ResultStatus doThreadSafeMergeCoplanarEntities(AModeler.Body* body)
         {
             if (body == null) return ResultStatus.kFail;
-            if (global::Module1.crh((AModeler.Entity*)(body)) == 1 && global::Module1.crg((AModeler.Entity*)(body)) <= 4)
+            if (global::Module1.getBodyFaceCount((AModeler.Entity*)(body)) == 1 && global::Module1.getBodyVertexCount((AModeler.Entity*)(body)) <= 4)
             {
                 return ResultStatus.kFail;
             }
 
-            global::Module1.cqb((AModeler.Entity*)(body), false, false, (Module1.voidF*)0);
+            global::Module1.mergeCoplanarEntities((AModeler.Entity*)(body), false, false, (Module1.voidF*)0);
             // Bridge marks are set again after the merge.
             setBodyBridges(body);
 
@@ -1206,7 +1206,7 @@ namespace Jalranix.RrxUtils
         {
             if (mThreadBody != null)
             {
-                global::Module1.cqb((AModeler.Entity*)(mThreadBody), false, false, (Module1.voidF*)0);
+                global::Module1.mergeCoplanarEntities((AModeler.Entity*)(mThreadBody), false, false, (Module1.voidF*)0);
                 setBodyBridges(mThreadBody);
             }
 
@@ -1349,12 +1349,12 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public static unsafe AModeler.Point3d* XYZToAModelerPoint(AModeler.Point3d* a, XYZ pnt)
         {
-            global::Module1.cok(a, (double)pnt.X, (double)pnt.Y, (double)pnt.Z);
+            global::Module1.setPoint(a, (double)pnt.X, (double)pnt.Y, (double)pnt.Z);
             return a;
         }
         public static unsafe AModeler.Vector3d* XYZToAModelerVector(AModeler.Vector3d* a, XYZ pnt)
         {
-            global::Module1.cod(a, pnt.X, pnt.Y, pnt.Z);
+            global::Module1.setVector(a, pnt.X, pnt.Y, pnt.Z);
             return a;
         }
 
@@ -2257,13 +2257,13 @@ namespace Jalranix.RrxUtils
         {
             List<ElementId> elementIDs = new List<ElementId>();
 
-            AModeler.Face* tmpFace = global::Module1.cox(pBody);
+            AModeler.Face* tmpFace = global::Module1.getBodyFaces(pBody);
             if (tmpFace != null)
                 do
                 {
                     drawAModelerFace(tmpFace, color, elementIDs, groupFaces);
 
-                    tmpFace = global::Module1.cpl((AModeler.Entity*)tmpFace);
+                    tmpFace = global::Module1.getNextFace((AModeler.Entity*)tmpFace);
                 }
                 while (tmpFace != null);
 
@@ -2568,44 +2568,44 @@ namespace Jalranix.RrxUtils
             if (body == null)
                 return ResultStatus.kInvalidData;
 
-            AModeler.Face* pFace = global::Module1.cox(body);
+            AModeler.Face* pFace = global::Module1.getBodyFaces(body);
             if (pFace == null)
                 return ResultStatus.kOk;
 
             do
             {
-                AModeler.Edge* pEdge = global::Module1.cpk(pFace);
+                AModeler.Edge* pEdge = global::Module1.getFaceEdges(pFace);
                 if (pEdge != null)
                 {
                     do
                     {
-                        // Edges already flagged by cps are skipped.
-                        if (global::Module1.cps(pEdge))
+                        // Edges already flagged by getEdgeMissing are skipped.
+                        if (global::Module1.getEdgeMissing(pEdge))
                         {
-                            pEdge = global::Module1.cpf(pEdge);
+                            pEdge = global::Module1.getNextEdge(pEdge);
                         }
                         else
                         {
-                            AModeler.Edge* pOther = global::Module1.cph(pEdge);
+                            AModeler.Edge* pOther = global::Module1.getNextEdgeInLoop(pEdge);
                             while (pOther != null && pOther != pEdge)
                             {
-                                if (global::Module1.cpe(pOther) != null && global::Module1.cpe(pEdge) != null
-                                    && RrxUtilDb.compare(global::Module1.cqu((AModeler.Vector3d*)global::Module1.cpo(global::Module1.cpe(pOther)),
-                                        (AModeler.Vector3d*)global::Module1.cpo(global::Module1.cpe(pEdge))), 0) == CompareStatus.kEquals)
+                                if (global::Module1.getEdgeVertex(pOther) != null && global::Module1.getEdgeVertex(pEdge) != null
+                                    && RrxUtilDb.compare(global::Module1.getVectorsDistance((AModeler.Vector3d*)global::Module1.getVertexPoint(global::Module1.getEdgeVertex(pOther)),
+                                        (AModeler.Vector3d*)global::Module1.getVertexPoint(global::Module1.getEdgeVertex(pEdge))), 0) == CompareStatus.kEquals)
                                 {
-                                    global::Module1.coc((AModeler.Entity*)pEdge, global::Module1.aaq);
+                                    global::Module1.setEntityFlags((AModeler.Entity*)pEdge, global::Module1.bridgeFlag);
                                     break;
                                 }
-                                pOther = global::Module1.cph(pOther);
+                                pOther = global::Module1.getNextEdgeInLoop(pOther);
                             }
-                            pEdge = global::Module1.cpf(pEdge);
+                            pEdge = global::Module1.getNextEdge(pEdge);
                         }
                     }
-                    while (pEdge != null && pEdge != global::Module1.cpk(pFace));
+                    while (pEdge != null && pEdge != global::Module1.getFaceEdges(pFace));
                 }
-                pFace = global::Module1.cpl(pFace);
+                pFace = global::Module1.getNextFace(pFace);
             }
-            while (pFace != null && pFace != global::Module1.cox(body));
+            while (pFace != null && pFace != global::Module1.getBodyFaces(body));
 
             return ResultStatus.kOk;
         }

@@ -81,7 +81,7 @@ namespace Jalranix.RrxUtils
                 return ResultStatus.kError;
             if (profile == null)
                 profile = new Jalranix.RrxGeometry.RrxGeProfile();
-            for (AModeler.Face* pFace = global::Module1.cox(pBody); pFace != null; pFace = global::Module1.cpl(pFace))
+            for (AModeler.Face* pFace = global::Module1.getBodyFaces(pBody); pFace != null; pFace = global::Module1.getNextFace(pFace))
             {
                 List<XYZ> pts = new List<XYZ>();
                 foreach (XYZ p in RrxBody.facePoints(pFace))
