@@ -1,5 +1,5 @@
 /// <summary>
-/// The Brx family's C++/CLI module globals that part 002 reads.
+/// The Brx family's C++/CLI module globals.
 /// </summary>
 internal partial class Module1
 {
@@ -7,7 +7,7 @@ internal partial class Module1
     /// Set once the UI language has been read from the configuration file, which happens once
     /// per process.
     /// </summary>
-    internal static bool db;
+    internal static bool uiCultureReadFromConfigFile;
 }
 
 internal partial class Module1

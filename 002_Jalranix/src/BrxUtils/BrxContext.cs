@@ -399,9 +399,9 @@ namespace Jalranix.BrxUtils
             {
                 // The config file sets the language only once per process; later calls just log
                 // and reuse the language already chosen.
-                if (!Module1.db)
+                if (!Module1.uiCultureReadFromConfigFile)
                 {
-                    Module1.db = true;
+                    Module1.uiCultureReadFromConfigFile = true;
                     using (BrxApplicationOptions data = new BrxApplicationOptions())
                     {
                         data.ModuleUID = 0;

@@ -61,7 +61,7 @@ namespace Jalranix.Tests.p008
 
                 // The next start stands for a new process: no culture is held and the file is read once more.
                 BrxLocalisation.setUiCulture(Culture.kInvalid);
-                typeof(BrxApplicationOptions).Assembly.GetType("Module1").GetField("db", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+                typeof(BrxApplicationOptions).Assembly.GetType("Module1").GetField("uiCultureReadFromConfigFile", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
                 Host.Open(Model, uiapp =>
                 {
                     Dialogs.Answer(form => { shown = (string)Dialogs.Find<System.Windows.Forms.ComboBox>(form).SelectedItem; Dialogs.Press(form, "Cancel"); });
