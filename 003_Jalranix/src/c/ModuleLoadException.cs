@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Security;
 
-namespace c
+namespace CrtImplementationDetails
 {
 	//
 	//  This exception is thrown when a C++ (unmanaged) DLL
