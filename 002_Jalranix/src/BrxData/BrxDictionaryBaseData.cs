@@ -382,11 +382,11 @@ namespace Jalranix.BrxData
 
       // methods
       [HandleProcessCorruptedStateExceptions]
-      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0)
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
       {
          // A call from a finalizer (false) does nothing. The item array is disposed even if
          // destroy throws.
-         if(A_0 == false)
+         if(disposing == false)
          {
             return;
          }

@@ -510,13 +510,13 @@ namespace Jalranix.BrxData
         }
 
         // Virtual dispose method.
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
-                    base.Dispose(A_0: true);
+                    base.Dispose(disposing: true);
                 }
                 finally
                 {
@@ -526,7 +526,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                base.Dispose(A_0: false);
+                base.Dispose(disposing: false);
             }
         }
     }

@@ -351,14 +351,14 @@ namespace Jalranix.BrxData
         }
 
         // Virtual dispose method.
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
             // Managed disposal releases the family even when base disposal throws.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
-                    base.Dispose(A_0: true);
+                    base.Dispose(disposing: true);
                 }
                 finally
                 {
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                base.Dispose(A_0: false);
+                base.Dispose(disposing: false);
             }
         }
     }

@@ -17,9 +17,9 @@ namespace Jalranix.BrxData
     // Disposable class implementation - Start
     #region IDisposable Members
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose(bool A_0)
+    protected virtual void Dispose(bool disposing)
     {
-      if (A_0)
+      if (disposing)
       {
         try
         {

@@ -61,10 +61,10 @@ namespace Jalranix.BrxData
 
         // IDisposable
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // dispose all managed resources even if exceptions occur in nested calls.
-            if (A_0)
+            if (disposing)
             {
                 // The empty try block exists only so the finally runs base.Dispose. The base class
                 // gets disposed even if code added inside the try throws.
@@ -74,7 +74,7 @@ namespace Jalranix.BrxData
                 finally
                 {
                     // call base class dispose
-                    base.Dispose(A_0);
+                    base.Dispose(disposing);
                 }
             }
             else

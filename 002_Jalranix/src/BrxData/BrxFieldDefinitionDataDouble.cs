@@ -561,9 +561,9 @@ namespace Jalranix.BrxData
         /// always reaches the base dispose through the finally block.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!A_0)
+            if (!disposing)
             {
                 base.Dispose(false);
                 return;

@@ -157,9 +157,9 @@ namespace Jalranix.BrxData
       //
       // protected
       //
-      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0)
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
       {
-         if (A_0)
+         if (disposing)
          {
             destroy();
          }
@@ -191,9 +191,9 @@ namespace Jalranix.BrxData
 
       // methods
       [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-      protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0)
+      protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
       {
-         if (A_0 == true)
+         if (disposing == true)
          {
             try
             {

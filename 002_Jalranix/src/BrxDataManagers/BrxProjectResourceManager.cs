@@ -123,7 +123,7 @@ namespace Jalranix.BrxDataManagers
          return mInstance;
       }
 
-      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0)
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
       {
       }
 

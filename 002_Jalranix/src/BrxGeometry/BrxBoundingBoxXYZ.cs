@@ -486,9 +486,9 @@ namespace Jalranix.BrxGeometry
         /// throws; they run in the order Z, Y, X.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -62,7 +62,7 @@ namespace Jalranix.BrxUtils
         }
 
         // Virtual dispose method.
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
         }
 

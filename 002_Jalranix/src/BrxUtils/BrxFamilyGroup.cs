@@ -351,9 +351,9 @@ namespace Jalranix.BrxUtils
         }
 
         // Virtual dispose method.
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -278,9 +278,9 @@ namespace Jalranix.CyvivikUi
         /// The image map is disposed in a finally block, so it is released even if releaseResources
         /// or base.Dispose throws. The finalizer path touches only the base class.
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

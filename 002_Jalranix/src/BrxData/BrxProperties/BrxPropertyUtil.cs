@@ -26,7 +26,7 @@ namespace Jalranix.BrxData.BrxProperties
         /// Overridable dispose hook; the argument is true only when called through the public
         /// Dispose. This class holds nothing of its own to release.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
         }
 

@@ -1253,9 +1253,9 @@ namespace Jalranix.BrxData.BrxProperties
         /// <summary>
         /// Both arrays are disposed, the values array even when disposing validation throws.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -9,13 +9,13 @@ namespace Jalranix.BrxData.BrxProperties
         /// <summary>
         /// Dispose - must be overridden.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
             // When disposing, the early return inside the try means the base Dispose(false) call
             // below is reached only on the finalizer path. The finally chain still disposes the
             // base and then the three internal arrays, in that order, even if an earlier step
             // throws.
-            if (A_0) {
+            if (disposing) {
                 try {
                     disposeManaged();
                     return;

@@ -9,11 +9,11 @@ namespace Jalranix.BrxData.BrxProperties
         /// <summary>
         /// Dispose method.
         /// </summary>
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // When disposing, the early return inside the try skips nothing else, because the
             // finally block always disposes mStatus afterwards.
-            if (A_0) {
+            if (disposing) {
                 try {
                     disposeManaged();
                     return;
@@ -208,7 +208,7 @@ namespace Jalranix.BrxData.BrxProperties
         ///  Indexer for the state. Returns the state of the specified index.
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("Status")]
-        public bool this[Jalranix.BrxEnums.PropertyParametersStatus A_0]
+        public bool this[Jalranix.BrxEnums.PropertyParametersStatus status]
         {
             [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
             get
@@ -216,11 +216,11 @@ namespace Jalranix.BrxData.BrxProperties
                 // Status indexes from kSize on are ignored: the getter returns false and the setter
                 // does nothing. The uint cast also maps negative values past kSize, so they are
                 // ignored too.
-                if ((uint)A_0 < (uint)Jalranix.BrxEnums.PropertyParametersStatus.kSize) 
+                if ((uint)status < (uint)Jalranix.BrxEnums.PropertyParametersStatus.kSize) 
                 {
                     // This reads through isModified/setModified on mStatus, not through setFlag as
                     // the value setters do.
-                    bool b = (this.mStatus.isModified(((uint)(A_0))));
+                    bool b = (this.mStatus.isModified(((uint)(status))));
                     System.GC.KeepAlive(this);
                     return b;
                 }
@@ -230,9 +230,9 @@ namespace Jalranix.BrxData.BrxProperties
             [param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
             set
             {
-                if ((uint)A_0 < (uint)Jalranix.BrxEnums.PropertyParametersStatus.kSize) 
+                if ((uint)status < (uint)Jalranix.BrxEnums.PropertyParametersStatus.kSize) 
                 {
-                    this.mStatus.setModified(((uint)(A_0)), value);
+                    this.mStatus.setModified(((uint)(status)), value);
                     System.GC.KeepAlive(this);
                 }
             }
