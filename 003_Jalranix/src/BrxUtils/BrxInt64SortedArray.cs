@@ -21,24 +21,24 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public ResultStatus addSorted(BrxInt64Array value)
         {
-            int num;
-            int num2;
+            int i;
+            int count;
             ResultStatus desiredStatus = ResultStatus.kOk;
-            num = 0;
+            i = 0;
             if (value == null)
             {
                 desiredStatus = ResultStatus.kNullReference;
                 return desiredStatus;
             }
-            num2 = value.Count;
-            if (0 < num2)
+            count = value.Count;
+            if (0 < count)
             {
                 do
                 {
-                    this.addSorted(value[num]);
-                    num += 1;
+                    this.addSorted(value[i]);
+                    i += 1;
                 }
-                while (num < num2);
+                while (i < count);
             }
             return desiredStatus;
         }
@@ -72,10 +72,8 @@ namespace Jalranix.BrxUtils
         public virtual int remove(long value)
         {
             int index;
-            bool num2;
             index = 0;
-            num2 = true;
-            if (this.find(value, 0, ref index) == num2)
+            if (this.find(value, 0, ref index))
             {
                 this.RemoveAt(index);
             }
@@ -91,33 +89,33 @@ namespace Jalranix.BrxUtils
         public bool find(long value, int nStartIndex, ref int index)
         {
             int count = base.Count;
-            int num2 = nStartIndex;
-            int num = count - 1;
+            int low = nStartIndex;
+            int high = count - 1;
             if (count == 0)
             {
                 return false;
             }
-            if (nStartIndex <= num)
+            if (nStartIndex <= high)
             {
                 do
                 {
-                    int num3;
-                    num3 = (num + num2) / 2;
-                    index = num3;
-                    if (this[num3] == value)
+                    int middle;
+                    middle = (high + low) / 2;
+                    index = middle;
+                    if (this[middle] == value)
                     {
                         return true;
                     }
                     if (this[index] > value)
                     {
-                        num = index - 1;
+                        high = index - 1;
                     }
                     else
                     {
-                        num2 = index + 1;
+                        low = index + 1;
                     }
                 }
-                while (num2 <= num);
+                while (low <= high);
             }
             // The final probe may be just below the target, so moving one step right gives the
             // insertion point.
@@ -136,13 +134,13 @@ namespace Jalranix.BrxUtils
         public ResultStatus intersect(BrxInt64Array intArray, BrxInt64Array result)
         {
             int index = 0;
-            int num2;
-            int num;
+            int inputIndex;
+            int inputCount;
             int lastValidIndex;
-            int num3 = 0;
+            int foundIndex = 0;
             ResultStatus desiredStatus = ResultStatus.kOk;
             desiredStatus = ResultStatus.kOk;
-            num2 = 0;
+            inputIndex = 0;
             if (intArray == null)
             {
                 desiredStatus = ResultStatus.kNullReference;
@@ -153,8 +151,8 @@ namespace Jalranix.BrxUtils
                 desiredStatus = ResultStatus.kNullReference;
                 return desiredStatus;
             }
-            num = intArray.Count;
-            if (num == 0)
+            inputCount = intArray.Count;
+            if (inputCount == 0)
             {
                 return desiredStatus;
             }
@@ -164,21 +162,21 @@ namespace Jalranix.BrxUtils
             lastValidIndex = base.Count;
             do
             {
-                if (this.find(intArray[num2], index, ref num3))
+                if (this.find(intArray[inputIndex], index, ref foundIndex))
                 {
-                    result.Add(intArray[num2]);
+                    result.Add(intArray[inputIndex]);
                     // Any later match must lie to the right of this one.
-                    index = num3 + 1;
+                    index = foundIndex + 1;
                 }
                 else
                 {
                     // The insertion point is the lowest place where a larger value can still
                     // occur.
-                    index = num3;
+                    index = foundIndex;
                 }
-                num2 += 1;
+                inputIndex += 1;
             }
-            while ((index < lastValidIndex) && (num2 < num));
+            while ((index < lastValidIndex) && (inputIndex < inputCount));
             return desiredStatus;
         }
 
@@ -190,26 +188,24 @@ namespace Jalranix.BrxUtils
         {
             BrxInt64SortedArray array;
             int index;
-            int num2;
-            int num;
+            int count;
+            int otherCount;
             index = 0;
-            int num3 = 0;
-            int num4 = 0;
+            int searchStart = 0;
+            int foundIndex = 0;
             if (intArray == null)
             {
-                ResultStatus kNullReference = ResultStatus.kNullReference;
-                return kNullReference;
+                return ResultStatus.kNullReference;
             }
             if (result == null)
             {
-                ResultStatus status2 = ResultStatus.kNullReference;
-                return status2;
+                return ResultStatus.kNullReference;
             }
             // Cleared before the empty check, so an empty list always gives an empty result.
             result.Clear();
             ResultStatus desiredStatus = ResultStatus.kOk;
-            num2 = this.Count;
-            if (num2 == 0)
+            count = this.Count;
+            if (count == 0)
             {
                 return desiredStatus;
             }
@@ -234,23 +230,23 @@ namespace Jalranix.BrxUtils
                 }
                 array.addSorted(intArray);
             }
-            num = array.Count;
+            otherCount = array.Count;
             do
             {
-                if (!array.find(this[index], num3, ref num4))
+                if (!array.find(this[index], searchStart, ref foundIndex))
                 {
                     result.Add(this[index]);
-                    num3 = num4;
+                    searchStart = foundIndex;
                 }
                 else
                 {
-                    num3 = num4 + 1;
+                    searchStart = foundIndex + 1;
                 }
                 index += 1;
             }
-            while ((index < num2) && (num3 < num));
+            while ((index < count) && (searchStart < otherCount));
             // When the other list is used up, every remaining value here is missing from it.
-            while (index < num2)
+            while (index < count)
             {
                 result.Add(this[index]);
                 index += 1;
@@ -264,20 +260,20 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public void copyFrom(BrxInt64SortedArray arr)
         {
-            int num;
-            int num2;
-            num = 0;
+            int i;
+            int count;
+            i = 0;
             if (arr != null)
             {
-                num2 = arr.Count;
-                if (0 < num2)
+                count = arr.Count;
+                if (0 < count)
                 {
                     do
                     {
-                        this.Add(arr[num]);
-                        num += 1;
+                        this.Add(arr[i]);
+                        i += 1;
                     }
-                    while (num < num2);
+                    while (i < count);
                 }
             }
         }

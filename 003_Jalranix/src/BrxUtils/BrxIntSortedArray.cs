@@ -21,24 +21,24 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public ResultStatus addSorted(BrxIntArray value)
         {
-            int num;
-            int num2;
+            int i;
+            int count;
             ResultStatus desiredStatus = ResultStatus.kOk;
-            num = 0;
+            i = 0;
             if (value == null)
             {
                 desiredStatus = ResultStatus.kNullReference;
                 return desiredStatus;
             }
-            num2 = value.Count;
-            if (0 < num2)
+            count = value.Count;
+            if (0 < count)
             {
                 do
                 {
-                    this.addSorted(value[num]);
-                    num += 1;
+                    this.addSorted(value[i]);
+                    i += 1;
                 }
-                while (num < num2);
+                while (i < count);
             }
             return desiredStatus;
         }
@@ -72,10 +72,8 @@ namespace Jalranix.BrxUtils
         public virtual int remove(int value)
         {
             int index;
-            bool num2;
             index = 0;
-            num2 = true;
-            if (this.find(value, 0, ref index) == num2)
+            if (this.find(value, 0, ref index))
             {
                 this.RemoveAt(index);
             }
@@ -91,33 +89,33 @@ namespace Jalranix.BrxUtils
         public bool find(int value, int nStartIndex, ref int index)
         {
             int count = base.Count;
-            int num2 = nStartIndex;
-            int num = count - 1;
+            int low = nStartIndex;
+            int high = count - 1;
             if (count == 0)
             {
                 return false;
             }
-            if (nStartIndex <= num)
+            if (nStartIndex <= high)
             {
                 do
                 {
-                    int num3;
-                    num3 = (num + num2) / 2;
-                    index = num3;
-                    if (this[num3] == value)
+                    int middle;
+                    middle = (high + low) / 2;
+                    index = middle;
+                    if (this[middle] == value)
                     {
                         return true;
                     }
                     if (this[index] > value)
                     {
-                        num = index - 1;
+                        high = index - 1;
                     }
                     else
                     {
-                        num2 = index + 1;
+                        low = index + 1;
                     }
                 }
-                while (num2 <= num);
+                while (low <= high);
             }
             // The last probe can land on the value just below the target, so stepping past it
             // gives the insertion point.
@@ -137,13 +135,13 @@ namespace Jalranix.BrxUtils
         public ResultStatus intersect(BrxIntArray intArray, BrxIntArray result)
         {
             int index = 0;
-            int num2;
-            int num;
+            int inputIndex;
+            int inputCount;
             int lastValidIndex;
-            int num3 = 0;
+            int foundIndex = 0;
             ResultStatus desiredStatus = ResultStatus.kOk;
             desiredStatus = ResultStatus.kOk;
-            num2 = 0;
+            inputIndex = 0;
             if (intArray == null)
             {
                 desiredStatus = ResultStatus.kNullReference;
@@ -154,8 +152,8 @@ namespace Jalranix.BrxUtils
                 desiredStatus = ResultStatus.kNullReference;
                 return desiredStatus;
             }
-            num = intArray.Count;
-            if (num == 0)
+            inputCount = intArray.Count;
+            if (inputCount == 0)
             {
                 return desiredStatus;
             }
@@ -165,21 +163,21 @@ namespace Jalranix.BrxUtils
             lastValidIndex = base.Count;
             do
             {
-                if (this.find(intArray[num2], index, ref num3))
+                if (this.find(intArray[inputIndex], index, ref foundIndex))
                 {
-                    result.Add(intArray[num2]);
+                    result.Add(intArray[inputIndex]);
                     // Later matches can only sit to the right of this one.
-                    index = num3 + 1;
+                    index = foundIndex + 1;
                 }
                 else
                 {
                     // The insertion point is the lowest place where a larger value can still be
                     // found.
-                    index = num3;
+                    index = foundIndex;
                 }
-                num2 += 1;
+                inputIndex += 1;
             }
-            while ((index < lastValidIndex) && (num2 < num));
+            while ((index < lastValidIndex) && (inputIndex < inputCount));
             return desiredStatus;
         }
 
@@ -191,26 +189,24 @@ namespace Jalranix.BrxUtils
         {
             BrxIntSortedArray array;
             int index;
-            int num2;
-            int num;
+            int count;
+            int otherCount;
             index = 0;
-            int num3 = 0;
-            int num4 = 0;
+            int searchStart = 0;
+            int foundIndex = 0;
             if (intArray == null)
             {
-                ResultStatus kNullReference = ResultStatus.kNullReference;
-                return kNullReference;
+                return ResultStatus.kNullReference;
             }
             if (result == null)
             {
-                ResultStatus status2 = ResultStatus.kNullReference;
-                return status2;
+                return ResultStatus.kNullReference;
             }
             // Cleared before the empty check, so an empty list gives an empty result.
             result.Clear();
             ResultStatus desiredStatus = ResultStatus.kOk;
-            num2 = this.Count;
-            if (num2 == 0)
+            count = this.Count;
+            if (count == 0)
             {
                 return desiredStatus;
             }
@@ -235,24 +231,24 @@ namespace Jalranix.BrxUtils
                 }
                 array.addSorted(intArray);
             }
-            num = array.Count;
+            otherCount = array.Count;
             do
             {
-                if (!array.find(this[index], num3, ref num4))
+                if (!array.find(this[index], searchStart, ref foundIndex))
                 {
                     result.Add(this[index]);
-                    num3 = num4;
+                    searchStart = foundIndex;
                 }
                 else
                 {
-                    num3 = num4 + 1;
+                    searchStart = foundIndex + 1;
                 }
                 index += 1;
             }
-            while ((index < num2) && (num3 < num));
+            while ((index < count) && (searchStart < otherCount));
             // Once the search start passes the end of the other list, none of the remaining values
             // here can be in it.
-            while (index < num2)
+            while (index < count)
             {
                 result.Add(this[index]);
                 index += 1;
@@ -266,20 +262,20 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public void copyFrom(BrxIntSortedArray arr)
         {
-            int num;
-            int num2;
-            num = 0;
+            int i;
+            int count;
+            i = 0;
             if (arr != null)
             {
-                num2 = arr.Count;
-                if (0 < num2)
+                count = arr.Count;
+                if (0 < count)
                 {
                     do
                     {
-                        this.Add(arr[num]);
-                        num += 1;
+                        this.Add(arr[i]);
+                        i += 1;
                     }
-                    while (num < num2);
+                    while (i < count);
                 }
             }
         }
