@@ -27,8 +27,8 @@ namespace Jalranix.BrxUtils
             if (obj == null)
                 return 1;
             int result;
-            Int64 stid = (Int64)miId1;
-            Int64 destid = (Int64)((BrxInt64Int64Id)obj).miId1;
+            Int64 stid = miId1;
+            Int64 destid = ((BrxInt64Int64Id)obj).miId1;
             if (stid != destid)
             {
                 // Int64.CompareTo is used instead of subtraction, which could overflow at the
@@ -39,7 +39,7 @@ namespace Jalranix.BrxUtils
             }
             else
             {
-                result = ((Int64)miId2).CompareTo((Int64)((BrxInt64Int64Id)obj).miId2);
+                result = miId2.CompareTo(((BrxInt64Int64Id)obj).miId2);
                 GC.KeepAlive(this);
                 return result;
             }

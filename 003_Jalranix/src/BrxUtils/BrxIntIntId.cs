@@ -27,8 +27,8 @@ namespace Jalranix.BrxUtils
             if (obj == null)
                 return 1;
             int result;
-            int stid = (int)mnId1;
-            int destid = (int)((BrxIntIntId)obj).mnId1;
+            int stid = mnId1;
+            int destid = ((BrxIntIntId)obj).mnId1;
             if (stid != destid)
             {
                 // int.CompareTo is used instead of subtraction, which could overflow at the
@@ -39,7 +39,7 @@ namespace Jalranix.BrxUtils
             }
             else
             {
-                result = ((int)mnId2).CompareTo((int)((BrxIntIntId)obj).mnId2);
+                result = mnId2.CompareTo(((BrxIntIntId)obj).mnId2);
                 GC.KeepAlive(this);
                 return result;
             }
