@@ -493,29 +493,29 @@ namespace Jalranix.BrxGeometry
         if (null == oResultArray)
           continue;
 
-        foreach (IntersectionResult item2 in oResultArray)
+        foreach (IntersectionResult intersection in oResultArray)
         {
-          if (null == item2)
+          if (null == intersection)
             continue;
 
-          if (null == item2.XYZPoint)
+          if (null == intersection.XYZPoint)
             continue;
 
           if (null == point1)
           {
-            point1 = item2.XYZPoint;
+            point1 = intersection.XYZPoint;
           }
           else if (null == point2)
           {
-            var tempP = item2.XYZPoint;
+            var tempP = intersection.XYZPoint;
             point2 = tempP;
 
             dist = point1.DistanceTo(tempP);
           }
           else
           {
-            var dist1 = point1.DistanceTo(item2.XYZPoint);
-            var dist2 = point2.DistanceTo(item2.XYZPoint);
+            var dist1 = point1.DistanceTo(intersection.XYZPoint);
+            var dist2 = point2.DistanceTo(intersection.XYZPoint);
 
             // A third point replaces one of the pair only if it lengthens the span. Example: with
             // p1 = 0, p2 = 4 and a new point at 6, dist1 = 6 is greater than dist2 = 2, so p2
@@ -525,12 +525,12 @@ namespace Jalranix.BrxGeometry
               if (BrxUtilDb.isBigger(dist1, dist2))
               {
                 dist = dist1;
-                point2 = item2.XYZPoint;
+                point2 = intersection.XYZPoint;
               }
               else
               {
                 dist = dist2;
-                point1 = item2.XYZPoint;
+                point1 = intersection.XYZPoint;
               }
             }
           }
@@ -635,26 +635,26 @@ namespace Jalranix.BrxGeometry
           if (null == oResultArray)
             continue;
 
-          foreach (IntersectionResult item2 in oResultArray)
+          foreach (IntersectionResult intersection in oResultArray)
           {
-            if (null == item2)
+            if (null == intersection)
               continue;
 
-            if (null == item2.XYZPoint)
+            if (null == intersection.XYZPoint)
               continue;
 
-            if (null == item2.UVPoint)
+            if (null == intersection.UVPoint)
               continue;
 
             // bIsUp is always true, so this reduces to accepting points above zFarLim when bTop is
             // set and below it when it is not.
-            if ((bTop == bIsUp) == (item2.XYZPoint.Z > zFarLim))
+            if ((bTop == bIsUp) == (intersection.XYZPoint.Z > zFarLim))
             {
-              var deriv = item.ComputeDerivatives(item2.UVPoint);
+              var deriv = item.ComputeDerivatives(intersection.UVPoint);
 
               if (null != deriv)
               {
-                projPt = item2.XYZPoint;
+                projPt = intersection.XYZPoint;
 
                 projNorm = deriv.BasisZ;
 
@@ -1041,12 +1041,12 @@ namespace Jalranix.BrxGeometry
       {
         var oArr2 = new CurveArray();
 
-        foreach (Curve item2 in item)
+        foreach (Curve curve in item)
         {
-          if (item2.GetType() == typeof(Line))
+          if (curve.GetType() == typeof(Line))
           {
-            var point2 = item2.GetEndPoint(0);
-            var oXYZ = item2.GetEndPoint(1);
+            var point2 = curve.GetEndPoint(0);
+            var oXYZ = curve.GetEndPoint(1);
 
             var oResult2 = face.Project(point2);
 
@@ -1091,7 +1091,7 @@ namespace Jalranix.BrxGeometry
 
             for (double tt = 0; tt <= 10; tt++)
             {
-              var xyz = item2.Evaluate(tt * step, true);
+              var xyz = curve.Evaluate(tt * step, true);
 
               var result = face.Project(xyz);
 
@@ -1283,9 +1283,9 @@ namespace Jalranix.BrxGeometry
           {
             XYZ pf_FaceNormal = oPFace.FaceNormal;
 
-            foreach (EdgeArray item2 in oFace.EdgeLoops)
+            foreach (EdgeArray edgeLoop in oFace.EdgeLoops)
             {
-              foreach (Edge item in item2)
+              foreach (Edge item in edgeLoop)
               {
                 Curve curve = null;
 
