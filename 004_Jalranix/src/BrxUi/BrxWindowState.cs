@@ -135,38 +135,38 @@ namespace Jalranix.BrxUi
 			// Each control gets its own subkey named after Control.Name. A string Tag is appended
 			// with "_", so two controls sharing a Name but with different string tags keep
 			// separate settings. A non-string Tag is ignored.
-			var key1 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.m_regPath + "\\" + ctrl.Name + ((ctrl.Tag != null && ctrl.Tag.GetType() == typeof(System.String))? "_" + (string)ctrl.Tag : ""));
+			var controlKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.m_regPath + "\\" + ctrl.Name + ((ctrl.Tag != null && ctrl.Tag.GetType() == typeof(System.String))? "_" + (string)ctrl.Tag : ""));
 			// Only the first save helper whose control type matches writes anything. The order
 			// matters for a control type that derives from more than one of the handled types.
-			if(this.saveGridCtrl(ctrl, key1))
+			if(this.saveGridCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.savePropGridCtrl(ctrl, key1))
+			else if(this.savePropGridCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.saveSplitCtrl(ctrl, key1))
+			else if(this.saveSplitCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.saveComboboxCtrl(ctrl, key1))
+			else if(this.saveComboboxCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.saveCheckboxCtrl(ctrl, key1))
+			else if(this.saveCheckboxCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.saveTextBoxCtrl(ctrl, key1))
+			else if(this.saveTextBoxCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.saveExpandableGroupCtrl(ctrl, key1))
+			else if(this.saveExpandableGroupCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.saveTrackbarCtrl(ctrl, key1))
+			else if(this.saveTrackbarCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
@@ -192,36 +192,36 @@ namespace Jalranix.BrxUi
 			}
 			// CreateSubKey makes the subkey even when only reading, so loading an unsaved control
 			// leaves an empty key behind.
-			var key1 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.m_regPath + "\\" + ctrl.Name + ((ctrl.Tag != null && ctrl.Tag.GetType() == typeof(System.String)) ? "_" + (string)ctrl.Tag : ""));
-			if(this.loadGridCtrl(ctrl, key1))
+			var controlKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.m_regPath + "\\" + ctrl.Name + ((ctrl.Tag != null && ctrl.Tag.GetType() == typeof(System.String)) ? "_" + (string)ctrl.Tag : ""));
+			if(this.loadGridCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadPropGridCtrl(ctrl, key1))
+			else if(this.loadPropGridCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadSplitCtrl(ctrl, key1))
+			else if(this.loadSplitCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadComboboxCtrl(ctrl, key1))
+			else if(this.loadComboboxCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadCheckboxCtrl(ctrl, key1))
+			else if(this.loadCheckboxCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadTextBoxCtrl(ctrl, key1))
+			else if(this.loadTextBoxCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadExpandableGroupCtrl(ctrl, key1))
+			else if(this.loadExpandableGroupCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
-			else if(this.loadTrackbarCtrl(ctrl, key1))
+			else if(this.loadTrackbarCtrl(ctrl, controlKey))
 			{
 				return true;
 			}
@@ -338,8 +338,7 @@ namespace Jalranix.BrxUi
 				GC.KeepAlive(this);
 				return false;
 			}
-			var key1 = m_regPath;
-			var regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key1);
+			var regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(m_regPath);
 			regKey.SetValue(objName, val);
 			GC.KeepAlive(this);
 			return true;
@@ -352,8 +351,7 @@ namespace Jalranix.BrxUi
 				GC.KeepAlive(this);
 				return false;
 			}
-			var key1 = m_regPath;
-			var regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key1);
+			var regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(m_regPath);
 			// A missing value gives null here, because the -1 default is not a string. Non-string
 			// registry values also give null and return false.
 			var value = regkey.GetValue(objName, -1) as string;
@@ -369,8 +367,7 @@ namespace Jalranix.BrxUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool loadInt(string objName, ref int val)
 		{
-			var key1 = this.m_regPath;
-			var regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key1);
+			var regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.m_regPath);
 			// When the value is missing, val becomes -1 and the method still returns true, so
 			// callers must treat -1 as "not saved".
 			var value = regkey.GetValue(objName, -1);
@@ -382,8 +379,7 @@ namespace Jalranix.BrxUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool saveInt(string objName, ref int val)
 		{
-			var key1 = this.m_regPath;
-			var regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key1);
+			var regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.m_regPath);
 			regKey.SetValue(objName, val);
 			GC.KeepAlive(this);
 			return true;
@@ -566,10 +562,8 @@ namespace Jalranix.BrxUi
 			// "no sort" apart from column 0.
 			if(null != gridCtrl.SortedColumn)
 			{
-				var key1 = "SortedColumn";
-				key.SetValue(key1, gridCtrl.SortedColumn.Index);
-				var key2 = "SortedOrder";
-				key.SetValue(key2, (int)gridCtrl.SortOrder);
+				key.SetValue("SortedColumn", gridCtrl.SortedColumn.Index);
+				key.SetValue("SortedOrder", (int)gridCtrl.SortOrder);
 			}
 			else
 			{
@@ -762,13 +756,10 @@ namespace Jalranix.BrxUi
 			{
 				return false;
 			}
-			var key1 = "Splitter Distance";
-			key.SetValue(key1, splitCtrl.SplitterDistance);
+			key.SetValue("Splitter Distance", splitCtrl.SplitterDistance);
 			if(this.mSaveCollapsedState)
 			{
-				var key2 = "Panel1 Collapsed";
-				var value2 = splitCtrl.Panel1Collapsed ? 1 : 0;
-				key.SetValue(key2, value2);
+				key.SetValue("Panel1 Collapsed", splitCtrl.Panel1Collapsed ? 1 : 0);
 			}
 			GC.KeepAlive(this);
 			return true;
@@ -782,20 +773,17 @@ namespace Jalranix.BrxUi
 			{
 				return false;
 			}
-			var key1 = "Splitter Distance";
-			var value1 = Convert.ToInt32(key.GetValue(key1, -1));
+			var splitterDistance = Convert.ToInt32(key.GetValue("Splitter Distance", -1));
 			// A distance of 0 or less, including a missing value read as -1, is never applied, so
 			// the designer distance stays.
-			if(value1 > 0)
+			if(splitterDistance > 0)
 			{
-				splitCtrl.SplitterDistance = value1;
+				splitCtrl.SplitterDistance = splitterDistance;
 			}
 
 			if(this.mSaveCollapsedState)
 			{
-				var key2 = "Panel1 Collapsed";
-				var value2 = Convert.ToInt32(key.GetValue(key2, 0)) == 0 ? (byte)0 : (byte)1;
-				splitCtrl.Panel1Collapsed = (value2) != 0;
+				splitCtrl.Panel1Collapsed = Convert.ToInt32(key.GetValue("Panel1 Collapsed", 0)) != 0;
 			}
 			else
 			{
@@ -815,10 +803,8 @@ namespace Jalranix.BrxUi
 			{
 				return false;
 			}
-			var key1 = "Selected Index";
-			key.SetValue(key1, comboboxCtrl.SelectedIndex);
-			var key2 = "Selected Item";
-			key.SetValue(key2, comboboxCtrl.Text);
+			key.SetValue("Selected Index", comboboxCtrl.SelectedIndex);
+			key.SetValue("Selected Item", comboboxCtrl.Text);
 			GC.KeepAlive(this);
 			return true;
 		}
@@ -831,16 +817,14 @@ namespace Jalranix.BrxUi
 			{
 				return false;
 			}
-			var key1 = "Selected Index";
-			var value1 = Convert.ToInt32(key.GetValue(key1, -1));
-			var key2 = "Selected Item";
+			var selectedIndex = Convert.ToInt32(key.GetValue("Selected Index", -1));
 			// The stored text is tried first, because item indexes can shift when the list
 			// contents change. The stored index is used only when it lies in range. Otherwise the
 			// first item is selected. A stored index of 0 also ends up at 0.
-			var value2 = key.GetValue(key2, comboboxCtrl.Text) as string;
-			if(value2 != null)
+			var selectedText = key.GetValue("Selected Item", comboboxCtrl.Text) as string;
+			if(selectedText != null)
 			{
-				var foundIndex = comboboxCtrl.FindStringExact(value2);
+				var foundIndex = comboboxCtrl.FindStringExact(selectedText);
 				if(foundIndex >= 0)
 				{
 					comboboxCtrl.SelectedIndex = foundIndex;
@@ -850,9 +834,9 @@ namespace Jalranix.BrxUi
 			}
 			if(comboboxCtrl.Items.Count > 0)
 			{
-				if(value1 > 0 && value1 < comboboxCtrl.Items.Count)
+				if(selectedIndex > 0 && selectedIndex < comboboxCtrl.Items.Count)
 				{
-					comboboxCtrl.SelectedIndex = value1;
+					comboboxCtrl.SelectedIndex = selectedIndex;
 				}
 				else
 				{
