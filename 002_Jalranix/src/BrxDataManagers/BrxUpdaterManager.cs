@@ -31,7 +31,7 @@ namespace Jalranix.BrxDataManagers
       // stay cheap.
       if (eventType == EventType.kIdling && mUpdateStatus == UpdateStatus.kUpdated)
         return ResultStatus.kOk;
-      Document Doc3 = null;
+      Document document = null;
       var resultStatus = ResultStatus.kOk;
       switch      (eventType)
       {
@@ -44,25 +44,25 @@ namespace Jalranix.BrxDataManagers
           var postDocEventArgs = args as PostDocEventArgs;
           var revitApipDocEventArgs = args as RevitAPIPostDocEventArgs;
           if (postDocEventArgs != null)
-            Doc3 = postDocEventArgs.Document;
+            document = postDocEventArgs.Document;
           else if (revitApipDocEventArgs != null)
-            Doc3 = revitApipDocEventArgs.Document;
+            document = revitApipDocEventArgs.Document;
           else if (eventType == EventType.kDocumentSavedAs || eventType == EventType.kJALRANIXCommandExecutedFirstTime)
-            Doc3 = obj as Document;
+            document = obj as Document;
           // Closing and save-as always re-arm idle updates; view activation does so only when the
           // new view allows it. A null document on these paths returns before any
           // map is touched.
-          if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(Doc3, args)))
+          if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(document, args)))
           {
-            if (Doc3 == null)
+            if (document == null)
               return ResultStatus.kNullReference;
             resultStatus = BrxApplicationEvents.instance().registerIdlingEventHandler();
             BrxViewsManager.instance().reset();
           }
-          int index1 = 0;
-          for (var size = mUpdaterElementDataArray.size(); index1 < size; ++index1)
+          int index = 0;
+          for (var size = mUpdaterElementDataArray.size(); index < size; ++index)
           {
-            var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
+            var data = mUpdaterElementDataArray.getAt(index) as BrxDocumentMap;
             // The first command that created work in the document (the application raises it
             // with the document) is forwarded even to maps whose default element data is not
             // yet available; every other event needs isAvailable.
@@ -72,7 +72,7 @@ namespace Jalranix.BrxDataManagers
               // After the map has handled the event, its per-document records are rebuilt from
               // scratch for these event types (the first command's map entry is new).
               if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs || eventType == EventType.kJALRANIXCommandExecutedFirstTime)
-                resultStatus = onDocumentOpened(Doc3, data);
+                resultStatus = onDocumentOpened(document, data);
             }
           }
           break;
@@ -90,37 +90,37 @@ namespace Jalranix.BrxDataManagers
             // and deleted id sets, so both paths feed onElementsChanged the same way.
             if (updaterData != null)
             {
-              Doc3 = updaterData.GetDocument();
-              if (Doc3 == null)
+              document = updaterData.GetDocument();
+              if (document == null)
                 return ResultStatus.kNullReference;
               resultStatus = BrxUtil.convertElementIdsToElementArray(updaterData.GetAddedElementIds(), elementArray);
-              int index1 = 0;
-              for (var num = mUpdaterElementDataArray.size(); index1 < num; ++index1)
+              int index = 0;
+              for (var size = mUpdaterElementDataArray.size(); index < size; ++index)
               {
-                var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
+                var data = mUpdaterElementDataArray.getAt(index) as BrxDocumentMap;
                 if (data != null && isAvailable(data))
-                  resultStatus = onElementsChanged(Doc3, data, elementArray, updaterData.GetModifiedElementIds(), updaterData.GetDeletedElementIds());
+                  resultStatus = onElementsChanged(document, data, elementArray, updaterData.GetModifiedElementIds(), updaterData.GetDeletedElementIds());
               }
             }
             else
             {
               if (documentChangedEventArgs == null)
                 return ResultStatus.kNullReference;
-              Doc3 = documentChangedEventArgs.GetDocument();
-              if (Doc3 == null)
+              document = documentChangedEventArgs.GetDocument();
+              if (document == null)
                 return ResultStatus.kNullReference;
               resultStatus = BrxUtil.convertElementIdsToElementArray(documentChangedEventArgs.GetAddedElementIds(), elementArray);
-              int index1 = 0;
-              for (var num = mUpdaterElementDataArray.size(); index1 < num; ++index1)
+              int index = 0;
+              for (var size = mUpdaterElementDataArray.size(); index < size; ++index)
               {
-                var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
+                var data = mUpdaterElementDataArray.getAt(index) as BrxDocumentMap;
                 if (data != null && isAvailable(data))
-                  resultStatus = onElementsChanged(Doc3, data, elementArray, documentChangedEventArgs.GetModifiedElementIds(), documentChangedEventArgs.GetDeletedElementIds());
+                  resultStatus = onElementsChanged(document, data, elementArray, documentChangedEventArgs.GetModifiedElementIds(), documentChangedEventArgs.GetDeletedElementIds());
               }
             }
             // For updater triggers documentChangedEventArgs is null, so
             // canRegisterIdlingEventHandler inspects no view and returns true.
-            if (canRegisterIdlingEventHandler(Doc3, documentChangedEventArgs))
+            if (canRegisterIdlingEventHandler(document, documentChangedEventArgs))
               resultStatus = BrxApplicationEvents.instance().registerIdlingEventHandler();
           }
           break;
@@ -166,12 +166,12 @@ namespace Jalranix.BrxDataManagers
       int index = 0;
       for (int size = mUpdaterElementDataArray.size(); index < size; ++index)
       {
-        var data1 = mUpdaterElementDataArray.getAt(index) as BrxIUpdater;
-        if (data1 != null && data1.getUpdateStatus() != UpdateStatus.kUpdated)
+        var updater = mUpdaterElementDataArray.getAt(index) as BrxIUpdater;
+        if (updater != null && updater.getUpdateStatus() != UpdateStatus.kUpdated)
         {
-          var data2 = data1 as BrxDocumentMap;
-          if (data2 != null && isAvailable(data2))
-            return data1.update(updateContext);
+          var documentMap = updater as BrxDocumentMap;
+          if (documentMap != null && isAvailable(documentMap))
+            return updater.update(updateContext);
         }
       }
       return BrxApplicationEvents.instance().unregisterIdlingEventHandler();
@@ -212,11 +212,11 @@ namespace Jalranix.BrxDataManagers
 
     /// <summary>
     /// The data type is used directly as the slot index in mUpdaterElementDataArray. Only
-    /// kElementBodyData is handled; any other type leaves data1 null and returns BXK_NULL_INPUT.
+    /// kElementBodyData is handled; any other type finds no map and returns BXK_NULL_INPUT.
     /// </summary>
     public ResultStatus registerUpdaterElementData(BrxUpdaterElementData updaterElementData, EDataType dataType)
     {
-      BrxDocumentMap data1 = null;
+      BrxDocumentMap documentMap = null;
       BrxUpdaterElementDataArray updaterElementDataArray = new BrxUpdaterElementDataArray();
       if (updaterElementData == null)
         return ResultStatus.kNullReference;
@@ -225,16 +225,16 @@ namespace Jalranix.BrxDataManagers
       switch (dataType)
       {
         case EDataType.kElementBodyData:
-          data1 = mUpdaterElementDataArray.getAt((int) dataType) as BrxDocumentMap;
+          documentMap = mUpdaterElementDataArray.getAt((int) dataType) as BrxDocumentMap;
           break;
       }
-      if (data1 == null)
+      if (documentMap == null)
         return ResultStatus.kNullReference;
       // The chain map -> element-data array -> prototype element data is what isAvailable and
       // onDocumentOpened walk, so both links must be set.
-      data1.DefaultData = updaterElementDataArray;
+      documentMap.DefaultData = updaterElementDataArray;
       updaterElementDataArray.DefaultData = updaterElementData;
-      data1.setUpdateParent(this);
+      documentMap.setUpdateParent(this);
       return ResultStatus.kOk;
     }
 
@@ -414,9 +414,9 @@ namespace Jalranix.BrxDataManagers
     {
       using (var elementArray = new ElementArray())
       {
-        View3D view3 = null;
-        var flag1 = false;
-        var flag2 = false;
+        View3D view3D = null;
+        var isSchedule = false;
+        var isInternal = false;
         var documentChangedEventArgs = args as DocumentChangedEventArgs;
         var viewActivatedEventArgs = args as ViewActivatedEventArgs;
 
@@ -424,7 +424,7 @@ namespace Jalranix.BrxDataManagers
         {
           if (document == null)
             return false;
-          view3 = document.ActiveView as View3D;
+          view3D = document.ActiveView as View3D;
           // With no active view or an internal one, a single modified 3D view element is taken as
           // the view being edited; zero or several matches keep the active view's own value.
           if (document.ActiveView == null || document.ActiveView != null && document.ActiveView.ViewType == ViewType.Internal)
@@ -441,30 +441,30 @@ namespace Jalranix.BrxDataManagers
                 elementArray.Append(element);
             }
             if (elementArray.Size == 1)
-              view3 = elementArray[0] as View3D;
+              view3D = elementArray[0] as View3D;
           }
           if (document.ActiveView != null)
           {
             if (document.ActiveView.ViewType == ViewType.Schedule)
-              flag1 = true;
+              isSchedule = true;
             else if (document.ActiveView.ViewType == ViewType.Internal)
-              flag2 = true;
+              isInternal = true;
           }
         }
         else if (viewActivatedEventArgs != null)
         {
-          view3 = viewActivatedEventArgs.CurrentActiveView as View3D;
+          view3D = viewActivatedEventArgs.CurrentActiveView as View3D;
           if (viewActivatedEventArgs.CurrentActiveView != null)
           {
             if (viewActivatedEventArgs.CurrentActiveView.ViewType == ViewType.Schedule)
-              flag1 = true;
+              isSchedule = true;
             else
-              flag2 = flag2 || viewActivatedEventArgs.CurrentActiveView.ViewType == ViewType.Internal;
+              isInternal = isInternal || viewActivatedEventArgs.CurrentActiveView.ViewType == ViewType.Internal;
           }
         }
 
         // && binds before ||, so the perspective check applies only to a non-null view.
-        if (view3 != null && view3.IsPerspective || flag1 || flag2)
+        if (view3D != null && view3D.IsPerspective || isSchedule || isInternal)
         {
           Jalranix.BrxApplication.BrxApplicationEvents.instance().unregisterIdlingEventHandler();
           return false;
