@@ -233,7 +233,7 @@ namespace Jalranix.BrxUtils
     {
       // With bCheckForOneCulture true only the current name is checked and the answer is cached;
       // with false every culture is tried and the found one is written to the culture argument.
-      bool flag1 = false;
+      bool isLoaded = false;
       Autodesk.Revit.DB.Family pFamily = (Autodesk.Revit.DB.Family) null;
       if (bCheckForOneCulture)
       {
@@ -248,37 +248,37 @@ namespace Jalranix.BrxUtils
           // An already assigned family is kept and not replaced by the one just found.
           if (this.mFamily == null)
             this.mFamily = pFamily;
-          flag1 = true;
+          isLoaded = true;
         }
       }
       else
       {
         // The current name is saved here and restored at the end, so trying other cultures leaves
         // the object's name unchanged.
-        BrxEnums.Culture culture1 = this.mFamilyName.Culture;
-        BrxEnums.Culture culture2 = BrxEnums.Culture.kNeutral;
-        this.mFamilyName.reset(culture2);
+        BrxEnums.Culture savedCulture = this.mFamilyName.Culture;
+        BrxEnums.Culture tryCulture = BrxEnums.Culture.kNeutral;
+        this.mFamilyName.reset(tryCulture);
         // A success status with a null family still counts as not found, so the next culture is
         // tried.
         while (BrxEnums.ResultStatus.kOk != BrxUtil.isFamilyLoaded(BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue), ref pFamily) || pFamily == null)
         {
-          ++culture2;
-          if (culture2 > BrxEnums.Culture.kLast)
+          ++tryCulture;
+          if (tryCulture > BrxEnums.Culture.kLast)
             break;
-          this.mFamilyName.reset(culture2);
+          this.mFamilyName.reset(tryCulture);
         }
-        // culture2 exceeds kDutch only when the loop ran out, so this tells "found" from "not
+        // tryCulture exceeds kDutch only when the loop ran out, so this tells "found" from "not
         // found".
-        if (culture2 <= BrxEnums.Culture.kLast)
+        if (tryCulture <= BrxEnums.Culture.kLast)
         {
-          culture = culture2;
-          flag1 = true;
+          culture = tryCulture;
+          isLoaded = true;
         }
         // Restores the name even on success; the caller learns the matching culture only through
         // the ref argument.
-        this.mFamilyName.reset(culture1);
+        this.mFamilyName.reset(savedCulture);
       }
-      return flag1;
+      return isLoaded;
     }
 
     /// <summary>
@@ -304,7 +304,7 @@ namespace Jalranix.BrxUtils
     private BrxEnums.ResultStatus getFamilyTypes([MarshalAs(UnmanagedType.Bool)] bool bLoadFamily)
     {
       BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.kOk;
-      IEnumerator<ElementId> enumerator1 = (IEnumerator<ElementId>) null;
+      IEnumerator<ElementId> enumerator = null;
       ISet<ElementId> elementIdSet = (ISet<ElementId>) null;
       string sName = BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue);
       // Types are filled only once; call reset to force a fresh lookup.
@@ -321,11 +321,11 @@ namespace Jalranix.BrxUtils
         elementIdSet = mfamily.GetFamilySymbolIds();
       if (elementIdSet != null)
       {
-        using (enumerator1 = elementIdSet.GetEnumerator())
+        using (enumerator = elementIdSet.GetEnumerator())
         {
-          while (((IEnumerator) enumerator1).MoveNext())
+          while (enumerator.MoveNext())
           {
-            ElementId current = enumerator1.Current;
+            ElementId current = enumerator.Current;
             if (BrxData.BrxElementId.getElement(current) is FamilySymbol elem)
             {
               // Ids that no longer resolve to a FamilySymbol are skipped without error.
@@ -422,8 +422,7 @@ namespace Jalranix.BrxUtils
         this.getFamilyTypes(true);
       }
 
-      bool b1 = this.mTypes.find(BrxUtil.getElementType(pInstance), ref nIndex);
-      return b1;
+      return this.mTypes.find(BrxUtil.getElementType(pInstance), ref nIndex);
     }
 
     /// <summary>
@@ -586,7 +585,7 @@ namespace Jalranix.BrxUtils
     /// </summary>
     private BrxEnums.ResultStatus getRoomTagTypes()
     {
-      IEnumerator<ElementId> enumerator1 = (IEnumerator<ElementId>) null;
+      IEnumerator<ElementId> enumerator = null;
       string sName = BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue);
       if (sName == null)
         return BrxEnums.ResultStatus.kNullReference;
@@ -601,11 +600,11 @@ namespace Jalranix.BrxUtils
           return BrxEnums.ResultStatus.kNullReference;
         // Cleared here because this is also reached after the family-symbol path found nothing.
         this.mTypes.Clear();
-        using (enumerator1 = ids.GetEnumerator())
+        using (enumerator = ids.GetEnumerator())
         {
-          while (((IEnumerator) enumerator1).MoveNext())
+          while (enumerator.MoveNext())
           {
-            ElementId current = enumerator1.Current;
+            ElementId current = enumerator.Current;
             if (current == (ElementId) null)
               continue;
             if (BrxData.BrxElementId.getElement(current) is RoomTagType element)
