@@ -234,7 +234,7 @@ namespace Jalranix.BrxUtils
       // With bCheckForOneCulture true only the current name is checked and the answer is cached;
       // with false every culture is tried and the found one is written to the culture argument.
       bool isLoaded = false;
-      Autodesk.Revit.DB.Family pFamily = (Autodesk.Revit.DB.Family) null;
+      Autodesk.Revit.DB.Family pFamily = null;
       if (bCheckForOneCulture)
       {
         // Flag 0 means "already checked" and flag 1 holds the result, so later calls skip the
@@ -305,7 +305,7 @@ namespace Jalranix.BrxUtils
     {
       BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.kOk;
       IEnumerator<ElementId> enumerator = null;
-      ISet<ElementId> elementIdSet = (ISet<ElementId>) null;
+      ISet<ElementId> elementIdSet = null;
       string sName = BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue);
       // Types are filled only once; call reset to force a fresh lookup.
       if (this.mTypes.Size > 0)
@@ -571,7 +571,7 @@ namespace Jalranix.BrxUtils
     /// </summary>
     public BrxEnums.ResultStatus getFamilyAnnotationSymbols(string familyName, ElementArray elements)
     {
-      Autodesk.Revit.DB.Family pFamily = (Autodesk.Revit.DB.Family) null;
+      Autodesk.Revit.DB.Family pFamily = null;
       BrxEnums.ResultStatus status = BrxCacheManager.instance().getFamilyByName(familyName, ref pFamily);
       if (status == BrxEnums.ResultStatus.kOk)
       {
