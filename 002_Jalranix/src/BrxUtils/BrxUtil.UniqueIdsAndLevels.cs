@@ -404,11 +404,11 @@ namespace Jalranix.BrxUtils
 					return elementLevelByLocation;
 				}
 			}
-			Level result2 = null;
-			getLevel(inputElement, ref result2);
-			if (result2 != null)
+			Level level = null;
+			getLevel(inputElement, ref level);
+			if (level != null)
 			{
-				return result2;
+				return level;
 			}
 			if (isStructuralFraming(inputElement) || isBeamSystem(inputElement) || isElementTruss(inputElement))
 			{
@@ -606,22 +606,22 @@ namespace Jalranix.BrxUtils
 				{
           dbgMessage(ex.ToString());
           int i = 0;
-          int num = elems.Count;
-					int num2 = 100;
+          int count = elems.Count;
+					int batchSize = 100;
 					List<ElementId> list = new List<ElementId>();
 					do
 					{
-						int j = num2 + i;
-						int num3;
-						if (j <= num)
+						int j = batchSize + i;
+						int end;
+						if (j <= count)
 						{
-							num3 = j;
+							end = j;
 						}
 						else
 						{
-							num3 = num;
+							end = count;
 						}
-						j = num3;
+						j = end;
 						if (i < j)
 						{
 							do
@@ -651,7 +651,7 @@ namespace Jalranix.BrxUtils
 						// added.
 						list.Clear();
 					}
-					while (i < num);
+					while (i < count);
 				}
 			}
 			return BrxEnums.ResultStatus.kOk;
@@ -906,54 +906,53 @@ namespace Jalranix.BrxUtils
 				return null;
 			}
       // This cuts at the last dot anywhere in the string, including a dot in a directory name.
-      int num = fileName.LastIndexOf('.');
-      if (num < 0)
+      int dotIndex = fileName.LastIndexOf('.');
+      if (dotIndex < 0)
 			{
 				return fileName;
       }
-			return fileName.Substring(0, num);
+			return fileName.Substring(0, dotIndex);
     }
 		public static string getFileNameFromPath(string fileName)
 		{
-      int num;
+      int start;
 			if (fileName == null)
 			{
 				return null;
 			}
 			// Both '/' and '\\' count as separators. A path ending in a separator yields an empty
 			// string.
-			int num2 = Math.Max(fileName.LastIndexOf('/'), fileName.LastIndexOf('\\'));
-			if (num2 >= 0)
+			int separatorIndex = Math.Max(fileName.LastIndexOf('/'), fileName.LastIndexOf('\\'));
+			if (separatorIndex >= 0)
 			{
-				num = num2 + 1;
+				start = separatorIndex + 1;
 			}
 			else
 			{
-				num = 0;
+				start = 0;
 			}
-			int num3 = num;
-			if (num3 == fileName.Length)
+			if (start == fileName.Length)
 			{
 				return string.Empty;
 			}
-			return fileName.Substring(num3);
+			return fileName.Substring(start);
 		}
 		public static double RoundNumber(double number, double roundingFactor, [MarshalAs(UnmanagedType.U1)] bool bRoundToCeiling)
 		{
 			// The number is scaled to units of roundingFactor, rounded, and scaled back. For
 			// example, 1.23 with factor 0.05 gives 24.6, which rounds to 25, so the result is
 			// 1.25. Math.Round sends exact halves to the even neighbour.
-			double num = 1.0 / roundingFactor;
-			double num2;
+			double scale = 1.0 / roundingFactor;
+			double rounded;
 			if (bRoundToCeiling)
 			{
-				num2 = Math.Ceiling(num * number);
+				rounded = Math.Ceiling(scale * number);
 			}
 			else
 			{
-				num2 = Math.Round(num * number);
+				rounded = Math.Round(scale * number);
 			}
-			return num2 / num;
+			return rounded / scale;
 		}
     public static unsafe string getLengthFormat(bool* isSpecialFormat)
 		{
