@@ -26,7 +26,7 @@ namespace Jalranix.BrxData
         public BrxLevelPlanViewData op_Assign(BrxLevelPlanViewData data)
         {
             Element element = null;
-            Object obj2 = null;
+            Object view = null;
             if (data == null)
             {
                 return null;
@@ -34,10 +34,10 @@ namespace Jalranix.BrxData
             this.mLevels.reset();
             for (int i = 0; i < data.mLevels.size(); i++)
             {
-                data.mLevels.getAt(i, ref element, ref obj2);
+                data.mLevels.getAt(i, ref element, ref view);
                 if (element != null)
                 {
-                    this.mLevels.insertSorted(element, obj2 as ViewPlan);
+                    this.mLevels.insertSorted(element, view as ViewPlan);
                 }
             }
             return this;
@@ -50,12 +50,12 @@ namespace Jalranix.BrxData
         /// </summary>
         public BrxLevelPlanViewData getLevelViewPlanChanges(BrxLevelPlanViewData data)
         {
-            BrxLevelPlanViewData data2 = new BrxLevelPlanViewData();
+            BrxLevelPlanViewData changes = new BrxLevelPlanViewData();
             if (data == null)
             {
                 return null;
             }
-            if (data2 == null)
+            if (changes == null)
             {
                 return null;
             }
@@ -69,28 +69,28 @@ namespace Jalranix.BrxData
                     ViewPlan viewPlanOld = oLevel as ViewPlan;
                     if (viewPlanOld != null)
                     {
-                        Object obj3 = data.mLevels.getAt(element);
-                        if (obj3 != null)
+                        Object view = data.mLevels.getAt(element);
+                        if (view != null)
                         {
-                            ViewPlan viewPlanNew = obj3 as ViewPlan;
+                            ViewPlan viewPlanNew = view as ViewPlan;
                             if (viewPlanNew != null)
                             {
                                 // Views are compared by id, so a different ViewPlan object for the
                                 // same view does not count as a change.
                                 if (viewPlanOld.Id != viewPlanNew.Id)
                                 {
-                                    data2.mLevels.insertSorted(element, viewPlanNew);
+                                    changes.mLevels.insertSorted(element, viewPlanNew);
                                 }
                             }
                         }
                     }
                 }
             }
-            if (data2.mLevels.size() == 0)
+            if (changes.mLevels.size() == 0)
             {
                 return null;
             }
-            return data2;
+            return changes;
         }
         public ResultStatus getActiveViewPlanForLevel(Element level, ref ViewPlan view)
         {
@@ -155,14 +155,14 @@ namespace Jalranix.BrxData
                     return null;
                 }
 
-                object obj2 = null;
+                object view = null;
                 Element element = null;
                 for (int i = 0; i < this.mLevels.size(); i++)
                 {
-                    this.mLevels.getAt(i, ref element, ref obj2);
-                    if (element != null && obj2 != null)
+                    this.mLevels.getAt(i, ref element, ref view);
+                    if (element != null && view != null)
                     {
-                        ViewPlan plan = obj2 as ViewPlan;
+                        ViewPlan plan = view as ViewPlan;
                         if (plan != null)
                         {
                             set.Insert(plan);
