@@ -21,8 +21,8 @@ namespace Jalranix.BrxData.BrxProperties
 			string text = value as string;
 			// A missing value object is checked before the input so a non-string input on an
 			// uninitialised property reports the value problem.
-			BrxPropertyValue value2 = base.Value;
-			if (value2 == null)
+			BrxPropertyValue propertyValue = base.Value;
+			if (propertyValue == null)
 			{
 				return ResultStatus.kNullReference;
 			}
@@ -32,26 +32,26 @@ namespace Jalranix.BrxData.BrxProperties
 				return ResultStatus.kNullReference;
 			}
 			ResultStatus resultStatus;
-			string text2;
+			string currentText;
 			object converted = null;
 			resultStatus = mValidationArray.validate(text, this, context, ref converted);
 			// On a failed rule the control is reset to the current value so the rejected text is
 			// not left on screen.
 			if (resultStatus != 0)
 			{
-				setValueToControl(value2.ValueCurrent, context);
+				setValueToControl(propertyValue.ValueCurrent, context);
 				GC.KeepAlive(this);
 				return resultStatus;
 			}
-			text2 = value2.ValueCurrent as string;
-			if (text2 == null)
+			currentText = propertyValue.ValueCurrent as string;
+			if (currentText == null)
 			{
 				GC.KeepAlive(this);
 				return ResultStatus.kParameterNotInitialized;
 			}
 			// Base validation runs only when the text actually changed; identical text returns kOk
 			// at once.
-			if (text2.CompareTo(text) != 0)
+			if (currentText.CompareTo(text) != 0)
 			{
 				resultStatus = base.validate(text, context);
 				if (resultStatus != 0)
@@ -153,19 +153,19 @@ namespace Jalranix.BrxData.BrxProperties
 			{
 				return result;
 			}
-			ResultStatus result2 = setValueToControl(value.ValueCurrent, context);
+			ResultStatus status = setValueToControl(value.ValueCurrent, context);
 			GC.KeepAlive(this);
-			return result2;
+			return status;
 		}
 
 		public override ResultStatus setValueToControl(object value, BrxPropertiesContext context)
 		{
-			if (!(value is string value2))
+			if (!(value is string text))
 			{
 				GC.KeepAlive(this);
 				return ResultStatus.kNullReference;
 			}
-			return base.setValueToControl(value2, context);
+			return base.setValueToControl(text, context);
 		}
 
 		public override int compareValues(object data1, object data2, BrxPropertiesContext context)
@@ -239,8 +239,8 @@ namespace Jalranix.BrxData.BrxProperties
 		/// </summary>
 		public ResultStatus getMaxIndex(string matchStr, ref int maxIndex)
 		{
-			int num = mValues.size();
-			int num2 = 0;
+			int count = mValues.size();
+			int i = 0;
 			ResultStatus result = ResultStatus.kOk;
 			if (matchStr == null)
 			{
@@ -248,17 +248,17 @@ namespace Jalranix.BrxData.BrxProperties
 				return ResultStatus.kNullReference;
 			}
 			maxIndex = 0;
-			if (0 < num)
+			if (0 < count)
 			{
 				do
 				{
-					if (mValues.getAt(num2) is BrxPropertyValue brxPropertyValue && brxPropertyValue.ValueCurrent is string text)
+					if (mValues.getAt(i) is BrxPropertyValue brxPropertyValue && brxPropertyValue.ValueCurrent is string text)
 					{
 						result = BrxUtilDb.getMaxIndex(text, matchStr, ref maxIndex);
 					}
-					num2++;
+					i++;
 				}
-				while (num2 < num);
+				while (i < count);
 			}
 			GC.KeepAlive(this);
 			return result;

@@ -63,18 +63,18 @@ namespace Jalranix.BrxData.BrxProperties
 
 		public override ResultStatus validate(object value, BrxPropertiesContext context)
 		{
-			// num is 1 when CompareTo reports a difference for this value, and only then may a new
+			// changed is 1 when CompareTo reports a difference for this value, and only then may a new
 			// entry be inserted.
-			int num = ((CompareTo(value, 1) == 0) ? 0 : 1);
-			BrxPropertyValue value2 = base.Value;
-			if (value2 == null)
+			int changed = ((CompareTo(value, 1) == 0) ? 0 : 1);
+			BrxPropertyValue propertyValue = base.Value;
+			if (propertyValue == null)
 			{
 				return ResultStatus.kNullReference;
 			}
 			// Modified state is read before base validation, which may change it.
-			bool flag = value2[PropertyStatus.kModified];
+			bool wasModified = propertyValue[PropertyStatus.kModified];
 			ResultStatus resultStatus = base.validate(value, context);
-			if (mbAddNewStringEntry && (byte)num != 0 && mDataSource.IndexOf(value) < 0)
+			if (mbAddNewStringEntry && changed != 0 && mDataSource.IndexOf(value) < 0)
 			{
 				BrxIPropertyGrid brxIPropertyGrid = mControl as BrxIPropertyGrid;
 				IList items = brxIPropertyGrid != null ? (brxIPropertyGrid.getCell(this) as DataGridViewComboBoxCell)?.Items : (mControl as ComboBox)?.Items;
@@ -96,7 +96,7 @@ namespace Jalranix.BrxData.BrxProperties
 			}
 			// The current value must be one of the choices; an empty input still counts as
 			// kEqualValues rather than invalid data.
-			if (mDataSource.IndexOf(value2.ValueCurrent) < 0)
+			if (mDataSource.IndexOf(propertyValue.ValueCurrent) < 0)
 			{
 				if (value is string text && text == "")
 				{
@@ -107,9 +107,9 @@ namespace Jalranix.BrxData.BrxProperties
 			}
 			// On the first edit of a value that started as a multiple-values marker, the marker
 			// entry is removed from the list.
-			if (!flag && BrxPropertyValue.isValueMultiple(value2.ValueInitial))
+			if (!wasModified && BrxPropertyValue.isValueMultiple(propertyValue.ValueInitial))
 			{
-				setValueToControl(value2.ValueCurrent, context);
+				setValueToControl(propertyValue.ValueCurrent, context);
 				resultStatus = setDataSource(bAddValueMultiple: false);
 			}
 			return resultStatus;
@@ -139,9 +139,9 @@ namespace Jalranix.BrxData.BrxProperties
 			// With bAddValueMultiple true the list may start with the multiple-values marker when
 			// the current value is one.
 			setDataSource(bAddValueMultiple: true);
-			ResultStatus result2 = setValueToControl(value.ValueCurrent, context);
+			ResultStatus status = setValueToControl(value.ValueCurrent, context);
 			GC.KeepAlive(this);
-			return result2;
+			return status;
 		}
 
 		public override ResultStatus setValueToControl(object value, BrxPropertiesContext context)
@@ -233,19 +233,19 @@ namespace Jalranix.BrxData.BrxProperties
 			brxPropertyStringList.mbAddNewStringEntry = addNewValues;
 			brxPropertyStringList.mValidationArray.removeAll();
 			brxPropertyStringList.mStringEntries.Clear();
-			int num = 0;
-			int num2 = stringList.size();
-			if (0 < num2)
+			int i = 0;
+			int count = stringList.size();
+			if (0 < count)
 			{
 				do
 				{
-					if (stringList.getAt(num) is string item)
+					if (stringList.getAt(i) is string item)
 					{
 						brxPropertyStringList.mStringEntries.Add(item);
 					}
-					num++;
+					i++;
 				}
-				while (num < num2);
+				while (i < count);
 			}
 			// Only a newly created property is added, so an existing entry is not listed twice.
 			if (flag)
@@ -405,23 +405,23 @@ namespace Jalranix.BrxData.BrxProperties
 						{
 							return ResultStatus.kNullReference;
 						}
-						IEnumerator enumerator2 = mDataSource.GetEnumerator();
+						IEnumerator enumerator = mDataSource.GetEnumerator();
 						try
 						{
-							while (enumerator2.MoveNext())
+							while (enumerator.MoveNext())
 							{
-								object current2 = enumerator2.Current;
-								if (current2 != null)
+								object current = enumerator.Current;
+								if (current != null)
 								{
-									comboBox.Items.Add(current2);
+									comboBox.Items.Add(current);
 								}
 							}
 						}
 						finally
 						{
-							if (enumerator2 is IDisposable disposable2)
+							if (enumerator is IDisposable disposable)
 							{
-								disposable2.Dispose();
+								disposable.Dispose();
 							}
 						}
 					}
