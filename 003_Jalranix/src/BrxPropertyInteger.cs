@@ -24,10 +24,10 @@ namespace Jalranix
                 public override ResultStatus validate(object value, BrxPropertiesContext context)
                 {
                     ResultStatus res = ResultStatus.kOk;
-                    BrxPropertyValue value2 = base.Value;
-                    object valueForOk2 = null;
+                    BrxPropertyValue propertyValue = base.Value;
+                    object convertedValue = null;
 
-                    if (value2 == null)
+                    if (propertyValue == null)
                     {
                         return ResultStatus.kNullReference;
                     }
@@ -36,21 +36,21 @@ namespace Jalranix
                         return ResultStatus.kNullReference;
                     }
 
-                    // validateAndConvert fills valueForOk2 only when it returns kOk, so the
+                    // validateAndConvert fills convertedValue only when it returns kOk, so the
                     // integer conversion below runs only after a successful check.
-                    res = validateAndConvert(value, context, ref valueForOk2);
+                    res = validateAndConvert(value, context, ref convertedValue);
                     if (res != ResultStatus.kOk)
                     {
-                        mControl.Text = Convert.ToString(value2.ValueCurrent);
+                        mControl.Text = Convert.ToString(propertyValue.ValueCurrent);
                         GC.KeepAlive(this);
                         return res;
                     }
 
-                    int num = Convert.ToInt32(valueForOk2);
-                    // Starts one above num so that, when the current value is multiple, the
+                    int newValue = Convert.ToInt32(convertedValue);
+                    // Starts one above newValue so that, when the current value is multiple, the
                     // inequality below always holds and base validation always runs.
-                    int valueCurent = num + 1;
-                    if (!BrxPropertyValue.isValueMultiple(value2.ValueCurrent))
+                    int valueCurent = newValue + 1;
+                    if (!BrxPropertyValue.isValueMultiple(propertyValue.ValueCurrent))
                     {
                         // For a single current value this replaces the start value and can set res
                         // to kNotThatKindOfElement when the stored value is neither an int nor a
@@ -64,9 +64,9 @@ namespace Jalranix
 
                     // Base validation runs only when the new value differs from the current one;
                     // re-entering the same number returns kOk without it.
-                    if (valueCurent != num)
+                    if (valueCurent != newValue)
                     {
-                        ResultStatus resultStatus = base.validate(num, context);
+                        ResultStatus resultStatus = base.validate(newValue, context);
                         if (resultStatus != ResultStatus.kOk)
                         {
                             return resultStatus;
@@ -104,13 +104,13 @@ namespace Jalranix
                     {
                         return base.setValueToControl(value, context);
                     }
-                    string value2 = Convert.ToString(value);
-                    if (value2 == null)
+                    string text = Convert.ToString(value);
+                    if (text == null)
                     {
                         GC.KeepAlive(this);
                         return ResultStatus.kNullReference;
                     }
-                    return base.setValueToControl(value2, context);
+                    return base.setValueToControl(text, context);
                 }
                 /// <summary>
                 /// Returns -1 when there is no value or current value; callers tell this apart from

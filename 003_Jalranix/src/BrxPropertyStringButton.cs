@@ -47,21 +47,21 @@ namespace Jalranix
                 {
                     // The result of CompareTo is discarded here.
                     CompareTo(value, 1);
-                    BrxPropertyValue value2 = base.Value;
-                    if (value2 == null)
+                    BrxPropertyValue propertyValue = base.Value;
+                    if (propertyValue == null)
                     {
                         return ResultStatus.kNullReference;
                     }
-                    // The modified flag is read before base validation, because validation can
+                    // The modified wasModified is read before base validation, because validation can
                     // change it; only the state before this edit decides whether the control is
                     // refreshed.
-                    bool flag = value2[PropertyStatus.kModified];
+                    bool wasModified = propertyValue[PropertyStatus.kModified];
                     ResultStatus resultStatus = base.validate(value, context);
                     // For a value that started as multiple and was not edited before, a valid
                     // value resets the control to the current value and that status is returned.
-                    if (resultStatus == ResultStatus.kOk && !flag && BrxPropertyValue.isValueMultiple(value2.ValueInitial))
+                    if (resultStatus == ResultStatus.kOk && !wasModified && BrxPropertyValue.isValueMultiple(propertyValue.ValueInitial))
                     {
-                        resultStatus = setValueToControl(value2.ValueCurrent, context);
+                        resultStatus = setValueToControl(propertyValue.ValueCurrent, context);
                     }
                     GC.KeepAlive(this);
                     return resultStatus;

@@ -157,22 +157,22 @@ namespace Jalranix.BrxData.BrxProperties
 			{
 				return null;
 			}
-			int num = 0;
-			int num2 = mProperties.size();
+			int i = 0;
+			int count = mProperties.size();
 			// Cells for every child are built only while the map is empty; later calls reuse them
 			// and just pick the current child's cell.
-			if (mPropertyCells.size() <= 0 && 0 < num2)
+			if (mPropertyCells.size() <= 0 && 0 < count)
 			{
 				do
 				{
-					if (mProperties.getAt(num) is BrxPropertyBase brxPropertyBase)
+					if (mProperties.getAt(i) is BrxPropertyBase brxPropertyBase)
 					{
-						DataGridViewCell obj2 = brxPropertyBase.createDataGridViewCell();
-						mPropertyCells.add(brxPropertyBase.Name, obj2);
+						DataGridViewCell cell = brxPropertyBase.createDataGridViewCell();
+						mPropertyCells.add(brxPropertyBase.Name, cell);
 					}
-					num++;
+					i++;
 				}
-				while (num < num2);
+				while (i < count);
 			}
 			string name = mCurrentProperty.Name;
 			DataGridViewCell result = mPropertyCells.getValue(name) as DataGridViewCell;
@@ -209,19 +209,19 @@ namespace Jalranix.BrxData.BrxProperties
 			// selection.
 			if (previousProperty == null)
 			{
-				int num = 0;
-				int num2 = mProperties.size();
-				if (0 < num2)
+				int i = 0;
+				int count = mProperties.size();
+				if (0 < count)
 				{
 					do
 					{
-						if (mProperties.getAt(num) is BrxPropertyBase brxPropertyBase2)
+						if (mProperties.getAt(i) is BrxPropertyBase brxPropertyBase2)
 						{
 							brxPropertyBase2.GridPropertyColumn = this;
 						}
-						num++;
+						i++;
 					}
-					while (num < num2);
+					while (i < count);
 				}
 			}
 			// An unknown name leaves no current child, so later forwarded calls return
