@@ -63,12 +63,10 @@ namespace Jalranix.BrxData
       {
         return 1;
       }
-      int num1 = this.mnElementId;
-      int num2 = num1.CompareTo(pCacheSolidData.mnElementId);
-      if (num2 != 0)
-        return num2;
-      int num3 = this.mnType;
-      return num3.CompareTo(pCacheSolidData.mnType);
+      int result = this.mnElementId.CompareTo(pCacheSolidData.mnElementId);
+      if (result != 0)
+        return result;
+      return this.mnType.CompareTo(pCacheSolidData.mnType);
     }
 
     /// <summary>

@@ -143,7 +143,7 @@ namespace Jalranix.BrxGeometry
         {
             // The result is the status of the last non-null inner array only. An empty or all-null
             // collection gives Success.
-            var num = ResultStatus.kOk;
+            var status = ResultStatus.kOk;
             if (curves == null)
             {
                 return ResultStatus.kNullReference;
@@ -152,17 +152,17 @@ namespace Jalranix.BrxGeometry
             {
                 if (curveArray != null)
                 {
-                    num = add(curveArray);
+                    status = add(curveArray);
                 }
             }
-            return num;
+            return status;
         }
 
         public virtual ResultStatus add(CurveArray curves)
         {
             // The result is the status of the last non-null curve only, so an earlier failure can
             // be hidden by a later success.
-            var num = ResultStatus.kOk;
+            var status = ResultStatus.kOk;
             if (curves == null)
             {
                 return ResultStatus.kNullReference;
@@ -171,10 +171,10 @@ namespace Jalranix.BrxGeometry
             {
                 if (curve != null)
                 {
-                    num = add(curve);
+                    status = add(curve);
                 }
             }
-            return num;
+            return status;
         }
 
         public virtual ResultStatus add(Curve curve)
@@ -342,38 +342,38 @@ namespace Jalranix.BrxGeometry
         /// </summary>
         public double distanceTo(XYZ point)
         {
-            double num = 0.0;
-            var num2 = 0.0;
-            var num3 = 0.0;
+            double dx = 0.0;
+            var dy = 0.0;
+            var dz = 0.0;
             if (point == null)
             {
                 return -1.0;
             }
             if (BrxUtilDb.isSmaller(point.X, mRangeX.Min))
             {
-                num = mRangeX.Min - point.X;
+                dx = mRangeX.Min - point.X;
             }
             else if (BrxUtilDb.isBigger(point.X, mRangeX.Max))
             {
-                num = point.X - mRangeX.Max;
+                dx = point.X - mRangeX.Max;
             }
             if (BrxUtilDb.isSmaller(point.Y, mRangeY.Min))
             {
-                num2 = mRangeY.Min - point.Y;
+                dy = mRangeY.Min - point.Y;
             }
             else if (BrxUtilDb.isBigger(point.Y, mRangeY.Max))
             {
-                num2 = point.Y - mRangeY.Max;
+                dy = point.Y - mRangeY.Max;
             }
             if (BrxUtilDb.isSmaller(point.Z, mRangeZ.Min))
             {
-                num3 = mRangeZ.Min - point.Z;
+                dz = mRangeZ.Min - point.Z;
             }
             else if (BrxUtilDb.isBigger(point.Z, mRangeZ.Max))
             {
-                num3 = point.Z - mRangeZ.Max;
+                dz = point.Z - mRangeZ.Max;
             }
-            return Math.Sqrt((num2 * num2) + (num * num) + (num3 * num3));
+            return Math.Sqrt((dy * dy) + (dx * dx) + (dz * dz));
         }
 
         /// <summary>

@@ -484,26 +484,26 @@ namespace Jalranix.BrxGeometry
 
 		public void dbgDrawBox(XYZ BodyCentroid, BrxUtils.Colors color)
 		{
-			XYZ xyz = this[0];
-			XYZ xyz2 = this[1];
-			XYZ xyz3 = this[2];
+			XYZ axisX = this[0];
+			XYZ axisY = this[1];
+			XYZ axisZ = this[2];
 			Element element = null;
-			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + xyz, Colors.kRed, null, false, ref element);
-			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + xyz2, Colors.kGreen, null, false, ref element);
-			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + xyz3, Colors.kBlue, null, false, ref element);
+			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + axisX, Colors.kRed, null, false, ref element);
+			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + axisY, Colors.kGreen, null, false, ref element);
+			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + axisZ, Colors.kBlue, null, false, ref element);
 			// Half-extents along each axis give the eight corners around BodyCentroid; the twelve
 			// lines below are the box edges.
-			double num = this.mRangeX.Distance * 0.5;
-			double num2 = this.mRangeZ.Distance * 0.5;
-			double num3 = this.mRangeY.Distance * 0.5;
-			XYZ xyz4 = BodyCentroid + xyz * num + xyz2 * num3 + xyz3 * num2;
-			XYZ xyz5 = BodyCentroid + xyz * num + xyz2 * num3 - xyz3 * num2;
-			XYZ xyz6 = BodyCentroid + xyz * num - xyz2 * num3 + xyz3 * num2;
-			XYZ xyz7 = BodyCentroid + xyz * num - xyz2 * num3 - xyz3 * num2;
-			XYZ xyz8 = BodyCentroid - xyz * num + xyz2 * num3 + xyz3 * num2;
-			XYZ xyz9 = BodyCentroid - xyz * num + xyz2 * num3 - xyz3 * num2;
-			XYZ xyz10 = BodyCentroid - xyz * num - xyz2 * num3 + xyz3 * num2;
-			XYZ xyz11 = BodyCentroid - xyz * num - xyz2 * num3 - xyz3 * num2;
+			double halfX = this.mRangeX.Distance * 0.5;
+			double halfZ = this.mRangeZ.Distance * 0.5;
+			double halfY = this.mRangeY.Distance * 0.5;
+			XYZ xyz4 = BodyCentroid + axisX * halfX + axisY * halfY + axisZ * halfZ;
+			XYZ xyz5 = BodyCentroid + axisX * halfX + axisY * halfY - axisZ * halfZ;
+			XYZ xyz6 = BodyCentroid + axisX * halfX - axisY * halfY + axisZ * halfZ;
+			XYZ xyz7 = BodyCentroid + axisX * halfX - axisY * halfY - axisZ * halfZ;
+			XYZ xyz8 = BodyCentroid - axisX * halfX + axisY * halfY + axisZ * halfZ;
+			XYZ xyz9 = BodyCentroid - axisX * halfX + axisY * halfY - axisZ * halfZ;
+			XYZ xyz10 = BodyCentroid - axisX * halfX - axisY * halfY + axisZ * halfZ;
+			XYZ xyz11 = BodyCentroid - axisX * halfX - axisY * halfY - axisZ * halfZ;
 			BrxUtil.addLineToProject(xyz4, xyz5, color, null, false, ref element);
 			BrxUtil.addLineToProject(xyz5, xyz7, color, null, false, ref element);
 			BrxUtil.addLineToProject(xyz7, xyz6, color, null, false, ref element);
