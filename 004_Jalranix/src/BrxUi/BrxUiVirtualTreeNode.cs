@@ -272,8 +272,8 @@ namespace Jalranix.BrxUi
                 GC.KeepAlive(this);
                 return true;
             }
-            int num = mNodes.size();
-            for (i = 0; i < num; i++)
+            int count = mNodes.size();
+            for (i = 0; i < count; i++)
             {
                 node = mNodes.getAt(i) as BrxUiVirtualTreeNode;
                 // Depth first: each child is tested, then its whole subtree, and the first hit
@@ -320,7 +320,7 @@ namespace Jalranix.BrxUi
         // ====================================================================
         public void convertToString(ref string formatedText, ref string formatedTextWithoutFilter)
         {
-            int num;
+            int index;
             int i;
 			int nNumberFiltered = 0;
 			int nNumberUnfiltered = 0;
@@ -340,19 +340,19 @@ namespace Jalranix.BrxUi
 			if ((mNodes != null) && (mNodes.size() > 0))
 			{
 				nNumberUnfiltered = mNodes.size();
-				num = 0;
-                int num2 = mNodes.size();
-                if (0 < num2)
+				index = 0;
+                int count = mNodes.size();
+                if (0 < count)
                 {
                     do
                     {
-                        if (mNodes.getAt(num) is BrxUiVirtualTreeNode node && !node.IsFiltered)
+                        if (mNodes.getAt(index) is BrxUiVirtualTreeNode node && !node.IsFiltered)
                         {
                             i = i + 1;
                         }
-                        num = num + 1;
+                        index = index + 1;
                     }
-                    while (num < num2);
+                    while (index < count);
                 }
 				nNumberFiltered = i;
 			}
@@ -515,21 +515,21 @@ namespace Jalranix.BrxUi
 				{
 					if ((mNodes != null) && (mNodes.size() > 0))
 					{
-					    int num = 0;
-                        int num2 = mNodes.size();
-                        if (0 < num2)
+					    int index = 0;
+                        int count = mNodes.size();
+                        if (0 < count)
                         {
                             do
                             {
-                                if (mNodes.getAt(num) is BrxUiVirtualTreeNode node)
+                                if (mNodes.getAt(index) is BrxUiVirtualTreeNode node)
                                 {
                                     // The backing field is written directly, so only direct
                                     // children are marked, not deeper descendants.
                                     node.mbIsFilteredByText = flag;
                                 }
-                                num = num + 1;
+                                index = index + 1;
                             }
-                            while (num < num2);
+                            while (index < count);
                         }
 					}
 				}
@@ -658,8 +658,8 @@ namespace Jalranix.BrxUi
                 return -1;
             // Text is compared first with a culture-sensitive, case-sensitive compare; null text
             // sorts before any string.
-            int num = string.Compare(mText, node.mText);
-            if (num == 0)
+            int result = string.Compare(mText, node.mText);
+            if (result == 0)
             {
                 System.IComparable otherData;
                 System.IComparable data = mData;
@@ -668,11 +668,11 @@ namespace Jalranix.BrxUi
                 {        
                     otherData = node.mData;
                     if (otherData != null)
-                        num = data.CompareTo(otherData);
+                        result = data.CompareTo(otherData);
                 }        
             }           
             GC.KeepAlive(this);
-            return num;
+            return result;
         }
         #endregion  // #Region Interface Related Stuff for:  IComparable
 

@@ -69,8 +69,8 @@ namespace Jalranix.BrxUi
             {
                 return ResultStatus.kInvalidInput;
             }
-            int num2 = mKeys.Count;
-            for (i = 0; i < num2; i++)
+            int count = mKeys.Count;
+            for (i = 0; i < count; i++)
             {
                 if (mKeys[i] is BrxUiVirtualTreeNode node)
                 {
