@@ -2170,31 +2170,31 @@ namespace Jalranix.BrxUtils
                 CurveArray caIter = curveArrArray[idx];
                 bool curvesRemoved = false;
                 int curveArrSz = caIter.Size;
-                for (int num1 = 0; num1 < curveArrSz; ++num1)
+                for (int i = 0; i < curveArrSz; ++i)
                 {
-                    for (int num2 = num1 + 1; num2 < curveArrSz; ++num2)
+                    for (int j = i + 1; j < curveArrSz; ++j)
                     {
                         // Both copies of a duplicate pair are removed, not just one, because a
                         // shared edge cancels out. There are two passes, with tolerances of 1e-4
                         // and 0.01.
-                        if (areCurvesEqualTol(caIter[num1], caIter[num2], 0.0001))
+                        if (areCurvesEqualTol(caIter[i], caIter[j], 0.0001))
                         {
-                            caIter[num1] = null;
-                            caIter[num2] = null;
+                            caIter[i] = null;
+                            caIter[j] = null;
                             curvesRemoved = true;
                             break;
                         }
                     }
                 }
-                int num4 = caIter.Size;
-                for (int num3 = 0; num3 < num4; ++num3)
+                int count = caIter.Size;
+                for (int i = 0; i < count; ++i)
                 {
-                    for (int num2 = num3 + 1; num2 < num4; ++num2)
+                    for (int j = i + 1; j < count; ++j)
                     {
-                        if (areCurvesEqualTol(caIter[num3], caIter[num2], 0.01))
+                        if (areCurvesEqualTol(caIter[i], caIter[j], 0.01))
                         {
-                            caIter[num3] = null;
-                            caIter[num2] = null;
+                            caIter[i] = null;
+                            caIter[j] = null;
                             curvesRemoved = true;
                             break;
                         }
