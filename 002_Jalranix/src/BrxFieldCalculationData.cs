@@ -811,7 +811,7 @@ namespace Jalranix
                 if (bIsFieldOverride && mainChildData != null)
                 {
                     BrxIntInfoSortedArray brxIntInfoSortedArray = null;
-                    double num = 0.0;
+                    double fieldValue = 0.0;
                     if (context != null && context.Properties != null && context.Properties.DataPropertyEditor != null)
                     {
                         brxIntInfoSortedArray = context.Properties.DataPropertyEditor.getPropertyValueBackupArray();
@@ -821,23 +821,23 @@ namespace Jalranix
                         object dataId = mainChildData.getDataId(-1);
                         if (dataId != null && dataId.GetType() == typeof(int))
                         {
-                            int num2 = (int)dataId;
+                            int intDataId = (int)dataId;
                             // The main child's previous value is saved only once per data id and
                             // field, so repeated recalculations keep the first value rather than
                             // an intermediate one.
-                            if (brxIntInfoSortedArray.getAt_IntInfoSortedArray(num2, (int)this.mChildFieldDefinitionData.DataField) == null)
+                            if (brxIntInfoSortedArray.getAt_IntInfoSortedArray(intDataId, (int)this.mChildFieldDefinitionData.DataField) == null)
                             {
-                                mainChildData.getFieldValue(this.mChildFieldDefinitionData.DataIndex, ref num);
-                                brxIntInfoSortedArray.insertSorted_IntInfoSortedArray(num2, (int)this.mChildFieldDefinitionData.DataField, num);
+                                mainChildData.getFieldValue(this.mChildFieldDefinitionData.DataIndex, ref fieldValue);
+                                brxIntInfoSortedArray.insertSorted_IntInfoSortedArray(intDataId, (int)this.mChildFieldDefinitionData.DataField, fieldValue);
                             }
                         }
                     }
-                    quantityData.getFieldValue(this.mParentFieldDefinitionData.DataIndex, ref num);
+                    quantityData.getFieldValue(this.mParentFieldDefinitionData.DataIndex, ref fieldValue);
                     // This goes through mChildFieldDefinitionData, so reaching here with a null
                     // child definition would fail. The rules that reach this point have all
                     // checked it beforehand.
-                    result = mainChildData.setFieldValue(this.mChildFieldDefinitionData.DataIndex, num - this.mdValue);
-                    this.mdValue = num;
+                    result = mainChildData.setFieldValue(this.mChildFieldDefinitionData.DataIndex, fieldValue - this.mdValue);
+                    this.mdValue = fieldValue;
                 }
                 else
                 {

@@ -34,15 +34,15 @@ namespace Jalranix.BrxParameters
                 {
                     // The lookup goes through BrxParameter.CompareTo, which matches on definition
                     // id alone.
-                    BrxParameter object2 = parameters.mArray.get(parameter) as BrxParameter;
-                    if (object2 == null)
+                    BrxParameter otherParameter = parameters.mArray.get(parameter) as BrxParameter;
+                    if (otherParameter == null)
                     {
                         return -1;
                     }
-                    int num2 = parameter.compareTo(object2);
-                    if (num2 != 0)
+                    int result = parameter.compareTo(otherParameter);
+                    if (result != 0)
                     {
-                        return num2;
+                        return result;
                     }
                 }
             }
