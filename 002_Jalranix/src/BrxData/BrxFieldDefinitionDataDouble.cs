@@ -188,7 +188,7 @@ namespace Jalranix.BrxData
                     {
                         return ResultStatus.kNotThatKindOfElement;
                     }
-                    bool flag2 = false;
+                    bool showsFilterSubstitute = false;
                     // When filtering is on and the field value equals the double filter mask, the
                     // configured substitute is shown instead of the number. A substitute that is
                     // not a double is flagged NotNumeric.
@@ -207,14 +207,14 @@ namespace Jalranix.BrxData
                                         brxPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                                     }
                                 }
-                                flag2 = true;
+                                showsFilterSubstitute = true;
                             }
                         }
                     }
                     // Without a filter match: unavailable data shows an empty read-only cell, an
                     // unset value with a replacement shows that replacement, and all other cases
                     // show the stored double.
-                    if (!flag2)
+                    if (!showsFilterSubstitute)
                     {
                         if (!this.isUiNotAvailable(brxQuantityData))
                         {

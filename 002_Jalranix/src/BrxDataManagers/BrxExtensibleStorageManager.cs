@@ -232,12 +232,12 @@ namespace Jalranix.BrxDataManagers
                     {
                         // A new DataStorage element is created in the current context document to
                         // carry the next part. Creating it needs an open transaction.
-                        var elem2 = DataStorage.Create(BrxContext.currentContext().document());
+                        var dataStorage = DataStorage.Create(BrxContext.currentContext().document());
 
-                        nextStorageElement = elem2;
-                        if (elem2 != null)
+                        nextStorageElement = dataStorage;
+                        if (dataStorage != null)
                         {
-                            entity.Set(nextStorageDataField, elem2.Id);
+                            entity.Set(nextStorageDataField, dataStorage.Id);
                         }
                     }
                 }

@@ -358,22 +358,22 @@ namespace Jalranix.BrxParameters
         {
             // The final write goes to the last element in the chain, or to the first element when
             // nothing was flushed before.
-            Element elem2 = mStorageElemLast;
+            Element storageElem = mStorageElemLast;
 
-            bool bUseStorageElem = (elem2 == null);
+            bool bUseStorageElem = (storageElem == null);
 
             if (bUseStorageElem)
             {
-                elem2 = mStorageElem;
+                storageElem = mStorageElem;
             }
 
             // Passing false means no further element is chained. createEntity deletes any old
             // follow-on elements left from an earlier, longer write.
-            BrxExtensibleStorageManager.instance().createEntity(null, ref elem2, mBuffer, mnDataIndex, false, ref mStorageElemLast);
+            BrxExtensibleStorageManager.instance().createEntity(null, ref storageElem, mBuffer, mnDataIndex, false, ref mStorageElemLast);
 
             if (bUseStorageElem)
             {
-                mStorageElem = elem2;
+                mStorageElem = storageElem;
             }
 
             return ResultStatus.kOk;

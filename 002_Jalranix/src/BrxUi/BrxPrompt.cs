@@ -372,14 +372,14 @@ namespace Jalranix.BrxUi
             fromLeftEnd = result.Parameter;
           }
 
-          IntersectionResult result2 = right.Project(intersectPoint);
-          if (Math.Abs(fromRightStart - result2.Parameter) < Math.Abs(fromRightEnd - result2.Parameter))
+          IntersectionResult rightProjection = right.Project(intersectPoint);
+          if (Math.Abs(fromRightStart - rightProjection.Parameter) < Math.Abs(fromRightEnd - rightProjection.Parameter))
           {
-            fromRightStart = result2.Parameter;
+            fromRightStart = rightProjection.Parameter;
           }
           else
           {
-            fromRightEnd = result2.Parameter;
+            fromRightEnd = rightProjection.Parameter;
           }
         }
       }

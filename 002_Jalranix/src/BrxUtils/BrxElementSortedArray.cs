@@ -122,7 +122,7 @@ namespace Jalranix.BrxUtils
         }
 
         public bool find(
-          int elememtId,
+          int elementId,
           ref int index) // return true if found; index is where it was found or where it should be inserted
         {
             if (Size == 0)
@@ -139,16 +139,16 @@ namespace Jalranix.BrxUtils
                 int mid = (hi + lo) / 2;
                 index = mid;
 
-                Element elem2 = this[(int)mid];
+                Element element = this[mid];
                 // A null slot stops the search and reports not found with index at that slot.
-                if (elem2 == null)
+                if (element == null)
                     return false; // not found
 
-                int elem2Id = (int)this[index].Id.IntegerValue;
-                if (elem2Id == elememtId)
+                int midId = this[index].Id.IntegerValue;
+                if (midId == elementId)
                     return true; // found
 
-                if (elem2Id > elememtId)
+                if (midId > elementId)
                     hi = index - 1; // it is not hi but hi-1
                 else
                     lo = index + 1;
@@ -156,7 +156,7 @@ namespace Jalranix.BrxUtils
 
             // After the loop index is the last probed slot; step past it when its ID is smaller so
             // the result is the insertion point.
-            if (this[index].Id.IntegerValue < elememtId)
+            if (this[index].Id.IntegerValue < elementId)
                 ++index;
 
             return false; // not found

@@ -364,7 +364,7 @@ namespace Jalranix.BrxUtils
             // Sorting is required before BinarySearch, and it reorders the caller's strs array in
             // place.
             Array.Sort<string>(strs);
-            BrxStringArray list2 = new BrxStringArray();
+            BrxStringArray result = new BrxStringArray();
             int index = 0;
             int length = strsToCutFrom.Length;
             while (index < length)
@@ -372,11 +372,11 @@ namespace Jalranix.BrxUtils
                 string str = strsToCutFrom[index];
                 if ((str != null) && (Array.BinarySearch<string>(strs, str) < 0))
                 {
-                    list2.Add(str);
+                    result.Add(str);
                 }
                 index++;
             }
-            return list2;
+            return result;
         }
 
         public static ResultStatus addLineToProject(XYZ point1, XYZ point2, Colors color, View planView, bool detail, ref Element curve) => 
