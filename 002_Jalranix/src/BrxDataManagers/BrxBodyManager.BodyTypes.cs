@@ -3,7 +3,7 @@ using Jalranix.BrxGeometry;
 
 namespace Jalranix.BrxDataManagers
 {
-  /// <summary>Body types (keys of the body cache) the floor steps ask for, as the sibling steps' numbers.</summary>
+  /// <summary>Body types (keys of the body cache) asked for floors.</summary>
   public enum EBrxSolidType
   {
     kFloor = 1,
@@ -12,7 +12,7 @@ namespace Jalranix.BrxDataManagers
 
   public partial class BrxBodyManager
   {
-    /// <summary>Body types (keys of the body cache) the ceiling steps ask for, as the sibling steps' numbers.</summary>
+    /// <summary>Body types (keys of the body cache) asked for ceilings.</summary>
     public enum ECommonBodyType
     {
       kBody_WithSubtractions = 1,

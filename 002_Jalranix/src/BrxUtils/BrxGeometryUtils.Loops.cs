@@ -1,4 +1,4 @@
-// Members of BrxGeometryUtils that the part 008 data classes call (face loops, offset curves).
+// Members of BrxGeometryUtils for face loops and offset curves.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
