@@ -527,14 +527,14 @@ namespace Jalranix.BrxData
         /// </summary>
         public override void copyFieldData(BrxFieldData fieldDataTo, BrxFieldData fieldDataFrom, Int32 context)
         {
-            BrxFieldDataDouble brxFieldDataDouble = fieldDataTo as BrxFieldDataDouble;
-            BrxFieldDataDouble brxFieldDataDouble2 = fieldDataFrom as BrxFieldDataDouble;
-            if (brxFieldDataDouble != null)
+            BrxFieldDataDouble target = fieldDataTo as BrxFieldDataDouble;
+            BrxFieldDataDouble source = fieldDataFrom as BrxFieldDataDouble;
+            if (target != null)
             {
-                if (brxFieldDataDouble2 != null)
+                if (source != null)
                 {
-                    brxFieldDataDouble.Value = brxFieldDataDouble2.Value;
-                    brxFieldDataDouble.ValueNotSet = brxFieldDataDouble2.ValueNotSet;
+                    target.Value = source.Value;
+                    target.ValueNotSet = source.ValueNotSet;
                 }
             }
         }

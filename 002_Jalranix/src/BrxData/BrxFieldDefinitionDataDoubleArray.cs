@@ -292,14 +292,14 @@ namespace Jalranix.BrxData
 
 		public override void copyFieldData(BrxFieldData fieldDataTo, BrxFieldData fieldDataFrom, int context)
 		{
-			BrxFieldDataDoubleArray brxFieldDataDoubleArray = fieldDataTo as BrxFieldDataDoubleArray;
-			BrxFieldDataDoubleArray brxFieldDataDoubleArray2 = fieldDataFrom as BrxFieldDataDoubleArray;
-			if (brxFieldDataDoubleArray != null && brxFieldDataDoubleArray2 != null)
+			BrxFieldDataDoubleArray target = fieldDataTo as BrxFieldDataDoubleArray;
+			BrxFieldDataDoubleArray source = fieldDataFrom as BrxFieldDataDoubleArray;
+			if (target != null && source != null)
 			{
 				// Assigns the same array reference, so the source and target share one array and
 				// edits through either are seen by both.
-				brxFieldDataDoubleArray.Value = brxFieldDataDoubleArray2.Value;
-				brxFieldDataDoubleArray.ValueNotSet = brxFieldDataDoubleArray2.ValueNotSet;
+				target.Value = source.Value;
+				target.ValueNotSet = source.ValueNotSet;
 			}
 		}
 

@@ -56,14 +56,14 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override void copyFieldData(BrxFieldData fieldDataTo, BrxFieldData fieldDataFrom, int context)
 		{
-			BrxFieldDataElementIdArray brxFieldDataElementIdArray = fieldDataTo as BrxFieldDataElementIdArray;
-			BrxFieldDataElementIdArray brxFieldDataElementIdArray2 = fieldDataFrom as BrxFieldDataElementIdArray;
-			if (brxFieldDataElementIdArray == null || brxFieldDataElementIdArray2 == null)
+			BrxFieldDataElementIdArray target = fieldDataTo as BrxFieldDataElementIdArray;
+			BrxFieldDataElementIdArray source = fieldDataFrom as BrxFieldDataElementIdArray;
+			if (target == null || source == null)
 			{
 				return;
 			}
-			brxFieldDataElementIdArray.Value.copyFrom(brxFieldDataElementIdArray2.Value);
-			brxFieldDataElementIdArray.ValueNotSet = brxFieldDataElementIdArray2.ValueNotSet;
+			target.Value.copyFrom(source.Value);
+			target.ValueNotSet = source.ValueNotSet;
 		}
 
 		public override ResultStatus createProperties(BrxPropertiesContext context)

@@ -455,14 +455,14 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override void copyFieldData(BrxFieldData fieldDataTo, BrxFieldData fieldDataFrom, int context)
 		{
-		BrxFieldDataIntegerArray brxFieldDataIntegerArray = fieldDataTo as BrxFieldDataIntegerArray;
-		BrxFieldDataIntegerArray brxFieldDataIntegerArray2 = fieldDataFrom as BrxFieldDataIntegerArray;
-			if (brxFieldDataIntegerArray != null)
+		BrxFieldDataIntegerArray target = fieldDataTo as BrxFieldDataIntegerArray;
+		BrxFieldDataIntegerArray source = fieldDataFrom as BrxFieldDataIntegerArray;
+			if (target != null)
 			{
-				if (brxFieldDataIntegerArray2 != null)
+				if (source != null)
 				{
-					brxFieldDataIntegerArray.Value = brxFieldDataIntegerArray2.Value;
-					brxFieldDataIntegerArray.ValueNotSet = brxFieldDataIntegerArray2.ValueNotSet;
+					target.Value = source.Value;
+					target.ValueNotSet = source.ValueNotSet;
 				}
 			}
 		}

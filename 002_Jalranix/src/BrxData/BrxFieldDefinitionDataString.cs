@@ -187,11 +187,11 @@ namespace Jalranix.BrxData
                         return ResultStatus.kInvalidInput;
                     }
 
-                    BrxFieldData fieldData2 = quantityData.FieldArray[mnDataIndex];
+                    BrxFieldData fieldData = quantityData.FieldArray[mnDataIndex];
 
                     // The exact type is compared, so a subclass of BrxFieldDataString is rejected
                     // as invalid data.
-                    if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
+                    if( null != fieldData && fieldData.GetType() == typeof( BrxFieldDataString ) )
                     {
                         BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
@@ -338,9 +338,9 @@ namespace Jalranix.BrxData
                 return ResultStatus.kInvalidInput;
             }
 
-            BrxFieldData fieldData2 = quantityData.FieldArray[mnDataIndex];
+            BrxFieldData fieldData = quantityData.FieldArray[mnDataIndex];
 
-            if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
+            if( null != fieldData && fieldData.GetType() == typeof( BrxFieldDataString ) )
             {
                 BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
@@ -424,9 +424,9 @@ namespace Jalranix.BrxData
 
                 // Unlike the dialog methods, the index is not range checked here, so an
                 // out-of-range mnDataIndex throws from the field array.
-                BrxFieldData fieldData2 = quantityData.FieldArray[mnDataIndex];
+                BrxFieldData fieldData = quantityData.FieldArray[mnDataIndex];
 
-                if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
+                if( null != fieldData && fieldData.GetType() == typeof( BrxFieldDataString ) )
                 {
                     BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
@@ -480,9 +480,9 @@ namespace Jalranix.BrxData
                 if( null == bufferData )
                     return ResultStatus.kFail;
 
-                BrxFieldData fieldData2 = quantityData.FieldArray[mnDataIndex];
+                BrxFieldData fieldData = quantityData.FieldArray[mnDataIndex];
 
-                if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
+                if( null != fieldData && fieldData.GetType() == typeof( BrxFieldDataString ) )
                 {
                     BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
