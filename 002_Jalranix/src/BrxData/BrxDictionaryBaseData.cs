@@ -153,10 +153,10 @@ namespace Jalranix.BrxData
       {
          BrxPersistencyContext context = null;
          ResultStatus resultStatus;
-         BrxPersistencyContext persistencyContext1 = new BrxPersistencyContext(PersistencyType.kElementParameters);
+         BrxPersistencyContext newContext = new BrxPersistencyContext(PersistencyType.kElementParameters);
          try
          {
-            context = persistencyContext1;
+            context = newContext;
             // Throws if there is no current document. The finally block then disposes the context
             // that was already assigned.
             context.Element = BrxContext.currentContext().document().ProjectInformation;
@@ -172,7 +172,7 @@ namespace Jalranix.BrxData
          }
          finally
          {
-            ((IDisposable)context).Dispose();
+            context.Dispose();
          }
          return resultStatus;
       }
@@ -184,10 +184,10 @@ namespace Jalranix.BrxData
       {
          BrxPersistencyContext context = null;
          ResultStatus resultStatus;
-         BrxPersistencyContext persistencyContext1 = new BrxPersistencyContext(PersistencyType.kElementParameters);
+         BrxPersistencyContext newContext = new BrxPersistencyContext(PersistencyType.kElementParameters);
          try
          {
-            context = persistencyContext1;
+            context = newContext;
             context.Element = BrxContext.currentContext().document().ProjectInformation;
             resultStatus = setParameters(context);
             if (resultStatus == ResultStatus.kOk)
@@ -195,7 +195,7 @@ namespace Jalranix.BrxData
          }
          finally
          {
-            ((IDisposable)context).Dispose();
+            context.Dispose();
          }
          return resultStatus;
       }

@@ -2727,11 +2727,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         // But when fields depend on this private value we need to get precise internal value
         // otherwise slight changes in one value can influence next iteration in the loop
 
-        BrxPropertyValue propertyValue2 = propertyModified.Value;
+        BrxPropertyValue modifiedValue = propertyModified.Value;
         // When the value came from the model (kCadModified), the record is re-read from the
         // dialog. Dependent fields then use the precise internal value rather than the rounded
         // display value.
-        if (propertyValue2 != null && propertyValue2[PropertyStatus.kModified])
+        if (modifiedValue != null && modifiedValue[PropertyStatus.kModified])
         {
           BrxQuantityData currQuantityData = properties.CurrentData as BrxQuantityData;
           if (currQuantityData == null)

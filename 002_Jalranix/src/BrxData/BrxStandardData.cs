@@ -104,8 +104,8 @@ namespace Jalranix.BrxData
                 BrxCustomData customData = mCustomDataArray.getAt(i) as BrxCustomData;
                 if (null != customData)
                 {
-                    ResultStatus resultStatus1 = customData.getDataFromDialog(context);
-                    resultStatus = resultStatus1 == ResultStatus.kOk ? resultStatus : resultStatus1;
+                    ResultStatus customStatus = customData.getDataFromDialog(context);
+                    resultStatus = customStatus == ResultStatus.kOk ? resultStatus : customStatus;
                 }
             }
             return resultStatus;
@@ -230,10 +230,10 @@ namespace Jalranix.BrxData
                 BrxCustomData customData = mCustomDataArray.getAt(i) as BrxCustomData;
                 if (null != customData)
                 {
-                    ResultStatus resultStatus1 = customData.process(processType, data);
+                    ResultStatus customStatus = customData.process(processType, data);
                     // The same rule as getDataFromDialog applies: every entry runs and the last
                     // failure is returned.
-                    resultStatus = resultStatus1 == ResultStatus.kOk ? resultStatus : resultStatus1;
+                    resultStatus = customStatus == ResultStatus.kOk ? resultStatus : customStatus;
                 }
             }
             return resultStatus;

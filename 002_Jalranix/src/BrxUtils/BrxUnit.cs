@@ -206,8 +206,7 @@ namespace Jalranix.BrxUtils
                     }
                     while (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller);
                 }
-                double tmpValue2 = value;
-                return tmpValue2.ToString(format);
+                return value.ToString(format);
             }
         }
 
@@ -242,8 +241,7 @@ namespace Jalranix.BrxUtils
             {
                 if (BrxUtilDb.compare(rounding, 0.0) == CompareStatus.kEquals)
                 {
-                    double tmpValue = val;
-                    return tmpValue.ToString(format);
+                    return val.ToString(format);
                 }
                 val = BrxUtil.RoundNumber(val, rounding, false);
                 if (BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
@@ -257,8 +255,7 @@ namespace Jalranix.BrxUtils
                     rounding = rounding * 10;
                 }
 
-                double tmpValue2 = val;
-                return tmpValue2.ToString(format);
+                return val.ToString(format);
             }
         }
     }

@@ -829,13 +829,13 @@ namespace Jalranix.BrxUtils
             {
                 return ResultStatus.kInvalidInput;
             }
-            ElementArray elems3 = null;
+            ElementArray keptElems = null;
             ElementArray tempElems = new ElementArray();
             bool bReturn = false;
             ResultStatus status;
             try
             {
-                elems3 = tempElems;
+                keptElems = tempElems;
                 // Rebuilds the array without every entry whose Id matches, so all duplicates of
                 // elem are removed. Null entries are also dropped.
                 foreach (Element current in elems)
@@ -844,23 +844,22 @@ namespace Jalranix.BrxUtils
 
                     if (current.Id != elem.Id)
                     {
-                        elems3.Append(current);
+                        keptElems.Append(current);
                     }
                 }
                 // The caller's array object is kept and refilled, so references to it stay valid.
                 elems.Clear();
-                status = copy(elems, elems3);
+                status = copy(elems, keptElems);
                 bReturn = true;
             }
             finally
             {
                 if (!bReturn)
                 {
-                    ElementArray disposable = elems3;
-                    disposable.Dispose();
+                    keptElems.Dispose();
                 }
             }
-            elems3.Dispose();
+            keptElems.Dispose();
             
             return status;
         }

@@ -275,9 +275,9 @@ namespace Jalranix.BrxData.BrxProperties
 
             ResultStatus ret = ResultStatus.kNullReference;
             Double f = 0;
-            Object converted2 = null;
+            Object validatedValue = null;
 
-            validateAndConvert(value, context, ref  converted2);
+            validateAndConvert(value, context, ref  validatedValue);
             ret = convertObjectToFloat(value, ref  f);
             if (ret != ResultStatus.kOk)
                 return ret;
@@ -305,11 +305,11 @@ namespace Jalranix.BrxData.BrxProperties
             }
 
             ResultStatus ret = ResultStatus.kNullReference;
-            Object converted2 = null;
+            Object validatedValue = null;
             Double f = 0;
 
-            converted2 = null;
-            validateAndConvert(value, context, ref  converted2);
+            validatedValue = null;
+            validateAndConvert(value, context, ref  validatedValue);
             ret = convertObjectToFloat(value, ref  f);
             if (ret != ResultStatus.kOk)
                 return ret;
