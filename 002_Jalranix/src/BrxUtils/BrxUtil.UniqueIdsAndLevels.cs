@@ -237,13 +237,13 @@ namespace Jalranix.BrxUtils
 					}
 				}
 			}
-			Level level2 = null;
-			getLevel(elem, ref level2);
+			Level elementLevel = null;
+			getLevel(elem, ref elementLevel);
 			// If no level is found, the result stays the localized "non associated" text. A null
 			// element instead gives the "deleted element" text.
-			if (elem != null && level2 != null)
+			if (elem != null && elementLevel != null)
 			{
-				text = level2.Name;
+				text = elementLevel.Name;
 			}
 			return text;
 		}
@@ -284,29 +284,29 @@ namespace Jalranix.BrxUtils
 					return BrxEnums.ResultStatus.kOk;
 				}
 			}
-			Element element = null;
-			getElementHost(elem, ref element);
-			if (element != null)
+			Element host = null;
+			getElementHost(elem, ref host);
+			if (host != null)
 			{
-				ElementId levelId2 = element.LevelId;
-				Level level = null;
-				if (levelId2 != null)
+				ElementId hostLevelId = host.LevelId;
+				Level hostLevel = null;
+				if (hostLevelId != null)
 				{
-					level = (BrxElementId.getElement(levelId2) as Level);
+					hostLevel = (BrxElementId.getElement(hostLevelId) as Level);
 				}
-				if (level != null)
+				if (hostLevel != null)
 				{
-					pLevel = level;
+					pLevel = hostLevel;
 					return BrxEnums.ResultStatus.kOk;
 				}
-				if (element.get_Parameter((BuiltInParameter)(-1001383)) != null)
+				if (host.get_Parameter((BuiltInParameter)(-1001383)) != null)
 				{
-					pLevel = (BrxElementId.getElement(element.get_Parameter((BuiltInParameter)(-1001383)).AsElementId()) as Level);
+					pLevel = (BrxElementId.getElement(host.get_Parameter((BuiltInParameter)(-1001383)).AsElementId()) as Level);
 					return BrxEnums.ResultStatus.kOk;
 				}
-				if (element.get_Parameter((BuiltInParameter)(-1001651)) != null)
+				if (host.get_Parameter((BuiltInParameter)(-1001651)) != null)
 				{
-					pLevel = (BrxElementId.getElement(element.get_Parameter((BuiltInParameter)(-1001651)).AsElementId()) as Level);
+					pLevel = (BrxElementId.getElement(host.get_Parameter((BuiltInParameter)(-1001651)).AsElementId()) as Level);
 					return BrxEnums.ResultStatus.kOk;
 				}
 			}
@@ -327,7 +327,7 @@ namespace Jalranix.BrxUtils
 					if (locationCurve != null)
 					{
 						// For a curve, only the start point (raw parameter 0) is used to pick the
-						// level by height.
+						// hostLevel by height.
 						pLevel = getLevelAtHeight(locationCurve.Curve.Evaluate(0.0, false).Z);
 						if (pLevel != null)
 						{
@@ -336,12 +336,12 @@ namespace Jalranix.BrxUtils
 					}
 				}
         }
-      if (element != null && element.Location != null)
+      if (host != null && host.Location != null)
 			{
-				LocationPoint locationPoint2 = element.Location as LocationPoint;
-				if (locationPoint2 != null)
+				LocationPoint hostLocationPoint = host.Location as LocationPoint;
+				if (hostLocationPoint != null)
 				{
-					pLevel = getLevelAtHeight(locationPoint2.Point.Z);
+					pLevel = getLevelAtHeight(hostLocationPoint.Point.Z);
 					if (pLevel != null)
 					{
 						return BrxEnums.ResultStatus.kOk;
@@ -349,10 +349,10 @@ namespace Jalranix.BrxUtils
 				}
 				else
 				{
-					LocationCurve locationCurve2 = element.Location as LocationCurve;
-					if (locationCurve2 != null)
+					LocationCurve hostLocationCurve = host.Location as LocationCurve;
+					if (hostLocationCurve != null)
 					{
-						pLevel = getLevelAtHeight(locationCurve2.Curve.Evaluate(0.0, false).Z);
+						pLevel = getLevelAtHeight(hostLocationCurve.Curve.Evaluate(0.0, false).Z);
 						if (pLevel != null)
 						{
 							return BrxEnums.ResultStatus.kOk;
@@ -476,12 +476,12 @@ namespace Jalranix.BrxUtils
 				}
 				if (levelId != ElementId.InvalidElementId)
 				{
-					Element element2 = BrxElementId.getElement(levelId);
-					if (element2 == null)
+					Element levelElement = BrxElementId.getElement(levelId);
+					if (levelElement == null)
 					{
 						return null;
 					}
-					return element2 as Level;
+					return levelElement as Level;
 				}
 			}
 			return null;
