@@ -82,28 +82,28 @@ namespace Jalranix.BrxData
                 }
             }
             BrxEnums.Culture projectCulture = BrxParametersManager.instance().ProjectCulture;
-            BrxEnums.Culture culture2 = BrxEnums.Culture.kNeutral;
+            BrxEnums.Culture culture = BrxEnums.Culture.kNeutral;
             do
             {
                 // The culture is set on the handlers and on the resource provider, and the manager
                 // is reset, before any handler reset runs, so each reset reads text for that
                 // culture.
-                array.setCultureToProjectResource(culture2);
-                BrxDataManagers.BrxResourceManagerProvider.setProjectCulture(culture2);
+                array.setCultureToProjectResource(culture);
+                BrxDataManagers.BrxResourceManagerProvider.setProjectCulture(culture);
                 BrxParametersManager.instance().reset(true);
-                BrxParametersManager.instance().ProjectCulture = culture2;
+                BrxParametersManager.instance().ProjectCulture = culture;
                 for (int j = 0; j < array.mArray.Count; j++)
                 {
-                    BrxIProjectResourceHandler handler2 = array.mArray[j];
-                    if (handler2 != null)
+                    BrxIProjectResourceHandler handler = array.mArray[j];
+                    if (handler != null)
                     {
-                        handler2.resetProjectResource();
+                        handler.resetProjectResource();
                     }
                 }
                 // This relies on the enum values from the first to the last culture being consecutive.
-                culture2++;
+                culture++;
             }
-            while (culture2 <= BrxEnums.Culture.kLast);
+            while (culture <= BrxEnums.Culture.kLast);
             // An Invalid starting culture is not restored, so the manager is left on the last culture.
             if (projectCulture != BrxEnums.Culture.kInvalid)
             {

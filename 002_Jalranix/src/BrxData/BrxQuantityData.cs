@@ -2640,11 +2640,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
               using (additonalPropertiesContext = new BrxPropertiesContext())
               {
 
-                BrxUiDialog dialog2 = (properties.DataPropertyEditor as BrxUiDialog);
-                if (dialog2 == null)
+                BrxUiDialog dialog = (properties.DataPropertyEditor as BrxUiDialog);
+                if (dialog == null)
                   return ResultStatus.kInvalidInput;
 
-                BrxQuantityDataArray dataCollection = dialog2.Data as BrxQuantityDataArray;
+                BrxQuantityDataArray dataCollection = dialog.Data as BrxQuantityDataArray;
                 if (dataCollection == null)
                   return ResultStatus.kInvalidInput;
 
@@ -2663,13 +2663,13 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                   return ResultStatus.kInvalidInput;
 
                 // get value and assign it to dialog one
-                int saveRow1 = properties.CurrentRow;
+                int savedRow = properties.CurrentRow;
                 properties.setCurrentRowById(mainChildData.getDataId((int)NewDataAdditionalContext.kUpdateDataChange));
                 mainChildData.getFieldValue(childFieldDefinitionData.DataIndex, ref percentageValue);
                 result = propertyModified.setValueCurrent(percentageValue, additonalPropertiesContext);
 
                 // restore current row
-                properties.setCurrentRowByIndex(saveRow1);
+                properties.setCurrentRowByIndex(savedRow);
               }
             }
           }

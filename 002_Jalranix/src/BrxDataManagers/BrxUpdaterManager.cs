@@ -361,18 +361,18 @@ namespace Jalranix.BrxDataManagers
           return ResultStatus.kNullReference;
         if (map == null)
           return ResultStatus.kNullReference;
-        var elementDataArray1 = map.DefaultData as BrxUpdaterElementDataArray;
-        if (elementDataArray1 == null)
+        var elementDataArray = map.DefaultData as BrxUpdaterElementDataArray;
+        if (elementDataArray == null)
           return ResultStatus.kNullReference;
-        var defaultData = elementDataArray1.DefaultData as BrxUpdaterElementData;
+        var defaultData = elementDataArray.DefaultData as BrxUpdaterElementData;
         if (defaultData == null)
           return ResultStatus.kNullReference;
-        elementDataArray1 = map.getDocumentValue(document) as BrxUpdaterElementDataArray;
-        if (elementDataArray1 == null)
+        elementDataArray = map.getDocumentValue(document) as BrxUpdaterElementDataArray;
+        if (elementDataArray == null)
           return ResultStatus.kNullReference;
-        elementDataArray1.DefaultData = defaultData;
-        elementDataArray1.setUpdateParent(map);
-        elementDataArray1.setUpdateStatus(UpdateStatus.kNotUpdated);
+        elementDataArray.DefaultData = defaultData;
+        elementDataArray.setUpdateParent(map);
+        elementDataArray.setUpdateStatus(UpdateStatus.kNotUpdated);
         // The status of getWorkingElements is kept only if there are no elements, since each
         // setElementData call overwrites it.
         var resultStatus = defaultData.getWorkingElements(document, elementArray);
@@ -388,8 +388,8 @@ namespace Jalranix.BrxDataManagers
           if (elementData == null)
             return ResultStatus.kNullReference;
           elementData.ElementId = element.Id;
-          elementData.setUpdateParent(elementDataArray1);
-          resultStatus = elementDataArray1.setElementData(elementData);
+          elementData.setUpdateParent(elementDataArray);
+          resultStatus = elementDataArray.setElementData(elementData);
         }
         return resultStatus;
       }

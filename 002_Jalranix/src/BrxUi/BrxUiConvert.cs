@@ -50,9 +50,9 @@ namespace Jalranix.BrxUi {
 		public static bool yesNoToBool(string value) {
 			// Input is accepted in either the current language or English, so text typed as
 			// English "Yes" still counts under another UI language.
-			BrxResourceManager rm1 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi, Culture.kNeutral);
-			if (rm1 == null) {
+			if (resourceManager == null) {
 				return false;
 			}
 			if (rm2 == null) {
@@ -63,7 +63,7 @@ namespace Jalranix.BrxUi {
 				return false;
 			}
 			// Comparison is exact and case-sensitive, so "yes" or " Yes" is false.
-			if (value != rm1.getString("TaskDialog_Yes") &&
+			if (value != resourceManager.getString("TaskDialog_Yes") &&
 				value != rm2.getString("TaskDialog_Yes")) {
 				return false;
 			}

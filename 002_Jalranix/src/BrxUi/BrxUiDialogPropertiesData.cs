@@ -716,12 +716,12 @@ namespace Jalranix.BrxUi
                 return ResultStatus.kNullReference;
 
             string sFamily;
-            string sTbl1000 = resMgr.getString("StrAreabookFamily");
-            if (null == sTbl1000)
+            string familyPrefix = resMgr.getString("StrAreabookFamily");
+            if (null == familyPrefix)
                 return ResultStatus.kNullReference;
 
             // Concatenation never yields null, so this check never returns.
-            sFamily = sTbl1000 + familyName;
+            sFamily = familyPrefix + familyName;
             if (null == sFamily)
                 return ResultStatus.kNullReference;
 
@@ -745,11 +745,11 @@ namespace Jalranix.BrxUi
                 return ResultStatus.kNullReference;
 
             string sFamily;
-            string sTbl1000 = resMgr.getString("StrAreabookFamily");
-            if (null == sTbl1000)
+            string familyPrefix = resMgr.getString("StrAreabookFamily");
+            if (null == familyPrefix)
                 return ResultStatus.kNullReference;
 
-            sFamily = sTbl1000 + familyName;
+            sFamily = familyPrefix + familyName;
             if (null == sFamily)
                 return ResultStatus.kNullReference;
 
@@ -769,8 +769,8 @@ namespace Jalranix.BrxUi
             if (null == resMgr)
                 return sFamName;
 
-            string sTbl1000 = resMgr.getString("StrAreabookFamily");
-            if (null == sTbl1000)
+            string familyPrefix = resMgr.getString("StrAreabookFamily");
+            if (null == familyPrefix)
                 return sFamName;
 
             CyvivikUiComboBoxExtended cbFam = mDlgProp_ComboBoxFamily;
@@ -783,7 +783,7 @@ namespace Jalranix.BrxUi
 
             // Replace removes every occurrence of the prefix, not only a leading one, so a family
             // name that contains the prefix text would also be changed.
-            sFamName = sFamily.Replace(sTbl1000, string.Empty);
+            sFamName = sFamily.Replace(familyPrefix, string.Empty);
             if (null == sFamName)
                 return sFamName;
 

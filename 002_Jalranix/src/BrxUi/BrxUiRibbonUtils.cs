@@ -136,10 +136,10 @@ namespace Jalranix.BrxUi
                 	return ResultStatus.kInvalidInput;
                 }
 
-            	foreach (RibbonItem ribbonItem1 in tmpGetItems)
+            	foreach (RibbonItem childItem in tmpGetItems)
             	{
-            		if (ribbonItem1 != null) {
-            			collectItems(ribbonItem1);
+            		if (childItem != null) {
+            			collectItems(childItem);
             		}
             	}
               }

@@ -339,14 +339,14 @@ namespace Jalranix.BrxUtils
         {
             if ((view != null) && (view.IsTemplate == false) && (view.ViewType == ViewType.FloorPlan))
             {
-                ViewPlan plan1 = view as ViewPlan;
+                ViewPlan plan = view as ViewPlan;
 
-                if (plan1 == null)
+                if (plan == null)
                 {
                     return false;
                 }
 
-                Parameter pParameter = plan1.get_Parameter(BuiltInParameter.PLAN_VIEW_LEVEL);
+                Parameter pParameter = plan.get_Parameter(BuiltInParameter.PLAN_VIEW_LEVEL);
 
                 // A missing parameter counts as not suspect. Only an explicit invalid level id
                 // makes the view suspect.

@@ -1114,12 +1114,12 @@ namespace Jalranix.BrxUi
 					if (node != null)
 					{
 						node.Expand () ;
-						BrxUiTreeNodeExtended node2 = node as BrxUiTreeNodeExtended ;
-						if (node2 != null)
+						BrxUiTreeNodeExtended treeNode = node as BrxUiTreeNodeExtended ;
+						if (treeNode != null)
 						{
-							if (node2.VirtualNode != null)
+							if (treeNode.VirtualNode != null)
 							{
-								node2.VirtualNode.IsExpanded = true ;
+								treeNode.VirtualNode.IsExpanded = true ;
 							}
 						}
 						if (node.Nodes != null)
@@ -1150,16 +1150,16 @@ namespace Jalranix.BrxUi
 			}
 
 			
-			BrxUiTreeNodeExtended node2 = node as BrxUiTreeNodeExtended ;
-			if (node2 != null)
+			BrxUiTreeNodeExtended treeNode = node as BrxUiTreeNodeExtended ;
+			if (treeNode != null)
 			{
-				if (node2.VirtualNode != null)
+				if (treeNode.VirtualNode != null)
 				{
-					if (node2.VirtualNode.DisplayType == BrxUiVirtualTreeNode.NodeDisplayType.kIgnored)
+					if (treeNode.VirtualNode.DisplayType == BrxUiVirtualTreeNode.NodeDisplayType.kIgnored)
 					{
 						retN = SystemColors.GrayText ;
 					}
-					else if (node2.VirtualNode.DisplayType == BrxUiVirtualTreeNode.NodeDisplayType.kDeleted)
+					else if (treeNode.VirtualNode.DisplayType == BrxUiVirtualTreeNode.NodeDisplayType.kDeleted)
 					{
 						retN = Color.Red ;
 			        }

@@ -139,12 +139,12 @@ namespace Jalranix.CyvivikUi
                         y = dropDown.Bottom;
                     }
 
-                    Rectangle rc2 = Screen.PrimaryScreen.WorkingArea;
+                    Rectangle workingArea = Screen.PrimaryScreen.WorkingArea;
                     // dropDown.Left equals hMargin, so X is -DropDownWidth. The list's right edge
                     // then lines up with the working area's right edge: 1920 - 500 = 1420. A list
                     // wider than the screen is clamped to 0.
                     X = dropDown.Left - hMargin - DropDownWidth;
-                    vMargin = rc2.Width + X;
+                    vMargin = workingArea.Width + X;
                     vMargin = vMargin >= 0 ? vMargin : 0;
                     y = y >= 0 ? y : 0;
                     Module1.SetWindowPos(m.LParam, IntPtr.Zero, vMargin, y, 0, 0, 0x0001);

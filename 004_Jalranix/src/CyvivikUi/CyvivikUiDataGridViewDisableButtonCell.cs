@@ -87,11 +87,11 @@ namespace Jalranix.CyvivikUi
                 // The button face is inset by the border widths. With borders left 0, top 0, right
                 // 1 and bottom 1, a 100x24 cell gives a 99x23 face at the same origin.
                 Rectangle rectangle = cellBounds;
-                Rectangle rectangle2 = this.BorderWidths(advancedBorderStyle);
-                rectangle.X = rectangle2.X + rectangle.X;
-                rectangle.Y = rectangle2.Y + rectangle.Y;
-                rectangle.Height = rectangle.Height - rectangle2.Height;
-                rectangle.Width = rectangle.Width - rectangle2.Width;
+                Rectangle borderWidths = this.BorderWidths(advancedBorderStyle);
+                rectangle.X = borderWidths.X + rectangle.X;
+                rectangle.Y = borderWidths.Y + rectangle.Y;
+                rectangle.Height = rectangle.Height - borderWidths.Height;
+                rectangle.Width = rectangle.Width - borderWidths.Width;
                 PushButtonState pushButtonState = PushButtonState.Normal;
                 Color foreColor = cellStyle.ForeColor;
                 // ReadOnly gives a disabled-looking button with grey text, separate from

@@ -37,9 +37,9 @@ namespace Jalranix.BrxData.BrxProperties
 
             if (arr != null)
             {
-                String temp1 = arr.toString(mValue);
+                String text = arr.toString(mValue);
                 GC.KeepAlive(this);
-                return temp1;
+                return text;
             }
 
             GC.KeepAlive(this);
