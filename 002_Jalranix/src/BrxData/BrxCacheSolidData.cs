@@ -39,7 +39,7 @@ namespace Jalranix.BrxData
         return;
       // The cache entry owns its solid and disposes it.
       pSolid.Dispose();
-      this.mSolid = (BrxSolid) null;
+      this.mSolid = null;
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.Bool)] bool disposing)

@@ -19,7 +19,7 @@ namespace Jalranix.BrxDataManagers
     private readonly BrxArray mSolidCache;
     private int mnBodyType;
     private bool mbConsiderWallReplacementOfDemolishedFilling;
-    private static BrxBodyManager mpInstance = (BrxBodyManager) null;
+    private static BrxBodyManager mpInstance = null;
 
     /// <summary>
     /// Lazily created singleton with no locking, so it is meant to be used from a single thread.
@@ -34,7 +34,7 @@ namespace Jalranix.BrxDataManagers
     public BrxSolid getSolid(ElementId elemId, int type)
     {
       if (elemId == (ElementId) null)
-        return (BrxSolid) null;
+        return null;
       // A temporary key is built for the lookup; on a miss it becomes the entry added to the
       // cache.
       var pData = new BrxCacheSolidData(elemId.IntegerValue, type);
@@ -62,7 +62,7 @@ namespace Jalranix.BrxDataManagers
     public BrxSolid getSolid(Autodesk.Revit.DB.Element elem, int type, [MarshalAs(UnmanagedType.Bool)] bool bForceUpdate)
     {
       if (elem == null)
-        return (BrxSolid) null;
+        return null;
       if (bForceUpdate)
       {
         var pData = new BrxCacheSolidData(elem.Id.IntegerValue, type);
@@ -202,9 +202,9 @@ namespace Jalranix.BrxDataManagers
         return bdata.getSolidConst();
       Autodesk.Revit.DB.Element element = BrxElementId.getElement(elemId);
       if (element == null)
-        return (BrxSolidConst) null;
+        return null;
       if (this.addSolidToCache(pData, element, type) == null)
-        return (BrxSolidConst) null;
+        return null;
       // Read from pData because, after a miss, the new entry is pData itself.
       return pData.getSolidConst();
     }
@@ -223,7 +223,7 @@ namespace Jalranix.BrxDataManagers
         return data.getSolidConst();
       }
       if (this.addSolidToCache(pData, elem, type) == null)
-        return (BrxSolidConst) null;
+        return null;
       return pData.getSolidConst();
     }
 

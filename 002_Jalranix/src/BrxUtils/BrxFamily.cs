@@ -436,7 +436,7 @@ namespace Jalranix.BrxUtils
       // while the element is still valid.
       if (this.isInternalFamily && this.mFamily != null && BrxUtil.isValidElement(this.mFamily))
         return;
-      this.mFamily = (Autodesk.Revit.DB.Family) null;
+      this.mFamily = null;
     }
 
     /// <summary>
@@ -526,7 +526,7 @@ namespace Jalranix.BrxUtils
       get
       {
         if (this.mTypes.Size == 0)
-          return (FamilySymbol) null;
+          return null;
         return this.mTypes[0] as FamilySymbol;
       }
     }
