@@ -69,18 +69,18 @@ namespace Jalranix.BrxData
 		{
 			// If any initialisation step throws, the flag stays false and the base object is
 			// disposed so a half-built instance is not left holding resources.
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				mFieldType = FieldTypes.kDoubleArray;
 				mUiFormatType = EFormatType.kDoubleArray;
 				msDefaultValue = "";
 				mbSorted = false;
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					base.Dispose(true);
 				}
@@ -167,7 +167,7 @@ namespace Jalranix.BrxData
 			else if (context.Type == PersistencyType.kElementParameters)
 			{
 				BrxParameterBufferData bufferData = context.BufferData;
-				bool flag = true;
+				bool hasValues = true;
 				BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;
 				if (brxQuantityData == null)
 				{
@@ -190,8 +190,8 @@ namespace Jalranix.BrxData
 					}
 					// Reads the presence flag written by setParameters; when it is false the
 					// stored value and ValueNotSet are left untouched.
-					result = bufferData.getParameter(ref flag);
-					if (flag)
+					result = bufferData.getParameter(ref hasValues);
+					if (hasValues)
 					{
 						BrxDoubleArray brxDoubleArray = new BrxDoubleArray();
 						if (brxDoubleArray == null)
@@ -250,9 +250,9 @@ namespace Jalranix.BrxData
 					((BrxBufferData)bufferData).addParameter((short)mDataField);
 					// A presence flag is written before the values so a reader can tell a null
 					// list from an empty one; getParameters reads the same flag first.
-					bool flag = (object)brxFieldDataDoubleArray.Value != null;
-					result = ((BrxBufferData)bufferData).addParameter(flag);
-					if (flag)
+					bool hasValues = (object)brxFieldDataDoubleArray.Value != null;
+					result = ((BrxBufferData)bufferData).addParameter(hasValues);
+					if (hasValues)
 					{
 						result = ((BrxBufferData)bufferData).addParameter(brxFieldDataDoubleArray.Value);
 					}

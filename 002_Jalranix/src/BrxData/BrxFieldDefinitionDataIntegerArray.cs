@@ -43,18 +43,18 @@ namespace Jalranix.BrxData
 		{
 			// The flag is set only after every field assignment succeeds. If one throws, the
 			// finally block disposes the base before the exception leaves the constructor.
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				mFieldType = FieldTypes.kIntArray;
 				mUiFormatType = EFormatType.kIntArray;
 				msDefaultValue = "";
 				mbSorted = false;
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					base.Dispose(true);
 				}
@@ -358,9 +358,9 @@ namespace Jalranix.BrxData
 					}
 					// The presence flag is read first. When it is false, the stored list and its
 					// ValueNotSet state are left as they were.
-					bool flag = true;
-					result = bufferData.getParameter(ref flag);
-					if (flag)
+					bool hasValues = true;
+					result = bufferData.getParameter(ref hasValues);
+					if (hasValues)
 					{
 						// A successful read always leaves an unsorted BrxIntArray in the record,
 						// whatever Sorted is set to.
@@ -418,9 +418,9 @@ namespace Jalranix.BrxData
 					bufferData.addParameter((short)mDataField);
 					// A null list writes false and no list data, so on reading it back the record
 					// keeps its existing value.
-					bool flag = (brxFieldDataIntegerArray.Value != null);
-					resultStatus = bufferData.addParameter(flag);
-					if (flag)
+					bool hasValues = (brxFieldDataIntegerArray.Value != null);
+					resultStatus = bufferData.addParameter(hasValues);
+					if (hasValues)
 					{
 						resultStatus = bufferData.addParameter(brxFieldDataIntegerArray.Value);
 					}

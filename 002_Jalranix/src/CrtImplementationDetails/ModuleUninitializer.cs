@@ -18,7 +18,7 @@ namespace CrtImplementationDetails
 		[SecuritySafeCritical]
 		internal void AddHandler(System.EventHandler handler)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			// Constrained regions and the prepared delegate keep the lock release and the handler
 			// call from failing for lack of resources during shutdown.
 			RuntimeHelpers.PrepareConstrainedRegions();
@@ -27,13 +27,13 @@ namespace CrtImplementationDetails
 				RuntimeHelpers.PrepareConstrainedRegions();
 				// The lock flag is set only if Enter succeeds, so the finally block releases only
 				// a lock that was taken.
-				Monitor.Enter(@lock, ref flag);
+				Monitor.Enter(@lock, ref lockTaken);
 				RuntimeHelpers.PrepareDelegate(handler);
 				this.Push(handler);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(@lock);
 				}
@@ -57,12 +57,12 @@ namespace CrtImplementationDetails
 		[PrePrepareMethod, SecurityCritical]
 		private void SingletonDomainUnload(object source, System.EventArgs arguments)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
 				RuntimeHelpers.PrepareConstrainedRegions();
-				Monitor.Enter(@lock, ref flag);
+				Monitor.Enter(@lock, ref lockTaken);
 				// A Stack enumerates from newest to oldest, so handlers run in the reverse order
 				// of registration.
 				IEnumerator enumerator = GetEnumerator();
@@ -86,7 +86,7 @@ namespace CrtImplementationDetails
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(@lock);
 				}

@@ -54,7 +54,7 @@ namespace Jalranix.BrxData.BrxProperties
             // Builds the two-entry choice list handed to createProperty; the list holds only the
             // two converted strings.
             BrxArray brxArray = new BrxArray(false, true, -1);
-            bool flag = false;
+            bool completed = false;
             BrxPropertyStringList result;
             try
             {
@@ -66,18 +66,18 @@ namespace Jalranix.BrxData.BrxProperties
                 BrxPropertyStringList brxPropertyStringList = BrxPropertyStringList.createProperty(name, properties, index, brxArray, multiEdit);
                 if (brxPropertyStringList != null)
                 {
-                    flag = true;
+                    completed = true;
                     result = brxPropertyStringList;
                 }
                 else
                 {
-                    flag = true;
+                    completed = true;
                     result = null;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!completed)
                 {
                     ((IDisposable)brxArray).Dispose();
                 }
@@ -154,7 +154,7 @@ namespace Jalranix.BrxData.BrxProperties
             // Same shape as the yes/no list: two entries built from signToString, true first and
             // false second.
             BrxArray brxArray = new BrxArray(false, true, -1);
-            bool flag = false;
+            bool completed = false;
             BrxPropertyStringList result;
             try
             {
@@ -163,18 +163,18 @@ namespace Jalranix.BrxData.BrxProperties
                 BrxPropertyStringList brxPropertyStringList = BrxPropertyStringList.createProperty(name, properties, index, brxArray, multiEdit);
                 if (brxPropertyStringList != null)
                 {
-                    flag = true;
+                    completed = true;
                     result = brxPropertyStringList;
                 }
                 else
                 {
-                    flag = true;
+                    completed = true;
                     result = null;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!completed)
                 {
                     ((IDisposable)brxArray).Dispose();
                 }
