@@ -23,19 +23,19 @@ namespace Jalranix
                 // Konstruktor
                 public BrxPropertyStringButton()
                 {                    
-                    bool flag = false;
+                    bool constructed = false;
                     try
                     {
                         msButtonText = "...";
                         mnButtonWidth = 26;
-                        flag = true;
+                        constructed = true;
                     }
                     finally
                     {
-                        // flag stays false only if an exception escaped the assignments, in which
+                        // constructed stays false only if an exception escaped the assignments, in which
                         // case the partly built object is disposed before the exception
                         // propagates.
-                        if (!flag)
+                        if (!constructed)
                         {
                             base.Dispose(true);
                         }

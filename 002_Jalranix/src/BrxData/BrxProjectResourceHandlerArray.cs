@@ -34,20 +34,20 @@ namespace Jalranix.BrxData
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool isCreated([MarshalAs(UnmanagedType.U1)] bool bCheckForOneCulture, ref BrxEnums.Culture culture)
         {
-            bool flag = true;
+            bool created = true;
             for (int i = 0; i < this.mArray.Count; i++)
             {
                 BrxIProjectResourceHandler item = this.mArray[i];
                 if (item != null)
                 {
-                    flag = item.isCreated(bCheckForOneCulture, ref culture);
-                    if (flag)
+                    created = item.isCreated(bCheckForOneCulture, ref culture);
+                    if (created)
                     {
                         break;
                     }
                 }
             }
-            return flag;
+            return created;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -21,17 +21,17 @@ namespace Jalranix.BrxDataManagers
 
     public BrxAlgorithmHighlight()
     {
-      bool flag = false;
+      bool constructed = false;
 
       try
       {
         this.mDataArray           = null;
         this.mHighlightContext    = null;
-        flag                      = true;
+        constructed                      = true;
       }
       finally
       {
-        if (!flag)
+        if (!constructed)
           base.Dispose(true);
       }
     }

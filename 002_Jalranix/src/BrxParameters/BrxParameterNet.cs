@@ -207,16 +207,16 @@ namespace Jalranix.BrxParameters
         /// </summary>
         public BrxParameterDataArray()
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 this.msName = null;
                 this.mFamilyId = FamilyId.kInvalid;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

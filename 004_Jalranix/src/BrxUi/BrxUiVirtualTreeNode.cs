@@ -509,9 +509,8 @@ namespace Jalranix.BrxUi
             {
                 // Only setting true reaches the children; setting false clears this node alone, so
                 // children must be cleared one by one.
-                bool flag = true;
                 mbIsFilteredByText = value;
-				if (value == flag)
+				if (value)
 				{
 					if ((mNodes != null) && (mNodes.size() > 0))
 					{
@@ -525,7 +524,7 @@ namespace Jalranix.BrxUi
                                 {
                                     // The backing field is written directly, so only direct
                                     // children are marked, not deeper descendants.
-                                    node.mbIsFilteredByText = flag;
+                                    node.mbIsFilteredByText = true;
                                 }
                                 index = index + 1;
                             }

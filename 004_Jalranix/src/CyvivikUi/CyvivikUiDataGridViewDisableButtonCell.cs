@@ -11,23 +11,23 @@ namespace Jalranix.CyvivikUi
     public class CyvivikUiDataGridViewDisableButtonCell : DataGridViewButtonCell
     {
         /// <summary>
-        /// If setup throws, flag stays false and the base cell is disposed before the exception
+        /// If setup throws, constructed stays false and the base cell is disposed before the exception
         /// leaves the constructor.
         /// </summary>
         public CyvivikUiDataGridViewDisableButtonCell()
         : base()
         {
-            bool flag = false;
+            bool constructed = false;
 
             try
             {
                 this.mbNotAvailable = false;
 
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

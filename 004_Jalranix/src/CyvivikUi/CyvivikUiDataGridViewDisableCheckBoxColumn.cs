@@ -7,18 +7,18 @@ namespace Jalranix.CyvivikUi
         public CyvivikUiDataGridViewDisableCheckBoxColumn()
         :base ()
         {
-            bool flag = false;
+            bool constructed = false;
 
             try
             {
                 // Every cell added to this column is cloned from this template. If creating it
                 // throws, the base column is disposed.
                 this.CellTemplate = new Jalranix.BrxUi.BrxUiDataGridViewDisableCheckBoxCell();
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -41,16 +41,16 @@ namespace Jalranix.BrxData.BrxProperties
 		public BrxPropertyStringList()
 		{
 			mStringEntries = new List<string>();
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				mbAddNewStringEntry = false;
 				mDataSource = null;
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					base.Dispose(true);
 				}
@@ -208,7 +208,7 @@ namespace Jalranix.BrxData.BrxProperties
 		/// </summary>
 		public static BrxPropertyStringList createProperty(string name, BrxPropertyArray properties, int index, BrxArray stringList, bool multiEdit, bool addNewValues)
 		{
-			bool flag = false;
+			bool isNew = false;
 			if (name == null)
 			{
 				return null;
@@ -224,7 +224,7 @@ namespace Jalranix.BrxData.BrxProperties
 				{
 					return null;
 				}
-				flag = true;
+				isNew = true;
 			}
 			brxPropertyStringList.msName = name;
 			brxPropertyStringList.mnIndex = index;
@@ -248,7 +248,7 @@ namespace Jalranix.BrxData.BrxProperties
 				while (i < count);
 			}
 			// Only a newly created property is added, so an existing entry is not listed twice.
-			if (flag)
+			if (isNew)
 			{
 				properties.add(brxPropertyStringList);
 			}
