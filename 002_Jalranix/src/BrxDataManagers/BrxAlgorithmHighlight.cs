@@ -27,7 +27,7 @@ namespace Jalranix.BrxDataManagers
       {
         this.mDataArray           = null;
         this.mHighlightContext    = null;
-        constructed                      = true;
+        constructed               = true;
       }
       finally
       {
