@@ -93,7 +93,7 @@ namespace Jalranix.BrxParameters
             if (elem != null && parameterDefinitionIdArray != null)
             {
                 ParameterSet parameters = elem.Parameters;
-                int num = -1;
+                int index = -1;
                 if (parameters != null)
                 {
                     foreach (Parameter parameter in parameters)
@@ -106,7 +106,7 @@ namespace Jalranix.BrxParameters
                             {
                                 continue;
                             }
-                            if (parameterNames != null && parameterNames.find(parameter.Definition.Name, ref num) == false)
+                            if (parameterNames != null && parameterNames.find(parameter.Definition.Name, ref index) == false)
                             {
                                 continue;
                             }

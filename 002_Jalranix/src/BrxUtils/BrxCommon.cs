@@ -89,12 +89,12 @@ namespace Jalranix.BrxUtils
         {
             // Walk from the last entry down to index 0, so objects added later are disposed before
             // the ones added earlier. With three entries the order is 2, 1, 0.
-            int num = mInstances.Count - 1;
-            if (num >= 0)
+            int index = mInstances.Count - 1;
+            if (index >= 0)
             {
                 do
                 {
-                    object obj = mInstances[num];
+                    object obj = mInstances[index];
                     if (obj != null)
                     {
                         // Entries that are not IDisposable stay in the list but are skipped here.
@@ -105,9 +105,9 @@ namespace Jalranix.BrxUtils
                         }
                     }
 
-                    num += -1;
+                    index += -1;
                 }
-                while (num >= 0);
+                while (index >= 0);
             }
             // Emptying the list means a second Dispose call finds nothing and disposes nothing
             // again.

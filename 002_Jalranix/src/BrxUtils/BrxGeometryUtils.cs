@@ -2936,7 +2936,7 @@ namespace Jalranix.BrxUtils
                     continue;
                 // Faces parallel to the plane are skipped, because only the side faces give the
                 // outline.
-                if (faceTemp.GetType() == typeof(PlanarFace) && faceTemp is PlanarFace pFace && BrxUtil.vc(plane.Normal, pFace.FaceNormal))
+                if (faceTemp.GetType() == typeof(PlanarFace) && faceTemp is PlanarFace pFace && BrxUtil.arePerpendicular(plane.Normal, pFace.FaceNormal))
                     continue;
                 pathLoops.Clear();
                 foreach (EdgeArray edgeArrIter in edgeLoops)
@@ -3014,7 +3014,7 @@ namespace Jalranix.BrxUtils
                 EdgeArrayArray edgeLoops = faceTemp.EdgeLoops;
                 if (edgeLoops == null)
                     continue;
-                if (faceTemp.GetType() == typeof(PlanarFace) && faceTemp is PlanarFace pFace && BrxUtil.vc(plane.Normal, pFace.FaceNormal))
+                if (faceTemp.GetType() == typeof(PlanarFace) && faceTemp is PlanarFace pFace && BrxUtil.arePerpendicular(plane.Normal, pFace.FaceNormal))
                     continue;
                 pathLoops.Clear();
                 foreach (EdgeArray edgeArrIter in edgeLoops)

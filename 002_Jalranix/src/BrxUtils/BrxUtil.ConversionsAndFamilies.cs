@@ -1099,16 +1099,16 @@ namespace Jalranix.BrxUtils
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isPerpendicular(Geom.XYZ v0, Geom.XYZ v1)
         {
-            return vc(v0, v1);
+            return arePerpendicular(v0, v1);
         }
 
         //+ function to check if two vectors are perpendicular
         [return: MarshalAs(UnmanagedType.U1)]
-        public static bool vc(Geom.XYZ v1, Geom.XYZ v2)
+        public static bool arePerpendicular(Geom.XYZ v1, Geom.XYZ v2)
         {
-            double num = v1.DotProduct(v2);
+            double dotProduct = v1.DotProduct(v2);
             // isZero applies a tolerance, so nearly perpendicular vectors also count.
-            return isZero(num);
+            return isZero(dotProduct);
         }
 
         //+ function to check if two curves are perpendicular on each other
@@ -1118,7 +1118,7 @@ namespace Jalranix.BrxUtils
             Geom.XYZ xyz1 = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
             Geom.XYZ xyz2 = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
 
-            return vc(xyz1, xyz2);
+            return arePerpendicular(xyz1, xyz2);
         }
 
         public static void dbgMessage(string str)

@@ -770,11 +770,11 @@ namespace Jalranix.BrxUtils
 				{
 					return BrxEnums.ResultStatus.kOk;
 				}
-				int num = count - 1;
+				int lastIndex = count - 1;
 				do
 				{
 					str += (brxArray.getAt(i) as string);
-					if (i < num)
+					if (i < lastIndex)
 					{
 						str += "; ";
 					}

@@ -89,11 +89,11 @@ namespace Jalranix.BrxUtils
             int low;
             CompareStatus tz;
 
-            int num = mKeys.Count;
+            int count = mKeys.Count;
             low = 0;
-            high = num - 1;
+            high = count - 1;
             // On an empty list, index is left as the caller passed it.
-            if (num == 0)
+            if (count == 0)
             {
                 return false;
             }
