@@ -260,8 +260,7 @@ namespace Jalranix
                     }
                     // Throws on text that is not a whole number or is out of int range rather than
                     // returning a status.
-                    int num = Convert.ToInt32(value);
-                    converted = num;
+                    converted = Convert.ToInt32(value);
                     GC.KeepAlive(this);
                     return ResultStatus.kOk;
                 }

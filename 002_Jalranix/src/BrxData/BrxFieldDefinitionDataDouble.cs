@@ -167,15 +167,15 @@ namespace Jalranix.BrxData
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::setDataToDialog, context extra data must be BrxQuantityData!");
                         return ResultStatus.kFail;
                     }
-                    int num = this.mnDataIndex;
+                    int dataIndex = this.mnDataIndex;
                     // The data index must fall inside the quantity's field array, otherwise the
                     // call stops as Fatal.
-                    if (num >= brxQuantityData.FieldArray.Count)
+                    if (dataIndex >= brxQuantityData.FieldArray.Count)
                     {
-                        BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataDouble::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), num.ToString()));
+                        BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataDouble::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), dataIndex.ToString()));
                         return ResultStatus.kFail;
                     }
-                    BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
+                    BrxFieldData brxFieldData = brxQuantityData.FieldArray[dataIndex];
                     // Requires the exact BrxFieldDataDouble type; subclasses are rejected as an
                     // invalid type.
                     if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataDouble))

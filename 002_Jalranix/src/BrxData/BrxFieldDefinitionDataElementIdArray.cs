@@ -202,16 +202,16 @@ namespace Jalranix.BrxData
 											result = ResultStatus.kInvalidData;
 											return result;
 										}
-										int num = this.mnDataIndex;
+										int dataIndex = this.mnDataIndex;
 										// The data index must fall inside the quantity's field
 										// array; otherwise the field is reported as undefined.
-										if (num >= brxQuantityData.FieldArray.Count)
+										if (dataIndex >= brxQuantityData.FieldArray.Count)
 										{
-											BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), num.ToString()));
+											BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), dataIndex.ToString()));
 											result = ResultStatus.kInvalidData;
 											return result;
 										}
-										BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
+										BrxFieldData brxFieldData = brxQuantityData.FieldArray[dataIndex];
 										// The exact type is compared, not assignability, so a
 										// subclass of the field data is rejected as well.
 										if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataElementIdArray))

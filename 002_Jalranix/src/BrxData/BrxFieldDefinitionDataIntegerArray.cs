@@ -111,7 +111,7 @@ namespace Jalranix.BrxData
 					return ResultStatus.kInvalidInput;
 				}
 				brxPropertyBase.DataField = mDataField;
-				int num = 0;
+				int i = 0;
 				// Only BrxDataValidation entries are passed on; other item types in the validation
 				// array are skipped without error.
 				int count = mUiValidationArray.Items.Count;
@@ -119,13 +119,13 @@ namespace Jalranix.BrxData
 				{
 					do
 					{
-						if (mUiValidationArray.Items[num] is BrxDataValidation)
+						if (mUiValidationArray.Items[i] is BrxDataValidation)
 						{
-							brxPropertyBase.ValidationArray.add((BrxDataValidation)mUiValidationArray.Items[num]);
+							brxPropertyBase.ValidationArray.add((BrxDataValidation)mUiValidationArray.Items[i]);
 						}
-						num++;
+						i++;
 					}
-					while (num < count);
+					while (i < count);
 				}
 				brxPropertyBase.CanBeHidden = mbUIColumnCanBeHidden;
 				brxPropertyBase.VisibleByDefault = mbUIVisibleByDefault;
@@ -181,16 +181,16 @@ namespace Jalranix.BrxData
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setDataToDialog, context extra data must be BrxQuantityData!");
 						return ResultStatus.kInvalidInput;
 					}
-					int num = mnDataIndex;
+					int dataIndex = mnDataIndex;
 					// The data index must be below the record's field count; a larger index is
 					// logged and rejected before the list is indexed.
-					if (num >= brxQuantityData.FieldArray.Count)
+					if (dataIndex >= brxQuantityData.FieldArray.Count)
 					{
-						string message = string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), num.ToString());
+						string message = string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), dataIndex.ToString());
 						BrxUtil.dbgMessage(message);
 						return ResultStatus.kInvalidInput;
 					}
-					BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
+					BrxFieldData brxFieldData = brxQuantityData.FieldArray[dataIndex];
 					// This is an exact type match, so a subclass of BrxFieldDataIntegerArray is
 					// rejected as well.
 					if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataIntegerArray))
@@ -267,18 +267,18 @@ namespace Jalranix.BrxData
 				}
 				else
 				{
-					int num = mnDataIndex;
+					int dataIndex = mnDataIndex;
 					checked
 					{
-						if (num >= brxQuantityData.FieldArray.Count)
+						if (dataIndex >= brxQuantityData.FieldArray.Count)
 						{
-							string message = string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), num.ToString());
+							string message = string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), dataIndex.ToString());
 							BrxUtil.dbgMessage(message);
 							result = ResultStatus.kInvalidInput;
 						}
 						else
 						{
-							BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
+							BrxFieldData brxFieldData = brxQuantityData.FieldArray[dataIndex];
 							if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataIntegerArray))
 							{
 								BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setDataToDialog, invalid field data type!");

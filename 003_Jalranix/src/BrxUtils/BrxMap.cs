@@ -167,12 +167,12 @@ namespace Jalranix.BrxUtils
         object value = null;
 
         int i = 0;
-        int num = arr.size( );
+        int count = arr.size( );
 
         // The copy adds each key together with its value through add, which stores the value at
         // the index where the key was placed.
         removeAll( );
-        while ( i < num )
+        while ( i < count )
         {
           arr.getAt( i, ref key, ref value );
           if ( key != null )

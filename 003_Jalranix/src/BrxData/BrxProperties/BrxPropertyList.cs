@@ -428,8 +428,8 @@ namespace Jalranix.BrxData.BrxProperties
       int i = 0;
       // entries must not be null. Strings are wrapped in a new comparable object without a
       // validation array, and items that are neither strings nor comparable objects are dropped.
-      int num = entries.size( );
-      while ( i < num )
+      int count = entries.size( );
+      while ( i < count )
       {
         string str = entries.getAt( i ) as string;
         if ( str != null )

@@ -155,10 +155,10 @@ namespace Jalranix.BrxData.BrxProperties
 				return ResultStatus.kNullReference;
 			}
 			// connectToControl's base sets the value before setDataSource has made the data source.
-			int num = mDataSource?.IndexOf(value) ?? -1;
+			int index = mDataSource?.IndexOf(value) ?? -1;
 			// A value not in the list is shown in the cell only when new entries are allowed; the
 			// data source is not extended here.
-			if (mbAddNewStringEntry && num < 0)
+			if (mbAddNewStringEntry && index < 0)
 			{
 				dataGridViewComboBoxCell.Items.Add(value);
 			}
