@@ -229,8 +229,7 @@ namespace Jalranix.BrxData
                                 }
                                 else
                                 {
-                                    object obj = uiShowWhenValueNotSet;
-                                    brxPropertyParameters.setValue(obj, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
+                                    brxPropertyParameters.setValue(uiShowWhenValueNotSet, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
                                     brxPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = this.isUiOverridable(brxQuantityData, context);
                                 }
                                 // NotNumeric is also raised here when the filtered substitute is

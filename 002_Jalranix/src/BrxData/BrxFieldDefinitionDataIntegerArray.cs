@@ -214,10 +214,9 @@ namespace Jalranix.BrxData
 						// text is a BrxStringResource; any other object leaves the property empty.
 						if (string.IsNullOrEmpty(text))
 						{
-							object obj = mUiShowWhenValueNotSet;
-							if (obj != null)
+							if (mUiShowWhenValueNotSet != null)
 							{
-								BrxStringResource brxStringResource = obj as BrxStringResource;
+								BrxStringResource brxStringResource = mUiShowWhenValueNotSet as BrxStringResource;
 								if (brxStringResource != null)
 								{
 									text = brxStringResource.StringValue;

@@ -324,12 +324,10 @@ namespace Jalranix.BrxData.BrxProperties
         /// </summary>
         public override ResultStatus getFilterOperators(ref BrxIntArray filterOps)
         {
-            BrxIntArray array = filterOps;
-
-            if (array == null)
+            if (filterOps == null)
                 return ResultStatus.kNullReference;
 
-            array.Clear();
+            filterOps.Clear();
             filterOps.Add((int) FilterOperator.kEquals);
             filterOps.Add((int) FilterOperator.kDiffers);
             filterOps.Add((int) FilterOperator.kLess);
