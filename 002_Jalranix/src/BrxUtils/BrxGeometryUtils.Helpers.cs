@@ -453,7 +453,7 @@ namespace Jalranix.BrxUtils
     /// The point cache joinCollinearCurves keeps: points (equal within the length tolerance)
     /// sorted by X, Y, Z, each with a value.
     /// </summary>
-    class p : IDisposable
+    class SortedPointMap : IDisposable
     {
         readonly List<XYZ> mPoints = new List<XYZ>();
         readonly List<object> mValues = new List<object>();

@@ -983,7 +983,7 @@ namespace Jalranix.BrxUtils
             if (curves.Size == 0)
                 return ResultStatus.kEmptyArray;
             int curveCount = curves.Size;
-            using (p sortedPoints = new p())
+            using (SortedPointMap sortedPoints = new SortedPointMap())
             using (CurveArray otherCurves = new CurveArray())
             using (CurveArray lines = new CurveArray())
             {
@@ -3418,7 +3418,7 @@ namespace Jalranix.BrxUtils
         {
             // Entries are keyed by end point, and each holds the list of line indexes meeting
             // there. A new entry is inserted in sorted position.
-            p sortedCurves = objSortedCurves as p;
+            SortedPointMap sortedCurves = objSortedCurves as SortedPointMap;
             if (sortedCurves == null)
                 return ResultStatus.kInvalidInput;
             if (line == null)
