@@ -74,7 +74,7 @@ namespace Jalranix.BrxApplication
         {
             if (disposing)
             {
-                pw();
+                destroy();
             }
         }
 
@@ -648,7 +648,7 @@ namespace Jalranix.BrxApplication
         }
         #endregion Public methods
 
-        private void pw()
+        private void destroy()
         {
             return;
         }

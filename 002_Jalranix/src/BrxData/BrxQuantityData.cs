@@ -101,7 +101,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <summary>
     /// Dispose
     /// </summary>
-    private void pc()
+    private void destroy()
     {
     }
 
@@ -117,7 +117,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           // Each dispose step runs in a finally block so that a throw in one step still disposes
           // the rest.
-          pc();
+          destroy();
         }
         finally
         {

@@ -24,12 +24,12 @@ namespace Jalranix.BrxUi
 		}
 		
 		/// <summary>
-		/// The finalizer calls rm directly, apart from the Dispose path, so rm may run twice for
+		/// The finalizer calls destroy directly, apart from the Dispose path, so destroy may run twice for
 		/// one object.
 		/// </summary>
 		~BrxUiUtil()
 		{
-			rm();
+			destroy();
 		}
 		
 		public override void writeJournalText(String txt)
@@ -737,11 +737,11 @@ namespace Jalranix.BrxUi
 
 		protected override void Dispose(bool disposing)
 		{
-			// The base class is disposed even if rm throws.
+			// The base class is disposed even if destroy throws.
 			if (disposing)
 			{
 				try {
-					rm();
+					destroy();
 				}
 				finally {
 					base.Dispose(true);
@@ -753,7 +753,7 @@ namespace Jalranix.BrxUi
 			}
 		}
 		
-		void rm()
+		void destroy()
 		{
 		}
 

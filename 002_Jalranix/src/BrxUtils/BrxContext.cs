@@ -429,7 +429,7 @@ namespace Jalranix.BrxUtils
         {
             if (disposing)
             {
-                nn();
+                destroy();
             }
         }
 

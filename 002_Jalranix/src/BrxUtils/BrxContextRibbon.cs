@@ -31,7 +31,7 @@ namespace Jalranix.BrxUtils
         /// Ends the context: the UI culture saved by setUiCulture comes back, and the context
         /// leaves the stack when it is the current one.
         /// </summary>
-        private void nn()
+        private void destroy()
         {
             if (mUiCultureOld != null)
             {
