@@ -492,7 +492,7 @@ namespace Jalranix.BrxGeometry
             {
                 try
                 {
-                    csl();
+                    destroy();
                 }
                 finally
                 {
@@ -523,7 +523,7 @@ namespace Jalranix.BrxGeometry
         #endregion "Private"
 
         #region "Member Variables"
-        private void csl()
+        private void destroy()
         {
         }
         internal readonly BrxRange mRangeX = new BrxRange();

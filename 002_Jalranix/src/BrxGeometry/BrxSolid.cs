@@ -32,7 +32,7 @@ namespace Jalranix.BrxGeometry
 
     private static bool mSetMembraneSolid = true;
 
-    private void pm()
+    private void destroy()
     {
       if(mMembraneSolid != null)
       {
@@ -1743,7 +1743,7 @@ namespace Jalranix.BrxGeometry
 
           mIsMembrane = true;
 
-          // The original zero-thickness shape is kept so it can be released later by pm().
+          // The original zero-thickness shape is kept so it can be released later by destroy().
           mMembraneSolid = solid;
 
           // The thickness is in internal feet; 0.00328084 ft is about 1 mm.
@@ -1921,7 +1921,7 @@ namespace Jalranix.BrxGeometry
       {
         try
         {
-          pm();
+          destroy();
         }
         finally
         {

@@ -50,7 +50,7 @@ namespace Jalranix.BrxUi
         }
         
         // BrxUiDialog.
-        private void sk()
+        private void destroy()
         {
             
         }	

@@ -59,7 +59,7 @@ namespace Jalranix.BrxUtils
         /// <summary>
         /// not implemented for .net
         /// </summary>
-        private void nm() { }
+        private void destroy() { }
 
 
 
@@ -205,7 +205,7 @@ namespace Jalranix.BrxUtils
             if (disposing)
             {
                 // Release disposable objects
-                nm();
+                destroy();
             }
         }
 

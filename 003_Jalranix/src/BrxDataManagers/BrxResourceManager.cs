@@ -33,7 +33,7 @@ public class BrxResourceManager : IDisposable
         GC.KeepAlive(this);
     }
 
-    private void eq()
+    private void destroy()
     {
         var disposableResMgr = mResMgr as IDisposable;
         if (disposableResMgr != null)
@@ -165,7 +165,7 @@ public class BrxResourceManager : IDisposable
     {
         if (disposing)
         {
-            eq();
+            destroy();
         }
     }
 

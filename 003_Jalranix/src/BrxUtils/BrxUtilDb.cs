@@ -451,7 +451,7 @@ namespace Jalranix.BrxUtils
             }
         }
 
-        private void ds()
+        private void destroy()
         {
         }
         /// <summary>
