@@ -210,29 +210,29 @@ namespace Jalranix.BrxGeometry
                         // projected back onto the arc so each lands on the curve.
                         return ResultStatus.kNullReference;
                     }
-                    var center = arc.Center + (transform.BasisX * radius);
-                    var intersectionResult = arc.Project(center);
-                    if (intersectionResult != null)
+                    var plusX = arc.Center + (transform.BasisX * radius);
+                    var plusXProjection = arc.Project(plusX);
+                    if (plusXProjection != null)
                     {
-                        add(intersectionResult.XYZPoint);
+                        add(plusXProjection.XYZPoint);
                     }
-                    var point5 = arc.Center - (transform.BasisX * radius);
-                    var intersectionResult2 = arc.Project(point5);
-                    if (intersectionResult2 != null)
+                    var minusX = arc.Center - (transform.BasisX * radius);
+                    var minusXProjection = arc.Project(minusX);
+                    if (minusXProjection != null)
                     {
-                        add(intersectionResult2.XYZPoint);
+                        add(minusXProjection.XYZPoint);
                     }
-                    var point4 = arc.Center + (transform.BasisY * radius);
-                    var intersectionResult3 = arc.Project(point4);
-                    if (intersectionResult3 != null)
+                    var plusY = arc.Center + (transform.BasisY * radius);
+                    var plusYProjection = arc.Project(plusY);
+                    if (plusYProjection != null)
                     {
-                        add(intersectionResult3.XYZPoint);
+                        add(plusYProjection.XYZPoint);
                     }
-                    var point3 = arc.Center - (transform.BasisY * radius);
-                    var intersectionResult4 = arc.Project(point3);
-                    if (intersectionResult4 != null)
+                    var minusY = arc.Center - (transform.BasisY * radius);
+                    var minusYProjection = arc.Project(minusY);
+                    if (minusYProjection != null)
                     {
-                        add(intersectionResult4.XYZPoint);
+                        add(minusYProjection.XYZPoint);
                     }
                     addArcAxisExtremes(arc, radius);
                 }
