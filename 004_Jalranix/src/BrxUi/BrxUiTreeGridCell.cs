@@ -123,27 +123,20 @@ namespace Jalranix.BrxUi
               {
                 int halfCellHeight = cellBounds.Height / 2;
                 int yHalfCellHeight = cellBounds.Top + halfCellHeight;
-                int halfCellHeight2 = cellBounds.Height / 2;
-                int yHalfCellHeight2 = cellBounds.Top + halfCellHeight2;
                 int tempPoint = treeRegion.X + 4;
                 // An only child gets just the horizontal stub at mid-height.
-                graphics.DrawLine( lines, tempPoint, yHalfCellHeight2, treeRegion.Right, yHalfCellHeight );
+                graphics.DrawLine( lines, tempPoint, yHalfCellHeight, treeRegion.Right, yHalfCellHeight );
               }
               else
               {
                 int halfCellHeight = cellBounds.Height / 2;
                 int yHalfCellHeight = cellBounds.Top + halfCellHeight;
-                int halfCellHeight2 = cellBounds.Height / 2;
-                int yHalfCellHeight2 = cellBounds.Top + halfCellHeight2;
                 int tempPoint = treeRegion.X + 4;
-                graphics.DrawLine( lines, tempPoint, yHalfCellHeight2, treeRegion.Right, yHalfCellHeight );
-                int treeRegionRight = treeRegion.X + 4;
-                int halfCellHeight3 = cellBounds.Height / 2;
-                int yHalfCellHeight3 = cellBounds.Top + halfCellHeight3;
+                graphics.DrawLine( lines, tempPoint, yHalfCellHeight, treeRegion.Right, yHalfCellHeight );
                 int treeRegionX = treeRegion.X + 4;
                 // A first sibling's vertical line starts at mid-height and runs down toward the
                 // next sibling.
-                graphics.DrawLine( lines, treeRegionX, yHalfCellHeight3, treeRegionRight, cellBounds.Bottom );
+                graphics.DrawLine( lines, treeRegionX, yHalfCellHeight, treeRegionX, cellBounds.Bottom );
               }
             }
             else
@@ -152,28 +145,20 @@ namespace Jalranix.BrxUi
               {
                 int halfCellHeight = cellBounds.Height / 2;
                 int yHalfCellHeight = cellBounds.Top + halfCellHeight;
-                int halfCellHeight2 = cellBounds.Height / 2;
-                int yHalfCellHeight2 = cellBounds.Top + halfCellHeight2;
                 int tempPoint = treeRegion.X + 4;
-                graphics.DrawLine( lines, tempPoint, yHalfCellHeight2, treeRegion.Right, yHalfCellHeight );
-                int halfCellHeight3 = cellBounds.Height / 2;
-                int yHalfCellHeight3 = cellBounds.Top + halfCellHeight3;
+                graphics.DrawLine( lines, tempPoint, yHalfCellHeight, treeRegion.Right, yHalfCellHeight );
                 int treeRegionX = treeRegion.X + 4;
-                int treeRegionX2 = treeRegion.X + 4;
                 // A last sibling's vertical line stops at mid-height, forming an L shape.
-                graphics.DrawLine( lines, treeRegionX2, cellBounds.Top, treeRegionX, yHalfCellHeight3 );
+                graphics.DrawLine( lines, treeRegionX, cellBounds.Top, treeRegionX, yHalfCellHeight );
               }
               else
               {
                 int halfCellHeight = cellBounds.Height / 2;
                 int yHalfCellHeight = cellBounds.Top + halfCellHeight;
-                int halfCellHeight2 = cellBounds.Height / 2;
-                int yHalfCellHeight2 = cellBounds.Top + halfCellHeight2;
                 int tempPoint = treeRegion.X + 4;
-                graphics.DrawLine( lines, tempPoint, yHalfCellHeight2, treeRegion.Right, yHalfCellHeight );
+                graphics.DrawLine( lines, tempPoint, yHalfCellHeight, treeRegion.Right, yHalfCellHeight );
                 int treeRegionX = treeRegion.X + 4;
-                int treeRegionX2 = treeRegion.X + 4;
-                graphics.DrawLine( lines, treeRegionX2, cellBounds.Top, treeRegionX, cellBounds.Bottom );
+                graphics.DrawLine( lines, treeRegionX, cellBounds.Top, treeRegionX, cellBounds.Bottom );
               }
             }
 
@@ -184,27 +169,18 @@ namespace Jalranix.BrxUi
             {
               int halfCellHeight = cellBounds.Height / 2;
               int yHalfCellHeight = cellBounds.Top + halfCellHeight;
-              int halfCellHeight2 = cellBounds.Height / 2;
-              int yHalfCellHeight2 = cellBounds.Top + halfCellHeight2;
               int tempPoint = treeRegion.X + 4;
-              graphics.DrawLine( lines, tempPoint, yHalfCellHeight2, treeRegion.Right, yHalfCellHeight );
-              int halfCellHeight3 = cellBounds.Height / 2;
-              int yHalfCellHeight3 = cellBounds.Top + halfCellHeight3;
+              graphics.DrawLine( lines, tempPoint, yHalfCellHeight, treeRegion.Right, yHalfCellHeight );
               int treeRegionX = treeRegion.X + 4;
-              int treeRegionX2 = treeRegion.X + 4;
-              graphics.DrawLine( lines, treeRegionX2, cellBounds.Top, treeRegionX, yHalfCellHeight3 );
+              graphics.DrawLine( lines, treeRegionX, cellBounds.Top, treeRegionX, yHalfCellHeight );
             }
             else
             {
               int halfCellHeight = cellBounds.Height / 2;
               int yHalfCellHeight = cellBounds.Top + halfCellHeight;
-              int halfCellHeight2 = cellBounds.Height / 2;
-              int yHalfCellHeight2 = cellBounds.Top + halfCellHeight2;
               int treeRegionX = treeRegion.X + 4;
-              graphics.DrawLine( lines, treeRegionX, yHalfCellHeight2, treeRegion.Right, yHalfCellHeight );
-              int treeRegionY = treeRegion.X + 4;
-              int treeRegionX2 = treeRegion.X + 4;
-              graphics.DrawLine( lines, treeRegionX2, cellBounds.Top, treeRegionY, cellBounds.Bottom );
+              graphics.DrawLine( lines, treeRegionX, yHalfCellHeight, treeRegion.Right, yHalfCellHeight );
+              graphics.DrawLine( lines, treeRegionX, cellBounds.Top, treeRegionX, cellBounds.Bottom );
             }
 
             // Walks up through the ancestors, drawing a continuation line in each ancestor column
