@@ -1150,11 +1150,11 @@ namespace Jalranix.BrxUi
                 if (e != null)
                 {
                     string s_DISPLAY = getRowDisplayName(e.RowIndex);
-                    SizeF sf_Text1 = e.Graphics.MeasureString(s_DISPLAY, Font);
+                    SizeF textSize = e.Graphics.MeasureString(s_DISPLAY, Font);
                     // The header only ever widens, to the text width plus 20 pixels.
-                    var newRowsWidth = (int)(sf_Text1.Width + 20);
+                    var newRowsWidth = (int)(textSize.Width + 20);
                     if (RowHeadersWidth < newRowsWidth)
-                        RowHeadersWidth = (int)(sf_Text1.Width + 20);
+                        RowHeadersWidth = (int)(textSize.Width + 20);
 
                     stringFormat = new StringFormat
                     {
@@ -1166,11 +1166,11 @@ namespace Jalranix.BrxUi
                     rec = e.RowBounds;
                     var locText = e.RowBounds.Location;
 
-                    double oldValue1 = rec.Height;
+                    double rowHeight = rec.Height;
 
                     // The text is centered vertically and drawn 15 pixels in; e.g. a 22-pixel row
                     // with 14-pixel text starts 4 pixels down.
-                    var yTextLoc = (float)locDisplay.Y + (float)((oldValue1 - sf_Text1.Height) * 0.5);
+                    var yTextLoc = (float)locDisplay.Y + (float)((rowHeight - textSize.Height) * 0.5);
                     var xTextLoc = locText.X + (float)15.0;
                     
                     e.Graphics.DrawString(s_DISPLAY, Font,

@@ -64,9 +64,9 @@ namespace Jalranix.BrxData.BrxProperties
                 using (context = new BrxPropertiesContext())
                 {
                     context.Type = Jalranix.BrxEnums.PropertiesContextType.kEventCompareTo;
-                    int val1 = (int)mValidationArray.compare(mValue, val, context);
+                    int result = (int)mValidationArray.compare(mValue, val, context);
                     GC.KeepAlive(this);
-                    return val1;
+                    return result;
                 }
             }
 

@@ -172,13 +172,13 @@ namespace Jalranix.BrxData.BrxProperties
 		{
 			// A non-string first value sorts before everything; a null second value sorts after
 			// any string, as String.CompareTo does.
-			if (!(data1 is string strB))
+			if (!(data1 is string text))
 			{
 				GC.KeepAlive(this);
 				return -1;
 			}
-			string strB2 = data2 as string;
-			int result = strB.CompareTo(strB2);
+			string otherText = data2 as string;
+			int result = text.CompareTo(otherText);
 			GC.KeepAlive(this);
 			return result;
 		}
