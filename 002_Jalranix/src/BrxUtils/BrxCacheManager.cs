@@ -220,14 +220,14 @@ namespace Jalranix.BrxUtils
             if (bIncludeElements)
             {
                 // get the elements from the document
-                FilteredElementCollector collector1 = new FilteredElementCollector(BrxContext.currentContext().document());
-                if (collector1 == null)
+                FilteredElementCollector elementCollector = new FilteredElementCollector(BrxContext.currentContext().document());
+                if (elementCollector == null)
                 {
                     return ResultStatus.kNullReference;
                 }
 
-                collector1.WhereElementIsNotElementType().OfCategory(category);
-                ICollection<ElementId> ids = collector1.ToElementIds();
+                elementCollector.WhereElementIsNotElementType().OfCategory(category);
+                ICollection<ElementId> ids = elementCollector.ToElementIds();
                 if (ids == null)
                 {
                     return ResultStatus.kNullReference;
@@ -262,14 +262,14 @@ namespace Jalranix.BrxUtils
             if (bIncludeTypes)
             {
                 // get the element types from the document
-                FilteredElementCollector collector2 = new FilteredElementCollector(BrxContext.currentContext().document());
-                if (collector2 == null)
+                FilteredElementCollector typeCollector = new FilteredElementCollector(BrxContext.currentContext().document());
+                if (typeCollector == null)
                 {
                     return ResultStatus.kNullReference;
                 }
 
-                collector2.WhereElementIsElementType().OfCategory(category);
-                ICollection<ElementId> types = collector2.ToElementIds();
+                typeCollector.WhereElementIsElementType().OfCategory(category);
+                ICollection<ElementId> types = typeCollector.ToElementIds();
                 if (types == null)
                 {
                     return ResultStatus.kNullReference;
@@ -306,8 +306,8 @@ namespace Jalranix.BrxUtils
             if (bIncludeElements)
             {
                 // get the elements from the document
-                FilteredElementCollector collector1 = new FilteredElementCollector(BrxContext.currentContext().document());
-                if (collector1 == null)
+                FilteredElementCollector elementCollector = new FilteredElementCollector(BrxContext.currentContext().document());
+                if (elementCollector == null)
                 {
                     return ResultStatus.kNullReference;
                 }
@@ -323,14 +323,14 @@ namespace Jalranix.BrxUtils
 
                 if (parentType != null)
                 {
-                    collector1.WhereElementIsNotElementType().OfClass(parentType);
+                    elementCollector.WhereElementIsNotElementType().OfClass(parentType);
                 }
                 else
                 {
-                    collector1.WhereElementIsNotElementType().OfClass(type);
+                    elementCollector.WhereElementIsNotElementType().OfClass(type);
                 }
 
-                ICollection<ElementId> ids = collector1.ToElementIds();
+                ICollection<ElementId> ids = elementCollector.ToElementIds();
                 if (ids == null)
                 {
                     return ResultStatus.kNullReference;
@@ -367,14 +367,14 @@ namespace Jalranix.BrxUtils
             if (bIncludeTypes)
             {
                 // get the element types from the document
-                FilteredElementCollector collector2 = new FilteredElementCollector(BrxContext.currentContext().document());
-                if (collector2 == null)
+                FilteredElementCollector typeCollector = new FilteredElementCollector(BrxContext.currentContext().document());
+                if (typeCollector == null)
                 {
                     return ResultStatus.kNullReference;
                 }
 
-                collector2.WhereElementIsElementType().OfClass(type);
-                ICollection<ElementId> types = collector2.ToElementIds();
+                typeCollector.WhereElementIsElementType().OfClass(type);
+                ICollection<ElementId> types = typeCollector.ToElementIds();
                 if (types == null)
                 {
                     return ResultStatus.kNullReference;
@@ -746,15 +746,15 @@ namespace Jalranix.BrxUtils
             ElementId categoryID = new ElementId(category);
             // use a category filter rather than iterating over all the elements in the document
             level = null;
-            FilteredElementCollector collector1 = new FilteredElementCollector(BrxContext.currentContext().document());
-            if (collector1 == null)
+            FilteredElementCollector collector = new FilteredElementCollector(BrxContext.currentContext().document());
+            if (collector == null)
             {
                 return ResultStatus.kNullReference;
             }
 
             // No filter on element versus type is applied, so both instances and types of the
             // category are inserted. Each one goes into the matching category bucket below.
-            IList<Element> elements = collector1.OfCategoryId(categoryID).ToElements();
+            IList<Element> elements = collector.OfCategoryId(categoryID).ToElements();
             if (elements == null)
             {
                 return ResultStatus.kNullReference;
