@@ -1538,8 +1538,8 @@ namespace Jalranix.BrxUtils
             {
                 if (face1 == null)
                     continue;
-                PlanarFace face_1 = face1 as PlanarFace;
-                BrxPlane brxPlane1 = face_1 != null ? new BrxPlane(face_1.FaceNormal, face_1.Origin) : null;
+                PlanarFace faceAsPlanar = face1 as PlanarFace;
+                BrxPlane brxPlane1 = faceAsPlanar != null ? new BrxPlane(faceAsPlanar.FaceNormal, faceAsPlanar.Origin) : null;
                 foreach (Face otherFace in faces2)
                 {
                     if (otherFace == null)
@@ -1548,7 +1548,7 @@ namespace Jalranix.BrxUtils
                         continue;
                     PlanarFace otherFaceAsPlanar = otherFace as PlanarFace;
                     BrxPlane brxPlane2 = otherFaceAsPlanar != null ? new BrxPlane(otherFaceAsPlanar.FaceNormal, otherFaceAsPlanar.Origin) : null;
-                    if (face_1 != null && otherFaceAsPlanar != null && !brxPlane1.IsEqualTo(brxPlane2))
+                    if (faceAsPlanar != null && otherFaceAsPlanar != null && !brxPlane1.IsEqualTo(brxPlane2))
                         continue;
                     bool isOnOtherFace = true;
                     EdgeArrayArray edgeLoops1 = face1.EdgeLoops;
@@ -1558,15 +1558,15 @@ namespace Jalranix.BrxUtils
                     {
                         if (ea == null)
                             continue;
-                        foreach (Edge edge_1 in ea)
+                        foreach (Edge edge in ea)
                         {
-                            if (edge_1 == null)
+                            if (edge == null)
                                 continue;
                             // Each edge is tested at the parameters 0, 0.5 and 1. A point passes
                             // when it projects onto the other face at zero distance.
                             for (int idx = 0; idx < 3 && isOnOtherFace; ++idx)
                             {
-                                IntersectionResult rsPrjTP = otherFace.Project(edge_1.Evaluate(idx * 0.5));
+                                IntersectionResult rsPrjTP = otherFace.Project(edge.Evaluate(idx * 0.5));
                                 if (rsPrjTP != null && BrxUtilDb.compare(rsPrjTP.Distance, 0.0) == CompareStatus.kEquals)
                                     continue;
                                 bool isPointOnOtherFace = false;
@@ -1578,12 +1578,12 @@ namespace Jalranix.BrxUtils
                                 {
                                     if (idx == 0)
                                     {
-                                        rsPrjTP = otherFace.Project(edge_1.Evaluate(0.001));
+                                        rsPrjTP = otherFace.Project(edge.Evaluate(0.001));
                                         isPointOnOtherFace = rsPrjTP != null && rsPrjTP.Distance < 0.0001;
                                     }
                                     else if (idx == 1)
                                     {
-                                        XYZ edgeMidPoint = edge_1.Evaluate(0.5);
+                                        XYZ edgeMidPoint = edge.Evaluate(0.5);
                                         EdgeArrayArray otherEdgeLoops = otherFace.EdgeLoops;
                                         if (otherEdgeLoops != null)
                                         {
@@ -1608,7 +1608,7 @@ namespace Jalranix.BrxUtils
                                     }
                                     else
                                     {
-                                        rsPrjTP = otherFace.Project(edge_1.Evaluate(0.999));
+                                        rsPrjTP = otherFace.Project(edge.Evaluate(0.999));
                                         isPointOnOtherFace = rsPrjTP != null && rsPrjTP.Distance < 0.0001;
                                     }
                                 }
@@ -1925,28 +1925,28 @@ namespace Jalranix.BrxUtils
             if (curves.Size == 0)
                 return ResultStatus.kNotFound;
             Curve curve1 = curves[0];
-            Curve curve_1 = null;
+            Curve secondCurve = null;
             bool collinear = false;
             int index = 1;
             int size = curves.Size;
             while (index < size)
             {
-                curve_1 = curves[index];
-                if (curve_1 != null && isCurvesCollinear(curve1, curve_1, ref collinear) == ResultStatus.kOk && !collinear)
+                secondCurve = curves[index];
+                if (secondCurve != null && isCurvesCollinear(curve1, secondCurve, ref collinear) == ResultStatus.kOk && !collinear)
                 {
                     XYZ v1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
-                    XYZ v2 = (curve_1.GetEndPoint(1) - curve_1.GetEndPoint(0)).Normalize();
+                    XYZ v2 = (secondCurve.GetEndPoint(1) - secondCurve.GetEndPoint(0)).Normalize();
                     if (!isVectorsParallel(v1, v2))
                         break;
                 }
                 ++index;
             }
-            // When no curve is found that is both non-collinear and non-parallel, curve_1 is the
+            // When no curve is found that is both non-collinear and non-parallel, secondCurve is the
             // last one that was tried. The resulting normal can then have zero length.
-            if (curve_1 == null)
+            if (secondCurve == null)
                 return ResultStatus.kInvalidInput;
             XYZ lv1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
-            XYZ lv2 = (curve_1.GetEndPoint(1) - curve_1.GetEndPoint(0)).Normalize();
+            XYZ lv2 = (secondCurve.GetEndPoint(1) - secondCurve.GetEndPoint(0)).Normalize();
             normal = lv1.CrossProduct(lv2).Normalize();
             return ResultStatus.kOk;
         }
