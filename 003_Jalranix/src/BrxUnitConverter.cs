@@ -66,7 +66,7 @@ namespace Jalranix
 				{
 					BrxUnitData pBrxUnitData = (BrxUnitData)Dictionary[item];
 					GC.KeepAlive(this);
-					return (BrxUnitData)pBrxUnitData;
+					return pBrxUnitData;
 				}
 				else
 					return null;
@@ -95,7 +95,7 @@ namespace Jalranix
 
 	    public BrxUnitConverter()
 	    {
-			using (BrxTolerance brxCDTol = new BrxTolerance((double)(1.0e-12)))
+			using (BrxTolerance brxCDTol = new BrxTolerance(1.0e-12))
 			{
 				// create instances of tables
 				mUnits	   = new BrxUnitTable();
@@ -153,7 +153,7 @@ namespace Jalranix
 	    {
 		// Trims and lower-cases the name; a null name throws.
 		name = name.Trim().ToLower();
-		BrxUnitData unitData = (BrxUnitData)mUnits[name];
+		BrxUnitData unitData = mUnits[name];
 		GC.KeepAlive(this);
 		return unitData;
 	    }
@@ -161,7 +161,7 @@ namespace Jalranix
 	    public BrxUnitData getUnitBySymbol(String symbol)
 	    {
 		symbol = symbol.Trim().ToLower();
-		BrxUnitData unitData = (BrxUnitData)mSymbols[symbol];
+		BrxUnitData unitData = mSymbols[symbol];
 		GC.KeepAlive(this);
 		return unitData;
 	    }
@@ -190,7 +190,7 @@ namespace Jalranix
 	    // Konvertiert den gegebenen Eingabestring in die jeweilige Zieleinheit
 	    public unsafe ResultStatus parseStringToUnit(string str, double* val, string unit, string toUnit, Units unitType)
 	    {
-			using (BrxTolerance brxCDTol = new BrxTolerance((double)(1.0e-12)))
+			using (BrxTolerance brxCDTol = new BrxTolerance(1.0e-12))
 			{
 				// check if the units are compatible
 				if (ResultStatus.kOk != compatibleUnits(unit, toUnit))

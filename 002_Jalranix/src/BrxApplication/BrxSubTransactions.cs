@@ -196,7 +196,7 @@ namespace Jalranix.BrxApplication
         public void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize(((object)this));
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -268,7 +268,7 @@ namespace Jalranix.BrxDataManagers
                         mdStep2 = 1.0;
                     else
                     {
-                        mdStep2 = ((double)nProgressBarLength / (double)stepNumber);
+                        mdStep2 = (nProgressBarLength / (double)stepNumber);
                         stepNumber = nProgressBarLength;
                     }
                     mnActualStepNumber2 = 0;
@@ -299,7 +299,7 @@ namespace Jalranix.BrxDataManagers
             public void Dispose()
             {
                 Dispose(true);
-                System.GC.SuppressFinalize(((object)this));
+                System.GC.SuppressFinalize(this);
             }
         }
 

@@ -54,7 +54,7 @@ namespace Jalranix.BrxData
       }
       public virtual object getDataId(int context)
       {
-         return msDictionaryName as object;
+         return msDictionaryName;
       }
       public virtual object createNew(NewDataType newDataType)
       {

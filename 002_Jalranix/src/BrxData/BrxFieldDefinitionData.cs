@@ -155,7 +155,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return ((BrxArray)value).get(mName.StringValue) as BrxPropertyBase;
+			return value.get(mName.StringValue) as BrxPropertyBase;
 		}
 
 		public bool UiEditable

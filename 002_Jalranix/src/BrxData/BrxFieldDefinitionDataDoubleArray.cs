@@ -201,7 +201,7 @@ namespace Jalranix.BrxData
 						// A fresh BrxDoubleArray is filled from the buffer even when the field was
 						// created sorted, so a loaded value replaces a BrxDoubleSortedArray with a
 						// plain array.
-						result = ((BrxBufferData)bufferData).getParameter(brxDoubleArray);
+						result = bufferData.getParameter(brxDoubleArray);
 						brxFieldDataDoubleArray.Value = brxDoubleArray;
 						// Clearing ValueNotSet marks the field as loaded; this happens only when
 						// the flag said values follow.
@@ -247,14 +247,14 @@ namespace Jalranix.BrxData
 					{
 						return ResultStatus.kInvalidInput;
 					}
-					((BrxBufferData)bufferData).addParameter((short)mDataField);
+					bufferData.addParameter((short)mDataField);
 					// A presence flag is written before the values so a reader can tell a null
 					// list from an empty one; getParameters reads the same flag first.
-					bool hasValues = (object)brxFieldDataDoubleArray.Value != null;
-					result = ((BrxBufferData)bufferData).addParameter(hasValues);
+					bool hasValues = brxFieldDataDoubleArray.Value != null;
+					result = bufferData.addParameter(hasValues);
 					if (hasValues)
 					{
-						result = ((BrxBufferData)bufferData).addParameter(brxFieldDataDoubleArray.Value);
+						result = bufferData.addParameter(brxFieldDataDoubleArray.Value);
 					}
 				}
 				else

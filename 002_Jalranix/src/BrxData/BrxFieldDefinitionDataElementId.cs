@@ -294,20 +294,20 @@ namespace Jalranix.BrxData
                 return BrxEnums.ResultStatus.kInvalidData;
             }
 
-            idx = (int)mnDataIndex;
+            idx = mnDataIndex;
             if (idx >= uiQuantity.FieldArray.Count)
             {
-                int errorIdx = (int)idx;
+                int errorIdx = idx;
                 BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), errorIdx.ToString()));
                 return BrxEnums.ResultStatus.kInvalidData;
             }
 
-            fieldData = uiQuantity.FieldArray[(int)idx];
+            fieldData = uiQuantity.FieldArray[idx];
             if ((fieldData != null) && (fieldData.GetType() == typeof(BrxFieldDataElementId)))
             {
                 // Get value from dialog.
                 string val = null;
-                BrxFieldDataElementId pField = uiQuantity.FieldArray[(int)mnDataIndex] as BrxFieldDataElementId;
+                BrxFieldDataElementId pField = uiQuantity.FieldArray[mnDataIndex] as BrxFieldDataElementId;
                 if (pField == null)
                 {
                     return BrxEnums.ResultStatus.kInvalidInput;
@@ -367,10 +367,10 @@ namespace Jalranix.BrxData
                     return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
-                pFieldData = pQuantityData.FieldArray[(int)mnDataIndex];
+                pFieldData = pQuantityData.FieldArray[mnDataIndex];
                 if ((pFieldData != null) && (pFieldData.GetType() == typeof(BrxFieldDataElementId)))
                 {
-                    field = pQuantityData.FieldArray[(int)mnDataIndex] as BrxFieldDataElementId;
+                    field = pQuantityData.FieldArray[mnDataIndex] as BrxFieldDataElementId;
                     if (field == null)
                     {
                         return BrxEnums.ResultStatus.kInvalidInput;
@@ -423,15 +423,15 @@ namespace Jalranix.BrxData
                     return (result = BrxEnums.ResultStatus.kInvalidInput);
                 }
 
-                BrxFieldData fieldData = pQuantityData.FieldArray[(int)mnDataIndex];
+                BrxFieldData fieldData = pQuantityData.FieldArray[mnDataIndex];
                 if ((fieldData != null) && (fieldData.GetType() == typeof(BrxFieldDataElementId)))
                 {
-                    field = pQuantityData.FieldArray[(int)mnDataIndex] as BrxFieldDataElementId;
+                    field = pQuantityData.FieldArray[mnDataIndex] as BrxFieldDataElementId;
                     if (field == null)
                     {
                         return (result = BrxEnums.ResultStatus.kInvalidInput);
                     }
-                    ((BrxBufferData)pBufferData).addParameter((short)mDataField);
+                    pBufferData.addParameter((short)mDataField);
                     if (field.ValueNotSet)
                     {
                         // An unset field writes an empty id, so on load getParameters keeps it

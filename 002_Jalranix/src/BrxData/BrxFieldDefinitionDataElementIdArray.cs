@@ -112,7 +112,7 @@ namespace Jalranix.BrxData
 									return result;
 								}
 							}
-							BrxPropertyString brxPropertyString = BrxPropertyString.createProperty(this.mName.StringValue, brxPropertyArray, this.mnUiIndex, this.mbUiMultiEdit) as BrxPropertyString;
+							BrxPropertyString brxPropertyString = BrxPropertyString.createProperty(this.mName.StringValue, brxPropertyArray, this.mnUiIndex, this.mbUiMultiEdit);
 							if (brxPropertyString == null)
 							{
 								result = ResultStatus.kInvalidInput;
@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
 							result = ResultStatus.kInvalidInput;
 							return result;
 						}
-						((BrxBufferData)bufferData).addParameter((short)this.mDataField);
+						bufferData.addParameter((short)this.mDataField);
 						if (brxFieldDataElementIdArray.Value == null)
 						{
 							// With no value present, a temporary empty list is written so that the

@@ -63,7 +63,7 @@ namespace Jalranix.BrxData
       }
       public virtual object getDataId(int context)
       {
-         return mId as object;
+         return mId;
       }
       public virtual object createNew(Jalranix.BrxEnums.NewDataType newDataType)
       {

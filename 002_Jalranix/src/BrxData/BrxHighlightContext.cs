@@ -340,7 +340,7 @@ namespace Jalranix.BrxData
         public void Dispose()
         {
           Dispose(true);
-          GC.SuppressFinalize((object)this);
+          GC.SuppressFinalize(this);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Jalranix.BrxData
 
 		private BrxIDataProperties optionsDataProperties()
 		{
-			return mDataModel == InternationalizationDataModel.kFieldArray ? mQuantityData : (BrxIDataProperties)mStandardData;
+			return mDataModel == InternationalizationDataModel.kFieldArray ? mQuantityData : mStandardData;
 		}
 
         #region enums

@@ -62,7 +62,7 @@ namespace Jalranix.BrxData
                     // A new ElementId is built from the integer value, so this object never holds
                     // the caller's instance.
                     ElementId id= new 
-                        ElementId((value as ElementId).IntegerValue);
+                        ElementId(value.IntegerValue);
                     mElementId = id;
                 }
             }

@@ -33,7 +33,7 @@ namespace Jalranix.BrxDataManagers
 
     public BrxSolid getSolid(ElementId elemId, int type)
     {
-      if (elemId == (ElementId) null)
+      if (elemId == null)
         return null;
       // A temporary key is built for the lookup; on a miss it becomes the entry added to the
       // cache.
@@ -191,7 +191,7 @@ namespace Jalranix.BrxDataManagers
 
     public BrxSolidConst getSolidConst(ElementId elemId, int type)
     {
-      if (elemId == (ElementId) null)
+      if (elemId == null)
         return null;
       var pData = new BrxCacheSolidData(elemId.IntegerValue, type);
       if (pData == null)

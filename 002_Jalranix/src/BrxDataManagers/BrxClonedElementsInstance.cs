@@ -87,7 +87,7 @@ namespace Jalranix.BrxDataManagers
                 BrxElementHandlerData loElementHandler = loElementHandlerManager.ElementHandlerArray.getAt(liElementHandler) as BrxElementHandlerData;
                 if (loElementHandler != null)
                 {
-                  BrxIElementHandler loIElementHandler = loElementHandler.ElementHandler as BrxIElementHandler;
+                  BrxIElementHandler loIElementHandler = loElementHandler.ElementHandler;
                   if (loIElementHandler != null)
                   {
                     // The same ElementArray is reused for every handler, and its contents depend

@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				do
 				{
-					Element element = iterator.Current as Element;
+					Element element = iterator.Current;
 					if( element == null )
 						continue;
 

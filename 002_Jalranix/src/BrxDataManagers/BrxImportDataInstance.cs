@@ -136,16 +136,16 @@ namespace Jalranix.BrxDataManagers
                     if (loFamilyElementHandler != null && loElementHandler.ElementTypeSetDataHandler != null && context == WorkingElementDataContext.kImportData)
                     {
                       // If we didnt get the family types, try reload it and try to get the family types
-                      if ((loFamilyElementHandler as BrxFamily).DBFamily == null)
+                      if (loFamilyElementHandler.DBFamily == null)
                       {
                         bool lbFamilyLoaded = loFamilyElementHandler.isFamilyLoaded();
                         // If the family cannot be loaded, only the family-type step is skipped,
                         // because this continue moves to the next element handler.
-                        if (!lbFamilyLoaded || ((loFamilyElementHandler as BrxFamily).DBFamily == null))
+                        if (!lbFamilyLoaded || (loFamilyElementHandler.DBFamily == null))
                           continue;
                       }
 
-                      BrxParameterUtil.getParametersFromFamilyTypes((loFamilyElementHandler as BrxFamily).DBFamily, (loFamilyElementHandler as BrxFamily).FamilyId, loElementHandler.ElementTypeDataArray);
+                      BrxParameterUtil.getParametersFromFamilyTypes(loFamilyElementHandler.DBFamily, loFamilyElementHandler.FamilyId, loElementHandler.ElementTypeDataArray);
                       resultStatus = loImportData.validateData(WorkingElementDataContext.kImportData, loElementHandler.ElementTypeDataArray);
                     }
                   }
@@ -198,7 +198,7 @@ namespace Jalranix.BrxDataManagers
             BrxElementHandlerData loElementHandler = loElementHandlerManager.ElementHandlerArray.getAt(liElementHandlerIndex) as BrxElementHandlerData;
             if (loElementHandler != null && loElementHandler.ElementTypeSetDataHandler != null)
             {
-              BrxIElementHandler loIElementHandler = loElementHandler.ElementTypeSetDataHandler as BrxIElementHandler;
+              BrxIElementHandler loIElementHandler = loElementHandler.ElementTypeSetDataHandler;
 
               if (loIElementHandler != null && loIElementHandler.GetType() == typeof(BrxFamily))
               {

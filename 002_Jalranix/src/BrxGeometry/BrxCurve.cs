@@ -153,7 +153,7 @@ namespace Jalranix.BrxGeometry
     public void Dispose()
     {
       Dispose(true);
-      GC.SuppressFinalize((object)this);
+      GC.SuppressFinalize(this);
     }
 
   }

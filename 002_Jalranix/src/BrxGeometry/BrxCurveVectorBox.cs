@@ -56,7 +56,7 @@ namespace Jalranix.BrxGeometry
 				}
 				this.mVector = null;
 			}
-			rpValue = (object)this.mCurveArrArray;
+			rpValue = this.mCurveArrArray;
 			BrxUtil.clearObject(ref rpValue);
 			this.mFaceGeometry.deleteAll();
 			object value = this.mCurveArray;
@@ -73,13 +73,13 @@ namespace Jalranix.BrxGeometry
 			this.mVector = box.mVector;
 			this.mbCollectGeometry = box.mbCollectGeometry;
 			object value;
-			value = (object)this.mCurveArrArray;
+			value = this.mCurveArrArray;
 			BrxUtil.clearObject(ref value);
 			CurveArrArray curveArrArray = this.mCurveArrArray;
 			BrxUtil.copy(ref curveArrArray, box.mCurveArrArray);
 			this.mFaceGeometry.removeAll();
 			this.mCurveArray = null;
-			value = (object)this.mPoints;
+			value = this.mPoints;
 			BrxUtil.clearObject(ref value);
 		}
 
@@ -346,7 +346,7 @@ namespace Jalranix.BrxGeometry
                     if (line != null
                         && BrxGeometryUtils.isVectorsParallel(vector, line.Direction))
                     {
-						init((line as Autodesk.Revit.DB.Curve).GetEndPoint(0), elementInstance.HandOrientation, vector);
+						init(line.GetEndPoint(0), elementInstance.HandOrientation, vector);
                     }
                     else
                     {

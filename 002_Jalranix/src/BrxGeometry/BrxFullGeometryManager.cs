@@ -38,7 +38,7 @@ namespace Jalranix.BrxGeometry
             mGeometryCache.Clear();
             mUpdatedLevels.Clear();
             mStairCache.Clear();
-            ((BrxArray)mRoomElementsProfilesMap).deleteAll();
+            mRoomElementsProfilesMap.deleteAll();
         }
 
         public void done()

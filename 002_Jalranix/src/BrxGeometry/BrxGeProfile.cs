@@ -81,7 +81,7 @@ namespace Jalranix.BrxGeometry
 
         public UV pointInsideProfile()
         {
-            return pointInsideProfile((UV)null);
+            return pointInsideProfile(null);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -114,7 +114,7 @@ namespace Jalranix.BrxGeometry
             int i = 0;
             foreach (Curve curve in curves)
             {
-                ring.addSegmentAt(-2, curve, (elementIds != null && i < elementIds.Count) ? (object)elementIds[i] : null);
+                ring.addSegmentAt(-2, curve, (elementIds != null && i < elementIds.Count) ? elementIds[i] : null);
                 i++;
             }
             ring.closeRing();
@@ -144,7 +144,7 @@ namespace Jalranix.BrxGeometry
                 return ResultStatus.kInvalidInput;
             for (int i = 0; i < curves.Count; i++)
             {
-                ResultStatus rs = addSegmentAt(-2, curves[i], (elementIds != null && i < elementIds.Count) ? (object)elementIds[i] : null);
+                ResultStatus rs = addSegmentAt(-2, curves[i], (elementIds != null && i < elementIds.Count) ? elementIds[i] : null);
                 if (rs != ResultStatus.kOk)
                     return rs;
             }

@@ -88,7 +88,7 @@ public partial class BrxGeRing : IDisposable
 
     public static BrxGeRing createFromCurves(CurveArray curves)
     {
-        return createFromCurves(curves, (BrxIntArray)null);
+        return createFromCurves(curves, null);
     }
 
     public static BrxGeRing createFromSortedSegmentCurves(IList<XYZ> curves)
@@ -228,7 +228,7 @@ public partial class BrxGeRing : IDisposable
 
     public unsafe void* Segments
     {
-        get => (void*)this.mSegments;
+        get => this.mSegments;
         set => this.mSegments = (contour2d*)value;
     }
 

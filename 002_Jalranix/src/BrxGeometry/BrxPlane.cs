@@ -169,7 +169,7 @@ namespace Jalranix.BrxGeometry
     public void Dispose()
     {
       Dispose(true);
-      GC.SuppressFinalize((object)this);
+      GC.SuppressFinalize(this);
     }
   }
 }

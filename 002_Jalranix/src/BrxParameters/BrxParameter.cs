@@ -155,7 +155,7 @@ namespace Jalranix.BrxParameters
                         {
                             // Only the integer value of the id is kept, so two ids compare by that
                             // number.
-                            mnValue = (int)elementId.IntegerValue;
+                            mnValue = elementId.IntegerValue;
                         }
                     }
                 }

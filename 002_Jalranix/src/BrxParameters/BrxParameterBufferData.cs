@@ -197,7 +197,7 @@ namespace Jalranix.BrxParameters
                 {
                     if (newValue is BrxIData brxIData)
                     {
-                        value.add((IComparable)brxIData);
+                        value.add(brxIData);
                     }
                 }
             }

@@ -228,7 +228,7 @@ namespace Jalranix.BrxParameters
                     case Culture.kGerman:
                         {
                             // An ill-formed Guid string throws a FormatException here.
-                            guid = new System.Guid ((String)strArray[1]);
+                            guid = new System.Guid (strArray[1]);
                             pDefShared[culture] = guid;
                         }
                         break;

@@ -14,7 +14,7 @@ namespace Jalranix.BrxUi
 	{
 		public void toString(BrxEnums.ResultStatus status, Object minVal, Object maxVal, BrxEnums.ValidationRangeType rangeType)
 		{
-			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager((BrxEnums.Modules)BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// These defaults remain for any status not handled by the switch, including kSuccess.
 			this.msTitle = resMgr.getString("TaskDialog_Error_Title");
@@ -106,7 +106,7 @@ namespace Jalranix.BrxUi
 		protected string getStringForRange(Object minVal, Object maxVal, BrxEnums.ValidationRangeType rangeType)
 		{
 			string sTemp;
-			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager((BrxEnums.Modules)BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 			if (BrxEnums.ValidationRangeType.kLeftClosedRightClosed == rangeType)
 			{
 				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
@@ -134,7 +134,7 @@ namespace Jalranix.BrxUi
 		protected string getStringFromUnitType(BrxEnums.Units type)
 		{
 			string strUnit;
-			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager((BrxEnums.Modules)BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// Any unit other than length, area or volume yields an empty string.
 			strUnit = "";

@@ -224,7 +224,7 @@ namespace Jalranix.BrxUi
                 int iIntVal = (int)value;
 
                 // An int is widened to double, so 5 is formatted the same as 5.0.
-                dDoubleVal = (double)iIntVal;
+                dDoubleVal = iIntVal;
             }
 
             BrxUtilDb.unitConverter.toString(format, dDoubleVal, ref result);

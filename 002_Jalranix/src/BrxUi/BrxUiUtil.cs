@@ -567,12 +567,12 @@ namespace Jalranix.BrxUi
 			System.Drawing.Point topLeft = e.RowBounds.Location;
 			
 			System.Drawing.Rectangle rowBounds = e.RowBounds;
-			float rowHeight = (float)rowBounds.Height;
+			float rowHeight = rowBounds.Height;
 			// Half the spare height above the text centres the number vertically in the row.
 			double verticalOffset = (rowHeight - stringSize.Height) * 0.5;
 			
 			// The text starts 15 pixels in from the row's left edge.
-			e.Graphics.DrawString(stringBuilder.ToString(), gridCtrl.Font, System.Drawing.SystemBrushes.ControlText, topLeft.X + 15, (float)((float)topLeft.Y + verticalOffset));
+			e.Graphics.DrawString(stringBuilder.ToString(), gridCtrl.Font, System.Drawing.SystemBrushes.ControlText, topLeft.X + 15, (float)(topLeft.Y + verticalOffset));
 		}
 
 		public static string ToEnglishName(string str)
@@ -719,7 +719,7 @@ namespace Jalranix.BrxUi
 				c = str[0];
 			}
 
-			int nIndex = (int)c;
+			int nIndex = c;
 			// Only codes 0 to 127 have a name; any other character is returned quoted with no
 			// name.
 			if (nIndex < names.Length)

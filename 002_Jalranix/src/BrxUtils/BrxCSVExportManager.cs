@@ -100,7 +100,7 @@ namespace Jalranix.BrxUtils
             // an empty string throws on indexing.
             intCol = col[0] - 'A';
 
-            return insertStr(row, (int)intCol, s);
+            return insertStr(row, intCol, s);
         }
 
         public ResultStatus insertStr(int row, int col, string s)
@@ -195,7 +195,7 @@ namespace Jalranix.BrxUtils
             // Column letter maps as in insertStr: "B" gives 1.
             int iCol = col[0] - 'A';
 
-            return removeColumn((int)iCol);
+            return removeColumn(iCol);
         }
 
         public ResultStatus removeColumn(int col)

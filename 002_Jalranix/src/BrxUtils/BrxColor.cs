@@ -49,7 +49,7 @@ namespace Jalranix.BrxUtils
     public void Dispose()
     {
       Dispose(true);
-      GC.SuppressFinalize((object)this);
+      GC.SuppressFinalize(this);
     }    
   }
 }

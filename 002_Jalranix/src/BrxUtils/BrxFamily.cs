@@ -329,7 +329,7 @@ namespace Jalranix.BrxUtils
             if (BrxData.BrxElementId.getElement(current) is FamilySymbol elem)
             {
               // Ids that no longer resolve to a FamilySymbol are skipped without error.
-              this.mTypes.Append((Autodesk.Revit.DB.Element) elem);
+              this.mTypes.Append(elem);
             }
           }
         }
@@ -379,7 +379,7 @@ namespace Jalranix.BrxUtils
         while (enumerator.MoveNext())
         {
           pObj = (Autodesk.Revit.DB.Element) enumerator.Current;
-          if ((Autodesk.Revit.DB.Element) pObj != null)
+          if (pObj != null)
           {
             // Stale entries, such as types deleted from the project, are skipped rather than
             // returned.
@@ -514,7 +514,7 @@ namespace Jalranix.BrxUtils
     {
       get
       {
-        return this.mTypes.Size == 0 ? (AnnotationSymbolType) null : this.mTypes[0] as AnnotationSymbolType;
+        return this.mTypes.Size == 0 ? null : this.mTypes[0] as AnnotationSymbolType;
       }
     }
 
@@ -538,7 +538,7 @@ namespace Jalranix.BrxUtils
     {
       get
       {
-        return this.mTypes.Size == 0 ? (RoomTagType) null : this.mTypes[0] as RoomTagType;
+        return this.mTypes.Size == 0 ? null : this.mTypes[0] as RoomTagType;
       }
     }
 
@@ -605,7 +605,7 @@ namespace Jalranix.BrxUtils
           while (enumerator.MoveNext())
           {
             ElementId current = enumerator.Current;
-            if (current == (ElementId) null)
+            if (current == null)
               continue;
             if (BrxData.BrxElementId.getElement(current) is RoomTagType element)
             {
@@ -615,7 +615,7 @@ namespace Jalranix.BrxUtils
               // Room tag types are matched by their family name parameter against the name with
               // its extension stripped.
               if (sName == elemType.AsString())
-                this.mTypes.Append((Autodesk.Revit.DB.Element) element);
+                this.mTypes.Append(element);
             }
           }
         }

@@ -87,10 +87,10 @@ namespace Jalranix.BrxUtils
                     {
                         BrxPoint pnt = new BrxPoint(c.GetEndPoint(end));
                         int index = 0;
-                        if (!((BrxArray)curveMap).find(pnt, ref index))
+                        if (!curveMap.find(pnt, ref index))
                         {
                             curveMap.add(pnt, new BrxArray());
-                            ((BrxArray)curveMap).find(pnt, ref index);
+                            curveMap.find(pnt, ref index);
                         }
                         BrxArray list = curveMap.Values[index] as BrxArray;
                         int pos = 0;
@@ -99,9 +99,9 @@ namespace Jalranix.BrxUtils
                 }
             }
             curves.Clear();
-            while (((BrxArray)curveMap).size() > 0)
+            while (curveMap.size() > 0)
             {
-                BrxPoint start = ((BrxArray)curveMap).getAt(0) as BrxPoint;
+                BrxPoint start = curveMap.getAt(0) as BrxPoint;
                 CurveArray loop = new CurveArray();
                 if (getLoop(start, curveMap, loop, bConsiderBridges) != ResultStatus.kOk)
                     curveMap.removeAt(0);
@@ -350,7 +350,7 @@ namespace Jalranix.BrxUtils
 						continue;
 					}
 					Line line = Line.CreateBound(ptCurr, ptNext);
-					if (line == (GeometryObject)null)
+					if (line == null)
 					{
 						continue;
 					}
@@ -377,7 +377,7 @@ namespace Jalranix.BrxUtils
 					{
 						var line = Line.CreateBound(endv, start);
 						rc = ResultStatus.kOk;
-						if (line != (GeometryObject)null)
+						if (line != null)
 						{
 							curves.Append(line);
 						}
@@ -389,7 +389,7 @@ namespace Jalranix.BrxUtils
 			{
 				foreach (Curve c in opn.BoundaryCurves)
 				{
-					if (c == (GeometryObject)null)
+					if (c == null)
 					{
 						continue;
 					}

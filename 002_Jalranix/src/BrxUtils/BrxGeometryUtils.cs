@@ -2080,7 +2080,7 @@ namespace Jalranix.BrxUtils
             // The info value 1 marks the point as visited. The recursion only follows points whose
             // info is still 0.
             point.setInfo(1);
-            if (!((BrxArray)curveMap).find(point, ref index))
+            if (!curveMap.find(point, ref index))
                 return ResultStatus.kNotFound;
             BrxArray brxArray = curveMap.Values[index] as BrxArray;
             if (brxArray == null)
@@ -2104,14 +2104,14 @@ namespace Jalranix.BrxUtils
                 }
                 using (BrxPoint otherEndPoint = new BrxPoint(brxCurve.getOtherEndPoint(point.Point)))
                 {
-                    BrxPoint mappedPoint = ((BrxArray)curveMap).get(otherEndPoint) as BrxPoint;
+                    BrxPoint mappedPoint = curveMap.get(otherEndPoint) as BrxPoint;
                     if (mappedPoint != null && mappedPoint.getInfo() == 0)
                         getLoop(mappedPoint, curveMap, ca, bConsiderBridges);
                 }
             }
             // The point is looked up again before removal, because the recursion has removed other
             // entries and shifted its index.
-            if (!((BrxArray)curveMap).find(point, ref index))
+            if (!curveMap.find(point, ref index))
                 return ResultStatus.kNotFound;
             curveMap.removeAt(index);
             return ResultStatus.kOk;
@@ -2119,7 +2119,7 @@ namespace Jalranix.BrxUtils
 
         public static ResultStatus getCurveLoops(CurveArrArray curves, [MarshalAs(UnmanagedType.U1)] bool bConsiderBridges)
         {
-            return getCurveLoops(curves, bConsiderBridges, false, (BrxArray)null);
+            return getCurveLoops(curves, bConsiderBridges, false, null);
         }
 
         public static ResultStatus orderCurves(CurveArray curveArray)
@@ -3168,7 +3168,7 @@ namespace Jalranix.BrxUtils
                         transformCurves(caToProject, transform);
                     if (caToProject.Size > 0 && caToProject[0] != null
                         && caToProject[0].Size > 0 && caToProject[0][0] != null)
-                        getCurveLoops(caToProject, true, false, (BrxArray)null);
+                        getCurveLoops(caToProject, true, false, null);
                     cutOverlapingSegmentsFromCurves(caToProject);
                     newProfile = Jalranix.BrxGeometry.BrxGeProfile.createFromCurves(caToProject);
                     profile = newProfile;
@@ -3197,7 +3197,7 @@ namespace Jalranix.BrxUtils
                     if (transform != null)
                         transformCurves(caToProject, transform);
                     if (caToProject.Size > 0 && caToProject[0] != null && caToProject[0].Size > 0 && caToProject[0][0] != null)
-                        getCurveLoops(caToProject, true, false, (BrxArray)null);
+                        getCurveLoops(caToProject, true, false, null);
                     cutOverlapingSegmentsFromCurves(caToProject);
                     // The profile is built from the original curveArray, not from the transformed
                     // and cleaned caToProject.

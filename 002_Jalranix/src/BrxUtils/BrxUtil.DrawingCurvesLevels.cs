@@ -77,7 +77,7 @@ namespace Jalranix.BrxUtils
 
 				foreach (Face f1 in solid.Faces)
 				{
-					f = (Face)f1;
+					f = f1;
 
 					if (f == null)
 						continue;
@@ -128,7 +128,7 @@ namespace Jalranix.BrxUtils
 
 			foreach (Curve c in curves)
 			{
-				curve = (Curve)c;
+				curve = c;
 
 				try
 				{
@@ -211,7 +211,7 @@ namespace Jalranix.BrxUtils
 
 			foreach (CurveArray c in curves)
 			{
-				CurveArray curveArray = (CurveArray)c;
+				CurveArray curveArray = c;
 
 				if (curveArray == null)
 					continue;

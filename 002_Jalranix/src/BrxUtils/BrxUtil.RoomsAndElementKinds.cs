@@ -109,7 +109,7 @@ namespace Jalranix.BrxUtils
                                 outstr += extElId.IntegerValue;
                                 // For an id value, the referenced element's name is appended when
                                 // it can be resolved.
-                                Autodesk.Revit.DB.Element elemExt = (Autodesk.Revit.DB.Element)BrxElementId.getElement(extElId);
+                                Autodesk.Revit.DB.Element elemExt = BrxElementId.getElement(extElId);
                                 if (elemExt != null)
                                 {
                                     outstr += " | " + elemExt.Name;

@@ -543,7 +543,7 @@ namespace Jalranix.BrxUtils
 			{
 				return BrxEnums.ResultStatus.kInvalidInput;
 			}
-			((List<int>)intArray).Clear();
+			intArray.Clear();
 			// Both spaces and commas separate values, and the empty pieces from repeated
 			// separators are skipped. A non-numeric piece makes int.Parse throw.
 			foreach (string s in str.Split(new char[]
@@ -555,7 +555,7 @@ namespace Jalranix.BrxUtils
 				if (s.Length != 0)
 				{
 					int value = int.Parse(s);
-					((List<int>)intArray).Add(value);
+					intArray.Add(value);
 				}
 			}
 			return BrxEnums.ResultStatus.kOk;
@@ -568,7 +568,7 @@ namespace Jalranix.BrxUtils
 			}
 			str = string.Empty;
 			int i = 0;
-			int count = ((List<int>)intArray).Count;
+			int count = intArray.Count;
 			if (i < count)
 			{
 				do

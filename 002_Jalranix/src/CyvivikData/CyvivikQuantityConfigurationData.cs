@@ -117,7 +117,7 @@ namespace Jalranix.CyvivikData
                                 // Each key pairs the definition's data index with the field, so
                                 // the rebuilt list follows the order the scratch array keeps for
                                 // these keys.
-                                BrxIntIntId key = new BrxIntIntId((int)fieldDefinition.DataIndex, (int)field);
+                                BrxIntIntId key = new BrxIntIntId(fieldDefinition.DataIndex, (int)field);
 
                                 if (null != key)
                                 {
@@ -136,7 +136,7 @@ namespace Jalranix.CyvivikData
 
                             if (null != key)
                             {
-                                fieldArray.Add((int)key.Id2);
+                                fieldArray.Add(key.Id2);
                             }
                         }
                     }

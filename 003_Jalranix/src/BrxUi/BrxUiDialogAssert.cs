@@ -241,9 +241,9 @@ namespace Jalranix.BrxUi
 			// 
 			// mTextBox
 			// 
-			this.mTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-            | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+			this.mTextBox.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+            | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
 			this.mTextBox.BackColor = System.Drawing.SystemColors.Window;
 			this.mTextBox.Location = new System.Drawing.Point(13, 12);
 			this.mTextBox.Multiline = true;

@@ -463,10 +463,10 @@ namespace Jalranix.BrxUtils
                     myData = mKeys[i] as BrxIMembers;
                     if (null != myData)
                     {
-                        paraValue = myData.getMemberString((int)context);
+                        paraValue = myData.getMemberString(context);
                         if (null != paraValue)
                         {
-                            result = (ResultStatus)BrxUtilDb.getMaxIndex(paraValue, matchStr, ref maxIndex);
+                            result = BrxUtilDb.getMaxIndex(paraValue, matchStr, ref maxIndex);
                         }
                     }
                     i++;
@@ -478,7 +478,7 @@ namespace Jalranix.BrxUtils
             {
                 // Copying from itself does nothing. Key objects are shared with rhs, not cloned,
                 // and mId is copied too.
-                if (null != rhs && (object)this != (object)rhs)
+                if (null != rhs && this != rhs)
                 {
                     mbIsSorted = rhs.mbIsSorted;
                     mbKeyIsDouble = rhs.mbKeyIsDouble;
@@ -607,7 +607,7 @@ namespace Jalranix.BrxUtils
             ///</summary>
             public void op_Assign(BrxArray arr)
             {
-                if ((null == arr) || ((object)this == (object)arr))
+                if ((null == arr) || (this == arr))
                     return;
                 int i;
                 int rhsNumKeys = arr.size();

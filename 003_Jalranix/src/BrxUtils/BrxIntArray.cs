@@ -201,12 +201,12 @@ public class BrxInt64DoubleId : BrxIData
     public Int64 Id1 // long
     {
         get { return miId1; }
-        set { miId1 = (Int64)value; }
+        set { miId1 = value; }
     }
     public double Id2
     {
         get { return mdId2; }
-        set { mdId2 = (double)value; }
+        set { mdId2 = value; }
     }
 }
 

@@ -52,7 +52,7 @@ namespace Jalranix.BrxUtils
         {
             get
             {
-                return (int)mnId1;
+                return mnId1;
             }
             set
             {
@@ -63,7 +63,7 @@ namespace Jalranix.BrxUtils
         {
             get
             {
-                return (int)mnId2;
+                return mnId2;
             }
             set
             {

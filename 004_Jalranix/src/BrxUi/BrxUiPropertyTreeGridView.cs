@@ -573,7 +573,7 @@ namespace Jalranix.BrxUi
                 var itrTreeRow = Rows[i].Tag as BrxTreeGridNode;
                 if ((itrTreeRow != null) && (itrTreeRow.isExpanded() == false))
                 {
-                    CollapseNode(itrTreeRow as BrxTreeGridNode, itrTreeRow.Nodes.size());
+                    CollapseNode(itrTreeRow, itrTreeRow.Nodes.size());
                 }
             }
 
@@ -1170,7 +1170,7 @@ namespace Jalranix.BrxUi
 
                     // The text is centered vertically and drawn 15 pixels in; e.g. a 22-pixel row
                     // with 14-pixel text starts 4 pixels down.
-                    var yTextLoc = (float)locDisplay.Y + (float)((rowHeight - textSize.Height) * 0.5);
+                    var yTextLoc = locDisplay.Y + (float)((rowHeight - textSize.Height) * 0.5);
                     var xTextLoc = locText.X + (float)15.0;
                     
                     e.Graphics.DrawString(s_DISPLAY, Font,

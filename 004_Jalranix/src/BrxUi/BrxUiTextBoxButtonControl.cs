@@ -213,8 +213,8 @@ namespace Jalranix.BrxUi
             // 
             // mTextBox
             // 
-            this.mTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.mTextBox.Anchor = (System.Windows.Forms.AnchorStyles.Left
+            | System.Windows.Forms.AnchorStyles.Right);
             this.mTextBox.Location = new System.Drawing.Point(0, 0);
             this.mTextBox.Name = "mTextBox";
             this.mTextBox.Size = new System.Drawing.Size(46, 20);

@@ -142,9 +142,9 @@ namespace Jalranix.BrxUi
 									// Children inherit force-show if this node matched itself or
 									// was already forced by an ancestor.
 									if (bContains || bForceShow)
-										bForceShowFromRoot = (byte) 1 ;
+										bForceShowFromRoot = 1;
 									else
-										bForceShowFromRoot = (byte) 0 ;
+										bForceShowFromRoot = 0;
 									_addVirtualNodesToTree (nFilterNodeType, sFilterText, filterLevel - 1, bForceShowFromRoot == 1, virtualNode.Nodes, node) ;
 								}
 

@@ -139,7 +139,7 @@ namespace Jalranix.BrxData.BrxProperties
 
       t = base.add(key);
 
-      if ((int)t != 0)
+      if (t != 0)
       {
         return t;
       }

@@ -167,7 +167,7 @@ namespace Jalranix.BrxData.BrxProperties
                 BrxPropertyDataInfo.DataId = iComparable;
                 BrxPropertyDataInfo.TreeLevel = treeLevel;
                 BrxPropertyDataInfo.Data = data;
-                ResultStatus = this.mDataInfoArray.@add((System.IComparable)BrxPropertyDataInfo);
+                ResultStatus = this.mDataInfoArray.@add(BrxPropertyDataInfo);
             }
             else 
             {
@@ -396,7 +396,7 @@ namespace Jalranix.BrxData.BrxProperties
                         }
 
                         BrxIDataProperties.getDataFromDialog(context);
-                        ResultStatus = dataArray.@add((System.IComparable)BrxIDataProperties);
+                        ResultStatus = dataArray.@add(BrxIDataProperties);
                     }
                 }
 
@@ -503,7 +503,7 @@ namespace Jalranix.BrxData.BrxProperties
 
                 properties.Name = name;
                 properties.Index = index;
-                this.@add((System.IComparable)properties);
+                this.@add(properties);
 
                 properties.Collapsed = isCollapsed;
             }

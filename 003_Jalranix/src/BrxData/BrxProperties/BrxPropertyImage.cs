@@ -37,7 +37,7 @@ namespace Jalranix.BrxData.BrxProperties
         return rs;
       }
       object newData = null;
-      mParent.Parent.DataPropertyEditor.onPropertyEvent(mControl, (BrxPropertyBase)this,
+      mParent.Parent.DataPropertyEditor.onPropertyEvent(mControl, this,
                PropertyEvent.kPropertyModified, ref newData);
       return ResultStatus.kOk;
     }

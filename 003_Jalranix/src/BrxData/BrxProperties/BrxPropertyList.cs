@@ -49,7 +49,7 @@ namespace Jalranix.BrxData.BrxProperties
       bool bModified = valueEntry[Jalranix.BrxEnums.PropertyStatus.kModified];
 
       // Check if the value is legal.
-      ResultStatus status = mValidationArray.validate(( object )value, null, context, ref entryInfo );
+      ResultStatus status = mValidationArray.validate(value, null, context, ref entryInfo );
       // When the value is rejected, the control goes back to showing the current value before the
       // failure status is returned.
       if ( status != ResultStatus.kOk )

@@ -578,7 +578,7 @@ namespace Jalranix.BrxData
 					Line tagRotAxis = Line.CreateBound(finalPos,
 						finalPos + XYZ.BasisZ);
 					ElementTransformUtils.RotateElement(
-						BrxContext.currentContext().document() as Document,
+						BrxContext.currentContext().document(),
 						fi.Id,
 						tagRotAxis,
 						BrxBbiQuantityIdData.angleBetweenProjectNorthAndTrueNorth);

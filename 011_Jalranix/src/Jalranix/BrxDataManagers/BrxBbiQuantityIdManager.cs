@@ -281,10 +281,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         {
             return result;
         }
-        int count = ((BrxArray)mIdsCache).size();
+        int count = mIdsCache.size();
         for (int index = 0; index < count; index++)
         {
-            BrxBbiQuantityIdData data = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData data = mIdsCache.getAt(index) as BrxBbiQuantityIdData;
             if (data == null || data.State == BrxIdTagState.kDelete || !owningElement.Id.Equals(data.OwningElementId.ElementId))
             {
                 continue;
@@ -323,10 +323,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         BrxBuildingBookOptionsData options = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
         BrxVisibilityIds ids = new BrxVisibilityIds();
-        int count = ((BrxArray)mIdsCache).size();
+        int count = mIdsCache.size();
         for (int index = 0; index < count; index++)
         {
-            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData quantityIdData = mIdsCache.getAt(index) as BrxBbiQuantityIdData;
             Element owner = quantityIdData?.OwningElement;
             if (owner == null)
             {
@@ -605,7 +605,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         {
             return checkIdsCache();
         }
-        BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).get(id) as BrxBbiQuantityIdData;
+        BrxBbiQuantityIdData quantityIdData = mIdsCache.get(id) as BrxBbiQuantityIdData;
         if (quantityIdData == null)
         {
             return ResultStatus.kNotFound;
@@ -621,7 +621,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         {
             return checkIdsCache();
         }
-        BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).get(id) as BrxBbiQuantityIdData;
+        BrxBbiQuantityIdData quantityIdData = mIdsCache.get(id) as BrxBbiQuantityIdData;
         if (quantityIdData == null)
         {
             return ResultStatus.kNotFound;
@@ -636,7 +636,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         {
             return checkIdsCache();
         }
-        qidData = ((BrxArray)mIdsCache).get(id) as BrxBbiQuantityIdData;
+        qidData = mIdsCache.get(id) as BrxBbiQuantityIdData;
         ResultStatus result;
         if (qidData != null)
         {
@@ -683,7 +683,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         int stepCount = 0;
         int processedCount = 0;
         checkIdsCache();
-        int count = ((BrxArray)mIdsCache).size();
+        int count = mIdsCache.size();
         // The map is emptied before the loop, so it holds only what this pass's flushData calls
         // put into it.
         mQIDTypeToQIDArrayMap.clear();
@@ -705,7 +705,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 stepCount = 0;
             }
             mAlgorithm?.makeStep2();
-            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData quantityIdData = mIdsCache.getAt(index) as BrxBbiQuantityIdData;
             if (quantityIdData == null)
             {
                 continue;
@@ -746,7 +746,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 {
                     mIdsCache.remove(quantityIdData);
                     index--;
-                    count = ((BrxArray)mIdsCache).size();
+                    count = mIdsCache.size();
                 }
             }
             else
@@ -786,10 +786,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
 
     public ResultStatus deleteMaterialTags()
     {
-        int count = ((BrxArray)mIdsCache).size();
+        int count = mIdsCache.size();
         for (int index = 0; index < count; index++)
         {
-            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData quantityIdData = mIdsCache.getAt(index) as BrxBbiQuantityIdData;
             if (quantityIdData != null)
             {
                 quantityIdData.deleteMaterialTags();
@@ -810,7 +810,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         foreach (int qidNumber in qidNumbers)
         {
-            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).get(qidNumber) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData quantityIdData = mIdsCache.get(qidNumber) as BrxBbiQuantityIdData;
             if (quantityIdData != null)
             {
                 quantityIdData.State = tagState;
@@ -1065,7 +1065,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxParameterDefinitionShared definition = ((BrxParameterDefinitionArray)group).get_ItemById(Parameters.kBbiScheduleQuantityID) as BrxParameterDefinitionShared;
+            BrxParameterDefinitionShared definition = group.get_ItemById(Parameters.kBbiScheduleQuantityID) as BrxParameterDefinitionShared;
             parameterDefinitionShared = definition;
             if (definition == null)
             {
@@ -1104,10 +1104,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         using (ElementArray elemArray = new ElementArray())
         {
             checkIdsCache();
-            int count = ((BrxArray)mIdsCache).size();
+            int count = mIdsCache.size();
             for (int index = 0; index < count; index++)
             {
-                BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+                BrxBbiQuantityIdData quantityIdData = mIdsCache.getAt(index) as BrxBbiQuantityIdData;
                 if (quantityIdData != null && quantityIdData.State == BrxIdTagState.kDelete)
                 {
                     deleteQidElements(quantityIdData, true);
@@ -1148,10 +1148,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     public ResultStatus undoDeleteQids()
     {
         checkIdsCache();
-        int count = ((BrxArray)mIdsCache).size();
+        int count = mIdsCache.size();
         for (int index = 0; index < count; index++)
         {
-            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData quantityIdData = mIdsCache.getAt(index) as BrxBbiQuantityIdData;
             if (quantityIdData != null && quantityIdData.State == BrxIdTagState.kDelete)
             {
                 quantityIdData.State = BrxIdTagState.kOld;
@@ -1211,7 +1211,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                         // data read, and are then accepted.
                         if (result == ResultStatus.kNotFound)
                         {
-                            result = ((BrxParameterDefinition)definition).setParameter(familyInstance, quantityIdData.Id);
+                            result = definition.setParameter(familyInstance, quantityIdData.Id);
                         }
                         if (result != ResultStatus.kOk)
                         {
@@ -1243,10 +1243,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         checkIdsCache();
         int nextId = 1;
-        int count = ((BrxArray)mIdsCache).size();
+        int count = mIdsCache.size();
         while (nextId <= count)
         {
-            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(nextId - 1) as BrxBbiQuantityIdData;
+            BrxBbiQuantityIdData quantityIdData = mIdsCache.getAt(nextId - 1) as BrxBbiQuantityIdData;
             if (quantityIdData != null && quantityIdData.Id != nextId)
             {
                 break;
