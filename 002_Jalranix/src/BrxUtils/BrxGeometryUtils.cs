@@ -1539,7 +1539,7 @@ namespace Jalranix.BrxUtils
                 if (face1 == null)
                     continue;
                 PlanarFace faceAsPlanar = face1 as PlanarFace;
-                BrxPlane brxPlane1 = faceAsPlanar != null ? new BrxPlane(faceAsPlanar.FaceNormal, faceAsPlanar.Origin) : null;
+                BrxPlane facePlane = faceAsPlanar != null ? new BrxPlane(faceAsPlanar.FaceNormal, faceAsPlanar.Origin) : null;
                 foreach (Face otherFace in faces2)
                 {
                     if (otherFace == null)
@@ -1547,8 +1547,8 @@ namespace Jalranix.BrxUtils
                     if (face1.GetType() != otherFace.GetType())
                         continue;
                     PlanarFace otherFaceAsPlanar = otherFace as PlanarFace;
-                    BrxPlane brxPlane2 = otherFaceAsPlanar != null ? new BrxPlane(otherFaceAsPlanar.FaceNormal, otherFaceAsPlanar.Origin) : null;
-                    if (faceAsPlanar != null && otherFaceAsPlanar != null && !brxPlane1.IsEqualTo(brxPlane2))
+                    BrxPlane otherFacePlane = otherFaceAsPlanar != null ? new BrxPlane(otherFaceAsPlanar.FaceNormal, otherFaceAsPlanar.Origin) : null;
+                    if (faceAsPlanar != null && otherFaceAsPlanar != null && !facePlane.IsEqualTo(otherFacePlane))
                         continue;
                     bool isOnOtherFace = true;
                     EdgeArrayArray edgeLoops1 = face1.EdgeLoops;

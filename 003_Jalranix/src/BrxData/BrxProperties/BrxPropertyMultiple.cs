@@ -215,9 +215,9 @@ namespace Jalranix.BrxData.BrxProperties
 				{
 					do
 					{
-						if (mProperties.getAt(i) is BrxPropertyBase brxPropertyBase2)
+						if (mProperties.getAt(i) is BrxPropertyBase child)
 						{
-							brxPropertyBase2.GridPropertyColumn = this;
+							child.GridPropertyColumn = this;
 						}
 						i++;
 					}
