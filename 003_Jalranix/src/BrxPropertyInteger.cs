@@ -334,23 +334,23 @@ namespace Jalranix
                 /// </summary>
                 public override int compareValues(object data1, object data2, BrxPropertiesContext context)
                 {
-                    ResultStatus resultStatus = ResultStatus.kOk;
-                    ResultStatus resultStatus2 = ResultStatus.kOk;
-                    ResultStatus resultStatus3 = ResultStatus.kOk;
-                    ResultStatus resultStatus4 = ResultStatus.kOk;
+                    ResultStatus firstStatus = ResultStatus.kOk;
+                    ResultStatus secondStatus = ResultStatus.kOk;
+                    ResultStatus firstValidation = ResultStatus.kOk;
+                    ResultStatus secondValidation = ResultStatus.kOk;
                     int valueCompare = 0;
                     int valueToCompare = 0;
 
-                    object valueForOk = null;
-                    object valueForOk2 = null;
+                    object firstConverted = null;
+                    object secondConverted = null;
                     BrxPropertyValue value = Value;
-                    // While no initial value is set, two strings are compared as text without
-                    // integer conversion, so unparsable placeholder text still sorts.
+                    // While no initial value is set, two strings are compared as firstText without
+                    // integer conversion, so unparsable placeholder firstText still sorts.
                     if (value != null && data1 != null && data2 != null && value[PropertyStatus.kInitialValueNotSet] && data1.GetType() == typeof(string) && data2.GetType() == typeof(string))
                     {
-                        string text = data1 as string;
-                        string text2 = data2 as string;
-                        CompareStatus compareStatus = BrxUtilDb.compare(text, text2);
+                        string firstText = data1 as string;
+                        string secondText = data2 as string;
+                        CompareStatus compareStatus = BrxUtilDb.compare(firstText, secondText);
                         GC.KeepAlive(this);
                         return (int)compareStatus;
                     }
@@ -363,26 +363,26 @@ namespace Jalranix
 
                     if (data1 == null)
                     {
-                        resultStatus = ResultStatus.kNullReference;
+                        firstStatus = ResultStatus.kNullReference;
                     }
                     else
                     {
-                        valueForOk = null;
-                        resultStatus3 = validateAndConvert(data1, context, ref valueForOk);
-                        if (resultStatus3 != ResultStatus.kOk)
+                        firstConverted = null;
+                        firstValidation = validateAndConvert(data1, context, ref firstConverted);
+                        if (firstValidation != ResultStatus.kOk)
                         {
-                            resultStatus = resultStatus3;
+                            firstStatus = firstValidation;
                         }
                         else
                         {
-                            valueCompare = (int)valueForOk;
-                            resultStatus = ResultStatus.kOk;
+                            valueCompare = (int)firstConverted;
+                            firstStatus = ResultStatus.kOk;
                         }
                     }
 
                     mbShowErrors = mbShowErrorsForInit;
 
-                    if (resultStatus != ResultStatus.kOk)
+                    if (firstStatus != ResultStatus.kOk)
                     {
                         return -10;
                     }
@@ -391,33 +391,33 @@ namespace Jalranix
 
                     if (data2 == null)
                     {
-                        resultStatus2 = ResultStatus.kNullReference;
+                        secondStatus = ResultStatus.kNullReference;
                     }
                     else
                     {
-                        valueForOk2 = null;
-                        resultStatus4 = validateAndConvert(data2, context, ref valueForOk2);
-                        if (resultStatus4 != ResultStatus.kOk)
+                        secondConverted = null;
+                        secondValidation = validateAndConvert(data2, context, ref secondConverted);
+                        if (secondValidation != ResultStatus.kOk)
                         {
-                            resultStatus2 = resultStatus4;
+                            secondStatus = secondValidation;
                         }
                         else
                         {
-                            valueToCompare = (int)valueForOk2;
-                            resultStatus2 = ResultStatus.kOk;
+                            valueToCompare = (int)secondConverted;
+                            secondStatus = ResultStatus.kOk;
                         }
                     }
 
                     mbShowErrors = mbShowErrorsForInit;
 
-                    if (resultStatus2 != ResultStatus.kOk)
+                    if (secondStatus != ResultStatus.kOk)
                     {
                         return -10;
                     }
 
-                    CompareStatus compareStatus2 = BrxUtilDb.compare(valueCompare, valueToCompare);
+                    CompareStatus valueCompareStatus = BrxUtilDb.compare(valueCompare, valueToCompare);
                     GC.KeepAlive(this);
-                    return (int)compareStatus2;
+                    return (int)valueCompareStatus;
                 }
                 /// <summary>
                 /// value is written only on success; on failure the caller's variable keeps its old
