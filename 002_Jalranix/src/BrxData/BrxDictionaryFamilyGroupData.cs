@@ -405,8 +405,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            BrxArrayContext dictionaryItems = activeFamDict.getDictionaryItems();
-            return dictionaryItems;
+            return activeFamDict.getDictionaryItems();
         }
 
         /// <summary>

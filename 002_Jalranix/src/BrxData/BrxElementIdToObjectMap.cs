@@ -110,8 +110,7 @@ namespace Jalranix.BrxData
             objValue = pObject;
             // A null stored object, which setAt allows, is reported as eInvalidInput, but the key
             // is still returned.
-            var status = pObject != null ? Jalranix.BrxEnums.ResultStatus.kOk : Jalranix.BrxEnums.ResultStatus.kInvalidInput;
-            return status;
+            return pObject != null ? Jalranix.BrxEnums.ResultStatus.kOk : Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         }
         
     		///<summary>

@@ -97,8 +97,7 @@ namespace Jalranix.BrxData
                 // Objects of unrelated types always sort before this one.
                 return (-1);
             }
-            int nResult = mnId.CompareTo(data.mnId);
-            return nResult;
+            return mnId.CompareTo(data.mnId);
         }
 
         /// <summary>

@@ -1215,8 +1215,7 @@ namespace Jalranix.BrxDataManagers
 			// Rotates about the axis perpendicular to both Z and the plane normal, by the angle
 			// between them. This is the rotation that takes Z onto the normal.
 			Transform loc = Transform.CreateRotationAtPoint( XYZ.BasisZ.CrossProduct( plane.Normal ), angle, XYZ.Zero );
-			Curve tmpC = returnCurve.CreateTransformed( loc );
-			return tmpC;
+			return returnCurve.CreateTransformed( loc );
 		}
 	}
 }

@@ -150,8 +150,7 @@ namespace Jalranix.BrxUi
 		public virtual string getCommonString(string strName)
 		{
 			// empty string
-			string ret = "";
-			return ret;
+			return "";
 		}
 
 		protected virtual void Dispose(bool disposing)

@@ -223,8 +223,7 @@ namespace Jalranix.BrxUtils
                 return "";
             }
 
-            string str = LabelUtils.GetLabelFor(fo.UnitSymbol);
-            return str;
+            return LabelUtils.GetLabelFor(fo.UnitSymbol);
         }
 
         /// <summary>

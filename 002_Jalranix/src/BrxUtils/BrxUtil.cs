@@ -37,8 +37,7 @@ namespace Jalranix.BrxUtils
                     // Deleting the element inside a subtransaction that is rolled back on dispose
                     // reports every id the deletion would take with it (the element itself and its
                     // dependents) without changing the model.
-                    ICollection<ElementId> deletedIds = BrxContext.currentContext().document().Delete(inputElement.Id);
-                    return deletedIds;
+                    return BrxContext.currentContext().document().Delete(inputElement.Id);
                 }
                 catch (ApplicationException)
                 {

@@ -238,8 +238,7 @@ namespace Jalranix.BrxData
     {
       if ((mParent != null) && (mParent.mNodes != null) && (mParent.mNodes.size() > 0))
       {
-        bool bRet = (mParent.mNodes.getAt(0) == this);
-        return bRet;
+        return (mParent.mNodes.getAt(0) == this);
       }
       GC.KeepAlive(this);
       return true;

@@ -54,8 +54,7 @@ namespace Jalranix.BrxUi
         public override ResultStatus init(BrxArray data, BrxPropertiesContext context)
         {
             base.init(data, context);
-            var res = initTreeGrid();
-            return res;
+            return initTreeGrid();
         }
 
         public ResultStatus init(BrxDataGridViewState grdState)

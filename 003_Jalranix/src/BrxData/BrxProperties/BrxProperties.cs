@@ -1018,8 +1018,7 @@ namespace Jalranix.BrxData.BrxProperties
                 }
                 // The current row of the owning array-array selects the value. Every helper that
                 // walks all values moves that row and must move it back.
-                BrxPropertyValue currentValue = this.mValues.getAt(this.mParent.Parent.CurrentRow) as BrxPropertyValue;
-                return currentValue;
+                return this.mValues.getAt(this.mParent.Parent.CurrentRow) as BrxPropertyValue;
             }
         }
 
