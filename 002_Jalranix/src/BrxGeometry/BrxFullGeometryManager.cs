@@ -869,8 +869,8 @@ namespace Jalranix.BrxGeometry
 
             int j;
             int innerArrSize;
-            double val0;
-            double val1;
+            double startZ;
+            double endZ;
 
             foreach (CurveArrArray caa in curvesArr)
             {
@@ -886,20 +886,20 @@ namespace Jalranix.BrxGeometry
                             if (null == (object)tmpCurve)
                                 continue;
 
-                            val0 = tmpCurve.GetEndPoint(0).Z;
-                            val1 = tmpCurve.GetEndPoint(1).Z;
+                            startZ = tmpCurve.GetEndPoint(0).Z;
+                            endZ = tmpCurve.GetEndPoint(1).Z;
 
-                            if (val0 < minZ)
-                                minZ = val0;
+                            if (startZ < minZ)
+                                minZ = startZ;
 
-                            if (val0 > maxZ)
-                                maxZ = val0;
+                            if (startZ > maxZ)
+                                maxZ = startZ;
 
-                            if (val1 < minZ)
-                                minZ = val1;
+                            if (endZ < minZ)
+                                minZ = endZ;
 
-                            if (val1 > maxZ)
-                                maxZ = val1;
+                            if (endZ > maxZ)
+                                maxZ = endZ;
                         }
                     }
 

@@ -922,12 +922,12 @@ namespace Jalranix.BrxUi
                     {
                         {
                             // Pass the help page of the parent dialog.
-                            string s1 = null, s2 = null;
+                            string helpFileName = null, helpPage = null;
                             // The sub dialog uses the parent's help page.
-                            mDialog.getHelpPage(ref s1, ref s2);
+                            mDialog.getHelpPage(ref helpFileName, ref helpPage);
 
-                            dlgDupl.HelpFileName = s1;
-                            dlgDupl.HelpPage = s2;
+                            dlgDupl.HelpFileName = helpFileName;
+                            dlgDupl.HelpPage = helpPage;
                         }
 
                         if (dlgDupl.showDialog() != DialogResult.OK)
@@ -1007,11 +1007,11 @@ namespace Jalranix.BrxUi
                     {
                         {
                             // Pass the help page of the parent dialog.
-                            string s1 = null, s2 = null;
-                            mDialog.getHelpPage(ref s1, ref s2);
+                            string helpFileName = null, helpPage = null;
+                            mDialog.getHelpPage(ref helpFileName, ref helpPage);
 
-                            dlgRenm.HelpFileName = s1;
-                            dlgRenm.HelpPage = s2;
+                            dlgRenm.HelpFileName = helpFileName;
+                            dlgRenm.HelpPage = helpPage;
                         }
 
                         if (dlgRenm.showDialog() != DialogResult.OK)
