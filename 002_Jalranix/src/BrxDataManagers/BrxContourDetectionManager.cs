@@ -790,10 +790,10 @@ namespace Jalranix.BrxDataManagers
 				}
 
 				// The loop runs backwards so removal does not skip rings.
-				for( int i1 = tmpProfile.RingCount - 1; i1 >= 0; i1-- )
+				for( int ringIndex = tmpProfile.RingCount - 1; ringIndex >= 0; ringIndex-- )
 				{
-					if( !tmpProfile[i1].isValidRing() )
-						tmpProfile.removeRingAt(i1);
+					if( !tmpProfile[ringIndex].isValidRing() )
+						tmpProfile.removeRingAt(ringIndex);
 				}
 
 				tmpProfile.uniteAllRings( false );
@@ -804,9 +804,9 @@ namespace Jalranix.BrxDataManagers
 				// Picks the smallest solid ring containing the test point, which is the innermost
 				// outline around the initial element.
 				BrxGeRing ringFinal = null;
-				for( int i1 = 0; i1 < tmpProfile.RingCount; i1++ )
+				for( int ringIndex = 0; ringIndex < tmpProfile.RingCount; ringIndex++ )
 				{
-					var crtRing = tmpProfile[i1];
+					var crtRing = tmpProfile[ringIndex];
 					if( !crtRing.IsVoid && crtRing.isPointInsideRing(testPoint) )
 					{
 						if( null == ringFinal )
@@ -819,11 +819,11 @@ namespace Jalranix.BrxDataManagers
 
 				if( ringFinal != null )
 				{
-					for( int i1 = 0; i1 < tmpProfile.RingCount; i1++ )
+					for( int ringIndex = 0; ringIndex < tmpProfile.RingCount; ringIndex++ )
 					{
 						// The outline is accepted only if a void lies inside it, which means the
 						// elements actually enclose a space.
-						if( tmpProfile[i1].IsVoid && tmpProfile[i1].isInsideOf(ringFinal) )
+						if( tmpProfile[ringIndex].IsVoid && tmpProfile[ringIndex].isInsideOf(ringFinal) )
 						{
 							detectedContour = ringFinal;
 

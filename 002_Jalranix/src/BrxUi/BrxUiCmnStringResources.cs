@@ -379,14 +379,14 @@ namespace Jalranix.BrxUi {
 
 				// a key of a string to localize
 				// if key is not specified then return null
-				string str1 = mInstance.mStringKeys.GetValue((int)key) as string;
+				string resourceKey = mInstance.mStringKeys.GetValue((int)key) as string;
 				// An index with no resource key yields null rather than an exception.
-				if(str1 == null)
+				if(resourceKey == null)
 				{
 					return null;
 				}
 
-				ret = rm.getString(str1);
+				ret = rm.getString(resourceKey);
 
 				// A failed lookup is not cached and will be retried on every call.
 				if (ret == null) {

@@ -3396,9 +3396,9 @@ namespace Jalranix.BrxUtils
                     if (mca == null)
                         continue;
                     int cMCidx = mca.Size;
-                    for (int idx0 = 0; idx0 < cMCidx; ++idx0)
+                    for (int index = 0; index < cMCidx; ++index)
                     {
-                        ModelCurve mc = mca[idx0];
+                        ModelCurve mc = mca[index];
                         if (mc != null && footprint.get_DefinesSlope(mc))
                         {
                             double dAng = footprint.get_SlopeAngle(mc);
