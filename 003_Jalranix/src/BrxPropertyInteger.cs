@@ -344,8 +344,8 @@ namespace Jalranix
                     object firstConverted = null;
                     object secondConverted = null;
                     BrxPropertyValue value = Value;
-                    // While no initial value is set, two strings are compared as firstText without
-                    // integer conversion, so unparsable placeholder firstText still sorts.
+                    // While no initial value is set, two strings are compared as text without
+                    // integer conversion, so unparsable placeholder text still sorts.
                     if (value != null && data1 != null && data2 != null && value[PropertyStatus.kInitialValueNotSet] && data1.GetType() == typeof(string) && data2.GetType() == typeof(string))
                     {
                         string firstText = data1 as string;

@@ -52,7 +52,7 @@ namespace Jalranix
                     {
                         return ResultStatus.kNullReference;
                     }
-                    // The modified wasModified is read before base validation, because validation can
+                    // The modified flag is read before base validation, because validation can
                     // change it; only the state before this edit decides whether the control is
                     // refreshed.
                     bool wasModified = propertyValue[PropertyStatus.kModified];

@@ -327,7 +327,7 @@ namespace Jalranix.BrxUtils
 					if (locationCurve != null)
 					{
 						// For a curve, only the start point (raw parameter 0) is used to pick the
-						// hostLevel by height.
+						// level by height.
 						pLevel = getLevelAtHeight(locationCurve.Curve.Evaluate(0.0, false).Z);
 						if (pLevel != null)
 						{
