@@ -384,18 +384,18 @@ namespace Jalranix.BrxGeometry
         {
             get
             {
-                XYZ xyz;
-                var xyz2 = new XYZ(mRangeX.Min, mRangeY.Min, mRangeZ.Min);
-                mMin = xyz2;
-                if (xyz2 != null)
+                XYZ result;
+                var min = new XYZ(mRangeX.Min, mRangeY.Min, mRangeZ.Min);
+                mMin = min;
+                if (min != null)
                 {
-                    xyz = xyz2;
+                    result = min;
                 }
                 else
                 {
-                    xyz = null;
+                    result = null;
                 }
-                return xyz;
+                return result;
             }
             set
             {
@@ -417,18 +417,18 @@ namespace Jalranix.BrxGeometry
         {
             get
             {
-                XYZ xyz;
-                var xyz2 = new XYZ(mRangeX.Max, mRangeY.Max, mRangeZ.Max);
-                mMax = xyz2;
-                if (xyz2 != null)
+                XYZ result;
+                var max = new XYZ(mRangeX.Max, mRangeY.Max, mRangeZ.Max);
+                mMax = max;
+                if (max != null)
                 {
-                    xyz = xyz2;
+                    result = max;
                 }
                 else
                 {
-                    xyz = null;
+                    result = null;
                 }
-                return xyz;
+                return result;
             }
             set
             {

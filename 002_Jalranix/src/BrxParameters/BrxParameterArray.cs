@@ -110,13 +110,13 @@ namespace Jalranix.BrxParameters
                             {
                                 continue;
                             }
-                            BrxParameter parameter2 = new BrxParameter();
-                            if (parameter2 == null)
+                            BrxParameter newParameter = new BrxParameter();
+                            if (newParameter == null)
                             {
                                 continue;
                             }
-                            parameter2.set(parameter, parameterDefinitionIdArray);
-                            this.mArray.add(parameter2);
+                            newParameter.set(parameter, parameterDefinitionIdArray);
+                            this.mArray.add(newParameter);
                         }
                     }
                 }

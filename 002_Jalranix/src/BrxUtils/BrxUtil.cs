@@ -288,22 +288,22 @@ namespace Jalranix.BrxUtils
             }
             // The normalized midpoint separates two arcs with the same ends, centre and radius
             // that go round opposite sides of the circle.
-            XYZ end = arc.Evaluate(0.5, true);
-            XYZ xyz3 = arc2.Evaluate(0.5, true);
-            if (end == null)
+            XYZ midPoint = arc.Evaluate(0.5, true);
+            XYZ otherMidPoint = arc2.Evaluate(0.5, true);
+            if (midPoint == null)
             {
                 int pointResult = 0;
-                if (xyz3 != null)
+                if (otherMidPoint != null)
                 {
                     pointResult = ~pointResult;
                 }
                 return (CompareStatus) pointResult;
             }
-            if (xyz3 == null)
+            if (otherMidPoint == null)
             {
                 return CompareStatus.kBigger;
             }
-            return compare(end, xyz3);
+            return compare(midPoint, otherMidPoint);
         }
 
         /// <summary>
