@@ -883,15 +883,15 @@ namespace Jalranix.BrxUtils
       }
 			// The cast assumes the image is a Bitmap. The same object is made transparent in place
 			// and returned through bitmap, not copied.
-			System.Drawing.Bitmap bitmap2 = (System.Drawing.Bitmap)img;
-			bitmap = bitmap2;
-			if (bitmap2 == null)
+			System.Drawing.Bitmap imageAsBitmap = (System.Drawing.Bitmap)img;
+			bitmap = imageAsBitmap;
+			if (imageAsBitmap == null)
 			{
 				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			// The colour at the given pixel becomes the transparent colour. The coordinates must
 			// lie inside the image.
-			System.Drawing.Color pixel = bitmap2.GetPixel(usePixelColorFromX, usePixelColorFromY);
+			System.Drawing.Color pixel = imageAsBitmap.GetPixel(usePixelColorFromX, usePixelColorFromY);
 			bitmap.MakeTransparent(pixel);
 			return BrxEnums.ResultStatus.kOk;
     }

@@ -922,19 +922,19 @@ namespace Jalranix.BrxUi
                 case CellEvent.kAfterCollapseAll:
                 default:
 
-                    IComparable key1;
-                    object key2;
+                    IComparable savedKey;
+                    object savedValue;
 
                     // Clear the selections so we don't have to worry about multi-select to break us
                     ClearSelection();
-                    key1 = null;
-                    key2 = null;
+                    savedKey = null;
+                    savedValue = null;
                     int j = 0, counttempsaved = mTempSavedCells.size();
                     for (; j < counttempsaved; ++j)
                     {
-                        mTempSavedCells.getAt(j, ref key1, ref key2);
+                        mTempSavedCells.getAt(j, ref savedKey, ref savedValue);
 
-                        var savedCells = key2 as BrxArray;
+                        var savedCells = savedValue as BrxArray;
                         if (savedCells != null)
                         {
                             int k; int lcount;
@@ -955,7 +955,7 @@ namespace Jalranix.BrxUi
                                 if (key == null)
                                     continue;
 
-                                if (key.CompareTo(key1) == 0)
+                                if (key.CompareTo(savedKey) == 0)
                                     break;
                             }
                             // k equals lcount when no row carries the saved key.
