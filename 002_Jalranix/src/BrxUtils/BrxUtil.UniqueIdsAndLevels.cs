@@ -52,18 +52,18 @@ namespace Jalranix.BrxUtils
 				}
 				else
 				{
-					byte b = 0;
-					b = Convert.ToByte(id[i].ToString(), 16);
-					byte b2 = 0;
-					b2 = Convert.ToByte(id[i + 1].ToString(), 16);
-					byte b3 = 0;
-					b3 = Convert.ToByte(id[i + 2].ToString(), 16);
-					byte b4 = 0;
-					b4 = Convert.ToByte(id[i + 3].ToString(), 16);
+					byte digit0 = 0;
+					digit0 = Convert.ToByte(id[i].ToString(), 16);
+					byte digit1 = 0;
+					digit1 = Convert.ToByte(id[i + 1].ToString(), 16);
+					byte digit2 = 0;
+					digit2 = Convert.ToByte(id[i + 2].ToString(), 16);
+					byte digit3 = 0;
+					digit3 = Convert.ToByte(id[i + 3].ToString(), 16);
 					// The digits are combined most significant first. For example, "1a2b" gives
 					// ((1*16+10)*16+2)*16+11 = 0x1A2B.
-					ushort num = (ushort)(b4 + ((b * 16 + b2) * 16 + b3) * 16);
-					text += (char)num;
+					ushort packed = (ushort)(digit3 + ((digit0 * 16 + digit1) * 16 + digit2) * 16);
+					text += (char)packed;
 				}
 				i += 4;
 			}
@@ -83,7 +83,7 @@ namespace Jalranix.BrxUtils
 				return null;
 			}
 			int i = 0;
-      int num = 0;
+      int byteIndex = 0;
 			do
 			{
 				// i-- followed by i += 2 moves one place past the dash. Pairs never straddle a
@@ -94,12 +94,12 @@ namespace Jalranix.BrxUtils
 				}
 				else
 				{
-					byte b = 0;
-					b = Convert.ToByte(id[i].ToString(), 16);
-					byte b2 = 0;
-					b2 = Convert.ToByte(id[i + 1].ToString(), 16);
-					array[num] = (byte)(b * 16 + b2);
-					num++;
+					byte high = 0;
+					high = Convert.ToByte(id[i].ToString(), 16);
+					byte low = 0;
+					low = Convert.ToByte(id[i + 1].ToString(), 16);
+					array[byteIndex] = (byte)(high * 16 + low);
+					byteIndex++;
 				}
 				i += 2;
 			}
@@ -123,15 +123,15 @@ namespace Jalranix.BrxUtils
 				{
 					text += "-";
 				}
-				ushort num = id[i];
+				ushort packed = id[i];
 				// Each char yields four hex nibbles, from high to low. Every nibble prints as
 				// exactly one lowercase digit, so zeros are kept.
 				text += string.Concat(new string[]
 				{
-					Convert.ToString((byte)(num >> 12), 16),
-					Convert.ToString((byte)((ushort)(num << 4) >> 12), 16),
-					Convert.ToString((byte)((ushort)(num << 8) >> 12), 16),
-					Convert.ToString((byte)((ushort)(num << 12) >> 12), 16)
+					Convert.ToString((byte)(packed >> 12), 16),
+					Convert.ToString((byte)((ushort)(packed << 4) >> 12), 16),
+					Convert.ToString((byte)((ushort)(packed << 8) >> 12), 16),
+					Convert.ToString((byte)((ushort)(packed << 12) >> 12), 16)
 				});
 				i++;
 			}
@@ -149,24 +149,24 @@ namespace Jalranix.BrxUtils
 			{
 				return text;
 			}
-			int num = 0;
+			int byteIndex = 0;
 			do
 			{
 				// Dashes go before bytes 4, 6, 8, 10 and 16, the same 8-4-4-4-12-8 grouping as the
 				// string form.
-				if (num == 4 || num == 6 || num == 8 || num == 10 || num == 16)
+				if (byteIndex == 4 || byteIndex == 6 || byteIndex == 8 || byteIndex == 10 || byteIndex == 16)
 				{
 					text += "-";
 				}
-				byte b = id[num];
+				byte value = id[byteIndex];
 				text += string.Concat(new string[]
 				{
-					Convert.ToString((byte)(b >> 4), 16),
-					Convert.ToString((byte)((byte)(b << 4) >> 4), 16)
+					Convert.ToString((byte)(value >> 4), 16),
+					Convert.ToString((byte)((byte)(value << 4) >> 4), 16)
 				});
-				num++;
+				byteIndex++;
 			}
-			while (num < 20);
+			while (byteIndex < 20);
 			return text;
 		}
 		public static BrxEnums.ResultStatus getLevel(Element elem, ref Level level)
