@@ -97,7 +97,7 @@ namespace Jalranix.DrxUtils
     /// Binary search on Id.IntegerValue. A miss leaves index at the insertion point; hitting a null
     /// slot stops the search and reports not found.
     /// </summary>
-    public bool find(int elememtId, ref int index)
+    public bool find(int elementId, ref int index)
     {
       var nCount = Size;
       int iLow = 0;
@@ -116,11 +116,11 @@ namespace Jalranix.DrxUtils
         {
           return false;
         }
-        if (base[index].Id.IntegerValue == elememtId)
+        if (base[index].Id.IntegerValue == elementId)
         {
           return true;
         }
-        else if (base[index].Id.IntegerValue > elememtId)
+        else if (base[index].Id.IntegerValue > elementId)
         {
           iHigh = index - 1;
         }
@@ -132,7 +132,7 @@ namespace Jalranix.DrxUtils
 
       // Moves past the last probed slot when its id is smaller, e.g. ids 3,8 and target 9 give
       // index 2.
-      if (base[index].Id.IntegerValue < elememtId)
+      if (base[index].Id.IntegerValue < elementId)
       {
         index += 1;
       }

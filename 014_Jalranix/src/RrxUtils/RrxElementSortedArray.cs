@@ -113,7 +113,7 @@ namespace Jalranix.RrxUtils
     /// Binary search on Id.IntegerValue. A miss leaves index at the insertion point; hitting a null
     /// slot stops the search and reports not found.
     /// </summary>
-    public bool find(int elememtId, ref int index)
+    public bool find(int elementId, ref int index)
     {
       var nCount = Size;
       int iLow = 0;
@@ -132,11 +132,11 @@ namespace Jalranix.RrxUtils
         {
           return false;
         }
-        if (base[index].Id.IntegerValue == elememtId)
+        if (base[index].Id.IntegerValue == elementId)
         {
           return true;
         }
-        else if (base[index].Id.IntegerValue > elememtId)
+        else if (base[index].Id.IntegerValue > elementId)
         {
           iHigh = index - 1;
         }
@@ -148,7 +148,7 @@ namespace Jalranix.RrxUtils
 
       // Moves past the last probed slot when its id is smaller, e.g. ids 3,8 and target 9 give
       // index 2.
-      if (base[index].Id.IntegerValue < elememtId)
+      if (base[index].Id.IntegerValue < elementId)
       {
         index += 1;
       }
