@@ -343,9 +343,9 @@ namespace Jalranix.BrxUtils
 						continue;
 					}
 					var bigLengthVar = ptCurr.DistanceTo(ptNext);
-					// Edges shorter than Module1.bdz are skipped so Line.CreateBound is not given
+					// Edges shorter than Module1.shortCurveTolerance are skipped so Line.CreateBound is not given
 					// a degenerate line.
-					if (bigLengthVar < Module1.bdz)
+					if (bigLengthVar < Module1.shortCurveTolerance)
 					{
 						continue;
 					}
@@ -369,7 +369,7 @@ namespace Jalranix.BrxUtils
 				else
 				{
 					var bigLengthVar = endv.DistanceTo(start);
-					if (bigLengthVar < Module1.bdz)
+					if (bigLengthVar < Module1.shortCurveTolerance)
 					{
 						rc = ResultStatus.kInvalidData;
 					}

@@ -286,9 +286,9 @@ namespace Jalranix.RrxUtils
 						continue;
 					}
 					var bigLengthVar = ptCurr.DistanceTo(ptNext);
-					// Edges shorter than Module1.bdz are skipped so Line.CreateBound is not given
+					// Edges shorter than Module1.shortCurveTolerance are skipped so Line.CreateBound is not given
 					// a degenerate line.
-					if (bigLengthVar < Module1.bdz)
+					if (bigLengthVar < Module1.shortCurveTolerance)
 					{
 						continue;
 					}
@@ -312,7 +312,7 @@ namespace Jalranix.RrxUtils
 				else
 				{
 					var bigLengthVar = endv.DistanceTo(start);
-					if (bigLengthVar < Module1.bdz)
+					if (bigLengthVar < Module1.shortCurveTolerance)
 					{
 						rc = ResultStatus.kInvalidData;
 					}
@@ -737,9 +737,9 @@ namespace Jalranix.RrxUtils
 					if (pt1 != null && pt2 != null)
 					{
 						var dist = pt1.DistanceTo(pt2);
-						// A merged line shorter than Module1.bdz cannot be created, so the pair
+						// A merged line shorter than Module1.shortCurveTolerance cannot be created, so the pair
 						// stays as it is.
-						if (dist < Module1.bdz)
+						if (dist < Module1.shortCurveTolerance)
 						{
 							continue;
 						}
@@ -877,7 +877,7 @@ namespace Jalranix.RrxUtils
 					if (pts != null && pte != null)
 					{
 						var dist = pte.DistanceTo(pts);
-						if (dist >= Module1.bdz)
+						if (dist >= Module1.shortCurveTolerance)
 						{
 							Line linen = Line.CreateBound(pte, pts);
 							curves[i] = linen;
@@ -1231,7 +1231,7 @@ namespace Jalranix.RrxUtils
 								if (goToPoint != null && firstPt != null)
 								{
 									var distanceVar = firstPt.DistanceTo(goToPoint);
-									if (distanceVar >= Module1.bdz) line = Line.CreateBound(firstPt, goToPoint);
+									if (distanceVar >= Module1.shortCurveTolerance) line = Line.CreateBound(firstPt, goToPoint);
 								}
 							}
 							if (line != null)
@@ -1350,7 +1350,7 @@ namespace Jalranix.RrxUtils
 				return ResultStatus.kFail;
 			}
 			var length = pt1.DistanceTo(pt2);
-			if (length < Module1.bdz)
+			if (length < Module1.shortCurveTolerance)
 			{
 				return ResultStatus.kInvalidData;
 			}
@@ -1664,7 +1664,7 @@ namespace Jalranix.RrxUtils
 				else
 				{
 					var bigLengthVar = endPoint2.DistanceTo(endPoint);
-					if (bigLengthVar < Module1.bdz)
+					if (bigLengthVar < Module1.shortCurveTolerance)
 					{
 						rc = ResultStatus.kInvalidData;
 					}
