@@ -1,6 +1,6 @@
 // Stand-in for the native Excel automation wrappers that the Excel managers' native halves drive
 // (the MFC classes CApplication, CWorkbooks, CWorkbook, CWorksheet and CRange over Excel's
-// dispatch interfaces, the VARIANT COleVariant, and the native wide string ATL.w), and for the
+// dispatch interfaces, the VARIANT COleVariant, and the native wide string ATL.CStringW), and for the
 // native "new"/"delete" of the session the managers point to. There is no Excel here: the
 // wrappers hand on to ClosedXML, so a workbook added from a template is the template's sheets,
 // and SaveAs writes a real .xlsx with the cells written.
@@ -12,12 +12,12 @@ using ClosedXML.Excel;
 
 namespace ATL
 {
-    /// <summary>Native wide string: a pointer to its characters.</summary>
-    public struct w
+    /// <summary>ATL's native wide string, CStringW: a pointer to its characters.</summary>
+    public struct CStringW
     {
         private IntPtr mpsz;
 
-        public w(string s) { mpsz = Marshal.StringToHGlobalUni(s); }
+        public CStringW(string s) { mpsz = Marshal.StringToHGlobalUni(s); }
 
         public override string ToString() { return Marshal.PtrToStringUni(mpsz); }
 

@@ -40,7 +40,7 @@ public abstract unsafe class ExcelManagerNative<TFamily> where TFamily : ExcelMa
     /// Starts Excel with a new workbook made from the template sFileName; for CSV output, a new
     /// CSV file instead. False when the template can't be opened.
     /// </summary>
-    public static bool startExcel(ATL.w* sFileName, bool bVisible)
+    public static bool startExcel(ATL.CStringW* sFileName, bool bVisible)
     {
         cleanVariables();
         if (sFamily.IsCSV)

@@ -13,7 +13,7 @@ namespace Jalranix.DrxDataManagers
    // Start and Shutdow
    public partial class DrxExcelManager
    {
-      public static unsafe bool startExcel(ATL.w* sFileName)
+      public static unsafe bool startExcel(ATL.CStringW* sFileName)
       {
          return startExcel(sFileName, false);
       }
@@ -55,7 +55,7 @@ namespace Jalranix.DrxDataManagers
       /// </summary>
       public static unsafe bool startOutput(DrxAreaCalculationType type, ref int row, ref int col)
       {
-         ATL.w sTemplate = new ATL.w(type.OutputTemplate.Path ?? "");
+         ATL.CStringW sTemplate = new ATL.CStringW(type.OutputTemplate.Path ?? "");
          bool bStarted = startExcel(&sTemplate);
          sTemplate.destruct();
          if (!bStarted)

@@ -29,7 +29,7 @@ namespace Jalranix.BrxDataManagers
 
         // -- Local Methods Definition --
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-        public unsafe static Boolean startExcel(ATL.w* sFileName)
+        public unsafe static Boolean startExcel(ATL.CStringW* sFileName)
         {
             // The single-argument overload always passes false as the second argument.
             return startExcel(sFileName, false);

@@ -63,7 +63,7 @@ namespace Jalranix.BrxDataManagers
         return ResultStatus.kInvalidInput;
 
       initData();
-      ATL.w sTemplate = new ATL.w(fileName ?? "");
+      ATL.CStringW sTemplate = new ATL.CStringW(fileName ?? "");
       bool bStarted = BrxExcelManager.startExcel(&sTemplate);
       sTemplate.destruct();
       if (!bStarted)

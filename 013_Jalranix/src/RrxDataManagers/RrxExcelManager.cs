@@ -31,7 +31,7 @@ namespace Jalranix.RrxDataManagers
         /// <summary>
         /// Always starts without the second option; use the two-argument overload to pass true.
         /// </summary>
-        public static unsafe bool startExcel(ATL.w* sFileName)
+        public static unsafe bool startExcel(ATL.CStringW* sFileName)
         {
             return startExcel(sFileName, false);
         }

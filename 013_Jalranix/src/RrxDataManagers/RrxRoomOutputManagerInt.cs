@@ -54,7 +54,7 @@ namespace Jalranix.RrxDataManagers
 
             sFormatLength = "0.00";
             sFormatArea = "0.00";
-            ATL.w sTemplate = new ATL.w(templatePath);
+            ATL.CStringW sTemplate = new ATL.CStringW(templatePath);
             bool bStarted = RrxExcelManager.startExcel(&sTemplate);
             sTemplate.destruct();
             ResultStatus result = ResultStatus.kFileNotFound;
