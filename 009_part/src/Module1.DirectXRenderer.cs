@@ -13,10 +13,10 @@ internal unsafe partial class Module1
     internal static int uninitialized;
 
     [FixedAddressValueType]
-    internal static b.Progress initializedVtables;
+    internal static CrtImplementationDetails.Progress initializedVtables;
 
     [FixedAddressValueType]
-    internal static b.Progress initializedNative;
+    internal static CrtImplementationDetails.Progress initializedNative;
     
     [FixedAddressValueType]
     internal static int initialized;
@@ -25,10 +25,10 @@ internal unsafe partial class Module1
     internal static bool initializedNativeFromCctor;
 
 	[FixedAddressValueType]
-    internal static b.Progress initializedPerProcess;
+    internal static CrtImplementationDetails.Progress initializedPerProcess;
     
     [FixedAddressValueType]
-    internal static b.Progress initializedPerAppDomain;
+    internal static CrtImplementationDetails.Progress initializedPerAppDomain;
 
 	[FixedAddressValueType]
     internal static delegate*<void>* __onexitbegin_app_domain;
@@ -347,22 +347,22 @@ internal unsafe partial class Module1
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterModuleUninitializer(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -421,26 +421,26 @@ internal unsafe partial class Module1
 
     internal static void ResetInitializedPerProcess()
     {
-        initializedPerProcess = (b.Progress)0;
+        initializedPerProcess = (CrtImplementationDetails.Progress)0;
     }
 
     internal static void ResetInitializedVtables()
     {
-        initializedVtables = (b.Progress)0;
+        initializedVtables = (CrtImplementationDetails.Progress)0;
     }
 
     internal static void ResetInitializedPerAppDomain()
     {
-        initializedPerAppDomain = (b.Progress)0;
+        initializedPerAppDomain = (CrtImplementationDetails.Progress)0;
     }
 
     internal static void ResetInitializedNative()
     {
-        initializedNative = (b.Progress)0;
+        initializedNative = (CrtImplementationDetails.Progress)0;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void InitializeDefaultAppDomain(b.LanguageSupport* languageSupport)
+    internal static unsafe void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* languageSupport)
     {
         SetHandleTarget((ao*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         gf();
@@ -448,7 +448,7 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void InitializeUninitializer(b.LanguageSupport* languageSupport)
+    internal static unsafe void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* languageSupport)
     {
         SetHandleTarget((ao*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(DomainUnload);
@@ -500,7 +500,7 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void Cleanup(b.LanguageSupport* languageSupport, Exception innerException)
+    internal static unsafe void Cleanup(CrtImplementationDetails.LanguageSupport* languageSupport, Exception innerException)
     {
         try
         {
@@ -526,21 +526,21 @@ internal unsafe partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* languageSupport)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* languageSupport)
     {
         AllocateHandle((ao*)languageSupport);
         return languageSupport;
     }
 
     [SecurityCritical]
-    internal static unsafe void DestroyLanguageSupport(b.LanguageSupport* languageSupport)
+    internal static unsafe void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* languageSupport)
     {
         FreeHandle((ao*)languageSupport);
     }
 
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success), SecurityCritical]
-    internal static unsafe void InitializeLanguageSupport(b.LanguageSupport* languageSupport)
+    internal static unsafe void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* languageSupport)
     {
         bool cleanupOwed = false;
         RuntimeHelpers.PrepareConstrainedRegions();
@@ -724,7 +724,7 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]
