@@ -1,0 +1,1708 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Jalranix.BrxData;
+using Jalranix.BrxDiagnosis;
+using Jalranix.BrxEnums;
+using Jalranix.BrxGeometry;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+using Autodesk.Revit.DB;
+
+namespace Jalranix.BrxDataManagers
+{
+	public partial class BrxAlgorithmBuildingBookWall : BrxAlgorithmStandard
+	{
+		public override object createNew(NewDataType newDataType)
+		{
+			return new BrxAlgorithmBuildingBookWall();
+		}
+
+		public override void registerData(BrxRegisterContextData registerContextData)
+		{
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
+			{
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
+				return;
+			}
+			BrxCacheAlgorithmData brxCacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
+			if (brxCacheAlgorithmData != null)
+			{
+				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiWall, new BrxAlgorithmBuildingBookWall());
+			}
+		}
+
+		public override ResultStatus init()
+		{
+			this.mStepNumber = 1;
+			return ResultStatus.kOk;
+		}
+
+		public override ResultStatus end()
+		{
+			base.end();
+			return ResultStatus.kOk;
+		}
+
+		public override ResultStatus runAlgorithmStandard()
+		{
+			BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWall::runAlgorithmStandard");
+			BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
+			BrxIntArray brxIntArray = null;
+			string text = null;
+			Level level = null;
+			CompoundStructure structure = null;
+			int num = 0;
+			int num2 = 0;
+			bool flag = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = calculationContextData == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					BrxBuildingBookCalculationTypeData currentCalculationType = calculationContextData.CurrentCalculationType;
+					bool flag3 = currentCalculationType == null;
+					if (flag3)
+					{
+						result = ResultStatus.kNotFound;
+					}
+					else
+					{
+						BrxElementIdArray wallIds = calculationContextData.WallIds;
+						bool flag4 = wallIds == null;
+						if (flag4)
+						{
+							result = ResultStatus.kNotFound;
+						}
+						else
+						{
+							int size = wallIds.Size;
+							bool flag5 = size <= 0;
+							if (flag5)
+							{
+								result = ResultStatus.kOk;
+							}
+							else
+							{
+								// The progress bar is sized by the full id count, and makeStep2
+								// runs before any skip, so skipped walls still advance it.
+								base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeWalls));
+								bool flag6 = currentCalculationType.SelectionFilter == null;
+								if (flag6)
+								{
+									result = ResultStatus.kNotFound;
+								}
+								else
+								{
+									ResultStatus resultStatus;
+									// Walls from the previous calculation type; the final update
+									// merges them with the new walls, using the property backup in
+									// the context.
+									BrxQuantityDataArray walls = BrxBuildingBookManager.instance().CalculationContextData.OldCalculationType.BuildingData.Walls;
+									for (int i = 0; i < size; i++)
+									{
+										base.makeStep2();
+										ElementId elementId = wallIds.getElementIdAt(i);
+										bool flag7 = !(elementId == null);
+										if (!flag7)
+										{
+											continue;
+										}
+										using (BrxLogWriter logWriter = new BrxLogWriter("compute wall=" + " ElementId = " + elementId.ToString()))
+										{
+											Element element = wallIds.getElementAt(i);
+											if (element == null)
+											{
+												continue;
+											}
+											BrxCacheWallData brxCacheWallData = calculationContextData.getElementCacheData(elementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
+											if (brxCacheWallData == null)
+											{
+												continue;
+											}
+											level = null;
+											BrxUtil.getLevel(element, ref level);
+											bool flag13 = brxCacheWallData.isAllPartsExcluded();
+											bool computeLayers;
+											// A wall whose parts state differs from its original
+											// (or a void in-place wall) is always computed in
+											// layers when valid; otherwise a valid or void wall is
+											// computed unless every part is excluded.
+											if ((brxCacheWallData.OriginalWithParts != flag13 || brxCacheWallData.IsVoidInPlace) && brxCacheWallData.IsValid)
+											{
+												computeLayers = true;
+											}
+											else if (brxCacheWallData.IsValid || brxCacheWallData.IsVoidInPlace)
+											{
+												computeLayers = !flag13 || brxCacheWallData.IsVoidInPlace;
+											}
+											else if (!this.hasMaterialData(brxCacheWallData))
+											{
+												BrxWallData brxWallData = BrxWallData.createInstance();
+												if (brxWallData == null)
+												{
+													continue;
+												}
+												brxWallData.ElementId.setElement(elementId);
+												brxWallData.ElementTypeId.setElement(element.GetTypeId());
+												brxWallData.Id = currentCalculationType.BuildingData.NextDataID;
+												brxWallData.Id += (int)ReservedId.kFirstViewportFormsId;
+												Element element2 = brxWallData.ElementId.getElement();
+												ElementType elementType = BrxUtil.getElementType(element2);
+												bool isInPlace = brxCacheWallData.IsInPlace;
+												if (isInPlace)
+												{
+													// In-place walls and family walls have separate
+													// running counters, so each kind is numbered from 1
+													// across the whole run.
+													num++;
+													text = string.Empty;
+													BrxBuildingBookManager.instance().formatElementName(element2, num, ref text);
+												}
+												else
+												{
+													num2++;
+													text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element2, EElementCategory.kFirst, true, num2);
+												}
+												brxWallData.setFieldValue(0, text);
+												// The -2.0 in field 2 marks this entry as a
+												// placeholder; the offset Id keeps it apart from
+												// normally numbered walls.
+												brxWallData.setFieldValue(2, -2.0);
+												brxWallData.setSharedStringLevelType(element2, level, elementType, currentCalculationType.BuildingData);
+												brxWallData.ParentData = currentCalculationType.BuildingData;
+												brxCacheWallData.Computed = true;
+												currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, brxWallData);
+												// Counts walls reported as invalid in slot 0 of
+												// InvalidElements.
+												calculationContextData.InvalidElements[0] = calculationContextData.InvalidElements[0] + 1;
+												continue;
+											}
+											else
+											{
+												this.computeInvalidWall(brxCacheWallData, currentCalculationType.BuildingData, ref num2);
+												continue;
+											}
+											if (!computeLayers)
+											{
+												continue;
+											}
+											BrxWallData wallData = BrxWallData.createInstance();
+											if (wallData == null)
+											{
+												continue;
+											}
+											wallData.ElementId.setElement(elementId);
+											wallData.ElementTypeId.setElement(element.GetTypeId());
+											wallData.Id = currentCalculationType.BuildingData.NextDataID;
+											Element wallElement = wallData.ElementId.getElement();
+											if (brxCacheWallData.IsInPlace)
+											{
+												num++;
+												text = string.Empty;
+												BrxBuildingBookManager.instance().formatElementName(wallElement, num, ref text);
+											}
+											else
+											{
+												num2++;
+												text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, num2);
+											}
+											wallData.setFieldValue(0, text);
+											wallData.setSharedStringLevelType(wallElement, level, null, currentCalculationType.BuildingData, ref structure);
+											wallData.setQuantityId(wallElement, true);
+											wallData.getFieldValue(7, ref brxIntArray);
+											// A wall without a Location is skipped after its data
+											// was built, so it is never added to the building
+											// data.
+											if (wallElement.Location == null)
+											{
+												continue;
+											}
+											LocationCurve locationCurve = wallElement.Location as LocationCurve;
+											Curve wallLocationCurve;
+											if (locationCurve != null)
+											{
+												wallLocationCurve = locationCurve.Curve;
+												brxCacheWallData.WallHasLocationCurve = true;
+											}
+											else
+											{
+												wallLocationCurve = null;
+											}
+											// The flag is read before it is set, so membrane parts
+											// are synthesised only on the first pass over this
+											// cache entry; later runs reuse the part already
+											// added.
+											bool membraneLayerSet = brxCacheWallData.MembraneLayerSet;
+											if (!membraneLayerSet)
+											{
+												brxCacheWallData.MembraneLayerSet = true;
+											}
+											int layerCount = brxCacheWallData.Layers.Count;
+											for (int j = 0; j < layerCount; j++)
+											{
+												this.computeWallLayer(wallElement, wallData, brxCacheWallData, wallLocationCurve, brxIntArray, structure, membraneLayerSet, j, currentCalculationType);
+											}
+											wallData.ParentData = currentCalculationType.BuildingData;
+											wallData.process(ProcessType.kProcessQuantity, null);
+											brxCacheWallData.Computed = true;
+											currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, wallData);
+										}
+									}
+									using (BrxPropertiesContext propertiesContext = new BrxPropertiesContext())
+									{
+										propertiesContext.ExtraData = calculationContextData.PropertyValueBackupArray;
+										resultStatus = currentCalculationType.BuildingData.Walls.update(walls, propertiesContext);
+										base.completeProgressBar2();
+										base.makeStep();
+										BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWall::runAlgorithmStandard done");
+									}
+									result = resultStatus;
+								}
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		public ResultStatus addSubarea(BrxWallLayerSubareaData subareaData, BrxQuantityDataArray quantityDataArray)
+		{
+			bool flag = subareaData == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = quantityDataArray == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					ResultStatus resultStatus = quantityDataArray.add(subareaData);
+					// Custom algorithms are notified in reverse order; the returned status is the
+					// one from the last notified algorithm (index 0), or the add result if none
+					// are custom. They fill the subarea's data first (a standard's rule for which
+					// openings the layer's area and volume deduct).
+					int num = this.mAlgorithmCustomArray.Size - 1;
+					while (num >= 0)
+					{
+						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[num] as BrxAlgorithmCustom;
+						bool flag3 = brxAlgorithmCustom != null;
+						if (flag3)
+						{
+							brxAlgorithmCustom.process(ProcessType.kFillBuildingBookWallLayerSubareaData, subareaData);
+							brxAlgorithmCustom.process(ProcessType.kFillGDBookWallLayerSubareaData, subareaData);
+							brxAlgorithmCustom.process(ProcessType.kAddNewQuantityMappingKey, subareaData);
+							resultStatus = brxAlgorithmCustom.process(ProcessType.kAddNewQuantityElement, subareaData);
+						}
+						num--;
+					}
+					result = resultStatus;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Merges the subarea into an existing entry of the same category, family and type whose
+		/// fields 3 to 9 match within tolerance (field 7 within 1E-04, the others 1E-05). It
+		/// returns kDeleted when merged and kExists when added as new.
+		/// </summary>
+		public ResultStatus groupSubarea(BrxWallLayerSubareaData wallLayerSubareaData, BrxQuantityDataArray quantityDataArray)
+		{
+			BrxWallLayerSubareaData brxWallLayerSubareaData = null;
+			string value = null;
+			string value2 = null;
+			BrxIntArray brxIntArray = null;
+			BrxIntArray brxIntArray2 = null;
+			string value3 = null;
+			// Assumes ElementIds holds at least one id; only the first element is used for
+			// matching and naming.
+			Element element = wallLayerSubareaData.ElementIds.getElementAt(0);
+			bool flag = element == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				value = null;
+				BrxUiUtil.getElementFamilyName(element, ref value);
+				bool found = false;
+				int i = 0;
+				int size = quantityDataArray.size();
+				while (i < size)
+				{
+					brxWallLayerSubareaData = (quantityDataArray.getAt(i) as BrxWallLayerSubareaData);
+					// Assumes every entry in the array is a BrxWallLayerSubareaData.
+					Element elementAt = brxWallLayerSubareaData.ElementIds.getElementAt(0);
+					bool flag2 = elementAt != null && element.Category.Id.IntegerValue == elementAt.Category.Id.IntegerValue;
+					if (flag2)
+					{
+						value2 = null;
+						BrxUiUtil.getElementFamilyName(elementAt, ref value2);
+						bool flag3 = string.Compare(value, value2) == 0 && string.Compare(element.Name, elementAt.Name) == 0;
+						if (flag3)
+						{
+							double num = 0.0;
+							double num2 = 0.0;
+							wallLayerSubareaData.getFieldValue(3, ref num);
+							brxWallLayerSubareaData.getFieldValue(3, ref num2);
+							bool flag5 = Math.Abs(num - num2) > 1E-05;
+							if (!flag5)
+							{
+								wallLayerSubareaData.getFieldValue(4, ref num);
+								brxWallLayerSubareaData.getFieldValue(4, ref num2);
+								bool flag6 = Math.Abs(num - num2) > 1E-05;
+								if (!flag6)
+								{
+									wallLayerSubareaData.getFieldValue(5, ref num);
+									brxWallLayerSubareaData.getFieldValue(5, ref num2);
+									bool flag7 = Math.Abs(num - num2) > 1E-05;
+									if (!flag7)
+									{
+										wallLayerSubareaData.getFieldValue(6, ref num);
+										brxWallLayerSubareaData.getFieldValue(6, ref num2);
+										bool flag8 = Math.Abs(num - num2) > 1E-05;
+										if (!flag8)
+										{
+											wallLayerSubareaData.getFieldValue(7, ref num);
+											brxWallLayerSubareaData.getFieldValue(7, ref num2);
+											bool flag9 = Math.Abs(num - num2) > 0.0001;
+											if (!flag9)
+											{
+												wallLayerSubareaData.getFieldValue(8, ref num);
+												brxWallLayerSubareaData.getFieldValue(8, ref num2);
+												bool flag10 = Math.Abs(num - num2) > 1E-05;
+												if (!flag10)
+												{
+													wallLayerSubareaData.getFieldValue(9, ref num);
+													brxWallLayerSubareaData.getFieldValue(9, ref num2);
+													bool flag11 = Math.Abs(num - num2) > 1E-05;
+													if (!flag11)
+													{
+														found = true;
+													}
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+					if (found)
+					{
+						break;
+					}
+					i++;
+				}
+				if (found)
+				{
+					// On a merge the incoming subarea's ids, quantity ids, faces, solids and
+					// reveal faces are appended to the existing entry, whose count in field 0
+					// grows by one; for example a count of 2 becomes 3.
+					brxWallLayerSubareaData.ElementIds.add(element.Id);
+					brxIntArray = null;
+					brxIntArray2 = null;
+					wallLayerSubareaData.getFieldValue(10, ref brxIntArray);
+					brxWallLayerSubareaData.getFieldValue(10, ref brxIntArray2);
+					bool flag12 = brxIntArray != null && brxIntArray2 != null;
+					if (flag12)
+					{
+						brxIntArray2.AddRange(brxIntArray);
+					}
+					bool flag13 = wallLayerSubareaData.Faces != null && wallLayerSubareaData.Faces.Count > 0 && wallLayerSubareaData.Faces[0] != null;
+					if (flag13)
+					{
+						brxWallLayerSubareaData.Faces.copyFrom(wallLayerSubareaData.Faces);
+					}
+					bool flag14 = wallLayerSubareaData.Solids != null && wallLayerSubareaData.Solids.Count > 0 && wallLayerSubareaData.Solids[0] != null;
+					if (flag14)
+					{
+						brxWallLayerSubareaData.Solids.copyFrom(wallLayerSubareaData.Solids);
+						brxWallLayerSubareaData.SolidSolids.AddRange(wallLayerSubareaData.SolidSolids);
+					}
+					bool flag15 = wallLayerSubareaData.FacesInnerReveals != null;
+					if (flag15)
+					{
+						foreach (BrxFaceData brxFaceData in wallLayerSubareaData.FacesInnerReveals)
+						{
+							bool flag16 = brxFaceData != null;
+							if (flag16)
+							{
+								BrxFaceData brxFaceData2 = new BrxFaceData();
+								brxFaceData2.copyFrom(brxFaceData);
+								brxWallLayerSubareaData.FacesInnerReveals.Add(brxFaceData2);
+							}
+						}
+					}
+					bool flag18 = wallLayerSubareaData.FacesOuterReveals != null;
+					if (flag18)
+					{
+						foreach (BrxFaceData brxFaceData3 in wallLayerSubareaData.FacesOuterReveals)
+						{
+							bool flag19 = brxFaceData3 != null;
+							if (flag19)
+							{
+								BrxFaceData brxFaceData4 = new BrxFaceData();
+								brxFaceData4.copyFrom(brxFaceData3);
+								brxWallLayerSubareaData.FacesOuterReveals.Add(brxFaceData4);
+							}
+						}
+					}
+					int num5 = 0;
+					brxWallLayerSubareaData.getFieldValue(0, ref num5);
+					num5++;
+					brxWallLayerSubareaData.setFieldValue(0, num5);
+					return ResultStatus.kRemoved;
+				}
+				// A new subarea is named from a per-category running total stored in
+				// mSubareaNames, so names count up 1, 2, 3 within each category.
+				BrxOutputTotalsData totalFromMap = BrxOutputTotalsData.getTotalFromMap(BrxUiCmnStringResources.instance().getElementNameByCategory(element), this.mSubareaNames);
+				bool flag24 = totalFromMap != null;
+				if (flag24)
+				{
+					value3 = null;
+					BrxOutputTotalsData brxOutputTotalsData = totalFromMap;
+					int num6 = brxOutputTotalsData.Count + 1;
+					brxOutputTotalsData.Count = num6;
+					BrxBuildingBookManager.instance().formatElementName(element, num6, ref value3);
+					wallLayerSubareaData.setFieldValue(1, value3);
+				}
+				this.addSubarea(wallLayerSubareaData, quantityDataArray);
+				result = ResultStatus.kFound;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The reveal faces where the two solids touch, added to the subarea as outer (bOuter) or
+		/// inner reveals; dArea gets their area.
+		/// </summary>
+		public ResultStatus getTouchingFacesReveals(BrxWallLayerSubareaData subareaData, BrxSolid solid1, BrxSolid solid2, Element elemWall, Element elemInsert, bool bNoHorizontalFaces, bool bOuter, ref double dArea)
+		{
+			List<CurveArrArray> faceCurvesTouching = new List<CurveArrArray>();
+			List<Curve> faceCurves = new List<Curve>();
+			List<XYZ> faceNormals = new List<XYZ>();
+			List<CurveArrArray> extraCurves = new List<CurveArrArray>();
+			FaceArray extraFaces = new FaceArray();
+			ResultStatus result = this.getTouchingFacesReveals(solid1, solid2, elemWall, elemInsert, bNoHorizontalFaces, ref dArea, faceCurvesTouching, faceCurves, faceNormals, extraCurves, extraFaces);
+			if (subareaData == null)
+				return result;
+			for (int i = 0; i < faceCurvesTouching.Count && i < faceCurves.Count && i < faceNormals.Count; i++)
+				subareaData.addFacesReveals(faceCurvesTouching[i], faceCurves[i], faceNormals[i], bOuter);
+			for (int i = 0; i < extraCurves.Count && i < extraFaces.Size; i++)
+				subareaData.addFacesRevealsExtra(extraCurves[i], extraFaces[i], bOuter);
+			return result;
+		}
+
+		/// <summary>
+		/// Sums the touching area between the two solids into dArea and fills the output lists; the
+		/// lists are cleared first, so earlier results are never kept.
+		/// </summary>
+		public ResultStatus getTouchingFacesReveals(BrxSolid solid1, BrxSolid solid2, Element elemWall, Element elemInsert, [MarshalAs(UnmanagedType.U1)] bool bNoHorizontalFaces, ref double dArea, IList<CurveArrArray> faceCurvesTouching, IList<Curve> faceCurves, IList<XYZ> faceNormals, IList<CurveArrArray> extraCurves, FaceArray extraFaces)
+		{
+			dArea = 0.0;
+			bool flag = solid1 == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = solid2 == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					bool flag3 = faceCurvesTouching == null;
+					if (flag3)
+					{
+						result = ResultStatus.kNotFound;
+					}
+					else
+					{
+						bool flag4 = faceCurves == null;
+						if (flag4)
+						{
+							result = ResultStatus.kNotFound;
+						}
+						else
+						{
+							bool flag5 = faceNormals == null;
+							if (flag5)
+							{
+								result = ResultStatus.kNotFound;
+							}
+							else
+							{
+								bool flag6 = extraCurves == null;
+								if (flag6)
+								{
+									result = ResultStatus.kNotFound;
+								}
+								else
+								{
+									faceCurvesTouching.Clear();
+									faceCurves.Clear();
+									faceNormals.Clear();
+									extraCurves.Clear();
+									bool flag7 = false;
+									XYZ basisZ = XYZ.BasisZ;
+									double nicheDepth = 0.0;
+									BrxWDOCalculationManager.instance();
+									bool flag9 = BrxWDOCalculationManager.isNiche(elemWall as Wall, elemInsert, ref flag7, ref nicheDepth);
+									XYZ xyz = null;
+									// For a niche in a straight wall, faces parallel to the
+									// insert's facing direction are left out; a curved wall or
+									// missing orientation turns this off.
+									bool flag10 = elemWall != null && flag9;
+									if (flag10)
+									{
+										FamilyInstance familyInstance = elemInsert as FamilyInstance;
+										LocationCurve locationCurve = elemWall.Location as LocationCurve;
+										bool flag11 = familyInstance != null && familyInstance.FacingOrientation != null && locationCurve != null && locationCurve.Curve != null && locationCurve.Curve.GetType() == typeof(Autodesk.Revit.DB.Line);
+										bool flag12 = flag11;
+										if (flag12)
+										{
+											xyz = familyInstance.FacingOrientation;
+										}
+										else
+										{
+											flag9 = false;
+										}
+									}
+									List<double> list = new List<double>();
+									List<double> list2 = new List<double>();
+									List<CurveArrArray> list3 = new List<CurveArrArray>();
+									List<CurveArrArray> list4 = new List<CurveArrArray>();
+									ResultStatus resultStatus = solid1.getTouchingAreaOfFaces(solid2, HatchDetailLevel.kWithAccumulatedPoints, true, list, list3, list2, list4, extraFaces);
+									// Faces are counted only when the area and curve lists line
+									// up, so a mismatch drops that whole group without an error.
+									bool flag13 = list.Count == list3.Count;
+									bool flag14 = flag13;
+									if (flag14)
+									{
+										int i = 0;
+										int count = list.Count;
+										while (i < count)
+										{
+											XYZ xyz2 = null;
+											BrxGeometryUtils.getPlaneNormalFromCurves(list3[i], ref xyz2);
+											bool flag15 = !flag9 || xyz2 == null || (BrxUtil.compare(xyz, xyz2) != CompareStatus.kEquals && BrxUtil.compare(xyz, -xyz2) != CompareStatus.kEquals);
+											bool flag16 = flag15;
+											if (flag16)
+											{
+												// When bNoHorizontalFaces is set, faces with a
+												// vertical normal (floor and ceiling of the reveal)
+												// are left out; a face with no normal is always
+												// kept.
+												bool flag17 = !bNoHorizontalFaces || xyz2 == null || !BrxGeometryUtils.isVectorsParallel(xyz2, basisZ);
+												bool flag18 = flag17;
+												if (flag18)
+												{
+													dArea = list[i] + dArea;
+													faceCurvesTouching.Add(list3[i]);
+												}
+											}
+											i++;
+										}
+									}
+									bool flag19 = list2.Count == list4.Count;
+									bool flag20 = flag19;
+									if (flag20)
+									{
+										int j = 0;
+										int count2 = list2.Count;
+										while (j < count2)
+										{
+											dArea = list2[j] + dArea;
+											extraCurves.Add(list4[j]);
+											j++;
+										}
+									}
+									// Assumes extraFaces is not null, because only the other list
+									// arguments are checked.
+									foreach (Face face in extraFaces)
+									{
+										bool flag36 = !(face == null);
+										if (flag36)
+										{
+											dArea = face.Area + dArea;
+										}
+									}
+									foreach (CurveArrArray curveArrArray in faceCurvesTouching)
+									{
+										Curve curve = null;
+										XYZ empty = null;
+										// faceCurves and faceNormals stay in step with
+										// faceCurvesTouching: a loop with fewer than two curves
+										// adds a null curve and a null normal.
+										bool flag21 = curveArrArray != null && curveArrArray.Size > 0 && curveArrArray[0].Size > 1;
+										bool flag22 = flag21;
+										if (flag22)
+										{
+											BrxGeometryUtils.getPlaneNormalFromCurves(curveArrArray, ref empty);
+											curve = curveArrArray[0][0];
+											XYZ endPoint = curve.GetEndPoint(1);
+											XYZ endPoint2 = curve.GetEndPoint(0);
+											// Cross product of the first edge direction and the
+											// plane normal gives an in-plane normal to that edge.
+											empty = (endPoint - endPoint2).Normalize().CrossProduct(empty).Normalize();
+										}
+										faceCurves.Add(curve);
+										faceNormals.Add(empty);
+									}
+									result = resultStatus;
+								}
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Adds reveal areas for one part around an insert: inner reveals go into field 8 and outer
+		/// reveals into field 9, added to the values already stored there.
+		/// </summary>
+		public ResultStatus computeInnerOuterReveals(BrxWallLayerSubareaData wallLayerSubareaData, Element insert, BrxCacheInsertData cacheInsertData, BrxCacheWallData cacheWallData, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData)
+		{
+			double dArea = 0.0;
+			double dArea2 = 0.0;
+			bool flag = wallLayerSubareaData == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = cacheInsertData == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					bool flag3 = cacheWallData == null;
+					if (flag3)
+					{
+						result = ResultStatus.kNotFound;
+					}
+					else
+					{
+						bool flag4 = cacheLayerData == null;
+						if (flag4)
+						{
+							result = ResultStatus.kNotFound;
+						}
+						else
+						{
+							bool flag5 = cachePartData == null;
+							if (flag5)
+							{
+								result = ResultStatus.kNotFound;
+							}
+							else
+							{
+								bool flag6 = false;
+								// Windows, doors, openings and embedded curtain walls always
+								// count; other inserts count only as in-place, wall, column or
+								// floor family instances.
+								bool flag7 = !BrxUtil.isWindow(insert) && !BrxUtil.isDoor(insert) && !BrxUtil.isOpening(insert) && !BrxUtil.isElementEmbededCurtainWall(insert);
+								bool flag8 = flag7;
+								if (flag8)
+								{
+									bool flag9 = BrxUtil.isElementInPlace(insert);
+									bool flag10 = insert is FamilyInstance && (flag9 || BrxUtil.isWall(insert) || BrxUtil.isColumnOrStructuralColumn(insert) || BrxUtil.isFloor(insert));
+									bool flag11 = flag10;
+									if (flag11)
+									{
+										flag6 = true;
+									}
+								}
+								else
+								{
+									flag6 = true;
+								}
+								Element element = cacheWallData.Element;
+								BrxSolid brxSolid = cachePartData.Solid;
+								bool flag12 = flag6;
+								if (flag12)
+								{
+									// When either reveal's centroid lies inside the part, the
+									// insert's solid is removed first so the reveal touches the
+									// cut faces.
+									bool flag13 = (BrxSolid.isValid(cacheInsertData.SolidIntReveal) && brxSolid.isPointInsideSolid(cacheInsertData.SolidIntReveal.Centroid)) || (BrxSolid.isValid(cacheInsertData.SolidExtReveal) && brxSolid.isPointInsideSolid(cacheInsertData.SolidExtReveal.Centroid));
+									bool flag14 = flag13;
+									if (flag14)
+									{
+										brxSolid = brxSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+									}
+									bool flag15 = cacheInsertData.SolidIntReveal != null;
+									bool flag16 = flag15;
+									if (flag16)
+									{
+										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidIntReveal, element, insert, false, false, ref dArea);
+										// Where the reveal also reaches into other layers, their
+										// touching area is added as well; sweeps and the current
+										// layer are skipped.
+										BrxSolid brxSolid2 = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+										bool flag17 = BrxSolid.isValid(brxSolid2);
+										bool flag18 = flag17;
+										if (flag18)
+										{
+											double num2 = 0.0;
+											using (List<BrxCacheLayerData>.Enumerator enumerator = cacheWallData.Layers.GetEnumerator())
+											{
+												while (enumerator.MoveNext())
+												{
+													BrxCacheLayerData current = enumerator.Current;
+													bool flag19 = current != null && current != cacheLayerData && !current.isWallSweep();
+													bool flag20 = flag19;
+													if (flag20)
+													{
+														using (List<BrxCachePartData>.Enumerator enumerator2 = current.Parts.GetEnumerator())
+														{
+															while (enumerator2.MoveNext())
+															{
+																BrxCachePartData current2 = enumerator2.Current;
+																bool flag21 = current2 != null;
+																bool flag22 = flag21;
+																if (flag22)
+																{
+																	BrxSolid solid = current2.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																	this.getTouchingFacesReveals(wallLayerSubareaData, solid, brxSolid2, element, insert, false, false, ref num2);
+																	dArea += num2;
+																}
+															}
+														}
+													}
+												}
+											}
+										}
+									}
+									bool flag23 = cacheInsertData.SolidExtReveal != null;
+									bool flag24 = flag23;
+									if (flag24)
+									{
+										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidExtReveal, element, insert, false, true, ref dArea2);
+										BrxSolid brxSolid3 = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+										bool flag25 = BrxSolid.isValid(brxSolid3);
+										bool flag26 = flag25;
+										if (flag26)
+										{
+											double num3 = 0.0;
+											using (List<BrxCacheLayerData>.Enumerator enumerator3 = cacheWallData.Layers.GetEnumerator())
+											{
+												while (enumerator3.MoveNext())
+												{
+													BrxCacheLayerData current3 = enumerator3.Current;
+													bool flag27 = current3 != null && current3 != cacheLayerData && !current3.isWallSweep();
+													bool flag28 = flag27;
+													if (flag28)
+													{
+														using (List<BrxCachePartData>.Enumerator enumerator4 = current3.Parts.GetEnumerator())
+														{
+															while (enumerator4.MoveNext())
+															{
+																BrxCachePartData current4 = enumerator4.Current;
+																bool flag29 = current4 != null;
+																bool flag30 = flag29;
+																if (flag30)
+																{
+																	BrxSolid solid2 = current4.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																	this.getTouchingFacesReveals(wallLayerSubareaData, solid2, brxSolid3, element, insert, false, true, ref num3);
+																	dArea2 += num3;
+																}
+															}
+														}
+													}
+												}
+											}
+										}
+									}
+								}
+								// Runs even when the insert is not counted; the fields then get 0
+								// added and stay as they were.
+								double value = 0.0;
+								wallLayerSubareaData.getFieldValue(8, ref value);
+								wallLayerSubareaData.setFieldValue(8, value + dArea);
+								wallLayerSubareaData.getFieldValue(9, ref value);
+								wallLayerSubareaData.setFieldValue(9, value + dArea2);
+								result = ResultStatus.kOk;
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Collects host elements by the quantity ids in field 8 for isolation or transparency,
+		/// with their associated parts and stacked wall, and recurses into each host.
+		/// </summary>
+		public static ResultStatus highlightIsolateHost(BrxBuildingData buildingData, BrxQuantityElementBaseData quantityData, [MarshalAs(UnmanagedType.U1)] bool bForIsolate, BrxHighlightContext highlightContext)
+		{
+			BrxIntArray brxIntArray = null;
+			BrxQuantityElementBaseData brxQuantityElementBaseData = null;
+			bool flag = buildingData == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = quantityData == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					bool flag3 = highlightContext == null;
+					if (flag3)
+					{
+						result = ResultStatus.kNotFound;
+					}
+					else
+					{
+						Element element = null;
+						ResultStatus fieldValue = quantityData.getFieldValue(8, ref brxIntArray);
+						bool flag4 = brxIntArray == null;
+						if (flag4)
+						{
+							result = ResultStatus.kNotFound;
+						}
+						else
+						{
+							using (List<int>.Enumerator enumerator = brxIntArray.GetEnumerator())
+							{
+								while (enumerator.MoveNext())
+								{
+									int current = enumerator.Current;
+									fieldValue = buildingData.getElementByQuantityID(current, ref brxQuantityElementBaseData);
+									bool flag5 = fieldValue == ResultStatus.kOk && brxQuantityElementBaseData != null;
+									if (flag5)
+									{
+										element = brxQuantityElementBaseData.ElementId.getElement();
+									}
+									else
+									{
+										element = null;
+									}
+									bool flag6 = element != null;
+									bool flag7 = flag6;
+									if (flag7)
+									{
+										bool flag8 = bForIsolate;
+										if (flag8)
+										{
+											highlightContext.ElementToIsolateIds.add(element.Id);
+										}
+										else
+										{
+											highlightContext.ElementToSetTransparencyIds.add(element.Id);
+										}
+									}
+									if (element == null)
+									{
+										continue;
+									}
+									using (BrxElementIdArray brxElementIdArray = new BrxElementIdArray())
+									{
+										// element is not null here; quantity ids that do not
+										// resolve are skipped above.
+										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, brxElementIdArray);
+										bool flag9 = bForIsolate;
+										if (flag9)
+										{
+											highlightContext.ElementToIsolateIds.add(brxElementIdArray);
+										}
+										else
+										{
+											highlightContext.ElementToSetTransparencyIds.add(brxElementIdArray);
+										}
+										Element element2 = null;
+										BrxCacheManager.instance().getWallStackedWall(element, ref element2);
+										bool flag10 = element2 != null;
+										if (flag10)
+										{
+											bool flag11 = bForIsolate;
+											if (flag11)
+											{
+												highlightContext.ElementToIsolateIds.add(element2.Id);
+											}
+											else
+											{
+												highlightContext.ElementToSetTransparencyIds.add(element2.Id);
+											}
+										}
+										// Recursion ends only when a host's field 8 is empty or
+										// missing, so it walks the chain of hosts.
+										fieldValue = BrxAlgorithmBuildingBookWall.highlightIsolateHost(buildingData, brxQuantityElementBaseData, bForIsolate, highlightContext);
+									}
+								}
+							}
+							result = fieldValue;
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Builds one wall layer entry per part of the layer that is not excluded, each with its
+		/// subareas; sweep layers add nothing.
+		/// </summary>
+		protected ResultStatus computeWallLayer(Element elemWall, BrxWallData wallData, BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxIntArray wallQIds, CompoundStructure structure, [MarshalAs(UnmanagedType.U1)] bool bMembraneLayerSet, int nLayerIndex, BrxBuildingBookCalculationTypeData typeData)
+		{
+			bool flag = cacheWallData == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = typeData == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					BrxCacheLayerData brxCacheLayerData = cacheWallData.Layers[nLayerIndex];
+					bool flag3 = brxCacheLayerData == null;
+					if (flag3)
+					{
+						result = ResultStatus.kNotFound;
+					}
+					else
+					{
+						bool flag4 = wallQIds == null;
+						if (flag4)
+						{
+							result = ResultStatus.kNotFound;
+						}
+						else
+						{
+							bool flag5 = brxCacheLayerData.isWallSweep();
+							if (flag5)
+							{
+								result = ResultStatus.kOk;
+							}
+							else
+							{
+								bool flag6 = brxCacheLayerData.TypeLayerData != null && brxCacheLayerData.TypeLayerData.isMembraneLayer();
+								// A membrane layer gets one part built here, only on the first
+								// pass, because membrane layers have no parts of their own.
+								bool flag7 = flag6 && !bMembraneLayerSet;
+								if (flag7)
+								{
+									BrxCachePartData brxCachePartData = new BrxCachePartData();
+									brxCachePartData.computeGeometryForMembraneLayer(cacheWallData, wallLocationCurve, structure, nLayerIndex);
+									brxCacheLayerData.Parts.Add(brxCachePartData);
+								}
+								int i = 0;
+								int count = brxCacheLayerData.Parts.Count;
+								while (i < count)
+								{
+									BrxCachePartData brxCachePartData2 = brxCacheLayerData.Parts[i];
+									bool flag9 = brxCachePartData2 != null && !brxCachePartData2.IsExcluded;
+									if (flag9)
+									{
+										BrxWallLayerData brxWallLayerData = BrxWallLayerData.createInstance();
+										bool flag10 = brxWallLayerData != null;
+										if (flag10)
+										{
+											BrxQuantityDataArray brxQuantityDataArray = null;
+											wallData.getFieldValue(1, ref brxQuantityDataArray);
+											bool flag11 = brxQuantityDataArray != null;
+											if (flag11)
+											{
+												brxWallLayerData.Id = typeData.BuildingData.NextDataID;
+												bool flag12 = brxCacheLayerData.TypeLayerData != null;
+												if (flag12)
+												{
+													bool isLayer = brxCacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
+													brxWallLayerData.IsLayer = isLayer;
+												}
+												else
+												{
+													brxWallLayerData.IsLayer = true;
+												}
+												brxWallLayerData.IsFromOriginalPart = cacheWallData.OriginalWithParts;
+												brxWallLayerData.IsInPlace = cacheWallData.IsInPlace;
+												// LayerIndex is 1-based and follows insertion order
+												// in the wall's layer array.
+												brxWallLayerData.LayerIndex = brxQuantityDataArray.size() + 1;
+												brxWallLayerData.NameIndex = this.getWallLayerPartIndex(elemWall.Id, brxWallLayerData.IsLayer);
+												brxWallLayerData.PartConstruction = "";
+												bool flag13 = brxCacheLayerData.TypeLayerData != null;
+												if (flag13)
+												{
+													brxWallLayerData.LayerFunction = (byte)brxCacheLayerData.TypeLayerData.Function;
+												}
+												else
+												{
+													brxWallLayerData.PartConstruction = brxCachePartData2.Construction;
+												}
+												// The material comes from the part for
+												// original-with-parts or in-place walls; otherwise
+												// the original part's material is used, falling back
+												// to the type layer's material.
+												bool originalWithParts = cacheWallData.OriginalWithParts;
+												if (originalWithParts)
+												{
+													bool flag14 = brxCachePartData2.Material != null;
+													if (flag14)
+													{
+														brxWallLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+													}
+												}
+												else if (cacheWallData.IsInPlace && brxCachePartData2.Material != null)
+												{
+													brxWallLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+												}
+												else
+												{
+													ElementId value;
+													bool flag16 = brxCachePartData2.MaterialFromOriginalPart != null;
+													if (flag16)
+													{
+														value = brxCachePartData2.MaterialFromOriginalPart.ElementId;
+													}
+													else
+													{
+														value = brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+													}
+													brxWallLayerData.setFieldValue(0, value);
+												}
+												brxWallLayerData.setFieldValue(6, false);
+												brxWallLayerData.setFieldValue(7, 2);
+												bool originalWithParts2 = cacheWallData.OriginalWithParts;
+												if (originalWithParts2)
+												{
+													bool flag17 = brxCachePartData2.PartIds != null && brxCachePartData2.PartIds.Size > 0;
+													if (flag17)
+													{
+														brxWallLayerData.OriginalPartElement.setElement(brxCachePartData2.PartIds.getElementIdAt(0));
+													}
+												}
+												brxWallLayerData.ParentData = wallData;
+												brxQuantityDataArray.add(brxWallLayerData);
+												// The array variable is reused: from here on it is
+												// the new layer's subarea array, not the wall's
+												// layer array.
+												brxWallLayerData.getFieldValue(1, ref brxQuantityDataArray);
+												bool flag18 = brxQuantityDataArray != null;
+												if (flag18)
+												{
+													Level level = null;
+													BrxUtil.getLevel(elemWall, ref level);
+													this.computeSubareas(cacheWallData, wallLocationCurve, brxWallLayerData, brxCachePartData2, brxQuantityDataArray, brxCacheLayerData, level, wallQIds);
+													brxWallLayerData.calculateAllFieldValues(null, null);
+												}
+											}
+										}
+									}
+									i++;
+								}
+								result = ResultStatus.kOk;
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The part's own subarea measured gross (slice of the solid without subtractions along the
+		/// location curve: area, volume, length along the slice, height), then one subtracted subarea
+		/// per insert whose opening body cuts the part, with its reveals. A membrane part has no solid:
+		/// its area is where its neighbour layers touch, and it gets no opening subareas.
+		/// </summary>
+		protected ResultStatus computeSubareas(BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxWallLayerData layerData, BrxCachePartData cachePartData, BrxQuantityDataArray quantityDataArray, BrxCacheLayerData cacheLayerData, Level level, BrxIntArray wallQIds)
+		{
+			if (cacheWallData == null || layerData == null || cachePartData == null || quantityDataArray == null || cacheLayerData == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			Element element = cacheWallData.Element;
+			BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
+			if (element == null || contextData == null || contextData.CurrentCalculationType == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			BrxBuildingData buildingData = contextData.CurrentCalculationType.BuildingData;
+			this.computeWallLayerGeometry(cacheWallData, wallLocationCurve, cacheLayerData, cachePartData, false);
+			double thickness = 0.0;
+			if (cacheLayerData.TypeLayerData != null)
+			{
+				thickness = cacheLayerData.TypeLayerData.Thickness;
+			}
+			BrxWallLayerSubareaData subarea = BrxWallLayerSubareaData.createInstance();
+			if (subarea == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			subarea.Id = buildingData.NextDataID;
+			subarea.ElementIds.add(element.Id);
+			subarea.ParentData = layerData;
+			double area = 0.0;
+			double volume = 0.0;
+			double length = 0.0;
+			double height = 0.0;
+			XYZ alongNormal = null;
+			if (cachePartData.IsMembraneLayer)
+			{
+				using (CurveArrArray curves = new CurveArrArray())
+				{
+					cacheLayerData.getWallWrapFacesForMembrane(cacheWallData, cacheWallData.Layers.IndexOf(cacheLayerData), subarea, wallLocationCurve, ref area, curves);
+				}
+				if (wallLocationCurve != null)
+				{
+					length = wallLocationCurve.Length;
+				}
+			}
+			else if (cachePartData.SolidWithoutSubstraction != null)
+			{
+				// slice cuts by the plane through the curve's start with the normal given, so the
+				// cut along the slice curve takes the curve's horizontal perpendicular as its normal
+				// (as the Rrx room boxes cut along a line); its faces on the curve are the area.
+				FaceArray slicedFaces = cachePartData.FacesWithoutSubstractionSliced;
+				if (cachePartData.SliceCurve != null)
+				{
+					alongNormal = (cachePartData.SliceCurve.GetEndPoint(1) - cachePartData.SliceCurve.GetEndPoint(0)).CrossProduct(XYZ.BasisZ).Normalize();
+					BrxSolid half = null;
+					cachePartData.SolidWithoutSubstractionSliced.slice(cachePartData.SliceCurve, alongNormal, ref half);
+					slicedFaces = new FaceArray();
+					half.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, true, slicedFaces);
+				}
+				foreach (Face face in slicedFaces)
+				{
+					area += face.Area;
+				}
+				subarea.addFaces(slicedFaces, cachePartData.SliceCurve, XYZ.BasisZ, EFaceType.kElementSlice);
+				volume = cachePartData.SolidWithoutSubstraction.Volume;
+				if (cachePartData.SliceCurve != null)
+				{
+					length = cachePartData.SliceCurve.Length;
+				}
+				subarea.setGeometry(cachePartData.SolidWithoutSubstraction, false);
+			}
+			if (length > 1E-05)
+			{
+				height = area / length;
+			}
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kCount, 1);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, true);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kThickness, thickness);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, length);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, height);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, area);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, volume);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kInnerReveals, 0.0);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kOuterReveals, 0.0);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, wallQIds);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, false);
+			subarea.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityType, 3);
+			this.groupSubarea(subarea, quantityDataArray);
+			if (cachePartData.IsMembraneLayer || cachePartData.SolidWithoutSubstraction == null)
+			{
+				return ResultStatus.kOk;
+			}
+			// Openings: the part of each insert body inside the part, measured on the same slice.
+			foreach ((BrxCacheInsertData insertData, BrxSolid cut) in BrxLayerSubareaUtil.getInsertCuts(cacheWallData.Inserts, cachePartData.SolidWithoutSubstraction))
+			{
+				BrxWallLayerSubareaData opening = BrxWallLayerSubareaData.createInstance();
+				if (opening == null)
+				{
+					continue;
+				}
+				opening.Id = buildingData.NextDataID;
+				opening.ElementIds.add(insertData.Element.Id);
+				opening.ParentData = layerData;
+				double openingArea = 0.0;
+				BrxSolid cutSliced = null;
+				if (cachePartData.SliceCurve != null)
+				{
+					cut.slice(cachePartData.SliceCurve, alongNormal, ref cutSliced);
+				}
+				if (cutSliced != null)
+				{
+					// The opening stands above the slice curve: its faces on the slice lie along the
+					// curve raised to the opening's foot.
+					Curve openingCurve = cachePartData.SliceCurve.CreateTransformed(Transform.CreateTranslation(XYZ.BasisZ * (cut.BoundingBox.Min.Z - cachePartData.SliceCurve.GetEndPoint(0).Z)));
+					using (FaceArray faces = new FaceArray())
+					{
+						cutSliced.getFacesOnTopOfCurve(openingCurve, XYZ.BasisZ, true, false, faces);
+						foreach (Face face in faces)
+						{
+							openingArea += face.Area;
+						}
+						opening.addFaces(faces, openingCurve, XYZ.BasisZ, EFaceType.kElementSlice);
+					}
+				}
+				opening.setGeometry(cut, false);
+				double openingHeight = cut.BoundingBox.Height;
+				double openingLength = 0.0;
+				if (openingHeight > 1E-05)
+				{
+					openingLength = openingArea / openingHeight;
+				}
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kCount, 1);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, false);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kThickness, thickness);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, openingLength);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, openingHeight);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, openingArea);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, cut.Volume);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kInnerReveals, 0.0);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kOuterReveals, 0.0);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, wallQIds);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, false);
+				opening.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityType, 5);
+				this.computeInnerOuterReveals(opening, insertData.Element, insertData, cacheWallData, cacheLayerData, cachePartData);
+				this.groupSubarea(opening, quantityDataArray);
+			}
+			return ResultStatus.kOk;
+		}
+
+		protected ResultStatus computeWallLayerGeometry(BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
+		{
+			BrxSolid brxSolid = null;
+			BrxSolid brxSolid2 = null;
+			BrxSolid brxSolid3 = null;
+			Curve curve = null;
+			BrxSolid brxSolid4 = null;
+			bool flag = cacheWallData == null;
+			ResultStatus result;
+			if (flag)
+			{
+				result = ResultStatus.kNotFound;
+			}
+			else
+			{
+				bool flag2 = cachePartData == null;
+				if (flag2)
+				{
+					result = ResultStatus.kNotFound;
+				}
+				else
+				{
+					bool flag3 = cacheLayerData == null;
+					if (flag3)
+					{
+						result = ResultStatus.kNotFound;
+					}
+					else
+					{
+						// Slicing runs only once per ordinary wall: membrane layers, in-place
+						// walls and walls already marked Computed keep their stored geometry.
+						bool flag4 = !cachePartData.IsMembraneLayer && !cacheWallData.IsInPlace && !cacheWallData.Computed;
+						if (flag4)
+						{
+							bool flag5 = cachePartData.SolidWithoutSubstraction == null;
+							if (flag5)
+							{
+								return ResultStatus.kNotFound;
+							}
+							// With no location curve there is nothing to slice along, so
+							// SliceCurve stays null and the unsubtracted solid is used whole as
+							// the sliced one.
+							bool flag6 = wallLocationCurve != null;
+							if (flag6)
+							{
+								BrxSolid brxSolid5 = cachePartData.SolidWithoutWrap;
+								// A singly modified part is sliced from its final Solid; otherwise
+								// the solid without wrap is used, falling back to the one without
+								// substraction.
+								bool flag7 = bIsSinglePartModified;
+								if (flag7)
+								{
+									brxSolid5 = cachePartData.Solid;
+								}
+								else
+								{
+									bool flag8 = brxSolid5 == null;
+									if (flag8)
+									{
+										brxSolid5 = cachePartData.SolidWithoutSubstraction;
+									}
+								}
+								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
+								bool flag9 = curve == null;
+								if (flag9)
+								{
+									return ResultStatus.kNotFound;
+								}
+								cachePartData.SliceCurve = curve;
+								// For a singly modified part the unsubtracted sliced solids are
+								// left as they are; only the substracted solid is sliced again.
+								bool flag10 = !bIsSinglePartModified;
+								if (flag10)
+								{
+									brxSolid = null;
+									cachePartData.SolidWithoutSubstraction.slice(curve, XYZ.BasisZ, ref brxSolid);
+									bool flag11 = brxSolid == null;
+									if (flag11)
+									{
+										return ResultStatus.kNotFound;
+									}
+									bool flag12 = cacheLayerData.WallWrapDataArray.Count > 0;
+									if (flag12)
+									{
+										cacheLayerData.addWallWrapGeometry(ref brxSolid);
+									}
+									cachePartData.SolidWithoutSubstractionSliced = brxSolid;
+									bool flag13 = cachePartData.SolidWithoutWrap != null && cacheLayerData.WallWrapDataArray.Count > 0;
+									if (flag13)
+									{
+										brxSolid = null;
+										cachePartData.SolidWithoutWrap.slice(curve, XYZ.BasisZ, ref brxSolid);
+										cachePartData.SolidSlicedWithoutWrap = brxSolid;
+									}
+								}
+								brxSolid = null;
+								bool flag14 = cachePartData.Solid != null;
+								if (flag14)
+								{
+									brxSolid2 = null;
+									ResultStatus resultStatus2 = cachePartData.Solid.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid, ref brxSolid2);
+									bool flag15 = resultStatus2 == ResultStatus.kTransactionAborted;
+									// Slicing the substracted solid can abort with only one half;
+									// the fallback slices the unsubtracted solid instead and
+									// removes the difference between the two solids from both
+									// halves.
+									if (flag15 && brxSolid != null && brxSolid2 == null)
+									{
+										BrxSolid brxSolid6 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
+										bool flag18 = brxSolid6 != null;
+										if (flag18)
+										{
+											brxSolid3 = null;
+											brxSolid4 = null;
+											bool flag19 = cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid3, ref brxSolid4) == ResultStatus.kOk && brxSolid3 != null && brxSolid4 != null && brxSolid3.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk;
+											bool flag20 = flag19;
+											if (flag20)
+											{
+												brxSolid = brxSolid3;
+												brxSolid2 = brxSolid4;
+											}
+										}
+									}
+									// Keep the larger of the two slice halves by volume; on a tie
+									// the first half wins, and if only one half exists that one is
+									// kept.
+									bool flag21 = brxSolid != null && (brxSolid2 == null || !(brxSolid.Volume < brxSolid2.Volume));
+									if (!flag21)
+									{
+										brxSolid = brxSolid2;
+									}
+								}
+								bool flag23 = brxSolid == null;
+								if (!flag23)
+								{
+									// Wrap geometry is added to the chosen half only when the
+									// whole part is being rebuilt, matching the unsubtracted slice
+									// above.
+									bool flag24 = !bIsSinglePartModified && cacheLayerData.WallWrapDataArray.Count > 0;
+									if (flag24)
+									{
+										cacheLayerData.addWallWrapGeometry(ref brxSolid);
+									}
+									cachePartData.SolidSliced = brxSolid;
+									brxSolid.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, cachePartData.FacesSliced);
+								}
+							}
+							else
+							{
+								cachePartData.SliceCurve = null;
+								cachePartData.SolidWithoutSubstractionSliced = cachePartData.SolidWithoutSubstraction;
+							}
+							bool flag26 = !bIsSinglePartModified;
+							if (flag26)
+							{
+								cachePartData.SolidWithoutSubstractionSliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, true, cachePartData.FacesWithoutSubstractionSliced);
+							}
+						}
+						result = ResultStatus.kOk;
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// True when any layer has a first part with volume over 1E-06, or, for a layer without
+		/// parts, a type material whose volume on the element is over 1E-06.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		protected bool hasMaterialData(BrxCacheWallData cacheWallData)
+		{
+			if (cacheWallData == null)
+			{
+				return false;
+			}
+			Element element = cacheWallData.Element;
+			foreach (BrxCacheLayerData layer in cacheWallData.Layers)
+			{
+				if (layer == null)
+				{
+					continue;
+				}
+				if (layer.Parts.Count > 0)
+				{
+					if (layer.Parts[0].Volume > 1E-06)
+					{
+						return true;
+					}
+				}
+				else if (layer.TypeLayerData != null && layer.TypeLayerData.MaterialId != null && element.GetMaterialVolume(layer.TypeLayerData.MaterialId.ElementId) > 1E-06)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Builds one invalid wall entry with one invalid layer and one placeholder subarea per
+		/// layer; wallIndex is shared with the family-wall counter of the main loop.
+		/// </summary>
+		protected ResultStatus computeInvalidWall(BrxCacheWallData cacheWallData, BrxBuildingData buildingData, ref int wallIndex)
+		{
+			BrxQuantityDataArray quantityDataArray = null;
+			BrxIntArray wallQIds = null;
+			CompoundStructure structure = null;
+			Level level = null;
+			if (cacheWallData == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			if (buildingData == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			Element element = cacheWallData.Element;
+			BrxWallData wallData = BrxWallData.createInstance();
+			if (wallData == null)
+			{
+				return ResultStatus.kNotFound;
+			}
+			wallData.ElementId.setElement(cacheWallData.ElementId);
+			wallData.ElementTypeId.setElement(element.GetTypeId());
+			wallData.Id = buildingData.NextDataID;
+			wallData.IsValid = false;
+			element = wallData.ElementId.getElement();
+			wallIndex++;
+			string name = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element, EElementCategory.kFirst, false, wallIndex);
+			BrxUtil.getLevel(element, ref level);
+			wallData.setSharedStringLevelType(element, level, null, buildingData, ref structure);
+			wallData.setFieldValue(0, name);
+			wallData.SharedStringsFamily = -1;
+			wallData.setQuantityId(element, true);
+			wallData.getFieldValue(7, ref wallQIds);
+			int count = cacheWallData.Layers.Count;
+			for (int i = 0; i < count; i++)
+			{
+				BrxCacheLayerData layer = cacheWallData.Layers[i];
+				if (layer == null)
+				{
+					continue;
+				}
+				BrxWallLayerData layerData = BrxWallLayerData.createInstance();
+				if (layerData == null)
+				{
+					continue;
+				}
+				layerData.IsValid = false;
+				wallData.getFieldValue(1, ref quantityDataArray);
+				if (quantityDataArray == null)
+				{
+					continue;
+				}
+				layerData.Id = buildingData.NextDataID;
+				if (layer.TypeLayerData != null)
+				{
+					layerData.IsLayer = layer.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
+				}
+				else
+				{
+					layerData.IsLayer = true;
+				}
+				layerData.IsFromOriginalPart = cacheWallData.OriginalWithParts;
+				layerData.IsInPlace = cacheWallData.IsInPlace;
+				layerData.LayerIndex = quantityDataArray.size() + 1;
+				layerData.NameIndex = this.getWallLayerPartIndex(element.Id, layerData.IsLayer);
+				layerData.PartConstruction = "";
+				if (layer.TypeLayerData != null)
+				{
+					layerData.LayerFunction = (byte)layer.TypeLayerData.Function;
+				}
+				// Reads TypeLayerData without a null check, unlike the lines above.
+				layerData.setFieldValue(0, layer.TypeLayerData.MaterialId.ElementId);
+				layerData.setFieldValue(6, false);
+				layerData.setFieldValue(7, 2);
+				layerData.ParentData = wallData;
+				quantityDataArray.add(layerData);
+				layerData.getFieldValue(1, ref quantityDataArray);
+				if (quantityDataArray == null)
+				{
+					continue;
+				}
+				BrxWallLayerSubareaData subareaData = BrxWallLayerSubareaData.createInstance();
+				if (subareaData == null)
+				{
+					return ResultStatus.kNotFound;
+				}
+				subareaData.Id = buildingData.NextDataID;
+				subareaData.ElementIds.add(element.Id);
+				subareaData.IsValid = false;
+				double area = 0.0;
+				double volume = 0.0;
+				double length = 0.0;
+				double height = 0.0;
+				double thickness = 0.0;
+				// Id and element id are assigned a second time here, so ElementIds holds the wall
+				// id twice.
+				subareaData.Id = buildingData.NextDataID;
+				subareaData.ElementIds.add(element.Id);
+				if (layer.Parts.Count > 0)
+				{
+					BrxCachePartData partData = layer.Parts[0];
+					area = partData.Area;
+					volume = partData.Volume;
+				}
+				else if (layer.TypeLayerData != null && layer.TypeLayerData.MaterialId != null)
+				{
+					area = element.GetMaterialArea(layer.TypeLayerData.MaterialId.ElementId, false) + 0.0;
+					volume = element.GetMaterialVolume(layer.TypeLayerData.MaterialId.ElementId) + 0.0;
+				}
+				LocationCurve locationCurve = element.Location as LocationCurve;
+				if (locationCurve != null && locationCurve.Curve != null)
+				{
+					length = locationCurve.Curve.Length;
+				}
+				if (BrxSolid.isValid(cacheWallData.Solid))
+				{
+					height = cacheWallData.Solid.BoundingBox.Height;
+				}
+				if (layer.TypeLayerData != null)
+				{
+					thickness = layer.TypeLayerData.Thickness;
+				}
+				subareaData.setFieldValue(0, 1);
+				BrxUiCmnStringResources.instance();
+				subareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementInvalid));
+				subareaData.setFieldValue(2, true);
+				subareaData.setFieldValue(3, thickness);
+				subareaData.setFieldValue(4, length);
+				subareaData.setFieldValue(5, height);
+				subareaData.setFieldValue(6, area);
+				subareaData.setFieldValue(7, volume);
+				subareaData.setFieldValue(8, 0.0);
+				subareaData.setFieldValue(9, 0.0);
+				subareaData.setFieldValue(10, wallQIds);
+				subareaData.setFieldValue(11, false);
+				subareaData.setFieldValue(12, 3);
+				subareaData.ParentData = layerData;
+				this.addSubarea(subareaData, quantityDataArray);
+				layerData.calculateAllFieldValues(null, null);
+			}
+			wallData.ParentData = buildingData;
+			wallData.process(ProcessType.kProcessQuantity, null);
+			cacheWallData.Computed = true;
+			return buildingData.addQuantityData(EElementCategory.kFirst, wallData);
+		}
+
+		/// <summary>
+		/// Numbers layers and sweeps separately from 1, resetting whenever the wall id changes; for
+		/// example calls for walls A, A, B give 1, 2, 1.
+		/// </summary>
+		protected int getWallLayerPartIndex(ElementId elId, [MarshalAs(UnmanagedType.U1)] bool bIsLayer)
+		{
+			if (elId != this.mLayerIndexWallId)
+			{
+				this.mLayerIndexParts = 0;
+				this.mLayerIndexSweeps = 0;
+				this.mLayerIndexWallId = elId;
+			}
+			if (bIsLayer)
+			{
+				this.mLayerIndexParts++;
+				return this.mLayerIndexParts;
+			}
+			this.mLayerIndexSweeps++;
+			return this.mLayerIndexSweeps;
+		}
+
+		/// <summary>
+		/// The subarea name map is disposed even if the base dispose throws.
+		/// </summary>
+		[HandleProcessCorruptedStateExceptions]
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					base.Dispose(true);
+				}
+				finally
+				{
+					((IDisposable)this.mSubareaNames).Dispose();
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+
+		public BrxAlgorithmBuildingBookWall()
+		{
+			this.mSubareaNames = new BrxMap();
+			this.mLayerIndexWallId = null;
+			this.mLayerIndexParts = 0;
+			this.mLayerIndexSweeps = 0;
+		}
+
+		protected readonly BrxMap mSubareaNames;
+
+		protected ElementId mLayerIndexWallId;
+
+		protected int mLayerIndexParts;
+
+		protected int mLayerIndexSweeps;
+	}
+}
