@@ -53,42 +53,37 @@ namespace Jalranix.BrxDataManagers
 			string text = null;
 			Level level = null;
 			CompoundStructure structure = null;
-			int num = 0;
-			int num2 = 0;
-			bool flag = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null;
+			int inPlaceWallIndex = 0;
+			int familyWallIndex = 0;
 			ResultStatus result;
-			if (flag)
+			if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = calculationContextData == null;
-				if (flag2)
+				if (calculationContextData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
 					BrxBuildingBookCalculationTypeData currentCalculationType = calculationContextData.CurrentCalculationType;
-					bool flag3 = currentCalculationType == null;
-					if (flag3)
+					if (currentCalculationType == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
 						BrxElementIdArray wallIds = calculationContextData.WallIds;
-						bool flag4 = wallIds == null;
-						if (flag4)
+						if (wallIds == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
 							int size = wallIds.Size;
-							bool flag5 = size <= 0;
-							if (flag5)
+							if (size <= 0)
 							{
 								result = ResultStatus.kOk;
 							}
@@ -97,8 +92,7 @@ namespace Jalranix.BrxDataManagers
 								// The progress bar is sized by the full id count, and makeStep2
 								// runs before any skip, so skipped walls still advance it.
 								base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeWalls));
-								bool flag6 = currentCalculationType.SelectionFilter == null;
-								if (flag6)
+								if (currentCalculationType.SelectionFilter == null)
 								{
 									result = ResultStatus.kNotFound;
 								}
@@ -113,8 +107,7 @@ namespace Jalranix.BrxDataManagers
 									{
 										base.makeStep2();
 										ElementId elementId = wallIds.getElementIdAt(i);
-										bool flag7 = !(elementId == null);
-										if (!flag7)
+										if (elementId == null)
 										{
 											continue;
 										}
@@ -132,19 +125,19 @@ namespace Jalranix.BrxDataManagers
 											}
 											level = null;
 											BrxUtil.getLevel(element, ref level);
-											bool flag13 = brxCacheWallData.isAllPartsExcluded();
+											bool allPartsExcluded = brxCacheWallData.isAllPartsExcluded();
 											bool computeLayers;
 											// A wall whose parts state differs from its original
 											// (or a void in-place wall) is always computed in
 											// layers when valid; otherwise a valid or void wall is
 											// computed unless every part is excluded.
-											if ((brxCacheWallData.OriginalWithParts != flag13 || brxCacheWallData.IsVoidInPlace) && brxCacheWallData.IsValid)
+											if ((brxCacheWallData.OriginalWithParts != allPartsExcluded || brxCacheWallData.IsVoidInPlace) && brxCacheWallData.IsValid)
 											{
 												computeLayers = true;
 											}
 											else if (brxCacheWallData.IsValid || brxCacheWallData.IsVoidInPlace)
 											{
-												computeLayers = !flag13 || brxCacheWallData.IsVoidInPlace;
+												computeLayers = !allPartsExcluded || brxCacheWallData.IsVoidInPlace;
 											}
 											else if (!this.hasMaterialData(brxCacheWallData))
 											{
@@ -157,29 +150,28 @@ namespace Jalranix.BrxDataManagers
 												brxWallData.ElementTypeId.setElement(element.GetTypeId());
 												brxWallData.Id = currentCalculationType.BuildingData.NextDataID;
 												brxWallData.Id += (int)ReservedId.kFirstViewportFormsId;
-												Element element2 = brxWallData.ElementId.getElement();
-												ElementType elementType = BrxUtil.getElementType(element2);
-												bool isInPlace = brxCacheWallData.IsInPlace;
-												if (isInPlace)
+												Element placeholderElement = brxWallData.ElementId.getElement();
+												ElementType elementType = BrxUtil.getElementType(placeholderElement);
+												if (brxCacheWallData.IsInPlace)
 												{
 													// In-place walls and family walls have separate
 													// running counters, so each kind is numbered from 1
 													// across the whole run.
-													num++;
+													inPlaceWallIndex++;
 													text = string.Empty;
-													BrxBuildingBookManager.instance().formatElementName(element2, num, ref text);
+													BrxBuildingBookManager.instance().formatElementName(placeholderElement, inPlaceWallIndex, ref text);
 												}
 												else
 												{
-													num2++;
-													text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element2, EElementCategory.kFirst, true, num2);
+													familyWallIndex++;
+													text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(placeholderElement, EElementCategory.kFirst, true, familyWallIndex);
 												}
 												brxWallData.setFieldValue(0, text);
 												// The -2.0 in field 2 marks this entry as a
 												// placeholder; the offset Id keeps it apart from
 												// normally numbered walls.
 												brxWallData.setFieldValue(2, -2.0);
-												brxWallData.setSharedStringLevelType(element2, level, elementType, currentCalculationType.BuildingData);
+												brxWallData.setSharedStringLevelType(placeholderElement, level, elementType, currentCalculationType.BuildingData);
 												brxWallData.ParentData = currentCalculationType.BuildingData;
 												brxCacheWallData.Computed = true;
 												currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, brxWallData);
@@ -190,7 +182,7 @@ namespace Jalranix.BrxDataManagers
 											}
 											else
 											{
-												this.computeInvalidWall(brxCacheWallData, currentCalculationType.BuildingData, ref num2);
+												this.computeInvalidWall(brxCacheWallData, currentCalculationType.BuildingData, ref familyWallIndex);
 												continue;
 											}
 											if (!computeLayers)
@@ -208,14 +200,14 @@ namespace Jalranix.BrxDataManagers
 											Element wallElement = wallData.ElementId.getElement();
 											if (brxCacheWallData.IsInPlace)
 											{
-												num++;
+												inPlaceWallIndex++;
 												text = string.Empty;
-												BrxBuildingBookManager.instance().formatElementName(wallElement, num, ref text);
+												BrxBuildingBookManager.instance().formatElementName(wallElement, inPlaceWallIndex, ref text);
 											}
 											else
 											{
-												num2++;
-												text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, num2);
+												familyWallIndex++;
+												text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, familyWallIndex);
 											}
 											wallData.setFieldValue(0, text);
 											wallData.setSharedStringLevelType(wallElement, level, null, currentCalculationType.BuildingData, ref structure);
