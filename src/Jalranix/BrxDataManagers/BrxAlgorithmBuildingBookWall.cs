@@ -271,16 +271,14 @@ namespace Jalranix.BrxDataManagers
 
 		public ResultStatus addSubarea(BrxWallLayerSubareaData subareaData, BrxQuantityDataArray quantityDataArray)
 		{
-			bool flag = subareaData == null;
 			ResultStatus result;
-			if (flag)
+			if (subareaData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = quantityDataArray == null;
-				if (flag2)
+				if (quantityDataArray == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
@@ -291,19 +289,18 @@ namespace Jalranix.BrxDataManagers
 					// one from the last notified algorithm (index 0), or the add result if none
 					// are custom. They fill the subarea's data first (a standard's rule for which
 					// openings the layer's area and volume deduct).
-					int num = this.mAlgorithmCustomArray.Size - 1;
-					while (num >= 0)
+					int i = this.mAlgorithmCustomArray.Size - 1;
+					while (i >= 0)
 					{
-						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[num] as BrxAlgorithmCustom;
-						bool flag3 = brxAlgorithmCustom != null;
-						if (flag3)
+						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[i] as BrxAlgorithmCustom;
+						if (brxAlgorithmCustom != null)
 						{
 							brxAlgorithmCustom.process(ProcessType.kFillBuildingBookWallLayerSubareaData, subareaData);
 							brxAlgorithmCustom.process(ProcessType.kFillGDBookWallLayerSubareaData, subareaData);
 							brxAlgorithmCustom.process(ProcessType.kAddNewQuantityMappingKey, subareaData);
 							resultStatus = brxAlgorithmCustom.process(ProcessType.kAddNewQuantityElement, subareaData);
 						}
-						num--;
+						i--;
 					}
 					result = resultStatus;
 				}
@@ -319,24 +316,23 @@ namespace Jalranix.BrxDataManagers
 		public ResultStatus groupSubarea(BrxWallLayerSubareaData wallLayerSubareaData, BrxQuantityDataArray quantityDataArray)
 		{
 			BrxWallLayerSubareaData brxWallLayerSubareaData = null;
-			string value = null;
-			string value2 = null;
-			BrxIntArray brxIntArray = null;
-			BrxIntArray brxIntArray2 = null;
-			string value3 = null;
+			string familyName = null;
+			string existingFamilyName = null;
+			BrxIntArray quantityIds = null;
+			BrxIntArray existingQuantityIds = null;
+			string name = null;
 			// Assumes ElementIds holds at least one id; only the first element is used for
 			// matching and naming.
 			Element element = wallLayerSubareaData.ElementIds.getElementAt(0);
-			bool flag = element == null;
 			ResultStatus result;
-			if (flag)
+			if (element == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				value = null;
-				BrxUiUtil.getElementFamilyName(element, ref value);
+				familyName = null;
+				BrxUiUtil.getElementFamilyName(element, ref familyName);
 				bool found = false;
 				int i = 0;
 				int size = quantityDataArray.size();
@@ -345,50 +341,41 @@ namespace Jalranix.BrxDataManagers
 					brxWallLayerSubareaData = (quantityDataArray.getAt(i) as BrxWallLayerSubareaData);
 					// Assumes every entry in the array is a BrxWallLayerSubareaData.
 					Element elementAt = brxWallLayerSubareaData.ElementIds.getElementAt(0);
-					bool flag2 = elementAt != null && element.Category.Id.IntegerValue == elementAt.Category.Id.IntegerValue;
-					if (flag2)
+					if (elementAt != null && element.Category.Id.IntegerValue == elementAt.Category.Id.IntegerValue)
 					{
-						value2 = null;
-						BrxUiUtil.getElementFamilyName(elementAt, ref value2);
-						bool flag3 = string.Compare(value, value2) == 0 && string.Compare(element.Name, elementAt.Name) == 0;
-						if (flag3)
+						existingFamilyName = null;
+						BrxUiUtil.getElementFamilyName(elementAt, ref existingFamilyName);
+						if (string.Compare(familyName, existingFamilyName) == 0 && string.Compare(element.Name, elementAt.Name) == 0)
 						{
-							double num = 0.0;
-							double num2 = 0.0;
-							wallLayerSubareaData.getFieldValue(3, ref num);
-							brxWallLayerSubareaData.getFieldValue(3, ref num2);
-							bool flag5 = Math.Abs(num - num2) > 1E-05;
-							if (!flag5)
+							double value = 0.0;
+							double existingValue = 0.0;
+							wallLayerSubareaData.getFieldValue(3, ref value);
+							brxWallLayerSubareaData.getFieldValue(3, ref existingValue);
+							if (!(Math.Abs(value - existingValue) > 1E-05))
 							{
-								wallLayerSubareaData.getFieldValue(4, ref num);
-								brxWallLayerSubareaData.getFieldValue(4, ref num2);
-								bool flag6 = Math.Abs(num - num2) > 1E-05;
-								if (!flag6)
+								wallLayerSubareaData.getFieldValue(4, ref value);
+								brxWallLayerSubareaData.getFieldValue(4, ref existingValue);
+								if (!(Math.Abs(value - existingValue) > 1E-05))
 								{
-									wallLayerSubareaData.getFieldValue(5, ref num);
-									brxWallLayerSubareaData.getFieldValue(5, ref num2);
-									bool flag7 = Math.Abs(num - num2) > 1E-05;
-									if (!flag7)
+									wallLayerSubareaData.getFieldValue(5, ref value);
+									brxWallLayerSubareaData.getFieldValue(5, ref existingValue);
+									if (!(Math.Abs(value - existingValue) > 1E-05))
 									{
-										wallLayerSubareaData.getFieldValue(6, ref num);
-										brxWallLayerSubareaData.getFieldValue(6, ref num2);
-										bool flag8 = Math.Abs(num - num2) > 1E-05;
-										if (!flag8)
+										wallLayerSubareaData.getFieldValue(6, ref value);
+										brxWallLayerSubareaData.getFieldValue(6, ref existingValue);
+										if (!(Math.Abs(value - existingValue) > 1E-05))
 										{
-											wallLayerSubareaData.getFieldValue(7, ref num);
-											brxWallLayerSubareaData.getFieldValue(7, ref num2);
-											bool flag9 = Math.Abs(num - num2) > 0.0001;
-											if (!flag9)
+											wallLayerSubareaData.getFieldValue(7, ref value);
+											brxWallLayerSubareaData.getFieldValue(7, ref existingValue);
+											if (!(Math.Abs(value - existingValue) > 0.0001))
 											{
-												wallLayerSubareaData.getFieldValue(8, ref num);
-												brxWallLayerSubareaData.getFieldValue(8, ref num2);
-												bool flag10 = Math.Abs(num - num2) > 1E-05;
-												if (!flag10)
+												wallLayerSubareaData.getFieldValue(8, ref value);
+												brxWallLayerSubareaData.getFieldValue(8, ref existingValue);
+												if (!(Math.Abs(value - existingValue) > 1E-05))
 												{
-													wallLayerSubareaData.getFieldValue(9, ref num);
-													brxWallLayerSubareaData.getFieldValue(9, ref num2);
-													bool flag11 = Math.Abs(num - num2) > 1E-05;
-													if (!flag11)
+													wallLayerSubareaData.getFieldValue(9, ref value);
+													brxWallLayerSubareaData.getFieldValue(9, ref existingValue);
+													if (!(Math.Abs(value - existingValue) > 1E-05))
 													{
 														found = true;
 													}
@@ -412,72 +399,63 @@ namespace Jalranix.BrxDataManagers
 					// reveal faces are appended to the existing entry, whose count in field 0
 					// grows by one; for example a count of 2 becomes 3.
 					brxWallLayerSubareaData.ElementIds.add(element.Id);
-					brxIntArray = null;
-					brxIntArray2 = null;
-					wallLayerSubareaData.getFieldValue(10, ref brxIntArray);
-					brxWallLayerSubareaData.getFieldValue(10, ref brxIntArray2);
-					bool flag12 = brxIntArray != null && brxIntArray2 != null;
-					if (flag12)
+					quantityIds = null;
+					existingQuantityIds = null;
+					wallLayerSubareaData.getFieldValue(10, ref quantityIds);
+					brxWallLayerSubareaData.getFieldValue(10, ref existingQuantityIds);
+					if (quantityIds != null && existingQuantityIds != null)
 					{
-						brxIntArray2.AddRange(brxIntArray);
+						existingQuantityIds.AddRange(quantityIds);
 					}
-					bool flag13 = wallLayerSubareaData.Faces != null && wallLayerSubareaData.Faces.Count > 0 && wallLayerSubareaData.Faces[0] != null;
-					if (flag13)
+					if (wallLayerSubareaData.Faces != null && wallLayerSubareaData.Faces.Count > 0 && wallLayerSubareaData.Faces[0] != null)
 					{
 						brxWallLayerSubareaData.Faces.copyFrom(wallLayerSubareaData.Faces);
 					}
-					bool flag14 = wallLayerSubareaData.Solids != null && wallLayerSubareaData.Solids.Count > 0 && wallLayerSubareaData.Solids[0] != null;
-					if (flag14)
+					if (wallLayerSubareaData.Solids != null && wallLayerSubareaData.Solids.Count > 0 && wallLayerSubareaData.Solids[0] != null)
 					{
 						brxWallLayerSubareaData.Solids.copyFrom(wallLayerSubareaData.Solids);
 						brxWallLayerSubareaData.SolidSolids.AddRange(wallLayerSubareaData.SolidSolids);
 					}
-					bool flag15 = wallLayerSubareaData.FacesInnerReveals != null;
-					if (flag15)
+					if (wallLayerSubareaData.FacesInnerReveals != null)
 					{
-						foreach (BrxFaceData brxFaceData in wallLayerSubareaData.FacesInnerReveals)
+						foreach (BrxFaceData reveal in wallLayerSubareaData.FacesInnerReveals)
 						{
-							bool flag16 = brxFaceData != null;
-							if (flag16)
+							if (reveal != null)
 							{
-								BrxFaceData brxFaceData2 = new BrxFaceData();
-								brxFaceData2.copyFrom(brxFaceData);
-								brxWallLayerSubareaData.FacesInnerReveals.Add(brxFaceData2);
+								BrxFaceData copy = new BrxFaceData();
+								copy.copyFrom(reveal);
+								brxWallLayerSubareaData.FacesInnerReveals.Add(copy);
 							}
 						}
 					}
-					bool flag18 = wallLayerSubareaData.FacesOuterReveals != null;
-					if (flag18)
+					if (wallLayerSubareaData.FacesOuterReveals != null)
 					{
-						foreach (BrxFaceData brxFaceData3 in wallLayerSubareaData.FacesOuterReveals)
+						foreach (BrxFaceData reveal in wallLayerSubareaData.FacesOuterReveals)
 						{
-							bool flag19 = brxFaceData3 != null;
-							if (flag19)
+							if (reveal != null)
 							{
-								BrxFaceData brxFaceData4 = new BrxFaceData();
-								brxFaceData4.copyFrom(brxFaceData3);
-								brxWallLayerSubareaData.FacesOuterReveals.Add(brxFaceData4);
+								BrxFaceData copy = new BrxFaceData();
+								copy.copyFrom(reveal);
+								brxWallLayerSubareaData.FacesOuterReveals.Add(copy);
 							}
 						}
 					}
-					int num5 = 0;
-					brxWallLayerSubareaData.getFieldValue(0, ref num5);
-					num5++;
-					brxWallLayerSubareaData.setFieldValue(0, num5);
+					int count = 0;
+					brxWallLayerSubareaData.getFieldValue(0, ref count);
+					count++;
+					brxWallLayerSubareaData.setFieldValue(0, count);
 					return ResultStatus.kRemoved;
 				}
 				// A new subarea is named from a per-category running total stored in
 				// mSubareaNames, so names count up 1, 2, 3 within each category.
 				BrxOutputTotalsData totalFromMap = BrxOutputTotalsData.getTotalFromMap(BrxUiCmnStringResources.instance().getElementNameByCategory(element), this.mSubareaNames);
-				bool flag24 = totalFromMap != null;
-				if (flag24)
+				if (totalFromMap != null)
 				{
-					value3 = null;
-					BrxOutputTotalsData brxOutputTotalsData = totalFromMap;
-					int num6 = brxOutputTotalsData.Count + 1;
-					brxOutputTotalsData.Count = num6;
-					BrxBuildingBookManager.instance().formatElementName(element, num6, ref value3);
-					wallLayerSubareaData.setFieldValue(1, value3);
+					name = null;
+					int nameIndex = totalFromMap.Count + 1;
+					totalFromMap.Count = nameIndex;
+					BrxBuildingBookManager.instance().formatElementName(element, nameIndex, ref name);
+					wallLayerSubareaData.setFieldValue(1, name);
 				}
 				this.addSubarea(wallLayerSubareaData, quantityDataArray);
 				result = ResultStatus.kFound;
