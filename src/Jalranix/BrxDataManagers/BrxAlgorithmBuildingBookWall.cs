@@ -491,44 +491,38 @@ namespace Jalranix.BrxDataManagers
 		public ResultStatus getTouchingFacesReveals(BrxSolid solid1, BrxSolid solid2, Element elemWall, Element elemInsert, [MarshalAs(UnmanagedType.U1)] bool bNoHorizontalFaces, ref double dArea, IList<CurveArrArray> faceCurvesTouching, IList<Curve> faceCurves, IList<XYZ> faceNormals, IList<CurveArrArray> extraCurves, FaceArray extraFaces)
 		{
 			dArea = 0.0;
-			bool flag = solid1 == null;
 			ResultStatus result;
-			if (flag)
+			if (solid1 == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = solid2 == null;
-				if (flag2)
+				if (solid2 == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = faceCurvesTouching == null;
-					if (flag3)
+					if (faceCurvesTouching == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
-						bool flag4 = faceCurves == null;
-						if (flag4)
+						if (faceCurves == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							bool flag5 = faceNormals == null;
-							if (flag5)
+							if (faceNormals == null)
 							{
 								result = ResultStatus.kNotFound;
 							}
 							else
 							{
-								bool flag6 = extraCurves == null;
-								if (flag6)
+								if (extraCurves == null)
 								{
 									result = ResultStatus.kNotFound;
 								}
@@ -538,77 +532,66 @@ namespace Jalranix.BrxDataManagers
 									faceCurves.Clear();
 									faceNormals.Clear();
 									extraCurves.Clear();
-									bool flag7 = false;
+									bool atExterior = false;
 									XYZ basisZ = XYZ.BasisZ;
 									double nicheDepth = 0.0;
 									BrxWDOCalculationManager.instance();
-									bool flag9 = BrxWDOCalculationManager.isNiche(elemWall as Wall, elemInsert, ref flag7, ref nicheDepth);
-									XYZ xyz = null;
+									bool isNicheInsert = BrxWDOCalculationManager.isNiche(elemWall as Wall, elemInsert, ref atExterior, ref nicheDepth);
+									XYZ facing = null;
 									// For a niche in a straight wall, faces parallel to the
 									// insert's facing direction are left out; a curved wall or
 									// missing orientation turns this off.
-									bool flag10 = elemWall != null && flag9;
-									if (flag10)
+									if (elemWall != null && isNicheInsert)
 									{
 										FamilyInstance familyInstance = elemInsert as FamilyInstance;
 										LocationCurve locationCurve = elemWall.Location as LocationCurve;
-										bool flag11 = familyInstance != null && familyInstance.FacingOrientation != null && locationCurve != null && locationCurve.Curve != null && locationCurve.Curve.GetType() == typeof(Autodesk.Revit.DB.Line);
-										bool flag12 = flag11;
-										if (flag12)
+										if (familyInstance != null && familyInstance.FacingOrientation != null && locationCurve != null && locationCurve.Curve != null && locationCurve.Curve.GetType() == typeof(Autodesk.Revit.DB.Line))
 										{
-											xyz = familyInstance.FacingOrientation;
+											facing = familyInstance.FacingOrientation;
 										}
 										else
 										{
-											flag9 = false;
+											isNicheInsert = false;
 										}
 									}
-									List<double> list = new List<double>();
-									List<double> list2 = new List<double>();
-									List<CurveArrArray> list3 = new List<CurveArrArray>();
-									List<CurveArrArray> list4 = new List<CurveArrArray>();
-									ResultStatus resultStatus = solid1.getTouchingAreaOfFaces(solid2, HatchDetailLevel.kWithAccumulatedPoints, true, list, list3, list2, list4, extraFaces);
+									List<double> areas = new List<double>();
+									List<double> meshAreas = new List<double>();
+									List<CurveArrArray> profiles = new List<CurveArrArray>();
+									List<CurveArrArray> meshCurves = new List<CurveArrArray>();
+									ResultStatus resultStatus = solid1.getTouchingAreaOfFaces(solid2, HatchDetailLevel.kWithAccumulatedPoints, true, areas, profiles, meshAreas, meshCurves, extraFaces);
 									// Faces are counted only when the area and curve lists line
 									// up, so a mismatch drops that whole group without an error.
-									bool flag13 = list.Count == list3.Count;
-									bool flag14 = flag13;
-									if (flag14)
+									if (areas.Count == profiles.Count)
 									{
 										int i = 0;
-										int count = list.Count;
+										int count = areas.Count;
 										while (i < count)
 										{
-											XYZ xyz2 = null;
-											BrxGeometryUtils.getPlaneNormalFromCurves(list3[i], ref xyz2);
-											bool flag15 = !flag9 || xyz2 == null || (BrxUtil.compare(xyz, xyz2) != CompareStatus.kEquals && BrxUtil.compare(xyz, -xyz2) != CompareStatus.kEquals);
-											bool flag16 = flag15;
-											if (flag16)
+											XYZ faceNormal = null;
+											BrxGeometryUtils.getPlaneNormalFromCurves(profiles[i], ref faceNormal);
+											if (!isNicheInsert || faceNormal == null || (BrxUtil.compare(facing, faceNormal) != CompareStatus.kEquals && BrxUtil.compare(facing, -faceNormal) != CompareStatus.kEquals))
 											{
 												// When bNoHorizontalFaces is set, faces with a
 												// vertical normal (floor and ceiling of the reveal)
 												// are left out; a face with no normal is always
 												// kept.
-												bool flag17 = !bNoHorizontalFaces || xyz2 == null || !BrxGeometryUtils.isVectorsParallel(xyz2, basisZ);
-												bool flag18 = flag17;
-												if (flag18)
+												if (!bNoHorizontalFaces || faceNormal == null || !BrxGeometryUtils.isVectorsParallel(faceNormal, basisZ))
 												{
-													dArea = list[i] + dArea;
-													faceCurvesTouching.Add(list3[i]);
+													dArea = areas[i] + dArea;
+													faceCurvesTouching.Add(profiles[i]);
 												}
 											}
 											i++;
 										}
 									}
-									bool flag19 = list2.Count == list4.Count;
-									bool flag20 = flag19;
-									if (flag20)
+									if (meshAreas.Count == meshCurves.Count)
 									{
 										int j = 0;
-										int count2 = list2.Count;
-										while (j < count2)
+										int count = meshAreas.Count;
+										while (j < count)
 										{
-											dArea = list2[j] + dArea;
-											extraCurves.Add(list4[j]);
+											dArea = meshAreas[j] + dArea;
+											extraCurves.Add(meshCurves[j]);
 											j++;
 										}
 									}
@@ -616,8 +599,7 @@ namespace Jalranix.BrxDataManagers
 									// arguments are checked.
 									foreach (Face face in extraFaces)
 									{
-										bool flag36 = !(face == null);
-										if (flag36)
+										if (!(face == null))
 										{
 											dArea = face.Area + dArea;
 										}
@@ -625,24 +607,22 @@ namespace Jalranix.BrxDataManagers
 									foreach (CurveArrArray curveArrArray in faceCurvesTouching)
 									{
 										Curve curve = null;
-										XYZ empty = null;
+										XYZ edgeNormal = null;
 										// faceCurves and faceNormals stay in step with
 										// faceCurvesTouching: a loop with fewer than two curves
 										// adds a null curve and a null normal.
-										bool flag21 = curveArrArray != null && curveArrArray.Size > 0 && curveArrArray[0].Size > 1;
-										bool flag22 = flag21;
-										if (flag22)
+										if (curveArrArray != null && curveArrArray.Size > 0 && curveArrArray[0].Size > 1)
 										{
-											BrxGeometryUtils.getPlaneNormalFromCurves(curveArrArray, ref empty);
+											BrxGeometryUtils.getPlaneNormalFromCurves(curveArrArray, ref edgeNormal);
 											curve = curveArrArray[0][0];
-											XYZ endPoint = curve.GetEndPoint(1);
-											XYZ endPoint2 = curve.GetEndPoint(0);
+											XYZ edgeEnd = curve.GetEndPoint(1);
+											XYZ edgeStart = curve.GetEndPoint(0);
 											// Cross product of the first edge direction and the
 											// plane normal gives an in-plane normal to that edge.
-											empty = (endPoint - endPoint2).Normalize().CrossProduct(empty).Normalize();
+											edgeNormal = (edgeEnd - edgeStart).Normalize().CrossProduct(edgeNormal).Normalize();
 										}
 										faceCurves.Add(curve);
-										faceNormals.Add(empty);
+										faceNormals.Add(edgeNormal);
 									}
 									result = resultStatus;
 								}
