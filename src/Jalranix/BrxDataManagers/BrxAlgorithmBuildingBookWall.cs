@@ -640,113 +640,93 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus computeInnerOuterReveals(BrxWallLayerSubareaData wallLayerSubareaData, Element insert, BrxCacheInsertData cacheInsertData, BrxCacheWallData cacheWallData, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData)
 		{
-			double dArea = 0.0;
-			double dArea2 = 0.0;
-			bool flag = wallLayerSubareaData == null;
+			double innerRevealArea = 0.0;
+			double outerRevealArea = 0.0;
 			ResultStatus result;
-			if (flag)
+			if (wallLayerSubareaData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = cacheInsertData == null;
-				if (flag2)
+				if (cacheInsertData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = cacheWallData == null;
-					if (flag3)
+					if (cacheWallData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
-						bool flag4 = cacheLayerData == null;
-						if (flag4)
+						if (cacheLayerData == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							bool flag5 = cachePartData == null;
-							if (flag5)
+							if (cachePartData == null)
 							{
 								result = ResultStatus.kNotFound;
 							}
 							else
 							{
-								bool flag6 = false;
+								bool countsInsert = false;
 								// Windows, doors, openings and embedded curtain walls always
 								// count; other inserts count only as in-place, wall, column or
 								// floor family instances.
-								bool flag7 = !BrxUtil.isWindow(insert) && !BrxUtil.isDoor(insert) && !BrxUtil.isOpening(insert) && !BrxUtil.isElementEmbededCurtainWall(insert);
-								bool flag8 = flag7;
-								if (flag8)
+								if (!BrxUtil.isWindow(insert) && !BrxUtil.isDoor(insert) && !BrxUtil.isOpening(insert) && !BrxUtil.isElementEmbededCurtainWall(insert))
 								{
-									bool flag9 = BrxUtil.isElementInPlace(insert);
-									bool flag10 = insert is FamilyInstance && (flag9 || BrxUtil.isWall(insert) || BrxUtil.isColumnOrStructuralColumn(insert) || BrxUtil.isFloor(insert));
-									bool flag11 = flag10;
-									if (flag11)
+									bool isInPlace = BrxUtil.isElementInPlace(insert);
+									if (insert is FamilyInstance && (isInPlace || BrxUtil.isWall(insert) || BrxUtil.isColumnOrStructuralColumn(insert) || BrxUtil.isFloor(insert)))
 									{
-										flag6 = true;
+										countsInsert = true;
 									}
 								}
 								else
 								{
-									flag6 = true;
+									countsInsert = true;
 								}
 								Element element = cacheWallData.Element;
-								BrxSolid brxSolid = cachePartData.Solid;
-								bool flag12 = flag6;
-								if (flag12)
+								BrxSolid partSolid = cachePartData.Solid;
+								if (countsInsert)
 								{
 									// When either reveal's centroid lies inside the part, the
 									// insert's solid is removed first so the reveal touches the
 									// cut faces.
-									bool flag13 = (BrxSolid.isValid(cacheInsertData.SolidIntReveal) && brxSolid.isPointInsideSolid(cacheInsertData.SolidIntReveal.Centroid)) || (BrxSolid.isValid(cacheInsertData.SolidExtReveal) && brxSolid.isPointInsideSolid(cacheInsertData.SolidExtReveal.Centroid));
-									bool flag14 = flag13;
-									if (flag14)
+									if ((BrxSolid.isValid(cacheInsertData.SolidIntReveal) && partSolid.isPointInsideSolid(cacheInsertData.SolidIntReveal.Centroid)) || (BrxSolid.isValid(cacheInsertData.SolidExtReveal) && partSolid.isPointInsideSolid(cacheInsertData.SolidExtReveal.Centroid)))
 									{
-										brxSolid = brxSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+										partSolid = partSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 									}
-									bool flag15 = cacheInsertData.SolidIntReveal != null;
-									bool flag16 = flag15;
-									if (flag16)
+									if (cacheInsertData.SolidIntReveal != null)
 									{
-										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidIntReveal, element, insert, false, false, ref dArea);
+										this.getTouchingFacesReveals(wallLayerSubareaData, partSolid, cacheInsertData.SolidIntReveal, element, insert, false, false, ref innerRevealArea);
 										// Where the reveal also reaches into other layers, their
 										// touching area is added as well; sweeps and the current
 										// layer are skipped.
-										BrxSolid brxSolid2 = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
-										bool flag17 = BrxSolid.isValid(brxSolid2);
-										bool flag18 = flag17;
-										if (flag18)
+										BrxSolid intRevealInPart = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+										if (BrxSolid.isValid(intRevealInPart))
 										{
-											double num2 = 0.0;
-											using (List<BrxCacheLayerData>.Enumerator enumerator = cacheWallData.Layers.GetEnumerator())
+											double otherPartArea = 0.0;
+											using (List<BrxCacheLayerData>.Enumerator layerEnumerator = cacheWallData.Layers.GetEnumerator())
 											{
-												while (enumerator.MoveNext())
+												while (layerEnumerator.MoveNext())
 												{
-													BrxCacheLayerData current = enumerator.Current;
-													bool flag19 = current != null && current != cacheLayerData && !current.isWallSweep();
-													bool flag20 = flag19;
-													if (flag20)
+													BrxCacheLayerData layer = layerEnumerator.Current;
+													if (layer != null && layer != cacheLayerData && !layer.isWallSweep())
 													{
-														using (List<BrxCachePartData>.Enumerator enumerator2 = current.Parts.GetEnumerator())
+														using (List<BrxCachePartData>.Enumerator partEnumerator = layer.Parts.GetEnumerator())
 														{
-															while (enumerator2.MoveNext())
+															while (partEnumerator.MoveNext())
 															{
-																BrxCachePartData current2 = enumerator2.Current;
-																bool flag21 = current2 != null;
-																bool flag22 = flag21;
-																if (flag22)
+																BrxCachePartData part = partEnumerator.Current;
+																if (part != null)
 																{
-																	BrxSolid solid = current2.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
-																	this.getTouchingFacesReveals(wallLayerSubareaData, solid, brxSolid2, element, insert, false, false, ref num2);
-																	dArea += num2;
+																	BrxSolid otherPartSolid = part.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																	this.getTouchingFacesReveals(wallLayerSubareaData, otherPartSolid, intRevealInPart, element, insert, false, false, ref otherPartArea);
+																	innerRevealArea += otherPartArea;
 																}
 															}
 														}
@@ -755,38 +735,30 @@ namespace Jalranix.BrxDataManagers
 											}
 										}
 									}
-									bool flag23 = cacheInsertData.SolidExtReveal != null;
-									bool flag24 = flag23;
-									if (flag24)
+									if (cacheInsertData.SolidExtReveal != null)
 									{
-										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidExtReveal, element, insert, false, true, ref dArea2);
-										BrxSolid brxSolid3 = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
-										bool flag25 = BrxSolid.isValid(brxSolid3);
-										bool flag26 = flag25;
-										if (flag26)
+										this.getTouchingFacesReveals(wallLayerSubareaData, partSolid, cacheInsertData.SolidExtReveal, element, insert, false, true, ref outerRevealArea);
+										BrxSolid extRevealInPart = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+										if (BrxSolid.isValid(extRevealInPart))
 										{
-											double num3 = 0.0;
-											using (List<BrxCacheLayerData>.Enumerator enumerator3 = cacheWallData.Layers.GetEnumerator())
+											double otherPartArea = 0.0;
+											using (List<BrxCacheLayerData>.Enumerator layerEnumerator = cacheWallData.Layers.GetEnumerator())
 											{
-												while (enumerator3.MoveNext())
+												while (layerEnumerator.MoveNext())
 												{
-													BrxCacheLayerData current3 = enumerator3.Current;
-													bool flag27 = current3 != null && current3 != cacheLayerData && !current3.isWallSweep();
-													bool flag28 = flag27;
-													if (flag28)
+													BrxCacheLayerData layer = layerEnumerator.Current;
+													if (layer != null && layer != cacheLayerData && !layer.isWallSweep())
 													{
-														using (List<BrxCachePartData>.Enumerator enumerator4 = current3.Parts.GetEnumerator())
+														using (List<BrxCachePartData>.Enumerator partEnumerator = layer.Parts.GetEnumerator())
 														{
-															while (enumerator4.MoveNext())
+															while (partEnumerator.MoveNext())
 															{
-																BrxCachePartData current4 = enumerator4.Current;
-																bool flag29 = current4 != null;
-																bool flag30 = flag29;
-																if (flag30)
+																BrxCachePartData part = partEnumerator.Current;
+																if (part != null)
 																{
-																	BrxSolid solid2 = current4.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
-																	this.getTouchingFacesReveals(wallLayerSubareaData, solid2, brxSolid3, element, insert, false, true, ref num3);
-																	dArea2 += num3;
+																	BrxSolid otherPartSolid = part.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																	this.getTouchingFacesReveals(wallLayerSubareaData, otherPartSolid, extRevealInPart, element, insert, false, true, ref otherPartArea);
+																	outerRevealArea += otherPartArea;
 																}
 															}
 														}
@@ -800,9 +772,9 @@ namespace Jalranix.BrxDataManagers
 								// added and stay as they were.
 								double value = 0.0;
 								wallLayerSubareaData.getFieldValue(8, ref value);
-								wallLayerSubareaData.setFieldValue(8, value + dArea);
+								wallLayerSubareaData.setFieldValue(8, value + innerRevealArea);
 								wallLayerSubareaData.getFieldValue(9, ref value);
-								wallLayerSubareaData.setFieldValue(9, value + dArea2);
+								wallLayerSubareaData.setFieldValue(9, value + outerRevealArea);
 								result = ResultStatus.kOk;
 							}
 						}
