@@ -792,23 +792,20 @@ namespace Jalranix.BrxDataManagers
 		{
 			BrxIntArray brxIntArray = null;
 			BrxQuantityElementBaseData brxQuantityElementBaseData = null;
-			bool flag = buildingData == null;
 			ResultStatus result;
-			if (flag)
+			if (buildingData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = quantityData == null;
-				if (flag2)
+				if (quantityData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = highlightContext == null;
-					if (flag3)
+					if (highlightContext == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
@@ -816,8 +813,7 @@ namespace Jalranix.BrxDataManagers
 					{
 						Element element = null;
 						ResultStatus fieldValue = quantityData.getFieldValue(8, ref brxIntArray);
-						bool flag4 = brxIntArray == null;
-						if (flag4)
+						if (brxIntArray == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
@@ -827,10 +823,9 @@ namespace Jalranix.BrxDataManagers
 							{
 								while (enumerator.MoveNext())
 								{
-									int current = enumerator.Current;
-									fieldValue = buildingData.getElementByQuantityID(current, ref brxQuantityElementBaseData);
-									bool flag5 = fieldValue == ResultStatus.kOk && brxQuantityElementBaseData != null;
-									if (flag5)
+									int quantityId = enumerator.Current;
+									fieldValue = buildingData.getElementByQuantityID(quantityId, ref brxQuantityElementBaseData);
+									if (fieldValue == ResultStatus.kOk && brxQuantityElementBaseData != null)
 									{
 										element = brxQuantityElementBaseData.ElementId.getElement();
 									}
@@ -838,12 +833,9 @@ namespace Jalranix.BrxDataManagers
 									{
 										element = null;
 									}
-									bool flag6 = element != null;
-									bool flag7 = flag6;
-									if (flag7)
+									if (element != null)
 									{
-										bool flag8 = bForIsolate;
-										if (flag8)
+										if (bForIsolate)
 										{
 											highlightContext.ElementToIsolateIds.add(element.Id);
 										}
@@ -861,8 +853,7 @@ namespace Jalranix.BrxDataManagers
 										// element is not null here; quantity ids that do not
 										// resolve are skipped above.
 										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, brxElementIdArray);
-										bool flag9 = bForIsolate;
-										if (flag9)
+										if (bForIsolate)
 										{
 											highlightContext.ElementToIsolateIds.add(brxElementIdArray);
 										}
@@ -870,19 +861,17 @@ namespace Jalranix.BrxDataManagers
 										{
 											highlightContext.ElementToSetTransparencyIds.add(brxElementIdArray);
 										}
-										Element element2 = null;
-										BrxCacheManager.instance().getWallStackedWall(element, ref element2);
-										bool flag10 = element2 != null;
-										if (flag10)
+										Element stackedWall = null;
+										BrxCacheManager.instance().getWallStackedWall(element, ref stackedWall);
+										if (stackedWall != null)
 										{
-											bool flag11 = bForIsolate;
-											if (flag11)
+											if (bForIsolate)
 											{
-												highlightContext.ElementToIsolateIds.add(element2.Id);
+												highlightContext.ElementToIsolateIds.add(stackedWall.Id);
 											}
 											else
 											{
-												highlightContext.ElementToSetTransparencyIds.add(element2.Id);
+												highlightContext.ElementToSetTransparencyIds.add(stackedWall.Id);
 											}
 										}
 										// Recursion ends only when a host's field 8 is empty or
@@ -905,76 +894,64 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		protected ResultStatus computeWallLayer(Element elemWall, BrxWallData wallData, BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxIntArray wallQIds, CompoundStructure structure, [MarshalAs(UnmanagedType.U1)] bool bMembraneLayerSet, int nLayerIndex, BrxBuildingBookCalculationTypeData typeData)
 		{
-			bool flag = cacheWallData == null;
 			ResultStatus result;
-			if (flag)
+			if (cacheWallData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = typeData == null;
-				if (flag2)
+				if (typeData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
 					BrxCacheLayerData brxCacheLayerData = cacheWallData.Layers[nLayerIndex];
-					bool flag3 = brxCacheLayerData == null;
-					if (flag3)
+					if (brxCacheLayerData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
-						bool flag4 = wallQIds == null;
-						if (flag4)
+						if (wallQIds == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							bool flag5 = brxCacheLayerData.isWallSweep();
-							if (flag5)
+							if (brxCacheLayerData.isWallSweep())
 							{
 								result = ResultStatus.kOk;
 							}
 							else
 							{
-								bool flag6 = brxCacheLayerData.TypeLayerData != null && brxCacheLayerData.TypeLayerData.isMembraneLayer();
 								// A membrane layer gets one part built here, only on the first
 								// pass, because membrane layers have no parts of their own.
-								bool flag7 = flag6 && !bMembraneLayerSet;
-								if (flag7)
+								if (brxCacheLayerData.TypeLayerData != null && brxCacheLayerData.TypeLayerData.isMembraneLayer() && !bMembraneLayerSet)
 								{
-									BrxCachePartData brxCachePartData = new BrxCachePartData();
-									brxCachePartData.computeGeometryForMembraneLayer(cacheWallData, wallLocationCurve, structure, nLayerIndex);
-									brxCacheLayerData.Parts.Add(brxCachePartData);
+									BrxCachePartData membranePart = new BrxCachePartData();
+									membranePart.computeGeometryForMembraneLayer(cacheWallData, wallLocationCurve, structure, nLayerIndex);
+									brxCacheLayerData.Parts.Add(membranePart);
 								}
 								int i = 0;
 								int count = brxCacheLayerData.Parts.Count;
 								while (i < count)
 								{
-									BrxCachePartData brxCachePartData2 = brxCacheLayerData.Parts[i];
-									bool flag9 = brxCachePartData2 != null && !brxCachePartData2.IsExcluded;
-									if (flag9)
+									BrxCachePartData part = brxCacheLayerData.Parts[i];
+									if (part != null && !part.IsExcluded)
 									{
 										BrxWallLayerData brxWallLayerData = BrxWallLayerData.createInstance();
-										bool flag10 = brxWallLayerData != null;
-										if (flag10)
+										if (brxWallLayerData != null)
 										{
 											BrxQuantityDataArray brxQuantityDataArray = null;
 											wallData.getFieldValue(1, ref brxQuantityDataArray);
-											bool flag11 = brxQuantityDataArray != null;
-											if (flag11)
+											if (brxQuantityDataArray != null)
 											{
 												brxWallLayerData.Id = typeData.BuildingData.NextDataID;
-												bool flag12 = brxCacheLayerData.TypeLayerData != null;
-												if (flag12)
+												if (brxCacheLayerData.TypeLayerData != null)
 												{
-													bool isLayer = brxCacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
-													brxWallLayerData.IsLayer = isLayer;
+													brxWallLayerData.IsLayer = brxCacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
 												}
 												else
 												{
@@ -987,55 +964,49 @@ namespace Jalranix.BrxDataManagers
 												brxWallLayerData.LayerIndex = brxQuantityDataArray.size() + 1;
 												brxWallLayerData.NameIndex = this.getWallLayerPartIndex(elemWall.Id, brxWallLayerData.IsLayer);
 												brxWallLayerData.PartConstruction = "";
-												bool flag13 = brxCacheLayerData.TypeLayerData != null;
-												if (flag13)
+												if (brxCacheLayerData.TypeLayerData != null)
 												{
 													brxWallLayerData.LayerFunction = (byte)brxCacheLayerData.TypeLayerData.Function;
 												}
 												else
 												{
-													brxWallLayerData.PartConstruction = brxCachePartData2.Construction;
+													brxWallLayerData.PartConstruction = part.Construction;
 												}
 												// The material comes from the part for
 												// original-with-parts or in-place walls; otherwise
 												// the original part's material is used, falling back
 												// to the type layer's material.
-												bool originalWithParts = cacheWallData.OriginalWithParts;
-												if (originalWithParts)
+												if (cacheWallData.OriginalWithParts)
 												{
-													bool flag14 = brxCachePartData2.Material != null;
-													if (flag14)
+													if (part.Material != null)
 													{
-														brxWallLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+														brxWallLayerData.setFieldValue(0, part.Material.ElementId);
 													}
 												}
-												else if (cacheWallData.IsInPlace && brxCachePartData2.Material != null)
+												else if (cacheWallData.IsInPlace && part.Material != null)
 												{
-													brxWallLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+													brxWallLayerData.setFieldValue(0, part.Material.ElementId);
 												}
 												else
 												{
-													ElementId value;
-													bool flag16 = brxCachePartData2.MaterialFromOriginalPart != null;
-													if (flag16)
+													ElementId materialId;
+													if (part.MaterialFromOriginalPart != null)
 													{
-														value = brxCachePartData2.MaterialFromOriginalPart.ElementId;
+														materialId = part.MaterialFromOriginalPart.ElementId;
 													}
 													else
 													{
-														value = brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+														materialId = brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
 													}
-													brxWallLayerData.setFieldValue(0, value);
+													brxWallLayerData.setFieldValue(0, materialId);
 												}
 												brxWallLayerData.setFieldValue(6, false);
 												brxWallLayerData.setFieldValue(7, 2);
-												bool originalWithParts2 = cacheWallData.OriginalWithParts;
-												if (originalWithParts2)
+												if (cacheWallData.OriginalWithParts)
 												{
-													bool flag17 = brxCachePartData2.PartIds != null && brxCachePartData2.PartIds.Size > 0;
-													if (flag17)
+													if (part.PartIds != null && part.PartIds.Size > 0)
 													{
-														brxWallLayerData.OriginalPartElement.setElement(brxCachePartData2.PartIds.getElementIdAt(0));
+														brxWallLayerData.OriginalPartElement.setElement(part.PartIds.getElementIdAt(0));
 													}
 												}
 												brxWallLayerData.ParentData = wallData;
@@ -1044,12 +1015,11 @@ namespace Jalranix.BrxDataManagers
 												// the new layer's subarea array, not the wall's
 												// layer array.
 												brxWallLayerData.getFieldValue(1, ref brxQuantityDataArray);
-												bool flag18 = brxQuantityDataArray != null;
-												if (flag18)
+												if (brxQuantityDataArray != null)
 												{
 													Level level = null;
 													BrxUtil.getLevel(elemWall, ref level);
-													this.computeSubareas(cacheWallData, wallLocationCurve, brxWallLayerData, brxCachePartData2, brxQuantityDataArray, brxCacheLayerData, level, wallQIds);
+													this.computeSubareas(cacheWallData, wallLocationCurve, brxWallLayerData, part, brxQuantityDataArray, brxCacheLayerData, level, wallQIds);
 													brxWallLayerData.calculateAllFieldValues(null, null);
 												}
 											}
