@@ -1191,28 +1191,25 @@ namespace Jalranix.BrxDataManagers
 
 		protected ResultStatus computeWallLayerGeometry(BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
 		{
-			BrxSolid brxSolid = null;
-			BrxSolid brxSolid2 = null;
-			BrxSolid brxSolid3 = null;
-			Curve curve = null;
-			BrxSolid brxSolid4 = null;
-			bool flag = cacheWallData == null;
+			BrxSolid sliced = null;
+			BrxSolid otherHalf = null;
+			BrxSolid fallbackHalf = null;
+			Curve sliceCurve = null;
+			BrxSolid fallbackOtherHalf = null;
 			ResultStatus result;
-			if (flag)
+			if (cacheWallData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = cachePartData == null;
-				if (flag2)
+				if (cachePartData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = cacheLayerData == null;
-					if (flag3)
+					if (cacheLayerData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
@@ -1220,120 +1217,103 @@ namespace Jalranix.BrxDataManagers
 					{
 						// Slicing runs only once per ordinary wall: membrane layers, in-place
 						// walls and walls already marked Computed keep their stored geometry.
-						bool flag4 = !cachePartData.IsMembraneLayer && !cacheWallData.IsInPlace && !cacheWallData.Computed;
-						if (flag4)
+						if (!cachePartData.IsMembraneLayer && !cacheWallData.IsInPlace && !cacheWallData.Computed)
 						{
-							bool flag5 = cachePartData.SolidWithoutSubstraction == null;
-							if (flag5)
+							if (cachePartData.SolidWithoutSubstraction == null)
 							{
 								return ResultStatus.kNotFound;
 							}
 							// With no location curve there is nothing to slice along, so
 							// SliceCurve stays null and the unsubtracted solid is used whole as
 							// the sliced one.
-							bool flag6 = wallLocationCurve != null;
-							if (flag6)
+							if (wallLocationCurve != null)
 							{
-								BrxSolid brxSolid5 = cachePartData.SolidWithoutWrap;
+								BrxSolid axisSolid = cachePartData.SolidWithoutWrap;
 								// A singly modified part is sliced from its final Solid; otherwise
 								// the solid without wrap is used, falling back to the one without
 								// substraction.
-								bool flag7 = bIsSinglePartModified;
-								if (flag7)
+								if (bIsSinglePartModified)
 								{
-									brxSolid5 = cachePartData.Solid;
+									axisSolid = cachePartData.Solid;
 								}
 								else
 								{
-									bool flag8 = brxSolid5 == null;
-									if (flag8)
+									if (axisSolid == null)
 									{
-										brxSolid5 = cachePartData.SolidWithoutSubstraction;
+										axisSolid = cachePartData.SolidWithoutSubstraction;
 									}
 								}
-								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
-								bool flag9 = curve == null;
-								if (flag9)
+								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, axisSolid, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref sliceCurve);
+								if (sliceCurve == null)
 								{
 									return ResultStatus.kNotFound;
 								}
-								cachePartData.SliceCurve = curve;
+								cachePartData.SliceCurve = sliceCurve;
 								// For a singly modified part the unsubtracted sliced solids are
 								// left as they are; only the substracted solid is sliced again.
-								bool flag10 = !bIsSinglePartModified;
-								if (flag10)
+								if (!bIsSinglePartModified)
 								{
-									brxSolid = null;
-									cachePartData.SolidWithoutSubstraction.slice(curve, XYZ.BasisZ, ref brxSolid);
-									bool flag11 = brxSolid == null;
-									if (flag11)
+									sliced = null;
+									cachePartData.SolidWithoutSubstraction.slice(sliceCurve, XYZ.BasisZ, ref sliced);
+									if (sliced == null)
 									{
 										return ResultStatus.kNotFound;
 									}
-									bool flag12 = cacheLayerData.WallWrapDataArray.Count > 0;
-									if (flag12)
+									if (cacheLayerData.WallWrapDataArray.Count > 0)
 									{
-										cacheLayerData.addWallWrapGeometry(ref brxSolid);
+										cacheLayerData.addWallWrapGeometry(ref sliced);
 									}
-									cachePartData.SolidWithoutSubstractionSliced = brxSolid;
-									bool flag13 = cachePartData.SolidWithoutWrap != null && cacheLayerData.WallWrapDataArray.Count > 0;
-									if (flag13)
+									cachePartData.SolidWithoutSubstractionSliced = sliced;
+									if (cachePartData.SolidWithoutWrap != null && cacheLayerData.WallWrapDataArray.Count > 0)
 									{
-										brxSolid = null;
-										cachePartData.SolidWithoutWrap.slice(curve, XYZ.BasisZ, ref brxSolid);
-										cachePartData.SolidSlicedWithoutWrap = brxSolid;
+										sliced = null;
+										cachePartData.SolidWithoutWrap.slice(sliceCurve, XYZ.BasisZ, ref sliced);
+										cachePartData.SolidSlicedWithoutWrap = sliced;
 									}
 								}
-								brxSolid = null;
-								bool flag14 = cachePartData.Solid != null;
-								if (flag14)
+								sliced = null;
+								if (cachePartData.Solid != null)
 								{
-									brxSolid2 = null;
-									ResultStatus resultStatus2 = cachePartData.Solid.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid, ref brxSolid2);
-									bool flag15 = resultStatus2 == ResultStatus.kTransactionAborted;
+									otherHalf = null;
+									ResultStatus sliceStatus = cachePartData.Solid.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref sliced, ref otherHalf);
 									// Slicing the substracted solid can abort with only one half;
 									// the fallback slices the unsubtracted solid instead and
 									// removes the difference between the two solids from both
 									// halves.
-									if (flag15 && brxSolid != null && brxSolid2 == null)
+									if (sliceStatus == ResultStatus.kTransactionAborted && sliced != null && otherHalf == null)
 									{
-										BrxSolid brxSolid6 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
-										bool flag18 = brxSolid6 != null;
-										if (flag18)
+										BrxSolid difference = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
+										if (difference != null)
 										{
-											brxSolid3 = null;
-											brxSolid4 = null;
-											bool flag19 = cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid3, ref brxSolid4) == ResultStatus.kOk && brxSolid3 != null && brxSolid4 != null && brxSolid3.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk;
-											bool flag20 = flag19;
-											if (flag20)
+											fallbackHalf = null;
+											fallbackOtherHalf = null;
+											if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref fallbackHalf, ref fallbackOtherHalf) == ResultStatus.kOk && fallbackHalf != null && fallbackOtherHalf != null && fallbackHalf.boolOper2(difference, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk && fallbackOtherHalf.boolOper2(difference, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk)
 											{
-												brxSolid = brxSolid3;
-												brxSolid2 = brxSolid4;
+												sliced = fallbackHalf;
+												otherHalf = fallbackOtherHalf;
 											}
 										}
 									}
 									// Keep the larger of the two slice halves by volume; on a tie
 									// the first half wins, and if only one half exists that one is
 									// kept.
-									bool flag21 = brxSolid != null && (brxSolid2 == null || !(brxSolid.Volume < brxSolid2.Volume));
-									if (!flag21)
+									bool keepFirstHalf = sliced != null && (otherHalf == null || !(sliced.Volume < otherHalf.Volume));
+									if (!keepFirstHalf)
 									{
-										brxSolid = brxSolid2;
+										sliced = otherHalf;
 									}
 								}
-								bool flag23 = brxSolid == null;
-								if (!flag23)
+								if (sliced != null)
 								{
 									// Wrap geometry is added to the chosen half only when the
 									// whole part is being rebuilt, matching the unsubtracted slice
 									// above.
-									bool flag24 = !bIsSinglePartModified && cacheLayerData.WallWrapDataArray.Count > 0;
-									if (flag24)
+									if (!bIsSinglePartModified && cacheLayerData.WallWrapDataArray.Count > 0)
 									{
-										cacheLayerData.addWallWrapGeometry(ref brxSolid);
+										cacheLayerData.addWallWrapGeometry(ref sliced);
 									}
-									cachePartData.SolidSliced = brxSolid;
-									brxSolid.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, cachePartData.FacesSliced);
+									cachePartData.SolidSliced = sliced;
+									sliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, cachePartData.FacesSliced);
 								}
 							}
 							else
@@ -1341,8 +1321,7 @@ namespace Jalranix.BrxDataManagers
 								cachePartData.SliceCurve = null;
 								cachePartData.SolidWithoutSubstractionSliced = cachePartData.SolidWithoutSubstraction;
 							}
-							bool flag26 = !bIsSinglePartModified;
-							if (flag26)
+							if (!bIsSinglePartModified)
 							{
 								cachePartData.SolidWithoutSubstractionSliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, true, cachePartData.FacesWithoutSubstractionSliced);
 							}
