@@ -49,8 +49,8 @@ namespace Jalranix.BrxDataManagers
 		{
 			BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWall::runAlgorithmStandard");
 			BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
-			BrxIntArray brxIntArray = null;
-			string text = null;
+			BrxIntArray wallQIds = null;
+			string name = null;
 			Level level = null;
 			CompoundStructure structure = null;
 			int inPlaceWallIndex = 0;
@@ -141,16 +141,16 @@ namespace Jalranix.BrxDataManagers
 											}
 											else if (!this.hasMaterialData(brxCacheWallData))
 											{
-												BrxWallData brxWallData = BrxWallData.createInstance();
-												if (brxWallData == null)
+												BrxWallData placeholderData = BrxWallData.createInstance();
+												if (placeholderData == null)
 												{
 													continue;
 												}
-												brxWallData.ElementId.setElement(elementId);
-												brxWallData.ElementTypeId.setElement(element.GetTypeId());
-												brxWallData.Id = currentCalculationType.BuildingData.NextDataID;
-												brxWallData.Id += (int)ReservedId.kFirstViewportFormsId;
-												Element placeholderElement = brxWallData.ElementId.getElement();
+												placeholderData.ElementId.setElement(elementId);
+												placeholderData.ElementTypeId.setElement(element.GetTypeId());
+												placeholderData.Id = currentCalculationType.BuildingData.NextDataID;
+												placeholderData.Id += (int)ReservedId.kFirstViewportFormsId;
+												Element placeholderElement = placeholderData.ElementId.getElement();
 												ElementType elementType = BrxUtil.getElementType(placeholderElement);
 												if (brxCacheWallData.IsInPlace)
 												{
@@ -158,23 +158,23 @@ namespace Jalranix.BrxDataManagers
 													// running counters, so each kind is numbered from 1
 													// across the whole run.
 													inPlaceWallIndex++;
-													text = string.Empty;
-													BrxBuildingBookManager.instance().formatElementName(placeholderElement, inPlaceWallIndex, ref text);
+													name = string.Empty;
+													BrxBuildingBookManager.instance().formatElementName(placeholderElement, inPlaceWallIndex, ref name);
 												}
 												else
 												{
 													familyWallIndex++;
-													text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(placeholderElement, EElementCategory.kFirst, true, familyWallIndex);
+													name = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(placeholderElement, EElementCategory.kFirst, true, familyWallIndex);
 												}
-												brxWallData.setFieldValue(0, text);
+												placeholderData.setFieldValue(0, name);
 												// The -2.0 in field 2 marks this entry as a
 												// placeholder; the offset Id keeps it apart from
 												// normally numbered walls.
-												brxWallData.setFieldValue(2, -2.0);
-												brxWallData.setSharedStringLevelType(placeholderElement, level, elementType, currentCalculationType.BuildingData);
-												brxWallData.ParentData = currentCalculationType.BuildingData;
+												placeholderData.setFieldValue(2, -2.0);
+												placeholderData.setSharedStringLevelType(placeholderElement, level, elementType, currentCalculationType.BuildingData);
+												placeholderData.ParentData = currentCalculationType.BuildingData;
 												brxCacheWallData.Computed = true;
-												currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, brxWallData);
+												currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, placeholderData);
 												// Counts walls reported as invalid in slot 0 of
 												// InvalidElements.
 												calculationContextData.InvalidElements[0] = calculationContextData.InvalidElements[0] + 1;
@@ -201,18 +201,18 @@ namespace Jalranix.BrxDataManagers
 											if (brxCacheWallData.IsInPlace)
 											{
 												inPlaceWallIndex++;
-												text = string.Empty;
-												BrxBuildingBookManager.instance().formatElementName(wallElement, inPlaceWallIndex, ref text);
+												name = string.Empty;
+												BrxBuildingBookManager.instance().formatElementName(wallElement, inPlaceWallIndex, ref name);
 											}
 											else
 											{
 												familyWallIndex++;
-												text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, familyWallIndex);
+												name = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, familyWallIndex);
 											}
-											wallData.setFieldValue(0, text);
+											wallData.setFieldValue(0, name);
 											wallData.setSharedStringLevelType(wallElement, level, null, currentCalculationType.BuildingData, ref structure);
 											wallData.setQuantityId(wallElement, true);
-											wallData.getFieldValue(7, ref brxIntArray);
+											wallData.getFieldValue(7, ref wallQIds);
 											// A wall without a Location is skipped after its data
 											// was built, so it is never added to the building
 											// data.
@@ -243,7 +243,7 @@ namespace Jalranix.BrxDataManagers
 											int layerCount = brxCacheWallData.Layers.Count;
 											for (int j = 0; j < layerCount; j++)
 											{
-												this.computeWallLayer(wallElement, wallData, brxCacheWallData, wallLocationCurve, brxIntArray, structure, membraneLayerSet, j, currentCalculationType);
+												this.computeWallLayer(wallElement, wallData, brxCacheWallData, wallLocationCurve, wallQIds, structure, membraneLayerSet, j, currentCalculationType);
 											}
 											wallData.ParentData = currentCalculationType.BuildingData;
 											wallData.process(ProcessType.kProcessQuantity, null);
@@ -315,7 +315,7 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus groupSubarea(BrxWallLayerSubareaData wallLayerSubareaData, BrxQuantityDataArray quantityDataArray)
 		{
-			BrxWallLayerSubareaData brxWallLayerSubareaData = null;
+			BrxWallLayerSubareaData existing = null;
 			string familyName = null;
 			string existingFamilyName = null;
 			BrxIntArray quantityIds = null;
@@ -338,43 +338,43 @@ namespace Jalranix.BrxDataManagers
 				int size = quantityDataArray.size();
 				while (i < size)
 				{
-					brxWallLayerSubareaData = (quantityDataArray.getAt(i) as BrxWallLayerSubareaData);
+					existing = (quantityDataArray.getAt(i) as BrxWallLayerSubareaData);
 					// Assumes every entry in the array is a BrxWallLayerSubareaData.
-					Element elementAt = brxWallLayerSubareaData.ElementIds.getElementAt(0);
-					if (elementAt != null && element.Category.Id.IntegerValue == elementAt.Category.Id.IntegerValue)
+					Element existingElement = existing.ElementIds.getElementAt(0);
+					if (existingElement != null && element.Category.Id.IntegerValue == existingElement.Category.Id.IntegerValue)
 					{
 						existingFamilyName = null;
-						BrxUiUtil.getElementFamilyName(elementAt, ref existingFamilyName);
-						if (string.Compare(familyName, existingFamilyName) == 0 && string.Compare(element.Name, elementAt.Name) == 0)
+						BrxUiUtil.getElementFamilyName(existingElement, ref existingFamilyName);
+						if (string.Compare(familyName, existingFamilyName) == 0 && string.Compare(element.Name, existingElement.Name) == 0)
 						{
 							double value = 0.0;
 							double existingValue = 0.0;
 							wallLayerSubareaData.getFieldValue(3, ref value);
-							brxWallLayerSubareaData.getFieldValue(3, ref existingValue);
+							existing.getFieldValue(3, ref existingValue);
 							if (!(Math.Abs(value - existingValue) > 1E-05))
 							{
 								wallLayerSubareaData.getFieldValue(4, ref value);
-								brxWallLayerSubareaData.getFieldValue(4, ref existingValue);
+								existing.getFieldValue(4, ref existingValue);
 								if (!(Math.Abs(value - existingValue) > 1E-05))
 								{
 									wallLayerSubareaData.getFieldValue(5, ref value);
-									brxWallLayerSubareaData.getFieldValue(5, ref existingValue);
+									existing.getFieldValue(5, ref existingValue);
 									if (!(Math.Abs(value - existingValue) > 1E-05))
 									{
 										wallLayerSubareaData.getFieldValue(6, ref value);
-										brxWallLayerSubareaData.getFieldValue(6, ref existingValue);
+										existing.getFieldValue(6, ref existingValue);
 										if (!(Math.Abs(value - existingValue) > 1E-05))
 										{
 											wallLayerSubareaData.getFieldValue(7, ref value);
-											brxWallLayerSubareaData.getFieldValue(7, ref existingValue);
+											existing.getFieldValue(7, ref existingValue);
 											if (!(Math.Abs(value - existingValue) > 0.0001))
 											{
 												wallLayerSubareaData.getFieldValue(8, ref value);
-												brxWallLayerSubareaData.getFieldValue(8, ref existingValue);
+												existing.getFieldValue(8, ref existingValue);
 												if (!(Math.Abs(value - existingValue) > 1E-05))
 												{
 													wallLayerSubareaData.getFieldValue(9, ref value);
-													brxWallLayerSubareaData.getFieldValue(9, ref existingValue);
+													existing.getFieldValue(9, ref existingValue);
 													if (!(Math.Abs(value - existingValue) > 1E-05))
 													{
 														found = true;
@@ -398,23 +398,23 @@ namespace Jalranix.BrxDataManagers
 					// On a merge the incoming subarea's ids, quantity ids, faces, solids and
 					// reveal faces are appended to the existing entry, whose count in field 0
 					// grows by one; for example a count of 2 becomes 3.
-					brxWallLayerSubareaData.ElementIds.add(element.Id);
+					existing.ElementIds.add(element.Id);
 					quantityIds = null;
 					existingQuantityIds = null;
 					wallLayerSubareaData.getFieldValue(10, ref quantityIds);
-					brxWallLayerSubareaData.getFieldValue(10, ref existingQuantityIds);
+					existing.getFieldValue(10, ref existingQuantityIds);
 					if (quantityIds != null && existingQuantityIds != null)
 					{
 						existingQuantityIds.AddRange(quantityIds);
 					}
 					if (wallLayerSubareaData.Faces != null && wallLayerSubareaData.Faces.Count > 0 && wallLayerSubareaData.Faces[0] != null)
 					{
-						brxWallLayerSubareaData.Faces.copyFrom(wallLayerSubareaData.Faces);
+						existing.Faces.copyFrom(wallLayerSubareaData.Faces);
 					}
 					if (wallLayerSubareaData.Solids != null && wallLayerSubareaData.Solids.Count > 0 && wallLayerSubareaData.Solids[0] != null)
 					{
-						brxWallLayerSubareaData.Solids.copyFrom(wallLayerSubareaData.Solids);
-						brxWallLayerSubareaData.SolidSolids.AddRange(wallLayerSubareaData.SolidSolids);
+						existing.Solids.copyFrom(wallLayerSubareaData.Solids);
+						existing.SolidSolids.AddRange(wallLayerSubareaData.SolidSolids);
 					}
 					if (wallLayerSubareaData.FacesInnerReveals != null)
 					{
@@ -424,7 +424,7 @@ namespace Jalranix.BrxDataManagers
 							{
 								BrxFaceData copy = new BrxFaceData();
 								copy.copyFrom(reveal);
-								brxWallLayerSubareaData.FacesInnerReveals.Add(copy);
+								existing.FacesInnerReveals.Add(copy);
 							}
 						}
 					}
@@ -436,14 +436,14 @@ namespace Jalranix.BrxDataManagers
 							{
 								BrxFaceData copy = new BrxFaceData();
 								copy.copyFrom(reveal);
-								brxWallLayerSubareaData.FacesOuterReveals.Add(copy);
+								existing.FacesOuterReveals.Add(copy);
 							}
 						}
 					}
 					int count = 0;
-					brxWallLayerSubareaData.getFieldValue(0, ref count);
+					existing.getFieldValue(0, ref count);
 					count++;
-					brxWallLayerSubareaData.setFieldValue(0, count);
+					existing.setFieldValue(0, count);
 					return ResultStatus.kRemoved;
 				}
 				// A new subarea is named from a per-category running total stored in
@@ -790,8 +790,8 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public static ResultStatus highlightIsolateHost(BrxBuildingData buildingData, BrxQuantityElementBaseData quantityData, [MarshalAs(UnmanagedType.U1)] bool bForIsolate, BrxHighlightContext highlightContext)
 		{
-			BrxIntArray brxIntArray = null;
-			BrxQuantityElementBaseData brxQuantityElementBaseData = null;
+			BrxIntArray hostQIds = null;
+			BrxQuantityElementBaseData hostData = null;
 			ResultStatus result;
 			if (buildingData == null)
 			{
@@ -812,22 +812,22 @@ namespace Jalranix.BrxDataManagers
 					else
 					{
 						Element element = null;
-						ResultStatus fieldValue = quantityData.getFieldValue(8, ref brxIntArray);
-						if (brxIntArray == null)
+						ResultStatus status = quantityData.getFieldValue(8, ref hostQIds);
+						if (hostQIds == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							using (List<int>.Enumerator enumerator = brxIntArray.GetEnumerator())
+							using (List<int>.Enumerator enumerator = hostQIds.GetEnumerator())
 							{
 								while (enumerator.MoveNext())
 								{
 									int quantityId = enumerator.Current;
-									fieldValue = buildingData.getElementByQuantityID(quantityId, ref brxQuantityElementBaseData);
-									if (fieldValue == ResultStatus.kOk && brxQuantityElementBaseData != null)
+									status = buildingData.getElementByQuantityID(quantityId, ref hostData);
+									if (status == ResultStatus.kOk && hostData != null)
 									{
-										element = brxQuantityElementBaseData.ElementId.getElement();
+										element = hostData.ElementId.getElement();
 									}
 									else
 									{
@@ -848,18 +848,18 @@ namespace Jalranix.BrxDataManagers
 									{
 										continue;
 									}
-									using (BrxElementIdArray brxElementIdArray = new BrxElementIdArray())
+									using (BrxElementIdArray partIds = new BrxElementIdArray())
 									{
 										// element is not null here; quantity ids that do not
 										// resolve are skipped above.
-										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, brxElementIdArray);
+										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, partIds);
 										if (bForIsolate)
 										{
-											highlightContext.ElementToIsolateIds.add(brxElementIdArray);
+											highlightContext.ElementToIsolateIds.add(partIds);
 										}
 										else
 										{
-											highlightContext.ElementToSetTransparencyIds.add(brxElementIdArray);
+											highlightContext.ElementToSetTransparencyIds.add(partIds);
 										}
 										Element stackedWall = null;
 										BrxCacheManager.instance().getWallStackedWall(element, ref stackedWall);
@@ -876,11 +876,11 @@ namespace Jalranix.BrxDataManagers
 										}
 										// Recursion ends only when a host's field 8 is empty or
 										// missing, so it walks the chain of hosts.
-										fieldValue = BrxAlgorithmBuildingBookWall.highlightIsolateHost(buildingData, brxQuantityElementBaseData, bForIsolate, highlightContext);
+										status = BrxAlgorithmBuildingBookWall.highlightIsolateHost(buildingData, hostData, bForIsolate, highlightContext);
 									}
 								}
 							}
-							result = fieldValue;
+							result = status;
 						}
 					}
 				}
@@ -907,8 +907,8 @@ namespace Jalranix.BrxDataManagers
 				}
 				else
 				{
-					BrxCacheLayerData brxCacheLayerData = cacheWallData.Layers[nLayerIndex];
-					if (brxCacheLayerData == null)
+					BrxCacheLayerData cacheLayerData = cacheWallData.Layers[nLayerIndex];
+					if (cacheLayerData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
@@ -920,7 +920,7 @@ namespace Jalranix.BrxDataManagers
 						}
 						else
 						{
-							if (brxCacheLayerData.isWallSweep())
+							if (cacheLayerData.isWallSweep())
 							{
 								result = ResultStatus.kOk;
 							}
@@ -928,49 +928,49 @@ namespace Jalranix.BrxDataManagers
 							{
 								// A membrane layer gets one part built here, only on the first
 								// pass, because membrane layers have no parts of their own.
-								if (brxCacheLayerData.TypeLayerData != null && brxCacheLayerData.TypeLayerData.isMembraneLayer() && !bMembraneLayerSet)
+								if (cacheLayerData.TypeLayerData != null && cacheLayerData.TypeLayerData.isMembraneLayer() && !bMembraneLayerSet)
 								{
 									BrxCachePartData membranePart = new BrxCachePartData();
 									membranePart.computeGeometryForMembraneLayer(cacheWallData, wallLocationCurve, structure, nLayerIndex);
-									brxCacheLayerData.Parts.Add(membranePart);
+									cacheLayerData.Parts.Add(membranePart);
 								}
 								int i = 0;
-								int count = brxCacheLayerData.Parts.Count;
+								int count = cacheLayerData.Parts.Count;
 								while (i < count)
 								{
-									BrxCachePartData part = brxCacheLayerData.Parts[i];
+									BrxCachePartData part = cacheLayerData.Parts[i];
 									if (part != null && !part.IsExcluded)
 									{
-										BrxWallLayerData brxWallLayerData = BrxWallLayerData.createInstance();
-										if (brxWallLayerData != null)
+										BrxWallLayerData layerData = BrxWallLayerData.createInstance();
+										if (layerData != null)
 										{
-											BrxQuantityDataArray brxQuantityDataArray = null;
-											wallData.getFieldValue(1, ref brxQuantityDataArray);
-											if (brxQuantityDataArray != null)
+											BrxQuantityDataArray quantityDataArray = null;
+											wallData.getFieldValue(1, ref quantityDataArray);
+											if (quantityDataArray != null)
 											{
-												brxWallLayerData.Id = typeData.BuildingData.NextDataID;
-												if (brxCacheLayerData.TypeLayerData != null)
+												layerData.Id = typeData.BuildingData.NextDataID;
+												if (cacheLayerData.TypeLayerData != null)
 												{
-													brxWallLayerData.IsLayer = brxCacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
+													layerData.IsLayer = cacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
 												}
 												else
 												{
-													brxWallLayerData.IsLayer = true;
+													layerData.IsLayer = true;
 												}
-												brxWallLayerData.IsFromOriginalPart = cacheWallData.OriginalWithParts;
-												brxWallLayerData.IsInPlace = cacheWallData.IsInPlace;
+												layerData.IsFromOriginalPart = cacheWallData.OriginalWithParts;
+												layerData.IsInPlace = cacheWallData.IsInPlace;
 												// LayerIndex is 1-based and follows insertion order
 												// in the wall's layer array.
-												brxWallLayerData.LayerIndex = brxQuantityDataArray.size() + 1;
-												brxWallLayerData.NameIndex = this.getWallLayerPartIndex(elemWall.Id, brxWallLayerData.IsLayer);
-												brxWallLayerData.PartConstruction = "";
-												if (brxCacheLayerData.TypeLayerData != null)
+												layerData.LayerIndex = quantityDataArray.size() + 1;
+												layerData.NameIndex = this.getWallLayerPartIndex(elemWall.Id, layerData.IsLayer);
+												layerData.PartConstruction = "";
+												if (cacheLayerData.TypeLayerData != null)
 												{
-													brxWallLayerData.LayerFunction = (byte)brxCacheLayerData.TypeLayerData.Function;
+													layerData.LayerFunction = (byte)cacheLayerData.TypeLayerData.Function;
 												}
 												else
 												{
-													brxWallLayerData.PartConstruction = part.Construction;
+													layerData.PartConstruction = part.Construction;
 												}
 												// The material comes from the part for
 												// original-with-parts or in-place walls; otherwise
@@ -980,12 +980,12 @@ namespace Jalranix.BrxDataManagers
 												{
 													if (part.Material != null)
 													{
-														brxWallLayerData.setFieldValue(0, part.Material.ElementId);
+														layerData.setFieldValue(0, part.Material.ElementId);
 													}
 												}
 												else if (cacheWallData.IsInPlace && part.Material != null)
 												{
-													brxWallLayerData.setFieldValue(0, part.Material.ElementId);
+													layerData.setFieldValue(0, part.Material.ElementId);
 												}
 												else
 												{
@@ -996,31 +996,31 @@ namespace Jalranix.BrxDataManagers
 													}
 													else
 													{
-														materialId = brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+														materialId = cacheLayerData.TypeLayerData.MaterialId.ElementId;
 													}
-													brxWallLayerData.setFieldValue(0, materialId);
+													layerData.setFieldValue(0, materialId);
 												}
-												brxWallLayerData.setFieldValue(6, false);
-												brxWallLayerData.setFieldValue(7, 2);
+												layerData.setFieldValue(6, false);
+												layerData.setFieldValue(7, 2);
 												if (cacheWallData.OriginalWithParts)
 												{
 													if (part.PartIds != null && part.PartIds.Size > 0)
 													{
-														brxWallLayerData.OriginalPartElement.setElement(part.PartIds.getElementIdAt(0));
+														layerData.OriginalPartElement.setElement(part.PartIds.getElementIdAt(0));
 													}
 												}
-												brxWallLayerData.ParentData = wallData;
-												brxQuantityDataArray.add(brxWallLayerData);
+												layerData.ParentData = wallData;
+												quantityDataArray.add(layerData);
 												// The array variable is reused: from here on it is
 												// the new layer's subarea array, not the wall's
 												// layer array.
-												brxWallLayerData.getFieldValue(1, ref brxQuantityDataArray);
-												if (brxQuantityDataArray != null)
+												layerData.getFieldValue(1, ref quantityDataArray);
+												if (quantityDataArray != null)
 												{
 													Level level = null;
 													BrxUtil.getLevel(elemWall, ref level);
-													this.computeSubareas(cacheWallData, wallLocationCurve, brxWallLayerData, part, brxQuantityDataArray, brxCacheLayerData, level, wallQIds);
-													brxWallLayerData.calculateAllFieldValues(null, null);
+													this.computeSubareas(cacheWallData, wallLocationCurve, layerData, part, quantityDataArray, cacheLayerData, level, wallQIds);
+													layerData.calculateAllFieldValues(null, null);
 												}
 											}
 										}
