@@ -1551,7 +1551,7 @@ namespace Jalranix.BrxDataManagers
 				}
 				finally
 				{
-					((IDisposable)this.mSubareaNames).Dispose();
+					this.mSubareaNames.Dispose();
 				}
 			}
 			else
