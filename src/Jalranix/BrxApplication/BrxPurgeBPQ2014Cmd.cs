@@ -71,15 +71,15 @@ namespace Jalranix.BrxApplication
 					{
 						brxPersistencyContext.Element = BrxContext.currentContext().document().ProjectInformation;
 						brxBuildNumberData.getParameters(brxPersistencyContext);
-						string text = null;
-						brxBuildNumberData.getLastBuildNumberToString(ref text);
-						string text2 = resourceManager.getString("TaskDialog_PurgeBPQ2014_MainInstructions");
+						string lastBuildNumber = null;
+						brxBuildNumberData.getLastBuildNumberToString(ref lastBuildNumber);
+						string mainInstruction = resourceManager.getString("TaskDialog_PurgeBPQ2014_MainInstructions");
 						// The last build number recorded for that data replaces the {BUILD_NUMBER}
 						// placeholder.
-						text2 = text2.Replace("{BUILD_NUMBER}", text);
+						mainInstruction = mainInstruction.Replace("{BUILD_NUMBER}", lastBuildNumber);
 						// The purge option is the second command link; leaving the data, closing
 						// or cancelling the dialog leaves the data in place.
-						if (BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), text2, null, TaskDialogButtons.kCancel, resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_Purge"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_Purge"), null, null, null, null, TaskDialogButtons.kNo) == TaskDialogButtons.kOption2)
+						if (BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), mainInstruction, null, TaskDialogButtons.kCancel, resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_Purge"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_Purge"), null, null, null, null, TaskDialogButtons.kNo) == TaskDialogButtons.kOption2)
 						{
 							Document document = BrxContext.currentContext().document();
 							List<string> before = projectResources(document);
