@@ -406,9 +406,9 @@ namespace Jalranix.BrxDataManagers
 												}
 												if (roofSoffitLayerSubareaData.FaceCircumference.GridLines != null)
 												{
-													foreach (Curve item2 in roofSoffitLayerSubareaData.FaceCircumference.GridLines)
+													foreach (Curve gridLine in roofSoffitLayerSubareaData.FaceCircumference.GridLines)
 													{
-														brxRoofSoffitLayerSubareaData.FaceCircumference.GridLines.Append(item2);
+														brxRoofSoffitLayerSubareaData.FaceCircumference.GridLines.Append(gridLine);
 													}
 												}
 												int nSubareaCount = 0;
