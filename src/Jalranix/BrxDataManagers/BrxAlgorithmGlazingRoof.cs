@@ -61,22 +61,22 @@ namespace Jalranix.BrxDataManagers
                 return null;
             }
             XYZ endPoint = curve.GetEndPoint(0);
-            XYZ xYZ = curve.Evaluate(0.5, true);
+            XYZ midPoint = curve.Evaluate(0.5, true);
             XYZ endPoint1 = curve.GetEndPoint(1);
             endPoint = new XYZ(endPoint.X, endPoint.Y, 0);
-            xYZ = new XYZ(xYZ.X, xYZ.Y, 0);
+            midPoint = new XYZ(midPoint.X, midPoint.Y, 0);
             endPoint1 = new XYZ(endPoint1.X, endPoint1.Y, 0);
             Line line = null;
             Arc arc = null;
             // Collinear flattened points yield a line, otherwise an arc through the three points.
             // Example: ends (0,0,5) and (4,0,1) with midpoint (2,0,3) flatten to (0,0,0), (4,0,0),
             // (2,0,0), giving a line.
-            if (BrxGeometryUtils.isVectorsParallel(endPoint - xYZ, endPoint - endPoint1))
+            if (BrxGeometryUtils.isVectorsParallel(endPoint - midPoint, endPoint - endPoint1))
             {
                 BrxGeometryUtils.createNewLine(endPoint, endPoint1, ref line);
                 return line;
             }
-            BrxGeometryUtils.createNewArc(endPoint, endPoint1, xYZ, ref arc);
+            BrxGeometryUtils.createNewArc(endPoint, endPoint1, midPoint, ref arc);
             return arc;
         }
         
