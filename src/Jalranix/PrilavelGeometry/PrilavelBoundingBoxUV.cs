@@ -196,20 +196,20 @@ namespace Jalranix.PrilavelGeometry
                     // the range and would not widen the box. The arc is already transformed here.
                     addU(intersectionResult.XYZPoint.X);
                 }
-                XYZ xYZ2 = arc.Center - XYZ.BasisX * arc.Radius;
-                IntersectionResult intersectionResult2 = arc.Project(xYZ2);
+                XYZ leftPoint = arc.Center - XYZ.BasisX * arc.Radius;
+                IntersectionResult intersectionResult2 = arc.Project(leftPoint);
                 if (intersectionResult2 != null)
                 {
                     addU(intersectionResult2.XYZPoint.X);
                 }
-                XYZ xYZ3 = arc.Center + XYZ.BasisY * arc.Radius;
-                IntersectionResult intersectionResult3 = arc.Project(xYZ3);
+                XYZ topPoint = arc.Center + XYZ.BasisY * arc.Radius;
+                IntersectionResult intersectionResult3 = arc.Project(topPoint);
                 if (intersectionResult3 != null)
                 {
                     addV(intersectionResult3.XYZPoint.Y);
                 }
-                XYZ xYZ4 = arc.Center - XYZ.BasisY * arc.Radius;
-                IntersectionResult intersectionResult4 = arc.Project(xYZ4);
+                XYZ bottomPoint = arc.Center - XYZ.BasisY * arc.Radius;
+                IntersectionResult intersectionResult4 = arc.Project(bottomPoint);
                 if (intersectionResult4 != null)
                 {
                     addV(intersectionResult4.XYZPoint.Y);
