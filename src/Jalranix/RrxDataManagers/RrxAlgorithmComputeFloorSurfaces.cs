@@ -115,7 +115,7 @@ namespace Jalranix.RrxDataManagers
 		/// </summary>
 		protected ResultStatus detectFaces(Element floorElem, Room room, RrxArray faceBodyTouchDataArray, ref Plane floorPlane, ref RrxBody roomCutByFloor)
 		{
-			XYZ xYZ = null;
+			XYZ probe = null;
 			XYZ origin = null;
 			XYZ topNormal = null;
 			RrxGeProfile rrxGeProfile = null;
@@ -167,14 +167,14 @@ namespace Jalranix.RrxDataManagers
 				}
 				// Any step in this chain can yield null; the plane is built only when a point, its
 				// projection onto the top face and the normal all exist.
-				UV uV = rrxGeProfile.pointInsideProfile();
-				if (uV != null)
+				UV insidePoint = rrxGeProfile.pointInsideProfile();
+				if (insidePoint != null)
 				{
-					xYZ = new XYZ(uV.U, uV.V, 0.0);
+					probe = new XYZ(insidePoint.U, insidePoint.V, 0.0);
 				}
-				if (xYZ != null)
+				if (probe != null)
 				{
-					origin = floor.GetVerticalProjectionPoint(xYZ, FloorFace.Top);
+					origin = floor.GetVerticalProjectionPoint(probe, FloorFace.Top);
 				}
 				if (origin != null)
 				{
@@ -345,15 +345,15 @@ namespace Jalranix.RrxDataManagers
 					}
 					// The top-face plane is rebuilt for each door because the lift depends on that
 					// door's flag.
-					UV uV = rrxGeProfile.pointInsideProfile();
+					UV insidePoint = rrxGeProfile.pointInsideProfile();
 					XYZ probe = null;
 					XYZ origin = null;
 					XYZ topNormal = null;
 					Plane floorPlane = null;
 					Plane plane = null;
-					if (uV != null)
+					if (insidePoint != null)
 					{
-						probe = new XYZ(uV.U, uV.V, 0.0);
+						probe = new XYZ(insidePoint.U, insidePoint.V, 0.0);
 					}
 					if (probe != null)
 					{
