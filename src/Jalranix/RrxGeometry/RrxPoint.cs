@@ -165,7 +165,7 @@ namespace Jalranix.RrxGeometry
         /// <summary>
         /// Compare two RrxArray objects.
         /// </summary>
-        public static int compare(RrxArray array, RrxArray array1)
+        public static int compare(RrxArray array, RrxArray otherArray)
         {
             // A null first array returns -1 even when the second is also null.
             if (array == null)
@@ -173,7 +173,7 @@ namespace Jalranix.RrxGeometry
                 return -1;
             }
 
-            if (array1 == null)
+            if (otherArray == null)
             {
                 return 1;
             }
@@ -181,7 +181,7 @@ namespace Jalranix.RrxGeometry
             // Arrays are ordered by size first. Two empty arrays compare as 0 from this step
             // alone.
             int nCurSize = array.size();
-            int nCompare = nCurSize.CompareTo(array1.size());
+            int nCompare = nCurSize.CompareTo(otherArray.size());
             if (nCompare != 0)
             {
                 return nCompare;
@@ -197,7 +197,7 @@ namespace Jalranix.RrxGeometry
                     continue;
                 }
 
-                RrxPoint otherPt = array1.getAt(i) as RrxPoint;
+                RrxPoint otherPt = otherArray.getAt(i) as RrxPoint;
                 if (otherPt == null)
                 {
                     continue;
