@@ -608,9 +608,9 @@ namespace Jalranix.RrxUtils {
 						if (RrxUtilDb.isEqual(Math.Abs(bodyTouchData.mPlane.Normal.Z), 1)) {
 							bodyTouchData.mPlaneDirection = XYZ.BasisX;
 						} else {
-							XYZ xYZ = new XYZ(bodyTouchData.mPlane.Normal.X, bodyTouchData.mPlane.Normal.Y, 0d);
-							bodyTouchData.mPlaneDirection = xYZ;
-							bodyTouchData.mPlaneDirection = xYZ.Normalize();
+							XYZ horizontalNormal = new XYZ(bodyTouchData.mPlane.Normal.X, bodyTouchData.mPlane.Normal.Y, 0d);
+							bodyTouchData.mPlaneDirection = horizontalNormal;
+							bodyTouchData.mPlaneDirection = horizontalNormal.Normalize();
 							bodyTouchData.mPlaneDirection = bodyTouchData.mPlaneDirection.CrossProduct(XYZ.BasisZ);
 						}
 					}
@@ -729,9 +729,9 @@ namespace Jalranix.RrxUtils {
 					} else if (RrxUtilDb.isEqual(Math.Abs(touchData.mPlane.Normal.Z), 1)) {
 						touchData.mPlaneDirection = XYZ.BasisX;
 					} else {
-						XYZ xYZ = new XYZ(touchData.mPlane.Normal.X, touchData.mPlane.Normal.Y, 0d);
-						touchData.mPlaneDirection = xYZ;
-						touchData.mPlaneDirection = xYZ.Normalize();
+						XYZ horizontalNormal = new XYZ(touchData.mPlane.Normal.X, touchData.mPlane.Normal.Y, 0d);
+						touchData.mPlaneDirection = horizontalNormal;
+						touchData.mPlaneDirection = horizontalNormal.Normalize();
 						touchData.mPlaneDirection = touchData.mPlaneDirection.CrossProduct(XYZ.BasisZ);
 					}
 					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(touchData.mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
@@ -888,7 +888,7 @@ namespace Jalranix.RrxUtils {
 				XYZ endPoint = curve.GetEndPoint(1);
 				XYZ endPoint2 = curve.GetEndPoint(0);
 				XYZ value = (endPoint - endPoint2).Normalize();
-				XYZ xYZ = new XYZ(value.X, value.Y, 0d);
+				XYZ horizontalDirection = new XYZ(value.X, value.Y, 0d);
 				rrxRange.Include(0.08726646259971647);
 				rrxRange.Include(3.0543261909900767);
 				int i;
@@ -898,7 +898,7 @@ namespace Jalranix.RrxUtils {
 						if (RrxUtilDb.isEqual(rrxBodyTouchData.mPlane.Normal.Z, 0)) {
 							Plane plane = rrxBodyTouchData.mPlane;
 							XYZ planeHorizontal = XYZ.BasisZ.CrossProduct(plane.Normal);
-							double angle = xYZ.AngleTo(planeHorizontal);
+							double angle = horizontalDirection.AngleTo(planeHorizontal);
 							if (rrxRange.contains(angle)) {
 								break;
 							}
@@ -1193,9 +1193,9 @@ namespace Jalranix.RrxUtils {
 					if (RrxUtilDb.isEqual(Math.Abs(mPlane.Normal.Z), 1.0)) {
 						mPlaneDirection = XYZ.BasisX;
 					} else {
-						XYZ xYZ = new XYZ(mPlane.Normal.X, mPlane.Normal.Y, 0);
-						mPlaneDirection = xYZ;
-						mPlaneDirection = xYZ.Normalize();
+						XYZ horizontalNormal = new XYZ(mPlane.Normal.X, mPlane.Normal.Y, 0);
+						mPlaneDirection = horizontalNormal;
+						mPlaneDirection = horizontalNormal.Normalize();
 						mPlaneDirection = mPlaneDirection.CrossProduct(XYZ.BasisZ);
 					}
 				}
