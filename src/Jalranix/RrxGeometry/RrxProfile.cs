@@ -1332,23 +1332,23 @@ namespace Jalranix.RrxGeometry
 
       XYZ v = (line.GetEndPoint(0) - line.GetEndPoint(1)).Normalize();
 
-      Curve curve = segments[*index - 1];
+      Curve earlierCurve = segments[*index - 1];
       // The end of the earlier segment and the start of the later one both move to the first
       // intersection point, joining them at the corner.
-      ResultStatus status1 = setCurveEndPoint(intersectionPoints[0], false, ref curve);
+      ResultStatus status1 = setCurveEndPoint(intersectionPoints[0], false, ref earlierCurve);
       if (status1 != ResultStatus.kOk)
       {
         return status1;
       }
-      segments[*index - 1] = curve;
+      segments[*index - 1] = earlierCurve;
 
-      Curve curve2 = segments[*index];
-      ResultStatus status2 = setCurveEndPoint(intersectionPoints[0], true, ref curve2);
+      Curve laterCurve = segments[*index];
+      ResultStatus status2 = setCurveEndPoint(intersectionPoints[0], true, ref laterCurve);
       if (status2 != ResultStatus.kOk)
       {
         return status2;
       }
-      segments[*index] = curve2;
+      segments[*index] = laterCurve;
 
       ResultStatus status3 = ResultStatus.kOk;
       if ((object)v == (object)(line.GetEndPoint(1) - line.GetEndPoint(0)).Normalize())
