@@ -1798,21 +1798,21 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
-		/// Even-odd ray test: the mean of array2's sample points is counted as inside array1 when a
-		/// ray from it crosses array1's curves an odd number of times. An empty array1 always gives
+		/// Even-odd ray test: the mean of testedLoops' sample points is counted as inside regionLoops when a
+		/// ray from it crosses regionLoops' curves an odd number of times. An empty regionLoops always gives
 		/// false.
 		/// </summary>
-		public static bool isCenterInside(CurveArrArray array1, CurveArrArray array2, bool projectCurvesToPlan)
+		public static bool isCenterInside(CurveArrArray regionLoops, CurveArrArray testedLoops, bool projectCurvesToPlan)
 		{
 			List<XYZ> allcurvePoints;
 			XYZ centerBBoxPoint;
 			bool retVal = false;
-			if (array1.Size != 0)
+			if (regionLoops.Size != 0)
 			{
 				allcurvePoints = new List<XYZ>();
 				centerBBoxPoint = null;
 
-				foreach (CurveArray cura2 in array2)
+				foreach (CurveArray cura2 in testedLoops)
 				{
 					foreach (Curve crv in cura2)
 					{
@@ -1836,9 +1836,9 @@ namespace Jalranix.RrxUtils
 				{
 					return false;
 				}
-				if (numberOfPoints == 1 && array2.Size == 1 && array2[0].Size == 1 && array2[0][0].GetType() == typeof(Arc))
+				if (numberOfPoints == 1 && testedLoops.Size == 1 && testedLoops[0].Size == 1 && testedLoops[0][0].GetType() == typeof(Arc))
 				{
-					Arc arc = array2[0][0] as Arc;
+					Arc arc = testedLoops[0][0] as Arc;
 					if (arc != null)
 					{
 						// A single closed arc yields only one start point. Mirroring it through
@@ -1869,7 +1869,7 @@ namespace Jalranix.RrxUtils
 				}
 				XYZ centerPointVar = new XYZ(sumX / (1.0 * numberOfPoints), sumY / (1.0 * numberOfPoints), centerZ);
 				// The ray runs from the mean point through the first curve's midpoint and on 10000
-				// times that distance. Its far end should then lie well outside array1.
+				// times that distance. Its far end should then lie well outside regionLoops.
 				XYZ outPoint = centerBBoxPoint + 10000 * (centerBBoxPoint - centerPointVar);
 
 
@@ -1881,11 +1881,11 @@ namespace Jalranix.RrxUtils
 				}
 				Line line = Line.CreateBound(centerPointVar, outPoint);
 				int intersectionCounter = 0;
-				foreach (CurveArray cura in array1)
+				foreach (CurveArray cura in regionLoops)
 				{
 					foreach (Curve curve in cura)
 					{
-						// Without projection, array1's curves are intersected in 3D with the ray.
+						// Without projection, regionLoops' curves are intersected in 3D with the ray.
 						// With projection, each curve is tessellated, flattened to Z=0, and tested
 						// as a chain of short lines, because the ray is also at Z=0.
 						if (!projectCurvesToPlan)
@@ -1959,9 +1959,9 @@ namespace Jalranix.RrxUtils
 			return retVal;
 		}
 
-		public static bool isCenterInside(CurveArrArray array1, CurveArrArray array2)
+		public static bool isCenterInside(CurveArrArray regionLoops, CurveArrArray testedLoops)
 		{
-			return isCenterInside(array1, array2, false);
+			return isCenterInside(regionLoops, testedLoops, false);
 		}
 
 
