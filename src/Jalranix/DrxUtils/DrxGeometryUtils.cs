@@ -1035,25 +1035,25 @@ namespace Jalranix.DrxUtils
                     j = 1;
                     if (sortedCurves.Size != curves.Size) {
                         while (j < curves.Size) {
-                            var curve2 = curves[j];
-                            if (curve2 == null) {
+                            var candidate = curves[j];
+                            if (candidate == null) {
                                 ++j;
                                 continue;
                             }
-                            var dist = Math.Min(curve2.GetEndPoint(0).DistanceTo(pt), curve2.GetEndPoint(1).DistanceTo(pt));
+                            var dist = Math.Min(candidate.GetEndPoint(0).DistanceTo(pt), candidate.GetEndPoint(1).DistanceTo(pt));
                             // A curve joins the chain when either of its ends lies within the
                             // tolerance of the current chain end; the chain end then moves to its
                             // far end.
                             if (DrxUtilDb.compare(dist, tolerance) != DrxEnums.CompareStatus.kBigger) {
-                                sortedCurves.Append(curve2);
+                                sortedCurves.Append(candidate);
                                 if (sortedInfoArray != null)
                                     sortedInfoArray.Add(infoArray[j]);
-                                if (DrxUtilDb.compare(curve2.GetEndPoint(0).DistanceTo(pt), tolerance) !=
+                                if (DrxUtilDb.compare(candidate.GetEndPoint(0).DistanceTo(pt), tolerance) !=
                                     DrxEnums.CompareStatus.kBigger) {
-                                    pt = curve2.GetEndPoint(1);
+                                    pt = candidate.GetEndPoint(1);
                                 }
                                 else
-                                    pt = curve2.GetEndPoint(0);
+                                    pt = candidate.GetEndPoint(0);
                                 curves[j] = null;
                                  // Restart the scan from index 1 after each match, because a curve
                                  // skipped earlier may now touch the new chain end.
