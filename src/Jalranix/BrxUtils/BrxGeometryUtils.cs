@@ -1492,17 +1492,17 @@ namespace Jalranix.BrxUtils
                             int numCurves = curveArr2.Size;
                             while (curveIdx < numCurves)
                             {
-                                Curve curve1 = curveArr2[curveIdx];
+                                Curve laterCurve = curveArr2[curveIdx];
 
-                                if (curve1 != null)
+                                if (laterCurve != null)
                                 {
-                                    foreach (Curve curve2 in curveArr1)
+                                    foreach (Curve earlierCurve in curveArr1)
                                     {
                                         // A curve of a later loop that matches a curve of an
                                         // earlier loop within 0.01 is set to null in the later
                                         // loop. The null is left in place and is not compacted
                                         // here.
-                                        if (areCurvesEqualTol(curve2, curve1, 0.01))
+                                        if (areCurvesEqualTol(earlierCurve, laterCurve, 0.01))
                                         {
                                             curveArr2[curveIdx] = null;
                                             break;
@@ -1651,17 +1651,17 @@ namespace Jalranix.BrxUtils
 
         public static ResultStatus setConsecutiveLinesPointsEqual(CurveArray curves, double tol)
         {
-            Curve curve2 = null;
+            Curve previousCurve = null;
             List<Curve> curveVector = new List<Curve>();
             Line newLine = null;
             if (curves == null)
                 return ResultStatus.kInvalidInput;
             if (curves.Size < 2)
                 return ResultStatus.kOk;
-            curve2 = curves[curves.Size - 1];
-            if (curve2 == null)
+            previousCurve = curves[curves.Size - 1];
+            if (previousCurve == null)
                 return ResultStatus.kInvalidInput;
-            if (curve2.GetType() != typeof(Line))
+            if (previousCurve.GetType() != typeof(Line))
                 return ResultStatus.kInvalidData;
             foreach (Curve crv in curves)
             {
@@ -1672,16 +1672,16 @@ namespace Jalranix.BrxUtils
                 // When the gap to the previous curve's end is larger than tol, the line is rebuilt
                 // from the previous end to its own end, so consecutive lines share points exactly.
                 // The check starts from the last curve, which closes the loop.
-                if (Math.Abs(curve2.GetEndPoint(1).DistanceTo(crv.GetEndPoint(0))) > tol)
+                if (Math.Abs(previousCurve.GetEndPoint(1).DistanceTo(crv.GetEndPoint(0))) > tol)
                 {
                     // When createNewLine fails, newLine keeps its previous value, or stays null. A
                     // null is dropped when the array is rebuilt.
-                    createNewLine(curve2.GetEndPoint(1), crv.GetEndPoint(1), ref newLine);
+                    createNewLine(previousCurve.GetEndPoint(1), crv.GetEndPoint(1), ref newLine);
                     curveVector.Add(newLine);
                 }
                 else
                     curveVector.Add(crv);
-                curve2 = crv;
+                previousCurve = crv;
             }
             curves.Clear();
             foreach (Curve curve in curveVector)
@@ -1798,30 +1798,30 @@ namespace Jalranix.BrxUtils
             if (curves == null)
                 return ResultStatus.kNotFound;
             List<XYZ> points = new List<XYZ>();
-            Curve curve0;
+            Curve curve;
             for (int index = 0; index < curves.Size; ++index)
             {
-                curve0 = curves[index];
+                curve = curves[index];
 
                 // A spline contributes all its control points, and the scan stops at that curve.
                 // Curves after it are not sampled.
-                if (curve0 is NurbSpline nurbSpline)
+                if (curve is NurbSpline nurbSpline)
                 {
                     points.AddRange(nurbSpline.CtrlPoints);
                     break;
                 }
-                if (curve0 is HermiteSpline hermiteSpline)
+                if (curve is HermiteSpline hermiteSpline)
                 {
                     points.AddRange(hermiteSpline.ControlPoints);
                     break;
                 }
                 // An arc or an ellipse fixes the plane on its own, through its normal and centre.
-                if (curve0 is Arc arc)
+                if (curve is Arc arc)
                 {
                     plane = Plane.CreateByNormalAndOrigin(arc.Normal, arc.Center);
                     return ResultStatus.kOk;
                 }
-                if (curve0 is Ellipse ellipse)
+                if (curve is Ellipse ellipse)
                 {
                     plane = Plane.CreateByNormalAndOrigin(ellipse.Normal, ellipse.Center);
                     return ResultStatus.kOk;
@@ -1829,8 +1829,8 @@ namespace Jalranix.BrxUtils
                 // Every other curve contributes its start point and its middle point. A line on
                 // its own gives only two points, so the plane needs at least two lines that are
                 // not collinear.
-                points.Add(curve0.Evaluate(0.0, curve0.IsBound));
-                points.Add(curve0.Evaluate(0.5, curve0.IsBound));
+                points.Add(curve.Evaluate(0.0, curve.IsBound));
+                points.Add(curve.Evaluate(0.5, curve.IsBound));
             }
 
             return getPlaneFromPoints(points, ref plane);
@@ -1924,7 +1924,7 @@ namespace Jalranix.BrxUtils
                 return ResultStatus.kInvalidInput;
             if (curves.Size == 0)
                 return ResultStatus.kNotFound;
-            Curve curve1 = curves[0];
+            Curve firstCurve = curves[0];
             Curve secondCurve = null;
             bool collinear = false;
             int index = 1;
@@ -1932,9 +1932,9 @@ namespace Jalranix.BrxUtils
             while (index < size)
             {
                 secondCurve = curves[index];
-                if (secondCurve != null && isCurvesCollinear(curve1, secondCurve, ref collinear) == ResultStatus.kOk && !collinear)
+                if (secondCurve != null && isCurvesCollinear(firstCurve, secondCurve, ref collinear) == ResultStatus.kOk && !collinear)
                 {
-                    XYZ v1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
+                    XYZ v1 = (firstCurve.GetEndPoint(1) - firstCurve.GetEndPoint(0)).Normalize();
                     XYZ v2 = (secondCurve.GetEndPoint(1) - secondCurve.GetEndPoint(0)).Normalize();
                     if (!isVectorsParallel(v1, v2))
                         break;
@@ -1945,7 +1945,7 @@ namespace Jalranix.BrxUtils
             // last one that was tried. The resulting normal can then have zero length.
             if (secondCurve == null)
                 return ResultStatus.kInvalidInput;
-            XYZ lv1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
+            XYZ lv1 = (firstCurve.GetEndPoint(1) - firstCurve.GetEndPoint(0)).Normalize();
             XYZ lv2 = (secondCurve.GetEndPoint(1) - secondCurve.GetEndPoint(0)).Normalize();
             normal = lv1.CrossProduct(lv2).Normalize();
             return ResultStatus.kOk;
@@ -1958,7 +1958,7 @@ namespace Jalranix.BrxUtils
                 return ResultStatus.kInvalidInput;
             if (curves.Size == 0 || curves[0].Size == 0)
                 return ResultStatus.kNotFound;
-            Curve curve1 = curves[0][0];
+            Curve firstCurve = curves[0][0];
             Curve curveIter = null;
             bool collinear = false;
             int index = 1;
@@ -1966,13 +1966,13 @@ namespace Jalranix.BrxUtils
             while (index < size)
             {
                 curveIter = curves[0][index];
-                if (curveIter != null && isCurvesCollinear(curve1, curveIter, ref collinear) == ResultStatus.kOk && !collinear)
+                if (curveIter != null && isCurvesCollinear(firstCurve, curveIter, ref collinear) == ResultStatus.kOk && !collinear)
                     break;
                 ++index;
             }
             if (curveIter == null)
                 return ResultStatus.kInvalidInput;
-            XYZ lv1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
+            XYZ lv1 = (firstCurve.GetEndPoint(1) - firstCurve.GetEndPoint(0)).Normalize();
             XYZ lv2 = (curveIter.GetEndPoint(1) - curveIter.GetEndPoint(0)).Normalize();
             XYZ lvec = lv1.CrossProduct(lv2).Normalize();
             normal = lvec;
