@@ -492,30 +492,31 @@ namespace Jalranix.BrxGeometry
 			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + axisY, Colors.kGreen, null, false, ref element);
 			BrxUtil.addLineToProject(BodyCentroid, BodyCentroid + axisZ, Colors.kBlue, null, false, ref element);
 			// Half-extents along each axis give the eight corners around BodyCentroid; the twelve
-			// lines below are the box edges.
+			// lines below are the box edges. Each corner is named by the signs of its X, Y and Z
+			// offsets, P for plus and N for minus.
 			double halfX = this.mRangeX.Distance * 0.5;
 			double halfZ = this.mRangeZ.Distance * 0.5;
 			double halfY = this.mRangeY.Distance * 0.5;
-			XYZ xyz4 = BodyCentroid + axisX * halfX + axisY * halfY + axisZ * halfZ;
-			XYZ xyz5 = BodyCentroid + axisX * halfX + axisY * halfY - axisZ * halfZ;
-			XYZ xyz6 = BodyCentroid + axisX * halfX - axisY * halfY + axisZ * halfZ;
-			XYZ xyz7 = BodyCentroid + axisX * halfX - axisY * halfY - axisZ * halfZ;
-			XYZ xyz8 = BodyCentroid - axisX * halfX + axisY * halfY + axisZ * halfZ;
-			XYZ xyz9 = BodyCentroid - axisX * halfX + axisY * halfY - axisZ * halfZ;
-			XYZ xyz10 = BodyCentroid - axisX * halfX - axisY * halfY + axisZ * halfZ;
-			XYZ xyz11 = BodyCentroid - axisX * halfX - axisY * halfY - axisZ * halfZ;
-			BrxUtil.addLineToProject(xyz4, xyz5, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz5, xyz7, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz7, xyz6, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz6, xyz4, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz4, xyz8, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz6, xyz10, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz7, xyz11, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz5, xyz9, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz8, xyz9, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz9, xyz11, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz11, xyz10, color, null, false, ref element);
-			BrxUtil.addLineToProject(xyz10, xyz8, color, null, false, ref element);
+			XYZ cornerPPP = BodyCentroid + axisX * halfX + axisY * halfY + axisZ * halfZ;
+			XYZ cornerPPN = BodyCentroid + axisX * halfX + axisY * halfY - axisZ * halfZ;
+			XYZ cornerPNP = BodyCentroid + axisX * halfX - axisY * halfY + axisZ * halfZ;
+			XYZ cornerPNN = BodyCentroid + axisX * halfX - axisY * halfY - axisZ * halfZ;
+			XYZ cornerNPP = BodyCentroid - axisX * halfX + axisY * halfY + axisZ * halfZ;
+			XYZ cornerNPN = BodyCentroid - axisX * halfX + axisY * halfY - axisZ * halfZ;
+			XYZ cornerNNP = BodyCentroid - axisX * halfX - axisY * halfY + axisZ * halfZ;
+			XYZ cornerNNN = BodyCentroid - axisX * halfX - axisY * halfY - axisZ * halfZ;
+			BrxUtil.addLineToProject(cornerPPP, cornerPPN, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPPN, cornerPNN, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPNN, cornerPNP, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPNP, cornerPPP, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPPP, cornerNPP, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPNP, cornerNNP, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPNN, cornerNNN, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerPPN, cornerNPN, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerNPP, cornerNPN, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerNPN, cornerNNN, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerNNN, cornerNNP, color, null, false, ref element);
+			BrxUtil.addLineToProject(cornerNNP, cornerNPP, color, null, false, ref element);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
