@@ -1899,7 +1899,6 @@ namespace Jalranix.RrxUtils
 						else
 						{
 							IList<XYZ> p = curve.Tessellate();
-							XYZ pA = null, pB = null;
 							List<XYZ> pc = p as List<XYZ>;
 							if (pc == null)
 							{
@@ -1915,26 +1914,24 @@ namespace Jalranix.RrxUtils
 								{
 									continue;
 								}
-								XYZ xyz = new XYZ(pc[i].X, pc[i].Y, 0);
-								pA = xyz;
-								XYZ xyz2;
+								XYZ segmentStart = new XYZ(pc[i].X, pc[i].Y, 0);
+								XYZ segmentEnd;
 								// Skips tessellation points that collapse to within 0.001 of the
 								// segment start once flattened. This keeps a too-short line from
 								// being created.
 								do
 								{
-									xyz2 = new XYZ(pc[i + 1].X, pc[i + 1].Y, 0);
-									pB = xyz2;
+									segmentEnd = new XYZ(pc[i + 1].X, pc[i + 1].Y, 0);
 									++i;
-								} while (xyz.DistanceTo(xyz2) < 0.001 && i < iCnt);
+								} while (segmentStart.DistanceTo(segmentEnd) < 0.001 && i < iCnt);
 								// Steps back one so the for-loop increment lands on the last point
 								// used, which then starts the next segment.
 								--i;
-								if (xyz.DistanceTo(xyz2) < 0.001)
+								if (segmentStart.DistanceTo(segmentEnd) < 0.001)
 								{
 									continue;
 								}
-								Line pline = Line.CreateBound(xyz, xyz2);
+								Line pline = Line.CreateBound(segmentStart, segmentEnd);
 
 
 
