@@ -1088,11 +1088,11 @@ namespace Jalranix.BrxUtils
         public static bool isParallel(Geom.Curve firstLine, Geom.Curve seccondLine)
         {
             // Only the endpoints are used, so for a curved line this tests its chord direction.
-            Geom.XYZ xyz1 = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
-            Geom.XYZ xyz2 = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
+            Geom.XYZ firstDirection = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
+            Geom.XYZ secondDirection = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
 
             // A zero-length cross product means the directions are parallel or opposite.
-            return xyz1.CrossProduct(xyz2).IsZeroLength();
+            return firstDirection.CrossProduct(secondDirection).IsZeroLength();
         }
 
         //+ function to check if two XYZ vectors are perpendicular
@@ -1115,10 +1115,10 @@ namespace Jalranix.BrxUtils
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isPerpendicular(Geom.Curve firstLine, Geom.Curve seccondLine)
         {
-            Geom.XYZ xyz1 = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
-            Geom.XYZ xyz2 = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
+            Geom.XYZ firstDirection = firstLine.GetEndPoint(0) - firstLine.GetEndPoint(1);
+            Geom.XYZ secondDirection = seccondLine.GetEndPoint(0) - seccondLine.GetEndPoint(1);
 
-            return arePerpendicular(xyz1, xyz2);
+            return arePerpendicular(firstDirection, secondDirection);
         }
 
         public static void dbgMessage(string str)
