@@ -406,40 +406,40 @@ namespace Jalranix.BrxDataManagers
         int count = pWrapper.LayerWrapData.Count;
         for (int i = 0; i < count; i++)
         {
-            Jalranix.BrxData.BrxCacheLayerData brxCacheLayerData = layers[i];
-            if (brxCacheLayerData != null && brxCacheLayerData.SolidWithoutSubstraction != null)
+            Jalranix.BrxData.BrxCacheLayerData layer = layers[i];
+            if (layer != null && layer.SolidWithoutSubstraction != null)
             {
-                Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData = pWrapper.LayerWrapData[i];
+                Jalranix.BrxData.BrxCacheLayerWrapData wrap = pWrapper.LayerWrapData[i];
                 // Only wrapping layers that belong to an overlap group from getOverlappedLayers
                 // are sliced.
-                if (brxCacheLayerWrapData != null && brxCacheLayerWrapData.mWraps && Module1.isInGroup(i, arrComp) && brxCacheLayerWrapData.mSolid != null)
+                if (wrap != null && wrap.mWraps && Module1.isInGroup(i, arrComp) && wrap.mSolid != null)
                 {
                     // The two planes pass through the layer solid's bounding-box minimum and
                     // maximum, with normals pointing down and up. This limits the wrap solid to
                     // the layer's vertical extent.
-                    Autodesk.Revit.DB.Plane plane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(XYZ.BasisZ.Negate(), brxCacheLayerData.SolidWithoutSubstraction.BoundingBox.Min);
-                    brxCacheLayerWrapData.mSolid.slice(plane);
-                    Autodesk.Revit.DB.Plane plane2 = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(XYZ.BasisZ, brxCacheLayerData.SolidWithoutSubstraction.BoundingBox.Max);
-                    brxCacheLayerWrapData.mSolid.slice(plane2);
+                    Autodesk.Revit.DB.Plane bottomPlane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(XYZ.BasisZ.Negate(), layer.SolidWithoutSubstraction.BoundingBox.Min);
+                    wrap.mSolid.slice(bottomPlane);
+                    Autodesk.Revit.DB.Plane topPlane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(XYZ.BasisZ, layer.SolidWithoutSubstraction.BoundingBox.Max);
+                    wrap.mSolid.slice(topPlane);
                 }
             }
         }
         count = pWrapper.LayerWrapData.Count;
         for (int i = 0; i < count; i++)
         {
-            Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData2 = pWrapper.LayerWrapData[i];
-            if (brxCacheLayerWrapData2 == null || !brxCacheLayerWrapData2.mWraps || !Jalranix.BrxGeometry.BrxSolid.isValid(brxCacheLayerWrapData2.mSolid) || brxCacheLayerWrapData2.mSolid == null)
+            Jalranix.BrxData.BrxCacheLayerWrapData wrap = pWrapper.LayerWrapData[i];
+            if (wrap == null || !wrap.mWraps || !Jalranix.BrxGeometry.BrxSolid.isValid(wrap.mSolid) || wrap.mSolid == null)
             {
                 continue;
             }
             // Intersecting with the wall solid removes everything of the wrap that lies outside
             // the wall.
-            Jalranix.BrxGeometry.BrxSolid brxSolid = brxCacheLayerWrapData2.mSolid.boolOper(cacheWallData.Solid, BrxBoolOperType.kBoolOperIntersect);
-            brxCacheLayerWrapData2.mSolid = brxSolid;
+            Jalranix.BrxGeometry.BrxSolid clippedWrap = wrap.mSolid.boolOper(cacheWallData.Solid, BrxBoolOperType.kBoolOperIntersect);
+            wrap.mSolid = clippedWrap;
             // With bCheckResults, one invalid intersection marks the whole wall invalid, resets
             // its solid and stops. It still returns eSuccess, so callers must check IsValid rather
             // than the status.
-            if (bCheckResults && !Jalranix.BrxGeometry.BrxSolid.isValid(brxSolid))
+            if (bCheckResults && !Jalranix.BrxGeometry.BrxSolid.isValid(clippedWrap))
             {
                 cacheWallData.IsValid = false;
                 cacheWallData.Solid.reset();
@@ -449,61 +449,61 @@ namespace Jalranix.BrxDataManagers
         count = pWrapper.LayerWrapData.Count;
         for (int i = 0; i < count; i++)
         {
-            Jalranix.BrxData.BrxCacheLayerData brxCacheLayerData2 = layers[i];
-            if (brxCacheLayerData2 != null && brxCacheLayerData2.SolidWithoutSubstraction != null)
+            Jalranix.BrxData.BrxCacheLayerData layer = layers[i];
+            if (layer != null && layer.SolidWithoutSubstraction != null)
             {
-                Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData3 = pWrapper.LayerWrapData[i];
-                if (brxCacheLayerWrapData3 != null && brxCacheLayerWrapData3.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(brxCacheLayerWrapData3.mSolid))
+                Jalranix.BrxData.BrxCacheLayerWrapData wrap = pWrapper.LayerWrapData[i];
+                if (wrap != null && wrap.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(wrap.mSolid))
                 {
                     // SolidWithoutWrap is copied only when it is still null, so repeated calls
                     // keep the first copy taken before any wrap was subtracted.
-                    if (brxCacheLayerData2.SolidWithoutWrap == null)
+                    if (layer.SolidWithoutWrap == null)
                     {
-                        brxCacheLayerData2.SolidWithoutWrap = new Jalranix.BrxGeometry.BrxSolid();
-                        if (brxCacheLayerData2.SolidWithoutWrap == null)
+                        layer.SolidWithoutWrap = new Jalranix.BrxGeometry.BrxSolid();
+                        if (layer.SolidWithoutWrap == null)
                         {
                             continue;
                         }
-                        brxCacheLayerData2.SolidWithoutWrap.setSolid(Jalranix.BrxGeometry.BrxSolid.copySolid(brxCacheLayerData2.SolidWithoutSubstraction.getSolid()));
+                        layer.SolidWithoutWrap.setSolid(Jalranix.BrxGeometry.BrxSolid.copySolid(layer.SolidWithoutSubstraction.getSolid()));
                     }
-                    foreach (Jalranix.BrxData.BrxCachePartData current in brxCacheLayerData2.Parts)
+                    foreach (Jalranix.BrxData.BrxCachePartData part in layer.Parts)
                     {
-                        if (current != null && current.SolidWithoutSubstraction != null)
+                        if (part != null && part.SolidWithoutSubstraction != null)
                         {
-                            if (current.SolidWithoutWrap == null)
+                            if (part.SolidWithoutWrap == null)
                             {
-                                current.SolidWithoutWrap = new Jalranix.BrxGeometry.BrxSolid();
-                                if (current.SolidWithoutWrap == null)
+                                part.SolidWithoutWrap = new Jalranix.BrxGeometry.BrxSolid();
+                                if (part.SolidWithoutWrap == null)
                                 {
                                     continue;
                                 }
-                                current.SolidWithoutWrap.setSolid(Jalranix.BrxGeometry.BrxSolid.copySolid(current.SolidWithoutSubstraction.getSolid()));
+                                part.SolidWithoutWrap.setSolid(Jalranix.BrxGeometry.BrxSolid.copySolid(part.SolidWithoutSubstraction.getSolid()));
                             }
                             // The wrap is removed from each part's pre-subtraction solid, and then
                             // from the layer's own one at 416.
-                            current.SolidWithoutSubstraction = current.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData3.mSolid, BrxBoolOperType.kBoolOperSubtract);
+                            part.SolidWithoutSubstraction = part.SolidWithoutSubstraction.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperSubtract);
                         }
                     }
-                    brxCacheLayerData2.SolidWithoutSubstraction = brxCacheLayerData2.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData3.mSolid, BrxBoolOperType.kBoolOperSubtract);
+                    layer.SolidWithoutSubstraction = layer.SolidWithoutSubstraction.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperSubtract);
                 }
             }
         }
         count = pWrapper.LayerWrapData.Count;
         for (int i = 0; i < count; i++)
         {
-            Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData4 = pWrapper.LayerWrapData[i];
-            if (brxCacheLayerWrapData4 != null)
+            Jalranix.BrxData.BrxCacheLayerWrapData wrap = pWrapper.LayerWrapData[i];
+            if (wrap != null)
             {
-                Jalranix.BrxGeometry.BrxSolid brxSolid2 = brxCacheLayerWrapData4.mSolid;
-                if (brxSolid2 != null && brxCacheLayerWrapData4.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(brxSolid2))
+                Jalranix.BrxGeometry.BrxSolid wrapSolid = wrap.mSolid;
+                if (wrapSolid != null && wrap.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(wrapSolid))
                 {
-                    foreach (Jalranix.BrxData.BrxCacheInsertData current2 in inserts)
+                    foreach (Jalranix.BrxData.BrxCacheInsertData insert in inserts)
                     {
-                        if (current2 != null)
+                        if (insert != null)
                         {
                             // Every non-null insert is united into the wrap solid, so the later
                             // steps carry the insert volumes with the wrap.
-                            brxCacheLayerWrapData4.mSolid = brxCacheLayerWrapData4.mSolid.boolOper(current2.Solid, BrxBoolOperType.kBoolOperUnite);
+                            wrap.mSolid = wrap.mSolid.boolOper(insert.Solid, BrxBoolOperType.kBoolOperUnite);
                         }
                     }
                 }
@@ -512,8 +512,8 @@ namespace Jalranix.BrxDataManagers
         count = pWrapper.LayerWrapData.Count;
         for (int i = 0; i < count; i++)
         {
-            Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData5 = pWrapper.LayerWrapData[i];
-            if (brxCacheLayerWrapData5 != null && brxCacheLayerWrapData5.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(brxCacheLayerWrapData5.mSolid))
+            Jalranix.BrxData.BrxCacheLayerWrapData wrap = pWrapper.LayerWrapData[i];
+            if (wrap != null && wrap.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(wrap.mSolid))
             {
                 count = pWrapper.LayerWrapData.Count;
                 for (int j = 0; j < count; j++)
@@ -524,8 +524,8 @@ namespace Jalranix.BrxDataManagers
                     {
                         continue;
                     }
-                    Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData6 = pWrapper.LayerWrapData[j];
-                    if (brxCacheLayerWrapData6 == null)
+                    Jalranix.BrxData.BrxCacheLayerWrapData otherWrap = pWrapper.LayerWrapData[j];
+                    if (otherWrap == null)
                     {
                         continue;
                     }
@@ -533,33 +533,33 @@ namespace Jalranix.BrxDataManagers
                     // differs) or when it lies on the wrong side of i. For an exterior wrap, j < i
                     // is skipped; for an interior wrap, j > i is skipped. Non-wrapping layers
                     // always receive the wrap.
-                    if (brxCacheLayerWrapData6.mWraps && (brxCacheLayerWrapData5.mExterior != brxCacheLayerWrapData6.mExterior || brxCacheLayerWrapData5.mExterior == (j < i)))
+                    if (otherWrap.mWraps && (wrap.mExterior != otherWrap.mExterior || wrap.mExterior == (j < i)))
                     {
                         continue;
                     }
-                    Jalranix.BrxData.BrxCacheLayerData brxCacheLayerData3 = layers[j];
-                    if (brxCacheLayerData3 != null)
+                    Jalranix.BrxData.BrxCacheLayerData targetLayer = layers[j];
+                    if (targetLayer != null)
                     {
                         // computeSolids runs before the union so the merge works on current layer
                         // solids.
-                        brxCacheLayerData3.computeSolids();
-                        if (brxCacheLayerData3.Solid != null)
+                        targetLayer.computeSolids();
+                        if (targetLayer.Solid != null)
                         {
                             // The wrap is united into both the finished solid and the
                             // pre-subtraction solid of the layer and of each of its parts.
-                            brxCacheLayerData3.Solid = brxCacheLayerData3.Solid.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
-                            brxCacheLayerData3.SolidWithoutSubstraction = brxCacheLayerData3.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
-                            foreach (Jalranix.BrxData.BrxCachePartData current3 in brxCacheLayerData3.Parts)
+                            targetLayer.Solid = targetLayer.Solid.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperUnite);
+                            targetLayer.SolidWithoutSubstraction = targetLayer.SolidWithoutSubstraction.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperUnite);
+                            foreach (Jalranix.BrxData.BrxCachePartData part in targetLayer.Parts)
                             {
-                                if (current3 != null)
+                                if (part != null)
                                 {
-                                    if (current3.Solid != null)
+                                    if (part.Solid != null)
                                     {
-                                        current3.Solid = current3.Solid.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
+                                        part.Solid = part.Solid.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperUnite);
                                     }
-                                    if (current3.SolidWithoutSubstraction != null)
+                                    if (part.SolidWithoutSubstraction != null)
                                     {
-                                        current3.SolidWithoutSubstraction = current3.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
+                                        part.SolidWithoutSubstraction = part.SolidWithoutSubstraction.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperUnite);
                                     }
                                 }
                             }
@@ -571,20 +571,20 @@ namespace Jalranix.BrxDataManagers
         count = pWrapper.LayerWrapData.Count;
         for (int i = 0; i < count; i++)
         {
-            Jalranix.BrxData.BrxCacheLayerData brxCacheLayerData4 = layers[i];
-            if (brxCacheLayerData4 != null && brxCacheLayerData4.Solid != null)
+            Jalranix.BrxData.BrxCacheLayerData layer = layers[i];
+            if (layer != null && layer.Solid != null)
             {
-                Jalranix.BrxData.BrxCacheLayerWrapData brxCacheLayerWrapData7 = pWrapper.LayerWrapData[i];
-                if (brxCacheLayerWrapData7 != null && brxCacheLayerWrapData7.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(brxCacheLayerWrapData7.mSolid))
+                Jalranix.BrxData.BrxCacheLayerWrapData wrap = pWrapper.LayerWrapData[i];
+                if (wrap != null && wrap.mWraps && Jalranix.BrxGeometry.BrxSolid.isValid(wrap.mSolid))
                 {
                     // Last step: the wrap is taken out of its own layer's finished solid and its
                     // parts' solids, after it has been merged into the other layers.
-                    brxCacheLayerData4.Solid = brxCacheLayerData4.Solid.boolOper(brxCacheLayerWrapData7.mSolid, BrxBoolOperType.kBoolOperSubtract);
-                    foreach (Jalranix.BrxData.BrxCachePartData current4 in brxCacheLayerData4.Parts)
+                    layer.Solid = layer.Solid.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperSubtract);
+                    foreach (Jalranix.BrxData.BrxCachePartData part in layer.Parts)
                     {
-                        if (current4 != null && current4.Solid != null)
+                        if (part != null && part.Solid != null)
                         {
-                            current4.Solid = current4.Solid.boolOper(brxCacheLayerWrapData7.mSolid, BrxBoolOperType.kBoolOperSubtract);
+                            part.Solid = part.Solid.boolOper(wrap.mSolid, BrxBoolOperType.kBoolOperSubtract);
                         }
                     }
                 }
