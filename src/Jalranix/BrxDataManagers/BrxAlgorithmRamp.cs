@@ -59,9 +59,9 @@ namespace Jalranix.BrxDataManagers
 			}
 			base.resetProgressBar2(rampIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRamps));
 			BrxQuantityDataArray ramps = calculationContextData.OldCalculationType.BuildingData.Ramps;
-			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary = Module1.deleteRampsTemporarily(rampIds);
-			Dictionary<ElementId, CurveArray> dictionary2 = BrxAlgorithmUtils.computeRampBoundaries(dictionary);
-			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary3 = Module1.getAssociatedRailings(dictionary);
+			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> deletedElements = Module1.deleteRampsTemporarily(rampIds);
+			Dictionary<ElementId, CurveArray> rampBoundaries = BrxAlgorithmUtils.computeRampBoundaries(deletedElements);
+			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> rampRailings = Module1.getAssociatedRailings(deletedElements);
 			Options geometryOptions = BrxBodyManager.instance().getGeometryOptions();
 			for (int i = 0; i < rampIds.Size; i++)
 			{
@@ -72,9 +72,9 @@ namespace Jalranix.BrxDataManagers
 				BrxRampData brxRampData = BrxAlgorithmUtils.createRampData(i, elementAt, currentCalculationType);
 				// A ramp is added only when its data exists and its geometry computed; properties
 				// are not computed for failed ramps.
-				if (brxRampData != null && Module1.computeRampQuantities(elementAt, dictionary2, geometryOptions, brxRampData))
+				if (brxRampData != null && Module1.computeRampQuantities(elementAt, rampBoundaries, geometryOptions, brxRampData))
 				{
-					Module1.computeRampSubcomponents(elementAt, dictionary3, calculationContextData, rampIds, brxRampData);
+					Module1.computeRampSubcomponents(elementAt, rampRailings, calculationContextData, rampIds, brxRampData);
 					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRamps, brxRampData);
 				}
 			}
