@@ -241,9 +241,9 @@ namespace Jalranix.BrxUtils
             }
             // The type GUIDs only break ties between different curve classes; the GUID comparison
             // result, not only its sign, is returned as the status.
-            Guid guid = c2.GetType().GUID;
-            Guid guid2 = c1.GetType().GUID;
-            if ((guidResult = guid2.CompareTo(guid)) != 0)
+            Guid secondTypeGuid = c2.GetType().GUID;
+            Guid firstTypeGuid = c1.GetType().GUID;
+            if ((guidResult = firstTypeGuid.CompareTo(secondTypeGuid)) != 0)
             {
                 return (CompareStatus) guidResult;
             }
