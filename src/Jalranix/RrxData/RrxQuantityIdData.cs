@@ -282,21 +282,21 @@ namespace Jalranix.RrxData
         {
             RrxElementId.getPersistencySchema();
             RrxFinishMaterialData.getPersistencySchema();
-            Guid guid = new Guid("3D32ABC3-90A4-466e-B149-3A2C37CE6F30");
-            Schema schema = Schema.Lookup(guid);
+            Guid schemaGuid = new Guid("3D32ABC3-90A4-466e-B149-3A2C37CE6F30");
+            Schema schema = Schema.Lookup(schemaGuid);
             if (schema != null)
             {
                 return schema;
             }
-            SchemaBuilder schemaBuilder = new SchemaBuilder(guid);
+            SchemaBuilder schemaBuilder = new SchemaBuilder(schemaGuid);
             schemaBuilder.SetSchemaName("RrxQuantityIdData");
             // Anyone may read the data, but writes are limited to the vendor id and application
             // GUID set below. setParameters checks this through WriteAccessGranted.
             schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
             schemaBuilder.SetWriteAccessLevel(AccessLevel.Vendor);
             schemaBuilder.SetVendorId("JALRANIX");
-            Guid guid2 = new Guid("01E82898-A3DA-4491-B71F-2A60AB9D3FAB");
-            schemaBuilder.SetApplicationGUID(guid2);
+            Guid applicationGuid = new Guid("01E82898-A3DA-4491-B71F-2A60AB9D3FAB");
+            schemaBuilder.SetApplicationGUID(applicationGuid);
             FieldBuilder fieldBuilder = schemaBuilder.AddSimpleField("Version", typeof(int));
             fieldBuilder.SetDocumentation("Version of the structure");
             fieldBuilder = schemaBuilder.AddSimpleField("OwningElement", typeof(Entity));
