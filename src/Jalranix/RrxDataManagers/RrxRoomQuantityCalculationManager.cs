@@ -1493,9 +1493,9 @@ namespace Jalranix.RrxDataManagers
                 if (rooms[i] != null)
                 {
                     bool found = false;
-                    foreach (Element element in styleRoomSelection)
+                    foreach (Element selectedRoom in styleRoomSelection)
                     {
-                        if ((element.Id.IntegerValue == rooms[i].Id.IntegerValue) && (element.Document.ProjectInformation.UniqueId == rooms[i].Document.ProjectInformation.UniqueId))
+                        if ((selectedRoom.Id.IntegerValue == rooms[i].Id.IntegerValue) && (selectedRoom.Document.ProjectInformation.UniqueId == rooms[i].Document.ProjectInformation.UniqueId))
                         {
                             found = true;
                             break;
@@ -1504,9 +1504,9 @@ namespace Jalranix.RrxDataManagers
                     if (found == true)
                     {
                         bool found2 = false;
-                        foreach (Element element2 in roomsComputed)
+                        foreach (Element computedRoom in roomsComputed)
                         {
-                            if ((element2.Id.IntegerValue == rooms[i].Id.IntegerValue) && (element2.Document.ProjectInformation.UniqueId == rooms[i].Document.ProjectInformation.UniqueId))
+                            if ((computedRoom.Id.IntegerValue == rooms[i].Id.IntegerValue) && (computedRoom.Document.ProjectInformation.UniqueId == rooms[i].Document.ProjectInformation.UniqueId))
                             {
                                 found2 = true;
                                 break;
