@@ -212,15 +212,15 @@ namespace Jalranix.BrxDataManagers
 					{
 						continue;
 					}
-					BrxRoofSoffitData brxRoofSoffitData2 = BrxRoofSoffitData.createInstance();
-					if (brxRoofSoffitData2 == null)
+					BrxRoofSoffitData roofSoffitData = BrxRoofSoffitData.createInstance();
+					if (roofSoffitData == null)
 					{
 						continue;
 					}
-					brxRoofSoffitData2.ElementId.setElement(elementId);
-					brxRoofSoffitData2.ElementTypeId.setElement(element.GetTypeId());
-					brxRoofSoffitData2.Id = currentCalculationType.BuildingData.NextDataID;
-					Element roofSoffitElement = brxRoofSoffitData2.ElementId.getElement();
+					roofSoffitData.ElementId.setElement(elementId);
+					roofSoffitData.ElementTypeId.setElement(element.GetTypeId());
+					roofSoffitData.Id = currentCalculationType.BuildingData.NextDataID;
+					Element roofSoffitElement = roofSoffitData.ElementId.getElement();
 					if (brxCacheFloorData.IsInPlace)
 					{
 						nNbrEmbeddedInPlace++;
@@ -232,10 +232,10 @@ namespace Jalranix.BrxDataManagers
 						nNbrInPlace++;
 						buffer = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(roofSoffitElement, EElementCategory.kRoofsSoffit, false, nNbrInPlace);
 					}
-					brxRoofSoffitData2.setFieldValue(0, buffer);
-					brxRoofSoffitData2.setSharedStringLevelType(roofSoffitElement, level, null, currentCalculationType.BuildingData, ref structure);
-					brxRoofSoffitData2.setQuantityId(roofSoffitElement, true);
-					brxRoofSoffitData2.getFieldValue(7, ref arrAffectedIndexes);
+					roofSoffitData.setFieldValue(0, buffer);
+					roofSoffitData.setSharedStringLevelType(roofSoffitElement, level, null, currentCalculationType.BuildingData, ref structure);
+					roofSoffitData.setQuantityId(roofSoffitElement, true);
+					roofSoffitData.getFieldValue(7, ref arrAffectedIndexes);
 					// The flag's prior value is what computeRoofSoffitLayer sees. Setting it here
 					// means a later pass over the same cache entry does not add a second membrane
 					// part.
@@ -247,12 +247,12 @@ namespace Jalranix.BrxDataManagers
 					int count = brxCacheFloorData.Layers.Count;
 					for (int j = 0; j < count; j++)
 					{
-						computeRoofSoffitLayer(roofSoffitElement, brxRoofSoffitData2, brxCacheFloorData, arrAffectedIndexes, structure, bMembraneLayerSet, j, currentCalculationType);
+						computeRoofSoffitLayer(roofSoffitElement, roofSoffitData, brxCacheFloorData, arrAffectedIndexes, structure, bMembraneLayerSet, j, currentCalculationType);
 					}
-					brxRoofSoffitData2.ParentData = currentCalculationType.BuildingData;
-					brxRoofSoffitData2.process(ProcessType.kCreate, null);
+					roofSoffitData.ParentData = currentCalculationType.BuildingData;
+					roofSoffitData.process(ProcessType.kCreate, null);
 					brxCacheFloorData.Computed = true;
-					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRoofsSoffit, brxRoofSoffitData2);
+					currentCalculationType.BuildingData.addQuantityData(EElementCategory.kRoofsSoffit, roofSoffitData);
 				}
 			}
 			BrxPropertiesContext brxPropertiesContext = new BrxPropertiesContext();
@@ -352,23 +352,23 @@ namespace Jalranix.BrxDataManagers
 											if (!(Math.Abs(dValue - dOtherValue) > 1E-05))
 											{
 												brxRoofSoffitLayerSubareaData.ElementIds.add(element.Id);
-												BrxIntArray brxIntArray = null;
-												BrxIntArray brxIntArray2 = null;
-												roofSoffitLayerSubareaData.getFieldValue(8, ref brxIntArray);
-												brxRoofSoffitLayerSubareaData.getFieldValue(8, ref brxIntArray2);
-												if (brxIntArray != null && brxIntArray2 != null)
+												BrxIntArray sourceIndexes = null;
+												BrxIntArray targetIndexes = null;
+												roofSoffitLayerSubareaData.getFieldValue(8, ref sourceIndexes);
+												brxRoofSoffitLayerSubareaData.getFieldValue(8, ref targetIndexes);
+												if (sourceIndexes != null && targetIndexes != null)
 												{
 													// A sorted target keeps its order through addSorted.
 													// A plain array just receives the source indexes
 													// appended at the end.
-													BrxIntSortedArray brxIntSortedArray = brxIntArray2 as BrxIntSortedArray;
+													BrxIntSortedArray brxIntSortedArray = targetIndexes as BrxIntSortedArray;
 													if (brxIntSortedArray != null)
 													{
-														brxIntSortedArray.addSorted(brxIntArray);
+														brxIntSortedArray.addSorted(sourceIndexes);
 													}
 													else
 													{
-														brxIntArray2.AddRange(brxIntArray);
+														targetIndexes.AddRange(sourceIndexes);
 													}
 												}
 												// Faces and solids are only copied when the source
@@ -480,8 +480,8 @@ namespace Jalranix.BrxDataManagers
 			int i = 0;
 			for (int count = brxCacheLayerData.Parts.Count; i < count; i++)
 			{
-				BrxCachePartData brxCachePartData2 = brxCacheLayerData.Parts[i];
-				if (brxCachePartData2 == null || brxCachePartData2.IsExcluded)
+				BrxCachePartData part = brxCacheLayerData.Parts[i];
+				if (part == null || part.IsExcluded)
 				{
 					continue;
 				}
@@ -508,7 +508,7 @@ namespace Jalranix.BrxDataManagers
 				}
 				else
 				{
-					brxRoofSoffitLayerData.PartConstruction = brxCachePartData2.Construction;
+					brxRoofSoffitLayerData.PartConstruction = part.Construction;
 				}
 				// The material source depends on the kind of element. Elements split into parts
 				// take the part material. In-place elements take the part material when one
@@ -516,21 +516,21 @@ namespace Jalranix.BrxDataManagers
 				// type layer's material.
 				if (cacheRoofSoffitData.OriginalWithParts)
 				{
-					if (brxCachePartData2.Material != null)
+					if (part.Material != null)
 					{
-						brxRoofSoffitLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+						brxRoofSoffitLayerData.setFieldValue(0, part.Material.ElementId);
 					}
 				}
-				else if (cacheRoofSoffitData.IsInPlace && brxCachePartData2.Material != null)
+				else if (cacheRoofSoffitData.IsInPlace && part.Material != null)
 				{
-					brxRoofSoffitLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+					brxRoofSoffitLayerData.setFieldValue(0, part.Material.ElementId);
 				}
 				else
 				{
 					ElementId materialId;
-					if (brxCachePartData2.MaterialFromOriginalPart != null)
+					if (part.MaterialFromOriginalPart != null)
 					{
-						materialId = brxCachePartData2.MaterialFromOriginalPart.ElementId;
+						materialId = part.MaterialFromOriginalPart.ElementId;
 					}
 					else
 					{
@@ -540,9 +540,9 @@ namespace Jalranix.BrxDataManagers
 				}
 				brxRoofSoffitLayerData.setFieldValue(6, false);
 				brxRoofSoffitLayerData.setFieldValue(7, 2);
-				if (cacheRoofSoffitData.OriginalWithParts && brxCachePartData2.PartIds != null && brxCachePartData2.PartIds.Size > 0)
+				if (cacheRoofSoffitData.OriginalWithParts && part.PartIds != null && part.PartIds.Size > 0)
 				{
-					brxRoofSoffitLayerData.OriginalPartElement.setElement(brxCachePartData2.PartIds.getElementIdAt(0));
+					brxRoofSoffitLayerData.OriginalPartElement.setElement(part.PartIds.getElementIdAt(0));
 				}
 				brxRoofSoffitLayerData.ParentData = roofSoffitData;
 				quantityDataArray.add(brxRoofSoffitLayerData);
@@ -553,7 +553,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					level = null;
 					BrxUtil.getLevel(elemRoofSoffit, ref level);
-					computeSubareas(cacheRoofSoffitData, brxRoofSoffitLayerData, brxCachePartData2, quantityDataArray, brxCacheLayerData, level, roofSoffitQIds);
+					computeSubareas(cacheRoofSoffitData, brxRoofSoffitLayerData, part, quantityDataArray, brxCacheLayerData, level, roofSoffitQIds);
 					brxRoofSoffitLayerData.calculateAllFieldValues(null, null);
 					// In-place layers clear the not-set flag of field 5 after the values are
 					// recalculated.
