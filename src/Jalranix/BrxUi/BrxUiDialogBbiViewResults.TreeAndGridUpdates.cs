@@ -365,10 +365,10 @@ namespace Jalranix.BrxUi
 			Type type = mQntDataBackup.GetType();
 			// mQntCurrentEditedData must be set here, because GetType on a null field throws
 			// before the null checks below.
-			Type type2 = mQntCurrentEditedData.GetType();
+			Type editedType = mQntCurrentEditedData.GetType();
 			if (type == typeof(BrxWallData) || type == typeof(BrxFloorData) || type == typeof(BrxCeilingData) || type == typeof(BrxRoofData) || type == typeof(BrxRoofSoffitData) || type == typeof(BrxFoundationSlabData) || type == typeof(BrxIsolatedFoundationData))
 			{
-				if (type2 == typeof(BrxWallLayerData) || type2 == typeof(BrxFloorLayerData) || type2 == typeof(BrxCeilingLayerData) || type2 == typeof(BrxRoofLayerData) || type2 == typeof(BrxRoofSoffitLayerData) || type2 == typeof(BrxFoundationSlabLayerData) || type2 == typeof(BrxIsolatedFoundationSubcomponentData))
+				if (editedType == typeof(BrxWallLayerData) || editedType == typeof(BrxFloorLayerData) || editedType == typeof(BrxCeilingLayerData) || editedType == typeof(BrxRoofLayerData) || editedType == typeof(BrxRoofSoffitLayerData) || editedType == typeof(BrxFoundationSlabLayerData) || editedType == typeof(BrxIsolatedFoundationSubcomponentData))
 				{
 					BrxQuantityData editedData = mQntCurrentEditedData;
 					if (editedData == null)
