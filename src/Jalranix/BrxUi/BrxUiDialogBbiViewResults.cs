@@ -568,9 +568,7 @@ namespace Jalranix.BrxUi
 				}
 				else
 				{
-					DataType dataType2 = dataType;
-					DataType dataType3 = brxPropertyButton.DataField == Fields.kNrComputedQTO ? DataType.kBdNrComputedSummarized : dataType2;
-					dataType = dataType3;
+					dataType = brxPropertyButton.DataField == Fields.kNrComputedQTO ? DataType.kBdNrComputedSummarized : dataType;
 				}
 				BrxCacheManager.instance();
 				// The subdialog gets a cached prototype object for the data type; with kNONE the
