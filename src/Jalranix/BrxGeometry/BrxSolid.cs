@@ -304,11 +304,9 @@ namespace Jalranix.BrxGeometry
 
       try
       {
-        Solid solid1 = mSolid;
-
-        if (solid1 != null)
+        if (mSolid != null)
         {
-          os = BooleanOperationsUtils.ExecuteBooleanOperation(solid1, body.mSolid, BooleanOperationsType.Intersect);
+          os = BooleanOperationsUtils.ExecuteBooleanOperation(mSolid, body.mSolid, BooleanOperationsType.Intersect);
         }
       }
       catch (Exception)
