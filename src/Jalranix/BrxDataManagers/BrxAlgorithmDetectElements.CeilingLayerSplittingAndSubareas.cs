@@ -285,8 +285,8 @@ namespace Jalranix.BrxDataManagers
                                         {
                                             if (part != null)
                                             {
-                                                Autodesk.Revit.DB.Solid solid1 = BrxSolid.copySolid(part.Solid);
-                                                part.SolidWithoutSubstraction.setSolid(solid1);
+                                                Autodesk.Revit.DB.Solid partSolidCopy = BrxSolid.copySolid(part.Solid);
+                                                part.SolidWithoutSubstraction.setSolid(partSolidCopy);
                                             }
                                         }
                                     }
