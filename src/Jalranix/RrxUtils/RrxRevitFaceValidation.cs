@@ -55,10 +55,10 @@ namespace Jalranix.RrxUtils
                     if (transform == null) 
                         return RrxEnums.ResultStatus.kInvalidData;
                     mNormalStartPoint = transform.BasisX;
-                    Autodesk.Revit.DB.Transform transform2 = mCurve.ComputeDerivatives(1.0, true);
-                    if (transform2 == null)
+                    Autodesk.Revit.DB.Transform endDerivatives = mCurve.ComputeDerivatives(1.0, true);
+                    if (endDerivatives == null)
                         return RrxEnums.ResultStatus.kInvalidData;
-                    mNormalEndPoint = transform2.BasisX;
+                    mNormalEndPoint = endDerivatives.BasisX;
                 }
             }
             // Only an exact PlanarFace passes this check; every other face type falls through to
