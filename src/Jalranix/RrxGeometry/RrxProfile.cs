@@ -972,8 +972,8 @@ namespace Jalranix.RrxGeometry
       XYZ v2 = v.Normalize();
       Jalranix.RrxEnums.Location location = RrxUtil.getLocation(v2, p1);
       XYZ v4 = RrxUtil.perpendicular(p1).Normalize();
-      Jalranix.RrxEnums.Location location2 = RrxUtil.getLocation(v4, p1);
-      *bIsInside = location == location2;
+      Jalranix.RrxEnums.Location perpendicularLocation = RrxUtil.getLocation(v4, p1);
+      *bIsInside = location == perpendicularLocation;
 
       return status;
     }
