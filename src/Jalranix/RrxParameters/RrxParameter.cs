@@ -90,8 +90,8 @@ namespace Jalranix.RrxParameters
                     // returned if the category still is not there.
                     if (category == null)
                     {
-                        Autodesk.Revit.DB.Category category1 = Jalranix.RrxUtils.RrxContext.currentContext().document().Settings.Categories[this.mBuiltInCategory];
-                        if (category1 == null)
+                        Autodesk.Revit.DB.Category documentCategory = Jalranix.RrxUtils.RrxContext.currentContext().document().Settings.Categories[this.mBuiltInCategory];
+                        if (documentCategory == null)
                         {
                             this.mCategorySet = null;
                             Autodesk.Revit.DB.CategorySet categorySets3 = null;
@@ -99,7 +99,7 @@ namespace Jalranix.RrxParameters
                         }
                         else
                         {
-                            var status = this.mCategorySet.Insert(category1);
+                            var status = this.mCategorySet.Insert(documentCategory);
                         }
                     }
                 }
