@@ -67,7 +67,7 @@ namespace Jalranix.RrxParameters
         {
             int num;
             RrxParameterDefinitionShared parameterDefinitionShared = null;
-            Parameter parameter1 = null;
+            Parameter parameter = null;
             if (mElement == null)
             {
                 return null;
@@ -84,10 +84,10 @@ namespace Jalranix.RrxParameters
                 {
                     string stringValue = mName.StringValue;
                     stringValue = String.Concat(stringValue, Convert.ToString(mnParameterDefinitionIndex + 1));
-                    RrxUtil.getParameterByName(mElement, stringValue, ref parameter1);
+                    RrxUtil.getParameterByName(mElement, stringValue, ref parameter);
                     // A definition is added when the parameter already exists or creation was
                     // requested; its result status is not checked.
-                    if (parameter1 != null || bCreateIfNotExist)
+                    if (parameter != null || bCreateIfNotExist)
                     {
                         var resultStatus = mParameterDefinitionArray.addParameterDefinitionShared(stringValue, false,
                             (Parameters) mId.Id1, mnParameterDefinitionIndex + 1, mParameterGroup, false,
@@ -103,10 +103,10 @@ namespace Jalranix.RrxParameters
                     {
                         string str = mName.StringValue;
                         str = String.Concat(str, Convert.ToString(mnParameterDefinitionIndex + 1));
-                        RrxUtil.getParameterByName(mElement, str, ref parameter1);
-                        if (parameter1 != null)
+                        RrxUtil.getParameterByName(mElement, str, ref parameter);
+                        if (parameter != null)
                         {
-                            var definition = parameter1.Definition;
+                            var definition = parameter.Definition;
                             mParameterDefinitionArray[mnParameterDefinitionIndex].Definition = definition;
                         }
                     }
@@ -116,17 +116,17 @@ namespace Jalranix.RrxParameters
                 {
                     // The name search found nothing, so the slot's own definition is asked to
                     // resolve the parameter, creating it only when creation is allowed.
-                    if (parameter1 == null)
+                    if (parameter == null)
                     {
                         parameterDefinitionShared = mParameterDefinitionArray[num] as RrxParameterDefinitionShared;
                         if (parameterDefinitionShared == null)
                         {
                             return null;
                         }
-                        var resultStatus1 = parameterDefinitionShared.getParameter(mElement, bCreateIfNotExist, ref parameter1);
+                        parameterDefinitionShared.getParameter(mElement, bCreateIfNotExist, ref parameter);
                     }
                 }
-                if (parameter1 != null)
+                if (parameter != null)
                 {
                     mnParameterDefinitionIndex = mnParameterDefinitionIndex + 1;
                 }
@@ -134,7 +134,7 @@ namespace Jalranix.RrxParameters
             catch (Exception)
             {
             }
-            return parameter1;
+            return parameter;
         }
 
         public RrxParameterDefinitionArray ParameterDefinitionArray
