@@ -135,7 +135,7 @@ namespace Jalranix.DrxParameters
                         {
                             return null;
                         }
-                        var resultStatus1 = parameterDefinitionShared.getParameter(mElement, false, ref parameter);
+                        parameterDefinitionShared.getParameter(mElement, false, ref parameter);
                     }
                 }
                 if (parameter != null)
