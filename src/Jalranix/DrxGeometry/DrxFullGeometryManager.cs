@@ -476,9 +476,9 @@ namespace Jalranix.DrxGeometry
                         if (edgeArray.Size > 1)
                         {
                             int loopP = 1;
-                            Edge edge1 = edgeArray.get_Item(0);
-                            XYZ pt0 = edge1.Evaluate(0);
-                            XYZ pt1 = edge1.Evaluate(1);
+                            Edge firstEdge = edgeArray.get_Item(0);
+                            XYZ pt0 = firstEdge.Evaluate(0);
+                            XYZ pt1 = firstEdge.Evaluate(1);
                             // Traversing edge to check for horizontal lines
                             do
                             {
