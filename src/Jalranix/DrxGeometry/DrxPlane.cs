@@ -69,10 +69,10 @@ namespace Jalranix.DrxGeometry
                 // Projecting the origin onto an unbound line through zero along the normal gives the
                 // distance of the plane from the world origin; this needs a normal that is not
                 // zero length.
-                Line line0 = Autodesk.Revit.DB.Line.CreateUnbound(XYZ.Zero, normal);
-                if (line0 != null)
+                Line normalLine = Autodesk.Revit.DB.Line.CreateUnbound(XYZ.Zero, normal);
+                if (normalLine != null)
                 {
-                    IntersectionResult result = line0.Project(mOrigin);
+                    IntersectionResult result = normalLine.Project(mOrigin);
                     if (result != null)
                     {
                         mdDistance = XYZ.Zero.DistanceTo(result.XYZPoint);
