@@ -289,13 +289,13 @@ namespace Jalranix.DrxUi
             var distance3 = curve.GetEndPoint(0).DistanceTo(result.XYZPoint);
             var distance4 = curve.GetEndPoint(1).DistanceTo(result.XYZPoint);
 
-            CompareStatus compareStatus1 = DrxUtilDb.compare(distance3, distance4);
+            CompareStatus distanceComparison = DrxUtilDb.compare(distance3, distance4);
 
-            if (compareStatus1 == CompareStatus.kSmaller)
+            if (distanceComparison == CompareStatus.kSmaller)
             {
               trim = Autodesk.Revit.DB.Line.CreateBound(result.XYZPoint, curve.GetEndPoint(1));
             }
-            else if (compareStatus1 == CompareStatus.kBigger)
+            else if (distanceComparison == CompareStatus.kBigger)
             {
               trim = Autodesk.Revit.DB.Line.CreateBound(curve.GetEndPoint(0), result.XYZPoint);
             }
