@@ -159,7 +159,7 @@ namespace Jalranix.RrxUtils
 						continue;
 					status = addFace(curveArray, arr, false, false);
 				}
-				using (CurveArrArray curveArrArray1 = new CurveArrArray())
+				using (CurveArrArray profileCurves = new CurveArrArray())
 				{
 					curveArrArray.Clear();
 					for (int i = arr.size() - 1; i >= 0; --i)
@@ -200,13 +200,13 @@ namespace Jalranix.RrxUtils
 							if (pData.mProfile.isSelfIntersecting())
 								pData.mProfile.validateSelfIntersecting2();
 						}
-						status = pData.get3DCurves(curveArrArray1);
-						foreach (CurveArray curveArray in curveArrArray1)
+						status = pData.get3DCurves(profileCurves);
+						foreach (CurveArray curveArray in profileCurves)
 						{
 							if (curveArray != null)
 								curveArrArray.Append(curveArray);
 						}
-						curveArrArray1.Clear();
+						profileCurves.Clear();
 					}
 				}
 				arr.deleteAll();
