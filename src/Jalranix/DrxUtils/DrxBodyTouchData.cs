@@ -423,7 +423,7 @@ namespace Jalranix.DrxUtils
         public static ResultStatus getTouchingProfiles( CurveArrArray curveArrArray )
         {
             DrxArray arr = null;
-            CurveArrArray curveArrArray1 = null;
+            CurveArrArray profileCurves = null;
             ResultStatus status = ResultStatus.kOk;
 
             // check input parameters
@@ -451,7 +451,7 @@ namespace Jalranix.DrxUtils
                     double dProjectedElevation = 0.0;
 
                     // temporary storage for curves
-                    using (curveArrArray1 = new CurveArrArray())
+                    using (profileCurves = new CurveArrArray())
                     {
                         // The input collection is emptied here and refilled below with the
                         // projected 3D curves, so on return it holds the output rather than the
@@ -539,14 +539,14 @@ namespace Jalranix.DrxUtils
                                     // set the values for the curve array
                                     if (pData.mProfile == null)
                                         continue;
-                                    status = pData.get3DCurves(curveArrArray1);
-                                    foreach (CurveArray curveArray in curveArrArray1)
+                                    status = pData.get3DCurves(profileCurves);
+                                    foreach (CurveArray curveArray in profileCurves)
                                     {
                                         if (curveArray == null)
                                             continue;
                                         curveArrArray.Append(curveArray);
                                     }
-                                    curveArrArray1.Clear();
+                                    profileCurves.Clear();
                                 }
                             }
                         }
