@@ -1557,8 +1557,8 @@ namespace Jalranix.RrxDataManagers
                     {
                         using (CurveArray curveArray = new CurveArray())
                         {
-                            CurveArray curveArray2 = curveArray;
-                            RrxUtil.getOpeningBoundaryCurves(elem, wallCacheData.Element, null, ref curveArray2, ref facing);
+                            CurveArray boundaryCurves = curveArray;
+                            RrxUtil.getOpeningBoundaryCurves(elem, wallCacheData.Element, null, ref boundaryCurves, ref facing);
                             XYZ toRoomCentre = roomCacheData.RoomClosedShell.Centroid - rrxCacheDoorData.OpeningBody.Centroid;
                             // The facing of a plain opening is flipped to point from the opening
                             // toward the room centroid.
