@@ -425,17 +425,17 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus getCategory(BuiltInCategory categoryID, ref Autodesk.Revit.DB.Category category)
         {
-            Autodesk.Revit.DB.Category category2 = this.mCategoryIds.getValue((int)categoryID) as Autodesk.Revit.DB.Category;
-            category = category2;
-            if (category2 == null)
+            Autodesk.Revit.DB.Category cachedCategory = this.mCategoryIds.getValue((int)categoryID) as Autodesk.Revit.DB.Category;
+            category = cachedCategory;
+            if (cachedCategory == null)
             {
-                Autodesk.Revit.DB.Category category3 = DrxContext.currentContext().document().Settings.Categories.get_Item(categoryID);
-                category = category3;
-                if (category3 == null)
+                Autodesk.Revit.DB.Category documentCategory = DrxContext.currentContext().document().Settings.Categories.get_Item(categoryID);
+                category = documentCategory;
+                if (documentCategory == null)
                 {
                     return ResultStatus.kInvalidInput;
                 }
-                this.mCategoryIds.add((int)categoryID, category3);
+                this.mCategoryIds.add((int)categoryID, documentCategory);
             }
             return ResultStatus.kOk;
         }
