@@ -86,42 +86,42 @@ namespace Jalranix.BrxDataManagers
         // data must therefore never hold more entries than the wall has layers.
         if (brxCacheWallWrapDatum != null && brxCacheWallWrapDatum.LayerWrapData.Count > 0 && brxCacheWallWrapDatum.LayerWrapData.Count <= elementCacheData.Layers.Count)
         {
-          bool size = elementCacheData.EndsJoiningWallsIdsS.Size > 0;
-          bool size1 = elementCacheData.EndsJoiningWallsIdsE.Size > 0;
+          bool hasStartJoins = elementCacheData.EndsJoiningWallsIdsS.Size > 0;
+          bool hasEndJoins = elementCacheData.EndsJoiningWallsIdsE.Size > 0;
 
           #region Start
 
           // A start end with joining walls is covered by the joins, so only a free start end gets
           // a wrap.
-          if (!size)
+          if (!hasStartJoins)
           {
             #region Right/Exterior Side
 
-            Transform xYZ = geometryCurve.ComputeDerivatives(flipped ? 1 : 0, true);
+            Transform startDerivatives = geometryCurve.ComputeDerivatives(flipped ? 1 : 0, true);
 
-            if (xYZ == null)
+            if (startDerivatives == null)
             {
               continue;
             }
 
             // On a flipped wall the start is the curve's end parameter and the tangent is
             // reversed, so the profile always faces outward from the wall.
-            XYZ xYZ1 = (flipped ? -1 : 1) * xYZ.BasisX;
+            XYZ startDirection = (flipped ? -1 : 1) * startDerivatives.BasisX;
 
-            if (xYZ1 == null)
+            if (startDirection == null)
             {
               continue;
             }
 
             // Angle in the XY plane from the X axis to the outward direction, measured about Z.
-            double rad = XYZ.BasisX.AngleOnPlaneTo(xYZ1, XYZ.BasisZ);
-            XYZ endPoint = geometryCurve.GetEndPoint(flipped ? 1 : 0);
-            UV uV1 = new UV(endPoint.X, endPoint.Y);
+            double rad = XYZ.BasisX.AngleOnPlaneTo(startDirection, XYZ.BasisZ);
+            XYZ startPoint = geometryCurve.GetEndPoint(flipped ? 1 : 0);
+            UV startPointUV = new UV(startPoint.X, startPoint.Y);
             // Maps wrap-local coordinates to the model. First shift by uV, which is half the wall
             // width toward negative V, then rotate, then move to the end point. For a width of 0.4
             // that is (0, -0.2). The profile steps below apply the same three moves in the same
             // order, so the curves and the solids stay aligned.
-            Transform transforms = Transform.CreateTranslation(endPoint) * Transform.CreateRotationAtPoint(XYZ.BasisZ, rad, XYZ.Zero) * Transform.CreateTranslation(new XYZ(uV.U, uV.V, 0));
+            Transform startTransform = Transform.CreateTranslation(startPoint) * Transform.CreateRotationAtPoint(XYZ.BasisZ, rad, XYZ.Zero) * Transform.CreateTranslation(new XYZ(uV.U, uV.V, 0));
             BrxCacheLayerDataArray layers = elementCacheData.Layers;
 
             for (int i = 0; i < brxCacheWallWrapDatum.LayerWrapData.Count; ++i)
@@ -132,9 +132,9 @@ namespace Jalranix.BrxDataManagers
               {
                 continue;
               }
-              BrxCacheLayerWrapData item1 = brxCacheWallWrapDatum.LayerWrapData[i];
+              BrxCacheLayerWrapData layerWrap = brxCacheWallWrapDatum.LayerWrapData[i];
 
-              if (item1 == null || !item1.mWraps)
+              if (layerWrap == null || !layerWrap.mWraps)
               {
                 continue;
               }
@@ -150,44 +150,44 @@ namespace Jalranix.BrxDataManagers
               // The extrusion runs from the bottom to the top of the layer body at the wall end,
               // so the wrap solid matches the layer's height there.
               BrxBoundingBoxXYZ boundingBox = solid.BoundingBox;
-              XYZ xYZ2 = solid.closestPointOnBody(new XYZ(endPoint.X, endPoint.Y, boundingBox.Min.Z));
-              XYZ point = solid.closestPointOnBody(new XYZ(endPoint.X, endPoint.Y, boundingBox.Max.Z));
+              XYZ bottomPoint = solid.closestPointOnBody(new XYZ(startPoint.X, startPoint.Y, boundingBox.Min.Z));
+              XYZ topPoint = solid.closestPointOnBody(new XYZ(startPoint.X, startPoint.Y, boundingBox.Max.Z));
 
               // The three profiles are copied so that the wrap data keeps its local, untransformed
               // profiles for later walls and ends.
               BrxGeProfile wrapProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-              wrapProfile.addRingsFrom(item1.mProfile);
-              BrxGeProfile brxGeProfilePtr = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-              brxGeProfilePtr.addRingsFrom(item1.mHalfProfile);
-              BrxGeProfile brxGeProfilePtr1 = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-              brxGeProfilePtr1.addRingsFrom(item1.mHalfCutProfile);
+              wrapProfile.addRingsFrom(layerWrap.mProfile);
+              BrxGeProfile halfProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+              halfProfile.addRingsFrom(layerWrap.mHalfProfile);
+              BrxGeProfile halfCutProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+              halfCutProfile.addRingsFrom(layerWrap.mHalfCutProfile);
               wrapProfile.translateBy(uV);
               wrapProfile.rotateBy(UV.Zero, rad);
-              wrapProfile.translateBy(uV1);
-              brxGeProfilePtr.translateBy(uV);
-              brxGeProfilePtr.rotateBy(UV.Zero, rad);
-              brxGeProfilePtr.translateBy(uV1);
-              brxGeProfilePtr1.translateBy(uV);
-              brxGeProfilePtr1.rotateBy(UV.Zero, rad);
-              brxGeProfilePtr1.translateBy(uV1);
-              item1.mSolid = new BrxSolid();
-              item1.mSolid.extrude(wrapProfile, XYZ.BasisZ * (point.Z - xYZ2.Z), xYZ2.Z);
-              item1.mHalfSolid = new BrxSolid();
-              item1.mHalfSolid.extrude(brxGeProfilePtr, XYZ.BasisZ * (point.Z - xYZ2.Z), xYZ2.Z);
-              item1.mHalfCutSolid = new BrxSolid();
-              item1.mHalfCutSolid.extrude(brxGeProfilePtr1, XYZ.BasisZ * (point.Z - xYZ2.Z), xYZ2.Z);
+              wrapProfile.translateBy(startPointUV);
+              halfProfile.translateBy(uV);
+              halfProfile.rotateBy(UV.Zero, rad);
+              halfProfile.translateBy(startPointUV);
+              halfCutProfile.translateBy(uV);
+              halfCutProfile.rotateBy(UV.Zero, rad);
+              halfCutProfile.translateBy(startPointUV);
+              layerWrap.mSolid = new BrxSolid();
+              layerWrap.mSolid.extrude(wrapProfile, XYZ.BasisZ * (topPoint.Z - bottomPoint.Z), bottomPoint.Z);
+              layerWrap.mHalfSolid = new BrxSolid();
+              layerWrap.mHalfSolid.extrude(halfProfile, XYZ.BasisZ * (topPoint.Z - bottomPoint.Z), bottomPoint.Z);
+              layerWrap.mHalfCutSolid = new BrxSolid();
+              layerWrap.mHalfCutSolid.extrude(halfCutProfile, XYZ.BasisZ * (topPoint.Z - bottomPoint.Z), bottomPoint.Z);
               Curve curve = null;
-              Curve mHalfCurve = item1.mHalfCurve;
+              Curve mHalfCurve = layerWrap.mHalfCurve;
 
               if (mHalfCurve != null)
               {
-                curve = mHalfCurve.CreateTransformed(transforms);
+                curve = mHalfCurve.CreateTransformed(startTransform);
               }
 
-              item1.mHalfNormal = XYZ.BasisZ;
-              // The stored clone carries the transformed curve. item1 itself keeps its local
+              layerWrap.mHalfNormal = XYZ.BasisZ;
+              // The stored clone carries the transformed curve. layerWrap itself keeps its local
               // mHalfCurve, which the end branch below reuses.
-              BrxCacheLayerWrapData brxCacheLayerWrapDatum = item1.cloneWithGeometry();
+              BrxCacheLayerWrapData brxCacheLayerWrapDatum = layerWrap.cloneWithGeometry();
               brxCacheLayerWrapDatum.mHalfCurve = curve;
               brxCacheLayerDatum.WallWrapDataArray.Add(brxCacheLayerWrapDatum);
             }
@@ -201,13 +201,13 @@ namespace Jalranix.BrxDataManagers
 
           #region End
 
-          if (!size1)
+          if (!hasEndJoins)
           {
             #region Left/Interior Side
 
-            Transform xYZ3 = geometryCurve.ComputeDerivatives(flipped ? 0 : 1, true);
+            Transform endDerivatives = geometryCurve.ComputeDerivatives(flipped ? 0 : 1, true);
 
-            if (xYZ3 == null)
+            if (endDerivatives == null)
             {
               continue;
             }
@@ -215,38 +215,38 @@ namespace Jalranix.BrxDataManagers
             // The sign is the reverse of the start case, and the direction is negated again when
             // the angle is taken. The rotation therefore follows the tangent, and the reflection
             // across X = 0 turns the profile to face past the end.
-            XYZ xYZ4 = (flipped ? 1 : -1) * xYZ3.BasisX;
+            XYZ endDirection = (flipped ? 1 : -1) * endDerivatives.BasisX;
 
-            if (xYZ4 == null)
+            if (endDirection == null)
             {
               continue;
             }
 
-            double num1 = XYZ.BasisX.AngleOnPlaneTo(-xYZ4, XYZ.BasisZ);
-            XYZ endPoint1 = geometryCurve.GetEndPoint(flipped ? 0 : 1);
-            UV uV2 = new UV(endPoint1.X, endPoint1.Y);
+            double endAngle = XYZ.BasisX.AngleOnPlaneTo(-endDirection, XYZ.BasisZ);
+            XYZ endPoint = geometryCurve.GetEndPoint(flipped ? 0 : 1);
+            UV endPointUV = new UV(endPoint.X, endPoint.Y);
             // The same chain as at the start, with a reflection across the YZ plane applied first.
             // This mirrors the start-side local shape for the opposite end.
-            Transform transforms1 = Transform.CreateTranslation(endPoint1) * Transform.CreateRotationAtPoint(XYZ.BasisZ, num1, XYZ.Zero) * Transform.CreateTranslation(new XYZ(uV.U, uV.V, 0)) * Transform.CreateReflection(Plane.CreateByNormalAndOrigin(XYZ.BasisX, XYZ.Zero));
+            Transform endTransform = Transform.CreateTranslation(endPoint) * Transform.CreateRotationAtPoint(XYZ.BasisZ, endAngle, XYZ.Zero) * Transform.CreateTranslation(new XYZ(uV.U, uV.V, 0)) * Transform.CreateReflection(Plane.CreateByNormalAndOrigin(XYZ.BasisX, XYZ.Zero));
             BrxCacheLayerDataArray brxCacheLayerDataArray = elementCacheData.Layers;
 
             for (int j = 0; j < brxCacheWallWrapDatum.LayerWrapData.Count; ++j)
             {
-              BrxCacheLayerData item2 = brxCacheLayerDataArray[j];
+              BrxCacheLayerData brxCacheLayerDatum = brxCacheLayerDataArray[j];
 
-              if (item2 == null)
+              if (brxCacheLayerDatum == null)
               {
                 continue;
               }
-              BrxCacheLayerWrapData item3 = brxCacheWallWrapDatum.LayerWrapData[j];
+              BrxCacheLayerWrapData layerWrap = brxCacheWallWrapDatum.LayerWrapData[j];
 
-              if (item3 == null || !item3.mWraps)
+              if (layerWrap == null || !layerWrap.mWraps)
               {
                 continue;
               }
 
-              item2.computeSolids();
-              BrxSolid brxSolidPtr = item2.Solid;
+              brxCacheLayerDatum.computeSolids();
+              BrxSolid brxSolidPtr = brxCacheLayerDatum.Solid;
 
               if (brxSolidPtr == null)
               {
@@ -254,57 +254,57 @@ namespace Jalranix.BrxDataManagers
               }
 
               BrxBoundingBoxXYZ brxBoundingBoxXYZ = brxSolidPtr.BoundingBox;
-              XYZ xYZ5 = brxSolidPtr.closestPointOnBody(new XYZ(endPoint1.X, endPoint1.Y, brxBoundingBoxXYZ.Min.Z));
+              XYZ bottomPoint = brxSolidPtr.closestPointOnBody(new XYZ(endPoint.X, endPoint.Y, brxBoundingBoxXYZ.Min.Z));
 
-              if (xYZ5 == null)
+              if (bottomPoint == null)
               {
                 continue;
               }
 
-              XYZ xYZ6 = brxSolidPtr.closestPointOnBody(new XYZ(endPoint1.X, endPoint1.Y, brxBoundingBoxXYZ.Max.Z));
+              XYZ topPoint = brxSolidPtr.closestPointOnBody(new XYZ(endPoint.X, endPoint.Y, brxBoundingBoxXYZ.Max.Z));
 
-              if (xYZ6 == null)
+              if (topPoint == null)
               {
                 continue;
               }
 
-              BrxGeProfile brxGeProfilePtr2 = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+              BrxGeProfile wrapProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
               // Profiles are mirrored about the local Y axis to match the reflection in
-              // transforms1.
-              item3.mProfile.mirror(Line.CreateBound(XYZ.Zero, XYZ.BasisY), ref brxGeProfilePtr2);
-              BrxGeProfile brxGeProfilePtr3 = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-              item3.mHalfProfile.mirror(Line.CreateBound(XYZ.Zero, XYZ.BasisY), ref brxGeProfilePtr3);
-              BrxGeProfile brxGeProfilePtr4 = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-              item3.mHalfCutProfile.mirror(Line.CreateBound(XYZ.Zero, XYZ.BasisY), ref brxGeProfilePtr4);
-              brxGeProfilePtr2.translateBy(uV);
-              brxGeProfilePtr2.rotateBy(UV.Zero, num1);
-              brxGeProfilePtr2.translateBy(uV2);
-              brxGeProfilePtr3.translateBy(uV);
-              brxGeProfilePtr3.rotateBy(UV.Zero, num1);
-              brxGeProfilePtr3.translateBy(uV2);
-              brxGeProfilePtr4.translateBy(uV);
-              brxGeProfilePtr4.rotateBy(UV.Zero, num1);
-              brxGeProfilePtr4.translateBy(uV2);
-              item3.mSolid = new BrxSolid();
-              item3.mSolid.extrude(brxGeProfilePtr2, XYZ.BasisZ * (xYZ6.Z - xYZ5.Z), xYZ5.Z);
-              item3.mHalfSolid = new BrxSolid();
-              item3.mHalfSolid.extrude(brxGeProfilePtr3, XYZ.BasisZ * (xYZ6.Z - xYZ5.Z), xYZ5.Z);
-              item3.mHalfCutSolid = new BrxSolid();
-              item3.mHalfCutSolid.extrude(brxGeProfilePtr4, XYZ.BasisZ * (xYZ6.Z - xYZ5.Z), xYZ5.Z);
-              Curve curve1 = null;
-              Curve mHalfCurve1 = item3.mHalfCurve;
+              // endTransform.
+              layerWrap.mProfile.mirror(Line.CreateBound(XYZ.Zero, XYZ.BasisY), ref wrapProfile);
+              BrxGeProfile halfProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+              layerWrap.mHalfProfile.mirror(Line.CreateBound(XYZ.Zero, XYZ.BasisY), ref halfProfile);
+              BrxGeProfile halfCutProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+              layerWrap.mHalfCutProfile.mirror(Line.CreateBound(XYZ.Zero, XYZ.BasisY), ref halfCutProfile);
+              wrapProfile.translateBy(uV);
+              wrapProfile.rotateBy(UV.Zero, endAngle);
+              wrapProfile.translateBy(endPointUV);
+              halfProfile.translateBy(uV);
+              halfProfile.rotateBy(UV.Zero, endAngle);
+              halfProfile.translateBy(endPointUV);
+              halfCutProfile.translateBy(uV);
+              halfCutProfile.rotateBy(UV.Zero, endAngle);
+              halfCutProfile.translateBy(endPointUV);
+              layerWrap.mSolid = new BrxSolid();
+              layerWrap.mSolid.extrude(wrapProfile, XYZ.BasisZ * (topPoint.Z - bottomPoint.Z), bottomPoint.Z);
+              layerWrap.mHalfSolid = new BrxSolid();
+              layerWrap.mHalfSolid.extrude(halfProfile, XYZ.BasisZ * (topPoint.Z - bottomPoint.Z), bottomPoint.Z);
+              layerWrap.mHalfCutSolid = new BrxSolid();
+              layerWrap.mHalfCutSolid.extrude(halfCutProfile, XYZ.BasisZ * (topPoint.Z - bottomPoint.Z), bottomPoint.Z);
+              Curve curve = null;
+              Curve mHalfCurve = layerWrap.mHalfCurve;
 
-              if (mHalfCurve1 != null)
+              if (mHalfCurve != null)
               {
                 // The extra reflection across a plane through the curve midpoint, normal to Y,
                 // keeps the half curve's direction consistent after the first mirror.
-                curve1 = item3.mHalfCurve.CreateTransformed(transforms1 * Transform.CreateReflection(Plane.CreateByNormalAndOrigin(XYZ.BasisY, mHalfCurve1.Evaluate(0.5, true))));
+                curve = layerWrap.mHalfCurve.CreateTransformed(endTransform * Transform.CreateReflection(Plane.CreateByNormalAndOrigin(XYZ.BasisY, mHalfCurve.Evaluate(0.5, true))));
               }
 
-              item3.mHalfNormal = XYZ.BasisZ;
-              BrxCacheLayerWrapData brxCacheLayerWrapDatum1 = item3.cloneWithGeometry();
-              brxCacheLayerWrapDatum1.mHalfCurve = curve1;
-              item2.WallWrapDataArray.Add(brxCacheLayerWrapDatum1);
+              layerWrap.mHalfNormal = XYZ.BasisZ;
+              BrxCacheLayerWrapData brxCacheLayerWrapDatum = layerWrap.cloneWithGeometry();
+              brxCacheLayerWrapDatum.mHalfCurve = curve;
+              brxCacheLayerDatum.WallWrapDataArray.Add(brxCacheLayerWrapDatum);
             }
 
             resultStatu = manageWrapGeometry(elementCacheData, brxCacheWallWrapDatum, false);
@@ -349,218 +349,218 @@ namespace Jalranix.BrxDataManagers
             continue;
           }
 
-          Transform xYZ7 = geometryCurve.ComputeDerivatives(brxCacheInsertWrapDatum.mCurveParameter, false);
+          Transform insertDerivatives = geometryCurve.ComputeDerivatives(brxCacheInsertWrapDatum.mCurveParameter, false);
 
-          if (xYZ7 == null)
+          if (insertDerivatives == null)
           {
             continue;
           }
 
-          XYZ xYZ8 = (flipped ? -1 : 1) * xYZ7.BasisX;
+          XYZ insertDirection = (flipped ? -1 : 1) * insertDerivatives.BasisX;
 
-          if (xYZ8 == null)
+          if (insertDirection == null)
           {
             continue;
           }
 
-          double num2 = XYZ.BasisX.AngleOnPlaneTo(xYZ8, XYZ.BasisZ);
+          double insertAngle = XYZ.BasisX.AngleOnPlaneTo(insertDirection, XYZ.BasisZ);
           // The per-insert correction is added to the tangent angle so the profile lines up with
           // the insert's own orientation.
-          num2 = brxCacheInsertWrapDatum.mAngleCorrection + num2;
-          UV uV3 = new UV(brxCacheInsertWrapDatum.mLocationPoint.X, brxCacheInsertWrapDatum.mLocationPoint.Y);
+          insertAngle = brxCacheInsertWrapDatum.mAngleCorrection + insertAngle;
+          UV insertPointUV = new UV(brxCacheInsertWrapDatum.mLocationPoint.X, brxCacheInsertWrapDatum.mLocationPoint.Y);
           // The origin is the insert's location raised to half its height, which is the centre of
           // the opening.
-          Transform transforms2 = Transform.CreateTranslation(brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5)) *
-                                  Transform.CreateRotationAtPoint(XYZ.BasisZ, num2, XYZ.Zero) * Transform.CreateTranslation(new XYZ(uV.U, uV.V, 0));
-          BrxCacheLayerDataArray layers1 = elementCacheData.Layers;
+          Transform insertTransform = Transform.CreateTranslation(brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5)) *
+                                  Transform.CreateRotationAtPoint(XYZ.BasisZ, insertAngle, XYZ.Zero) * Transform.CreateTranslation(new XYZ(uV.U, uV.V, 0));
+          BrxCacheLayerDataArray layers = elementCacheData.Layers;
 
           for (int k = 0; k < brxCacheWallWrapDatum.LayerWrapData.Count; ++k)
           {
-            BrxCacheLayerData brxCacheLayerDatum1 = layers1[k];
+            BrxCacheLayerData brxCacheLayerDatum = layers[k];
 
-            if (brxCacheLayerDatum1 == null)
+            if (brxCacheLayerDatum == null)
             {
               continue;
             }
-            BrxCacheLayerWrapData item4 = brxCacheWallWrapDatum.LayerWrapData[k];
+            BrxCacheLayerWrapData layerWrap = brxCacheWallWrapDatum.LayerWrapData[k];
 
-            if (item4 == null || !item4.mWraps)
+            if (layerWrap == null || !layerWrap.mWraps)
             {
               continue;
             }
 
             // Cleared so that an earlier insert's filling profile never carries over if no new one
             // is built below.
-            item4.mHalfFillingProfile = null;
-            brxCacheLayerDatum1.computeSolids();
-            BrxSolid solid1 = brxCacheLayerDatum1.Solid;
+            layerWrap.mHalfFillingProfile = null;
+            brxCacheLayerDatum.computeSolids();
+            BrxSolid solid = brxCacheLayerDatum.Solid;
 
-            if (solid1 == null)
+            if (solid == null)
             {
               continue;
             }
 
-            BrxBoundingBoxXYZ boundingBox1 = solid1.BoundingBox;
-            XYZ xYZ9 = solid1.closestPointOnBody(new XYZ(brxCacheInsertWrapDatum.mLocationPoint.X, brxCacheInsertWrapDatum.mLocationPoint.Y, boundingBox1.Min.Z));
-            XYZ xYZ10 = solid1.closestPointOnBody(new XYZ(brxCacheInsertWrapDatum.mLocationPoint.X, brxCacheInsertWrapDatum.mLocationPoint.Y, boundingBox1.Max.Z));
+            BrxBoundingBoxXYZ boundingBox = solid.BoundingBox;
+            XYZ bottomPoint = solid.closestPointOnBody(new XYZ(brxCacheInsertWrapDatum.mLocationPoint.X, brxCacheInsertWrapDatum.mLocationPoint.Y, boundingBox.Min.Z));
+            XYZ topPoint = solid.closestPointOnBody(new XYZ(brxCacheInsertWrapDatum.mLocationPoint.X, brxCacheInsertWrapDatum.mLocationPoint.Y, boundingBox.Max.Z));
 
-            BrxGeProfile mProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-            mProfile.addRingsFrom(item4.mProfile);
-            BrxGeProfile brxGeProfilePtr5 = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-            brxGeProfilePtr5.addRingsFrom(item4.mHalfProfile);
-            BrxGeProfile brxGeProfilePtr6 = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
-            brxGeProfilePtr6.addRingsFrom(item4.mHalfCutProfile);
-            mProfile.translateBy(uV);
-            mProfile.rotateBy(UV.Zero, num2);
-            mProfile.translateBy(uV3);
-            brxGeProfilePtr5.translateBy(uV);
-            brxGeProfilePtr5.rotateBy(UV.Zero, num2);
-            brxGeProfilePtr5.translateBy(uV3);
-            brxGeProfilePtr6.translateBy(uV);
-            brxGeProfilePtr6.rotateBy(UV.Zero, num2);
-            brxGeProfilePtr6.translateBy(uV3);
+            BrxGeProfile wrapProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+            wrapProfile.addRingsFrom(layerWrap.mProfile);
+            BrxGeProfile halfProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+            halfProfile.addRingsFrom(layerWrap.mHalfProfile);
+            BrxGeProfile halfCutProfile = new BrxGeProfile(); // Even if this starts being filled in code, just create a new one.
+            halfCutProfile.addRingsFrom(layerWrap.mHalfCutProfile);
+            wrapProfile.translateBy(uV);
+            wrapProfile.rotateBy(UV.Zero, insertAngle);
+            wrapProfile.translateBy(insertPointUV);
+            halfProfile.translateBy(uV);
+            halfProfile.rotateBy(UV.Zero, insertAngle);
+            halfProfile.translateBy(insertPointUV);
+            halfCutProfile.translateBy(uV);
+            halfCutProfile.rotateBy(UV.Zero, insertAngle);
+            halfCutProfile.translateBy(insertPointUV);
 
-            CurveArrArray curveArrArray = new CurveArrArray();
-            mProfile.getCurves(curveArrArray);
-            CurveArrArray curveArrArray1 = new CurveArrArray();
-            brxGeProfilePtr5.getCurves(curveArrArray1);
-            CurveArrArray curveArrArray2 = new CurveArrArray();
-            brxGeProfilePtr6.getCurves(curveArrArray2);
+            CurveArrArray wrapCurves = new CurveArrArray();
+            wrapProfile.getCurves(wrapCurves);
+            CurveArrArray halfCurves = new CurveArrArray();
+            halfProfile.getCurves(halfCurves);
+            CurveArrArray halfCutCurves = new CurveArrArray();
+            halfCutProfile.getCurves(halfCutCurves);
 
             var xyz = brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5);
             // Only Z is lifted here. X and Y were already placed by the translate/rotate/translate
             // steps, so the loops sit at the opening's mid-height.
             var undulado = Transform.CreateTranslation(XYZ.BasisZ * xyz.Z);
-            BrxGeometryUtils.transformCurves(curveArrArray, undulado);
-            BrxGeometryUtils.transformCurves(curveArrArray1, undulado);
-            BrxGeometryUtils.transformCurves(curveArrArray2, undulado);
+            BrxGeometryUtils.transformCurves(wrapCurves, undulado);
+            BrxGeometryUtils.transformCurves(halfCurves, undulado);
+            BrxGeometryUtils.transformCurves(halfCutCurves, undulado);
 
-            List<CurveLoop> curveLoops = new List<CurveLoop>();
-            foreach (CurveArray curves in curveArrArray)
+            List<CurveLoop> wrapLoops = new List<CurveLoop>();
+            foreach (CurveArray curves in wrapCurves)
             {
               CurveLoop curveLoop = new CurveLoop();
               foreach (Curve curve in curves)
               {
                 curveLoop.Append(curve);
               }
-              curveLoops.Add(curveLoop);
+              wrapLoops.Add(curveLoop);
             }
-            List<CurveLoop> curveLoops1 = new List<CurveLoop>();
-            foreach (CurveArray curveArray in curveArrArray1)
+            List<CurveLoop> halfLoops = new List<CurveLoop>();
+            foreach (CurveArray curveArray in halfCurves)
             {
-              CurveLoop curveLoop1 = new CurveLoop();
-              foreach (Curve curve1 in curveArray)
+              CurveLoop curveLoop = new CurveLoop();
+              foreach (Curve curve in curveArray)
               {
-                curveLoop1.Append(curve1);
+                curveLoop.Append(curve);
               }
-              curveLoops1.Add(curveLoop1);
+              halfLoops.Add(curveLoop);
             }
-            List<CurveLoop> curveLoops2 = new List<CurveLoop>();
-            foreach (CurveArray curveArray1 in curveArrArray2)
+            List<CurveLoop> halfCutLoops = new List<CurveLoop>();
+            foreach (CurveArray curveArray in halfCutCurves)
             {
-              CurveLoop curveLoop2 = new CurveLoop();
-              foreach (Curve curve2 in curveArray1)
+              CurveLoop curveLoop = new CurveLoop();
+              foreach (Curve curve in curveArray)
               {
-                curveLoop2.Append(curve2);
+                curveLoop.Append(curve);
               }
-              curveLoops2.Add(curveLoop2);
+              halfCutLoops.Add(curveLoop);
             }
             // The first loop of the filling profile is the sweep path. The nearest curve to the
             // opening centre, and its parameter, become the start of the sweep, so the profile is
             // swept from where it was placed.
-            CurveLoop item5 = brxCacheWallWrapDatum.FillingProfile[0];
-            int num3 = 0;
-            int num4 = 0;
-            double num5 = 0;
-            double num6 = Double.MaxValue;
+            CurveLoop sweepPath = brxCacheWallWrapDatum.FillingProfile[0];
+            int startCurveIndex = 0;
+            int curveIndex = 0;
+            double startParameter = 0;
+            double nearestDistance = Double.MaxValue;
 
-            foreach (Curve curve3 in item5)
+            foreach (Curve pathCurve in sweepPath)
             {
-              if (curve3 != null && curve3.Distance(brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5)) < num6)
+              if (pathCurve != null && pathCurve.Distance(brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5)) < nearestDistance)
               {
-                IntersectionResult intersectionResult = curve3.Project(brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5));
+                IntersectionResult intersectionResult = pathCurve.Project(brxCacheInsertWrapDatum.mLocationPoint + XYZ.BasisZ * (brxCacheInsertWrapDatum.mInsertHeight * 0.5));
 
                 if (intersectionResult != null)
                 {
-                  num6 = intersectionResult.Distance;
-                  num3 = num4;
-                  num5 = intersectionResult.Parameter;
+                  nearestDistance = intersectionResult.Distance;
+                  startCurveIndex = curveIndex;
+                  startParameter = intersectionResult.Parameter;
                 }
               }
 
-              ++num4;
+              ++curveIndex;
             }
 
-            item4.mSolid = new BrxSolid();
-            item4.mSolid.sweep(item5, num3, num5, curveLoops);
+            layerWrap.mSolid = new BrxSolid();
+            layerWrap.mSolid.sweep(sweepPath, startCurveIndex, startParameter, wrapLoops);
 
             // A failed sweep marks the whole wall invalid and clears its solid. The check after
             // this loop then stops processing every remaining wall.
-            if (!BrxSolid.isValid(item4.mSolid))
+            if (!BrxSolid.isValid(layerWrap.mSolid))
             {
               elementCacheData.IsValid = false;
               elementCacheData.Solid.reset();
               break;
             }
 
-            item4.mHalfSolid = new BrxSolid();
-            item4.mHalfSolid.sweep(item5, num3, num5, curveLoops1);
-            item4.mHalfCutSolid = new BrxSolid();
-            item4.mHalfCutSolid.sweep(item5, num3, num5, curveLoops2);
-            Curve curve4 = null;
-            Curve mHalfCurve2 = item4.mHalfCurve;
+            layerWrap.mHalfSolid = new BrxSolid();
+            layerWrap.mHalfSolid.sweep(sweepPath, startCurveIndex, startParameter, halfLoops);
+            layerWrap.mHalfCutSolid = new BrxSolid();
+            layerWrap.mHalfCutSolid.sweep(sweepPath, startCurveIndex, startParameter, halfCutLoops);
+            Curve halfCurve = null;
+            Curve mHalfCurve = layerWrap.mHalfCurve;
 
-            if (mHalfCurve2 != null)
+            if (mHalfCurve != null)
             {
-              curve4 = mHalfCurve2.CreateTransformed(transforms2);
+              halfCurve = mHalfCurve.CreateTransformed(insertTransform);
               // The half normal is the direction of the transformed half curve, from its start to
               // its end.
-              item4.mHalfNormal = (curve4.GetEndPoint(1) - curve4.GetEndPoint(0)).Normalize();
+              layerWrap.mHalfNormal = (halfCurve.GetEndPoint(1) - halfCurve.GetEndPoint(0)).Normalize();
             }
 
-            CurveArray curveArray2 = new CurveArray();
+            CurveArray pathCurves = new CurveArray();
 
-            foreach (Curve fillingCurve in item5)
+            foreach (Curve fillingCurve in sweepPath)
             {
-              curveArray2.Append(fillingCurve);
+              pathCurves.Append(fillingCurve);
             }
 
-            using (CurveArrArray curveArrArray3 = new CurveArrArray())
+            using (CurveArrArray outlineCurves = new CurveArrArray())
             {
-              curveArrArray3.Append(curveArray2);
+              outlineCurves.Append(pathCurves);
               Plane plane = null;
-              BrxGeometryUtils.getPlaneFromCurves(curveArray2, ref plane);
-              Transform transforms3 = null;
+              BrxGeometryUtils.getPlaneFromCurves(pathCurves, ref plane);
+              Transform toPlaneTransform = null;
 
               if (plane != null)
               {
                 // Rotates the filling plane's normal onto Z. The translation below then moves the
                 // plane through the origin, so the outline can be offset as a flat 2D profile.
-                transforms3 = Transform.CreateRotationAtPoint(plane.Normal.CrossProduct(XYZ.BasisZ), plane.Normal.AngleTo(XYZ.BasisZ), XYZ.Zero);
+                toPlaneTransform = Transform.CreateRotationAtPoint(plane.Normal.CrossProduct(XYZ.BasisZ), plane.Normal.AngleTo(XYZ.BasisZ), XYZ.Zero);
 
                 using (BrxPlane brxPlane = new BrxPlane(plane.Normal, plane.Origin))
                 {
-                  transforms3 = transforms3 * Transform.CreateTranslation(-brxPlane.project(XYZ.Zero));
+                  toPlaneTransform = toPlaneTransform * Transform.CreateTranslation(-brxPlane.project(XYZ.Zero));
 
                   BrxGeProfile extrufile = null;
-                  BrxGeometryUtils.projectOnPlane(curveArrArray3, transforms3, ref extrufile);
+                  BrxGeometryUtils.projectOnPlane(outlineCurves, toPlaneTransform, ref extrufile);
 
-                  if (extrufile != null && curve4 != null)
+                  if (extrufile != null && halfCurve != null)
                   {
-                    Line line = Line.CreateUnbound(curve4.GetEndPoint(0), curve4.GetEndPoint(1) - curve4.GetEndPoint(0));
+                    Line line = Line.CreateUnbound(halfCurve.GetEndPoint(0), halfCurve.GetEndPoint(1) - halfCurve.GetEndPoint(0));
                     XYZ xYZptr = null;
 
                     // The first filling curve whose start projects onto the half-curve line gives
                     // a reference point. The smallest distance from that point to the filling
                     // curves is then used as the offset of the outline.
-                    foreach (Curve curve5 in item5)
+                    foreach (Curve pathCurve in sweepPath)
                     {
-                      if (curve5 == null)
+                      if (pathCurve == null)
                       {
                         continue;
                       }
 
-                      IntersectionResult intersectionResult1 = line.Project(curve5.GetEndPoint(0));
+                      IntersectionResult intersectionResult1 = line.Project(pathCurve.GetEndPoint(0));
 
                       if (intersectionResult1 == null)
                       {
@@ -574,43 +574,43 @@ namespace Jalranix.BrxDataManagers
 
                     if (xYZptr != null)
                     {
-                      double num7 = Double.MaxValue;
+                      double offsetDistance = Double.MaxValue;
 
-                      foreach (Curve curve6 in item5)
+                      foreach (Curve pathCurve in sweepPath)
                       {
-                        if (curve6 == null)
+                        if (pathCurve == null)
                         {
                           continue;
                         }
 
-                        IntersectionResult intersectionResult2 = curve6.Project(xYZptr);
+                        IntersectionResult intersectionResult2 = pathCurve.Project(xYZptr);
 
                         if (intersectionResult2 == null)
                         {
                           continue;
                         }
 
-                        if (intersectionResult2.Distance >= num7)
+                        if (intersectionResult2.Distance >= offsetDistance)
                         {
                           continue;
                         }
 
-                        num7 = intersectionResult2.Distance;
+                        offsetDistance = intersectionResult2.Distance;
                       }
 
-                      BrxGeProfile brxGeProfilePtr7 = null;
-                      extrufile.offset(num7, ref brxGeProfilePtr7);
+                      BrxGeProfile offsetProfile = null;
+                      extrufile.offset(offsetDistance, ref offsetProfile);
 
-                      if (brxGeProfilePtr7 != null)
+                      if (offsetProfile != null)
                       {
-                        curveArrArray3.Clear();
-                        brxGeProfilePtr7.getCurves(curveArrArray3);
+                        outlineCurves.Clear();
+                        offsetProfile.getCurves(outlineCurves);
                         // Offset curves are mapped back from the flat plane to model space.
-                        BrxGeometryUtils.transformCurves(curveArrArray3, transforms3.Inverse);
+                        BrxGeometryUtils.transformCurves(outlineCurves, toPlaneTransform.Inverse);
 
-                        if (curveArrArray3.Size > 0)
+                        if (outlineCurves.Size > 0)
                         {
-                          item4.mHalfFillingProfile = curveArrArray3[0];
+                          layerWrap.mHalfFillingProfile = outlineCurves[0];
                         }
                       }
                     }
@@ -620,130 +620,130 @@ namespace Jalranix.BrxDataManagers
 
               // Always set to a non-null array, so the niche back curve can be appended and the
               // clone never carries null.
-              if (item4.mHalfFillingProfile == null)
+              if (layerWrap.mHalfFillingProfile == null)
               {
-                item4.mHalfFillingProfile = new CurveArray();
+                layerWrap.mHalfFillingProfile = new CurveArray();
               }
 
               if (brxCacheWallWrapDatum.IsNiche && plane != null)
               {
-                using (BrxPlane brxPlane1 = new BrxPlane(plane.Normal, plane.Origin))
+                using (BrxPlane fillingPlane = new BrxPlane(plane.Normal, plane.Origin))
                 {
-                  XYZ xYZ11 = brxCacheInsertWrapDatum.mDistinctOpeningSolid.Centroid;
-                  XYZ xYZ12 = brxPlane1.project(xYZ11);
-                  XYZ normalize = (xYZ11 - xYZ12).Normalize();
-                  double num8 = 0;
+                  XYZ openingCentroid = brxCacheInsertWrapDatum.mDistinctOpeningSolid.Centroid;
+                  XYZ centroidOnPlane = fillingPlane.project(openingCentroid);
+                  XYZ normalize = (openingCentroid - centroidOnPlane).Normalize();
+                  double coveredLayersDepth = 0;
 
-                  if (item4.mExterior)
+                  if (layerWrap.mExterior)
                   {
                     // Depth of the layers between this layer and the wall face. Exterior layers
                     // sum the widths before k, and interior layers sum the widths after k. For
                     // layer 1 of widths 0.1, 0.2 and 0.15 that is 0.1 exterior or 0.15 interior.
                     for (int l = 0; l < k; ++l)
                     {
-                      num8 = brxCacheWallWrapDatum.LayerWrapData[l].mWidth + num8;
+                      coveredLayersDepth = brxCacheWallWrapDatum.LayerWrapData[l].mWidth + coveredLayersDepth;
                     }
                   }
                   else
                   {
                     for (int l = k + 1; l < brxCacheWallWrapDatum.LayerWrapData.Count; ++l)
                     {
-                      num8 = brxCacheWallWrapDatum.LayerWrapData[l].mWidth + num8;
+                      coveredLayersDepth = brxCacheWallWrapDatum.LayerWrapData[l].mWidth + coveredLayersDepth;
                     }
                   }
 
                   // Twice the distance from the opening's centroid to the filling plane, plus the
                   // covered layer depth. It is measured along the direction from the plane to the
                   // centroid.
-                  double num9 = xYZ12.DistanceTo(xYZ11) * 2 + num8;
+                  double nicheDepth = centroidOnPlane.DistanceTo(openingCentroid) * 2 + coveredLayersDepth;
 
                   // Only a niche shallower than half the wall width, less a small tolerance, gets
                   // a back piece.
-                  if (num9 < element.Width * 0.5 - 0.000001)
+                  if (nicheDepth < element.Width * 0.5 - 0.000001)
                   {
                     BrxSolid depSolid = new BrxSolid();
-                    CurveArray curveArray4 = new CurveArray();
-                    foreach (Curve curve7 in item5)
+                    CurveArray backOutline = new CurveArray();
+                    foreach (Curve pathCurve in sweepPath)
                     {
-                      curveArray4.Append(curve7);
+                      backOutline.Append(pathCurve);
                     }
 
-                    curveArrArray3.Clear();
-                    curveArrArray3.Append(curveArray4);
+                    outlineCurves.Clear();
+                    outlineCurves.Append(backOutline);
 
                     BrxGeProfile brxGeProfile = null;
-                    BrxGeometryUtils.projectOnPlane(curveArrArray3, transforms3, ref brxGeProfile);
+                    BrxGeometryUtils.projectOnPlane(outlineCurves, toPlaneTransform, ref brxGeProfile);
 
                     if (brxGeProfile != null)
                     {
-                      BrxGeProfile brxGeProfilePtr8 = null;
+                      BrxGeProfile grownProfile = null;
                       // The outline is grown by half this layer's width plus the layers outside
                       // it, so the cut covers this layer at the niche back.
-                      brxGeProfile.offset(item4.mWidth * 0.5 + num8, ref brxGeProfilePtr8);
+                      brxGeProfile.offset(layerWrap.mWidth * 0.5 + coveredLayersDepth, ref grownProfile);
 
-                      if (brxGeProfilePtr8 != null)
+                      if (grownProfile != null)
                       {
-                        curveArrArray3.Clear();
-                        brxGeProfilePtr8.getCurves(curveArrArray3);
-                        BrxGeometryUtils.transformCurves(curveArrArray3, transforms3.Inverse);
+                        outlineCurves.Clear();
+                        grownProfile.getCurves(outlineCurves);
+                        BrxGeometryUtils.transformCurves(outlineCurves, toPlaneTransform.Inverse);
 
-                        if (curveArrArray3.Size > 0)
+                        if (outlineCurves.Size > 0)
                         {
-                          curveArray4 = curveArrArray3[0];
+                          backOutline = outlineCurves[0];
                         }
                       }
                     }
 
-                    Transform transforms4 = Transform.CreateTranslation(normalize * num9);
-                    BrxGeometryUtils.transformCurves(curveArrArray3, transforms4);
+                    Transform nicheBackShift = Transform.CreateTranslation(normalize * nicheDepth);
+                    BrxGeometryUtils.transformCurves(outlineCurves, nicheBackShift);
 
                     // The cut depth never exceeds the layer width or the room left to the wall
-                    // centre. For a width of 0.4, num9 = 0.15 and mWidth = 0.1, this gives
+                    // centre. For a width of 0.4, nicheDepth = 0.15 and mWidth = 0.1, this gives
                     // min(0.1, 0.05) = 0.05.
-                    double num10 = Math.Min(item4.mWidth, (element.Width * 0.5 - num9));
+                    double cutDepth = Math.Min(layerWrap.mWidth, (element.Width * 0.5 - nicheDepth));
                     depSolid.reset();
-                    depSolid.extrude(curveArray4, normalize * num10, 0, false, false);
+                    depSolid.extrude(backOutline, normalize * cutDepth, 0, false, false);
                     if (BrxSolid.isValid(depSolid))
                     {
-                      item4.mSolid = item4.mSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
+                      layerWrap.mSolid = layerWrap.mSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
                     }
 
                     depSolid.reset();
                     // The half-cut solid is trimmed by half that depth only.
-                    double num11 = num10 * 0.5;
-                    depSolid.extrude(curveArray4, normalize * num11, 0, false, false);
+                    double halfCutDepth = cutDepth * 0.5;
+                    depSolid.extrude(backOutline, normalize * halfCutDepth, 0, false, false);
                     if (BrxSolid.isValid(depSolid))
                     {
-                      item4.mHalfCutSolid = item4.mHalfCutSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
+                      layerWrap.mHalfCutSolid = layerWrap.mHalfCutSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
                     }
 
-                    IntersectionResult intersectionResult3 = geometryCurve.Project(xYZ12);
+                    IntersectionResult intersectionResult3 = geometryCurve.Project(centroidOnPlane);
 
                     if (intersectionResult3 != null)
                     {
-                      Curve curve8 = null;
+                      Curve nicheBackCurve = null;
                       // A copy of the wall curve is offset to the middle of the cut layer at the
                       // niche back. It becomes an extra filling curve, and mHasNicheBack records
                       // it.
-                      BrxGeometryUtils.getCurveOffset(geometryCurve, xYZ12 - intersectionResult3.XYZPoint + normalize * (num9 + num11), geometryCurve.GetEndPoint(0), ref curve8);
+                      BrxGeometryUtils.getCurveOffset(geometryCurve, centroidOnPlane - intersectionResult3.XYZPoint + normalize * (nicheDepth + halfCutDepth), geometryCurve.GetEndPoint(0), ref nicheBackCurve);
 
-                      if (curve8 != null)
+                      if (nicheBackCurve != null)
                       {
-                        item4.mHalfFillingProfile.Append(curve8);
-                        item4.mHasNicheBack = true;
+                        layerWrap.mHalfFillingProfile.Append(nicheBackCurve);
+                        layerWrap.mHasNicheBack = true;
                       }
                     }
                   }
                 }
               }
 
-              BrxCacheLayerWrapData brxCacheLayerWrapDatum2 = item4.cloneWithGeometry();
+              BrxCacheLayerWrapData brxCacheLayerWrapDatum = layerWrap.cloneWithGeometry();
 
-              brxCacheLayerWrapDatum2.mHalfCurve = curve4;
-              brxCacheLayerDatum1.WallWrapDataArray.Add(brxCacheLayerWrapDatum2);
+              brxCacheLayerWrapDatum.mHalfCurve = halfCurve;
+              brxCacheLayerDatum.WallWrapDataArray.Add(brxCacheLayerWrapDatum);
               // The status is that of intersecting the half solid with the wall solid, and the
               // next step overwrites it.
-              resultStatu = item4.mHalfSolid.boolOper2(elementCacheData.Solid, BrxBoolOperType.kBoolOperIntersect);
+              resultStatu = layerWrap.mHalfSolid.boolOper2(elementCacheData.Solid, BrxBoolOperType.kBoolOperIntersect);
             }
           }
 
