@@ -26,15 +26,15 @@ namespace Jalranix.BrxDataManagers
 		BrxSolid brxSolid;
 		BrxElementsInSameOpeningData brxElementsInSameOpeningData;
 		ResultStatus resultStatus;
-		FamilyInstance familyInstance;
+		FamilyInstance sharerInstance;
 		DB.Element element;
-		DB.Element element2;
-		BrxSolid brxSolid2;
-		BrxElementsInSameOpeningData brxElementsInSameOpeningData3;
-		BrxSolid brxSolid3;
-		DB.Element element3;
-		FamilyInstance familyInstance2;
-		BrxElementsInSameOpeningData brxElementsInSameOpeningData4;
+		DB.Element hostElement;
+		BrxSolid piece;
+		BrxElementsInSameOpeningData existingRecord;
+		BrxSolid united;
+		DB.Element crossingElement;
+		FamilyInstance insertInstance;
+		BrxElementsInSameOpeningData sharedOpening;
 		DB.Document document;
 		// Reused as the out list of getElementReferences; reset to null before each call so a wall
 		// with no references never sees the previous wall's list.
@@ -66,88 +66,88 @@ namespace Jalranix.BrxDataManagers
 					BrxCacheWallData elementCacheData = calculationContextData.getElementCacheData(elementId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
 					if(elementCacheData != null && !elementCacheData.Computed)
 					{
-						BrxArray brxArray3 = new BrxArray(false, false, 0);
-						BrxArray brxArray2 = new BrxArray(false, false, 0);
+						BrxArray bodyPieces = new BrxArray(false, false, 0);
+						BrxArray revealPieces = new BrxArray(false, false, 0);
 						// The wall without subtractions minus the wall as built leaves exactly the
 						// material the inserts cut away, i.e. the opening bodies.
-						BrxSolid brxSolid4 = elementCacheData.SolidWithoutSubtractions.boolOper(elementCacheData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
+						BrxSolid openingBodies = elementCacheData.SolidWithoutSubtractions.boolOper(elementCacheData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
 						// Equal volumes mean the subtraction removed nothing, so the wall carries
 						// no visible opening geometry. Bodies are then produced by removing
 						// fillings one at a time instead. Curtain walls are excluded from that
 						// path.
-						if(brxSolid4 != null && BrxUtilDb.compare(elementCacheData.SolidWithoutSubtractions.Volume, brxSolid4.Volume) == CompareStatus.kEquals && !BrxUtil.isElementCurtainWall(byId))
+						if(openingBodies != null && BrxUtilDb.compare(elementCacheData.SolidWithoutSubtractions.Volume, openingBodies.Volume) == CompareStatus.kEquals && !BrxUtil.isElementCurtainWall(byId))
 						{
-							this.getWallOpeningBodies_RemoveAllFillingsButOneAtATime(byId, brxSolid4);
+							this.getWallOpeningBodies_RemoveAllFillingsButOneAtATime(byId, openingBodies);
 						}
 						// Volume taken by crossing walls is not an opening, so it is cut off. A
 						// failed subtraction keeps the previous body rather than dropping it.
 						foreach(BrxCacheCuttingWallData brxCacheCuttingWallData in elementCacheData.IntersectingWalls)
 						{
-							BrxSolid brxSolid5 = brxSolid4.boolOper(brxCacheCuttingWallData.Solid, BrxBoolOperType.kBoolOperSubtract);
-							if(BrxSolid.isValid(brxSolid5))
+							BrxSolid withoutCrossingWall = openingBodies.boolOper(brxCacheCuttingWallData.Solid, BrxBoolOperType.kBoolOperSubtract);
+							if(BrxSolid.isValid(withoutCrossingWall))
 							{
-								brxSolid4.setSolid(brxSolid5.getSolid());
+								openingBodies.setSolid(withoutCrossingWall.getSolid());
 							}
 						}
-						if(BrxSolid.isValid(brxSolid4))
+						if(BrxSolid.isValid(openingBodies))
 						{
 							// Each disconnected piece becomes its own candidate body;
 							// findBodyForElement later returns the indices of the pieces belonging
 							// to an insert.
-							brxSolid4.splitInDistinctBodyArray(brxArray3);
-							if(brxSolid4 != null)
+							openingBodies.splitInDistinctBodyArray(bodyPieces);
+							if(openingBodies != null)
 							{
-								brxSolid4.Dispose();
+								openingBodies.Dispose();
 							}
 						}
-						// brxArray2 is created empty and never filled here, so in practice only
-						// brxArray3 pieces reach the matching code.
-						if(brxArray3.size() != 0 || brxArray2.size() != 0)
+						// revealPieces is created empty and never filled here, so in practice only
+						// bodyPieces entries reach the matching code.
+						if(bodyPieces.size() != 0 || revealPieces.size() != 0)
 						{
 							list = null;
 							brxCacheManager.getElementReferences(byId, ref list);
 							if(list != null)
 							{
-								int num2 = brxArray3.size();
-								int num3 = brxArray2.size();
+								int pieceCount = bodyPieces.size();
+								int revealPieceCount = revealPieces.size();
 								// One slot per piece records which insert claimed it first. A
 								// second claimant turns that piece into a shared-opening record.
-								// Slots for brxArray2 pieces are offset by the brxArray3 count.
-								DB.ElementId[] array = new DB.ElementId[num3 + num2];
+								// Slots for revealPieces entries are offset by the bodyPieces count.
+								DB.ElementId[] array = new DB.ElementId[revealPieceCount + pieceCount];
 								foreach(DB.ElementId key in list)
 								{
 									element = BrxElementId.getElement(key, document);
 									if(element != null)
 									{
-										List<int> list2 = null;
+										List<int> pieceIndices = null;
 										if(!BrxUtil.isSweep(element))
 										{
-											resultStatus = this.findBodyForElement(ref brxArray3, element, byId, elementCacheData, ref list2, null);
-											// kOk is the status on which list2 is used
+											resultStatus = this.findBodyForElement(ref bodyPieces, element, byId, elementCacheData, ref pieceIndices, null);
+											// kOk is the status on which pieceIndices is used
 											// below; the piece indices it filled are merged into
 											// this insert's body.
 											if(resultStatus == ResultStatus.kOk)
 											{
 												bool isWall = BrxUtil.isWallReplacementOfDemolishedFilling(element);
-												BrxSolid brxSolid6 = null;
+												BrxSolid insertBody = null;
 
-												foreach(int num4 in list2)
+												foreach(int pieceIndex in pieceIndices)
 												{
 													int slot;
 													int slotCount;
 													if(!BrxUtil.isReveal(element) && !BrxUtil.isSweep(element))
 													{
-														brxSolid2 = (brxArray3.getAt(num4) as BrxSolid);
-														slot = num4;
-														slotCount = num2;
+														piece = (bodyPieces.getAt(pieceIndex) as BrxSolid);
+														slot = pieceIndex;
+														slotCount = pieceCount;
 													}
 													else
 													{
-														brxSolid2 = (brxArray2.getAt(num4) as BrxSolid);
-														slot = num4 + num2;
-														slotCount = num3 + num2;
+														piece = (revealPieces.getAt(pieceIndex) as BrxSolid);
+														slot = pieceIndex + pieceCount;
+														slotCount = revealPieceCount + pieceCount;
 													}
-													if(BrxSolid.isValid(brxSolid2))
+													if(BrxSolid.isValid(piece))
 													{
 														if(slot < slotCount)
 														{
@@ -162,7 +162,7 @@ namespace Jalranix.BrxDataManagers
 																}
 																brxElementsInSameOpeningData = new BrxElementsInSameOpeningData();
 																brxElementsInSameOpeningData.HostElementId.setElement(byId);
-																brxElementsInSameOpeningData.SharedSolid.setSolid(BrxSolid.copySolid(brxSolid2));
+																brxElementsInSameOpeningData.SharedSolid.setSolid(BrxSolid.copySolid(piece));
 																int index = -1;
 																// find compares records, so several walls or inserts
 																// claiming the same piece collapse into one record.
@@ -174,10 +174,10 @@ namespace Jalranix.BrxDataManagers
 																	{
 																		((IDisposable)brxElementsInSameOpeningData).Dispose();
 																	}
-																	brxElementsInSameOpeningData3 = (brxArray.getAt(index) as BrxElementsInSameOpeningData);
-																	if(brxElementsInSameOpeningData3 != null)
+																	existingRecord = (brxArray.getAt(index) as BrxElementsInSameOpeningData);
+																	if(existingRecord != null)
 																	{
-																		brxElementsInSameOpeningData3.SharingElements.Add(key);
+																		existingRecord.SharingElements.Add(key);
 																	}
 																}
 																else
@@ -185,10 +185,10 @@ namespace Jalranix.BrxDataManagers
 																	// A new record starts with the first claimant read
 																	// from the slot, then the current element, so
 																	// SharingElements keeps claim order.
-																	DB.ElementId elementId2 = array.GetValue(slot) as DB.ElementId;
-																	if(elementId2 != null)
+																	DB.ElementId firstClaimant = array.GetValue(slot) as DB.ElementId;
+																	if(firstClaimant != null)
 																	{
-																		brxElementsInSameOpeningData.SharingElements.Add(elementId2);
+																		brxElementsInSameOpeningData.SharingElements.Add(firstClaimant);
 																	}
 																	brxElementsInSameOpeningData.SharingElements.Add(key);
 																	brxArray.add(brxElementsInSameOpeningData);
@@ -199,45 +199,45 @@ namespace Jalranix.BrxDataManagers
 																array.SetValue(key, slot);
 															}
 														}
-														if(!BrxSolid.isValid(brxSolid6))
+														if(!BrxSolid.isValid(insertBody))
 														{
-															brxSolid6 = new BrxSolid(BrxSolid.copySolid(brxSolid2));
+															insertBody = new BrxSolid(BrxSolid.copySolid(piece));
 														}
 														else
 														{
 															// Several pieces of one insert are unioned into one
 															// body; a failed union leaves the body as it was.
-															brxSolid3 = brxSolid6.boolOper(brxSolid2, BrxBoolOperType.kBoolOperUnite);
-															if(BrxSolid.isValid(brxSolid3))
+															united = insertBody.boolOper(piece, BrxBoolOperType.kBoolOperUnite);
+															if(BrxSolid.isValid(united))
 															{
-																brxSolid6.setSolid(brxSolid3.getSolid());
+																insertBody.setSolid(united.getSolid());
 															}
 														}
 													}
 												}
 
-												if (brxSolid6 != null)
+												if (insertBody != null)
 												{
 													int count = elementCacheData.IntersectingElements.Size;
 													for (int k = 0; k < count; k++)
 													{
-														element3 = elementCacheData.IntersectingElements.getElementAt(k);
-														if (element3 != null)
+														crossingElement = elementCacheData.IntersectingElements.getElementAt(k);
+														if (crossingElement != null)
 														{
-															BrxSolidConst solidConst = BrxBodyManager.instance().getSolidConst(element3, 0);
+															BrxSolidConst solidConst = BrxBodyManager.instance().getSolidConst(crossingElement, 0);
 															// Elements crossing the wall are carved out of the
 															// insert body; the bounding-box test avoids a
 															// boolean for elements that cannot touch it.
-															if (BrxSolidConst.isValid(solidConst) && brxSolid6.BoundingBox.intersect(solidConst.BoundingBox))
+															if (BrxSolidConst.isValid(solidConst) && insertBody.BoundingBox.intersect(solidConst.BoundingBox))
 															{
-																solidConst.boolOperModifyingParameterSolid(brxSolid6, BrxBoolOperType.kBoolOperSubtract);
+																solidConst.boolOperModifyingParameterSolid(insertBody, BrxBoolOperType.kBoolOperSubtract);
 															}
 														}
 													}
 
 													var ccwd = new BrxCacheInsertData();
 													ccwd.ElementId.setElement(key);
-													ccwd.setSolid(brxSolid6);
+													ccwd.setSolid(insertBody);
 													elementCacheData.addInsertCacheData(ccwd);
 													resultStatus = ResultStatus.kOk;
 												}
@@ -258,44 +258,44 @@ namespace Jalranix.BrxDataManagers
 			BrxLogManager.instance().WriteLine("get correct bodies for inserts that share same opening");
 			if(brxArray.size() > 0)
 			{
-				int num6 = 0;
-				var size6 = brxArray.size();
-				for(int i = 0; i < size6; i++)
+				int maxSharers = 0;
+				var recordCount = brxArray.size();
+				for(int i = 0; i < recordCount; i++)
 				{
-					BrxElementsInSameOpeningData brxElementsInSameOpeningData5 = brxArray.getAt(i) as BrxElementsInSameOpeningData;
-					if (brxElementsInSameOpeningData5 != null)
+					BrxElementsInSameOpeningData record = brxArray.getAt(i) as BrxElementsInSameOpeningData;
+					if (record != null)
 					{
-						num6 = Math.Max(num6, brxElementsInSameOpeningData5.SharingElements.Count);
-						var   i14
-							= brxElementsInSameOpeningData5.SharingElements.Count;
-						for(int j = 0; j < i14; j++)
+						maxSharers = Math.Max(maxSharers, record.SharingElements.Count);
+						var   sharerCount
+							= record.SharingElements.Count;
+						for(int j = 0; j < sharerCount; j++)
 						{
-							DB.ElementId elementId3 = brxElementsInSameOpeningData5.SharingElements[j];
-							if(!(elementId3 == null))
+							DB.ElementId sharerId = record.SharingElements[j];
+							if(!(sharerId == null))
 							{
-								DB.Element byId2 = BrxElementId.getElement(elementId3, document);
+								DB.Element sharer = BrxElementId.getElement(sharerId, document);
 								// Wall-like sharers are moved to index 0 and the record is flagged
 								// SpecialCase, so the wall is the first element deleted in the
 								// rounds below.
-								if(byId2 != null && (BrxUtil.isElementCurtainWall(byId2) || BrxUtil.isWall(byId2) || BrxUtil.isElementStackedWall(byId2)))
+								if(sharer != null && (BrxUtil.isElementCurtainWall(sharer) || BrxUtil.isWall(sharer) || BrxUtil.isElementStackedWall(sharer)))
 								{
 									if(j > 0)
 									{
-										brxElementsInSameOpeningData5.SharingElements.RemoveAt(j);
-										brxElementsInSameOpeningData5.SharingElements.Insert(0, elementId3);
+										record.SharingElements.RemoveAt(j);
+										record.SharingElements.Insert(0, sharerId);
 									}
-									brxElementsInSameOpeningData5.SpecialCase = true;
+									record.SpecialCase = true;
 								}
 							}
 						}
 					}
 				}
-				// num6 is the longest sharer list. Round n deletes the n-th sharer of every record
-				// at once, so num6 rounds visit every sharer.
-				if(num6 != 0)
+				// maxSharers is the longest sharer list. Round n deletes the n-th sharer of every record
+				// at once, so maxSharers rounds visit every sharer.
+				if(maxSharers != 0)
 				{
-					base.resetProgressBar2(num6, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometrySpecial));
-					for(int num8 = 0; num8 < num6; num8++)
+					base.resetProgressBar2(maxSharers, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometrySpecial));
+					for(int round = 0; round < maxSharers; round++)
 					{
 						// Each round runs in a sub-transaction that is always rolled back in
 						// finally. Deletions are only used to read geometry and never persist,
@@ -310,20 +310,20 @@ namespace Jalranix.BrxDataManagers
 									resultStatus = brxSubTransaction.start();
 									using(BrxElementIdArray brxElementIdArray = new BrxElementIdArray())
 									{
-										var   i10
+										var   roundRecordCount
 											= brxArray.size();
-										for(int k = 0; k < i10; k++)
+										for(int k = 0; k < roundRecordCount; k++)
 										{
-											BrxElementsInSameOpeningData brxElementsInSameOpeningData6 = brxArray.getAt(k) as BrxElementsInSameOpeningData;
+											BrxElementsInSameOpeningData record = brxArray.getAt(k) as BrxElementsInSameOpeningData;
 											// Records with HasCommonElements are left out of the
 											// deletion set but are still evaluated against the
 											// regenerated geometry below.
-											if(brxElementsInSameOpeningData6 != null && !brxElementsInSameOpeningData6.HasCommonElements && num8 < brxElementsInSameOpeningData6.SharingElements.Count)
+											if(record != null && !record.HasCommonElements && round < record.SharingElements.Count)
 											{
-												DB.ElementId elementId4 = brxElementsInSameOpeningData6.SharingElements[num8];
-												if(!(elementId4 == null))
+												DB.ElementId sharerId = record.SharingElements[round];
+												if(!(sharerId == null))
 												{
-													brxElementIdArray.add(elementId4);
+													brxElementIdArray.add(sharerId);
 												}
 											}
 										}
@@ -339,61 +339,61 @@ namespace Jalranix.BrxDataManagers
 										for(int l = 0; l < count; l++)
 										{
 											brxElementsInSameOpeningData = brxArray.getAt(l) as BrxElementsInSameOpeningData;
-											if(brxElementsInSameOpeningData != null && num8 < brxElementsInSameOpeningData.SharingElements.Count)
+											if(brxElementsInSameOpeningData != null && round < brxElementsInSameOpeningData.SharingElements.Count)
 											{
-												DB.ElementId elementId5 = brxElementsInSameOpeningData.SharingElements[num8];
-												if(!(elementId5 == null))
+												DB.ElementId sharerId = brxElementsInSameOpeningData.SharingElements[round];
+												if(!(sharerId == null))
 												{
-													element2 = brxElementsInSameOpeningData.HostElementId.getElement();
-													if(element2 != null)
+													hostElement = brxElementsInSameOpeningData.HostElementId.getElement();
+													if(hostElement != null)
 													{
 														brxSolid = null;
-														BrxCacheWallData brxCacheWallData3 = calculationContextData.getElementCacheData(element2.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
-														if(brxCacheWallData3 != null)
+														BrxCacheWallData hostCacheData = calculationContextData.getElementCacheData(hostElement.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
+														if(hostCacheData != null)
 														{
 															// A cached host still needs its body stored for
 															// SpecialCase records; each record keeps its own
 															// history of host bodies per round.
-															if(dictionary.ContainsKey(element2.Id))
+															if(dictionary.ContainsKey(hostElement.Id))
 															{
 																if(brxElementsInSameOpeningData.SpecialCase)
 																{
-																	BrxSolid brxSolid7 = new BrxSolid();
-																	brxSolid7.getSolid(element2);
-																	if(!BrxSolid.isValid(brxSolid7))
+																	BrxSolid hostBody = new BrxSolid();
+																	hostBody.getSolid(hostElement);
+																	if(!BrxSolid.isValid(hostBody))
 																	{
 																		continue;
 																	}
-																	brxElementsInSameOpeningData.AddHostetBodyAt(brxSolid7, num8);
+																	brxElementsInSameOpeningData.AddHostetBodyAt(hostBody, round);
 																}
-																brxSolid = dictionary[element2.Id].clone();
+																brxSolid = dictionary[hostElement.Id].clone();
 															}
 															else
 															{
-																BrxSolid brxSolid8 = new BrxSolid();
-																brxSolid8.getSolid(element2);
-																if(!BrxSolid.isValid(brxSolid8))
+																BrxSolid hostBody = new BrxSolid();
+																hostBody.getSolid(hostElement);
+																if(!BrxSolid.isValid(hostBody))
 																{
 																	continue;
 																}
 																if(brxElementsInSameOpeningData.SpecialCase)
 																{
-																	resultStatus = brxElementsInSameOpeningData.AddHostetBodyAt(brxSolid8, num8);
+																	resultStatus = brxElementsInSameOpeningData.AddHostetBodyAt(hostBody, round);
 																}
 																// What reappears after deletion is the volume the
 																// deleted sharer occupied. If subtracting the full
 																// solid fails, the base configuration is subtracted
 																// instead.
-																brxSolid = brxSolid8.boolOper(brxCacheWallData3.Solid, BrxBoolOperType.kBoolOperSubtract);
+																brxSolid = hostBody.boolOper(hostCacheData.Solid, BrxBoolOperType.kBoolOperSubtract);
 																if(!BrxSolid.isValid(brxSolid))
 																{
-																	brxSolid = brxSolid8.boolOper(brxCacheWallData3.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
+																	brxSolid = hostBody.boolOper(hostCacheData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
 																}
-																dictionary.Add(element2.Id, brxSolid.clone());
+																dictionary.Add(hostElement.Id, brxSolid.clone());
 															}
 															if(!BrxSolid.isValid(brxSolid) && !brxElementsInSameOpeningData.SpecialCase)
 															{
-																brxCacheWallData3.removeInsertCacheData(elementId5);
+																hostCacheData.removeInsertCacheData(sharerId);
 															}
 															else
 															{
@@ -401,14 +401,14 @@ namespace Jalranix.BrxDataManagers
 																{
 																	if(!BrxSolid.isValid(brxSolid))
 																	{
-																		brxCacheWallData3.removeInsertCacheData(elementId5);
+																		hostCacheData.removeInsertCacheData(sharerId);
 																		continue;
 																	}
 																	// For SpecialCase, host bodies from earlier rounds
 																	// are subtracted so volume already given to earlier
 																	// sharers, starting with the wall at index 0, is not
 																	// counted again.
-																	for(int m = 0; m < num8; m++)
+																	for(int m = 0; m < round; m++)
 																	{
 																		if(BrxSolid.isValid(brxElementsInSameOpeningData.HostBodiesWithoutAnElement[m]))
 																		{
@@ -422,7 +422,7 @@ namespace Jalranix.BrxDataManagers
 																}
 																if(!BrxSolid.isValid(brxSolid))
 																{
-																	brxCacheWallData3.removeInsertCacheData(elementId5);
+																	hostCacheData.removeInsertCacheData(sharerId);
 																}
 																else
 																{
@@ -432,11 +432,11 @@ namespace Jalranix.BrxDataManagers
 																	resultStatus = brxSolid.boolOper2(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperIntersect);
 																	if(!BrxSolid.isValid(brxSolid))
 																	{
-																		brxCacheWallData3.removeInsertCacheData(elementId5);
+																		hostCacheData.removeInsertCacheData(sharerId);
 																	}
 																	else
 																	{
-																		var cid = brxCacheWallData3.getInsertCacheData(elementId5);
+																		var cid = hostCacheData.getInsertCacheData(sharerId);
 																		if (cid == null)
 																			continue;
 
@@ -468,64 +468,64 @@ namespace Jalranix.BrxDataManagers
 				base.completeProgressBar2();
 			}
 			BrxLogManager.instance().WriteLine("get insert reveal bodies");
-			foreach(DB.ElementId elementId7 in wallList)
+			foreach(DB.ElementId wallId in wallList)
 			{
-				DB.Element byId3 = BrxElementId.getElement(elementId7, document);
-				if(byId3 != null)
+				DB.Element wall = BrxElementId.getElement(wallId, document);
+				if(wall != null)
 				{
-					BrxCacheWallData brxCacheWallData5 = calculationContextData.getElementCacheData(elementId7, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
-					if(brxCacheWallData5 != null && !brxCacheWallData5.Computed)
+					BrxCacheWallData wallCacheData = calculationContextData.getElementCacheData(wallId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheWallData;
+					if(wallCacheData != null && !wallCacheData.Computed)
 					{
 						list = null;
-						brxCacheManager.getElementReferences(byId3, ref list);
+						brxCacheManager.getElementReferences(wall, ref list);
 						if(list != null)
 						{
-							foreach(DB.ElementId elementId8 in list)
+							foreach(DB.ElementId insertId in list)
 							{
-								DB.Element byId4 = BrxElementId.getElement(elementId8, document);
-								if(byId4 != null)
+								DB.Element insert = BrxElementId.getElement(insertId, document);
+								if(insert != null)
 								{
-									familyInstance2 = (byId4 as FamilyInstance);
+									insertInstance = (insert as FamilyInstance);
 									// Only these insert kinds get reveal bodies: windows, doors,
 									// openings, embedded curtain walls, and family instances that
 									// are in-place, walls, columns or floors.
-									if(BrxUtil.isWindow(byId4) || BrxUtil.isDoor(byId4) || BrxUtil.isOpening(byId4) || BrxUtil.isElementEmbededCurtainWall(byId4) || (familyInstance2 != null && ((familyInstance2.Symbol != null && familyInstance2.Symbol.Family != null && familyInstance2.Symbol.Family.IsInPlace) || BrxUtil.isWall(byId4) || BrxUtil.isColumnOrStructuralColumn(byId4) || BrxUtil.isFloor(byId4))))
+									if(BrxUtil.isWindow(insert) || BrxUtil.isDoor(insert) || BrxUtil.isOpening(insert) || BrxUtil.isElementEmbededCurtainWall(insert) || (insertInstance != null && ((insertInstance.Symbol != null && insertInstance.Symbol.Family != null && insertInstance.Symbol.Family.IsInPlace) || BrxUtil.isWall(insert) || BrxUtil.isColumnOrStructuralColumn(insert) || BrxUtil.isFloor(insert))))
 									{
-										BrxCacheInsertData insertCacheData = brxCacheWallData5.getInsertCacheData(elementId8);
+										BrxCacheInsertData insertCacheData = wallCacheData.getInsertCacheData(insertId);
 										if(insertCacheData != null)
 										{
-											BrxSolid brxSolid11 = null;
-											int integerValue = elementId8.IntegerValue;
-											brxElementsInSameOpeningData4 = null;
+											BrxSolid mergedBody = null;
+											int integerValue = insertId.IntegerValue;
+											sharedOpening = null;
 											int size = brxArray.size();
 											// Finds the shared-opening record on this wall that
 											// lists the insert; the loop stops at the first match.
-											for(int num10 = 0; num10 < size && brxElementsInSameOpeningData4 == null; num10++)
+											for(int recordIndex = 0; recordIndex < size && sharedOpening == null; recordIndex++)
 											{
-												BrxElementsInSameOpeningData candidate = brxArray.getAt(num10) as BrxElementsInSameOpeningData;
-												if(candidate != null && candidate.HostElementId.ElementId.IntegerValue == byId3.Id.IntegerValue)
+												BrxElementsInSameOpeningData candidate = brxArray.getAt(recordIndex) as BrxElementsInSameOpeningData;
+												if(candidate != null && candidate.HostElementId.ElementId.IntegerValue == wall.Id.IntegerValue)
 												{
 													foreach(DB.ElementId sharingId in candidate.SharingElements)
 													{
 														if(integerValue == sharingId.IntegerValue)
 														{
-															brxElementsInSameOpeningData4 = candidate;
+															sharedOpening = candidate;
 															break;
 														}
 													}
 												}
 											}
-											if(brxElementsInSameOpeningData4 != null)
+											if(sharedOpening != null)
 											{
 												bool sharedWithOtherFilling = false;
 												// An opening that shares with a real filling keeps
 												// its own body; merging the shared volume into it
 												// would double count the filling.
-												if(BrxUtil.isOpening(byId4))
+												if(BrxUtil.isOpening(insert))
 												{
-													foreach(DB.ElementId elementId9 in brxElementsInSameOpeningData4.SharingElements)
+													foreach(DB.ElementId sharerId in sharedOpening.SharingElements)
 													{
-														if(integerValue != elementId9.IntegerValue && !BrxUtil.isOpening(BrxElementId.getElement(elementId9, document)))
+														if(integerValue != sharerId.IntegerValue && !BrxUtil.isOpening(BrxElementId.getElement(sharerId, document)))
 														{
 															sharedWithOtherFilling = true;
 															break;
@@ -538,37 +538,37 @@ namespace Jalranix.BrxDataManagers
 													// bodies of the other sharers are subtracted. For
 													// example, a 2 m³ shared piece minus a 0.5 m³ door
 													// body leaves 1.5 m³.
-													brxSolid11 = insertCacheData.Solid.boolOper(brxElementsInSameOpeningData4.SharedSolid, BrxBoolOperType.kBoolOperUnite);
-													foreach(DB.ElementId elementId10 in brxElementsInSameOpeningData4.SharingElements)
+													mergedBody = insertCacheData.Solid.boolOper(sharedOpening.SharedSolid, BrxBoolOperType.kBoolOperUnite);
+													foreach(DB.ElementId sharerId in sharedOpening.SharingElements)
 													{
-														if(integerValue != elementId10.IntegerValue)
+														if(integerValue != sharerId.IntegerValue)
 														{
-															BrxCacheInsertData brxCacheInsertData = brxCacheWallData5.getInsertCacheData(elementId10);
+															BrxCacheInsertData brxCacheInsertData = wallCacheData.getInsertCacheData(sharerId);
 															if(brxCacheInsertData != null)
 															{
-																familyInstance = (BrxElementId.getElement(elementId10, document) as FamilyInstance);
+																sharerInstance = (BrxElementId.getElement(sharerId, document) as FamilyInstance);
 																// If this insert is hosted elsewhere but a co-sharer
 																// is hosted by this wall, the co-sharer owns the
 																// opening here. The merge is abandoned and the
 																// existing body kept.
-																if(familyInstance2 != null && familyInstance2.Host != null && familyInstance != null && familyInstance.Host != null && familyInstance2.Host.Id.IntegerValue != byId3.Id.IntegerValue && familyInstance.Host.Id.IntegerValue == byId3.Id.IntegerValue)
+																if(insertInstance != null && insertInstance.Host != null && sharerInstance != null && sharerInstance.Host != null && insertInstance.Host.Id.IntegerValue != wall.Id.IntegerValue && sharerInstance.Host.Id.IntegerValue == wall.Id.IntegerValue)
 																{
-																	brxSolid11 = null;
+																	mergedBody = null;
 																	break;
 																}
-																resultStatus = brxSolid11.boolOper2(brxCacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																resultStatus = mergedBody.boolOper2(brxCacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 															}
 														}
 													}
 												}
 											}
-											if(brxSolid11 != null)
+											if(mergedBody != null)
 											{
-												insertCacheData.setSolid(brxSolid11);
+												insertCacheData.setSolid(mergedBody);
 											}
 											// Reveals are computed from the final insert body, so
 											// the body must be settled before this call.
-											this.getInsertRevealsBodies(insertCacheData, brxCacheWallData5);
+											this.getInsertRevealsBodies(insertCacheData, wallCacheData);
 										}
 									}
 								}
