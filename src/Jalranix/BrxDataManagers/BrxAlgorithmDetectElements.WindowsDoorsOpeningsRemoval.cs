@@ -17,8 +17,8 @@ namespace Jalranix.BrxDataManagers
         {
             BrxEnums.ResultStatus resultStatus;
             BrxData.BrxBuildingBookCalculationContextData calculationContextData;
-            BrxData.BrxElementIdArray brxElementIdArray = null;
-            BrxData.BrxElementIdArray brxElementIdArray1 = null;
+            BrxData.BrxElementIdArray windowsToDelete = null;
+            BrxData.BrxElementIdArray doorsToDelete = null;
             BrxUtils.BrxHostObjectCache brxHostObjectCache = null;
 
             try
@@ -35,7 +35,7 @@ namespace Jalranix.BrxDataManagers
                     BrxData.BrxElementIdArray windowIds = calculationContextData.WindowIds;
                     if (windowIds != null && windowIds.Size > 0)
                     {
-                        brxElementIdArray = new BrxData.BrxElementIdArray();
+                        windowsToDelete = new BrxData.BrxElementIdArray();
                         System.Collections.IEnumerator enumerator = windowIds.GetEnumerator();
                         try
                         {
@@ -60,7 +60,7 @@ namespace Jalranix.BrxDataManagers
                                 // it. Loadable families are never deleted here.
                                 if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance)))
                                 {
-                                    brxElementIdArray.Append(current);
+                                    windowsToDelete.Append(current);
                                 }
                             }
                         }
@@ -74,52 +74,52 @@ namespace Jalranix.BrxDataManagers
                         }
                         // Deletion happens after enumeration finishes, so the collection being
                         // iterated is not modified during the loop.
-                        if (brxElementIdArray.Count > 0)
+                        if (windowsToDelete.Count > 0)
                         {
-                            BrxUtils.BrxUtil.deleteElements(brxElementIdArray);
+                            BrxUtils.BrxUtil.deleteElements(windowsToDelete);
                             bRegenerateNeeded = true;
                         }
                     }
                     BrxData.BrxElementIdArray doorIds = calculationContextData.DoorIds;
                     if (doorIds != null && doorIds.Size > 0)
                     {
-                        brxElementIdArray1 = new BrxData.BrxElementIdArray();
-                        System.Collections.IEnumerator enumerator1 = doorIds.GetEnumerator();
+                        doorsToDelete = new BrxData.BrxElementIdArray();
+                        System.Collections.IEnumerator enumerator = doorIds.GetEnumerator();
                         try
                         {
-                            while (enumerator1.MoveNext())
+                            while (enumerator.MoveNext())
                             {
-                                Autodesk.Revit.DB.Element element = (Autodesk.Revit.DB.Element)enumerator1.Current;
+                                Autodesk.Revit.DB.Element element = (Autodesk.Revit.DB.Element)enumerator.Current;
                                 if (element == null)
                                 {
                                     continue;
                                 }
-                                FamilyInstance familyInstance1 = element as FamilyInstance;
-                                if (familyInstance1 == null)
+                                FamilyInstance familyInstance = element as FamilyInstance;
+                                if (familyInstance == null)
                                 {
                                     continue;
                                 }
-                                if (familyInstance1.Symbol == null || familyInstance1.Symbol.Family == null || !familyInstance1.Symbol.Family.IsInPlace)
+                                if (familyInstance.Symbol == null || familyInstance.Symbol.Family == null || !familyInstance.Symbol.Family.IsInPlace)
                                 {
                                     continue;
                                 }
-                                if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance1)))
+                                if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance)))
                                 {
-                                    brxElementIdArray1.Append(element);
+                                    doorsToDelete.Append(element);
                                 }
                             }
                         }
                         finally
                         {
-                            var disposable1 = enumerator1 as IDisposable;
-                            if (disposable1 != null)
+                            var disposable = enumerator as IDisposable;
+                            if (disposable != null)
                             {
-                                disposable1.Dispose();
+                                disposable.Dispose();
                             }
                         }
-                        if (brxElementIdArray1.Count > 0)
+                        if (doorsToDelete.Count > 0)
                         {
-                            BrxUtils.BrxUtil.deleteElements(brxElementIdArray1);
+                            BrxUtils.BrxUtil.deleteElements(doorsToDelete);
                             bRegenerateNeeded = true;
                         }
                     }
@@ -150,17 +150,17 @@ namespace Jalranix.BrxDataManagers
                     {
                         brxHostObjectCache = new BrxUtils.BrxHostObjectCache();
                         brxHostObjectCache.init(iDs);
-                        double num2 = 0;
-                        double num3 = 0;
-                        double num4 = 0;
+                        double stepSize = 0;
+                        double emittedSteps = 0;
+                        double accumulatedSteps = 0;
                         int size = calculationContextData.WDOHosts.Size;
-                        for (int nHostElements1 = 0; nHostElements1 < size; nHostElements1++)
+                        for (int hostIndex = 0; hostIndex < size; hostIndex++)
                         {
                             // Progress reporting: the three accumulators carry state between
                             // calls, so they must start at zero and be passed to every iteration
                             // of this loop.
-                            base.makeStep2(nHostElements, size, ref num2, ref num3, ref num4);
-                            Autodesk.Revit.DB.Element elementAt = calculationContextData.WDOHosts.getElementAt(nHostElements1);
+                            base.makeStep2(nHostElements, size, ref stepSize, ref emittedSteps, ref accumulatedSteps);
+                            Autodesk.Revit.DB.Element elementAt = calculationContextData.WDOHosts.getElementAt(hostIndex);
                             if (elementAt != null)
                             {
                                 BrxData.BrxCacheWDOHostData brxCacheWDOHostDatum = calculationContextData.getWDOHostCacheData(elementAt);
@@ -172,14 +172,14 @@ namespace Jalranix.BrxDataManagers
                                         int numHostObjects = brxHostObjectCache.mHostObjectIds.Size;
                                         for (int nNumObjects = 0; nNumObjects < numHostObjects; nNumObjects++)
                                         {
-                                            Autodesk.Revit.DB.Element element1 = brxHostObjectCache.getElement(nNumObjects);
-                                            BrxGeometry.BrxBoundingBoxXYZ hostBox = brxHostObjectCache.getHostBox(nNumObjects, element1, mView);
+                                            Autodesk.Revit.DB.Element hostObject = brxHostObjectCache.getElement(nNumObjects);
+                                            BrxGeometry.BrxBoundingBoxXYZ hostBox = brxHostObjectCache.getHostBox(nNumObjects, hostObject, mView);
                                             // The cheap bounding-box test runs first, so the solid
                                             // boolean is only computed for candidates whose boxes
                                             // touch.
-                                            if (boundingBox.intersect(hostBox) && element1 != null)
+                                            if (boundingBox.intersect(hostBox) && hostObject != null)
                                             {
-                                                BrxGeometry.BrxSolid solid = BrxBodyManager.instance().getSolid(element1);
+                                                BrxGeometry.BrxSolid solid = BrxBodyManager.instance().getSolid(hostObject);
                                                 if (BrxGeometry.BrxSolid.isValid(solid))
                                                 {
                                                     BrxGeometry.BrxSolid brxSolid = brxCacheWDOHostDatum.Solid.boolOper(solid, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
@@ -193,7 +193,7 @@ namespace Jalranix.BrxDataManagers
                                                         // element are passed in this order, and the removal
                                                         // is counted as a change so that the document is
                                                         // regenerated afterwards.
-                                                        SolidSolidCutUtils.RemoveCutBetweenSolids(document, elementAt, element1);
+                                                        SolidSolidCutUtils.RemoveCutBetweenSolids(document, elementAt, hostObject);
                                                         bRegenerateNeeded = true;
                                                     }
                                                 }
@@ -226,13 +226,13 @@ namespace Jalranix.BrxDataManagers
             {
                 // The id arrays and the host cache are disposed on every exit path, including
                 // exceptions.
-                if (brxElementIdArray != null)
+                if (windowsToDelete != null)
                 {
-                    brxElementIdArray.Dispose();
+                    windowsToDelete.Dispose();
                 }
-                if (brxElementIdArray1 != null)
+                if (doorsToDelete != null)
                 {
-                    brxElementIdArray1.Dispose();
+                    doorsToDelete.Dispose();
                 }
                 if (brxHostObjectCache != null)
                 {
@@ -259,14 +259,14 @@ namespace Jalranix.BrxDataManagers
             {
                 return BrxEnums.ResultStatus.kInvalidData;
             }
-            double num3 = 0;
-            double num4 = 0;
-            double num5 = 0;
+            double stepSize = 0;
+            double emittedSteps = 0;
+            double accumulatedSteps = 0;
             int size = brxElementIdArray.Size;
-            for (int nHostElements1 = 0; nHostElements1 < size; nHostElements1++)
+            for (int hostIndex = 0; hostIndex < size; hostIndex++)
             {
-                base.makeStep2(nHostElements, size, ref num3, ref num4, ref num5);
-                Autodesk.Revit.DB.Element elementAt = brxElementIdArray.getElementAt(nHostElements1);
+                base.makeStep2(nHostElements, size, ref stepSize, ref emittedSteps, ref accumulatedSteps);
+                Autodesk.Revit.DB.Element elementAt = brxElementIdArray.getElementAt(hostIndex);
                 if (elementAt == null)
                 {
                     continue;
@@ -302,17 +302,17 @@ namespace Jalranix.BrxDataManagers
                 }
                 for (int nDoor = 0; nDoor < numDoors && !hasOpenings; nDoor++)
                 {
-                    Autodesk.Revit.DB.Element element1 = cacheData.Doors.getElementAt(nDoor);
-                    if (element1 == null)
+                    Autodesk.Revit.DB.Element element = cacheData.Doors.getElementAt(nDoor);
+                    if (element == null)
                     {
                         hasOpenings = true;
                     }
                     else
                     {
-                        FamilyInstance familyInstance1 = element1 as FamilyInstance;
-                        if (familyInstance1 != null && familyInstance1.Symbol != null && familyInstance1.Symbol.Family != null && familyInstance1.Symbol.Family.IsInPlace)
+                        FamilyInstance familyInstance = element as FamilyInstance;
+                        if (familyInstance != null && familyInstance.Symbol != null && familyInstance.Symbol.Family != null && familyInstance.Symbol.Family.IsInPlace)
                         {
-                            if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance1)))
+                            if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance)))
                             {
                                 hasOpenings = true;
                             }
@@ -355,14 +355,14 @@ namespace Jalranix.BrxDataManagers
             {
                 return BrxEnums.ResultStatus.kInvalidData;
             }
-            double num5 = 0;
-            double num6 = 0;
-            double num7 = 0;
-            int num4 = brxElementIdArray.Size;
-            for (int num3 = 0; num3 < num4; num3++)
+            double stepSize = 0;
+            double emittedSteps = 0;
+            double accumulatedSteps = 0;
+            int hostCount = brxElementIdArray.Size;
+            for (int hostIndex = 0; hostIndex < hostCount; hostIndex++)
             {
-                base.makeStep2(nHostElements, num4, ref num5, ref num6, ref num7);
-                Autodesk.Revit.DB.Element elementAt = brxElementIdArray.getElementAt(num3);
+                base.makeStep2(nHostElements, hostCount, ref stepSize, ref emittedSteps, ref accumulatedSteps);
+                Autodesk.Revit.DB.Element elementAt = brxElementIdArray.getElementAt(hostIndex);
                 if (elementAt == null)
                 {
                     continue;
@@ -394,13 +394,13 @@ namespace Jalranix.BrxDataManagers
                 }
                 for (int nDoor = 0; nDoor < numDoors && !hasOpenings; nDoor++)
                 {
-                    Autodesk.Revit.DB.Element element1 = cacheData.Doors.getElementAt(nDoor);
-                    if (element1 != null)
+                    Autodesk.Revit.DB.Element element = cacheData.Doors.getElementAt(nDoor);
+                    if (element != null)
                     {
-                        FamilyInstance familyInstance1 = element1 as FamilyInstance;
-                        if (familyInstance1 != null && familyInstance1.Symbol != null && familyInstance1.Symbol.Family != null && familyInstance1.Symbol.Family.IsInPlace)
+                        FamilyInstance familyInstance = element as FamilyInstance;
+                        if (familyInstance != null && familyInstance.Symbol != null && familyInstance.Symbol.Family != null && familyInstance.Symbol.Family.IsInPlace)
                         {
-                            if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance1)))
+                            if (!BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance)))
                             {
                                 hasOpenings = true;
                             }
@@ -413,36 +413,36 @@ namespace Jalranix.BrxDataManagers
                     // The collected ids are reset for each host, so ids from one host never carry
                     // over to the next.
                     openingElementIds = null;
-                    for (int numWindows1 = 0; numWindows1 < numWindows; numWindows1++)
+                    for (int nWindow = 0; nWindow < numWindows; nWindow++)
                     {
-                        Autodesk.Revit.DB.Element element3 = cacheData.Windows.getElementAt(numWindows1);
-                        if (element3 != null)
+                        Autodesk.Revit.DB.Element element = cacheData.Windows.getElementAt(nWindow);
+                        if (element != null)
                         {
-                            FamilyInstance familyInstance2 = element3 as FamilyInstance;
+                            FamilyInstance familyInstance = element as FamilyInstance;
                             // The same in-place, invalid-solid test as the qualification loop, so
                             // only faulty in-place instances contribute bodies. Valid ones are
                             // skipped even when the host qualified through an opening.
-                            if (familyInstance2 != null && familyInstance2.Symbol != null && familyInstance2.Symbol.Family != null && familyInstance2.Symbol.Family.IsInPlace && !BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance2)))
-                            {
-                                getSolidForElement(element3, elementAt, cacheData, ref openingElementIds, calculationContextData);
-                            }
-                        }
-                    }
-                    for (int numDoors1 = 0; numDoors1 < numDoors; numDoors1++)
-                    {
-                        Autodesk.Revit.DB.Element element1 = cacheData.Doors.getElementAt(numDoors1);
-                        if (element1 != null)
-                        {
-                            FamilyInstance familyInstance = element1 as FamilyInstance;
                             if (familyInstance != null && familyInstance.Symbol != null && familyInstance.Symbol.Family != null && familyInstance.Symbol.Family.IsInPlace && !BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance)))
                             {
-                                getSolidForElement(element1, elementAt, cacheData, ref openingElementIds, calculationContextData);
+                                getSolidForElement(element, elementAt, cacheData, ref openingElementIds, calculationContextData);
                             }
                         }
                     }
-                    for (int num9 = 0; num9 < numOpenings; num9++)
+                    for (int nDoor = 0; nDoor < numDoors; nDoor++)
                     {
-                        Autodesk.Revit.DB.Element element = cacheData.Openings.getElementAt(num9);
+                        Autodesk.Revit.DB.Element element = cacheData.Doors.getElementAt(nDoor);
+                        if (element != null)
+                        {
+                            FamilyInstance familyInstance = element as FamilyInstance;
+                            if (familyInstance != null && familyInstance.Symbol != null && familyInstance.Symbol.Family != null && familyInstance.Symbol.Family.IsInPlace && !BrxGeometry.BrxSolid.isValid(BrxBodyManager.instance().getSolidRef(familyInstance)))
+                            {
+                                getSolidForElement(element, elementAt, cacheData, ref openingElementIds, calculationContextData);
+                            }
+                        }
+                    }
+                    for (int nOpening = 0; nOpening < numOpenings; nOpening++)
+                    {
+                        Autodesk.Revit.DB.Element element = cacheData.Openings.getElementAt(nOpening);
                         if (element != null)
                         {
                             getSolidForElement(element, elementAt, cacheData, ref openingElementIds, calculationContextData);
