@@ -59,8 +59,8 @@ namespace Jalranix.BrxDataManagers
                     foreach (var ww in wallList)
                     {
                         makeStep2();
-                        Element e3 = BrxElementId.getElement(ww, doc);
-                        if (e3 != null)
+                        Element wall = BrxElementId.getElement(ww, doc);
+                        if (wall != null)
                         {
                             // Only walls that have a BrxCacheWallData entry take part. Walls
                             // already marked Computed are skipped, so repeated runs do not add
@@ -86,10 +86,10 @@ namespace Jalranix.BrxDataManagers
                             // The elements that already cut this wall are collected once per wall.
                             // When a family instance has none of its own, the cuts defined on its
                             // symbol are used instead.
-                            ICollection<ElementId> cuttingElements = SolidSolidCutUtils.GetCuttingSolids(e3);
-                            if (cuttingElements != null && cuttingElements.Count == 0 && e3 is FamilyInstance)
+                            ICollection<ElementId> cuttingElements = SolidSolidCutUtils.GetCuttingSolids(wall);
+                            if (cuttingElements != null && cuttingElements.Count == 0 && wall is FamilyInstance)
                             {
-                                FamilyInstance fi = e3 as FamilyInstance;
+                                FamilyInstance fi = wall as FamilyInstance;
                                 if (fi != null && fi.Symbol != null)
                                 {
                                     cuttingElements = SolidSolidCutUtils.GetCuttingSolids(fi.Symbol);
@@ -102,13 +102,13 @@ namespace Jalranix.BrxDataManagers
                             for (int i = 0, size = pHostObjectCache.mHostObjectIds.Size; i < size; ++i)
                             {
                                 Element e = pHostObjectCache.getElement(i);
-                                BrxBoundingBoxXYZ box2 = pHostObjectCache.getHostBox(i, e, mView);
-                                if (boundingBox.intersect(box2))
+                                BrxBoundingBoxXYZ hostBox = pHostObjectCache.getHostBox(i, e, mView);
+                                if (boundingBox.intersect(hostBox))
                                 {
                                     ElementId id = e.Id;
                                     if (e != null)
                                     {
-                                        bool flag1 = true;
+                                        bool keepCandidate = true;
                                         FamilyInstance pInst = e as FamilyInstance;
                                         // A candidate is excluded if it, or its family symbol,
                                         // already cuts the wall. Such cuts are already present in
@@ -120,11 +120,11 @@ namespace Jalranix.BrxDataManagers
                                                 continue;
                                             }
 
-                                            flag1 = false;
+                                            keepCandidate = false;
                                             break;
                                         }
 
-                                        if (!flag1)
+                                        if (!keepCandidate)
                                         {
                                             continue;
                                         }
@@ -139,49 +139,49 @@ namespace Jalranix.BrxDataManagers
                                             || (pInst != null && pInst.Host == null && pInst.Symbol != null && pInst.Symbol.Family != null && 
                                                 pInst.Symbol.Family.IsInPlace && BrxSolidConst.isValid(BrxBodyManager.instance().getSolidConst(e,0))))
                                         {
-                                            ICollection<ElementId> cuttingElements2 = SolidSolidCutUtils.GetCuttingSolids(e);
-                                            bool flag2 = false;
-                                            foreach (ElementId elementId in cuttingElements2)
+                                            ICollection<ElementId> candidateCutters = SolidSolidCutUtils.GetCuttingSolids(e);
+                                            bool wallCutsCandidate = false;
+                                            foreach (ElementId elementId in candidateCutters)
                                             {
                                                 // When the wall itself is among the solids that cut
                                                 // the candidate, the candidate is left as it is.
                                                 if (elementId == ww)
                                                 {
-                                                    flag2 = true;
+                                                    wallCutsCandidate = true;
                                                     break;
                                                 }
                                             }
                                             
-                                            if (!flag2)
+                                            if (!wallCutsCandidate)
                                             {
                                                 // Every other cut and join on the candidate is
                                                 // removed before its solid is taken, so that the
                                                 // volume test below sees the candidate's full body.
-                                                foreach (ElementId cuttingElement2 in cuttingElements2)
+                                                foreach (ElementId candidateCutter in candidateCutters)
                                                 {
-                                                    Element element2 = BrxElementId.getElement(cuttingElement2, doc);
-                                                    if (element2 == null)
+                                                    Element cutter = BrxElementId.getElement(candidateCutter, doc);
+                                                    if (cutter == null)
                                                     {
                                                         continue;
                                                     }
 
-                                                    if (JoinGeometryUtils.AreElementsJoined(doc, e, element2))
+                                                    if (JoinGeometryUtils.AreElementsJoined(doc, e, cutter))
                                                     {
-                                                        JoinGeometryUtils.UnjoinGeometry(doc, e, element2);
+                                                        JoinGeometryUtils.UnjoinGeometry(doc, e, cutter);
                                                     }
 
-                                                    SolidSolidCutUtils.RemoveCutBetweenSolids(doc, e, element2);
+                                                    SolidSolidCutUtils.RemoveCutBetweenSolids(doc, e, cutter);
                                                 }
 
-                                                BrxSolidConst solidConst1 = BrxBodyManager.instance().getSolidConst(e, 0);
-                                                BrxSolidConst solidConst2 = null;
-                                                if (BrxSolidConst.isValid(solidConst1))
+                                                BrxSolidConst candidateSolid = BrxBodyManager.instance().getSolidConst(e, 0);
+                                                BrxSolidConst wallSolid = null;
+                                                if (BrxSolidConst.isValid(candidateSolid))
                                                 {
-                                                    solidConst2 = BrxBodyManager.instance().getSolidConst(e3, 11);
-                                                    BrxSolid solid = solidConst1.boolOper(pWallCacheData.Solid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
-                                                    if (BrxSolidConst.isValid(solidConst2))
+                                                    wallSolid = BrxBodyManager.instance().getSolidConst(wall, 11);
+                                                    BrxSolid solid = candidateSolid.boolOper(pWallCacheData.Solid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
+                                                    if (BrxSolidConst.isValid(wallSolid))
                                                     {
-                                                        solid = solidConst1.boolOper(solidConst2, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
+                                                        solid = candidateSolid.boolOper(wallSolid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                                                     }
 
                                                     // The candidate is recorded as intersecting when the
@@ -204,41 +204,41 @@ namespace Jalranix.BrxDataManagers
                     // This way the scan of each wall sees the model unchanged by earlier walls.
                     if (hadIntersection)
                     {
-                        foreach (ElementId wid1 in wallList)
+                        foreach (ElementId wallId in wallList)
                         {
-                            Element e1 = BrxElementId.getElement(wid1, doc);
-                            if (e1 == null)
+                            Element wall = BrxElementId.getElement(wallId, doc);
+                            if (wall == null)
                             {
                                 continue;
                             }
 
-                            if (!(calculationContextData.getElementCacheData(wid1, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheWallData brxCacheWallData))
+                            if (!(calculationContextData.getElementCacheData(wallId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheWallData brxCacheWallData))
                             {
                                 continue;
                             }
 
                             foreach (Element intersectingElement in brxCacheWallData.IntersectingElements)
                             {
-                                if (JoinGeometryUtils.AreElementsJoined(doc, e1, intersectingElement))
+                                if (JoinGeometryUtils.AreElementsJoined(doc, wall, intersectingElement))
                                 {
-                                    JoinGeometryUtils.UnjoinGeometry(doc, e1, intersectingElement);
+                                    JoinGeometryUtils.UnjoinGeometry(doc, wall, intersectingElement);
                                 }
 
-                                SolidSolidCutUtils.RemoveCutBetweenSolids(doc, e1, intersectingElement);
+                                SolidSolidCutUtils.RemoveCutBetweenSolids(doc, wall, intersectingElement);
                             }
                         }
 
                         // The regeneration must come before the solids are refreshed. Otherwise
                         // the bodies would still reflect the removed joins and cuts.
                         BrxUtil.documentRegenerate(null);
-                        foreach (ElementId wid2 in wallList)
+                        foreach (ElementId wallId in wallList)
                         {
-                            if (BrxElementId.getElement(wid2, doc) == null)
+                            if (BrxElementId.getElement(wallId, doc) == null)
                             {
                                 continue;
                             }
 
-                            if (!(calculationContextData.getElementCacheData(wid2, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheWallData brxCacheWallData))
+                            if (!(calculationContextData.getElementCacheData(wallId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheWallData brxCacheWallData))
                             {
                                 continue;
                             }
@@ -302,24 +302,24 @@ namespace Jalranix.BrxDataManagers
                 // The inner loop starts at j + 1, so each unordered pair is tested once. Each
                 // crossing is therefore recorded once, as (earlier wall, later wall) in wallList
                 // order.
-                int num1 = j + 1;
-                if (num1 < i)
+                int otherIndex = j + 1;
+                if (otherIndex < i)
                 {
                     do
                     {
-                        Element pEnt2 = BrxElementId.getElement(wallList[num1], doc);
+                        Element pEnt2 = BrxElementId.getElement(wallList[otherIndex], doc);
                         if (pEnt2 != null)
                         {
                             if (!(pEnt2.Location is LocationCurve locationCurve))
                             {
-                                num1++;
+                                otherIndex++;
                                 continue;
                             }
 
                             Curve curve = locationCurve.Curve;
                             if (curve == null)
                             {
-                                num1++;
+                                otherIndex++;
                                 continue;
                             }
 
@@ -330,17 +330,17 @@ namespace Jalranix.BrxDataManagers
                                 // on pCurve and V the parameter on curve; both are normalized to
                                 // the range 0 to 1 so that one tolerance works for curves of any
                                 // length.
-                                double num2 = pCurve.ComputeNormalizedParameter(results[0].UVPoint.U);
-                                double num3 = curve.ComputeNormalizedParameter(results[0].UVPoint.V);
+                                double parameterOnFirst = pCurve.ComputeNormalizedParameter(results[0].UVPoint.U);
+                                double parameterOnSecond = curve.ComputeNormalizedParameter(results[0].UVPoint.V);
                                 // A crossing only counts when it lies strictly inside both
                                 // location curves. Normalized parameters within 1E-07 of 0 or 1
                                 // mean the walls meet at an end, as at an L or T corner, and such
                                 // a pair is left joined.
-                                if (!(1E-07 > num2 || num2 > 0.9999999 || (1E-07 > num3 || num3 > 0.9999999)))
+                                if (!(1E-07 > parameterOnFirst || parameterOnFirst > 0.9999999 || (1E-07 > parameterOnSecond || parameterOnSecond > 0.9999999)))
                                 {
                                     if (!(calculationContextData.getElementCacheData(pEnt2.Id, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheWallData brxCacheWallData2))
                                     {
-                                        num1++;
+                                        otherIndex++;
                                         continue;
                                     }
 
@@ -375,9 +375,9 @@ namespace Jalranix.BrxDataManagers
                             }
                         }
 
-                        num1++;
+                        otherIndex++;
                     }
-                    while (num1 < i);
+                    while (otherIndex < i);
                 }
 
                 makeStep2();
@@ -462,11 +462,11 @@ namespace Jalranix.BrxDataManagers
                         continue;
                     }
 
-                    double num = pCurve.ComputeNormalizedParameter(results[0].UVPoint.U);
-                    double num2 = pCurve2.ComputeNormalizedParameter(results[0].UVPoint.V);
+                    double parameterOnFirst = pCurve.ComputeNormalizedParameter(results[0].UVPoint.U);
+                    double parameterOnSecond = pCurve2.ComputeNormalizedParameter(results[0].UVPoint.V);
                     // This applies the same interior-only rule as in removeCrossedWallCuts. A
                     // meeting at either end of either curve is not treated as a crossing.
-                    if (num < 1E-07 || num > 0.9999999 || (num2 < 1E-07 || num2 > 0.9999999))
+                    if (parameterOnFirst < 1E-07 || parameterOnFirst > 0.9999999 || (parameterOnSecond < 1E-07 || parameterOnSecond > 0.9999999))
                     {
                         continue;
                     }
@@ -560,10 +560,10 @@ namespace Jalranix.BrxDataManagers
                 // wall's data is then stored on the first wall.
                 if (BrxSolid.isValid(pWallCacheData.SolidWithCrossedWallCuts) && Math.Abs(brxSolidConst.Volume - pWallCacheData.SolidWithCrossedWallCuts.Volume) > 1E-07)
                 {
-                    BrxSolid mSolid2 = brxSolidConst.boolOper(pWallCacheData.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
-                    resultStatus = brxSolidConst2.boolOperModifyingParameterSolid(mSolid2, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
+                    BrxSolid crossedWalls = brxSolidConst.boolOper(pWallCacheData.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
+                    resultStatus = brxSolidConst2.boolOperModifyingParameterSolid(crossedWalls, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
-                    if (BrxSolid.isValid(mSolid2))
+                    if (BrxSolid.isValid(crossedWalls))
                     {
                         BrxCacheCuttingWallData brxCacheCuttingWallData = new BrxCacheCuttingWallData();
                         brxCacheCuttingWallData.CuttingWallId = new BrxElementId(pEnt2.Id);
@@ -580,10 +580,10 @@ namespace Jalranix.BrxDataManagers
                 // opposite direction: whether the second wall was cut by the first.
                 if (BrxSolid.isValid(pWallCacheData2.SolidWithCrossedWallCuts) && Math.Abs(brxSolidConst2.Volume - pWallCacheData2.SolidWithCrossedWallCuts.Volume) > 1E-07)
                 {
-                    BrxSolid mCrossedWalls = brxSolidConst2.boolOper(pWallCacheData2.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
-                    resultStatus = brxSolidConst.boolOperModifyingParameterSolid(mCrossedWalls, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
+                    BrxSolid crossedWalls = brxSolidConst2.boolOper(pWallCacheData2.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
+                    resultStatus = brxSolidConst.boolOperModifyingParameterSolid(crossedWalls, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
-                    if (BrxSolid.isValid(mCrossedWalls))
+                    if (BrxSolid.isValid(crossedWalls))
                     {
                         BrxCacheCuttingWallData brxCacheCuttingWallData = new BrxCacheCuttingWallData();
                         brxCacheCuttingWallData.CuttingWallId = new BrxElementId(pEnt.Id);
