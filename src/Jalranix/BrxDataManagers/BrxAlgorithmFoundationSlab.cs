@@ -450,7 +450,7 @@ namespace Jalranix.BrxDataManagers
 
 		protected ResultStatus computeSlabLayer(Element elemSlab, BrxFoundationSlabData slabData, BrxCacheFloorData cacheSlabData, BrxIntArray slabQIds, CompoundStructure structure, [MarshalAs(UnmanagedType.U1)] bool bMembraneLayerSet, int nLayerIndex, BrxBuildingBookCalculationTypeData typeData)
 		{
-			BrxQuantityDataArray for2 = null;
+			BrxQuantityDataArray dataArray = null;
 			Level levelP = null;
 			if (cacheSlabData == null)
 			{
@@ -486,8 +486,8 @@ namespace Jalranix.BrxDataManagers
 			int i = 0;
 			for (int num = brxCacheLayerData.Parts.Count; i < num; i++)
 			{
-				BrxCachePartData brxCachePartData2 = brxCacheLayerData.Parts[i];
-				if (brxCachePartData2 == null || brxCachePartData2.IsExcluded)
+				BrxCachePartData brxCachePartData = brxCacheLayerData.Parts[i];
+				if (brxCachePartData == null || brxCachePartData.IsExcluded)
 				{
 					continue;
 				}
@@ -499,8 +499,8 @@ namespace Jalranix.BrxDataManagers
 				// Field 1 of the slab holds its layer array; field 1 of each layer, read below,
 				// holds that layer's subarea array, so the same variable is reused for both
 				// levels.
-				slabData.getFieldValue(1, ref for2);
-				if (for2 != null)
+				slabData.getFieldValue(1, ref dataArray);
+				if (dataArray != null)
 				{
 					brxFoundationSlabLayerData.Id = typeData.BuildingData.NextDataID;
 					brxFoundationSlabLayerData.IsFromOriginalPart = cacheSlabData.OriginalWithParts;
@@ -515,43 +515,43 @@ namespace Jalranix.BrxDataManagers
 					}
 					else
 					{
-						brxFoundationSlabLayerData.PartConstruction = brxCachePartData2.Construction;
+						brxFoundationSlabLayerData.PartConstruction = brxCachePartData.Construction;
 					}
 					// Material comes from the part for slabs split into parts or in-place slabs
 					// with a part material; otherwise from the original part's material, falling
 					// back to the type layer material.
 					if (cacheSlabData.OriginalWithParts)
 					{
-						if (brxCachePartData2.Material != null)
+						if (brxCachePartData.Material != null)
 						{
-							brxFoundationSlabLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+							brxFoundationSlabLayerData.setFieldValue(0, brxCachePartData.Material.ElementId);
 						}
 					}
-					else if (cacheSlabData.IsInPlace && brxCachePartData2.Material != null)
+					else if (cacheSlabData.IsInPlace && brxCachePartData.Material != null)
 					{
-						brxFoundationSlabLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+						brxFoundationSlabLayerData.setFieldValue(0, brxCachePartData.Material.ElementId);
 					}
 					else
 					{
 						// When TypeLayerData is null and there is no original part material, this
 						// dereferences a null reference.
-						ElementId val = (brxCachePartData2.MaterialFromOriginalPart != null) ? brxCachePartData2.MaterialFromOriginalPart.ElementId : brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+						ElementId val = (brxCachePartData.MaterialFromOriginalPart != null) ? brxCachePartData.MaterialFromOriginalPart.ElementId : brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
 						brxFoundationSlabLayerData.setFieldValue(0, val);
 					}
 					brxFoundationSlabLayerData.setFieldValue(6, false);
 					brxFoundationSlabLayerData.setFieldValue(7, 2);
-					if (cacheSlabData.OriginalWithParts && brxCachePartData2.PartIds != null && brxCachePartData2.PartIds.Size > 0)
+					if (cacheSlabData.OriginalWithParts && brxCachePartData.PartIds != null && brxCachePartData.PartIds.Size > 0)
 					{
-						brxFoundationSlabLayerData.OriginalPartElement.setElement(brxCachePartData2.PartIds.getElementIdAt(0));
+						brxFoundationSlabLayerData.OriginalPartElement.setElement(brxCachePartData.PartIds.getElementIdAt(0));
 					}
 					brxFoundationSlabLayerData.ParentData = slabData;
-					for2.add(brxFoundationSlabLayerData);
-					brxFoundationSlabLayerData.getFieldValue(1, ref for2);
-					if (for2 != null)
+					dataArray.add(brxFoundationSlabLayerData);
+					brxFoundationSlabLayerData.getFieldValue(1, ref dataArray);
+					if (dataArray != null)
 					{
 						levelP = null;
 						BrxUtil.getLevel(elemSlab, ref levelP);
-						computeSubareas(cacheSlabData, brxFoundationSlabLayerData, brxCachePartData2, for2, brxCacheLayerData, levelP, slabQIds);
+						computeSubareas(cacheSlabData, brxFoundationSlabLayerData, brxCachePartData, dataArray, brxCacheLayerData, levelP, slabQIds);
 						brxFoundationSlabLayerData.calculateAllFieldValues(null, null);
 						if (brxFoundationSlabLayerData.IsInPlace)
 						{
@@ -583,13 +583,13 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		protected ResultStatus computeSlabLayerGeometry(BrxCacheFloorData cacheSlabData, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
 		{
-			BrxSolid brxSolid = null;
-			XYZ val = null;
-			BrxSolid brxSolid2 = null;
-			BrxSolid brxSolid3 = null;
-			BrxSolid brxSolid4 = null;
-			BrxSolid brxSolid5 = null;
-			BrxSolid brxSolid6 = null;
+			BrxSolid firstHalf = null;
+			XYZ sliceOrigin = null;
+			BrxSolid partSolid = null;
+			BrxSolid slicedSolid = null;
+			BrxSolid secondHalf = null;
+			BrxSolid commonSolid = null;
+			BrxSolid unusedHalf = null;
 			if (cacheSlabData == null)
 			{
 				return ResultStatus.kInvalidData;
@@ -615,42 +615,42 @@ namespace Jalranix.BrxDataManagers
 				}
 				if (bIsSinglePartModified)
 				{
-					brxSolid2 = cachePartData.Solid;
+					partSolid = cachePartData.Solid;
 				}
 				else
 				{
-					brxSolid2 = cachePartData.SolidWithoutSubstraction;
+					partSolid = cachePartData.SolidWithoutSubstraction;
 				}
-				val = null;
-				XYZ val2 = null;
-				if (floor != null && brxSolid2 != null)
+				sliceOrigin = null;
+				XYZ topNormal = null;
+				if (floor != null && partSolid != null)
 				{
 					XYZ pointInside;
 					if (!bIsSinglePartModified)
 					{
-						pointInside = brxSolid2.getPointInsideSolid();
+						pointInside = partSolid.getPointInsideSolid();
 					}
 					else
 					{
 						pointInside = cacheSlabData.SolidWithoutSubtractions.getPointInsideSolid();
 					}
-					val = floor.GetVerticalProjectionPoint(pointInside, FloorFace.Top);
-					val2 = floor.GetNormalAtVerticalProjectionPoint(pointInside, FloorFace.Top);
+					sliceOrigin = floor.GetVerticalProjectionPoint(pointInside, FloorFace.Top);
+					topNormal = floor.GetNormalAtVerticalProjectionPoint(pointInside, FloorFace.Top);
 				}
-				if (val != null && val2 != null)
+				if (sliceOrigin != null && topNormal != null)
 				{
-					if (brxSolid2 == null)
+					if (partSolid == null)
 					{
 						return ResultStatus.kInvalidData;
 					}
-					double num;
+					double offset;
 					BrxPlane brxPlane;
 					// For an ordinary layer the offset starts at half its thickness and adds the
 					// full thickness of every layer before it, so with layers of 0.2 and 0.4 the
 					// second layer gets 0.2 + 0.4 × 0.5 = 0.4 below the top.
 					if (!cacheSlabData.OriginalWithParts && cacheLayerData.TypeLayerData != null && (!cacheLayerData.TypeLayerData.isStructuralDeck() || cacheLayerData.TypeLayerData.DeckType != StructDeckEmbeddingType.Merge))
 					{
-						num = cacheLayerData.TypeLayerData.Thickness * 0.5;
+						offset = cacheLayerData.TypeLayerData.Thickness * 0.5;
 						int count = cacheSlabData.Layers.Count;
 						for (int i = 0; i < count; i++)
 						{
@@ -661,7 +661,7 @@ namespace Jalranix.BrxDataManagers
 							}
 							if (brxCacheLayerData != cacheLayerData)
 							{
-								num = brxCacheLayerData.TypeLayerData.Thickness + num;
+								offset = brxCacheLayerData.TypeLayerData.Thickness + offset;
 								continue;
 							}
 							// When the next layer is a merged structural deck with a part, the
@@ -671,32 +671,31 @@ namespace Jalranix.BrxDataManagers
 							{
 								break;
 							}
-							BrxCacheLayerData brxCacheLayerData2 = cacheSlabData.Layers[i + 1];
-							if (brxCacheLayerData2 == null || brxCacheLayerData2.TypeLayerData == null || !brxCacheLayerData2.TypeLayerData.isStructuralDeck() || brxCacheLayerData2.TypeLayerData.DeckType != StructDeckEmbeddingType.Merge || brxCacheLayerData2.Parts.Count <= 0)
+							BrxCacheLayerData nextLayer = cacheSlabData.Layers[i + 1];
+							if (nextLayer == null || nextLayer.TypeLayerData == null || !nextLayer.TypeLayerData.isStructuralDeck() || nextLayer.TypeLayerData.DeckType != StructDeckEmbeddingType.Merge || nextLayer.Parts.Count <= 0)
 							{
 								break;
 							}
-							BrxCachePartData brxCachePartData = brxCacheLayerData2.Parts[0];
+							BrxCachePartData brxCachePartData = nextLayer.Parts[0];
 							if (brxCachePartData == null)
 							{
 								continue;
 							}
 							if (bIsSinglePartModified)
 							{
-								brxSolid3 = brxCachePartData.Solid;
+								slicedSolid = brxCachePartData.Solid;
 							}
 							else
 							{
-								brxSolid3 = brxCachePartData.SolidWithoutSubstraction;
+								slicedSolid = brxCachePartData.SolidWithoutSubstraction;
 							}
-							if (brxSolid3 != null)
+							if (slicedSolid != null)
 							{
-								brxPlane = new BrxPlane(val2, val);
+								brxPlane = new BrxPlane(topNormal, sliceOrigin);
 								try
 								{
-									BrxPlane brxPlane2 = brxPlane;
-									num = brxPlane2.project(brxSolid3.Centroid).DistanceTo(brxSolid3.Centroid);
-									num -= cacheLayerData.TypeLayerData.Thickness * 0.5;
+									offset = brxPlane.project(slicedSolid.Centroid).DistanceTo(slicedSolid.Centroid);
+									offset -= cacheLayerData.TypeLayerData.Thickness * 0.5;
 								}
 								finally
 								{
@@ -711,11 +710,10 @@ namespace Jalranix.BrxDataManagers
 					}
 					else
 					{
-						brxPlane = new BrxPlane(val2, val);
+						brxPlane = new BrxPlane(topNormal, sliceOrigin);
 						try
 						{
-							BrxPlane brxPlane3 = brxPlane;
-							num = brxPlane3.project(brxSolid2.Centroid).DistanceTo(brxSolid2.Centroid);
+							offset = brxPlane.project(partSolid.Centroid).DistanceTo(partSolid.Centroid);
 						}
 						finally
 						{
@@ -729,13 +727,13 @@ namespace Jalranix.BrxDataManagers
 					// projected top point moved down by the offset.
 					if (!bIsSinglePartModified)
 					{
-						val = val - val2 * num;
+						sliceOrigin = sliceOrigin - topNormal * offset;
 					}
 					else
 					{
-						val = brxSolid2.Centroid;
+						sliceOrigin = partSolid.Centroid;
 					}
-					Plane plane = Plane.CreateByNormalAndOrigin(val2, val);
+					Plane plane = Plane.CreateByNormalAndOrigin(topNormal, sliceOrigin);
 					if (plane == null)
 					{
 						return ResultStatus.kInvalidData;
@@ -743,8 +741,8 @@ namespace Jalranix.BrxDataManagers
 					Line line = null;
 					// The slice line spans half the bounding box MinMaxDistance on each side of
 					// the origin along the plane's X axis, so it reaches across the solid.
-					double num2 = brxSolid2.BoundingBox.MinMaxDistance * 0.5;
-					BrxGeometryUtils.createNewLine(val + plane.XVec * num2, val - plane.XVec * num2, ref line);
+					double halfExtent = partSolid.BoundingBox.MinMaxDistance * 0.5;
+					BrxGeometryUtils.createNewLine(sliceOrigin + plane.XVec * halfExtent, sliceOrigin - plane.XVec * halfExtent, ref line);
 					if (line == null)
 					{
 						return ResultStatus.kInvalidData;
@@ -753,47 +751,47 @@ namespace Jalranix.BrxDataManagers
 					cachePartData.SliceNormal = plane.YVec;
 					if (!bIsSinglePartModified)
 					{
-						brxSolid3 = null;
-						brxSolid6 = null;
-						cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid3, ref brxSolid6);
-						if (brxSolid3 == null)
+						slicedSolid = null;
+						unusedHalf = null;
+						cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref slicedSolid, ref unusedHalf);
+						if (slicedSolid == null)
 						{
 							return ResultStatus.kInvalidData;
 						}
-						cachePartData.SolidWithoutSubstractionSliced = brxSolid3;
+						cachePartData.SolidWithoutSubstractionSliced = slicedSolid;
 					}
-					brxSolid3 = null;
+					slicedSolid = null;
 					if (cachePartData.Solid != null)
 					{
-						brxSolid2 = null;
+						partSolid = null;
 						// When slicing the part solid yields one piece only, both halves of the
 						// unsubtracted solid are intersected with the part solid to recover two
 						// pieces.
-						if (cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid3, ref brxSolid2) == ResultStatus.kNotUniqueResults && brxSolid3 != null && brxSolid2 == null)
+						if (cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref slicedSolid, ref partSolid) == ResultStatus.kNotUniqueResults && slicedSolid != null && partSolid == null)
 						{
-							brxSolid5 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
-							if (brxSolid5 != null)
+							commonSolid = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
+							if (commonSolid != null)
 							{
-								brxSolid = null;
-								brxSolid4 = null;
-								if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid, ref brxSolid4) == ResultStatus.kOk && brxSolid != null && brxSolid4 != null && brxSolid.boolOper2(brxSolid5, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid5, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk)
+								firstHalf = null;
+								secondHalf = null;
+								if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref firstHalf, ref secondHalf) == ResultStatus.kOk && firstHalf != null && secondHalf != null && firstHalf.boolOper2(commonSolid, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk && secondHalf.boolOper2(commonSolid, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk)
 								{
-									brxSolid3 = brxSolid;
-									brxSolid2 = brxSolid4;
+									slicedSolid = firstHalf;
+									partSolid = secondHalf;
 								}
 							}
 						}
 						// The larger of the two pieces is kept; with only the second piece
 						// available, that one is used.
-						if (brxSolid3 == null || (brxSolid2 != null && brxSolid3.Volume < brxSolid2.Volume) || brxSolid3 == null)
+						if (slicedSolid == null || (partSolid != null && slicedSolid.Volume < partSolid.Volume) || slicedSolid == null)
 						{
-							brxSolid3 = brxSolid2;
+							slicedSolid = partSolid;
 						}
 					}
-					if (brxSolid3 != null)
+					if (slicedSolid != null)
 					{
-						cachePartData.SolidSliced = brxSolid3;
-						brxSolid3.getFacesWithSurfaceOnTopOfCurve(cachePartData.SliceCurve, cachePartData.SliceNormal, cachePartData.FacesSliced);
+						cachePartData.SolidSliced = slicedSolid;
+						slicedSolid.getFacesWithSurfaceOnTopOfCurve(cachePartData.SliceCurve, cachePartData.SliceNormal, cachePartData.FacesSliced);
 					}
 				}
 				else
@@ -858,7 +856,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kInvalidData;
 			}
-			BrxQuantityDataArray for2 = null;
+			BrxQuantityDataArray dataArray = null;
 			Element element = cacheSlabData.Element;
 			BrxIntArray brxIntArray = null;
 			CompoundStructure cs = null;
@@ -896,8 +894,8 @@ namespace Jalranix.BrxDataManagers
 				{
 					continue;
 				}
-				brxFoundationSlabData.getFieldValue(1, ref for2);
-				if (for2 != null)
+				brxFoundationSlabData.getFieldValue(1, ref dataArray);
+				if (dataArray != null)
 				{
 					brxFoundationSlabLayerData.Id = buildingData.NextDataID;
 					brxFoundationSlabLayerData.IsFromOriginalPart = cacheSlabData.OriginalWithParts;
@@ -915,9 +913,9 @@ namespace Jalranix.BrxDataManagers
 					brxFoundationSlabLayerData.setFieldValue(6, false);
 					brxFoundationSlabLayerData.setFieldValue(7, 2);
 					brxFoundationSlabLayerData.ParentData = brxFoundationSlabData;
-					for2.add(brxFoundationSlabLayerData);
-					brxFoundationSlabLayerData.getFieldValue(1, ref for2);
-					if (for2 != null)
+					dataArray.add(brxFoundationSlabLayerData);
+					brxFoundationSlabLayerData.getFieldValue(1, ref dataArray);
+					if (dataArray != null)
 					{
 						BrxFoundationSlabLayerSubareaData brxFoundationSlabLayerSubareaData = BrxFoundationSlabLayerSubareaData.createInstance();
 						if (brxFoundationSlabLayerSubareaData == null)
@@ -926,10 +924,10 @@ namespace Jalranix.BrxDataManagers
 						}
 						brxFoundationSlabLayerSubareaData.Id = buildingData.NextDataID;
 						brxFoundationSlabLayerSubareaData.ElementIds.add(element.Id);
-						double num2 = 0.0;
-						double num3 = 0.0;
-						double num4 = 0.0;
-						double num5 = 0.0;
+						double area = 0.0;
+						double volume = 0.0;
+						double coreThickness = 0.0;
+						double layerThickness = 0.0;
 						// Id and element id are set a second time here, so ElementIds holds the
 						// slab id twice.
 						brxFoundationSlabLayerSubareaData.Id = buildingData.NextDataID;
@@ -937,36 +935,36 @@ namespace Jalranix.BrxDataManagers
 						if (brxCacheLayerData.Parts.Count > 0)
 						{
 							BrxCachePartData brxCachePartData = brxCacheLayerData.Parts[0];
-							num2 = brxCachePartData.Area;
-							num3 = brxCachePartData.Volume;
+							area = brxCachePartData.Area;
+							volume = brxCachePartData.Volume;
 						}
 						else if (brxCacheLayerData.TypeLayerData != null && brxCacheLayerData.TypeLayerData.MaterialId != null)
 						{
-							num2 = (double)element.GetMaterialArea(brxCacheLayerData.TypeLayerData.MaterialId.ElementId, false) + 0.0;
-							num3 = (double)element.GetMaterialVolume(brxCacheLayerData.TypeLayerData.MaterialId.ElementId) + 0.0;
+							area = element.GetMaterialArea(brxCacheLayerData.TypeLayerData.MaterialId.ElementId, false) + 0.0;
+							volume = element.GetMaterialVolume(brxCacheLayerData.TypeLayerData.MaterialId.ElementId) + 0.0;
 						}
 						if (parameter != null)
 						{
-							num4 = parameter.AsDouble();
+							coreThickness = parameter.AsDouble();
 						}
 						if (brxCacheLayerData.TypeLayerData != null)
 						{
-							num5 = brxCacheLayerData.TypeLayerData.Thickness;
+							layerThickness = brxCacheLayerData.TypeLayerData.Thickness;
 						}
 						brxFoundationSlabLayerSubareaData.setFieldValue(0, 1);
 						BrxUiCmnStringResources.instance();
 						brxFoundationSlabLayerSubareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kSlabLayer));
 						brxFoundationSlabLayerSubareaData.setFieldValue(2, true);
-						brxFoundationSlabLayerSubareaData.setFieldValue(3, num5);
-						brxFoundationSlabLayerSubareaData.setFieldValue(4, num2);
-						brxFoundationSlabLayerSubareaData.setFieldValue(5, num3);
+						brxFoundationSlabLayerSubareaData.setFieldValue(3, layerThickness);
+						brxFoundationSlabLayerSubareaData.setFieldValue(4, area);
+						brxFoundationSlabLayerSubareaData.setFieldValue(5, volume);
 						brxFoundationSlabLayerSubareaData.setFieldValue(6, 0.0);
-						brxFoundationSlabLayerSubareaData.setFieldValue(7, num4);
+						brxFoundationSlabLayerSubareaData.setFieldValue(7, coreThickness);
 						brxFoundationSlabLayerSubareaData.setFieldValue(8, brxIntArray);
 						brxFoundationSlabLayerSubareaData.setFieldValue(9, false);
 						brxFoundationSlabLayerSubareaData.setFieldValue(10, 3);
 						brxFoundationSlabLayerSubareaData.ParentData = brxFoundationSlabLayerData;
-						addSubarea(brxFoundationSlabLayerSubareaData, for2);
+						addSubarea(brxFoundationSlabLayerSubareaData, dataArray);
 						brxFoundationSlabLayerData.calculateAllFieldValues(null, null);
 					}
 				}
