@@ -80,8 +80,8 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kError;
 			}
-			BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
-			if (resourceManager2 == null)
+			BrxResourceManager brxBaseResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+			if (brxBaseResourceManager == null)
 			{
 				return ResultStatus.kError;
 			}
@@ -129,10 +129,10 @@ namespace Jalranix.BrxDataManagers
 				// The step is taken before any skip, so the progress bar still reaches the total
 				// when parts are dropped.
 				base.makeStep2();
-				double num = 0.0;
-				double num2 = 0.0;
-				bool flag = false;
-				bool flag2 = false;
+				double volumeParameterValue = 0.0;
+				double areaParameterValue = 0.0;
+				bool hasAreaValue = false;
+				bool hasVolumeValue = false;
 				ElementId elementIdAt = multiElementPartIds.getElementIdAt(i);
 				if (!(elementIdAt == null))
 				{
@@ -159,17 +159,17 @@ namespace Jalranix.BrxDataManagers
 						multiElementPartData.setFieldValue(0, text);
 						Material material = null;
 						BrxUtil.getElementMaterial(part, false, false, ref material);
-						Parameter parameter = part.get_Parameter(PartAreaParameter);
-						if (parameter != null && parameter.HasValue)
+						Parameter areaParameter = part.get_Parameter(PartAreaParameter);
+						if (areaParameter != null && areaParameter.HasValue)
 						{
-							num2 = parameter.AsDouble();
-							flag = true;
+							areaParameterValue = areaParameter.AsDouble();
+							hasAreaValue = true;
 						}
-						Parameter parameter2 = part.get_Parameter(PartVolumeParameter);
-						if (parameter2 != null && parameter2.HasValue)
+						Parameter volumeParameter = part.get_Parameter(PartVolumeParameter);
+						if (volumeParameter != null && volumeParameter.HasValue)
 						{
-							num = parameter2.AsDouble();
-							flag2 = true;
+							volumeParameterValue = volumeParameter.AsDouble();
+							hasVolumeValue = true;
 						}
 						BrxSolid solid = BrxBodyManager.instance().getSolid(part);
 						if (solid == null)
@@ -179,38 +179,38 @@ namespace Jalranix.BrxDataManagers
 						// Solid area and volume come first; below 1E-06 each falls back to the
 						// material area or the volume parameter. Field 2 and 3 then hold these,
 						// while fields 4 and 5 keep the raw parameter values.
-						double num3 = solid.getSolid().SurfaceArea;
-						double num4 = solid.Volume;
-						if (num3 < 1E-06 && material != null)
+						double area = solid.getSolid().SurfaceArea;
+						double volume = solid.Volume;
+						if (area < 1E-06 && material != null)
 						{
-							num3 = part.GetMaterialArea(material.Id, false);
+							area = part.GetMaterialArea(material.Id, false);
 						}
-						if (num4 < 1E-06 && parameter2 != null)
+						if (volume < 1E-06 && volumeParameter != null)
 						{
 							// The fallback reads the parameter even when HasValue is false.
-							num4 = parameter2.AsDouble();
+							volume = volumeParameter.AsDouble();
 						}
 						multiElementPartData.setGeometry(solid, false);
 						multiElementPartData.setGeometry(solid, true);
-						multiElementPartData.setFieldValue(2, num3);
-						multiElementPartData.setFieldValue(3, num4);
+						multiElementPartData.setFieldValue(2, area);
+						multiElementPartData.setFieldValue(3, volume);
 						BrxQuantityElementBaseData.getElementMaterial(part, false, ref material);
 						if (material != null)
 						{
 							multiElementPartData.setFieldValue(1, material.Id);
 						}
-						if (flag)
+						if (hasAreaValue)
 						{
-							multiElementPartData.setFieldValue(4, num2);
+							multiElementPartData.setFieldValue(4, areaParameterValue);
 						}
-						if (flag2)
+						if (hasVolumeValue)
 						{
-							multiElementPartData.setFieldValue(5, num);
+							multiElementPartData.setFieldValue(5, volumeParameterValue);
 						}
-						Parameter parameter3 = part.get_Parameter(PartPerimeterParameter);
-						if (parameter3 != null && parameter3.HasValue)
+						Parameter perimeterParameter = part.get_Parameter(PartPerimeterParameter);
+						if (perimeterParameter != null && perimeterParameter.HasValue)
 						{
-							multiElementPartData.setFieldValue(6, parameter3.AsDouble());
+							multiElementPartData.setFieldValue(6, perimeterParameter.AsDouble());
 						}
 						multiElementPartData.setQuantityId(part, true);
 						BrxUtil.getMultiPartStrings(part, ref structureText, ref functionText, ref designCodeText, ref commentText);
@@ -236,7 +236,7 @@ namespace Jalranix.BrxDataManagers
 						{
 							// A part with no level gets the localized "non-associated level" text
 							// in field 12.
-							value = resourceManager2.getString("Str_Non_Associated_Level");
+							value = brxBaseResourceManager.getString("Str_Non_Associated_Level");
 						}
 						multiElementPartData.setFieldValue(12, value);
 						multiElementPartData.ParentData = currentCalculationType.BuildingData;
