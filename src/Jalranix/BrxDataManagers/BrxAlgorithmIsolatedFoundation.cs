@@ -64,10 +64,10 @@ namespace Jalranix.BrxDataManagers
             BrxBuildingBookCalculationContextData calculationContext = BrxBuildingBookManager.instance().CalculationContextData;
 
             BrxBuildingData pOldBuildingData = null;
-            BrxBuildingBookCalculationTypeData calculationType2 = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
-            if (calculationType2 != null)
+            BrxBuildingBookCalculationTypeData editedCalculationType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
+            if (editedCalculationType != null)
             {
-                pOldBuildingData = calculationType2.BuildingData;
+                pOldBuildingData = editedCalculationType.BuildingData;
             }
 
             if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
@@ -172,59 +172,59 @@ namespace Jalranix.BrxDataManagers
         public ResultStatus addSubcomponent(BrxIsolatedFoundationSubcomponentData subcomponentData, BrxQuantityDataArray quantityDataArray)
         {
             BrxIsolatedFoundationSubcomponentData isolatedFoundationSubcomponentData;
-            double dData;
-            double dData2;
+            double existingValue;
+            double newValue;
             int nData;
             int num;
-            ElementId elementId = null;
-            ElementId elementId2 = null;
+            ElementId newMaterialId = null;
+            ElementId existingMaterialId = null;
             int size = quantityDataArray.size();
             for (num = 0; num < size; num++)
             {
                 isolatedFoundationSubcomponentData = (quantityDataArray.getAt(num) as BrxIsolatedFoundationSubcomponentData);
-                dData2 = 0.0;
-                dData = 0.0;
-                subcomponentData.getFieldValue(2, ref dData2);
-                isolatedFoundationSubcomponentData.getFieldValue(2, ref dData);
+                newValue = 0.0;
+                existingValue = 0.0;
+                subcomponentData.getFieldValue(2, ref newValue);
+                isolatedFoundationSubcomponentData.getFieldValue(2, ref existingValue);
                 // Comparisons use an absolute tolerance rather than equality, because the
                 // dimensions come from floating-point geometry.
-                if (Math.Abs(dData2 - dData) > 1E-05)
+                if (Math.Abs(newValue - existingValue) > 1E-05)
                 {
                     continue;
                 }
-                subcomponentData.getFieldValue(3, ref dData2);
-                isolatedFoundationSubcomponentData.getFieldValue(3, ref dData);
-                if (Math.Abs(dData2 - dData) > 1E-05)
+                subcomponentData.getFieldValue(3, ref newValue);
+                isolatedFoundationSubcomponentData.getFieldValue(3, ref existingValue);
+                if (Math.Abs(newValue - existingValue) > 1E-05)
                 {
                     continue;
                 }
-                subcomponentData.getFieldValue(4, ref dData2);
-                isolatedFoundationSubcomponentData.getFieldValue(4, ref dData);
-                if (Math.Abs(dData2 - dData) > 1E-05)
+                subcomponentData.getFieldValue(4, ref newValue);
+                isolatedFoundationSubcomponentData.getFieldValue(4, ref existingValue);
+                if (Math.Abs(newValue - existingValue) > 1E-05)
                 {
                     continue;
                 }
-                subcomponentData.getFieldValue(6, ref dData2);
-                isolatedFoundationSubcomponentData.getFieldValue(6, ref dData);
-                if (Math.Abs(dData2 - dData) > 1E-05)
+                subcomponentData.getFieldValue(6, ref newValue);
+                isolatedFoundationSubcomponentData.getFieldValue(6, ref existingValue);
+                if (Math.Abs(newValue - existingValue) > 1E-05)
                 {
                     continue;
                 }
                 // Field 5 is checked with a looser tolerance (0.0001) than the other numeric
                 // fields.
-                subcomponentData.getFieldValue(5, ref dData2);
-                isolatedFoundationSubcomponentData.getFieldValue(5, ref dData);
-                if (Math.Abs(dData2 - dData) > 0.0001)
+                subcomponentData.getFieldValue(5, ref newValue);
+                isolatedFoundationSubcomponentData.getFieldValue(5, ref existingValue);
+                if (Math.Abs(newValue - existingValue) > 0.0001)
                 {
                     continue;
                 }
-                elementId = null;
-                elementId2 = null;
-                subcomponentData.getFieldValue(0, ref elementId);
-                isolatedFoundationSubcomponentData.getFieldValue(0, ref elementId2);
+                newMaterialId = null;
+                existingMaterialId = null;
+                subcomponentData.getFieldValue(0, ref newMaterialId);
+                isolatedFoundationSubcomponentData.getFieldValue(0, ref existingMaterialId);
                 // Ids are compared by IntegerValue, because the two ElementId objects may be
                 // distinct instances.
-                if ((elementId != null) && (elementId2 != null) && (elementId.IntegerValue != elementId2.IntegerValue))
+                if ((newMaterialId != null) && (existingMaterialId != null) && (newMaterialId.IntegerValue != existingMaterialId.IntegerValue))
                 {
                     continue;
                 }
@@ -425,9 +425,9 @@ namespace Jalranix.BrxDataManagers
                     // Excluded parts contribute neither a subcomponent nor area or volume.
                     if (!part.Excluded)
                     {
-                        Autodesk.Revit.DB.Material material1 = null;
-                        resultStatus = Jalranix.BrxUtils.BrxUtil.getElementMaterial(part, false, false, ref material1);
-                        if (material1 == null)
+                        Autodesk.Revit.DB.Material material = null;
+                        resultStatus = Jalranix.BrxUtils.BrxUtil.getElementMaterial(part, false, false, ref material);
+                        if (material == null)
                         {
                             // Material fallback order: the part's own material first. Then, when
                             // the part reports exactly one material with id -1, meaning no
@@ -446,33 +446,33 @@ namespace Jalranix.BrxDataManagers
                                         else
                                             resultStatus = BrxCacheManager.instance().getCategory(Autodesk.Revit.DB.BuiltInCategory.OST_StructuralFoundation, ref category);
                                         if (category != null)
-                                            material1 = category.Material;
+                                            material = category.Material;
                                     }
                                 }
                             }
-                            if (material1 == null)
+                            if (material == null)
                             {
-                                material1 = BrxBuildingBookManager.instance().NoMaterialElement as Autodesk.Revit.DB.Material;
+                                material = BrxBuildingBookManager.instance().NoMaterialElement as Autodesk.Revit.DB.Material;
                             }
                         }
-                        if (material1 != null)
+                        if (material != null)
                         {
-                            materialId = material1.Id;
+                            materialId = material.Id;
                         }
                         GeometryElement geometryElement = part.get_Geometry(optionsGeom);
                         solidList.Clear();
                         Jalranix.BrxUtils.BrxUtil.getSolids(geometryElement, solidList);
-                        // box2 measures only this part and gives the subcomponent its size, while
+                        // partBox measures only this part and gives the subcomponent its size, while
                         // box collects every part for the parent's size.
-                        BrxCurveVectorBox box2 = new BrxCurveVectorBox();
-                        box2.init(elemFamInstance);
+                        BrxCurveVectorBox partBox = new BrxCurveVectorBox();
+                        partBox.init(elemFamInstance);
                         BrxSolid brxSolid = new BrxSolid();
-                        double num1 = 0.0;
-                        double num2 = 0.0;
+                        double partArea = 0.0;
+                        double partVolume = 0.0;
                         foreach (Solid solid in solidList)
                         {
-                            num2 = solid.Volume + num2;
-                            num1 = solid.SurfaceArea + num1;
+                            partVolume = solid.Volume + partVolume;
+                            partArea = solid.SurfaceArea + partArea;
                             foreach (Face face in solid.Faces)
                             {
                                 foreach (EdgeArray edgeArray in face.EdgeLoops)
@@ -481,7 +481,7 @@ namespace Jalranix.BrxDataManagers
                                     {
                                         Curve curve = edge.AsCurve();
                                         box.add(curve);
-                                        box2.add(curve);
+                                        partBox.add(curve);
                                     }
                                 }
                             }
@@ -503,11 +503,11 @@ namespace Jalranix.BrxDataManagers
                         foundationSubcomponentData.setGeometry(brxSolid, false);
                         resultStatus = foundationSubcomponentData.setFieldValue(0, materialId);
                         resultStatus = foundationSubcomponentData.setFieldValue(1, 1);
-                        resultStatus = foundationSubcomponentData.setFieldValue(6, num1);
-                        resultStatus = foundationSubcomponentData.setFieldValue(5, num2);
-                        resultStatus = foundationSubcomponentData.setFieldValue(2, box2.Height);
-                        resultStatus = foundationSubcomponentData.setFieldValue(3, box2.Depth);
-                        resultStatus = foundationSubcomponentData.setFieldValue(4, box2.Width);
+                        resultStatus = foundationSubcomponentData.setFieldValue(6, partArea);
+                        resultStatus = foundationSubcomponentData.setFieldValue(5, partVolume);
+                        resultStatus = foundationSubcomponentData.setFieldValue(2, partBox.Height);
+                        resultStatus = foundationSubcomponentData.setFieldValue(3, partBox.Depth);
+                        resultStatus = foundationSubcomponentData.setFieldValue(4, partBox.Width);
                         resultStatus = foundationSubcomponentData.setFieldValue(7, false);
                         foundationSubcomponentData.ParentData = parent;
                         parentData = parent.ParentData as BrxBuildingData;
@@ -526,8 +526,8 @@ namespace Jalranix.BrxDataManagers
                         }
                         // Totals include every part, even one merged into an existing
                         // subcomponent.
-                        dVolume += num2;
-                        dArea += num1;
+                        dVolume += partVolume;
+                        dArea += partArea;
                     }
                 }
             }
