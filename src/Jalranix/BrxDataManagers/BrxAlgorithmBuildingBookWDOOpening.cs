@@ -144,21 +144,20 @@ namespace Jalranix.BrxDataManagers
 				LocationCurve location = hostElement.Location as LocationCurve;
 				if (location == null)
 					return ResultStatus.kInvalidInput;
-				Autodesk.Revit.DB.Curve curve1 = location.Curve;
-				if (curve1 == null)
+				Autodesk.Revit.DB.Curve wallCurve = location.Curve;
+				if (wallCurve == null)
 					return ResultStatus.kInvalidInput;
-				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
+				BrxGeometryUtils.getLocationCurveOffset(wallCurve, pBody, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
 				if (curve == null)
 					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
 				using (BrxCurveVectorBox curveVectorBox = new BrxCurveVectorBox())
 				{
-					BrxCurveVectorBox curveVectorBox1 = curveVectorBox;
-					curveVectorBox1.init(curve, basisZ);
-					curveVectorBox1.add(pBody);
-					dWidth = curveVectorBox1.Width;
-					dHeight = curveVectorBox1.Height;
-					dDepth = curveVectorBox1.Depth;
+					curveVectorBox.init(curve, basisZ);
+					curveVectorBox.add(pBody);
+					dWidth = curveVectorBox.Width;
+					dHeight = curveVectorBox.Height;
+					dDepth = curveVectorBox.Depth;
 					Autodesk.Revit.DB.Opening opening = openingElement as Autodesk.Revit.DB.Opening;
 					// This replaces the box width with the arc length only for a rectangular
 					// Opening of the checked built-in category whose host wall's location curve is
@@ -168,9 +167,9 @@ namespace Jalranix.BrxDataManagers
 						IList<XYZ> boundaryRect = opening.BoundaryRect;
 						// Only the plan (X, Y) positions of the first two rectangle corners are
 						// used, so the chord length ignores any height difference between them.
-						XYZ xyz1 = new XYZ(boundaryRect[0].X, boundaryRect[0].Y, 0.0);
-						XYZ xyz2 = new XYZ(boundaryRect[1].X, boundaryRect[1].Y, 0.0) - xyz1;
-						Autodesk.Revit.DB.Arc arc = curve1 as Autodesk.Revit.DB.Arc;
+						XYZ firstCorner = new XYZ(boundaryRect[0].X, boundaryRect[0].Y, 0.0);
+						XYZ chord = new XYZ(boundaryRect[1].X, boundaryRect[1].Y, 0.0) - firstCorner;
+						Autodesk.Revit.DB.Arc arc = wallCurve as Autodesk.Revit.DB.Arc;
 						if (arc != null)
 						{
 							double radius = arc.Radius;
@@ -178,14 +177,14 @@ namespace Jalranix.BrxDataManagers
 							// length is that angle times r. For example, a chord of 4 on a radius
 							// of 4 gives 2·asin(0.5) ≈ 1.047 rad, so the width is about 4.19. A
 							// chord longer than the diameter makes Asin return NaN.
-							double num1 = Math.Asin(xyz2.GetLength() / (radius * 2.0)) * 2.0;
-							double num2 = num1 * radius;
-							dWidth = num2;
+							double arcAngle = Math.Asin(chord.GetLength() / (radius * 2.0)) * 2.0;
+							double arcLength = arcAngle * radius;
+							dWidth = arcLength;
 							// Asin never returns more than π/2, so the angle here is at most 180
 							// degrees and this branch cannot run as written; it would swap in the
 							// length of the rest of the circle.
-							if (num1 * 180.0 / Math.PI > 180.0)
-								dWidth = radius * (2.0 * Math.PI) - num2;
+							if (arcAngle * 180.0 / Math.PI > 180.0)
+								dWidth = radius * (2.0 * Math.PI) - arcLength;
 						}
 					}
 				}
@@ -198,9 +197,9 @@ namespace Jalranix.BrxDataManagers
 				if (hostElement.Location == null)
 					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
-				if (hostElement.Location is LocationPoint location1)
+				if (hostElement.Location is LocationPoint pointLocation)
 				{
-					XYZ point = location1.Point;
+					XYZ point = pointLocation.Point;
 					if (point == null)
 						return ResultStatus.kInvalidInput;
 					Autodesk.Revit.DB.CurveArray openingCurves = null;
@@ -211,45 +210,44 @@ namespace Jalranix.BrxDataManagers
 					// A point-located host such as a column has no axis, so a 20-unit horizontal
 					// line is built across the opening normal through the host point. It serves as
 					// the width direction for the box.
-					XYZ xyz2 = openingNormal.CrossProduct(basisZ).Normalize();
+					XYZ widthDirection = openingNormal.CrossProduct(basisZ).Normalize();
 					Autodesk.Revit.DB.Line line = null;
-					BrxGeometryUtils.createNewLine(point - xyz2 * 10.0, point + xyz2 * 10.0, ref line);
+					BrxGeometryUtils.createNewLine(point - widthDirection * 10.0, point + widthDirection * 10.0, ref line);
 					if (line == null)
 						return ResultStatus.kInvalidInput;
 					curve = line;
 				}
 				else
 				{
-					LocationCurve location2 = hostElement.Location as LocationCurve;
-					if (location2 == null)
+					LocationCurve curveLocation = hostElement.Location as LocationCurve;
+					if (curveLocation == null)
 						return ResultStatus.kInvalidInput;
-					if (location2.Curve == null)
+					if (curveLocation.Curve == null)
 						return ResultStatus.kInvalidInput;
-					curve = location2.Curve;
+					curve = curveLocation.Curve;
 				}
 				if (curve == null)
 					return ResultStatus.kInvalidInput;
 				using (BrxCurveVectorBox curveVectorBox = new BrxCurveVectorBox())
 				{
-					BrxCurveVectorBox curveVectorBox1 = curveVectorBox;
-					curveVectorBox1.init(curve, basisZ);
-					curveVectorBox1.add(pBody);
-					dWidth = curveVectorBox1.Width;
-					dHeight = curveVectorBox1.Height;
-					dDepth = curveVectorBox1.Depth;
+					curveVectorBox.init(curve, basisZ);
+					curveVectorBox.add(pBody);
+					dWidth = curveVectorBox.Width;
+					dHeight = curveVectorBox.Height;
+					dDepth = curveVectorBox.Depth;
 				}
 			}
 			// Hosts that are not floor, foundation, ceiling or roof keep the sizes computed above.
 			if (!BrxUtil.isFloorOpening(openingElement) && !BrxUtil.isFloor(hostElement) && (!BrxUtil.isStructuralFoundation(hostElement) && !BrxUtil.isCeilingOpening(openingElement)) && (!BrxUtil.isCeiling(hostElement) && !BrxUtil.isRoofOpening(openingElement) && !BrxUtil.isRoof(hostElement)))
 				return ResultStatus.kOk;
-			BrxCurveVectorBox curveVectorBox2 = Module1.getFloorOpeningBox(openingElement as Autodesk.Revit.DB.Opening, pBody);
+			BrxCurveVectorBox floorOpeningBox = Module1.getFloorOpeningBox(openingElement as Autodesk.Revit.DB.Opening, pBody);
 			// If the floor-type box cannot be built, this returns eIncomplete even though earlier
 			// branches may already have written sizes.
-			if (curveVectorBox2 == null)
+			if (floorOpeningBox == null)
 				return ResultStatus.kIncomplete;
-			dWidth = curveVectorBox2.Width;
-			dHeight = curveVectorBox2.Height;
-			dDepth = curveVectorBox2.Depth;
+			dWidth = floorOpeningBox.Width;
+			dHeight = floorOpeningBox.Height;
+			dDepth = floorOpeningBox.Depth;
 			return ResultStatus.kOk;
 		}
 
