@@ -2175,8 +2175,8 @@ namespace Jalranix.RrxData
             int index;
             ResultStatus status;
             RrxSurfaceData data = null;
-            int index2;
-            int num5;
+            int sourceIndex;
+            int sourceCount;
 
             status = ResultStatus.kOk;
 
@@ -2215,16 +2215,15 @@ namespace Jalranix.RrxData
             //
             if (!bUpdateArea)
             {
-                using (RrxIntIntId intIntIdPair = new RrxIntIntId())
+                using (RrxIntIntId localpair = new RrxIntIntId())
                 {
-                    RrxIntIntId localpair = intIntIdPair;
                     bool bKeepQuantityIDs = false; if (null != RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle)
                     {
                         bKeepQuantityIDs = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle.IsTypeImportedAndNotUpdated;
                     }
-                    for (index2 = 0, num5 = arrayFrom.size(); index2 < num5; index2++)
+                    for (sourceIndex = 0, sourceCount = arrayFrom.size(); sourceIndex < sourceCount; sourceIndex++)
                     {
-                        data = arrayFrom.getAt(index2) as RrxSurfaceData;
+                        data = arrayFrom.getAt(sourceIndex) as RrxSurfaceData;
                         // Only user-defined entries are carried over; automatic ones are rebuilt
                         // by recalculation.
                         if (data == null || data.IsAutomatic == true)
@@ -2376,7 +2375,7 @@ namespace Jalranix.RrxData
                         // Walls formed by room boundaries are left unreduced.
                         if (!RrxUtil.isRoomBoundary(wallSurfaceData.Element))
                         {
-                            for (int j = 0, size2 = wallSurfaceData.FaceArray.size(); j < size2; j++)
+                            for (int j = 0, faceCount = wallSurfaceData.FaceArray.size(); j < faceCount; j++)
                             {
                                 RrxWallFaceData wallFaceData = wallSurfaceData.FaceArray.getAt(j) as RrxWallFaceData;
                                 if (wallFaceData != null)
@@ -2389,7 +2388,7 @@ namespace Jalranix.RrxData
                                     // the single subtraction after the subarea loop, so running
                                     // this twice yields the same result.
                                     wallFaceData.Height = wallFaceData.HeightWoReduction;
-                                    for (int k = 0, size3 = wallFaceData.Subareas.size(); k < size3; k++)
+                                    for (int k = 0, subareaCount = wallFaceData.Subareas.size(); k < subareaCount; k++)
                                     {
                                         RrxWallSurfaceSubareaData wallSubareaData = wallFaceData.Subareas.getAt(k) as RrxWallSurfaceSubareaData;
                                         if (wallSubareaData != null)
@@ -2423,7 +2422,7 @@ namespace Jalranix.RrxData
                                                     if (wallSubareaData.ComponentData != null)
 
                                                     {
-                                                        for (int l = 0, size4 = wallSubareaData.ComponentData.Subareas.size(); l < size4; l++)
+                                                        for (int l = 0, componentSubareaCount = wallSubareaData.ComponentData.Subareas.size(); l < componentSubareaCount; l++)
                                                         {
                                                             RrxWallSurfaceSubareaData wallBlockSubareaData = wallSubareaData.ComponentData.Subareas.getAt(l) as RrxWallSurfaceSubareaData;
                                                             if (wallBlockSubareaData != null)
