@@ -548,7 +548,7 @@ namespace Jalranix.BrxDataManagers
                   if (extrufile != null && halfCurve != null)
                   {
                     Line line = Line.CreateUnbound(halfCurve.GetEndPoint(0), halfCurve.GetEndPoint(1) - halfCurve.GetEndPoint(0));
-                    XYZ xYZptr = null;
+                    XYZ referencePoint = null;
 
                     // The first filling curve whose start projects onto the half-curve line gives
                     // a reference point. The smallest distance from that point to the filling
@@ -560,19 +560,19 @@ namespace Jalranix.BrxDataManagers
                         continue;
                       }
 
-                      IntersectionResult intersectionResult1 = line.Project(pathCurve.GetEndPoint(0));
+                      IntersectionResult startOnHalfLine = line.Project(pathCurve.GetEndPoint(0));
 
-                      if (intersectionResult1 == null)
+                      if (startOnHalfLine == null)
                       {
                         continue;
                       }
 
-                      xYZptr = intersectionResult1.XYZPoint;
+                      referencePoint = startOnHalfLine.XYZPoint;
 
                       break;
                     }
 
-                    if (xYZptr != null)
+                    if (referencePoint != null)
                     {
                       double offsetDistance = Double.MaxValue;
 
@@ -583,19 +583,19 @@ namespace Jalranix.BrxDataManagers
                           continue;
                         }
 
-                        IntersectionResult intersectionResult2 = pathCurve.Project(xYZptr);
+                        IntersectionResult projection = pathCurve.Project(referencePoint);
 
-                        if (intersectionResult2 == null)
+                        if (projection == null)
                         {
                           continue;
                         }
 
-                        if (intersectionResult2.Distance >= offsetDistance)
+                        if (projection.Distance >= offsetDistance)
                         {
                           continue;
                         }
 
-                        offsetDistance = intersectionResult2.Distance;
+                        offsetDistance = projection.Distance;
                       }
 
                       BrxGeProfile offsetProfile = null;
@@ -717,15 +717,15 @@ namespace Jalranix.BrxDataManagers
                       layerWrap.mHalfCutSolid = layerWrap.mHalfCutSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
                     }
 
-                    IntersectionResult intersectionResult3 = geometryCurve.Project(centroidOnPlane);
+                    IntersectionResult centroidOnCurve = geometryCurve.Project(centroidOnPlane);
 
-                    if (intersectionResult3 != null)
+                    if (centroidOnCurve != null)
                     {
                       Curve nicheBackCurve = null;
                       // A copy of the wall curve is offset to the middle of the cut layer at the
                       // niche back. It becomes an extra filling curve, and mHasNicheBack records
                       // it.
-                      BrxGeometryUtils.getCurveOffset(geometryCurve, centroidOnPlane - intersectionResult3.XYZPoint + normalize * (nicheDepth + halfCutDepth), geometryCurve.GetEndPoint(0), ref nicheBackCurve);
+                      BrxGeometryUtils.getCurveOffset(geometryCurve, centroidOnPlane - centroidOnCurve.XYZPoint + normalize * (nicheDepth + halfCutDepth), geometryCurve.GetEndPoint(0), ref nicheBackCurve);
 
                       if (nicheBackCurve != null)
                       {
