@@ -125,10 +125,10 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
-			ResultStatus flag = base.setDataToDialog(context);
-			if (flag != ResultStatus.kOk)
+			ResultStatus status = base.setDataToDialog(context);
+			if (status != ResultStatus.kOk)
 			{
-				return flag;
+				return status;
 			}
 			using (BrxPropertyParameters brxPropertyParameters = new BrxPropertyParameters())
 			{
@@ -151,13 +151,13 @@ namespace Jalranix.BrxData
 									// into the newly added row.
 									context.Properties.setCurrentRowByIndex(brxPropertyBase.Values.size() - 1);
 								}
-								flag = BrxPropertyBase.setPropertyValue(resourceManager.getString("FieldElement"), group, brxPropertyParameters);
+								status = BrxPropertyBase.setPropertyValue(resourceManager.getString("FieldElement"), group, brxPropertyParameters);
 							}
 							// The same hidden-column settings as in createProperties keep the
 							// dialog layout matching the created columns.
 							BrxInvisibleColumnsData brxInvisibleColumnsDatum = new BrxInvisibleColumnsData(true, false, false, true, true);
 							this.addInvisiblePropertiesToDialog("FieldGroupBbiRoofSoffit", context, brxInvisibleColumnsDatum);
-							return flag;
+							return status;
 						}
 						else
 						{
@@ -208,73 +208,73 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override int CompareTo(object obj, int context)
 		{
-			int num = base.CompareTo(obj, context);
+			int baseResult = base.CompareTo(obj, context);
 			if (context != 5)
 			{
-				return num;
+				return baseResult;
 			}
 			BrxRoofSoffitLayerData brxRoofSoffitLayerDatum = obj as BrxRoofSoffitLayerData;
 			if (brxRoofSoffitLayerDatum == null)
 			{
-				return num;
+				return baseResult;
 			}
-			double num1 = 0;
-			double num2 = 0;
+			double thisValue = 0;
+			double otherValue = 0;
 			ElementId elementId = null;
 			BrxQuantityDataArray brxQuantityDataArray = null;
 			BrxQuantityDataArray brxQuantityDataArray1 = null;
-			base.getFieldValue(2, ref num1);
-			brxRoofSoffitLayerDatum.getFieldValue(2, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
+			base.getFieldValue(2, ref thisValue);
+			brxRoofSoffitLayerDatum.getFieldValue(2, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
-			base.getFieldValue(3, ref num1);
-			brxRoofSoffitLayerDatum.getFieldValue(3, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
+			base.getFieldValue(3, ref thisValue);
+			brxRoofSoffitLayerDatum.getFieldValue(3, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
-			base.getFieldValue(4, ref num1);
-			brxRoofSoffitLayerDatum.getFieldValue(4, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
+			base.getFieldValue(4, ref thisValue);
+			brxRoofSoffitLayerDatum.getFieldValue(4, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
-			base.getFieldValue(5, ref num1);
-			brxRoofSoffitLayerDatum.getFieldValue(5, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
+			base.getFieldValue(5, ref thisValue);
+			brxRoofSoffitLayerDatum.getFieldValue(5, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
-			bool flag = false;
-			bool flag1 = false;
-			base.getFieldValue(6, ref flag);
-			brxRoofSoffitLayerDatum.getFieldValue(6, ref flag1);
-			if (BrxUtilDb.compare((flag ? 1 : 0), (flag1 ? 1 : 0)) != CompareStatus.kEquals)
+			bool thisIgnore = false;
+			bool otherIgnore = false;
+			base.getFieldValue(6, ref thisIgnore);
+			brxRoofSoffitLayerDatum.getFieldValue(6, ref otherIgnore);
+			if (BrxUtilDb.compare((thisIgnore ? 1 : 0), (otherIgnore ? 1 : 0)) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
-			int num3 = 0;
-			int num4 = 0;
-			base.getFieldValue(7, ref num3);
-			brxRoofSoffitLayerDatum.getFieldValue(7, ref num4);
-			if (BrxUtilDb.compare(num3, num4) != CompareStatus.kEquals)
+			int thisQuantityType = 0;
+			int otherQuantityType = 0;
+			base.getFieldValue(7, ref thisQuantityType);
+			brxRoofSoffitLayerDatum.getFieldValue(7, ref otherQuantityType);
+			if (BrxUtilDb.compare(thisQuantityType, otherQuantityType) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
 			// The name is built without the function suffix, so two layers that differ only in
 			// part construction or function text still pass this test; layer function is compared
 			// on its own just below.
-			string str = this.getLayerName(null, false);
-			string str1 = brxRoofSoffitLayerDatum.getLayerName(null, false);
-			if (BrxUtilDb.compare(str, str1) != CompareStatus.kEquals)
+			string thisName = this.getLayerName(null, false);
+			string otherName = brxRoofSoffitLayerDatum.getLayerName(null, false);
+			if (BrxUtilDb.compare(thisName, otherName) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
 			if (BrxUtilDb.compare(this.mLayerFunction, brxRoofSoffitLayerDatum.mLayerFunction) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
 			// Materials are compared by element name, not by id. A material that cannot be
 			// resolved counts as an empty name, so two unresolved materials compare equal.
@@ -283,26 +283,26 @@ namespace Jalranix.BrxData
 			Element element = brxElementId.getElement();
 			if (element == null)
 			{
-				str = string.Empty;
+				thisName = string.Empty;
 			}
 			else
 			{
-				str = element.Name;
+				thisName = element.Name;
 			}
 			brxRoofSoffitLayerDatum.getFieldValue(0, ref elementId);
 			brxElementId = new BrxElementId(elementId);
 			element = brxElementId.getElement();
 			if (element == null)
 			{
-				str1 = string.Empty;
+				otherName = string.Empty;
 			}
 			else
 			{
-				str1 = element.Name;
+				otherName = element.Name;
 			}
-			if (BrxUtilDb.compare(str, str1) != CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisName, otherName) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
 			base.getFieldValue(1, ref brxQuantityDataArray);
 			brxRoofSoffitLayerDatum.getFieldValue(1, ref brxQuantityDataArray1);
@@ -318,28 +318,28 @@ namespace Jalranix.BrxData
 			}
 			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray1.size()) != CompareStatus.kEquals)
 			{
-				return num;
+				return baseResult;
 			}
-			int num5 = 0;
-			while (num5 < brxQuantityDataArray.size())
+			int subareaIndex = 0;
+			while (subareaIndex < brxQuantityDataArray.size())
 			{
-				BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum = brxQuantityDataArray.getAt(num5) as BrxRoofSoffitLayerSubareaData;
+				BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum = brxQuantityDataArray.getAt(subareaIndex) as BrxRoofSoffitLayerSubareaData;
 				// Entries that are not subarea data on either side are skipped, and do not count
 				// as a difference.
 				if (brxRoofSoffitLayerSubareaDatum != null)
 				{
-					BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum1 = brxQuantityDataArray1.getAt(num5) as BrxRoofSoffitLayerSubareaData;
+					BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum1 = brxQuantityDataArray1.getAt(subareaIndex) as BrxRoofSoffitLayerSubareaData;
 					if (brxRoofSoffitLayerSubareaDatum1 != null && brxRoofSoffitLayerSubareaDatum.CompareTo(brxRoofSoffitLayerSubareaDatum1, 5) != 0)
 					{
 						break;
 					}
 				}
-				num5++;
+				subareaIndex++;
 			}
 			// The loop reaches the array size only when no subarea pair differed.
-			if (num5 != brxQuantityDataArray.size())
+			if (subareaIndex != brxQuantityDataArray.size())
 			{
-				return num;
+				return baseResult;
 			}
 			return 0;
 		}
@@ -400,16 +400,16 @@ namespace Jalranix.BrxData
 				base.getFieldValue(1, ref brxQuantityDataArray);
 				if (brxQuantityDataArray != null)
 				{
-					int num = 0;
-					int num1 = brxQuantityDataArray.size();
-					while (num < num1)
+					int subareaIndex = 0;
+					int subareaCount = brxQuantityDataArray.size();
+					while (subareaIndex < subareaCount)
 					{
-						BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum = brxQuantityDataArray.getAt(num) as BrxRoofSoffitLayerSubareaData;
+						BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum = brxQuantityDataArray.getAt(subareaIndex) as BrxRoofSoffitLayerSubareaData;
 						if (brxRoofSoffitLayerSubareaDatum != null)
 						{
 							brxRoofSoffitLayerSubareaDatum.ParentData = this;
 						}
-						num++;
+						subareaIndex++;
 					}
 				}
 			}
@@ -440,7 +440,7 @@ namespace Jalranix.BrxData
 			CurveArray curveArray = new CurveArray();
 			try
 			{
-				bool flag = true;
+				bool callBaseHighlight = true;
 				brxHighlightContext = obj as BrxHighlightContext;
 				if (brxHighlightContext == null)
 				{
@@ -459,15 +459,15 @@ namespace Jalranix.BrxData
 							base.getFieldValue(1, ref brxQuantityDataArray);
 							if (brxQuantityDataArray != null)
 							{
-								int num = 0;
-								int num1 = brxQuantityDataArray.size();
-								while (num < num1)
+								int subareaIndex = 0;
+								int subareaCount = brxQuantityDataArray.size();
+								while (subareaIndex < subareaCount)
 								{
-									if (brxQuantityDataArray.getAt(num) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
+									if (brxQuantityDataArray.getAt(subareaIndex) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
 									{
 										brxHighlightContext.TotalCountOfFacesForHighlight = brxRoofSoffitLayerSubareaDatum.FacesSideArea.Count + brxHighlightContext.TotalCountOfFacesForHighlight;
 									}
-									num++;
+									subareaIndex++;
 								}
 							}
 						}
@@ -493,7 +493,7 @@ namespace Jalranix.BrxData
 					{
 						if (brxHighlightContext.HighlightElements)
 						{
-							bool flag1 = false;
+							bool isInternationalStandard = false;
 							BrxBuildingBookOptionsData buildingBookOptionsData = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
 							if (buildingBookOptionsData != null)
 							{
@@ -501,13 +501,13 @@ namespace Jalranix.BrxData
 								// whether a subarea takes part (12 for curve loops and
 								// circumference, 13 for solids and side area). Under other
 								// standards both default to true.
-								flag1 = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kInternational;
+								isInternationalStandard = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kInternational;
 							}
 							if (brxHighlightContext.HighlightMethod == HighlightMethod.kMatPerElement)
 							{
 								// Per-element highlighting adds a whole element, so the base
 								// highlight at the end is skipped.
-								flag = false;
+								callBaseHighlight = false;
 								// Layers from an original part highlight that part's element;
 								// other layers highlight the element of the parent roof soffit.
 								if (this.mbIsFromOriginalPart)
@@ -546,22 +546,22 @@ namespace Jalranix.BrxData
 										this.Faces.copyFrom(item.Faces);
 									}
 									bool isInPlace = IsInPlace;
-									bool flag2 = false;
+									bool loopsAdded = false;
 									for (int j = 1; j < brxQuantityDataArray2.size(); j++)
 									{
 										item = brxQuantityDataArray2.getAt(j) as BrxRoofSoffitLayerSubareaData;
 										if (item != null)
 										{
-											bool flag3 = false;
-											bool flag4 = true;
-											item.getFieldValue(9, ref flag3);
-											if (flag1)
+											bool isIgnored = false;
+											bool countsSurface = true;
+											item.getFieldValue(9, ref isIgnored);
+											if (isInternationalStandard)
 											{
-												item.getFieldValue(12, ref flag4);
+												item.getFieldValue(12, ref countsSurface);
 											}
-											if (!flag3 && flag4 && item.Faces != null)
+											if (!isIgnored && countsSurface && item.Faces != null)
 											{
-												flag2 = true;
+												loopsAdded = true;
 												// For a layer that is not in place, every loop of
 												// the subarea goes into every Info-1 face.
 												if (!isInPlace)
@@ -599,37 +599,37 @@ namespace Jalranix.BrxData
 															try
 															{
 																Arc info = null;
-																bool flag5 = face1.Curve != null && face1.Curve.GetType() == typeof(Line);
-																bool flag6 = face1.Curve != null && face1.Curve.GetType() == typeof(Arc);
-																if (flag5)
+																bool isLine = face1.Curve != null && face1.Curve.GetType() == typeof(Line);
+																bool isArc = face1.Curve != null && face1.Curve.GetType() == typeof(Arc);
+																if (isLine)
 																{
 																	brxPlane1.set(((face1.Curve as Line).Direction.CrossProduct(face1.Normal)), face1.Curve.GetEndPoint(0));
 																}
-																if (flag6)
+																if (isArc)
 																{
 																	info = face1.Curve as Arc;
 																}
 																List<int> nums = new List<int>();
 																for (int count = 0; count < Faces.Count; count++)
 																{
-																	BrxFaceData item1 = Faces[count];
-																	if (item1.Info == 1)
+																	BrxFaceData layerFace = Faces[count];
+																	if (layerFace.Info == 1)
 																	{
-																		if (flag5 && item1.Curve != null)
+																		if (isLine && layerFace.Curve != null)
 																		{
-																			if (item1.Curve is not Line)
+																			if (layerFace.Curve is not Line)
 																			{
 																				continue;
 																			}
-																			brxPlane2.set(((item1.Curve as Line).Direction.CrossProduct(item1.Normal)), item1.Curve.GetEndPoint(0));
+																			brxPlane2.set(((layerFace.Curve as Line).Direction.CrossProduct(layerFace.Normal)), layerFace.Curve.GetEndPoint(0));
 																			if (!brxPlane1.IsEqualTo(brxPlane2))
 																			{
 																				continue;
 																			}
 																		}
-																		if (flag6 && item1.Curve != null)
+																		if (isArc && layerFace.Curve != null)
 																		{
-																			Arc curve = item1.Curve as Arc;
+																			Arc curve = layerFace.Curve as Arc;
 																			if (curve == null)
 																			{
 																				continue;
@@ -644,10 +644,10 @@ namespace Jalranix.BrxData
 																}
 																if (nums.Count > 0)
 																{
-																	BrxFaceData item2 = Faces[nums[0]];
+																	BrxFaceData targetFace = Faces[nums[0]];
 																	foreach (BrxLoop loop1 in face1.Loops)
 																	{
-																		item2.Loops.Add(new BrxLoop(loop1.CurveArray));
+																		targetFace.Loops.Add(new BrxLoop(loop1.CurveArray));
 																	}
 																}
 															}
@@ -668,7 +668,7 @@ namespace Jalranix.BrxData
 									// After loops are merged, overlapping segments are cut from
 									// the loop curves of each Info-1 face, so shared edges are not
 									// drawn twice.
-									if (flag2)
+									if (loopsAdded)
 									{
 										foreach (BrxFaceData face2 in Faces)
 										{
@@ -701,30 +701,30 @@ namespace Jalranix.BrxData
 								// subtract.
 								if (brxQuantityDataArray3 != null && brxQuantityDataArray3.size() > 1)
 								{
-									BrxRoofSoffitLayerSubareaData item1 = brxQuantityDataArray3.getAt(0) as BrxRoofSoffitLayerSubareaData;
-									if (item1.SolidSolids.Count > 0)
+									BrxRoofSoffitLayerSubareaData subarea = brxQuantityDataArray3.getAt(0) as BrxRoofSoffitLayerSubareaData;
+									if (subarea.SolidSolids.Count > 0)
 									{
 										BrxSolid brxSolid = new BrxSolid();
 										// The first subarea's first solid is the base body. The
 										// solids of every later subarea that is not ignored are
 										// subtracted from it, and the result replaces this layer's
 										// solids.
-										brxSolid.op_Assign(item1.SolidSolids[0]);
+										brxSolid.op_Assign(subarea.SolidSolids[0]);
 										for (int k = 1; k < brxQuantityDataArray3.size(); k++)
 										{
-											item1 = brxQuantityDataArray3.getAt(k) as BrxRoofSoffitLayerSubareaData;
-											if (item1 != null)
+											subarea = brxQuantityDataArray3.getAt(k) as BrxRoofSoffitLayerSubareaData;
+											if (subarea != null)
 											{
-												bool flag7 = false;
-												bool flag8 = true;
-												item1.getFieldValue(9, ref flag7);
-												if (flag1)
+												bool isIgnored = false;
+												bool countsVolume = true;
+												subarea.getFieldValue(9, ref isIgnored);
+												if (isInternationalStandard)
 												{
-													item1.getFieldValue(13, ref flag8);
+													subarea.getFieldValue(13, ref countsVolume);
 												}
-												if (!flag7 && flag8)
+												if (!isIgnored && countsVolume)
 												{
-													foreach (BrxSolid solidSolid in item1.SolidSolids)
+													foreach (BrxSolid solidSolid in subarea.SolidSolids)
 													{
 														brxSolid.boolOper2(solidSolid, BrxBoolOperType.kBoolOperSubtract);
 													}
@@ -746,14 +746,14 @@ namespace Jalranix.BrxData
 									{
 										if (brxQuantityDataArray4.getAt(l) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
 										{
-											bool flag9 = false;
-											bool flag10 = true;
-											brxRoofSoffitLayerSubareaDatum.getFieldValue(9, ref flag9);
-											if (flag1)
+											bool isIgnored = false;
+											bool countsVolume = true;
+											brxRoofSoffitLayerSubareaDatum.getFieldValue(9, ref isIgnored);
+											if (isInternationalStandard)
 											{
-												brxRoofSoffitLayerSubareaDatum.getFieldValue(13, ref flag10);
+												brxRoofSoffitLayerSubareaDatum.getFieldValue(13, ref countsVolume);
 											}
-											if (!flag9 && flag10)
+											if (!isIgnored && countsVolume)
 											{
 												foreach (BrxFaceData brxFaceDatum in brxRoofSoffitLayerSubareaDatum.FacesSideArea)
 												{
@@ -775,14 +775,14 @@ namespace Jalranix.BrxData
 									{
 										if (brxQuantityDataArray5.getAt(m) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum1)
 										{
-											bool flag11 = false;
-											bool flag12 = true;
-											brxRoofSoffitLayerSubareaDatum1.getFieldValue(9, ref flag11);
-											if (flag1)
+											bool isIgnored = false;
+											bool countsSurface = true;
+											brxRoofSoffitLayerSubareaDatum1.getFieldValue(9, ref isIgnored);
+											if (isInternationalStandard)
 											{
-												brxRoofSoffitLayerSubareaDatum1.getFieldValue(12, ref flag12);
+												brxRoofSoffitLayerSubareaDatum1.getFieldValue(12, ref countsSurface);
 											}
-											if (!flag11 && flag12)
+											if (!isIgnored && countsSurface)
 											{
 												brxHighlightContext.addCurves(brxRoofSoffitLayerSubareaDatum1.FaceCircumference.GridLines, true, 1);
 											}
@@ -839,7 +839,7 @@ namespace Jalranix.BrxData
 								brxHighlightContext.HighlightElements = highlightElements;
 							}
 						}
-						if (!flag)
+						if (!callBaseHighlight)
 						{
 							return ResultStatus.kOk;
 						}
@@ -1106,7 +1106,7 @@ namespace Jalranix.BrxData
 			wallLayerSubareaData.Id = parentData.NextDataID;
 			string userAreaName = this.getUserAreaName(brxQuantityDataArray);
 			BrxIntArray brxIntArray1 = new BrxIntArray();
-			int num = -1;
+			int quantityId = -1;
 			Element element = brxRoofSoffitDatum.ElementId.getElement();
 			if (element != null)
 			{
@@ -1116,13 +1116,12 @@ namespace Jalranix.BrxData
 			}
 			if (fieldValue == ResultStatus.kOk)
 			{
-				BrxBbiQuantityIdData brxBbiQuantityIdDatum = quantityIdData;
-				if (brxBbiQuantityIdDatum != null)
+				if (quantityIdData != null)
 				{
-					num = brxBbiQuantityIdDatum.Id;
+					quantityId = quantityIdData.Id;
 				}
 			}
-			brxIntArray1.Add(num);
+			brxIntArray1.Add(quantityId);
 			wallLayerSubareaData.setFieldValue(0, 1);
 			wallLayerSubareaData.setFieldValue(1, userAreaName);
 			wallLayerSubareaData.setFieldValue(2, false);
@@ -1390,8 +1389,8 @@ namespace Jalranix.BrxData
 		{
 			BrxQuantityDataArray brxQuantityDataArray = null;
 			BrxQuantityDataArray brxQuantityDataArray1 = null;
-			int num = -1;
-			int num1 = 0;
+			int quantityType = -1;
+			int foundIndex = 0;
 			string str = null;
 			BrxRoofSoffitLayerData brxRoofSoffitLayerDatum = oldData as BrxRoofSoffitLayerData;
 			// The base update always runs first, even when oldData is not a layer and the method
@@ -1418,8 +1417,8 @@ namespace Jalranix.BrxData
 			{
 				if (brxQuantityDataArray1.getAt(i) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
 				{
-					fieldValue = brxRoofSoffitLayerSubareaDatum.getFieldValue(10, ref num);
-					if (num == 5)
+					fieldValue = brxRoofSoffitLayerSubareaDatum.getFieldValue(10, ref quantityType);
+					if (quantityType == 5)
 					{
 						// Shifts the carried-over id by 100000 so it stays apart from the ids of
 						// the freshly calculated subareas in the same array. Example: id 42
@@ -1442,7 +1441,7 @@ namespace Jalranix.BrxData
 						}
 						// Only renames a subarea whose name field (397) was never changed by the
 						// user. A user-edited name is kept as it is.
-						if (!brxRoofSoffitLayerSubareaDatum.ModifiedFields.find(397, 0, ref num1))
+						if (!brxRoofSoffitLayerSubareaDatum.ModifiedFields.find(397, 0, ref foundIndex))
 						{
 							brxRoofSoffitLayerSubareaDatum.getFieldValue(1, ref str);
 							// Keeps the first run of digits from the old name and puts it after
@@ -1475,7 +1474,7 @@ namespace Jalranix.BrxData
 		public string getLayerName(Element elem, [MarshalAs(UnmanagedType.U1)] bool bIncludeFunction)
 		{
 			string sString;
-			string str = null;
+			string functionText = null;
 			if (this.mbIsFromOriginalPart)
 			{
 				BrxUiCmnStringResources.instance();
@@ -1491,34 +1490,34 @@ namespace Jalranix.BrxData
 				BrxUiCmnStringResources.instance();
 				sString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kLayerNameGeneral);
 			}
-			string str1 = null;
+			string layerName = null;
 			if (bIncludeFunction && !this.mbIsInPlace)
 			{
 				if (this.mbIsFromOriginalPart)
 				{
-					str = this.msPartConstruction;
-					if (str == null)
+					functionText = this.msPartConstruction;
+					if (functionText == null)
 					{
-						str = "";
+						functionText = "";
 					}
 				}
 				else
 				{
-					BrxUtil.convertMaterialFunctionToString(elem, (MaterialFunctionAssignment)this.mLayerFunction, ref str);
+					BrxUtil.convertMaterialFunctionToString(elem, (MaterialFunctionAssignment)this.mLayerFunction, ref functionText);
 				}
-				str1 = string.Format("{0} {1}: {2}", sString, this.mnLayerIndex, str);
+				layerName = string.Format("{0} {1}: {2}", sString, this.mnLayerIndex, functionText);
 			}
 			else
 			{
-				str1 = string.Format("{0} {1}", sString, this.mnLayerIndex);
+				layerName = string.Format("{0} {1}", sString, this.mnLayerIndex);
 			}
-			return str1;
+			return layerName;
 		}
 
 		public string getUserAreaName(BrxQuantityDataArray quantityDataArray)
 		{
-			string str = null;
-			string str1 = null;
+			string candidateName = null;
+			string subareaName = null;
 			string userArea = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea);
 			// Tries "<user area> 1", "<user area> 2", ... and returns the first name no subarea in
 			// the array already carries. Example: with subareas named "<user area> 1" and "<user
@@ -1526,32 +1525,32 @@ namespace Jalranix.BrxData
 			// i wraps past int.MaxValue.
 			for (int i = 1; i >= 1; i++)
 			{
-				str = string.Concat(string.Concat(userArea, " "), i);
-				int num1 = 0;
-				int num2 = quantityDataArray.size();
-				while (num1 < num2)
+				candidateName = string.Concat(string.Concat(userArea, " "), i);
+				int subareaIndex = 0;
+				int subareaCount = quantityDataArray.size();
+				while (subareaIndex < subareaCount)
 				{
-					if (quantityDataArray.getAt(num1) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
+					if (quantityDataArray.getAt(subareaIndex) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
 					{
-						str1 = null;
-						brxRoofSoffitLayerSubareaDatum.getFieldValue(1, ref str1);
+						subareaName = null;
+						brxRoofSoffitLayerSubareaDatum.getFieldValue(1, ref subareaName);
 						// Ordinal, case-sensitive match, so a name differing only in case counts
 						// as free.
-						if (string.Compare(str, str1) == 0)
+						if (string.Compare(candidateName, subareaName) == 0)
 						{
 							break;
 						}
 					}
-					num1++;
+					subareaIndex++;
 				}
 				// The inner loop ran to the end without a break, so no subarea uses this candidate
 				// name.
-				if (num1 == num2)
+				if (subareaIndex == subareaCount)
 				{
-					return str;
+					return candidateName;
 				}
 			}
-			return str;
+			return candidateName;
 		}
 	}
 }
