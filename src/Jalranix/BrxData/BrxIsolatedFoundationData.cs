@@ -50,10 +50,10 @@ namespace Jalranix.BrxData
 			}
 			// Override differences take precedence and end the comparison before any field is
 			// read.
-			int num = CompareOverrides(obj);
-			if (num != 0)
+			int overridesResult = CompareOverrides(obj);
+			if (overridesResult != 0)
 			{
-				return num;
+				return overridesResult;
 			}
 			BrxIsolatedFoundationData brxIsolatedFoundationData = obj as BrxIsolatedFoundationData;
 			if (brxIsolatedFoundationData == null)
@@ -61,7 +61,7 @@ namespace Jalranix.BrxData
 				return result;
 			}
 			BrxQuantityDataArray brxQuantityDataArray = null;
-			BrxQuantityDataArray brxQuantityDataArray2 = null;
+			BrxQuantityDataArray otherComponents = null;
 			double p = 0.0;
 			double q = 0.0;
 			base.getFieldValue(6, ref p);
@@ -99,43 +99,43 @@ namespace Jalranix.BrxData
 			}
 			// An element type difference returns its own non-zero sign, unlike the field
 			// mismatches above.
-			int num2 = compareElementType(brxIsolatedFoundationData, true);
-			if (num2 != 0)
+			int elementTypeResult = compareElementType(brxIsolatedFoundationData, true);
+			if (elementTypeResult != 0)
 			{
-				return num2;
+				return elementTypeResult;
 			}
 			base.getFieldValue(8, ref brxQuantityDataArray);
-			brxIsolatedFoundationData.getFieldValue(8, ref brxQuantityDataArray2);
+			brxIsolatedFoundationData.getFieldValue(8, ref otherComponents);
 			if (brxQuantityDataArray == null)
 			{
 				return -1;
 			}
-			if (brxQuantityDataArray2 == null)
+			if (otherComponents == null)
 			{
 				return -1;
 			}
 			// Component lists of different sizes fall back to the base result. Equal sizes are
 			// then compared item by item at the same index.
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != 0)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), otherComponents.size()) != 0)
 			{
 				return result;
 			}
-			int num3 = 0;
-			int num4 = brxQuantityDataArray.size();
-			while (num3 < num4)
+			int componentIndex = 0;
+			int componentCount = brxQuantityDataArray.size();
+			while (componentIndex < componentCount)
 			{
-				BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData = brxQuantityDataArray.getAt(num3) as BrxIsolatedFoundationSubcomponentData;
+				BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData = brxQuantityDataArray.getAt(componentIndex) as BrxIsolatedFoundationSubcomponentData;
 				// Entries that are not subcomponent data on either side are skipped, so they never
 				// make two records differ.
 				if (brxIsolatedFoundationSubcomponentData != null)
 				{
-					BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData2 = brxQuantityDataArray2.getAt(num3) as BrxIsolatedFoundationSubcomponentData;
-					if (brxIsolatedFoundationSubcomponentData2 != null && brxIsolatedFoundationSubcomponentData.CompareTo(brxIsolatedFoundationSubcomponentData2, 5) != 0)
+					BrxIsolatedFoundationSubcomponentData otherComponent = otherComponents.getAt(componentIndex) as BrxIsolatedFoundationSubcomponentData;
+					if (otherComponent != null && brxIsolatedFoundationSubcomponentData.CompareTo(otherComponent, 5) != 0)
 					{
 						return result;
 					}
 				}
-				num3++;
+				componentIndex++;
 			}
 			// Returns 0 only when every checked field, the element type and all paired components
 			// match.
@@ -185,19 +185,19 @@ namespace Jalranix.BrxData
 			{
 				// Each copied component is pointed back at this record, so component edits resolve
 				// to this parent and not to the source.
-				int num = 0;
-				int num2 = brxQuantityDataArray.size();
-				if (0 < num2)
+				int componentIndex = 0;
+				int componentCount = brxQuantityDataArray.size();
+				if (0 < componentCount)
 				{
 					do
 					{
-						BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData = brxQuantityDataArray.getAt(num) as BrxIsolatedFoundationSubcomponentData;
+						BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData = brxQuantityDataArray.getAt(componentIndex) as BrxIsolatedFoundationSubcomponentData;
 						if (brxIsolatedFoundationSubcomponentData != null)
 						{
 							brxIsolatedFoundationSubcomponentData.ParentData = this;
 						}
 					}
-					while (++num < num2);
+					while (++componentIndex < componentCount);
 				}
 			}
 		}
@@ -323,15 +323,15 @@ namespace Jalranix.BrxData
 							return ResultStatus.kInvalidInput;
 						}
 						resultStatus = brxPropertyParameters.setStringValue("", true, true, true);
-						int num = p.size();
-						if (0 < num)
+						int componentCount = p.size();
+						if (0 < componentCount)
 						{
-							int num2 = num;
+							int rowsLeft = componentCount;
 							do
 							{
 								resultStatus = BrxPropertyBase.setPropertyValue(resourceManager.getString("FieldLevel"), brxPropertyArray, brxPropertyParameters);
 							}
-							while (--num2 > 0);
+							while (--rowsLeft > 0);
 						}
 					}
 				}
@@ -490,61 +490,61 @@ namespace Jalranix.BrxData
 				// Area and volume are summed over the components. Thickness, length and width keep
 				// the largest component value. Example: parts with lengths 2.0 and 3.5 and volumes
 				// 1.0 and 2.0 give length 3.5 and volume 3.0.
-				double p = 0.0;
-				double num = 0.0;
+				double totalArea = 0.0;
+				double totalVolume = 0.0;
 				// The maxima start at 0, so a component with a negative or zero dimension never
 				// lowers the result below 0.
-				double num2 = 0.0;
-				double num3 = 0.0;
-				double num4 = 0.0;
-				double p5 = 0.0;
-				BrxQuantityDataArray p2 = null;
-				base.getFieldValue(8, ref p2);
-				if (p2 == null)
+				double maxThickness = 0.0;
+				double maxLength = 0.0;
+				double maxWidth = 0.0;
+				double componentValue = 0.0;
+				BrxQuantityDataArray components = null;
+				base.getFieldValue(8, ref components);
+				if (components == null)
 				{
 					return ResultStatus.kInvalidInput;
 				}
-				int num6 = 0;
-				int num7 = p2.size();
-				if (0 < num7)
+				int componentIndex = 0;
+				int componentCount = components.size();
+				if (0 < componentCount)
 				{
 					do
 					{
-						BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData = p2.getAt(num6) as BrxIsolatedFoundationSubcomponentData;
+						BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData = components.getAt(componentIndex) as BrxIsolatedFoundationSubcomponentData;
 						if (brxIsolatedFoundationSubcomponentData != null)
 						{
-							brxIsolatedFoundationSubcomponentData.getFieldValue(6, ref p5);
-							p += p5;
-							brxIsolatedFoundationSubcomponentData.getFieldValue(5, ref p5);
-							num += p5;
-							brxIsolatedFoundationSubcomponentData.getFieldValue(3, ref p5);
-							if (BrxUtilDb.isBigger(p5, num3))
+							brxIsolatedFoundationSubcomponentData.getFieldValue(6, ref componentValue);
+							totalArea += componentValue;
+							brxIsolatedFoundationSubcomponentData.getFieldValue(5, ref componentValue);
+							totalVolume += componentValue;
+							brxIsolatedFoundationSubcomponentData.getFieldValue(3, ref componentValue);
+							if (BrxUtilDb.isBigger(componentValue, maxLength))
 							{
-								num3 = p5;
+								maxLength = componentValue;
 							}
-							brxIsolatedFoundationSubcomponentData.getFieldValue(2, ref p5);
-							if (BrxUtilDb.isBigger(p5, num2))
+							brxIsolatedFoundationSubcomponentData.getFieldValue(2, ref componentValue);
+							if (BrxUtilDb.isBigger(componentValue, maxThickness))
 							{
-								num2 = p5;
+								maxThickness = componentValue;
 							}
-							brxIsolatedFoundationSubcomponentData.getFieldValue(4, ref p5);
-							if (BrxUtilDb.isBigger(p5, num4))
+							brxIsolatedFoundationSubcomponentData.getFieldValue(4, ref componentValue);
+							if (BrxUtilDb.isBigger(componentValue, maxWidth))
 							{
-								num4 = p5;
+								maxWidth = componentValue;
 							}
 						}
 					}
-					while (++num6 < num7);
+					while (++componentIndex < componentCount);
 				}
 				// With no components, the stored totals are left as they were rather than being
 				// reset to 0.
-				if (p2.size() > 0)
+				if (components.size() > 0)
 				{
-					base.setFieldValue(6, p);
-					base.setFieldValue(5, num);
-					base.setFieldValue(2, num2);
-					base.setFieldValue(3, num3);
-					base.setFieldValue(4, num4);
+					base.setFieldValue(6, totalArea);
+					base.setFieldValue(5, totalVolume);
+					base.setFieldValue(2, maxThickness);
+					base.setFieldValue(3, maxLength);
+					base.setFieldValue(4, maxWidth);
 				}
 			}
 			else if (processType == ProcessType.kCopyProperty)
@@ -599,20 +599,20 @@ namespace Jalranix.BrxData
 				base.getFieldValue(8, ref brxQuantityDataArray);
 				if (brxQuantityDataArray != null)
 				{
-					int num8 = brxQuantityDataArray.size();
-					int num9 = 0;
-					if (0 < num8)
+					int componentCount = brxQuantityDataArray.size();
+					int componentIndex = 0;
+					if (0 < componentCount)
 					{
 						do
 						{
-							BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData2 = brxQuantityDataArray.getAt(num9) as BrxIsolatedFoundationSubcomponentData;
+							BrxIsolatedFoundationSubcomponentData component = brxQuantityDataArray.getAt(componentIndex) as BrxIsolatedFoundationSubcomponentData;
 							// Components without element ids are skipped.
-							if (brxIsolatedFoundationSubcomponentData2 != null && brxIsolatedFoundationSubcomponentData2.ElementIds != null)
+							if (component != null && component.ElementIds != null)
 							{
-								brxElementIdArray.add(brxIsolatedFoundationSubcomponentData2.ElementIds);
+								brxElementIdArray.add(component.ElementIds);
 							}
 						}
-						while (++num9 < num8);
+						while (++componentIndex < componentCount);
 					}
 				}
 			}
@@ -689,13 +689,13 @@ namespace Jalranix.BrxData
 				{
 					return ResultStatus.kInvalidInput;
 				}
-				int num = 0;
-				int num2 = p.size();
-				if (0 < num2)
+				int componentIndex = 0;
+				int componentCount = p.size();
+				if (0 < componentCount)
 				{
 					do
 					{
-						if (p.getAt(num) is BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData)
+						if (p.getAt(componentIndex) is BrxIsolatedFoundationSubcomponentData brxIsolatedFoundationSubcomponentData)
 						{
 							brxIsolatedFoundationSubcomponentData.getGeneralFieldValueExt(494, ref bValue);
 							if (bValue)
@@ -704,7 +704,7 @@ namespace Jalranix.BrxData
 							}
 						}
 					}
-					while (++num < num2);
+					while (++componentIndex < componentCount);
 				}
 				return ResultStatus.kOk;
 			}
