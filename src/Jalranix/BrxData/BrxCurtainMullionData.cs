@@ -22,10 +22,10 @@ namespace Jalranix.BrxData
         public override int CompareTo(object obj, int context)
         {
             BrxCurtainMullionData data = null;
-            BrxQuantityDataArray array = null;
-            BrxQuantityDataArray array2 = null;
+            BrxQuantityDataArray thisSubareas = null;
+            BrxQuantityDataArray otherSubareas = null;
             BrxElementId id = null;
-            ElementId id2 = null;
+            ElementId materialId = null;
             int compareValue = base.CompareTo(obj, context);
             // Only context 5 does the deep field-by-field comparison. Every other context returns
             // the base result unchanged.
@@ -34,75 +34,75 @@ namespace Jalranix.BrxData
                 return compareValue;
             }
             // An override difference decides the order before any field is looked at.
-            int num = this.CompareOverrides(obj);
-            if (num != 0)
+            int overridesResult = this.CompareOverrides(obj);
+            if (overridesResult != 0)
             {
-                return num;
+                return overridesResult;
             }
             data = obj as BrxCurtainMullionData;
             if (data == null)
             {
                 return compareValue;
             }
-            double num3 = 0.0;
-            double num4 = 0.0;
-            id2 = null;
-            array = null;
-            array2 = null;
+            double thisValue = 0.0;
+            double otherValue = 0.0;
+            materialId = null;
+            thisSubareas = null;
+            otherSubareas = null;
             int fieldType = 3;
-            base.getFieldValue(fieldType, ref num3);
-            data.getFieldValue(fieldType, ref num4);
+            base.getFieldValue(fieldType, ref thisValue);
+            data.getFieldValue(fieldType, ref otherValue);
             // On the first differing field the base result is returned. 0 is returned only when
             // length, volume, ignore flag, material name and every subarea all match.
-            if (BrxUtilDb.compare(num3, num4) != CompareStatus.kEquals)
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
             fieldType = 4;
-            base.getFieldValue(fieldType, ref num3);
-            data.getFieldValue(fieldType, ref num4);
-            if (BrxUtilDb.compare(num3, num4) != CompareStatus.kEquals)
+            base.getFieldValue(fieldType, ref thisValue);
+            data.getFieldValue(fieldType, ref otherValue);
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
-            bool flag = false;
-            bool flag2 = false;
+            bool thisIgnore = false;
+            bool otherIgnore = false;
             fieldType = 6;
-            base.getFieldValue(fieldType, ref flag);
-            data.getFieldValue(fieldType, ref flag2);
-            if (BrxUtilDb.compare(flag ? 1 : 0, flag2 ? 1 : 0) != CompareStatus.kEquals)
+            base.getFieldValue(fieldType, ref thisIgnore);
+            data.getFieldValue(fieldType, ref otherIgnore);
+            if (BrxUtilDb.compare(thisIgnore ? 1 : 0, otherIgnore ? 1 : 0) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
             fieldType = 1;
-            base.getFieldValue(fieldType, ref id2);
+            base.getFieldValue(fieldType, ref materialId);
             // The material is compared by its element's name, not by its Id. A missing element
             // counts as an empty name, so two records whose material elements both cannot be
             // resolved compare as equal here.
-            id = new BrxElementId(id2);
+            id = new BrxElementId(materialId);
             Autodesk.Revit.DB.Element element = id.getElement();
-            string str = (element != null) ? element.Name : string.Empty;
-            data.getFieldValue(fieldType, ref id2);
-            id = new BrxElementId(id2);
+            string thisMaterialName = (element != null) ? element.Name : string.Empty;
+            data.getFieldValue(fieldType, ref materialId);
+            id = new BrxElementId(materialId);
             element = id.getElement();
-            string str2 = (element != null) ? element.Name : string.Empty;
-            if (BrxUtilDb.compare(str, str2) != CompareStatus.kEquals)
+            string otherMaterialName = (element != null) ? element.Name : string.Empty;
+            if (BrxUtilDb.compare(thisMaterialName, otherMaterialName) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
             fieldType = 2;
-            base.getFieldValue(fieldType, ref array);
-            data.getFieldValue(fieldType, ref array2);
+            base.getFieldValue(fieldType, ref thisSubareas);
+            data.getFieldValue(fieldType, ref otherSubareas);
             // A missing subarea array on either side returns -1 whichever side it is.
-            if (array == null)
+            if (thisSubareas == null)
             {
                 return -1;
             }
-            if (array2 == null)
+            if (otherSubareas == null)
             {
                 return -1;
             }
-            if (BrxUtilDb.compare(array.size(), array2.size()) != CompareStatus.kEquals)
+            if (BrxUtilDb.compare(thisSubareas.size(), otherSubareas.size()) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
@@ -110,14 +110,14 @@ namespace Jalranix.BrxData
             // match. An entry that is not a curtain mullion subarea on either side is skipped
             // rather than treated as a difference.
             int index = 0;
-            int num7 = array.size();
-            while (index < num7)
+            int subareaCount = thisSubareas.size();
+            while (index < subareaCount)
             {
-                BrxCurtainMullionSubareaData data2 = array.getAt(index) as BrxCurtainMullionSubareaData;
-                if (data2 != null)
+                BrxCurtainMullionSubareaData subarea = thisSubareas.getAt(index) as BrxCurtainMullionSubareaData;
+                if (subarea != null)
                 {
-                    BrxCurtainMullionSubareaData data3 = array2.getAt(index) as BrxCurtainMullionSubareaData;
-                    if ((data3 != null) && (data2.CompareTo(data3, 5) != 0))
+                    BrxCurtainMullionSubareaData otherSubarea = otherSubareas.getAt(index) as BrxCurtainMullionSubareaData;
+                    if ((otherSubarea != null) && (subarea.CompareTo(otherSubarea, 5) != 0))
                     {
                         return compareValue;
                     }
@@ -168,13 +168,13 @@ namespace Jalranix.BrxData
                 if (pQuantityDataArray != null)
                 {
                     int index = 0;
-                    int num3 = pQuantityDataArray.size();
-                    while (index < num3)
+                    int subareaCount = pQuantityDataArray.size();
+                    while (index < subareaCount)
                     {
-                        BrxCurtainMullionSubareaData data2 = pQuantityDataArray.getAt(index) as BrxCurtainMullionSubareaData;
-                        if (data2 != null)
+                        BrxCurtainMullionSubareaData subarea = pQuantityDataArray.getAt(index) as BrxCurtainMullionSubareaData;
+                        if (subarea != null)
                         {
-                            data2.ParentData = this;
+                            subarea.ParentData = this;
                         }
                         index++;
                     }
@@ -267,14 +267,13 @@ namespace Jalranix.BrxData
                 // highlights the subareas with the isolate flag set.
                 if (context.IsolateElements && (context.HighlightIsolateMethod == HighlightIsolateMethod.kRoomBasedElements))
                 {
-                    using (BrxElementIdArray array2 = new BrxElementIdArray())
+                    using (BrxElementIdArray relatedIds = new BrxElementIdArray())
                     {
-                        BrxElementIdArray array3 = array2;
-                        BrxUtil.getRelatedElements(base.mElementId.getElement(), true, true, array3);
-                        BrxBuildingBookManager.instance().getElementsForIsolate(array3, context.ElementToIsolateIds);
-                        BrxQuantityDataArray array4 = null;
-                        base.getFieldValue(2, ref array4);
-                        context.highlightQuantityDataArray(array4, true, false);
+                        BrxUtil.getRelatedElements(base.mElementId.getElement(), true, true, relatedIds);
+                        BrxBuildingBookManager.instance().getElementsForIsolate(relatedIds, context.ElementToIsolateIds);
+                        BrxQuantityDataArray subareas = null;
+                        base.getFieldValue(2, ref subareas);
+                        context.highlightQuantityDataArray(subareas, true, false);
                     }
                 }
                 // The base highlight runs last, after the context flags have been restored.
@@ -521,7 +520,7 @@ namespace Jalranix.BrxData
             BrxIntArray v = new BrxIntArray();
             // The quantity ID stays -1 when the mullion has no element or the quantity ID could
             // not be created. The subarea is still added, with a -1 entry.
-            int num = -1;
+            int quantityId = -1;
             Autodesk.Revit.DB.Element element = base.ElementId.getElement();
             if (element != null)
             {
@@ -533,13 +532,12 @@ namespace Jalranix.BrxData
             // array.
             if (status == ResultStatus.kOk)
             {
-                BrxBbiQuantityIdData data3 = quantityIdData;
-                if (data3 != null)
+                if (quantityIdData != null)
                 {
-                    num = data3.Id;
+                    quantityId = quantityIdData.Id;
                 }
             }
-            v.Add(num);
+            v.Add(quantityId);
             // The new subarea starts with zero length and volume, not ignored, and with the unique
             // user-area name computed above.
             data.setFieldValue(0, 1);
@@ -558,8 +556,8 @@ namespace Jalranix.BrxData
 
         public static ResultStatus registerFields()
         {
-            BrxFieldDefinitionDataDouble double2;
-            BrxFieldDefinitionDataDouble double3;
+            BrxFieldDefinitionDataDouble lengthDefinition;
+            BrxFieldDefinitionDataDouble volumeDefinition;
             ResultStatus kSucceeded = ResultStatus.kOk;
             BrxFieldsManager manager = BrxFieldsManager.instance();
             new BrxBuildingPartTypeEnumHandleData();
@@ -656,16 +654,16 @@ namespace Jalranix.BrxData
                     fieldLength.UiProcessNotAvailable = true;
                     fieldLength.UiValidationArray.add(manager.ValidatorLength);
                     fieldLength.FieldCalculationData = fieldCalculationData;
-                    double2 = (BrxFieldDefinitionDataDouble) fieldLength;
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionLength, double2);
+                    lengthDefinition = (BrxFieldDefinitionDataDouble) fieldLength;
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionLength, lengthDefinition);
                 }
                 BrxFieldDefinitionData pFieldDefinitionData = new BrxFieldDefinitionDataDouble();
                 // Volume follows the same pattern as length, with its own calculation and the
                 // volume validator.
-                BrxFieldCalculationData data8 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionVolume, BrxFieldCalculationData.EType.kCalcFields);
-                if (data8 != null)
+                BrxFieldCalculationData volumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCurtainMullionVolume, BrxFieldCalculationData.EType.kCalcFields);
+                if (volumeCalculationData != null)
                 {
-                    data8.ParentFieldDefinitionData = pFieldDefinitionData;
+                    volumeCalculationData.ParentFieldDefinitionData = pFieldDefinitionData;
                 }
                 if (pFieldDefinitionData != null)
                 {
@@ -680,9 +678,9 @@ namespace Jalranix.BrxData
                     pFieldDefinitionData.UiProcessReadOnly = true;
                     ((BrxFieldDefinitionDataDouble) pFieldDefinitionData).UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     pFieldDefinitionData.UiValidationArray.add(manager.ValidatorVolume);
-                    pFieldDefinitionData.FieldCalculationData = data8;
-                    double3 = (BrxFieldDefinitionDataDouble) pFieldDefinitionData;
-                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionVolume, double3);
+                    pFieldDefinitionData.FieldCalculationData = volumeCalculationData;
+                    volumeDefinition = (BrxFieldDefinitionDataDouble) pFieldDefinitionData;
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionVolume, volumeDefinition);
                 }
                 
                 BrxFieldDefinitionData pFieldDefinition = new BrxFieldDefinitionDataBoolean();
@@ -717,13 +715,13 @@ namespace Jalranix.BrxData
                     fieldQuantityId.DataIndex = 5;
                     fieldQuantityId.UiEditable = true;
                     ((BrxFieldDefinitionDataIntegerArray) fieldQuantityId).Sorted = true;
-                    BrxStringResource resource2 = new BrxStringResource();
-                    if (resource2 == null)
+                    BrxStringResource quantityIdNotSetText = new BrxStringResource();
+                    if (quantityIdNotSetText == null)
                     {
                         return ResultStatus.kNullReference;
                     }
-                    resource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    fieldQuantityId.UiShowWhenValueNotSet = resource2;
+                    quantityIdNotSetText.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldQuantityId.UiShowWhenValueNotSet = quantityIdNotSetText;
                     kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionQuantityId, fieldQuantityId);
                 }
                 
@@ -735,13 +733,13 @@ namespace Jalranix.BrxData
                     fieldHostQuantityId.UiIndex = 8;
                     fieldHostQuantityId.DataIndex = 7;
                     fieldHostQuantityId.UiEditable = true;
-                    BrxStringResource resource3 = new BrxStringResource();
-                    if (resource3 == null)
+                    BrxStringResource hostQuantityIdNotSetText = new BrxStringResource();
+                    if (hostQuantityIdNotSetText == null)
                     {
                         return ResultStatus.kNullReference;
                     }
-                    resource3.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
-                    fieldHostQuantityId.UiShowWhenValueNotSet = resource3;
+                    hostQuantityIdNotSetText.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
+                    fieldHostQuantityId.UiShowWhenValueNotSet = hostQuantityIdNotSetText;
                     kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionHostQuantityId, fieldHostQuantityId);
                 }
             }
@@ -760,7 +758,7 @@ namespace Jalranix.BrxData
         public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
         {
             BrxCurtainMullionSubareaData data = null;
-            int index = -1;
+            int quantityType = -1;
             BrxBbiQuantityIdData outQuantityIdData = null;
             BrxQuantityDataArray pArray = null;
             BrxQuantityDataArray oldArray = null;
@@ -782,18 +780,18 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kNullReference;
             }
-            int num2 = 0;
-            int num3 = oldArray.size();
-            while (num2 < num3)
+            int subareaIndex = 0;
+            int subareaCount = oldArray.size();
+            while (subareaIndex < subareaCount)
             {
-                data = oldArray.getAt(num2) as BrxCurtainMullionSubareaData;
+                data = oldArray.getAt(subareaIndex) as BrxCurtainMullionSubareaData;
                 if (data != null)
                 {
-                    status = data.getFieldValue(7, ref index);
+                    status = data.getFieldValue(7, ref quantityType);
                     // Only subareas whose field 7 is 5 are carried over from the old data.
                     // addSubareaNumerical stamps exactly that value on the entries it creates, so
                     // user-added subareas survive an update while all others are rebuilt.
-                    if (index == 5)
+                    if (quantityType == 5)
                     {
                         BrxIntArray array;
                         // Kept subareas get their Id shifted by 0x186a0 (100000), so an old
@@ -821,9 +819,8 @@ namespace Jalranix.BrxData
                             Match match = Regex.Match(source, "(\\d+)");
                             if (match.Success)
                             {
-                                Match match2 = match;
                                 input = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " ";
-                                input = input + match2.Groups[1].Value;
+                                input = input + match.Groups[1].Value;
                                 data.setFieldValue(1, input);
                             }
                         }
@@ -832,7 +829,7 @@ namespace Jalranix.BrxData
                         data.ParentData = this;
                     }
                 }
-                num2++;
+                subareaIndex++;
             }
             // Recalculation runs after the old subareas are merged, so length and volume cover the
             // carried-over entries too.
@@ -861,11 +858,11 @@ namespace Jalranix.BrxData
             {
                 userName = areaName + " " + num;
                 bool found = false;
-                int num3 = 0;
-                int num4 = quantityDataArray.size();
-                while (num3 < num4)
+                int subareaIndex = 0;
+                int subareaCount = quantityDataArray.size();
+                while (subareaIndex < subareaCount)
                 {
-                    BrxCurtainMullionSubareaData data = quantityDataArray.getAt(num3) as BrxCurtainMullionSubareaData;
+                    BrxCurtainMullionSubareaData data = quantityDataArray.getAt(subareaIndex) as BrxCurtainMullionSubareaData;
                     if (data != null)
                     {
                         string a = null;
@@ -876,7 +873,7 @@ namespace Jalranix.BrxData
                             break;
                         }
                     }
-                    num3++;
+                    subareaIndex++;
                 }
                 if (!found)
                 {
