@@ -139,45 +139,45 @@ namespace Jalranix.BrxData
 
             // The same two locals are reused for every double field, so each pair of reads must
             // complete before the compare that follows it.
-            double obj1 = 0, obj2 = 0;
-            getFieldValue((int)EFields.kSurface, ref obj1);
-            dat.getFieldValue((int)EFields.kSurface, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
+            double thisValue = 0, otherValue = 0;
+            getFieldValue((int)EFields.kSurface, ref thisValue);
+            dat.getFieldValue((int)EFields.kSurface, ref otherValue);
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
                 return ret;
 
-            getFieldValue((int)EFields.kVolume, ref obj1);
-            dat.getFieldValue((int)EFields.kVolume, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
+            getFieldValue((int)EFields.kVolume, ref thisValue);
+            dat.getFieldValue((int)EFields.kVolume, ref otherValue);
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
                 return ret;
 
-            getFieldValue((int)EFields.kSideArea, ref obj1);
-            dat.getFieldValue((int)EFields.kSideArea, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
+            getFieldValue((int)EFields.kSideArea, ref thisValue);
+            dat.getFieldValue((int)EFields.kSideArea, ref otherValue);
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
                 return ret;
 
-            getFieldValue((int)EFields.kCircumference, ref obj1);
-            dat.getFieldValue((int)EFields.kCircumference, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
+            getFieldValue((int)EFields.kCircumference, ref thisValue);
+            dat.getFieldValue((int)EFields.kCircumference, ref otherValue);
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
                 return ret;
 
-            bool b1 = false, b2 = false;
-            getFieldValue((int)EFields.kSign, ref b1);
-            dat.getFieldValue((int)EFields.kSign, ref b2);
+            bool thisFlag = false, otherFlag = false;
+            getFieldValue((int)EFields.kSign, ref thisFlag);
+            dat.getFieldValue((int)EFields.kSign, ref otherFlag);
             // Booleans are mapped to 1 or 0 so they go through the same compare helper as the
             // numeric fields.
-            if (BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) != CompareStatus.kEquals)
+            if (BrxUtilDb.compare(thisFlag ? 1 : 0, otherFlag ? 1 : 0) != CompareStatus.kEquals)
                 return ret;
 
-            getFieldValue((int)EFields.kThickness, ref obj1);
-            dat.getFieldValue((int)EFields.kThickness, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
+            getFieldValue((int)EFields.kThickness, ref thisValue);
+            dat.getFieldValue((int)EFields.kThickness, ref otherValue);
+            if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
                 return ret;
 
-            getFieldValue((int)EFields.kIgnore, ref b1);
-            dat.getFieldValue((int)EFields.kIgnore, ref b2);
+            getFieldValue((int)EFields.kIgnore, ref thisFlag);
+            dat.getFieldValue((int)EFields.kIgnore, ref otherFlag);
             // This is the last field checked, so equality here means the whole listed set is
             // equal.
-            return BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) == CompareStatus.kEquals ? 0 : ret;
+            return BrxUtilDb.compare(thisFlag ? 1 : 0, otherFlag ? 1 : 0) == CompareStatus.kEquals ? 0 : ret;
         }
 
         /// <summary>
