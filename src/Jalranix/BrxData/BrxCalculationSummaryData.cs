@@ -140,47 +140,47 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			int num = 0;
-			int num2 = intArray.Count;
-			if (0 < num2)
+			int position = 0;
+			int count = intArray.Count;
+			if (0 < count)
 			{
 				do
 				{
-					int index = intArray[num];
+					int index = intArray[position];
 					// Category values are used directly as list positions, so the list must
 					// already hold at least as many slots as clear added.
 					mSummaryDataByProjectPt[index] = null;
-					num = checked(num + 1);
+					position = checked(position + 1);
 				}
-				while (num < num2);
+				while (position < count);
 			}
 			updateSummaryDataReferences(mRootByProject, mSummaryDataByProjectPt);
 			mRootByLevel.removeAll();
-			num = 0;
-			num2 = source.mRootByLevel.size();
-			if (0 < num2)
+			position = 0;
+			count = source.mRootByLevel.size();
+			if (0 < count)
 			{
 				do
 				{
-					if (source.mRootByLevel.getAt(num) is BrxCalculationSummaryDataByLevel brxCalculationSummaryDataByLevel)
+					if (source.mRootByLevel.getAt(position) is BrxCalculationSummaryDataByLevel brxCalculationSummaryDataByLevel)
 					{
-						BrxCalculationSummaryDataByLevel brxCalculationSummaryDataByLevel2 = new BrxCalculationSummaryDataByLevel();
-						brxCalculationSummaryDataByLevel2.SummaryDataPt = new List<BrxCalculationSummarySubData>();
-						brxCalculationSummaryDataByLevel2.copyFrom(brxCalculationSummaryDataByLevel, -1);
-						mRootByLevel.add(brxCalculationSummaryDataByLevel2);
-						int num3 = intArray.Count + 1;
-						if (0 < num3)
+						BrxCalculationSummaryDataByLevel levelCopy = new BrxCalculationSummaryDataByLevel();
+						levelCopy.SummaryDataPt = new List<BrxCalculationSummarySubData>();
+						levelCopy.copyFrom(brxCalculationSummaryDataByLevel, -1);
+						mRootByLevel.add(levelCopy);
+						int slotCount = intArray.Count + 1;
+						if (0 < slotCount)
 						{
-							for (int num4 = num3; num4 > 0; num4 = checked(num4 - 1))
+							for (int slotsLeft = slotCount; slotsLeft > 0; slotsLeft = checked(slotsLeft - 1))
 							{
-								brxCalculationSummaryDataByLevel2.SummaryDataPt.Add(null);
+								levelCopy.SummaryDataPt.Add(null);
 							}
 						}
-						updateSummaryDataReferences(brxCalculationSummaryDataByLevel2.SummaryData, brxCalculationSummaryDataByLevel2.SummaryDataPt);
+						updateSummaryDataReferences(levelCopy.SummaryData, levelCopy.SummaryDataPt);
 					}
-					num = checked(num + 1);
+					position = checked(position + 1);
 				}
-				while (num < num2);
+				while (position < count);
 			}
 			mbCalculated = source.mbCalculated;
 			return ResultStatus.kOk;
@@ -208,8 +208,7 @@ namespace Jalranix.BrxData
 			}
 			if ((int)filterCategory >= 0)
 			{
-				List<BrxCalculationSummarySubData> obj = summaryDataPtForLevel;
-				if ((int)filterCategory < obj.Count)
+				if ((int)filterCategory < summaryDataPtForLevel.Count)
 				{
 					return summaryDataPtForLevel[(int)filterCategory];
 				}
@@ -225,8 +224,7 @@ namespace Jalranix.BrxData
 			}
 			if ((int)filterCategory >= 0)
 			{
-				List<BrxCalculationSummarySubData> obj = SummaryDataByProjectPt;
-				if ((int)filterCategory < obj.Count)
+				if ((int)filterCategory < SummaryDataByProjectPt.Count)
 				{
 					return mSummaryDataByProjectPt[(int)filterCategory];
 				}
@@ -257,21 +255,21 @@ namespace Jalranix.BrxData
 			{
 				return;
 			}
-			int num = 0;
-			int num2 = summarySubData.Components.size();
-			if (0 >= num2)
+			int componentIndex = 0;
+			int componentCount = summarySubData.Components.size();
+			if (0 >= componentCount)
 			{
 				return;
 			}
 			do
 			{
-				if (summarySubData.Components.getAt(num) is BrxCalculationSummarySubData summarySubData2)
+				if (summarySubData.Components.getAt(componentIndex) is BrxCalculationSummarySubData component)
 				{
-					updateSummaryDataReferences(summarySubData2, summaryDataPt);
+					updateSummaryDataReferences(component, summaryDataPt);
 				}
-				num = checked(num + 1);
+				componentIndex = checked(componentIndex + 1);
 			}
-			while (num < num2);
+			while (componentIndex < componentCount);
 		}
 	}
 }
