@@ -124,10 +124,10 @@ namespace Jalranix.BrxData
 			// The two records are compared field by field only in context 5, and the overrides are
 			// checked first. A nonzero override difference is returned as is, while any later
 			// field mismatch falls back to the base result.
-			int num2 = this.CompareOverrides(obj);
-			if (num2 != 0)
+			int overridesResult = this.CompareOverrides(obj);
+			if (overridesResult != 0)
 			{
-				return num2;
+				return overridesResult;
 			}
 			BrxColumnData that = obj as BrxColumnData;
 			if (that == null)
@@ -135,92 +135,92 @@ namespace Jalranix.BrxData
 				return num;
 			}
 			BrxQuantityDataArray brxQuantityDataArray = null;
-			BrxQuantityDataArray brxQuantityDataArray2 = null;
-			double that2 = 0.0;
-			double that3 = 0.0;
+			BrxQuantityDataArray otherLayers = null;
+			double thisValue = 0.0;
+			double otherValue = 0.0;
 			// Field 1 is the volume. Volume, height, width, depth, circumference, footing area and
 			// girthed area are compared in that order, and the first difference decides the
 			// result.
-			base.getFieldValue(1, ref that2);
-			that.getFieldValue(1, ref that3);
+			base.getFieldValue(1, ref thisValue);
+			that.getFieldValue(1, ref otherValue);
 			// BrxUtilDb.compare is used here rather than ==, so equality of these doubles follows
 			// that helper's rule instead of exact bit equality.
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
-			base.getFieldValue(9, ref that2);
-			that.getFieldValue(9, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			base.getFieldValue(9, ref thisValue);
+			that.getFieldValue(9, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
-			base.getFieldValue(10, ref that2);
-			that.getFieldValue(10, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			base.getFieldValue(10, ref thisValue);
+			that.getFieldValue(10, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
-			base.getFieldValue(11, ref that2);
-			that.getFieldValue(11, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			base.getFieldValue(11, ref thisValue);
+			that.getFieldValue(11, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
-			base.getFieldValue(4, ref that2);
-			that.getFieldValue(4, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			base.getFieldValue(4, ref thisValue);
+			that.getFieldValue(4, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
-			base.getFieldValue(6, ref that2);
-			that.getFieldValue(6, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			base.getFieldValue(6, ref thisValue);
+			that.getFieldValue(6, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
-			base.getFieldValue(5, ref that2);
-			that.getFieldValue(5, ref that3);
-			if (BrxUtilDb.compare(that2, that3) != 0)
+			base.getFieldValue(5, ref thisValue);
+			that.getFieldValue(5, ref otherValue);
+			if (BrxUtilDb.compare(thisValue, otherValue) != 0)
 			{
 				return num;
 			}
 			// The element type is compared only after all the measured values match, so two
 			// columns with equal figures can still differ by type.
-			int num3 = this.compareElementType(that, true);
-			if (num3 != 0)
+			int elementTypeResult = this.compareElementType(that, true);
+			if (elementTypeResult != 0)
 			{
-				return num3;
+				return elementTypeResult;
 			}
 			base.getFieldValue(3, ref brxQuantityDataArray);
-			that.getFieldValue(3, ref brxQuantityDataArray2);
+			that.getFieldValue(3, ref otherLayers);
 			if (brxQuantityDataArray == null)
 			{
 				return -1;
 			}
-			if (brxQuantityDataArray2 == null)
+			if (otherLayers == null)
 			{
 				return -1;
 			}
 			// The layer arrays must have the same count before the layers are compared pairwise by
 			// position. Layers are matched by index, not by content.
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != 0)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), otherLayers.size()) != 0)
 			{
 				return num;
 			}
 			int i = 0;
-			int num4 = brxQuantityDataArray.size();
-			while (i < num4)
+			int layerCount = brxQuantityDataArray.size();
+			while (i < layerCount)
 			{
 				BrxStructuralFramingLayerData brxStructuralFramingLayerData = brxQuantityDataArray.getAt(i) as BrxStructuralFramingLayerData;
 				// A slot that is not a BrxStructuralFramingLayerData on either side is skipped
 				// rather than treated as a difference.
 				if (brxStructuralFramingLayerData != null)
 				{
-					BrxStructuralFramingLayerData brxStructuralFramingLayerData2 = brxQuantityDataArray2.getAt(i) as BrxStructuralFramingLayerData;
-					if (brxStructuralFramingLayerData2 != null)
+					BrxStructuralFramingLayerData otherLayer = otherLayers.getAt(i) as BrxStructuralFramingLayerData;
+					if (otherLayer != null)
 					{
-						if (brxStructuralFramingLayerData.CompareTo(brxStructuralFramingLayerData2, 5) != 0)
+						if (brxStructuralFramingLayerData.CompareTo(otherLayer, 5) != 0)
 						{
 							return num;
 						}
@@ -396,8 +396,7 @@ namespace Jalranix.BrxData
 					{
 						// Adds one face to the shared total, for example 3 faces counted so far
 						// become 4.
-						int totalCountOfFacesForHighlight = brxHighlightContext.TotalCountOfFacesForHighlight + 1;
-						brxHighlightContext.TotalCountOfFacesForHighlight = totalCountOfFacesForHighlight;
+						brxHighlightContext.TotalCountOfFacesForHighlight = brxHighlightContext.TotalCountOfFacesForHighlight + 1;
 					}
 					return 0;
 				}
@@ -419,9 +418,9 @@ namespace Jalranix.BrxData
 						}
 						else if (brxHighlightContext.HighlightMethod == (HighlightMethod)10)
 						{
-							foreach (BrxFaceData current2 in this.FacesFootingArea)
+							foreach (BrxFaceData footingFace in this.FacesFootingArea)
 							{
-								current2.generateHashLines(obj, curveArray);
+								footingFace.generateHashLines(obj, curveArray);
 								brxHighlightContext.addCurves(curveArray, 1);
 							}
 						}
@@ -447,9 +446,9 @@ namespace Jalranix.BrxData
 					}
 					else
 					{
-						BrxQuantityDataArray brxQuantityDataArray2 = null;
-						base.getFieldValue(3, ref brxQuantityDataArray2);
-						brxHighlightContext.highlightQuantityDataArray(brxQuantityDataArray2, false, false);
+						BrxQuantityDataArray layers = null;
+						base.getFieldValue(3, ref layers);
+						brxHighlightContext.highlightQuantityDataArray(layers, false, false);
 					}
 					// Method 5 is highlighted through layers or the element id only. The other
 					// methods also make the host element, its associated parts and its cutting
@@ -482,10 +481,10 @@ namespace Jalranix.BrxData
 				// is skipped in that case.
 				if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == (HighlightIsolateMethod)1)
 				{
-					ElementId elementId2 = this.mElementId.ElementId;
-					if (elementId2 != null)
+					ElementId elementId = this.mElementId.ElementId;
+					if (elementId != null)
 					{
-						brxHighlightContext.ElementToIsolateIds.add(elementId2);
+						brxHighlightContext.ElementToIsolateIds.add(elementId);
 						BrxBbiQuantityIdData brxBbiQuantityIdData = null;
 						// The quantity-id element and its tag are isolated together with the
 						// column, but only when the lookup succeeds and yields data.
@@ -500,20 +499,20 @@ namespace Jalranix.BrxData
 								brxHighlightContext.ElementToIsolateIds.add(brxBbiQuantityIdData.TagElement.Id);
 							}
 						}
-						BrxElementIdArray brxElementIdArray2 = new BrxElementIdArray();
+						BrxElementIdArray brxElementIdArray = new BrxElementIdArray();
 						try
 						{
-							BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId2, brxElementIdArray2);
-							brxHighlightContext.ElementToIsolateIds.add(brxElementIdArray2);
-							Element element2 = this.mElementId.getElement();
-							if (element2 != null)
+							BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, brxElementIdArray);
+							brxHighlightContext.ElementToIsolateIds.add(brxElementIdArray);
+							Element element = this.mElementId.getElement();
+							if (element != null)
 							{
-								brxHighlightContext.ElementToIsolateIds.add(SolidSolidCutUtils.GetCuttingSolids(element2));
+								brxHighlightContext.ElementToIsolateIds.add(SolidSolidCutUtils.GetCuttingSolids(element));
 							}
 						}
 						finally
 						{
-							((IDisposable)brxElementIdArray2).Dispose();
+							((IDisposable)brxElementIdArray).Dispose();
 						}
 					}
 					return 0;
@@ -567,19 +566,19 @@ namespace Jalranix.BrxData
 			if (processType == (ProcessType)6)
 			{
 				BrxQuantityDataArray brxQuantityDataArray = null;
-				double num = 0.0;
+				double totalVolume = 0.0;
 				// flag starts out true, but each layer's field 2 overwrites it before it is
 				// tested.
 				bool flag = true;
-				double num3 = 0.0;
+				double layerVolume = 0.0;
 				base.getFieldValue(3, ref brxQuantityDataArray);
 				if (brxQuantityDataArray == null)
 				{
 					return (ResultStatus)3;
 				}
 				int i = 0;
-				int num2 = brxQuantityDataArray.size();
-				if (0 < num2)
+				int layerCount = brxQuantityDataArray.size();
+				if (0 < layerCount)
 				{
 					do
 					{
@@ -589,21 +588,21 @@ namespace Jalranix.BrxData
 							brxStructuralFramingLayerData.getFieldValue(2, ref flag);
 							if (!flag)
 							{
-								brxStructuralFramingLayerData.getFieldValue(1, ref num3);
+								brxStructuralFramingLayerData.getFieldValue(1, ref layerVolume);
 								// Example: layers of 0.4 and 0.6, plus an ignored layer of 0.2,
 								// give a volume of 1.0.
-								num = num3 + num;
+								totalVolume = layerVolume + totalVolume;
 							}
 						}
 						i++;
 					}
-					while (i < num2);
+					while (i < layerCount);
 				}
 				// With no layers, the stored volume is left untouched instead of being reset to
 				// zero.
 				if (brxQuantityDataArray.size() > 0)
 				{
-					base.setFieldValue(1, num);
+					base.setFieldValue(1, totalVolume);
 				}
 			}
 			else if (processType == (ProcessType)12)
