@@ -242,8 +242,8 @@ namespace Jalranix.BrxData
         return ret;
 
       // db comp
-      BrxFoundationSlabLayerData obj1 = obj as BrxFoundationSlabLayerData;
-      if (obj1 == null)
+      BrxFoundationSlabLayerData otherLayer = obj as BrxFoundationSlabLayerData;
+      if (otherLayer == null)
         return ret;
 
       ElementId eid = null;
@@ -254,34 +254,34 @@ namespace Jalranix.BrxData
       bool b0 = false, b1 = false;
       int n0 = 0, n1 = 0;
       getFieldValue((int)EFields.kSurface, ref d0);
-      obj1.getFieldValue((int)EFields.kSurface, ref d1);
+      otherLayer.getFieldValue((int)EFields.kSurface, ref d1);
       // The database part comparison reports 0 (identical) only if every quantity, flag, name,
       // function, material name and subarea matches. At the first difference it falls back to the
       // base result.
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kVolume, ref d0);
-      obj1.getFieldValue((int)EFields.kVolume, ref d1);
+      otherLayer.getFieldValue((int)EFields.kVolume, ref d1);
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kSideArea, ref d0);
-      obj1.getFieldValue((int)EFields.kSideArea, ref d1);
+      otherLayer.getFieldValue((int)EFields.kSideArea, ref d1);
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kCircumference, ref d0);
-      obj1.getFieldValue((int)EFields.kCircumference, ref d1);
+      otherLayer.getFieldValue((int)EFields.kCircumference, ref d1);
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kIgnore, ref b0);
-      obj1.getFieldValue((int)EFields.kIgnore, ref b1);
+      otherLayer.getFieldValue((int)EFields.kIgnore, ref b1);
       if (BrxUtilDb.compare(b0 ? 1 : 0, b1 ? 1 : 0) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kQuantityType, ref n0);
-      obj1.getFieldValue((int)EFields.kQuantityType, ref n1);
+      otherLayer.getFieldValue((int)EFields.kQuantityType, ref n1);
       if (BrxUtilDb.compare(n0, n1) != CompareStatus.kEquals) return ret;
 
       // name
       string buf = getLayerName(null, false);
-      string buf1 = obj1.getLayerName(null, false);
+      string buf1 = otherLayer.getLayerName(null, false);
       if (BrxUtilDb.compare(buf, buf1) != CompareStatus.kEquals) return ret;
 
       // function
-      if (BrxUtilDb.compare(mLayerFunction, obj1.mLayerFunction) != CompareStatus.kEquals) return ret;
+      if (BrxUtilDb.compare(mLayerFunction, otherLayer.mLayerFunction) != CompareStatus.kEquals) return ret;
 
       // material
       getFieldValue((int)EFields.kMaterial, ref eid);
@@ -291,7 +291,7 @@ namespace Jalranix.BrxData
       if (elem0 != null) buf = elem0.Name;
       else buf = "";
 
-      obj1.getFieldValue((int)EFields.kMaterial, ref eid);
+      otherLayer.getFieldValue((int)EFields.kMaterial, ref eid);
       beid = new(eid);
 
       Element elem1 = beid.getElement();
@@ -302,7 +302,7 @@ namespace Jalranix.BrxData
 
       // subareas
       getFieldValue((int)EFields.kSubareas, ref ar);
-      obj1.getFieldValue((int)EFields.kSubareas, ref ar1);
+      otherLayer.getFieldValue((int)EFields.kSubareas, ref ar1);
       // A missing subarea array on either side returns -1 instead of the base result.
       if (ar == null) return -1;
       if (ar1 == null) return -1;
