@@ -70,94 +70,94 @@ namespace Jalranix.BrxData
 
             // A nonzero result from the overrides decides the order before any quantity field is
             // looked at.
-            int num4 = CompareOverrides(obj);
+            int overridesResult = CompareOverrides(obj);
 
-            if (num4 != 0)
+            if (overridesResult != 0)
 			{
-				return num4;
+				return overridesResult;
 			}
 
-			BrxRoofSoffitData BrxRoofSoffitData = obj as BrxRoofSoffitData;
+			BrxRoofSoffitData otherSoffit = obj as BrxRoofSoffitData;
 
-			if (BrxRoofSoffitData == null)
+			if (otherSoffit == null)
 			{
 				return num;
 			}
 
 			BrxQuantityDataArray brxQuantityDataArray = null;
-			BrxQuantityDataArray brxQuantityDataArray2 = null;
+			BrxQuantityDataArray otherLayers = null;
 
-			double value = 0.0;
-			double value2 = 0.0;
+			double thisValue = 0.0;
+			double otherValue = 0.0;
             
 			// Fields 2 to 5 are surface, volume, side area and circumference. The first that
 			// differs, within the tolerance of BrxUtilDb.compare, ends the comparison with the
 			// base result rather than a result of its own.
-			base.getFieldValue(2, ref value);
-			BrxRoofSoffitData.getFieldValue(2, ref value2);
+			base.getFieldValue(2, ref thisValue);
+			otherSoffit.getFieldValue(2, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
-			base.getFieldValue(3, ref value);
-			BrxRoofSoffitData.getFieldValue(3, ref value2);
+			base.getFieldValue(3, ref thisValue);
+			otherSoffit.getFieldValue(3, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
-			base.getFieldValue(4, ref value);
-			BrxRoofSoffitData.getFieldValue(4, ref value2);
+			base.getFieldValue(4, ref thisValue);
+			otherSoffit.getFieldValue(4, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
-			base.getFieldValue(5, ref value);
-			BrxRoofSoffitData.getFieldValue(5, ref value2);
+			base.getFieldValue(5, ref thisValue);
+			otherSoffit.getFieldValue(5, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
 			// Element types are compared only after all four quantities match, so a type
 			// difference does not override a quantity difference.
-			int num2 = compareElementType(BrxRoofSoffitData, true);
+			int elementTypeResult = compareElementType(otherSoffit, true);
 
-			if (num2 != 0)
+			if (elementTypeResult != 0)
 			{
-				return num2;
+				return elementTypeResult;
 			}
 
 			base.getFieldValue((int)EFields.kLayers, ref brxQuantityDataArray);
-			BrxRoofSoffitData.getFieldValue((int)EFields.kLayers, ref brxQuantityDataArray2);
+			otherSoffit.getFieldValue((int)EFields.kLayers, ref otherLayers);
 
 			// An item without a layer array sorts before one that has layers, and two items that
 			// both lack layers are equal.
 			if (brxQuantityDataArray == null)
 			{
-				return brxQuantityDataArray2 == null ? 0 : -1;
+				return otherLayers == null ? 0 : -1;
 			}
 
-			if (brxQuantityDataArray2 == null)
+			if (otherLayers == null)
 			{
 				return 1;
 			}
 
 			// Layer lists of different lengths fall back to the base result instead of comparing
 			// item by item.
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), otherLayers.size()) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
 			int i = 0;
-			for (int num3 = brxQuantityDataArray.size(); i < num3; i++)
+			for (int layerCount = brxQuantityDataArray.size(); i < layerCount; i++)
 			{
 				BrxRoofSoffitLayerData brxRoofSoffitLayerData = brxQuantityDataArray.getAt(i) as BrxRoofSoffitLayerData;
 
@@ -165,9 +165,9 @@ namespace Jalranix.BrxData
 				// make two items differ.
 				if (brxRoofSoffitLayerData != null)
 				{
-					BrxRoofSoffitLayerData brxRoofSoffitLayerData2 = brxQuantityDataArray2.getAt(i) as BrxRoofSoffitLayerData;
+					BrxRoofSoffitLayerData otherLayer = otherLayers.getAt(i) as BrxRoofSoffitLayerData;
 
-					if (brxRoofSoffitLayerData2 != null && brxRoofSoffitLayerData.CompareTo(brxRoofSoffitLayerData2, (int)BrxEnums.QuantityDataContextTypes.kFull) != 0)
+					if (otherLayer != null && brxRoofSoffitLayerData.CompareTo(otherLayer, (int)BrxEnums.QuantityDataContextTypes.kFull) != 0)
 					{
 						return num;
 					}
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
 						{
 							int j = 0;
 
-							for (int num2 = brxQuantityDataArray.size(); j < num2; j++)
+							for (int subareaCount = brxQuantityDataArray.size(); j < subareaCount; j++)
 							{
 								BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData = brxQuantityDataArray.getAt(j) as BrxRoofSoffitLayerSubareaData;
 
@@ -764,11 +764,11 @@ namespace Jalranix.BrxData
 
 				if (element != null)
 				{
-                    Element element2 = BrxElementId.getElement(element.GetTypeId());
+                    Element elementType = BrxElementId.getElement(element.GetTypeId());
 
-					if (element2 != null)
+					if (elementType != null)
 					{
-						Parameter parameter = element2.get_Parameter(BuiltInParameter.FUNCTION_PARAM);
+						Parameter parameter = elementType.get_Parameter(BuiltInParameter.FUNCTION_PARAM);
 						if (parameter != null && parameter.HasValue)
 						{
                             BrxUtil.convertWallFunctionToString((WallFunction)parameter.AsInteger(), ref sValue);
