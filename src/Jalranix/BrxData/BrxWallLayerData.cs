@@ -186,7 +186,7 @@ namespace Jalranix.BrxData {
             if (c == null) return (Jalranix.BrxEnums.ResultStatus)3;
 
             using (Autodesk.Revit.DB.CurveArray cur = new Autodesk.Revit.DB.CurveArray()) {
-                bool initialFromOriginalPart = true;
+                bool callBaseHighlight = true;
 
                 // In counting mode nothing is drawn. The inner (6) or outer (7) reveal faces of
                 // all subareas are added to the running total held by the context before the base
@@ -222,15 +222,15 @@ namespace Jalranix.BrxData {
                 }
 
                 if (c.HighlightElements) {
-                    bool lowWallIndex = false;
+                    bool isDeuStandard = false;
                     BrxBuildingBookOptionsData opts = Jalranix.BrxDataManagers.BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
-                    if (opts != null) lowWallIndex = opts.CurrentStandard == 202;
+                    if (opts != null) isDeuStandard = opts.CurrentStandard == 202;
 
                     // Method 5 highlights a whole Revit element: the original part when the layer
                     // comes from one, otherwise the parent wall. The base highlight is skipped at
                     // the end in this case.
                     if (c.HighlightMethod == (Jalranix.BrxEnums.HighlightMethod)5) {
-                        initialFromOriginalPart = false;
+                        callBaseHighlight = false;
                         if (mbIsFromOriginalPart) {
                             c.ElementIds.add(mOriginalPartElement.ElementId);
                         } else {
@@ -251,27 +251,27 @@ namespace Jalranix.BrxData {
                                 BrxWallLayerSubareaData q = arr4.getAt(0) as BrxWallLayerSubareaData;
                                 Faces.Clear();
                                 if (q.Faces != null) Faces.copyFrom(q.Faces);
-                                bool flag1 = IsInPlace;
+                                bool isInPlace = IsInPlace;
 
-                                bool flag2 = false;
+                                bool loopsAdded = false;
                                 int i = 1;
                                 int sz = arr4.size();
                                 if (1 < sz) {
                                     do {
                                         BrxWallLayerSubareaData w = arr4.getAt(i) as BrxWallLayerSubareaData;
                                         if (w != null) {
-                                            bool om = false, boo2 = true;
-                                            w.getFieldValue(11, ref om);
-                                            if (lowWallIndex) w.getFieldValue(14, ref boo2);
+                                            bool isIgnored = false, countsAreaVob = true;
+                                            w.getFieldValue(11, ref isIgnored);
+                                            if (isDeuStandard) w.getFieldValue(14, ref countsAreaVob);
                                             // A subarea contributes only when field 11 is false
                                             // and, under standard 202, field 14 is true. Otherwise
                                             // field 14 stays at its default of true.
-                                            if (!om && boo2 && w.Faces != null) {
-                                                flag2 = true;
+                                            if (!isIgnored && countsAreaVob && w.Faces != null) {
+                                                loopsAdded = true;
                                                 // For a layer that is not in place, every loop of
                                                 // the subarea is added to every base face with Info
                                                 // 1, without any geometric matching.
-                                                if (!flag1) {
+                                                if (!isInPlace) {
                                                     foreach (Jalranix.BrxGeometry.BrxFaceData srcFace in Faces) {
                                                         if (srcFace.Info == 1) {
                                                             foreach (Jalranix.BrxGeometry.BrxFaceData innerFace in w.Faces)
@@ -344,7 +344,7 @@ namespace Jalranix.BrxData {
                                     // After merging, overlapping segments are cut from the loops
                                     // of every face with Info 1. This runs only when at least one
                                     // subarea contributed.
-                                    if (flag2) {
+                                    if (loopsAdded) {
                                         foreach (Jalranix.BrxGeometry.BrxFaceData srcFace in Faces) {
                                             if (srcFace.Info == 1) {
                                                 using (Autodesk.Revit.DB.CurveArrArray ca = new Autodesk.Revit.DB.CurveArrArray()) {
@@ -375,11 +375,11 @@ namespace Jalranix.BrxData {
                                         for (int p = 1; p < sz; p++) {
                                             BrxWallLayerSubareaData w = arr5.getAt(p) as BrxWallLayerSubareaData;
                                             if (w != null) {
-                                                bool os = false;
-                                                bool art = true;
-                                                w.getFieldValue(11, ref os);
-                                                if (lowWallIndex) w.getFieldValue(15, ref art);
-                                                if (!os && art) {
+                                                bool isIgnored = false;
+                                                bool countsVolumeVob = true;
+                                                w.getFieldValue(11, ref isIgnored);
+                                                if (isDeuStandard) w.getFieldValue(15, ref countsVolumeVob);
+                                                if (!isIgnored && countsVolumeVob) {
                                                     foreach (Jalranix.BrxGeometry.BrxSolid otherSolid in w.SolidSolids) {
                                                         solids.boolOper2(otherSolid, (Jalranix.BrxEnums.BrxBoolOperType)1);
                                                     }
@@ -401,10 +401,10 @@ namespace Jalranix.BrxData {
                                 for (int jj = 0; jj < size; jj++) {
                                     BrxWallLayerSubareaData w = arr.getAt(jj) as BrxWallLayerSubareaData;
                                     if (w != null) {
-                                        bool isInside = false, okVal = true;
-                                        w.getFieldValue(11, ref isInside);
-                                        if (lowWallIndex) w.getFieldValue(15, ref okVal);
-                                        if (!isInside && okVal) {
+                                        bool isIgnored = false, countsVolumeVob = true;
+                                        w.getFieldValue(11, ref isIgnored);
+                                        if (isDeuStandard) w.getFieldValue(15, ref countsVolumeVob);
+                                        if (!isIgnored && countsVolumeVob) {
                                             foreach (Jalranix.BrxGeometry.BrxFaceData rv in w.FacesInnerReveals) {
                                                 // cur is reused for every reveal face. Each face's
                                                 // hash lines are written into it and handed to the
@@ -424,10 +424,10 @@ namespace Jalranix.BrxData {
                                 for (int jj = 0; jj < size; jj++) {
                                     BrxWallLayerSubareaData w = arr.getAt(jj) as BrxWallLayerSubareaData;
                                     if (w != null) {
-                                        bool isInside = false, okVal = true;
-                                        w.getFieldValue(11, ref isInside);
-                                        if (lowWallIndex) w.getFieldValue(15, ref okVal);
-                                        if (!isInside && okVal) {
+                                        bool isIgnored = false, countsVolumeVob = true;
+                                        w.getFieldValue(11, ref isIgnored);
+                                        if (isDeuStandard) w.getFieldValue(15, ref countsVolumeVob);
+                                        if (!isIgnored && countsVolumeVob) {
                                             foreach (Jalranix.BrxGeometry.BrxFaceData rv in w.FacesOuterReveals) {
                                                 rv.generateHashLines(c, cur);
                                                 c.addCurves(cur, 1);
@@ -486,7 +486,7 @@ namespace Jalranix.BrxData {
 
                 // When the original part or wall element was highlighted directly, the base
                 // highlight is skipped.
-                if (!initialFromOriginalPart) return 0;
+                if (!callBaseHighlight) return 0;
                 base.highlight(obj);
                 return 0;
             }
