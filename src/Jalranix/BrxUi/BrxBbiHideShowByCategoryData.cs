@@ -193,11 +193,11 @@ namespace Jalranix.BrxUi
 				BrxPropertyTreeGrid brxPropertyTreeGrid = BrxPropertyTreeGrid.createProperty(BrxUiStringResources.getString(strID), brxPropertyArray, 0, false);
 				brxPropertyTreeGrid.Sortable = false;
 				strID = BrxUiStringResources.EStrings.kBuildingBookHideShowByCategory_ShowQID;
-				BrxPropertyCheckBox brxPropertyCheckBox = BrxPropertyCheckBox.createProperty(BrxUiStringResources.getString(strID), brxPropertyArray, 1, true);
-				brxPropertyCheckBox.Sortable = false;
+				BrxPropertyCheckBox showQidCheckBox = BrxPropertyCheckBox.createProperty(BrxUiStringResources.getString(strID), brxPropertyArray, 1, true);
+				showQidCheckBox.Sortable = false;
 				strID = BrxUiStringResources.EStrings.kBuildingBookHideShowByCategory_ShowMaterialID;
-				BrxPropertyCheckBox brxPropertyCheckBox2 = BrxPropertyCheckBox.createProperty(BrxUiStringResources.getString(strID), brxPropertyArray, 2, true);
-				brxPropertyCheckBox2.Sortable = false;
+				BrxPropertyCheckBox showMaterialIdCheckBox = BrxPropertyCheckBox.createProperty(BrxUiStringResources.getString(strID), brxPropertyArray, 2, true);
+				showMaterialIdCheckBox.Sortable = false;
 			}
 			return result;
 		}
@@ -217,8 +217,7 @@ namespace Jalranix.BrxUi
 				}
 				BrxPropertyArray brxPropertyArray = null;
 				// The tree level sets how far this row is indented in the grid.
-				int num = this.mnLevel;
-				context.Properties.beginSetingData(this, context.Add, num);
+				context.Properties.beginSetingData(this, context.Add, this.mnLevel);
 				context.Properties.getPropertyArray(ref brxPropertyArray, "GraphicalSelectionGroup");
 				if (brxPropertyArray != null)
 				{
@@ -237,20 +236,20 @@ namespace Jalranix.BrxUi
 						// The parameters are reset before the child rows are written recursively,
 						// each at its own level.
 						brxPropertyParameters.setStringValue("", true, true, true);
-						int num2 = 0;
-						int num3 = this.mSubelements.size();
-						if (0 < num3)
+						int subelementIndex = 0;
+						int subelementCount = this.mSubelements.size();
+						if (0 < subelementCount)
 						{
 							do
 							{
-								BrxBbiHideShowByCategoryData brxBbiHideShowByCategoryData = this.mSubelements.getAt(num2) as BrxBbiHideShowByCategoryData;
+								BrxBbiHideShowByCategoryData brxBbiHideShowByCategoryData = this.mSubelements.getAt(subelementIndex) as BrxBbiHideShowByCategoryData;
 								if (brxBbiHideShowByCategoryData != null)
 								{
 									brxBbiHideShowByCategoryData.setDataToDialog(context);
 								}
-								num2++;
+								subelementIndex++;
 							}
-							while (num2 < num3);
+							while (subelementIndex < subelementCount);
 						}
 					}
 				}
