@@ -222,7 +222,7 @@ namespace Jalranix.BrxData
 			double otherValue = 0;
 			ElementId elementId = null;
 			BrxQuantityDataArray brxQuantityDataArray = null;
-			BrxQuantityDataArray brxQuantityDataArray1 = null;
+			BrxQuantityDataArray otherSubareas = null;
 			base.getFieldValue(2, ref thisValue);
 			brxRoofSoffitLayerDatum.getFieldValue(2, ref otherValue);
 			if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
@@ -305,18 +305,18 @@ namespace Jalranix.BrxData
 				return baseResult;
 			}
 			base.getFieldValue(1, ref brxQuantityDataArray);
-			brxRoofSoffitLayerDatum.getFieldValue(1, ref brxQuantityDataArray1);
+			brxRoofSoffitLayerDatum.getFieldValue(1, ref otherSubareas);
 			// A missing subarea array on either side always gives -1, whatever the base result
 			// was.
 			if (brxQuantityDataArray == null)
 			{
 				return -1;
 			}
-			if (brxQuantityDataArray1 == null)
+			if (otherSubareas == null)
 			{
 				return -1;
 			}
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray1.size()) != CompareStatus.kEquals)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), otherSubareas.size()) != CompareStatus.kEquals)
 			{
 				return baseResult;
 			}
@@ -328,8 +328,8 @@ namespace Jalranix.BrxData
 				// as a difference.
 				if (brxRoofSoffitLayerSubareaDatum != null)
 				{
-					BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum1 = brxQuantityDataArray1.getAt(subareaIndex) as BrxRoofSoffitLayerSubareaData;
-					if (brxRoofSoffitLayerSubareaDatum1 != null && brxRoofSoffitLayerSubareaDatum.CompareTo(brxRoofSoffitLayerSubareaDatum1, 5) != 0)
+					BrxRoofSoffitLayerSubareaData otherSubarea = otherSubareas.getAt(subareaIndex) as BrxRoofSoffitLayerSubareaData;
+					if (otherSubarea != null && brxRoofSoffitLayerSubareaDatum.CompareTo(otherSubarea, 5) != 0)
 					{
 						break;
 					}
@@ -363,15 +363,15 @@ namespace Jalranix.BrxData
 				return null;
 			}
 			standardManager.createData(ref brxRoofSoffitLayerDatum, DataType.kBbiRoofSoffitLayerData);
-			BrxRoofSoffitLayerData brxRoofSoffitLayerDatum1 = brxRoofSoffitLayerDatum as BrxRoofSoffitLayerData;
-			if (brxRoofSoffitLayerDatum1 == null)
+			BrxRoofSoffitLayerData createdLayer = brxRoofSoffitLayerDatum as BrxRoofSoffitLayerData;
+			if (createdLayer == null)
 			{
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", "BrxRoofSoffitLayerData"));
 				return null;
 			}
 			else
 			{
-				return brxRoofSoffitLayerDatum1;
+				return createdLayer;
 			}
 		}
 
@@ -473,13 +473,13 @@ namespace Jalranix.BrxData
 						}
 						else if (brxHighlightContext.HighlightMethod == HighlightMethod.kCircumference)
 						{
-							BrxQuantityDataArray brxQuantityDataArray1 = null;
-							base.getFieldValue(1, ref brxQuantityDataArray1);
-							if (brxQuantityDataArray1 != null)
+							BrxQuantityDataArray subareas = null;
+							base.getFieldValue(1, ref subareas);
+							if (subareas != null)
 							{
-								for (int i = 0; i < brxQuantityDataArray1.size(); i++)
+								for (int i = 0; i < subareas.size(); i++)
 								{
-									if (brxQuantityDataArray1.getAt(i) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum1 && brxRoofSoffitLayerSubareaDatum1.FaceCircumference.GridLines != null && brxRoofSoffitLayerSubareaDatum1.FaceCircumference.GridLines.Size > 0)
+									if (subareas.getAt(i) is BrxRoofSoffitLayerSubareaData circumferenceSubarea && circumferenceSubarea.FaceCircumference.GridLines != null && circumferenceSubarea.FaceCircumference.GridLines.Size > 0)
 									{
 										brxHighlightContext.TotalCountOfFacesForHighlight = brxHighlightContext.TotalCountOfFacesForHighlight + 1;
 									}
@@ -525,12 +525,12 @@ namespace Jalranix.BrxData
 							}
 							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kMatCurveLoops)
 							{
-								BrxQuantityDataArray brxQuantityDataArray2 = null;
-								base.getFieldValue(1, ref brxQuantityDataArray2);
+								BrxQuantityDataArray subareas = null;
+								base.getFieldValue(1, ref subareas);
 								// Rebuilds the layer faces from the subareas unless the first face
 								// is already marked with Info 3, which keeps faces prepared
 								// earlier.
-								if (brxQuantityDataArray2 != null && brxQuantityDataArray2.size() > 0 && (Faces == null || Faces.Count == 0 || Faces[0].Info != 3))
+								if (subareas != null && subareas.size() > 0 && (Faces == null || Faces.Count == 0 || Faces[0].Info != 3))
 								{
 									if (this.Faces == null)
 									{
@@ -539,7 +539,7 @@ namespace Jalranix.BrxData
 									// The first subarea is taken as the base outline; its faces
 									// are copied as they are. Later subareas that are not ignored
 									// add their loops to the faces marked with Info 1.
-									BrxRoofSoffitLayerSubareaData item = brxQuantityDataArray2.getAt(0) as BrxRoofSoffitLayerSubareaData;
+									BrxRoofSoffitLayerSubareaData item = subareas.getAt(0) as BrxRoofSoffitLayerSubareaData;
 									Faces.Clear();
 									if (item.Faces != null)
 									{
@@ -547,9 +547,9 @@ namespace Jalranix.BrxData
 									}
 									bool isInPlace = IsInPlace;
 									bool loopsAdded = false;
-									for (int j = 1; j < brxQuantityDataArray2.size(); j++)
+									for (int j = 1; j < subareas.size(); j++)
 									{
-										item = brxQuantityDataArray2.getAt(j) as BrxRoofSoffitLayerSubareaData;
+										item = subareas.getAt(j) as BrxRoofSoffitLayerSubareaData;
 										if (item != null)
 										{
 											bool isIgnored = false;
@@ -590,24 +590,24 @@ namespace Jalranix.BrxData
 													// arc it means the same radius, a parallel normal
 													// (either sign), and centers offset only along that
 													// normal.
-													foreach (BrxFaceData face1 in item.Faces)
+													foreach (BrxFaceData subareaFace in item.Faces)
 													{
-														BrxPlane brxPlane1 = new BrxPlane();
+														BrxPlane subareaPlane = new BrxPlane();
 														try
 														{
-															BrxPlane brxPlane2 = new BrxPlane();
+															BrxPlane layerPlane = new BrxPlane();
 															try
 															{
 																Arc info = null;
-																bool isLine = face1.Curve != null && face1.Curve.GetType() == typeof(Line);
-																bool isArc = face1.Curve != null && face1.Curve.GetType() == typeof(Arc);
+																bool isLine = subareaFace.Curve != null && subareaFace.Curve.GetType() == typeof(Line);
+																bool isArc = subareaFace.Curve != null && subareaFace.Curve.GetType() == typeof(Arc);
 																if (isLine)
 																{
-																	brxPlane1.set(((face1.Curve as Line).Direction.CrossProduct(face1.Normal)), face1.Curve.GetEndPoint(0));
+																	subareaPlane.set(((subareaFace.Curve as Line).Direction.CrossProduct(subareaFace.Normal)), subareaFace.Curve.GetEndPoint(0));
 																}
 																if (isArc)
 																{
-																	info = face1.Curve as Arc;
+																	info = subareaFace.Curve as Arc;
 																}
 																List<int> nums = new List<int>();
 																for (int count = 0; count < Faces.Count; count++)
@@ -621,8 +621,8 @@ namespace Jalranix.BrxData
 																			{
 																				continue;
 																			}
-																			brxPlane2.set(((layerFace.Curve as Line).Direction.CrossProduct(layerFace.Normal)), layerFace.Curve.GetEndPoint(0));
-																			if (!brxPlane1.IsEqualTo(brxPlane2))
+																			layerPlane.set(((layerFace.Curve as Line).Direction.CrossProduct(layerFace.Normal)), layerFace.Curve.GetEndPoint(0));
+																			if (!subareaPlane.IsEqualTo(layerPlane))
 																			{
 																				continue;
 																			}
@@ -645,20 +645,20 @@ namespace Jalranix.BrxData
 																if (nums.Count > 0)
 																{
 																	BrxFaceData targetFace = Faces[nums[0]];
-																	foreach (BrxLoop loop1 in face1.Loops)
+																	foreach (BrxLoop loop in subareaFace.Loops)
 																	{
-																		targetFace.Loops.Add(new BrxLoop(loop1.CurveArray));
+																		targetFace.Loops.Add(new BrxLoop(loop.CurveArray));
 																	}
 																}
 															}
 															finally
 															{
-																((IDisposable)brxPlane2).Dispose();
+																((IDisposable)layerPlane).Dispose();
 															}
 														}
 														finally
 														{
-															((IDisposable)brxPlane1).Dispose();
+															((IDisposable)subareaPlane).Dispose();
 														}
 													}
 												}
@@ -670,18 +670,18 @@ namespace Jalranix.BrxData
 									// drawn twice.
 									if (loopsAdded)
 									{
-										foreach (BrxFaceData face2 in Faces)
+										foreach (BrxFaceData face in Faces)
 										{
-											if (face2.Info != 1)
+											if (face.Info != 1)
 											{
 												continue;
 											}
 											CurveArrArray curveArrArray = new CurveArrArray();
 											try
 											{
-												foreach (BrxLoop loop2 in face2.Loops)
+												foreach (BrxLoop loop in face.Loops)
 												{
-													curveArrArray.Append(loop2.CurveArray);
+													curveArrArray.Append(loop.CurveArray);
 												}
 												BrxGeometryUtils.cutOverlapingSegmentsFromCurvesOfLoops(curveArrArray);
 											}
@@ -695,13 +695,13 @@ namespace Jalranix.BrxData
 							}
 							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kMatSolidSolids)
 							{
-								BrxQuantityDataArray brxQuantityDataArray3 = null;
-								base.getFieldValue(1, ref brxQuantityDataArray3);
+								BrxQuantityDataArray subareas = null;
+								base.getFieldValue(1, ref subareas);
 								// Needs at least two subareas; with one there is nothing to
 								// subtract.
-								if (brxQuantityDataArray3 != null && brxQuantityDataArray3.size() > 1)
+								if (subareas != null && subareas.size() > 1)
 								{
-									BrxRoofSoffitLayerSubareaData subarea = brxQuantityDataArray3.getAt(0) as BrxRoofSoffitLayerSubareaData;
+									BrxRoofSoffitLayerSubareaData subarea = subareas.getAt(0) as BrxRoofSoffitLayerSubareaData;
 									if (subarea.SolidSolids.Count > 0)
 									{
 										BrxSolid brxSolid = new BrxSolid();
@@ -710,9 +710,9 @@ namespace Jalranix.BrxData
 										// subtracted from it, and the result replaces this layer's
 										// solids.
 										brxSolid.op_Assign(subarea.SolidSolids[0]);
-										for (int k = 1; k < brxQuantityDataArray3.size(); k++)
+										for (int k = 1; k < subareas.size(); k++)
 										{
-											subarea = brxQuantityDataArray3.getAt(k) as BrxRoofSoffitLayerSubareaData;
+											subarea = subareas.getAt(k) as BrxRoofSoffitLayerSubareaData;
 											if (subarea != null)
 											{
 												bool isIgnored = false;
@@ -738,13 +738,13 @@ namespace Jalranix.BrxData
 							}
 							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kSideArea)
 							{
-								BrxQuantityDataArray brxQuantityDataArray4 = null;
-								base.getFieldValue(1, ref brxQuantityDataArray4);
-								if (brxQuantityDataArray4 != null)
+								BrxQuantityDataArray subareas = null;
+								base.getFieldValue(1, ref subareas);
+								if (subareas != null)
 								{
-									for (int l = 0; l < brxQuantityDataArray4.size(); l++)
+									for (int l = 0; l < subareas.size(); l++)
 									{
-										if (brxQuantityDataArray4.getAt(l) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
+										if (subareas.getAt(l) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
 										{
 											bool isIgnored = false;
 											bool countsVolume = true;
@@ -767,24 +767,24 @@ namespace Jalranix.BrxData
 							}
 							else if (brxHighlightContext.HighlightMethod == HighlightMethod.kCircumference)
 							{
-								BrxQuantityDataArray brxQuantityDataArray5 = null;
-								base.getFieldValue(1, ref brxQuantityDataArray5);
-								if (brxQuantityDataArray5 != null)
+								BrxQuantityDataArray subareas = null;
+								base.getFieldValue(1, ref subareas);
+								if (subareas != null)
 								{
-									for (int m = 0; m < brxQuantityDataArray5.size(); m++)
+									for (int m = 0; m < subareas.size(); m++)
 									{
-										if (brxQuantityDataArray5.getAt(m) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum1)
+										if (subareas.getAt(m) is BrxRoofSoffitLayerSubareaData circumferenceSubarea)
 										{
 											bool isIgnored = false;
 											bool countsSurface = true;
-											brxRoofSoffitLayerSubareaDatum1.getFieldValue(9, ref isIgnored);
+											circumferenceSubarea.getFieldValue(9, ref isIgnored);
 											if (isInternationalStandard)
 											{
-												brxRoofSoffitLayerSubareaDatum1.getFieldValue(12, ref countsSurface);
+												circumferenceSubarea.getFieldValue(12, ref countsSurface);
 											}
 											if (!isIgnored && countsSurface)
 											{
-												brxHighlightContext.addCurves(brxRoofSoffitLayerSubareaDatum1.FaceCircumference.GridLines, true, 1);
+												brxHighlightContext.addCurves(circumferenceSubarea.FaceCircumference.GridLines, true, 1);
 											}
 										}
 									}
@@ -799,23 +799,23 @@ namespace Jalranix.BrxData
 								brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 								bool isolateElements = brxHighlightContext.IsolateElements;
 								brxHighlightContext.IsolateElements = false;
-								BrxQuantityDataArray brxQuantityDataArray6 = null;
-								base.getFieldValue(1, ref brxQuantityDataArray6);
-								brxHighlightContext.highlightQuantityDataArray(brxQuantityDataArray6, false, false);
+								BrxQuantityDataArray subareas = null;
+								base.getFieldValue(1, ref subareas);
+								brxHighlightContext.highlightQuantityDataArray(subareas, false, false);
 								brxHighlightContext.HighlightMethod = highlightMethod;
 								brxHighlightContext.IsolateElements = isolateElements;
 								// Highlighting the subareas may have changed the method. The
 								// parent is only highlighted while a method is still set.
 								if (brxHighlightContext.HighlightMethod != HighlightMethod.kUndefined)
 								{
-									BrxRoofSoffitData parentData1 = this.mParentData as BrxRoofSoffitData;
-									if (parentData1 != null)
+									BrxRoofSoffitData parentData = this.mParentData as BrxRoofSoffitData;
+									if (parentData != null)
 									{
 										highlightMethod = brxHighlightContext.HighlightMethod;
 										brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 										isolateElements = brxHighlightContext.IsolateElements;
 										brxHighlightContext.IsolateElements = false;
-										parentData1.highlight(brxHighlightContext);
+										parentData.highlight(brxHighlightContext);
 										brxHighlightContext.HighlightMethod = highlightMethod;
 										brxHighlightContext.IsolateElements = isolateElements;
 									}
@@ -827,9 +827,9 @@ namespace Jalranix.BrxData
 						// element highlight of its own.
 						if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kIsolateQuantityIdData)
 						{
-							BrxQuantityDataArray brxQuantityDataArray7 = null;
-							base.getFieldValue(1, ref brxQuantityDataArray7);
-							brxHighlightContext.highlightQuantityDataArray(brxQuantityDataArray7, true, false);
+							BrxQuantityDataArray subareas = null;
+							base.getFieldValue(1, ref subareas);
+							brxHighlightContext.highlightQuantityDataArray(subareas, true, false);
 							BrxRoofSoffitData brxRoofSoffitDatum = this.mParentData as BrxRoofSoffitData;
 							if (brxRoofSoffitDatum != null)
 							{
@@ -1105,7 +1105,7 @@ namespace Jalranix.BrxData
 			// Ids come from the building, so they are unique across the whole building.
 			wallLayerSubareaData.Id = parentData.NextDataID;
 			string userAreaName = this.getUserAreaName(brxQuantityDataArray);
-			BrxIntArray brxIntArray1 = new BrxIntArray();
+			BrxIntArray quantityIds = new BrxIntArray();
 			int quantityId = -1;
 			Element element = brxRoofSoffitDatum.ElementId.getElement();
 			if (element != null)
@@ -1121,7 +1121,7 @@ namespace Jalranix.BrxData
 					quantityId = quantityIdData.Id;
 				}
 			}
-			brxIntArray1.Add(quantityId);
+			quantityIds.Add(quantityId);
 			wallLayerSubareaData.setFieldValue(0, 1);
 			wallLayerSubareaData.setFieldValue(1, userAreaName);
 			wallLayerSubareaData.setFieldValue(2, false);
@@ -1130,7 +1130,7 @@ namespace Jalranix.BrxData
 			wallLayerSubareaData.setFieldValue(5, 0.0);
 			wallLayerSubareaData.setFieldValue(6, 0.0);
 			wallLayerSubareaData.setFieldValue(7, 0.0);
-			wallLayerSubareaData.setFieldValue(8, brxIntArray1);
+			wallLayerSubareaData.setFieldValue(8, quantityIds);
 			wallLayerSubareaData.setFieldValue(9, false);
 			// 5 marks a user subarea; update() looks for this value to carry such subareas over
 			// after a recalculation.
@@ -1255,10 +1255,10 @@ namespace Jalranix.BrxData
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSurface, brxFieldDefinitionDataDouble);
 					}
 					BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum1 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaVolume, BrxFieldCalculationData.EType.kArea);
-					if (brxFieldCalculationDatum1 != null)
+					BrxFieldCalculationData volumeCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaVolume, BrxFieldCalculationData.EType.kArea);
+					if (volumeCalculation != null)
 					{
-						brxFieldCalculationDatum1.ParentFieldDefinitionData = fieldVolume;
+						volumeCalculation.ParentFieldDefinitionData = fieldVolume;
 					}
 					if (fieldVolume != null)
 					{
@@ -1276,15 +1276,15 @@ namespace Jalranix.BrxData
 						fieldVolume.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
 						fieldVolume.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
 						fieldVolume.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
-						fieldVolume.FieldCalculationData = brxFieldCalculationDatum1;
+						fieldVolume.FieldCalculationData = volumeCalculation;
 						fieldVolume.UiShowWhenValueNotSet = brxStringResource;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerVolume, fieldVolume);
 					}
 					BrxFieldDefinitionDataDouble fieldSideArea = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSideArea, BrxFieldCalculationData.EType.kSideArea);
-					if (brxFieldCalculationDatum2 != null)
+					BrxFieldCalculationData sideAreaCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaSideArea, BrxFieldCalculationData.EType.kSideArea);
+					if (sideAreaCalculation != null)
 					{
-						brxFieldCalculationDatum2.ParentFieldDefinitionData = fieldSideArea;
+						sideAreaCalculation.ParentFieldDefinitionData = fieldSideArea;
 					}
 					if (fieldSideArea != null)
 					{
@@ -1302,15 +1302,15 @@ namespace Jalranix.BrxData
 						fieldSideArea.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						fieldSideArea.UiApplyToSubDataField = Fields.kBbiRoofSoffitLayerSubareas;
 						fieldSideArea.UiApplyToSubDataProcessType = ProcessType.kCalculateFields;
-						fieldSideArea.FieldCalculationData = brxFieldCalculationDatum2;
+						fieldSideArea.FieldCalculationData = sideAreaCalculation;
 						fieldSideArea.UiShowWhenValueNotSet = brxStringResource;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSideArea, fieldSideArea);
 					}
 					BrxFieldDefinitionDataDouble fieldCircumference = new BrxFieldDefinitionDataDouble();
-					BrxFieldCalculationData brxFieldCalculationDatum3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaCircumference, BrxFieldCalculationData.EType.kSideArea);
-					if (brxFieldCalculationDatum3 != null)
+					BrxFieldCalculationData circumferenceCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiRoofSoffitLayerSubareaCircumference, BrxFieldCalculationData.EType.kSideArea);
+					if (circumferenceCalculation != null)
 					{
-						brxFieldCalculationDatum3.ParentFieldDefinitionData = fieldCircumference;
+						circumferenceCalculation.ParentFieldDefinitionData = fieldCircumference;
 					}
 					if (fieldCircumference != null)
 					{
@@ -1327,7 +1327,7 @@ namespace Jalranix.BrxData
 						fieldCircumference.UiProcessNotAvailable = true;
 						fieldCircumference.UiShowWhenValueNotSet = brxStringResource;
 						fieldCircumference.UiValidationArray.add(brxFieldsManager.ValidatorLength);
-						fieldCircumference.FieldCalculationData = brxFieldCalculationDatum3;
+						fieldCircumference.FieldCalculationData = circumferenceCalculation;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerCircumference, fieldCircumference);
 					}
 					BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
@@ -1388,7 +1388,7 @@ namespace Jalranix.BrxData
 		public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
 		{
 			BrxQuantityDataArray brxQuantityDataArray = null;
-			BrxQuantityDataArray brxQuantityDataArray1 = null;
+			BrxQuantityDataArray oldSubareas = null;
 			int quantityType = -1;
 			int foundIndex = 0;
 			string str = null;
@@ -1405,17 +1405,17 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			ResultStatus fieldValue = brxRoofSoffitLayerDatum.getFieldValue(1, ref brxQuantityDataArray1);
-			if (brxQuantityDataArray1 == null)
+			ResultStatus fieldValue = brxRoofSoffitLayerDatum.getFieldValue(1, ref oldSubareas);
+			if (oldSubareas == null)
 			{
 				return ResultStatus.kInvalidInput;
 			}
 			// Carries over only the subareas of the old layer whose field 10 is 5, which is the
 			// value addSubareaNumerical stores in new user subareas. All other subareas come from
 			// the fresh calculation already held in this layer.
-			for (int i = 0; i < brxQuantityDataArray1.size(); i++)
+			for (int i = 0; i < oldSubareas.size(); i++)
 			{
-				if (brxQuantityDataArray1.getAt(i) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
+				if (oldSubareas.getAt(i) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaDatum)
 				{
 					fieldValue = brxRoofSoffitLayerSubareaDatum.getFieldValue(10, ref quantityType);
 					if (quantityType == 5)
