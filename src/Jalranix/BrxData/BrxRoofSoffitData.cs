@@ -229,11 +229,11 @@ namespace Jalranix.BrxData
 
 					for (int num = brxQuantity.size(); i < num; i++)
 					{
-                        BrxRoofSoffitLayerData brxQuantity2 = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
+                        BrxRoofSoffitLayerData layer = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
 
-						if (brxQuantity2 != null)
+						if (layer != null)
 						{
-                            brxQuantity2.ParentData = this;
+                            layer.ParentData = this;
 						}
 					}
 				}
@@ -513,7 +513,7 @@ namespace Jalranix.BrxData
 
                     using (brxElementIdArray = new BrxElementIdArray())
                     {
-                        BrxEnums.ResultStatus resultStatus2 = BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, brxElementIdArray);
+                        BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, brxElementIdArray);
 
                         brxHighlightContext.ElementToIsolateIds.add(brxElementIdArray);
                     }
@@ -561,12 +561,12 @@ namespace Jalranix.BrxData
 
 			if (processType == BrxEnums.ProcessType.kSetCalculationsFromQuantity)
 			{
-                double value = 0.0;
+                double maxSurface = 0.0;
 
-                double value3 = 0.0;
-				double value4 = 0.0;
-				double value5 = 0.0;
-				double value2 = 0.0;
+                double totalVolume = 0.0;
+				double totalSideArea = 0.0;
+				double totalCircumference = 0.0;
+				double layerValue = 0.0;
 
 				base.getFieldValue((int)EFields.kLayers, ref brxQuantity);
 
@@ -607,27 +607,27 @@ namespace Jalranix.BrxData
 							// layers cover the same area. For layer surfaces of 12.5, 14.0 and
 							// 13.2 the result is 14.0, while volumes of 0.3, 0.4 and 0.2 sum to
 							// 0.9.
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSurface, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSurface, ref layerValue);
 
 							// isBigger is used rather than >, so a layer that differs from the
 							// current maximum only within the comparison tolerance does not
 							// replace it.
-							if (BrxUtilDb.isBigger(value2, value))
+							if (BrxUtilDb.isBigger(layerValue, maxSurface))
 							{
-								value = value2;
+								maxSurface = layerValue;
 							}
 
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kVolume, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kVolume, ref layerValue);
 
-							value3 = value2 + value3;
+							totalVolume = layerValue + totalVolume;
 
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSideArea, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSideArea, ref layerValue);
 
-							value4 = value2 + value4;
+							totalSideArea = layerValue + totalSideArea;
 
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kCircumference, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kCircumference, ref layerValue);
 
-							value5 = value2 + value5;
+							totalCircumference = layerValue + totalCircumference;
 						}
 					}
 				}
@@ -637,14 +637,14 @@ namespace Jalranix.BrxData
 				// circumference are kept whenever there are no layers.
 				if (!flag || brxQuantity.size() > 0)
 				{
-					base.setFieldValue((int)EFields.kSurface, value);
+					base.setFieldValue((int)EFields.kSurface, maxSurface);
 				}
 
 				if (brxQuantity.size() > 0)
 				{
-					base.setFieldValue((int)EFields.kVolume, value3);
-					base.setFieldValue((int)EFields.kSideArea, value4);
-					base.setFieldValue((int)EFields.kCircumference, value5);
+					base.setFieldValue((int)EFields.kVolume, totalVolume);
+					base.setFieldValue((int)EFields.kSideArea, totalSideArea);
+					base.setFieldValue((int)EFields.kCircumference, totalCircumference);
 				}
 			}
 			else if (processType == BrxEnums.ProcessType.kGetMethodDuringAssignement)
