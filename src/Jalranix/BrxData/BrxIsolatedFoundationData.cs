@@ -417,10 +417,10 @@ namespace Jalranix.BrxData
 					if (elementId != null)
 					{
 						brxHighlightContext.ElementToSetTransparencyIds.add(elementId);
-						using (BrxElementIdArray associatedPartsArray2 = new BrxElementIdArray())
+						using (BrxElementIdArray associatedPartsArray = new BrxElementIdArray())
 						{
-							BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, associatedPartsArray2);
-							brxHighlightContext.ElementToSetTransparencyIds.add(associatedPartsArray2);
+							BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, associatedPartsArray);
+							brxHighlightContext.ElementToSetTransparencyIds.add(associatedPartsArray);
 						}
 					}
 				}
@@ -429,10 +429,10 @@ namespace Jalranix.BrxData
 			// associated parts, so they stay visible with the element.
 			if (brxHighlightContext.IsolateElements && brxHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kHighlightIsolateMethodHideViews)
 			{
-				ElementId elementId2 = mElementId.ElementId;
-				if (elementId2 != null)
+				ElementId elementId = mElementId.ElementId;
+				if (elementId != null)
 				{
-					brxHighlightContext.ElementToIsolateIds.add(elementId2);
+					brxHighlightContext.ElementToIsolateIds.add(elementId);
 					BrxBbiQuantityIdData quantityIdData = null;
 					if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
 					{
@@ -445,10 +445,10 @@ namespace Jalranix.BrxData
 							brxHighlightContext.ElementToIsolateIds.add(quantityIdData.TagElement.Id);
 						}
 					}
-					using (BrxElementIdArray associatedPartsArray3 = new BrxElementIdArray())
+					using (BrxElementIdArray associatedPartsArray = new BrxElementIdArray())
 					{
-						BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId2, associatedPartsArray3);
-						brxHighlightContext.ElementToIsolateIds.add(associatedPartsArray3);
+						BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, associatedPartsArray);
+						brxHighlightContext.ElementToIsolateIds.add(associatedPartsArray);
 					}
 				}
 			}
