@@ -239,26 +239,26 @@ namespace Jalranix.BrxData {
                         }
                     } else {
                         if (c.HighlightMethod == 0) {
-                            BrxQuantityDataArray arr4 = null;
-                            base.getFieldValue(1, ref arr4);
+                            BrxQuantityDataArray arr = null;
+                            base.getFieldValue(1, ref arr);
                             // Faces are rebuilt only while they are empty or the first face's Info
                             // is not 3. Faces whose first entry has Info 3 are kept as they are.
-                            if (arr4 != null && arr4.size() > 0 && (Faces == null || Faces.Count == 0 || Faces[0].Info != 3)) {
+                            if (arr != null && arr.size() > 0 && (Faces == null || Faces.Count == 0 || Faces[0].Info != 3)) {
                                 if (Faces == null) Faces = new Jalranix.BrxGeometry.BrxFaceDataArray();
                                 // The first subarea supplies the base faces. Later subareas only
                                 // add their loops as openings. This cast is not null-checked,
                                 // unlike those in the loop.
-                                BrxWallLayerSubareaData q = arr4.getAt(0) as BrxWallLayerSubareaData;
+                                BrxWallLayerSubareaData q = arr.getAt(0) as BrxWallLayerSubareaData;
                                 Faces.Clear();
                                 if (q.Faces != null) Faces.copyFrom(q.Faces);
                                 bool isInPlace = IsInPlace;
 
                                 bool loopsAdded = false;
                                 int i = 1;
-                                int sz = arr4.size();
+                                int sz = arr.size();
                                 if (1 < sz) {
                                     do {
-                                        BrxWallLayerSubareaData w = arr4.getAt(i) as BrxWallLayerSubareaData;
+                                        BrxWallLayerSubareaData w = arr.getAt(i) as BrxWallLayerSubareaData;
                                         if (w != null) {
                                             bool isIgnored = false, countsAreaVob = true;
                                             w.getFieldValue(11, ref isIgnored);
@@ -357,12 +357,12 @@ namespace Jalranix.BrxData {
                                 }
                             }
                         } else if (c.HighlightMethod == (Jalranix.BrxEnums.HighlightMethod)4) {
-                            BrxQuantityDataArray arr5 = null;
-                            base.getFieldValue(1, ref arr5);
+                            BrxQuantityDataArray arr = null;
+                            base.getFieldValue(1, ref arr);
                             // Solid mode needs at least two subareas. With only one, Solids is
                             // left unchanged.
-                            if (arr5 != null && arr5.size() > 1) {
-                                BrxWallLayerSubareaData first = arr5.getAt(0) as BrxWallLayerSubareaData;
+                            if (arr != null && arr.size() > 1) {
+                                BrxWallLayerSubareaData first = arr.getAt(0) as BrxWallLayerSubareaData;
                                 if (first.SolidSolids.Count > 0) {
                                     Jalranix.BrxGeometry.BrxSolid solids = new Jalranix.BrxGeometry.BrxSolid();
                                     // Starts from a copy of the first subarea's first solid, then
@@ -370,10 +370,10 @@ namespace Jalranix.BrxData {
                                     // that qualifies. Under standard 202, field 15 is the
                                     // qualifying flag here, not field 14.
                                     solids.op_Assign(first.SolidSolids[0]);
-                                    int sz = arr5.size();
+                                    int sz = arr.size();
                                     if (1 < sz) {
                                         for (int p = 1; p < sz; p++) {
-                                            BrxWallLayerSubareaData w = arr5.getAt(p) as BrxWallLayerSubareaData;
+                                            BrxWallLayerSubareaData w = arr.getAt(p) as BrxWallLayerSubareaData;
                                             if (w != null) {
                                                 bool isIgnored = false;
                                                 bool countsVolumeVob = true;
@@ -579,8 +579,8 @@ namespace Jalranix.BrxData {
                     if (wd != null && wd.ElementId.getElement() == null) return (Jalranix.BrxEnums.ResultStatus)79;
                     return c;
                 }
-                BrxWallData wd2 = ParentData as BrxWallData;
-                if (wd2 != null && !wd2.IsValid) return (Jalranix.BrxEnums.ResultStatus)80;
+                BrxWallData parentWall = ParentData as BrxWallData;
+                if (parentWall != null && !parentWall.IsValid) return (Jalranix.BrxEnums.ResultStatus)80;
                 return base.process(Jalranix.BrxEnums.ProcessType.kMoveOut, context);
             }
             return c;
