@@ -640,22 +640,22 @@ namespace Jalranix.BrxData
                           // find faces based on normal and start point
                           while (j < jl)
                           {
-                            BrxFaceData df0 = Faces[j];
-                            if (df0.Info == (byte)EFaceType.kElementSlice)
+                            BrxFaceData layerFace = Faces[j];
+                            if (layerFace.Info == (byte)EFaceType.kElementSlice)
                             {
                               bool sameFace = true;
 
-                              if (df0.Curve != null && ((isLine && df0.Curve is not Line) || (isArc && df0.Curve is not Arc))) sameFace = false;
+                              if (layerFace.Curve != null && ((isLine && layerFace.Curve is not Line) || (isArc && layerFace.Curve is not Arc))) sameFace = false;
 
-                              if (isLine && df0.Curve is Line)
+                              if (isLine && layerFace.Curve is Line)
                               {
-                                plane.set((df0.Curve as Line).Direction.CrossProduct(df0.Normal), df0.Curve.GetEndPoint(0));
+                                plane.set((layerFace.Curve as Line).Direction.CrossProduct(layerFace.Normal), layerFace.Curve.GetEndPoint(0));
                                 if (planeMain.IsEqualTo(plane) == false) sameFace = false;
                               }
 
-                              if (sameFace && isArc && df0.Curve is Arc)
+                              if (sameFace && isArc && layerFace.Curve is Arc)
                               {
-                                var arc1 = df0.Curve as Arc;
+                                var arc1 = layerFace.Curve as Arc;
                                 if (BrxUtilDb.compare(arc0.Radius, arc1.Radius) != CompareStatus.kEquals ||
                                     (BrxUtil.compare(arc0.Normal, arc1.Normal) != CompareStatus.kEquals &&
                                      BrxUtil.compare(arc0.Normal, -arc1.Normal) != CompareStatus.kEquals) ||
@@ -1215,12 +1215,12 @@ namespace Jalranix.BrxData
         return ResultStatus.kError;
       }
 
-      BrxIntArray ar0 = null;
+      BrxIntArray categories = null;
       // The slab category array is copied onto the new subarea as kWallCategory. Without it no
       // subarea is created.
-      wallData.getFieldValue((int)BrxFoundationSlabData.EFields.kCategory, ref ar0);
+      wallData.getFieldValue((int)BrxFoundationSlabData.EFields.kCategory, ref categories);
 
-      if (ar0 == null)
+      if (categories == null)
       {
         return ResultStatus.kError;
       }
@@ -1297,7 +1297,7 @@ namespace Jalranix.BrxData
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);  // type - manually added
-      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, ar0);  // category
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, categories);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
       if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kInternational)
@@ -1563,7 +1563,7 @@ namespace Jalranix.BrxData
       int st = -1, i = 0, il;
       int foundIndex = 0;
       ResultStatus er;
-      string str0 = null;
+      string subareaName = null;
 
       old = oldData as BrxFoundationSlabLayerData;
 
@@ -1625,14 +1625,14 @@ namespace Jalranix.BrxData
             // name with no digits is kept as it is.
             if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kName, 0, ref foundIndex))
             {
-              updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
+              updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref subareaName);
               // Regex.Match throws on a null input, so this depends on kName always being set for
               // manually added subareas, which addSubareaNumerical does.
-              match = Regex.Match(str0, @"(\d+)");
+              match = Regex.Match(subareaName, @"(\d+)");
               if (match.Success)
               {
-                str0 = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
-                updSub.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, str0);
+                subareaName = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
+                updSub.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, subareaName);
               }
             }
             // The moved subarea still points to the old layer, so it is re-parented here before
@@ -1697,7 +1697,7 @@ namespace Jalranix.BrxData
       string str;
       var stringName = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea);
 
-      string str0 = null;
+      string subareaName = null;
 
       // find free name
       int j = 1;
@@ -1716,9 +1716,9 @@ namespace Jalranix.BrxData
 
           if (data != null)
           {
-            str0 = "";
-            data.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
-            if (string.Compare(str, str0) == 0)   // name already used
+            subareaName = "";
+            data.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref subareaName);
+            if (string.Compare(str, subareaName) == 0)   // name already used
             {
               found = true;
               break;
