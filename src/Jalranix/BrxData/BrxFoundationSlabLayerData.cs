@@ -1701,10 +1701,10 @@ namespace Jalranix.BrxData
 
       // find free name
       int j = 1;
-      int i1;
+      int triedNumber;
       do
       {
-        i1 = j;
+        triedNumber = j;
         str = stringName + " " + j;
 
         bool found = false;
@@ -1736,7 +1736,7 @@ namespace Jalranix.BrxData
 
         j++;
       }
-      while (i1 != j && j > 0);
+      while (triedNumber != j && j > 0);
 
       return str;
     }//getUserAreaName(quantityDataArray)
