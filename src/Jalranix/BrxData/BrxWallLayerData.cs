@@ -193,24 +193,24 @@ namespace Jalranix.BrxData {
                 // highlight runs.
                 if (c.CountFacesForHighlightEnabled) {
                     if (c.HighlightMethod == (Jalranix.BrxEnums.HighlightMethod)6) {
-                        BrxQuantityDataArray arr1 = null;
-                        base.getFieldValue(1, ref arr1);
-                        if (arr1 != null) {
-                            int size = arr1.size();
+                        BrxQuantityDataArray arr = null;
+                        base.getFieldValue(1, ref arr);
+                        if (arr != null) {
+                            int size = arr.size();
                             for (int j = 0; j < size; j++) {
-                                BrxWallLayerSubareaData subarea = arr1.getAt(j) as BrxWallLayerSubareaData;
+                                BrxWallLayerSubareaData subarea = arr.getAt(j) as BrxWallLayerSubareaData;
                                 if (subarea != null) {
                                     c.TotalCountOfFacesForHighlight = subarea.FacesInnerReveals.Count + c.TotalCountOfFacesForHighlight;
                                 }
                             }
                         }
                     } else if (c.HighlightMethod == (Jalranix.BrxEnums.HighlightMethod)7) {
-                        BrxQuantityDataArray arr1 = null;
-                        base.getFieldValue(1, ref arr1);
-                        if (arr1 != null) {
-                            int size = arr1.size();
+                        BrxQuantityDataArray arr = null;
+                        base.getFieldValue(1, ref arr);
+                        if (arr != null) {
+                            int size = arr.size();
                             for (int j = 0; j < size; j++) {
-                                BrxWallLayerSubareaData subarea = arr1.getAt(j) as BrxWallLayerSubareaData;
+                                BrxWallLayerSubareaData subarea = arr.getAt(j) as BrxWallLayerSubareaData;
                                 if (subarea != null) {
                                     c.TotalCountOfFacesForHighlight = subarea.FacesOuterReveals.Count + c.TotalCountOfFacesForHighlight;
                                 }
