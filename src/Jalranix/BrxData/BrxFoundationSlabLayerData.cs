@@ -242,8 +242,8 @@ namespace Jalranix.BrxData
         return ret;
 
       // db comp
-      BrxFoundationSlabLayerData obj1 = obj as BrxFoundationSlabLayerData;
-      if (obj1 == null)
+      BrxFoundationSlabLayerData otherLayer = obj as BrxFoundationSlabLayerData;
+      if (otherLayer == null)
         return ret;
 
       ElementId eid = null;
@@ -254,34 +254,34 @@ namespace Jalranix.BrxData
       bool b0 = false, b1 = false;
       int n0 = 0, n1 = 0;
       getFieldValue((int)EFields.kSurface, ref d0);
-      obj1.getFieldValue((int)EFields.kSurface, ref d1);
+      otherLayer.getFieldValue((int)EFields.kSurface, ref d1);
       // The database part comparison reports 0 (identical) only if every quantity, flag, name,
       // function, material name and subarea matches. At the first difference it falls back to the
       // base result.
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kVolume, ref d0);
-      obj1.getFieldValue((int)EFields.kVolume, ref d1);
+      otherLayer.getFieldValue((int)EFields.kVolume, ref d1);
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kSideArea, ref d0);
-      obj1.getFieldValue((int)EFields.kSideArea, ref d1);
+      otherLayer.getFieldValue((int)EFields.kSideArea, ref d1);
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kCircumference, ref d0);
-      obj1.getFieldValue((int)EFields.kCircumference, ref d1);
+      otherLayer.getFieldValue((int)EFields.kCircumference, ref d1);
       if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kIgnore, ref b0);
-      obj1.getFieldValue((int)EFields.kIgnore, ref b1);
+      otherLayer.getFieldValue((int)EFields.kIgnore, ref b1);
       if (BrxUtilDb.compare(b0 ? 1 : 0, b1 ? 1 : 0) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kQuantityType, ref n0);
-      obj1.getFieldValue((int)EFields.kQuantityType, ref n1);
+      otherLayer.getFieldValue((int)EFields.kQuantityType, ref n1);
       if (BrxUtilDb.compare(n0, n1) != CompareStatus.kEquals) return ret;
 
       // name
       string buf = getLayerName(null, false);
-      string buf1 = obj1.getLayerName(null, false);
+      string buf1 = otherLayer.getLayerName(null, false);
       if (BrxUtilDb.compare(buf, buf1) != CompareStatus.kEquals) return ret;
 
       // function
-      if (BrxUtilDb.compare(mLayerFunction, obj1.mLayerFunction) != CompareStatus.kEquals) return ret;
+      if (BrxUtilDb.compare(mLayerFunction, otherLayer.mLayerFunction) != CompareStatus.kEquals) return ret;
 
       // material
       getFieldValue((int)EFields.kMaterial, ref eid);
@@ -291,7 +291,7 @@ namespace Jalranix.BrxData
       if (elem0 != null) buf = elem0.Name;
       else buf = "";
 
-      obj1.getFieldValue((int)EFields.kMaterial, ref eid);
+      otherLayer.getFieldValue((int)EFields.kMaterial, ref eid);
       beid = new(eid);
 
       Element elem1 = beid.getElement();
@@ -302,7 +302,7 @@ namespace Jalranix.BrxData
 
       // subareas
       getFieldValue((int)EFields.kSubareas, ref ar);
-      obj1.getFieldValue((int)EFields.kSubareas, ref ar1);
+      otherLayer.getFieldValue((int)EFields.kSubareas, ref ar1);
       // A missing subarea array on either side returns -1 instead of the base result.
       if (ar == null) return -1;
       if (ar1 == null) return -1;
@@ -640,22 +640,22 @@ namespace Jalranix.BrxData
                           // find faces based on normal and start point
                           while (j < jl)
                           {
-                            BrxFaceData df0 = Faces[j];
-                            if (df0.Info == (byte)EFaceType.kElementSlice)
+                            BrxFaceData layerFace = Faces[j];
+                            if (layerFace.Info == (byte)EFaceType.kElementSlice)
                             {
                               bool sameFace = true;
 
-                              if (df0.Curve != null && ((isLine && df0.Curve is not Line) || (isArc && df0.Curve is not Arc))) sameFace = false;
+                              if (layerFace.Curve != null && ((isLine && layerFace.Curve is not Line) || (isArc && layerFace.Curve is not Arc))) sameFace = false;
 
-                              if (isLine && df0.Curve is Line)
+                              if (isLine && layerFace.Curve is Line)
                               {
-                                plane.set((df0.Curve as Line).Direction.CrossProduct(df0.Normal), df0.Curve.GetEndPoint(0));
+                                plane.set((layerFace.Curve as Line).Direction.CrossProduct(layerFace.Normal), layerFace.Curve.GetEndPoint(0));
                                 if (planeMain.IsEqualTo(plane) == false) sameFace = false;
                               }
 
-                              if (sameFace && isArc && df0.Curve is Arc)
+                              if (sameFace && isArc && layerFace.Curve is Arc)
                               {
-                                var arc1 = df0.Curve as Arc;
+                                var arc1 = layerFace.Curve as Arc;
                                 if (BrxUtilDb.compare(arc0.Radius, arc1.Radius) != CompareStatus.kEquals ||
                                     (BrxUtil.compare(arc0.Normal, arc1.Normal) != CompareStatus.kEquals &&
                                      BrxUtil.compare(arc0.Normal, -arc1.Normal) != CompareStatus.kEquals) ||
@@ -1215,12 +1215,12 @@ namespace Jalranix.BrxData
         return ResultStatus.kError;
       }
 
-      BrxIntArray ar0 = null;
+      BrxIntArray categories = null;
       // The slab category array is copied onto the new subarea as kWallCategory. Without it no
       // subarea is created.
-      wallData.getFieldValue((int)BrxFoundationSlabData.EFields.kCategory, ref ar0);
+      wallData.getFieldValue((int)BrxFoundationSlabData.EFields.kCategory, ref categories);
 
-      if (ar0 == null)
+      if (categories == null)
       {
         return ResultStatus.kError;
       }
@@ -1297,7 +1297,7 @@ namespace Jalranix.BrxData
       wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ar1);  // element id specifies number of child elements of children data
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIgnore, false);  // ignore
       wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);  // type - manually added
-      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, ar0);  // category
+      wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kCategory, categories);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
       if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kInternational)
@@ -1563,7 +1563,7 @@ namespace Jalranix.BrxData
       int st = -1, i = 0, il;
       int foundIndex = 0;
       ResultStatus er;
-      string str0 = null;
+      string subareaName = null;
 
       old = oldData as BrxFoundationSlabLayerData;
 
@@ -1625,14 +1625,14 @@ namespace Jalranix.BrxData
             // name with no digits is kept as it is.
             if (!updSub.ModifiedFields.find((int)BrxFoundationSlabLayerSubareaData.EFields.kName, 0, ref foundIndex))
             {
-              updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
+              updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref subareaName);
               // Regex.Match throws on a null input, so this depends on kName always being set for
               // manually added subareas, which addSubareaNumerical does.
-              match = Regex.Match(str0, @"(\d+)");
+              match = Regex.Match(subareaName, @"(\d+)");
               if (match.Success)
               {
-                str0 = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
-                updSub.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, str0);
+                subareaName = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
+                updSub.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, subareaName);
               }
             }
             // The moved subarea still points to the old layer, so it is re-parented here before
@@ -1697,14 +1697,14 @@ namespace Jalranix.BrxData
       string str;
       var stringName = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea);
 
-      string str0 = null;
+      string subareaName = null;
 
       // find free name
       int j = 1;
-      int i1;
+      int triedNumber;
       do
       {
-        i1 = j;
+        triedNumber = j;
         str = stringName + " " + j;
 
         bool found = false;
@@ -1716,9 +1716,9 @@ namespace Jalranix.BrxData
 
           if (data != null)
           {
-            str0 = "";
-            data.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
-            if (string.Compare(str, str0) == 0)   // name already used
+            subareaName = "";
+            data.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref subareaName);
+            if (string.Compare(str, subareaName) == 0)   // name already used
             {
               found = true;
               break;
@@ -1736,7 +1736,7 @@ namespace Jalranix.BrxData
 
         j++;
       }
-      while (i1 != j && j > 0);
+      while (triedNumber != j && j > 0);
 
       return str;
     }//getUserAreaName(quantityDataArray)

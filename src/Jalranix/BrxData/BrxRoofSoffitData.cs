@@ -70,94 +70,94 @@ namespace Jalranix.BrxData
 
             // A nonzero result from the overrides decides the order before any quantity field is
             // looked at.
-            int num4 = CompareOverrides(obj);
+            int overridesResult = CompareOverrides(obj);
 
-            if (num4 != 0)
+            if (overridesResult != 0)
 			{
-				return num4;
+				return overridesResult;
 			}
 
-			BrxRoofSoffitData BrxRoofSoffitData = obj as BrxRoofSoffitData;
+			BrxRoofSoffitData otherSoffit = obj as BrxRoofSoffitData;
 
-			if (BrxRoofSoffitData == null)
+			if (otherSoffit == null)
 			{
 				return num;
 			}
 
 			BrxQuantityDataArray brxQuantityDataArray = null;
-			BrxQuantityDataArray brxQuantityDataArray2 = null;
+			BrxQuantityDataArray otherLayers = null;
 
-			double value = 0.0;
-			double value2 = 0.0;
+			double thisValue = 0.0;
+			double otherValue = 0.0;
             
 			// Fields 2 to 5 are surface, volume, side area and circumference. The first that
 			// differs, within the tolerance of BrxUtilDb.compare, ends the comparison with the
 			// base result rather than a result of its own.
-			base.getFieldValue(2, ref value);
-			BrxRoofSoffitData.getFieldValue(2, ref value2);
+			base.getFieldValue(2, ref thisValue);
+			otherSoffit.getFieldValue(2, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
-			base.getFieldValue(3, ref value);
-			BrxRoofSoffitData.getFieldValue(3, ref value2);
+			base.getFieldValue(3, ref thisValue);
+			otherSoffit.getFieldValue(3, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
-			base.getFieldValue(4, ref value);
-			BrxRoofSoffitData.getFieldValue(4, ref value2);
+			base.getFieldValue(4, ref thisValue);
+			otherSoffit.getFieldValue(4, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
-			base.getFieldValue(5, ref value);
-			BrxRoofSoffitData.getFieldValue(5, ref value2);
+			base.getFieldValue(5, ref thisValue);
+			otherSoffit.getFieldValue(5, ref otherValue);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(thisValue, otherValue) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
 			// Element types are compared only after all four quantities match, so a type
 			// difference does not override a quantity difference.
-			int num2 = compareElementType(BrxRoofSoffitData, true);
+			int elementTypeResult = compareElementType(otherSoffit, true);
 
-			if (num2 != 0)
+			if (elementTypeResult != 0)
 			{
-				return num2;
+				return elementTypeResult;
 			}
 
 			base.getFieldValue((int)EFields.kLayers, ref brxQuantityDataArray);
-			BrxRoofSoffitData.getFieldValue((int)EFields.kLayers, ref brxQuantityDataArray2);
+			otherSoffit.getFieldValue((int)EFields.kLayers, ref otherLayers);
 
 			// An item without a layer array sorts before one that has layers, and two items that
 			// both lack layers are equal.
 			if (brxQuantityDataArray == null)
 			{
-				return brxQuantityDataArray2 == null ? 0 : -1;
+				return otherLayers == null ? 0 : -1;
 			}
 
-			if (brxQuantityDataArray2 == null)
+			if (otherLayers == null)
 			{
 				return 1;
 			}
 
 			// Layer lists of different lengths fall back to the base result instead of comparing
 			// item by item.
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != BrxEnums.CompareStatus.kEquals)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), otherLayers.size()) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
 
 			int i = 0;
-			for (int num3 = brxQuantityDataArray.size(); i < num3; i++)
+			for (int layerCount = brxQuantityDataArray.size(); i < layerCount; i++)
 			{
 				BrxRoofSoffitLayerData brxRoofSoffitLayerData = brxQuantityDataArray.getAt(i) as BrxRoofSoffitLayerData;
 
@@ -165,9 +165,9 @@ namespace Jalranix.BrxData
 				// make two items differ.
 				if (brxRoofSoffitLayerData != null)
 				{
-					BrxRoofSoffitLayerData brxRoofSoffitLayerData2 = brxQuantityDataArray2.getAt(i) as BrxRoofSoffitLayerData;
+					BrxRoofSoffitLayerData otherLayer = otherLayers.getAt(i) as BrxRoofSoffitLayerData;
 
-					if (brxRoofSoffitLayerData2 != null && brxRoofSoffitLayerData.CompareTo(brxRoofSoffitLayerData2, (int)BrxEnums.QuantityDataContextTypes.kFull) != 0)
+					if (otherLayer != null && brxRoofSoffitLayerData.CompareTo(otherLayer, (int)BrxEnums.QuantityDataContextTypes.kFull) != 0)
 					{
 						return num;
 					}
@@ -229,11 +229,11 @@ namespace Jalranix.BrxData
 
 					for (int num = brxQuantity.size(); i < num; i++)
 					{
-                        BrxRoofSoffitLayerData brxQuantity2 = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
+                        BrxRoofSoffitLayerData layer = brxQuantity.getAt(i) as BrxRoofSoffitLayerData;
 
-						if (brxQuantity2 != null)
+						if (layer != null)
 						{
-                            brxQuantity2.ParentData = this;
+                            layer.ParentData = this;
 						}
 					}
 				}
@@ -513,7 +513,7 @@ namespace Jalranix.BrxData
 
                     using (brxElementIdArray = new BrxElementIdArray())
                     {
-                        BrxEnums.ResultStatus resultStatus2 = BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, brxElementIdArray);
+                        BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(elementId, brxElementIdArray);
 
                         brxHighlightContext.ElementToIsolateIds.add(brxElementIdArray);
                     }
@@ -561,12 +561,12 @@ namespace Jalranix.BrxData
 
 			if (processType == BrxEnums.ProcessType.kSetCalculationsFromQuantity)
 			{
-                double value = 0.0;
+                double maxSurface = 0.0;
 
-                double value3 = 0.0;
-				double value4 = 0.0;
-				double value5 = 0.0;
-				double value2 = 0.0;
+                double totalVolume = 0.0;
+				double totalSideArea = 0.0;
+				double totalCircumference = 0.0;
+				double layerValue = 0.0;
 
 				base.getFieldValue((int)EFields.kLayers, ref brxQuantity);
 
@@ -607,27 +607,27 @@ namespace Jalranix.BrxData
 							// layers cover the same area. For layer surfaces of 12.5, 14.0 and
 							// 13.2 the result is 14.0, while volumes of 0.3, 0.4 and 0.2 sum to
 							// 0.9.
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSurface, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSurface, ref layerValue);
 
 							// isBigger is used rather than >, so a layer that differs from the
 							// current maximum only within the comparison tolerance does not
 							// replace it.
-							if (BrxUtilDb.isBigger(value2, value))
+							if (BrxUtilDb.isBigger(layerValue, maxSurface))
 							{
-								value = value2;
+								maxSurface = layerValue;
 							}
 
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kVolume, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kVolume, ref layerValue);
 
-							value3 = value2 + value3;
+							totalVolume = layerValue + totalVolume;
 
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSideArea, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kSideArea, ref layerValue);
 
-							value4 = value2 + value4;
+							totalSideArea = layerValue + totalSideArea;
 
-							brxRoofSoffitLayerData.getFieldValue((int)EFields.kCircumference, ref value2);
+							brxRoofSoffitLayerData.getFieldValue((int)EFields.kCircumference, ref layerValue);
 
-							value5 = value2 + value5;
+							totalCircumference = layerValue + totalCircumference;
 						}
 					}
 				}
@@ -637,14 +637,14 @@ namespace Jalranix.BrxData
 				// circumference are kept whenever there are no layers.
 				if (!flag || brxQuantity.size() > 0)
 				{
-					base.setFieldValue((int)EFields.kSurface, value);
+					base.setFieldValue((int)EFields.kSurface, maxSurface);
 				}
 
 				if (brxQuantity.size() > 0)
 				{
-					base.setFieldValue((int)EFields.kVolume, value3);
-					base.setFieldValue((int)EFields.kSideArea, value4);
-					base.setFieldValue((int)EFields.kCircumference, value5);
+					base.setFieldValue((int)EFields.kVolume, totalVolume);
+					base.setFieldValue((int)EFields.kSideArea, totalSideArea);
+					base.setFieldValue((int)EFields.kCircumference, totalCircumference);
 				}
 			}
 			else if (processType == BrxEnums.ProcessType.kGetMethodDuringAssignement)
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
 						{
 							int j = 0;
 
-							for (int num2 = brxQuantityDataArray.size(); j < num2; j++)
+							for (int subareaCount = brxQuantityDataArray.size(); j < subareaCount; j++)
 							{
 								BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData = brxQuantityDataArray.getAt(j) as BrxRoofSoffitLayerSubareaData;
 
@@ -764,11 +764,11 @@ namespace Jalranix.BrxData
 
 				if (element != null)
 				{
-                    Element element2 = BrxElementId.getElement(element.GetTypeId());
+                    Element elementType = BrxElementId.getElement(element.GetTypeId());
 
-					if (element2 != null)
+					if (elementType != null)
 					{
-						Parameter parameter = element2.get_Parameter(BuiltInParameter.FUNCTION_PARAM);
+						Parameter parameter = elementType.get_Parameter(BuiltInParameter.FUNCTION_PARAM);
 						if (parameter != null && parameter.HasValue)
 						{
                             BrxUtil.convertWallFunctionToString((WallFunction)parameter.AsInteger(), ref sValue);

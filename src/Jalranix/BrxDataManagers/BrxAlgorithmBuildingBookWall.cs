@@ -49,46 +49,41 @@ namespace Jalranix.BrxDataManagers
 		{
 			BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookWall::runAlgorithmStandard");
 			BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
-			BrxIntArray brxIntArray = null;
-			string text = null;
+			BrxIntArray wallQIds = null;
+			string name = null;
 			Level level = null;
 			CompoundStructure structure = null;
-			int num = 0;
-			int num2 = 0;
-			bool flag = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null;
+			int inPlaceWallIndex = 0;
+			int familyWallIndex = 0;
 			ResultStatus result;
-			if (flag)
+			if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = calculationContextData == null;
-				if (flag2)
+				if (calculationContextData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
 					BrxBuildingBookCalculationTypeData currentCalculationType = calculationContextData.CurrentCalculationType;
-					bool flag3 = currentCalculationType == null;
-					if (flag3)
+					if (currentCalculationType == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
 						BrxElementIdArray wallIds = calculationContextData.WallIds;
-						bool flag4 = wallIds == null;
-						if (flag4)
+						if (wallIds == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
 							int size = wallIds.Size;
-							bool flag5 = size <= 0;
-							if (flag5)
+							if (size <= 0)
 							{
 								result = ResultStatus.kOk;
 							}
@@ -97,8 +92,7 @@ namespace Jalranix.BrxDataManagers
 								// The progress bar is sized by the full id count, and makeStep2
 								// runs before any skip, so skipped walls still advance it.
 								base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeWalls));
-								bool flag6 = currentCalculationType.SelectionFilter == null;
-								if (flag6)
+								if (currentCalculationType.SelectionFilter == null)
 								{
 									result = ResultStatus.kNotFound;
 								}
@@ -113,8 +107,7 @@ namespace Jalranix.BrxDataManagers
 									{
 										base.makeStep2();
 										ElementId elementId = wallIds.getElementIdAt(i);
-										bool flag7 = !(elementId == null);
-										if (!flag7)
+										if (elementId == null)
 										{
 											continue;
 										}
@@ -132,57 +125,56 @@ namespace Jalranix.BrxDataManagers
 											}
 											level = null;
 											BrxUtil.getLevel(element, ref level);
-											bool flag13 = brxCacheWallData.isAllPartsExcluded();
+											bool allPartsExcluded = brxCacheWallData.isAllPartsExcluded();
 											bool computeLayers;
 											// A wall whose parts state differs from its original
 											// (or a void in-place wall) is always computed in
 											// layers when valid; otherwise a valid or void wall is
 											// computed unless every part is excluded.
-											if ((brxCacheWallData.OriginalWithParts != flag13 || brxCacheWallData.IsVoidInPlace) && brxCacheWallData.IsValid)
+											if ((brxCacheWallData.OriginalWithParts != allPartsExcluded || brxCacheWallData.IsVoidInPlace) && brxCacheWallData.IsValid)
 											{
 												computeLayers = true;
 											}
 											else if (brxCacheWallData.IsValid || brxCacheWallData.IsVoidInPlace)
 											{
-												computeLayers = !flag13 || brxCacheWallData.IsVoidInPlace;
+												computeLayers = !allPartsExcluded || brxCacheWallData.IsVoidInPlace;
 											}
 											else if (!this.hasMaterialData(brxCacheWallData))
 											{
-												BrxWallData brxWallData = BrxWallData.createInstance();
-												if (brxWallData == null)
+												BrxWallData placeholderData = BrxWallData.createInstance();
+												if (placeholderData == null)
 												{
 													continue;
 												}
-												brxWallData.ElementId.setElement(elementId);
-												brxWallData.ElementTypeId.setElement(element.GetTypeId());
-												brxWallData.Id = currentCalculationType.BuildingData.NextDataID;
-												brxWallData.Id += (int)ReservedId.kFirstViewportFormsId;
-												Element element2 = brxWallData.ElementId.getElement();
-												ElementType elementType = BrxUtil.getElementType(element2);
-												bool isInPlace = brxCacheWallData.IsInPlace;
-												if (isInPlace)
+												placeholderData.ElementId.setElement(elementId);
+												placeholderData.ElementTypeId.setElement(element.GetTypeId());
+												placeholderData.Id = currentCalculationType.BuildingData.NextDataID;
+												placeholderData.Id += (int)ReservedId.kFirstViewportFormsId;
+												Element placeholderElement = placeholderData.ElementId.getElement();
+												ElementType elementType = BrxUtil.getElementType(placeholderElement);
+												if (brxCacheWallData.IsInPlace)
 												{
 													// In-place walls and family walls have separate
 													// running counters, so each kind is numbered from 1
 													// across the whole run.
-													num++;
-													text = string.Empty;
-													BrxBuildingBookManager.instance().formatElementName(element2, num, ref text);
+													inPlaceWallIndex++;
+													name = string.Empty;
+													BrxBuildingBookManager.instance().formatElementName(placeholderElement, inPlaceWallIndex, ref name);
 												}
 												else
 												{
-													num2++;
-													text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(element2, EElementCategory.kFirst, true, num2);
+													familyWallIndex++;
+													name = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(placeholderElement, EElementCategory.kFirst, true, familyWallIndex);
 												}
-												brxWallData.setFieldValue(0, text);
+												placeholderData.setFieldValue(0, name);
 												// The -2.0 in field 2 marks this entry as a
 												// placeholder; the offset Id keeps it apart from
 												// normally numbered walls.
-												brxWallData.setFieldValue(2, -2.0);
-												brxWallData.setSharedStringLevelType(element2, level, elementType, currentCalculationType.BuildingData);
-												brxWallData.ParentData = currentCalculationType.BuildingData;
+												placeholderData.setFieldValue(2, -2.0);
+												placeholderData.setSharedStringLevelType(placeholderElement, level, elementType, currentCalculationType.BuildingData);
+												placeholderData.ParentData = currentCalculationType.BuildingData;
 												brxCacheWallData.Computed = true;
-												currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, brxWallData);
+												currentCalculationType.BuildingData.addQuantityData(EElementCategory.kFirst, placeholderData);
 												// Counts walls reported as invalid in slot 0 of
 												// InvalidElements.
 												calculationContextData.InvalidElements[0] = calculationContextData.InvalidElements[0] + 1;
@@ -190,7 +182,7 @@ namespace Jalranix.BrxDataManagers
 											}
 											else
 											{
-												this.computeInvalidWall(brxCacheWallData, currentCalculationType.BuildingData, ref num2);
+												this.computeInvalidWall(brxCacheWallData, currentCalculationType.BuildingData, ref familyWallIndex);
 												continue;
 											}
 											if (!computeLayers)
@@ -208,19 +200,19 @@ namespace Jalranix.BrxDataManagers
 											Element wallElement = wallData.ElementId.getElement();
 											if (brxCacheWallData.IsInPlace)
 											{
-												num++;
-												text = string.Empty;
-												BrxBuildingBookManager.instance().formatElementName(wallElement, num, ref text);
+												inPlaceWallIndex++;
+												name = string.Empty;
+												BrxBuildingBookManager.instance().formatElementName(wallElement, inPlaceWallIndex, ref name);
 											}
 											else
 											{
-												num2++;
-												text = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, num2);
+												familyWallIndex++;
+												name = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(wallElement, EElementCategory.kFirst, false, familyWallIndex);
 											}
-											wallData.setFieldValue(0, text);
+											wallData.setFieldValue(0, name);
 											wallData.setSharedStringLevelType(wallElement, level, null, currentCalculationType.BuildingData, ref structure);
 											wallData.setQuantityId(wallElement, true);
-											wallData.getFieldValue(7, ref brxIntArray);
+											wallData.getFieldValue(7, ref wallQIds);
 											// A wall without a Location is skipped after its data
 											// was built, so it is never added to the building
 											// data.
@@ -251,7 +243,7 @@ namespace Jalranix.BrxDataManagers
 											int layerCount = brxCacheWallData.Layers.Count;
 											for (int j = 0; j < layerCount; j++)
 											{
-												this.computeWallLayer(wallElement, wallData, brxCacheWallData, wallLocationCurve, brxIntArray, structure, membraneLayerSet, j, currentCalculationType);
+												this.computeWallLayer(wallElement, wallData, brxCacheWallData, wallLocationCurve, wallQIds, structure, membraneLayerSet, j, currentCalculationType);
 											}
 											wallData.ParentData = currentCalculationType.BuildingData;
 											wallData.process(ProcessType.kProcessQuantity, null);
@@ -279,16 +271,14 @@ namespace Jalranix.BrxDataManagers
 
 		public ResultStatus addSubarea(BrxWallLayerSubareaData subareaData, BrxQuantityDataArray quantityDataArray)
 		{
-			bool flag = subareaData == null;
 			ResultStatus result;
-			if (flag)
+			if (subareaData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = quantityDataArray == null;
-				if (flag2)
+				if (quantityDataArray == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
@@ -299,19 +289,18 @@ namespace Jalranix.BrxDataManagers
 					// one from the last notified algorithm (index 0), or the add result if none
 					// are custom. They fill the subarea's data first (a standard's rule for which
 					// openings the layer's area and volume deduct).
-					int num = this.mAlgorithmCustomArray.Size - 1;
-					while (num >= 0)
+					int i = this.mAlgorithmCustomArray.Size - 1;
+					while (i >= 0)
 					{
-						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[num] as BrxAlgorithmCustom;
-						bool flag3 = brxAlgorithmCustom != null;
-						if (flag3)
+						BrxAlgorithmCustom brxAlgorithmCustom = this.mAlgorithmCustomArray[i] as BrxAlgorithmCustom;
+						if (brxAlgorithmCustom != null)
 						{
 							brxAlgorithmCustom.process(ProcessType.kFillBuildingBookWallLayerSubareaData, subareaData);
 							brxAlgorithmCustom.process(ProcessType.kFillGDBookWallLayerSubareaData, subareaData);
 							brxAlgorithmCustom.process(ProcessType.kAddNewQuantityMappingKey, subareaData);
 							resultStatus = brxAlgorithmCustom.process(ProcessType.kAddNewQuantityElement, subareaData);
 						}
-						num--;
+						i--;
 					}
 					result = resultStatus;
 				}
@@ -326,77 +315,67 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus groupSubarea(BrxWallLayerSubareaData wallLayerSubareaData, BrxQuantityDataArray quantityDataArray)
 		{
-			BrxWallLayerSubareaData brxWallLayerSubareaData = null;
-			string value = null;
-			string value2 = null;
-			BrxIntArray brxIntArray = null;
-			BrxIntArray brxIntArray2 = null;
-			string value3 = null;
+			BrxWallLayerSubareaData existing = null;
+			string familyName = null;
+			string existingFamilyName = null;
+			BrxIntArray quantityIds = null;
+			BrxIntArray existingQuantityIds = null;
+			string name = null;
 			// Assumes ElementIds holds at least one id; only the first element is used for
 			// matching and naming.
 			Element element = wallLayerSubareaData.ElementIds.getElementAt(0);
-			bool flag = element == null;
 			ResultStatus result;
-			if (flag)
+			if (element == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				value = null;
-				BrxUiUtil.getElementFamilyName(element, ref value);
+				familyName = null;
+				BrxUiUtil.getElementFamilyName(element, ref familyName);
 				bool found = false;
 				int i = 0;
 				int size = quantityDataArray.size();
 				while (i < size)
 				{
-					brxWallLayerSubareaData = (quantityDataArray.getAt(i) as BrxWallLayerSubareaData);
+					existing = (quantityDataArray.getAt(i) as BrxWallLayerSubareaData);
 					// Assumes every entry in the array is a BrxWallLayerSubareaData.
-					Element elementAt = brxWallLayerSubareaData.ElementIds.getElementAt(0);
-					bool flag2 = elementAt != null && element.Category.Id.IntegerValue == elementAt.Category.Id.IntegerValue;
-					if (flag2)
+					Element existingElement = existing.ElementIds.getElementAt(0);
+					if (existingElement != null && element.Category.Id.IntegerValue == existingElement.Category.Id.IntegerValue)
 					{
-						value2 = null;
-						BrxUiUtil.getElementFamilyName(elementAt, ref value2);
-						bool flag3 = string.Compare(value, value2) == 0 && string.Compare(element.Name, elementAt.Name) == 0;
-						if (flag3)
+						existingFamilyName = null;
+						BrxUiUtil.getElementFamilyName(existingElement, ref existingFamilyName);
+						if (string.Compare(familyName, existingFamilyName) == 0 && string.Compare(element.Name, existingElement.Name) == 0)
 						{
-							double num = 0.0;
-							double num2 = 0.0;
-							wallLayerSubareaData.getFieldValue(3, ref num);
-							brxWallLayerSubareaData.getFieldValue(3, ref num2);
-							bool flag5 = Math.Abs(num - num2) > 1E-05;
-							if (!flag5)
+							double value = 0.0;
+							double existingValue = 0.0;
+							wallLayerSubareaData.getFieldValue(3, ref value);
+							existing.getFieldValue(3, ref existingValue);
+							if (!(Math.Abs(value - existingValue) > 1E-05))
 							{
-								wallLayerSubareaData.getFieldValue(4, ref num);
-								brxWallLayerSubareaData.getFieldValue(4, ref num2);
-								bool flag6 = Math.Abs(num - num2) > 1E-05;
-								if (!flag6)
+								wallLayerSubareaData.getFieldValue(4, ref value);
+								existing.getFieldValue(4, ref existingValue);
+								if (!(Math.Abs(value - existingValue) > 1E-05))
 								{
-									wallLayerSubareaData.getFieldValue(5, ref num);
-									brxWallLayerSubareaData.getFieldValue(5, ref num2);
-									bool flag7 = Math.Abs(num - num2) > 1E-05;
-									if (!flag7)
+									wallLayerSubareaData.getFieldValue(5, ref value);
+									existing.getFieldValue(5, ref existingValue);
+									if (!(Math.Abs(value - existingValue) > 1E-05))
 									{
-										wallLayerSubareaData.getFieldValue(6, ref num);
-										brxWallLayerSubareaData.getFieldValue(6, ref num2);
-										bool flag8 = Math.Abs(num - num2) > 1E-05;
-										if (!flag8)
+										wallLayerSubareaData.getFieldValue(6, ref value);
+										existing.getFieldValue(6, ref existingValue);
+										if (!(Math.Abs(value - existingValue) > 1E-05))
 										{
-											wallLayerSubareaData.getFieldValue(7, ref num);
-											brxWallLayerSubareaData.getFieldValue(7, ref num2);
-											bool flag9 = Math.Abs(num - num2) > 0.0001;
-											if (!flag9)
+											wallLayerSubareaData.getFieldValue(7, ref value);
+											existing.getFieldValue(7, ref existingValue);
+											if (!(Math.Abs(value - existingValue) > 0.0001))
 											{
-												wallLayerSubareaData.getFieldValue(8, ref num);
-												brxWallLayerSubareaData.getFieldValue(8, ref num2);
-												bool flag10 = Math.Abs(num - num2) > 1E-05;
-												if (!flag10)
+												wallLayerSubareaData.getFieldValue(8, ref value);
+												existing.getFieldValue(8, ref existingValue);
+												if (!(Math.Abs(value - existingValue) > 1E-05))
 												{
-													wallLayerSubareaData.getFieldValue(9, ref num);
-													brxWallLayerSubareaData.getFieldValue(9, ref num2);
-													bool flag11 = Math.Abs(num - num2) > 1E-05;
-													if (!flag11)
+													wallLayerSubareaData.getFieldValue(9, ref value);
+													existing.getFieldValue(9, ref existingValue);
+													if (!(Math.Abs(value - existingValue) > 1E-05))
 													{
 														found = true;
 													}
@@ -419,73 +398,64 @@ namespace Jalranix.BrxDataManagers
 					// On a merge the incoming subarea's ids, quantity ids, faces, solids and
 					// reveal faces are appended to the existing entry, whose count in field 0
 					// grows by one; for example a count of 2 becomes 3.
-					brxWallLayerSubareaData.ElementIds.add(element.Id);
-					brxIntArray = null;
-					brxIntArray2 = null;
-					wallLayerSubareaData.getFieldValue(10, ref brxIntArray);
-					brxWallLayerSubareaData.getFieldValue(10, ref brxIntArray2);
-					bool flag12 = brxIntArray != null && brxIntArray2 != null;
-					if (flag12)
+					existing.ElementIds.add(element.Id);
+					quantityIds = null;
+					existingQuantityIds = null;
+					wallLayerSubareaData.getFieldValue(10, ref quantityIds);
+					existing.getFieldValue(10, ref existingQuantityIds);
+					if (quantityIds != null && existingQuantityIds != null)
 					{
-						brxIntArray2.AddRange(brxIntArray);
+						existingQuantityIds.AddRange(quantityIds);
 					}
-					bool flag13 = wallLayerSubareaData.Faces != null && wallLayerSubareaData.Faces.Count > 0 && wallLayerSubareaData.Faces[0] != null;
-					if (flag13)
+					if (wallLayerSubareaData.Faces != null && wallLayerSubareaData.Faces.Count > 0 && wallLayerSubareaData.Faces[0] != null)
 					{
-						brxWallLayerSubareaData.Faces.copyFrom(wallLayerSubareaData.Faces);
+						existing.Faces.copyFrom(wallLayerSubareaData.Faces);
 					}
-					bool flag14 = wallLayerSubareaData.Solids != null && wallLayerSubareaData.Solids.Count > 0 && wallLayerSubareaData.Solids[0] != null;
-					if (flag14)
+					if (wallLayerSubareaData.Solids != null && wallLayerSubareaData.Solids.Count > 0 && wallLayerSubareaData.Solids[0] != null)
 					{
-						brxWallLayerSubareaData.Solids.copyFrom(wallLayerSubareaData.Solids);
-						brxWallLayerSubareaData.SolidSolids.AddRange(wallLayerSubareaData.SolidSolids);
+						existing.Solids.copyFrom(wallLayerSubareaData.Solids);
+						existing.SolidSolids.AddRange(wallLayerSubareaData.SolidSolids);
 					}
-					bool flag15 = wallLayerSubareaData.FacesInnerReveals != null;
-					if (flag15)
+					if (wallLayerSubareaData.FacesInnerReveals != null)
 					{
-						foreach (BrxFaceData brxFaceData in wallLayerSubareaData.FacesInnerReveals)
+						foreach (BrxFaceData reveal in wallLayerSubareaData.FacesInnerReveals)
 						{
-							bool flag16 = brxFaceData != null;
-							if (flag16)
+							if (reveal != null)
 							{
-								BrxFaceData brxFaceData2 = new BrxFaceData();
-								brxFaceData2.copyFrom(brxFaceData);
-								brxWallLayerSubareaData.FacesInnerReveals.Add(brxFaceData2);
+								BrxFaceData copy = new BrxFaceData();
+								copy.copyFrom(reveal);
+								existing.FacesInnerReveals.Add(copy);
 							}
 						}
 					}
-					bool flag18 = wallLayerSubareaData.FacesOuterReveals != null;
-					if (flag18)
+					if (wallLayerSubareaData.FacesOuterReveals != null)
 					{
-						foreach (BrxFaceData brxFaceData3 in wallLayerSubareaData.FacesOuterReveals)
+						foreach (BrxFaceData reveal in wallLayerSubareaData.FacesOuterReveals)
 						{
-							bool flag19 = brxFaceData3 != null;
-							if (flag19)
+							if (reveal != null)
 							{
-								BrxFaceData brxFaceData4 = new BrxFaceData();
-								brxFaceData4.copyFrom(brxFaceData3);
-								brxWallLayerSubareaData.FacesOuterReveals.Add(brxFaceData4);
+								BrxFaceData copy = new BrxFaceData();
+								copy.copyFrom(reveal);
+								existing.FacesOuterReveals.Add(copy);
 							}
 						}
 					}
-					int num5 = 0;
-					brxWallLayerSubareaData.getFieldValue(0, ref num5);
-					num5++;
-					brxWallLayerSubareaData.setFieldValue(0, num5);
+					int count = 0;
+					existing.getFieldValue(0, ref count);
+					count++;
+					existing.setFieldValue(0, count);
 					return ResultStatus.kRemoved;
 				}
 				// A new subarea is named from a per-category running total stored in
 				// mSubareaNames, so names count up 1, 2, 3 within each category.
 				BrxOutputTotalsData totalFromMap = BrxOutputTotalsData.getTotalFromMap(BrxUiCmnStringResources.instance().getElementNameByCategory(element), this.mSubareaNames);
-				bool flag24 = totalFromMap != null;
-				if (flag24)
+				if (totalFromMap != null)
 				{
-					value3 = null;
-					BrxOutputTotalsData brxOutputTotalsData = totalFromMap;
-					int num6 = brxOutputTotalsData.Count + 1;
-					brxOutputTotalsData.Count = num6;
-					BrxBuildingBookManager.instance().formatElementName(element, num6, ref value3);
-					wallLayerSubareaData.setFieldValue(1, value3);
+					name = null;
+					int nameIndex = totalFromMap.Count + 1;
+					totalFromMap.Count = nameIndex;
+					BrxBuildingBookManager.instance().formatElementName(element, nameIndex, ref name);
+					wallLayerSubareaData.setFieldValue(1, name);
 				}
 				this.addSubarea(wallLayerSubareaData, quantityDataArray);
 				result = ResultStatus.kFound;
@@ -521,44 +491,38 @@ namespace Jalranix.BrxDataManagers
 		public ResultStatus getTouchingFacesReveals(BrxSolid solid1, BrxSolid solid2, Element elemWall, Element elemInsert, [MarshalAs(UnmanagedType.U1)] bool bNoHorizontalFaces, ref double dArea, IList<CurveArrArray> faceCurvesTouching, IList<Curve> faceCurves, IList<XYZ> faceNormals, IList<CurveArrArray> extraCurves, FaceArray extraFaces)
 		{
 			dArea = 0.0;
-			bool flag = solid1 == null;
 			ResultStatus result;
-			if (flag)
+			if (solid1 == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = solid2 == null;
-				if (flag2)
+				if (solid2 == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = faceCurvesTouching == null;
-					if (flag3)
+					if (faceCurvesTouching == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
-						bool flag4 = faceCurves == null;
-						if (flag4)
+						if (faceCurves == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							bool flag5 = faceNormals == null;
-							if (flag5)
+							if (faceNormals == null)
 							{
 								result = ResultStatus.kNotFound;
 							}
 							else
 							{
-								bool flag6 = extraCurves == null;
-								if (flag6)
+								if (extraCurves == null)
 								{
 									result = ResultStatus.kNotFound;
 								}
@@ -568,77 +532,66 @@ namespace Jalranix.BrxDataManagers
 									faceCurves.Clear();
 									faceNormals.Clear();
 									extraCurves.Clear();
-									bool flag7 = false;
+									bool atExterior = false;
 									XYZ basisZ = XYZ.BasisZ;
 									double nicheDepth = 0.0;
 									BrxWDOCalculationManager.instance();
-									bool flag9 = BrxWDOCalculationManager.isNiche(elemWall as Wall, elemInsert, ref flag7, ref nicheDepth);
-									XYZ xyz = null;
+									bool isNicheInsert = BrxWDOCalculationManager.isNiche(elemWall as Wall, elemInsert, ref atExterior, ref nicheDepth);
+									XYZ facing = null;
 									// For a niche in a straight wall, faces parallel to the
 									// insert's facing direction are left out; a curved wall or
 									// missing orientation turns this off.
-									bool flag10 = elemWall != null && flag9;
-									if (flag10)
+									if (elemWall != null && isNicheInsert)
 									{
 										FamilyInstance familyInstance = elemInsert as FamilyInstance;
 										LocationCurve locationCurve = elemWall.Location as LocationCurve;
-										bool flag11 = familyInstance != null && familyInstance.FacingOrientation != null && locationCurve != null && locationCurve.Curve != null && locationCurve.Curve.GetType() == typeof(Autodesk.Revit.DB.Line);
-										bool flag12 = flag11;
-										if (flag12)
+										if (familyInstance != null && familyInstance.FacingOrientation != null && locationCurve != null && locationCurve.Curve != null && locationCurve.Curve.GetType() == typeof(Autodesk.Revit.DB.Line))
 										{
-											xyz = familyInstance.FacingOrientation;
+											facing = familyInstance.FacingOrientation;
 										}
 										else
 										{
-											flag9 = false;
+											isNicheInsert = false;
 										}
 									}
-									List<double> list = new List<double>();
-									List<double> list2 = new List<double>();
-									List<CurveArrArray> list3 = new List<CurveArrArray>();
-									List<CurveArrArray> list4 = new List<CurveArrArray>();
-									ResultStatus resultStatus = solid1.getTouchingAreaOfFaces(solid2, HatchDetailLevel.kWithAccumulatedPoints, true, list, list3, list2, list4, extraFaces);
+									List<double> areas = new List<double>();
+									List<double> meshAreas = new List<double>();
+									List<CurveArrArray> profiles = new List<CurveArrArray>();
+									List<CurveArrArray> meshCurves = new List<CurveArrArray>();
+									ResultStatus resultStatus = solid1.getTouchingAreaOfFaces(solid2, HatchDetailLevel.kWithAccumulatedPoints, true, areas, profiles, meshAreas, meshCurves, extraFaces);
 									// Faces are counted only when the area and curve lists line
 									// up, so a mismatch drops that whole group without an error.
-									bool flag13 = list.Count == list3.Count;
-									bool flag14 = flag13;
-									if (flag14)
+									if (areas.Count == profiles.Count)
 									{
 										int i = 0;
-										int count = list.Count;
+										int count = areas.Count;
 										while (i < count)
 										{
-											XYZ xyz2 = null;
-											BrxGeometryUtils.getPlaneNormalFromCurves(list3[i], ref xyz2);
-											bool flag15 = !flag9 || xyz2 == null || (BrxUtil.compare(xyz, xyz2) != CompareStatus.kEquals && BrxUtil.compare(xyz, -xyz2) != CompareStatus.kEquals);
-											bool flag16 = flag15;
-											if (flag16)
+											XYZ faceNormal = null;
+											BrxGeometryUtils.getPlaneNormalFromCurves(profiles[i], ref faceNormal);
+											if (!isNicheInsert || faceNormal == null || (BrxUtil.compare(facing, faceNormal) != CompareStatus.kEquals && BrxUtil.compare(facing, -faceNormal) != CompareStatus.kEquals))
 											{
 												// When bNoHorizontalFaces is set, faces with a
 												// vertical normal (floor and ceiling of the reveal)
 												// are left out; a face with no normal is always
 												// kept.
-												bool flag17 = !bNoHorizontalFaces || xyz2 == null || !BrxGeometryUtils.isVectorsParallel(xyz2, basisZ);
-												bool flag18 = flag17;
-												if (flag18)
+												if (!bNoHorizontalFaces || faceNormal == null || !BrxGeometryUtils.isVectorsParallel(faceNormal, basisZ))
 												{
-													dArea = list[i] + dArea;
-													faceCurvesTouching.Add(list3[i]);
+													dArea = areas[i] + dArea;
+													faceCurvesTouching.Add(profiles[i]);
 												}
 											}
 											i++;
 										}
 									}
-									bool flag19 = list2.Count == list4.Count;
-									bool flag20 = flag19;
-									if (flag20)
+									if (meshAreas.Count == meshCurves.Count)
 									{
 										int j = 0;
-										int count2 = list2.Count;
-										while (j < count2)
+										int count = meshAreas.Count;
+										while (j < count)
 										{
-											dArea = list2[j] + dArea;
-											extraCurves.Add(list4[j]);
+											dArea = meshAreas[j] + dArea;
+											extraCurves.Add(meshCurves[j]);
 											j++;
 										}
 									}
@@ -646,8 +599,7 @@ namespace Jalranix.BrxDataManagers
 									// arguments are checked.
 									foreach (Face face in extraFaces)
 									{
-										bool flag36 = !(face == null);
-										if (flag36)
+										if (!(face == null))
 										{
 											dArea = face.Area + dArea;
 										}
@@ -655,24 +607,22 @@ namespace Jalranix.BrxDataManagers
 									foreach (CurveArrArray curveArrArray in faceCurvesTouching)
 									{
 										Curve curve = null;
-										XYZ empty = null;
+										XYZ edgeNormal = null;
 										// faceCurves and faceNormals stay in step with
 										// faceCurvesTouching: a loop with fewer than two curves
 										// adds a null curve and a null normal.
-										bool flag21 = curveArrArray != null && curveArrArray.Size > 0 && curveArrArray[0].Size > 1;
-										bool flag22 = flag21;
-										if (flag22)
+										if (curveArrArray != null && curveArrArray.Size > 0 && curveArrArray[0].Size > 1)
 										{
-											BrxGeometryUtils.getPlaneNormalFromCurves(curveArrArray, ref empty);
+											BrxGeometryUtils.getPlaneNormalFromCurves(curveArrArray, ref edgeNormal);
 											curve = curveArrArray[0][0];
-											XYZ endPoint = curve.GetEndPoint(1);
-											XYZ endPoint2 = curve.GetEndPoint(0);
+											XYZ edgeEnd = curve.GetEndPoint(1);
+											XYZ edgeStart = curve.GetEndPoint(0);
 											// Cross product of the first edge direction and the
 											// plane normal gives an in-plane normal to that edge.
-											empty = (endPoint - endPoint2).Normalize().CrossProduct(empty).Normalize();
+											edgeNormal = (edgeEnd - edgeStart).Normalize().CrossProduct(edgeNormal).Normalize();
 										}
 										faceCurves.Add(curve);
-										faceNormals.Add(empty);
+										faceNormals.Add(edgeNormal);
 									}
 									result = resultStatus;
 								}
@@ -690,113 +640,93 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus computeInnerOuterReveals(BrxWallLayerSubareaData wallLayerSubareaData, Element insert, BrxCacheInsertData cacheInsertData, BrxCacheWallData cacheWallData, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData)
 		{
-			double dArea = 0.0;
-			double dArea2 = 0.0;
-			bool flag = wallLayerSubareaData == null;
+			double innerRevealArea = 0.0;
+			double outerRevealArea = 0.0;
 			ResultStatus result;
-			if (flag)
+			if (wallLayerSubareaData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = cacheInsertData == null;
-				if (flag2)
+				if (cacheInsertData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = cacheWallData == null;
-					if (flag3)
+					if (cacheWallData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
-						bool flag4 = cacheLayerData == null;
-						if (flag4)
+						if (cacheLayerData == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							bool flag5 = cachePartData == null;
-							if (flag5)
+							if (cachePartData == null)
 							{
 								result = ResultStatus.kNotFound;
 							}
 							else
 							{
-								bool flag6 = false;
+								bool countsInsert = false;
 								// Windows, doors, openings and embedded curtain walls always
 								// count; other inserts count only as in-place, wall, column or
 								// floor family instances.
-								bool flag7 = !BrxUtil.isWindow(insert) && !BrxUtil.isDoor(insert) && !BrxUtil.isOpening(insert) && !BrxUtil.isElementEmbededCurtainWall(insert);
-								bool flag8 = flag7;
-								if (flag8)
+								if (!BrxUtil.isWindow(insert) && !BrxUtil.isDoor(insert) && !BrxUtil.isOpening(insert) && !BrxUtil.isElementEmbededCurtainWall(insert))
 								{
-									bool flag9 = BrxUtil.isElementInPlace(insert);
-									bool flag10 = insert is FamilyInstance && (flag9 || BrxUtil.isWall(insert) || BrxUtil.isColumnOrStructuralColumn(insert) || BrxUtil.isFloor(insert));
-									bool flag11 = flag10;
-									if (flag11)
+									bool isInPlace = BrxUtil.isElementInPlace(insert);
+									if (insert is FamilyInstance && (isInPlace || BrxUtil.isWall(insert) || BrxUtil.isColumnOrStructuralColumn(insert) || BrxUtil.isFloor(insert)))
 									{
-										flag6 = true;
+										countsInsert = true;
 									}
 								}
 								else
 								{
-									flag6 = true;
+									countsInsert = true;
 								}
 								Element element = cacheWallData.Element;
-								BrxSolid brxSolid = cachePartData.Solid;
-								bool flag12 = flag6;
-								if (flag12)
+								BrxSolid partSolid = cachePartData.Solid;
+								if (countsInsert)
 								{
 									// When either reveal's centroid lies inside the part, the
 									// insert's solid is removed first so the reveal touches the
 									// cut faces.
-									bool flag13 = (BrxSolid.isValid(cacheInsertData.SolidIntReveal) && brxSolid.isPointInsideSolid(cacheInsertData.SolidIntReveal.Centroid)) || (BrxSolid.isValid(cacheInsertData.SolidExtReveal) && brxSolid.isPointInsideSolid(cacheInsertData.SolidExtReveal.Centroid));
-									bool flag14 = flag13;
-									if (flag14)
+									if ((BrxSolid.isValid(cacheInsertData.SolidIntReveal) && partSolid.isPointInsideSolid(cacheInsertData.SolidIntReveal.Centroid)) || (BrxSolid.isValid(cacheInsertData.SolidExtReveal) && partSolid.isPointInsideSolid(cacheInsertData.SolidExtReveal.Centroid)))
 									{
-										brxSolid = brxSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+										partSolid = partSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 									}
-									bool flag15 = cacheInsertData.SolidIntReveal != null;
-									bool flag16 = flag15;
-									if (flag16)
+									if (cacheInsertData.SolidIntReveal != null)
 									{
-										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidIntReveal, element, insert, false, false, ref dArea);
+										this.getTouchingFacesReveals(wallLayerSubareaData, partSolid, cacheInsertData.SolidIntReveal, element, insert, false, false, ref innerRevealArea);
 										// Where the reveal also reaches into other layers, their
 										// touching area is added as well; sweeps and the current
 										// layer are skipped.
-										BrxSolid brxSolid2 = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
-										bool flag17 = BrxSolid.isValid(brxSolid2);
-										bool flag18 = flag17;
-										if (flag18)
+										BrxSolid intRevealInPart = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+										if (BrxSolid.isValid(intRevealInPart))
 										{
-											double num2 = 0.0;
-											using (List<BrxCacheLayerData>.Enumerator enumerator = cacheWallData.Layers.GetEnumerator())
+											double otherPartArea = 0.0;
+											using (List<BrxCacheLayerData>.Enumerator layerEnumerator = cacheWallData.Layers.GetEnumerator())
 											{
-												while (enumerator.MoveNext())
+												while (layerEnumerator.MoveNext())
 												{
-													BrxCacheLayerData current = enumerator.Current;
-													bool flag19 = current != null && current != cacheLayerData && !current.isWallSweep();
-													bool flag20 = flag19;
-													if (flag20)
+													BrxCacheLayerData layer = layerEnumerator.Current;
+													if (layer != null && layer != cacheLayerData && !layer.isWallSweep())
 													{
-														using (List<BrxCachePartData>.Enumerator enumerator2 = current.Parts.GetEnumerator())
+														using (List<BrxCachePartData>.Enumerator partEnumerator = layer.Parts.GetEnumerator())
 														{
-															while (enumerator2.MoveNext())
+															while (partEnumerator.MoveNext())
 															{
-																BrxCachePartData current2 = enumerator2.Current;
-																bool flag21 = current2 != null;
-																bool flag22 = flag21;
-																if (flag22)
+																BrxCachePartData part = partEnumerator.Current;
+																if (part != null)
 																{
-																	BrxSolid solid = current2.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
-																	this.getTouchingFacesReveals(wallLayerSubareaData, solid, brxSolid2, element, insert, false, false, ref num2);
-																	dArea += num2;
+																	BrxSolid otherPartSolid = part.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																	this.getTouchingFacesReveals(wallLayerSubareaData, otherPartSolid, intRevealInPart, element, insert, false, false, ref otherPartArea);
+																	innerRevealArea += otherPartArea;
 																}
 															}
 														}
@@ -805,38 +735,30 @@ namespace Jalranix.BrxDataManagers
 											}
 										}
 									}
-									bool flag23 = cacheInsertData.SolidExtReveal != null;
-									bool flag24 = flag23;
-									if (flag24)
+									if (cacheInsertData.SolidExtReveal != null)
 									{
-										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidExtReveal, element, insert, false, true, ref dArea2);
-										BrxSolid brxSolid3 = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
-										bool flag25 = BrxSolid.isValid(brxSolid3);
-										bool flag26 = flag25;
-										if (flag26)
+										this.getTouchingFacesReveals(wallLayerSubareaData, partSolid, cacheInsertData.SolidExtReveal, element, insert, false, true, ref outerRevealArea);
+										BrxSolid extRevealInPart = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
+										if (BrxSolid.isValid(extRevealInPart))
 										{
-											double num3 = 0.0;
-											using (List<BrxCacheLayerData>.Enumerator enumerator3 = cacheWallData.Layers.GetEnumerator())
+											double otherPartArea = 0.0;
+											using (List<BrxCacheLayerData>.Enumerator layerEnumerator = cacheWallData.Layers.GetEnumerator())
 											{
-												while (enumerator3.MoveNext())
+												while (layerEnumerator.MoveNext())
 												{
-													BrxCacheLayerData current3 = enumerator3.Current;
-													bool flag27 = current3 != null && current3 != cacheLayerData && !current3.isWallSweep();
-													bool flag28 = flag27;
-													if (flag28)
+													BrxCacheLayerData layer = layerEnumerator.Current;
+													if (layer != null && layer != cacheLayerData && !layer.isWallSweep())
 													{
-														using (List<BrxCachePartData>.Enumerator enumerator4 = current3.Parts.GetEnumerator())
+														using (List<BrxCachePartData>.Enumerator partEnumerator = layer.Parts.GetEnumerator())
 														{
-															while (enumerator4.MoveNext())
+															while (partEnumerator.MoveNext())
 															{
-																BrxCachePartData current4 = enumerator4.Current;
-																bool flag29 = current4 != null;
-																bool flag30 = flag29;
-																if (flag30)
+																BrxCachePartData part = partEnumerator.Current;
+																if (part != null)
 																{
-																	BrxSolid solid2 = current4.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
-																	this.getTouchingFacesReveals(wallLayerSubareaData, solid2, brxSolid3, element, insert, false, true, ref num3);
-																	dArea2 += num3;
+																	BrxSolid otherPartSolid = part.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
+																	this.getTouchingFacesReveals(wallLayerSubareaData, otherPartSolid, extRevealInPart, element, insert, false, true, ref otherPartArea);
+																	outerRevealArea += otherPartArea;
 																}
 															}
 														}
@@ -850,9 +772,9 @@ namespace Jalranix.BrxDataManagers
 								// added and stay as they were.
 								double value = 0.0;
 								wallLayerSubareaData.getFieldValue(8, ref value);
-								wallLayerSubareaData.setFieldValue(8, value + dArea);
+								wallLayerSubareaData.setFieldValue(8, value + innerRevealArea);
 								wallLayerSubareaData.getFieldValue(9, ref value);
-								wallLayerSubareaData.setFieldValue(9, value + dArea2);
+								wallLayerSubareaData.setFieldValue(9, value + outerRevealArea);
 								result = ResultStatus.kOk;
 							}
 						}
@@ -868,60 +790,52 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public static ResultStatus highlightIsolateHost(BrxBuildingData buildingData, BrxQuantityElementBaseData quantityData, [MarshalAs(UnmanagedType.U1)] bool bForIsolate, BrxHighlightContext highlightContext)
 		{
-			BrxIntArray brxIntArray = null;
-			BrxQuantityElementBaseData brxQuantityElementBaseData = null;
-			bool flag = buildingData == null;
+			BrxIntArray hostQIds = null;
+			BrxQuantityElementBaseData hostData = null;
 			ResultStatus result;
-			if (flag)
+			if (buildingData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = quantityData == null;
-				if (flag2)
+				if (quantityData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = highlightContext == null;
-					if (flag3)
+					if (highlightContext == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
 						Element element = null;
-						ResultStatus fieldValue = quantityData.getFieldValue(8, ref brxIntArray);
-						bool flag4 = brxIntArray == null;
-						if (flag4)
+						ResultStatus status = quantityData.getFieldValue(8, ref hostQIds);
+						if (hostQIds == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							using (List<int>.Enumerator enumerator = brxIntArray.GetEnumerator())
+							using (List<int>.Enumerator enumerator = hostQIds.GetEnumerator())
 							{
 								while (enumerator.MoveNext())
 								{
-									int current = enumerator.Current;
-									fieldValue = buildingData.getElementByQuantityID(current, ref brxQuantityElementBaseData);
-									bool flag5 = fieldValue == ResultStatus.kOk && brxQuantityElementBaseData != null;
-									if (flag5)
+									int quantityId = enumerator.Current;
+									status = buildingData.getElementByQuantityID(quantityId, ref hostData);
+									if (status == ResultStatus.kOk && hostData != null)
 									{
-										element = brxQuantityElementBaseData.ElementId.getElement();
+										element = hostData.ElementId.getElement();
 									}
 									else
 									{
 										element = null;
 									}
-									bool flag6 = element != null;
-									bool flag7 = flag6;
-									if (flag7)
+									if (element != null)
 									{
-										bool flag8 = bForIsolate;
-										if (flag8)
+										if (bForIsolate)
 										{
 											highlightContext.ElementToIsolateIds.add(element.Id);
 										}
@@ -934,42 +848,39 @@ namespace Jalranix.BrxDataManagers
 									{
 										continue;
 									}
-									using (BrxElementIdArray brxElementIdArray = new BrxElementIdArray())
+									using (BrxElementIdArray partIds = new BrxElementIdArray())
 									{
 										// element is not null here; quantity ids that do not
 										// resolve are skipped above.
-										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, brxElementIdArray);
-										bool flag9 = bForIsolate;
-										if (flag9)
+										BrxBuildingBookManager.instance().getAssociatedPartsForIsolate(element.Id, partIds);
+										if (bForIsolate)
 										{
-											highlightContext.ElementToIsolateIds.add(brxElementIdArray);
+											highlightContext.ElementToIsolateIds.add(partIds);
 										}
 										else
 										{
-											highlightContext.ElementToSetTransparencyIds.add(brxElementIdArray);
+											highlightContext.ElementToSetTransparencyIds.add(partIds);
 										}
-										Element element2 = null;
-										BrxCacheManager.instance().getWallStackedWall(element, ref element2);
-										bool flag10 = element2 != null;
-										if (flag10)
+										Element stackedWall = null;
+										BrxCacheManager.instance().getWallStackedWall(element, ref stackedWall);
+										if (stackedWall != null)
 										{
-											bool flag11 = bForIsolate;
-											if (flag11)
+											if (bForIsolate)
 											{
-												highlightContext.ElementToIsolateIds.add(element2.Id);
+												highlightContext.ElementToIsolateIds.add(stackedWall.Id);
 											}
 											else
 											{
-												highlightContext.ElementToSetTransparencyIds.add(element2.Id);
+												highlightContext.ElementToSetTransparencyIds.add(stackedWall.Id);
 											}
 										}
 										// Recursion ends only when a host's field 8 is empty or
 										// missing, so it walks the chain of hosts.
-										fieldValue = BrxAlgorithmBuildingBookWall.highlightIsolateHost(buildingData, brxQuantityElementBaseData, bForIsolate, highlightContext);
+										status = BrxAlgorithmBuildingBookWall.highlightIsolateHost(buildingData, hostData, bForIsolate, highlightContext);
 									}
 								}
 							}
-							result = fieldValue;
+							result = status;
 						}
 					}
 				}
@@ -983,152 +894,133 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		protected ResultStatus computeWallLayer(Element elemWall, BrxWallData wallData, BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxIntArray wallQIds, CompoundStructure structure, [MarshalAs(UnmanagedType.U1)] bool bMembraneLayerSet, int nLayerIndex, BrxBuildingBookCalculationTypeData typeData)
 		{
-			bool flag = cacheWallData == null;
 			ResultStatus result;
-			if (flag)
+			if (cacheWallData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = typeData == null;
-				if (flag2)
+				if (typeData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					BrxCacheLayerData brxCacheLayerData = cacheWallData.Layers[nLayerIndex];
-					bool flag3 = brxCacheLayerData == null;
-					if (flag3)
+					BrxCacheLayerData cacheLayerData = cacheWallData.Layers[nLayerIndex];
+					if (cacheLayerData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
 					else
 					{
-						bool flag4 = wallQIds == null;
-						if (flag4)
+						if (wallQIds == null)
 						{
 							result = ResultStatus.kNotFound;
 						}
 						else
 						{
-							bool flag5 = brxCacheLayerData.isWallSweep();
-							if (flag5)
+							if (cacheLayerData.isWallSweep())
 							{
 								result = ResultStatus.kOk;
 							}
 							else
 							{
-								bool flag6 = brxCacheLayerData.TypeLayerData != null && brxCacheLayerData.TypeLayerData.isMembraneLayer();
 								// A membrane layer gets one part built here, only on the first
 								// pass, because membrane layers have no parts of their own.
-								bool flag7 = flag6 && !bMembraneLayerSet;
-								if (flag7)
+								if (cacheLayerData.TypeLayerData != null && cacheLayerData.TypeLayerData.isMembraneLayer() && !bMembraneLayerSet)
 								{
-									BrxCachePartData brxCachePartData = new BrxCachePartData();
-									brxCachePartData.computeGeometryForMembraneLayer(cacheWallData, wallLocationCurve, structure, nLayerIndex);
-									brxCacheLayerData.Parts.Add(brxCachePartData);
+									BrxCachePartData membranePart = new BrxCachePartData();
+									membranePart.computeGeometryForMembraneLayer(cacheWallData, wallLocationCurve, structure, nLayerIndex);
+									cacheLayerData.Parts.Add(membranePart);
 								}
 								int i = 0;
-								int count = brxCacheLayerData.Parts.Count;
+								int count = cacheLayerData.Parts.Count;
 								while (i < count)
 								{
-									BrxCachePartData brxCachePartData2 = brxCacheLayerData.Parts[i];
-									bool flag9 = brxCachePartData2 != null && !brxCachePartData2.IsExcluded;
-									if (flag9)
+									BrxCachePartData part = cacheLayerData.Parts[i];
+									if (part != null && !part.IsExcluded)
 									{
-										BrxWallLayerData brxWallLayerData = BrxWallLayerData.createInstance();
-										bool flag10 = brxWallLayerData != null;
-										if (flag10)
+										BrxWallLayerData layerData = BrxWallLayerData.createInstance();
+										if (layerData != null)
 										{
-											BrxQuantityDataArray brxQuantityDataArray = null;
-											wallData.getFieldValue(1, ref brxQuantityDataArray);
-											bool flag11 = brxQuantityDataArray != null;
-											if (flag11)
+											BrxQuantityDataArray quantityDataArray = null;
+											wallData.getFieldValue(1, ref quantityDataArray);
+											if (quantityDataArray != null)
 											{
-												brxWallLayerData.Id = typeData.BuildingData.NextDataID;
-												bool flag12 = brxCacheLayerData.TypeLayerData != null;
-												if (flag12)
+												layerData.Id = typeData.BuildingData.NextDataID;
+												if (cacheLayerData.TypeLayerData != null)
 												{
-													bool isLayer = brxCacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
-													brxWallLayerData.IsLayer = isLayer;
+													layerData.IsLayer = cacheLayerData.TypeLayerData.Type == BrxCacheTypeLayerData.EType.kLayer;
 												}
 												else
 												{
-													brxWallLayerData.IsLayer = true;
+													layerData.IsLayer = true;
 												}
-												brxWallLayerData.IsFromOriginalPart = cacheWallData.OriginalWithParts;
-												brxWallLayerData.IsInPlace = cacheWallData.IsInPlace;
+												layerData.IsFromOriginalPart = cacheWallData.OriginalWithParts;
+												layerData.IsInPlace = cacheWallData.IsInPlace;
 												// LayerIndex is 1-based and follows insertion order
 												// in the wall's layer array.
-												brxWallLayerData.LayerIndex = brxQuantityDataArray.size() + 1;
-												brxWallLayerData.NameIndex = this.getWallLayerPartIndex(elemWall.Id, brxWallLayerData.IsLayer);
-												brxWallLayerData.PartConstruction = "";
-												bool flag13 = brxCacheLayerData.TypeLayerData != null;
-												if (flag13)
+												layerData.LayerIndex = quantityDataArray.size() + 1;
+												layerData.NameIndex = this.getWallLayerPartIndex(elemWall.Id, layerData.IsLayer);
+												layerData.PartConstruction = "";
+												if (cacheLayerData.TypeLayerData != null)
 												{
-													brxWallLayerData.LayerFunction = (byte)brxCacheLayerData.TypeLayerData.Function;
+													layerData.LayerFunction = (byte)cacheLayerData.TypeLayerData.Function;
 												}
 												else
 												{
-													brxWallLayerData.PartConstruction = brxCachePartData2.Construction;
+													layerData.PartConstruction = part.Construction;
 												}
 												// The material comes from the part for
 												// original-with-parts or in-place walls; otherwise
 												// the original part's material is used, falling back
 												// to the type layer's material.
-												bool originalWithParts = cacheWallData.OriginalWithParts;
-												if (originalWithParts)
+												if (cacheWallData.OriginalWithParts)
 												{
-													bool flag14 = brxCachePartData2.Material != null;
-													if (flag14)
+													if (part.Material != null)
 													{
-														brxWallLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+														layerData.setFieldValue(0, part.Material.ElementId);
 													}
 												}
-												else if (cacheWallData.IsInPlace && brxCachePartData2.Material != null)
+												else if (cacheWallData.IsInPlace && part.Material != null)
 												{
-													brxWallLayerData.setFieldValue(0, brxCachePartData2.Material.ElementId);
+													layerData.setFieldValue(0, part.Material.ElementId);
 												}
 												else
 												{
-													ElementId value;
-													bool flag16 = brxCachePartData2.MaterialFromOriginalPart != null;
-													if (flag16)
+													ElementId materialId;
+													if (part.MaterialFromOriginalPart != null)
 													{
-														value = brxCachePartData2.MaterialFromOriginalPart.ElementId;
+														materialId = part.MaterialFromOriginalPart.ElementId;
 													}
 													else
 													{
-														value = brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+														materialId = cacheLayerData.TypeLayerData.MaterialId.ElementId;
 													}
-													brxWallLayerData.setFieldValue(0, value);
+													layerData.setFieldValue(0, materialId);
 												}
-												brxWallLayerData.setFieldValue(6, false);
-												brxWallLayerData.setFieldValue(7, 2);
-												bool originalWithParts2 = cacheWallData.OriginalWithParts;
-												if (originalWithParts2)
+												layerData.setFieldValue(6, false);
+												layerData.setFieldValue(7, 2);
+												if (cacheWallData.OriginalWithParts)
 												{
-													bool flag17 = brxCachePartData2.PartIds != null && brxCachePartData2.PartIds.Size > 0;
-													if (flag17)
+													if (part.PartIds != null && part.PartIds.Size > 0)
 													{
-														brxWallLayerData.OriginalPartElement.setElement(brxCachePartData2.PartIds.getElementIdAt(0));
+														layerData.OriginalPartElement.setElement(part.PartIds.getElementIdAt(0));
 													}
 												}
-												brxWallLayerData.ParentData = wallData;
-												brxQuantityDataArray.add(brxWallLayerData);
+												layerData.ParentData = wallData;
+												quantityDataArray.add(layerData);
 												// The array variable is reused: from here on it is
 												// the new layer's subarea array, not the wall's
 												// layer array.
-												brxWallLayerData.getFieldValue(1, ref brxQuantityDataArray);
-												bool flag18 = brxQuantityDataArray != null;
-												if (flag18)
+												layerData.getFieldValue(1, ref quantityDataArray);
+												if (quantityDataArray != null)
 												{
 													Level level = null;
 													BrxUtil.getLevel(elemWall, ref level);
-													this.computeSubareas(cacheWallData, wallLocationCurve, brxWallLayerData, brxCachePartData2, brxQuantityDataArray, brxCacheLayerData, level, wallQIds);
-													brxWallLayerData.calculateAllFieldValues(null, null);
+													this.computeSubareas(cacheWallData, wallLocationCurve, layerData, part, quantityDataArray, cacheLayerData, level, wallQIds);
+													layerData.calculateAllFieldValues(null, null);
 												}
 											}
 										}
@@ -1299,28 +1191,25 @@ namespace Jalranix.BrxDataManagers
 
 		protected ResultStatus computeWallLayerGeometry(BrxCacheWallData cacheWallData, Curve wallLocationCurve, BrxCacheLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
 		{
-			BrxSolid brxSolid = null;
-			BrxSolid brxSolid2 = null;
-			BrxSolid brxSolid3 = null;
-			Curve curve = null;
-			BrxSolid brxSolid4 = null;
-			bool flag = cacheWallData == null;
+			BrxSolid sliced = null;
+			BrxSolid otherHalf = null;
+			BrxSolid fallbackHalf = null;
+			Curve sliceCurve = null;
+			BrxSolid fallbackOtherHalf = null;
 			ResultStatus result;
-			if (flag)
+			if (cacheWallData == null)
 			{
 				result = ResultStatus.kNotFound;
 			}
 			else
 			{
-				bool flag2 = cachePartData == null;
-				if (flag2)
+				if (cachePartData == null)
 				{
 					result = ResultStatus.kNotFound;
 				}
 				else
 				{
-					bool flag3 = cacheLayerData == null;
-					if (flag3)
+					if (cacheLayerData == null)
 					{
 						result = ResultStatus.kNotFound;
 					}
@@ -1328,120 +1217,103 @@ namespace Jalranix.BrxDataManagers
 					{
 						// Slicing runs only once per ordinary wall: membrane layers, in-place
 						// walls and walls already marked Computed keep their stored geometry.
-						bool flag4 = !cachePartData.IsMembraneLayer && !cacheWallData.IsInPlace && !cacheWallData.Computed;
-						if (flag4)
+						if (!cachePartData.IsMembraneLayer && !cacheWallData.IsInPlace && !cacheWallData.Computed)
 						{
-							bool flag5 = cachePartData.SolidWithoutSubstraction == null;
-							if (flag5)
+							if (cachePartData.SolidWithoutSubstraction == null)
 							{
 								return ResultStatus.kNotFound;
 							}
 							// With no location curve there is nothing to slice along, so
 							// SliceCurve stays null and the unsubtracted solid is used whole as
 							// the sliced one.
-							bool flag6 = wallLocationCurve != null;
-							if (flag6)
+							if (wallLocationCurve != null)
 							{
-								BrxSolid brxSolid5 = cachePartData.SolidWithoutWrap;
+								BrxSolid axisSolid = cachePartData.SolidWithoutWrap;
 								// A singly modified part is sliced from its final Solid; otherwise
 								// the solid without wrap is used, falling back to the one without
 								// substraction.
-								bool flag7 = bIsSinglePartModified;
-								if (flag7)
+								if (bIsSinglePartModified)
 								{
-									brxSolid5 = cachePartData.Solid;
+									axisSolid = cachePartData.Solid;
 								}
 								else
 								{
-									bool flag8 = brxSolid5 == null;
-									if (flag8)
+									if (axisSolid == null)
 									{
-										brxSolid5 = cachePartData.SolidWithoutSubstraction;
+										axisSolid = cachePartData.SolidWithoutSubstraction;
 									}
 								}
-								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, brxSolid5, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref curve);
-								bool flag9 = curve == null;
-								if (flag9)
+								BrxGeometryUtils.getLocationCurveOffset(wallLocationCurve, axisSolid, Jalranix.BrxEnums.Location.kOnAxis, 0.0, false, ref sliceCurve);
+								if (sliceCurve == null)
 								{
 									return ResultStatus.kNotFound;
 								}
-								cachePartData.SliceCurve = curve;
+								cachePartData.SliceCurve = sliceCurve;
 								// For a singly modified part the unsubtracted sliced solids are
 								// left as they are; only the substracted solid is sliced again.
-								bool flag10 = !bIsSinglePartModified;
-								if (flag10)
+								if (!bIsSinglePartModified)
 								{
-									brxSolid = null;
-									cachePartData.SolidWithoutSubstraction.slice(curve, XYZ.BasisZ, ref brxSolid);
-									bool flag11 = brxSolid == null;
-									if (flag11)
+									sliced = null;
+									cachePartData.SolidWithoutSubstraction.slice(sliceCurve, XYZ.BasisZ, ref sliced);
+									if (sliced == null)
 									{
 										return ResultStatus.kNotFound;
 									}
-									bool flag12 = cacheLayerData.WallWrapDataArray.Count > 0;
-									if (flag12)
+									if (cacheLayerData.WallWrapDataArray.Count > 0)
 									{
-										cacheLayerData.addWallWrapGeometry(ref brxSolid);
+										cacheLayerData.addWallWrapGeometry(ref sliced);
 									}
-									cachePartData.SolidWithoutSubstractionSliced = brxSolid;
-									bool flag13 = cachePartData.SolidWithoutWrap != null && cacheLayerData.WallWrapDataArray.Count > 0;
-									if (flag13)
+									cachePartData.SolidWithoutSubstractionSliced = sliced;
+									if (cachePartData.SolidWithoutWrap != null && cacheLayerData.WallWrapDataArray.Count > 0)
 									{
-										brxSolid = null;
-										cachePartData.SolidWithoutWrap.slice(curve, XYZ.BasisZ, ref brxSolid);
-										cachePartData.SolidSlicedWithoutWrap = brxSolid;
+										sliced = null;
+										cachePartData.SolidWithoutWrap.slice(sliceCurve, XYZ.BasisZ, ref sliced);
+										cachePartData.SolidSlicedWithoutWrap = sliced;
 									}
 								}
-								brxSolid = null;
-								bool flag14 = cachePartData.Solid != null;
-								if (flag14)
+								sliced = null;
+								if (cachePartData.Solid != null)
 								{
-									brxSolid2 = null;
-									ResultStatus resultStatus2 = cachePartData.Solid.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid, ref brxSolid2);
-									bool flag15 = resultStatus2 == ResultStatus.kTransactionAborted;
+									otherHalf = null;
+									ResultStatus sliceStatus = cachePartData.Solid.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref sliced, ref otherHalf);
 									// Slicing the substracted solid can abort with only one half;
 									// the fallback slices the unsubtracted solid instead and
 									// removes the difference between the two solids from both
 									// halves.
-									if (flag15 && brxSolid != null && brxSolid2 == null)
+									if (sliceStatus == ResultStatus.kTransactionAborted && sliced != null && otherHalf == null)
 									{
-										BrxSolid brxSolid6 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
-										bool flag18 = brxSolid6 != null;
-										if (flag18)
+										BrxSolid difference = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
+										if (difference != null)
 										{
-											brxSolid3 = null;
-											brxSolid4 = null;
-											bool flag19 = cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid3, ref brxSolid4) == ResultStatus.kOk && brxSolid3 != null && brxSolid4 != null && brxSolid3.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk;
-											bool flag20 = flag19;
-											if (flag20)
+											fallbackHalf = null;
+											fallbackOtherHalf = null;
+											if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref fallbackHalf, ref fallbackOtherHalf) == ResultStatus.kOk && fallbackHalf != null && fallbackOtherHalf != null && fallbackHalf.boolOper2(difference, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk && fallbackOtherHalf.boolOper2(difference, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk)
 											{
-												brxSolid = brxSolid3;
-												brxSolid2 = brxSolid4;
+												sliced = fallbackHalf;
+												otherHalf = fallbackOtherHalf;
 											}
 										}
 									}
 									// Keep the larger of the two slice halves by volume; on a tie
 									// the first half wins, and if only one half exists that one is
 									// kept.
-									bool flag21 = brxSolid != null && (brxSolid2 == null || !(brxSolid.Volume < brxSolid2.Volume));
-									if (!flag21)
+									bool keepFirstHalf = sliced != null && (otherHalf == null || !(sliced.Volume < otherHalf.Volume));
+									if (!keepFirstHalf)
 									{
-										brxSolid = brxSolid2;
+										sliced = otherHalf;
 									}
 								}
-								bool flag23 = brxSolid == null;
-								if (!flag23)
+								if (sliced != null)
 								{
 									// Wrap geometry is added to the chosen half only when the
 									// whole part is being rebuilt, matching the unsubtracted slice
 									// above.
-									bool flag24 = !bIsSinglePartModified && cacheLayerData.WallWrapDataArray.Count > 0;
-									if (flag24)
+									if (!bIsSinglePartModified && cacheLayerData.WallWrapDataArray.Count > 0)
 									{
-										cacheLayerData.addWallWrapGeometry(ref brxSolid);
+										cacheLayerData.addWallWrapGeometry(ref sliced);
 									}
-									cachePartData.SolidSliced = brxSolid;
-									brxSolid.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, cachePartData.FacesSliced);
+									cachePartData.SolidSliced = sliced;
+									sliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, false, cachePartData.FacesSliced);
 								}
 							}
 							else
@@ -1449,8 +1321,7 @@ namespace Jalranix.BrxDataManagers
 								cachePartData.SliceCurve = null;
 								cachePartData.SolidWithoutSubstractionSliced = cachePartData.SolidWithoutSubstraction;
 							}
-							bool flag26 = !bIsSinglePartModified;
-							if (flag26)
+							if (!bIsSinglePartModified)
 							{
 								cachePartData.SolidWithoutSubstractionSliced.getFacesOnTopOfCurve(cachePartData.SliceCurve, XYZ.BasisZ, true, true, cachePartData.FacesWithoutSubstractionSliced);
 							}
@@ -1680,7 +1551,7 @@ namespace Jalranix.BrxDataManagers
 				}
 				finally
 				{
-					((IDisposable)this.mSubareaNames).Dispose();
+					this.mSubareaNames.Dispose();
 				}
 			}
 			else
