@@ -572,7 +572,7 @@ namespace Jalranix.BrxUi
 			double verticalOffset = (rowHeight - stringSize.Height) * 0.5;
 			
 			// The text starts 15 pixels in from the row's left edge.
-			e.Graphics.DrawString(stringBuilder.ToString(), gridCtrl.Font, System.Drawing.SystemBrushes.ControlText, topLeft.X + 15, (float)(topLeft.Y + verticalOffset));
+			e.Graphics.DrawString(stringBuilder.ToString(), gridCtrl.Font, System.Drawing.SystemBrushes.ControlText, topLeft.X + 15, (float)((float)topLeft.Y + verticalOffset));
 		}
 
 		public static string ToEnglishName(string str)
