@@ -375,10 +375,11 @@ namespace Jalranix.BrxUtils
                     matchElement = BrxContext.currentContext().document().GetElement(segment.ElementId);
                     if (matchElement == null)
                     {
-                        // Any status other than eOk from the neighbour search leads to the segment
-                        // being skipped.
+                        // The neighbour search reports a wall it found with kFound, or with
+                        // kNotImplementedYet when only the forward pass found one, never with kOk,
+                        // so the segment is skipped only when no wall came back.
                         status = getBoundarySegmentElement(segment, boundary, ref matchElement);
-                        if (status != ResultStatus.kOk || matchElement == null)
+                        if (matchElement == null)
                         {
                             continue;
                         }

@@ -994,11 +994,12 @@ namespace Jalranix.RrxUtils
 					if (elem == null)
 					{
 						// When the segment's id resolves to nothing, a helper is asked for the
-						// element from the segment and its loop. If that also fails, the segment
-						// is skipped.
+						// element from the segment and its loop. It reports a wall it found with
+						// kInvalidInput or kNotFound, never kOk, so the segment is skipped only
+						// when no element came back.
 						resultStatus = getBoundarySegmentElement(segment, loop, ref elem);
 	
-						if ((resultStatus != ResultStatus.kOk || elem == null))
+						if (elem == null)
 							continue;
 					}
 

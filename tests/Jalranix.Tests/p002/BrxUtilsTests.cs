@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
 using Xunit;
@@ -57,6 +61,37 @@ namespace Jalranix.Tests.p002
             range.scale(2.0);
             Assert.Equal(-5.0, range.Min);
             Assert.Equal(15.0, range.Max);
+        }
+
+        // A room of four walls whose south wall stops halfway, the rest of that side a segment
+        // with no element of its own.
+        internal const string RoomModel = "<model title=\"p002\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"5,0,0\"/></wall>"
+            + "<wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"10,0,0\" to=\"10,10,0\"/></wall>"
+            + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"10,10,0\" to=\"0,10,0\"/></wall>"
+            + "<wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall>"
+            + "<room id=\"200\" name=\"Office\" number=\"1\" level=\"20\"><loop>"
+            + "<segment element=\"100\"><line from=\"0,0,0\" to=\"5,0,0\"/></segment><segment><line from=\"5,0,0\" to=\"10,0,0\"/></segment>"
+            + "<segment element=\"101\"><line from=\"10,0,0\" to=\"10,10,0\"/></segment><segment element=\"102\"><line from=\"10,10,0\" to=\"0,10,0\"/></segment>"
+            + "<segment element=\"103\"><line from=\"0,10,0\" to=\"0,0,0\"/></segment></loop></room></model>";
+
+        // The segment with no element of its own that goes on straight from the short south wall
+        // counts as that wall's, beside the wall's own segment.
+        [Fact]
+        public void RoomSegmentsOfAWallTakeTheUnlinkedSegmentThatGoesOnFromIt()
+        {
+            Host.Open(RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    IList<BoundarySegment> segments = null;
+                    BrxUtil.getRoomSegments(doc.GetElement(new ElementId(100)), doc.GetElement(new ElementId(200)), ref segments);
+                    Assert.Equal(2, segments.Count);
+                    Assert.True(segments[1].GetCurve().GetEndPoint(1).IsAlmostEqualTo(new XYZ(10, 0, 0)));
+                }
+            });
         }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Jalranix.RrxData;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
 using Jalranix.RrxUtils;
@@ -82,6 +85,24 @@ namespace Jalranix.Tests.p014
                 Assert.Equal(-1.0, box.Min.X, 6);
                 Assert.Equal(1.0, box.Max.Y, 6);
             }
+        }
+
+        // The segment with no element of its own that goes on straight from the short south wall
+        // counts as that wall's, beside the wall's own segment.
+        [Fact]
+        public void RoomSegmentsOfAWallTakeTheUnlinkedSegmentThatGoesOnFromIt()
+        {
+            Host.Open(p002.BrxUtilsTests.RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new RrxContext(doc))
+                {
+                    IList<BoundarySegment> segments = null;
+                    RrxUtil.getRoomSegments(doc.GetElement(new ElementId(100)), doc.GetElement(new ElementId(200)), ref segments);
+                    Assert.Equal(2, segments.Count);
+                    Assert.True(segments[1].GetCurve().GetEndPoint(1).IsAlmostEqualTo(new XYZ(10, 0, 0)));
+                }
+            });
         }
     }
 }
