@@ -901,7 +901,7 @@ namespace Jalranix.BrxUtils
                     Element element = brxDocument.GetElement(segment.ElementId);
                     if (element == null)
                         continue;
-                    if (referenceType == null || element.GetType().IsSubclassOf(referenceType))
+                    if (referenceType == null || referenceType.IsInstanceOfType(element))
                         references.add(element);
                 }
             }
@@ -924,7 +924,7 @@ namespace Jalranix.BrxUtils
                 Element element = BrxElementId.getElement(face.Reference.ElementId);
                 if (element == null)
                     continue;
-                if (referenceType == null || element.GetType().IsSubclassOf(referenceType))
+                if (referenceType == null || referenceType.IsInstanceOfType(element))
                     references.add(element);
             }
             return ResultStatus.kOk;

@@ -59,9 +59,9 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
-		/// Adds each boundary element to references. With a referenceType, only elements whose type
-		/// is a subclass are added; an element of exactly that type is not. Null loops, segments
-		/// and missing elements are skipped.
+		/// Adds each boundary element to references. With a referenceType, only elements of that
+		/// type or a subclass of it are added. Null loops, segments and missing elements are
+		/// skipped.
 		/// </summary>
 		public static Jalranix.RrxEnums.ResultStatus getReferences(IList<IList<BoundarySegment>> boundary, System.Type referenceType, RrxElementIdArray references)
 		{
@@ -96,7 +96,7 @@ namespace Jalranix.RrxUtils
 						continue;
 					}
 					bool isRefernceValid = true;
-					if (referenceType != null && !elem.GetType().IsSubclassOf(referenceType))
+					if (referenceType != null && !referenceType.IsInstanceOfType(elem))
 					{
 						isRefernceValid = false;
 					}
@@ -110,8 +110,8 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
-		/// Collects the elements behind the solid's face references, with the same subclass filter
-		/// as the boundary version.
+		/// Collects the elements behind the solid's face references, with the same type filter as
+		/// the boundary version.
 		/// </summary>
 		public static Jalranix.RrxEnums.ResultStatus getReferences(GeometryObject pGeoObj, System.Type referenceType, RrxElementIdArray references)
 		{
@@ -137,7 +137,7 @@ namespace Jalranix.RrxUtils
 					{
 						Jalranix.RrxEnums.ResultStatus rc;
 						bool isRefernceValid = true;
-						if (referenceType != null && !elem.GetType().IsSubclassOf(referenceType))
+						if (referenceType != null && !referenceType.IsInstanceOfType(elem))
 						{
 							isRefernceValid = false;
 							continue;

@@ -76,6 +76,23 @@ namespace Jalranix.Tests.p002
             + "<segment element=\"101\"><line from=\"10,0,0\" to=\"10,10,0\"/></segment><segment element=\"102\"><line from=\"10,10,0\" to=\"0,10,0\"/></segment>"
             + "<segment element=\"103\"><line from=\"0,10,0\" to=\"0,0,0\"/></segment></loop></room></model>";
 
+        // Asking for the walls the room's boundary refers to finds all four walls.
+        [Fact]
+        public void BoundaryReferencesOfTheWallTypeAreTheRoomsWalls()
+        {
+            Host.Open(RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    Room room = (Room)doc.GetElement(new ElementId(200));
+                    BrxElementIdArray walls = new BrxElementIdArray();
+                    Assert.Equal(ResultStatus.kOk, BrxGeometryUtils.getReferences(room.GetBoundarySegments(BrxGeometryUtils.getSpatialElementBoundaryOptions()), typeof(Wall), walls));
+                    Assert.Equal(4, walls.Count);
+                }
+            });
+        }
+
         // The segment with no element of its own that goes on straight from the short south wall
         // counts as that wall's, beside the wall's own segment.
         [Fact]

@@ -87,6 +87,24 @@ namespace Jalranix.Tests.p014
             }
         }
 
+        // Asking for the walls the room's boundary refers to finds all four walls (the room of
+        // BrxUtilsTests, its south wall stopping halfway).
+        [Fact]
+        public void BoundaryReferencesOfTheWallTypeAreTheRoomsWalls()
+        {
+            Host.Open(p002.BrxUtilsTests.RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new RrxContext(doc))
+                {
+                    Room room = (Room)doc.GetElement(new ElementId(200));
+                    RrxElementIdArray walls = new RrxElementIdArray();
+                    Assert.Equal(ResultStatus.kOk, RrxGeometryUtils.getReferences(room.GetBoundarySegments(new SpatialElementBoundaryOptions()), typeof(Wall), walls));
+                    Assert.Equal(4, walls.Count);
+                }
+            });
+        }
+
         // The segment with no element of its own that goes on straight from the short south wall
         // counts as that wall's, beside the wall's own segment.
         [Fact]
