@@ -64,9 +64,9 @@ namespace Jalranix.BrxUtils
 			}
 			else if (pGeoObj.GetType() == typeof(GeometryInstance))
 			{
-				// SymbolGeometry is in the symbol's own coordinates; no instance transform is
-				// applied before drawing.
-				return addSolidToProject(((GeometryInstance)pGeoObj).SymbolGeometry, color);
+				// The instance geometry has the instance transform applied, so the curves are
+				// drawn where the instance stands.
+				return addSolidToProject(((GeometryInstance)pGeoObj).GetInstanceGeometry(), color);
 			}
 			else if (pGeoObj.GetType() == typeof(Solid))
 			{

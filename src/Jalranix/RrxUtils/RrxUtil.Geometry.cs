@@ -53,7 +53,7 @@ namespace Jalranix.RrxUtils
             }
             else if (pGeoObj.GetType() == typeof(GeometryInstance))
             {
-                return addSolidToProject(((GeometryInstance)pGeoObj).SymbolGeometry, color);
+                return addSolidToProject(((GeometryInstance)pGeoObj).GetInstanceGeometry(), color);
             }
             else if (pGeoObj.GetType() == typeof(Solid))
             {
