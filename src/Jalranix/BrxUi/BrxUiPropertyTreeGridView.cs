@@ -257,7 +257,7 @@ namespace Jalranix.BrxUi
             Invalidate();
 
             failedFilterIndex = -1;
-            return status;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1326,7 +1326,7 @@ namespace Jalranix.BrxUi
                 return ResultStatus.kInvalidInput;
             }
 
-            if (mPropertyArrayArray.DataInfoArray.find(gridTag.Data, ref index) == false)
+            if (node != mRoot && mPropertyArrayArray.DataInfoArray.find(gridTag.Data, ref index) == false)
             {
                 // No grid row exists for the current grid item    
                 GC.KeepAlive(this);

@@ -99,5 +99,32 @@ namespace Jalranix.Tests.p004
                 Assert.Equal(1, grid.Level);
             }
         }
+
+        // A filter on the tree grid walks the rows below the root: it keeps the matching row and
+        // its parent, hides the rest and reports success.
+        [Fact]
+        public void TreeGridFilterKeepsMatchingRows()
+        {
+            var rooms = new BrxArray(false, false, -1);
+            rooms.add(new Room { Id = 1, Name = "Ground floor" });
+            rooms.add(new Room { Id = 2, Name = "Kitchen", Level = 1 });
+            rooms.add(new Room { Id = 3, Name = "Hall", Level = 1 });
+            rooms.add(new Room { Id = 4, Name = "First floor" });
+            using (var grid = new BrxUiPropertyTreeGridView { VirtualMode = true })
+            using (var filter = new BrxPropertyFilterSet())
+            {
+                grid.init(rooms);
+                grid.expandAll();
+                filter.Filter1.PropertyName = "Name";
+                filter.Filter1.Operator = FilterOperator.kContains;
+                filter.Filter1.Value = "Kit";
+                filter.Filter1.Level = 0;
+                int failedFilterIndex = 0;
+                Assert.Equal(ResultStatus.kOk, grid.applyFilter(filter, ref failedFilterIndex));
+                Assert.Equal(-1, failedFilterIndex);
+                Assert.Equal(new[] { "Ground floor", "Kitchen" },
+                    Enumerable.Range(0, grid.RowCount).Select(i => (string)grid.Rows[i].Cells[0].Value));
+            }
+        }
     }
 }
