@@ -19,15 +19,15 @@ namespace Jalranix.BrxUi
 		private WindowStateDelegate SaveStateEvent;
 
 		private bool m_allowSaveMinimized;
-		public BrxWindowState AllowSaveMinimized
+		public bool AllowSaveMinimized
 		{
 			get
 			{
-				return this.m_allowSaveMinimizedProp;
+				return this.m_allowSaveMinimized;
 			}
 			set
 			{
-				this.m_allowSaveMinimizedProp = value;
+				this.m_allowSaveMinimized = value;
 			}
 		}
 
@@ -1013,7 +1013,6 @@ namespace Jalranix.BrxUi
 			return false;
 		}
 
-		private BrxWindowState m_allowSaveMinimizedProp;
 		private BrxWindowState m_parentProp;
 		private BrxWindowState m_registryPathProp;
 

@@ -1167,7 +1167,7 @@ namespace Jalranix.RrxUi
 
     public partial class RrxWindowState
     {
-        public RrxWindowState AllowSaveMinimized { get; set; }
+        public bool AllowSaveMinimized { get { return m_allowSaveMinimized; } set { m_allowSaveMinimized = value; } }
         public RrxWindowState Parent { get; set; }
         public RrxWindowState RegistryPath { get; set; }
     }

@@ -73,5 +73,32 @@ namespace Jalranix.Tests.p004
                 Registry.CurrentUser.DeleteSubKeyTree(RegistryRoot, false);
             }
         }
+
+        // A dialog that opens minimized and closes with OK keeps its minimized state in the
+        // registry when the window state allows saving it.
+        [Fact]
+        public void WindowStateSavesMinimizedWhenAllowed()
+        {
+            try
+            {
+                using (var dialog = new BrxUiDialog("p004test", null, null))
+                {
+                    var windowState = new BrxWindowState(dialog, "p004test");
+                    windowState.AllowSaveMinimized = true;
+                    dialog.WindowState = FormWindowState.Minimized;
+                    dialog.Show();
+                    dialog.DialogResult = DialogResult.OK;
+                    dialog.Close();
+                    using (var key = Registry.CurrentUser.OpenSubKey(RegistryRoot))
+                    {
+                        Assert.Equal((int)FormWindowState.Minimized, key.GetValue("WindowState"));
+                    }
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(RegistryRoot, false);
+            }
+        }
     }
 }
