@@ -100,8 +100,8 @@ namespace Jalranix.BrxApplication
                 return ResultStatus.kNotCompatible;
             }
             mActiveTransaction = this;
-            // Suppression runs here for every started transaction, whatever SupressWarnings holds.
-            BrxWarningSuppresser.supressWarnings( mTransaction );
+            // Suppression runs here only when SupressWarnings is set, as above.
+            if( mbSupressWarnings ) { BrxWarningSuppresser.supressWarnings( mTransaction ); }
             return ResultStatus.kOk;
         }
 
