@@ -101,7 +101,8 @@ namespace Jalranix.BrxApplication
             }
             mActiveTransaction = this;
             // Suppression runs here only when SupressWarnings is set, as above.
-            if( mbSupressWarnings ) { BrxWarningSuppresser.supressWarnings( mTransaction ); }
+            if( mbSupressWarnings )
+                BrxWarningSuppresser.supressWarnings( mTransaction );
             return ResultStatus.kOk;
         }
 
