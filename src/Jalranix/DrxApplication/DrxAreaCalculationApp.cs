@@ -480,7 +480,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared[Culture.kGerman] = new Guid("c501c37f-bd78-4ed8-ae4a-91affb83b38d");
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomVersion"), false, Parameters.kParACLRoomRedundant, 0, paramDefGroup, false, ParameterType.Integer, BuiltInCategory.OST_Rooms, ref paramDefShared);
+			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomVersion"), false, Parameters.kParACLRoomVersion, 0, paramDefGroup, false, ParameterType.Integer, BuiltInCategory.OST_Rooms, ref paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
