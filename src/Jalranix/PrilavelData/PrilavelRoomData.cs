@@ -155,15 +155,6 @@ namespace Jalranix.PrilavelData
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomLivingArea, ref mLivingArea);
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomUnfinishedArea, ref mUnfinishedArea);
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomRealArea, ref mRealArea);
-                // This scaling runs before mReductionData.getParameters reads the import value, so
-                // it scales the value held before the read, and that read overwrites it. Example:
-                // 0.15 becomes 15.
-                if (version < bugVersion)
-                {
-
-                    // old DB used number in [0,1]; the new DB should use percents ([0,100])
-                    mReductionData.ProportionalReduction = mReductionData.ProportionalReduction * 100;
-                }
                 DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomCircumference, ref mCircumference);
                 // The accountability is read into reductionType and applied only at the end, after
                 // the sub-rooms are loaded, because the Accountability setter writes to the first
@@ -178,6 +169,13 @@ namespace Jalranix.PrilavelData
                 if (eResult == ResultStatus.kEmptyString)
                 {
                     readerror = true;
+                }
+                // The scaling runs on the value just read. Example: 0.15 becomes 15.
+                if (version < bugVersion)
+                {
+
+                    // old DB used number in [0,1]; the new DB should use percents ([0,100])
+                    mReductionData.ProportionalReduction = mReductionData.ProportionalReduction * 100;
                 }
                 DrxSubRoomData mainSubroom = null;
 
