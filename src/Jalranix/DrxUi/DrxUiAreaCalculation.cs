@@ -900,13 +900,13 @@ namespace Jalranix.DrxUi
                 }
                 else
                 {
-                    // For any other output type the warning is shown, but the method still returns
-                    // kSuccess, so the export goes ahead.
+                    // For any other output type the error is shown and the export is refused.
                     DrxUiManager.instance().showTaskDialog_Instruction(
                         DrxUiManager.instance().getCurrentDialog(),         /* Parent Form  */
                         resMgr.getString("TaskDialog_Title_WrongOutput"),   /* Title  */
                         resMgr.getString("ERROR_WrongOutput"),              /* Instruction  */
                         TaskDialogButtons.kOk);                             /* Which buttons */
+                    return ResultStatus.kInvalidInput;
                 }
             }
 

@@ -189,6 +189,52 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // Output as CSV of a calculation type whose output type the export does not take (an NFA
+        // output kept in the project) tells that the output could not be written and asks for no
+        // file to write it to.
+        [Fact]
+        public void CsvOutputOfAWrongOutputTypeWritesNothing()
+        {
+            Host.Open(onLevel1(Office + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>"), uiapp =>
+            {
+                List<string> messages = new List<string>();
+                bool fileAsked = false;
+                uiapp.DialogBoxShowing += (s, e) =>
+                {
+                    messages.Add(((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).Message);
+                    ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.Ok);
+                };
+                Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
+                {
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray selection = null, projectData = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref selection, "Selection");
+                    ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
+                    grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
+                    grid.getCell((DrxPropertyBase)projectData.get("Generate project data")).Value = false;
+                    Dialogs.Press(form, "Compute");
+                    DrxIDataProperties data = null;
+                    ((DrxIDataPropertiesEditor)form).getCurrentData(ref data);
+                    ((DrxAreaCalculationType)data).OutputType = EOutputType.kNFA;
+                    ((DrxAreaCalculationType)data).OutputFormat = DrxAreaCalculationType.EOutputFormat.kCSV;
+                    Dialogs.Press(form, "mButtonOutput");
+                    Dialogs.Press(form, "OK");
+                })), rooms =>
+                {
+                    Dialogs.Press(rooms, "btnRoomsCheckAll");
+                    Dialogs.Press(rooms, "OK");
+                }, save =>
+                {
+                    fileAsked = true;
+                    save.DialogResult = DialogResult.Cancel;
+                });
+                string message = "";
+                new DrxAreaCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+                Assert.Contains("The output could not be written.", messages);
+                Assert.False(fileAsked);
+            }, new DrxAreaCalculationApp());
+        }
+
         static DrxGeRing square(double x, double y, double size)
         {
             CurveArray curves = new CurveArray();
