@@ -299,18 +299,17 @@ namespace Jalranix.BrxData
                 return ResultStatus.kInvalidInput;
             }
 
-            // Removed and re-added around the rename, presumably so a name-keyed list files it
-            // under the new name.
-            mDictionaryItems.remove(dictionaryItem);
-            // Returning here leaves the item out of the list, since it was removed above.
             if (dictionaryItem.Element == null)
             {
                 return ResultStatus.kInvalidInput;
             }
 
             // Renames the model element first, then the item and its data, keeping all three names
-            // equal.
+            // equal. A name the model rejects throws before the item leaves the list.
             dictionaryItem.Element.Name = dictionaryItemNewName;
+            // Removed and re-added around the rename, presumably so a name-keyed list files it
+            // under the new name.
+            mDictionaryItems.remove(dictionaryItem);
             dictionaryItem.Name = dictionaryItemNewName;
             dictionaryItem.renameDictData(dictionaryItemNewName);
             mDictionaryItems.add(dictionaryItem);

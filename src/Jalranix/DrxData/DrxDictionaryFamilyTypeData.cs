@@ -326,16 +326,14 @@ namespace Jalranix.DrxData
 			if (idata == null)
 				return (ResultStatus.kFail);
 
-			// The item is removed before the element check, so if the element is null the item is
-			// not re-added and is lost from the dictionary.
-			mDictionaryItems.remove(idata);
-
 			if (idata.Element == null)
 				return (ResultStatus.kFail);
 
 			// The model type is renamed first, so a name Revit rejects throws before the item's
-			// own name changes.
+			// own name changes or the item leaves the list.
 			idata.Element.Name = dictionaryItemNewName;
+
+			mDictionaryItems.remove(idata);
 
 			idata.Name = dictionaryItemNewName;
 

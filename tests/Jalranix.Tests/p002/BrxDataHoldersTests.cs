@@ -59,6 +59,21 @@ namespace Jalranix.Tests.p002
             Assert.Equal(ResultStatus.kInvalidData, copy.setFieldValue(2, "x"));
         }
 
+        // A family type item whose model type is gone cannot be renamed, but stays in the
+        // dictionary under its old name.
+        [Fact]
+        public void RenamingAFamilyTypeItemWithoutItsTypeKeepsTheItem()
+        {
+            var dictionary = new BrxDictionaryFamilyTypeData("p002 types", new TypeItem(), null);
+            BrxDictionaryItemData item = dictionary.createNewItem();
+            item.Name = "Type A";
+            dictionary.getDictionaryItems().add(item);
+
+            Assert.Equal(ResultStatus.kInvalidInput, dictionary.renameItem("Type A", "Type B"));
+            Assert.Same(item, dictionary.getDictionaryItems().get("Type A", -2));
+            Assert.Equal(1, dictionary.getDictionaryItems().size());
+        }
+
         // The geometry manager caches an element's profile per level until it is initialised
         // again for the next calculation.
         [Fact]
@@ -136,6 +151,12 @@ namespace Jalranix.Tests.p002
                 Assert.Equal(3, definition.Id.Id1);
                 Assert.Same(group, definition.ParameterGroup);
             }
+        }
+
+        /// <summary>A dictionary item with no data of its own.</summary>
+        private sealed class TypeItem : BrxDictionaryItemData
+        {
+            public override object createNew(NewDataType newDataType) => new TypeItem();
         }
     }
 }
