@@ -296,9 +296,10 @@ namespace Jalranix.BrxData
 			BrxFieldDataDoubleArray source = fieldDataFrom as BrxFieldDataDoubleArray;
 			if (target != null && source != null)
 			{
-				// Assigns the same array reference, so the source and target share one array and
-				// edits through either are seen by both.
-				target.Value = source.Value;
+				// The target gets its own array of the source's kind, so edits through either
+				// field are not seen by the other.
+				target.Value = source.Value == null ? null : source.Value is BrxDoubleSortedArray ? new BrxDoubleSortedArray() : new BrxDoubleArray();
+				target.Value?.AddRange(source.Value);
 				target.ValueNotSet = source.ValueNotSet;
 			}
 		}

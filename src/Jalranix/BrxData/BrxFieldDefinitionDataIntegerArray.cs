@@ -460,7 +460,8 @@ namespace Jalranix.BrxData
 			{
 				if (source != null)
 				{
-					target.Value = source.Value;
+					target.Value = source.Value == null ? null : source.Value is BrxIntSortedArray ? new BrxIntSortedArray() : new BrxIntArray();
+					target.Value?.AddRange(source.Value);
 					target.ValueNotSet = source.ValueNotSet;
 				}
 			}

@@ -74,6 +74,44 @@ namespace Jalranix.Tests.p002
             Assert.Equal(1, dictionary.getDictionaryItems().size());
         }
 
+        // A copy of quantity data gets lists of its own: adding to the copy's lists leaves the
+        // source's lists as they were.
+        [Fact]
+        public void CopiedQuantityDataHasListsOfItsOwn()
+        {
+            BrxQuantityData withLists()
+            {
+                var data = new BrxQuantityData();
+                var widths = new BrxFieldDefinitionDataDoubleArray { DataField = (Fields)1 };
+                var ids = new BrxFieldDefinitionDataIntegerArray { DataField = (Fields)2, Sorted = true };
+                foreach (BrxFieldDefinitionData definition in new BrxFieldDefinitionData[] { widths, ids })
+                {
+                    BrxFieldData field = definition.createFieldData();
+                    field.FieldDefinitionData = definition;
+                    data.FieldArray.Add(field);
+                }
+                return data;
+            }
+
+            BrxQuantityData source = withLists(), copy = withLists();
+            BrxDoubleArray widthsSource = null, widthsCopy = null;
+            BrxIntArray idsSource = null, idsCopy = null;
+            source.getFieldValue(0, ref widthsSource);
+            source.getFieldValue(1, ref idsSource);
+            widthsSource.Add(1.5);
+            ((BrxIntSortedArray)idsSource).addSorted(7);
+            copy.copyFrom(source, 0);
+
+            Assert.Equal(ResultStatus.kOk, copy.getFieldValue(0, ref widthsCopy));
+            Assert.Equal(ResultStatus.kOk, copy.getFieldValue(1, ref idsCopy));
+            widthsCopy.Add(2.5);
+            ((BrxIntSortedArray)idsCopy).addSorted(3);
+            Assert.Equal(new[] { 1.5 }, widthsSource);
+            Assert.Equal(new[] { 7 }, idsSource);
+            Assert.Equal(new[] { 1.5, 2.5 }, widthsCopy);
+            Assert.Equal(new[] { 3, 7 }, idsCopy);
+        }
+
         // The geometry manager caches an element's profile per level until it is initialised
         // again for the next calculation.
         [Fact]
