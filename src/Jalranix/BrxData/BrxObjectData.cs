@@ -166,6 +166,9 @@ namespace Jalranix.BrxData
             // handle array stores.
             IComparable comparable = mHandle;
             handleArray.add(comparable);
+            // The owned handle now leads to the new target, so a later call unlinks from it.
+            ownedHandle.setHandle(objectData.mHandle);
+            ownedHandle.ObjectData = objectData;
             return ResultStatus.kOk;
         }
 

@@ -121,7 +121,6 @@ namespace Jalranix.RrxData {
                     }
                     // This object is removed from the old target's back-references before it is
                     // added to the new one, so it stays listed only under its current target.
-                    // ownedHandle itself is not repointed here.
                     ownedReferences.remove(this.mHandle);
                 }
                 RrxHandleArray referencesToMe = objectData.mReferencesToMe;
@@ -131,6 +130,8 @@ namespace Jalranix.RrxData {
                     return Jalranix.RrxEnums.ResultStatus.kError;
                 }
                 referencesToMe.add(this.mHandle);
+                // The owned handle now leads to the new target, so a later call unlinks from it.
+                ownedHandle.setHandle(objectData.mHandle);
                 return Jalranix.RrxEnums.ResultStatus.kOk;
             }
             return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;

@@ -112,6 +112,24 @@ namespace Jalranix.Tests.p002
             Assert.Equal(new[] { 3, 7 }, idsCopy);
         }
 
+        // An object's handle set to refer to one item and then to another leads to the one set
+        // last.
+        [Fact]
+        public void SetReferenceLeadsTheHandleToTheNewItem()
+        {
+            TypeItem owner = new TypeItem(), first = new TypeItem(), second = new TypeItem();
+            foreach (TypeItem item in new[] { owner, first, second })
+                item.getHandle().setNewId();
+            var handle = new BrxHandle(true);
+
+            Assert.Equal(ResultStatus.kOk, owner.setReference(handle, first));
+            Assert.True(handle.equals(first.getHandle()));
+            Assert.Same(first, handle.ObjectData);
+            Assert.Equal(ResultStatus.kOk, owner.setReference(handle, second));
+            Assert.True(handle.equals(second.getHandle()));
+            Assert.Same(second, handle.ObjectData);
+        }
+
         // The geometry manager caches an element's profile per level until it is initialised
         // again for the next calculation.
         [Fact]
