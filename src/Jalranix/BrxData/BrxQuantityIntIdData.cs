@@ -186,10 +186,11 @@ namespace Jalranix.BrxData
                 {
                     Int32 nOverrideIndex = mModifiedFields[nOur];
                     BrxFieldData ourField = null;
-                    // Only a find result of BufInsufficient leads to a value comparison.
+                    // Only an override field that find locates leads to a value comparison.
                     if (mFieldArray.find(nOverrideIndex, ref nPosition, ref nIndex) ==
-                        ResultStatus.kOutOfRange)
+                        ResultStatus.kOk)
                     {
+                        ourField = mFieldArray[nPosition];
                         if (ourField != null && ourField.FieldDefinitionData != null)
                         {
                             fields.Add((Int32)ourField.FieldDefinitionData.DataField);
@@ -212,7 +213,7 @@ namespace Jalranix.BrxData
                     {
                         var otherField = other.mFieldArray[nField];
                         if (otherField != null &&
-                            (Int32)otherField.FieldDefinitionData.DataField == mModifiedFields[nTheir])
+                            (Int32)otherField.FieldDefinitionData.DataField == other.mModifiedFields[nTheir])
                         {
                             nPosition = otherField.FieldDefinitionData.DataIndex;
                             bool bFoundDefinition = otherField.FieldDefinitionData != null;

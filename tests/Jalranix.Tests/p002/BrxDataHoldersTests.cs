@@ -130,6 +130,34 @@ namespace Jalranix.Tests.p002
             Assert.Same(second, handle.ObjectData);
         }
 
+        // Two quantities whose overridden fields hold different values do not compare as the
+        // same, whichever side made the override.
+        [Fact]
+        public void QuantitiesWithDifferentOverriddenValuesDiffer()
+        {
+            BrxQuantityIntIdData withValues(double area, double volume, int overridden)
+            {
+                var data = new BrxQuantityIntIdData();
+                var areaField = new BrxFieldDefinitionDataDouble { DataField = (Fields)1, DataIndex = 0 };
+                var volumeField = new BrxFieldDefinitionDataDouble { DataField = (Fields)2, DataIndex = 1 };
+                foreach (BrxFieldDefinitionData definition in new BrxFieldDefinitionData[] { areaField, volumeField })
+                {
+                    BrxFieldData field = definition.createFieldData();
+                    field.FieldDefinitionData = definition;
+                    data.FieldArray.Add(field);
+                }
+                data.setFieldValue(0, area);
+                data.setFieldValue(1, volume);
+                data.ModifiedFields.addSorted(overridden);
+                return data;
+            }
+
+            BrxQuantityIntIdData ours = withValues(10.0, 5.0, 1), theirs = withValues(10.0, 8.0, 2);
+            Assert.Equal(1, ours.CompareOverrides(theirs));
+            Assert.Equal(1, theirs.CompareOverrides(ours));
+            Assert.Equal(0, ours.CompareOverrides(withValues(10.0, 5.0, 2)));
+        }
+
         // The geometry manager caches an element's profile per level until it is initialised
         // again for the next calculation.
         [Fact]
