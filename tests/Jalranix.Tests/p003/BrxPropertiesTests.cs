@@ -111,6 +111,29 @@ namespace Jalranix.Tests.p003
             Assert.Equal(12, max);
         }
 
+        // A multiple property asked for a child it does not have is left with no current child,
+        // and a child named later becomes current again.
+        [Fact]
+        public void MultiplePropertyAskedForAnUnknownChildHasNoCurrentChild()
+        {
+            var groups = new BrxPropertyArrayArray();
+            BrxPropertyArray group = null;
+            groups.createPropertyArray(ref group, "Output", 0);
+            BrxPropertyMultiple output = BrxPropertyMultiple.createProperty("Template", group, 0);
+            var templates = new BrxArray();
+            templates.add("No template");
+            BrxPropertyStringList.createProperty("Template_Excel", output.Properties, 0, templates, false);
+            BrxPropertyStringList.createProperty("Template_CSV", output.Properties, 1, templates, false);
+            output.setCurrentProperty("Template_Excel");
+            output.createDataGridViewCell();
+
+            output.setCurrentProperty("Template_PDF");
+            Assert.Null(output.CurrentProperty);
+            Assert.Null(output.createDataGridViewCell());
+            output.setCurrentProperty("Template_CSV");
+            Assert.Equal("Template_CSV", output.CurrentProperty.Name);
+        }
+
         [Fact]
         public void ProviderCachesManagersAndKeepsProjectCultures()
         {

@@ -234,8 +234,9 @@ namespace Jalranix.BrxData.BrxProperties
 			}
 			BrxPropertyBase brxPropertyBase = mCurrentProperty;
 			// Switching children drops all cached cells and asks the grid to rebuild this row,
-			// which calls createDataGridViewCell again to build the cells anew.
-			if (brxPropertyBase != previousProperty)
+			// which calls createDataGridViewCell again to build the cells anew. With no current
+			// child there is no grid to ask, and the cells stay until a child is chosen again.
+			if (brxPropertyBase != null && brxPropertyBase != previousProperty)
 			{
 				if (brxPropertyBase.Parent.Parent.DataGridView is BrxIPropertyGrid brxIPropertyGrid)
 				{

@@ -178,11 +178,11 @@ public class DrxPropertyMultiple : DrxPropertyBase
         mCurrentProperty = mProperties.get(propertyName) as DrxPropertyBase;
         // Once cells exist, switching to another property clears the cell cache and asks the grid
         // to rebuild this row, so the cells are built anew. If the grid is not a DrxIPropertyGrid,
-        // cache and row stay as they are.
+        // or no property is current, cache and row stay as they are.
         if (mPropertyCells.size() > 0)
         {
             var current = mCurrentProperty;
-            if (current != prev)
+            if (current != null && current != prev)
             {
                 var grid = current.mParent.Parent.DataGridView as DrxIPropertyGrid;
                 if (grid != null)

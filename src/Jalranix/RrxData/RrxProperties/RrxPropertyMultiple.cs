@@ -127,9 +127,9 @@ namespace Jalranix.RrxData
                 }
             }
             /// <summary>
-            /// If the name matches no child, mCurrentProperty becomes null and the dereference
-            /// below throws once cells exist. Changing the property clears the cached cells and
-            /// asks the grid to rebuild the row.
+            /// If the name matches no child, mCurrentProperty becomes null and the cached cells
+            /// stay as they are. Changing to a child clears the cached cells and asks the grid to
+            /// rebuild the row.
             /// </summary>
             public void setCurrentProperty(string propertyName)
             {
@@ -156,7 +156,7 @@ namespace Jalranix.RrxData
                 }
                 // mProperties.get can return null if no child has this name.
                 mCurrentProperty = mProperties.get(propertyName) as RrxPropertyBase ;
-                if (mPropertyCells.size() > 0)
+                if (mPropertyCells.size() > 0 && mCurrentProperty != null)
                 {
                     {
                         RrxIPropertyGrid propertyGrid = mCurrentProperty.Parent.Parent.DataGridView as RrxIPropertyGrid ;
