@@ -52,10 +52,10 @@ namespace Jalranix.BrxParameters
                 return (ResultStatus.kInvalidInput);
             }
 
-            // get_Parameter may return null when the element lacks the parameter, yet the result
-            // is still statusOk. bCreateIfNotExist is not used.
+            // get_Parameter returns null when the element lacks the parameter, which is reported
+            // as not found, as on the first lookup. bCreateIfNotExist is not used.
             parameter = elem.get_Parameter(mDefinition);
-            return (ResultStatus.kOk);
+            return (parameter != null ? ResultStatus.kOk : ResultStatus.kNotFound);
         }
 
     }

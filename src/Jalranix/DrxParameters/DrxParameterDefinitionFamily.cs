@@ -39,10 +39,10 @@ namespace Jalranix.DrxParameters
       {
         return ResultStatus.kInvalidInput;
       }
-      // Once a definition is cached, the lookup goes by definition, so an element without that
-      // parameter gives null with eSucceeded.
+      // Once a definition is cached, the lookup goes by definition; an element without that
+      // parameter gives null, reported as on the first lookup.
       parameter_ = elem_.get_Parameter(mDefinition);
-      return ResultStatus.kOk;
+      return parameter_ != null ? ResultStatus.kOk : ResultStatus.kParameterNotInitialized;
     }
   }
 }

@@ -345,11 +345,11 @@ namespace Jalranix.RrxParameters
                 return ResultStatus.kNotFound;
             }
 
-            // May yield null when this element lacks the parameter, yet SUCCESS is still returned;
-            // callers must check the parameter itself.
+            // Yields null when this element lacks the parameter, reported as not found, as on the
+            // first lookup.
             parameter = elem.get_Parameter(mDefinition);
 
-            return ResultStatus.kOk;
+            return parameter != null ? ResultStatus.kOk : ResultStatus.kNotFound;
         }
     }
 }

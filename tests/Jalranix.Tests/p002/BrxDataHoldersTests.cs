@@ -237,6 +237,35 @@ namespace Jalranix.Tests.p002
             }
         }
 
+        // A family parameter found on one element is reported not found on an element that lacks
+        // it, as it is before the first element was asked.
+        [Fact]
+        public void FamilyParameterIsNotFoundOnAnElementWithoutIt()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p002_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p002\"><material id=\"30\" name=\"Brick\"><param name=\"Finish\" value=\"Oak\"/></material>"
+                + "<material id=\"31\" name=\"Glass\"/></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (var groups = new BrxParameterDefinitionGroupArray())
+                {
+                    groups.ParameterDefinitionArray.addParameterDefinitionFamily("Finish", (Parameters)3, groups.getGroupByName("p002 group", true));
+                    BrxParameterDefinition definition = groups.ParameterDefinitionArray.getParameterDefinitionByName("Finish");
+                    Parameter parameter = null;
+                    Assert.Equal(ResultStatus.kNotFound, definition.getParameter(document.GetElement(new ElementId(31)), false, ref parameter));
+                    Assert.Equal(ResultStatus.kOk, definition.getParameter(document.GetElement(new ElementId(30)), false, ref parameter));
+                    Assert.Equal("Oak", parameter.AsString());
+                    Assert.Equal(ResultStatus.kNotFound, definition.getParameter(document.GetElement(new ElementId(31)), false, ref parameter));
+                    Assert.Null(parameter);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         /// <summary>A dictionary item with no data of its own.</summary>
         private sealed class TypeItem : BrxDictionaryItemData
         {
