@@ -441,6 +441,7 @@ namespace Jalranix.BrxDataManagers
 			detectedContours.transferRingsFrom( ref profileConsolidated );
 			detectedContours.joinCollinearSegments( false );
 
+			rs = ResultStatus.kOk;
 			return rs;
 		}
 

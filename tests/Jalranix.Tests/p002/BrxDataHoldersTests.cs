@@ -266,6 +266,38 @@ namespace Jalranix.Tests.p002
             }
         }
 
+        // Contour detection on a level with four walls around a room reports success, with the
+        // four walls found and a profile for each.
+        [Fact]
+        public void ContourDetectionOnALevelWithWallsReportsSuccess()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p002_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p002\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"20,0,0\"/></wall>"
+                + "<wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"20,0,0\" to=\"20,10,0\"/></wall>"
+                + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"20,10,0\" to=\"0,10,0\"/></wall>"
+                + "<wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new BrxContext(document))
+                using (BrxElementIdArray elements = new BrxElementIdArray())
+                {
+                    double bottom = 0, top = 10;
+                    var profiles = new System.Collections.Generic.List<BrxGeProfile>();
+                    Assert.Equal(ResultStatus.kOk, BrxContourDetectionManager.instance().detectElementsCountoursOnLevel(
+                        (Level)document.GetElement(new ElementId(20)), ref bottom, ref top, null, elements, profiles, new BrxGeProfile()));
+                    Assert.Equal(4, elements.Count);
+                    Assert.Equal(4, profiles.Count);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         /// <summary>A dictionary item with no data of its own.</summary>
         private sealed class TypeItem : BrxDictionaryItemData
         {
