@@ -12,8 +12,8 @@ using Jalranix.BrxUtils;
 namespace Jalranix.BrxGeometry
 {
   /// <summary>
-  /// A plane given by normal and origin, with md holding its distance from the world origin, used
-  /// for ordering and equality.
+  /// A plane given by normal and origin, with md holding its signed distance from the world origin
+  /// along the normal, used for ordering and equality.
   /// </summary>
   public class BrxPlane : System.IComparable, System.IDisposable
   {
@@ -79,8 +79,8 @@ namespace Jalranix.BrxGeometry
     }
     
     /// <summary>
-    /// Planes with the same distance and a normal equal or opposite count as equal, so flipped
-    /// normals describe the same plane.
+    /// Planes with the same normal and distance count as equal, and so do planes with opposite
+    /// normals and opposite distances, since flipped normals describe the same plane.
     /// </summary>
     public bool  IsEqualTo(BrxPlane plane)
     {
@@ -90,9 +90,10 @@ namespace Jalranix.BrxGeometry
       if (plane == null)
         return false;
 
-      if (BrxUtilDb.compare(Math.Abs(md), Math.Abs(plane.md)) == CompareStatus.kEquals &&
-         (BrxUtil.compare(mNormal, plane.mNormal)    == CompareStatus.kEquals ||
-          BrxUtil.compare(mNormal, -1 * plane.mNormal) == CompareStatus.kEquals))
+      if ((BrxUtilDb.compare(md, plane.md)  == CompareStatus.kEquals &&
+           BrxUtil.compare(mNormal, plane.mNormal)      == CompareStatus.kEquals) ||
+          (BrxUtilDb.compare(md, -plane.md) == CompareStatus.kEquals &&
+           BrxUtil.compare(mNormal, -1 * plane.mNormal) == CompareStatus.kEquals))
       {
         return true;
       }
@@ -101,8 +102,9 @@ namespace Jalranix.BrxGeometry
     }
 
     /// <summary>
-    /// md is the length of the origin's projection onto the line through the world origin along the
-    /// normal, e.g. normal (0,0,1) and origin (5,2,3) give 3. It is never negative.
+    /// md is the origin's projection onto the line through the world origin along the normal,
+    /// measured along the normal, e.g. normal (0,0,1) and origin (5,2,3) give 3, origin (5,2,-3)
+    /// gives -3.
     /// </summary>
     public void @set(Autodesk.Revit.DB.XYZ normal, Autodesk.Revit.DB.XYZ origin)
     {
@@ -117,7 +119,7 @@ namespace Jalranix.BrxGeometry
         {
           Autodesk.Revit.DB.IntersectionResult result = line.Project(mOrigin);
           if (result != null)
-            md = (new XYZ(0.0, 0.0, 0.0)).DistanceTo(result.XYZPoint);
+            md = result.XYZPoint.DotProduct(normal.Normalize());
         }
       }
     }

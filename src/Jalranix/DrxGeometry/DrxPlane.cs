@@ -46,8 +46,8 @@ namespace Jalranix.DrxGeometry
             {
                 return 1;
             }
-            // mdDistance is unsigned, so planes on opposite sides of the origin at equal distance tie here
-            // and are told apart by the normal.
+            // mdDistance is signed along the normal, so planes on opposite sides of the origin at equal
+            // distance are told apart here.
             int result = (int)DrxUtilDb.compare(mdDistance, b.mdDistance);
             if (result != 0)
             {
@@ -67,15 +67,15 @@ namespace Jalranix.DrxGeometry
             if (origin != null && normal != null)
             {
                 // Projecting the origin onto an unbound line through zero along the normal gives the
-                // distance of the plane from the world origin; this needs a normal that is not
-                // zero length.
+                // distance of the plane from the world origin, signed along the normal; this needs a
+                // normal that is not zero length.
                 Line normalLine = Autodesk.Revit.DB.Line.CreateUnbound(XYZ.Zero, normal);
                 if (normalLine != null)
                 {
                     IntersectionResult result = normalLine.Project(mOrigin);
                     if (result != null)
                     {
-                        mdDistance = XYZ.Zero.DistanceTo(result.XYZPoint);
+                        mdDistance = result.XYZPoint.DotProduct(normal.Normalize());
                     }
                 }
             }

@@ -83,5 +83,20 @@ namespace Jalranix.Tests.p002
             Assert.Equal(18.0, solid.boolOper(other, BrxBoolOperType.kBoolOperUnite).Volume, 6);
             Assert.Equal(12.0, solid.Volume, 6);
         }
+
+        // Two parallel planes at the same distance on either side of the origin are not equal and
+        // are ordered apart; the same plane with its normal flipped is still equal.
+        [Fact]
+        public void ParallelPlanesOnEitherSideOfTheOriginDiffer()
+        {
+            using (BrxPlane above = new BrxPlane(XYZ.BasisZ, new XYZ(0, 0, 5)))
+            using (BrxPlane below = new BrxPlane(XYZ.BasisZ, new XYZ(0, 0, -5)))
+            using (BrxPlane flipped = new BrxPlane(-XYZ.BasisZ, new XYZ(1, 2, 5)))
+            {
+                Assert.False(above.IsEqualTo(below));
+                Assert.True(below.CompareTo(above) < 0);
+                Assert.True(above.IsEqualTo(flipped));
+            }
+        }
     }
 }
