@@ -57,9 +57,9 @@ namespace Jalranix.BrxDataManagers
         {
             BrxDocumentData docData = BrxCacheManager.instance().DocumentDataArray?.getDocumentValue(BrxContext.currentContext().document()) as BrxDocumentData;
             BrxModuleData moduleData = docData?.ModuleDataArray.get(mModule, true);
-            // The cache is cleared only when resources existed on document open, so an undo may
-            // have removed them and they must be checked again.
-            if (moduleData != null && moduleData.AreProjectResourcesCreatedOnDocumentOpen == YesNo.kYes)
+            // The cache is cleared unless resources existed on document open, so resources that an
+            // undo may have removed are checked again.
+            if (moduleData != null && moduleData.AreProjectResourcesCreatedOnDocumentOpen != YesNo.kYes)
                 moduleData.setProjectResources(false, false);
 
             return ResultStatus.kOk;
