@@ -362,9 +362,10 @@ namespace Jalranix.BrxParameters
         {
             Culture cul;
             Autodesk.Revit.DB.BindingMap bindingMap;
-            // The name's culture is saved so that the manager, the name and the resource provider
-            // can be restored after the loop.
+            // The name's and the group's cultures are saved so that the manager, the name, the group
+            // and the resource provider can be restored after the loop.
             Culture projectCulture = mName.Culture;
+            Culture groupCulture = (mParameterGroup != null) ? mParameterGroup.ResourceName.Culture : Culture.kInvalid;
 
             cul = Culture.kNeutral;
             Autodesk.Revit.DB.Document pDoc;
@@ -441,6 +442,10 @@ namespace Jalranix.BrxParameters
             BrxParametersManager.instance().ProjectCulture = projectCulture;
             reset();
             mName.reset(projectCulture);
+            if (mParameterGroup != null)
+            {
+                mParameterGroup.setCultureToProjectResource (groupCulture);
+            }
             if (projectCulture == Culture.kInvalid)
             {
                 BrxResourceManagerProvider.reset();

@@ -5,6 +5,7 @@ using Autodesk.Revit.UI;
 using Jalranix.BrxApplication;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
+using Jalranix.BrxParameters;
 using Xunit;
 
 namespace Jalranix.Tests.p008
@@ -71,6 +72,23 @@ namespace Jalranix.Tests.p008
         {
             string[] said = purge(BrxCategoryAssignmentTests.Model, false);
             Assert.Contains(BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi).getString("TaskDialog_PurgeBPQ2014_NothingFound"), said);
+        }
+
+        // Looking for the 2014 resources tries each culture in turn; afterwards their parameters'
+        // group is back in the culture it had before.
+        [Fact]
+        public void PurgeCheckLeavesTheParameterGroupInItsCulture()
+        {
+            Host.Open(BrxCategoryAssignmentTests.Model, uiapp =>
+            {
+                BrxProjectResourceManager.instance().init();
+                BrxParameterDefinitionGroup group = BrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kBuildingPartsSchedule);
+                Culture culture = group.ResourceName.Culture;
+                Dialogs.Answer(form => form.Close());
+                string message = "";
+                Assert.Equal(Result.Succeeded, new BrxPurgeBPQ2014Cmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(culture, group.ResourceName.Culture);
+            }, new BrxBuildingBookApp());
         }
     }
 }
