@@ -646,6 +646,9 @@ namespace Jalranix.DrxData
 
                             mProfile.removeAllRings();
                             stat = mProfile.addRing(ring);
+                            // The reduced profile of the old outline is built again for the new one.
+                            mdLastFixedReductionApplied = double.NaN;
+                            mLastByEdgesReductionApplied.Clear();
 
                             if (lenPrevs != mByEdgesReduction.Count)
                                 stat = initByEdgesReductionFromProfile();

@@ -44,5 +44,46 @@ namespace Jalranix.Tests.p001
             }
             });
         }
+
+        // A manual sub-area whose lines are moved is computed again from its new outline under
+        // the same fixed reduction: its reduced area is that of the new outline, not the old one.
+        [Fact]
+        public void MovedManualSubareaTakesItsReducedAreaFromTheNewOutline()
+        {
+            string lines = "";
+            XYZ[] p = { new XYZ(1, 1, 0), new XYZ(2, 1, 0), new XYZ(2, 2, 0), new XYZ(1, 2, 0) };
+            for (int i = 0; i < 4; i++)
+                lines += "<detailLine id=\"" + (40 + i) + "\" view=\"30\"><line from=\"" + p[i].X + "," + p[i].Y + ",0\" to=\"" + p[(i + 1) % 4].X + "," + p[(i + 1) % 4].Y + ",0\"/></detailLine>";
+            DrxScheduleExportTests.withModel(Office.Replace("</model>", lines + "</model>"), document =>
+            {
+                Element room = document.GetElement(new ElementId(20));
+                PrilavelRoomData roomData = null;
+                DrxRoomManager.instance().getRoomData(room, ref roomData);
+                roomData.ReductionData.ReductionType = RoomReductionType.kFixedGlobal;
+                roomData.ReductionData.FixedReductionGlobal = 0.1;
+                ElementArray curves = new ElementArray();
+                CurveArray ringCurves = new CurveArray();
+                for (int i = 0; i < 4; i++)
+                {
+                    curves.Append(document.GetElement(new ElementId(40 + i)));
+                    ringCurves.Append(Line.CreateBound(p[i], p[(i + 1) % 4]));
+                }
+                DrxSubRoomData subRoom = new DrxSubRoomData();
+                Assert.Equal(ResultStatus.kOk, subRoom.initFromManualSelection(Jalranix.DrxGeometry.DrxGeRing.createFromCurves(ringCurves), curves, "Manual", room));
+                roomData.SubRoomDatas.add(subRoom);
+                using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+                    roomData.computeArea(context);
+                Assert.Equal(0.8 * 0.8, subRoom.RealArea, 6);
+                // The sub-area's right side moves 1 ft east: 2 x 1 ft, 1.8 x 0.8 ft with the offset.
+                p[1] = new XYZ(3, 1, 0);
+                p[2] = new XYZ(3, 2, 0);
+                for (int i = 0; i < 3; i++)
+                    ((CurveElement)document.GetElement(new ElementId(40 + i))).GeometryCurve = Line.CreateBound(p[i], p[i + 1]);
+                using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+                    roomData.computeArea(context);
+                Assert.Equal(2.0, subRoom.UnfinishedArea, 6);
+                Assert.Equal(1.8 * 0.8, subRoom.RealArea, 6);
+            });
+        }
     }
 }
