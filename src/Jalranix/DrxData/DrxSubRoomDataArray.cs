@@ -125,7 +125,7 @@ namespace Jalranix.DrxData
             // value per result entry, at the same position.
             if( oldSubRoomDatas == null) return  ResultStatus.kNullReference;
             // One flag per old entry marks the entries that were matched. The size is at least 1,
-            // because flag 0 is always set for the main entry.
+            // so an empty old array still has a flag array.
             using (DrxBitFlag bitFlag = new DrxBitFlag((uint)Math.Max(oldSubRoomDatas.size(), 1)))
             {
                 // -2 marks that the first non-null entry has not been seen yet; that entry is
@@ -151,15 +151,15 @@ namespace Jalranix.DrxData
 
                     if (i == -2) // The first element
                     {
-                        // Old index 0 is taken as consumed by the main entry, so it is never
-                        // reported as removed, whatever type it has.
-                        bitFlag.setFlag(0, true);
                         result.add(crtSRD);
 
                         #region Add Missing Existing Main subroom
                         DrxSubRoomData mainAreaSubroom = oldSubRoomDatas.checkMainArea(false);
                         if (mainAreaSubroom != null)
                         {
+                            // The old main entry, wherever it stands, is taken as consumed by the
+                            // main entry, so it is never reported as removed.
+                            bitFlag.setFlag((uint)oldSubRoomDatas.find(mainAreaSubroom), true);
                             crtSRD.Name = mainAreaSubroom.Name;
                             crtSRD.Accountability = mainAreaSubroom.Accountability;
                             crtSRD.HeightComputable = mainAreaSubroom.HeightComputable;

@@ -85,5 +85,25 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(1.8 * 0.8, subRoom.RealArea, 6);
             });
         }
+
+        // Merging a room's computed sub-areas with its old ones whose main area was appended after
+        // a manual sub-area: the main areas pair up and the manual one that is gone is reported
+        // as removed.
+        [Fact]
+        public void ComputedSubareasPairTheOldMainAreaWhereverItStands()
+        {
+            DrxSubRoomDataArray oldSubRooms = new DrxSubRoomDataArray();
+            DrxSubRoomData manual = new DrxSubRoomData();
+            manual.SubRoomType = SubRoomType.kManualArea;
+            oldSubRooms.add(manual);
+            oldSubRooms.checkMainArea(true);
+            DrxSubRoomDataArray computed = new DrxSubRoomDataArray();
+            computed.checkMainArea(true);
+            DrxSubRoomDataArray result = new DrxSubRoomDataArray();
+            var map = new System.Collections.Generic.List<Modify>();
+            Assert.Equal(ResultStatus.kOk, computed.compare(oldSubRooms, result, map, false, null));
+            Assert.Equal(new[] { Modify.kModify, Modify.kErase }, map.ToArray());
+            Assert.Same(manual, result.getAt(1));
+        }
     }
 }
