@@ -257,9 +257,10 @@ namespace Jalranix.BrxData
          BrxDictionaryItemData item = mDictionaryItems.get(dictionaryItemName, -2) as BrxDictionaryItemData;
          if (item == null)
             return ResultStatus.kNotFound;
+         if (mDictionaryItems.get(dictionaryItemNewName, -2) is BrxDictionaryItemData)
+            return ResultStatus.kAlreadyInList;
          // Removed and re-added instead of renamed in place, because the array looks items up by
-         // name. The new name is not checked for duplicates, and the remove and add results are
-         // ignored.
+         // name. The remove and add results are ignored.
          mDictionaryItems.remove(item);
          item.Name = dictionaryItemNewName;
          mDictionaryItems.add(item);

@@ -346,8 +346,12 @@ namespace Jalranix.BrxData
 				return ResultStatus.kInvalidInput;
 			}
 
-			// Removing and re-adding lets the collection file the item under its new name. The new
-			// name is not checked for duplicates here.
+			if (mDictionaryItems.get(dictionaryItemNewName, -2) is BrxDictionaryItemData)
+			{
+				return ResultStatus.kAlreadyInList;
+			}
+
+			// Removing and re-adding lets the collection file the item under its new name.
 			mDictionaryItems.remove(itemToBeRenamed);
 			itemToBeRenamed.Name = dictionaryItemNewName;
 			mDictionaryItems.add(itemToBeRenamed);

@@ -307,8 +307,7 @@ namespace Jalranix.DrxData
 
         /// <summary>
         /// The item is removed and added again, presumably because the collection is keyed by name.
-        /// The new name is not checked for collisions, and the result of add is not passed back, so
-        /// this method always reports success once the item is found.
+        /// A new name that another item already has is refused before anything changes.
         /// </summary>
         public virtual ResultStatus renameItem(string dictionaryItemName, string dictionaryItemNewName)
         {
@@ -322,6 +321,11 @@ namespace Jalranix.DrxData
             if (drxDictionaryItemData == null)
             {
                 return ResultStatus.kFail;
+            }
+
+            if (this.mDictionaryItems.get(dictionaryItemNewName, -2) is DrxDictionaryItemData)
+            {
+                return ResultStatus.kAlreadyInList;
             }
 
             this.mDictionaryItems.remove(drxDictionaryItemData);

@@ -204,6 +204,11 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
+            if (this.mDictionaryItems.get(dictionaryItemNewName, -2) is DrxDictionaryItemData)
+            {
+                return ResultStatus.kAlreadyInList;
+            }
+
             this.mDictionaryItems.remove(drxDictionaryItemData);
             drxDictionaryItemData.Name = dictionaryItemNewName;
             this.mDictionaryItems.add(drxDictionaryItemData);

@@ -301,6 +301,10 @@ namespace Jalranix.RrxData {
             if ((item == null)) {
                 return Jalranix.RrxEnums.ResultStatus.kError;
             }
+            RrxDictionaryItemData existing = (this.mDictionaryItems.get(dictionaryItemNewName, -2) as RrxDictionaryItemData);
+            if ((existing != null)) {
+                return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;
+            }
             // The same object is removed and re-added around the rename so that it is filed under
             // its new name. Its handle does not change.
             this.mDictionaryItems.remove(item);

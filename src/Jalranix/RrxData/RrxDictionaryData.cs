@@ -285,8 +285,11 @@ namespace Jalranix.RrxData
 			if (idata == null)
 				return (ResultStatus.kFail);
 
+			if (mDictionaryItems.get(dictionaryItemNewName, -2) is RrxDictionaryItemData)
+				return (ResultStatus.kAlreadyInList);
+
 			// The item is removed and then re-added under its new name so that lookup by name uses
-			// the new key; the new name is not checked against existing items.
+			// the new key.
 			mDictionaryItems.remove(idata);
 
 			idata.Name = dictionaryItemNewName;

@@ -454,6 +454,25 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // Renaming a calculation type to the name of another one is refused: both types stay,
+        // each under its own name.
+        [Fact]
+        public void RenamingATypeToAnotherTypesNameIsRefused()
+        {
+            Host.Open(Rooms, uiapp =>
+            {
+                using (new Jalranix.DrxUtils.DrxContext(uiapp.ActiveUIDocument.Document))
+                using (var types = new Jalranix.DrxData.DrxDictionaryAreaCalculationType())
+                {
+                    types.open();
+                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, types.duplicateItem("Standard", "Upper floors"));
+                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kAlreadyInList, types.renameItem("Upper floors", "Standard"));
+                    Assert.Equal(new[] { "Standard", "Upper floors" }, Enumerable.Range(0, types.getDictionaryItems().size()).Select(i => ((Jalranix.DrxData.DrxDictionaryItemData)types.getDictionaryItems().getAt(i)).Name).OrderBy(n => n));
+                    Assert.NotNull(types.getDictionaryItems().get("Upper floors", -2));
+                }
+            }, new DrxAreaCalculationApp());
+        }
+
         // Calculate without project data writes the rooms' areas (Office 20 x 10, Kitchen 10 x 10)
         // and leaves the area schedule tags as they are; with the rooms' project data it places a
         // tag for each room, keeps the model's own tags (410, 411) and purges the one whose room
