@@ -80,10 +80,10 @@ namespace Jalranix.DrxData
         private readonly DrxGeProfile mProfileWithFixedReduction = new DrxGeProfile();
         private double mdFixedReduction = 0.0f;
         private bool mProfileWithFixedReductionFailed = false;
-        private double mdLastFixedReductionApplied = double.NaN;   // NaN is sure to be recalculated by the next applying
+        internal double mdLastFixedReductionApplied = double.NaN;   // NaN is sure to be recalculated by the next applying
         private bool mbIsReductionByEdges = false;
         private readonly List<double> mByEdgesReduction = new List<double>();
-        private readonly List<double> mLastByEdgesReductionApplied = new List<double>();
+        internal readonly List<double> mLastByEdgesReductionApplied = new List<double>();
         private int mnID = -1;
         private readonly DrxBitFlag mOverrideFlags = new DrxBitFlag((uint)EOverrides.kSize);
 

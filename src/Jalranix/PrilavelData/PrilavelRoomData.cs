@@ -560,6 +560,9 @@ namespace Jalranix.PrilavelData
 
             mainSubRoom.Profile.removeAllRings();
             ResultStatus status = mainSubRoom.Profile.addRingsFrom(room.GetBoundarySegments(DrxGeometryUtils.getSpatialElementBoundaryOptions()));
+            // The reduced profile of the old outline is built again for the new one.
+            mainSubRoom.mdLastFixedReductionApplied = double.NaN;
+            mainSubRoom.mLastByEdgesReductionApplied.Clear();
             if (status != ResultStatus.kOk)
                 return status;
             // The outline's arcs, added as their tessellation, are measured as arcs.

@@ -105,5 +105,33 @@ namespace Jalranix.Tests.p001
             Assert.Equal(new[] { Modify.kModify, Modify.kErase }, map.ToArray());
             Assert.Same(manual, result.getAt(1));
         }
+
+        // Edit Room builds the reduced profiles before it computes the room, whose main area then
+        // takes the room's outline: its reduced area is that of the outline, as when the room is
+        // computed without that step.
+        [Fact]
+        public void EditedRoomTakesItsMainReducedAreaFromTheRoomsOutline()
+        {
+            DrxScheduleExportTests.withModel(Office, document =>
+            {
+                double[] realAreas = new double[2];
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    // The room is read afresh, as in a new command.
+                    DrxRoomManager.instance().reset();
+                    PrilavelRoomData roomData = null;
+                    DrxRoomManager.instance().getRoomData(document.GetElement(new ElementId(20)), ref roomData);
+                    roomData.ReductionData.ReductionType = RoomReductionType.kFixedGlobal;
+                    roomData.ReductionData.FixedReductionGlobal = 0.1;
+                    if (pass == 1)
+                        roomData.createProfilesWithFixedReduction();
+                    using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+                        roomData.computeArea(context);
+                    realAreas[pass] = roomData.RealArea;
+                }
+                Assert.NotEqual(0.0, realAreas[0]);
+                Assert.Equal(realAreas[0], realAreas[1], 6);
+            });
+        }
     }
 }
