@@ -12,7 +12,7 @@ namespace Jalranix.DrxGeometry
     public unsafe partial class DrxGeRing
     {
         /// <summary>
-        /// The ring offset by the same distance on every edge (into the ring for a positive
+        /// The ring offset by the same distance on every edge (out of the ring for a positive
         /// distance), as a list of one ring.
         /// </summary>
         public ResultStatus offset_Uniform(double dOffset, ref List<DrxGeRing> rings)
@@ -26,8 +26,9 @@ namespace Jalranix.DrxGeometry
         }
 
         /// <summary>
-        /// The ring with each edge offset by its own distance (edge i by offsets[i], none where the
-        /// list ends), as a list of one ring; corners are where the offset edges meet.
+        /// The ring with each edge offset by its own distance (edge i by offsets[i], out of the ring
+        /// for a positive one, none where the list ends), as a list of one ring; corners are where
+        /// the offset edges meet.
         /// </summary>
         public ResultStatus offset_NonUniform(List<double> offsets, ref List<DrxGeRing> rings)
         {
@@ -36,7 +37,7 @@ namespace Jalranix.DrxGeometry
             int n = p.Count;
             if (n < 3 || offsets == null)
                 return ResultStatus.kInvalidData;
-            double sign = signedArea(p) > 0 ? 1.0 : -1.0;
+            double sign = signedArea(p) > 0 ? -1.0 : 1.0;
             List<UV> result = new List<UV>();
             for (int i = 0; i < n; i++)
             {

@@ -499,7 +499,7 @@ namespace Jalranix.DrxGeometry
         }
 
         /// <summary>
-        /// A new ring whose edges lie dOffset inside this ring's (outside for a negative
+        /// A new ring whose edges lie dOffset outside this ring's (inside for a negative
         /// offset); each corner is where the moved edges meet.
         /// </summary>
         public ResultStatus offset(double dOffset, ref DrxGeRing ring)
@@ -508,8 +508,9 @@ namespace Jalranix.DrxGeometry
             int n = p.Count;
             if (n < 3)
                 return ResultStatus.kInvalidData;
-            // Inside is to the left of a counterclockwise ring.
-            double sign = signedArea(p) > 0 ? 1.0 : -1.0;
+            // Inside is to the left of a counterclockwise ring, so a positive offset moves the
+            // edges to their right.
+            double sign = signedArea(p) > 0 ? -1.0 : 1.0;
             List<UV> result = new List<UV>();
             for (int i = 0; i < n; i++)
             {

@@ -244,17 +244,17 @@ namespace Jalranix.Tests.p001
             return DrxGeRing.createFromCurves(curves);
         }
 
-        // A subarea's outline moves inward edge by edge (one edge by 1 of a 4 x 4 square leaves
-        // 12); two squares 1 apart are 1 apart, crossing ones 0.
+        // A subarea's outline moves outward edge by edge for a positive offset (one edge by 1 of a
+        // 4 x 4 square gives 20, all by 1 give 36); two squares 1 apart are 1 apart, crossing ones 0.
         [Fact]
         public void RingOffsetsAndDistancesFollowTheirEdges()
         {
             DrxGeRing ring = square(0, 0, 4);
             List<DrxGeRing> rings = null;
             Assert.Equal(ResultStatus.kOk, ring.offset_NonUniform(new List<double> { 1.0, 0.0, 0.0, 0.0 }, ref rings));
-            Assert.Equal(12.0, System.Math.Abs(rings.Single().Area), 6);
+            Assert.Equal(20.0, System.Math.Abs(rings.Single().Area), 6);
             Assert.Equal(ResultStatus.kOk, ring.offset_Uniform(1.0, ref rings));
-            Assert.Equal(4.0, System.Math.Abs(rings.Single().Area), 6);
+            Assert.Equal(36.0, System.Math.Abs(rings.Single().Area), 6);
             Assert.True(ring.isPointInsideRing(ring.pointInsideRing()));
             Assert.Equal(1.0, ring.distanceTo(square(5, 0, 2)), 9);
             Assert.Equal(0.0, ring.distanceTo(square(3, 3, 2)), 9);

@@ -73,8 +73,9 @@ namespace Jalranix.Tests.p001
                 roomData.SubRoomDatas.add(subRoom);
                 using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
                     roomData.computeArea(context);
-                Assert.Equal(0.8 * 0.8, subRoom.RealArea, 6);
-                // The sub-area's right side moves 1 ft east: 2 x 1 ft, 1.8 x 0.8 ft with the offset.
+                // A deducted sub-area grows with the reduction: 1.2 x 1.2 ft.
+                Assert.Equal(1.2 * 1.2, subRoom.RealArea, 6);
+                // The sub-area's right side moves 1 ft east: 2 x 1 ft, 2.2 x 1.2 ft with the offset.
                 p[1] = new XYZ(3, 1, 0);
                 p[2] = new XYZ(3, 2, 0);
                 for (int i = 0; i < 3; i++)
@@ -82,7 +83,7 @@ namespace Jalranix.Tests.p001
                 using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
                     roomData.computeArea(context);
                 Assert.Equal(2.0, subRoom.UnfinishedArea, 6);
-                Assert.Equal(1.8 * 0.8, subRoom.RealArea, 6);
+                Assert.Equal(2.2 * 1.2, subRoom.RealArea, 6);
             });
         }
 
@@ -107,8 +108,8 @@ namespace Jalranix.Tests.p001
         }
 
         // Edit Room builds the reduced profiles before it computes the room, whose main area then
-        // takes the room's outline: its reduced area is that of the outline, as when the room is
-        // computed without that step.
+        // takes the room's outline: its reduced area is that of the outline moved 0.1 ft inward
+        // (4 x 3 ft, 3.8 x 2.8 ft reduced), as when the room is computed without that step.
         [Fact]
         public void EditedRoomTakesItsMainReducedAreaFromTheRoomsOutline()
         {
@@ -129,7 +130,7 @@ namespace Jalranix.Tests.p001
                         roomData.computeArea(context);
                     realAreas[pass] = roomData.RealArea;
                 }
-                Assert.NotEqual(0.0, realAreas[0]);
+                Assert.Equal(3.8 * 2.8, realAreas[0], 6);
                 Assert.Equal(realAreas[0], realAreas[1], 6);
             });
         }
