@@ -189,6 +189,52 @@ namespace Jalranix.Tests.p001
             }, new DrxAreaCalculationApp());
         }
 
+        // Output as CSV of a calculation type whose output type the export does not take (an NFA
+        // output kept in the project) tells that the output could not be written and asks for no
+        // file to write it to.
+        [Fact]
+        public void CsvOutputOfAWrongOutputTypeWritesNothing()
+        {
+            Host.Open(onLevel1(Office + "<view id=\"30\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"10\" active=\"true\"/>"), uiapp =>
+            {
+                List<string> messages = new List<string>();
+                bool fileAsked = false;
+                uiapp.DialogBoxShowing += (s, e) =>
+                {
+                    messages.Add(((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).Message);
+                    ((Autodesk.Revit.UI.Events.TaskDialogShowingEventArgs)e).OverrideResult((int)TaskDialogResult.Ok);
+                };
+                Dialogs.Answer(form => form.BeginInvoke((System.Action)(() =>
+                {
+                    DrxUiPropertyListView grid = Dialogs.Find<DrxUiPropertyListView>(form);
+                    DrxPropertyArray selection = null, projectData = null;
+                    grid.PropertyArrayArray.getPropertyArray(ref selection, "Selection");
+                    ((DrxIDataPropertiesEditor)form).startSubdialog(selection.get("Rooms and room groups"));
+                    grid.PropertyArrayArray.getPropertyArray(ref projectData, "Project data");
+                    grid.getCell((DrxPropertyBase)projectData.get("Generate project data")).Value = false;
+                    Dialogs.Press(form, "Compute");
+                    DrxIDataProperties data = null;
+                    ((DrxIDataPropertiesEditor)form).getCurrentData(ref data);
+                    ((DrxAreaCalculationType)data).OutputType = EOutputType.kNFA;
+                    ((DrxAreaCalculationType)data).OutputFormat = DrxAreaCalculationType.EOutputFormat.kCSV;
+                    Dialogs.Press(form, "mButtonOutput");
+                    Dialogs.Press(form, "OK");
+                })), rooms =>
+                {
+                    Dialogs.Press(rooms, "btnRoomsCheckAll");
+                    Dialogs.Press(rooms, "OK");
+                }, save =>
+                {
+                    fileAsked = true;
+                    save.DialogResult = DialogResult.Cancel;
+                });
+                string message = "";
+                new DrxAreaCalculationCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+                Assert.Contains("The output could not be written.", messages);
+                Assert.False(fileAsked);
+            }, new DrxAreaCalculationApp());
+        }
+
         static DrxGeRing square(double x, double y, double size)
         {
             CurveArray curves = new CurveArray();
@@ -198,17 +244,17 @@ namespace Jalranix.Tests.p001
             return DrxGeRing.createFromCurves(curves);
         }
 
-        // A subarea's outline moves inward edge by edge (one edge by 1 of a 4 x 4 square leaves
-        // 12); two squares 1 apart are 1 apart, crossing ones 0.
+        // A subarea's outline moves outward edge by edge for a positive offset (one edge by 1 of a
+        // 4 x 4 square gives 20, all by 1 give 36); two squares 1 apart are 1 apart, crossing ones 0.
         [Fact]
         public void RingOffsetsAndDistancesFollowTheirEdges()
         {
             DrxGeRing ring = square(0, 0, 4);
             List<DrxGeRing> rings = null;
             Assert.Equal(ResultStatus.kOk, ring.offset_NonUniform(new List<double> { 1.0, 0.0, 0.0, 0.0 }, ref rings));
-            Assert.Equal(12.0, System.Math.Abs(rings.Single().Area), 6);
+            Assert.Equal(20.0, System.Math.Abs(rings.Single().Area), 6);
             Assert.Equal(ResultStatus.kOk, ring.offset_Uniform(1.0, ref rings));
-            Assert.Equal(4.0, System.Math.Abs(rings.Single().Area), 6);
+            Assert.Equal(36.0, System.Math.Abs(rings.Single().Area), 6);
             Assert.True(ring.isPointInsideRing(ring.pointInsideRing()));
             Assert.Equal(1.0, ring.distanceTo(square(5, 0, 2)), 9);
             Assert.Equal(0.0, ring.distanceTo(square(3, 3, 2)), 9);

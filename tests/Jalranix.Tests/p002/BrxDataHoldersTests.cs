@@ -59,6 +59,105 @@ namespace Jalranix.Tests.p002
             Assert.Equal(ResultStatus.kInvalidData, copy.setFieldValue(2, "x"));
         }
 
+        // A family type item whose model type is gone cannot be renamed, but stays in the
+        // dictionary under its old name.
+        [Fact]
+        public void RenamingAFamilyTypeItemWithoutItsTypeKeepsTheItem()
+        {
+            var dictionary = new BrxDictionaryFamilyTypeData("p002 types", new TypeItem(), null);
+            BrxDictionaryItemData item = dictionary.createNewItem();
+            item.Name = "Type A";
+            dictionary.getDictionaryItems().add(item);
+
+            Assert.Equal(ResultStatus.kInvalidInput, dictionary.renameItem("Type A", "Type B"));
+            Assert.Same(item, dictionary.getDictionaryItems().get("Type A", -2));
+            Assert.Equal(1, dictionary.getDictionaryItems().size());
+        }
+
+        // A copy of quantity data gets lists of its own: adding to the copy's lists leaves the
+        // source's lists as they were.
+        [Fact]
+        public void CopiedQuantityDataHasListsOfItsOwn()
+        {
+            BrxQuantityData withLists()
+            {
+                var data = new BrxQuantityData();
+                var widths = new BrxFieldDefinitionDataDoubleArray { DataField = (Fields)1 };
+                var ids = new BrxFieldDefinitionDataIntegerArray { DataField = (Fields)2, Sorted = true };
+                foreach (BrxFieldDefinitionData definition in new BrxFieldDefinitionData[] { widths, ids })
+                {
+                    BrxFieldData field = definition.createFieldData();
+                    field.FieldDefinitionData = definition;
+                    data.FieldArray.Add(field);
+                }
+                return data;
+            }
+
+            BrxQuantityData source = withLists(), copy = withLists();
+            BrxDoubleArray widthsSource = null, widthsCopy = null;
+            BrxIntArray idsSource = null, idsCopy = null;
+            source.getFieldValue(0, ref widthsSource);
+            source.getFieldValue(1, ref idsSource);
+            widthsSource.Add(1.5);
+            ((BrxIntSortedArray)idsSource).addSorted(7);
+            copy.copyFrom(source, 0);
+
+            Assert.Equal(ResultStatus.kOk, copy.getFieldValue(0, ref widthsCopy));
+            Assert.Equal(ResultStatus.kOk, copy.getFieldValue(1, ref idsCopy));
+            widthsCopy.Add(2.5);
+            ((BrxIntSortedArray)idsCopy).addSorted(3);
+            Assert.Equal(new[] { 1.5 }, widthsSource);
+            Assert.Equal(new[] { 7 }, idsSource);
+            Assert.Equal(new[] { 1.5, 2.5 }, widthsCopy);
+            Assert.Equal(new[] { 3, 7 }, idsCopy);
+        }
+
+        // An object's handle set to refer to one item and then to another leads to the one set
+        // last.
+        [Fact]
+        public void SetReferenceLeadsTheHandleToTheNewItem()
+        {
+            TypeItem owner = new TypeItem(), first = new TypeItem(), second = new TypeItem();
+            foreach (TypeItem item in new[] { owner, first, second })
+                item.getHandle().setNewId();
+            var handle = new BrxHandle(true);
+
+            Assert.Equal(ResultStatus.kOk, owner.setReference(handle, first));
+            Assert.True(handle.equals(first.getHandle()));
+            Assert.Same(first, handle.ObjectData);
+            Assert.Equal(ResultStatus.kOk, owner.setReference(handle, second));
+            Assert.True(handle.equals(second.getHandle()));
+            Assert.Same(second, handle.ObjectData);
+        }
+
+        // Two quantities whose overridden fields hold different values do not compare as the
+        // same, whichever side made the override.
+        [Fact]
+        public void QuantitiesWithDifferentOverriddenValuesDiffer()
+        {
+            BrxQuantityIntIdData withValues(double area, double volume, int overridden)
+            {
+                var data = new BrxQuantityIntIdData();
+                var areaField = new BrxFieldDefinitionDataDouble { DataField = (Fields)1, DataIndex = 0 };
+                var volumeField = new BrxFieldDefinitionDataDouble { DataField = (Fields)2, DataIndex = 1 };
+                foreach (BrxFieldDefinitionData definition in new BrxFieldDefinitionData[] { areaField, volumeField })
+                {
+                    BrxFieldData field = definition.createFieldData();
+                    field.FieldDefinitionData = definition;
+                    data.FieldArray.Add(field);
+                }
+                data.setFieldValue(0, area);
+                data.setFieldValue(1, volume);
+                data.ModifiedFields.addSorted(overridden);
+                return data;
+            }
+
+            BrxQuantityIntIdData ours = withValues(10.0, 5.0, 1), theirs = withValues(10.0, 8.0, 2);
+            Assert.Equal(1, ours.CompareOverrides(theirs));
+            Assert.Equal(1, theirs.CompareOverrides(ours));
+            Assert.Equal(0, ours.CompareOverrides(withValues(10.0, 5.0, 2)));
+        }
+
         // The geometry manager caches an element's profile per level until it is initialised
         // again for the next calculation.
         [Fact]
@@ -136,6 +235,73 @@ namespace Jalranix.Tests.p002
                 Assert.Equal(3, definition.Id.Id1);
                 Assert.Same(group, definition.ParameterGroup);
             }
+        }
+
+        // A family parameter found on one element is reported not found on an element that lacks
+        // it, as it is before the first element was asked.
+        [Fact]
+        public void FamilyParameterIsNotFoundOnAnElementWithoutIt()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p002_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p002\"><material id=\"30\" name=\"Brick\"><param name=\"Finish\" value=\"Oak\"/></material>"
+                + "<material id=\"31\" name=\"Glass\"/></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (var groups = new BrxParameterDefinitionGroupArray())
+                {
+                    groups.ParameterDefinitionArray.addParameterDefinitionFamily("Finish", (Parameters)3, groups.getGroupByName("p002 group", true));
+                    BrxParameterDefinition definition = groups.ParameterDefinitionArray.getParameterDefinitionByName("Finish");
+                    Parameter parameter = null;
+                    Assert.Equal(ResultStatus.kNotFound, definition.getParameter(document.GetElement(new ElementId(31)), false, ref parameter));
+                    Assert.Equal(ResultStatus.kOk, definition.getParameter(document.GetElement(new ElementId(30)), false, ref parameter));
+                    Assert.Equal("Oak", parameter.AsString());
+                    Assert.Equal(ResultStatus.kNotFound, definition.getParameter(document.GetElement(new ElementId(31)), false, ref parameter));
+                    Assert.Null(parameter);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        // Contour detection on a level with four walls around a room reports success, with the
+        // four walls found and a profile for each.
+        [Fact]
+        public void ContourDetectionOnALevelWithWallsReportsSuccess()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p002_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p002\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<wallType id=\"30\" name=\"Generic\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"20,0,0\"/></wall>"
+                + "<wall id=\"101\" type=\"30\" level=\"20\" height=\"10\"><line from=\"20,0,0\" to=\"20,10,0\"/></wall>"
+                + "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"20,10,0\" to=\"0,10,0\"/></wall>"
+                + "<wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"0,0,0\"/></wall></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new BrxContext(document))
+                using (BrxElementIdArray elements = new BrxElementIdArray())
+                {
+                    double bottom = 0, top = 10;
+                    var profiles = new System.Collections.Generic.List<BrxGeProfile>();
+                    Assert.Equal(ResultStatus.kOk, BrxContourDetectionManager.instance().detectElementsCountoursOnLevel(
+                        (Level)document.GetElement(new ElementId(20)), ref bottom, ref top, null, elements, profiles, new BrxGeProfile()));
+                    Assert.Equal(4, elements.Count);
+                    Assert.Equal(4, profiles.Count);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>A dictionary item with no data of its own.</summary>
+        private sealed class TypeItem : BrxDictionaryItemData
+        {
+            public override object createNew(NewDataType newDataType) => new TypeItem();
         }
     }
 }
