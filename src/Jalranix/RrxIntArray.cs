@@ -25,7 +25,7 @@ namespace Jalranix
             /// <summary>
             ///  Add the int into our list at the correct sorted position.
             /// </summary>
-            public int addSorted(int value)
+            public virtual int addSorted(int value)
             {
 
                 int index = 0;
@@ -341,6 +341,18 @@ namespace Jalranix
                     if (index < mInfos.Count)
                         mInfos.RemoveAt(index);
                 }
+            }
+
+            /// <summary>
+            /// Adds the value with a null info at the same index; returns its index, or -1 when it
+            /// is already present (its info kept).
+            /// </summary>
+            public override int addSorted(int value)
+            {
+                int index = base.addSorted(value);
+                if (index >= 0)
+                    mInfos.Insert(index, null);
+                return index;
             }
 
             /// <summary>

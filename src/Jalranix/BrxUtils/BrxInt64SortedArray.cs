@@ -47,7 +47,7 @@ namespace Jalranix.BrxUtils
         /// Returns the insertion index, or -1 when the value already exists and the list is
         /// unchanged.
         /// </summary>
-        public int addSorted(long value)
+        public virtual int addSorted(long value)
         {
             int result = 0;
             if (base.Count == 0)

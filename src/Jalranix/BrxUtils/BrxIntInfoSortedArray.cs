@@ -239,6 +239,18 @@ namespace Jalranix.BrxUtils
         }
 
         /// <summary>
+        /// Adds the value with a null info at the same index; returns its index, or -1 when it
+        /// is already present (its info kept).
+        /// </summary>
+        public override int addSorted(int value)
+        {
+            int index = base.addSorted(value);
+            if (index >= 0)
+                mInfos.Insert(index, null);
+            return index;
+        }
+
+        /// <summary>
         /// Removes the value and its info at the same index; returns the former index of the
         /// value (its insert position on a miss).
         /// </summary>

@@ -47,7 +47,7 @@ namespace Jalranix.BrxUtils
         /// Returns the index where the value was inserted, or -1 if it was already present and
         /// nothing changed.
         /// </summary>
-        public int addSorted(int value)
+        public virtual int addSorted(int value)
         {
             int result = 0;
             if (base.Count == 0)

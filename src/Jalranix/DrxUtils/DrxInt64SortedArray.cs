@@ -35,7 +35,7 @@ public class DrxInt64SortedArray : List<long>, IDisposable
     /// <summary>
     /// Returns the new value's position, or -1 when it is already present.
     /// </summary>
-    public int addSorted(long value)
+    public virtual int addSorted(long value)
     {
         if (Count == 0)
         {

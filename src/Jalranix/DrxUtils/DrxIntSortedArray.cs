@@ -56,7 +56,7 @@ namespace Jalranix.DrxUtils
 		/// Returns the insertion index, or -1 when the value is already present; duplicates are
 		/// never stored.
 		/// </summary>
-		public int addSorted(int value)
+		public virtual int addSorted(int value)
 		{
 			if (Count == 0)
 			{

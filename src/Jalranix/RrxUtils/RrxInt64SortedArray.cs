@@ -10,7 +10,7 @@ namespace Jalranix.RrxUtils
         {
         }
 
-        public int addSorted(long value)
+        public virtual int addSorted(long value)
         {
             int num;
 

@@ -81,5 +81,26 @@ namespace Jalranix.Tests.p003
             a.difference(b, result);
             Assert.Equal(new[] { 1, 5 }, result.ToArray());
         }
+
+        // A key added without info gets a null info at its own index, so the keys after it keep
+        // theirs.
+        [Fact]
+        public void InfoSortedArraysKeepInfosWithTheirKeysOnAddSorted()
+        {
+            int index = 0;
+            var infos = new BrxIntInfoSortedArray();
+            infos.insertSorted(10, "a");
+            infos.insertSorted(30, "c");
+            Assert.Equal(1, infos.addSorted(20));
+            Assert.Equal(-1, infos.addSorted(30));
+            Assert.Null(infos.getAt(20, ref index));
+            Assert.Equal("c", infos.getAt(30, ref index));
+            var infos64 = new BrxInt64InfoSortedArray();
+            infos64.insertSorted(10L, "a");
+            infos64.insertSorted(30L, "c");
+            infos64.addSorted(new BrxInt64Array { 20L });
+            Assert.Null(infos64.getAt(20L, ref index));
+            Assert.Equal("c", infos64.getAt(30L, ref index));
+        }
     }
 }

@@ -143,6 +143,31 @@ namespace Jalranix.Tests.p005
                 Assert.Equal("Room", text.StringValue);
             }
         }
+
+        // A key added without info gets a null info at its own index, so the keys after it keep
+        // theirs.
+        [Fact]
+        public void InfoSortedArraysKeepInfosWithTheirKeysOnAddSorted()
+        {
+            int index = 0;
+            using (DrxIntInfoSortedArray infos = new DrxIntInfoSortedArray())
+            {
+                infos.insertSorted(10, "a");
+                infos.insertSorted(30, "c");
+                Assert.Equal(1, infos.addSorted(20));
+                Assert.Equal(-1, infos.addSorted(30));
+                Assert.Null(infos.getAt(20, ref index));
+                Assert.Equal("c", infos.getAt(30, ref index));
+            }
+            using (DrxInt64InfoSortedArray infos = new DrxInt64InfoSortedArray())
+            {
+                infos.insertSorted(10L, "a");
+                infos.insertSorted(30L, "c");
+                Assert.Equal(1, infos.addSorted(20L));
+                Assert.Null(infos.getAt(20L, ref index));
+                Assert.Equal("c", infos.getAt(30L, ref index));
+            }
+        }
     }
 
     public class DrxDocumentTests

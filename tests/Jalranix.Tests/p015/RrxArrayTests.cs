@@ -67,5 +67,26 @@ namespace Jalranix.Tests.p015
             Assert.Equal(0, width.Index);
             Assert.Equal(1, height.Index);
         }
+
+        // A key added without info gets a null info at its own index, so the keys after it keep
+        // theirs.
+        [Fact]
+        public void InfoSortedArraysKeepInfosWithTheirKeysOnAddSorted()
+        {
+            int index = 0;
+            RrxIntInfoSortedArray infos = new RrxIntInfoSortedArray();
+            infos.insertSorted(10, "a");
+            infos.insertSorted(30, "c");
+            Assert.Equal(1, infos.addSorted(20));
+            Assert.Equal(-1, infos.addSorted(30));
+            Assert.Null(infos.getAt(20, ref index));
+            Assert.Equal("c", infos.getAt(30, ref index));
+            RrxInt64InfoSortedArray infos64 = new RrxInt64InfoSortedArray();
+            infos64.insertSorted(10L, "a");
+            infos64.insertSorted(30L, "c");
+            Assert.Equal(1, infos64.addSorted(20L));
+            Assert.Null(infos64.getAt(20L, ref index));
+            Assert.Equal("c", infos64.getAt(30L, ref index));
+        }
     }
 }
