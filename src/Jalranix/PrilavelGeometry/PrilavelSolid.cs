@@ -457,14 +457,14 @@ namespace Jalranix.PrilavelGeometry
                 {
                     continue;
                 }
-                // If this solid is still empty, the union call fails, so the first loop must be
-                // built into it by other means first.
+                // The union fails on an empty solid, so while this solid is empty the loop's
+                // extrusion is taken over as a copy instead.
                 using (PrilavelSolid prilavelSolid = new PrilavelSolid())
                 {
                     resultStatus = prilavelSolid.extrude(current, extrusionVector, zOffset);
                     if (resultStatus == ResultStatus.kOk)
                     {
-                        resultStatus = boolOper(prilavelSolid, DrxBoolOperType.kBoolOperUnite);
+                        resultStatus = (mSolid == null) ? op_Assign(prilavelSolid) : boolOper(prilavelSolid, DrxBoolOperType.kBoolOperUnite);
                     }
                 }
             }

@@ -256,8 +256,11 @@ namespace Jalranix.RrxUtils
                 setIsModified();
                 return ResultStatus.kOk;
             }
-            if (mbUseSolid && m_Solid == null && boolOperType == RrxBoolOperType.kBoolOperUnite && body.m_Solid != null)
+            // A union into a body that holds nothing yet (a new one is in modeler mode without a
+            // kernel body) takes a copy of the other solid.
+            if ((mbUseSolid || m_Body == null) && m_Solid == null && boolOperType == RrxBoolOperType.kBoolOperUnite && body.m_Solid != null)
             {
+                mbUseSolid = true;
                 setSolid(RrxSolid.copySolid(body.m_Solid));
                 return ResultStatus.kOk;
             }

@@ -138,5 +138,35 @@ namespace Jalranix.Tests.p005
                 Assert.Equal(1.0, DrxGeProfile.createFromCurves(single).Area, 6);
             }
         }
+
+        // A room's boundary loops extruded into a new, empty solid: the first loop becomes the
+        // solid, the next is united with it.
+        [Fact]
+        public void BoundaryLoopsExtrudeIntoAnEmptySolid()
+        {
+            string Seg(double x0, double y0, double x1, double y1)
+            {
+                return "<segment><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
+            }
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/><room id=\"20\" level=\"10\" name=\"Hall\" number=\"1\">"
+                + "<loop>" + Seg(0, 0, 10, 0) + Seg(10, 0, 10, 10) + Seg(10, 10, 0, 10) + Seg(0, 10, 0, 0) + "</loop>"
+                + "<loop>" + Seg(20, 0, 22, 0) + Seg(22, 0, 22, 2) + Seg(22, 2, 20, 2) + Seg(20, 2, 20, 0) + "</loop></room></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new Jalranix.DrxUtils.DrxContext(document))
+                using (Jalranix.PrilavelGeometry.PrilavelSolid solid = new Jalranix.PrilavelGeometry.PrilavelSolid())
+                {
+                    Autodesk.Revit.DB.Architecture.Room room = (Autodesk.Revit.DB.Architecture.Room)document.GetElement(new ElementId(20));
+                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, solid.extrude(room.GetBoundarySegments(new SpatialElementBoundaryOptions()), new XYZ(0, 0, 3), 0.0));
+                    Assert.Equal(312.0, solid.Volume, 6);
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
     }
 }

@@ -52,5 +52,23 @@ namespace Jalranix.Tests.p014
             Assert.Equal(ResultStatus.kOk, body.getMinimumDistance(apart, ref dDistance));
             Assert.Equal(System.Math.Sqrt(18), dDistance, 6);
         }
+
+        // A room's boundary loops extruded into a new body, which holds nothing yet: the body
+        // takes the room's extrusion.
+        [Fact]
+        public void BoundaryLoopsExtrudeIntoANewBody()
+        {
+            Host.Open(p002.BrxUtilsTests.RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new RrxContext(doc))
+                {
+                    RrxBody body = new RrxBody();
+                    Autodesk.Revit.DB.Architecture.Room room = (Autodesk.Revit.DB.Architecture.Room)doc.GetElement(new ElementId(200));
+                    Assert.Equal(ResultStatus.kOk, body.extrude(room.GetBoundarySegments(new SpatialElementBoundaryOptions()), new XYZ(0, 0, 3), 0.0));
+                    Assert.Equal(300.0, body.Volume, 6);
+                }
+            });
+        }
     }
 }
