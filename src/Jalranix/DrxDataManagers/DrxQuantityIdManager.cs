@@ -237,8 +237,9 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kOk;
         }
         /// <summary>
-        /// Reuses an existing new tag of the element when one is found; otherwise creates a tag
-        /// bound to the segment curve resolved from the ring.
+        /// Reuses a cached tag of the element that is in use (new or existing, not an old one)
+        /// when one is found; otherwise creates a tag bound to the segment curve resolved from the
+        /// ring.
         /// </summary>
         public ResultStatus createQuantityId(Element owningElement, DrxGeRingSegment owningSegment, Element owningRoom, DrxGeRing ring, ref DrxQuantityIdData quantityIdData)
         {
@@ -272,7 +273,7 @@ namespace Jalranix.DrxDataManagers
                 if (qidData != null && qidData.IsValid)
                 {
                     // Check area tag 
-                    if (qidData.OwningElement.Id.Equals(owningElement.Id) && qidData.State == DrxIdTagState.kNew)
+                    if (qidData.OwningElement.Id.Equals(owningElement.Id) && qidData.State != DrxIdTagState.kOld)
                     {
                         if (qidData.State == DrxIdTagState.kNew)
                         {
