@@ -129,9 +129,9 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
-        /// Builds a new entity holding every stored field except the material tag list, which
-        /// fillInSchema still reads. Field names must match getPersistencySchema exactly, or
-        /// GetField returns null and Set throws.
+        /// Builds a new entity holding every stored field, the material tags as one entity each.
+        /// Field names must match getPersistencySchema exactly, or GetField returns null and Set
+        /// throws.
         /// </summary>
         public virtual void fillOutSchema(ref Entity entity)
         {
@@ -147,7 +147,7 @@ namespace Jalranix.RrxData
             Field fieldBackupId = schema.GetField("BackupID");
             Field fieldTagElement = schema.GetField("TagElement");
             Field fieldTagPosition = schema.GetField("TagPosition");
-            schema.GetField("MaterialTags");
+            Field fieldMaterialTags = schema.GetField("MaterialTags");
             Field fieldFinishMaterial = schema.GetField("FinishMaterial");
             Field fieldOwningUniqueId = schema.GetField("OwningUniqueId");
             // The stored version is 108. fillInSchema reads it but does not branch on it.
@@ -192,6 +192,17 @@ namespace Jalranix.RrxData
                 entity.Set<Entity>(fieldTagElement, subEntity);
             }
             entity.Set<XYZ>(fieldTagPosition, this.mTagPosition, UnitTypeId.Meters);
+            IList<Entity> materialTagEntities = new List<Entity>();
+            for (int index = 0; index < this.mMaterialTags.size(); index++)
+            {
+                subEntity = null;
+                (this.mMaterialTags.getAt(index) as RrxFinishMaterialData)?.fillOutSchema(ref subEntity);
+                if (subEntity != null)
+                {
+                    materialTagEntities.Add(subEntity);
+                }
+            }
+            entity.Set<IList<Entity>>(fieldMaterialTags, materialTagEntities);
             subEntity = null;
             this.mFinishMaterialSymbolType.fillOutSchema(ref subEntity);
             if (subEntity != null)

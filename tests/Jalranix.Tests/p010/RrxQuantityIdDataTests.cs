@@ -61,5 +61,29 @@ namespace Jalranix.Tests.p010
                 }
             }
         }
+
+        [Fact]
+        public void MaterialTagsAreStoredWithTheQuantityIdAndReadBack()
+        {
+            Document doc = new Application().NewProjectDocument(null);
+            using (new RrxContext(doc))
+            {
+                Wall wall = newWall(doc);
+                RrxQuantityIdData stored = new RrxQuantityIdData { Id = 3, OwningElement = wall };
+                RrxFinishMaterialData tag = new RrxFinishMaterialData { OwnerType = RrxFinishMaterialData.EOwnerType.kElement, Index = 2 };
+                tag.ElementId.setElement(wall);
+                int index = 0;
+                stored.MaterialTags.add(tag, ref index);
+                Assert.Equal(ResultStatus.kOk, stored.setParameters(wall));
+
+                RrxQuantityIdData read = new RrxQuantityIdData();
+                Assert.Equal(ResultStatus.kOk, read.getParameters(wall));
+                Assert.Equal(1, read.MaterialTags.size());
+                RrxFinishMaterialData readTag = read.MaterialTags.getAt(0) as RrxFinishMaterialData;
+                Assert.Equal(RrxFinishMaterialData.EOwnerType.kElement, readTag.OwnerType);
+                Assert.Equal(2, readTag.Index);
+                Assert.Equal(wall.Id, readTag.ElementId.ElementId);
+            }
+        }
     }
 }
