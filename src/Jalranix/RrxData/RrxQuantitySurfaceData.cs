@@ -274,12 +274,12 @@ namespace Jalranix.RrxData
         }
 
         /// <summary>
-        /// Returns CEILING although the material type is WALL; callers that sort by surface type
-        /// see it as a ceiling.
+        /// Returns ROOM CIRCUMFERENCE; the material type is WALL, as the circumference takes the
+        /// wall materials of the room's style.
         /// </summary>
         public override RoomSurfaceType getRoomSurfaceType()
         {
-            return RoomSurfaceType.kCeiling;
+            return RoomSurfaceType.kRoomCircumference;
         }
 
         public override ResultStatus validateData()

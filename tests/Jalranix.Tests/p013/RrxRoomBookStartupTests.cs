@@ -211,5 +211,27 @@ namespace Jalranix.Tests.p013
                     System.IO.File.WriteAllText(config, saved);
             }
         }
+
+        // A room's circumferences are listed under the room circumference surface type.
+        [Fact]
+        public void CircumferencesAreListedAsRoomCircumference()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            Host.Open(Model, app =>
+            {
+                using (new RrxContext(app.ActiveUIDocument.Document))
+                using (RrxSurfaceDataArray circumferences = new RrxSurfaceDataArray())
+                using (RrxStreamWriterText stream = new RrxStreamWriterText())
+                {
+                    circumferences.add(new RrxRoomCircumferenceData());
+                    stream.createText(file);
+                    circumferences.listAllParameters(stream);
+                    stream.close();
+                }
+            });
+            string listing = System.IO.File.ReadAllText(file);
+            System.IO.File.Delete(file);
+            Assert.Contains("RoomSurfaceType: " + Jalranix.RrxUi.RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kRoomCircumference), listing);
+        }
     }
 }
