@@ -517,6 +517,7 @@ namespace Jalranix.BrxDataManagers
                                 IList<Autodesk.Revit.DB.Element> elements = filteredElementCollector.ToElements();
                                 if (elements == null || elements.Count == 0)
                                 {
+                                    pHosts.add(pHost);
                                     resultStatus = BrxEnums.ResultStatus.kOk;
                                 }
                                 else
