@@ -125,11 +125,11 @@ namespace Jalranix.BrxDataManagers
                                             // the part.
                                             if (elemBbox.intersect(solidConst.BoundingBox))
                                             {
-                                                // If subtracting the part leaves the element's
-                                                // volume the same as the part's volume, the element
-                                                // is taken as the one that now holds this part's
-                                                // geometry.
-                                                BrxSolid  solidResult = solidConst.boolOper(partData.Solid, BrxBoolOperType.kBoolOperSubtract);
+                                                // If the element's intersection with the part has
+                                                // the part's whole volume, the part lies inside the
+                                                // element, which is taken as the one that now holds
+                                                // this part's geometry.
+                                                BrxSolid  solidResult = solidConst.boolOper(partData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                                 if ((solidResult != null) &&
                                                     (BrxUtilDb.compare(partData.Solid.Volume, solidResult.Volume) == CompareStatus.kEquals))
                                                 {

@@ -393,5 +393,51 @@ namespace Jalranix.Tests.p008
             Assert.Equal(20, System.Math.Abs(section.Area), 6);
             Assert.Equal(ResultStatus.kNotFound, roof.elevationSectionProfile(6, ref section));
         }
+
+        // The detection's ceiling steps, reached from a test.
+        internal class Detect : BrxAlgorithmDetectElements
+        {
+            public ResultStatus splitCeilingLayer(Element ceiling, BrxCacheFloorData data, BrxElementIntersectionData parts, System.Collections.Generic.List<Jalranix.BrxGeometry.BrxSolid> solids)
+            {
+                return splitCeilingLayerGeometryWithIntersectingElements(ceiling, data, parts, solids);
+            }
+        }
+
+        // The ceiling's layer part (200 ft2, 0.1 ft: 20 ft3) is gone and made anew: the new part,
+        // which covers the gone part's cached solid, takes its place in the layer's solids.
+        [Fact]
+        public void AGoneCeilingPartIsTakenOverByThePartThatCoversIt()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new Jalranix.BrxUtils.BrxContext(doc))
+                using (Transaction transaction = new Transaction(doc, "Parts"))
+                {
+                    transaction.Start();
+                    System.Func<Part> makePart = () =>
+                    {
+                        PartUtils.CreateParts(doc, new[] { new ElementId(120) });
+                        return doc.GetElement(PartUtils.GetAssociatedParts(doc, new ElementId(120), true, true).Single()) as Part;
+                    };
+                    Part gone = makePart();
+                    BrxCachePartData partData = new BrxCachePartData();
+                    partData.PartIds.add(gone.Id);
+                    partData.Solid = new Jalranix.BrxGeometry.BrxSolid(SolidUtils.Clone(BrxBodyManager.instance().getSolid(gone, 1).getSolid()));
+                    doc.Delete(gone.Id);
+                    Part made = makePart();
+                    BrxCacheFloorData data = new BrxCacheFloorData();
+                    data.Layers.Add(new BrxCacheLayerData());
+                    data.Layers[0].Parts.Add(partData);
+                    System.Collections.Generic.List<Jalranix.BrxGeometry.BrxSolid> solids = new System.Collections.Generic.List<Jalranix.BrxGeometry.BrxSolid>();
+                    BrxElementIntersectionData parts = new BrxElementIntersectionData();
+                    parts.getPartIds(null);
+                    Assert.Equal(ResultStatus.kOk, new Detect().splitCeilingLayer(doc.GetElement(new ElementId(120)), data, parts, solids));
+                    Assert.Single(solids);
+                    Assert.Equal(20, solids[0].Volume, 6);
+                    transaction.RollBack();
+                }
+            }, new BrxBuildingBookApp());
+        }
     }
 }
