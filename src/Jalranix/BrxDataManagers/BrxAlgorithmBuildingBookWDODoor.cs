@@ -95,9 +95,11 @@ namespace Jalranix.BrxDataManagers
             UV facing = new UV(door.FacingOrientation.X, door.FacingOrientation.Y);
             UV hand = new UV(door.HandOrientation.X, door.HandOrientation.Y);
             double angle = facing.AngleTo(hand);
-            // A facing of (0,1) and a hand of (0,-1) give an angle of pi, which returns NONE; any
-            // other angle returns RIGHT.
-            return ((BrxUtilDb.compare(angle, 3.1415926535897931) == CompareStatus.kEquals) ? none : WDODoorDIN.kRight);
+            // The angle turns counter-clockwise from the facing to the hand: a hand a quarter turn
+            // left of the facing (pi/2, as a mirrored door has it) returns LEFT, one right of it
+            // (3pi/2) RIGHT; a facing of (0,1) and a hand of (0,-1) give pi, which returns NONE.
+            CompareStatus side = BrxUtilDb.compare(angle, 3.1415926535897931);
+            return ((side == CompareStatus.kEquals) ? none : ((side == CompareStatus.kSmaller) ? WDODoorDIN.kLeft : WDODoorDIN.kRight));
         }
 
         [HandleProcessCorruptedStateExceptions]

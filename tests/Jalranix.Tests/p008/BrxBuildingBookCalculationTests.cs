@@ -394,6 +394,33 @@ namespace Jalranix.Tests.p008
             Assert.Equal(ResultStatus.kNotFound, roof.elevationSectionProfile(6, ref section));
         }
 
+        // Two doors in the wall: 400 as placed (its hand a quarter turn right of its facing) is
+        // DIN right, 402 mirrored (its hand turned over, left of its facing) DIN left.
+        [Fact]
+        public void AMirroredDoorIsDINLeft()
+        {
+            Host.Open(Model.Replace("<view ", "<instance id=\"402\" symbol=\"301\" host=\"100\" level=\"20\" point=\"9,0,0\"/><view "), uiapp =>
+            {
+                FamilyInstance mirrored = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(402)) as FamilyInstance;
+                typeof(FamilyInstance).GetProperty("HandOrientation").SetValue(mirrored, mirrored.HandOrientation.Negate());
+                string[] dins = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxQuantityDataArray doors = data.BuildingData.Doors;
+                    dins = Enumerable.Range(0, doors.size()).Select(i => doors.getAt(i) as BrxWDOBaseData).Select(door =>
+                    {
+                        int din = -2;
+                        door.getFieldValue((int)BrxWDODoorData.EFields.kDIN, ref din);
+                        return door.ElementId.getElement().Id.IntegerValue + " " + (WDODoorDIN)din;
+                    }).OrderBy(d => d).ToArray();
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { "400 kRight", "402 kLeft" }, dins);
+            }, new BrxBuildingBookApp());
+        }
+
         // The detection's ceiling steps, reached from a test.
         internal class Detect : BrxAlgorithmDetectElements
         {
