@@ -670,11 +670,11 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     }
 
     /// <summary>
-    /// Writes cached tag data back to the model. An entry is flushed only if it is valid and
-    /// selected: its number is in qidsToFlush, or, when idList is given, its owner's id is in
-    /// idList. Every other entry that is not skipped has its elements deleted. idList must be
-    /// sorted ascending for BinarySearch. Passing null for both lists selects nothing, so every
-    /// non-null entry goes to deletion.
+    /// Writes cached tag data back to the model. Entries whose number is not in qidsToFlush (when
+    /// given) are skipped; the others are flushed if valid and, when idList is given, their
+    /// owner's id is in idList. Every other entry that is not skipped has its elements deleted.
+    /// idList must be sorted ascending for BinarySearch. Passing null for both lists flushes
+    /// every valid entry.
     /// </summary>
     public ResultStatus flushTagData(List<int> qidsToFlush, List<int> idList)
     {
@@ -717,10 +717,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             bool flush = false;
             if (idList == null)
             {
-                if (qidsToFlush != null)
-                {
-                    flush = true;
-                }
+                flush = true;
             }
             else if (idList.BinarySearch(quantityIdData.OwningElementId.ElementId.IntegerValue) >= 0)
             {

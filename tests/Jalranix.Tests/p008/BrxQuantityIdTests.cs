@@ -145,5 +145,30 @@ namespace Jalranix.Tests.p008
                 Assert.False(hidden(document, idsOf(document, 100)));
             }, new BrxBuildingBookApp());
         }
+
+        // Flushing every cached id (the overload without lists) writes them back: their anchors
+        // and tags stay in the model.
+        [Fact]
+        public void FlushingEveryIdKeepsItsAnchorAndTag()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                calculate(uiapp);
+                Document document = uiapp.ActiveUIDocument.Document;
+                int[] ids = idsOf(document, 100).Concat(idsOf(document, 110)).ToArray();
+                Assert.Equal(4, ids.Length);
+                Jalranix.BrxDataManagers.BrxBbiQuantityIdManager manager = Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance();
+                using (new Jalranix.BrxUtils.BrxContext(document))
+                using (Transaction transaction = new Transaction(document, "Flush"))
+                {
+                    transaction.Start();
+                    Assert.Equal(Jalranix.BrxEnums.ResultStatus.kOk, manager.flushTagData());
+                    transaction.Commit();
+                }
+                // The cache is emptied, as at the end of a command, for the next document.
+                manager.resetIdsCache();
+                Assert.All(ids, id => Assert.NotNull(document.GetElement(new ElementId(id))));
+            }, new BrxBuildingBookApp());
+        }
     }
 }
