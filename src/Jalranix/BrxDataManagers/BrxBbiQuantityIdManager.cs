@@ -1115,9 +1115,9 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     }
 
     /// <summary>
-    /// Deletes the tag element, if it still exists, and then all material tag elements. The result
-    /// reflects the material tag deletion whenever MaterialTags is set. removeFromCache is not read
-    /// here.
+    /// Deletes the anchor and the tag, if they still exist, and then all material tag elements. The
+    /// result reflects the material tag deletion whenever MaterialTags is set. removeFromCache is
+    /// not read here.
     /// </summary>
     public ResultStatus deleteQidElements(BrxBbiQuantityIdData data, bool removeFromCache)
     {
@@ -1130,6 +1130,11 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         if (element != null)
         {
             result = BrxUtil.deleteElement(element);
+        }
+        Element tag = data.TagElement;
+        if (tag != null)
+        {
+            result = BrxUtil.deleteElement(tag);
         }
         if (data.MaterialTags != null)
         {

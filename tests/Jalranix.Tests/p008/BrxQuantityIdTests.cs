@@ -170,5 +170,28 @@ namespace Jalranix.Tests.p008
                 Assert.All(ids, id => Assert.NotNull(document.GetElement(new ElementId(id))));
             }, new BrxBuildingBookApp());
         }
+
+        // The wall deleted and the calculation run again, its quantity id goes with its anchor
+        // and its tag; the floor's stays.
+        [Fact]
+        public void CalculatingAfterAnElementIsDeletedRemovesItsIdAnchorAndTag()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                calculate(uiapp);
+                Document document = uiapp.ActiveUIDocument.Document;
+                int[] wall = idsOf(document, 100), floor = idsOf(document, 110);
+                using (Transaction transaction = new Transaction(document, "Delete"))
+                {
+                    transaction.Start();
+                    document.Delete(new ElementId(100));
+                    transaction.Commit();
+                }
+                calculate(uiapp);
+                Assert.All(wall, id => Assert.Null(document.GetElement(new ElementId(id))));
+                Assert.Equal(floor, idsOf(document, 110));
+                Assert.All(floor, id => Assert.NotNull(document.GetElement(new ElementId(id))));
+            }, new BrxBuildingBookApp());
+        }
     }
 }
