@@ -466,5 +466,61 @@ namespace Jalranix.Tests.p008
                 }
             }, new BrxBuildingBookApp());
         }
+
+        // The type node of an element type in the categories filter's tree (null when not there).
+        static System.Windows.Forms.TreeNode typeNode(System.Windows.Forms.TreeNodeCollection nodes, int type)
+        {
+            foreach (System.Windows.Forms.TreeNode node in nodes)
+            {
+                System.Windows.Forms.TreeNode found = node.Tag is int tag && tag == type ? node : typeNode(node.Nodes, type);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        // Two basic wall types, a wall of each.
+        const string FilterModel = "<model title=\"p008 filter\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wallType id=\"30\" name=\"Brick\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+            + "<wallType id=\"31\" name=\"Concrete\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
+            + "<wall id=\"101\" type=\"31\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"30,10,0\"/></wall>"
+            + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/></model>";
+
+        // Opens Calculate's categories filter (the style's Categories button) on the default
+        // style, the answer given, within the module's command; the wall types selected after it.
+        static int[] editFilter(UIApplication uiapp, System.Action<System.Windows.Forms.Form, System.Windows.Forms.TreeView> answer)
+        {
+            int[] walls = null;
+            Dialogs.Answer(form => answer(form, Dialogs.Find<Jalranix.BrxUi.BrxUiTreeViewExtended>(form, "mTreeView")));
+            string message = "";
+            Assert.Equal(Result.Succeeded, new ComputeCmd
+            {
+                Before = type =>
+                {
+                    var filter = new Jalranix.BrxUi.BrxUiDialogBbiEditFilter(Jalranix.BrxUi.BrxBbiPrompt.mDefaultData, Jalranix.BrxUtils.BrxUtil.getHelpExecutor()) { SelectionFilter = type.SelectionFilter };
+                    Assert.Equal(System.Windows.Forms.DialogResult.OK, filter.showDialog());
+                    walls = type.SelectionFilter.SelectedWallFamiliesAndTypes.Cast<Element>().Select(e => e.Id.IntegerValue).ToArray();
+                }
+            }.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            return walls;
+        }
+
+        // The categories filter lists the model's wall types, each checked; OK keeps them both.
+        [Fact]
+        public void CategoriesFilterListsTheTypesAndOKKeepsThem()
+        {
+            Host.Open(FilterModel, uiapp =>
+            {
+                bool listed = false;
+                int[] walls = editFilter(uiapp, (form, tree) =>
+                {
+                    listed = typeNode(tree.Nodes, 30)?.Checked == true && typeNode(tree.Nodes, 31)?.Checked == true;
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.True(listed);
+                Assert.Equal(new[] { 30, 31 }, walls);
+            }, new BrxBuildingBookApp());
+        }
     }
 }
