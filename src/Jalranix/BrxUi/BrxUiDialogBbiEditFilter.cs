@@ -1639,7 +1639,8 @@ namespace Jalranix.BrxUi
 
         /// <summary>
         /// Turning hide on first saves the current state to the filter so that rebuilding later can
-        /// restore the checks; turning it off rebuilds the tree from that saved filter.
+        /// restore the checks; turning it off saves the checks changed meanwhile to the filter and
+        /// rebuilds the tree from it.
         /// </summary>
         private void checkBoxHideUncheckedTypes_Click(object sender, EventArgs e)
         {
@@ -1650,6 +1651,7 @@ namespace Jalranix.BrxUi
             }
             else
             {
+                getDataFromDialog();
                 updateTreeItems(false, false, CheckType.kNone);
             }
 

@@ -479,6 +479,13 @@ namespace Jalranix.Tests.p008
             return null;
         }
 
+        // A user's click on a check box (it toggles and raises Click).
+        static void click(System.Windows.Forms.CheckBox box)
+        {
+            typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(box, new object[] { System.EventArgs.Empty });
+        }
+
         // Two basic wall types, a wall of each.
         const string FilterModel = "<model title=\"p008 filter\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
             + "<wallType id=\"30\" name=\"Brick\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
@@ -520,6 +527,35 @@ namespace Jalranix.Tests.p008
                 });
                 Assert.True(listed);
                 Assert.Equal(new[] { 30, 31 }, walls);
+            }, new BrxBuildingBookApp());
+        }
+
+        // The default style hides unchecked types: hiding turned off and on again, one wall type
+        // is unchecked (and goes); hiding turned off, it stays unchecked, and OK keeps only the
+        // other type.
+        [Fact]
+        public void CategoriesFilterKeepsAChangeMadeWhileUncheckedTypesWereHidden()
+        {
+            Host.Open(FilterModel, uiapp =>
+            {
+                bool hidden = false, checkedAgain = true, hiding = false;
+                int[] walls = editFilter(uiapp, (form, tree) =>
+                {
+                    System.Windows.Forms.CheckBox hide = Dialogs.Find<System.Windows.Forms.CheckBox>(form, "checkBoxHideUncheckedTypes");
+                    click(hide);
+                    click(hide);
+                    hiding = hide.Checked;
+                    typeNode(tree.Nodes, 30).Checked = false;
+                    hidden = typeNode(tree.Nodes, 30) == null;
+                    click(hide);
+                    hiding &= !hide.Checked;
+                    checkedAgain = typeNode(tree.Nodes, 30).Checked;
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.True(hiding);
+                Assert.True(hidden);
+                Assert.False(checkedAgain);
+                Assert.Equal(new[] { 31 }, walls);
             }, new BrxBuildingBookApp());
         }
     }
