@@ -280,13 +280,16 @@ namespace Jalranix.BrxData
             if (previousLayerWithWall != null)
             {
                 // Only layers with at least one part are chosen as neighbours, so mParts[0] exists
-                // here. A failed union is not checked.
-                intersectionSolid = previousLayerWithWall.mParts[0].SolidWithoutSubstraction;
+                // here. Null parts and parts without a gross solid (computeSolids allows both) are
+                // left out of the union. A failed union is not checked.
+                intersectionSolid = previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction;
                 for( int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    intersectionSolid = intersectionSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    intersectionSolid = intersectionSolid?.boolOper(parts[i].SolidWithoutSubstraction,
+                        BrxBoolOperType.kBoolOperUnite) ?? parts[i].SolidWithoutSubstraction;
                 }
             }
             else
@@ -295,12 +298,14 @@ namespace Jalranix.BrxData
             Jalranix.BrxGeometry.BrxSolid innerSolid;
             if (nextLayerWithWall != null)
             {
-                innerSolid = nextLayerWithWall.mParts[0].SolidWithoutSubstraction;
+                innerSolid = nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction;
                 for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
-                    innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    innerSolid = innerSolid?.boolOper(parts[i].SolidWithoutSubstraction,
+                        BrxBoolOperType.kBoolOperUnite) ?? parts[i].SolidWithoutSubstraction;
                 }
             }
             else
@@ -316,8 +321,9 @@ namespace Jalranix.BrxData
             List<double> arrFaceGridArea = new List<double>();
 
             // The touching faces between the outer and inner neighbour solids give the membrane's
-            // area and outlines. The last argument is passed as null.
-            ResultStatus oStatus = intersectionSolid.getTouchingAreaOfFaces(
+            // area and outlines. The last argument is passed as null. A neighbour none of whose
+            // parts has a gross solid touches nothing.
+            ResultStatus oStatus = intersectionSolid?.getTouchingAreaOfFaces(
                 innerSolid,
                 Jalranix.BrxEnums.HatchDetailLevel.kVeryFine,
                 false,
@@ -326,7 +332,7 @@ namespace Jalranix.BrxData
                 arrFaceGridArea,
                 arrFaceGridCurveArrArray,
                 null
-            );
+            ) ?? ResultStatus.kInvalidInput;
 
             // Computing the faces normal
             bool linesCollinear = false;
@@ -773,12 +779,14 @@ namespace Jalranix.BrxData
             Jalranix.BrxGeometry.BrxSolid inverseInnerSolid;
             if ( previousLayerWithWall != null)
             {
-                inverseInnerSolid = previousLayerWithWall.mParts[0].SolidWithoutSubstraction;
+                inverseInnerSolid = previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction;
                 for (int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    inverseInnerSolid = inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    inverseInnerSolid = inverseInnerSolid?.boolOper(parts[i].SolidWithoutSubstraction,
+                        BrxBoolOperType.kBoolOperUnite) ?? parts[i].SolidWithoutSubstraction;
                 }
             }
             else
@@ -787,12 +795,14 @@ namespace Jalranix.BrxData
             Jalranix.BrxGeometry.BrxSolid innerSolid;
             if (nextLayerWithWall != null)
             {
-                innerSolid = nextLayerWithWall.mParts[0].SolidWithoutSubstraction;
+                innerSolid = nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction;
                 for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
-                    innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    innerSolid = innerSolid?.boolOper(parts[i].SolidWithoutSubstraction,
+                        BrxBoolOperType.kBoolOperUnite) ?? parts[i].SolidWithoutSubstraction;
                 }
             }
             else
@@ -890,12 +900,17 @@ namespace Jalranix.BrxData
                 if (BrxSolid.isValid(insertSolid))
                 {
                     // The first part's solid is assigned into a new BrxSolid, and the unions are
-                    // built on that, not on the cached part solid directly.
+                    // built on that, not on the cached part solid directly. Null parts and parts
+                    // without a gross solid are left out; each part's solid is united with what is
+                    // built so far, so an empty start (a first part without one) takes a copy of
+                    // the next part's.
                     var solid = new BrxSolid();
-                    solid.op_Assign(nextLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                    solid.op_Assign(nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                     for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                     {
-                        solid = solid.boolOper(nextLayerWithWall.mParts[i].SolidWithoutSubstraction,
+                        if (nextLayerWithWall.mParts[i]?.SolidWithoutSubstraction == null)
+                            continue;
+                        solid = nextLayerWithWall.mParts[i].SolidWithoutSubstraction.boolOper(solid,
                             BrxBoolOperType.kBoolOperUnite);
                     }
                     // The inner neighbour minus the insert gives the region around the sub-area.
@@ -963,11 +978,13 @@ namespace Jalranix.BrxData
             else if (nextLayerWithWall == null && BrxSolid.isValid(insertSolid))
             {
                 var solid = new BrxSolid();
-                solid.op_Assign(previousLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                solid.op_Assign(previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                 for (int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    solid = solid.boolOper(parts[i].SolidWithoutSubstraction,
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    solid = parts[i].SolidWithoutSubstraction.boolOper(solid,
                         BrxBoolOperType.kBoolOperUnite);
                 }
                 solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
@@ -1032,12 +1049,13 @@ namespace Jalranix.BrxData
             if (previousLayerWithWall != null)
             {
                 inverseInnerSolid = new BrxSolid();
-                inverseInnerSolid.op_Assign(previousLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                inverseInnerSolid.op_Assign(previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                 for (int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    inverseInnerSolid = 
-                        inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    inverseInnerSolid = parts[i].SolidWithoutSubstraction.boolOper(inverseInnerSolid,
                         BrxBoolOperType.kBoolOperUnite);
                 }
                 // The result of boolOper2 is not assigned, unlike boolOper. It is called on
@@ -1051,12 +1069,13 @@ namespace Jalranix.BrxData
             if (nextLayerWithWall != null)
             {
                 innerSolid = new BrxSolid();
-                innerSolid.op_Assign(nextLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                innerSolid.op_Assign(nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                 for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
-                    innerSolid = 
-                        innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    innerSolid = parts[i].SolidWithoutSubstraction.boolOper(innerSolid,
                         BrxBoolOperType.kBoolOperUnite);
                 }
                 innerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
@@ -1274,12 +1293,14 @@ namespace Jalranix.BrxData
             Jalranix.BrxGeometry.BrxSolid inverseInnerSolid;
             if (previousLayerWithWall != null)
             {
-                inverseInnerSolid = previousLayerWithWall.mParts[0].SolidWithoutSubstraction;
+                inverseInnerSolid = previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction;
                 for (int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    inverseInnerSolid = inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    inverseInnerSolid = inverseInnerSolid?.boolOper(parts[i].SolidWithoutSubstraction,
+                        BrxBoolOperType.kBoolOperUnite) ?? parts[i].SolidWithoutSubstraction;
                 }
             }
             else
@@ -1288,12 +1309,14 @@ namespace Jalranix.BrxData
             Jalranix.BrxGeometry.BrxSolid innerSolid;
             if (nextLayerWithWall != null)
             {
-                innerSolid = nextLayerWithWall.mParts[0].SolidWithoutSubstraction;
+                innerSolid = nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction;
                 for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
-                    innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    innerSolid = innerSolid?.boolOper(parts[i].SolidWithoutSubstraction,
+                        BrxBoolOperType.kBoolOperUnite) ?? parts[i].SolidWithoutSubstraction;
                 }
             }
             else
@@ -1388,10 +1411,12 @@ namespace Jalranix.BrxData
                 if (BrxSolid.isValid(insertSolid))
                 {
                     var solid = new BrxSolid();
-                    solid.op_Assign(nextLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                    solid.op_Assign(nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                     for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                     {
-                        solid = solid.boolOper(nextLayerWithWall.mParts[i].SolidWithoutSubstraction,
+                        if (nextLayerWithWall.mParts[i]?.SolidWithoutSubstraction == null)
+                            continue;
+                        solid = nextLayerWithWall.mParts[i].SolidWithoutSubstraction.boolOper(solid,
                             BrxBoolOperType.kBoolOperUnite);
                     }
                     solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
@@ -1455,11 +1480,13 @@ namespace Jalranix.BrxData
             else if (nextLayerWithWall == null && BrxSolid.isValid(insertSolid))
             {
                 var solid = new BrxSolid();
-                solid.op_Assign(previousLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                solid.op_Assign(previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                 for (int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    solid = solid.boolOper(parts[i].SolidWithoutSubstraction,
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    solid = parts[i].SolidWithoutSubstraction.boolOper(solid,
                         BrxBoolOperType.kBoolOperUnite);
                 }
                 solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
@@ -1523,12 +1550,13 @@ namespace Jalranix.BrxData
             if (previousLayerWithWall != null)
             {
                 inverseInnerSolid = new BrxSolid();
-                inverseInnerSolid.op_Assign(previousLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                inverseInnerSolid.op_Assign(previousLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                 for (int i = 1; i < previousLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
-                    inverseInnerSolid = 
-                        inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    inverseInnerSolid = parts[i].SolidWithoutSubstraction.boolOper(inverseInnerSolid,
                         BrxBoolOperType.kBoolOperUnite);
                 }
                 inverseInnerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
@@ -1540,11 +1568,13 @@ namespace Jalranix.BrxData
             if (nextLayerWithWall != null)
             {
                 innerSolid = new BrxSolid();
-                innerSolid.op_Assign(nextLayerWithWall.mParts[0].SolidWithoutSubstraction);
+                innerSolid.op_Assign(nextLayerWithWall.mParts[0]?.SolidWithoutSubstraction);
                 for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
-                    innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction, BrxBoolOperType.kBoolOperUnite);
+                    if (parts[i]?.SolidWithoutSubstraction == null)
+                        continue;
+                    innerSolid = parts[i].SolidWithoutSubstraction.boolOper(innerSolid, BrxBoolOperType.kBoolOperUnite);
                 }
                 innerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
             }

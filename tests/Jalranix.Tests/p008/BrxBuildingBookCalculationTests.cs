@@ -558,5 +558,53 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(new[] { 31 }, walls);
             }, new BrxBuildingBookApp());
         }
+
+        // A wall, a floor and a ceiling each with a membrane between two layers: after Compute,
+        // with a null entry added to the outer neighbour layer's parts and a part without a gross
+        // solid put first in the inner one's (as computeSolids allows both), the membrane's
+        // surface is still where its neighbours touch: the floor's and the ceiling's 200 ft2,
+        // 175 beside a 5 x 5 ft insert through them; the wall's query takes such neighbours too.
+        [Fact]
+        public void MembraneQueriesLeaveOutNeighbourPartsWithoutSolids()
+        {
+            const string membrane = "<layer width=\"0\" function=\"Membrane\" material=\"12\"/>";
+            string model = Model.Replace("material=\"12\"/><layer width=\"0.9\"", "material=\"12\"/>" + membrane + "<layer width=\"0.9\"")
+                .Replace("<layer width=\"0.8\"", membrane + "<layer width=\"0.8\"")
+                .Replace("<layer width=\"0.1\" function=\"Finish1\" material=\"14\"/>",
+                    "<layer width=\"0.05\" function=\"Finish1\" material=\"14\"/>" + membrane + "<layer width=\"0.05\" function=\"Finish2\" material=\"11\"/>");
+            Host.Open(model, uiapp =>
+            {
+                double[] surfaces = new double[4];
+                ResultStatus wallStatus = ResultStatus.kFail;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Document document = uiapp.ActiveUIDocument.Document;
+                    BrxCacheWallData wall = BrxCacheWallData.getCacheWallData(document.GetElement(new ElementId(100)), false);
+                    BrxCacheFloorData floor = BrxCacheFloorData.getCacheFloorData(document.GetElement(new ElementId(110)), false);
+                    BrxCacheFloorData ceiling = BrxCacheFloorData.getCacheFloorData(document.GetElement(new ElementId(120)), false);
+                    foreach (BrxCacheLayerDataArray layers in new[] { wall.Layers, floor.Layers, ceiling.Layers })
+                    {
+                        layers[0].Parts.Add(null);
+                        layers[2].Parts.Insert(0, new BrxCachePartData());
+                    }
+                    // The queries read the calculation type as the calculation sets it.
+                    BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType = data;
+                    Jalranix.BrxGeometry.BrxSolid insert = new Jalranix.BrxGeometry.BrxSolid();
+                    insert.extrude(new System.Collections.Generic.List<XYZ> { new XYZ(0, 0, -2), new XYZ(5, 0, -2), new XYZ(5, 5, -2), new XYZ(0, 5, -2) }, new XYZ(0, 0, 14));
+                    floor.Layers[1].getFloorFacesForMembrane(floor, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[0], new CurveArrArray());
+                    floor.Layers[1].getFloorSubAreaFacesForMembrane(floor, insert, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[1], new CurveArrArray());
+                    ceiling.Layers[1].getCeilingFacesForMembrane(ceiling, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[2], new CurveArrArray());
+                    ceiling.Layers[1].getCeilingSubAreaFacesForMembrane(ceiling, insert, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[3], new CurveArrArray());
+                    double area = 0;
+                    wallStatus = wall.Layers[1].getWallWrapFacesForMembrane(wall, 1, BrxWallLayerSubareaData.createInstance(),
+                        ((LocationCurve)document.GetElement(new ElementId(100)).Location).Curve, ref area, new CurveArrArray());
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new double[] { 200, 175, 200, 175 }, surfaces.Select(v => System.Math.Round(v, 6)));
+                Assert.Equal(ResultStatus.kOk, wallStatus);
+            }, new BrxBuildingBookApp());
+        }
     }
 }
