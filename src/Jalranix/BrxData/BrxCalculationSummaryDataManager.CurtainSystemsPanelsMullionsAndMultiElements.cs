@@ -362,7 +362,7 @@ namespace Jalranix.BrxData
             if (eResultStatus == ResultStatus.kNotFound)
             {
                 BrxUiCmnStringResources.instance();
-                string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrUnitsMm);
+                string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrUnknownMaterial);
                 materialName = text;
             }
             else if (objId != null)
