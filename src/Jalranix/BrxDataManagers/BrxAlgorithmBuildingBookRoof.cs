@@ -610,15 +610,16 @@ namespace Jalranix.BrxDataManagers
                 if (pCacheRoofLayerData.TypeLayerData != null && !pCacheRoofLayerData.TypeLayerData.isMembraneLayer())
                 {
                     // Without a valid unsubtracted layer solid, it is built by uniting the part
-                    // solids; the union only runs while the current layer solid is non-null.
+                    // solids; while the layer has none yet, the first part's solid united with an
+                    // empty solid gives a copy of it to start from.
                     if (!BrxSolid.isValid(pCacheRoofLayerData.SolidWithoutSubstraction) && pCacheRoofLayerData.Parts.Count > 0)
                     {
                         for (nIndex = 0, nCount = pCacheRoofLayerData.Parts.Count; nIndex < nCount; nIndex++)
                         {
                             cachePartData = pCacheRoofLayerData.Parts[nIndex];
 
-                            if (cachePartData != null && cachePartData.SolidWithoutSubstraction != null && pCacheRoofLayerData.SolidWithoutSubstraction != null)
-                                pCacheRoofLayerData.SolidWithoutSubstraction = cachePartData.SolidWithoutSubstraction.boolOper(pCacheRoofLayerData.SolidWithoutSubstraction, BrxEnums.BrxBoolOperType.kBoolOperUnite);
+                            if (cachePartData != null && cachePartData.SolidWithoutSubstraction != null)
+                                pCacheRoofLayerData.SolidWithoutSubstraction = cachePartData.SolidWithoutSubstraction.boolOper(pCacheRoofLayerData.SolidWithoutSubstraction ?? new BrxSolid(), BrxEnums.BrxBoolOperType.kBoolOperUnite);
                         }
                     }
 

@@ -606,5 +606,44 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(ResultStatus.kOk, wallStatus);
             }, new BrxBuildingBookApp());
         }
+
+        // The roof step's layer computation, as the calculation runs it for each layer.
+        class RoofLayer : BrxAlgorithmBuildingBookRoof
+        {
+            public ResultStatus compute(Element roof, BrxRoofData roofData, BrxCacheRoofData cache, BrxBuildingBookCalculationTypeData type)
+            {
+                return computeRoofLayer(roof, roofData, cache, new Jalranix.BrxUtils.BrxIntArray(), null, true, 0, type);
+            }
+        }
+
+        // A roof layer (1 ft thick, 20 x 10 ft) whose unsubtracted solid is missing while its
+        // part has one: the layer computation builds it from the part, 200 ft3, and finds the
+        // layer's exterior and interior faces (its top and its bottom).
+        [Fact]
+        public void RoofLayerWithoutASolidIsBuiltFromItsParts()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                double volume = 0;
+                int[] faces = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Element roof = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(130));
+                    BrxCacheRoofData cache = BrxCacheRoofData.getCacheRoofData(roof.Id);
+                    BrxCacheRoofLayerData layer = cache.Layers[0] as BrxCacheRoofLayerData;
+                    layer.SolidWithoutSubstraction = null;
+                    layer.ExteriorFacesWS.Clear();
+                    layer.InteriorFacesWS.Clear();
+                    Assert.Equal(ResultStatus.kOk, new RoofLayer().compute(roof, data.BuildingData.RoofsBasic.getAt(0) as BrxRoofData, cache, data));
+                    volume = layer.SolidWithoutSubstraction?.Volume ?? 0;
+                    faces = new[] { layer.ExteriorFacesWS.Size, layer.InteriorFacesWS.Size };
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(200, volume, 6);
+                Assert.Equal(new[] { 1, 1 }, faces);
+            }, new BrxBuildingBookApp());
+        }
     }
 }
