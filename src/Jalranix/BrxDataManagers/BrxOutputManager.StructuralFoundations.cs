@@ -245,17 +245,13 @@ namespace Jalranix.BrxDataManagers
                     }
                     else
                     {
-                        // On a merge, a missing id list clears everything gathered so far for that
-                        // entry instead of leaving it as it is.
+                        // On a merge, a missing id list leaves the ids gathered so far for that
+                        // entry as they are.
                         if (pHostIDsArray != null)
                             extraData.HostIDs.addRange(pHostIDsArray, true);
-                        else
-                            extraData.HostIDs.Clear();
 
                         if (pIDsArray != null)
                             extraData.IDs.addRange(pIDsArray, true);
-                        else
-                            extraData.IDs.Clear();
                     }
 
                     // The element name is listed together with its quantity id when one is found.
@@ -402,17 +398,12 @@ namespace Jalranix.BrxDataManagers
                                     continue;
 
                                 layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref pIDsArray_r);
+                                // A merged subarea without an id list leaves the accumulated
+                                // count and ids as they are.
                                 if (pIDsArray_r != null)
                                 {
                                     pExtraData.Count = pIDsArray_r.Count + pExtraData.Count;
                                     pExtraData.IDs.addRange(pIDsArray_r, true);
-                                }
-                                else
-                                {
-                                    // A merged subarea without an id list resets the accumulated
-                                    // count and ids to empty.
-                                    pExtraData.Count = 0;
-                                    pExtraData.IDs.Clear();
                                 }
                             }
 

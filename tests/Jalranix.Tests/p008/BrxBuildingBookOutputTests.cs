@@ -79,5 +79,81 @@ namespace Jalranix.Tests.p008
             int last = System.Array.FindIndex(lines, l => l.StartsWith("CurtainMullion"));
             Assert.Equal(6, lines.Skip(last + 1).Count(l => l.Split(',', ';')[2].StartsWith("300") || l.Split(',', ';')[2].StartsWith("450")));
         }
+
+        // Data with a field of each kind given at its place: text (t), a list of quantity data
+        // (q), a list of ids (a), a number (i), a flag (b).
+        static T withFields<T>(T data, string kinds) where T : BrxQuantityData
+        {
+            foreach (char kind in kinds)
+            {
+                BrxFieldDefinitionData definition = kind == 'q' ? new BrxFieldDefinitionQuantityDataArray() : kind == 'a' ? new BrxFieldDefinitionDataIntegerArray()
+                    : kind == 'i' ? new BrxFieldDefinitionDataInteger() : kind == 'b' ? new BrxFieldDefinitionDataBoolean() : (BrxFieldDefinitionData)new BrxFieldDefinitionDataString();
+                BrxFieldData field = definition.createFieldData();
+                field.FieldDefinitionData = definition;
+                data.FieldArray.Add(field);
+            }
+            return data;
+        }
+
+        // The first layer subarea of a slab.
+        static BrxQuantityData subareaOf(BrxQuantityData slab)
+        {
+            BrxQuantityDataArray layers = null, subareas = null;
+            slab.getFieldValue((int)BrxFoundationSlabData.EFields.kLayers, ref layers);
+            (layers.getAt(0) as BrxQuantityData).getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref subareas);
+            return subareas.getAt(0) as BrxQuantityData;
+        }
+
+        // Two equal foundation slabs (of two floors of one type), each with a layer and a
+        // user-defined subarea, are listed in one row: the first with host id 7 and quantity id 8
+        // (its subarea 9), the second without id lists (its subarea neither) merges in, and the
+        // row counts 2 and keeps the first's ids, its subarea 1 and the id 9.
+        [Fact]
+        public void AMergedSlabWithoutIdsKeepsTheRowsIds()
+        {
+            string model = BrxBuildingBookCalculationTests.Model.Replace("<ceiling ", "<floor id=\"111\" type=\"31\" level=\"20\"><loop><line from=\"0,20,0\" to=\"20,20,0\"/>"
+                + "<line from=\"20,20,0\" to=\"20,30,0\"/><line from=\"20,30,0\" to=\"0,30,0\"/><line from=\"0,30,0\" to=\"0,20,0\"/></loop></floor><ceiling ");
+            Host.Open(model, uiapp =>
+            {
+                BrxOutputExtraData row = null, subarea = null;
+                BrxBuildingBookCalculationTests.ComputeCmd cmd = new BrxBuildingBookCalculationTests.ComputeCmd();
+                cmd.Then = data =>
+                {
+                    BrxQuantityDataArray slabs = data.BuildingData.FoundationSlabs;
+                    foreach (int floor in new[] { 110, 111 })
+                    {
+                        BrxFoundationSlabData slab = withFields(new BrxFoundationSlabData(), "tqtttttaatttb");
+                        slab.Id = data.BuildingData.NextDataID;
+                        slab.ElementId.setElement(new ElementId(floor));
+                        BrxFoundationSlabLayerData layer = withFields(new BrxFoundationSlabLayerData(), "tq");
+                        BrxQuantityDataArray layers = null, subareas = null;
+                        slab.getFieldValue((int)BrxFoundationSlabData.EFields.kLayers, ref layers);
+                        layer.getFieldValue((int)BrxFoundationSlabLayerData.EFields.kSubareas, ref subareas);
+                        layers.add(layer);
+                        subareas.add(withFields(new BrxFoundationSlabLayerSubareaData(), "ttttttttati"));
+                        subareaOf(slab).setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);
+                        slabs.add(slab);
+                    }
+                    for (int i = 0; i < 2; i++)
+                    {
+                        BrxQuantityData slab = slabs.getAt(i) as BrxQuantityData;
+                        slab.setFieldValue((int)BrxFoundationSlabData.EFields.kHostQuantityId, i == 0 ? new BrxIntArray { 7 } : null);
+                        slab.setFieldValue((int)BrxFoundationSlabData.EFields.kQuantityId, i == 0 ? new BrxIntArray { 8 } : null);
+                        subareaOf(slab).setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, i == 0 ? new BrxIntArray { 9 } : null);
+                    }
+                    BrxOutputLevelDataArray levels = new BrxOutputLevelDataArray();
+                    Assert.Equal(ResultStatus.kOk, BrxOutputManager.instance().computeStructuralFoundationSlabOutputData(data, levels));
+                    BrxOutputItemData type = (levels.getAt(0) as BrxOutputLevelData).Items.getAt(0) as BrxOutputItemData;
+                    BrxQuantityDataArray rows = (type.QuantityDataArray.getAt(0) as BrxOutputItemData).QuantityDataArray;
+                    Assert.Equal(1, rows.size());
+                    row = (rows.getAt(0) as BrxQuantityData).ExtraData as BrxOutputExtraData;
+                    subarea = subareaOf(rows.getAt(0) as BrxQuantityData).ExtraData as BrxOutputExtraData;
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { 2, 7, 8 }, new[] { row.Count }.Concat(row.HostIDs).Concat(row.IDs));
+                Assert.Equal(new[] { 1, 9 }, new[] { subarea.Count }.Concat(subarea.IDs));
+            }, new BrxBuildingBookApp());
+        }
     }
 }
