@@ -78,9 +78,10 @@ namespace Jalranix.BrxDataManagers
                     continue;
 
                 // Slabs that lie partly outside their level are skipped entirely and appear in no
-                // group.
+                // group. A slab whose data holds no such flag is listed (the failed read leaves
+                // boolValue as the previous slab set it).
                 retStatus = foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kPartialyOutsideLevel, ref boolValue);
-                if (boolValue == true)
+                if (retStatus == ResultStatus.kOk && boolValue == true)
                     continue;
 
                 // A deleted element still gets a row. It is grouped under the localized
@@ -501,7 +502,7 @@ namespace Jalranix.BrxDataManagers
 
                 // Footings that lie partly outside their level are skipped, the same as slabs.
                 retStatus = isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kPartialyOutsideLevel, ref boolValue);
-                if (boolValue == true)
+                if (retStatus == ResultStatus.kOk && boolValue == true)
                     continue;
 
                 elem = isolatedFoundation.ElementId.getElement();

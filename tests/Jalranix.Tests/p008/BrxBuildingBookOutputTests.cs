@@ -155,5 +155,43 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(new[] { 1, 9 }, new[] { subarea.Count }.Concat(subarea.IDs));
             }, new BrxBuildingBookApp());
         }
+
+        // Two foundation slabs and two isolated foundations as the calculation makes their data
+        // (with no partly-outside-level flag among their fields), of floors on Level 1 and
+        // Level 2: each is listed under its level.
+        [Fact]
+        public void FoundationsAfterTheFirstAreListed()
+        {
+            string model = BrxBuildingBookCalculationTests.Model.Replace("<ceiling ", "<floor id=\"111\" type=\"31\" level=\"21\"><loop><line from=\"30,0,10\" to=\"40,0,10\"/>"
+                + "<line from=\"40,0,10\" to=\"40,10,10\"/><line from=\"40,10,10\" to=\"30,10,10\"/><line from=\"30,10,10\" to=\"30,0,10\"/></loop></floor><ceiling ");
+            Host.Open(model, uiapp =>
+            {
+                string[] slabLevels = null, footingLevels = null;
+                BrxBuildingBookCalculationTests.ComputeCmd cmd = new BrxBuildingBookCalculationTests.ComputeCmd();
+                cmd.Then = data =>
+                {
+                    foreach (int floor in new[] { 110, 111 })
+                    {
+                        BrxQuantityElementBaseData slab = BrxFoundationSlabData.createInstance(), footing = BrxIsolatedFoundationData.createInstance();
+                        foreach (BrxQuantityElementBaseData foundation in new[] { slab, footing })
+                        {
+                            foundation.Id = data.BuildingData.NextDataID;
+                            foundation.ElementId.setElement(new ElementId(floor));
+                        }
+                        data.BuildingData.FoundationSlabs.add(slab);
+                        data.BuildingData.IsolatedFoundations.add(footing);
+                    }
+                    BrxOutputLevelDataArray slabs = new BrxOutputLevelDataArray(), footings = new BrxOutputLevelDataArray();
+                    BrxOutputManager.instance().computeStructuralFoundationSlabOutputData(data, slabs);
+                    BrxOutputManager.instance().computeStructuralFoundationIsolatedOutputData(data, footings);
+                    slabLevels = Enumerable.Range(0, slabs.size()).Select(i => (slabs.getAt(i) as BrxOutputLevelData).LevelName).ToArray();
+                    footingLevels = Enumerable.Range(0, footings.size()).Select(i => (footings.getAt(i) as BrxOutputLevelData).LevelName).ToArray();
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { "Level 1", "Level 2" }, slabLevels);
+                Assert.Equal(new[] { "Level 1", "Level 2" }, footingLevels);
+            }, new BrxBuildingBookApp());
+        }
     }
 }
