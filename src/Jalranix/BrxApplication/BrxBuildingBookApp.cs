@@ -524,7 +524,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleCircumference
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCircumference", true, Parameters.kBbiScheduleCircumference, 0, group111
-                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;

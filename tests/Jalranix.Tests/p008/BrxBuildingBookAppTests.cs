@@ -75,5 +75,33 @@ namespace Jalranix.Tests.p008
                 System.IO.File.WriteAllText(config, saved);
             }
         }
+
+        // The circumference a schedule row is given is a length: the parameter the module
+        // registers for it, and the one its first value adds to a generic model (from the module's
+        // shared-parameter file).
+        [Fact]
+        public void CircumferenceScheduleParameterIsALength()
+        {
+            Host.Open("<model title=\"p008\"><family id=\"300\" name=\"Box\" category=\"OST_GenericModel\"><symbol id=\"301\" name=\"B\"/></family>"
+                + "<instance id=\"400\" symbol=\"301\" point=\"0,0,0\"/><view id=\"500\" name=\"Level 1\" active=\"true\"/></model>", uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                string message = "";
+                // The module registers its parameters when its first command starts.
+                Assert.Equal(Result.Succeeded, new BrxHideQIDsCmd().Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Jalranix.BrxParameters.BrxParameterDefinitionShared definition = null;
+                Assert.Equal(ResultStatus.kOk, Jalranix.BrxParameters.BrxParametersManager.instance().getParameterDefinition(Parameters.kBbiScheduleCircumference, ref definition));
+                Assert.Equal(ParameterType.Length, definition.Type);
+                Element box = document.GetElement(new ElementId(400));
+                using (new Jalranix.BrxUtils.BrxContext(document))
+                using (Transaction transaction = new Transaction(document, "p008"))
+                {
+                    transaction.Start();
+                    Assert.Equal(ResultStatus.kOk, BrxBuildingBookScheduleParametersManager.instance().setParameter(box, Parameters.kBbiScheduleCircumference, 12.5));
+                    transaction.Commit();
+                }
+                Assert.Equal(ParameterType.Length, box.LookupParameter(definition.Name).Definition.ParameterType);
+            }, new BrxBuildingBookApp());
+        }
     }
 }
