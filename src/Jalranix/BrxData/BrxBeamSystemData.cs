@@ -54,8 +54,9 @@ namespace Jalranix.BrxData
 
     public override int CompareTo(object obj, int context)
     {
-      // Each mismatch below returns the base result rather than a fixed non-zero value, so 0 comes
-      // back only when every check passes.
+      // Each mismatch below returns the base result rather than a fixed non-zero value (-1 where
+      // the base result is 0, as for two systems of one id), so 0 comes back only when every check
+      // passes.
       int retVal = base.CompareTo(obj, context);
       // The field-by-field equality below applies only to context 5 (the field compare); every other
       // context keeps the base ordering unchanged.
@@ -64,6 +65,8 @@ namespace Jalranix.BrxData
       BrxBeamSystemData data = obj as BrxBeamSystemData;
       if (data == null)
         return retVal;
+      if (retVal == 0)
+        retVal = -1;
 
       // Only the double fields from kArea through kWidth (area, circumference, length, width) are
       // compared, so this loop depends on those four staying contiguous in EFields; inserting a

@@ -645,5 +645,32 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(new[] { 1, 1 }, faces);
             }, new BrxBuildingBookApp());
         }
+
+        // Two beam systems of one id (so the base compare finds them equal) that differ in area
+        // are not the same in the compare that merges equal rows (context 5); equal ones are.
+        [Fact]
+        public void DataOfOneIdThatDifferDoNotCompareEqual()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                int[] beams = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxBeamSystemData system = BrxBeamSystemData.createInstance(), other = BrxBeamSystemData.createInstance();
+                    system.Id = other.Id = 7;
+                    system.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 20.0);
+                    other.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 20.0);
+                    beams = new int[2];
+                    beams[0] = system.CompareTo(other, 5);
+                    other.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 30.0);
+                    beams[1] = system.CompareTo(other, 5);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(0, beams[0]);
+                Assert.NotEqual(0, beams[1]);
+            }, new BrxBuildingBookApp());
+        }
     }
 }
