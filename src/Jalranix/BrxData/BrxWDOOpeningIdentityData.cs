@@ -61,7 +61,7 @@ namespace Jalranix.BrxData
       string sMaterialsObj = null;
 
       nBase = base.CompareTo(obj, context);
-      nRetVal = base.CompareTo(obj, context);
+      nRetVal = -1;
 
       // Context 5 is the identification comparison. A non-zero base result decides it first, and
       // only then are the DIN value and the materials text looked at.

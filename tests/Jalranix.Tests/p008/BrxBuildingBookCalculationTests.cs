@@ -646,17 +646,31 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
-        // Two beam systems of one id (so the base compare finds them equal) that differ in area
-        // are not the same in the compare that merges equal rows (context 5); equal ones are.
+        // A calculated door and its copy (of one id, so the base compare finds them equal) that
+        // differ in the DIN side or the materials are not the same in the compare that merges
+        // equal rows (context 5), nor are two beam systems of one id that differ in area; equal
+        // ones are.
         [Fact]
         public void DataOfOneIdThatDifferDoNotCompareEqual()
         {
             Host.Open(Model, uiapp =>
             {
-                int[] beams = null;
+                int[] doors = null, beams = null;
                 ComputeCmd compute = new ComputeCmd();
                 compute.Then = data =>
                 {
+                    BrxWDODoorData door = data.BuildingData.Doors.getAt(0) as BrxWDODoorData, copy = BrxWDODoorData.createInstance();
+                    copy.copyFrom(door, 0);
+                    int din = 0;
+                    door.getFieldValue((int)BrxWDODoorData.EFields.kDIN, ref din);
+                    doors = new int[3];
+                    doors[0] = door.CompareTo(copy, 5);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kDIN, din + 1);
+                    doors[1] = door.CompareTo(copy, 5);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kDIN, din);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, "Steel");
+                    doors[2] = door.CompareTo(copy, 5);
+
                     BrxBeamSystemData system = BrxBeamSystemData.createInstance(), other = BrxBeamSystemData.createInstance();
                     system.Id = other.Id = 7;
                     system.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 20.0);
@@ -668,6 +682,9 @@ namespace Jalranix.Tests.p008
                 };
                 string message = "";
                 Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(0, doors[0]);
+                Assert.NotEqual(0, doors[1]);
+                Assert.NotEqual(0, doors[2]);
                 Assert.Equal(0, beams[0]);
                 Assert.NotEqual(0, beams[1]);
             }, new BrxBuildingBookApp());
