@@ -981,7 +981,8 @@ namespace Jalranix.BrxData
 		{
 			// Field 493 gives the part construction when it is set, and otherwise the function
 			// text of the parent element's layer. The result is empty when neither is available.
-			// The method still returns eNotImplemented.
+			// It returns kNotSet (a computed value, kOk through getGeneralFieldValue); other
+			// indexes return kNotImplementedYet.
 			if (nIndex == 493)
 			{
 				sValue = "";
@@ -1001,6 +1002,7 @@ namespace Jalranix.BrxData
 						}
 					}
 				}
+				return ResultStatus.kNotSet;
 			}
 			return ResultStatus.kNotImplementedYet;
 		}

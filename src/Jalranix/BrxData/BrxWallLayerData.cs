@@ -609,7 +609,7 @@ namespace Jalranix.BrxData {
             }
             // Index 493 yields the part construction when set, otherwise the layer function
             // converted through the parent wall's element. It stays empty for a non-layer, and the
-            // method returns 5 even when a value was set.
+            // method returns kNotSet (a computed value, kOk through getGeneralFieldValue).
             if (nIndex == 493) {
                 sValue = "";
                 if (IsLayer) {
@@ -625,6 +625,7 @@ namespace Jalranix.BrxData {
                         }
                     }
                 }
+                return Jalranix.BrxEnums.ResultStatus.kNotSet;
             }
             return (Jalranix.BrxEnums.ResultStatus)5;
         }

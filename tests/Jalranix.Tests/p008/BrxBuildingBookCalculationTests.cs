@@ -689,5 +689,34 @@ namespace Jalranix.Tests.p008
                 Assert.NotEqual(0, beams[1]);
             }, new BrxBuildingBookApp());
         }
+        // A calculated wall's layers give their construction as general field 493 (the layer's
+        // function, as no part sets one), with success; so does a roof soffit's layer (its part's
+        // construction).
+        [Fact]
+        public void LayersGiveTheirConstructionText()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                string[] texts = null;
+                ResultStatus[] statuses = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxQuantityDataArray wallLayers = layersOf(data.BuildingData.Walls.getAt(0) as BrxQuantityData);
+                    texts = new string[wallLayers.size()];
+                    statuses = new ResultStatus[wallLayers.size()];
+                    for (int i = 0; i < texts.Length; i++)
+                        statuses[i] = (wallLayers.getAt(i) as BrxQuantityData).getGeneralFieldValue(493, ref texts[i]);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { ResultStatus.kOk, ResultStatus.kOk, ResultStatus.kOk }, statuses);
+                Assert.Equal(new[] { "Finish1", "Structure", "Finish2" }, texts);
+            }, new BrxBuildingBookApp());
+
+            string text = null;
+            Assert.Equal(ResultStatus.kOk, new BrxRoofSoffitLayerData { PartConstruction = "Screed" }.getGeneralFieldValue(493, ref text));
+            Assert.Equal("Screed", text);
+        }
     }
 }
