@@ -670,11 +670,11 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     }
 
     /// <summary>
-    /// Writes cached tag data back to the model. An entry is flushed only if it is valid and
-    /// selected: its number is in qidsToFlush, or, when idList is given, its owner's id is in
-    /// idList. Every other entry that is not skipped has its elements deleted. idList must be
-    /// sorted ascending for BinarySearch. Passing null for both lists selects nothing, so every
-    /// non-null entry goes to deletion.
+    /// Writes cached tag data back to the model. Entries whose number is not in qidsToFlush (when
+    /// given) are skipped; the others are flushed if valid and, when idList is given, their
+    /// owner's id is in idList. Every other entry that is not skipped has its elements deleted.
+    /// idList must be sorted ascending for BinarySearch. Passing null for both lists flushes
+    /// every valid entry.
     /// </summary>
     public ResultStatus flushTagData(List<int> qidsToFlush, List<int> idList)
     {
@@ -717,10 +717,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             bool flush = false;
             if (idList == null)
             {
-                if (qidsToFlush != null)
-                {
-                    flush = true;
-                }
+                flush = true;
             }
             else if (idList.BinarySearch(quantityIdData.OwningElementId.ElementId.IntegerValue) >= 0)
             {
@@ -1118,9 +1115,9 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     }
 
     /// <summary>
-    /// Deletes the tag element, if it still exists, and then all material tag elements. The result
-    /// reflects the material tag deletion whenever MaterialTags is set. removeFromCache is not read
-    /// here.
+    /// Deletes the anchor and the tag, if they still exist, and then all material tag elements. The
+    /// result reflects the material tag deletion whenever MaterialTags is set. removeFromCache is
+    /// not read here.
     /// </summary>
     public ResultStatus deleteQidElements(BrxBbiQuantityIdData data, bool removeFromCache)
     {
@@ -1133,6 +1130,11 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         if (element != null)
         {
             result = BrxUtil.deleteElement(element);
+        }
+        Element tag = data.TagElement;
+        if (tag != null)
+        {
+            result = BrxUtil.deleteElement(tag);
         }
         if (data.MaterialTags != null)
         {

@@ -78,9 +78,10 @@ namespace Jalranix.BrxDataManagers
                     continue;
 
                 // Slabs that lie partly outside their level are skipped entirely and appear in no
-                // group.
+                // group. A slab whose data holds no such flag is listed (the failed read leaves
+                // boolValue as the previous slab set it).
                 retStatus = foundationSlab.getFieldValue((int)BrxFoundationSlabData.EFields.kPartialyOutsideLevel, ref boolValue);
-                if (boolValue == true)
+                if (retStatus == ResultStatus.kOk && boolValue == true)
                     continue;
 
                 // A deleted element still gets a row. It is grouped under the localized
@@ -245,17 +246,13 @@ namespace Jalranix.BrxDataManagers
                     }
                     else
                     {
-                        // On a merge, a missing id list clears everything gathered so far for that
-                        // entry instead of leaving it as it is.
+                        // On a merge, a missing id list leaves the ids gathered so far for that
+                        // entry as they are.
                         if (pHostIDsArray != null)
                             extraData.HostIDs.addRange(pHostIDsArray, true);
-                        else
-                            extraData.HostIDs.Clear();
 
                         if (pIDsArray != null)
                             extraData.IDs.addRange(pIDsArray, true);
-                        else
-                            extraData.IDs.Clear();
                     }
 
                     // The element name is listed together with its quantity id when one is found.
@@ -402,17 +399,12 @@ namespace Jalranix.BrxDataManagers
                                     continue;
 
                                 layersubareadata.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kQuantityId, ref pIDsArray_r);
+                                // A merged subarea without an id list leaves the accumulated
+                                // count and ids as they are.
                                 if (pIDsArray_r != null)
                                 {
                                     pExtraData.Count = pIDsArray_r.Count + pExtraData.Count;
                                     pExtraData.IDs.addRange(pIDsArray_r, true);
-                                }
-                                else
-                                {
-                                    // A merged subarea without an id list resets the accumulated
-                                    // count and ids to empty.
-                                    pExtraData.Count = 0;
-                                    pExtraData.IDs.Clear();
                                 }
                             }
 
@@ -510,7 +502,7 @@ namespace Jalranix.BrxDataManagers
 
                 // Footings that lie partly outside their level are skipped, the same as slabs.
                 retStatus = isolatedFoundation.getFieldValue((int)BrxIsolatedFoundationData.EFields.kPartialyOutsideLevel, ref boolValue);
-                if (boolValue == true)
+                if (retStatus == ResultStatus.kOk && boolValue == true)
                     continue;
 
                 elem = isolatedFoundation.ElementId.getElement();

@@ -54,31 +54,31 @@ namespace Jalranix.BrxUi
         private BrxSelectionFilterData mSelectionFilter;
         private BrxSelectionFilterData mSelectionFilterBackup;
 
-        private readonly List<Element> basicWallTypes;
-        private readonly List<Element> stackedWallTypes;
-        private readonly List<Element> curtainWallTypes;
-        private readonly List<Element> curtainSystemTypes;
-        private readonly List<FamilySymbol> curtainPanelTypes;
-        private readonly List<FamilySymbol> curtainMullionTypes;
-        private readonly List<FamilySymbol> windowTypes;
-        private readonly List<FamilySymbol> doorTypes;
-        private readonly List<FamilySymbol> openingGenericModelTypes;
-        private readonly List<Element> floorTypes;
-        private readonly List<FamilySymbol> columnTypes;
-        private readonly List<FamilySymbol> structuralColumnTypes;
-        private readonly List<FamilySymbol> structuralFramingTypes;
-        private readonly List<FamilySymbol> trussTypes;
-        private readonly List<Element> beamTypes;
-        private readonly List<Element> ceilingBasicTypes;
-        private readonly List<Element> ceilingCompoundTypes;
-        private readonly List<Element> roofBasicTypes;
-        private readonly List<Element> roofGlazingTypes;
-        private readonly List<Element> roofSoffitTypes;
-        private readonly List<Element> structuralFoundationSlabTypes;
-        private readonly List<FamilySymbol> structuralFoundationUserTypes;
-        private readonly List<Element> stairTypes;
-        private readonly List<Element> rampTypes;
-        private readonly List<Element> railingTypes;
+        private readonly List<Element> basicWallTypes = new List<Element>();
+        private readonly List<Element> stackedWallTypes = new List<Element>();
+        private readonly List<Element> curtainWallTypes = new List<Element>();
+        private readonly List<Element> curtainSystemTypes = new List<Element>();
+        private readonly List<FamilySymbol> curtainPanelTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> curtainMullionTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> windowTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> doorTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> openingGenericModelTypes = new List<FamilySymbol>();
+        private readonly List<Element> floorTypes = new List<Element>();
+        private readonly List<FamilySymbol> columnTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> structuralColumnTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> structuralFramingTypes = new List<FamilySymbol>();
+        private readonly List<FamilySymbol> trussTypes = new List<FamilySymbol>();
+        private readonly List<Element> beamTypes = new List<Element>();
+        private readonly List<Element> ceilingBasicTypes = new List<Element>();
+        private readonly List<Element> ceilingCompoundTypes = new List<Element>();
+        private readonly List<Element> roofBasicTypes = new List<Element>();
+        private readonly List<Element> roofGlazingTypes = new List<Element>();
+        private readonly List<Element> roofSoffitTypes = new List<Element>();
+        private readonly List<Element> structuralFoundationSlabTypes = new List<Element>();
+        private readonly List<FamilySymbol> structuralFoundationUserTypes = new List<FamilySymbol>();
+        private readonly List<Element> stairTypes = new List<Element>();
+        private readonly List<Element> rampTypes = new List<Element>();
+        private readonly List<Element> railingTypes = new List<Element>();
         private readonly BrxBitFlag mElementsDetected = new BrxBitFlag((uint)EFilterCategory.kNbr);
 
         // guards against re-entrance while the check state of the tree is updated
@@ -1639,7 +1639,8 @@ namespace Jalranix.BrxUi
 
         /// <summary>
         /// Turning hide on first saves the current state to the filter so that rebuilding later can
-        /// restore the checks; turning it off rebuilds the tree from that saved filter.
+        /// restore the checks; turning it off saves the checks changed meanwhile to the filter and
+        /// rebuilds the tree from it.
         /// </summary>
         private void checkBoxHideUncheckedTypes_Click(object sender, EventArgs e)
         {
@@ -1650,6 +1651,7 @@ namespace Jalranix.BrxUi
             }
             else
             {
+                getDataFromDialog();
                 updateTreeItems(false, false, CheckType.kNone);
             }
 

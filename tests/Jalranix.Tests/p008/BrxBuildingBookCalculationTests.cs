@@ -393,5 +393,330 @@ namespace Jalranix.Tests.p008
             Assert.Equal(20, System.Math.Abs(section.Area), 6);
             Assert.Equal(ResultStatus.kNotFound, roof.elevationSectionProfile(6, ref section));
         }
+
+        // Two doors in the wall: 400 as placed (its hand a quarter turn right of its facing) is
+        // DIN right, 402 mirrored (its hand turned over, left of its facing) DIN left.
+        [Fact]
+        public void AMirroredDoorIsDINLeft()
+        {
+            Host.Open(Model.Replace("<view ", "<instance id=\"402\" symbol=\"301\" host=\"100\" level=\"20\" point=\"9,0,0\"/><view "), uiapp =>
+            {
+                FamilyInstance mirrored = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(402)) as FamilyInstance;
+                typeof(FamilyInstance).GetProperty("HandOrientation").SetValue(mirrored, mirrored.HandOrientation.Negate());
+                string[] dins = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxQuantityDataArray doors = data.BuildingData.Doors;
+                    dins = Enumerable.Range(0, doors.size()).Select(i => doors.getAt(i) as BrxWDOBaseData).Select(door =>
+                    {
+                        int din = -2;
+                        door.getFieldValue((int)BrxWDODoorData.EFields.kDIN, ref din);
+                        return door.ElementId.getElement().Id.IntegerValue + " " + (WDODoorDIN)din;
+                    }).OrderBy(d => d).ToArray();
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { "400 kRight", "402 kLeft" }, dins);
+            }, new BrxBuildingBookApp());
+        }
+
+        // The detection's ceiling steps, reached from a test.
+        internal class Detect : BrxAlgorithmDetectElements
+        {
+            public ResultStatus splitCeilingLayer(Element ceiling, BrxCacheFloorData data, BrxElementIntersectionData parts, System.Collections.Generic.List<Jalranix.BrxGeometry.BrxSolid> solids)
+            {
+                return splitCeilingLayerGeometryWithIntersectingElements(ceiling, data, parts, solids);
+            }
+        }
+
+        // The ceiling's layer part (200 ft2, 0.1 ft: 20 ft3) is gone and made anew: the new part,
+        // which covers the gone part's cached solid, takes its place in the layer's solids.
+        [Fact]
+        public void AGoneCeilingPartIsTakenOverByThePartThatCoversIt()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new Jalranix.BrxUtils.BrxContext(doc))
+                using (Transaction transaction = new Transaction(doc, "Parts"))
+                {
+                    transaction.Start();
+                    System.Func<Part> makePart = () =>
+                    {
+                        PartUtils.CreateParts(doc, new[] { new ElementId(120) });
+                        return doc.GetElement(PartUtils.GetAssociatedParts(doc, new ElementId(120), true, true).Single()) as Part;
+                    };
+                    Part gone = makePart();
+                    BrxCachePartData partData = new BrxCachePartData();
+                    partData.PartIds.add(gone.Id);
+                    partData.Solid = new Jalranix.BrxGeometry.BrxSolid(SolidUtils.Clone(BrxBodyManager.instance().getSolid(gone, 1).getSolid()));
+                    doc.Delete(gone.Id);
+                    Part made = makePart();
+                    BrxCacheFloorData data = new BrxCacheFloorData();
+                    data.Layers.Add(new BrxCacheLayerData());
+                    data.Layers[0].Parts.Add(partData);
+                    System.Collections.Generic.List<Jalranix.BrxGeometry.BrxSolid> solids = new System.Collections.Generic.List<Jalranix.BrxGeometry.BrxSolid>();
+                    BrxElementIntersectionData parts = new BrxElementIntersectionData();
+                    parts.getPartIds(null);
+                    Assert.Equal(ResultStatus.kOk, new Detect().splitCeilingLayer(doc.GetElement(new ElementId(120)), data, parts, solids));
+                    Assert.Single(solids);
+                    Assert.Equal(20, solids[0].Volume, 6);
+                    transaction.RollBack();
+                }
+            }, new BrxBuildingBookApp());
+        }
+
+        // The type node of an element type in the categories filter's tree (null when not there).
+        static System.Windows.Forms.TreeNode typeNode(System.Windows.Forms.TreeNodeCollection nodes, int type)
+        {
+            foreach (System.Windows.Forms.TreeNode node in nodes)
+            {
+                System.Windows.Forms.TreeNode found = node.Tag is int tag && tag == type ? node : typeNode(node.Nodes, type);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        // A user's click on a check box (it toggles and raises Click).
+        static void click(System.Windows.Forms.CheckBox box)
+        {
+            typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(box, new object[] { System.EventArgs.Empty });
+        }
+
+        // Two basic wall types, a wall of each.
+        const string FilterModel = "<model title=\"p008 filter\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/>"
+            + "<wallType id=\"30\" name=\"Brick\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+            + "<wallType id=\"31\" name=\"Concrete\"><layer width=\"0.5\" function=\"Structure\"/></wallType>"
+            + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall>"
+            + "<wall id=\"101\" type=\"31\" level=\"20\" height=\"10\"><line from=\"0,10,0\" to=\"30,10,0\"/></wall>"
+            + "<view id=\"500\" name=\"Level 1\" viewType=\"FloorPlan\" level=\"20\" active=\"true\"/></model>";
+
+        // Opens Calculate's categories filter (the style's Categories button) on the default
+        // style, the answer given, within the module's command; the wall types selected after it.
+        static int[] editFilter(UIApplication uiapp, System.Action<System.Windows.Forms.Form, System.Windows.Forms.TreeView> answer)
+        {
+            int[] walls = null;
+            Dialogs.Answer(form => answer(form, Dialogs.Find<Jalranix.BrxUi.BrxUiTreeViewExtended>(form, "mTreeView")));
+            string message = "";
+            Assert.Equal(Result.Succeeded, new ComputeCmd
+            {
+                Before = type =>
+                {
+                    var filter = new Jalranix.BrxUi.BrxUiDialogBbiEditFilter(Jalranix.BrxUi.BrxBbiPrompt.mDefaultData, Jalranix.BrxUtils.BrxUtil.getHelpExecutor()) { SelectionFilter = type.SelectionFilter };
+                    Assert.Equal(System.Windows.Forms.DialogResult.OK, filter.showDialog());
+                    walls = type.SelectionFilter.SelectedWallFamiliesAndTypes.Cast<Element>().Select(e => e.Id.IntegerValue).ToArray();
+                }
+            }.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            return walls;
+        }
+
+        // The categories filter lists the model's wall types, each checked; OK keeps them both.
+        [Fact]
+        public void CategoriesFilterListsTheTypesAndOKKeepsThem()
+        {
+            Host.Open(FilterModel, uiapp =>
+            {
+                bool listed = false;
+                int[] walls = editFilter(uiapp, (form, tree) =>
+                {
+                    listed = typeNode(tree.Nodes, 30)?.Checked == true && typeNode(tree.Nodes, 31)?.Checked == true;
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.True(listed);
+                Assert.Equal(new[] { 30, 31 }, walls);
+            }, new BrxBuildingBookApp());
+        }
+
+        // The default style hides unchecked types: hiding turned off and on again, one wall type
+        // is unchecked (and goes); hiding turned off, it stays unchecked, and OK keeps only the
+        // other type.
+        [Fact]
+        public void CategoriesFilterKeepsAChangeMadeWhileUncheckedTypesWereHidden()
+        {
+            Host.Open(FilterModel, uiapp =>
+            {
+                bool hidden = false, checkedAgain = true, hiding = false;
+                int[] walls = editFilter(uiapp, (form, tree) =>
+                {
+                    System.Windows.Forms.CheckBox hide = Dialogs.Find<System.Windows.Forms.CheckBox>(form, "checkBoxHideUncheckedTypes");
+                    click(hide);
+                    click(hide);
+                    hiding = hide.Checked;
+                    typeNode(tree.Nodes, 30).Checked = false;
+                    hidden = typeNode(tree.Nodes, 30) == null;
+                    click(hide);
+                    hiding &= !hide.Checked;
+                    checkedAgain = typeNode(tree.Nodes, 30).Checked;
+                    Dialogs.Press(form, "btnOK");
+                });
+                Assert.True(hiding);
+                Assert.True(hidden);
+                Assert.False(checkedAgain);
+                Assert.Equal(new[] { 31 }, walls);
+            }, new BrxBuildingBookApp());
+        }
+
+        // A wall, a floor and a ceiling each with a membrane between two layers: after Compute,
+        // with a null entry added to the outer neighbour layer's parts and a part without a gross
+        // solid put first in the inner one's (as computeSolids allows both), the membrane's
+        // surface is still where its neighbours touch: the floor's and the ceiling's 200 ft2,
+        // 175 beside a 5 x 5 ft insert through them; the wall's query takes such neighbours too.
+        [Fact]
+        public void MembraneQueriesLeaveOutNeighbourPartsWithoutSolids()
+        {
+            const string membrane = "<layer width=\"0\" function=\"Membrane\" material=\"12\"/>";
+            string model = Model.Replace("material=\"12\"/><layer width=\"0.9\"", "material=\"12\"/>" + membrane + "<layer width=\"0.9\"")
+                .Replace("<layer width=\"0.8\"", membrane + "<layer width=\"0.8\"")
+                .Replace("<layer width=\"0.1\" function=\"Finish1\" material=\"14\"/>",
+                    "<layer width=\"0.05\" function=\"Finish1\" material=\"14\"/>" + membrane + "<layer width=\"0.05\" function=\"Finish2\" material=\"11\"/>");
+            Host.Open(model, uiapp =>
+            {
+                double[] surfaces = new double[4];
+                ResultStatus wallStatus = ResultStatus.kFail;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Document document = uiapp.ActiveUIDocument.Document;
+                    BrxCacheWallData wall = BrxCacheWallData.getCacheWallData(document.GetElement(new ElementId(100)), false);
+                    BrxCacheFloorData floor = BrxCacheFloorData.getCacheFloorData(document.GetElement(new ElementId(110)), false);
+                    BrxCacheFloorData ceiling = BrxCacheFloorData.getCacheFloorData(document.GetElement(new ElementId(120)), false);
+                    foreach (BrxCacheLayerDataArray layers in new[] { wall.Layers, floor.Layers, ceiling.Layers })
+                    {
+                        layers[0].Parts.Add(null);
+                        layers[2].Parts.Insert(0, new BrxCachePartData());
+                    }
+                    // The queries read the calculation type as the calculation sets it.
+                    BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType = data;
+                    Jalranix.BrxGeometry.BrxSolid insert = new Jalranix.BrxGeometry.BrxSolid();
+                    insert.extrude(new System.Collections.Generic.List<XYZ> { new XYZ(0, 0, -2), new XYZ(5, 0, -2), new XYZ(5, 5, -2), new XYZ(0, 5, -2) }, new XYZ(0, 0, 14));
+                    floor.Layers[1].getFloorFacesForMembrane(floor, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[0], new CurveArrArray());
+                    floor.Layers[1].getFloorSubAreaFacesForMembrane(floor, insert, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[1], new CurveArrArray());
+                    ceiling.Layers[1].getCeilingFacesForMembrane(ceiling, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[2], new CurveArrArray());
+                    ceiling.Layers[1].getCeilingSubAreaFacesForMembrane(ceiling, insert, 1, BrxFloorLayerSubareaData.createInstance(), ref surfaces[3], new CurveArrArray());
+                    double area = 0;
+                    wallStatus = wall.Layers[1].getWallWrapFacesForMembrane(wall, 1, BrxWallLayerSubareaData.createInstance(),
+                        ((LocationCurve)document.GetElement(new ElementId(100)).Location).Curve, ref area, new CurveArrArray());
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new double[] { 200, 175, 200, 175 }, surfaces.Select(v => System.Math.Round(v, 6)));
+                Assert.Equal(ResultStatus.kOk, wallStatus);
+            }, new BrxBuildingBookApp());
+        }
+
+        // The roof step's layer computation, as the calculation runs it for each layer.
+        class RoofLayer : BrxAlgorithmBuildingBookRoof
+        {
+            public ResultStatus compute(Element roof, BrxRoofData roofData, BrxCacheRoofData cache, BrxBuildingBookCalculationTypeData type)
+            {
+                return computeRoofLayer(roof, roofData, cache, new Jalranix.BrxUtils.BrxIntArray(), null, true, 0, type);
+            }
+        }
+
+        // A roof layer (1 ft thick, 20 x 10 ft) whose unsubtracted solid is missing while its
+        // part has one: the layer computation builds it from the part, 200 ft3, and finds the
+        // layer's exterior and interior faces (its top and its bottom).
+        [Fact]
+        public void RoofLayerWithoutASolidIsBuiltFromItsParts()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                double volume = 0;
+                int[] faces = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Element roof = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(130));
+                    BrxCacheRoofData cache = BrxCacheRoofData.getCacheRoofData(roof.Id);
+                    BrxCacheRoofLayerData layer = cache.Layers[0] as BrxCacheRoofLayerData;
+                    layer.SolidWithoutSubstraction = null;
+                    layer.ExteriorFacesWS.Clear();
+                    layer.InteriorFacesWS.Clear();
+                    Assert.Equal(ResultStatus.kOk, new RoofLayer().compute(roof, data.BuildingData.RoofsBasic.getAt(0) as BrxRoofData, cache, data));
+                    volume = layer.SolidWithoutSubstraction?.Volume ?? 0;
+                    faces = new[] { layer.ExteriorFacesWS.Size, layer.InteriorFacesWS.Size };
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(200, volume, 6);
+                Assert.Equal(new[] { 1, 1 }, faces);
+            }, new BrxBuildingBookApp());
+        }
+
+        // A calculated door and its copy (of one id, so the base compare finds them equal) that
+        // differ in the DIN side or the materials are not the same in the compare that merges
+        // equal rows (context 5), nor are two beam systems of one id that differ in area; equal
+        // ones are.
+        [Fact]
+        public void DataOfOneIdThatDifferDoNotCompareEqual()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                int[] doors = null, beams = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxWDODoorData door = data.BuildingData.Doors.getAt(0) as BrxWDODoorData, copy = BrxWDODoorData.createInstance();
+                    copy.copyFrom(door, 0);
+                    int din = 0;
+                    door.getFieldValue((int)BrxWDODoorData.EFields.kDIN, ref din);
+                    doors = new int[3];
+                    doors[0] = door.CompareTo(copy, 5);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kDIN, din + 1);
+                    doors[1] = door.CompareTo(copy, 5);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kDIN, din);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, "Steel");
+                    doors[2] = door.CompareTo(copy, 5);
+
+                    BrxBeamSystemData system = BrxBeamSystemData.createInstance(), other = BrxBeamSystemData.createInstance();
+                    system.Id = other.Id = 7;
+                    system.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 20.0);
+                    other.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 20.0);
+                    beams = new int[2];
+                    beams[0] = system.CompareTo(other, 5);
+                    other.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 30.0);
+                    beams[1] = system.CompareTo(other, 5);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(0, doors[0]);
+                Assert.NotEqual(0, doors[1]);
+                Assert.NotEqual(0, doors[2]);
+                Assert.Equal(0, beams[0]);
+                Assert.NotEqual(0, beams[1]);
+            }, new BrxBuildingBookApp());
+        }
+        // A calculated wall's layers give their construction as general field 493 (the layer's
+        // function, as no part sets one), with success; so does a roof soffit's layer (its part's
+        // construction).
+        [Fact]
+        public void LayersGiveTheirConstructionText()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                string[] texts = null;
+                ResultStatus[] statuses = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxQuantityDataArray wallLayers = layersOf(data.BuildingData.Walls.getAt(0) as BrxQuantityData);
+                    texts = new string[wallLayers.size()];
+                    statuses = new ResultStatus[wallLayers.size()];
+                    for (int i = 0; i < texts.Length; i++)
+                        statuses[i] = (wallLayers.getAt(i) as BrxQuantityData).getGeneralFieldValue(493, ref texts[i]);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(new[] { ResultStatus.kOk, ResultStatus.kOk, ResultStatus.kOk }, statuses);
+                Assert.Equal(new[] { "Finish1", "Structure", "Finish2" }, texts);
+            }, new BrxBuildingBookApp());
+
+            string text = null;
+            Assert.Equal(ResultStatus.kOk, new BrxRoofSoffitLayerData { PartConstruction = "Screed" }.getGeneralFieldValue(493, ref text));
+            Assert.Equal("Screed", text);
+        }
     }
 }
