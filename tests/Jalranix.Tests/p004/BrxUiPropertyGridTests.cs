@@ -79,14 +79,21 @@ namespace Jalranix.Tests.p004
         }
 
 
-        [Fact]
-        public void TreeGridShowsTopLevelRowsUntilExpanded()
+        // Two floors, the first with two rooms below it.
+        static BrxArray floors()
         {
-            var rooms = new BrxArray(false, false, -1);
+            BrxArray rooms = new BrxArray(false, false, -1);
             rooms.add(new Room { Id = 1, Name = "Ground floor" });
             rooms.add(new Room { Id = 2, Name = "Kitchen", Level = 1 });
             rooms.add(new Room { Id = 3, Name = "Hall", Level = 1 });
             rooms.add(new Room { Id = 4, Name = "First floor" });
+            return rooms;
+        }
+
+        [Fact]
+        public void TreeGridShowsTopLevelRowsUntilExpanded()
+        {
+            var rooms = floors();
             using (var grid = new BrxUiPropertyTreeGridView { VirtualMode = true })
             {
                 grid.init(rooms);
@@ -105,11 +112,7 @@ namespace Jalranix.Tests.p004
         [Fact]
         public void TreeGridFilterKeepsMatchingRows()
         {
-            var rooms = new BrxArray(false, false, -1);
-            rooms.add(new Room { Id = 1, Name = "Ground floor" });
-            rooms.add(new Room { Id = 2, Name = "Kitchen", Level = 1 });
-            rooms.add(new Room { Id = 3, Name = "Hall", Level = 1 });
-            rooms.add(new Room { Id = 4, Name = "First floor" });
+            var rooms = floors();
             using (var grid = new BrxUiPropertyTreeGridView { VirtualMode = true })
             using (var filter = new BrxPropertyFilterSet())
             {

@@ -86,6 +86,22 @@ namespace Jalranix.Tests.p005
         [Fact]
         public void RoomBoundaryProfileKeepsItsHole()
         {
+            withHall(new double[] { 4, 4, 4, 6, 6, 6, 6, 4 }, room =>
+            {
+                using (DrxGeProfile profile = new DrxGeProfile())
+                {
+                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, profile.addRingsFrom(room.GetBoundarySegments(new SpatialElementBoundaryOptions())));
+                    Assert.Equal(2, profile.RingCount);
+                    Assert.Equal(96.0, profile.Area, 6);
+                    Assert.False(profile.isPointInsideContour2(new UV(5, 5)));
+                }
+            });
+        }
+
+        // Opens a model whose room 20 (Hall) is bounded by a 10 ft square and a second loop
+        // through the given corners (x, y pairs, in order), and runs the test on the room.
+        static void withHall(double[] corners, System.Action<Autodesk.Revit.DB.Architecture.Room> test)
+        {
             string Seg(double x0, double y0, double x1, double y1)
             {
                 return "<segment><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
@@ -93,19 +109,13 @@ namespace Jalranix.Tests.p005
             string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
             System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/><room id=\"20\" level=\"10\" name=\"Hall\" number=\"1\">"
                 + "<loop>" + Seg(0, 0, 10, 0) + Seg(10, 0, 10, 10) + Seg(10, 10, 0, 10) + Seg(0, 10, 0, 0) + "</loop>"
-                + "<loop>" + Seg(4, 4, 4, 6) + Seg(4, 6, 6, 6) + Seg(6, 6, 6, 4) + Seg(6, 4, 4, 4) + "</loop></room></model>");
+                + "<loop>" + Seg(corners[0], corners[1], corners[2], corners[3]) + Seg(corners[2], corners[3], corners[4], corners[5])
+                + Seg(corners[4], corners[5], corners[6], corners[7]) + Seg(corners[6], corners[7], corners[0], corners[1]) + "</loop></room></model>");
             try
             {
                 Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
                 using (new Jalranix.DrxUtils.DrxContext(document))
-                using (DrxGeProfile profile = new DrxGeProfile())
-                {
-                    Autodesk.Revit.DB.Architecture.Room room = (Autodesk.Revit.DB.Architecture.Room)document.GetElement(new ElementId(20));
-                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, profile.addRingsFrom(room.GetBoundarySegments(new SpatialElementBoundaryOptions())));
-                    Assert.Equal(2, profile.RingCount);
-                    Assert.Equal(96.0, profile.Area, 6);
-                    Assert.False(profile.isPointInsideContour2(new UV(5, 5)));
-                }
+                    test((Autodesk.Revit.DB.Architecture.Room)document.GetElement(new ElementId(20)));
             }
             finally
             {
@@ -144,29 +154,14 @@ namespace Jalranix.Tests.p005
         [Fact]
         public void BoundaryLoopsExtrudeIntoAnEmptySolid()
         {
-            string Seg(double x0, double y0, double x1, double y1)
+            withHall(new double[] { 20, 0, 22, 0, 22, 2, 20, 2 }, room =>
             {
-                return "<segment><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
-            }
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
-            System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/><room id=\"20\" level=\"10\" name=\"Hall\" number=\"1\">"
-                + "<loop>" + Seg(0, 0, 10, 0) + Seg(10, 0, 10, 10) + Seg(10, 10, 0, 10) + Seg(0, 10, 0, 0) + "</loop>"
-                + "<loop>" + Seg(20, 0, 22, 0) + Seg(22, 0, 22, 2) + Seg(22, 2, 20, 2) + Seg(20, 2, 20, 0) + "</loop></room></model>");
-            try
-            {
-                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
-                using (new Jalranix.DrxUtils.DrxContext(document))
                 using (Jalranix.PrilavelGeometry.PrilavelSolid solid = new Jalranix.PrilavelGeometry.PrilavelSolid())
                 {
-                    Autodesk.Revit.DB.Architecture.Room room = (Autodesk.Revit.DB.Architecture.Room)document.GetElement(new ElementId(20));
                     Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, solid.extrude(room.GetBoundarySegments(new SpatialElementBoundaryOptions()), new XYZ(0, 0, 3), 0.0));
                     Assert.Equal(312.0, solid.Volume, 6);
                 }
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-            }
+            });
         }
     }
 }
