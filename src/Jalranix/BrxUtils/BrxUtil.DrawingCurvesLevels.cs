@@ -526,8 +526,8 @@ namespace Jalranix.BrxUtils
 
 			// AngleOnPlaneTo measures counterclockwise about +Z from "vector" to "axis", in the
 			// range 0 to 2π. An angle of 0 or π means the two are parallel in plan, more than π
-			// puts the vector to the right of the axis, and less puts it to the left. Example:
-			// vector (0,1,0), axis (1,0,0) gives 3π/2, so kRight.
+			// puts the vector to the left of the axis, and less puts it to the right. Example:
+			// vector (0,1,0), axis (1,0,0) gives 3π/2, so kLeft.
 			angle = vector.AngleOnPlaneTo(axis, XYZ.BasisZ);
 
 			if (compare(angle, 0) == CompareStatus.kEquals)
@@ -538,9 +538,9 @@ namespace Jalranix.BrxUtils
 			if (status == CompareStatus.kEquals)
 				return Location.kOnAxis;
 			else if (status == CompareStatus.kBigger)
-				return Location.kRight;
-			else
 				return Location.kLeft;
+			else
+				return Location.kRight;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////

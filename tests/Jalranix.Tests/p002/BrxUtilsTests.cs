@@ -110,5 +110,13 @@ namespace Jalranix.Tests.p002
                 }
             });
         }
+
+        // In plan, +Y lies to the left of a +X axis and -Y to its right.
+        [Fact]
+        public void LocationOfAVectorCounterclockwiseOfTheAxisIsLeft()
+        {
+            Assert.Equal(Jalranix.BrxEnums.Location.kLeft, BrxUtil.getLocation(new XYZ(0, 1, 0), new XYZ(1, 0, 0)));
+            Assert.Equal(Jalranix.BrxEnums.Location.kRight, BrxUtil.getLocation(new XYZ(0, -1, 0), new XYZ(1, 0, 0)));
+        }
     }
 }
