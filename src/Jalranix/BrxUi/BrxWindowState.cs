@@ -66,29 +66,29 @@ namespace Jalranix.BrxUi
 
 		private BrxUiDialog m_parent;
 
-		public BrxWindowState Parent
+		public BrxUiDialog Parent
 		{
 			get
 			{
-				return this.m_parentProp;
+				return this.m_parent;
 			}
 			set
 			{
-				this.m_parentProp = value;
+				this.m_parent = value;
 			}
 		}
 
 		private string m_regPath;
 
-		public BrxWindowState RegistryPath
+		public string RegistryPath
 		{
 			get
 			{
-				return this.m_registryPathProp;
+				return this.m_regPath;
 			}
 			set
 			{
-				this.m_registryPathProp = value;
+				this.m_regPath = value;
 			}
 		}
 
@@ -1012,9 +1012,6 @@ namespace Jalranix.BrxUi
 			}
 			return false;
 		}
-
-		private BrxWindowState m_parentProp;
-		private BrxWindowState m_registryPathProp;
 
 		public delegate void WindowStateDelegate(object sender, Microsoft.Win32.RegistryKey key);
 	}

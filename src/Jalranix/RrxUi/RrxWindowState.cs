@@ -1168,7 +1168,7 @@ namespace Jalranix.RrxUi
     public partial class RrxWindowState
     {
         public bool AllowSaveMinimized { get { return m_allowSaveMinimized; } set { m_allowSaveMinimized = value; } }
-        public RrxWindowState Parent { get; set; }
-        public RrxWindowState RegistryPath { get; set; }
+        public RrxUiDialog Parent { get { return m_parent; } set { m_parent = value; } }
+        public string RegistryPath { get { return m_regPath; } set { m_regPath = value; } }
     }
 }

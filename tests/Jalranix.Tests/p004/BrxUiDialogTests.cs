@@ -100,5 +100,28 @@ namespace Jalranix.Tests.p004
                 Registry.CurrentUser.DeleteSubKeyTree(RegistryRoot, false);
             }
         }
+
+        // A registry path set after construction is where the settings go from then on.
+        [Fact]
+        public void WindowStateSavesUnderTheRegistryPathSetLater()
+        {
+            try
+            {
+                using (var dialog = new BrxUiDialog("p004test", null, null))
+                {
+                    var windowState = new BrxWindowState(dialog, "p004old");
+                    windowState.RegistryPath = RegistryRoot;
+                    windowState.saveString("Filter", "Walls");
+                    using (var key = Registry.CurrentUser.OpenSubKey(RegistryRoot))
+                    {
+                        Assert.Equal("Walls", key.GetValue("Filter"));
+                    }
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(RegistryRoot, false);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Jalranix.RrxUi;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Jalranix.Tests.p016
@@ -42,6 +43,23 @@ namespace Jalranix.Tests.p016
                 state.loadGridStateFromReg("GridState", "Widths", ref loaded, "", -1, -1);
                 Assert.Equal(new[] { 30, 40, 50 }, loaded.mColWidths);
                 Assert.Equal(2, loaded.mSortColumn);
+            }
+        }
+
+        // A registry path set after construction is where the settings go from then on.
+        [Fact]
+        public void StringsGoUnderTheRegistryPathSetLater()
+        {
+            using (RrxUiDialog dialog = new RrxUiDialog("P016WindowStateTest", null))
+            {
+                RrxWindowState state = new RrxWindowState(dialog, "P016WindowStateTest");
+                state.RegistryPath = @"SOFTWARE\P016WindowStateMoved";
+                Assert.True(state.saveStringToReg("Sub", "Name", "Kitchen"));
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\P016WindowStateMoved\Sub"))
+                {
+                    Assert.Equal("Kitchen", key.GetValue("Name"));
+                }
+                Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\P016WindowStateMoved", false);
             }
         }
     }
