@@ -25,7 +25,7 @@ namespace Jalranix.BrxUtils
         /// @param level Level.
         /// @param structuralType Structural type.
         /// @param familyInstance Family instance will be created.
-        ///  return error code, even success, maybe there are some errors, so caller must check the output variables.
+        ///  return error code; a failed creation returns kError with a null instance.
         public static Jalranix.BrxEnums.ResultStatus createFamilyInstance(Autodesk.Revit.DB.XYZ location, Autodesk.Revit.DB.FamilySymbol famSym, Autodesk.Revit.DB.Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType, ref Autodesk.Revit.DB.FamilyInstance familyInstance) { 
         
         
@@ -46,13 +46,12 @@ namespace Jalranix.BrxUtils
             // once and checked again.
             if (!famSym.IsActive) famSym.Activate();
 
-            // Any exception is swallowed and the status stays Succeeded, so callers must test the
-            // output for null, as the header notes.
+            // An exception in activation or creation returns kError, with the output left null.
             if (famSym.IsActive) 
                 familyInstance = BrxContext.currentContext().document().Create.NewFamilyInstance(location, famSym, level, structuralType);
             else ret = Jalranix.BrxEnums.ResultStatus.kError;
         }
-        catch(System.Exception) {}
+        catch(System.Exception) { ret = Jalranix.BrxEnums.ResultStatus.kError; }
 
         
         return ret; 

@@ -628,8 +628,7 @@ namespace Jalranix.RrxUtils {
         return ResultStatus.kError;
 
       // Cleared first so the caller never gets an instance from an earlier call; if creation
-      // throws, the result stays success with a null instance, so callers must check the instance
-      // too.
+      // throws, kError is returned with a null instance.
       familyInstance = null;
       try {
         // A symbol must be active before instances of it can be placed; if activation leaves it
@@ -656,6 +655,7 @@ namespace Jalranix.RrxUtils {
           result = ResultStatus.kError;
       } // try
       catch (System.Exception) {
+        result = ResultStatus.kError;
       }
 
       return result;

@@ -118,5 +118,19 @@ namespace Jalranix.Tests.p002
             Assert.Equal(Jalranix.BrxEnums.Location.kLeft, BrxUtil.getLocation(new XYZ(0, 1, 0), new XYZ(1, 0, 0)));
             Assert.Equal(Jalranix.BrxEnums.Location.kRight, BrxUtil.getLocation(new XYZ(0, -1, 0), new XYZ(1, 0, 0)));
         }
+
+        // Placing an instance of a type that is not in the document throws inside; that is an
+        // error, with no instance, not success.
+        [Fact]
+        public void PlacingAFamilyInstanceThatFailsReportsAnError()
+        {
+            Document doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(null);
+            using (new BrxContext(doc))
+            {
+                FamilyInstance instance = null;
+                Assert.Equal(ResultStatus.kError, BrxUtil.createFamilyInstance(XYZ.Zero, new FamilySymbol(), Level.Create(doc, 0), Autodesk.Revit.DB.Structure.StructuralType.NonStructural, ref instance));
+                Assert.Null(instance);
+            }
+        }
     }
 }

@@ -1,4 +1,8 @@
 using System;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Xunit;
 
@@ -36,6 +40,20 @@ namespace Jalranix.Tests.p014
                 Assert.Equal(2, index);
                 array.remove(10);
                 Assert.Equal(new long[] { 20, 30 }, array.ToArray());
+            }
+        }
+
+        // Placing an instance of a type that is not in the document throws inside; that is an
+        // error, with no instance, not success.
+        [Fact]
+        public void PlacingAFamilyInstanceThatFailsReportsAnError()
+        {
+            Document doc = new Application().NewProjectDocument(null);
+            using (new RrxContext(doc))
+            {
+                FamilyInstance instance = null;
+                Assert.Equal(ResultStatus.kError, RrxUtil.createFamilyInstance(XYZ.Zero, new FamilySymbol(), null, StructuralType.NonStructural, ref instance));
+                Assert.Null(instance);
             }
         }
     }
