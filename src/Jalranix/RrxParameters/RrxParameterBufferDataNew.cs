@@ -127,9 +127,7 @@ namespace Jalranix.RrxParameters
 				Array.Copy(bytearr2, 0, buffer, index, bytearr2.Length);
 			}
 
-			writeDataToOutput(buffer);
-
-			return (ResultStatus.kOk);
+			return (writeDataToOutput(buffer));
 		} //addParameter()
 
 
