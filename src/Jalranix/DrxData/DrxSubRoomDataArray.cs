@@ -169,8 +169,9 @@ namespace Jalranix.DrxData
 
                             
                             // On a first computation the freshly computed per-edge reductions are
-                            // kept; later runs restore the user's earlier values.
-                            if (!bFirstTime)
+                            // kept; later runs restore the user's earlier values while the edge
+                            // count is unchanged.
+                            if (!bFirstTime && crtSRD.ByEdgesReduction.Count == mainAreaSubroom.ByEdgesReduction.Count)
                             {
                                 crtSRD.ByEdgesReduction.Clear();
                                 crtSRD.ByEdgesReduction.AddRange(mainAreaSubroom.ByEdgesReduction);

@@ -134,5 +134,19 @@ namespace Jalranix.Tests.p001
                 Assert.Equal(realAreas[0], realAreas[1], 6);
             });
         }
+
+        // Merging again after the room's outline gained an edge: the old main area's four per-edge
+        // reductions no longer line up with the five edges, so the computed ones stay.
+        [Fact]
+        public void ComputedMainAreaKeepsItsEdgeReductionsWhenTheEdgeCountChanged()
+        {
+            DrxSubRoomDataArray oldSubRooms = new DrxSubRoomDataArray();
+            oldSubRooms.checkMainArea(true).ByEdgesReduction.AddRange(new[] { 0.5, 0.0, 0.0, 0.0 });
+            DrxSubRoomDataArray computed = new DrxSubRoomDataArray();
+            computed.checkMainArea(true).ByEdgesReduction.AddRange(new[] { 0.1, 0.1, 0.1, 0.1, 0.1 });
+            DrxSubRoomDataArray result = new DrxSubRoomDataArray();
+            Assert.Equal(ResultStatus.kOk, computed.compare(oldSubRooms, result, new System.Collections.Generic.List<Modify>(), false, null));
+            Assert.Equal(new[] { 0.1, 0.1, 0.1, 0.1, 0.1 }, ((DrxSubRoomData)result.getAt(0)).ByEdgesReduction);
+        }
     }
 }
