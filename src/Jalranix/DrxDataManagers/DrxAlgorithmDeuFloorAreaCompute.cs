@@ -436,9 +436,8 @@ namespace Jalranix.DrxDataManagers
             // instead.
             if (Jalranix.DrxEnums.FloorAreaCalculationType.kForOutput == mContext.FloorAreaCalculationType)
             {
-                // This map is keyed by the level UniqueId and holds one entry per level. It is
-                // shared by the GFA, CFA and NFA blocks below, and each block reads its entries
-                // back with an 'as' cast to its own type.
+                // This map is keyed by the level UniqueId and holds one entry per level. The CFA
+                // and NFA blocks below clear it first, so each block reads only its own entries.
                 System.Collections.Generic.Dictionary<string, Object> levelMap = 
                     new System.Collections.Generic.Dictionary<string, object>();
 
@@ -657,6 +656,7 @@ namespace Jalranix.DrxDataManagers
 
                         // The list is cleared before it is rebuilt, as in the GFA block.
                         floorAreaData.CFAFormulaData.removeAll();
+                        levelMap.Clear();
 
                         // GFA
                         for (int i = 0, nCount = floorAreaData.GFASelectionData.size(); i < nCount; ++i)
@@ -840,6 +840,7 @@ namespace Jalranix.DrxDataManagers
                         }
                         
                         floorAreaData.NFAFormulaData.removeAll();
+                        levelMap.Clear();
 
                         // GFA
                         for (int i = 0, nCount = floorAreaData.GFASelectionData.size(); i < nCount; ++i)

@@ -388,9 +388,8 @@ namespace Jalranix.DrxDataManagers
 
             if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.kForOutput)
             {
-                // A single dictionary keyed by Revit Level.UniqueId groups entries per level
-                // across all three formula builds. Keys added while building gross entries are
-                // still present when construction and net entries are built.
+                // A single dictionary keyed by Revit Level.UniqueId groups entries per level; it
+                // is cleared before the construction and net entries are built.
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
                 DrxFloorAreaGFAData gFAFormulaItem = null;
                 DrxFloorAreaCFAData cFAFormulaItem = null;
@@ -569,6 +568,7 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     floorAreaData.CFAFormulaData.removeAll();
+                    dictionary.Clear();
                     for (int i = 0; i < floorAreaData.GFASelectionData.size(); i++)
                     {
                         makeStep();
@@ -724,6 +724,7 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     floorAreaData.NFAFormulaData.removeAll();
+                    dictionary.Clear();
                     for (int i = 0; i < floorAreaData.GFASelectionData.size(); i++)
                     {
                         makeStep();

@@ -518,5 +518,39 @@ namespace Jalranix.Tests.p001
                 Assert.All(tags, id => Assert.False(plan.IsHidden(id)));
             }, new DrxAreaCalculationApp());
         }
+
+        // Generating the floor area's per-level lists under DIN 277 and DIN 277-2016 with both the
+        // gross and the construction floor area given by formula (their formula entries on the
+        // active view's level): each list gets its own entry for Level 1.
+        [Fact]
+        public void GeneratedFloorAreaListsTakeAnEntryPerLevelEachWhenGrossAndConstructionAreDerived()
+        {
+            DrxScheduleExportTests.withModel(Rooms, document =>
+            {
+                var manager = Jalranix.DrxDataManagers.DrxAreaCalculationInternationalizationManager.instance();
+                try
+                {
+                    foreach (int standard in new[] { 152, 153 })
+                    {
+                        manager.setStandardAndCustomManager(standard);
+                        manager.createOptionsData(standard);
+                        Jalranix.DrxData.DrxFloorData data = new Jalranix.DrxData.DrxFloorData();
+                        data.GFAData.UseSelection = Jalranix.DrxEnums.YesNo.kNo;
+                        data.CFAData.UseSelection = Jalranix.DrxEnums.YesNo.kNo;
+                        Jalranix.DrxDataManagers.DrxFloorManager.instance().FloorAreaData = data;
+                        data.computeAreas(new Jalranix.DrxData.DrxFloorAreaCalculationContext(Jalranix.DrxEnums.FloorAreaCalculationType.kForOutput));
+                        Assert.Equal(20, ((Jalranix.DrxData.DrxFloorAreaCFAData)data.GFAFormulaData.getAt(0)).Level.Id.IntegerValue);
+                        Assert.Equal(1, data.CFAFormulaData.size());
+                        Assert.Equal(20, ((Jalranix.DrxData.DrxFloorAreaCFAData)data.CFAFormulaData.getAt(0)).Level.Id.IntegerValue);
+                    }
+                }
+                finally
+                {
+                    // As at a command's end.
+                    manager.reset();
+                    Jalranix.DrxDataManagers.DrxFloorManager.instance().FloorAreaData = null;
+                }
+            });
+        }
     }
 }
