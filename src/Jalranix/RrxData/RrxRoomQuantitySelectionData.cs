@@ -60,17 +60,26 @@ namespace Jalranix.RrxData {
         /// </summary>
         public ResultStatus updateRoomSelection()
         {
-            // Rebuilds RoomSelection from Rooms only; room groups do not contribute to the result
-            // here.
+            // Rebuilds RoomSelection from Rooms and the rooms among the members of the picked
+            // room groups; a room in both is taken once.
             using (RrxElementSortedArray allRooms = new RrxElementSortedArray())
             {
                 using (RrxElementSortedArray roomGroupRooms = new RrxElementSortedArray())
                 {
                     mRoomSelection.Clear();
 
+                    foreach (Element roomGroup in mRoomGroups)
+                    {
+                        Group group = roomGroup as Group;
+                        if (group != null)
+                            foreach (ElementId memberId in group.GetMemberIds())
+                                roomGroupRooms.addSorted(group.Document.GetElement(memberId) as Autodesk.Revit.DB.Architecture.Room);
+                    }
+
                     // Copying through a sorted array hands the rooms to RoomSelection in sorted
                     // order.
                     RrxUtil.copy(allRooms, mRooms);
+                    allRooms.addSorted(roomGroupRooms);
                     RrxUtil.copy(mRoomSelection, allRooms);
                 }
             }

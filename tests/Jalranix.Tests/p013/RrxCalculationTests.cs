@@ -350,5 +350,26 @@ namespace Jalranix.Tests.p013
             Assert.Equal(12.5 * System.Math.PI, profile.Area, 6);
             Assert.Equal(10 + 5 * System.Math.PI, profile.Perimeter, 6);
         }
+
+        // The Store picked through a room group (a group of it) joins the Office picked directly in
+        // the selection that the calculation runs on.
+        [Fact]
+        public void RoomsOfAPickedRoomGroupAreSelected()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                using (RrxRoomQuantitySelectionData selection = new RrxRoomQuantitySelectionData())
+                using (Transaction transaction = new Transaction(document, "Group"))
+                {
+                    transaction.Start();
+                    selection.RoomGroups.Append(document.Create.NewGroup(new[] { new ElementId(201) }));
+                    transaction.Commit();
+                    selection.Rooms.Append(document.GetElement(new ElementId(200)));
+                    Assert.Equal(ResultStatus.kOk, selection.updateRoomSelection());
+                    Assert.Equal(new[] { 200, 201 }, selection.RoomSelection.Cast<Element>().Select(room => room.Id.IntegerValue));
+                }
+            });
+        }
     }
 }
