@@ -201,14 +201,14 @@ namespace Jalranix.RrxData
 			ResultStatus retStatus = base.validateData();
 			if (retStatus != ResultStatus.kOk)
 				return retStatus;
-			// Area and height of the face are taken from the automatic main subarea. Area without
-			// reduction is set to the main subarea's Area, not to its AreaWoReduction. If there is
-			// no such subarea, the current values stay as they are.
+			// Area and height of the face, each with and without reduction, are taken from the
+			// automatic main subarea. If there is no such subarea, the current values stay as
+			// they are.
 			RrxWallSurfaceSubareaData wallSurfaceSubareaData = getSubAreaAutomaticMain() as RrxWallSurfaceSubareaData;
 			if (wallSurfaceSubareaData != null)
 			{
 				mdArea = wallSurfaceSubareaData.Area; 
-                mdAreaWoReduction = wallSurfaceSubareaData.Area;
+                mdAreaWoReduction = wallSurfaceSubareaData.AreaWoReduction;
 				mdHeight = wallSurfaceSubareaData.Height;
 				mdHeightWoReduction = wallSurfaceSubareaData.HeightWoReduction;
 			}

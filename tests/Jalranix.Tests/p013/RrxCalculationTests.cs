@@ -371,5 +371,21 @@ namespace Jalranix.Tests.p013
                 }
             });
         }
+
+        // A wall face takes its areas from its automatic main subarea: 5 sq ft after a reduction,
+        // 6 sq ft without it.
+        [Fact]
+        public void WallFaceKeepsItsAreaWithoutReduction()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                RrxWallSurfaceData surface = new RrxWallSurfaceData { ParentData = new RrxRoomQuantityData() };
+                RrxWallFaceData face = new RrxWallFaceData { ParentData = surface };
+                face.Subareas.add(new RrxWallSurfaceSubareaData { ParentData = face, Type = SurfaceType.kSubAreaAutomaticAreaCalculation, Area = 5, AreaWoReduction = 6 });
+                Assert.Equal(ResultStatus.kOk, face.validateData());
+                Assert.Equal(5, face.Area, 6);
+                Assert.Equal(6, face.AreaWoReduction, 6);
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
+        }
     }
 }
