@@ -356,15 +356,15 @@ namespace Jalranix.BrxParameters
         /// <returns>A <see cref="ResultStatus"/>.Succeeded or error code.</returns>
         public ResultStatus endSetParametersES(ref Element elem)
         {
-            // The final write goes to the last element in the chain, or to the first element when
-            // nothing was flushed before.
+            // The final write goes to the last element in the chain, or to elem when nothing was
+            // flushed before; elem then holds the first element of the chain.
             Element storageElem = mStorageElemLast;
 
             bool bUseStorageElem = (storageElem == null);
 
             if (bUseStorageElem)
             {
-                storageElem = mStorageElem;
+                storageElem = elem;
             }
 
             // Passing false means no further element is chained. createEntity deletes any old
@@ -375,6 +375,8 @@ namespace Jalranix.BrxParameters
             {
                 mStorageElem = storageElem;
             }
+
+            elem = mStorageElem;
 
             return ResultStatus.kOk;
         }

@@ -298,6 +298,38 @@ namespace Jalranix.Tests.p002
             }
         }
 
+        // Data written through the extensible-storage buffer lands on the storage element given
+        // at its end, which reads it back.
+        [Fact]
+        public void ExtensibleStorageBufferWritesToTheElementGiven()
+        {
+            Host.Open(BrxUtilsTests.RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    Element given = Autodesk.Revit.DB.ExtensibleStorage.DataStorage.Create(doc), elem = given;
+                    using (var data = new BrxExtensibleStorageBufferData())
+                    {
+                        data.beginSetParameters(1);
+                        Assert.Equal(ResultStatus.kOk, data.addParameter("Wall 1"));
+                        data.endSetParameters();
+                        Assert.Equal(ResultStatus.kOk, data.endSetParametersES(ref elem));
+                    }
+                    Assert.Same(given, elem);
+                    using (var data = new BrxExtensibleStorageBufferData())
+                    {
+                        int version = 0;
+                        string text = null;
+                        data.beginGetParametersES(given);
+                        Assert.Equal(ResultStatus.kOk, data.beginGetParameters(ref version));
+                        Assert.Equal(ResultStatus.kOk, data.getParameter(ref text));
+                        Assert.Equal("Wall 1", text);
+                    }
+                }
+            });
+        }
+
         /// <summary>A dictionary item with no data of its own.</summary>
         private sealed class TypeItem : BrxDictionaryItemData
         {
