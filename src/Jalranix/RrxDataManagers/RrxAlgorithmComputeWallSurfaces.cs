@@ -1343,8 +1343,8 @@ namespace Jalranix.RrxDataManagers
 
             using (RrxBodyTouchDataOptions rrxBodyTouchDataOptions = new RrxBodyTouchDataOptions())
             {
-                // The area is reset on every call, including the nested calls for face entries,
-                // and then accumulated from the leaf profiles.
+                // The area is reset on every call and then accumulated from the leaf profiles; the
+                // nested calls for face entries add their own totals to it.
                 area = 0.0;
                 if (bodyTouchDataArray == null)
                 {
@@ -1363,10 +1363,9 @@ namespace Jalranix.RrxDataManagers
                             if (rrxFaceBodyTouchData != null && rrxFaceBodyTouchData.BodyTouchDataArray != null)
                             {
                                 RrxArray bodyTouchDataArray2 = rrxFaceBodyTouchData.BodyTouchDataArray;
-                                // Each nested call restarts the area at zero, so with several face
-                                // entries only the contributions after the last nested call remain
-                                // in the total.
-                                result = getElementSurfaceArea(ref area, box, ref bodyTouchDataArray2, elem, ref bSurfaceAreaIntersectElemCurve);
+                                double nestedArea = 0.0;
+                                result = getElementSurfaceArea(ref nestedArea, box, ref bodyTouchDataArray2, elem, ref bSurfaceAreaIntersectElemCurve);
+                                area += nestedArea;
                             }
                         }
                         else

@@ -387,5 +387,26 @@ namespace Jalranix.Tests.p013
                 Assert.Equal(6, face.AreaWoReduction, 6);
             }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
         }
+
+        // A touching profile of two faces, one outline each (2 x 2 and 1 x 1 ft): the surface
+        // area is the sum of both, 5 sq ft.
+        [Fact]
+        public void SurfaceAreaAddsTheOutlinesOfEveryFace()
+        {
+            RrxArray faces = new RrxArray();
+            foreach (double size in new[] { 2.0, 1.0 })
+            {
+                RrxGeProfile profile = new RrxGeProfile();
+                profile.addRing(RrxGeRing.createFromSortedSegmentCurves(new System.Collections.Generic.List<XYZ> {
+                    new XYZ(0, 0, 0), new XYZ(size, 0, 0), new XYZ(size, size, 0), new XYZ(0, size, 0), new XYZ(0, 0, 0) }));
+                RrxArray touches = new RrxArray();
+                touches.add(new RrxBodyTouchData { Profile = profile });
+                faces.add(new RrxFaceBodyTouchData { BodyTouchDataArray = touches });
+            }
+            double area = 0;
+            bool bIntersect = false;
+            Assert.Equal(ResultStatus.kOk, RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref area, null, ref faces, null, ref bIntersect));
+            Assert.Equal(5.0, area, 9);
+        }
     }
 }
