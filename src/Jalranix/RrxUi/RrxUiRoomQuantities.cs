@@ -2524,7 +2524,7 @@ namespace Jalranix.RrxUi
                     }
                     if (bHasData || outArray.Size > 0)
                     {
-                        if (mHighlightContext.HighlightMode == HighlightMode.kFill && RrxAlgorithmHighlight.mHatchInstance != null && viewElements.Contains(RrxAlgorithmHighlight.mHatchInstance.Id))
+                        if (mHighlightContext.HighlightMode == HighlightMode.kFill && RrxAlgorithmHighlight.mHatchInstance != null && (!mHighlightContext.CheckViewVisibility || viewElements.Contains(RrxAlgorithmHighlight.mHatchInstance.Id)))
                         {
                             outArray.Append(RrxAlgorithmHighlight.mHatchInstance);
                         }
