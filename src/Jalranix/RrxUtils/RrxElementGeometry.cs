@@ -149,7 +149,7 @@ namespace Jalranix.RrxUtils
                     }
                     else
                     {
-                        Body = new RrxBody(elementBody);
+                        Body = elementBody != null ? new RrxBody(elementBody) : RrxBodyManager.instance().getBody(element);
                     }
                 }
                 else if (elementBody != null)

@@ -70,5 +70,28 @@ namespace Jalranix.Tests.p014
                 }
             });
         }
+
+        // A 2 x 2 ft box across the short south wall, tested against the wall (in the add-ins'
+        // 3D view) with a minimum volume and no body of its own given: the wall's body is taken,
+        // and they interfere.
+        [Fact]
+        public void ElementWithoutAGivenBodyInterferesByItsOwnBody()
+        {
+            Host.Open(p002.BrxUtilsTests.RoomModel.Replace("</model>", "<view id=\"500\" name=\"{3D - Jalranix}\" viewType=\"ThreeD\"/></model>"), uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new RrxContext(doc))
+                {
+                    RrxElementGeometry geometry = new RrxElementGeometry();
+                    RrxBody box = new RrxBody();
+                    box.extrude(square(1, -1, 2), new XYZ(0, 0, 2));
+                    geometry.setBodyReference(box, 0);
+                    Assert.Equal(RrxBodyInterferenceType.kBodiesInterfere, geometry.elementInterfere(doc.GetElement(new ElementId(100)), null, 0.1));
+                    // The wall's body stays the body manager's: its cache is emptied as a
+                    // command's end does.
+                    Jalranix.RrxDataManagers.RrxBodyManager.instance().reset();
+                }
+            });
+        }
     }
 }
