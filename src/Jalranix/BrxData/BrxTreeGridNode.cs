@@ -288,10 +288,23 @@ namespace Jalranix.BrxData
 
       // TreeIndex is set after adding, so it is one-based: the first child gets 1.
       node.mParent = this;
+      node.resetLevel();
       mNodes.add(node);
       node.mnTreeIndex = mNodes.size();
       GC.KeepAlive(this);
       return ResultStatus.kOk;
+    }
+
+    // A new parent changes the depth of the node and of every node below it.
+    private void resetLevel()
+    {
+      mLevel = -1;
+      for (int i = 0; i < mNodes.size(); i++)
+      {
+        BrxTreeGridNode node = mNodes.getAt(i) as BrxTreeGridNode;
+        if (node != null)
+          node.resetLevel();
+      }
     }
 
     /// <summary>
@@ -386,8 +399,8 @@ namespace Jalranix.BrxData
     }
 
     /// <summary>
-    /// Computed once and cached; a root with no parent keeps -1, and reparenting does not refresh
-    /// the cached depth.
+    /// Computed and cached; a root with no parent keeps -1, and addChildNode resets the
+    /// cached depth of the node added and the nodes below it.
     /// </summary>
     public int Level
     {

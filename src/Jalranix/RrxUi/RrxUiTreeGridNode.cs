@@ -220,6 +220,7 @@ namespace Jalranix.RrxUi
             // Parent and grid must be set before onNodeAdded runs, because cells wired up there
             // see this node as their owner.
             node.mParent = this;
+            node.resetLevel();
             node.mTreeGrid = this.mTreeGrid;
             // A new child takes the parent's filtered state, so children added under a
             // filtered-out node stay filtered out and cannot be expanded.
@@ -232,6 +233,18 @@ namespace Jalranix.RrxUi
             node.onNodeAdded();
             GC.KeepAlive(this);
             return Jalranix.RrxEnums.ResultStatus.kOk;
+        }
+
+        // A new parent changes the depth of the node and of every node below it.
+        private void resetLevel()
+        {
+            mLevel = -1;
+            for (int i = 0; i < mNodes.size(); ++i)
+            {
+                RrxUiTreeGridNode childNode = mNodes.getAt(i) as RrxUiTreeGridNode;
+                if (null != childNode)
+                    childNode.resetLevel();
+            }
         }
 
         public Jalranix.RrxEnums.ResultStatus removeChildNode(RrxUiTreeGridNode node)
@@ -337,9 +350,8 @@ namespace Jalranix.RrxUi
         {
             get
             {
-                // The depth is computed once by walking parent links and cached; it is never
-                // reset, so a node read before being attached to a parent keeps depth 0 even after
-                // addChildNode or copyFrom sets a new parent.
+                // The depth is computed by walking parent links and cached; addChildNode resets
+                // it for the node added and the nodes below it.
                 if (mLevel < 0)
                 {
                     int level = 0;

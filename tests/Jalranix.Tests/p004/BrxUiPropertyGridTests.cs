@@ -129,5 +129,18 @@ namespace Jalranix.Tests.p004
                     Enumerable.Range(0, grid.RowCount).Select(i => (string)grid.Rows[i].Cells[0].Value));
             }
         }
+
+        // A branch whose child's level was read before the branch was added under the root: the
+        // child counts the new level above it.
+        [Fact]
+        public void TreeGridNodeLevelCountsAParentAddedAfterItWasRead()
+        {
+            BrxTreeGridNode root = new BrxTreeGridNode(), parent = new BrxTreeGridNode(), child = new BrxTreeGridNode();
+            parent.addChildNode(child);
+            Assert.Equal(1, child.Level);
+            root.addChildNode(parent);
+            Assert.Equal(1, parent.Level);
+            Assert.Equal(2, child.Level);
+        }
     }
 }

@@ -65,5 +65,19 @@ namespace Jalranix.Tests.p016
                 Assert.False(lastChild.Visible);
             }
         }
+
+        // A branch whose levels were read before it was added under the root: the node added
+        // and the node below it count the new level above them.
+        [Fact]
+        public void LevelCountsAParentAddedAfterItWasRead()
+        {
+            RrxUiTreeGridNode root = new RrxUiTreeGridNode(), parent = new RrxUiTreeGridNode(), child = new RrxUiTreeGridNode();
+            parent.addChildNode(child);
+            Assert.Equal(0, parent.Level);
+            Assert.Equal(1, child.Level);
+            root.addChildNode(parent);
+            Assert.Equal(1, parent.Level);
+            Assert.Equal(2, child.Level);
+        }
     }
 }
