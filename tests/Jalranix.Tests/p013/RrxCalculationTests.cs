@@ -350,5 +350,63 @@ namespace Jalranix.Tests.p013
             Assert.Equal(12.5 * System.Math.PI, profile.Area, 6);
             Assert.Equal(10 + 5 * System.Math.PI, profile.Perimeter, 6);
         }
+
+        // The Store picked through a room group (a group of it) joins the Office picked directly in
+        // the selection that the calculation runs on.
+        [Fact]
+        public void RoomsOfAPickedRoomGroupAreSelected()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                Document document = uiapp.ActiveUIDocument.Document;
+                using (RrxRoomQuantitySelectionData selection = new RrxRoomQuantitySelectionData())
+                using (Transaction transaction = new Transaction(document, "Group"))
+                {
+                    transaction.Start();
+                    selection.RoomGroups.Append(document.Create.NewGroup(new[] { new ElementId(201) }));
+                    transaction.Commit();
+                    selection.Rooms.Append(document.GetElement(new ElementId(200)));
+                    Assert.Equal(ResultStatus.kOk, selection.updateRoomSelection());
+                    Assert.Equal(new[] { 200, 201 }, selection.RoomSelection.Cast<Element>().Select(room => room.Id.IntegerValue));
+                }
+            });
+        }
+
+        // A wall face takes its areas from its automatic main subarea: 5 sq ft after a reduction,
+        // 6 sq ft without it.
+        [Fact]
+        public void WallFaceKeepsItsAreaWithoutReduction()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                RrxWallSurfaceData surface = new RrxWallSurfaceData { ParentData = new RrxRoomQuantityData() };
+                RrxWallFaceData face = new RrxWallFaceData { ParentData = surface };
+                face.Subareas.add(new RrxWallSurfaceSubareaData { ParentData = face, Type = SurfaceType.kSubAreaAutomaticAreaCalculation, Area = 5, AreaWoReduction = 6 });
+                Assert.Equal(ResultStatus.kOk, face.validateData());
+                Assert.Equal(5, face.Area, 6);
+                Assert.Equal(6, face.AreaWoReduction, 6);
+            }, new RrxCommonApp(), new RrxRoomBookInternationalApp());
+        }
+
+        // A touching profile of two faces, one outline each (2 x 2 and 1 x 1 ft): the surface
+        // area is the sum of both, 5 sq ft.
+        [Fact]
+        public void SurfaceAreaAddsTheOutlinesOfEveryFace()
+        {
+            RrxArray faces = new RrxArray();
+            foreach (double size in new[] { 2.0, 1.0 })
+            {
+                RrxGeProfile profile = new RrxGeProfile();
+                profile.addRing(RrxGeRing.createFromSortedSegmentCurves(new System.Collections.Generic.List<XYZ> {
+                    new XYZ(0, 0, 0), new XYZ(size, 0, 0), new XYZ(size, size, 0), new XYZ(0, size, 0), new XYZ(0, 0, 0) }));
+                RrxArray touches = new RrxArray();
+                touches.add(new RrxBodyTouchData { Profile = profile });
+                faces.add(new RrxFaceBodyTouchData { BodyTouchDataArray = touches });
+            }
+            double area = 0;
+            bool bIntersect = false;
+            Assert.Equal(ResultStatus.kOk, RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref area, null, ref faces, null, ref bIntersect));
+            Assert.Equal(5.0, area, 9);
+        }
     }
 }
