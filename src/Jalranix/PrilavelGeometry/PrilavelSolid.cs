@@ -48,11 +48,12 @@ namespace Jalranix.PrilavelGeometry
                                 {
                                     continue;
                                 }
-                                // Only the start and middle of each edge are sampled. On a closed
-                                // solid edge ends meet other edges' starts, but points between
-                                // samples on a curved edge can lie outside the box.
-                                mBoundingBox.add(edge.Evaluate(0.0));
-                                mBoundingBox.add(edge.Evaluate(0.5));
+                                // Every point of the edge's tessellation is added, so a curved
+                                // edge's bulge between its ends lies in the box too.
+                                foreach (XYZ point in edge.Tessellate())
+                                {
+                                    mBoundingBox.add(point);
+                                }
                             }
                         }
                     }

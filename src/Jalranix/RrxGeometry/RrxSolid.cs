@@ -34,8 +34,7 @@ namespace Jalranix.RrxGeometry
             get
             {
                 // The box is computed lazily. RangeX.Init marks it as filled, and reset and
-                // boolOper2 clear it. It covers sampled edge points, the start and middle of each
-                // edge, not the exact extent of curved edges.
+                // boolOper2 clear it. It covers the points of each edge's tessellation.
                 if (!mBoundingBox.RangeX.Init)
                 {
                     mBoundingBox.reset();
@@ -52,11 +51,12 @@ namespace Jalranix.RrxGeometry
                                     continue;
                                 }
 
-                                // Edge.Evaluate takes a normalized parameter, so 0 is the start
-                                // and 0.5 the middle of the edge. The ends of an edge are covered
-                                // by the starts of the edges that follow it.
-                                mBoundingBox.add(edge.Evaluate(0));
-                                mBoundingBox.add(edge.Evaluate(0.5));
+                                // Every point of the edge's tessellation is added, so a curved
+                                // edge's bulge between its ends lies in the box too.
+                                foreach (XYZ point in edge.Tessellate())
+                                {
+                                    mBoundingBox.add(point);
+                                }
                             }
                         }
                     }

@@ -163,5 +163,24 @@ namespace Jalranix.Tests.p005
                 }
             });
         }
+
+        // A circle of two half arcs, turned 45 degrees, extruded into a cylinder: its box reaches
+        // the circle, not only the start and middle of each arc.
+        [Fact]
+        public void CylinderBoundingBoxReachesItsCircle()
+        {
+            XYZ x = new XYZ(1, 1, 0).Normalize(), y = new XYZ(-1, 1, 0).Normalize();
+            CurveArray circle = new CurveArray();
+            circle.Append(Arc.Create(XYZ.Zero, 1.0, 0.0, System.Math.PI, x, y));
+            circle.Append(Arc.Create(XYZ.Zero, 1.0, System.Math.PI, 2 * System.Math.PI, x, y));
+            CurveArrArray loops = new CurveArrArray();
+            loops.Append(circle);
+            using (Jalranix.PrilavelGeometry.PrilavelSolid solid = new Jalranix.PrilavelGeometry.PrilavelSolid())
+            {
+                Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, solid.extrude(loops, new XYZ(0, 0, 2), 0.0, true, true));
+                Assert.Equal(-1.0, solid.BoundingBox.RangeX.Min, 6);
+                Assert.Equal(1.0, solid.BoundingBox.RangeY.Max, 6);
+            }
+        }
     }
 }
