@@ -297,7 +297,7 @@ namespace Jalranix.RrxData
         }
       }
 
-      return ResultStatus.kOk;
+      return _er;
     }
 
     /// <summary>
