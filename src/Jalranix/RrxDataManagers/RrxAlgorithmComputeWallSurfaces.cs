@@ -943,6 +943,7 @@ namespace Jalranix.RrxDataManagers
                     slabInRoom = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.kBoolOperIntersect);
                     if (!RrxGeometryUtils.isValidSolid(slabInRoom))
                     {
+                        bTouchedWall = false;
                         if (slabInRoom != null)
                         {
                             slabInRoom.Dispose();
