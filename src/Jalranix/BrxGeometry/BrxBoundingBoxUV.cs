@@ -101,6 +101,7 @@ namespace Jalranix.BrxGeometry
          {
             Arc arc = (Arc)curve;
             if (arc == null) return ResultStatus.kInvalidInput;
+            if (mTransform != null) arc = (Arc)arc.CreateTransformed(mTransform);
 
             // Points one radius from the center along ±X and ±Y are projected onto the arc, giving
             // the arc point nearest each extreme. For a full arc centered at (0,0) with radius 2,

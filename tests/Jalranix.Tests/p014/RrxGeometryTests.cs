@@ -35,6 +35,21 @@ namespace Jalranix.Tests.p014
             Assert.False(box.intersect(null));
         }
 
+        // A half circle of radius 2 above the X axis, closed by its chord, turned a quarter turn
+        // by the box's transform: the arc is turned with its chord, to the left of the Y axis.
+        [Fact]
+        public void ArcIsMappedThroughTheBoxTransformAsItsChordIs()
+        {
+            RrxBoundingBoxUV box = new RrxBoundingBoxUV();
+            box.Transform = Transform.CreateRotationAtPoint(XYZ.BasisZ, Math.PI / 2, XYZ.Zero);
+            box.Include(Line.CreateBound(new XYZ(-2, 0, 0), new XYZ(2, 0, 0)));
+            box.Include(Arc.Create(XYZ.Zero, 2, 0, Math.PI, XYZ.BasisX, XYZ.BasisY));
+            Assert.Equal(-2.0, box.Min.U, 6);
+            Assert.Equal(0.0, box.Max.U, 6);
+            Assert.Equal(-2.0, box.Min.V, 6);
+            Assert.Equal(2.0, box.Max.V, 6);
+        }
+
         [Fact]
         public void RangeIncludesValuesAndGivesTheOverlap()
         {
