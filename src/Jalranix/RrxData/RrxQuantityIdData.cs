@@ -68,6 +68,7 @@ namespace Jalranix.RrxData
             }
             catch (Exception)
             {
+                return ResultStatus.kError;
             }
             return ResultStatus.kOk;
         }

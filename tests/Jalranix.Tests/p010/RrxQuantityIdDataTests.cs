@@ -40,6 +40,19 @@ namespace Jalranix.Tests.p010
             }
         }
 
+        // With no element to write onto (Element gives null once the element is gone), writing
+        // the entity throws inside: nothing is stored, and that is an error, not success.
+        [Fact]
+        public void QuantityIdThatCannotBeWrittenReportsAnError()
+        {
+            Document doc = new Application().NewProjectDocument(null);
+            using (new RrxContext(doc))
+            {
+                RrxQuantityIdData data = new RrxQuantityIdData { Id = 17 };
+                Assert.Equal(ResultStatus.kError, data.setParameters(null));
+            }
+        }
+
         [Fact]
         public void QuantityIdsAreFoundByTheirOwnerUntilRemoved()
         {
