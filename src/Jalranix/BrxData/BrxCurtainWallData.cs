@@ -74,11 +74,11 @@ namespace Jalranix
         // must follow the enum if its order changes.
         base.getFieldValue ( 2, ref areaSelf);
         data.getFieldValue ( 2, ref areaOther);
-        // Unequal areas return the base status, not a difference. A caller must not assume a
-        // nonzero result for walls with different areas.
+        // Unequal areas return the base status, or the order of the areas where the base status
+        // is 0 (two walls of one id), so walls with different areas never compare as equal.
         if (BrxUtilDb.compare ( areaSelf, areaOther ) != CompareStatus.kEquals)
         {
-          return status;
+          return status != 0 ? status : (int)BrxUtilDb.compare ( areaSelf, areaOther );
         }
         status = compareElementType ( data, true );
         if (status != 0)

@@ -689,6 +689,29 @@ namespace Jalranix.Tests.p008
                 Assert.NotEqual(0, beams[1]);
             }, new BrxBuildingBookApp());
         }
+
+        // Two curtain walls of one id (so the base compare finds them equal) that differ in area
+        // are not the same in the compare that merges equal rows (context 5).
+        [Fact]
+        public void CurtainWallsOfOneIdThatDifferInAreaDoNotCompareEqual()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                int compared = 0;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxCurtainWallData wall = BrxCurtainWallData.createInstance(), other = BrxCurtainWallData.createInstance();
+                    wall.Id = other.Id = 7;
+                    wall.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 20.0);
+                    other.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 30.0);
+                    compared = wall.CompareTo(other, 5);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.NotEqual(0, compared);
+            }, new BrxBuildingBookApp());
+        }
         // A calculated wall's layers give their construction as general field 493 (the layer's
         // function, as no part sets one), with success; so does a roof soffit's layer (its part's
         // construction).
