@@ -170,14 +170,12 @@ namespace Jalranix.BrxData
             if (c!=null) 
             {                
                 EFilterCategory iFilterCategoryOtherObj = c.mFilterCategory;
-                // When the other row's category falls in the range [kHoleCreatProfileFilter,
-                // kCalculationSummaryFilter), rows are ordered by category. Otherwise they are
-                // ordered by name.
-                if (iFilterCategoryOtherObj >= EFilterCategory.kWalls && iFilterCategoryOtherObj < EFilterCategory.kNbr)
+                // When both rows' categories fall in the range [kWalls, kNbr), rows are ordered
+                // by category. Otherwise they are ordered by name.
+                if (iFilterCategoryOtherObj >= EFilterCategory.kWalls && iFilterCategoryOtherObj < EFilterCategory.kNbr &&
+                    mFilterCategory >= EFilterCategory.kWalls && mFilterCategory < EFilterCategory.kNbr)
                 {
                     lf = iFilterCategoryOtherObj;
-                    // Only the other row's category is range-checked; this row's own category is
-                    // used as it is.
                     return (int)BrxUtilDb.compare((int)mFilterCategory, (int)lf);
                 }
                 else

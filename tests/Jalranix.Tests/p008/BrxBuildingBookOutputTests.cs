@@ -193,5 +193,21 @@ namespace Jalranix.Tests.p008
                 Assert.Equal(new[] { "Level 1", "Level 2" }, footingLevels);
             }, new BrxBuildingBookApp());
         }
+
+        // A summary row of a category and one without a category come out of a sorted row list
+        // in the same order whichever of them was added first.
+        [Fact]
+        public void SummaryRowsWithAndWithoutACategorySortTheSameWhicheverComesFirst()
+        {
+            BrxCalculationSummarySubData walls = new BrxCalculationSummarySubData("Alpha", 1) { FilterCategory = EFilterCategory.kWalls };
+            BrxCalculationSummarySubData total = new BrxCalculationSummarySubData("Zulu", 1);
+            BrxCalculationSummarySubDataArray wallsFirst = new BrxCalculationSummarySubDataArray(), totalFirst = new BrxCalculationSummarySubDataArray();
+            int index = 0;
+            wallsFirst.add(walls, ref index);
+            wallsFirst.add(total, ref index);
+            totalFirst.add(total, ref index);
+            totalFirst.add(walls, ref index);
+            Assert.Same(wallsFirst.getAt(0), totalFirst.getAt(0));
+        }
     }
 }
