@@ -1258,7 +1258,7 @@ namespace Jalranix.BrxData
                 BrxFieldCalculationData fieldVolumeCalculationData =
                     Jalranix.BrxData.BrxFieldCalculationData.getFieldCalculationData(
                     Jalranix.BrxEnums.Fields.kBbiCurtainPanelVolume,
-                    Jalranix.BrxData.BrxFieldCalculationData.EType.kArea);
+                    Jalranix.BrxData.BrxFieldCalculationData.EType.kVolume);
                 if (fieldVolumeCalculationData != null)
                 {
                     fieldVolumeCalculationData.ParentFieldDefinitionData = fieldVolume;
