@@ -85,8 +85,9 @@ namespace Jalranix.BrxData
         base.getFieldValue((int)EFields.kMaterials, ref sMaterials);
         brxWDODoorData.getFieldValue((int)EFields.kMaterials, ref sMaterialsObj);
         int nComp = nRetVal;
-        // The materials are compared as exact, case-sensitive strings.
-        if (sMaterials.CompareTo(sMaterialsObj) == 0)
+        // The materials are compared as exact, case-sensitive strings; a missing (null) text
+        // equals only another missing one.
+        if (string.Compare(sMaterials, sMaterialsObj) == 0)
         {
           nComp = 0;
         }

@@ -712,6 +712,29 @@ namespace Jalranix.Tests.p008
                 Assert.NotEqual(0, compared);
             }, new BrxBuildingBookApp());
         }
+
+        // A calculated door whose materials text was never set (null) is compared with its copy
+        // in the compare that merges equal rows (context 5) without failing, and differs from it.
+        [Fact]
+        public void ADoorWithoutMaterialsComparesWithItsCopy()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                int compared = 0;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxWDODoorData door = data.BuildingData.Doors.getAt(0) as BrxWDODoorData, copy = BrxWDODoorData.createInstance();
+                    copy.copyFrom(door, 0);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, "Steel");
+                    door.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, (string)null);
+                    compared = door.CompareTo(copy, 5);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.NotEqual(0, compared);
+            }, new BrxBuildingBookApp());
+        }
         // A calculated wall's layers give their construction as general field 493 (the layer's
         // function, as no part sets one), with success; so does a roof soffit's layer (its part's
         // construction).
