@@ -44,7 +44,7 @@ namespace Jalranix.BrxData
                 }
 
                 // Refreshes the family's type list before reading it; this status is overwritten
-                // by each item read below.
+                // by the first item read below that fails.
                 ResultStatus status = mFamily.getFamilyTypes();
                 BrxElementSortedArray types = mFamily.Types;
                 if (types == null)
@@ -64,15 +64,17 @@ namespace Jalranix.BrxData
                         {
                             ctx.Element = elementType;
                             // Loads the item's values from the element now assigned to the shared
-                            // context.
-                            status = dictData.getParameters(ctx);
+                            // context; the first read that fails stays the status.
+                            ResultStatus itemStatus = dictData.getParameters(ctx);
+                            if (status == ResultStatus.kOk)
+                                status = itemStatus;
                             mDictionaryItems.add(dictData);
                         }
                     }
                 }
 
-                // Marked opened even when an item read failed; the caller sees only the status of
-                // the last item read.
+                // Marked opened even when an item read failed; the caller sees the status of the
+                // first item read that failed.
                 mbOpened = true;
                 // With no types at all, this is the status from getFamilyTypes.
                 return status;

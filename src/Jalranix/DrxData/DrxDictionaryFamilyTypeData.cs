@@ -59,7 +59,7 @@ namespace Jalranix.DrxData
 					return (ResultStatus.kFail);
 
 				// The family types are refreshed before being listed; the returned status is later
-				// overwritten by the item reads.
+				// overwritten by the first item read that fails.
 				result = mFamily.getFamilyTypes();
 
 				DrxUtil.copy(elementarr, mFamily.Types);
@@ -81,8 +81,10 @@ namespace Jalranix.DrxData
 							context.Element = elementType;
 
 							// A failed read on one type does not stop the loop; the item is still
-							// added and only the last status is returned.
-							result = dictionaryItemData.getParameters(context);
+							// added and the first failed status is returned.
+							ResultStatus itemResult = dictionaryItemData.getParameters(context);
+							if (result == ResultStatus.kOk)
+								result = itemResult;
 
 							mDictionaryItems.add(dictionaryItemData);
 						}

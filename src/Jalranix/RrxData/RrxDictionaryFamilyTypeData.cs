@@ -55,7 +55,7 @@ namespace Jalranix.RrxData
 					return (ResultStatus.kFail);
 
 				// The family types are refreshed before being listed; the returned status is later
-				// overwritten by the item reads.
+				// overwritten by the first item read that fails.
 				result = mFamily.getFamilyTypes();
 
 				mFamily.Types.convertToElementArray(elementarr);
@@ -77,8 +77,10 @@ namespace Jalranix.RrxData
 							context.Element = elementType;
 
 							// A failed read on one type does not stop the loop; the item is still
-							// added and only the last status is returned.
-							result = dictionaryItemData.getParameters(context);
+							// added and the first failed status is returned.
+							ResultStatus itemResult = dictionaryItemData.getParameters(context);
+							if (result == ResultStatus.kOk)
+								result = itemResult;
 
 							mDictionaryItems.add(dictionaryItemData);
 						}

@@ -330,6 +330,31 @@ namespace Jalranix.Tests.p002
             });
         }
 
+        // A family's type dictionary whose first type cannot be read, while the last one can, does
+        // not report its opening as a success.
+        [Fact]
+        public void AFamilyTypeDictionaryWithATypeThatFailsToReadDoesNotOpenWithSuccess()
+        {
+            Host.Open("<model title=\"p002 family\"><family id=\"200\" name=\"Panel\"><symbol id=\"201\" name=\"Plain\"/><symbol id=\"202\" name=\"Oak\"/></family></model>", uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    var family = new BrxFamily((Family)doc.GetElement(new ElementId(200)), BrxFamily.Type.kAnnotationSymbolType, FamilyId.kInvalid);
+                    var dictionary = new BrxDictionaryFamilyTypeData("p002 panels", new OakItem(), family);
+                    Assert.Equal(ResultStatus.kFail, dictionary.open());
+                }
+            });
+        }
+
+        /// <summary>A dictionary item that reads only a type named "Oak".</summary>
+        private sealed class OakItem : BrxDictionaryItemData
+        {
+            public override object createNew(NewDataType newDataType) => new OakItem();
+            public override ResultStatus getParameters(BrxPersistencyContext context) =>
+                context.Element.Name == "Oak" ? ResultStatus.kOk : ResultStatus.kFail;
+        }
+
         /// <summary>A dictionary item with no data of its own.</summary>
         private sealed class TypeItem : BrxDictionaryItemData
         {
