@@ -1209,7 +1209,7 @@ namespace Jalranix.BrxDataManagers
 				return returnCurve;
 
 			double angle = XYZ.BasisZ.AngleTo( plane.Normal );
-			if( BrxUtilDb.compare(angle, 0.0) == CompareStatus.kEquals )
+			if( BrxUtilDb.compare(angle, 0.0) == CompareStatus.kEquals || BrxUtilDb.compare(angle, System.Math.PI) == CompareStatus.kEquals )
 			{
 				return returnCurve;
 			}

@@ -298,6 +298,30 @@ namespace Jalranix.Tests.p002
             }
         }
 
+        // Four model lines round a 20 x 10 ft rectangle, drawn on a horizontal sketch plane whose
+        // normal points down, give one contour where they lie.
+        [Fact]
+        public void CurvesOnADownwardFacingHorizontalPlaneGiveTheirContourWhereTheyLie()
+        {
+            Host.Open(BrxUtilsTests.RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, XYZ.Zero));
+                    XYZ[] corners = { new XYZ(0, 0, 0), new XYZ(20, 0, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
+                    ElementArray lines = new ElementArray();
+                    for (int i = 0; i < 4; i++)
+                        lines.Append(doc.Create.NewModelCurve(Line.CreateBound(corners[i], corners[(i + 1) % 4]), plane));
+                    var curves = new System.Collections.Generic.List<ElementArray>();
+                    var contours = new System.Collections.Generic.List<BrxGeRing>();
+                    Assert.Equal(ResultStatus.kOk, BrxContourDetectionManager.instance().filterCurveCountours(lines, curves, contours));
+                    Assert.Single(contours);
+                    Assert.Equal(0.0, contours[0].distanceFromPointToRing(new XYZ(20, 5, 0)), 6);
+                }
+            });
+        }
+
         // Data written through the extensible-storage buffer lands on the storage element given
         // at its end, which reads it back.
         [Fact]
