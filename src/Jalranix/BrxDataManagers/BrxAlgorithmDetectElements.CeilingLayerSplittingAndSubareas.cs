@@ -649,13 +649,13 @@ namespace Jalranix.BrxDataManagers
 
                             if (cList != null)
                             {
+                                List<ElementId> done = new List<ElementId>();
                                 foreach (ElementId elemId in cList)
                                 {
                                     BrxCacheInsertData insertCacheData = cacheCeilingData.getInsertCacheData(elemId);
                                     if (insertCacheData != null)
                                     {
                                         int myId = elemId.IntegerValue;
-                                        List<ElementId> done = new List<ElementId>();
 
                                         for (int i = 0; i < bodies.size(); i++)
                                         {

@@ -428,6 +428,10 @@ namespace Jalranix.Tests.p008
             {
                 return splitCeilingLayerGeometryWithIntersectingElements(ceiling, data, parts, solids);
             }
+            public ResultStatus ceilingsSubareaGeometry(System.Collections.Generic.List<ElementId> ceilings)
+            {
+                return getCeilingsSubareaGeometry(ceilings);
+            }
         }
 
         // The ceiling's layer part (200 ft2, 0.1 ft: 20 ft3) is gone and made anew: the new part,
@@ -462,6 +466,42 @@ namespace Jalranix.Tests.p008
                     Assert.Equal(ResultStatus.kOk, new Detect().splitCeilingLayer(doc.GetElement(new ElementId(120)), data, parts, solids));
                     Assert.Single(solids);
                     Assert.Equal(20, solids[0].Volume, 6);
+                    transaction.RollBack();
+                }
+            }, new BrxBuildingBookApp());
+        }
+
+        // The ceiling (20 ft3) is in two pieces (each 2 x 0.5 x 0.1 ft, at x = 2 and x = 12), the
+        // wall 100 cuts both and a cross wall one each (102 at x = 3, 103 at x = 13), so the wall
+        // shares a piece with each cross wall. The wall is merged first, with its partner 102 in
+        // the first piece; 102 is then not merged again with the merged wall, and keeps the body
+        // its own round gave it, the ceiling less that piece (19.9 ft3).
+        [Fact]
+        public void ACeilingInsertMergedAsAPartnerIsNotMergedAgain()
+        {
+            string model = Model.Replace("<ceiling ", "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"3,-2,0\" to=\"3,5,0\"/></wall>"
+                + "<wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"13,-2,0\" to=\"13,5,0\"/></wall><ceiling ");
+            Host.Open(model, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new Jalranix.BrxUtils.BrxContext(doc))
+                using (Transaction transaction = new Transaction(doc, "Pieces"))
+                {
+                    transaction.Start();
+                    Element ceiling = doc.GetElement(new ElementId(120));
+                    BrxCacheFloorData data = new BrxCacheFloorData();
+                    data.ElementId.setElement(ceiling.Id);
+                    data.getBody();
+                    // The pieces are where the ceiling meets two 2 x 0.5 ft boxes standing through it.
+                    System.Func<double, Solid> box = x => GeometryCreationUtilities.CreateExtrusionGeometry(new[] { CurveLoop.Create(new System.Collections.Generic.List<Curve> {
+                        Line.CreateBound(new XYZ(x, 0, 8), new XYZ(x + 2, 0, 8)), Line.CreateBound(new XYZ(x + 2, 0, 8), new XYZ(x + 2, 0.5, 8)),
+                        Line.CreateBound(new XYZ(x + 2, 0.5, 8), new XYZ(x, 0.5, 8)), Line.CreateBound(new XYZ(x, 0.5, 8), new XYZ(x, 0, 8)) }) }, XYZ.BasisZ, 2);
+                    data.SolidBaseConfiguration = new Jalranix.BrxGeometry.BrxSolid(BooleanOperationsUtils.ExecuteBooleanOperation(box(2), box(12), BooleanOperationsType.Union));
+                    BrxBuildingBookManager.instance().CalculationContextData.reset();
+                    BrxBuildingBookManager.instance().CalculationContextData.addElementCacheData(data, BrxBuildingBookCalculationContextData.ECacheDataType.kElement);
+                    Jalranix.BrxUtils.BrxCacheManager.instance().setElementReferences(ceiling, new System.Collections.Generic.List<ElementId> { new ElementId(100), new ElementId(102), new ElementId(103) });
+                    Assert.Equal(ResultStatus.kOk, new Detect().ceilingsSubareaGeometry(new System.Collections.Generic.List<ElementId> { ceiling.Id }));
+                    Assert.Equal(19.9, data.getInsertCacheData(new ElementId(102)).Solid.Volume, 6);
                     transaction.RollBack();
                 }
             }, new BrxBuildingBookApp());
