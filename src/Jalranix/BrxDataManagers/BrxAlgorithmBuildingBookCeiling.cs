@@ -581,7 +581,7 @@ namespace Jalranix.BrxDataManagers
                                 }
                                 else
                                 {
-                                    materialId = cacheLayerData.TypeLayerData.MaterialId.ElementId;
+                                    materialId = cacheLayerData.TypeLayerData?.MaterialId.ElementId;
                                 }
                                 layerData.setFieldValue(0, materialId);
                             }

@@ -526,7 +526,7 @@ namespace Jalranix.BrxDataManagers
 				if ( cachePartData.MaterialFromOriginalPart != null )
 					materialId = cachePartData.MaterialFromOriginalPart.ElementId;
 				else
-					materialId = cacheLayerData.TypeLayerData.MaterialId.ElementId;
+					materialId = cacheLayerData.TypeLayerData?.MaterialId.ElementId;
 
 				floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kMaterial, materialId );
 			}

@@ -534,7 +534,7 @@ namespace Jalranix.BrxDataManagers
 					}
 					else
 					{
-						materialId = brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+						materialId = brxCacheLayerData.TypeLayerData?.MaterialId.ElementId;
 					}
 					brxRoofSoffitLayerData.setFieldValue(0, materialId);
 				}

@@ -533,9 +533,9 @@ namespace Jalranix.BrxDataManagers
 					}
 					else
 					{
-						// When TypeLayerData is null and there is no original part material, this
-						// dereferences a null reference.
-						ElementId val = (brxCachePartData.MaterialFromOriginalPart != null) ? brxCachePartData.MaterialFromOriginalPart.ElementId : brxCacheLayerData.TypeLayerData.MaterialId.ElementId;
+						// When TypeLayerData is null and there is no original part material, no
+						// material is set.
+						ElementId val = (brxCachePartData.MaterialFromOriginalPart != null) ? brxCachePartData.MaterialFromOriginalPart.ElementId : brxCacheLayerData.TypeLayerData?.MaterialId.ElementId;
 						brxFoundationSlabLayerData.setFieldValue(0, val);
 					}
 					brxFoundationSlabLayerData.setFieldValue(6, false);

@@ -686,6 +686,42 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
+        // The floor step's layer computation, as the calculation runs it for each layer.
+        class FloorLayer : BrxAlgorithmBuildingBookFloor
+        {
+            public ResultStatus compute(Element floor, BrxFloorData floorData, BrxCacheFloorData cache, BrxBuildingBookCalculationTypeData type)
+            {
+                return computeFloorLayer(floor, floorData, cache, new Jalranix.BrxUtils.BrxIntArray(), null, true, 0, type);
+            }
+        }
+
+        // A floor layer without type layer data (as a layer made from a part is) whose part has no
+        // original part's material: the layer computation adds the layer, with no material set.
+        [Fact]
+        public void FloorLayerWithoutTypeLayerDataIsComputedWithoutAMaterial()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                ResultStatus status = ResultStatus.kFail;
+                ElementId material = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Element floor = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(110));
+                    BrxCacheFloorData cache = BrxCacheFloorData.getCacheFloorData(floor, false);
+                    cache.Layers[0].TypeLayerData = null;
+                    BrxFloorData floorData = data.BuildingData.Floors.getAt(0) as BrxFloorData;
+                    status = new FloorLayer().compute(floor, floorData, cache, data);
+                    BrxQuantityDataArray layers = layersOf(floorData);
+                    (layers.getAt(layers.size() - 1) as BrxQuantityData).getFieldValue((int)BrxFloorLayerData.EFields.kMaterial, ref material);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(ResultStatus.kOk, status);
+                Assert.Null(material);
+            }, new BrxBuildingBookApp());
+        }
+
         // A calculated door and its copy (of one id, so the base compare finds them equal) that
         // differ in the DIN side or the materials are not the same in the compare that merges
         // equal rows (context 5), nor are two beam systems of one id that differ in area; equal
