@@ -696,7 +696,7 @@ namespace Jalranix.BrxDataManagers
                                 if (cachePartData.MaterialFromOriginalPart != null)
                                     materialId = cachePartData.MaterialFromOriginalPart.ElementId;
                                 else
-                                    materialId = pCacheRoofLayerData.TypeLayerData.MaterialId.ElementId;
+                                    materialId = pCacheRoofLayerData.TypeLayerData?.MaterialId.ElementId;
 
                                 pNewRoofLayerData.setFieldValue(0, materialId);
                             }

@@ -686,6 +686,34 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
+        // A roof layer without type layer data (as a layer made from a part is) whose part has no
+        // original part's material: the layer computation ends with success, adding the layer
+        // with no material set.
+        [Fact]
+        public void RoofLayerWithoutTypeLayerDataIsComputedWithoutAMaterial()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                ResultStatus status = ResultStatus.kFail;
+                ElementId material = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Element roof = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(130));
+                    BrxCacheRoofData cache = BrxCacheRoofData.getCacheRoofData(roof.Id);
+                    cache.Layers[0].TypeLayerData = null;
+                    BrxRoofData roofData = data.BuildingData.RoofsBasic.getAt(0) as BrxRoofData;
+                    status = new RoofLayer().compute(roof, roofData, cache, data);
+                    BrxQuantityDataArray layers = layersOf(roofData);
+                    (layers.getAt(layers.size() - 1) as BrxQuantityData).getFieldValue((int)BrxRoofLayerData.EFields.kMaterial, ref material);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(ResultStatus.kOk, status);
+                Assert.Null(material);
+            }, new BrxBuildingBookApp());
+        }
+
         // The floor step's layer computation, as the calculation runs it for each layer.
         class FloorLayer : BrxAlgorithmBuildingBookFloor
         {
