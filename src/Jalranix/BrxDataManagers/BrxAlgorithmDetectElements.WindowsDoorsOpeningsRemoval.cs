@@ -623,7 +623,7 @@ namespace Jalranix.BrxDataManagers
         {
             // True only when a demolished phase is set and the element is demolished in that
             // phase. A null element is not handled.
-            return element.DemolishedPhaseId != null && element.GetPhaseStatus(element.DemolishedPhaseId) == ElementOnPhaseStatus.Demolished;
+            return element.DemolishedPhaseId != ElementId.InvalidElementId && element.GetPhaseStatus(element.DemolishedPhaseId) == ElementOnPhaseStatus.Demolished;
         }
     }
 }
