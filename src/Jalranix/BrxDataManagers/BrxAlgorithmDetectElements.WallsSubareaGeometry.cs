@@ -83,7 +83,7 @@ namespace Jalranix.BrxDataManagers
 						// failed subtraction keeps the previous body rather than dropping it.
 						foreach(BrxCacheCuttingWallData brxCacheCuttingWallData in elementCacheData.IntersectingWalls)
 						{
-							BrxSolid withoutCrossingWall = openingBodies.boolOper(brxCacheCuttingWallData.Solid, BrxBoolOperType.kBoolOperSubtract);
+							BrxSolid withoutCrossingWall = openingBodies?.boolOper(brxCacheCuttingWallData.Solid, BrxBoolOperType.kBoolOperSubtract);
 							if(BrxSolid.isValid(withoutCrossingWall))
 							{
 								openingBodies.setSolid(withoutCrossingWall.getSolid());

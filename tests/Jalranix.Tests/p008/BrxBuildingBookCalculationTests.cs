@@ -432,6 +432,10 @@ namespace Jalranix.Tests.p008
             {
                 return getCeilingsSubareaGeometry(ceilings);
             }
+            public ResultStatus wallsSubarea(System.Collections.Generic.List<ElementId> walls)
+            {
+                return getWallsSubareaGeometry(walls, false);
+            }
         }
 
         // The ceiling's layer part (200 ft2, 0.1 ft: 20 ft3) is gone and made anew: the new part,
@@ -504,6 +508,32 @@ namespace Jalranix.Tests.p008
                     Assert.Equal(19.9, data.getInsertCacheData(new ElementId(102)).Solid.Volume, 6);
                     transaction.RollBack();
                 }
+            }, new BrxBuildingBookApp());
+        }
+
+        // A wall (with a door and a window) that another wall crosses, whose base configuration
+        // has no solid, so that the subtraction for its opening bodies gives none: the walls'
+        // subarea geometry step still ends with success.
+        [Fact]
+        public void ACrossedWallWithoutOpeningBodiesGetsItsSubareaGeometry()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                ResultStatus status = ResultStatus.kFail;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxCacheWallData wall = BrxCacheWallData.getCacheWallData(uiapp.ActiveUIDocument.Document.GetElement(new ElementId(100)), false);
+                    wall.Computed = false;
+                    wall.SolidBaseConfiguration = null;
+                    Jalranix.BrxGeometry.BrxSolid crossing = new Jalranix.BrxGeometry.BrxSolid();
+                    crossing.extrude(new System.Collections.Generic.List<XYZ> { new XYZ(10, -2, 0), new XYZ(11, -2, 0), new XYZ(11, 2, 0), new XYZ(10, 2, 0) }, new XYZ(0, 0, 10), true);
+                    wall.IntersectingWalls.Add(new BrxCacheCuttingWallData { Solid = crossing });
+                    status = new Detect().wallsSubarea(new System.Collections.Generic.List<ElementId> { new ElementId(100) });
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(ResultStatus.kOk, status);
             }, new BrxBuildingBookApp());
         }
 
