@@ -327,7 +327,7 @@ namespace Jalranix
         {
           // The order of these fields follows the EFields slots: name/count first, then
           // components, area, circumference, length, height, ignore and the two id arrays.
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallComponents );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallName );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallComponents );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallArea );
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInternational, Fields.kBbiCurtainWallCircumference );
@@ -572,9 +572,9 @@ namespace Jalranix
             fieldElement.UiMultiEdit = true;
             fieldElement.UIColumnCanBeHidden = false;
             fieldElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kElement; 
-            // The name field, at DataIndex 0, is registered under the component-count field id,
-            // matching the first addField call in registerData.
-            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, fieldElement );
+            // The name field, at DataIndex 0, is registered under the name field id, matching the
+            // first addField call in registerData.
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallName, fieldElement );
           }
           BrxFieldDefinitionQuantityDataArray fieldComponents = new BrxFieldDefinitionQuantityDataArray ();
           if (fieldComponents != null)

@@ -36,5 +36,17 @@ namespace Jalranix.Tests.p008
                 internationalization.StandardManager = previous;
             }
         }
+
+        // A curtain wall registers its name and its components (the panels and mullions) each
+        // under a field id of its own, so the components' definition is not refused.
+        [Fact]
+        public void CurtainWallRegistersItsComponentsBesideItsName()
+        {
+            foreach (Modules module in new[] { Modules.kBrxBase, Modules.kBrxBase_Project, Modules.kBaseUi, Modules.kBuildingBookInternational })
+                BrxResourceManagerProvider.setResourceAssembly(module, typeof(BrxCurtainWallData).Assembly);
+            new BrxCurtainWallData().registerData(new BrxRegisterContextData { Type = BrxRegisterContextData.EType.kRegisterData });
+            Assert.IsType<BrxFieldDefinitionDataString>(BrxFieldsManager.instance().getFieldDefinition(Fields.kBbiCurtainWallName));
+            Assert.IsType<BrxFieldDefinitionQuantityDataArray>(BrxFieldsManager.instance().getFieldDefinition(Fields.kBbiCurtainWallComponents));
+        }
     }
 }
