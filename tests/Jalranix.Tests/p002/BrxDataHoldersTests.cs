@@ -298,6 +298,30 @@ namespace Jalranix.Tests.p002
             }
         }
 
+        // Four model lines round a 20 x 10 ft rectangle, drawn on a horizontal sketch plane whose
+        // normal points down, give one contour where they lie.
+        [Fact]
+        public void CurvesOnADownwardFacingHorizontalPlaneGiveTheirContourWhereTheyLie()
+        {
+            Host.Open(BrxUtilsTests.RoomModel, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(-XYZ.BasisZ, XYZ.Zero));
+                    XYZ[] corners = { new XYZ(0, 0, 0), new XYZ(20, 0, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
+                    ElementArray lines = new ElementArray();
+                    for (int i = 0; i < 4; i++)
+                        lines.Append(doc.Create.NewModelCurve(Line.CreateBound(corners[i], corners[(i + 1) % 4]), plane));
+                    var curves = new System.Collections.Generic.List<ElementArray>();
+                    var contours = new System.Collections.Generic.List<BrxGeRing>();
+                    Assert.Equal(ResultStatus.kOk, BrxContourDetectionManager.instance().filterCurveCountours(lines, curves, contours));
+                    Assert.Single(contours);
+                    Assert.Equal(0.0, contours[0].distanceFromPointToRing(new XYZ(20, 5, 0)), 6);
+                }
+            });
+        }
+
         // Data written through the extensible-storage buffer lands on the storage element given
         // at its end, which reads it back.
         [Fact]
@@ -328,6 +352,31 @@ namespace Jalranix.Tests.p002
                     }
                 }
             });
+        }
+
+        // A family's type dictionary whose first type cannot be read, while the last one can, does
+        // not report its opening as a success.
+        [Fact]
+        public void AFamilyTypeDictionaryWithATypeThatFailsToReadDoesNotOpenWithSuccess()
+        {
+            Host.Open("<model title=\"p002 family\"><family id=\"200\" name=\"Panel\"><symbol id=\"201\" name=\"Plain\"/><symbol id=\"202\" name=\"Oak\"/></family></model>", uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new BrxContext(doc))
+                {
+                    var family = new BrxFamily((Family)doc.GetElement(new ElementId(200)), BrxFamily.Type.kAnnotationSymbolType, FamilyId.kInvalid);
+                    var dictionary = new BrxDictionaryFamilyTypeData("p002 panels", new OakItem(), family);
+                    Assert.Equal(ResultStatus.kFail, dictionary.open());
+                }
+            });
+        }
+
+        /// <summary>A dictionary item that reads only a type named "Oak".</summary>
+        private sealed class OakItem : BrxDictionaryItemData
+        {
+            public override object createNew(NewDataType newDataType) => new OakItem();
+            public override ResultStatus getParameters(BrxPersistencyContext context) =>
+                context.Element.Name == "Oak" ? ResultStatus.kOk : ResultStatus.kFail;
         }
 
         /// <summary>A dictionary item with no data of its own.</summary>

@@ -428,6 +428,14 @@ namespace Jalranix.Tests.p008
             {
                 return splitCeilingLayerGeometryWithIntersectingElements(ceiling, data, parts, solids);
             }
+            public ResultStatus ceilingsSubareaGeometry(System.Collections.Generic.List<ElementId> ceilings)
+            {
+                return getCeilingsSubareaGeometry(ceilings);
+            }
+            public ResultStatus wallsSubarea(System.Collections.Generic.List<ElementId> walls)
+            {
+                return getWallsSubareaGeometry(walls, false);
+            }
         }
 
         // The ceiling's layer part (200 ft2, 0.1 ft: 20 ft3) is gone and made anew: the new part,
@@ -464,6 +472,68 @@ namespace Jalranix.Tests.p008
                     Assert.Equal(20, solids[0].Volume, 6);
                     transaction.RollBack();
                 }
+            }, new BrxBuildingBookApp());
+        }
+
+        // The ceiling (20 ft3) is in two pieces (each 2 x 0.5 x 0.1 ft, at x = 2 and x = 12), the
+        // wall 100 cuts both and a cross wall one each (102 at x = 3, 103 at x = 13), so the wall
+        // shares a piece with each cross wall. The wall is merged first, with its partner 102 in
+        // the first piece; 102 is then not merged again with the merged wall, and keeps the body
+        // its own round gave it, the ceiling less that piece (19.9 ft3).
+        [Fact]
+        public void ACeilingInsertMergedAsAPartnerIsNotMergedAgain()
+        {
+            string model = Model.Replace("<ceiling ", "<wall id=\"102\" type=\"30\" level=\"20\" height=\"10\"><line from=\"3,-2,0\" to=\"3,5,0\"/></wall>"
+                + "<wall id=\"103\" type=\"30\" level=\"20\" height=\"10\"><line from=\"13,-2,0\" to=\"13,5,0\"/></wall><ceiling ");
+            Host.Open(model, uiapp =>
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                using (new Jalranix.BrxUtils.BrxContext(doc))
+                using (Transaction transaction = new Transaction(doc, "Pieces"))
+                {
+                    transaction.Start();
+                    Element ceiling = doc.GetElement(new ElementId(120));
+                    BrxCacheFloorData data = new BrxCacheFloorData();
+                    data.ElementId.setElement(ceiling.Id);
+                    data.getBody();
+                    // The pieces are where the ceiling meets two 2 x 0.5 ft boxes standing through it.
+                    System.Func<double, Solid> box = x => GeometryCreationUtilities.CreateExtrusionGeometry(new[] { CurveLoop.Create(new System.Collections.Generic.List<Curve> {
+                        Line.CreateBound(new XYZ(x, 0, 8), new XYZ(x + 2, 0, 8)), Line.CreateBound(new XYZ(x + 2, 0, 8), new XYZ(x + 2, 0.5, 8)),
+                        Line.CreateBound(new XYZ(x + 2, 0.5, 8), new XYZ(x, 0.5, 8)), Line.CreateBound(new XYZ(x, 0.5, 8), new XYZ(x, 0, 8)) }) }, XYZ.BasisZ, 2);
+                    data.SolidBaseConfiguration = new Jalranix.BrxGeometry.BrxSolid(BooleanOperationsUtils.ExecuteBooleanOperation(box(2), box(12), BooleanOperationsType.Union));
+                    BrxBuildingBookManager.instance().CalculationContextData.reset();
+                    BrxBuildingBookManager.instance().CalculationContextData.addElementCacheData(data, BrxBuildingBookCalculationContextData.ECacheDataType.kElement);
+                    Jalranix.BrxUtils.BrxCacheManager.instance().setElementReferences(ceiling, new System.Collections.Generic.List<ElementId> { new ElementId(100), new ElementId(102), new ElementId(103) });
+                    Assert.Equal(ResultStatus.kOk, new Detect().ceilingsSubareaGeometry(new System.Collections.Generic.List<ElementId> { ceiling.Id }));
+                    Assert.Equal(19.9, data.getInsertCacheData(new ElementId(102)).Solid.Volume, 6);
+                    transaction.RollBack();
+                }
+            }, new BrxBuildingBookApp());
+        }
+
+        // A wall (with a door and a window) that another wall crosses, whose base configuration
+        // has no solid, so that the subtraction for its opening bodies gives none: the walls'
+        // subarea geometry step still ends with success.
+        [Fact]
+        public void ACrossedWallWithoutOpeningBodiesGetsItsSubareaGeometry()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                ResultStatus status = ResultStatus.kFail;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxCacheWallData wall = BrxCacheWallData.getCacheWallData(uiapp.ActiveUIDocument.Document.GetElement(new ElementId(100)), false);
+                    wall.Computed = false;
+                    wall.SolidBaseConfiguration = null;
+                    Jalranix.BrxGeometry.BrxSolid crossing = new Jalranix.BrxGeometry.BrxSolid();
+                    crossing.extrude(new System.Collections.Generic.List<XYZ> { new XYZ(10, -2, 0), new XYZ(11, -2, 0), new XYZ(11, 2, 0), new XYZ(10, 2, 0) }, new XYZ(0, 0, 10), true);
+                    wall.IntersectingWalls.Add(new BrxCacheCuttingWallData { Solid = crossing });
+                    status = new Detect().wallsSubarea(new System.Collections.Generic.List<ElementId> { new ElementId(100) });
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(ResultStatus.kOk, status);
             }, new BrxBuildingBookApp());
         }
 
@@ -646,6 +716,70 @@ namespace Jalranix.Tests.p008
             }, new BrxBuildingBookApp());
         }
 
+        // A roof layer without type layer data (as a layer made from a part is) whose part has no
+        // original part's material: the layer computation ends with success, adding the layer
+        // with no material set.
+        [Fact]
+        public void RoofLayerWithoutTypeLayerDataIsComputedWithoutAMaterial()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                ResultStatus status = ResultStatus.kFail;
+                ElementId material = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Element roof = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(130));
+                    BrxCacheRoofData cache = BrxCacheRoofData.getCacheRoofData(roof.Id);
+                    cache.Layers[0].TypeLayerData = null;
+                    BrxRoofData roofData = data.BuildingData.RoofsBasic.getAt(0) as BrxRoofData;
+                    status = new RoofLayer().compute(roof, roofData, cache, data);
+                    BrxQuantityDataArray layers = layersOf(roofData);
+                    (layers.getAt(layers.size() - 1) as BrxQuantityData).getFieldValue((int)BrxRoofLayerData.EFields.kMaterial, ref material);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(ResultStatus.kOk, status);
+                Assert.Null(material);
+            }, new BrxBuildingBookApp());
+        }
+
+        // The floor step's layer computation, as the calculation runs it for each layer.
+        class FloorLayer : BrxAlgorithmBuildingBookFloor
+        {
+            public ResultStatus compute(Element floor, BrxFloorData floorData, BrxCacheFloorData cache, BrxBuildingBookCalculationTypeData type)
+            {
+                return computeFloorLayer(floor, floorData, cache, new Jalranix.BrxUtils.BrxIntArray(), null, true, 0, type);
+            }
+        }
+
+        // A floor layer without type layer data (as a layer made from a part is) whose part has no
+        // original part's material: the layer computation adds the layer, with no material set.
+        [Fact]
+        public void FloorLayerWithoutTypeLayerDataIsComputedWithoutAMaterial()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                ResultStatus status = ResultStatus.kFail;
+                ElementId material = null;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    Element floor = uiapp.ActiveUIDocument.Document.GetElement(new ElementId(110));
+                    BrxCacheFloorData cache = BrxCacheFloorData.getCacheFloorData(floor, false);
+                    cache.Layers[0].TypeLayerData = null;
+                    BrxFloorData floorData = data.BuildingData.Floors.getAt(0) as BrxFloorData;
+                    status = new FloorLayer().compute(floor, floorData, cache, data);
+                    BrxQuantityDataArray layers = layersOf(floorData);
+                    (layers.getAt(layers.size() - 1) as BrxQuantityData).getFieldValue((int)BrxFloorLayerData.EFields.kMaterial, ref material);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.Equal(ResultStatus.kOk, status);
+                Assert.Null(material);
+            }, new BrxBuildingBookApp());
+        }
+
         // A calculated door and its copy (of one id, so the base compare finds them equal) that
         // differ in the DIN side or the materials are not the same in the compare that merges
         // equal rows (context 5), nor are two beam systems of one id that differ in area; equal
@@ -687,6 +821,52 @@ namespace Jalranix.Tests.p008
                 Assert.NotEqual(0, doors[2]);
                 Assert.Equal(0, beams[0]);
                 Assert.NotEqual(0, beams[1]);
+            }, new BrxBuildingBookApp());
+        }
+
+        // Two curtain walls of one id (so the base compare finds them equal) that differ in area
+        // are not the same in the compare that merges equal rows (context 5).
+        [Fact]
+        public void CurtainWallsOfOneIdThatDifferInAreaDoNotCompareEqual()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                int compared = 0;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxCurtainWallData wall = BrxCurtainWallData.createInstance(), other = BrxCurtainWallData.createInstance();
+                    wall.Id = other.Id = 7;
+                    wall.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 20.0);
+                    other.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 30.0);
+                    compared = wall.CompareTo(other, 5);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.NotEqual(0, compared);
+            }, new BrxBuildingBookApp());
+        }
+
+        // A calculated door whose materials text was never set (null) is compared with its copy
+        // in the compare that merges equal rows (context 5) without failing, and differs from it.
+        [Fact]
+        public void ADoorWithoutMaterialsComparesWithItsCopy()
+        {
+            Host.Open(Model, uiapp =>
+            {
+                int compared = 0;
+                ComputeCmd compute = new ComputeCmd();
+                compute.Then = data =>
+                {
+                    BrxWDODoorData door = data.BuildingData.Doors.getAt(0) as BrxWDODoorData, copy = BrxWDODoorData.createInstance();
+                    copy.copyFrom(door, 0);
+                    copy.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, "Steel");
+                    door.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, (string)null);
+                    compared = door.CompareTo(copy, 5);
+                };
+                string message = "";
+                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+                Assert.NotEqual(0, compared);
             }, new BrxBuildingBookApp());
         }
         // A calculated wall's layers give their construction as general field 493 (the layer's
