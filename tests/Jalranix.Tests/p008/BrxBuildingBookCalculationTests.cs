@@ -781,15 +781,16 @@ namespace Jalranix.Tests.p008
         }
 
         // A calculated door and its copy (of one id, so the base compare finds them equal) that
-        // differ in the DIN side or the materials are not the same in the compare that merges
-        // equal rows (context 5), nor are two beam systems of one id that differ in area; equal
-        // ones are.
+        // differ in the DIN side or the materials (also where the door's materials text was never
+        // set) are not the same in the compare that merges equal rows (context 5), nor are two
+        // beam systems or two curtain walls of one id that differ in area; equal ones are.
         [Fact]
         public void DataOfOneIdThatDifferDoNotCompareEqual()
         {
             Host.Open(Model, uiapp =>
             {
                 int[] doors = null, beams = null;
+                int curtainWalls = 0;
                 ComputeCmd compute = new ComputeCmd();
                 compute.Then = data =>
                 {
@@ -797,13 +798,15 @@ namespace Jalranix.Tests.p008
                     copy.copyFrom(door, 0);
                     int din = 0;
                     door.getFieldValue((int)BrxWDODoorData.EFields.kDIN, ref din);
-                    doors = new int[3];
+                    doors = new int[4];
                     doors[0] = door.CompareTo(copy, 5);
                     copy.setFieldValue((int)BrxWDODoorData.EFields.kDIN, din + 1);
                     doors[1] = door.CompareTo(copy, 5);
                     copy.setFieldValue((int)BrxWDODoorData.EFields.kDIN, din);
                     copy.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, "Steel");
                     doors[2] = door.CompareTo(copy, 5);
+                    door.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, (string)null);
+                    doors[3] = door.CompareTo(copy, 5);
 
                     BrxBeamSystemData system = BrxBeamSystemData.createInstance(), other = BrxBeamSystemData.createInstance();
                     system.Id = other.Id = 7;
@@ -813,62 +816,25 @@ namespace Jalranix.Tests.p008
                     beams[0] = system.CompareTo(other, 5);
                     other.setFieldValue((int)BrxBeamSystemData.EFields.kArea, 30.0);
                     beams[1] = system.CompareTo(other, 5);
+
+                    BrxCurtainWallData wall = BrxCurtainWallData.createInstance(), otherWall = BrxCurtainWallData.createInstance();
+                    wall.Id = otherWall.Id = 7;
+                    wall.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 20.0);
+                    otherWall.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 30.0);
+                    curtainWalls = wall.CompareTo(otherWall, 5);
                 };
                 string message = "";
                 Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
                 Assert.Equal(0, doors[0]);
                 Assert.NotEqual(0, doors[1]);
                 Assert.NotEqual(0, doors[2]);
+                Assert.NotEqual(0, doors[3]);
                 Assert.Equal(0, beams[0]);
                 Assert.NotEqual(0, beams[1]);
+                Assert.NotEqual(0, curtainWalls);
             }, new BrxBuildingBookApp());
         }
 
-        // Two curtain walls of one id (so the base compare finds them equal) that differ in area
-        // are not the same in the compare that merges equal rows (context 5).
-        [Fact]
-        public void CurtainWallsOfOneIdThatDifferInAreaDoNotCompareEqual()
-        {
-            Host.Open(Model, uiapp =>
-            {
-                int compared = 0;
-                ComputeCmd compute = new ComputeCmd();
-                compute.Then = data =>
-                {
-                    BrxCurtainWallData wall = BrxCurtainWallData.createInstance(), other = BrxCurtainWallData.createInstance();
-                    wall.Id = other.Id = 7;
-                    wall.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 20.0);
-                    other.setFieldValue((int)BrxCurtainWallData.EFields.kArea, 30.0);
-                    compared = wall.CompareTo(other, 5);
-                };
-                string message = "";
-                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-                Assert.NotEqual(0, compared);
-            }, new BrxBuildingBookApp());
-        }
-
-        // A calculated door whose materials text was never set (null) is compared with its copy
-        // in the compare that merges equal rows (context 5) without failing, and differs from it.
-        [Fact]
-        public void ADoorWithoutMaterialsComparesWithItsCopy()
-        {
-            Host.Open(Model, uiapp =>
-            {
-                int compared = 0;
-                ComputeCmd compute = new ComputeCmd();
-                compute.Then = data =>
-                {
-                    BrxWDODoorData door = data.BuildingData.Doors.getAt(0) as BrxWDODoorData, copy = BrxWDODoorData.createInstance();
-                    copy.copyFrom(door, 0);
-                    copy.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, "Steel");
-                    door.setFieldValue((int)BrxWDODoorData.EFields.kMaterials, (string)null);
-                    compared = door.CompareTo(copy, 5);
-                };
-                string message = "";
-                Assert.Equal(Result.Succeeded, compute.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-                Assert.NotEqual(0, compared);
-            }, new BrxBuildingBookApp());
-        }
         // A calculated wall's layers give their construction as general field 493 (the layer's
         // function, as no part sets one), with success; so does a roof soffit's layer (its part's
         // construction).
